@@ -1,0 +1,17 @@
+using System.Threading.Tasks;
+
+namespace VelreRa.Data
+{
+	/// <summary>
+	/// File-backed stream source that also reports size and whether the content is an image.
+	/// </summary>
+	public interface IFileStreamProvider : IStreamProviderWithMimeType
+	{
+		/// <summary>
+		/// The file extension, including the dot (example: ".png").
+		/// </summary>
+		string Extension { get; }
+		Task<long> GetSizeAsync();
+		bool ContainsImage { get; }
+	}
+}

@@ -1,0 +1,6 @@
+namespace VelreRa.Util.Event
+{
+    public class AsyncEventToken
+    {
+    }
+}

@@ -1,0 +1,22 @@
+namespace VelreRa.Util
+{
+    public class VersionTracker
+    {
+        private int _version;
+
+        public IVersionTrackerToken CreateToken()
+        {
+            return new VersionTrackerToken(this);
+        }
+
+        public int GetCurrentVersion()
+        {
+            return _version;
+        }
+
+        public void IncrementVersion()
+        {
+            _version++;
+        }
+    }
+}

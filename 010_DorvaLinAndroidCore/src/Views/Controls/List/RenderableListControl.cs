@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using DorvaLin.Android.Core.Rendering.View.List;
+using DorvaLin.Core.Framework.Common.Binding;
+using DorvaLin.Core.Framework.Common.Controls.List;
+using DorvaLin.Core.Framework.Common.Executable;
+using DorvaLin.Core.Framework.Rendering.Renderer;
+using Android.Content;
+
+namespace DorvaLin.Android.Core.Views.Controls.List
+{
+    /// <summary>
+    /// Recycler-based list whose rows are produced by renderers; row clickability follows whether a
+    /// selection command is set.
+    /// </summary>
+    public class RenderableListControl<TItem> : RenderableListViewBase<IRenderer>, ICrossRenderableListControl<TItem>
+        where TItem : BaseViewModel
+    {
+        public bool Visible
+        {
+            get { return Visibility == global::Android.Views.ViewStates.Visible; }
+            set { Visibility = value ? global::Android.Views.ViewStates.Visible : global::Android.Views.ViewStates.Gone; }
+        }
+
+        public new IList<TItem> Items
+        {
+            // Returns null unless the adapter source is a List of TItem, which is what the setter
+            // always stores.
+            get { return Adapter.ItemsSource as List<TItem>; }
+            // The incoming items are copied, so later changes to the caller's collection are not
+            // seen by the list.
+            set { Adapter.ItemsSource = new List<TItem>(value); }
+        }
+
+        public new ICommand<TItem> ItemSelectedCommand
+        {
+            // Returns null if the adapter holds a command that is not an ICommand of TItem.
+            get { return Adapter.ItemSelectedCommand as ICommand<TItem>; }
+            set
+            {
+                Adapter.ItemSelectedCommand = value;
+				OnItemSelectedCommandChanged();
+            }
+        }
+
+        public RenderableListControl(Context context) : base(context)
+        {
+            // Separators are on by default for this list.
+            ItemSeparatorsVisible = true;
+        }
+
+        protected override RenderableListItemView CreateListItemView()
+        {
+            // Row views created later take their clickable state from the current command here.
+            return new RenderableListItemView(Context) { Clickable = ItemSelectedCommand != null };
+        }
+
+        private void OnItemSelectedCommandChanged()
+		{
+            // update clickable state of each child
+		    for (var index = 0; index < Adapter.ItemCount; index++)
+		    {
+		        // Only rows that currently have a bound view holder are updated; rows created
+		        // later are handled by CreateListItemView.
+		        var childItemView = this.FindViewHolderForAdapterPosition(index)?.ItemView;
+                if (childItemView != null)
+                {
+                    childItemView.Clickable = ItemSelectedCommand != null;
+                }
+            }
+        }
+
+        protected override void CreateItemBindings(RenderableListItemView listItemView)
+        {
+        }
+    }
+}

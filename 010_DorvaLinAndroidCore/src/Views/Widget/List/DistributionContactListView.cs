@@ -1,0 +1,56 @@
+using Android.Content;
+using Android.Widget;
+using Cirrious.MvvmCross.Binding.BindingContext;
+using Cirrious.MvvmCross.Binding.Droid.BindingContext;
+using DorvaLin.Core.DSL.ViewModel.Widget.Distribution;
+using DorvaLin.Core.Framework.Widget;
+using DorvaLin.Core.Framework.Widget.View;
+using DorvaLin.Android.Core.Views.Custom;
+using DorvaLin.Core.DSL.Model.Form;
+using DorvaLin.Core.Framework.Form;
+
+namespace DorvaLin.Android.Core.Views.Widget.List
+{
+    [WidgetViewFor(typeof(DistributionContactListViewModel), FormState.Read, FormStyle.Regular)]
+    public sealed class DistributionContactListView : DistributionListViewBase
+    {
+        public DistributionContactListView(Context context) 
+            : base(context)
+        {
+        }
+
+        //----------//
+        // Bindings //
+        //----------//
+
+        public override void SetBindings(WidgetViewModel viewModel)
+        {
+            // Our own binding context is set before the binding set is created, because the one
+            // present on entry belongs to the parent page.
+            BindingContext = new MvxAndroidBindingContext(Context, this, viewModel);
+
+            var bindingSet = this.CreateBindingSet<DistributionContactListView, DistributionContactListViewModel>();
+            bindingSet.Bind(this).For(view => view.Visibility).To(vm => vm.Visibility).WithConversion("Visibility").OneWay();
+
+            // Items and selection bind two-way by default, so the list feeds clicks back to the
+            // model through ItemSelected.
+            bindingSet.Bind(ListView).For(l => l.ItemsSource).To(vm => vm.Items);
+            bindingSet.Bind(ListView).For(l => l.ItemClick).To(vm => vm.ItemSelected);
+            bindingSet.Bind(ListView).For("RadialMenuOnList").To(vm => vm.OpenRadialMenuCommand).OneWay();
+            
+            bindingSet.Bind(CaptionView).For(textView => textView.Text).To(vm => vm.Caption);
+            // The caption is hidden through the string visibility converter, which takes the
+            // caption text itself as its input.
+            bindingSet.Bind(CaptionView).For(textView => textView.Visibility).To(vm => vm.Caption).WithConversion("VisibilityString");
+            bindingSet.Bind(MessageView).For(view => view.Message).To(vm => vm.Message).OneWay();
+            
+            // The action icon paths go through ActionButton, so the three bindings follow that
+            // nested object rather than the list model.
+            bindingSet.Bind(ActionIconView).For("CrossImage").To(vm => vm.ActionButton.Icon).OneWay();
+            bindingSet.Bind(ActionIconView).For("Click").To(vm => vm.ActionButton.ExecuteCommand).OneWay();
+            bindingSet.Bind(ActionIconView).For(view => view.Visibility).To(vm => vm.ActionButton.Visibility).WithConversion("Visibility").OneWay();
+            
+            bindingSet.Apply();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace DorvaLin.Core.Base.Feature.DataProvider.BuildTypes
+{
+	public interface IBuildTypeProvider
+	{
+		/// <summary>
+		/// Read once per provider. BuildTypeProvider always answers Release.
+		/// </summary>
+		BuildType BuildType { get; }
+	}
+}

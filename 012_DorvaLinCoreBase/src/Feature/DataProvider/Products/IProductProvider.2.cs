@@ -1,0 +1,10 @@
+namespace DorvaLin.Core.Base.Feature.DataProvider.Products
+{
+    /// <summary>
+    /// Gives the product variant that feature rules can check.
+    /// </summary>
+    public interface IProductProvider
+    {
+        Product Product { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace DorvaLin.Core.Base.Feature.DataProvider.Products
+{
+	public interface IProductProvider
+	{
+		/// <summary>
+		/// The product may have a null Version.
+		/// </summary>
+		Product Product { get; }
+	}
+}

@@ -1,0 +1,18 @@
+using LorleRix.DomainEntity.Dossier;
+using LorleRix.DomainEntity.Dossier.Appointment;
+
+using LorleRix.Backend.Server;
+using DorvaLin.Core.Base.Setting.Server.Property;
+
+namespace DorvaLin.Core.Base.Setting.Server
+{
+    [PropertyBasedServerSettings(ObjectTypeName = "APPOINTMENT")]
+    public class AppointmentSettingsObject
+    {
+        /// <summary>
+        /// This value only has a ServerProperty on the ZALDETOR backend and stays false otherwise.
+        /// </summary>
+        [ServerProperty("Forms/User", "UseTeamsIntegration", Backend = XrmBackend.ZALDETOR)]
+        public bool UseTeamsIntegration { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using LorleRix.DomainEntity.Dossier;
+using LorleRix.DomainEntity.Dossier.Document;
+using LorleRix.DomainEntity.Dossier.Email;
+
+namespace DorvaLin.Core.Base.Setting.Server
+{
+    using DorvaLin.Core.Base.Setting.Server.Property;
+    
+    
+    [PropertyBasedServerSettings()]
+    public class OfflineSyncSettingsObject
+    {
+        /// <summary>
+        /// Both flags default to false when the server gives no value.
+        /// </summary>
+        [ServerProperty("MobileApps/OfflineViewSettings", "AllowDocuments")]
+        public bool AllowDocumentViews { get; set; }
+
+        [ServerProperty("MobileApps/OfflineViewSettings", "AllowEmails")]
+        public bool AllowEmailViews { get; set; }
+    }
+}

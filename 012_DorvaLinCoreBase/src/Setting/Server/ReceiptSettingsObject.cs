@@ -1,0 +1,18 @@
+using LorleRix.DomainEntity.Dossier;
+using LorleRix.DomainEntity.Dossier.Receipt;
+
+using LorleRix.Backend.Server;
+using DorvaLin.Core.Base.Setting.Server.Property;
+
+namespace DorvaLin.Core.Base.Setting.Server
+{
+    [PropertyBasedServerSettings(ObjectTypeName = "BSVOUCHER")]
+    public class ReceiptSettingsObject
+    {
+        /// <summary>
+        /// The key is the string "8091" and the value is read into an int.
+        /// </summary>
+        [ServerProperty("ModulesAndSolutions/DBVersion", "8091", Backend = XrmBackend.ZALDETOR)]
+        public int EasyInvoiceActivated { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace DorvaLin.Core.DSL.Model.Command
+{
+    /// <summary>
+    /// Parsed from text by CommandStyleConverter.FromString, so a new member needs a case there.
+    /// Values follow declaration order.
+    /// </summary>
+    public enum CommandStyle
+    {
+        Caption,
+        Icon,
+        IconAndCaption
+    }
+}

@@ -1,0 +1,12 @@
+using DorvaLin.Core.DSL.Model;
+using DorvaLin.Core.DSL.Model.Data;
+using DorvaLin.Core.DSL.Model.Common;
+using DorvaLin.Core.DSL.Model.Command;
+using DorvaLin.Core.DSL.Model.Context;
+using DorvaLin.Core.DSL.Model.Context.Action;
+using DorvaLin.Core.DSL.Model.Context.Constraint;
+using DorvaLin.Core.DSL.Model.Context.Item;
+using DorvaLin.Core.DSL.Model.Context.Service;
+using DorvaLin.Core.DSL.Model.Resources;
+using DorvaLin.Core.DSL.Model.Widget;
+using DorvaLin.Core.DSL.Model.Widget.Property;

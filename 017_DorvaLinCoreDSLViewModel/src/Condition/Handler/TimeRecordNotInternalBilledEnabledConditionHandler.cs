@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using DorvaLin.Core.Framework.Common.Progress;
+using DorvaLin.Core.Framework.Condition;
+using DorvaLin.Core.Framework.Data;
+using LorleRix.DomainEntity;
+
+namespace DorvaLin.Core.DSL.ViewModel.Condition.Handler
+{
+    /// <summary>
+    /// Enabled while the time record has no internal billed timestamp.
+    /// </summary>
+    [HandlerForCondition("de.zaldetor.smartdesign.app.time.conditions.NotInternalBilledEnabledCondition")]
+	public class TimeRecordNotInternalBilledEnabledConditionHandler : FieldListeningConditionHandlerBase
+	{
+        protected override bool CalculateConditionResult(ICoreDataObject coreDataObject, IProgressTracker progressTracker)
+		{
+            // A missing field also yields null, so it counts as not billed.
+            var internalBilledTime = coreDataObject[FieldNames.TimeRecord.InternalBilledTimestamp]?.GetValue<System.DateTime?>();
+
+            return (internalBilledTime == null);
+		}
+
+        protected override IEnumerable<FieldName> Fields { get; } = new[]
+            {
+                FieldNames.TimeRecord.InternalBilledTimestamp,
+            };
+	}
+}

@@ -1,0 +1,30 @@
+using DorvaLin.Core.Framework.Data.Formatting.Date;
+using LorleRix.Backend.Server;
+using LorleRix.DomainEntity;
+
+namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
+{
+    /// <summary>
+    /// External invoice summary on the Open backend, built by the base class from the invoice user
+    /// and timestamp fields.
+    /// </summary>
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
+    public class ExpensesExternalInvoiceSummaryFieldHandlerOpen : AbstractUserAndTimestampFieldHandler
+    {
+        public override ObjectTypeName ObjectTypeName => ObjectTypeNames.Expenses;
+
+        /// <summary>
+        /// These field names are raw strings cast to FieldName and must match the backend's field
+        /// names exactly.
+        /// </summary>
+        public override FieldName FieldName => (FieldName)"EXTERNALINVOICESUMMARY";
+
+        protected override FieldName UserFieldName => (FieldName)"EXTERNALINVOICEUSER";
+
+        protected override FieldName TimestampFieldName => (FieldName)"EXTERNALINVOICETIMESTAMP";
+
+        public ExpensesExternalInvoiceSummaryFieldHandlerOpen(IDateFormatter dateFormatter) : base(dateFormatter)
+        {
+        }
+    }
+}

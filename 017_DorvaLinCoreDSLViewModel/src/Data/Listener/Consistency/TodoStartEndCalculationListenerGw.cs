@@ -1,0 +1,47 @@
+namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency
+{
+    using System;
+    using System.Collections.Generic;
+
+    using DorvaLin.Core.Framework.Data.Formatting.Duration;
+    using DorvaLin.Core.Framework.Data.Listener;
+    using DorvaLin.Core.DSL.Model.Data;
+    using DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency.Rules;
+    using LorleRix.Backend.Server;
+    using static LorleRix.DomainEntity.FieldNames;
+
+    [CoreDataObjectListener("TODO", Backend = XrmBackend.Gw, EditingOnly = true)]
+    public class TodoStartEndCalculationListenerGw : ConsistencyRuleListener
+    {
+        private readonly IDurationConverter _durationConverter;
+
+        
+        public TodoStartEndCalculationListenerGw(IDurationConverter durationConverter)
+        {
+            _durationConverter = durationConverter;
+        }
+
+
+        /// <summary>
+        /// A single rule keeps start, end and duration in step, with the allowed span capped at one
+        /// day.
+        /// </summary>
+        protected override IEnumerable<IConsistencyRule> CreateRules(
+                IObjectTypeDefinition objectTypeDefinition)
+        {
+            TimeSpan? maxSpan = TimeSpan.FromDays(1.0);
+
+            // The three flags are positional, so their order must match the handler's constructor.
+            // This listener differs from the Open one only in the second flag (true here).
+            yield return new StartEndDurationDataObjectConsistencyRuleHandler(_durationConverter,
+                    objectTypeDefinition,
+                    StartDt,
+                    EndDt,
+                    Duration,
+                    maxSpan,
+                    false,
+                    true,
+                    false);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using DorvaLin.Core.Base.Feature;
+using DorvaLin.Core.Framework.Data;
+using DorvaLin.Core.Framework.Data.Listener;
+using DorvaLin.Core.Framework.Layout;
+using LorleRix.DomainEntity.Attribute;
+
+namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
+{
+    /// <summary>
+    /// Registered for ADDRESS records, only under the offline server constraint.
+    /// </summary>
+    [CoreDataObjectListener("ADDRESS", ServerConstraint = LorleRix.Backend.Interface.Server.ServerConstraint.OFFLINE)]
+    public class AddressPermittedContactListenerOpen : AddressPermittedContactListenerBase
+    {
+        public AddressPermittedContactListenerOpen(IWindowManager windowManager, IFeatureSet featureSet) : base(windowManager, featureSet)
+        {
+        }
+
+        protected override void OnMobileFieldChanged(object sender, ValueChangedEventArgs eventargs)
+        {
+            // Only a filled field adds a contact method; clearing the field removes nothing here.
+            if (FieldHasValue(sender))
+            {
+                AddTypeAsPermittedContactMethod(new string[] { PossiblePermittedContacts[4] });
+            }
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using DorvaLin.Core.DSL.Model.Data;
+using DorvaLin.Core.Framework.Data.FieldHandler;
+using DorvaLin.Core.Framework.Data.Suggestion.Provider;
+using LorleRix.Backend.Server.ClassType;
+using LorleRix.DomainEntity;
+
+using DorvaLin.Core.DSL.ExtensionPoint.Data.View;
+using LorleRix.DomainEntity.Extension;
+using LorleRix.DomainEntity.Clusters;
+using LorleRix.Backend.DemoMode;
+using LorleRix.Backend.Extension.ClassType;
+using DorvaLin.Core.Framework.Data.View;
+using DorvaLin.Core.Base.Resource.Strings;
+
+namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
+{
+
+
+    /// <summary>
+    /// Variant whose choices depend on the company and contact flags of the address.
+    /// </summary>
+    [SuggestionProvider(Backend = LorleRix.Backend.Server.XrmBackend.GwScope)]
+    public class AddressStandardAddressSuggestionProviderGw : AddressStandardAddressSuggestionProviderBase
+    {
+
+
+        /// <summary>
+        /// A change to either flag raises Changed, so the choices switch between two and three
+        /// slots.
+        /// </summary>
+        public override DependentDataReferences Dependencies { get; } = DependentDataReferences.WithFields(FieldName.FromString("GWISCOMPANY"), FieldName.FromString("GWISCONTACT"));
+
+        public AddressStandardAddressSuggestionProviderGw(IAppSpecificStrings appSpecificStrings) : base(appSpecificStrings)
+        {
+        }
+
+    }
+}

@@ -1,0 +1,18 @@
+using System.Threading.Tasks;
+using VelreRa.Storage;
+
+namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Capture
+{
+    /// <summary>
+    /// Takes a camera photo of a business card.
+    /// </summary>
+    public interface IBusinessCardCaptureService
+    {
+        Task<bool> IsAvailableAsync();
+
+        /// <summary>
+        /// Writes the captured image to targetFile.
+        /// </summary>
+        Task CaptureAsync(ICrossPlatformFile targetFile);
+    }
+}

@@ -1,0 +1,6 @@
+namespace DorvaLin.Core.DSL.ViewModel.Properties
+{
+    public class AppConstructAssemblyInfo
+    {
+    }
+}

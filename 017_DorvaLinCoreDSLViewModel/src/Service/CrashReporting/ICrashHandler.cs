@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace DorvaLin.Core.DSL.ViewModel.Service.CrashReporting
+{
+    public interface ICrashHandler
+    {
+        Task SetupCrashReporting();
+    }
+}

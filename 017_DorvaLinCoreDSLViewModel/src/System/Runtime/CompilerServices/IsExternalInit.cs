@@ -1,0 +1,7 @@
+namespace System.Runtime.CompilerServices
+{
+    // Work around for C# 9.0
+    public class IsExternalInit
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ScriptedField.Formatted.Structure
+{
+	public abstract class RichTextStructureNode: RichTextNode
+	{
+	}
+}

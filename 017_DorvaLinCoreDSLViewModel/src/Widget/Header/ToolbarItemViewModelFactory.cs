@@ -1,0 +1,85 @@
+using VelreRa.Util;
+using DorvaLin.Core.DSL.Model;
+using DorvaLin.Core.DSL.Model.Widget.Definition.Header;
+using DorvaLin.Core.DSL.Model.Widget.Property;
+using DorvaLin.Core.DSL.ViewModel.Widget.Field.LocalCommand;
+using DorvaLin.Core.Framework.Command;
+using DorvaLin.Core.Framework.Common.Threading;
+using DorvaLin.Core.Framework.Context;
+using DorvaLin.Core.Framework.Form;
+
+namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
+{
+    /// <summary>
+    /// Default implementation of <see cref="IToolbarItemViewModelFactory"/>.
+    /// </summary>
+    public class ToolbarItemViewModelFactory : IToolbarItemViewModelFactory
+    {
+        /// <summary>
+        /// For evaluating button visibility.
+        /// </summary>
+        private readonly IContextMatcher _contextMatcher;
+
+        /// <summary>
+        /// For executing actions.
+        /// </summary>
+        private readonly ITaskExecutor _taskExecutor;
+
+        /// <summary>
+        /// The repository of <see cref="ICommandDefinition"/>s to retrieve <see cref="ICommandDefinition"/> to join them with the UI.
+        /// </summary>
+        private readonly ICommandDefinitionRepository _commandDefinitionRepository;
+
+        /// <summary>
+        /// The handler factory to create a command handler for execution.
+        /// </summary>
+        private readonly ICommandHandlerFactory _commandHandlerFactory;
+
+        /// <summary>
+        /// Provider of date time info.
+        /// </summary>
+        private readonly IDateTimeInfoProvider _dateTimeInfoProvider;
+
+        /// <summary>
+        /// Initializes.
+        /// </summary>
+        /// <param name="contextMatcher">For evaluating button visibility.</param>
+        /// <param name="taskExecutor">For executing actions.</param>
+        /// <param name="commandDefinitionRepository">The repository of <see cref="ICommandDefinition"/>s.</param>
+        /// <param name="commandHandlerFactory">The handler factory to create a command handler for execution.</param>
+        /// <param name="dateTimeInfoProvider">Provider of date time info.</param>
+        public ToolbarItemViewModelFactory(IContextMatcher contextMatcher,
+                                           ITaskExecutor taskExecutor,
+                                           ICommandDefinitionRepository commandDefinitionRepository,
+                                           ICommandHandlerFactory commandHandlerFactory,
+                                           IDateTimeInfoProvider dateTimeInfoProvider)
+        {
+            _contextMatcher = contextMatcher;
+            _taskExecutor = taskExecutor;
+            _commandDefinitionRepository = commandDefinitionRepository;
+            _commandHandlerFactory = commandHandlerFactory;
+            _dateTimeInfoProvider = dateTimeInfoProvider;
+        }
+
+        /// <summary>
+        /// Creates a <see cref="ToolbarCommandButtonViewModel"/> in case it is available in this state of the <see cref="IFormViewModel"/>.
+        /// </summary>
+        /// <param name="ownerForm">The owner <see cref="IFormViewModel"/>.</param>
+        /// <param name="definition">The button definition.</param>
+        /// <returns>The new button or <see langword="null"/>.</returns>
+        public ToolbarCommandButtonViewModel CreateCommandButton(IFormViewModel ownerForm, IToolbarCommandButtonDefinition definition)
+        {
+            // A null definition or command yields a null context for the matcher. The cast throws
+            // if the command is some other property type. When the context does not match the
+            // form's context and mode, no button is created.
+            if (!_contextMatcher.Matches(ownerForm.Context, ownerForm.Mode, ((HeaderActionProperty)definition?.Command)?.Context))
+            {
+                return null;
+            }
+
+            // The definition is used only for this check. The new button does not receive the
+            // definition.
+            return new ToolbarCommandButtonViewModel(_taskExecutor, _commandDefinitionRepository, _commandHandlerFactory, _dateTimeInfoProvider);
+        }
+    }
+}

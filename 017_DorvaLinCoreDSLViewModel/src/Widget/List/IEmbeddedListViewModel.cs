@@ -1,0 +1,9 @@
+using DorvaLin.Core.DSL.ViewModel.Widget.Internal.Action;
+
+namespace DorvaLin.Core.DSL.ViewModel.Widget.List
+{
+    public interface IEmbeddedListViewModel : IMassDataListViewModel
+    {
+        CommandActionButtonViewModel ActionButton { get; }
+    }
+}

@@ -1,0 +1,24 @@
+using DorvaLin.Core.Base.Resource;
+using DorvaLin.Core.DSL.ViewModel.Widget.Internal;
+using DorvaLin.Core.Framework.Common.Imaging;
+
+namespace DorvaLin.Core.DSL.ViewModel.Widget.SmartSearch
+{
+    public sealed class FilterItem : ISelectorItem
+    {
+        public string Id { get; }
+        public string Name { get; }
+        public ICrossImage Icon { get; }
+        public Color Color { get; }
+
+        public FilterItem(string id, string name, ICrossImage icon)
+        {
+            Name = name;
+            Icon = icon;
+            Id = id;
+            // Every filter item gets a fully transparent black color; only the icon and name
+            // distinguish items.
+            Color = new Color(0, 0, 0, 0);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace DorvaLin.Core.Framework.Common.Geometry
+{
+    /// <summary>
+    /// Vertical placement of a view within its bounds.
+    /// </summary>
+    public enum CrossVerticalAlignment
+    {
+        Top,
+        Center,
+        Bottom
+    }
+}

@@ -1,0 +1,7 @@
+namespace DorvaLin.Core.Framework.Common.Web.Security
+{
+    public interface IWebViewDefaultSecurityProvider
+    {
+        IWebViewSecurity Default { get; }
+    }
+}

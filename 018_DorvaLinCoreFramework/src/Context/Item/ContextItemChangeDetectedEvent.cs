@@ -1,0 +1,4 @@
+namespace DorvaLin.Core.Framework.Context.Item
+{
+    public delegate void ContextItemChangeDetectedEventHandler(IContextItemWithChangeDetection contextItem);
+}

@@ -1,0 +1,9 @@
+using DorvaLin.Core.DSL.Model.Data;
+
+namespace DorvaLin.Core.Framework.Context.Item
+{
+	public interface IContextItemWithObjectType : IContextItem
+    {
+        ObjectType ObjectType { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace DorvaLin.Core.Framework.Form
+{
+	public enum ModalFormResultType
+	{
+		Positive,
+		Negative
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace DorvaLin.Core.Framework.Scripting.Interop
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public class ScriptMapAttribute : Attribute
+	{
+	}
+}

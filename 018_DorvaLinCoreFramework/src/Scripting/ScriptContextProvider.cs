@@ -1,0 +1,7 @@
+namespace DorvaLin.Core.Framework.Scripting
+{
+    /// <summary>
+    /// The context is obtained only when the delegate is invoked.
+    /// </summary>
+    public delegate IScriptContext ScriptContextProvider();
+}

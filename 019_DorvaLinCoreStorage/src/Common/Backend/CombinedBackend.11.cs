@@ -1,0 +1,304 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using DorvaLin.Core.Base.Common.Logging;
+using VelreRa.Extensions;
+using DorvaLin.Core.Storage.Common.Properties;
+using LorleRix.Backend;
+using LorleRix.Backend.Exceptions;
+using LorleRix.Backend.Modules;
+using LorleRix.Backend.Modules.DataObjects;
+using LorleRix.DomainEntity;
+using LorleRix.DomainEntity.DataObjects;
+using LorleRix.DomainEntity.Dialogs;
+using LorleRix.DomainEntity.Entity;
+using LorleRix.DomainEntity.EnumDef;
+using LorleRix.DomainEntity.FieldConverters;
+using LorleRix.DomainEntity.Files;
+using LorleRix.DomainEntity.Models;
+using LorleRix.DomainEntity.Property;
+using LorleRix.DomainEntity.ServerFeatureSets;
+using LorleRix.DomainEntity.Sql;
+using LorleRix.DomainEntity.Synchronization;
+using DorvaLin.Core.DSL;
+using DorvaLin.Core.DSL.Model;
+using DorvaLin.Core.Storage.Common.Backend.Exceptions;
+using DorvaLin.Core.Storage.Common.Sales;
+using DorvaLin.Core.Storage.Common.Sync;
+using DorvaLin.Core.Storage.Common.Sync.Models;
+using DorvaLin.Core.DSL.Enums;
+
+namespace DorvaLin.Core.Storage.Common.Backend
+{
+    /// <summary>
+    /// Implements the combined handling of local and server data
+    /// </summary>
+    public partial class CombinedBackend : BackendInterceptor
+    {
+        #region Server properties
+
+        /// <summary>
+        /// Returns the server properties
+        /// </summary>
+        public override async Task<ServerProperties> GetServerPropertiesAsync()
+        {
+            // Server properties always come from the sync backend, whether or not offline mode is
+            // enabled.
+            return await _syncBackend.GetServerPropertiesAsync();
+        }
+        #endregion Server properties
+
+        #region Combined operations
+
+        /// <summary>
+        /// Recalculates the financial data of an opportunity's positions
+        /// In online mode this calls the server recalculation of the base backend
+        /// If offline the calculation is calculated by local logic
+        /// </summary>
+        /// <param name="opportunityPositions">The list of opportunity positions to be recalculated</param>
+        /// <param name="newValue">The new value of the changed field</param>
+        /// <param name="changedField">The name of the field which was changed (optional - can be undefined)</param>
+        /// <param name="addressGuid">The guid of the current location of price resolution</param>
+        /// <param name="cancellationToken">The (optional) cancellation token</param>
+        public override async Task<IDataObjectList> RecalculateOpportunityPositionsAsync(IDataObjectList opportunityPositions, decimal newValue, FieldName changedField, GUID addressGuid, CancellationToken? cancellationToken)
+        {
+            // Without offline mode the server result or its exception is returned unchanged; only
+            // offline mode may fall back to local pricing.
+            if (!OfflineModeEnabled)
+            {
+                return await base.RecalculateOpportunityPositionsAsync(opportunityPositions, newValue, changedField, addressGuid, cancellationToken);
+            }
+
+            // Default: Use online recalculation (native Server functionality)
+            try
+            {
+                return await base.RecalculateOpportunityPositionsAsync(opportunityPositions, newValue, changedField, addressGuid, cancellationToken);
+            }
+            // the connection cannot be established or was broken
+            catch (NoConnectionException)
+            {
+                // If PriceLists or RebateLists are available, the recalculation will be executed locally, otherwise the NoConnectionException is passed on
+                if (_serverFeatureSet.SyncFeatureRebateAndPriceLists.IsAvailable == false)
+                {
+                    // rethrow the NoConnectionException
+                    throw;
+                }
+                // Fallback offline: Use local recalculating if online fails
+                return await _localBackend.RecalculateOpportunityPositions(opportunityPositions, newValue, changedField, addressGuid, cancellationToken);
+            }
+        }
+        #endregion Combined operations
+
+        /// <summary>
+        /// Refreshes the specified data object (if it exists locally).
+        /// </summary>
+        public async Task RefreshDataObjectAsync(IDataObject reloadedDataObject)
+        {
+            // Stays null unless at least one dependent type exists; the dictionary is created
+            // lazily inside the loop for that reason.
+            Dictionary<ObjectTypeName, IDataObjectList> dataObjectsOfDependentTypesFilteredByMaxJournalId = null;
+
+            // If the backend doesn't return the own data object with the sync, dependent data objects are filtered when saved to the local database.
+            // This filtering is done by a journalId, which is generated by the last sync through the UpdateMaxJournalId. UpdateMaxJournalId has to be called before
+            // any dependent data object is set, because the journalId used to filter it comes from the OwnDataObject. So if that object was reloaded or created through
+            // a save all, we have to set the new journalId here.
+            foreach (var dependentType in _localBackend.GetDependentTypes(reloadedDataObject.ObjectTypeName))
+            {
+                if (dataObjectsOfDependentTypesFilteredByMaxJournalId == null)
+                {
+                    dataObjectsOfDependentTypesFilteredByMaxJournalId = new Dictionary<ObjectTypeName, IDataObjectList>();
+                }
+
+                var dependentTypes = dataObjectsOfDependentTypesFilteredByMaxJournalId;
+                var dependentDataTypeName = dependentType;
+                // Dependents are fetched from the server with no cancellation token, so this loop
+                // cannot be cancelled and a NoConnectionException here escapes before anything is
+                // written locally.
+                dependentTypes[dependentDataTypeName] = await base.GetDependentDataObjectsAsync(reloadedDataObject.ObjectTypeName, reloadedDataObject.GGUID, dependentType, null);
+            }
+
+            // Passes null for the dependent map when the type has no dependent types, so the local
+            // refresh gets no journal-filtered dependents.
+            await _localBackend.RefreshDataObject(reloadedDataObject, dataObjectsOfDependentTypesFilteredByMaxJournalId, _serverFeatureSet.SyncReturnsCurrentMaxJournalId.IsAvailable);
+            // Queues a full data-object sync after the local refresh, so the refreshed record and
+            // its dependents are reconciled with the server; this runs only when the refresh did
+            // not throw.
+            await _synchronizationManager.QueueSync(new SyncConfig(SyncType.Full, SyncScope.DataObjects, SyncTrigger.DataSaved));
+        }
+
+        /// <summary>
+        /// Returns the DataObjectTag for a DataObject by reloading it from database
+        /// </summary>
+        public async Task<DataObjectTag> GetDataObjectTagAsync(ObjectTypeName objectTypeName, GUID gguid)
+        {
+            // reload from the local database
+            IDataObject dataObject = await _localBackend.GetDataObject(objectTypeName, gguid);
+
+            // convert from sync ETag to backend ETag format
+            string backendETag = ConvertSyncRecordEtagToBackendRecordEtag(dataObject.ETag);
+
+            // create the DataObjectTag
+            DataObjectTag dataObjectTag = new DataObjectTag(objectTypeName, gguid, backendETag);
+
+            // The ETag is taken from the local copy, so the tag reflects the last synced state,
+            // not the current server state.
+            return dataObjectTag;
+        }
+
+        #region Dependent objects
+        /// <summary>
+        /// Saves a list of dependent data objects with implicit preceding check whether the parent object has been changed remotely since last sync. If this is the case a conflict resolution will be performed. 
+        /// </summary>
+        /// <param name="parentObjectTypeName"></param>
+        /// <param name="parentGuid"></param>
+        /// <param name="parentETag"></param>
+        /// <param name="dependentDataObjectTypeName"></param>
+        /// <param name="dependentObjects"></param>
+        /// <param name="cancellationToken"></param>
+        /// <returns></returns>
+        public async Task SaveDependentDataObjectsWithAnyParentCheckAsync(ObjectTypeName parentObjectTypeName, GUID parentGuid, string parentETag, ObjectTypeName dependentDataObjectTypeName, IDataObjectList dependentObjects, CancellationToken? cancellationToken)
+        {
+            try
+            {
+                // The server call performs the remote-change check on the parent ETag; the local
+                // fallback receives the same ETag.
+                await base.SaveDependentDataObjectsAsync(parentObjectTypeName, parentGuid, parentETag, dependentDataObjectTypeName, dependentObjects, cancellationToken);
+            }
+            catch (NoConnectionException)
+            {
+                // Unlike the other operations, a non-offline backend turns the connection failure
+                // into DependentEditNotPossibleException rather than rethrowing
+                // NoConnectionException.
+                if (!OfflineModeEnabled)
+                {
+                    // editing dependent objects is not possible without connection if this is no offline backend
+                    throw new DependentEditNotPossibleException();
+                }
+
+                // In offline mode objects are stored in the offline DB and can be updated directly
+                await _localBackend.SaveDependentDataObjects(parentObjectTypeName, parentGuid, parentETag, dependentDataObjectTypeName, dependentObjects, cancellationToken);
+            }
+        }
+        #endregion Dependent objects 
+
+        #region Smart Tags
+
+        /// <summary>
+        /// Adds/removes smart user tags to/from data object.
+        /// Existing user tags remain untouched.
+        /// The given tag is handled in a case insensitve manner (arguments are normalized to upper case and server returns upper case tags).
+        /// </summary>
+        /// <param name="objectTypeName">Name of Server business object</param>
+        /// <param name="gguid">The GGUID of the data object</param>
+        /// <param name="addedTags">Tags to be added</param>
+        /// <param name="removedTags">Tags to be removed</param>
+        /// <param name="cancellationToken">The (optional) cancellationToken</param>
+        public override async Task SaveDataObjectSmartUserTagsAsync(ObjectTypeName objectTypeName, GUID gguid, IReadOnlyCollection<string> addedTags, IReadOnlyCollection<string> removedTags, CancellationToken? cancellationToken)
+        {
+            // Only NoConnectionException triggers the local fallback; other server errors
+            // propagate unchanged.
+            try
+            {
+                await base.SaveDataObjectSmartUserTagsAsync(objectTypeName, gguid, addedTags, removedTags, cancellationToken);
+
+            }
+            catch (NoConnectionException)
+            {
+                // Tags are only written locally when offline mode keeps a local database;
+                // otherwise the caller must handle the lost connection.
+                if (!OfflineModeEnabled)
+                {
+                    // rethrow NoConnectionException if this is no offline backend
+                    throw;
+                }
+
+                // Offline mode
+                await _localBackend.SaveDataObjectSmartUserTags(objectTypeName, gguid, addedTags, removedTags, cancellationToken);
+            }
+
+        }
+
+        #endregion Smart Tags
+
+        #region Recent data objects
+
+        /// <summary>
+        /// Marks the specified data object as recently used. If no connection is available, it is marked in the local database.
+        /// </summary>
+        /// <param name="objectTypeName">The type name of the object.</param>
+        /// <param name="gguid">The GUID of the data object.</param>
+        /// <param name="cancellationToken">The (optional) cancellation token.</param>
+        public override async Task MarkDataObjectAsRecentlyUsedAsync(ObjectTypeName objectTypeName, GUID gguid, CancellationToken? cancellationToken)
+        {
+            try
+            {
+                await base.MarkDataObjectAsRecentlyUsedAsync(objectTypeName, gguid, cancellationToken);
+            }
+            catch (NoConnectionException)
+            {
+                // Marking as recently used falls back locally only in offline mode; otherwise the
+                // NoConnectionException reaches the caller.
+                if (!OfflineModeEnabled)
+                {
+                    // rethrow NoConnectionException if this is no offline backend
+                    throw;
+                }
+
+                // Offline mode
+                await _localBackend.MarkDataObjectAsRecentlyUsed(objectTypeName, gguid, cancellationToken);
+            }
+        }
+
+        /// <summary>
+        /// Reloads the specified data object, if no connection is available then data object is re-loaded from local database.
+        /// </summary>
+        /// <param name="objectTypeName">The type name of the object.</param>
+        /// <param name="gguid">The GUID of the data object.</param>
+        /// <param name="tagAsRecentlyUsed">If <c>true</c>, the data object is tagged in the database if supported by the backend; otherwise it is not.</param>
+        /// <param name="includeMaxJournalId">If <c>true</c>, current MaxJournalId is returned from backend if supported</param>
+        /// <param name="includeIsFavorite">If <c>true</c>, current IsFavorite state is added to the object returned just like in standard GetDataObject requests, but doesn't require any permissions at all</param>
+        /// <param name="cancellationToken">The (optional) cancellation token.</param>
+        /// <returns>Task returning returning reloaded data object.</returns>
+        /// <exception cref="NoConnectionException">The connection cannot be established or was broken.</exception>
+        public override async Task<IDataObject> ReloadDataObjectAsync(ObjectTypeName objectTypeName, GUID gguid, bool tagAsRecentlyUsed, bool includeMaxJournalId, bool includeIsFavorite, CancellationToken? cancellationToken)
+        {
+            // Without offline mode there is no local copy to fall back to, so the server call runs
+            // bare and NoConnectionException reaches the caller.
+            if (!OfflineModeEnabled)
+            {
+                return await base.ReloadDataObjectAsync(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, cancellationToken);
+            }
+
+            try
+            {
+                IDataObject remoteObject = await base.ReloadDataObjectAsync(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, cancellationToken);
+
+                // Store remote object in background in local database
+                RefreshDataObjectInOfflineDatabase(remoteObject).Forget();
+
+                // applies the information of isFavorite to the returned remote object in case of saving state is not available on current synchronization backend 
+                // by updating with previously saved local favorite state information for the opportunity.
+                // fix for T#193488: New Favorite logic
+                if (!_availabilitySet.FavoriteHandlingOnServerAvailable)
+                {
+                    // Overwrites the favorite state on the remote object with the locally stored
+                    // one, because the server cannot hold it when favorite handling is unavailable
+                    // there.
+                    await UpdateWithFavoriteStateFromDatabase(objectTypeName, gguid, remoteObject);
+                }
+                return remoteObject;
+            }
+            catch (NoConnectionException)
+            {
+                // continue with below code
+
+            }
+            // Reached only after a NoConnectionException in offline mode; any other server error
+            // propagates instead of falling back to the local database.
+            return await _localBackend.ReloadDataObject(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, cancellationToken);
+        }
+        #endregion Recent data objects
+    }
+}

@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Immutable;
+using System.Threading;
+using System.Threading.Tasks;
+using VelreRa.Extensions;
+using VelreRa.WinRT.Extensions;
+using VelreRa.WinRT.Extensions.Collections.Generic;
+using VelreRa.WinRT.Extensions._Object;
+using VelreRa.WinRT.Logging;
+using CrossLight;
+using DorvaLin.Core.BusImpl.Backend.Requests;
+using DorvaLin.Core.Storage.Common.Backend.DataProvisioning;
+using DorvaLin.Core.Storage.Common.Backend.Exceptions;
+using DorvaLin.Core.Storage.Common.Backend.OfflineContext;
+using DorvaLin.Core.Storage.Common.Metadata;
+using DorvaLin.Core.Storage.Common.Offline;
+using DorvaLin.Core.DSL.Model.Metadata;
+using DorvaLin.Core.Storage.Metadata.Loading;
+using DorvaLin.Core.Storage.Resources;
+using LorleRix.Backend;
+using LorleRix.Backend.Exceptions;
+using LorleRix.DomainEntity;
+using LorleRix.DomainEntity.Query;
+using LorleRix.DomainEntity.Tagging;
+namespace DorvaLin.Core.Storage.Common.Backend
+{
+    public partial class CombinedBackend : BackendInterceptor
+    {
+        /// <summary>
+        /// Reads linked records from the online server first and, in offline mode, from the local
+        /// store when there is no connection.
+        /// </summary>
+        public async Task<IDataObjectList> GetLinkedDataObjects(ObjectTypeName sourceObjectTypeName, IReadOnlyCollection<GUID> sourceGuids, ObjectTypeName targetObjectTypeName, IReadOnlyCollection<LinkQueryDescription> linkQueryDescriptions, Query query = null, string searchTerm = null, IReadOnlyCollection<SmartTag> smartTags = null, int page = 0, int entriesPerPage = 0, IReadOnlyCollection<FieldName> fields = null, bool needsLinkAttributes = false, bool excludePrivateForeignRecords = false, bool includeUncommittedRecords = false, CancellationToken? cancellationToken = null)
+        {
+            // Without offline mode there is no local store to fall back to, so connection errors
+            // reach the caller unchanged.
+            if (!OfflineModeEnabled)
+            {
+                return await base.GetLinkedDataObjects(sourceObjectTypeName, sourceGuids, targetObjectTypeName, linkQueryDescriptions, query, searchTerm, smartTags, page, entriesPerPage, fields, needsLinkAttributes, excludePrivateForeignRecords, includeUncommittedRecords, cancellationToken);
+            }
+            // Only a missing connection falls back; all other errors from the online server still
+            // propagate.
+            try
+            {
+                return await base.GetLinkedDataObjects(sourceObjectTypeName, sourceGuids, targetObjectTypeName, linkQueryDescriptions, query, searchTerm, smartTags, page, entriesPerPage, fields, needsLinkAttributes, excludePrivateForeignRecords, includeUncommittedRecords, cancellationToken);
+            }
+            catch (NoConnectionException) { }
+            // Reached only after a NoConnectionException; the same arguments, paging included, are
+            // passed to the local store.
+            return await _localBackend.GetLinkedDataObjects(sourceObjectTypeName, sourceGuids, targetObjectTypeName, linkQueryDescriptions, query, searchTerm, smartTags, page, entriesPerPage, fields, needsLinkAttributes, excludePrivateForeignRecords, includeUncommittedRecords, cancellationToken);
+        }
+        /// <summary>
+        /// Same online-first, local-fallback order as for linked records, for a single source
+        /// record.
+        /// </summary>
+        public async Task<LinkObjectList> GetLinks(ObjectTypeName sourceObjectTypeName, GUID sourceGuid, ObjectTypeName targetObjectTypeName, LinkQueryDescription linkQueryDescription, CancellationToken? cancellationToken = null)
+        {
+            if (!OfflineModeEnabled)
+            {
+                return await base.GetLinks(sourceObjectTypeName, sourceGuid, targetObjectTypeName, linkQueryDescription, cancellationToken);
+            }
+            try
+            {
+                return await base.GetLinks(sourceObjectTypeName, sourceGuid, targetObjectTypeName, linkQueryDescription, cancellationToken);
+            }
+            catch (NoConnectionException) { }
+            return await _localBackend.GetLinks(sourceObjectTypeName, sourceGuid, targetObjectTypeName, linkQueryDescription, cancellationToken);
+        }
+        /// <summary>
+        /// Metadata goes only to the online server; errors are translated by GetMetadataAsync.
+        /// </summary>
+        public async Task<ObjectTypeMetadataCollection> GetObjectMetadata(IEnumerable<ObjectTypeName> objectTypeNames, string cachedEtag = null, CancellationToken? cancellationToken = null)
+        {
+            return await GetMetadataAsync(() => base.GetObjectMetadata(objectTypeNames, cachedEtag, cancellationToken));
+        }
+        /// <summary>
+        /// Runs a metadata load and turns metadata loading errors into the matching backend
+        /// exceptions; it never falls back to the local store itself.
+        /// </summary>
+        private async Task<TMetadata> GetMetadataAsync<TMetadata>(Func<Task<TMetadata>> loader) where TMetadata : class, IETagObject
+        {
+            try
+            {
+                return await loader();
+            }
+            catch (MetadataNotSupportedException)
+            {
+                // Maps to the backend form so callers handle unsupported metadata the same way
+                // whichever layer raised it.
+                throw new LorleRix.Backend.Exceptions.NotSupportedOnBackendException();
+            }
+            catch (MetadataNotModifiedException)
+            {
+                // Keeps the "not modified" signal for a cached etag, so callers can keep their
+                // cached copy instead of treating it as an error.
+                throw new LorleRix.Backend.Exceptions.NotModifiedException();
+            }
+            catch (MetadataLoadingException e)
+            {
+                // A lost connection surfaces as "not found" only in offline mode, so callers treat
+                // it as missing local data rather than a server failure.
+                if (OfflineModeEnabled && e.InnerException as NoConnectionException != null)
+                {
+                    throw new DorvaLin.Core.Storage.Common.Backend.Exceptions.OfflineNotFoundException();
+                }
+                // Backend errors wrapped by the metadata loader are rethrown unwrapped so callers
+                // see the same exception types as from the online server.
+                if (e.InnerException as BackendException != null)
+                {
+                    throw e.InnerException;
+                }
+                // Any other loading failure is reported as an internal server error, keeping the
+                // original exception as its cause.
+                throw new DorvaLin.Core.Storage.Common.Backend.Exceptions.OfflineInternalServerException(e);
+            }
+        }
+        /// <summary>
+        /// The working calendar is loaded like metadata, so a "not modified" answer for the etag
+        /// becomes NotModifiedException.
+        /// </summary>
+        public async Task<PublicHolidayCollection> GetWorkingCalendar(DateTime startInterval, DateTime endInterval, string cachedEtag = null, CancellationToken? cancellationToken = null)
+        {
+            return await GetMetadataAsync(() => base.GetWorkingCalendar(startInterval, endInterval, cachedEtag, cancellationToken));
+        }
+        /// <summary>
+        /// Same online-first, local-fallback order; limit is passed through unchanged to whichever
+        /// store answers.
+        /// </summary>
+        public async Task<IDataObjectList> GetRecentlyUsedDataObjectList(ObjectTypeName objectTypeName, IReadOnlyCollection<FieldName> fields = null, Query query = null, int? limit = null, CancellationToken? cancellationToken = null)
+        {
+            if (!OfflineModeEnabled)
+            {
+                return await base.GetRecentlyUsedDataObjectList(objectTypeName, fields, query, limit, cancellationToken);
+            }
+            try
+            {
+                return await base.GetRecentlyUsedDataObjectList(objectTypeName, fields, query, limit, cancellationToken);
+            }
+            catch (NoConnectionException) { }
+            return await _localBackend.GetRecentlyUsedDataObjectList(objectTypeName, fields, query, limit, cancellationToken);
+        }
+        public async Task<PermissionOwnerList<ResourceObject>> GetPermissions(string cachedEtag = null, CancellationToken? cancellationToken = null)
+        {
+            return await GetMetadataAsync(() => base.GetPermissions(cachedEtag, cancellationToken));
+        }
+        public async Task<PermissionOwnerList<ResourceObject>> GetPermissions(IEnumerable<ObjectTypeName> foreignEditPermissionsForObjectType, string cachedEtag = null, CancellationToken? cancellationToken = null) 
+        {
+            return await GetMetadataAsync(() => base.GetPermissions(foreignEditPermissionsForObjectType, cachedEtag, cancellationToken));
+        }
+        public async Task<ServerSupportedLanguageList> GetServerSupportedLanguages(string cachedEtag = null, CancellationToken? cancellationToken = null)
+        {
+            return await GetMetadataAsync(() => base.GetServerSupportedLanguages(cachedEtag, cancellationToken));
+        }
+        public async Task<ServerVersionInformation> GetVersion(string cachedEtag = null, CancellationToken? cancellationToken = null)
+        {
+            return await GetMetadataAsync(() => base.GetVersion(cachedEtag, cancellationToken));
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace DorvaLin.Core.Storage.Metadata.Loading
+{
+    enum MetadataLoaderRefreshResultType
+    {
+        /// <summary>
+        /// Outcome of a loader refresh.
+        /// </summary>
+        Updated,
+        NotUpdated,
+        Deleted
+    }
+}

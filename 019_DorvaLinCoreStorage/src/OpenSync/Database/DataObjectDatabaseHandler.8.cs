@@ -1,0 +1,155 @@
+using VelreRa.Extensions;
+using VelreRa.Tools;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using DorvaLin.Core.Storage.Common;
+using DorvaLin.Core.Storage.Common.DatabaseHandler;
+using DorvaLin.Core.Storage.Databases;
+using DorvaLin.Core.Storage.OpenSync.Database;
+using DorvaLin.Core.Storage.OpenSync.Database.Model;
+using LorleRix.DomainEntity;
+using LorleRix.DomainEntity.Query;
+
+namespace DorvaLin.Core.Storage.OpenSync.Database
+{
+    public sealed partial class DataObjectDatabaseHandler : OpenSyncDatabaseHandlerBase, IDataObjectDatabaseHandler
+    {
+
+        public async Task<DataObjectList> GetAll(Query query, ObjectTypeName objectTypeName)
+        {
+            var result = await GetFavoriteOpenSyncDataObjects(objectTypeName);
+
+            // With a filter, matching is a plain substring test on each object's string form,
+            // case-sensitive, over favourites only.
+            if (query?.Filter != null)
+            {
+                var queryResult = result.Select(x => x.DataObject).Where(o => o.ToString().Contains(query.Filter.Value.ToString()));
+                // The filtered branch builds the list directly rather than through
+                // _dataObjectUtil, so any conversion that helper applies is skipped here.
+                return new DataObjectList(queryResult);
+            }
+
+            return _dataObjectUtil.CreateDataObjectList(result);
+        }
+
+        public async Task<FavorizationState> GetFavorizationState(GUID gguid, ObjectTypeName objectTypeName)
+        {
+            // A null GUID skips the lookup and reports NotFavorized, the same as a record that is
+            // not stored.
+            var openSyncDataObject = gguid != null ? (await GetOpenSyncDataObject(gguid, objectTypeName)) : null;
+
+            return openSyncDataObject?.FavorizationState ?? FavorizationState.NotFavorized;
+        }
+
+        public async Task<IReadOnlyList<OpenSyncDataObject>> GetFavoriteOpenSyncDataObjects(ObjectTypeName objectTypeName)
+        {
+            using (var connection = await GetConnectionAsync())
+            {
+                var objectTypeNameString = objectTypeName.ToString();
+                // Enum values are compared as ints so the predicate can be translated into the
+                // SQLite query against the stored integer column.
+                var result = await connection.QueryAsync<OpenSyncDataObject>(
+                    data => data.ObjectTypeName == objectTypeNameString && (int)data.FavorizationState == (int)FavorizationState.Favorized);
+
+                return result;
+            }
+        }
+
+        public async Task<OpenSyncFileInfo> GetOpenSyncFileInfo(string fileId, ObjectTypeName objectTypeName, GUID gguid)
+        {
+            using (var connection = await GetConnectionAsync())
+            {
+                var objectTypeNameString = objectTypeName.ToString();
+                var gguidString = gguid.ToString();
+
+                // Only Active rows match; a file that exists but is pending or in another state
+                // returns null.
+                return await connection.QueryFirstOrDefaultAsync<OpenSyncFileInfo>(
+                    row => (int)row.Status == (int)OpenSyncFileInfoStatus.Active &&
+                    row.ObjectTypeName == objectTypeNameString && row.Gguid == gguidString && row.Id == fileId);
+            }
+        }
+
+        public async Task<DataObjectFileInfoList> GetOpenSyncFileInfoList(ObjectTypeName objectTypeName, GUID gguid)
+        {
+            using (var connection = await GetConnectionAsync())
+            {
+                var objectTypeNameString = objectTypeName.ToString();
+                var gguidString = gguid.ToString();
+                var result = await connection.QueryAsync<OpenSyncFileInfo>(
+                    source => source.Filter(row => (int)row.Status == (int)OpenSyncFileInfoStatus.Active &&
+                                                    row.ObjectTypeName == objectTypeNameString &&
+                                                    row.Gguid == gguidString));
+
+                var openSyncFileInfo = new DataObjectFileInfoList();
+                openSyncFileInfo.AddRange(result.Select((OpenSyncFileInfo info) =>
+                {
+                    return info.ToDataObjectFileInfo();
+                }));
+
+                return openSyncFileInfo;
+            }
+        }
+
+        public async Task<IEnumerable<OpenSyncFileInfo>> GetOpenSyncFileInfosForUpload()
+        {
+            using (var connection = await GetConnectionAsync())
+            {
+                // Returns pending uploads across all object types and records, not scoped to one
+                // object.
+                return await connection.QueryAsync<OpenSyncFileInfo>(row => row.Status == OpenSyncFileInfoStatus.PendingUpload);
+            }
+        }
+
+        public async Task<IReadOnlyList<LinkedDataObject>> GetLinkedDataObjects(ICollection<LinkResultObject> linkResults)
+        {
+            // Results are written by index so the output keeps the order of linkResults even
+            // though lookups finish in any order; empty slots are dropped at the end.
+            var linkedDataObjects = new LinkedDataObject[linkResults.Count];
+
+            // Parallel-DataObject-Retriever
+            await Task.WhenAll(linkResults.Select(async (linkResult, index) =>
+             {
+                 var attributeValue = linkResult.AttributeValue;
+
+                 switch (linkResult.TargetKeySource)
+                 {
+                     case TargetKeySource.Value:
+                         {
+                             attributeValue = AttributeValue.Attribute(linkResult.TargetKey, linkResult.AttributeValue.Value);
+                             break;
+                         }
+
+                     case TargetKeySource.Resolver:
+                         {
+                             // Resolver links take the title of the source record; if that record
+                             // is not stored locally, dataObject is null and the dereference
+                             // throws, failing the whole WhenAll.
+                             var dataObject = await GetOpenSyncDataObject(linkResult.DataObjectGUID, linkResult.ObjectTypeName);
+                             attributeValue = AttributeValue.Attribute(linkResult.TargetKey, dataObject.DataObject.GetTitleValueString());
+                             break;
+                         }
+                 }
+
+                 // Teile haben auch keine eigene GUID, sondern liegen unter der Parent-GUID
+                 var key = (linkResult.TargetObjectTypeName.EndsWith("_PART")) ? linkResult.ParentGUID : linkResult.DataObjectGUID;
+
+                 var openSyncDataObject = await GetOpenSyncDataObject(key, linkResult.TargetObjectTypeName);
+
+                 // Erst den AttributeValue setzen, dann schreiben wir die Daten zurück...
+                 if (openSyncDataObject?.DataObject != null && attributeValue != null)
+                 {
+                     openSyncDataObject.DataObject.SetAttributeValue(attributeValue);
+
+                     linkedDataObjects[index] = new LinkedDataObject(openSyncDataObject.DataObject);
+                 }
+             }));
+
+            // Only entries filled in the loop survive, so the list can be shorter than linkResults
+            // and is empty for an empty input.
+            return linkedDataObjects.Where((linkedDataObject) => { return linkedDataObject?.DataObject != null; }).ToList();
+        }
+    }
+}

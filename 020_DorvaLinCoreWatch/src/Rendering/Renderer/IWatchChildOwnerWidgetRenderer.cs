@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace DorvaLin.Core.Watch.Rendering.Renderer
+{
+    public interface IWatchChildOwnerWidgetRenderer : IWatchWidgetRenderer
+    {
+        /// <summary>
+        /// Lets a container renderer receive the renderers of its children.
+        /// </summary>
+        void SetChildRenderers(IEnumerable<IWatchWidgetRenderer> renderers);
+    }
+}

@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+
+namespace DorvaLin.CrossApp.Core.Services.CrashReporting
+{
+    public interface ICrashHandler
+    {
+        /// <summary>
+        /// Starts crash handling.
+        /// </summary>
+        Task StartAsync();
+    }
+}

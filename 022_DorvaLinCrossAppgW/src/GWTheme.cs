@@ -1,0 +1,13 @@
+using DorvaLin.Core.Base.Resource;
+using DorvaLin.Core.Base.Theming;
+
+namespace DorvaLin.CrossApp.gW
+{
+    /// <summary>
+    /// Theme for this edition; only the default header colour differs from the base theme.
+    /// </summary>
+    internal class GWTheme : ThemeBase
+    {
+        protected override Color DefaultHeaderColor => Colors.PhoneNavigationBarBackgroundGW;
+    }
+}

@@ -1,0 +1,15 @@
+using LorleRix.Backend.Rest.Attributes;
+using LorleRix.Backend.Rest.Calls.Base;
+using LorleRix.DomainEntity.Settings;
+
+namespace LorleRix.Backend.Rest.Calls
+{
+    /// <summary>
+    /// Carries an ETag so the server can report that the general settings are unchanged.
+    /// </summary>
+    [RestPath("settings/general")]
+    public class GetGeneralSettingsRestCall : XrmRestCall<GeneralSettingsObject>, IETagRestCall
+    {
+        public string IfNoneMatchEtag { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace LorleRix.DomainEntity.Dossier
+{
+    public interface IDossierSummary
+    {
+        string GenerateSummary(IDataObject dataObject);
+    }
+}

@@ -1,0 +1,18 @@
+namespace LorleRix.DomainEntity
+{
+    /// <summary>
+    /// No explicit numbers, so reordering changes the underlying values.
+    /// </summary>
+    public enum GroupedValueAggregation
+    {
+        Count,
+
+        Sum,
+
+        Min,
+
+        Max,
+
+        Avg
+    }
+}

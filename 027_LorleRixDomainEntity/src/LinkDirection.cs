@@ -1,0 +1,14 @@
+namespace LorleRix.DomainEntity
+{
+    /// <summary>
+    /// Base values that the other direction enums map onto.
+    /// </summary>
+    public enum LinkDirection
+    {
+        Bidirectional = 0,
+
+        SourceToTarget = 1,
+
+        TargetToSource = 2
+    }
+}

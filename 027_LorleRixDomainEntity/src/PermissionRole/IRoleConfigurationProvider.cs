@@ -1,0 +1,10 @@
+namespace LorleRix.DomainEntity.PermissionRole
+{
+    public interface IRoleConfigurationProvider
+    {
+        /// <summary>
+        /// Returns the role for a field of an object type.
+        /// </summary>
+        string GetRoleFor(string objectTypeName, FieldName fieldName);
+    }
+}

@@ -1,0 +1,14 @@
+namespace LorleRix.DomainEntity
+{
+    /// <summary>
+    /// No explicit numbers, so the order sets the values.
+    /// </summary>
+    public enum SubscriptionType
+    {
+        EchobotGwLicense,
+
+        EchobotUvzLicense,
+
+        ExchangeSync
+    }
+}

@@ -1,0 +1,11 @@
+namespace LorleRix.DomainEntity.Synchronization
+{
+	/// <summary>
+	/// Kind of sales list.
+	/// </summary>
+	public enum SyncSalesListType
+	{
+		Rebate,
+		Price
+	}
+}

@@ -1,0 +1,14 @@
+namespace LorleRix.DomainEntity
+{
+    /// <summary>
+    /// Built-in entries of a team filter.
+    /// </summary>
+    public enum TeamFilterSystemEntry
+    {
+        LoggedInUser,
+
+        ExternalAccess,
+
+        PublicRecords
+    }
+}
