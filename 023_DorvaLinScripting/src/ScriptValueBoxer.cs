@@ -18,7 +18,7 @@ using DorvaLin.Core.Base.Utils;
 using DorvaLin.Core.Framework.Scripting;
 using DorvaLin.Core.Framework.Scripting.Caching;
 using DorvaLin.Core.Framework.Scripting.Interop;
-using DorvaLin.Core.Framework.Scripting.Interop.ScriptValues;
+using static DorvaLin.Core.Framework.Scripting.Interop.ScriptValues;
 
 namespace DorvaLin.Scripting
 {

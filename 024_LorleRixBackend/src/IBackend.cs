@@ -15,6 +15,7 @@ using LorleRix.DomainEntity.Maps;
 using LorleRix.DomainEntity.Query;
 using LorleRix.DomainEntity.Recurrences;
 using LorleRix.DomainEntity.Tagging;
+using IStreamProvider = VelreRa.Data.IStreamProvider;
 
 namespace LorleRix.Backend
 {

@@ -6,9 +6,7 @@ using System.Threading.Tasks;
 using VelreRa.Storage;
 using LorleRix.Backend.Rest;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Definition;
 using LorleRix.DomainEntity.Description;
-using LorleRix.DomainEntity.Messages;
 using LorleRix.DomainEntity.Schema;
 using LorleRix.DomainEntity.Settings;
 using LorleRix.DomainEntity.Synchronization;
@@ -37,9 +35,9 @@ namespace LorleRix.Backend
         /// <summary>
         /// The sync type defaults to table and file data.
         /// </summary>
-        Task<ISyncConfiguration> InitializeSynchronization(ISyncId syncId, SyncType type = SyncType.TableAndFileData, CancellationToken? cancellationToken = null);
+        Task<ISyncConfiguration> InitializeSynchronization(ISyncId syncId, SyncType type = SyncType.Full, CancellationToken? cancellationToken = null);
 
-        Task<ISyncConfiguration> StartSynchronization(ISyncId syncId, SyncType type = SyncType.TableAndFileData, CancellationToken? cancellationToken = null);
+        Task<ISyncConfiguration> StartSynchronization(ISyncId syncId, SyncType type = SyncType.Full, CancellationToken? cancellationToken = null);
 
         Task UploadChangesForSynchronization(ISyncId syncId, IEnumerable<SyncChangeBase> changes, CancellationToken? cancellationToken = null);
 

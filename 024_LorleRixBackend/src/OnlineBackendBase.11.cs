@@ -18,7 +18,7 @@ namespace LorleRix.Backend
     /// Online backend: each method wraps one REST call object and runs it through
     /// RunCallWithResultAsync, with feature checks on optional endpoints.
     /// </summary>
-    public abstract class OnlineBackendBase : RestBackend<IOnlineBackend>, IOnlineBackend
+    public abstract partial class OnlineBackendBase : RestBackend<IOnlineBackend>, IOnlineBackend
     {
         public async Task<DataObjectFileInfoList> GetEmailAttachmentObjectInformationAsync(
             GUID guid,

@@ -163,10 +163,8 @@ namespace LorleRix.Backend
         /// <inheritdoc />
         public new async Task<T> ExecuteCallAsync<T>(RestCall<T> restCall, string ifNoneMatchEtag, CancellationToken? cancellationToken)
         {
-            // Hides the base ExecuteCallAsync with the same signature. This call resolves to the
-            // most specific overload, so any change to overload resolution here risks a call that
-            // never ends.
-            var result = await ExecuteCallAsync(restCall, ifNoneMatchEtag, cancellationToken);
+            // Hides the base ExecuteCallAsync with the same signature and runs the call through it.
+            var result = await base.ExecuteCallAsync(restCall, ifNoneMatchEtag, cancellationToken);
 
             return result;
         }

@@ -5,10 +5,6 @@ namespace LorleRix.Backend
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
-    using VelreRa.Communication;
-    using VelreRa.Reflection.Extensions;
-    using VelreRa.Requests;
-    using VelreRa.Results;
     using VelreRa.Storage;
     using DomainEntity;
     using DomainEntity.Crafty;
@@ -146,25 +142,11 @@ namespace LorleRix.Backend
             await RunCallWithoutResultAsync(new SetCraftyAppSettingValuesRestCall(appId, scope, values), cancellationToken);
         }
 
-        public virtual async Task<SmartSearchResult> SmartSearch(string searchTerm, IEnumerable<ObjectTypeName> objectTypeNames, int page, int entriesPerPage, CancellationToken? cancellationToken)
-        {
-            var call = new SmartSearchRestCall(searchTerm, objectTypeNames, page, entriesPerPage);
-
-            return await RunCallWithResultAsync(call, cancellationToken);
-        }
-
         public async Task<ISyncConfiguration> StartSynchronization(ISyncId syncId, SyncType type, CancellationToken? cancellationToken)
         {
             var call = new StartSynchronizationRestCall(syncId, type);
 
             return await RunCallWithResultAsync(call, cancellationToken);
-        }
-
-        public virtual async Task UnregisterPushNotifications(string framework, string token, CancellationToken? cancellationToken)
-        {
-            var call = new UnregisterPushNotificationsRestCall(framework, token);
-
-            await RunCallWithoutResultAsync(call, cancellationToken);
         }
 
         /// <summary>

@@ -12,16 +12,12 @@ using LorleRix.Backend.Rest.Calls.Synchronization;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Recurrences;
 using LorleRix.DomainEntity.Synchronization;
+using IStreamProvider = VelreRa.Data.IStreamProvider;
 
 namespace LorleRix.Backend
 {
     public abstract partial class OnlineBackendBase : RestBackend<IOnlineBackend>, IOnlineBackend
     {
-        /// <summary>
-        /// Builds one request for a given page number and page size.
-        /// </summary>
-        private delegate RestCall<DataObjectList> PagedDataObjectListRestCallFactory(int page, int entriesPerPage);
-
         /// <inheritdoc cref="IOnlineBackend.UpdateRecurrentEventAsync"/>
         public async Task<GUID> UpdateRecurrentEventAsync(
             ObjectTypeName objectTypeName,

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using VelreRa.Contracts;
 using VelreRa.Data;
-using VelreRa.Paging;
 using VelreRa.Storage;
 using LorleRix.Backend.Rest;
 using LorleRix.Backend.Rest.Calls;
@@ -18,6 +16,7 @@ using LorleRix.DomainEntity.Property;
 using LorleRix.DomainEntity.TimeInfos;
 using System;
 using System.IO;
+using IStreamProvider = VelreRa.Data.IStreamProvider;
 
 namespace LorleRix.Backend
 {
@@ -202,15 +201,6 @@ namespace LorleRix.Backend
 
         #region UploadObject
 
-        /// <summary>
-        /// The etag is sent with the new content so that the update refers to a known version of
-        /// the record.
-        /// </summary>
-        public async Task UpdateFormattedFieldContent(ObjectTypeName objectTypeName, GUID guid, FieldName fieldName, IStreamProvider contentStreamProvider, string etag, CancellationToken? cancellationToken = null)
-        {
-            await TryCatchUnauthorizedAsync(() => Client.ExecuteCallAsync(new UpdateFormattedFieldContentRestCall(objectTypeName, guid, fieldName, contentStreamProvider, etag), cancellationToken));
-        }
-
         #endregion
 
         #region AddressFieldRelationList
@@ -287,15 +277,6 @@ namespace LorleRix.Backend
         public async Task<GUID> UploadFile(IStreamProvider streamProvider, string fileExtension, CancellationToken? cancellationToken = null)
         {
             return await TryCatchUnauthorizedAsync(() => Client.ExecuteCallAsync(new UploadFileRestCall(streamProvider, fileExtension), cancellationToken));
-        }
-
-        /// <summary>
-        /// Replaces the file held in a field of an existing record. The record is identified by
-        /// type and GUID and checked against the given etag.
-        /// </summary>
-        public async Task UpdateFile(ObjectTypeName objectTypeName, GUID gguid, string etag, ICrossPlatformFile file, string fileExtension, CancellationToken? cancellationToken = null)
-        {
-            await TryCatchUnauthorizedAsync(() => Client.ExecuteCallAsync(new UploadFieldFileRestCall(objectTypeName, gguid, etag, file, fileExtension), cancellationToken));
         }
 
         #endregion

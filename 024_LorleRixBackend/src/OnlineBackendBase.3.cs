@@ -394,28 +394,6 @@ namespace LorleRix.Backend
         }
 
         /// <summary>
-        /// Adds the address given in <paramref name="addressGuids"/> to the distribution list <paramref name="distributionListGuid"/>.
-        /// </summary>
-        public async Task AddAddressToDistributionList(GUID distributionListGuid, IEnumerable<GUID> addressGuids)
-        {
-            // This overload takes any sequence of guids and passes it through unchanged. It cannot
-            // be cancelled by the caller.
-            await RunCallWithoutResultAsync(new AddAddressToDistributionListRestCall(
-                distributionListGuid, addressGuids));
-        }
-
-        /// <summary>
-        /// Adds the address given in <paramref name="addressGuids"/> to the distribution list <paramref name="distributionListGuid"/>.
-        /// </summary>
-        public async Task AddAddressToDistributionList(GUID distributionListGuid, params GUID[] addressGuids)
-        {
-            // The params array is handed on as the sequence, so the call behaves like the
-            // IEnumerable overload. Calling it with no guids passes an empty array.
-            await RunCallWithoutResultAsync(new AddAddressToDistributionListRestCall(
-                distributionListGuid, addressGuids));
-        }
-
-        /// <summary>
         /// Deletes the address belonging to the given <paramref name="addressGuid"/> from the distribution list <paramref name="distributionListGuid"/>.
         /// </summary>
         public async Task DeleteAddressFromDistributionList(GUID distributionListGuid, GUID addressGuid)

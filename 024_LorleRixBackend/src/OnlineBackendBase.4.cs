@@ -9,8 +9,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using VelreRa.Web;
-using VelreRa.Web.Extensions;
 using MimeKit;
 using Newtonsoft.Json;
 using LorleRix.Backend.Exceptions;
@@ -102,29 +100,6 @@ namespace LorleRix.Backend
             string parameters = GetSmartTagParameters(type, source, false, null);
 
             return await RestRequest<SmartTagList>(HttpMethod.Get, $"/web/dataObjects/{objectTypeName}/{gguid}/smartTags" + parameters, cachedEtag: cachedEtag, cancellationToken: cancellationToken);
-        }
-
-        public async Task SaveDataObjectSmartUserTags(ObjectTypeName objectTypeName, GUID gguid, IReadOnlyCollection<string> addedTags, IReadOnlyCollection<string> removedTags, CancellationToken? cancellationToken = null)
-        {
-            EnsureAtLeastApiVersion20181201();
-
-            // Both collections are sent as given in the request body.
-            object data = new
-            {
-                addedTags = addedTags,
-                removedTags = removedTags
-            };
-
-            await RestRequest(HttpMethod.Post, $"/web/dataObjects/{objectTypeName}/{gguid}/smartTags/updateuser", jsonRequest: data, cancellationToken: cancellationToken);
-        }
-
-        public async Task<SmartTagList> SearchSmartTags(SmartTagType? type = null, string value = null, string source = null, string category = null, string any = null, int? page = null, int? entriesPerPage = null, bool includeDeactivated = false, bool includeStatusFields = false, CancellationToken? cancellationToken = null)
-        {
-            EnsureAtLeastApiVersion20181201();
-
-            string parameters = GetSmartTagParameters(type, source, true, null, value, category, any, page, entriesPerPage, includeDeactivated, includeStatusFields);
-
-            return await RestRequest<SmartTagList>(HttpMethod.Get, $"/web/smartTags" + parameters, cancellationToken: cancellationToken);
         }
 
         public async Task<StreamWithETag> GetSmartTagIcon(string iconId, string cachedEtag = null, CancellationToken? cancellationToken = null)
@@ -229,13 +204,6 @@ namespace LorleRix.Backend
             return await RestRequest<CraftyAppSettingValues>(HttpMethod.Get, $"/data/appSetting/{appId}/{scope.AsUrlPath()}", cachedEtag: cachedEtag, cancellationToken: cancellationToken);
         }
 
-        public async Task SetCraftyAppSettings(string appId, CraftyAppSettingScope scope, CraftyAppSettingValues values, CancellationToken? cancellationToken = null)
-        {
-            EnsureAtLeastApiVersion20190214();
-
-            await RestRequest(HttpMethod.Post, $"/data/appSetting/{appId}/{scope.AsUrlPath()}", jsonRequest: values, cancellationToken: cancellationToken);
-        }
-
         public async Task ExtendCraftyAppSettings(string appId, CraftyAppSettingScope scope, CraftyAppSettingValues values, IReadOnlyCollection<string> propertiesToRemove = null, CancellationToken? cancellationToken = null)
         {
             EnsureAtLeastApiVersion20190214();
@@ -285,12 +253,6 @@ namespace LorleRix.Backend
                 await RestRequest<SyncConfiguration>(HttpMethod.Post, $"/data/sync/{method}/initialize", jsonRequest: request, cancellationToken: cancellationToken);
 
             return result;
-        }
-
-        public async Task<ISyncConfiguration> StartSynchronization(ISyncId syncId, SyncType type = SyncType.Bidirectional, CancellationToken? cancellationToken = null)
-        {
-            // Starting a sync is the same server call as initializing one.
-            return await InitializeSynchronization(syncId, type, cancellationToken);
         }
 
         public async Task UploadChangesForSynchronization(ISyncId syncId, IEnumerable<SyncChangeBase> changes, CancellationToken? cancellationToken = null)

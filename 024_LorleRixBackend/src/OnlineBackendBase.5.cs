@@ -4,11 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using LorleRix.Backend.Entities;
 using LorleRix.Backend.Exceptions;
 using LorleRix.Backend.Rest;
 using LorleRix.Backend.Rest.Calls;
-using LorleRix.Backend.Rest.Calls.GetLinks;
 using LorleRix.Backend.Rest.Calls.Synchronization;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;
@@ -16,7 +14,6 @@ using LorleRix.DomainEntity.Settings.Fields;
 using LorleRix.DomainEntity.Synchronization;
 using LorleRix.DomainEntity.Tagging;
 using LorleRix.DomainEntity.Tenancy;
-using VelreRa.Threading;
 using Newtonsoft.Json;
 
 namespace LorleRix.Backend

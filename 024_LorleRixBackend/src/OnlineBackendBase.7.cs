@@ -51,12 +51,6 @@ namespace LorleRix.Backend
             await this.RunCallWithoutResultAsync(call, cancellationToken);
         }
 
-        public async Task DownloadDataObjectFile(ObjectTypeName objectTypeName, GUID gguid, ICrossPlatformFile outputFile, CancellationToken? cancellationToken = null)
-        {
-            var call = new DownloadDataObjectFileRestCall(objectTypeName , gguid , outputFile );
-            await this.RunCallWithResultAsync(call, cancellationToken);
-        }
-
         public async Task GetDataObjectImageAsync( ObjectTypeName objectTypeName , GUID guid , ICrossPlatformFile outputFile , int? maxWidth , int? maxHeight , CancellationToken? cancellationToken = null )
         {
             // Null maxWidth or maxHeight leaves that dimension unconstrained in the request.

@@ -1,12 +1,7 @@
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 using System.Net.Http;
-using LorleRix.Backend.Auxiliary;
 using LorleRix.Backend.Exceptions;
-using LorleRix.Backend.Extensions;
-using LorleRix.Backend.Extensions.Xml;
-using LorleRix.Backend.Login;
-using LorleRix.Backend.Models;
 using LorleRix.Backend.Rest;
 using LorleRix.Backend.Rest.Calls;
 using LorleRix.DomainEntity;

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using LorleRix.Backend.Exceptions;
-using LorleRix.Backend.Oauth;
 using LorleRix.Backend.Rest;
 using LorleRix.Backend.Rest.Calls;
 using LorleRix.Backend.Rest.Calls.Crafty;

@@ -18,6 +18,11 @@ namespace LorleRix.Backend.Interface
         {
         }
 
+        public BackendException(string message)
+            : base(message)
+        {
+        }
+
         public BackendException(string message, Exception innerException)
             : base(message, innerException)
         {

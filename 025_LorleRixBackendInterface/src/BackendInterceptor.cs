@@ -14,14 +14,11 @@ namespace LorleRix.Backend.Interface
 	using DomainEntity;
 	using DomainEntity.Description;
 	using DomainEntity.EntityConverter;
-	using DomainEntity.Indexing;
-	using DomainEntity.Localization;
 	using DomainEntity.Maps;
 	using DomainEntity.Property;
 	using DomainEntity.Query;
 	using DomainEntity.Scripting;
 	using DomainEntity.Settings;
-	using DomainEntity.Loggable;
 	using DomainEntity.Schema;
 
 	using Environment;
@@ -1113,7 +1110,7 @@ namespace LorleRix.Backend.Interface
 		{
 			if (!Online)
 			{
-				throw new NoConnectionException();
+				throw new NoConnectionException(null);
 			}
 		}
 	}

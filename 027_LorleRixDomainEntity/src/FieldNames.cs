@@ -1,4 +1,3 @@
-using LorleRix.Names;
 
 namespace LorleRix.DomainEntity
 {
@@ -8,7 +7,7 @@ namespace LorleRix.DomainEntity
     /// repository give names that depend on the edition, so they can only be read after the
     /// repository has been assigned.
     /// </summary>
-    public static class FieldNames
+    public static partial class FieldNames
     {
         /// <summary>
         /// Process-wide static state with no locking. Every thread and every caller sees the same

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Newtonsoft.Json;
-using LorleRix.DomainEntity.Converters;
+using LorleRix.DomainEntity.EntityConverter;
 
 namespace LorleRix.DomainEntity
 {

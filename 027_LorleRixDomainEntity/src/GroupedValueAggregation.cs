@@ -13,6 +13,8 @@ namespace LorleRix.DomainEntity
 
         Max,
 
-        Avg
+        Avg,
+
+        None
     }
 }

@@ -1,6 +1,6 @@
 using JetBrains.Annotations;
 using Newtonsoft.Json;
-using LorleRix.DomainEntity.Converters;
+using LorleRix.DomainEntity.EntityConverter;
 
 namespace LorleRix.DomainEntity
 {

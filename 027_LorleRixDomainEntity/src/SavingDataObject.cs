@@ -293,7 +293,7 @@ namespace LorleRix.DomainEntity
         /// </summary>
         public void SetGuid(GUID newGuid)
 		{
-            _originalDataObject.SetField(FieldName.GGUID, newGuid);
+            _originalDataObject.SetField(FieldNames.Gguid, newGuid);
 		}
 
 		/// <summary>
@@ -454,13 +454,13 @@ namespace LorleRix.DomainEntity
 		private void OnFieldChanged(FieldName fieldName)
 		{
 			var dataObjectFieldChange = new DataObjectFieldChange(fieldName);
-			FieldsChanged?.Invoke(this, new DataObjectFieldsChangedEventArgs(dataObjectFieldChange));
+			FieldsChanged?.Invoke(this, new DataObjectFieldsChangedEventArgs(new[] { dataObjectFieldChange }));
 		}
 
 		private void OnFieldChanged(FieldName fieldName, object oldValue)
 		{
 			var dataObjectFieldChange = new DataObjectFieldChange(fieldName, oldValue);
-            FieldsChanged?.Invoke(this, new DataObjectFieldsChangedEventArgs(dataObjectFieldChange));
+            FieldsChanged?.Invoke(this, new DataObjectFieldsChangedEventArgs(new[] { dataObjectFieldChange }));
 		}
 
         #region DirtyLinks

@@ -14,10 +14,18 @@ namespace VelreRa.Collection
         private readonly Dictionary<TKey1, Dictionary<TKey2, TItem>> _items;
         private readonly IEqualityComparer<TKey2> _comparer2;
 
-        public TwoLevelKeyDictionary(IEqualityComparer<TKey1> comparer1 = null, IEqualityComparer<TKey2> comparer2 = null)
+        public TwoLevelKeyDictionary(IEqualityComparer<TKey1> keyEqualityComparer1 = null, IEqualityComparer<TKey2> keyEqualityComparer2 = null)
         {
-            _comparer2 = comparer2 ?? EqualityComparer<TKey2>.Default;
-            _items = new Dictionary<TKey1, Dictionary<TKey2, TItem>>(comparer1 ?? EqualityComparer<TKey1>.Default);
+            _comparer2 = keyEqualityComparer2 ?? EqualityComparer<TKey2>.Default;
+            _items = new Dictionary<TKey1, Dictionary<TKey2, TItem>>(keyEqualityComparer1 ?? EqualityComparer<TKey1>.Default);
+        }
+
+        /// <summary>
+        /// Same as Set, for index initializers such as { [key1, key2] = item }.
+        /// </summary>
+        public TItem this[TKey1 key1, TKey2 key2]
+        {
+            set { Set(key1, key2, value); }
         }
 
         public void Set(TKey1 key1, TKey2 key2, TItem item)

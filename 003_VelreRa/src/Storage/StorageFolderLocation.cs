@@ -11,6 +11,13 @@ namespace VelreRa.Storage
 		AppShared,
 		External,
 		Cache,
-		Temp
+		Temp,
+		// The names the platform providers use for the same locations.
+		Roaming = AppData,
+		Persistent = AppData,
+		Local = AppPublic,
+		Common = AppShared,
+		Cloud = External,
+		Temporary = Temp
 	}
 }

@@ -1,4 +1,3 @@
-using VelreRa.Util.Interfaces;
 using System;
 using System.Globalization;
 using System.Reflection;

@@ -8,6 +8,12 @@ namespace VelreRa.Util
 	{
 		Assignable,
 		AssignableViaNullDefaulting,
-		NotAssignable
+		NotAssignable,
+		// The names the framework's field handlers use: AutomaticallyWrapped is the null
+		// defaulting case. The checker returns neither Equal nor RequiresBoxing (an identical type
+		// gives Assignable).
+		AutomaticallyWrapped = AssignableViaNullDefaulting,
+		Equal = NotAssignable + 1,
+		RequiresBoxing = NotAssignable + 2
 	}
 }

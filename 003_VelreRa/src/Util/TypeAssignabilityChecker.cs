@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using VelreRa.Collection;
-using VelreRa.Util.Interfaces;
 
 namespace VelreRa.Util
 {

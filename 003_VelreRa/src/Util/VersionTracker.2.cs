@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace VelreRa.Util
 {
-    public class VersionTracker<T>
+    public partial class VersionTracker<T>
     {
         private readonly IDictionary<T, int> _versions = new Dictionary<T, int>();
 

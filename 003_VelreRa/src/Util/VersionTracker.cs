@@ -1,6 +1,6 @@
 namespace VelreRa.Util
 {
-    public class VersionTracker
+    public partial class VersionTracker
     {
         private int _version;
 

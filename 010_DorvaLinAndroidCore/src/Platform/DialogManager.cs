@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Android.App;
 using VelreRa.Logging;
-using VelreRa.Threading;
 using Plugin.CurrentActivity;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Core.Framework.Common.Threading;

@@ -58,12 +58,12 @@ namespace DorvaLin.Core.Base.Configuration
 
 		private IEnumerable<TargetClient> GetTargetClients()
 		{
-			// Mobile is always returned first. SmartWatch is added when either Watch or
+			// Mobile is always returned first. Watch is added when either Watch or
 			// WatchSimulator is available.
 			yield return TargetClient.Mobile;
 
 			if (_featureSet.Watch.IsAvailable || _featureSet.WatchSimulator.IsAvailable)
-				yield return TargetClient.SmartWatch;
+				yield return TargetClient.Watch;
 		}
 	}
 }

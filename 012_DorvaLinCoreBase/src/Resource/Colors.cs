@@ -295,6 +295,9 @@ namespace DorvaLin.Core.Base.Resource
         /// <summary> Color: Navigation bar background on phone platforms for SW. </summary>
         public static Color PhoneNavigationBarBackgroundTortaVel => ReferenceZaldetorRed;
 
+        /// <summary> Color: Navigation bar background on phone platforms for PIA. </summary>
+        public static Color PhoneNavigationBarBackgroundPIA => ReferenceZaldetorRed;
+
         // Dialog colors
 
         /// <summary> Color: Background of the primary button. </summary>
@@ -564,6 +567,14 @@ namespace DorvaLin.Core.Base.Resource
 
         /// <summary> Color: Orange range color in slider field. </summary>
         public static Color SliderFieldRangeOrange { get; } = new Color(255, 171, 41, 255);
+
+        /// <summary> Color: Percent field backgrounds, the same as the slider range colors. </summary>
+        public static Color PercentFieldRedBackground => SliderFieldRangeRed;
+        public static Color PercentFieldOrangeBackground => SliderFieldRangeOrange;
+        public static Color PercentFieldGreenBackground => SliderFieldRangeGreen;
+        public static Color PercentFieldNoBackground => ReferenceTransparent;
+        public static Color PercentFieldNoBackgroundValueText => ReferenceText;
+        public static Color PercentFieldValueText => ReferenceWhite;
 
         // BlockContentStyle colors.
 
@@ -1030,6 +1041,9 @@ namespace DorvaLin.Core.Base.Resource
         /// <summary> Color: Tag border for third-party tags. </summary>
         public static Color TagThirdPartyBorder { get; } = new Color(0, 138, 178, 255);
 
+        /// <summary> Color: Tag border for Dorvivio (non-user) tags, the same as TagAiaBorder. </summary>
+        public static Color TagDorvivioBorder => TagAiaBorder;
+
         /// <summary> Color: Overlay over tag that is currently hovered. </summary>
         public static Color TagHoverOverlay { get; } = new Color(0, 0, 0, 15);
 
@@ -1288,6 +1302,14 @@ namespace DorvaLin.Core.Base.Resource
         /// This has the same components as TabBackground but is set separately.
         /// </summary>
         public static Color RecordSummaryProgressBackgroundColor { get; } = new Color(238, 238, 238, 255);
+
+        /// <summary> Color: Progress bar and its value text in the record summary. </summary>
+        public static Color RecordSummaryProgressColor => ReferenceAccentBlue;
+        public static Color RecordSummaryProgressValueColor => ReferenceText;
+
+        /// <summary> Color: Participant availability indicators. </summary>
+        public static Color ParticipantAvailabilityAvailable => SliderFieldRangeGreen;
+        public static Color ParticipantAvailabilityBusy => SliderFieldRangeRed;
 
         /// <summary>
         /// This copies ReferenceWhite once at initialization.

@@ -29,8 +29,8 @@ namespace DorvaLin.Core.Base.Setting
         /// Enum settings are stored as their int value, so renumbering DossierType changes what
         /// stored values mean.
         /// </summary>
-        public ISetting<DossierType> CompanyDossierType { get; } = ASessionSetting<DossierType>("CompanyDossierType").WithDefault(DossierType.Person);
-        public ISetting<DossierType> ContactPersonDossierType { get; } = ASessionSetting<DossierType>("ContactPersonDossierType").WithDefault(DossierType.LegalContactPerson);
+        public ISetting<DossierType> CompanyDossierType { get; } = ASessionSetting<DossierType>("CompanyDossierType").WithDefault(DossierType.AddressCompany);
+        public ISetting<DossierType> ContactPersonDossierType { get; } = ASessionSetting<DossierType>("ContactPersonDossierType").WithDefault(DossierType.AddressContact);
         public ISetting<string> LastDesktopShortcutConfigurationTag { get; } = AGlobalSetting<string>("DesktopShortcutsEtag").WithDefault("");
         public ISetting<string> RenderedWatchContentAppsEtag { get; } = AGlobalSetting<string>("WatchContentAppsEtag").WithDefault(string.Empty);
         public ISetting<long> CallerIdentificationInfoUpdatedTimestamp { get; } = AGlobalSetting<long>("CallerIdContentTimestamp").WithDefault(0);

@@ -80,5 +80,12 @@ namespace DorvaLin.Core.Base.Setting
         ISetting<string> DefaultMapAppId { get; }
 
         ISetting<string> DefaultPhoneAppId { get; }
+
+        /// <summary>
+        /// Read by the older login flow (LoginViewModel, ApplicationInitializer).
+        /// </summary>
+        ISetting<bool> AutologinEnabled { get; }
+
+        ISetting<bool> FingerprintLoginEnabled { get; }
     }
 }

@@ -54,6 +54,40 @@ namespace DorvaLin.Core.Base.Setting
             throw new ArgumentException($"Setting type {typeof(T).Name} is not supported.");
         }
 
+        /// <summary>
+        /// Stores string, int, long and bool; any other T throws ArgumentException, as in Read.
+        /// </summary>
+        public void Store<T>(string key, T value)
+        {
+            var compoundKey = GetSectionPrefixedKey(key);
+
+            if (typeof(T) == typeof(string))
+            {
+                _valueStorage.StoreString(compoundKey, (string)(object)value);
+                return;
+            }
+
+            if (typeof(T) == typeof(int))
+            {
+                _valueStorage.StoreInt(compoundKey, (int)(object)value);
+                return;
+            }
+
+            if (typeof(T) == typeof(long))
+            {
+                _valueStorage.StoreLong(compoundKey, (long)(object)value);
+                return;
+            }
+
+            if (typeof(T) == typeof(bool))
+            {
+                _valueStorage.StoreBool(compoundKey, (bool)(object)value);
+                return;
+            }
+
+            throw new ArgumentException($"Setting type {typeof(T).Name} is not supported.");
+        }
+
         public void Delete(string key)
         {
             _valueStorage.Delete(GetSectionPrefixedKey(key));

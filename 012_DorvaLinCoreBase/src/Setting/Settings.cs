@@ -3,7 +3,6 @@ using System.Linq;
 
 using LorleRix.DomainEntity;
 
-using DorvaLin.Core.Base.Extensions;
 using DorvaLin.Core.Base.Setting.Value;
 
 namespace DorvaLin.Core.Base.Setting
@@ -78,6 +77,10 @@ namespace DorvaLin.Core.Base.Setting
         public ISetting<string> DefaultMapAppId { get; } = ASessionSetting<string>("DefaultMapAppId").WithDefault(string.Empty);
 
         public ISetting<string> DefaultPhoneAppId { get; } = ASessionSetting<string>("DefaultPhoneAppId").WithDefault(string.Empty);
+
+        public ISetting<bool> AutologinEnabled { get; } = ASessionSetting<bool>("AutologinEnabled").WithDefault(false);
+
+        public ISetting<bool> FingerprintLoginEnabled { get; } = ASessionSetting<bool>("FingerprintLoginEnabled").WithDefault(false);
 
         public Settings(ISettingStorageProvider settingStorageProvider, Session.ISession session)
             : base(settingStorageProvider, session)

@@ -26,7 +26,7 @@ namespace DorvaLin.Core.Base.Utils
                 return new DateTime(1899, 12, 30, dateTime.Hour, dateTime.Minute, includeSeconds ? dateTime.Second : 0, 0, dateTime.Kind);
             }
 
-            if (formatOption.HasFlag(DateTimeFormatOption.YearIndependantDate))
+            if (formatOption.HasFlag(DateTimeFormatOption.DateWithoutYear))
             {
                 // Year-independent dates use year 1899 so that only month and day vary; 29
                 // February is rejected here because 1899 is not a leap year.

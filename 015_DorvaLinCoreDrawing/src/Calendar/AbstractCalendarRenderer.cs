@@ -7,6 +7,7 @@ using DorvaLin.Core.Drawing.Interface;
 using DorvaLin.Core.Framework.Common.Drawing;
 using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.Model.Container;
 using NGraphics;
+using Color = NGraphics.Color;
 using Colors = DorvaLin.Core.Base.Resource.Colors;
 
 namespace DorvaLin.Core.Drawing.Calendar

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Base;
 using Base.Interface;
 using Base.Interface.DeviceInfo;
-using Framework.Common.Exception;
 using Interface;
 using NGraphics;
 

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using NGraphics;
+using Color = NGraphics.Color;
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.Model.Container;

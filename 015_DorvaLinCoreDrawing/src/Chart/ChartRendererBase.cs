@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using NGraphics;
+using Color = NGraphics.Color;
 using DorvaLin.Core.Base;
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Base.Resource;

@@ -9,16 +9,12 @@ namespace DorvaLin.Core.DSL.Model.Command
     /// For a command to be visible to the user, there must be a UI element that triggers this command. Property context
     /// input is specified explicitly for the command.
     /// </summary>
-    public class CommandDefinition
+    public class CommandDefinition : BaseCommandDefinition
     {
         /// <summary>
         /// The ID of the app module this command belongs to.
         /// </summary>
         public string InAppId { get; }
-        /// <summary>
-        /// The command Id
-        /// </summary>
-        public string Id { get; }
         /// <summary>
         /// Optional. The command's style.
         /// </summary>
@@ -77,10 +73,9 @@ namespace DorvaLin.Core.DSL.Model.Command
         /// they are non-null unless set to null. Style, Icon and the other optional members keep
         /// their defaults.
         /// </summary>
-        public CommandDefinition(string inAppId, string id)
+        public CommandDefinition(string inAppId, string id) : base(id)
         {
             InAppId = inAppId;
-            Id = id;
         }
 
         /// <summary>

@@ -8,6 +8,19 @@ namespace DorvaLin.Core.DSL.Model.Command
     {
         Caption,
         Icon,
-        IconAndCaption
+        IconAndCaption,
+        Default,
+        Link,
+        InGroup,
+        MainButton,
+        ActionButton,
+        CancelButton,
+        Primary,
+        NonPrimary,
+        Neutral,
+        Danger,
+        Destructive,
+        Important,
+        PreferredAction
     }
 }

@@ -1,8 +1,9 @@
 using System;
+using DorvaLin.Core.DSL.Model.Command;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 
-namespace DorvaLin.Core.DSL.Model.Command
+namespace DorvaLin.Core.DSL.Model.Intent
 {
     public class IntentDefinition : BaseCommandDefinition
     {

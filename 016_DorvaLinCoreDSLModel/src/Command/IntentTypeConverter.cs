@@ -1,4 +1,5 @@
 using System;
+using DorvaLin.Core.DSL.Model.Intent;
 
 namespace DorvaLin.Core.DSL.Model.Command
 {

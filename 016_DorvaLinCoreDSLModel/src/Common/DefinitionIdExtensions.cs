@@ -18,6 +18,6 @@ namespace DorvaLin.Core.DSL.Model.Common
         /// <summary>
         /// Returns true if the app-id belongs to a model app shipped with the DroidClient 
         /// </summary>
-        public static bool IsInternalAppId(string appId) => !string.IsNullOrEmpty(appId) && appId.StartsWith("dorvalin.", StringComparison.OrdinalIgnoreCase);        
+        public static bool IsInternalAppId(this string appId) => !string.IsNullOrEmpty(appId) && appId.StartsWith("dorvalin.", StringComparison.OrdinalIgnoreCase);        
     }
 }

@@ -77,7 +77,7 @@ namespace DorvaLin.Core.DSL.Model.Data
         public bool IsUserSensitive { get; internal set; }
         public int? Precision { get; set; }
 
-        public DateTimeFormatOption DateTimeFormatOption { get; internal set; } = DateTimeFormatOption.DateAndTime;
+        public DateTimeFormatOption DateTimeFormatOption { get; internal set; } = default(DateTimeFormatOption);
 
         public int? Scale { get; set; }
         public bool? SystemField { get; internal set; }
@@ -192,10 +192,10 @@ namespace DorvaLin.Core.DSL.Model.Data
             Precision = fieldSchemaDescription.Precision;
 
             // Depends on FieldType as set above. For date-time fields the precision number is read
-            // as a DateTimeFormatOption. A null precision gives DateAndTime.
+            // as a DateTimeFormatOption. A null precision gives no format flags: date and time.
             if (FieldType == FieldType.DateTime)
             {
-                DateTimeFormatOption = (DateTimeFormatOption?) Precision ?? DateTimeFormatOption.DateAndTime;
+                DateTimeFormatOption = (DateTimeFormatOption?) Precision ?? default(DateTimeFormatOption);
             }
 
             Scale = fieldSchemaDescription.Scale;
@@ -292,7 +292,7 @@ namespace DorvaLin.Core.DSL.Model.Data
         /// A null list changes nothing. An empty list changes nothing either, except for
         /// "TYPESTATUSSUGGEST", where it empties the possible values.
         /// </summary>
-        private void MigrateSuggestedTypes(IPossibleValueCollection possibleValues, FieldDescription fieldSchemaDescription)
+        private void MigrateSuggestedTypes(LorleRix.DomainEntity.Schema.SelectionValueListFieldType.PossibleValues possibleValues, FieldDescription fieldSchemaDescription)
         {
             if (fieldSchemaDescription.SuggestedTypes == null)
                 return;
@@ -308,14 +308,14 @@ namespace DorvaLin.Core.DSL.Model.Data
             {
                 possibleValues.Add(suggestedType);
             }
-            PossibleValueCardinality = LorleRix.DomainEntity.Schema.SelectionValueListFieldType.PossibleValueCardinality.MultipleValues;
+            PossibleValueCardinality = LorleRix.DomainEntity.Schema.SelectionValueListFieldType.PossibleValueCardinality.ZeroToN;
         }
 
         /// <summary>
         /// Only names in exactly one of the two suggest arrays are migrated. Any other type keeps
         /// the schema's possible values and cardinality. A null SuggestedValues also keeps them.
         /// </summary>
-        private void MigrateSuggestedValues(IPossibleValueCollection possibleValues, FieldDescription fieldSchemaDescription)
+        private void MigrateSuggestedValues(LorleRix.DomainEntity.Schema.SelectionValueListFieldType.PossibleValues possibleValues, FieldDescription fieldSchemaDescription)
         {
             bool isSingleSuggest = _singleSuggestedDatabaseTypes.Contains(fieldSchemaDescription.FieldTypeName);
             bool isMultipleSuggest = _multipleSuggestedDatabaseTypes.Contains(fieldSchemaDescription.FieldTypeName);
@@ -334,11 +334,11 @@ namespace DorvaLin.Core.DSL.Model.Data
 
             if (isSingleSuggest)
             {
-                PossibleValueCardinality = LorleRix.DomainEntity.Schema.SelectionValueListFieldType.PossibleValueCardinality.MultipleValues;
+                PossibleValueCardinality = LorleRix.DomainEntity.Schema.SelectionValueListFieldType.PossibleValueCardinality.ZeroToN;
             }
             else
             {
-                PossibleValueCardinality = LorleRix.DomainEntity.Schema.SelectionValueListFieldType.PossibleValueCardinality.SingleValue;
+                PossibleValueCardinality = LorleRix.DomainEntity.Schema.SelectionValueListFieldType.PossibleValueCardinality.ZeroToOne;
             }
         }
 

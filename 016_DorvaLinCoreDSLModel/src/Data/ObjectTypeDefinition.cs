@@ -40,13 +40,13 @@ namespace DorvaLin.Core.DSL.Model.Data
         /// <summary>
         /// Relies on the permission enum order, so a higher level includes the lower ones.
         /// </summary>
-        public bool CanRead => DataObjectTypePermission >= DataObjectTypePermission.ReadAll;
+        public bool CanRead => DataObjectTypePermission >= DataObjectTypePermission.READ;
         /// <summary>
         /// The suppress flags can only take create and edit rights away, never add them.
         /// </summary>
-        public bool CanCreate => !_suppressCreation && (DataObjectTypePermission >= DataObjectTypePermission.CreateAll);
-        public bool CanEdit => !_supressEditing && (DataObjectTypePermission >= DataObjectTypePermission.EditAll);
-        public bool CanDelete => DataObjectTypePermission >= DataObjectTypePermission.DeleteAll;
+        public bool CanCreate => !_suppressCreation && (DataObjectTypePermission >= DataObjectTypePermission.INSERT);
+        public bool CanEdit => !_supressEditing && (DataObjectTypePermission >= DataObjectTypePermission.EDIT);
+        public bool CanDelete => DataObjectTypePermission >= DataObjectTypePermission.DELETE;
 
         public bool IsTaggable { get; internal set; }
 
@@ -83,16 +83,17 @@ namespace DorvaLin.Core.DSL.Model.Data
         public IReadOnlyCollection<ContextMenuItemDefinition> ContextMenuItems { get; set; }
 
         /// <summary>
-        /// Lazily creates and caches a definition without tile or key when none was assigned.
+        /// Lazily creates and caches a definition without icon hashes when none was assigned.
         /// </summary>
         public IObjectTypeIconDefinition Icons
         {
             get => _icons ?? (
 
                        _icons = new ObjectTypeIconDefinition(
-                           tile: null,
-                           key: null,
-                           objectType: this.ObjectType));
+                           objectType: this.ObjectType,
+                           recordIconHash: null,
+                           viewIconHash: null,
+                           linkWithIconHash: null));
             internal set => _icons = value;
         }
 

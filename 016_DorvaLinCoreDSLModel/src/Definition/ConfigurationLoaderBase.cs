@@ -6,6 +6,7 @@ using VelreRa.Logging;
 using Newtonsoft.Json.Linq;
 using DorvaLin.Core.DSL.Model.InApp.Configuration;
 using LorleRix.DomainEntity;
+using LorleRix.DomainEntity.Crafty;
 
 namespace DorvaLin.Core.DSL.Model.Definition
 {
@@ -33,7 +34,7 @@ namespace DorvaLin.Core.DSL.Model.Definition
         /// No configuration yields a T with default values. More than one is logged and also yields
         /// a default T.
         /// </summary>
-        public T LoadGeneric(IList<AppsJson> definitionsJsonArrayList)
+        public T LoadGeneric(IList<CraftyAppsJson> definitionsJsonArrayList)
         {
             IEnumerable<JObject> configurationObjects = definitionsJsonArrayList
                 .Select(appsJson => appsJson?.Configuration)

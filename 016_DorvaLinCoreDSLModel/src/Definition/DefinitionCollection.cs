@@ -5,6 +5,7 @@ using DorvaLin.Core.DSL.Model.InApp;
 using DorvaLin.Core.DSL.Model.InApp.Configuration;
 using DorvaLin.Core.DSL.Model.InApp.Customization;
 using DorvaLin.Core.DSL.Model.InApp.Network;
+using DorvaLin.Core.DSL.Model.InApp.WebApi;
 using DorvaLin.Core.DSL.Model.Intent;
 using DorvaLin.Core.DSL.Model.Scripting;
 using DorvaLin.Core.DSL.Model.Widget.Custom;
@@ -46,5 +47,7 @@ namespace DorvaLin.Core.DSL.Model.Definition
 		public IConfigurationDefinition Configuration { get; internal set; }
 
 		public ICustomizationDefinition Customization { get; internal set; }
+
+		public WebApiDefinition WebApi { get; internal set; }
 	}
 }

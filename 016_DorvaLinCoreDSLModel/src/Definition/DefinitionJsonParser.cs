@@ -26,7 +26,7 @@ namespace DorvaLin.Core.DSL.Model.Definition
 		/// Any failure while loading is wrapped in a DslParseException, so callers catch a single
 		/// exception type.
 		/// </summary>
-		public DefinitionCollection Parse(IList<AppsJson> definitionJsons)
+		public DefinitionCollection Parse(IList<CraftyAppsJson> definitionJsons)
 		{
 			var loaders = _definitionLoaderFactory.CreateLoaders();
 			// Null app entries are skipped; the query is lazy and runs inside the loop below.
@@ -84,7 +84,8 @@ namespace DorvaLin.Core.DSL.Model.Definition
 					Scripting = loaders.GlobalScriptingLoader.Load(definitionJsons),
 					CustomWidgets = LoadDefinitionsFromApps(definitionJsons, loaders.CustomWidgetLoader, customWidget => customWidget.Id),
 					Configuration = loaders.ConfigurationLoader.Load(definitionJsons),
-					Customization = loaders.CustomizationLoader.Load(definitionJsons)
+					Customization = loaders.CustomizationLoader.Load(definitionJsons),
+					WebApi = loaders.WebApiLoader.Load(definitionJsons)
 				};
 
 				return definitionCollection;
@@ -118,7 +119,7 @@ namespace DorvaLin.Core.DSL.Model.Definition
 			definitionDict.AddMany(definitions, keySelector);
 		}
 
-		private IReadOnlyDictionary<TKey, TDefinition> LoadDefinitionsFromApps<TKey, TDefinition>(IEnumerable<AppsJson> appsJsons, IMultipleDefinitionsFromAppsLoader<TDefinition> definitionLoader, Func<TDefinition, TKey> keySelector)
+		private IReadOnlyDictionary<TKey, TDefinition> LoadDefinitionsFromApps<TKey, TDefinition>(IEnumerable<CraftyAppsJson> appsJsons, IMultipleDefinitionsFromAppsLoader<TDefinition> definitionLoader, Func<TDefinition, TKey> keySelector)
 		{
 			var definitions = new Dictionary<TKey, TDefinition>();
 			var loadedDefinitions = definitionLoader.Load(appsJsons);

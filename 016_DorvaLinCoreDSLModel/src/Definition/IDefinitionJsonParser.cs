@@ -8,6 +8,6 @@ namespace DorvaLin.Core.DSL.Model.Definition
     /// </summary>
     public interface IDefinitionJsonParser
     {
-        DefinitionCollection Parse(IList<AppsJson> definitionJsons);
+        DefinitionCollection Parse(IList<CraftyAppsJson> definitionJsons);
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
+using DorvaLin.Core.DSL.Model.Command;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.Model.Intent;
 

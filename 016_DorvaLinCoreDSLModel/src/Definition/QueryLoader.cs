@@ -103,7 +103,7 @@ namespace DorvaLin.Core.DSL.Model.Definition
         {
             // Null checks take no operand, so value_type and value are ignored, and a missing
             // value_type does not trigger the unknown-type warning.
-            if (comparisonOperator == ComparisonOperator.IsNull || comparisonOperator == ComparisonOperator.IsNullOrEmpty || comparisonOperator == ComparisonOperator.IsNotNull)
+            if (comparisonOperator == ComparisonOperator.IsNull || comparisonOperator == ComparisonOperator.IsNullOrEmpty || comparisonOperator == ComparisonOperator.NotNull)
             {
                 return new NullComparisonFilter(fieldName, comparisonOperator);
             }
@@ -165,7 +165,7 @@ namespace DorvaLin.Core.DSL.Model.Definition
                 // there's an apparent inconsistency in is_not_null vs not_null with different definitions
                 case "NOT_NULL":
                 case "IS_NOT_NULL":
-                    return ComparisonOperator.IsNotNull;
+                    return ComparisonOperator.NotNull;
                 case "LIKE":
                     return ComparisonOperator.Like;
                 case "NOT_LIKE":
@@ -295,7 +295,7 @@ namespace DorvaLin.Core.DSL.Model.Definition
             // becomes IsNull, and every other operator, including LessThan, becomes IsNotNull.
             if ("NULL".Equals(filterValueString, System.StringComparison.OrdinalIgnoreCase))
             {
-                var nullOperator = comparisonOperator == ComparisonOperator.Equal ? ComparisonOperator.IsNull : ComparisonOperator.IsNotNull;
+                var nullOperator = comparisonOperator == ComparisonOperator.Equal ? ComparisonOperator.IsNull : ComparisonOperator.NotNull;
                 return new NullComparisonFilter(fieldName, nullOperator);
             }
             if (GUID.IsValid(filterValueString))
@@ -337,7 +337,7 @@ namespace DorvaLin.Core.DSL.Model.Definition
                         return new OpenSqlTableFieldNode(sql, childNodes, sourceTableAlias, filterValue);
                     case OpenSqlNodeType.Number:
                         return new OpenSqlNumberNode(sql, childNodes, filterValue);
-                    case OpenSqlNodeType.BooleanValue:
+                    case OpenSqlNodeType.BoolValue:
                         return new OpenSqlBoolValueNode(sql, childNodes, filterValue);
                     case OpenSqlNodeType.HexNumber:
                         return new OpenSqlHexNumberNode(sql, childNodes, filterValue);
@@ -358,15 +358,15 @@ namespace DorvaLin.Core.DSL.Model.Definition
                         return new OpenSqlAndNode(sql, childNodes);
                     case OpenSqlNodeType.Or:
                         return new OpenSqlOrNode(sql, childNodes);
-                    case OpenSqlNodeType.UnaryOperator:
+                    case OpenSqlNodeType.UnaryComparison:
                         return new OpenSqlUnaryComparisonNode(sql, childNodes, filterValue);
-                    case OpenSqlNodeType.BinaryOperator:
+                    case OpenSqlNodeType.BinaryComparison:
                         return new OpenSqlBinaryComparisonNode(sql, childNodes, filterValue);
-                    case OpenSqlNodeType.Parenthesis:
+                    case OpenSqlNodeType.Parentheses:
                         return new OpenSqlParenthesesNode(sql, childNodes);
                     case OpenSqlNodeType.ValueList:
                         return new OpenSqlValueListNode(sql, childNodes);
-                    case OpenSqlNodeType.Search:
+                    case OpenSqlNodeType.SelectionValueSearch:
                         return new OpenSqlSelectionValueSearchNode(sql, childNodes, negative);
                     case OpenSqlNodeType.IsLinkedToWhere:
                         return new OpenSqlIsLinkedToWhereNode(sql, childNodes);
@@ -429,7 +429,7 @@ namespace DorvaLin.Core.DSL.Model.Definition
                 {
                     // The current user is added as a system entry and is not resolved to a name
                     // here, unlike the query literals.
-                    yield return TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.CurrentUser);
+                    yield return TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.LoggedInUser);
                     continue;
                 }
                 if (filterType.Equals("OID"))

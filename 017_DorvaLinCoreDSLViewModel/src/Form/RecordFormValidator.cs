@@ -5,17 +5,10 @@ using System.Text;
 using System.Threading.Tasks;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.Collection;
 using DorvaLin.Core.Framework.Common.Validation.Data;
-using DorvaLin.Core.DSL.Ext;
-using LorleRix.FlexQuery.DomainEntity;
-using DorvaLin.Core.Framework.Base.DSL;
-using LorleRix.DomainEntity.Model;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using LorleRix.DomainEntity.Schema;
 using LorleRix.DomainEntity;
-using DorvaLin.Core.DSL.ViewModel.Widget.Form;
-using DorvaLin.Core.Framework.Base;
 
 namespace DorvaLin.Core.DSL.ViewModel.Form
 {

@@ -1,5 +1,4 @@
 using System;
-using VelreRa.WPF.Extensions;
 using JetBrains.Annotations;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Theming;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using VelreRa.WPF.Extensions;
 using JetBrains.Annotations;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Theming;

@@ -12,13 +12,6 @@ using DorvaLin.Core.DSL.Model.Widget.Property;
 
 namespace DorvaLin.Core.DSL.ViewModel.InApp
 {
-	public interface ISpecialInAppReferenceProvider
-	{
-		SpecialInAppReference DefaultRootInApp { get; }
-		[NotNull]
-		SpecialInAppReference GetDefaultInAppForGroup([CanBeNull] IGroupAppNetworkItem group);
-	}
-
 	/// <summary>
 	/// Chooses and caches the default in-app per group, with caches tied to the session.
 	/// </summary>

@@ -7,6 +7,7 @@ using VelreRa.Util;
 using DorvaLin.Core.Base.Availability;
 using DorvaLin.Core.Base.Setting;
 using DorvaLin.Core.Base.Setting.Server;
+using DorvaLin.Core.Base.Setting.Server.Property;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.ViewModel.Definition;
 using DorvaLin.Core.DSL.ViewModel.Login;
@@ -43,7 +44,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Initialization
         private readonly IOfflineTransitionHandler _offlineTransitionHandler;
         private readonly IServerSettingsPropertyLoader _serverSettingsPropertyLoader;
         private readonly IObjectTypeDefinitionRepository _objectTypeDefinitionRepository;
-        private readonly IInAppDefinitionRepository _inAppDefinitionRepository;
+        private readonly IDefinitionRepository _inAppDefinitionRepository;
         private readonly IScriptLibraryRepository _scriptLibraryRepository;
 
         public ApplicationInitializer(IWindowManager windowManager,
@@ -59,7 +60,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Initialization
                                       IOfflineTransitionHandler offlineTransitionHandler,
                                       IServerSettingsPropertyLoader serverSettingsPropertyLoader,
                                       IObjectTypeDefinitionRepository objectTypeDefinitionRepository,
-                                      IInAppDefinitionRepository inAppDefinitionRepository,
+                                      IDefinitionRepository inAppDefinitionRepository,
                                       IScriptLibraryRepository scriptLibraryRepository)
         {
             _windowManager = windowManager;

@@ -11,7 +11,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Lifecycle
 
     using VelreRa.Extensions;
     using VelreRa.Logging;
-    using VelreRa.Threading;
 
     using Framework.Common.Pluggable.Registry;
     using Framework.Lifecycle;

@@ -21,7 +21,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
     {
         private static readonly ILogger Logger = LogManager.Get<BaseLoginPictureProvider>();
 
-        private readonly IInAppDefinitionRepository _inAppDefinitionRepository;
+        private readonly IDefinitionRepository _inAppDefinitionRepository;
         private readonly IStorageItemRepository _storageItemRepository;
         private readonly IBackend _backend;
 
@@ -47,7 +47,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
         public bool HasHeroImage { get; private set; }
 
         protected BaseLoginPictureProvider(
-            IInAppDefinitionRepository inAppDefinitionRepository,
+            IDefinitionRepository inAppDefinitionRepository,
             IStorageItemRepository storageItemRepository,
             IBackend backend)
         {

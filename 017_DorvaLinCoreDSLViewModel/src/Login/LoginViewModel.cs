@@ -7,6 +7,7 @@ using VelreRa.Http;
 using VelreRa.Logging;
 using VelreRa.Rest;
 using VelreRa.Util;
+using ITimer = VelreRa.Util.ITimer;
 using ModernHttpClient;
 using DorvaLin.Core.Base;
 using DorvaLin.Core.Base.Feature;
@@ -14,10 +15,8 @@ using DorvaLin.Core.Base.Feature.DataProvider.Platforms;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Setting;
-using DorvaLin.Core.Base.Time;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.ViewModel.Initialization;
-using DorvaLin.Core.DSL.ViewModel.Login.Error;
 using DorvaLin.Core.DSL.ViewModel.Login.Information;
 using DorvaLin.Core.DSL.ViewModel.Service;
 using DorvaLin.Core.DSL.ViewModel.Service.CrashReporting;
@@ -29,7 +28,6 @@ using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Lifecycle;
-using DorvaLin.Core.Framework.Logging;
 using DorvaLin.Core.Storage.Database.Migration;
 using DorvaLin.Core.Storage.LocalFileStorage;
 using DorvaLin.Core.Storage.SettingStorage;
@@ -966,7 +964,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
             var text = string.Format(_appSpecificStrings.ErrorMessageMajorServerVersionNotSupportedWithStoreRedirection, GetMajorVersionNumberInXStyle(serverVersion));
             return DialogBuilder.CreateDialog(Strings.ErrorTitle, text)
                 .WithPositiveAction(Strings.DialogGoToStoreButton, OpenZaldetorDeveloperPageInAppStoreCommand)
-                .WithNegativeAction(Strings.DialogCancel, null)
+                .WithNegativeAction(Strings.DialogCancel)
                 .Build();
         }
 

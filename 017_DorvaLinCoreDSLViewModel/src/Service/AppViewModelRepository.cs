@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VelreRa.Caching;
-using DorvaLin.Core.DSL.ViewModel.Service.common;
 using DorvaLin.Core.DSL.ViewModel.Service.ImageLoading;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Common;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using VelreRa.Caching;
 using DorvaLin.Core.Base.Backend.Caching;
-using DorvaLin.Core.DSL.Model.Resource.Intent;
-using DorvaLin.Core.DSL.Model.Widget.Field;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Resource;
 using DorvaLin.Core.Framework.Navigation;

@@ -4,7 +4,6 @@ using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data.DependentObjects;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Listener;
-using DorvaLin.Core.Framework.Data.MetaFields;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider;
 using DorvaLin.Core.Framework.Data.ValueType;
 using DorvaLin.Core.Framework.Scripting;

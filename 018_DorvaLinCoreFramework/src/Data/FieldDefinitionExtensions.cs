@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using VelreRa.Util;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.Framework.Data.MetaFields;
 using DorvaLin.Core.Framework.Data.ValueType;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Schema;

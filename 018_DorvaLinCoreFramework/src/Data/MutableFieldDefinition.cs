@@ -1,5 +1,4 @@
 using System;
-using VelreRa.WebScript.Ast;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.Model.Views;
 using DorvaLin.Core.DSL.Model.Widget.Property;

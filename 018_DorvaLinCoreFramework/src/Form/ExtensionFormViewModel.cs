@@ -1,7 +1,6 @@
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Framework.Common.Progress;
 using DorvaLin.Core.Framework.Common.Threading;
-using DorvaLin.Core.Framework.DSL.Form.Extension;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Navigation;
 using DorvaLin.Core.Framework.Scripting;

@@ -315,7 +315,7 @@ namespace DorvaLin.Core.Framework.Form {
                 return null;
             }
 
-            var viewModel = new ExtensionPointViewModel(formViewModels: forms);
+            var viewModel = new ExtensionPointViewModel(extensionForms: forms);
 
             return viewModel;
         }

@@ -17,7 +17,6 @@ using DorvaLin.Core.Framework.Form.Events;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Popup;
 using DorvaLin.Core.Framework.Navigation;
-using DorvaLin.Core.Framework.Observables;
 using DorvaLin.Core.Framework.Scripting;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.Header;

@@ -2,13 +2,14 @@ namespace DorvaLin.Core.Framework.Form {
     /// <summary>
     /// Immutable result of a modal form: a result type and an optional payload of any type.
     /// </summary>
-    public sealed class ModalFormResult {
+    public sealed partial class ModalFormResult {
         private readonly object _resultObject;
 
         public ModalFormResultType Type { get; }
 
         public ModalFormResult(ModalFormResultType type) {
             Type = type;
+            ResultType = type;
         }
 
         private ModalFormResult(ModalFormResultType type, object resultObject) : this(type) {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using VelreRa.Collections;
 using VelreRa.Logging;
 using DorvaLin.Core.Base.Configuration;
 using DorvaLin.Core.Base.Feature;

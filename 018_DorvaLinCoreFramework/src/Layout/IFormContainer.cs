@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Geometry;
-using DorvaLin.Core.Framework.Common.WillBeRefactored;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout.Popup;
 

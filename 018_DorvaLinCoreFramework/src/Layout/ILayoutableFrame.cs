@@ -1,5 +1,4 @@
 using DorvaLin.Core.Framework.Common.Binding;
-using DorvaLin.Core.Framework.Common.WillBeRefactored;
 using DorvaLin.Core.Framework.Navigation;
 
 namespace DorvaLin.Core.Framework.Layout

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using DorvaLin.Core.Framework.Common.Geometry;
 using DorvaLin.Core.Framework.Common.Imaging;
-using DorvaLin.Core.Framework.Common.Resource;
 using DorvaLin.Core.Framework.Layout.Notification;
 using DorvaLin.Core.Framework.Layout.NavigationBar;
 using DorvaLin.Core.Framework.Layout.Popup;
-using DorvaLin.Core.Framework.Layout.StatusBar;
 using DorvaLin.Core.Framework.RadialMenu;
 
 namespace DorvaLin.Core.Framework.Layout

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Geometry;
-using DorvaLin.Core.Framework.Common.Resource;
 using DorvaLin.Core.Framework.Layout.Notification;
 using DorvaLin.Core.Framework.Layout.NavigationBar;
 using DorvaLin.Core.Framework.Layout.Popup;

@@ -1,12 +1,9 @@
 using DorvaLin.Core.Framework.Common.Pluggable.AppConstruct;
 using System;
 using System.Threading.Tasks;
-using VelreRa.Web.IoC;
 using DorvaLin.Core.Framework.Common.Threading;
-using DorvaLin.Core.Framework.Events;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Lifecycle;
-using DorvaLin.Core.Framework.Logging;
 using DorvaLin.Core.Framework.Navigation;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Layout.Popup;

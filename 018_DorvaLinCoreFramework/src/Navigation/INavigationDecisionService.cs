@@ -1,7 +1,6 @@
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.Framework.Common.Pages;
 using DorvaLin.Core.Framework.Context.Item;
-using DorvaLin.Core.Framework.Data.Sync;
 using DorvaLin.Core.Framework.Form;
 
 namespace DorvaLin.Core.Framework.Navigation

@@ -13,7 +13,6 @@ using DorvaLin.Core.DSL.Model.Qualifier;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Permission.Owner;
-using DorvaLin.Core.Framework.Data.Visibility;
 using DorvaLin.Core.Framework.Scripting.Caching;
 using DorvaLin.Core.Framework.Scripting.Data;
 using DorvaLin.Core.Framework.Scripting.Data.Context;

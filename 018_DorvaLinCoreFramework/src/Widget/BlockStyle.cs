@@ -1,4 +1,3 @@
-using DorvaLin.Core.Framework.Common.Layout;
 
 namespace DorvaLin.Core.Framework.Widget {
     /// <summary>

@@ -2,10 +2,8 @@ using System;
 using System.Threading.Tasks;
 using DorvaLin.Core.DSL.Model.Widget.Definition;
 using DorvaLin.Core.Framework.Common.Binding;
-using DorvaLin.Core.Framework.Screen;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Core.Framework.Common;
-using DorvaLin.Core.Framework.Common.Content;
 using DorvaLin.Core.Framework.Context;
 
 namespace DorvaLin.Core.Framework.Widget {

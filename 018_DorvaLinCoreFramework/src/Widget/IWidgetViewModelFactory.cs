@@ -1,8 +1,6 @@
 using DorvaLin.Core.DSL.Model.Widget.Definition;
-using DorvaLin.Core.Framework.Common.Binding.Observation;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Common;
-using DorvaLin.Core.Framework.Tenant;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.Framework.Context;
 

@@ -16,18 +16,6 @@ using DorvaLin.Core.Framework.Widget.Field;
 
 namespace DorvaLin.Core.Framework.Widget
 {
-    /// <summary>
-    /// A null return means the widget is not available for this form and context, and callers must
-    /// leave it out.
-    /// </summary>
-    interface IWidgetViewModelFactory
-    {
-        /// <summary>
-        /// Creates a <see cref="WidgetViewModel"/> based on the specified widget definition.
-        /// </summary>
-        WidgetViewModel CreateWidgetViewModel(IBaseWidgetDefinition widgetDefinition, IFormViewModel formViewModel, IContext context = null, FormState? modeOverride = null, ICustomWidgetFactory customWidgetFactory = null);
-    }
-
     internal sealed class WidgetViewModelFactory : IWidgetViewModelFactory
     {
         private readonly IWidgetViewModelTypeResolver _widgetViewModelTypeResolver;

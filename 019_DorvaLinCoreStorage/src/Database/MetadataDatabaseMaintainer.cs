@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DorvaLin.Core.Storage.Common.Migration;
-using DorvaLin.Core.Storage.Database.MetaFactory;
 using DorvaLin.Core.Storage.Database.Migration;
 using DorvaLin.Core.Storage.Database.Model;
 

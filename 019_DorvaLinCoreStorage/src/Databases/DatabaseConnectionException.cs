@@ -11,7 +11,7 @@ namespace DorvaLin.Core.Storage.Databases
         /// The inner exception carries the underlying failure that stopped the connection from
         /// opening.
         /// </summary>
-        public DatabaseConnectionException(string message, Exception innerException) : base(message, innerException)
+        public DatabaseConnectionException(string message, Exception inner) : base(message, inner)
         {
 
         }

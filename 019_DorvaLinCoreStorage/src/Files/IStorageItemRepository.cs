@@ -49,8 +49,8 @@ namespace DorvaLin.Core.Storage.Files
         IEnumerable<ICrossPlatformFolder> TemporaryFolders { get; }
 
         /// <summary>
-        /// The content type defaults to Unknown.
+        /// The content type defaults to none (no MIME type known).
         /// </summary>
-        ICrossPlatformFile GetTemporaryFile(string filename, ContentType contentType = ContentType.Unknown);
+        ICrossPlatformFile GetTemporaryFile(string filename, ContentType contentType = default(ContentType));
     }
 }

@@ -113,7 +113,7 @@ namespace DorvaLin.Core.Storage.Files
         {
             // The side-car sits in the same folder under the file's name plus ".metadata", so
             // renaming or moving the file leaves its record behind.
-            return file.Folder.GetFile(file.Name + ".metadata", ContentType.Document);
+            return file.Folder.GetFile(file.Name + ".metadata", new ContentType("application/json"));
         }
 
         /// <summary>

@@ -14,7 +14,6 @@ using LorleRix.DomainEntity.Schema;
 using LorleRix.DomainEntity.Settings;
 using DorvaLin.Core.Storage.Common;
 using DorvaLin.Core.Storage.Common.DatabaseHandler;
-using DorvaLin.Core.Storage.Common.Serialization;
 using DorvaLin.Core.Storage.Common.SQLite;
 using DorvaLin.Core.Storage.Metadata.Models;
 using FileInformation = DorvaLin.Core.Storage.Metadata.Models.FileInformation;

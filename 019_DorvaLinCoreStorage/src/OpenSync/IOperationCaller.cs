@@ -5,7 +5,7 @@ using LorleRix.DomainEntity.Synchronization;
 
 namespace DorvaLin.Core.Storage.OpenSync
 {
-    interface IOperationCaller
+    public interface IOperationCaller
     {
         /// <summary>
         /// Operations arrive in pages; the page number picks which one to request.

@@ -7,17 +7,12 @@ using VelreRa.Extensions;
 using VelreRa.Logging;
 using VelreRa.Storage;
 
-using DorvaLin.Core.Storage.Common.DataAccess;
 using DorvaLin.Core.Storage.Common.Sync;
-using DorvaLin.Core.Storage.OpenSync.DataAccess.Database;
-using DorvaLin.Core.Storage.OpenSync.DataAccess.Files;
-using DorvaLin.Core.Storage.OpenSync.Database.Mappers;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
 
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Synchronization;
-using LorleRix.DomainEntity.Synchronization.Download;
 using LorleRix.DomainEntity.Synchronization.Operation;
 
 namespace DorvaLin.Core.Storage.OpenSync

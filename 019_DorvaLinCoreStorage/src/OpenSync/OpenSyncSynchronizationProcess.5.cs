@@ -5,34 +5,16 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using VelreRa.Diagnostics;
 using Newtonsoft.Json;
 using DorvaLin.Core.Storage.Common;
-using DorvaLin.Core.Storage.Common.Configuration;
-using DorvaLin.Core.Storage.Common.FileUtility;
-using DorvaLin.Core.Storage.Common.Site;
 using DorvaLin.Core.Storage.Common.Sync;
-using DorvaLin.Core.Storage.Common.Sync.Checksum;
 using DorvaLin.Core.Storage.OpenSync.Database;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
-using DorvaLin.Core.Storage.OpenSync.Download;
-using DorvaLin.Core.Storage.OpenSync.FileExport;
-using DorvaLin.Core.Storage.OpenSync.FileHandler;
-using DorvaLin.Core.Storage.OpenSync.FileImporter;
-using DorvaLin.Core.Storage.OpenSync.FileImporter.Flat;
-using DorvaLin.Core.Storage.OpenSync.FileResolver;
-using DorvaLin.Core.Storage.OpenSync.LogicHandler.SalesListLogic;
-using DorvaLin.Core.Storage.OpenSync.RecordStateChange;
-using DorvaLin.Core.Storage.OpenSync.RemoteProcedureCall;
-using DorvaLin.Core.Storage.OpenSync.Upload;
 using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Backend;
-using LorleRix.DomainEntity.Remote;
 using LorleRix.DomainEntity.Synchronization;
 using LorleRix.DomainEntity.Synchronization.Operation;
-using LorleRix.DomainEntity.UserSetting.SyncablePreference;
 
 namespace DorvaLin.Core.Storage.OpenSync
 {
@@ -144,68 +126,6 @@ namespace DorvaLin.Core.Storage.OpenSync
             if (viewOperations.Any())
             {
                 await _viewObjectDatabaseHandler.AcknowledgeViewOperations(viewOperations);
-            }
-        }
-
-        /// <summary>
-        /// This is a lazy iterator, so nothing is evaluated and no exception is thrown until the
-        /// caller enumerates it. Enumerating it twice builds the results twice.
-        /// </summary>
-        private static IEnumerable<SyncResult> GenerateSyncResults(IEnumerable<SyncOperationBase> operations)
-        {
-            foreach (SyncOperationBase operation in operations)
-            {
-                if (operation.OperationType == SyncOperationType.Create)
-                {
-                    SyncResult result;
-                    if (operation is DataObjectSyncOperation dataObjectOperation)
-                    {
-                        result = GenerateCreateSyncResult(dataObjectOperation);
-                    }
-                    else if (operation is LinkSyncOperation linkOperation)
-                    {
-                        result = GenerateCreateSyncResult(linkOperation);
-                    }
-                    else if (operation is ViewSyncOperation viewOperation)
-                    {
-                        result = GenerateCreateSyncResult(viewOperation);
-                    }
-                    else if (operation is PriceListOperation priceListOperation)
-                    {
-                        result = GenerateCreateSyncResult(priceListOperation);
-                    }
-                    else if (operation is RebateListOperation rebateListOperation)
-                    {
-                        result = GenerateCreateSyncResult(rebateListOperation);
-                    }
-                    else if (operation is AddressPriceListOperation addressPriceListOperation)
-                    {
-                        result = GenerateCreateSyncResult(addressPriceListOperation);
-                    }
-                    else if (operation is AddressRebateListOperation addressRebateListOperation)
-                    {
-                        result = GenerateCreateSyncResult(addressRebateListOperation);
-                    }
-                    else
-                    {
-                        // A Create operation of an unlisted type throws here, midway through
-                        // enumeration, after earlier results have already been yielded.
-                        throw new ArgumentOutOfRangeException(nameof(operation));
-                    }
-
-                    yield return result;
-                }
-                else
-                {
-                    // Non-create operations are always reported as successful and echo the
-                    // operation's own checksum back as the new checksum.
-                    yield return new SuccessfulSyncResult
-                    {
-                        OperationId = operation.OperationId,
-                        OperationType = operation.OperationType,
-                        NewChecksum = operation.Checksum
-                    };
-                }
             }
         }
         #endregion

@@ -4,21 +4,13 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
-using DorvaLin.Core.Storage.Common.Services;
 using DorvaLin.Core.Storage.Common.Sync;
-using DorvaLin.Core.Storage.Configuration;
-using DorvaLin.Core.Storage.OpenSync.Cache;
-using DorvaLin.Core.Storage.OpenSync.Communication;
 using DorvaLin.Core.Storage.OpenSync.Database;
-using DorvaLin.Core.Storage.OpenSync.Database.DatabaseHandler;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
-using DorvaLin.Core.Storage.OpenSync.Service.Section;
 using LorleRix.Backend.Exceptions;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Synchronization;
-using LorleRix.DomainEntity.Synchronization.Client;
 using LorleRix.DomainEntity.Synchronization.Operation;
-using LorleRix.DomainEntity.Synchronization.Progress;
 
 namespace DorvaLin.Core.Storage.OpenSync
 {
@@ -99,59 +91,6 @@ namespace DorvaLin.Core.Storage.OpenSync
                 _acknowledgeOperationsCount);
         }
 
-        private IEnumerable<Task> ProcessOperationsForOtherPages(ISyncConfiguration syncConfiguration,
-            IOperationCaller caller, int totalPages, CancellationToken? cancellationToken)
-        {
-            for (int pageNumber = 2; pageNumber <= totalPages; pageNumber++)
-            {
-                yield return ProcessPage(syncConfiguration, caller, pageNumber, cancellationToken);
-            }
-        }
-
-        private async Task<SyncOperationSet> LoadOperationPage(IOperationCaller caller, int pageIndex, CancellationToken? cancellationToken)
-        {
-            int retryCount = 0;
-            // Only canceled requests and server errors are retried, up to MAX_PAGE_TRY_COUNT
-            // attempts. Any other exception, including a cancellation from the token, ends the
-            // loop at once.
-            while (retryCount < MAX_PAGE_TRY_COUNT)
-            {
-                try
-                {
-                    // The token is checked before every attempt, so a cancelled sync stops
-                    // retrying instead of using up the remaining tries.
-                    cancellationToken?.ThrowIfCancellationRequested();
-
-                    return await caller.RequestOperationsFor(_syncIdentifier, pageIndex, cancellationToken);
-                }
-                catch (RequestCanceledException ex)
-                {
-                    Logger.Warn($"The operation request for page {pageIndex} was canceled, trying again", ex);
-                    retryCount++;
-                }
-                catch (InternalServerErrorException ex)
-                {
-                    Logger.Warn($"The operation request for page {pageIndex} was responded with a server error, trying again", ex);
-                    retryCount++;
-                }
-            }
-            // This is reached only after every attempt failed with a retryable error; retryCount
-            // then equals MAX_PAGE_TRY_COUNT.
-            throw new SyncTimedOutException(retryCount);
-        }
-
-        private async Task ProcessPage(ISyncConfiguration syncConfiguration, IOperationCaller caller, int pageNumber, CancellationToken? cancellationToken)
-        {
-            var page = await LoadOperationPage(caller, pageNumber, cancellationToken);
-            var syncOperations = page.Operations.ToList();
-            await ExecutePageOperations(syncConfiguration, caller, syncOperations, cancellationToken);
-        }
-
-        private async Task RemoveFileInfos(DataObjectTag[] dataObjects)
-        {
-            await _databaseHandler.RemoveFileInfos(dataObjects);
-        }
-
         private async Task MarkOldFilesAsInactive(DataObjectTag[] dataObjects)
         {
             // Files are removed one object at a time, in order. No two removals for the same
@@ -160,24 +99,6 @@ namespace DorvaLin.Core.Storage.OpenSync
             {
                 await _offlineFileRepository.RecordFiles.RemoveOfflineFilesAsync(dataObject.ObjectTypeName, dataObject.GGUID);
             }
-        }
-
-        /// <summary>
-        /// All four list kinds are gathered into one collection so the removal is done in a single
-        /// database call.
-        /// </summary>
-        private async Task RemoveSalesLists(SyncOperationBase[] operations)
-        {
-            var salesTags = new List<OpenSyncSalesTag>();
-            salesTags.AddRange(operations.OfType<RebateListOperation>()
-                .Select(operation => CreateSyncSalesTag<SyncSalesList>(operation, OpenSyncSalesType.Rebate)));
-            salesTags.AddRange(operations.OfType<PriceListOperation>()
-                .Select(operation => CreateSyncSalesTag<SyncSalesList>(operation, OpenSyncSalesType.Price)));
-            salesTags.AddRange(operations.OfType<AddressRebateListOperation>()
-                .Select(operation => CreateSyncSalesTag<SyncAddressSalesList>(operation, OpenSyncSalesType.AddressRebate)));
-            salesTags.AddRange(operations.OfType<AddressPriceListOperation>()
-                .Select(operation => CreateSyncSalesTag<SyncAddressSalesList>(operation, OpenSyncSalesType.AddressPrice)));
-            await _salesListDatabaseHandler.RemoveSalesList(salesTags);
         }
     }
 }

@@ -9,16 +9,13 @@ using VelreRa.Extensions;
 
 using DorvaLin.Core.Base.Resource;
 
-using DorvaLin.Core.Resources;
 
 using DorvaLin.Core.Storage.Common;
 
 using DorvaLin.Core.Storage.Common.Sync;
 
-using DorvaLin.Core.Storage.OpenSync.Database.Handler;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
 
-using DorvaLin.Core.Storage.OpenSync.Endpoint.Exception;
 
 using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;

@@ -1,5 +1,3 @@
-using VelreRa.Tasks;
-using Zaldetor.Mobile.Base.Logging;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -13,23 +11,16 @@ using LorleRix.DomainEntity.Synchronization.Operation;
 using LorleRix.Backend.Server.Feature;
 using DorvaLin.Core.Storage.Files.Offline;
 using System.Linq;
-using LorleRix.DomainEntity.Summary;
-using DorvaLin.Core.Storage.Common.Sync.BOSB;
 using DorvaLin.Core.Storage.Files;
-using VelreRa.Async;
-using Zaldetor.Mobile.Base.ErrorHandling;
 using System.IO;
-using LorleRix.DomainEntity.Document;
 using DorvaLin.Core.Storage.Files.Document;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.Base;
 using DorvaLin.Core.Base.Interface;
 using VelreRa.Extensions;
-using DorvaLin.Core.Base.Helper.Email;
 using DorvaLin.Core.Base.Configuration;
 using DorvaLin.Core.Base.Setting;
 using Newtonsoft.Json;
-using VelreRa.WCF;
 using DorvaLin.Core.Storage.Common.Sync;
 
 namespace DorvaLin.Core.Storage.OpenSync
@@ -38,7 +29,7 @@ namespace DorvaLin.Core.Storage.OpenSync
     /// Runs one synchronisation: it uploads local changes, applies paged server operations to the
     /// local stores, then runs a second pass over the pages that acknowledges the results.
     /// </summary>
-    public sealed class OpenSyncSynchronizationProcess : IOpenSyncSynchronizationProcess
+    public sealed partial class OpenSyncSynchronizationProcess : IOpenSyncSynchronizationProcess
     {
         /// <summary>
         /// _syncLock is created with this count but nothing shown waits on it, so Sync calls are

@@ -15,7 +15,7 @@ namespace LorleRix.Backend.Utils
         /// Unspecified values are taken to be local wall-clock time, not converted. The offset is
         /// written as, for example, "+02:00".
         /// </summary>
-        public static string FormatAsBackendLocalDateTimeString(DateTime dateTime)
+        public static string FormatAsBackendLocalDateTimeString(this DateTime dateTime)
         {
             DateTime localTime;
             switch (dateTime.Kind)

@@ -7,7 +7,6 @@ using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using VelreRa.Extensions;
-using VelreRa.WPF.Logging;
 using LorleRix.Backend.Interface.Http.Exception;
 
 namespace LorleRix.Backend.Interface.Http

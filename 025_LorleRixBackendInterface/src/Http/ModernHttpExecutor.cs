@@ -509,7 +509,7 @@ namespace LorleRix.Backend.Interface.Http
                 await outputFile.WriteStreamAsync(downloadStream, cancellationToken);
             }
 
-            outputFile.ContentType = response.Content.Headers.ContentType?.MediaType;
+            outputFile.ContentType = new ContentType(response.Content.Headers.ContentType?.MediaType, response.Content.Headers.ContentType?.CharSet);
         }
 
         private bool IsUrlWithSsl(string url) => 

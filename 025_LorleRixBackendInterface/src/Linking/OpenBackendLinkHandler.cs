@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using VelreRa.Extensions;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Description;
-using LorleRix.Diagnostics.Logging;
 
 namespace LorleRix.Backend.Interface.Linking
 {
@@ -48,7 +47,7 @@ namespace LorleRix.Backend.Interface.Linking
                     return LinkDescriptionDirection.RightToLeft;
 
                 default:
-                    return LinkDescriptionDirection.Undirected;
+                    return LinkDescriptionDirection.Bidirectional;
             }
         }
 
@@ -74,7 +73,7 @@ namespace LorleRix.Backend.Interface.Linking
             // type the swap would mix up which record each role belongs to. For example, with
             // Role1 "Manager" and Role2 "Employee" stored right-to-left, the source gets
             // "Employee".
-            if (effectiveLinkDirection == LinkDirection.RightToLeft &&
+            if (effectiveLinkDirection == LinkDirection.TargetToSource &&
                 sourceObjectTypeName != targetObjectTypeName)
             {
                 sourceRole = fallbackTargetRole;
@@ -93,7 +92,7 @@ namespace LorleRix.Backend.Interface.Linking
             if (!dataObject.Fields.TryGetValue(LinkDirectionFieldName, out var linkDirectionValue) ||
                 linkDirectionValue == null)
             {
-                return LinkDirection.Both;
+                return LinkDirection.Bidirectional;
             }
 
             // Parses the stored text back into the enum; SetLinkQueryResultParameters writes it
@@ -136,7 +135,7 @@ namespace LorleRix.Backend.Interface.Linking
             string fallbackTargetRole;
             // Mirror of the swap in ResolveLinkQueryResultParameters, so writing and then reading
             // the roles gives back the same source and target roles.
-            if (effectiveLinkDirection == LinkDirection.RightToLeft &&
+            if (effectiveLinkDirection == LinkDirection.TargetToSource &&
                 sourceObjectTypeName != targetObjectTypeName)
             {
                 fallbackSourceRole = targetRole;
@@ -165,7 +164,7 @@ namespace LorleRix.Backend.Interface.Linking
             out LinkDirection primaryLinkDirection)
         {
             primaryLinkAttribute = null;
-            primaryLinkDirection = LinkDirection.Both;
+            primaryLinkDirection = LinkDirection.Bidirectional;
             // This handler never reports a primary link; the out values are defaults only.
             return false;
         }

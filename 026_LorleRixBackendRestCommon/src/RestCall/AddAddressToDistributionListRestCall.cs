@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using VelreRa.Attributes;
 using LorleRix.Backend.Rest.Common.RestCall.Base;
-using LorleRix.DomainEntity.Shared;
 
 namespace LorleRix.Backend.Rest.Common.RestCall
 {

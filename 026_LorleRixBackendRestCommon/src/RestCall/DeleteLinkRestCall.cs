@@ -37,9 +37,9 @@ namespace LorleRix.Backend.Rest.Common.RestCall
             string secondSideObjectType;
             string secondSideGguid;
 
-            // With a right-direction target, the target is written first and the source second.
+            // With a target-to-source target, the target is written first and the source second.
             // Otherwise the source comes first.
-            if (_linkTarget.Direction == LinkDirection.Right)
+            if (_linkTarget.Direction == LinkDirection.TargetToSource)
             {
                 firstSideObjectType = _linkTarget.ObjectTypeName;
                 firstSideGguid = _linkTarget.Guid;

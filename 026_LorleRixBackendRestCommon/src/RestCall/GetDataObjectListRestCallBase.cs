@@ -77,7 +77,7 @@ namespace LorleRix.Backend.Rest.Common.RestCall
         private string GetOrderByString(IQueryOrdering ordering)
         {
             var direction = "";
-            if (ordering.Direction == SortOrderDirection.Desc)
+            if (ordering.Direction == SortOrderDirection.Descending)
                 direction = " DESC";
             // Several orderings are joined by commas in OrderByString, giving for example "NAME
             // DESC,CITY".

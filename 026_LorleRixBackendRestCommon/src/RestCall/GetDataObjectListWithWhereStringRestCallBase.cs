@@ -49,7 +49,7 @@ namespace LorleRix.Backend.Rest.Common.RestCall
 
 		private string CreateFilterWhereString()
 		{
-			var filterQueryString = _filterStringBuilder.Build(Query?.Filter);
+			var filterQueryString = _filterStringBuilder.Build(Query?.Filter, null, null);
 			if (string.IsNullOrWhiteSpace(filterQueryString))
 				return null;
 

@@ -116,8 +116,8 @@ namespace LorleRix.Backend.Rest.Common.RestCall
 			{
 				// The link source type is passed along so the filter builder can refer to linked
 				// fields.
-				return _filterStringBuilder.Build(QueryFilter, linkSourceType: LinkSourceObjectTypeName,
-					objectType: ObjectTypeName);
+				return _filterStringBuilder.Build(QueryFilter, LinkSourceObjectTypeName,
+					ObjectTypeName);
 			}
 			return string.Empty;
 		}

@@ -19,13 +19,13 @@ namespace LorleRix.Backend.Rest.Common.RestCall
 			int height)
 		{
 			// Icon variants are picked by a suffix on the type name; for example, for type T the
-			// ObjectView icon is "T-VIEW" and the LinkView icon is "T-LINKWITH".
+			// View icon is "T-VIEW" and the LinkWith icon is "T-LINKWITH".
 			switch (iconType)
 			{
-				case ObjectTypeIconType.ObjectView:
+				case ObjectTypeIconType.View:
 					TypeId = $"{objectTypeName}-VIEW";
 					break;
-				case ObjectTypeIconType.LinkView:
+				case ObjectTypeIconType.LinkWith:
 					TypeId = $"{objectTypeName}-LINKWITH";
 					break;
 				// Every other icon type uses the plain type name.

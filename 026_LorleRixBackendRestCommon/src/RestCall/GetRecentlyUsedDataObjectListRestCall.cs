@@ -40,6 +40,6 @@ namespace LorleRix.Backend.Rest.Common.RestCall
     /// <summary>
     /// Query may be null; the builder then receives a null filter.
     /// </summary>
-    public string WhereString => _filterStringBuilder.Build(Query?.Filter, objectTypeName: ObjectType);
+    public string WhereString => _filterStringBuilder.Build(Query?.Filter, null, ObjectType);
   }
 }

@@ -1,11 +1,9 @@
 using VelreRa.Attributes;
-using VelreRa.Conversion;
 using VelreRa.Http;
 using VelreRa.Rest;
 using Newtonsoft.Json.Linq;
 using System.Threading.Tasks;
 using LorleRix.Backend.Rest.Common.RestCall.Base;
-using LorleRix.Backend.Rest.Common.RestCall.Serialization;
 using LorleRix.DomainEntity;
 
 namespace LorleRix.Backend.Rest.Common.RestCall

@@ -2,7 +2,6 @@ using VelreRa.Attributes;
 using Newtonsoft.Json.Linq;
 using LorleRix.Backend.Rest.Common.Attributes;
 using LorleRix.Backend.Rest.Common.RestCall.Base;
-using LorleRix.Backend.Rest.Common.Serialization;
 using LorleRix.DomainEntity;
 
 namespace LorleRix.Backend.Rest.Common.RestCall

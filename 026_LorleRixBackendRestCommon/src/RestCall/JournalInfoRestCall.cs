@@ -48,7 +48,7 @@ namespace LorleRix.Backend.Rest.Common.RestCall
             bodyBuilder.Append(")\",");
             bodyBuilder.Append("TEAMFILTER: ");
             bodyBuilder.Append("\"");
-            bodyBuilder.Append(_teamFilterStringBuilder.BuildTeamFilterString());
+            bodyBuilder.Append(_teamFilterStringBuilder.BuildTeamFilterString(null));
             bodyBuilder.Append("\"");
             bodyBuilder.Append("}");
 

@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.Linq;
 using LorleRix.Backend.Rest.Common.RestCall.Base;
-using LorleRix.Backend.Rest.Common.Serialization;
 using LorleRix.DomainEntity;
 
 namespace LorleRix.Backend.Rest.Common.RestCall

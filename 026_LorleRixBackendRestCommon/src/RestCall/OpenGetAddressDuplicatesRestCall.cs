@@ -1,7 +1,6 @@
 using VelreRa.Attributes;
 using Newtonsoft.Json.Linq;
 using LorleRix.Backend.Rest.Common.RestCall.Base;
-using LorleRix.Backend.Rest.Common.Serialization;
 using LorleRix.DomainEntity;
 
 namespace LorleRix.Backend.Rest.Common.RestCall
@@ -14,7 +13,7 @@ namespace LorleRix.Backend.Rest.Common.RestCall
      HttpHeader("Content-Type", "application/json"),
      HttpHeader("Accept", "application/json"),
      IgnoreSerializeToStream()]
-    public class OpenGetAddressDuplicatesRestCall : XrmRestCall<DuplicateCheck.DuplicatedAddressCandidates>
+    public class OpenGetAddressDuplicatesRestCall : XrmRestCall<DomainEntity.DuplicateCheck.DuplicatedAddressCandidates>
     {
         private readonly IDataObject _dataObject;
 

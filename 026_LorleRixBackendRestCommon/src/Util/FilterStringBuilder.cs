@@ -67,7 +67,7 @@ namespace LorleRix.Backend.Rest.Common.Util
                 // strings are built.
                 case ComparisonOperator.IsNull:
                     return $"{fieldNameString} IS NULL";
-                case ComparisonOperator.IsNotNull:
+                case ComparisonOperator.NotNull:
                     return $"{fieldNameString} IS NOT NULL";
                 case ComparisonOperator.NotLikeOrNull:
                     return $"{fieldNameString} = NULL_OR_EMPTY";
@@ -150,9 +150,9 @@ namespace LorleRix.Backend.Rest.Common.Util
                     return "=";
                 case ComparisonOperator.NotEqual:
                     return "!=";
-                case ComparisonOperator.SmallerThan:
+                case ComparisonOperator.LessThan:
                     return "<";
-                case ComparisonOperator.SmallerThanOrEqual:
+                case ComparisonOperator.LessThanOrEqual:
                     return "<=";
                 case ComparisonOperator.GreaterThan:
                     return ">";

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using VelreRa.Util;
-using VelreRa.WebExtensions.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LorleRix.DomainEntity.Schema;

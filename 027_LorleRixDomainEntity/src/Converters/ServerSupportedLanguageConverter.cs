@@ -1,4 +1,3 @@
-using VelreRa.WebExtensions.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

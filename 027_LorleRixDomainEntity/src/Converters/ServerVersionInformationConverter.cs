@@ -1,6 +1,5 @@
 using System;
 using VelreRa.Logging;
-using VelreRa.WebExtensions.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -1,3 +1,4 @@
+using LorleRix.DomainEntity.Converters;
 using Newtonsoft.Json.Linq;
 
 namespace LorleRix.DomainEntity.EntityConverter

@@ -67,7 +67,7 @@ namespace LorleRix.DomainEntity.EntityConverter
             return objectType == typeof(GroupedValueList);
         }
 
-        private readonly DataObjectListConverter _dataObjectListConverter = new DataObjectListConverter();
+        private readonly Converters.DataObjectListConverter _dataObjectListConverter = new Converters.DataObjectListConverter();
         private static readonly FieldName _aggregatedValueFieldName = (FieldName)"AGGREGATEDVALUE";
     }
 }

@@ -7,8 +7,8 @@ namespace LorleRix.DomainEntity.EntityConverter {
   /// A subclass of <see cref="JsonConverter"/>, responsible for converting a <see cref="Metadata"/> object to and from JSON.
   /// </summary>
   public class MetadataConverter : JsonConverter {
-    private readonly SchemaConverter _schemaConverter = new SchemaConverter();
-    private readonly DataObjectDescriptionConverter _descriptionConverter = new DataObjectDescriptionConverter();
+    private readonly Converters.SchemaConverter _schemaConverter = new Converters.SchemaConverter();
+    private readonly Converters.DataObjectDescriptionConverter _descriptionConverter = new Converters.DataObjectDescriptionConverter();
 
     /// <summary>
     /// Call <see cref="JsonConverter.WriteJson" />.
@@ -42,7 +42,7 @@ namespace LorleRix.DomainEntity.EntityConverter {
         // schema read fails with a null reference.
         var descriptionObject = jToken.Value.Value<JObject>();
 
-        var objectTypeDescription = _descriptionConverter.ReadDescription(descriptionObject, serializer);
+        var objectTypeDescription = _descriptionConverter.ReadDescription(descriptionObject);
         // The type name comes from the property key and is set after the description is read,
         // overriding anything the description reader assigned.
         objectTypeDescription.ObjectTypeName = objectTypeName;

@@ -1,3 +1,4 @@
+using LorleRix.DomainEntity.Converters;
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

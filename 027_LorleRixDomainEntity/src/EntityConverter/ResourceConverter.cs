@@ -3,7 +3,6 @@ using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using VelreRa.WebExtensions;
 
 namespace LorleRix.DomainEntity.EntityConverter
 {

@@ -2,7 +2,7 @@ using System;
 
 using Newtonsoft.Json;
 
-namespace LorleRix.DomainEntity.EntityConverter
+namespace LorleRix.DomainEntity.Converters
 {
     /// <summary>
     /// Write-only converter that builds the save payload: "fields", an optional "permissions" list,
@@ -112,9 +112,8 @@ namespace LorleRix.DomainEntity.EntityConverter
 
         private void SerializeIsFavorite(JsonWriter writer, SavingDataObject dataObject, JsonSerializer serializer)
         {
-            // The favourite flag is sent only when it has changed and the sync-framework feature
-            // is available.
-            if (!dataObject.HasDirtyFavoriteState || !dataObject.UseSyncFrameworkFeatureAvailable)
+            // The favourite flag is sent only when it has changed.
+            if (!dataObject.IsFavoriteDirty)
             {
                 return;
             }

@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using LorleRix.DomainEntity.Business;
 
 namespace LorleRix.DomainEntity.EntityConverter
 {

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using LorleRix.DomainEntity.Business;
 
 namespace LorleRix.DomainEntity.EntityConverter
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LorleRix.DomainEntity.Schema;
-using LorleRix.DomainEntity.Schema.Repository;
 
 namespace LorleRix.DomainEntity.EntityConverter
 {

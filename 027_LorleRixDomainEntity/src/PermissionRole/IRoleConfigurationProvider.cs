@@ -1,4 +1,4 @@
-namespace LorleRix.DomainEntity.PermissionRole
+namespace LorleRix.DomainEntity
 {
     public interface IRoleConfigurationProvider
     {

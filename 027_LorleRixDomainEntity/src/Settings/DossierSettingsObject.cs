@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 using LorleRix.DomainEntity.Converters;
-using LorleRix.DomainEntity.Meta;
-using LorleRix.DomainEntity.Resources;
 
 namespace LorleRix.DomainEntity.Settings
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
-using LorleRix.DomainEntity.Meta;
-using LorleRix.DomainEntity.Resources;
 
 namespace LorleRix.DomainEntity.Settings
 {

@@ -7,7 +7,7 @@ namespace LorleRix.DomainEntity.Settings
     /// <summary>
     /// Turned on by "active". It lists which object types the smart search covers.
     /// </summary>
-    public class SmartSearchSettingsObject : ISmartSearchSettingsObject
+    public class SmartSearchSettingsObject : ISmartSearchSettingsObject, IETagObject
     {
         public const string MetaDataType = "SmartSearchSettings";
 

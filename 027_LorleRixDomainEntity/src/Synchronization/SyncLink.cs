@@ -1,12 +1,9 @@
 using System;
-using VelreRa.Serialization.Json;
-using VelreRa.WebCommunication;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using LorleRix.DomainEntity.Converters;
-using LorleRix.DomainEntity.Resources;
 
 namespace LorleRix.DomainEntity.Synchronization
 {

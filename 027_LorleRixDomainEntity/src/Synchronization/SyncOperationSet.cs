@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using VelreRa.WebCommunication;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 using LorleRix.DomainEntity.Synchronization.Operation;

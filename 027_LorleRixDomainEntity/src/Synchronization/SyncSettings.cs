@@ -1,6 +1,5 @@
 using JetBrains.Annotations;
 using Newtonsoft.Json;
-using LorleRix.DomainEntity.Resources;
 
 namespace LorleRix.DomainEntity.Synchronization
 {

@@ -1,5 +1,4 @@
 using LorleRix.DomainEntity.Dossier;
-using LorleRix.DomainEntity.Dossier.CalendarRecord;
 
 using LorleRix.DomainEntity.Property;
 using LorleRix.Backend.Server;
@@ -17,10 +16,10 @@ namespace DorvaLin.Core.Base.Setting.Server
         [ServerProperty("CALENDAR", "DEFAULTVIEW")]
         public string DefaultCalendarViewGuid { get; set; }
 
-        [ServerProperty("TodoOptions", "TodoInPT", Backend = XrmBackend.ZALDETOR)]
+        [ServerProperty("TodoOptions", "TodoInPT", Backend = XrmBackend.Gw)]
         public bool ZaldetorPersonDaysUseItdWorkingHours { get; set; }
 
-        [ServerProperty("ITDTIME", "WorkingHoursPerDay", Backend = XrmBackend.ZALDETOR)]
+        [ServerProperty("ITDTIME", "WorkingHoursPerDay", Backend = XrmBackend.Gw)]
         public double? ItdWorkingHoursPerDay { get; set; }
 
         /// <summary>

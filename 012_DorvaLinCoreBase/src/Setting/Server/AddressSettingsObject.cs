@@ -2,7 +2,6 @@ using LorleRix.DomainEntity.Dossier;
 
 using DorvaLin.Core.Base.Setting.Server.Property;
 using LorleRix.Backend.Server;
-using LorleRix.DomainEntity.Person;
 
 namespace DorvaLin.Core.Base.Setting.Server
 {
@@ -10,15 +9,15 @@ namespace DorvaLin.Core.Base.Setting.Server
     public class AddressSettingsObject
     {
         /// <summary>
-        /// Named arguments are used because the TESSA entry below passes a null key.
+        /// Named arguments are used because the Open entry below passes a null key.
         /// </summary>
-        [ServerProperty(group: "Address", key: "GWGenderDiversActive", Backend = XrmBackend.ZALDETOR)]
+        [ServerProperty(group: "Address", key: "GWGenderDiversActive", Backend = XrmBackend.Gw)]
         public bool GenderDiverseActive { get; set; }
 
         /// <summary>
         /// The key is null here, so this entry is keyed by group alone and fills a dictionary.
         /// </summary>
-        [ServerProperty(group: "ADDRESS.addressTypeName", key: null, Backend = XrmBackend.TESSA)]
+        [ServerProperty(group: "ADDRESS.addressTypeName", key: null, Backend = XrmBackend.Open)]
         public SettingDictionary<string> TypeNames { get; set; } = new SettingDictionary<string>();
     }
 }

@@ -1,5 +1,4 @@
 using LorleRix.DomainEntity.Dossier;
-using LorleRix.DomainEntity.Dossier.Appointment;
 
 using LorleRix.Backend.Server;
 using DorvaLin.Core.Base.Setting.Server.Property;
@@ -10,9 +9,9 @@ namespace DorvaLin.Core.Base.Setting.Server
     public class AppointmentSettingsObject
     {
         /// <summary>
-        /// This value only has a ServerProperty on the ZALDETOR backend and stays false otherwise.
+        /// This value only has a ServerProperty on the Gw backend and stays false otherwise.
         /// </summary>
-        [ServerProperty("Forms/User", "UseTeamsIntegration", Backend = XrmBackend.ZALDETOR)]
+        [ServerProperty("Forms/User", "UseTeamsIntegration", Backend = XrmBackend.Gw)]
         public bool UseTeamsIntegration { get; set; }
     }
 }

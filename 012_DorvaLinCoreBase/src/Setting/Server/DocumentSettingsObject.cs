@@ -1,4 +1,3 @@
-using LorleRix.DomainEntity.Dossier.Document;
 
 using LorleRix.Backend.Server;
 using DorvaLin.Core.Base.Setting.Server.Property;
@@ -12,7 +11,7 @@ namespace DorvaLin.Core.Base.Setting.Server
         /// This is nullable, so null means the server gave no limit, which is different from a
         /// limit of 0.
         /// </summary>
-        [ServerProperty("Document/AdminOptions", "MaxDocumentSize", Backend = XrmBackend.ZALDETOR)]
+        [ServerProperty("Document/AdminOptions", "MaxDocumentSize", Backend = XrmBackend.Gw)]
         public int? MaxDocumentUploadSize { get; set; }
     }
 }

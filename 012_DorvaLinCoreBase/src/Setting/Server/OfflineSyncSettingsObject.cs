@@ -1,6 +1,4 @@
 using LorleRix.DomainEntity.Dossier;
-using LorleRix.DomainEntity.Dossier.Document;
-using LorleRix.DomainEntity.Dossier.Email;
 
 namespace DorvaLin.Core.Base.Setting.Server
 {

@@ -1,5 +1,4 @@
 using LorleRix.DomainEntity.Dossier;
-using LorleRix.DomainEntity.Dossier.GWOpportunity;
 
 using LorleRix.Backend.Server;
 using DorvaLin.Core.Base.Setting.Server.Property;
@@ -10,9 +9,9 @@ namespace DorvaLin.Core.Base.Setting.Server
     public sealed class OpportunitySettingsObject
     {
         /// <summary>
-        /// Only ZALDETOR sets this filter; on other backends it stays null.
+        /// Only the Gw backend sets this filter; on other backends it stays null.
         /// </summary>
-        [ServerProperty(group: "LinkSearchFilter", key: "BSPRODUCT", Backend = XrmBackend.ZALDETOR)]
+        [ServerProperty(group: "LinkSearchFilter", key: "BSPRODUCT", Backend = XrmBackend.Gw)]
         public string ProductSearchFilter { get; set; }
 
         /// <summary>
@@ -21,10 +20,10 @@ namespace DorvaLin.Core.Base.Setting.Server
         [ServerProperty("MobileApps/ProductCatalog", "Available")]
         public bool ProductCatalogAvailable { get; set; }
 
-        [ServerProperty("Product/AdminOptions", "UseMultiCurrency", Backend = XrmBackend.ZALDETOR)]
+        [ServerProperty("Product/AdminOptions", "UseMultiCurrency", Backend = XrmBackend.Gw)]
         public bool ProductsUseMultiCurrency { get; set; }
 
-        [ServerProperty("genesisWorld/Customising", "DisableOpportunityCalculation", Backend = XrmBackend.ZALDETOR)]
+        [ServerProperty("genesisWorld/Customising", "DisableOpportunityCalculation", Backend = XrmBackend.Gw)]
         public bool DisableOpportunityCalculation { get; set; }
     }
 }

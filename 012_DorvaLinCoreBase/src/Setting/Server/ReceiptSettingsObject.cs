@@ -1,5 +1,4 @@
 using LorleRix.DomainEntity.Dossier;
-using LorleRix.DomainEntity.Dossier.Receipt;
 
 using LorleRix.Backend.Server;
 using DorvaLin.Core.Base.Setting.Server.Property;
@@ -12,7 +11,7 @@ namespace DorvaLin.Core.Base.Setting.Server
         /// <summary>
         /// The key is the string "8091" and the value is read into an int.
         /// </summary>
-        [ServerProperty("ModulesAndSolutions/DBVersion", "8091", Backend = XrmBackend.ZALDETOR)]
+        [ServerProperty("ModulesAndSolutions/DBVersion", "8091", Backend = XrmBackend.Gw)]
         public int EasyInvoiceActivated { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace Microsoft.CodeAnalysis
 	/// them.
 	/// </summary>
 	[AttributeUsage(
-		AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum,
+		AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Interface | AttributeTargets.Delegate,
 		Inherited = false,
 		AllowMultiple = false)]
 	internal sealed class EmbeddedAttribute : Attribute

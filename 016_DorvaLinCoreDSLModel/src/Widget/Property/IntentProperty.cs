@@ -1,4 +1,5 @@
 using Newtonsoft.Json.Linq;
+using DorvaLin.Core.DSL.Model.Command;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.Model.Intent;
 

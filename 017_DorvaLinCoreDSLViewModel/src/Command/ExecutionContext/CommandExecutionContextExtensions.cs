@@ -1,5 +1,4 @@
 using DorvaLin.Core.Framework.Command;
-using DorvaLin.Core.Framework.Form.Busy;
 using System;
 using System.Threading.Tasks;
 

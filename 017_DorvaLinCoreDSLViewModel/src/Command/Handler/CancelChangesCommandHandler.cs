@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.ViewModel.Data;
-using DorvaLin.Core.DSL.ViewModel.Widget.Form;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Handler;
 using DorvaLin.Core.Framework.Common.Threading;
@@ -59,8 +58,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         private async Task<bool> ConfirmDiscardAsync()
         {
             DialogViewModel dialogViewModel = DialogBuilder.CreateDialog(Strings.NestedEditDiscardNestedRecordsDialogTitle, Strings.NestedEditDiscardNestedRecordsDialogMessage)
-                .WithPositiveAction(Strings.NestedEditDiscardNestedRecordsDialogPositiveCaption, null)
-                .WithNegativeAction(Strings.DialogCancel, null)
+                .WithPositiveAction(Strings.NestedEditDiscardNestedRecordsDialogPositiveCaption)
+                .WithNegativeAction(Strings.DialogCancel)
                 .Build();
 
             return (await _dialogManager.ShowDialogAsync(dialogViewModel)) == DialogResult.Positive;

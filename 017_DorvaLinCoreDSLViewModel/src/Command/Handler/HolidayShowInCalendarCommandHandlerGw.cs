@@ -5,16 +5,12 @@ using DorvaLin.Core.Framework.Command.Result;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Navigation;
-using DorvaLin.Core.Framework.Resource;
-using DorvaLin.Core.Framework.Threading;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.ViewModel.Widget.Calendar;
 using LorleRix.DomainEntity;
 using System.Threading;
 using System.Threading.Tasks;
 using DorvaLin.Core.DSL.Model.InApp;
-using DorvaLin.Core.DSL.Model.Localization.Keys;
-using DorvaLin.Core.DSL.Model.Resource;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 {

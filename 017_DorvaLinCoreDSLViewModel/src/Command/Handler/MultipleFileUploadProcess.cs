@@ -7,7 +7,6 @@ using VelreRa.Extensions;
 using VelreRa.Storage;
 using DorvaLin.Core.Base.Availability;
 using AppStrings = DorvaLin.Core.Base.Resource.Strings;
-using DorvaLin.Core.DSL.ViewModel.Form.Shortcut;
 using DorvaLin.Core.DSL.ViewModel.Navigation;
 using DorvaLin.Core.DSL.ViewModel.Service.FileOpening;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal;

@@ -1,30 +1,21 @@
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Availability;
-using DorvaLin.Core.Base.Device;
-using DorvaLin.Core.Base.Exception;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Initializer;
-using DorvaLin.Core.Framework.Exception.Navigation;
-using DorvaLin.Core.Framework.Interaction.FileSaver;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
-using DorvaLin.Core.Framework.Layout.Toast;
 using DorvaLin.Core.Framework.Navigation;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.Framework.Widget.ContextMenu;
-using DorvaLin.Core.DSL.Model.Config;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
 using DorvaLin.Core.DSL.ViewModel.Context.Item;
-using DorvaLin.Core.DSL.ViewModel.Context.Item.Mixin;
 using DorvaLin.Core.DSL.ViewModel.Converter;
 using DorvaLin.Core.DSL.ViewModel.Form;
 using DorvaLin.Core.DSL.ViewModel.Service.FileOpening;
-using DorvaLin.Core.DSL.ViewModel.Service.Location;
 using static DorvaLin.Core.DSL.ViewModel.Service.FileOpening.FilePickMode;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler

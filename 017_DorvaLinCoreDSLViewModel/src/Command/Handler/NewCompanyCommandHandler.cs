@@ -1,5 +1,4 @@
 using DorvaLin.Core.Base.Availability;
-using DorvaLin.Core.Base.Exception;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Common.Threading;
@@ -16,7 +15,6 @@ using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
 using DorvaLin.Core.DSL.ViewModel.Context.Item;
-using DorvaLin.Core.DSL.ViewModel.Context.Item.Mixin;
 using DorvaLin.Core.DSL.ViewModel.Form;
 using DorvaLin.Core.DSL.ViewModel.VCard;
 using DorvaLin.Core.DSL.ViewModel.Widget.SearchField;

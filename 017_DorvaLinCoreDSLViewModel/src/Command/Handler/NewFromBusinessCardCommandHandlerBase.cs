@@ -98,7 +98,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
       // closes the dialog.
       DialogViewModel dialog = DialogBuilder.CreateDialog(Strings.OpenCardScannerDialogTitle, Strings.OpenCardScannerDialogText)
         .WithPositiveAction(Strings.OpenCardScannerDialogInstall, OpenCardScannerInStoreCommand)
-        .WithNegativeAction(Strings.OpenCardScannerDialogNotNow, null)
+        .WithNegativeAction(Strings.OpenCardScannerDialogNotNow)
         .Build();
       _windowManager.ShowDialog(dialog);
     }

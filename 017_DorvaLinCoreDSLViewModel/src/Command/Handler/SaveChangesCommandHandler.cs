@@ -662,8 +662,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
             // This dialog reuses the "continue" label from the positions notice for all three
             // offline cases.
             var dialogViewModel = DialogBuilder.CreateDialog(Strings.DialogHintTitle, message)
-                .WithPositiveAction(Strings.NotificationOfflineEditOfPositionsContinueAction, null)
-                .WithNegativeAction(Strings.DialogCancel, null)
+                .WithPositiveAction(Strings.NotificationOfflineEditOfPositionsContinueAction)
+                .WithNegativeAction(Strings.DialogCancel)
                 .Build();
 
             return await _windowManager.ShowDialogAsync(dialogViewModel);
@@ -672,9 +672,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         private async Task<DialogResult> ShowConflictDialogAsync(string message)
         {
             var dialogViewModel = DialogBuilder.CreateDialog(Strings.DialogHintTitle, message)
-                .WithPositiveAction(Strings.DialogSave, null)
-                .WithNeutralAction(Strings.DocumentActionDiscardChanges, null)
-                .WithNegativeAction(Strings.CancelButtonCaption, null)
+                .WithPositiveAction(Strings.DialogSave)
+                .WithNeutralAction(Strings.DocumentActionDiscardChanges)
+                .WithNegativeAction(Strings.CancelButtonCaption)
                 .Build();
 
             return await _windowManager.ShowDialogAsync(dialogViewModel);

@@ -1,4 +1,3 @@
-using DorvaLin.Core.DSL.ViewModel.Configuration;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Handler;
 using DorvaLin.Core.Framework.Form;

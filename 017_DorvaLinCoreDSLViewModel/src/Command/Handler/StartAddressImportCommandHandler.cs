@@ -47,8 +47,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
             {
                 var dialog = DialogBuilder
                     .CreateDialog(Strings.DialogHintTitle, Strings.ContactImportNoWifiConnectionWarning)
-                    .WithPositiveAction(Strings.DialogYesButtonText, null)
-                    .WithNegativeAction(Strings.DialogNoButtonText, null)
+                    .WithPositiveAction(Strings.DialogYesButtonText)
+                    .WithNegativeAction(Strings.DialogNoButtonText)
                     .Build();
 
                 var dialogResult = await _windowManager.ShowDialogAsync(dialog);

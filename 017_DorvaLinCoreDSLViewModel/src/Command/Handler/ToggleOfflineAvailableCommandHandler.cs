@@ -14,7 +14,6 @@ using DorvaLin.Core.Framework.Common;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.DataBinding.Extension;
 using DorvaLin.Core.Storage.Common;
 using DorvaLin.Core.Storage.Common.Sync;
 

@@ -5,13 +5,11 @@ using VelreRa.Extensions;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model.Context.Item;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.Framework.Common.Logging;
 using DorvaLin.Core.Framework.Common.Progress;
 using DorvaLin.Core.Framework.Context.Item;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Loader;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Errors;
 
 namespace DorvaLin.Core.DSL.ViewModel.Context.Item
 {

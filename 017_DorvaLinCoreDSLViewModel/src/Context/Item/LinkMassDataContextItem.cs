@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Context.Item;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.Model.Util;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.Framework.Common.Progress;
 using DorvaLin.Core.Framework.Context.Item;

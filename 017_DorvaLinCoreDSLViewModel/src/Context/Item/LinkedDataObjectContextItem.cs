@@ -2,13 +2,9 @@ using System;
 using System.Threading.Tasks;
 
 using DorvaLin.Core.Framework.Context.Item;
-using DorvaLin.Core.Framework.Context.ValueSource;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Linking;
 using DorvaLin.Core.Framework.Data.ValueType;
-using DorvaLin.Core.Framework.Filter;
-using DorvaLin.Core.Framework.Filter.ValueComparison.Dynamic.ValueSource.EffectiveValue;
-using DorvaLin.Core.Framework.Filter.ValueComparison.Dynamic.ValueSource.FieldValue;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Context.Item;

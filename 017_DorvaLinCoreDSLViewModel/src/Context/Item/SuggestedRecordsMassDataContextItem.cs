@@ -1,8 +1,6 @@
 using System.Threading.Tasks;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Common.Progress;
-using DorvaLin.Core.Framework.Common.Resource;
-using DorvaLin.Core.Framework.Common.Resource.Icon;
 using DorvaLin.Core.Framework.Context.Item;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.FieldHandler;

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using DorvaLin.Core.DSL.Model;
-using DorvaLin.Core.Framework.Common.Resource;
 using DorvaLin.Core.Framework.Context.Item;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Formatting;
@@ -9,7 +8,6 @@ using DorvaLin.Core.Storage.Common.Backend.Exceptions;
 using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;
 using LorleRix.Backend.Server.Feature;
-using LorleRix.Backend.Server.Feature.Predefined;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;
 using LorleRix.DomainEntity.Synchronization;

@@ -9,7 +9,6 @@ using DorvaLin.Core.DSL.Model.Command;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.Model.Widget.Property;
-using DorvaLin.Core.DSL.Model.Widget.Service;
 using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
 using DorvaLin.Core.DSL.ViewModel.Context.Item;
 using DorvaLin.Core.DSL.ViewModel.Data.Stream;

@@ -106,7 +106,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Linking
         /// </summary>
         private NavigationRequest CreateNavigationRequest(IFormViewModel sourceForm, ObjectType sourceObjectType, IntentProperty intentProperty, bool allowCreate, IQueryFilter searchFilter, Func<ModalFormResult, Task> linkSearchCallback)
         {
-            if (intentProperty == null || !_commandDefinitionRepository.DefinitionExists(intentProperty.Id))
+            if (intentProperty == null || !_commandDefinitionRepository.CommandExists(intentProperty.Id))
             {
                 return null;
             }
@@ -204,7 +204,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Linking
         }
 
         /// <summary>
-        /// This id is not checked here, so it may still be rejected later by the DefinitionExists
+        /// This id is not checked here, so it may still be rejected later by the CommandExists
         /// check in CreateNavigationRequest.
         /// </summary>
         private static string GetFallbackIntentId(string objectTypeName)

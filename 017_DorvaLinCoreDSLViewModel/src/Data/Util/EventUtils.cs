@@ -5,7 +5,6 @@ using DorvaLin.Core.Base.Utils;
 using DorvaLin.Core.Framework;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Formatting.Date;
-using DorvaLin.Core.Framework.View;
 using LorleRix.DomainEntity;
 
 

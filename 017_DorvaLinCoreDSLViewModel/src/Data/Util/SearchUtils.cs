@@ -2,7 +2,6 @@ using DorvaLin.Core.DSL.Model.Data;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 
-using DorvaLin.Core.Base.Globalization;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Session;
 using static DorvaLin.Core.DSL.Constants.ApplicationConstants.VIEW_PARAMETER;

@@ -10,22 +10,6 @@ using D = LorleRix.DomainEntity;
 namespace DorvaLin.Core.DSL.ViewModel.Data.Wrapper
 {
     /// <summary>
-    /// A tree of dependent records arranged into groups and items, which rebuilds itself and raises
-    /// TreeUpdated whenever the underlying collection changes.
-    /// </summary>
-    public interface IHierarchicalDependentObjectTree<TTreeItemType>:IDependentObjectTree
-        where TTreeItemType:HierarchicalDependentObjectTreeItem
-    {
-        /// <summary>
-        /// Produces a depth-first list in tree order: each item is followed by its children. Groups
-        /// go through groupCreatorFunc and all other items through leafCreatorFunc.
-        /// </summary>
-        IEnumerable<TTargetBaseItemType> Flatten<TTargetBaseItemType, TTargetGroupType, TTargetLeafType>(Func<TTreeItemType, TTargetGroupType> groupCreatorFunc, Func<TTreeItemType, TTargetLeafType> leafCreatorFunc)
-            where TTargetGroupType : TTargetBaseItemType
-            where TTargetLeafType : TTargetBaseItemType;
-    }
-
-    /// <summary>
     /// Subclasses define the sort order within each level through CompareItems. Items are built
     /// from the dependent objects through a constructor taking one IDependentCoreDataObject.
     /// </summary>

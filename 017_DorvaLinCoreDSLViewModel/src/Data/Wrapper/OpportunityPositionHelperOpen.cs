@@ -8,8 +8,6 @@ using DorvaLin.Core.Framework.Data.DependentObjects;
 using DorvaLin.Core.Framework.Data.Formatting.Currency;
 using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 using LorleRix.DomainEntity;
-using DorvaLin.Core.Framework.Data.DialogResults;
-using DorvaLin.Core.Base.Extension;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Wrapper
 {

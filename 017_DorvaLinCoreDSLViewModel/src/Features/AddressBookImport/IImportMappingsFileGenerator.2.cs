@@ -6,15 +6,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.AddressBookImport
     /// <summary>
     /// Writes the file that maps contact fields for the import.
     /// </summary>
-    public interface IImportMappingsFileGenerator
+    public partial interface IImportMappingsFileGenerator
     {
-        /// <summary>
-        /// hasTags must agree with whether the CSV was written with tags.
-        /// </summary>
-        Task CreateMappingsFile(
-            AddressBookContacts contacts,
-            ICrossPlatformFile outFile,
-            bool ignoreDuplicates,
-            bool hasTags = false);
     }
 }

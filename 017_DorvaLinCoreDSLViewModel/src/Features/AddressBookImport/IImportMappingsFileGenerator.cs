@@ -7,7 +7,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.AddressBookImport
     /// Writes the import mapping file for a contact set; hasTags must reflect whether the CSV
     /// includes a Tags column.
     /// </summary>
-    public interface IImportMappingsFileGenerator
+    public partial interface IImportMappingsFileGenerator
     {
         Task CreateMappingsFile(AddressBookContacts contacts, ICrossPlatformFile outFile, bool ignoreDuplicates, bool hasTags = false);
     }

@@ -6,7 +6,6 @@ using VelreRa.Extensions;
 using VelreRa.Logging;
 using VelreRa.Storage;
 using Newtonsoft.Json;
-using DorvaLin.Core.Base.Logging;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Setting;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using VelreRa.Extensions;
 using VelreRa.Storage;
-using VelreRa.WPF.Input;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Session;
@@ -74,7 +73,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.FileActivation
             if (groups.Length == 1)
             {
                 var result = await ShowDialogAsync(Strings.DocumentEditingSaveChangesDialogMessage, builder =>
-                    builder.WithPositiveAction(Strings.DocumentEditingSaveChangesDialogSaveChangesButton, null)
+                    builder.WithPositiveAction(Strings.DocumentEditingSaveChangesDialogSaveChangesButton)
                 );
 
                 if (result != DialogResult.Positive)
@@ -108,7 +107,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.FileActivation
                 if (prioritizedHandlers.TryGetSingle(out IArchiveDocumentFileOpeningHook handler))
                 {
                     var result = await ShowDialogAsync(Strings.DocumentEditingSaveChangesDialogMessage, builder =>
-                        builder.WithPositiveAction(Strings.DocumentEditingSaveChangesDialogSaveChangesButton, null)
+                        builder.WithPositiveAction(Strings.DocumentEditingSaveChangesDialogSaveChangesButton)
                     );
 
                     if (result != DialogResult.Positive)
@@ -139,7 +138,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.FileActivation
             }
 
             var syncDocumentResult = await ShowDialogAsync(Strings.DocumentEditingSaveChangesDialogMessage, builder =>
-                builder.WithPositiveAction(Strings.DocumentEditingSaveChangesDialogSaveChangesButton, null)
+                builder.WithPositiveAction(Strings.DocumentEditingSaveChangesDialogSaveChangesButton)
             );
 
             if (syncDocumentResult != DialogResult.Positive)
@@ -210,8 +209,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.FileActivation
             var builder = DialogBuilder.CreateDialog(Strings.DialogHintTitle, message);
 
             builder = builder
-                .WithNeutralAction(Strings.DocumentEditingSaveChangesDialogCreateNewButon, null)
-                .WithNegativeAction(Strings.DialogCancel, null);
+                .WithNeutralAction(Strings.DocumentEditingSaveChangesDialogCreateNewButon)
+                .WithNegativeAction(Strings.DialogCancel);
 
             if (configurationFunc != null)
             {

@@ -301,7 +301,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.LinkActivation
                     builder.Query = string.IsNullOrEmpty(builder.Query) ? additionalQuery : builder.Query + "&" + additionalQuery;
                     _systemServices.OpenUri(builder.Uri);
                 })
-                .WithNegativeAction(Strings.DialogNoButtonText, null)
+                .WithNegativeAction(Strings.DialogNoButtonText)
                 .Build();
 
             _dialogManager.ShowDialog(dialog);

@@ -2,7 +2,6 @@ using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
 using DorvaLin.Core.DSL.ViewModel.Widget.Header;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.Framework.Widget.Content;
 using DorvaLin.Core.Framework.Widget.Container;
 
 namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier

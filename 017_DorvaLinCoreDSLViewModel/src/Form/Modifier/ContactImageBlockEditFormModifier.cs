@@ -1,9 +1,6 @@
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.Model.Widget.Definition;
 using DorvaLin.Core.DSL.Model.Widget.Definition.BusinessCard;
-using DorvaLin.Core.DSL.Model.Widget.Definition.Content;
-using DorvaLin.Core.DSL.Model.Widget.Definition.Control;
-using DorvaLin.Core.DSL.Model.Widget.Definition.Form;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Internal;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Context.Item;

@@ -7,7 +7,6 @@ using DorvaLin.Core.DSL.ViewModel.Context.Item;
 using DorvaLin.Core.DSL.ViewModel.Widget.Header;
 using DorvaLin.Core.DSL.ViewModel.Widget.Table;
 using DorvaLin.Core.Framework.Form;
-using DorvaLin.Core.Framework.Form.Modifier;
 using DorvaLin.Core.Framework.Widget;
 
 namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier

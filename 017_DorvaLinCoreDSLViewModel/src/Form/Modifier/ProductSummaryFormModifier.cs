@@ -1,14 +1,11 @@
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.DSL.Model;
-using DorvaLin.Core.DSL.Model.Async;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Form;
-using DorvaLin.Core.DSL.Model.Validation;
 using DorvaLin.Core.DSL.Model.Widget.Definition;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Field;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Internal;
 using DorvaLin.Core.DSL.Model.Widget.Property;
-using DorvaLin.Core.DSL.ViewModel.Async.Request;
 using DorvaLin.Core.DSL.ViewModel.Form;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;

@@ -1,13 +1,10 @@
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model;
-using DorvaLin.Core.DSL.Model.Async;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Form;
-using DorvaLin.Core.DSL.Model.Validation;
 using DorvaLin.Core.DSL.Model.Widget.Definition;
 using DorvaLin.Core.DSL.Model.Widget.Definition.List;
 using DorvaLin.Core.DSL.Model.Widget.Property;
-using DorvaLin.Core.DSL.ViewModel.Async.Request;
 using DorvaLin.Core.DSL.ViewModel.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Opportunity;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions;

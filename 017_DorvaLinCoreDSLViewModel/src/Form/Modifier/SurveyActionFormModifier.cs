@@ -1,11 +1,8 @@
 using DorvaLin.Core.Base;
 using DorvaLin.Core.DSL.Model;
-using DorvaLin.Core.DSL.Model.Async;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Form;
-using DorvaLin.Core.DSL.Model.Validation;
 using DorvaLin.Core.DSL.Model.Widget.Definition;
-using DorvaLin.Core.DSL.ViewModel.Async.Request;
 using DorvaLin.Core.DSL.ViewModel.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using DorvaLin.Core.DSL.ViewModel.Widget.Survey;

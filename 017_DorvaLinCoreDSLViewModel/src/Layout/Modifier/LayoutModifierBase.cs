@@ -1,5 +1,4 @@
 using DorvaLin.Core.Framework.Common;
-using DorvaLin.Core.Framework.Data.Explorer;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.History;
 using DorvaLin.Core.Framework.Navigation;

@@ -4,7 +4,6 @@ using DorvaLin.Core.DSL.ViewModel.Context.Item;
 using DorvaLin.Core.DSL.ViewModel.Form;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Layout;
-using DorvaLin.Core.Framework.Layout.Modifier;
 using DorvaLin.Core.Framework.Navigation;
 
 namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
@@ -30,7 +29,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
         public override void OnAfterNavigateInFrame(IFrame frame, NavigationRequest navigationRequest, LayoutInfo layoutInfo)
         {
             // Without a registered dossier command there is nothing to navigate to.
-            if (!_commandDefinitionRepository.DefinitionExists(DossierIntentProperty.Id))
+            if (!_commandDefinitionRepository.CommandExists(DossierIntentProperty.Id))
             {
                 return;
             }

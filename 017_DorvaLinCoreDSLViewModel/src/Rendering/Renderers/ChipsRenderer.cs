@@ -7,7 +7,6 @@ using DorvaLin.Core.Framework.Rendering.Canvas;
 using DorvaLin.Core.Framework.Rendering.Renderer;
 using System.Windows.Input;
 using DorvaLin.Core.Base.Resource;
-using DorvaLin.Core.DSL.ViewModel.Rendering.Utility;
 
 namespace DorvaLin.Core.DSL.ViewModel.Rendering.Renderers
 {

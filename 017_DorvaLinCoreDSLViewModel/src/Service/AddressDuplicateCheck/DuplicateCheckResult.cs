@@ -1,4 +1,3 @@
-using DorvaLin.Core.Framework.Common.Extensions;
 using DorvaLin.Core.Framework.Data;
 
 namespace DorvaLin.Core.DSL.ViewModel.Service.AddressDuplicateCheck

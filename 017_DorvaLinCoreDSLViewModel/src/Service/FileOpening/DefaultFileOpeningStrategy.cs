@@ -59,7 +59,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FileOpening
         private async Task ShowMessage(string message)
         {
             var alert = DialogBuilder.CreateDialog(Strings.DialogHintTitle, message)
-                .WithPositiveAction(Strings.DialogOkButtonText, null).Build();
+                .WithPositiveAction(Strings.DialogOkButtonText).Build();
             await _dialogManager.ShowDialogAsync(alert);
         }
     }

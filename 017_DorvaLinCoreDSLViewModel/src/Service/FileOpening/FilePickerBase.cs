@@ -359,7 +359,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FileOpening
 				// already converted are dropped.
 				if (IsBiggerThanAllowed(fileSize))
 				{
-					var dialogViewModel = DialogBuilder.CreateDialog(Strings.ErrorTitle, Strings.ErrorMessageUploadPhotoOverTwentyMegabytes).WithPositiveAction(Strings.DialogClose, null).Build();
+					var dialogViewModel = DialogBuilder.CreateDialog(Strings.ErrorTitle, Strings.ErrorMessageUploadPhotoOverTwentyMegabytes).WithPositiveAction(Strings.DialogClose).Build();
 					_dialogManager.ShowDialog(dialogViewModel);
 					onUpload?.Invoke(null);
 					return;
@@ -387,7 +387,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FileOpening
 					var fileSize = await crossPlatformFile.GetSizeAsync();
 					if (IsBiggerThanAllowed(fileSize))
 					{
-						var dialogViewModel = DialogBuilder.CreateDialog(Strings.ErrorTitle, Strings.ErrorMessageUploadPhotoOverTwentyMegabytes).WithPositiveAction(Strings.DialogClose, null).Build();
+						var dialogViewModel = DialogBuilder.CreateDialog(Strings.ErrorTitle, Strings.ErrorMessageUploadPhotoOverTwentyMegabytes).WithPositiveAction(Strings.DialogClose).Build();
 						_dialogManager.ShowDialog(dialogViewModel);
 					}
 					else
@@ -397,7 +397,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FileOpening
 			catch (Exception ex)
 			{
 				LogManager.Get<FilePickerBase>().Warn(ex.Message);
-				var dialogViewModel = DialogBuilder.CreateDialog(Strings.ErrorTitle, Strings.ErrorTitleErrorOccuredOnFileOpening).WithPositiveAction(Strings.DialogClose, null).Build();
+				var dialogViewModel = DialogBuilder.CreateDialog(Strings.ErrorTitle, Strings.ErrorTitleErrorOccuredOnFileOpening).WithPositiveAction(Strings.DialogClose).Build();
 				_dialogManager.ShowDialog(dialogViewModel);
 			}
 			return null;

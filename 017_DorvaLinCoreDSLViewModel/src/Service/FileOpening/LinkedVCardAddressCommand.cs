@@ -4,7 +4,6 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Command;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
-using DorvaLin.Core.DSL.ViewModel.DsLog;
 using DorvaLin.Core.DSL.ViewModel.Form;
 using DorvaLin.Core.DSL.ViewModel.VCard;
 using DorvaLin.Core.Framework.Command.Parameter;

@@ -5,11 +5,9 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Command;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
-using DorvaLin.Core.DSL.ViewModel.DsLog;
 using DorvaLin.Core.DSL.ViewModel.VCard;
 using DorvaLin.Core.Framework.Command.Parameter;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.Resource.Strings;
 using DorvaLin.Core.Storage.Common;
 using LorleRix.DomainEntity;
 

@@ -360,7 +360,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FilePicking
                 if (IsBiggerThanAllowed(size))
                 {
                     var dialog = DialogBuilder.CreateDialog(Strings.ErrorTitle, string.Format(Strings.ErrorMessageUploadPhotoFileSizeTooLarge, MaxUploadFileSize))
-                        .WithPositiveAction(Strings.DialogClose, null).Build();
+                        .WithPositiveAction(Strings.DialogClose).Build();
                     _dialogManager.ShowDialog(dialog);
 
                     onUpload.Invoke(null);
@@ -389,7 +389,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FilePicking
                     if (IsBiggerThanAllowed(size))
                     {
                         var dialog = DialogBuilder.CreateDialog(Strings.ErrorTitle, string.Format(Strings.ErrorMessageUploadPhotoFileSizeTooLarge, MaxUploadFileSize))
-                            .WithPositiveAction(Strings.DialogClose, null).Build();
+                            .WithPositiveAction(Strings.DialogClose).Build();
                         _dialogManager.ShowDialog(dialog);
                     }
                     else
@@ -400,7 +400,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FilePicking
             {
                 Logger.Error("File picking failed.", ex);
                 var dialog = DialogBuilder.CreateDialog(Strings.ErrorTitle, Strings.ErrorTitleErrorOccuredOnFileOpening)
-                    .WithPositiveAction(Strings.DialogClose, null).Build();
+                    .WithPositiveAction(Strings.DialogClose).Build();
                 _dialogManager.ShowDialog(dialog);
             }
 

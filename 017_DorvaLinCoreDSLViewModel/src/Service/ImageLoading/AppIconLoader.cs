@@ -6,7 +6,6 @@ using DorvaLin.Core.Framework.Common.Imaging;
 using VelreRa.Storage;
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Storage.LocalFileStorage;
-using DorvaLin.Core.Base.Util;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using System.Linq;
 using DorvaLin.Core.DSL.Model.InApp;

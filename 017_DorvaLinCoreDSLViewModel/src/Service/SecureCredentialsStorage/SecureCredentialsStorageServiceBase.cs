@@ -1,6 +1,4 @@
-using VelreRa.Serialization;
 using VelreRa.Util;
-using DorvaLin.Core.Framework.Util.Json;
 
 namespace DorvaLin.Core.DSL.ViewModel.Service.SecureCredentialsStorage {
     /// <summary>

@@ -5,7 +5,6 @@ using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Framework.Context.Item;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Navigation;
-using DorvaLin.Core.Framework.Util.Validation;
 using DorvaLin.Core.DSL.Model.Command;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Context;

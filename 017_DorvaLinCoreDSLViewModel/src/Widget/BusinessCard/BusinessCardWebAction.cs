@@ -1,4 +1,3 @@
-using DorvaLin.Core.DSL.Model.Setting.Actions;
 using DorvaLin.Core.DSL.ViewModel.Service;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Data;

@@ -19,7 +19,6 @@ using DorvaLin.Core.Framework.Condition;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout;
-using DorvaLin.Core.Framework.Layout.Navigation;
 using DorvaLin.Core.Framework.Layout.Popup;
 using DorvaLin.Core.Framework.Layout.Popup.Button;
 using DorvaLin.Core.Framework.Widget;

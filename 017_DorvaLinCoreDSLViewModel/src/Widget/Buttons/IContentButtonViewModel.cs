@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows.Input;
-using DorvaLin.Core.Framework.Resource;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Imaging;

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Json.Schema;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;

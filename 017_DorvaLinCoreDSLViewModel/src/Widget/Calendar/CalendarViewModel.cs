@@ -43,7 +43,6 @@ using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Layout.Popup;
 using DorvaLin.Core.Framework.Layout.Popup.Button;
-using DorvaLin.Core.Framework.Layout.Popup.Dialog;
 using DorvaLin.Core.Framework.Navigation;
 using DorvaLin.Core.Framework.RadialMenu;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
@@ -1124,7 +1123,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
                     var dialog = DialogBuilder.CreateDialog(Strings.DialogHintTitle,
                             string.Format(Strings.ErrorMessageNoMatchingTransitionFoundForEdit,
                                 objectTypeName))
-                        .WithPositiveAction(Strings.DialogOkButtonText, null)
+                        .WithPositiveAction(Strings.DialogOkButtonText)
                         .Build();
                     WindowManager.ShowDialog(dialog);
 

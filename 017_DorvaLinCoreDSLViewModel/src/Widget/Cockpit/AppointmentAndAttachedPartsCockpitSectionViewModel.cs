@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using VelreRa.WPF.Cockpit;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Setting;
 using DorvaLin.Core.DSL.Model;

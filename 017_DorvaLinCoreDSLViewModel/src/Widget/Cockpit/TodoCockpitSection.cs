@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using VelreRa.Extensions;
 using VelreRa.Util;
 using DorvaLin.Core.Base.Resource;
-using DorvaLin.Core.Base.Resource.Icon;
-using DorvaLin.Core.Base.Resource.Keyboard;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Setting;
 using DorvaLin.Core.DSL.Model;

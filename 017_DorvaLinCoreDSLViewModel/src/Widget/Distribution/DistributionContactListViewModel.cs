@@ -5,7 +5,6 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Distribution;
 using DorvaLin.Core.DSL.Model.Widget.Definition.List;
 using DorvaLin.Core.DSL.Model.Widget.Property;
-using DorvaLin.Core.DSL.Model.Widget.Property.Activity;
 using DorvaLin.Core.DSL.ViewModel.Context.Item;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal.Action;

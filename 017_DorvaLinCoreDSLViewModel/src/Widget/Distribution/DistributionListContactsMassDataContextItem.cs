@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using JetBrains.Annotations;
 using DorvaLin.Core.Framework.Context.Item;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.Data.Query;
 using DorvaLin.Core.Framework.Data.Summaries;
 using DorvaLin.Core.Framework.Data.Tagging;
 using DorvaLin.Core.DSL.Model;

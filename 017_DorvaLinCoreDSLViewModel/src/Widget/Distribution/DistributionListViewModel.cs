@@ -19,7 +19,6 @@ using DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker;
 using DorvaLin.Core.DSL.ViewModel.Widget.List;
 using DorvaLin.Core.DSL.ViewModel.Widget.List.Custom;
 using DorvaLin.Core.Framework.Command;
-using DorvaLin.Core.Framework.Common.Paging;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Context.Item;

@@ -8,37 +8,19 @@ using System.Threading.Tasks;
 using VelreRa.Storage;
 using VelreRa.Web;
 using DorvaLin.Core.Base.Resource.Strings;
-using DorvaLin.Core.DSL.ViewModel.Features.Crm.Mobility;
-using DorvaLin.Core.DSL.ViewModel.Features.Documents.Offline;
 using DorvaLin.Core.DSL.ViewModel.Features.FileActivation;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.Data.Model.Document;
-using DorvaLin.Core.Framework.Data.Operational;
-using DorvaLin.Core.Framework.Device.File.Sharing;
-using DorvaLin.Core.Framework.Navigation.Action;
-using DorvaLin.Core.Framework.Navigation.Launcher;
-using DorvaLin.Core.Framework.Stages.Search;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.Model.Xrm;
-using DorvaLin.Core.Metadata.Model.DataType;
-using DorvaLin.Core.Metadata.Model.Mobile.Widget.Model.Document;
-using DorvaLin.Core.Storage.Activation;
 using DorvaLin.Core.Storage.Files.Document;
-using DorvaLin.Core.Storage.Model;
 using static DorvaLin.Core.DSL.ViewModel.DslLogging;
 using static LorleRix.DomainEntity.FieldNames.Document;
 using static DorvaLin.Core.Framework.Toast.ToastSeverity;
 using DorvaLin.Core.DSL.ViewModel.Features.Documents;
 using DorvaLin.Core.DSL.ViewModel.Features.Documents.Signing;
 using DorvaLin.Core.Framework;
-using DorvaLin.Core.Framework.Common.Extensions;
-using DorvaLin.Core.Framework.Localization;
-using DorvaLin.Core.Framework.Toast;
-using DorvaLin.Core.Storage.Exceptions;
-using DorvaLin.Core.Storage.Files.Document.Editing;
 using LorleRix.DomainEntity;
 
 using VelreRa.Logging;
@@ -50,29 +32,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document {
 
         private async Task CheckinDocument() {
             await CheckinDocument((IDocumentFile)_documentFileEditStrategy.SaveDownloadingFile, _documentFileService.CheckinAsync);
-        }
-
-        /// <summary>
-        /// The comment prompt and the save run at the same time, and both must finish before
-        /// checkinFunc runs. If either one faults, Task.WhenAll rethrows and the check-in is
-        /// skipped. The list holds at most these two tasks.
-        /// </summary>
-        private async Task CheckinDocument(IDocumentFile documentFile, Func<IDocumentFile, Task> checkinFunc) {
-            var tasks = new List<Task>(2);
-            if (ShouldUpdateCommentField) {
-                tasks.Add(UpdateCommentField());
-            }
-
-            tasks.Add(_documentFileEditStrategy.SaveDocumentAsync(documentFile, _cancellationTokenSource.Token));
-            await Task.WhenAll(tasks);
-            documentFile.Uri = null; // Forcing the download to download, because the file might have been eventually updated.
-            // A revoked signature is reset to "no signature" before check-in, so the checked-in
-            // file does not carry the revoked state. Any other status is left as it is.
-            var signableDocumentFile = documentFile as SignableDocumentFile;
-            if (signableDocumentFile?.SignatureStatus == DocumentSignatureStatus.Revoked) {
-                signableDocumentFile.UpdateSignatureState(DocumentSignatureStatus.HasNoSignature);
-            }
-            await checkinFunc(documentFile);
         }
 
         private bool ShouldUpdateCommentField {
@@ -98,18 +57,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document {
             var documentFileEditingEntry = await _documentFileEditStrategy.TryGetDocumentBeingEditedAsync(coreDataObject: CoreDataObject, shouldClearCheckedOutFileIfNotFound: false);
 
             await CheckinDocument(documentFileEditingEntry.File, documentFile => _documentFileService.CheckInAlternativeFileAsync(documentFile, file));
-        }
-
-        public async Task DiscardDocumentEdit() {
-            var file = await _documentFileEditStrategy.TryGetDocumentBeingEditedAsync(coreDataObject: CoreDataObject, shouldClearCheckedOutFileIfNotFound: false);
-
-            await DiscardDocumentEdit(file.File);
-        }
-
-        private async Task DiscardDocumentEdit(IDocumentFile documentFile) {
-            await _documentFileService.DiscardEditAsync(documentFile, _cancellationTokenSource.Token);
-
-            await UpdateStateAsync();
         }
 
         private async Task CheckRemotelyUnlockedWorkingCopyAsync() {

@@ -76,18 +76,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
             }
         }
 
-        private async Task<bool> CheckConnectionAsync()
-        {
-            if (!HasConnection)
-            {
-                await _windowManager.ShowDialogAsync(Strings.ErrorTitle,
-                    Strings.ErrorMessageRequireInternetConnection);
-                return false;
-            }
-
-            return true;
-        }
-
 
         private async Task OpenDocumentAsync(ICrossPlatformFile file)
         {
@@ -120,8 +108,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
             {
                 var dialogViewModel = DialogBuilder
                     .CreateDialog(Strings.DialogHintTitle, Strings.DocumentUnlockDetectedDialogText)
-                    .WithPositiveAction(Strings.DialogSave, null)
-                    .WithNegativeAction(Strings.DocumentActionDiscardChanges, null)
+                    .WithPositiveAction(Strings.DialogSave)
+                    .WithNegativeAction(Strings.DocumentActionDiscardChanges)
                     .Build();
 
                 var dialogResult = await _windowManager.ShowDialogAsync(dialogViewModel);

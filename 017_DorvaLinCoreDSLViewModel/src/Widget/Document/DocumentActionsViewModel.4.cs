@@ -2,27 +2,15 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Resource.Strings;
-using DorvaLin.Core.Base.Services.FilePicker;
 using DorvaLin.Core.Framework;
-using DorvaLin.Core.Framework.Bindings;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Layout.Dialog;
-using DorvaLin.Core.Framework.Providers.Localize;
-using DorvaLin.Core.Framework.Providers.Security;
-using DorvaLin.Core.Framework.UserProfile;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.Framework.Widget.Dynamics;
-using DorvaLin.Core.Framework.Widget.Setting;
 using DorvaLin.Core.Storage;
 using DorvaLin.Core.Storage.Files;
 using DorvaLin.Core.Storage.Files.Document;
-using DorvaLin.Core.DSL.Model.Widget.Dynamics;
-using DorvaLin.Core.DSL.ViewModel.Features.Documents.CheckInOut;
-using DorvaLin.Core.DSL.ViewModel.Features.Documents.EditResult;
-using DorvaLin.Core.DSL.ViewModel.Features.Documents.EditResult.Behaviour;
 using DorvaLin.Core.DSL.ViewModel.Features.Documents.Signing;
 using DorvaLin.Core.DSL.ViewModel.Features.FileActivation;
-using DorvaLin.Core.DSL.ViewModel.Widget.Document.Persistence;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
 {
@@ -52,13 +40,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
             }
 
             await this.InitializeDocumentFiles(this.CoreDataObject, false);
-            await this.UpdateStateAsync();
-        }
-
-        private async Task CheckoutDocument(Func<Task> checkoutFunc)
-        {
-            await checkoutFunc();
-            await this.ReloadOwnerForm();
             await this.UpdateStateAsync();
         }
 
@@ -102,8 +83,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
             if (this.LockState == FileLockState.LockedByOtherUser)
             {
                 DialogViewModel dialog = DialogBuilder.CreateDialog(Strings.DocumentActionUnlock, Strings.DocumentUnlockPromptDialogText)
-                    .WithPositiveAction(Strings.DialogYesButtonText, null)
-                    .WithNegativeAction(Strings.DialogCancel, null)
+                    .WithPositiveAction(Strings.DialogYesButtonText)
+                    .WithNegativeAction(Strings.DialogCancel)
                     .Build();
 
                 // Any result other than Positive, including dismissal, keeps the edit.

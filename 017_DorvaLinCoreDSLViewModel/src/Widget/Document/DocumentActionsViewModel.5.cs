@@ -1,18 +1,10 @@
 using System;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Resource.Strings;
-using DorvaLin.Core.DSL.ViewModel.Data.ObjectModel;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.DSL.ViewModel.Features.Documents;
 using DorvaLin.Core.DSL.ViewModel.Features.Documents.Signing;
-using DorvaLin.Core.DSL.ViewModel.Features.Documents.Util;
 using DorvaLin.Core.DSL.ViewModel.Features.FileActivation;
-using DorvaLin.Core.DSL.ViewModel.Features.FileActivation.Extensions;
-using DorvaLin.Core.DSL.ViewModel.Features.Search;
-using DorvaLin.Core.DSL.ViewModel.Features.Search.Results;
-using DorvaLin.Core.DSL.ViewModel.Features.Storage;
-using DorvaLin.Core.DSL.ViewModel.Widget.CardLinks;
-using DorvaLin.Core.DSL.ViewModel.Widget.Document.Action;
 using DorvaLin.Core.Framework.Layout.Popup;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Storage.Files.Document;
@@ -77,75 +69,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
                 UnregisterSignableDocument();
 
                 await UpdateStateAsync();
-            }
-        }
-
-        async Task SignDocumentAsync()
-        {
-            if (!await CheckConnectionAsync() || !await _openDocumentSemaphore.WaitAsync(0))
-            {
-                return;
-            }
-
-            try
-            {
-                try
-                {
-                    await CheckoutSignableDocument();
-
-                    var crossDocument = _crossDocumentFactory.Create(_signableDocumentFile.DisplayFile);
-                    if (crossDocument == null)
-                    {
-                        return;
-                    }
-
-                    // If file is not writable, show error.
-                    if (!await IsSignableAsync(crossDocument))
-                    {
-                        // The dialog is not awaited, so the discard below starts while it is still
-                        // shown.
-                        _windowManager.ShowDialog(Strings.ErrorTitle, Strings.DocumentSigningPdfReadonlyErrorMessage);
-                        await DiscardDocumentToSignAsync();
-                        return;
-                    }
-
-                    var documentSigningPage = new DocumentSigningPage(
-                            _webViewChannelBuilderFactory,
-                            _webHostingSessionFactory,
-                            _crossControlFactory,
-                            _windowManager,
-                            _crossSignaturePadControlFactory,
-                            _popupViewModelFactory,
-                            _deviceInfoProvider,
-                            _crossDocumentAnnotatorFactory,
-                            crossDocument,
-                            _signableDocumentFile.File)
-                        .WithSaveAction(() => OnSaveSignedDocumentAsync())
-                        .WithCancelAction(() => OnCancelSignedDocumentAsync());
-
-                    // The semaphore is released once the popup is shown, not when it closes. Save
-                    // and cancel come back through the callbacks.
-                    _windowManager.ShowPopup(_popupViewModelFactory.CreateFromPage(documentSigningPage, PopupStyle.FullScreen));
-                }
-                catch (Exception ex)
-                {
-                    // The error dialog appears only if the file never downloaded. Other failures
-                    // are just logged after the discard.
-                    if (_signableDocumentFile.DownloadState == DocumentFileDownloadState.Undownloaded)
-                    {
-                        _windowManager.ShowDialog(Strings.ErrorTitle, Strings.DocumentSigningPdfCannotBeOpenedErrorMessage);
-                    }
-
-                    // Discard on any failure so the view does not stay in the signing state with
-                    // only discard visible.
-                    await DiscardDocumentToSignAsync();
-
-                    Logger.Error("Failed to open document for signing", ex);
-                }
-            }
-            finally
-            {
-                _openDocumentSemaphore.Release();
             }
         }
 

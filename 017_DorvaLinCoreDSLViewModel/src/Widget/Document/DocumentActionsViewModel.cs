@@ -25,8 +25,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
     using Base.Resource.Strings;
     using Service;
     using Base.Feature;
-    using Base.Feature.Exception;
-    using Base.Feature.Extensions;
     using Base.Interface;
     using Base.Interface.DeviceInfo;
     using Base.Session;

@@ -46,7 +46,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
             {
                 DialogViewModel dialog = DialogBuilder.CreateDialog(Strings.Strings.DialogHintTitle, Strings.Strings.PotentialOverridePreviousChanges)
                     .WithPositiveAction(Strings.Strings.DialogYesButtonText, openCommand)
-                    .WithNegativeAction(Strings.Strings.DialogNoButtonText, null)
+                    .WithNegativeAction(Strings.Strings.DialogNoButtonText)
                     .Build();
 
                 // Choosing No runs no command, so nothing is opened.
@@ -104,7 +104,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
                 bool changeFileExtension = false;
                 DialogViewModel dialog = DialogBuilder.CreateDialog(Strings.Strings.DialogHintTitle, message)
                     .WithPositiveAction(Strings.Strings.DialogYesButtonText, () => changeFileExtension = true)
-                    .WithNegativeAction(Strings.Strings.DialogNoButtonText, null)
+                    .WithNegativeAction(Strings.Strings.DialogNoButtonText)
                     .Build();
 
                 await _windowManager.ShowDialogAsync(dialog);

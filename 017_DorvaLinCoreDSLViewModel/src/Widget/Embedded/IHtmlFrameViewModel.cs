@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using DorvaLin.Core.Base.Facade.Configuration;
-using DorvaLin.Core.Framework.Resource;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.Web;

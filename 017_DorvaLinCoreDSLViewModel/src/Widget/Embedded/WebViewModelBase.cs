@@ -14,7 +14,6 @@ using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Context.Item;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.Framework.Widget.Form;
 using DorvaLin.Core.Framework.Widget.Web;
 using LorleRix.DomainEntity;
 

@@ -6,9 +6,7 @@ using DorvaLin.Core.Framework.Widget.Container;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
-using DorvaLin.Core.DSL.ViewModel.Widget.Field.Constraints.Mandatory;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
-using DorvaLin.Core.DSL.ViewModel.Widget.Field.Constraints.Visibility;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 {

@@ -8,12 +8,9 @@ using DorvaLin.Core.Framework.Data.Formatting;
 using DorvaLin.Core.Framework.Data.Validation.RangeValidators;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.ViewModel.Ribbons.Properties;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ValueEditors;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
-using DorvaLin.Core.DSL.ViewModel.Widget.Field.Constraints.Mandatory;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
-using DorvaLin.Core.DSL.ViewModel.Widget.Field.Constraints.Visibility;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 {

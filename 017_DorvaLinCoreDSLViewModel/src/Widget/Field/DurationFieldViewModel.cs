@@ -14,8 +14,6 @@ using DorvaLin.Core.Framework.Scripting.Evaluators;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
-using DorvaLin.Core.DSL.ViewModel.Widget.Field.Constraints.Mandatory;
-using DorvaLin.Core.DSL.ViewModel.Widget.Field.Constraints.Visibility;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal.Duration;
 using DorvaLinResourceStrings  = DorvaLin.Core.Base.Resource.Strings.Strings;
 

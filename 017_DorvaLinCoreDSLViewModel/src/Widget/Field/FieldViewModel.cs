@@ -19,7 +19,6 @@ using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Common.Validation.Data;
 using DorvaLin.Core.Framework.Condition;
 using DorvaLin.Core.Framework.Context;
-using DorvaLin.Core.Framework.Context.Data;
 using DorvaLin.Core.Framework.Context.Item;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Formatting;
@@ -27,7 +26,6 @@ using DorvaLin.Core.Framework.Data.Validation;
 using DorvaLin.Core.Framework.Scripting;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.StorageService;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field

@@ -1,6 +1,5 @@
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.Model.Widget.Field;
 using DorvaLin.Core.Framework;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Data;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using DorvaLin.Core.Framework.Resource;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton;
 using DorvaLin.Core.Framework.Common.Binding;

@@ -16,7 +16,6 @@ using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items;
 using DorvaLin.Core.DSL.ViewModel.Service.FilePicking;
 using DorvaLin.Core.DSL.ViewModel.Service.ImageScaling;
-using DorvaLin.Core.Framework.Common.Exceptions;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Geometry;
 using DorvaLin.Core.Framework.Common.Imaging;

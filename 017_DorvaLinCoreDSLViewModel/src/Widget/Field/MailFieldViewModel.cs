@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
-using DorvaLin.Core.DSL.ViewModel.Iteration.Persistence.Save;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Service;
 using DorvaLin.Core.Framework.Common.Executable;

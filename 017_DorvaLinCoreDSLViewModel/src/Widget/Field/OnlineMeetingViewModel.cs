@@ -12,9 +12,7 @@ using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Core.DSL.ViewModel.Service;
-using DorvaLin.Core.Framework.Data.Sync;
 using DorvaLin.Core.Framework.Common.Executable;
-using DorvaLin.Core.Base.App;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Field;
 using DorvaLin.Core.DSL.ViewModel.Context.Item;
-using DorvaLin.Core.DSL.ViewModel.Iteration.Persistence.Save;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Service;
 using DorvaLin.Core.Framework.Context;

@@ -1,17 +1,13 @@
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Field;
 using DorvaLin.Core.DSL.Model.Widget.Property;
-using DorvaLin.Core.DSL.ViewModel.Iteration.Update.Inject;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ValueEditors;
-using DorvaLin.Core.DSL.ViewModel.Widget.Validation.InputValidators;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Executable;
-using DorvaLin.Core.Framework.Common.Evaluation;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Common.Validation.Data;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.Data.Sync.Util;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
 using DorvaLin.Core.Framework.Widget;
 

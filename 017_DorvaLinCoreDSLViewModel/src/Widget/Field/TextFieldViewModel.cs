@@ -15,7 +15,6 @@ using DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.HtmlEditor;
 using DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.PlainTextEditor;
 using DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.Timestamp;
 using DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.TextViewer;
-using DorvaLin.Core.DSL.ViewModel.Layout.Navigation;
 using DorvaLin.Core.DSL.ViewModel.Layout.Popup.Selectors;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Service.FilePicking;

@@ -13,7 +13,6 @@ using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Command;
 using DorvaLin.Core.DSL.ViewModel.Resource;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
-using DorvaLin.Core.DSL.ViewModel.Widget.View;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout;

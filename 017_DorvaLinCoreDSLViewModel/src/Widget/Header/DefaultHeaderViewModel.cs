@@ -20,7 +20,6 @@ using DorvaLin.Core.Framework.Scripting.Evaluators;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.Container;
 using DorvaLin.Core.Framework.Widget.Header;
-using DorvaLin.Core.Framework.Widget.Render.Base;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 {

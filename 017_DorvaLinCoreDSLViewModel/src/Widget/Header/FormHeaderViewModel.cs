@@ -4,7 +4,6 @@ using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.Container;
 using DorvaLin.Core.Framework.Widget.Header;
-using DorvaLin.Core.Framework.Widget.Render.Base;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 {

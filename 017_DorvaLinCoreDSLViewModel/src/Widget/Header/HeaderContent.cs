@@ -6,7 +6,6 @@ using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.Header;
-using DorvaLin.Core.Framework.Widget.Render.Base;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 {

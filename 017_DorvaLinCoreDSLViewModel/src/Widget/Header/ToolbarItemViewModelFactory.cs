@@ -2,7 +2,6 @@ using VelreRa.Util;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Header;
 using DorvaLin.Core.DSL.Model.Widget.Property;
-using DorvaLin.Core.DSL.ViewModel.Widget.Field.LocalCommand;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Context;

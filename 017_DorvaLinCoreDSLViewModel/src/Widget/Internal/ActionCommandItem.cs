@@ -3,7 +3,6 @@ using DorvaLin.Core.DSL.Model.Command;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
 using DorvaLin.Core.Framework.Command.Handler;
 using DorvaLin.Core.Framework.Common.Executable;
-using DorvaLin.Core.Framework.Iterator;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal
 {

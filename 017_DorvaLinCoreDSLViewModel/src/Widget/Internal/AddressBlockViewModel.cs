@@ -7,10 +7,7 @@ using VelreRa.Util;
 using LorleRix.DomainEntity;
 
 using DorvaLin.Core.Base.Resource.Strings;
-using DorvaLin.Core.Data.DataManager;
-using DorvaLin.Core.Framework.Common.Diagnostic;
 using DorvaLin.Core.Framework.Common.Executable;
-using DorvaLin.Core.Framework.Common.Service;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Form;

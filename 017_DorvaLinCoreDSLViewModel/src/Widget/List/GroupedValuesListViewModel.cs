@@ -9,8 +9,6 @@ using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue;
 using DorvaLin.Core.DSL.ViewModel.Navigation;
 using DorvaLin.Core.DSL.ViewModel.Widget.Header;
-using DorvaLin.Core.Framework.Action.Executable;
-using DorvaLin.Core.Framework.Common.Binding.Elements;
 using DorvaLin.Core.Framework.Common.Evaluators;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Threading;

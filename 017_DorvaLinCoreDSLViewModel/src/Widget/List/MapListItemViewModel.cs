@@ -1,5 +1,4 @@
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
-using DorvaLin.Core.DSL.ViewModel.Widget.List.Resource;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Summaries;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using DorvaLin.Core.Framework.Common.Extensions;
 using DorvaLin.Core.Framework.Common.View;
 using DorvaLin.Core.Framework.Widget.List.Scrolling;
 

@@ -20,7 +20,6 @@ using DorvaLin.Core.Framework.Context.Item;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.RadialMenu;
-using DorvaLin.Core.Framework.UserInteraction;
 using DorvaLin.Core.Storage.Common.Backend;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;

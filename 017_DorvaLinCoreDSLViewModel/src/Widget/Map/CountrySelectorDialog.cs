@@ -4,7 +4,6 @@ using System.Linq;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Resource.Countries;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal;
-using DorvaLin.Core.DSL.ViewModel.Widget.Map.Selector;
 using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Popup;

@@ -188,7 +188,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Map
                 var dialog = DialogBuilder
                     .CreateDialog(ResourceStrings.Strings.ErrorTitle, ResourceStrings.Strings.OpenGeoLocationSettingsDialog)
                     .WithPositiveAction(ResourceStrings.Strings.DialogYesButtonText, OpenGeoLocationDeviceSettingsCommand)
-                    .WithNegativeAction(ResourceStrings.Strings.DialogNoButtonText, null)
+                    .WithNegativeAction(ResourceStrings.Strings.DialogNoButtonText)
                     .Build();
 
                 await _windowManager.ShowDialogAsync(dialog);

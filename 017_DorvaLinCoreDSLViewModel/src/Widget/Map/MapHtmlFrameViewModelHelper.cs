@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.ViewModel.Log;
 using DorvaLin.Core.DSL.ViewModel.Navigation;
 using DorvaLin.Core.DSL.ViewModel.Service;
 using DorvaLin.Core.DSL.ViewModel.Service.ErrorHandling;

@@ -14,7 +14,6 @@ using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Map;
-using DorvaLin.Core.DSL.ViewModel.Context.Initializer;
 using DorvaLin.Core.DSL.ViewModel.Context.Item;
 using DorvaLin.Core.DSL.ViewModel.Navigation;
 using DorvaLin.Core.DSL.ViewModel.Service;
@@ -23,7 +22,6 @@ using DorvaLin.Core.DSL.ViewModel.Widget.Embedded;
 using DorvaLin.Core.DSL.ViewModel.Widget.List;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Executable;
-using DorvaLin.Core.Framework.Common.Menu;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Common.Web.Security;
 using DorvaLin.Core.Framework.Context;
@@ -898,7 +896,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Map
         {
             DialogViewModel dialog = DialogBuilder.CreateDialog(Strings.ErrorTitle, Strings.OpenGeoLocationSettingsDialog)
                 .WithPositiveAction(Strings.DialogYesButtonText, OpenGeoLocationDeviceSettingsCommand)
-                .WithNegativeAction(Strings.DialogNoButtonText, null)
+                .WithNegativeAction(Strings.DialogNoButtonText)
                 .Build();
             await _windowManager.ShowDialogAsync(dialog);
         }

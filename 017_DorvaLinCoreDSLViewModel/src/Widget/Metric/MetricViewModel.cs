@@ -13,7 +13,6 @@ using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Condition;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Context.Item;
-using DorvaLin.Core.Framework.Context.Item.Intercept;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Navigation;
 using DorvaLin.Core.Framework.Scripting;

@@ -23,7 +23,6 @@ using DorvaLin.Core.DSL.ViewModel.Data.DependentObjects;
 using DorvaLin.Core.DSL.ViewModel.Data.Selector;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog;
-using DorvaLin.Core.Framework.Codes;
 using DorvaLin.Core.Framework.Common.Evaluators;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Progress;

@@ -1,20 +1,12 @@
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Framework.Common.Threading;
-using DorvaLin.Core.Framework.Context.Cancellation;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.DSL.ViewModel.Data.DependentObjects;
-using LorleRix.Data.Crud.ObjectModel;
-using DorvaLin.Core.Framework.Data.DependentObjects.BusinessData;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Widget.Definition.List;
-using DorvaLin.Core.DSL.Model.Widget.Definition.ListItem;
-using DorvaLin.Core.Tools.Extensions;
 using LorleRix.DomainEntity;
-using DorvaLin.Core.Framework.Definition.Declaration;
 using DorvaLin.Core.Framework.Widget.Field;
 using DorvaLin.Core.DSL.ViewModel.Command;
-using DorvaLin.Core.DSL.ViewModel.Widget.Common;
-using LorleRix.Data;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DorvaLin.Core.Base.Resource.Strings;
-using DorvaLin.Core.Base.Resource.Strings.Converter;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Data;

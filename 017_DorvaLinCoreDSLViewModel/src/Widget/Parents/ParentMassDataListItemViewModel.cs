@@ -5,8 +5,6 @@ using DorvaLin.Core.DSL.ViewModel.Service.ImageLoading;
 using DorvaLin.Core.DSL.ViewModel.Widget.List;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.Data.Image;
-using DorvaLin.Core.Framework.Data.Loader.Impl;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
 {

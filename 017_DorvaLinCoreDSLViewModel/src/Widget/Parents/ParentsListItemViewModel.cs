@@ -1,4 +1,3 @@
-using DorvaLin.Core.Base.Resource.Strings.Converter;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.ViewModel.Resource;
 using DorvaLin.Core.DSL.ViewModel.Service.ImageLoading;

@@ -192,7 +192,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
             ParentsSelectorListDefinition dataObjectListWidgetDefinition = new ParentsSelectorListDefinition
             {
                 Name = $"{objectType.Name}{LAST_USED_LIST_WIDGET_NAME_POSTFIX}",
-                DataSource = new MassDataProperty($"{objectType.Name}{LAST_USED_LIST_CONTEXT_ITEM_NAME_POSTFIX}"),
+                DataSource = new MassDataContextItemProperty($"{objectType.Name}{LAST_USED_LIST_CONTEXT_ITEM_NAME_POSTFIX}"),
                 Caption = (TranslationProperty)Strings.LastUsedCaption
             };
 
@@ -210,7 +210,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
             ParentsSelectorListDefinition dataObjectListWidgetDefinition = new ParentsSelectorListDefinition
             {
                 Name = $"{objectType.Name}{SEARCH_LIST_WIDGET_NAME_POSTFIX}",
-                DataSource = new MassDataProperty($"{objectType.Name}{SEARCH_LIST_CONTEXT_ITEM_NAME_POSTFIX}")
+                DataSource = new MassDataContextItemProperty($"{objectType.Name}{SEARCH_LIST_CONTEXT_ITEM_NAME_POSTFIX}")
             };
 
             ParentsSelectorListViewModel viewModel = (ParentsSelectorListViewModel)widgetViewModelFactory.CreateWidgetViewModel(dataObjectListWidgetDefinition, ownerForm, context);
@@ -324,7 +324,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
             ParentsSelectorListDefinition dataObjectListWidgetDefinition = new ParentsSelectorListDefinition
             {
                 Name = $"{objectType.Name}{SIBLINGS_LIST_WIDGET_NAME_POSTFIX}",
-                DataSource = new MassDataProperty($"{ObjectType.Name}{SIBLINGS_LIST_CONTEXT_ITEM_NAME_POSTFIX}")
+                DataSource = new MassDataContextItemProperty($"{ObjectType.Name}{SIBLINGS_LIST_CONTEXT_ITEM_NAME_POSTFIX}")
             };
 
             ParentsSelectorListViewModel viewModel = (ParentsSelectorListViewModel)widgetViewModelFactory.CreateWidgetViewModel(dataObjectListWidgetDefinition, ownerForm, context);

@@ -25,6 +25,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
         /// Defines which mass data should be use as datasource.
         /// </summary>
         [WidgetDefinitionProperty(DefinitionName = "datasource")]
-        public MassDataProperty DataSource { get; set; } = new MassDataProperty(string.Empty);
+        public MassDataContextItemProperty DataSource { get; set; } = new MassDataContextItemProperty(string.Empty);
     }
 }

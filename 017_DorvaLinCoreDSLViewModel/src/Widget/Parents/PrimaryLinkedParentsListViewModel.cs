@@ -10,7 +10,6 @@ using DorvaLin.Core.DSL.Model.Widget.Definition.Parents;
 using DorvaLin.Core.DSL.ViewModel.Navigation;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Widget.Parents.Accessor;
-using DorvaLin.Core.DSL.ViewModel.Widget.Parents.Result;
 using DorvaLin.Core.DSL.ViewModel.Widget.Parents.Search;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Imaging;
@@ -30,10 +29,7 @@ using DorvaLin.Core.Framework.Form;
 using LorleRix.DomainEntity.Query;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.Base.Feature;
-using DorvaLin.Core.Framework.Common.Logging;
-using DorvaLin.Core.Framework.Xrm;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Properties;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
 {

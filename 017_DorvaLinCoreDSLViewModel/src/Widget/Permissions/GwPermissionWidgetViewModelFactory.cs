@@ -43,7 +43,6 @@ using LorleRix.Backend;
 using LorleRix.Backend.Server.Feature;
 using LorleRix.Backend.Services.Permission;
 using LorleRix.Backend.Services.Querying.SqlBuilder;
-using LorleRix.DomainEntity.Session;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
 {

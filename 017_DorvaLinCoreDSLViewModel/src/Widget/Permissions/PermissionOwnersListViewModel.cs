@@ -31,7 +31,6 @@ using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.RadialMenu;
 using DorvaLin.Core.Framework.Widget;
-using LorleRix.Backend.Service;
 using LorleRix.DomainEntity;
 
 #endregion

@@ -3,7 +3,6 @@ using VelreRa.Extensions;
 using System.Linq;
 using DorvaLin.Core.DSL.ViewModel.Widget.Embedded;
 using DorvaLin.Core.DSL.ViewModel.Widget.SmartSearch;
-using DorvaLin.Core.Framework.Application;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Geometry;
 using DorvaLin.Core.Framework.Widget;

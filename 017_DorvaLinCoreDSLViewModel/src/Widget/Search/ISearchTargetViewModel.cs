@@ -1,17 +1,11 @@
-using DorvaLin.Core.DSL.ViewModel.Widget.List.Pagination;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Context.Item;
-using DorvaLin.Core.Framework.Context.Item.DataSource;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.Data.Condition;
-using DorvaLin.Core.Framework.Data.Search;
-using DorvaLin.Core.Framework.Widget.List.Pagination;
 using DorvaLin.Core.Framework.Widget.List.Scrolling;
 using LorleRix.DomainEntity;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Widget.List;
 using DorvaLin.Core.Framework.Widget.List;
-using DorvaLin.Core.Framework.Widget.List.Scrolling.Push;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Search
 {

@@ -1,18 +1,11 @@
 using System;
-using DorvaLin.Core.DSL.ViewModel.DataFlow;
 using DorvaLin.Core.DSL.ViewModel.Form;
 using DorvaLin.Core.Framework.Common.Controls.Text;
 using DorvaLin.Core.Framework.Common.Executable;
-using DorvaLin.Core.Framework.Common.Logging;
 using DorvaLin.Core.Framework.Common.Text;
 using DorvaLin.Core.Framework.Common.Text.RangeEditing;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.DSL.Model.Data.BusinessException;
-using DorvaLin.Core.DSL.ViewModel.Data.Search;
 using DorvaLin.Core.DSL.ViewModel.Widget.List;
-using DorvaLin.Core.DSL.ViewModel.Widget.List.Pagination;
-using DorvaLin.Core.DSL.ViewModel.Widget.List.Pagination.Header;
-using DorvaLin.Core.Framework.Common.Executable.Throttled;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Search
 {

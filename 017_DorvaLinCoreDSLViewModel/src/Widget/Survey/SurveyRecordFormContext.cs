@@ -1,4 +1,3 @@
-using DorvaLin.Core.DSL.ViewModel.Widget.Common;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout.Popup;

@@ -6,7 +6,6 @@ using DorvaLin.Core.Framework.Common.Drawing;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Geometry;
 using DorvaLin.Core.Framework.Common.Imaging;
-using DorvaLin.Core.Framework.Common.Utils;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Form.Custom;
 using DorvaLin.Core.Framework.Rendering.Canvas;

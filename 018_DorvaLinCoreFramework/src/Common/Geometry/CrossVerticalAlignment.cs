@@ -6,7 +6,7 @@ namespace DorvaLin.Core.Framework.Common.Geometry
     public enum CrossVerticalAlignment
     {
         Top,
-        Center,
+        Middle,
         Bottom
     }
 }

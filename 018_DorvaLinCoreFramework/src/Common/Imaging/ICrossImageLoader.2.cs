@@ -16,7 +16,7 @@ namespace DorvaLin.Core.Framework.Common.Imaging
     {
         Task<TPlatformBitmap> GetPlatformBitmapAsync(ICrossImage image, CrossBitmapDecodeOptions decodeOptions = default);
 
-        Task<(TPlatformBitmap, CrossImageItem)> GetPlatformBitmapWithLoadedItemAsync(ICrossImage image, CrossBitmapDecodeOptions decodeOptions = default);
+        Task<(TPlatformBitmap platformBitmap, CrossImageItem loadedItem)> GetPlatformBitmapWithLoadedItemAsync(ICrossImage image, CrossBitmapDecodeOptions decodeOptions = default);
 
         void GetPlatformBitmapUsingCallback(ICrossImage image, Action<TPlatformBitmap> bitmapCallback, CrossBitmapDecodeOptions decodeOptions = default, CancellationToken cancellationToken = default);
 

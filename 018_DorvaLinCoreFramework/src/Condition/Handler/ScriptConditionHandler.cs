@@ -1,9 +1,7 @@
 using System;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.Framework.Common.Evaluators;
-using DorvaLin.Core.Framework.Creator;
 using DorvaLin.Core.Framework.Form;
-using DorvaLin.Core.Framework.Localization;
 using DorvaLin.Core.Framework.Scripting;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
 using DorvaLin.Core.Framework.Widget;

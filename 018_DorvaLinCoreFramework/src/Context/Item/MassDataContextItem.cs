@@ -10,8 +10,6 @@ using DorvaLin.Core.Framework.Context.Processor;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Summaries;
 using DorvaLin.Core.Framework.Data.Tagging;
-using DorvaLin.Core.Framework.Extensions;
-using DorvaLin.Core.Framework.ViewModels.Navigation;
 using DorvaLin.Core.Base.Resource.Strings;
 using LorleRix.DomainEntity;
 using LorleRix.Backend.Exceptions;

@@ -2,7 +2,6 @@ using VelreRa.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DorvaLin.Core.Framework.Data.Aggregation.Filtering;
 using DorvaLin.Core.Framework.Data.Formatting;
 using DorvaLin.Core.DSL.Model.Data;
 using LorleRix.DomainEntity;

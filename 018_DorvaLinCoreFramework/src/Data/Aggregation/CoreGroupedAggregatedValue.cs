@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.Framework.Data.Converter;
 using DorvaLin.Core.Framework.Data.Formatting;
 using DorvaLin.Core.Framework.Data.QueryFilter;
 using LorleRix.DomainEntity;

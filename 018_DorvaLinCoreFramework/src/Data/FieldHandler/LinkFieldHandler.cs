@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.Framework.Data.Converter;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Handler.Link;
 using DorvaLin.Core.Framework.Data.Linking;

@@ -7,7 +7,7 @@ using DorvaLin.Core.Framework.Scripting.Data;
 using DorvaLin.Core.Framework.Scripting.Interop;
 using DorvaLin.Core.Framework.Data.ValueType;
 using DorvaLin.Core.Framework.Scripting.Data.Field;
-using DorvaLin.Core.Framework.Data.Converter;
+using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.Framework.Data.FieldHandler
 {
@@ -25,7 +25,7 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
 		
 		private readonly IFieldHandler _wrappedFieldHandler;
         private readonly ScriptContextProvider _scriptContextProvider;
-        private readonly Widget.Property.ScriptProperty _scriptProperty;
+        private readonly DorvaLin.Core.DSL.Model.Widget.Property.ScriptProperty _scriptProperty;
         
         private IScriptInstance _scriptInstance;
         /// <summary>
@@ -42,7 +42,7 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
         public ScriptedFieldHandler(
             IFieldHandler wrappedFieldHandler,
             ScriptContextProvider scriptContextProvider,
-            Widget.Property.ScriptProperty scriptProperty)
+            DorvaLin.Core.DSL.Model.Widget.Property.ScriptProperty scriptProperty)
         {
             _wrappedFieldHandler = wrappedFieldHandler;
             _scriptContextProvider = scriptContextProvider;

@@ -1,6 +1,5 @@
 using DorvaLin.Core.DSL.Model.Data;
 using LorleRix.DomainEntity;
-using DorvaLin.Core.Framework.Data.Converter;
 
 namespace DorvaLin.Core.Framework.Data.FieldHandler
 {

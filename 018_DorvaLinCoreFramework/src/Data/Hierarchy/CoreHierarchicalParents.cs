@@ -9,7 +9,6 @@ using VelreRa.Logging;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data.Hierarchy.Definition;
-using DorvaLin.Core.Framework.Data.Hierarchy.Util;
 
 using LorleRix.Backend;
 using LorleRix.Backend.Server.Feature;

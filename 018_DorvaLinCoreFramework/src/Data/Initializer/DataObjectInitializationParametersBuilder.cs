@@ -11,6 +11,7 @@ namespace DorvaLin.Core.Framework.Data.Initializer
     using Data.Permission.Level;
 
     using LorleRix.DomainEntity;
+    using IStreamProvider = VelreRa.Data.IStreamProvider;
 
     public class DataObjectInitializationParametersBuilder
     {

@@ -3,6 +3,7 @@ using VelreRa.Data;
 using DorvaLin.Core.Framework.Data.Linking;
 using DorvaLin.Core.Framework.Data.Permission.Level;
 using LorleRix.DomainEntity;
+using IStreamProvider = VelreRa.Data.IStreamProvider;
 
 namespace DorvaLin.Core.Framework.Data.Initializer {
     /// <summary>

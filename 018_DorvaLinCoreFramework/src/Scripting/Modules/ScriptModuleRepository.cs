@@ -19,7 +19,6 @@ using DorvaLin.Core.Framework.Scripting.Evaluators.Listeners;
 using DorvaLin.Core.Framework.Scripting.Interop;
 using DorvaLin.Core.Framework.Scripting.Settings;
 using DorvaLin.Core.Framework.Scripting.Translation;
-using DorvaLin.Core.Framework.Scripting.Util;
 using DorvaLin.Core.Storage;
 using DorvaLin.Core.Storage.Exceptions;
 

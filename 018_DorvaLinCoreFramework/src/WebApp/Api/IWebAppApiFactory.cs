@@ -1,5 +1,4 @@
 using DorvaLin.Core.Framework.Form;
-using DorvaLin.Core.Framework.Tenant;
 using DorvaLin.Core.Base.Logging;
 using DorvaLin.Core.Framework.WebApp.Interop;
 

@@ -9,7 +9,6 @@ namespace DorvaLin.Core.Framework.WebApp.Api
     using Dialog;
     using Interop;
     using Interop.Callbacks;
-    using IO;
     using Navigation;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
@@ -21,7 +20,6 @@ namespace DorvaLin.Core.Framework.WebApp.Api
     using System.Reflection;
     using System.Text;
     using System.Threading.Tasks;
-    using Thread;
     using DorvaLin.Core.Base.Resource.Tokens;
     using LorleRix.DomainEntity;
 

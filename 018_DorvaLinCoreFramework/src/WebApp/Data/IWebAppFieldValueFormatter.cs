@@ -3,7 +3,6 @@ using DorvaLin.Core.DSL.Model.Data;
 using LorleRix.DomainEntity;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.Framework.Common.Text;
-using DorvaLin.Core.Framework.Common.Api.Context;
 
 namespace DorvaLin.Core.Framework.WebApp.Data {
     /// <summary>

@@ -1,8 +1,6 @@
-using DorvaLin.Core.Framework.Widget.View.State;
 using DorvaLin.Core.Framework.WebApp.Context;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Embedded;
-using DorvaLin.Core.Framework.Screen;
 using DorvaLin.Core.Framework.Condition;
 using DorvaLin.Core.DSL.Model.Data;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DorvaLin.Core.Framework.Widget.View.State;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Common.Executable;
 

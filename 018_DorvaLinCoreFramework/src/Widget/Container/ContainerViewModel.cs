@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DorvaLin.Core.Framework.Extensions;
 using DorvaLin.Core.DSL.Model.Widget.Definition;
 
 namespace DorvaLin.Core.Framework.Widget.Container

@@ -1,7 +1,6 @@
 using System;
 using System.Linq.Expressions;
 using DorvaLin.Core.Framework.Common.Binding;
-using DorvaLin.Core.Framework.Extensions;
 using DorvaLin.Core.Framework.Widget.Container.Layouter;
 using DorvaLin.Core.DSL.Model.Widget.Definition;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Imaging;
-using DorvaLin.Core.Framework.Components;
 using DorvaLin.Core.Base.Resource;
 using static DorvaLin.Core.Framework.Widget.Header.HeaderContentItem;
 

@@ -1,4 +1,3 @@
-using DorvaLin.Core.Framework.Common.UI;
 
 namespace DorvaLin.Core.Framework.Widget.Header {
     public interface IToolbarItem {

@@ -1,6 +1,5 @@
 using System;
 using DorvaLin.Core.DSL.Model.Form;
-using DorvaLin.Core.Framework.Common.Pluggable.Attributes;
 using DorvaLin.Core.Framework.Common.Pluggable.Caching;
 using DorvaLin.Core.Framework.Form;
 

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Reflection;
 using VelreRa.Logging;
 using DorvaLin.Core.DSL.Model.Form;
-using DorvaLin.Core.Framework.Common.Reflection;
-using DorvaLin.Core.Framework.Common.Reflection.Type;
 using DorvaLin.Core.Pal.View;
 
 namespace DorvaLin.Core.Framework.Widget.View

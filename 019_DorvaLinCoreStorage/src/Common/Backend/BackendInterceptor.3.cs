@@ -8,7 +8,6 @@ using LorleRix.Backend;
 using LorleRix.Backend.Rest;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Description;
-using LorleRix.DomainEntity.Dto;
 using LorleRix.DomainEntity.Property;
 using LorleRix.DomainEntity.Query;
 using LorleRix.DomainEntity.Schema;

@@ -8,21 +8,8 @@ using System.Threading.Tasks;
 using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Crafty.ApiServer;
-using LorleRix.DomainEntity.Crafty.ApiServer.PushApi;
-using LorleRix.DomainEntity.Crafty.ApiServer.Sms;
 using LorleRix.DomainEntity.Crafty.Settings;
-using LorleRix.DomainEntity.Differentiators;
-using LorleRix.DomainEntity.EventSourcing;
-using LorleRix.DomainEntity.GreenOffice.Distributions;
-using LorleRix.DomainEntity.GreenOffice.Mails;
-using LorleRix.DomainEntity.GreenOffice.MapViews;
-using LorleRix.DomainEntity.GreenOffice.Search;
-using LorleRix.DomainEntity.GreenOffice.ServicePackages;
 using LorleRix.DomainEntity.Recurrences;
-using DorvaLin.Core.Base.ItemGenerator;
-using DorvaLin.Core.Base.ItemGenerator.AttachmentInfo;
-using DorvaLin.Core.DSL.Model.Generation;
 
 namespace DorvaLin.Core.Storage.Common.Backend
 {
@@ -85,18 +72,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
             await _onlineBackend.AddAddressToDistributionList(distributionListGuid, addressGuids);
         }
 
-        /// <summary>
-        /// The stream is handed over as is; this layer neither rewinds, copies nor disposes it, so
-        /// position and lifetime stay with the caller.
-        /// </summary>
-        public async Task<GUID> ArchiveMail(Stream emlContent, ForeignEditPermission foreignEditPermission,
-            CancellationToken? cancellationToken = null)
-        {
-            CheckOnlineStatus();
-            var archiveMail = await _onlineBackend.ArchiveMail(emlContent, foreignEditPermission, cancellationToken);
-            return archiveMail;
-        }
-
         public async Task<IDataObject> CalculateTicketHotlineTimes(DateTime startDate, string priority,
             GUID serviceAgreementGuid, CancellationToken? cancellationToken = null)
             
@@ -107,50 +82,12 @@ namespace DorvaLin.Core.Storage.Common.Backend
             return calculateTicketHotlineTimes;
         }
 
-        public async Task CheckLogin(CancellationToken? cancellationToken = null)
-        {
-            CheckOnlineStatus();
-            await _onlineBackend.CheckLogin(cancellationToken);
-        }
-
         public async Task<SubscriptionCheckResult> CheckSubscription(SubscriptionType subscriptionType,
             CancellationToken? cancellationToken = null)
         {
             CheckOnlineStatus();
             var checkSubscription = await _onlineBackend.CheckSubscription(subscriptionType, cancellationToken);
             return checkSubscription;
-        }
-
-        /// <summary>
-        /// cancellationToken has no default here, unlike the other calls, so every caller must pass
-        /// it, even if only null.
-        /// </summary>
-        public async Task CheckoutDocument(GUID guid, ICrossPlatformFile outputFile, CancellationToken? cancellationToken)
-        {
-            CheckOnlineStatus();
-            await _onlineBackend.CheckoutDocument(guid, outputFile, cancellationToken);
-        }
-
-        /// <summary>
-        /// etag and createNewVersion are forwarded unchanged; this layer does no version or etag
-        /// handling of its own.
-        /// </summary>
-        public async Task CheckinDocument(GUID documentGuid, string etag, ICrossPlatformFile fileToCheckin,
-            string fileExtension, bool createNewVersion = false, CancellationToken? cancellationToken = null)
-        {
-            CheckOnlineStatus();
-            await _onlineBackend.CheckinDocument(documentGuid, etag, fileToCheckin, fileExtension, createNewVersion, cancellationToken);
-        }
-
-        /// <summary>
-        /// Takes no cancellation token, so once the online check passes the close cannot be
-        /// cancelled from this layer.
-        /// </summary>
-        public async Task<MapViewSession> CloseMapViewSession(MapViewSession mapViewSession)
-        {
-            CheckOnlineStatus();
-            var closeMapViewSession = await _onlineBackend.CloseMapViewSession(mapViewSession);
-            return closeMapViewSession;
         }
 
         public async Task<DataObjectTag> CommitDuplicatedDataObject(IDataObject dataObject,

@@ -5,16 +5,12 @@ using VelreRa.Data;
 using VelreRa.Storage;
 using DorvaLin.Core.Base.Backend;
 using DorvaLin.Core.Base.Exceptions;
-using DorvaLin.Core.Base.Helpers;
-using DorvaLin.Core.DSL.Model.Offline;
-using DorvaLin.Core.DSL.Model.Offline.Interfaces;
 using LorleRix.Backend;
 using LorleRix.Backend.Rest;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Maps;
 using LorleRix.DomainEntity.Query;
 using LorleRix.DomainEntity.Tagging;
-using LorleRix.GeneratedClasses.DataObjects;
 
 namespace DorvaLin.Core.Storage.Common.Backend
 {

@@ -3,32 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DorvaLin.Core.Base.Common.Logging;
 using VelreRa.Extensions;
-using DorvaLin.Core.Storage.Common.Properties;
 using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;
-using LorleRix.Backend.Modules;
-using LorleRix.Backend.Modules.DataObjects;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.DataObjects;
-using LorleRix.DomainEntity.Dialogs;
-using LorleRix.DomainEntity.Entity;
-using LorleRix.DomainEntity.EnumDef;
-using LorleRix.DomainEntity.FieldConverters;
-using LorleRix.DomainEntity.Files;
-using LorleRix.DomainEntity.Models;
 using LorleRix.DomainEntity.Property;
-using LorleRix.DomainEntity.ServerFeatureSets;
-using LorleRix.DomainEntity.Sql;
 using LorleRix.DomainEntity.Synchronization;
 using DorvaLin.Core.DSL;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.Storage.Common.Backend.Exceptions;
-using DorvaLin.Core.Storage.Common.Sales;
 using DorvaLin.Core.Storage.Common.Sync;
-using DorvaLin.Core.Storage.Common.Sync.Models;
-using DorvaLin.Core.DSL.Enums;
 
 namespace DorvaLin.Core.Storage.Common.Backend
 {

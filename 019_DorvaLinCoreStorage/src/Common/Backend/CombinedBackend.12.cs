@@ -3,24 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using SQLite.Net;
-using DorvaLin.Core.Storage.Actions;
-using DorvaLin.Core.Storage.Common.Attachments;
-using DorvaLin.Core.Storage.Common.Extensions;
 using DorvaLin.Core.Storage.Common.Sync;
-using DorvaLin.Core.Storage.Definition;
-using DorvaLin.Core.Storage.Persistence;
-using DorvaLin.Core.Storage.Persistence.Model;
-using DorvaLin.Core.Storage.StorageParsing;
-using DorvaLin.Core.Storage.StorageRules;
-using DorvaLin.Core.Storage.StorageRules.DummyRules;
 using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Synchronization;
-using EntityNotFoundException = LorleRix.Backend.Exceptions.EntityNotFoundException;
 using NoConnectionException = LorleRix.Backend.Exceptions.NoConnectionException;
-using ServerVersionNotSupportedException = LorleRix.Backend.Exceptions.ServerVersionNotSupportedException;
 
 namespace DorvaLin.Core.Storage.Common.Backend
 {

@@ -6,14 +6,8 @@ using VelreRa.Extensions;
 using VelreRa.Storage;
 using DorvaLin.Core.Storage.Common.Sync;
 using LorleRix.Backend.Exceptions;
-using LorleRix.Domain.Common;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Attribute;
-using LorleRix.DomainEntity.QueryModel;
-using LorleRix.DomainEntity.QueryModel.EntityQueries;
-using LorleRix.DomainEntity.Reference;
 using LorleRix.DomainEntity.Synchronization;
-using LorleRix.DomainEntity.Utils;
 using SyncScope = DorvaLin.Core.Storage.Common.Sync.SyncScope;
 namespace DorvaLin.Core.Storage.Common.Backend
 {

@@ -3,31 +3,9 @@ using System.Collections.Generic;
 using LorleRix;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Collections;
-using LorleRix.DomainEntity.Common;
-using LorleRix.DomainEntity.Configuration;
-using LorleRix.DomainEntity.DossierOverview;
-using LorleRix.DomainEntity.Electronic;
-using LorleRix.DomainEntity.Employee;
-using LorleRix.DomainEntity.Events;
-using LorleRix.DomainEntity.Executor;
-using LorleRix.DomainEntity.Favourites;
-using LorleRix.DomainEntity.Filters;
-using LorleRix.DomainEntity.Lookup;
-using LorleRix.DomainEntity.Organisation;
-using LorleRix.DomainEntity.Owner;
-using LorleRix.DomainEntity.Owner.OwnerLink;
-using LorleRix.DomainEntity.Permission;
 using LorleRix.DomainEntity.Property;
-using LorleRix.DomainEntity.Scheduling;
-using LorleRix.DomainEntity.Search;
 using LorleRix.DomainEntity.Settings;
-using LorleRix.DomainEntity.SharedBetween;
 using LorleRix.DomainEntity.Tagging;
-using LorleRix.DomainEntity.Task;
-using LorleRix.DomainEntity.TaskType;
-using LorleRix.DomainEntity.Tree;
-using LorleRix.DomainEntity.User;
 
 namespace DorvaLin.Core.Storage.Common.Backend
 {

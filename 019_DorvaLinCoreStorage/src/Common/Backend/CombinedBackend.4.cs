@@ -1,14 +1,11 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using VelreRa.Contracts;
 using VelreRa.Logging;
 using VelreRa.Storage;
-using VelreRa.Support;
 using LorleRix.DomainEntity;
 using LorleRix.Backend.Exceptions;
 using DorvaLin.Core.Storage.Common;
-using DorvaLin.Core.Base.CraftyApp.Logging;
 using LorleRix.DomainEntity.Tagging;
 using LorleRix.DomainEntity.Crafty.Scripting;
 using LorleRix.DomainEntity.Crafty.Settings;
@@ -28,22 +25,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
         public override async Task<UserTagList> GetUserTags(string cachedEtag, CancellationToken? cancellationToken)
         {
             return await _metadataLoaderRepository.UserTags.GetAsync(cachedEtag, cancellationToken);
-        }
-
-        public override async Task<CraftyScriptBundle> GetCraftyScriptBundle(string scriptBundleRef, string scriptBundleHash, string cachedEtag,
-            CancellationToken? cancellationToken)
-        {
-            return await _metadataLoaderRepository.CraftyScriptBundle(scriptBundleRef, scriptBundleHash).GetAsync(cachedEtag, cancellationToken);
-        }
-
-        public override async Task<CraftyAppSettingSchemas> GetCraftyAppSettingSchemas(string cachedEtag, CancellationToken? cancellationToken)
-        {
-            return await _metadataLoaderRepository.CraftyAppSettingSchemas.GetAsync(cachedEtag, cancellationToken);
-        }
-
-        public override async Task<CraftyAppSettingValues> GetEffectiveCraftyAppSettings(string appId, string cachedEtag, CancellationToken? cancellationToken)
-        {
-            return await _metadataLoaderRepository.EffectiveCraftyAppSettings(appId).GetAsync(cachedEtag, cancellationToken);
         }
 
         /// <summary>

@@ -4,30 +4,14 @@ using System.Threading;
 using System.Threading.Tasks;
 using VelreRa.Extensions;
 using VelreRa.Storage;
-using DorvaLin.Core.Base.Modules.Storage.DataAccess.Connectivity;
 using NoConnectionException = LorleRix.Backend.Exceptions.NoConnectionException;
-using DorvaLin.Core.DSL.DataAccess.Services.GeoCode;
-using DorvaLin.Core.Storage.Common.Backend.PlatformAbstraction;
-using DorvaLin.Core.Storage.Common.Backend.Schema;
-using DorvaLin.Core.Storage.Common.Storage;
 using DorvaLin.Core.Storage.Common.Sync;
-using DorvaLin.Core.Storage.Common.Tagging;
-using LorleRix.DataAccess.Backend;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Crm;
 using LorleRix.DomainEntity.Synchronization;
 using LorleRix.DomainEntity.Tagging;
-using LorleRix.DopLayer.DomainConvert;
-using FieldTuple = LorleRix.DomainEntity.Metadata.FieldTuple;
 using ObjectTypeName = LorleRix.DomainEntity.ObjectTypeName;
-using FilterDefinition = LorleRix.DomainEntity.Metadata.FilterDefinition;
-using ViewDefinition = LorleRix.DomainEntity.Metadata.ViewDefinition;
 
 using DorvaLin.Core.Storage.Common.Backend.Exceptions;
-using WorkingContextReference = LorleRix.DomainEntity.WorkingContextReference;
-using DorvaLin.Core.Storage.TagManagement;
-using DorvaLin.Core.Storage.Common.Sync.Exceptions;
-using DorvaLin.Core.Storage.Exceptions;
 
 namespace DorvaLin.Core.Storage.Common.Backend
 {

@@ -5,16 +5,11 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base;
-using DorvaLin.Core.Base.Crafty.Config;
 using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;
-using LorleRix.Backend.Metadata;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Crafty.CrmTypes;
-using LorleRix.DomainEntity.Crafty.Logging;
 using LorleRix.DomainEntity.Crafty.Scripting;
 using LorleRix.DomainEntity.Crafty.Settings;
-using LorleRix.DomainEntity.Metadata;
 using LorleRix.DomainEntity.Query;
 using LorleRix.DomainEntity.Settings;
 using LorleRix.DomainEntity.Tagging;
@@ -155,27 +150,11 @@ namespace DorvaLin.Core.Storage.Common.Backend
 			}
 		}
 
-		public async Task<CraftyAppSettingSchemas> GetCraftyAppSettingSchemas(string cachedEtag = null, CancellationToken? cancellationToken = null)
-		{
-			var settings = await GetMetadataAsync(() => _onlineBackend.GetCraftyAppSettingSchemas(cachedEtag, cancellationToken));
-			return settings;
-		}
-
 		public async Task<CountrySettingsObject
 			> GetCountrySettings(string cachedEtag = null, CancellationToken? cancellationToken = null)
 		{
 			var settings = await GetMetadataAsync(() => _onlineBackend.GetCountrySettings(cachedEtag, cancellationToken));
 			return settings;
-		}
-
-		/// <summary>
-		/// The bundle is identified by both reference and hash; the cached ETag lets the server
-		/// skip an unchanged bundle.
-		/// </summary>
-		public async Task<CraftyScriptBundle> GetCraftyScriptBundle(string scriptBundleRef, string scriptBundleHash, string cachedEtag = null, CancellationToken? cancellationToken = null)
-		{
-			var scriptBundle = await GetMetadataAsync(() => _onlineBackend.GetCraftyScriptBundle(scriptBundleRef, scriptBundleHash, cachedEtag, cancellationToken));
-			return scriptBundle;
 		}
 	}
 }

@@ -6,19 +6,12 @@ namespace DorvaLin.Core.Storage.Common.Backend
 	using System.Threading;
 	using System.Threading.Tasks;
 	using DorvaLin.Core.Base;
-	using DorvaLin.Core.Base.Diagnostics;
 	using DorvaLin.Core.Base.Extensions;
-	using DorvaLin.Core.Storage.Common.Backend.Connection;
-	using DorvaLin.Core.Storage.Common.Infrastructure.Sql.Backend;
-	using DorvaLin.Core.Storage.DataAccess;
-	using DorvaLin.Core.Storage.DataAccess.Settings;
-	using DorvaLin.Core.Storage.DataAccess.Settings.Cache;
 	using LorleRix.Backend;
 	using LorleRix.Backend.Exceptions;
 	using LorleRix.DomainEntity;
 	using LorleRix.DomainEntity.Crafty.Settings;
 	using LorleRix.DomainEntity.Query;
-	using LorleRix.DomainEntity.Query.Criteria;
 	using LorleRix.DomainEntity.Settings;
 	using LorleRix.DomainEntity.Tagging;
 

@@ -23,15 +23,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
       return await GetMetadataAsync(() => base.GetGeneralSettingsAsync(cachedEtag, cancellationToken));
     }
 
-	  /// <summary>
-	  /// Group lookups share the metadata path with general settings, so both follow the same
-	  /// caching and fallback behaviour of GetMetadataAsync.
-	  /// </summary>
-	  public override async Task<PermissionOwnerList<GroupObject>> GetGroupsAsync(string cachedEtag, CancellationToken? cancellationToken = null)
-    {
-      return await GetMetadataAsync(() => base.GetGroupsAsync(cachedEtag, cancellationToken));
-    }
-
     public override async Task<PermissionOwnerList<GroupObject>> GetGroupsWithForeignEditPermissionsForEntityAsync(
       IEnumerable<ObjectTypeName> foreignEditPermissionsForObjectType, string cachedEtag,
       CancellationToken? cancellationToken = null)

@@ -4,20 +4,8 @@ using System.Collections.Immutable;
 using System.Threading;
 using System.Threading.Tasks;
 using VelreRa.Extensions;
-using VelreRa.WinRT.Extensions;
-using VelreRa.WinRT.Extensions.Collections.Generic;
-using VelreRa.WinRT.Extensions._Object;
-using VelreRa.WinRT.Logging;
-using CrossLight;
-using DorvaLin.Core.BusImpl.Backend.Requests;
-using DorvaLin.Core.Storage.Common.Backend.DataProvisioning;
 using DorvaLin.Core.Storage.Common.Backend.Exceptions;
-using DorvaLin.Core.Storage.Common.Backend.OfflineContext;
-using DorvaLin.Core.Storage.Common.Metadata;
-using DorvaLin.Core.Storage.Common.Offline;
-using DorvaLin.Core.DSL.Model.Metadata;
 using DorvaLin.Core.Storage.Metadata.Loading;
-using DorvaLin.Core.Storage.Resources;
 using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;
 using LorleRix.DomainEntity;
@@ -73,47 +61,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
         public async Task<ObjectTypeMetadataCollection> GetObjectMetadata(IEnumerable<ObjectTypeName> objectTypeNames, string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
             return await GetMetadataAsync(() => base.GetObjectMetadata(objectTypeNames, cachedEtag, cancellationToken));
-        }
-        /// <summary>
-        /// Runs a metadata load and turns metadata loading errors into the matching backend
-        /// exceptions; it never falls back to the local store itself.
-        /// </summary>
-        private async Task<TMetadata> GetMetadataAsync<TMetadata>(Func<Task<TMetadata>> loader) where TMetadata : class, IETagObject
-        {
-            try
-            {
-                return await loader();
-            }
-            catch (MetadataNotSupportedException)
-            {
-                // Maps to the backend form so callers handle unsupported metadata the same way
-                // whichever layer raised it.
-                throw new LorleRix.Backend.Exceptions.NotSupportedOnBackendException();
-            }
-            catch (MetadataNotModifiedException)
-            {
-                // Keeps the "not modified" signal for a cached etag, so callers can keep their
-                // cached copy instead of treating it as an error.
-                throw new LorleRix.Backend.Exceptions.NotModifiedException();
-            }
-            catch (MetadataLoadingException e)
-            {
-                // A lost connection surfaces as "not found" only in offline mode, so callers treat
-                // it as missing local data rather than a server failure.
-                if (OfflineModeEnabled && e.InnerException as NoConnectionException != null)
-                {
-                    throw new DorvaLin.Core.Storage.Common.Backend.Exceptions.OfflineNotFoundException();
-                }
-                // Backend errors wrapped by the metadata loader are rethrown unwrapped so callers
-                // see the same exception types as from the online server.
-                if (e.InnerException as BackendException != null)
-                {
-                    throw e.InnerException;
-                }
-                // Any other loading failure is reported as an internal server error, keeping the
-                // original exception as its cause.
-                throw new DorvaLin.Core.Storage.Common.Backend.Exceptions.OfflineInternalServerException(e);
-            }
         }
         /// <summary>
         /// The working calendar is loaded like metadata, so a "not modified" answer for the etag

@@ -200,13 +200,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
                                                                  cancellationToken);
         }
 
-        public async Task AddAddressToDistributionList(GUID distributionListGuid, IEnumerable<GUID> addressGuids)
-        {
-            // Forwards the sequence as given without enumerating it, so a lazy sequence is
-            // enumerated by CombinedBackend, possibly more than once.
-            await CombinedBackend.AddAddressToDistributionList(distributionListGuid, addressGuids);
-        }
-
         /// <summary>
         /// The params overload receives a GUID[] and forwards it unchanged. Overload resolution
         /// binds an array argument to the params overload of CombinedBackend in its normal form, so
@@ -215,11 +208,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
         public async Task AddAddressToDistributionList(GUID distributionListGuid, params GUID[] addressGuids)
         {
             await CombinedBackend.AddAddressToDistributionList(distributionListGuid, addressGuids);
-        }
-
-        public async Task DeleteAddressFromDistributionList(GUID distributionListGuid, GUID addressGuid)
-        {
-            await CombinedBackend.DeleteAddressFromDistributionList(distributionListGuid, addressGuid);
         }
 
         public async Task<IDataObjectList> GetSurveyTemplates(ObjectTypeName objectTypeName, GUID guid,
@@ -250,11 +238,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
         public async Task<DataObjectFileInfoList> GetEmailAttachmentInformation(GUID guid, CancellationToken? cancellationToken = null)
         {
             return await CombinedBackend.GetEmailAttachmentInformation(guid, cancellationToken);
-        }
-
-        public async Task DownloadEmailAttachment(GUID guid, string id, ICrossPlatformFile outputFile, CancellationToken? cancellationToken = null)
-        {
-            await CombinedBackend.DownloadEmailAttachment(guid, id, outputFile, cancellationToken);
         }
 
         /// <summary>

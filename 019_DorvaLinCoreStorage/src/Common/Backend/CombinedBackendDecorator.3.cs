@@ -130,15 +130,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
 			return CombinedBackend.GetServiceAgreementsForTicket(customerGuid, submitterGuid, searchTerm, fields, teamFilter, orderBy, page, entriesPerPage, cancellationToken);
 		}
 
-		/// <summary>
-		/// A null serviceAgreementGuid is the default and is forwarded as null. Whether the times
-		/// are worked out without an agreement depends only on the inner backend.
-		/// </summary>
-		public async Task<IDataObject> CalculateTicketHotlineTimes(DateTime startDate, string priority, GUID serviceAgreementGuid = null, CancellationToken? cancellationToken = default(CancellationToken?))
-		{
-			return await CombinedBackend.CalculateTicketHotlineTimes(startDate, priority, serviceAgreementGuid, cancellationToken);
-		}
-
 		public async Task<DataObjectList> UvzCompanyNameSearch(string companyNameQuery, CancellationToken? cancellationToken = null)
 		{
 			return await CombinedBackend.UvzCompanyNameSearch(companyNameQuery, cancellationToken);
@@ -158,28 +149,9 @@ namespace DorvaLin.Core.Storage.Common.Backend
 			return await CombinedBackend.DuplicateDataObject(objectTypeName, guid, copyLinks, copyPermissions, cancellationToken);
 		}
 
-		/// <summary>
-		/// The duplication result is written here as a separate step. Callers are expected to pass
-		/// the object returned by DuplicateDataObject, which may have been edited in between.
-		/// </summary>
-		public async Task<DataObjectTag> CommitDuplicatedDataObject(IDataObject dataObject, CancellationToken? cancellationToken = null)
-		{
-			return await CombinedBackend.CommitDuplicatedDataObject(dataObject, cancellationToken);
-		}
-
 		public async Task<CalendarDuration> GetCalendarDuration(DateTime startDate, DateTime endDate, CancellationToken? cancellationToken = null)
 		{
 			return await CombinedBackend.GetCalendarDuration(startDate, endDate, cancellationToken);
-		}
-
-		public async Task<FailedGuidList> ActivateContactPersons(GUID companyGuid, CancellationToken? cancellationToken = null)
-		{
-			return await CombinedBackend.ActivateContactPersons(companyGuid, cancellationToken);
-		}
-
-		public async Task<FailedGuidList> DeactivateContactPersons(GUID companyGuid, CancellationToken? cancellationToken = null)
-		{
-			return await CombinedBackend.DeactivateContactPersons(companyGuid, cancellationToken);
 		}
 
 		public async Task SetEventRegistrationState(GUID registrationGuid, string registrationState, CancellationToken? cancellationToken = null)
@@ -293,11 +265,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
 			IReadOnlyCollection<string> propertiesToRemove = null, CancellationToken? cancellationToken = null)
 		{
 			await CombinedBackend.ExtendCraftyAppSettings(appId, scope, values, propertiesToRemove, cancellationToken);
-		}
-
-		public async Task<GUID> CreateRecurrentEvent(ObjectTypeName objectTypeName, IDataObject referenceEvent, IReadOnlyCollection<string> tags, IReadOnlyCollection<LinkObject> links, CancellationToken? cancellationToken = null)
-		{
-			return await CombinedBackend.CreateRecurrentEvent(objectTypeName, referenceEvent, tags, links, cancellationToken);
 		}
 	}
 }

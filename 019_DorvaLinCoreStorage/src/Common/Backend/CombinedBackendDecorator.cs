@@ -5,18 +5,14 @@ using System.Threading.Tasks;
 using VelreRa.Data;
 using VelreRa.Extensions;
 using VelreRa.Storage;
-using Zaldetor.Diagnostics;
 using LorleRix.Backend;
 using LorleRix.Backend.Rest;
-using LorleRix.Base.Models;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.CsvMapping;
 using LorleRix.DomainEntity.Description;
 using LorleRix.DomainEntity.Maps;
 using LorleRix.DomainEntity.Query;
 using LorleRix.DomainEntity.Schema;
 using LorleRix.DomainEntity.Tagging;
-using GeoGoupLocation = LorleRix.DomainEntity.Metadata.Location;
 
 namespace DorvaLin.Core.Storage.Common.Backend
 {

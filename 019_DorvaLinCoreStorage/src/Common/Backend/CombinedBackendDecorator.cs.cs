@@ -1,4 +1,3 @@
-using VelreRa.Diagnostics;
 using VelreRa.Storage;
 using JetBrains.Annotations;
 using System;
@@ -6,22 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DorvaLin.Core.DSL.Model.DataElements;
-using DorvaLin.Core.Storage.Interfaces;
 using LorleRix;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Content;
-using LorleRix.DomainEntity.QueryConditions;
-using LorleRix.DomainEntity.QueryConditions.Comparators;
-using LorleRix.DomainEntity.QueryConditions.Extender.BaseEntitites;
-using LorleRix.DomainEntity.Queries;
-using LorleRix.DomainEntity.Queries.Compilation;
 using LorleRix.DomainEntity.Recurrences;
-using LorleRix.Metadata;
-using LorleRix.Metadata.DataTypes;
-using LorleRix.Security;
-using BaseObjectTypes = LorleRix.BaseObjectTypes;
-using MobileMessageSupport.Payload;
 
 namespace DorvaLin.Core.Storage.Common.Backend
 {
@@ -72,58 +58,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
             // Deletion is forwarded as is. Any exception from the combined backend reaches the
             // caller through the awaited task rather than being caught here.
             await this.CombinedBackend.DeleteRecurrentEvent(objectTypeName, periodGuid, cancellationToken);
-        }
-
-
-
-
-
-        #endregion </Calendar and Notes>
-
-   
-
-        #region <Documents>
-        /// <summary>
-        /// Commit Discard
-        /// </summary>
-
-        public async Task DiscardDocumentEdit(GUID documentGuid, CancellationToken? cancellationToken = null)
-        {
-            // Awaiting before returning makes failures of the inner discard surface from this
-            // method. The return statement after it has no effect on behaviour.
-            await this.CombinedBackend.DiscardDocumentEdit(documentGuid, cancellationToken);
-            return;
-        }
-
-        /// <summary>
-        /// Performs a check-in of a document. The same etag has to be supplied on checkin.
-        /// Also the user used must be the one that has checked out the document.
-        /// </summary>
-        /// <param name="documentGuid">GUID identifying the document. </param>
-        /// <param name="etag">Etag of document</param>
-        /// <param name="fileToCheckin">File to be checked in. Has to be supplied.</param>
-        /// <param name="fileExtension">Extension (Type) of file. Has to be supplied.</param>
-        /// <param name="createNewVersion">True: New version of document is created. False: Existing document revision is updated.</param>
-        /// <param name="cancellationToken">Cancellation token.</param>
-        public async Task CheckinDocument(GUID documentGuid, string etag, ICrossPlatformFile fileToCheckin, string fileExtension, bool createNewVersion, CancellationToken? cancellationToken = null)
-        {
-            // The etag and the checking-out user are not checked here. Those preconditions are
-            // enforced only by the combined backend, so a mismatch shows up as its exception.
-            await this.CombinedBackend.CheckinDocument(documentGuid, etag, fileToCheckin,fileExtension, createNewVersion, cancellationToken);
-        }
-
-        /// <summary>
-        /// Downloads the file of a document.
-        /// </summary>
-        /// <param name="gguid">GUID of the document</param>
-        /// <param name="outputFile">The output file</param>
-        /// <param name="cancellationToken">Cancellation token</param>
-        public async Task DownloadDocument(GUID gguid, ICrossPlatformFile outputFile, CancellationToken? cancellationToken = null)
-        {
-            // The cast selects the ICommonBackend member explicitly, so this call binds to that
-            // interface's DownloadDocument even if CombinedBackend's declared type exposes another
-            // overload or an explicit implementation with the same name.
-            await ((LorleRix.Backend.ICommonBackend)this.CombinedBackend).DownloadDocument(gguid, outputFile, cancellationToken);
         }
 
         /// <summary>
@@ -233,20 +167,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
                 tags,
                 links,
                 cancellationToken);
-        }
-
-        /// <summary>
-        /// Downloads a file that is part of a document data object.
-        /// </summary>
-        /// <param name="objectTypeName">Object type name of the data object</param>
-        /// <param name="gguid">GUID of the data object</param>
-        /// <param name="outputFile">The output file</param>
-        /// <param name="cancellationToken">Cancellation token</param>
-        public async Task DownloadDataObjectFile(ObjectTypeName objectTypeName, GUID gguid, ICrossPlatformFile outputFile, CancellationToken? cancellationToken = null)
-        {
-            // Writing into outputFile is done entirely by the combined backend, including any
-            // partial content left behind if the download fails or is cancelled.
-            await this.CombinedBackend.DownloadDataObjectFile(objectTypeName, gguid, outputFile, cancellationToken);
         }
         #endregion DoaBackend
         #region <Contact person account assignment>

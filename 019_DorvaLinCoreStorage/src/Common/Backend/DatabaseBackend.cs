@@ -1,13 +1,8 @@
-using DorvaLin.Core.Storage.Common.Backend.DataObjectDatabaseHandler;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using System.Threading.Tasks;
 using DorvaLin.Core.Storage.Common.Backend.Exceptions;
-using DorvaLin.Core.Storage.Common.Backend.LinkHierarchyDatabaseHandler;
-using DorvaLin.Core.Storage.Common.Backend.SmartTagDatabaseHandler;
-using DorvaLin.Core.Storage.Common.Backend.ViewObjectDatabaseHandler;
-using DorvaLin.Core.Storage.Common.BackendProcessorDatabaseHandler;
 using LorleRix.Backend;
 using LorleRix.Backend.Rest;
 using LorleRix.DomainEntity;

@@ -1,13 +1,10 @@
 using System;
 using System.Threading.Tasks;
 using VelreRa.Storage;
-using VelreRa.WCF.UserSettings.Contract.Models;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.ConfigSync;
 using LorleRix.DomainEntity.Synchronization;
 using LorleRix.DomainEntity.Query;
-using LorleRix.DomainEntity.User.Backend;
 
 namespace DorvaLin.Core.Storage.Common.Backend {
     public interface ILocalBackend : ICommonBackend {

@@ -7,7 +7,6 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Storage.Common.Backend.Exceptions;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.BusinessLogic;
 using Debug = System.Diagnostics.Debug;
 
 namespace DorvaLin.Core.Storage.Common.Calculators

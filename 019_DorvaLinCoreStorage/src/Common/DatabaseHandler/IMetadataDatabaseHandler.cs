@@ -40,7 +40,7 @@ namespace DorvaLin.Core.Storage.Common.DatabaseHandler
 		/// <summary>
 		/// Loads metadata for several object types in one call.
 		/// </summary>
-		Task<Metadata> GetMetadata(IEnumerable<ObjectTypeName> objectTypeNames);
+		Task<LorleRix.DomainEntity.Metadata> GetMetadata(IEnumerable<ObjectTypeName> objectTypeNames);
 		Task<SyncInfo> GetSyncInfo(ObjectTypeName objectTypeName);
 		Task<AppsJson> GetApps();
 		Task<GeneralSettingsObject> GetGeneralSettings();

@@ -7,7 +7,6 @@ using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using LorleRix.Backend.Interface;
-using DorvaLin.Core.DSL.Constants.Interface;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.Model.InApp;

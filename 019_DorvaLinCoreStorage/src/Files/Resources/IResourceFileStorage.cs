@@ -1,5 +1,3 @@
-using DorvaLin.Core.DSL.ApplicationModel.Forms;
-using DorvaLin.Core.DSL.ApplicationModel.Forms.References;
 using DorvaLin.Core.DSL.Model.Resources;
 using DorvaLin.Core.Storage.Files.Resources.CraftyIcons;
 using LorleRix.Backend;
@@ -9,7 +7,7 @@ namespace DorvaLin.Core.Storage.Files.Resources
 	/// <summary>
 	/// Represents the storage for images displayed by forms.
 	/// </summary>
-	public interface IResourceFileStorage
+	public partial interface IResourceFileStorage
 	{
 		/// <summary>
 		/// Gets the crafty icon storage.

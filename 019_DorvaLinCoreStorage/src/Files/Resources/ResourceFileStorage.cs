@@ -1,7 +1,5 @@
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
-using DorvaLin.Core.DSL.ApplicationModel.Forms.References;
-using DorvaLin.Core.DSL.ApplicationModel.Forms.References.Serialization;
 using DorvaLin.Core.Storage.Files.Resources.CraftyIcons;
 using LorleRix.Backend.Server.Feature;
 

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using VelreRa.Extensions;
 using DorvaLin.Core.Storage.Common.DatabaseHandler;
 using DorvaLin.Core.Storage.Files.Offline;
-using DorvaLin.Core.Storage.Log;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;

@@ -7,6 +7,7 @@ using DorvaLin.Core.Storage.Common.DatabaseHandler;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;
+using FavorizationState = DorvaLin.Core.Storage.Common.FavorizationState;
 
 namespace DorvaLin.Core.Storage.OpenSync.Database
 {

@@ -3,23 +3,13 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DorvaLin.Core.Communication;
-using DorvaLin.Core.Storage.Authentication;
-using DorvaLin.Core.Storage.Backends;
 using DorvaLin.Core.Storage.Common;
 using DorvaLin.Core.Storage.Common.DatabaseHandler;
-using DorvaLin.Core.Storage.Connectivity;
-using DorvaLin.Core.Storage.DataObjects;
 using DorvaLin.Core.Storage.Databases;
-using DorvaLin.Core.Storage.DataStorage.Common;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
-using DorvaLin.Core.Storage.OpenSync.Database.QueryExpressions;
-using DorvaLin.Core.Storage.OpenSync.Database.QueryExpressions.Internal;
-using DorvaLin.Core.Storage.Queries;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Synchronization;
-using ObjectPath = LorleRix.DomainEntity.Synchronization.ObjectPath;
 
 namespace DorvaLin.Core.Storage.OpenSync.Database
 {
@@ -28,20 +18,6 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
     /// </summary>
     public sealed partial class DataObjectDatabaseHandler : OpenSyncDatabaseHandlerBase, IDataObjectDatabaseHandler
     {
-        
-        /// <summary>
-        /// Loads each search hit one after another, awaiting each before the next, so the result
-        /// keeps the search order; an empty search gives an empty list.
-        /// </summary>
-        private async Task<IEnumerable<IDataObject>> LoadDataObjects(IEnumerable<OpenSyncSearchDataObject> searchResult)
-        {
-            var result = new List<IDataObject>();
-            foreach (var r in searchResult)
-            {
-                result.Add(await GetDataObject(r.Guid, r.ObjectTypeName, false));
-            }
-            return result;
-        }
 
         #region Implement the IDataObjectDatabaseHandler interface
         
@@ -118,80 +94,6 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             if (dependentDataObjects != null && forceOverwriteExistingChanges)
             {
                 await RefreshDependentDataObjectsAsync(dataObject, dependentDataObjects);
-            }
-        }
-
-        /// <summary>
-        /// Refreshes the local dataobject with the specified guid and type using the sync manager
-        /// Adds missing data objects
-        /// Note: Should be a private method and hence all modifications should be made in the method that calls this method version!
-        /// </summary>
-        /// <param name="dataObject"></param>
-        /// <param name="addIfMissing"></param>
-        /// <param name="forceOverwriteExistingChanges"></param>
-        /// <returns></returns>
-        public async Task RefreshDataObjectAsync(IDataObject dataObject, bool addIfMissing, bool forceOverwriteExistingChanges)
-        {
-            var syncRecord = await GetOpenSyncDataObject(dataObject.GGUID, dataObject.ObjectTypeName);
-            if (syncRecord == null)
-            {
-                // Without addIfMissing a data object that has no local sync record is not created,
-                // so refreshing an unknown object does nothing.
-                if (addIfMissing == false)
-                {
-                    return;
-                }
-                syncRecord = _dataObjectUtil.CreateOpenSyncDataObject(dataObject);
-            }
-
-            // A record with unsynced local edits is left untouched unless overwriting is forced;
-            // returning here keeps those edits from being replaced by server content.
-            if (forceOverwriteExistingChanges == false && IsChangedSyncRecord(syncRecord))
-            {
-                // this dataobject has offline changes and we do not want to refresh!
-                return;
-            }
-
-            SetChangeDeltaRefresh(dataObject.ObjectTypeName, dataObject.GGUID, dataObject.MaxJournalId, syncRecord);
-            // Must run before Content is replaced: the previous content becomes the original, so a
-            // later comparison sees what the refresh changed.
-            syncRecord.OriginalContent = syncRecord.Content;
-            syncRecord.Content = EntityJsonConverter.Serialize<IDataObject>(dataObject, _dataObjectUtil.DataObjectContentContractResolver);
-            SetLastUsed(syncRecord);
-            await InsertOrReplaceDataObject(dataObject, syncRecord);
-        }
-
-        /// <summary>
-        /// Updates the sync record of the composites childs (i.e. sets everything for update)
-        /// </summary>
-        /// <param name="parentDataObject"></param>
-        /// <param name="dependentDataObjects"></param>
-        private async Task RefreshDependentDataObjectsAsync(IDataObject parentDataObject, IReadOnlyDictionary<ObjectTypeName, IDataObjectList> dependentDataObjects)
-        {
-            var connection = await GetConnectionAsync();
-            foreach (var dependent in dependentDataObjects)
-            {
-                var syncRecords = await connection.QueryAsync<OpenSyncDataObject>((expr) =>
-                    {
-                        // Only children of this parent that are stored as updated are matched;
-                        // inserted or unchanged children of the same type are not refreshed here.
-                        return expr.ObjectTypeName == dependent.Key && expr.ParentGuid == parentDataObject.GGUID.ToString() && expr.ChangeType == SyncOperationType.Updated;
-                    });
-                foreach (var syncRecord in syncRecords)
-                {
-                    var guid = GUID.CreateFromString(syncRecord.Guid);
-                    var dataObject = dependent.Value.Objects.FirstOrDefault(d => d.GGUID.Equals(guid));
-                    // A stored child with no matching object in the supplied list is skipped and
-                    // keeps its current record.
-                    if (dataObject == null)
-                    {
-                        continue;
-                    }
-
-                    SetChangeDeltaRefresh(dependent.Key, guid, dataObject.MaxJournalId, syncRecord);
-                    SetDataObjectContent(dataObject, syncRecord);
-                    await InsertOrReplaceDataObject(dataObject, syncRecord);
-                }
             }
         }
         

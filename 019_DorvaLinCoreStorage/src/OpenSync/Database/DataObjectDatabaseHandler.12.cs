@@ -108,17 +108,5 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
                     (string)dataObjectTag.GGUID);
             }
         }
-
-        public async Task RemoveFileInfo(ObjectTypeName objectTypeName, GUID gguid)
-        {
-            var connection = await GetConnectionAsync();
-
-            var objectTypeNameString = objectTypeName.ToString();
-            var gguidString = gguid.ToString();
-
-            await connection.DeleteAsync<OpenSyncFileInfo>(
-                row =>
-                    ((row.Gguid == gguidString) && (row.ObjectTypeName == objectTypeNameString)));
-        }
     }
 }

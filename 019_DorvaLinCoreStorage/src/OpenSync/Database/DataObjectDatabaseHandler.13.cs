@@ -4,16 +4,11 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using DorvaLin.Core.Base.Diagnostic;
-using DorvaLin.Core.DSL.Model.Extensions;
 using DorvaLin.Core.Storage.Common;
 using DorvaLin.Core.Storage.Common.Backend.Exceptions;
 using DorvaLin.Core.Storage.Common.DatabaseHandler;
-using DorvaLin.Core.Storage.Common.Error;
 using DorvaLin.Core.Storage.Databases;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
-using DorvaLin.Core.Storage.OpenSync.Database.Model.Query;
-using DorvaLin.Core.Storage.OpenSync.Database.Updater;
 using VelreRa.Extensions;
 using LorleRix.DomainEntity;
 
@@ -128,18 +123,6 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             {
                 Key = $"searchColumnObjectTypeNames",
                 Value = string.Join(",", searchTypes ?? Enumerable.Empty<ObjectTypeName>())
-            };
-            await connection.InsertOrReplaceAsync(metadata);
-        }
-
-        /// <inheritdoc />
-        public async Task SetSearchColumnsAsync(ObjectTypeName objectTypeName, IEnumerable<FieldName> searchColumns)
-        {
-            var connection = await GetConnectionAsync();
-            var metadata = new OpenSyncMetadata
-            {
-                Key = OpenSyncMetadata.SearchColumns((string)objectTypeName),
-                Value = string.Join(",", searchColumns ?? Enumerable.Empty<FieldName>())
             };
             await connection.InsertOrReplaceAsync(metadata);
         }

@@ -10,16 +10,13 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
     using Newtonsoft.Json;
     using Newtonsoft.Json.Serialization;
 
-    using SQLite.Net;
 
     using DorvaLin.Core.Storage.Common.DatabaseHandler;
     using DorvaLin.Core.Storage.Databases;
-    using DorvaLin.Core.Storage.Databases.SQLite.SQLiteNet.Common;
     using DorvaLin.Core.Storage.OpenSync.Database.Model;
 
     using LorleRix.DomainEntity;
     using LorleRix.DomainEntity.Exceptions;
-    using LorleRix.DomainEntity.Serialization.Json;
     using LorleRix.DomainEntity.Synchronization;
 
     using Common = DorvaLin.Core.Storage.Common;
@@ -61,11 +58,6 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
                 fileInfoList
                     .Select(
                         file => OpenSyncFileInfo.CreateEntryFrom(file)));
-        }
-
-        private async Task UpdateDataObject(IDataObject dataObject)
-        {
-            await this.UpdateDataObject(dataObject, this._dataObjectDeltaContractResolver);
         }
 
         private async Task UpdateOfflineSaveableDataObject(IDataObject dataObject)

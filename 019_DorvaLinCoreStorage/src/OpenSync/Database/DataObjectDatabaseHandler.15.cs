@@ -6,26 +6,14 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 
 using DorvaLin.Core.DSL.Model;
-using DorvaLin.Core.DSL.Model.Converter.Formatter;
-using DorvaLin.Core.DSL.Model.Converter.Toolbox;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.Model.Services;
 using DorvaLin.Core.Storage.Common.DatabaseHandler;
-using DorvaLin.Core.Storage.Common.Exceptions;
-using DorvaLin.Core.Storage.Common.Model;
 using DorvaLin.Core.Storage.Databases;
-using DorvaLin.Core.Storage.OpenSync.Database.Converter;
-using DorvaLin.Core.Storage.OpenSync.Database.Converter.Mapper;
-using DorvaLin.Core.Storage.OpenSync.Database.HandlingBehaviour.DataObjectDatabaseHandler;
-using DorvaLin.Core.Storage.OpenSync.Database.HandlingBehaviour.OpenSyncDataFieldWriter;
-using DorvaLin.Core.Storage.OpenSync.Database.HandlingBehaviour.OpenSyncQueryValueWriter;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
-using DorvaLin.Core.Storage.OpenSync.Model.Database;
 
 using LorleRix.DomainEntity;
 
 using Linq = System.Linq.Expressions.Expression;
-using LorleRix.Backend.QueryEngine.QueryParts.SearchCondition.QueryContent;
 
 namespace DorvaLin.Core.Storage.OpenSync.Database
 {
@@ -78,32 +66,6 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
       // The stored list of type names is replaced by the current definitions, so deleted types are
       // not visited again.
       await SetSearchColumnObjectTypeNamesAsync(_definitionRepository.ObjectTypeNames);
-    }
-
-    /// <summary>
-    /// Updates the search table async.
-    /// </summary>
-    /// <returns>The search table async.</returns>
-    /// <param name="dataObjects">Data objects.</param>
-    private async Task UpdateSearchTable(IEnumerable<IDataObject> dataObjects)
-    {
-      var connection = await GetConnectionAsync();
-
-      var searchDataObjects = dataObjects
-        .Select(CreateSearchEntry)
-        .Where(entry => entry != null)
-        .ToList();
-
-      // With no entries to write, nothing is deleted either.
-      if(!searchDataObjects.Any())
-        return;
-
-      var searchEntryIds = searchDataObjects.Select(searchEntry => searchEntry.Id);
-
-      // Old rows are removed by id before the batch insert-or-replace writes the fresh entries.
-      await connection.DeleteAsync<OpenSyncSearchDataObject>(searchDataObjectRow => searchEntryIds.Contains(searchDataObjectRow.Id));
-
-      await connection.InsertOrReplaceAllAsync(searchDataObjects);
     }
   }
 }

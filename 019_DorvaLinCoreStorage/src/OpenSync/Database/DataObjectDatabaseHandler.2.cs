@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DorvaLin.Core.Storage.Common.Database;
 using DorvaLin.Core.Storage.Common.DatabaseHandler;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
 using LorleRix.DomainEntity;
@@ -19,7 +18,7 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using System.Globalization;
 using DorvaLin.Core.Storage.Common;
-using DorvaLin.Core.Storage.OpenSync.Database.SqlGeneration;
+using FavorizationState = DorvaLin.Core.Storage.Common.FavorizationState;
 
 #endregion
 

@@ -4,10 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using DorvaLin.Core.Base.Helpers;
 using DorvaLin.Core.Storage.Common;
 using DorvaLin.Core.Storage.Common.DatabaseHandler;
-using DorvaLin.Core.Storage.Common.Exceptions;
 using DorvaLin.Core.Storage.Common.Filtering;
 using DorvaLin.Core.Storage.Databases;
 using DorvaLin.Core.Storage.Files;
@@ -38,43 +36,6 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             // Each cleared record is stored together with the data object rebuilt from it, so both
             // copies are written with no pending change.
             await this.InsertOrReplaceAll(clearedChanges.Select(_dataObjectUtil.CreateDataObject), clearedChanges);
-        }
-
-        /// <inheritdoc />
-        public async Task<DataObjectTag> CreateDataObject(IDataObject dataObject)
-        {
-            // This check runs before the id is generated, so an object that cannot be saved
-            // offline never gets one.
-            this.AssertOfflineSaveableDataObject(dataObject);
-
-            // The GGUID is generated upfront.
-            var newDataObject = await this.CreateDataObjectWithGuid(dataObject, GUID.Generate(), this._dataObjectContractResolver);
-            return newDataObject;
-        }
-
-        /// <inheritdoc />
-        public async Task<DataObjectTag> CreateDataObjectWithGuid(IDataObject dataObject, GUID gguid, IContractResolver contractResolver)
-        {
-            // The cast throws when the caller passes any other IDataObject type; only saving
-            // objects can be given a generated id.
-            var savingDataObject = (SavingDataObject)dataObject;
-
-            savingDataObject.Writable = true;
-            savingDataObject.SetGuid(gguid);
-
-            // An OpenSyncDataObject is created that keeps track of the changes...
-            var openSyncDataObject = _dataObjectUtil.CreateOpenSyncDataObject(savingDataObject);
-            // New records are marked as created and keep their full serialized state as the delta
-            // to send on the next sync.
-            openSyncDataObject.ChangeType = SyncOperationType.Create;
-            openSyncDataObject.ChangeDelta = EntityJsonConverter.Serialize(savingDataObject, contractResolver);
-
-            SetLastUsed(openSyncDataObject);
-
-            // And stored as an insert or replace.
-            await this.InsertOrReplaceDataObject(dataObject, openSyncDataObject);
-
-            return new DataObjectTag(dataObject.ObjectTypeName, (GUID)dataObject.GGUID);
         }
 
         /// <inheritdoc />

@@ -4,25 +4,12 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using VelreRa.Extensions;
-using DorvaLin.Core.Base.Model.Event;
-using DorvaLin.Core.Storage.Caching;
-using DorvaLin.Core.Storage.Caching.Model;
 using DorvaLin.Core.Storage.Common;
-using DorvaLin.Core.Storage.Common.Databases;
 using DorvaLin.Core.Storage.Common.Filtering;
-using DorvaLin.Core.Storage.Common.RelatedObjectExtensions;
-using DorvaLin.Core.Storage.DataObjectMapping;
-using DorvaLin.Core.Storage.DataObjectMapping.Helper;
-using DorvaLin.Core.Storage.Databases.Common.DataObject.Query;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
-using DorvaLin.Core.Storage.OpenSync.DataObjectProvider;
-using DorvaLin.Core.Storage.OpenSync.Querying;
 using LorleRix.Backend.Services.Querying.Columns;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.DataObject.Metadata;
-using LorleRix.DomainEntity.Linq.Query;
 using LorleRix.DomainEntity.Query;
-using LorleRix.DomainEntity.Query.Filter;
 using LorleRix.DomainEntity.Synchronization;
 
 namespace DorvaLin.Core.Storage.OpenSync.Database
@@ -147,46 +134,6 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             return linkedDataObjectList
                 .Select(linkedDataObject => linkedDataObject.DataObject)
                 .DistinctBy(dataObject => dataObject.GGUID);
-        }
-
-        private async Task<IReadOnlyList<LinkedDataObject>> FilterLinkedDataObjectsAsync(
-            IReadOnlyList<LinkedDataObject> linkedDataObjectList,
-            Query query,
-            bool includeUncommittedRecords)
-        {
-            if (!linkedDataObjectList.Any())
-            {
-                return linkedDataObjectList;
-            }
-
-            var objectTypeName = linkedDataObjectList.First().DataObject.ObjectTypeName;
-
-            // A null query applies no filter, team filter or ordering input. Uncommitted records
-            // are kept only when includeUncommittedRecords is set.
-            IEnumerable<LinkedDataObject> filteredLinkedDataObjectList =
-                FilterDataObjects(linkedDataObjectList, query?.Filter, includeUncommittedRecords);
-
-            var teamFilterEvaluator =
-                await TeamFilterEvaluatorFactory.CreateAsync(objectTypeName, query?.TeamFilter);
-
-            filteredLinkedDataObjectList = filteredLinkedDataObjectList
-                .Where(linkedDataObject => teamFilterEvaluator.Evaluate(linkedDataObject.DataObject));
-
-            var orderings = _queryModifierService.ProcessOrdering(
-                query?.OrderBy,
-                new QueryColumns(),
-                objectTypeName);
-
-            // A null ordering result leaves the filtered order unchanged.
-            if (orderings != null)
-            {
-                filteredLinkedDataObjectList =
-                    OrderDataObjects(filteredLinkedDataObjectList, orderings);
-            }
-
-            // Materialized here so the team filter evaluator runs once per object and not on every
-            // later enumeration.
-            return filteredLinkedDataObjectList.ToList();
         }
 
         /// <summary>

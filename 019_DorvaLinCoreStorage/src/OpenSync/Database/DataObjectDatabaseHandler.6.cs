@@ -4,45 +4,21 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using VelreRa.Extensions;
-using DorvaLin.Core.Storage.AsyncIO;
 using DorvaLin.Core.Storage.Common.Backend;
-using DorvaLin.Core.Storage.Common.Backend.Attributes;
 using DorvaLin.Core.Storage.Common.Backend.Exceptions;
 using DorvaLin.Core.Storage.Common.DatabaseHandler;
 using DorvaLin.Core.Storage.Databases;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
-using LorleRix.Backend.DataObjects.FirstLevelApi;
-using LorleRix.Backend.Services.ModelInfo;
 using LorleRix.Backend.Services.Querying;
 using LorleRix.Backend.Services.Querying.Columns;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;
-using LorleRix.DomainEntity.Query.Value;
 using LorleRix.DomainEntity.Synchronization;
 
 namespace DorvaLin.Core.Storage.OpenSync.Database
 {
     public sealed partial class DataObjectDatabaseHandler : OpenSyncDatabaseHandlerBase, IDataObjectDatabaseHandler
     {
-        /// <summary>
-        /// Loads, team-filters, query-filters and orders records of one type without paging.
-        /// </summary>
-        public async Task<DataObjectList> GetDataObjectList(ObjectTypeName objectTypeName, Query query, string searchTerm, bool includeUncommittedRecords)
-        {
-            var filter = _queryModifierService.ProcessFilter(query?.Filter, objectTypeName);
-            var ordering = _queryModifierService.ProcessOrdering(query?.OrderBy, new QueryColumns(), objectTypeName);
-
-            var dataObjects = await LoadDataObjects((string)objectTypeName, searchTerm);
-            // Team filtering runs before the query filter and ordering, so those later steps only
-            // see records the team filter keeps.
-            dataObjects = await FilterDataObjectListByTeam(objectTypeName, dataObjects, query?.TeamFilter);
-
-            dataObjects = FilterDataObjects(dataObjects, filter, includeUncommittedRecords);
-
-            dataObjects = OrderDataObjects(dataObjects, ordering);
-
-            return new DataObjectList(dataObjects);
-        }
 
         public async Task<DataObjectList> GetDataObjectList(ObjectTypeName objectTypeName, Query query, string searchTerm, bool includeUncommittedRecords, int entriesPerPage, int page)
         {
@@ -100,13 +76,6 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             }
 
             return _dataObjectUtil.CreateDataObject(openSyncDataObject);
-        }
-
-        public async Task<DataObjectList> GetDataObjects(IList<DataObjectTag> tags)
-        {
-            var dataObjects = await GetOpenSyncDataObjects(tags);
-
-            return _dataObjectUtil.CreateDataObjectList(dataObjects);
         }
 
         public async Task<DataObjectList> GetRecentlyUsedObjects(ObjectTypeName objectTypeName, IEnumerable<GUID> recordGuids)

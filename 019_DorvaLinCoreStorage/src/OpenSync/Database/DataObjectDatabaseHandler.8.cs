@@ -1,5 +1,4 @@
 using VelreRa.Extensions;
-using VelreRa.Tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +10,7 @@ using DorvaLin.Core.Storage.OpenSync.Database;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;
+using FavorizationState = DorvaLin.Core.Storage.Common.FavorizationState;
 
 namespace DorvaLin.Core.Storage.OpenSync.Database
 {
@@ -41,20 +41,6 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             var openSyncDataObject = gguid != null ? (await GetOpenSyncDataObject(gguid, objectTypeName)) : null;
 
             return openSyncDataObject?.FavorizationState ?? FavorizationState.NotFavorized;
-        }
-
-        public async Task<IReadOnlyList<OpenSyncDataObject>> GetFavoriteOpenSyncDataObjects(ObjectTypeName objectTypeName)
-        {
-            using (var connection = await GetConnectionAsync())
-            {
-                var objectTypeNameString = objectTypeName.ToString();
-                // Enum values are compared as ints so the predicate can be translated into the
-                // SQLite query against the stored integer column.
-                var result = await connection.QueryAsync<OpenSyncDataObject>(
-                    data => data.ObjectTypeName == objectTypeNameString && (int)data.FavorizationState == (int)FavorizationState.Favorized);
-
-                return result;
-            }
         }
 
         public async Task<OpenSyncFileInfo> GetOpenSyncFileInfo(string fileId, ObjectTypeName objectTypeName, GUID gguid)
@@ -101,55 +87,6 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
                 // object.
                 return await connection.QueryAsync<OpenSyncFileInfo>(row => row.Status == OpenSyncFileInfoStatus.PendingUpload);
             }
-        }
-
-        public async Task<IReadOnlyList<LinkedDataObject>> GetLinkedDataObjects(ICollection<LinkResultObject> linkResults)
-        {
-            // Results are written by index so the output keeps the order of linkResults even
-            // though lookups finish in any order; empty slots are dropped at the end.
-            var linkedDataObjects = new LinkedDataObject[linkResults.Count];
-
-            // Parallel-DataObject-Retriever
-            await Task.WhenAll(linkResults.Select(async (linkResult, index) =>
-             {
-                 var attributeValue = linkResult.AttributeValue;
-
-                 switch (linkResult.TargetKeySource)
-                 {
-                     case TargetKeySource.Value:
-                         {
-                             attributeValue = AttributeValue.Attribute(linkResult.TargetKey, linkResult.AttributeValue.Value);
-                             break;
-                         }
-
-                     case TargetKeySource.Resolver:
-                         {
-                             // Resolver links take the title of the source record; if that record
-                             // is not stored locally, dataObject is null and the dereference
-                             // throws, failing the whole WhenAll.
-                             var dataObject = await GetOpenSyncDataObject(linkResult.DataObjectGUID, linkResult.ObjectTypeName);
-                             attributeValue = AttributeValue.Attribute(linkResult.TargetKey, dataObject.DataObject.GetTitleValueString());
-                             break;
-                         }
-                 }
-
-                 // Teile haben auch keine eigene GUID, sondern liegen unter der Parent-GUID
-                 var key = (linkResult.TargetObjectTypeName.EndsWith("_PART")) ? linkResult.ParentGUID : linkResult.DataObjectGUID;
-
-                 var openSyncDataObject = await GetOpenSyncDataObject(key, linkResult.TargetObjectTypeName);
-
-                 // Erst den AttributeValue setzen, dann schreiben wir die Daten zurück...
-                 if (openSyncDataObject?.DataObject != null && attributeValue != null)
-                 {
-                     openSyncDataObject.DataObject.SetAttributeValue(attributeValue);
-
-                     linkedDataObjects[index] = new LinkedDataObject(openSyncDataObject.DataObject);
-                 }
-             }));
-
-            // Only entries filled in the loop survive, so the list can be shorter than linkResults
-            // and is empty for an empty input.
-            return linkedDataObjects.Where((linkedDataObject) => { return linkedDataObject?.DataObject != null; }).ToList();
         }
     }
 }

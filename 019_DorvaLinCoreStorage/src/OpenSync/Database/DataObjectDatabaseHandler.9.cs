@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using LorleRix.DomainEntity;
-using LorleRix.Backend.Persistence.Query.Translation;
 using LorleRix.DomainEntity.Query;
 using DorvaLin.Core.Storage.OpenSync.Database.Model;
 using DorvaLin.Core.Storage.Common.DatabaseHandler;
@@ -82,17 +81,6 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             return result?.Value == null
                 ? Array.Empty<FieldName>()
                 : result.Value.Split(',').Select(column => new FieldName(column)).ToArray();
-        }
-
-        public async Task<OpenSyncDataObject> GetOpenSyncDataObject(GUID gguid, ObjectTypeName objectTypeName)
-        {
-            IDatabaseConnection connection = await GetConnectionAsync();
-
-            var objectTypeNameString = objectTypeName.ToString();
-            var gguidString = gguid.ToString();
-
-            return await connection.QueryFirstOrDefaultAsync<OpenSyncDataObject>(
-                data => data.Gguid == gguidString && data.ObjectTypeName == objectTypeNameString);
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ using DorvaLin.Core.DSL.Model;
 
 namespace DorvaLin.Core.Storage.OpenSync.Database
 {
-    public sealed class DataObjectDatabaseHandler : OpenSyncDatabaseHandlerBase, IDataObjectDatabaseHandler
+    public sealed partial class DataObjectDatabaseHandler : OpenSyncDatabaseHandlerBase, IDataObjectDatabaseHandler
     {
         #region instance
 

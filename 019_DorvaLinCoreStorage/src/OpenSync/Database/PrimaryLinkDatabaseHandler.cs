@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using VelreRa.Caching;
 using DorvaLin.Core.Base.Backend.Caching;
-using DorvaLin.Core.Base.Portable.Storage;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model;
 using LorleRix.DomainEntity;

@@ -11,6 +11,7 @@ using DorvaLin.Core.Storage.OpenSync.Database.Serialization;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Synchronization;
 using LorleRix.DomainEntity.Synchronization.Operation;
+using FavorizationState = DorvaLin.Core.Storage.Common.FavorizationState;
 
 namespace DorvaLin.Core.Storage.OpenSync.Database
 {

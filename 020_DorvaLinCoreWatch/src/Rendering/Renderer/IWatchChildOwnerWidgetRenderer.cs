@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace DorvaLin.Core.Watch.Rendering.Renderer
 {
-    public interface IWatchChildOwnerWidgetRenderer : IWatchWidgetRenderer
+    public partial interface IWatchChildOwnerWidgetRenderer : IWatchWidgetRenderer
     {
         /// <summary>
         /// Lets a container renderer receive the renderers of its children.

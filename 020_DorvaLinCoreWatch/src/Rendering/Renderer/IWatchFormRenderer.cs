@@ -5,7 +5,7 @@ using DorvaLin.Core.Watch.Rendering.Renderer.Result;
 
 namespace DorvaLin.Core.Watch.Rendering.Renderer
 {
-    public interface IWatchFormRenderer
+    public partial interface IWatchFormRenderer
     {
         /// <summary>
         /// Takes the state definition before RenderAsync renders a page.

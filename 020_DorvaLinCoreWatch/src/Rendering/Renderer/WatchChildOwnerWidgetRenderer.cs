@@ -23,8 +23,7 @@ namespace DorvaLin.Core.Watch.Rendering.Renderer
         }
     }
     
-    public interface IWatchChildOwnerWidgetRenderer : IWatchWidgetRenderer
+    public partial interface IWatchChildOwnerWidgetRenderer : IWatchWidgetRenderer
     {
-        void SetChildRenderers(IEnumerable<IWatchWidgetRenderer> renderers);
     }
 }

@@ -6,11 +6,9 @@ using DorvaLin.Core.Watch.Rendering.Renderer.Result;
 
 namespace DorvaLin.Core.Watch.Rendering.Renderer
 {
-    public interface IWatchFormRenderer
+    public partial interface IWatchFormRenderer
     {
-        void Initialize(StateDefinition stateDefinition);
         void SetContentRenderer(IWatchWidgetRenderer renderer);
-        Task<WatchFormRenderingResult> RenderAsync(string pageId, IWatchRenderingContext context);
     }
     
     public class WatchFormRenderer : IWatchFormRenderer

@@ -3,7 +3,6 @@
 using System;
 using System.Threading.Tasks;
 using VelreRa.Extensions;
-using VelreRa.Interface.Lifecycle;
 using VelreRa.Logging;
 using VelreRa.Util;
 using DorvaLin.Core.Base.Feature;

@@ -1,7 +1,6 @@
 #region
 
 using System.Threading.Tasks;
-using VelreRa.Interface.Lifecycle;
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.DSL.ViewModel.Features.DesktopShortcut;
 

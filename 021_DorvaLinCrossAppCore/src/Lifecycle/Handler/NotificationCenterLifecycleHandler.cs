@@ -2,7 +2,6 @@
 
 using System.Diagnostics.CodeAnalysis;
 using VelreRa.Extensions;
-using VelreRa.Interface.Lifecycle;
 
 #endregion
 

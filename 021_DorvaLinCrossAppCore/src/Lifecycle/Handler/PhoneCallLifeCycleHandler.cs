@@ -1,6 +1,5 @@
 #region
 
-using VelreRa.Interface.Lifecycle;
 using DorvaLin.Core.DSL.ViewModel.Service.PhoneCall;
 
 #endregion

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using VelreRa.WebClient.Http.Enum;
 using LorleRix.Backend.Rest.Attributes;
 using LorleRix.Backend.Rest.Calls.Base;
 using LorleRix.DomainEntity;

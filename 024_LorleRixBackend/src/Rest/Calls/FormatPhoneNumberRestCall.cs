@@ -1,4 +1,3 @@
-using VelreRa.WebClient.Http.Enum;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LorleRix.Backend.Rest.Attributes;

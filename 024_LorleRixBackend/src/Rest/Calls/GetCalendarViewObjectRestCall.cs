@@ -1,4 +1,3 @@
-using VelreRa.WebClient.Http.Enum;
 using LorleRix.Backend.Rest.Attributes;
 using LorleRix.Backend.Rest.Calls.Base;
 using LorleRix.DomainEntity;

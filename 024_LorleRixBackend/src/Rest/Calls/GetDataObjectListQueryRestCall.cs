@@ -86,7 +86,7 @@ namespace LorleRix.Backend.Rest.Calls
                 // Asking for any source field means the link columns must be part of the result.
                 bool toIncludeLinkFields = (Fields?.Any(fieldName => fieldName.IsSourceField()) ?? false);
 
-                var linkFieldInclusion = NeedsLinkAttributes || toIncludeLinkFields ? SqlQueryLinkFieldInclusion.Included : SqlQueryLinkFieldInclusion.None;
+                var linkFieldInclusion = NeedsLinkAttributes || toIncludeLinkFields ? SqlQueryLinkFieldInclusion.AlwaysInclude : SqlQueryLinkFieldInclusion.NeverInclude;
 
                 // A link source type makes this a select of records linked to that source record.
                 // Without one it is a plain select of the type.

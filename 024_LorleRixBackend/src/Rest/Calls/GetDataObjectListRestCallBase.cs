@@ -114,7 +114,7 @@ namespace LorleRix.Backend.Rest.Calls
         {
             if (Query?.Filter != null)
             {
-                yield return _queryFilterSerializer.Serialize(Query?.Filter, objectTypeName:ObjectTypeName);
+                yield return _queryFilterSerializer.Serialize(Query?.Filter, null, ObjectTypeName);
             }
 
             if (!string.IsNullOrEmpty(SearchTerm))

@@ -83,7 +83,7 @@ namespace LorleRix.Backend.Rest.Calls
                 // of a team filter that allows all records accessible for the source type.
                 _queryBuilder
                     .SelectField("*")
-                    .WithDistinct()                    
+                    .WithDistinct(true)                 
                     .WithSearchTerm(SearchTerm)
                     .WithNoDefaultFilter()
                     .WithTeamFilter(TeamFilter.CreateAllAccessible(_sourceObjectType))

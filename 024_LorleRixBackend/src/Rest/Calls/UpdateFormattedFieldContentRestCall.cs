@@ -2,6 +2,7 @@ using VelreRa.Data;
 using LorleRix.Backend.Rest.Attributes;
 using LorleRix.Backend.Rest.Calls.Base;
 using LorleRix.DomainEntity;
+using IStreamProvider = VelreRa.Data.IStreamProvider;
 
 namespace LorleRix.Backend.Rest.Calls
 {

@@ -6,6 +6,7 @@ using LorleRix.Backend.Rest.Attributes;
 using LorleRix.Backend.Rest.Calls.Base;
 using LorleRix.Backend.Server.Feature;
 using LorleRix.DomainEntity;
+using IStreamProvider = VelreRa.Data.IStreamProvider;
 
 namespace LorleRix.Backend.Rest.Calls
 {

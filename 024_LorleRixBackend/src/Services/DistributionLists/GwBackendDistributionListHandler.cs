@@ -1,4 +1,3 @@
-using VelreRa.Tracking;
 using LorleRix.Backend.Session;
 
 namespace LorleRix.Backend.Services.DistributionLists

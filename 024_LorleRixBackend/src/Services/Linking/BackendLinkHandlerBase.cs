@@ -51,5 +51,13 @@ namespace LorleRix.Backend.Services.Linking
         {
             return string.Join(separator, values.Where(value => !string.IsNullOrEmpty(value)));
         }
+
+        /// <summary>
+        /// Joins the text values of the given fields of the record in the same way.
+        /// </summary>
+        protected string ConcatenateFields(IDataObject dataObject, string separator, params FieldName[] fieldNames)
+        {
+            return Concatenate(separator, fieldNames.Select(fieldName => dataObject.GetField<string>(fieldName)).ToArray());
+        }
     }
 }

@@ -190,14 +190,14 @@ namespace LorleRix.Backend.Services.Linking
 
             // Bidirectional links and links between records of the same type have no side to swap,
             // so the stored direction is used as it is.
-            if (linkDirection == LinkDescriptionDirection.None
+            if (linkDirection == LinkDescriptionDirection.Bidirectional
                 || sourceObjectTypeName == targetObjectTypeName)
             {
                 return linkDirection;
             }
 
             // When the source sorts after the target by table sign, the stored direction refers to
-            // the opposite order and is flipped. A None value never gets here, so the else branch
+            // the opposite order and is flipped. A Bidirectional value never gets here, so the else branch
             // only ever maps RightToLeft to LeftToRight.
             if (IsInvertedDirection(sourceObjectTypeName, targetObjectTypeName))
             {
@@ -219,7 +219,7 @@ namespace LorleRix.Backend.Services.Linking
                 case "RIGHT_TO_LEFT":
                     return LinkDescriptionDirection.RightToLeft;
                 default:
-                    return LinkDescriptionDirection.None;
+                    return LinkDescriptionDirection.Bidirectional;
             }
         }
 
@@ -240,7 +240,7 @@ namespace LorleRix.Backend.Services.Linking
 
             // No direction => Bidirectional link.
             // Source and target have the same type => Direction remains unchanged from DIRECTION-field value.
-            if (linkDirection == LinkDirection.None
+            if (linkDirection == LinkDirection.Bidirectional
                 || sourceObjectTypeName == targetObjectTypeName)
             {
                 effectiveLinkDirection = linkDirection;
@@ -248,14 +248,14 @@ namespace LorleRix.Backend.Services.Linking
             }
 
             // Here the effective direction depends only on the table-sign order of the two types,
-            // not on the stored value, because only its being non-None matters.
+            // not on the stored value, because only its being non-Bidirectional matters.
             if (IsInvertedDirection(sourceObjectTypeName, targetObjectTypeName))
             {
-                effectiveLinkDirection = LinkDirection.RightToLeft;
+                effectiveLinkDirection = LinkDirection.TargetToSource;
                 return;
             }
 
-            effectiveLinkDirection = LinkDirection.LeftToRight;
+            effectiveLinkDirection = LinkDirection.SourceToTarget;
         }
 
         private bool IsInvertedDirection(ObjectTypeName sourceObjectTypeName, ObjectTypeName targetObjectTypeName)
@@ -269,7 +269,7 @@ namespace LorleRix.Backend.Services.Linking
             // A missing or null DIRECTION field means a bidirectional link. Any other value is
             // cast straight to LinkDirection, so it must already be a boxed LinkDirection.
             return !(dataObject.Fields.TryGetValue(LinkDirectionFieldName, out directionUntyped) && directionUntyped != null)
-                ? LinkDirection.None
+                ? LinkDirection.Bidirectional
                 : (LinkDirection)directionUntyped;
         }
 

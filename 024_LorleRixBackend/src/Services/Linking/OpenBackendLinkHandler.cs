@@ -48,7 +48,7 @@ namespace LorleRix.Backend.Services.Linking
 
 		private LinkDescriptionDirection GetLinkDescriptionDirectionFromConstant(string linkDirectionConstant)
 		{
-			// The constant is matched case-insensitively; null or any unknown value yields None.
+			// The constant is matched case-insensitively; null or any unknown value yields Bidirectional.
 			switch (linkDirectionConstant?.ToUpperInvariant())
 			{
 				case "LEFT_TO_RIGHT":
@@ -56,7 +56,7 @@ namespace LorleRix.Backend.Services.Linking
 				case "RIGHT_TO_LEFT":
 					return LinkDescriptionDirection.RightToLeft;
 				default:
-					return LinkDescriptionDirection.None;
+					return LinkDescriptionDirection.Bidirectional;
 			};
 		}
 
@@ -74,7 +74,7 @@ namespace LorleRix.Backend.Services.Linking
 			
 			// Roles are swapped only for right-to-left links between different types; links within
 			// one type always keep Role1 as source and Role2 as target.
-			if (effectiveLinkDirection == LinkDirection.RightToLeft && sourceObjectTypeName != targetObjectTypeName)
+			if (effectiveLinkDirection == LinkDirection.TargetToSource && sourceObjectTypeName != targetObjectTypeName)
 			{
 				sourceRole = rightRole;
 				targetRole = leftRole;
@@ -99,7 +99,7 @@ namespace LorleRix.Backend.Services.Linking
 				return linkTableDirection.ToLinkDirection();
 			}
 
-			return LinkDirection.Undirected;
+			return LinkDirection.Bidirectional;
 		}
 
 		private string GetStringFieldValue(IDataObject dataObject, FieldName fieldName)
@@ -129,7 +129,7 @@ namespace LorleRix.Backend.Services.Linking
 			string role2;
 			// This must mirror the swap done when reading, so a written row reads back with the
 			// same source and target roles.
-			if (effectiveLinkDirection == LinkDirection.RightToLeft && sourceObjectTypeName != targetObjectTypeName)
+			if (effectiveLinkDirection == LinkDirection.TargetToSource && sourceObjectTypeName != targetObjectTypeName)
 			{
 				role1 = targetRole;
 				role2 = sourceRole;

@@ -16,20 +16,20 @@ namespace LorleRix.Backend.Services.Permission
         /// </summary>
         protected static readonly Dictionary<PermissionRight, string> DirectPermissionLevelConstants = new Dictionary<PermissionRight, string>
         {
-            { PermissionRight.Full, "FULL" },
+            { PermissionRight.FullAccess, "FULL" },
             { PermissionRight.Delete, "DELETE" },
             { PermissionRight.Edit, "EDIT" },
-            { PermissionRight.ReadChangeTimes, "READ_CHANGE_TIMES" },
+            { PermissionRight.Move, "READ_CHANGE_TIMES" },
             { PermissionRight.Duplicate, "DUPLICATE" },
             { PermissionRight.Read, "READ" }
         };
 
         protected static readonly Dictionary<ForeignEditPermission, string> ForeignEditPermissionLevelConstants = new Dictionary<ForeignEditPermission, string>
         {
-            { ForeignEditPermission.Full, "FULL" },
+            { ForeignEditPermission.FullAccess, "FULL" },
             { ForeignEditPermission.Delete, "DELETE" },
             { ForeignEditPermission.Edit, "EDIT" },
-            { ForeignEditPermission.ReadChangeTimes, "READ_CHANGE_TIMES" },
+            { ForeignEditPermission.Move, "READ_CHANGE_TIMES" },
             { ForeignEditPermission.Duplicate, "DUPLICATE" },
             { ForeignEditPermission.Read, "READ" },
             { ForeignEditPermission.Confidential, "CONFIDENTIAL" },

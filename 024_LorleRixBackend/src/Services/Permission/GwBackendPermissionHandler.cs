@@ -11,19 +11,19 @@ namespace LorleRix.Backend.Services.Permission
         /// Order of this array is the order in which the levels are returned.
         /// </summary>
         private static readonly PermissionRight[] SupportedDirectPermissionLevels = {
-            PermissionRight.Full,
+            PermissionRight.FullAccess,
             PermissionRight.Delete,
             PermissionRight.Edit,
-            PermissionRight.ReadChangeTimes,
+            PermissionRight.Move,
             PermissionRight.Duplicate,
             PermissionRight.Read
         };
 
         private static readonly ForeignEditPermission[] SupportedForeignEditPermissionLevels = {
-            ForeignEditPermission.Full,
+            ForeignEditPermission.FullAccess,
             ForeignEditPermission.Delete,
             ForeignEditPermission.Edit,
-            ForeignEditPermission.ReadChangeTimes,
+            ForeignEditPermission.Move,
             ForeignEditPermission.Duplicate,
             ForeignEditPermission.Read,
             ForeignEditPermission.Confidential,

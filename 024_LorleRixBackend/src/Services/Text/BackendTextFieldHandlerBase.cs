@@ -63,7 +63,7 @@ namespace LorleRix.Backend.Services.Text
                 return TextFieldContentFormat.Mhtml;
             }
 
-            if (description.ContentAccess != TextFieldContentAccess.BackendFieldContent || description.FormattedContentFieldName == null)
+            if (description.ContentAccess != TextFieldContentAccess.BackendFormattedFieldContent || description.FormattedContentFieldName == null)
             {
                 return TextFieldContentFormat.Plain;
             }

@@ -44,7 +44,7 @@ namespace LorleRix.Backend.Services.Text
                 return TextFieldDescription.CreateFormattedFromBackendEmailBody(FieldNames.EMail.Body);
             }
 
-            var formatPossible = fieldDescription.FormatOption.HasFlag(FormatOption.HasFormatField);
+            var formatPossible = fieldDescription.FormatOption.HasFlag(FormatOption.HTML_ENABLED);
             var automaticTimestampSupportAssumed = objectTypeName == ObjectTypeNames.Task && fieldName == FieldNames.Task.InternalNotes;
             if (formatPossible && automaticTimestampSupportAssumed)
             {
@@ -53,7 +53,7 @@ namespace LorleRix.Backend.Services.Text
                     FieldNames.Task.InternalNotesFormatted,
                     FieldNames.Task.InternalNotes,
                     TextFieldContentFormat.Mhtml,
-                    timestampSupported: true);
+                    timestampAllowedOverride: true);
             }
 
             var preConfiguredFurtherNotesField = fieldName == FieldNames.Notes2;
@@ -71,12 +71,12 @@ namespace LorleRix.Backend.Services.Text
                 objectType.Schema.TryGetFieldDescription(formatFieldName, out var formatFieldDescription) &&
                 formatFieldDescription.FieldTypeName == "INT";
             // A stored format above zero, meaning not plain, also makes formatting apply even when
-            // the schema lacks HasFormatField. A null value counts as 0.
+            // the schema lacks HTML_ENABLED. A null value counts as 0.
             var containsFormatField = hasNumericFormatField && (dataObject.GetField<int?>(formatFieldName) ?? 0) > 0;
 
             if (hasNumericFormatField && ((formatPossible || containsFormatField) && (preConfiguredFurtherNotesField || hasManuallySaveableFormatField)))
             {
-                return TextFieldDescription.CreateFormattedFromBackendFieldContent(fieldName, fieldName, timestampSupported: true);
+                return TextFieldDescription.CreateFormattedFromBackendFieldContent(fieldName, fieldName, timestampAllowedOverride: true);
             }
 
             // Unformatted further-notes fields still support timestamps. Other fields get null,

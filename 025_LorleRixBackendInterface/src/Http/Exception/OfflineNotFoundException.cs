@@ -5,7 +5,7 @@ namespace LorleRix.Backend.Interface.Http.Exception
     /// </summary>
     public class OfflineNotFoundException : NotFoundException
     {
-        public OfflineNotFoundException() : base("The requested object was not found in the cache")
+        public OfflineNotFoundException() : base("The requested object was not found in the cache", null)
         {
         }
     }

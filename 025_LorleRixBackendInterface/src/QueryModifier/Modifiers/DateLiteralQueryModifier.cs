@@ -68,24 +68,24 @@ namespace LorleRix.Backend.Interface.QueryModifier.Modifiers
             var dateTime = CreateDateTimeForLiteral(literalFilter.Value, literalFilter.AdditionalDays);
             switch (literalFilter.Operator)
             {
-                // Equals and NotEquals need a whole-day range rather than a single instant, so
+                // Equal and NotEqual need a whole-day range rather than a single instant, so
                 // they get dedicated filters.
-                case ComparisonOperator.Equals:
+                case ComparisonOperator.Equal:
                     return CreateEqualsFilter(dateTime, objectTypeName, literalFilter.FieldName);
-                case ComparisonOperator.NotEquals:
+                case ComparisonOperator.NotEqual:
                     return CreateNotEqualsFilter(dateTime, objectTypeName, literalFilter.FieldName);
                 case ComparisonOperator.LessThan:
-                    return new DateTimeComparisonFilter(_serverDateTimeConverter, objectTypeName, literalFilter.FieldName, ComparisonOperator.LessThan, dateTime);
-                case ComparisonOperator.LessEqual:
-                    // Less-or-equal a day means before the next midnight, e.g. LessEqual today at
+                    return new DateTimeComparisonFilter(literalFilter.FieldName, ComparisonOperator.LessThan, _serverDateTimeConverter.ConvertToServerDateTime(objectTypeName, literalFilter.FieldName, dateTime));
+                case ComparisonOperator.LessThanOrEqual:
+                    // Less-or-equal a day means before the next midnight, e.g. LessThanOrEqual today at
                     // midnight on the 10th becomes LessThan the 11th.
-                    return new DateTimeComparisonFilter(_serverDateTimeConverter, objectTypeName, literalFilter.FieldName, ComparisonOperator.LessThan, dateTime.AddDays(1));
+                    return new DateTimeComparisonFilter(literalFilter.FieldName, ComparisonOperator.LessThan, _serverDateTimeConverter.ConvertToServerDateTime(objectTypeName, literalFilter.FieldName, dateTime.AddDays(1)));
                 case ComparisonOperator.GreaterThan:
                     // Greater than a day means from the next midnight on, so the whole of that day
                     // is excluded.
-                    return new DateTimeComparisonFilter(_serverDateTimeConverter, objectTypeName, literalFilter.FieldName, ComparisonOperator.GreaterEqual, dateTime.AddDays(1));
-                case ComparisonOperator.GreaterEqual:
-                    return new DateTimeComparisonFilter(_serverDateTimeConverter, objectTypeName, literalFilter.FieldName, ComparisonOperator.GreaterEqual, dateTime);
+                    return new DateTimeComparisonFilter(literalFilter.FieldName, ComparisonOperator.GreaterThanOrEqual, _serverDateTimeConverter.ConvertToServerDateTime(objectTypeName, literalFilter.FieldName, dateTime.AddDays(1)));
+                case ComparisonOperator.GreaterThanOrEqual:
+                    return new DateTimeComparisonFilter(literalFilter.FieldName, ComparisonOperator.GreaterThanOrEqual, _serverDateTimeConverter.ConvertToServerDateTime(objectTypeName, literalFilter.FieldName, dateTime));
                 default:
                     throw new ArgumentOutOfRangeException();
             }

@@ -18,7 +18,7 @@ namespace LorleRix.Backend.Interface.QueryModifier.Modifiers
             }
             // NotEquals true rather than Equals false, so records whose deactivated flag is not
             // true are kept.
-            var filter = new BooleanComparisonFilter(string.Format("ADDRESS.{0}", FieldNames.Address.Deactivated), ComparisonOperator.NotEquals, true);
+            var filter = new BooleanComparisonFilter(string.Format("ADDRESS.{0}", FieldNames.Address.Deactivated), ComparisonOperator.NotEqual, true);
             if (query.Filter == null)
             {
                 query.Filter = filter;

@@ -9,7 +9,7 @@ namespace LorleRix.Backend.Rest.Common.RestCall.Base
     [RestServerInterfaceVersion("v6.0")] // Can be used as from version 6.0.0
     [HttpHeader("Accept", "application/json")]
     [HttpHeader("Accept-Language", "{Language}")]
-    public abstract class XrmRestCall<TResponseType> : RestCall<TResponseType>
+    public abstract partial class XrmRestCall<TResponseType> : RestCall<TResponseType>
     {
         private string Language => BackendLanguageResolver.Current.Language;
         /// <summary>

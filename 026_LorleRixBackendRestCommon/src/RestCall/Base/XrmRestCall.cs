@@ -9,7 +9,7 @@ namespace LorleRix.Backend.Rest.Common.RestCall.Base
     [HttpHeader("Accept", "application/json")]
     [HttpHeader("Accept-Language", "{Language}")]
     [RestServerInterfaceVersion("v6.0")] // Can be used as from version 6.0.0
-    public abstract class XrmRestCall : VelreRa.Rest.RestCall
+    public abstract partial class XrmRestCall : VelreRa.Rest.RestCall
     {
         /// <summary>
         /// Read each time a request is built, so language changes apply to later calls.

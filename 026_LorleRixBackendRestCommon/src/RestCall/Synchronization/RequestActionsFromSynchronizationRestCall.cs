@@ -1,6 +1,5 @@
 using VelreRa.Attributes;
 using LorleRix.DomainEntity.Synchronization;
-using VelreRa.RestCommunication;
 using VelreRa;
 using Newtonsoft.Json;
 

@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using LorleRix.DomainEntity.Converters;
+using LorleRix.DomainEntity.EntityConverter;
 
 namespace LorleRix.DomainEntity.Schema.SelectionValueListFieldType
 {

@@ -1,4 +1,3 @@
-using VelreRa.WebCommunication;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 

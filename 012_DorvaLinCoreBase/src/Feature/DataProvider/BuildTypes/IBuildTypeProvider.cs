@@ -1,6 +1,6 @@
 namespace DorvaLin.Core.Base.Feature.DataProvider.BuildTypes
 {
-	public interface IBuildTypeProvider
+	public partial interface IBuildTypeProvider
 	{
 		/// <summary>
 		/// Read once per provider. BuildTypeProvider always answers Release.

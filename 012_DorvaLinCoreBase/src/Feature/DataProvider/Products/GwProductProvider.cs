@@ -7,6 +7,6 @@ namespace DorvaLin.Core.Base.Feature.DataProvider.Products
 		/// <summary>
 		/// Created once per provider, with a null Version, so no version is set.
 		/// </summary>
-		public Product Product { get; } = new Product(XrmProduct.GW);
+		public Product Product { get; } = new Product(XrmProduct.Gw);
 	}
 }

@@ -3,8 +3,7 @@ namespace DorvaLin.Core.Base.Feature.DataProvider.Products
     /// <summary>
     /// Gives the product variant that feature rules can check.
     /// </summary>
-    public interface IProductProvider
+    public partial interface IProductProvider
     {
-        Product Product { get; }
     }
 }

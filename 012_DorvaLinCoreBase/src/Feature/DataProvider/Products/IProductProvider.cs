@@ -1,6 +1,6 @@
 namespace DorvaLin.Core.Base.Feature.DataProvider.Products
 {
-	public interface IProductProvider
+	public partial interface IProductProvider
 	{
 		/// <summary>
 		/// The product may have a null Version.

@@ -32,7 +32,7 @@ namespace DorvaLin.Core.Base.Feature.DataProvider.Products
 
 		public class GwProduct : Product
 		{
-			internal GwProduct() : base(XrmProduct.GW){}
+			internal GwProduct() : base(XrmProduct.Gw){}
 
 			/// <summary>
 			/// Each getter builds a new Product on every read. X9 is V(19), version 19.0.0.0.

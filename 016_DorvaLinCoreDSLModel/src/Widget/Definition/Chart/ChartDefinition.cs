@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Chart
         /// Binds by name to a mass data context item.
         /// </summary>
         [WidgetDefinitionProperty(DefinitionName = "datasource")]
-        public MassDataProperty DataSource { get; set; }
+        public MassDataContextItemProperty DataSource { get; set; }
     }
 
     public interface IGroupedValueChartDefinition : IChartDefinition

@@ -1,4 +1,3 @@
-using DorvaLin.Core.DSL.Model.Widget.Content;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 

@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Service;
-using DorvaLin.Core.Base.Service.File;
 using DorvaLin.Core.DSL.ViewModel.Service;
 using DorvaLin.Core.Storage.Files.Document;
 

@@ -152,8 +152,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address
                 var withoutPersonsDialog = DialogBuilder.CreateDialog(
                         CompanyActionWithoutContactPersonsTitle,
                         CompanyActionWithoutContactPersonsMessage)
-                    .WithPositiveAction(CompanyActionWithoutContactPersonsTitle, null)
-                    .WithNegativeAction(Strings.CancelButtonCaption, null)
+                    .WithPositiveAction(CompanyActionWithoutContactPersonsTitle)
+                    .WithNegativeAction(Strings.CancelButtonCaption)
                     .Build();
 
                 var dialogResult = await _windowManager.ShowDialogAsync(withoutPersonsDialog);
@@ -165,8 +165,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address
                 var offlineDialog = DialogBuilder.CreateDialog(
                         CompanyActionWithoutContactPersonsOfflineTitle, 
                         CompanyActionWithoutContactPersonsOfflineMessage)
-                    .WithPositiveAction(CompanyActionWithoutContactPersonsOfflineTitle, null)
-                    .WithNegativeAction(Strings.CancelButtonCaption, null)
+                    .WithPositiveAction(CompanyActionWithoutContactPersonsOfflineTitle)
+                    .WithNegativeAction(Strings.CancelButtonCaption)
                     .Build();
 
                 var dialogResult = await _windowManager.ShowDialogAsync(offlineDialog);
@@ -208,8 +208,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address
             var dialog = DialogBuilder.CreateDialog(
                     CompanyActionWithContactPersonsTitle,
                     CompanyActionWithContactPersonsMessage)
-                .WithPositiveAction(Strings.DialogYesButtonText, null)
-                .WithNegativeAction(Strings.DialogNoButtonText, null)
+                .WithPositiveAction(Strings.DialogYesButtonText)
+                .WithNegativeAction(Strings.DialogNoButtonText)
                 .Build();
 
             var dialogResult = await _windowManager.ShowDialogAsync(dialog);

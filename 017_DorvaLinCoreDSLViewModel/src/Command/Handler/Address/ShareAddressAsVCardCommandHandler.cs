@@ -94,8 +94,8 @@ public class ShareAddressAsVCardCommandHandler : CommandHandler<ShareAddressAsVC
                 Logger.Warn("Failed to load address image", exception);
 
                 DialogViewModel dialog = DialogBuilder.CreateDialog(Strings.ErrorTitle, Strings.BusinessCardSharingImageLoadingErrorMessage)
-                    .WithPositiveAction(Strings.BusinessCardSharingSendWithoutImageButtonLabel, null)
-                    .WithNegativeAction(Strings.DialogCancel, null)
+                    .WithPositiveAction(Strings.BusinessCardSharingSendWithoutImageButtonLabel)
+                    .WithNegativeAction(Strings.DialogCancel)
                     .Build();
                     
                 DialogResult dialogResult = await this._dialogManager.ShowDialogAsync(dialog);

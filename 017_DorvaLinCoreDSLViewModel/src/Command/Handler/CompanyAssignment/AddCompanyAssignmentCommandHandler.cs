@@ -21,8 +21,6 @@ using DorvaLin.Core.DSL.ViewModel.Command.Util;
 using DorvaLin.Core.DSL.ViewModel.Data;
 using DorvaLin.Core.DSL.ViewModel.Data.Linking;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
-using DorvaLin.Core.DSL.ViewModel.Form.General;
-using DorvaLin.Core.DSL.ViewModel.Input;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.CompanyAssignment
 {

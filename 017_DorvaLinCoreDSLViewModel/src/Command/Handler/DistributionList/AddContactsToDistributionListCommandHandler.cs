@@ -7,12 +7,9 @@ using DorvaLin.Core.Framework.Context.Item;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.ValueType;
 using DorvaLin.Core.Framework.Layout;
-using DorvaLin.Core.Framework.Parameter;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Canonic.Customizing.Logic;
 using LorleRix.DomainEntity.Query;
-using LorleRix.DomainEntity.Schema.Definition;
 using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList

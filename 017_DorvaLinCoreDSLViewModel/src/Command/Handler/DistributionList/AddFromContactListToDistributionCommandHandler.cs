@@ -11,7 +11,6 @@ using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;
 using LorleRix.Backend.Services.DistributionLists;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Canonic.Customizing.Logic;
 using LorleRix.DomainEntity.Query;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList

@@ -1,11 +1,9 @@
-using VelreRa.WebServiceClient.Extensions;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Command.ExecutionContext;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Handler;
-using DorvaLin.Core.Framework.Command.Handler.Detail;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout.Notification;

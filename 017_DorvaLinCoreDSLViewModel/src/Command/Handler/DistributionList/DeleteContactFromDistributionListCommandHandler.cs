@@ -5,12 +5,10 @@ using DorvaLin.Core.DSL.ViewModel.Data.Selector;
 using DorvaLin.Core.DSL.ViewModel.Widget.Distribution;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Handler;
-using DorvaLin.Core.Framework.Command.Handler.Detail;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Form;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Schema.StringFieldType;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
 {

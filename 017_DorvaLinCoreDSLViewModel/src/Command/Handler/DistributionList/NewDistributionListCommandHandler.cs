@@ -1,6 +1,4 @@
 using DorvaLin.Core.Base.Availability;
-using DorvaLin.Core.DSL.Communication.Core.Command;
-using DorvaLin.Core.DSL.Communication.DistributionList.Command;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
 using DorvaLin.Core.Framework.Command;

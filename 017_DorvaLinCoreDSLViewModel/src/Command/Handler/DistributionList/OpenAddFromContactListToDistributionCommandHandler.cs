@@ -1,5 +1,4 @@
 using LorleRix.Backend;
-using DorvaLin.Core.DSL.Controller;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Data.Selector;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using VelreRa.WPF.Command;
 using DorvaLin.Core.Base.Availability;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource.Strings;

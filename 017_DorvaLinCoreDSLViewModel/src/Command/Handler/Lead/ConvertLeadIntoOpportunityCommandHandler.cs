@@ -15,7 +15,6 @@ using DorvaLin.Core.Framework.Command.Result;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Linking;
 using DorvaLin.Core.Framework.Layout.Dialog;
-using DorvaLin.Core.Framework.Layout.WebView.Dynamic.Bridge.Form.Action.Argument;
 using DorvaLin.Core.Framework.Navigation;
 using LorleRix.Backend;
 using LorleRix.Backend.Server;

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using VelreRa.WPF.Command;
 using DorvaLin.Core.Base.Availability;
 using DorvaLin.Core.Framework;
 using DorvaLin.Core.Framework.Command;

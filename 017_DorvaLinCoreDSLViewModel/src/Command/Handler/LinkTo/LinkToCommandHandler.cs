@@ -11,23 +11,18 @@ using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
 using DorvaLin.Core.DSL.ViewModel.Command.Util;
 using DorvaLin.Core.DSL.ViewModel.Data.Linking;
-using DorvaLin.Core.DSL.ViewModel.Intent;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Handler;
 using DorvaLin.Core.Framework.Command.Result;
-using DorvaLin.Core.Framework.Command.Utils;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Handler.Link;
 using DorvaLin.Core.Framework.Data.Linking;
-using DorvaLin.Core.Framework.Data.Query.Linq;
-using DorvaLin.Core.Framework.Data.Repository.Sqlite.Model;
 using DorvaLin.Core.Framework.Data.Saver;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Layout.Notification;
 using DorvaLin.Core.Framework.Navigation;
-using DorvaLin.Core.Framework.Storage.Proxy;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.LinkTo
 {

@@ -4,7 +4,6 @@ using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.ViewModel.Command.Handler.Popup;
 using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
 using DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld;
 using DorvaLin.Core.DSL.ViewModel.Data.Linking;
@@ -14,8 +13,6 @@ using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Initializer;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout;
-using DorvaLin.Core.Framework.Navigation.NavigationLink.Modal;
-using DorvaLin.Core.Framework.Network;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Linkage

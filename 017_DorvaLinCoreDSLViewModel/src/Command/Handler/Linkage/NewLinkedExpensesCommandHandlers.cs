@@ -1,7 +1,6 @@
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Common;
-using DorvaLin.Core.DSL.ViewModel.Common.Resolver;
 using DorvaLin.Core.DSL.ViewModel.Data.Linking;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.Framework.Command;

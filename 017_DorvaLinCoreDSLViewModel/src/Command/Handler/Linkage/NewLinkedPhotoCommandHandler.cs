@@ -1,10 +1,7 @@
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Availability;
 using DorvaLin.Core.Base.Resource.Strings;
-using DorvaLin.Core.DSL.Layout.DataLayout.FormAndWidget.Dialog;
 using DorvaLin.Core.DSL.Model;
-using DorvaLin.Core.DSL.ViewModel.Command.Handler.DataDetailView;
-using DorvaLin.Core.DSL.ViewModel.Command.Handler.Popup;
 using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
 using DorvaLin.Core.DSL.ViewModel.Data.Linking;
 using DorvaLin.Core.DSL.ViewModel.Service.FileOpening;
@@ -12,16 +9,12 @@ using DorvaLin.Core.DSL.ViewModel.Validation;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Parameter;
 using DorvaLin.Core.Framework.Common.Executable;
-using DorvaLin.Core.Framework.Common.Logging;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Initializer;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Layout.Popup;
-using DorvaLin.Core.Framework.Localization;
-using DorvaLin.Core.Framework.Navigation.NavigationLink.Modal;
-using DorvaLin.Core.Framework.Network;
 using DorvaLin.Core.Framework.Widget;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Linkage

@@ -9,7 +9,6 @@ using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
 using DorvaLin.Core.DSL.ViewModel.Command.Util;
-using DorvaLin.Core.DSL.ViewModel.Command.Util.Extensions;
 using DorvaLin.Core.DSL.ViewModel.Data.Linking;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Handler;
@@ -22,7 +21,6 @@ using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Linking;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
 {

@@ -11,17 +11,14 @@ using DorvaLin.Core.Framework.Command.Result;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Initializer;
 using DorvaLin.Core.Framework.Data.Linking;
-using DorvaLin.Core.Framework.Data.Repository;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
 using DorvaLin.Core.DSL.ViewModel.Command.Util;
-using DorvaLin.Core.DSL.ViewModel.Command.Util.Feature;
 using DorvaLin.Core.DSL.ViewModel.Data.Linking;
 using DorvaLin.Core.DSL.ViewModel.Service.FilePicking;
 using LorleRix.DomainEntity;
-using LorleRix.Globalization;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
 {

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Availability;
 using DorvaLin.Core.Base.Resource.Strings;
-using DorvaLin.Core.Base.Util;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Form.Event;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Embedded;

@@ -7,7 +7,6 @@ using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.ViewModel.Data.DependentObjects;
-using DorvaLin.Core.Framework.Command.CommandParameter;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Data;
 

@@ -67,7 +67,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.RadialMenu
         /// </summary>
         private bool CanCreateLinkedObject()
         {
-            if (!_commandDefinitionRepository.DefinitionExists(CommandDefinitionId) || TargetObjectType == null)
+            if (!_commandDefinitionRepository.CommandExists(CommandDefinitionId) || TargetObjectType == null)
                 return false;
 
             try

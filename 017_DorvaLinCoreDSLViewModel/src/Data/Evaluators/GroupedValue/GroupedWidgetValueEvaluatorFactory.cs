@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using DorvaLin.Core.Base.Enums;
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Resource.Strings;

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using VelreRa.Util;
+using ITimer = VelreRa.Util.ITimer;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
 using DorvaLin.Core.DSL.Model.Widget.Property;

@@ -4,7 +4,6 @@ using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.ViewModel.BusinessLogic.Data.Setting;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.Framework.Common;
 using DorvaLin.Core.Framework.Data;

@@ -3,7 +3,6 @@ using VelreRa.Extensions;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.ViewModel.BusinessLogic.Data.Setting;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.Framework.Common;
 using DorvaLin.Core.Framework.Data;

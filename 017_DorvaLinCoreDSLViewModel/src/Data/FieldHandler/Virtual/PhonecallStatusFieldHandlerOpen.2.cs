@@ -4,7 +4,6 @@ using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.FieldHandler;
-using DorvaLin.Core.Framework.Data.FieldHandler.Virtual;
 using LorleRix.Backend.Server;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;

@@ -1,7 +1,6 @@
 using System.Text.RegularExpressions;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.Model.Data.Selection;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using LorleRix.DomainEntity;
 

@@ -1,6 +1,5 @@
 using System;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.Model.Data.Selection;
 using DorvaLin.Core.Framework.Common.Resources;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using LorleRix.DomainEntity;

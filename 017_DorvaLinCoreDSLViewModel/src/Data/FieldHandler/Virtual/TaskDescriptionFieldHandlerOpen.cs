@@ -4,7 +4,6 @@ using JetBrains.Annotations;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.Model.Data.Selection;
 using DorvaLin.Core.DSL.Model.InApp;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Formatting.Date;

@@ -4,7 +4,6 @@ using DorvaLin.Core.Base.Backend.Caching;
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.Model.Data.Selection;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Schema;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.Model.Data.Selection;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Formatting.Date;
 using DorvaLin.Core.Framework.Data.ValueType;

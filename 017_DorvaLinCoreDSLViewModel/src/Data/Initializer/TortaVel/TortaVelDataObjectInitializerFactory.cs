@@ -8,7 +8,6 @@ using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default;
 using DorvaLin.Core.DSL.ViewModel.Data.Initializer.PlatformIndependent;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Schema.ReferenceFieldType;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.TortaVel
 {

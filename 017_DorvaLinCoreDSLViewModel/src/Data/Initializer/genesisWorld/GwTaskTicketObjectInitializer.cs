@@ -12,7 +12,6 @@ using DorvaLin.Core.DSL.ViewModel.Data.Hierarchy;
 using DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.Data.Command;
 using DorvaLin.Core.Framework.Data.Hierarchy;
 using DorvaLin.Core.Framework.Data.Initializer;
 using DorvaLin.Core.Framework.Data.Linking;

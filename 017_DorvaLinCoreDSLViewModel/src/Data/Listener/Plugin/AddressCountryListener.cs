@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.Data.Enum;
 using DorvaLin.Core.Framework.Data.Listener;
 
 using LorleRix.Backend.Server;

@@ -9,7 +9,6 @@ using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Listener;
-using DorvaLin.Core.Framework.Data.Listener.Plugin;
 using DorvaLin.Core.Framework.Data.ValueType;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Storage.Database;

@@ -2,7 +2,6 @@ using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Listener;
 using DorvaLin.Core.Framework.Layout;
-using LorleRix.DomainEntity.Attribute;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 {

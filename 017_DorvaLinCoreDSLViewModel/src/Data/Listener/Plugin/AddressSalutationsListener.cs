@@ -14,7 +14,6 @@ using VelreRa.Extensions;
 using System.Collections.Generic;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
-using DorvaLin.Core.Base.Extensions;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.Base.Session;
 using LorleRix.DomainEntity.Settings;

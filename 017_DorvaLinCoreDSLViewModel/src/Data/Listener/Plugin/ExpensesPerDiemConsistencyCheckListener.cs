@@ -6,7 +6,6 @@ using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.Base.Utils;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.Data.Layout;
 using DorvaLin.Core.Framework.Data.Listener;
 using DorvaLin.Core.Framework.Data.Saver;
 using DorvaLin.Core.Framework.Layout;

@@ -39,8 +39,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
                 return;
 
             var dialog = DialogBuilder.CreateDialog(Strings.TicketNotifySubmitterDialogTitle, GetNotifySubmitterMessage(coreDataObject))
-                                      .WithPositiveAction(Strings.DialogYesButtonText, null)
-                                      .WithNegativeAction(Strings.DialogNoButtonText, null)
+                                      .WithPositiveAction(Strings.DialogYesButtonText)
+                                      .WithNegativeAction(Strings.DialogNoButtonText)
                                       .Build();
             // The save waits for the answer, so the flag below is set before the object is
             // written.

@@ -5,7 +5,6 @@ using DorvaLin.Core.DSL.Model.InApp;
 using DorvaLin.Core.Framework.Definition;
 using DorvaLin.Core.Framework.Definition.Modifier;
 using DorvaLin.Core.Framework.Form.Custom;
-using DorvaLin.Core.Framework.Values;
 
 namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Presenter
 {

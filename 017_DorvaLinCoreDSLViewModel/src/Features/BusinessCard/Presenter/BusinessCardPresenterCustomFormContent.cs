@@ -1,8 +1,6 @@
 using VelreRa.Extensions;
 using VelreRa.Logging;
-using VelreRa.MultiOS.WPF;
 using VelreRa.Storage;
-using VelreRa.WPF.Enums;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

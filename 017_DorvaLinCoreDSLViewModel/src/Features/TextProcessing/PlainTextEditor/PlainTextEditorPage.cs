@@ -16,8 +16,6 @@ using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Common.Pages;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Common.Web.Hosting;
-using DorvaLin.Core.Framework.Common.Web.Hosting.Documents;
-using DorvaLin.Core.Framework.Common.Web.Hosting.Documents.Constructing;
 using DorvaLin.Core.Framework.Common.Web.Hosting.Handler;
 using DorvaLin.Core.Framework.Common.Web.Hosting.Server.Routing;
 using DorvaLin.Core.Framework.Common.Web.Interop;

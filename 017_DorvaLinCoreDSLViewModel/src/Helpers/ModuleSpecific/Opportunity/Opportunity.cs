@@ -2,8 +2,6 @@ using System;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.ViewModel.Helpers.ModuleSpecific.Opportunity.Wrapper;
-using DorvaLin.Core.Framework.Binding.Command;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Data;
@@ -11,7 +9,6 @@ using DorvaLin.Core.Framework.Data.DependentObjects;
 using DorvaLin.Core.Framework.Data.Formatting.Currency;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using LorleRix.DomainEntity;
-using DorvaLin.Core.DSL.ViewModel.Data.FieldProvider;
 
 namespace DorvaLin.Core.DSL.ViewModel.Helpers.ModuleSpecific.Opportunity
 {

@@ -7,7 +7,6 @@ using VelreRa.Extensions;
 using VelreRa.Storage;
 using DorvaLin.Core.Base;
 using DorvaLin.Core.Base.Backend.Caching;
-using DorvaLin.Core.Base.Extensions;
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Base.Interface.DeviceInfo;

@@ -3,7 +3,6 @@ using VelreRa.Storage;
 using DorvaLin.Core.Base.Backend.Caching;
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Base.Resource.Icons;
-using DorvaLin.Core.Base.Resource.Icons.Items;
 using DorvaLin.Core.DSL.Model.Resources;
 using DorvaLin.Core.DSL.ViewModel.Resource.CraftyIcons;
 using DorvaLin.Core.Framework.Common.Imaging;

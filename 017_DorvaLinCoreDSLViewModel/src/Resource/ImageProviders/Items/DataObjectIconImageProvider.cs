@@ -1,4 +1,3 @@
-using DorvaLin.Core.Base.Resource.Icons.Items;
 using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Common.Resources;
 

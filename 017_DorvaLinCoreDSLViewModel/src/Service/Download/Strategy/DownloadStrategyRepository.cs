@@ -7,11 +7,6 @@ using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Service.Download.Strategy
 {
-    public interface IDownloadStrategyRepository
-    {
-        IDownloadStrategy GetStrategyFor(ObjectTypeName objectTypeName);
-    }
-
     /// <summary>
     /// Maps object type names to their download strategies; an unknown type gives null.
     /// </summary>

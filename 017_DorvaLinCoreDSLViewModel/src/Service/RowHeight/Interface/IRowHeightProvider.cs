@@ -1,7 +1,6 @@
 #pragma warning disable CS1591
 
 using System;
-using DorvaLin.Core.DSL.ViewModel.Widget.Internal.TimeLine;
 
 namespace DorvaLin.Core.DSL.ViewModel.Service.RowHeight.Interface
 {

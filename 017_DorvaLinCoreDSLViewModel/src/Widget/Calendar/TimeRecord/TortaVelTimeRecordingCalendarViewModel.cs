@@ -6,7 +6,6 @@ using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Parameter;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.Data.Extensions.Migrator;
 using DorvaLin.Core.Framework.Data.Formatting.Date;
 using DorvaLin.Core.Framework.Data.Initializer;
 using DorvaLin.Core.Framework.Layout;

@@ -5,7 +5,6 @@ using System.Linq;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Chart;
 using DorvaLin.Core.Framework.Common.Drawing;
-using DorvaLin.Core.Framework.Common.Extensions;
 using DorvaLin.Core.Framework.Common.Geometry;
 using DorvaLin.Core.Framework.Rendering.Canvas;
 

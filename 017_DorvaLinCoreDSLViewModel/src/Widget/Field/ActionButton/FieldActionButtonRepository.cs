@@ -7,7 +7,6 @@ using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton.Handler;
 using DorvaLin.Core.Framework.Common.Pluggable.Registry;
 using DorvaLin.Core.Framework.Context;
-using DorvaLin.Core.Framework.Pages.Factories;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 

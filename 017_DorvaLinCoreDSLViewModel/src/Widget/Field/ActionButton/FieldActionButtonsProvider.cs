@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.Model.Interaction.Form;
-using DorvaLin.Core.DSL.ViewModel.Service.ObjectType;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Data;
-using DorvaLin.Core.Framework.Interaction.MassData;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton

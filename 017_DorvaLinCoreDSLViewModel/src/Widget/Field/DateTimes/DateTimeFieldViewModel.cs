@@ -9,7 +9,6 @@ using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes.Accessors;
 using DorvaLin.Core.Framework.Common.Executable;
-using DorvaLin.Core.Framework.Common.Messages;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Data;

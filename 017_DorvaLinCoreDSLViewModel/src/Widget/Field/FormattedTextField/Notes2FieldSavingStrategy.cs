@@ -4,9 +4,7 @@ using DorvaLin.Core.DSL.ViewModel.Form;
 using DorvaLin.Core.DSL.ViewModel.HtmlNotes;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Form;
-using VelreRa.Serialization;
 using VelreRa.Logging;
-using DorvaLin.Core.DSL.ViewModel.DataTransfer;
 using VelreRa.Rest;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.FormattedTextField

@@ -2,7 +2,6 @@
 
 using System;
 using System.Threading.Tasks;
-using DorvaLin.Core.Base.Constants;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model.Form;

@@ -10,7 +10,6 @@ using DorvaLin.Core.DSL.Model.Widget;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton;
-using DorvaLin.Core.DSL.ViewModel.Widget.Field.Hyperlink;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Executable;

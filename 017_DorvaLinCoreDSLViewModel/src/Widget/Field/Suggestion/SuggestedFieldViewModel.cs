@@ -3,8 +3,6 @@ using System.Linq;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model.Widget.Definition;
-using DorvaLin.Core.DSL.ViewModel.Widget.Field.Blob;
-using DorvaLin.Core.DSL.ViewModel.Widget.Field.WidgetContainer;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Formatting;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider.Default;

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Input;
 using DorvaLin.Core.DSL.Model.Command;
-using DorvaLin.Core.DSL.Model.LocalModel.Converter;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.Framework.Command.Handler;

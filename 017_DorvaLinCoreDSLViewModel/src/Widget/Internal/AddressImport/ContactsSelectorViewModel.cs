@@ -12,7 +12,6 @@ using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.DSL.ViewModel.Features.AddressBookImport;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Common.Executable;
-using DorvaLin.Core.Framework.Progress;
 using DorvaLin.Core.Framework.Widget;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.AddressImport

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using VelreRa.Abstractions.Async;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Data;

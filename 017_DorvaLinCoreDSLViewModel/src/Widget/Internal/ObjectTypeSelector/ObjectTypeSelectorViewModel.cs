@@ -1,10 +1,6 @@
 using DorvaLin.Core.DSL.Model;
-using DorvaLin.Core.DSL.Model.Resources.Extensions;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal.MultipleChoiceSelector;
-using DorvaLin.Core.Framework.Console;
-using DorvaLin.Core.Framework.Widget.Management;
-using DorvaLin.Core.Framework.Widget.Registration;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ObjectTypeSelector
 {

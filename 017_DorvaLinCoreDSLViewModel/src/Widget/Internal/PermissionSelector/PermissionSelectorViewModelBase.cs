@@ -7,7 +7,6 @@ using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Service;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.ConflictChecking;
-using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Page;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Form;

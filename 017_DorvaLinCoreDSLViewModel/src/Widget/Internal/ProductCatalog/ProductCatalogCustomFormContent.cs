@@ -27,8 +27,6 @@ using DorvaLin.Core.Framework.Form.Custom;
 using DorvaLin.Core.Framework.Form.Events;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
-using DorvaLin.Core.Framework.Widget.Container.Orientation;
-using DorvaLin.Core.Framework.Widget.Events;
 using DorvaLin.Core.Framework.Widget.Header;
 using DorvaLin.Core.Storage.Common.Backend;
 using LorleRix.Backend;

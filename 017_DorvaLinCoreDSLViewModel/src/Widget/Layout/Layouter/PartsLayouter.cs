@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 
 using DorvaLin.Core.Base.Resource;
-using DorvaLin.Core.Framework.Common.Diagnostic;
 using DorvaLin.Core.Framework.Common.Geometry;
 using DorvaLin.Core.Framework.Widget.Container.Layouter;
 

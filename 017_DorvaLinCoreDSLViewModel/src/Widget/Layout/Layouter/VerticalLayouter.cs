@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 
-using DorvaLin.Core.Framework.Common.Diagnostic;
 using DorvaLin.Core.Framework.Common.Geometry;
 using DorvaLin.Core.Framework.Common.View;
 using DorvaLin.Core.Framework.Widget.Container.Layouter;

@@ -10,7 +10,6 @@ using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.Framework.Widget.Binding;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Parts
 {

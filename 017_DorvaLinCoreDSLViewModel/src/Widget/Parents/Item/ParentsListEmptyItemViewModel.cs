@@ -1,6 +1,5 @@
 using DorvaLin.Core.DSL.ViewModel.Widget.Parents.Accessor;
 using DorvaLin.Core.Framework.Common.Imaging;
-using DorvaLin.Core.Framework.Common.Localizing;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents.Item
 {

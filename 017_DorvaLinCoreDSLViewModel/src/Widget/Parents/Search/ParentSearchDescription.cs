@@ -1,6 +1,5 @@
 using DorvaLin.Core.DSL.Model.Data;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Properties;
 using LorleRix.DomainEntity.Query;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents.Search

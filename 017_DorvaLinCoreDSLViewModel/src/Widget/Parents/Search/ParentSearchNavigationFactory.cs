@@ -9,7 +9,6 @@ using DorvaLin.Core.Framework.Data.Loader;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Form.Events;
 using DorvaLin.Core.Framework.Navigation;
-using LorleRix.DomainEntity.Exceptions;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents.Search
 {

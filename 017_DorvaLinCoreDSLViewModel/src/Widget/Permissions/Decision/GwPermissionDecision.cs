@@ -1,4 +1,3 @@
-using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Editor;
 using LorleRix.Backend.Services.Permission;
 using LorleRix.DomainEntity;
 

@@ -6,7 +6,6 @@ using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Data.Permission.Entry;
 using DorvaLin.Core.Framework.Data.Permission.Invitation;
 using DorvaLin.Core.Framework.Data.Permission.Owner;
-using DorvaLin.Core.Framework.Resource;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External
 {

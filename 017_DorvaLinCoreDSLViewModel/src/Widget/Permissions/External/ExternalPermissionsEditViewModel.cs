@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using VelreRa.Util;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource.Strings;
-using DorvaLin.Core.DSL.ViewModel.Widget.Operation.Permission;
 using DorvaLin.Core.Framework.Common.Controls;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Condition;

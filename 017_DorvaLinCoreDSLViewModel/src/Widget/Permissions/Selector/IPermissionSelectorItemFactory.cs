@@ -1,6 +1,5 @@
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Permission.Entry;
-using DorvaLin.Core.Framework.Data.Permission.Storage;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Selector

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using DorvaLin.Core.Framework.Context;
-using DorvaLin.Core.Framework.Permission;
 using LorleRix.DomainEntity;
 using DorvaLin.Core.Framework.Data.Permission.Level;
 

@@ -7,7 +7,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Selector
     using Core.Framework.Common.Threading;
     using Core.Framework.Context;
     using Core.Framework.Data;
-    using Core.Framework.Data.Entity.List;
     using Core.Framework.Widget;
     using Core.Framework.Widget.List.Scrolling;
     using ConflictChecking;
@@ -16,7 +15,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Selector
     using System;
     using System.Collections.Generic;
     using Base.Resource.Strings;
-    using Core.DSL.ViewModel.Widget.Util;
     using Core.DSL.ViewModel.Data.Util;
     using System.Collections.ObjectModel;
     using System.Linq;

@@ -22,7 +22,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.PicassoSearch
 	using SmartSearch;
 	using LorleRix.Backend;
 	using LorleRix.DomainEntity;
-	using Framework.Base.Module;
 	using Widget.List;
 
 	public class SuggestedRecordsViewModel

@@ -8,7 +8,6 @@ using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Service;
 using DorvaLin.Core.DSL.ViewModel.Widget.Tags;
 using DorvaLin.Core.Framework.Common.Controls.Text;
-using DorvaLin.Core.Framework.Common.Data;
 using DorvaLin.Core.Framework.Common.Progress;
 using DorvaLin.Core.Framework.Common.Text.RangeEditing;
 using DorvaLin.Core.Framework.Context.Item;

@@ -20,7 +20,6 @@ using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Context.Item;
 using DorvaLin.Core.Framework.Data.Tagging;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.Framework.Widget.Search;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField
 {

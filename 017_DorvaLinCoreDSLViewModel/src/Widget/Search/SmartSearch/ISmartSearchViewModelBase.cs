@@ -1,30 +1,11 @@
 using System.Collections.ObjectModel;
 using DorvaLin.Core.DSL.ViewModel.Widget.List;
-using DorvaLin.Core.Framework.Common.Collections.Sorting;
 using DorvaLin.Core.Framework.Common.Executable;
-using DorvaLin.Core.Framework.Common.Factories;
-using DorvaLin.Core.Framework.Common.ValueTypes.Number;
-using DorvaLin.Core.Framework.Context.Actions;
-using DorvaLin.Core.Framework.Context.Actions.Calculation.Visibility;
-using DorvaLin.Core.Framework.Context.MenuItem;
-using DorvaLin.Core.Framework.Data.Condition;
-using DorvaLin.Core.Framework.Data.Reverse;
-using DorvaLin.Core.Framework.Data.Search;
 using DorvaLin.Core.Framework.Form;
-using DorvaLin.Core.Framework.ViewBuilding;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.Framework.Widget.Image;
 using DorvaLin.Core.Framework.Widget.List;
-using DorvaLin.Core.Framework.Widget.List.Element;
-using DorvaLin.Core.Framework.Widget.List.Scrolling.Push;
 using System.Windows.Input;
-using DorvaLin.Core.DSL.ViewModel.DependencyInjection;
-using DorvaLin.Core.Framework.Common.Async;
-using DorvaLin.Core.Framework.Common.DependencyInjection;
-using DorvaLin.Core.Framework.Common.Executable.Throttled;
-using DorvaLin.Core.Framework.Common.Value.Target;
 using DorvaLin.Core.Framework.Widget.List.Scrolling;
-using DorvaLin.Core.Framework.Widget.List.Scrolling.Pull;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
 {

@@ -8,7 +8,6 @@ using VelreRa.Extensions;
 using DorvaLin.Core.Base;
 using DorvaLin.Core.Base.Backend.Caching;
 using DorvaLin.Core.Base.Session;
-using DorvaLin.Core.Base.Startup;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using LorleRix.Backend;

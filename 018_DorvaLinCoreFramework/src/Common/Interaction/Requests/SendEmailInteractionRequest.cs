@@ -1,4 +1,3 @@
-using DorvaLin.Core.Framework.Services;
 
 namespace DorvaLin.Core.Framework.Common.Interaction.Requests
 {

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using DorvaLin.Core.Framework.Data.Handler.Editing;
 using DorvaLin.Core.Framework.Data.Handler.Permission;
 using DorvaLin.Core.Framework.Data.Handler.Permission.External;
-using DorvaLin.Core.Framework.Data.Handler.Query;
 using LorleRix.Backend;
 using LorleRix.Backend.Request.Arguments;
 using LorleRix.Backend.Server.Feature;

@@ -1,7 +1,6 @@
 using VelreRa.Extensions;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.Model.ObjectModel;
-using DorvaLin.Core.Framework.Data.DbManager;
 using DorvaLin.Core.Framework.Data.Linking;
 using LorleRix.DomainEntity;
 using LorleRix.Extensions;

@@ -1,10 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using VelreRa;
-using VelreRa.Collections;
 using VelreRa.Storage;
-using VelreRa.Utils.Mime;
-using VelreRa.XamForms;
 using Newtonsoft.Json;
 using MimeKit;
 

@@ -7,7 +7,6 @@ using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Framework.Command.Result;
 using DorvaLin.Core.Framework.Common.Threading;
-using DorvaLin.Core.Framework.Extensions;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Layout.Notification;
 using DorvaLin.Core.Storage.Common.Sync;

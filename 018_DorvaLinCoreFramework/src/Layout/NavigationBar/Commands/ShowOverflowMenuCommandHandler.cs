@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using VelreRa.Extensions;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Framework.Command.Result;
-using DorvaLin.Core.Framework.Extensions;
 using DorvaLin.Core.Framework.Layout.Popup;
 using DorvaLin.Core.Framework.Layout.Popup.Button;
 using DorvaLin.Core.Framework.Widget.Command;

@@ -1,7 +1,7 @@
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Scripting.Data.Field;
-using DorvaLin.Core.Framework.Scripting.Interop.ScriptValues;
+using static DorvaLin.Core.Framework.Scripting.Interop.ScriptValues;
 using LorleRix.DomainEntity.Schema;
 
 namespace DorvaLin.Core.Framework.Scripting.Data.Values

@@ -1,7 +1,7 @@
 namespace DorvaLin.Core.Framework.WebApp.State.Items
 {
 	using System;
-	using Context.Item;
+	using DorvaLin.Core.Framework.Context.Item;
 	using Data;
 	using Interop;
 	using Newtonsoft.Json.Linq;

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using VelreRa.Extensions;
-using DorvaLin.Core.Storage.Common.Exceptions;
 using DorvaLin.Core.Storage.LocalFileStorage;
 using LorleRix.Backend.Interface;
-using LorleRix.Backend.Interface.Objects.Forms;
-using LorleRix.Backend.Rest.Common.Serialization;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.Storage.Database.Sync.Synchronizer

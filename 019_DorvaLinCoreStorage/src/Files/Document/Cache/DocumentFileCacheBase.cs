@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using DorvaLin.Core.Storage.Files.Document.Strategy;
 using LorleRix.DomainEntity;
 using DorvaLin.Core.Base.Backend.Caching;
-using DorvaLin.Core.Storage.Files.Base;
 
 namespace DorvaLin.Core.Storage.Files.Document.Cache
 {

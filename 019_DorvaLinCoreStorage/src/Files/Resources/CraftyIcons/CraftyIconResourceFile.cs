@@ -1,8 +1,6 @@
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using DorvaLin.Core.DSL.ApplicationModel.Forms;
-using DorvaLin.Core.DSL.ApplicationModel.Forms.Resources;
 using DorvaLin.Core.DSL.Model.Resources;
 using VelreRa.Storage;
 using LorleRix.Backend;

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using VelreRa.Extensions;
 using VelreRa.Logging;
 using VelreRa.Storage;
-using VelreRa.Tasks;
 
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Base.Interface.DeviceInfo;

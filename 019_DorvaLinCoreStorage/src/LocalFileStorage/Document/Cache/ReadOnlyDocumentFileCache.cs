@@ -1,6 +1,5 @@
 using DorvaLin.Core.Base.Backend.Caching;
 using DorvaLin.Core.Storage.LocalFileStorage.Document.Strategy;
-using DorvaLin.Extensions;
 using LorleRix.DomainEntity;
 using System.Threading.Tasks;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Threading.Tasks;
-using VelreRa.Portable.Guid;
 using VelreRa.Storage;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Attachments;
 
 namespace DorvaLin.Core.Storage.LocalFileStorage.Document.Strategy
 {

@@ -6,7 +6,6 @@ using DorvaLin.Core.Storage.Metadata.Storage;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using NotSupportedOnBackendException = LorleRix.Backend.Exceptions.NotSupportedOnBackendException;
-using XrmException = LorleRix.Exceptions.XrmException;
 
 namespace DorvaLin.Core.Storage.Metadata.Loading.Loaders
 {

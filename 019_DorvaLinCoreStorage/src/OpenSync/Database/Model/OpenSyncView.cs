@@ -1,6 +1,7 @@
 using DorvaLin.Core.Storage.Common;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Synchronization;
+using FavorizationState = DorvaLin.Core.Storage.Common.FavorizationState;
 
 namespace DorvaLin.Core.Storage.OpenSync.Database.Model
 {

@@ -1,4 +1,3 @@
-using VelreRa.WebExtensions;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

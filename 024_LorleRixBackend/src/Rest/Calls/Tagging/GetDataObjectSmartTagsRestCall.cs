@@ -40,8 +40,8 @@ namespace LorleRix.Backend.Rest.Calls.Tagging
 
         private string GetRawType()
         {
-            // None maps to null rather than its string value; any other value uses ToStringValue.
-            return Type is { } value && value == SmartTagType.None ? null : Type?.ToStringValue();
+            // Unknown maps to null rather than its string value; any other value uses ToStringValue.
+            return Type is { } value && value == SmartTagType.Unknown ? null : Type?.ToStringValue();
         }
     }
 }

@@ -27,7 +27,7 @@ namespace LorleRix.Backend.Rest.Calls.Tagging
         public SmartTagType? Type { get; set; }
 
         /// <summary>
-        /// Null when Type is unset or None, so no type filter is sent.
+        /// Null when Type is unset or Unknown, so no type filter is sent.
         /// </summary>
         public string RawType => GetRawType();
 
@@ -63,7 +63,7 @@ namespace LorleRix.Backend.Rest.Calls.Tagging
 
         private string GetRawType()
         {
-            return Type is { } value && value == SmartTagType.None ? null : Type?.ToStringValue();
+            return Type is { } value && value == SmartTagType.Unknown ? null : Type?.ToStringValue();
         }
     }
 }

@@ -30,7 +30,7 @@ namespace LorleRix.Backend.Services.Querying.Serializers
         {
             switch (entry.EntryType)
             {
-                case TeamFilterEntryType.User:
+                case TeamFilterEntryType.ByOid:
                     return GetTeamFilterEntryStringForUser(entry.Oid);
 
                 case TeamFilterEntryType.SystemEntry:

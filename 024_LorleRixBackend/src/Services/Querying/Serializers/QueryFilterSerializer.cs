@@ -89,10 +89,10 @@ namespace LorleRix.Backend.Services.Querying.Serializers
                 case ComparisonOperator.IsNull:
                     return $"{addressableFieldName} IS NULL";
 
-                case ComparisonOperator.IsNotNull:
+                case ComparisonOperator.NotNull:
                     return $"{addressableFieldName} IS NOT NULL";
 
-                case ComparisonOperator.IsEmpty:
+                case ComparisonOperator.IsNullOrEmpty:
                     // Emptiness is written with the NULL_OR_EMPTY keyword, not as an IS NULL test.
                     return $"{addressableFieldName} = NULL_OR_EMPTY";
 
@@ -212,7 +212,7 @@ namespace LorleRix.Backend.Services.Querying.Serializers
                 case ComparisonOperator.NotLike:
                     return "NOT LIKE";
 
-                case ComparisonOperator.LikeOrNullNot:
+                case ComparisonOperator.NotLikeOrNull:
                     return "NOT_LIKE_OR_NULL";
 
                 case ComparisonOperator.In:

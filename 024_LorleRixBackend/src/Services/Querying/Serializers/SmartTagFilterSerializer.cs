@@ -37,9 +37,9 @@ namespace LorleRix.Backend.Services.Querying.Serializers
  
         private IEnumerable<string> BuildParameters(SmartTag smartTag)
         {
-            if (smartTag.Type != SmartTagType.None)
+            if (smartTag.Type != SmartTagType.Unknown)
             {
-                // A type of None adds no tagtype parameter.
+                // A type of Unknown adds no tagtype parameter.
                 yield return $@"tagtype='{smartTag.Type.ToStringValue()}'";
             }
 

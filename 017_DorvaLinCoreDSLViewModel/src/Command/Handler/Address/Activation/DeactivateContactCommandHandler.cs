@@ -1,6 +1,5 @@
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource.Strings;
-using DorvaLin.Core.DSL.Model.Data.Adapter;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Layout;
@@ -9,7 +8,6 @@ using LorleRix.Backend.Server.Feature;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using DorvaLin.Core.DSL.Model.Data.Field;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.Activation

@@ -1,6 +1,5 @@
 using System.Threading;
 using System.Threading.Tasks;
-using DorvaLin.Core.DSL.Model.Command.Definition;
 using DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.AddressCreation;
 using DorvaLin.Core.DSL.ViewModel.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField;

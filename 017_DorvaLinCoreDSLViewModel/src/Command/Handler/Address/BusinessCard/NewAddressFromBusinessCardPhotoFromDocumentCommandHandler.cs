@@ -14,7 +14,6 @@ using DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner;
 using DorvaLin.Core.DSL.ViewModel.Layout.Popup;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Handler;
-using DorvaLin.Core.Framework.Common.Cancellation;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Initializer;

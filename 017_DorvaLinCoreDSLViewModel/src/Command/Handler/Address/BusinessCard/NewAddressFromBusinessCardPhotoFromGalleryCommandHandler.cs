@@ -10,7 +10,6 @@ using DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.AddressCreation;
 using DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner;
 using DorvaLin.Core.DSL.ViewModel.Service.FilePicking;
 using DorvaLin.Core.Framework.Command;
-using DorvaLin.Core.Framework.Command.Activation;
 using DorvaLin.Core.Framework.Command.Handler;
 using DorvaLin.Core.Framework.Command.Result;
 using DorvaLin.Core.Framework.Common.Threading;

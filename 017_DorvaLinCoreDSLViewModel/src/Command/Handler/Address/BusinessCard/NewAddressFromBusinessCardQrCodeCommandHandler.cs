@@ -9,7 +9,6 @@ using DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.AddressCreation;
 using DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.VCardParser;
 using DorvaLin.Core.Framework.Common.Devices.Barcode;
 using DorvaLin.Core.Framework.Command;
-using DorvaLin.Core.Framework.Command.Activation;
 using DorvaLin.Core.Framework.Command.Handler;
 using DorvaLin.Core.Framework.Command.Util;
 using DorvaLin.Core.Framework.Common.Threading;

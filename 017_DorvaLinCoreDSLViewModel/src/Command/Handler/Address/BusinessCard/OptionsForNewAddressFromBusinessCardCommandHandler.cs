@@ -4,7 +4,6 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Resources;
 using DorvaLin.Core.DSL.ViewModel.Layout.Popup.CommandLists;
 using DorvaLin.Core.Framework.Command;
-using DorvaLin.Core.Framework.Command.Activation;
 using DorvaLin.Core.Framework.Command.Result;
 using DorvaLin.Core.Base.Resource.Icons;
 using DorvaLin.Core.Base.Resource.Strings;

@@ -6,7 +6,6 @@ using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.Model.Resources;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Handler;
-using DorvaLin.Core.Framework.Command.Service.Navigation;
 using DorvaLin.Core.Framework.Command.Result;
 using LorleRix.DomainEntity;
 

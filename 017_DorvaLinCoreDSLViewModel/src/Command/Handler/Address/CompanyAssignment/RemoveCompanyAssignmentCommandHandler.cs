@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using VelreRa.Extensions;
 using VelreRa.Logging;
 using DorvaLin.Core.Base.Resource.Strings;
-using DorvaLin.Core.DSL.Model.Command.Definition;
-using DorvaLin.Core.DSL.Model.Logic.Method;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Command.Util;
 using DorvaLin.Core.DSL.ViewModel.Data.Linking;
@@ -18,7 +16,6 @@ using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Address;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.CompanyAssignment
 {

@@ -3,7 +3,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency.Rules
     using System.Collections.Generic;
 
     using DorvaLin.Core.Framework.Data;
-    using DorvaLin.Core.Framework.Data.Rights;
     using LorleRix.DomainEntity;
 
     

@@ -1,12 +1,9 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using DorvaLin.Core.Base.Collection.Extensions;
 using DorvaLin.Core.Base.Feature;
-using  DorvaLin.Core.DSL.ViewModel.ViewModel.Watcher.Helper;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Saver.Handler;
-using DorvaLin.Core.Framework.Extension;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 

@@ -311,11 +311,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Saver.Handler.Primary
             // Empty or null labels leave that button out, so callers pass only the buttons they
             // want.
             if (!string.IsNullOrEmpty(positive))
-                dialogBuilder = dialogBuilder.WithPositiveAction(positive, null);
+                dialogBuilder = dialogBuilder.WithPositiveAction(positive);
             if (!string.IsNullOrEmpty(neutral))
-                dialogBuilder = dialogBuilder.WithNeutralAction(neutral, null);
+                dialogBuilder = dialogBuilder.WithNeutralAction(neutral);
             if (!string.IsNullOrEmpty(negative))
-                dialogBuilder = dialogBuilder.WithNegativeAction(negative, null);
+                dialogBuilder = dialogBuilder.WithNegativeAction(negative);
 
             return await _dialogManager.ShowDialogAsync(dialogBuilder.Build());
         }

@@ -5,7 +5,6 @@ using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.DSL.ViewModel.Data.Saver.Handler;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Saver.Handler;
-using VelreRa.Utilities;
 using LorleRix.Backend;
 using LorleRix.Backend.Server.Feature;
 using LorleRix.DomainEntity;

@@ -5,32 +5,15 @@ using System.Runtime.CompilerServices;
 using VelreRa.Util;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
-using DorvaLin.Core.Base.Exceptions.Data;
 using DorvaLin.Core.Base.Session;
-using DorvaLin.Core.DSL.Extension;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
-using DorvaLin.Core.DSL.ViewModel.Data.Util.ObjectCreation;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider;
-using DorvaLin.Core.DSL.Extension.ObjectScope;
 using DorvaLin.Core.DSL.Model;
 using XRM_ObjectNames = LorleRix.DomainEntity.ObjectTypeNames;
-using DorvaLin.Core.DSL.ExtensionPoint.Data.View;
-using DorvaLin.Core.DSL.Extension.Data;
-using DorvaLin.Core.Framework.Data.View;
-using LorleRix.Backend.Extension.ClassType;
-using DorvaLin.Core.DSL.ViewModel.Data.View.Parameters;
-using DorvaLin.Core.DSL.ViewModel.Data.Util.AddressBook;
-using LorleRix.Backend.Search.Request;
-using DorvaLin.Core.Framework.Data.Search;
-using DorvaLin.Core.DSL.ViewModel.Data.Util.Search;
-using DorvaLin.Core.Base.Util;
-using DorvaLin.Core.Framework.Message;
 using static DorvaLin.Core.DSL.Constants.ApplicationConstants.VIEW_PARAMETER;
-using DorvaLin.Core.DSL.Constants;
 using DorvaLin.Core.Base.Resource.Strings;
-using DorvaLin.Core.Base.Checking;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 {

@@ -1,15 +1,8 @@
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider;
-using LorleRix.Backend.Server.ClassType;
 using LorleRix.DomainEntity;
 
-using DorvaLin.Core.DSL.ExtensionPoint.Data.View;
-using LorleRix.DomainEntity.Extension;
-using LorleRix.DomainEntity.Clusters;
-using LorleRix.Backend.DemoMode;
-using LorleRix.Backend.Extension.ClassType;
-using DorvaLin.Core.Framework.Data.View;
 using DorvaLin.Core.Base.Resource.Strings;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin

@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
 using DorvaLin.Core.Base.Session;
-using DorvaLin.Core.Framework.Data.Base;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Data;
 using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 using LorleRix.Backend.Server;
 

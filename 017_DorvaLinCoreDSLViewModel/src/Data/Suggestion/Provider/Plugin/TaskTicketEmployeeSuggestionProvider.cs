@@ -1,5 +1,4 @@
 using DorvaLin.Core.DSL.Model;
-using DorvaLin.Core.Framework.Data.Base;
 using DorvaLin.Core.Framework.Data.Permission.Owner;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider;
 using LorleRix.DomainEntity;

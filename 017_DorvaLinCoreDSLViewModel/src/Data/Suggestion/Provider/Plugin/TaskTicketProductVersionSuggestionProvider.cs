@@ -1,6 +1,5 @@
 using System;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Data;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider;

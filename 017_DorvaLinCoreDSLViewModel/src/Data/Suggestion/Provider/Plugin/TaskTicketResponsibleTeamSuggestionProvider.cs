@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.DSL.Model;
-using DorvaLin.Core.Framework.Data.Base;
 using DorvaLin.Core.Framework.Data.Permission.Owner;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider;
 using LorleRix.DomainEntity;

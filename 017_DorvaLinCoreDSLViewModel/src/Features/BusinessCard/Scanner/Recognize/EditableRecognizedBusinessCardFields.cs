@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DorvaLin.Core.DSL.ViewModel.Util;
 
 namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Recognize
 {

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using VelreRa.Diagnostics;
-using VelreRa.Extensions.XrmBackend;
 using VelreRa.Storage;
 using PdfSharpCore.Pdf;
 using PdfSharpCore.Pdf.IO;

@@ -4,7 +4,6 @@ using DorvaLin.Core.Framework.Common;
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.Model.Container
 {
     using System;
-    using Framework.SystemInterface;
 
     /// <summary>
     /// Shared surface for anything drawn on the calendar: a caption and tap behaviour.

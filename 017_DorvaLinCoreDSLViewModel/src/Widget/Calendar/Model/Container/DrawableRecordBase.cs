@@ -4,8 +4,6 @@ using DorvaLin.Core.Framework.Common.Geometry;
 using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.Coloring;
 using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.Model.Container.Interface;
 
-using DorvaLin.Core.Framework.Storage;
-using DorvaLin.Core.Framework.Storage.Mapping;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.Model.Container

@@ -1,6 +1,5 @@
 using VelreRa.Util;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.ViewModel.Widget.Field.Accessories.Dropdowns.Interface;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.Accessories.Dropdowns.Modules;
 using LorleRix.Backend;
 using DorvaLin.Core.Base.Session;

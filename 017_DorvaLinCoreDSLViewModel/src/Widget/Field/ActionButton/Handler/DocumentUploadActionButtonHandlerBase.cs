@@ -44,7 +44,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton.Handler
       return fieldDefinition.FieldType == FieldType.Link &&
              (UpperCaseString) fieldDefinition.TargetObjectType.Name ==
              (UpperCaseString) ObjectTypeNames.Document &&
-             _commandDefinitionRepository.DefinitionExists(CommandId) &&
+             _commandDefinitionRepository.CommandExists(CommandId) &&
              _featureSet.DocumentUpload.IsAvailable;
     }
 

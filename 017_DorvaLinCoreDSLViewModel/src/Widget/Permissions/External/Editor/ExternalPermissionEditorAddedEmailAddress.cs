@@ -1,16 +1,6 @@
-using VelreRa.WPF.Comparer;
-using VelreRa.WPF.Observable.Extensions;
-using VelreRa.WPF.ViewModel.Command;
-using VelreRa.WPF.ViewModel.Command.Helper;
-using VelreRa.WPF.ViewModel.Helper;
-using VelreRa.WPF.ViewModel.MessageBox;
-using DorvaLin.Core.DSL.ViewModel.WPF.Inflator;
 using DorvaLin.Core.Framework.Data.Permission.Entry;
 using DorvaLin.Core.Framework.Data.Permission.Invitation;
 using DorvaLin.Core.Framework.Data.Permission.Owner;
-using DorvaLin.Core.Framework.Global.ViewModel;
-using DorvaLin.Core.Framework.ViewModel;
-using DorvaLin.Core.Framework.ViewModel.Notification;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor

@@ -1,7 +1,6 @@
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Permission.Entry;
-using DorvaLin.Core.Framework.DependencyInjection;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Data.Permission.Level;
 using LorleRix.DomainEntity;

@@ -29,7 +29,6 @@ using DorvaLin.Core.Framework.Data.Permission.Invitation;
 using DorvaLin.Core.Framework.Data.Permission.Owner;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Navigation;
-using DorvaLin.Core.Framework.View;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 

@@ -6,17 +6,12 @@ using LorleRix.DomainEntity;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.App;
-using DorvaLin.Core.Framework.Common.Factories;
 using DorvaLin.Core.DSL.Model.Widget.Property;
-using DorvaLin.Core.DSL.ViewModel.DependencyInjection;
-using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Rules;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Selector;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Data.Permission.Entry;
-using DorvaLin.Core.Framework.Data.Permission.Storage;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.Shell;
 using DorvaLin.Core.Framework.Data.Permission.Level;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Internal.Lists

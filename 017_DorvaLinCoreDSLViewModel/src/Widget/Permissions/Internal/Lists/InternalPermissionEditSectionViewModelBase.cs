@@ -7,7 +7,6 @@ using VelreRa.Util;
 using JetBrains.Annotations;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model.Widget.Property;
-using DorvaLin.Core.DSL.ViewModel.Util;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.ConflictChecking;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Internal.Items;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Selector;

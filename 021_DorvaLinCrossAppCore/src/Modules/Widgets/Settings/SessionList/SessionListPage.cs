@@ -1,6 +1,5 @@
 using VelreRa.Extensions;
 using VelreRa.Logging;
-using VelreRa.Tasks;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

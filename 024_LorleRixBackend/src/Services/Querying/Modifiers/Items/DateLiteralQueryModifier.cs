@@ -33,11 +33,11 @@ namespace LorleRix.Backend.Services.Querying.Modifiers.Items
 
             switch (literalFilter.Operator)
             {
-                case ComparisonOperator.Equals:
+                case ComparisonOperator.Equal:
                     {
                         return CreateEqualsFilter(dateTime, literalFilter.FieldName);
                     }
-                case ComparisonOperator.NotEquals:
+                case ComparisonOperator.NotEqual:
                     {
                         return CreateNotEqualsFilter(dateTime, literalFilter.FieldName);
                     }
@@ -45,17 +45,17 @@ namespace LorleRix.Backend.Services.Querying.Modifiers.Items
                     {
                         return new DateTimeComparisonFilter(literalFilter.FieldName, ComparisonOperator.LessThan, dateTime);
                     }
-                case ComparisonOperator.LessThanOrEquals:
+                case ComparisonOperator.LessThanOrEqual:
                     {
                         return new DateTimeComparisonFilter(literalFilter.FieldName, ComparisonOperator.LessThan, dateTime.AddDays(1));
                     }
                 case ComparisonOperator.GreaterThan:
                     {
-                        return new DateTimeComparisonFilter(literalFilter.FieldName, ComparisonOperator.GreaterThanOrEquals, dateTime.AddDays(1));
+                        return new DateTimeComparisonFilter(literalFilter.FieldName, ComparisonOperator.GreaterThanOrEqual, dateTime.AddDays(1));
                     }
-                case ComparisonOperator.GreaterThanOrEquals:
+                case ComparisonOperator.GreaterThanOrEqual:
                     {
-                        return new DateTimeComparisonFilter(literalFilter.FieldName, ComparisonOperator.GreaterThanOrEquals, dateTime);
+                        return new DateTimeComparisonFilter(literalFilter.FieldName, ComparisonOperator.GreaterThanOrEqual, dateTime);
                     }
                 default:
                     // Any other operator on a date literal makes the query fail instead of passing
@@ -100,7 +100,7 @@ namespace LorleRix.Backend.Services.Querying.Modifiers.Items
             var upperBoundValue = dateTimeValue.AddDays(1);
 
             return new LogicFilter(LogicFilterType.And,
-                new DateTimeComparisonFilter(fieldName, ComparisonOperator.GreaterThanOrEquals, lowerBoundValue),
+                new DateTimeComparisonFilter(fieldName, ComparisonOperator.GreaterThanOrEqual, lowerBoundValue),
                 new DateTimeComparisonFilter(fieldName, ComparisonOperator.LessThan, upperBoundValue));
         }
 
@@ -114,7 +114,7 @@ namespace LorleRix.Backend.Services.Querying.Modifiers.Items
 
             return new LogicFilter(LogicFilterType.Or,
                 new DateTimeComparisonFilter(fieldName, ComparisonOperator.LessThan, lowerBoundValue),
-                new DateTimeComparisonFilter(fieldName, ComparisonOperator.GreaterThanOrEquals, upperBoundValue));
+                new DateTimeComparisonFilter(fieldName, ComparisonOperator.GreaterThanOrEqual, upperBoundValue));
         }
     }
 }

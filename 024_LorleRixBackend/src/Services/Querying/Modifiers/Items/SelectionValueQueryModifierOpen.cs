@@ -38,7 +38,7 @@ namespace LorleRix.Backend.Services.Querying.Modifiers.Items
                     fieldDescription.PossibleValues != null &&
 
                     // the following operators are the only ones we can use in the filter
-                    (stringComparisonFilter.Operator == ComparisonOperator.Equals || stringComparisonFilter.Operator == ComparisonOperator.NotEquals);
+                    (stringComparisonFilter.Operator == ComparisonOperator.Equal || stringComparisonFilter.Operator == ComparisonOperator.NotEqual);
         }
 
         private IQueryFilter CreateSelectionValueFilterWithGuid(StringComparisonFilter filter, BackendObjectTypeMetadata objectTypeMetadata)
@@ -51,7 +51,7 @@ namespace LorleRix.Backend.Services.Querying.Modifiers.Items
             // A comma-separated value names several selections. Equals on "a,b" becomes a = A OR a
             // = B; NotEquals becomes a != A AND a != B.
             var selectionValueGuids = filter.Value.Split(',');
-            var useOrLogic = filter.Operator == ComparisonOperator.Equals;
+            var useOrLogic = filter.Operator == ComparisonOperator.Equal;
 
             var count = selectionValueGuids.Length;
             var filters = new List<IQueryFilter>();

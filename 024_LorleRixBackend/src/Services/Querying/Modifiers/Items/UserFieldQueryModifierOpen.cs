@@ -39,7 +39,7 @@ namespace LorleRix.Backend.Services.Querying.Modifiers.Items
                     !String.IsNullOrEmpty(stringComparisonFilter.Value) &&
                     TryGetFieldDescription(objectTypeMetadata, stringComparisonFilter, out var fieldDescription) &&
                     fieldDescription.FieldTypeName == "USERID" &&
-                   (stringComparisonFilter.Operator == ComparisonOperator.Equals || stringComparisonFilter.Operator == ComparisonOperator.NotEquals);
+                   (stringComparisonFilter.Operator == ComparisonOperator.Equal || stringComparisonFilter.Operator == ComparisonOperator.NotEqual);
         }
 
         private bool TryGetFieldDescription(BackendObjectTypeMetadata objectTypeMetadata, IComparisonFilter filter, out FieldDescription fieldDescription)

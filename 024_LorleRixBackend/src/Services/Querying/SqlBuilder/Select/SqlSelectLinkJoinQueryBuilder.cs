@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using VelreRa.Extensions;
 using LorleRix.Backend.Services.Querying.Columns;
 using LorleRix.Backend.Services.Querying.Modifiers;
@@ -43,7 +44,7 @@ namespace LorleRix.Backend.Services.Querying.SqlBuilder.Select
             IEnumerable<string> hints = base.CollectHints();
             if (_suppressLinkFields && !string.IsNullOrEmpty(BackendQueryHandler.NoLinkFieldsHint))
             {
-                return hints.Concat(BackendQueryHandler.NoLinkFieldsHint);
+                return hints.Append(BackendQueryHandler.NoLinkFieldsHint);
             }
 
             return hints;

@@ -90,7 +90,7 @@ namespace LorleRix.Backend.Services.Querying.SqlBuilder.Select
                     string directionValue = null;
                     switch (linkQueryDescription.Direction.Value)
                     {
-                        case LinkDirection.Undirected:
+                        case LinkDirection.Bidirectional:
                             directionValue = "BIDIRECTIONAL";
                             break;
 

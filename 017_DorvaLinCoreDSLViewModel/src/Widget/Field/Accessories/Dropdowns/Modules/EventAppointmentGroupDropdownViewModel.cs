@@ -10,12 +10,10 @@ using DorvaLin.Core.Framework.Common.Controls.List;
 using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual;
-using DorvaLin.Core.DSL.ViewModel.Extensions;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;
-using LorleRix.DomainEntity.Query.Conditions;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Accessories.Dropdowns.Modules
 {

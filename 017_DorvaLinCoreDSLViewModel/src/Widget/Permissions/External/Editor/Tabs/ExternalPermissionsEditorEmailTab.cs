@@ -10,7 +10,6 @@ using VelreRa.Util;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
-using DorvaLin.Core.DSL.ViewModel.Store;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Controls;
 using DorvaLin.Core.Framework.Common.Controls.List;

@@ -1,4 +1,3 @@
-using DorvaLin.Core.DSL.Backend.Security;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.Customer.Implementation.Security

@@ -1,0 +1,16 @@
+using System.Net;
+
+namespace VelreRa.Http
+{
+    /// <summary>
+    /// What a connection to the server needs: where (WebService), who (Credentials) and how
+    /// (proxy, default network credentials).
+    /// </summary>
+    public interface ILoginData
+    {
+        IWebService WebService { get; }
+        Credentials Credentials { get; }
+        IWebProxy Proxy { get; }
+        bool UseDefaultCredentials { get; }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Net;
+
+namespace VelreRa.Http
+{
+    public class LoginData : ILoginData
+    {
+        public IWebService WebService { get; }
+        public Credentials Credentials { get; }
+        public IWebProxy Proxy { get; set; }
+        public bool UseDefaultCredentials { get; set; }
+
+        public LoginData(IWebService webService, Credentials credentials)
+        {
+            WebService = webService;
+            Credentials = credentials;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using DorvaLin.Core.DSL.Model.Widget.Attribute;
+using DorvaLin.Core.DSL.Model.Widget.Definition;
+using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
+using DorvaLin.Core.DSL.Model.Widget.Definition.List;
+using DorvaLin.Core.DSL.Model.Widget.Property;
+
+namespace DorvaLin.Core.DSL.Model.Widget.Definition.Email
+{
+    [WidgetDefinitionFullName("smartdesign.base.EmailAttachmentList")]
+    public class EmailAttachmentListDefinition : WidgetDefinition, IEmailAttachmentListDefinition
+    {
+        [WidgetDefinitionProperty(DefinitionName = "extendedListEntryCaption")]
+        public TranslationProperty ExtendedListEntryCaption { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "extendedListEntryAction")]
+        public IntentProperty ExtendedListEntryAction { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "extendedListEntryMode")]
+        public ExtendedListEntryMode ExtendedListEntryMode { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "maxItemsShown")]
+        public int MaxItemsShown { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "emptyListMessage")]
+        public TranslationProperty EmptyListMessage { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "deferred")]
+        public bool Deferred { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "hideWhenEmpty")]
+        public bool HideWhenEmpty { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "caption")]
+        public TranslationProperty Caption { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using DorvaLin.Core.DSL.Model.Widget.Attribute;
+
+namespace DorvaLin.Core.DSL.Model.Widget.Definition.Embedded
+{
+    /// <summary>
+    /// Shows an HTML resource that comes with the app.
+    /// </summary>
+    [WidgetDefinitionFullName("smartdesign.base.ResourceHtmlViewer")]
+    public class ResourceHtmlViewerDefinition : UrlTemplateComponentDefinition
+    {
+    }
+
+    /// <summary>
+    /// Shows a survey page.
+    /// </summary>
+    [WidgetDefinitionFullName("smartdesign.survey.SurveyView")]
+    public class SurveyViewDefinition : UrlTemplateComponentDefinition
+    {
+    }
+}

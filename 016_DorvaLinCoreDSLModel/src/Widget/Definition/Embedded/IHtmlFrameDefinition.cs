@@ -1,0 +1,11 @@
+using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
+
+namespace DorvaLin.Core.DSL.Model.Widget.Definition.Embedded
+{
+    /// <summary>
+    /// A widget showing a web page inside the form.
+    /// </summary>
+    public interface IHtmlFrameDefinition : IWidgetDefinition
+    {
+    }
+}

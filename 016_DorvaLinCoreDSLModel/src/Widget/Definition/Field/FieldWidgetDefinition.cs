@@ -1,0 +1,32 @@
+using DorvaLin.Core.DSL.Model.Widget.Attribute;
+using DorvaLin.Core.DSL.Model.Widget.Definition;
+using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
+using DorvaLin.Core.DSL.Model.Widget.Property;
+
+namespace DorvaLin.Core.DSL.Model.Widget.Definition.Field
+{
+    [WidgetDefinitionFullName("smartdesign.base.FieldWidget")]
+    public class FieldWidgetDefinition : WidgetDefinition, IFieldWidgetDefinition
+    {
+        [WidgetDefinitionProperty(DefinitionName = "ref")]
+        public FieldProperty Ref { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "color")]
+        public ScriptableProperty<ColorProperty> Color { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "suggestions")]
+        public ScriptProperty Suggestions { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "showCaption")]
+        public bool ShowCaption { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "icon")]
+        public FieldIconProperty Icon { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "caption")]
+        public TranslationProperty Caption { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "autoHide")]
+        public AutoHideMode AutoHide { get; set; }
+    }
+}

@@ -1,0 +1,32 @@
+using DorvaLin.Core.DSL.Model.Widget.Attribute;
+using DorvaLin.Core.DSL.Model.Widget.Definition;
+using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
+using DorvaLin.Core.DSL.Model.Widget.Property;
+
+namespace DorvaLin.Core.DSL.Model.Widget.Definition.Field
+{
+    [WidgetDefinitionFullName("smartdesign.base.ScriptedFieldWidget")]
+    public class ScriptedFieldWidgetDefinition : WidgetDefinition, IScriptedFieldWidgetDefinition
+    {
+        [WidgetDefinitionProperty(DefinitionName = "expression")]
+        public ScriptableProperty<string> Expression { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "outputType")]
+        public ScriptedFieldOutputType OutputType { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "color")]
+        public ScriptableProperty<ColorProperty> Color { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "showCaption")]
+        public bool ShowCaption { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "icon")]
+        public FieldIconProperty Icon { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "caption")]
+        public TranslationProperty Caption { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "autoHide")]
+        public AutoHideMode AutoHide { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using DorvaLin.Core.DSL.Model.Widget.Attribute;
+using DorvaLin.Core.DSL.Model.Widget.Definition;
+using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
+using DorvaLin.Core.DSL.Model.Widget.Property;
+using Newtonsoft.Json;
+
+namespace DorvaLin.Core.DSL.Model.Widget.Definition.Layout
+{
+    [WidgetDefinitionFullName("smartdesign.base.HorizontalLayout")]
+    public class HorizontalLayoutDefinition : WidgetDefinition, IHorizontalLayoutDefinition
+    {
+        [WidgetDefinitionProperty(DefinitionName = "ratio")]
+        public IList<int> Ratio { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "children")]
+        public IList<IBaseWidgetDefinition> Children { get; set; }
+    }
+}

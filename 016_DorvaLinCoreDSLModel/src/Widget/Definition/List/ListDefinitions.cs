@@ -1,0 +1,24 @@
+using DorvaLin.Core.DSL.Model.Widget.Attribute;
+
+namespace DorvaLin.Core.DSL.Model.Widget.Definition.List
+{
+    /// <summary>
+    /// An embedded list filtered by the search field of the form.
+    /// </summary>
+    public interface ISearchListDefinition : IEmbeddedListDefinition
+    {
+    }
+
+    [WidgetDefinitionFullName("smartdesign.base.SearchList")]
+    public class SearchListDefinition : EmbeddedListDefinition, ISearchListDefinition
+    {
+    }
+
+    /// <summary>
+    /// The positions of a receipt.
+    /// </summary>
+    [WidgetDefinitionFullName("smartdesign.opportunity.ReceiptPositionsList")]
+    public class ReceiptPositionsListDefinition : ListBaseDefinition
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using DorvaLin.Core.Storage.Common.Sync;
+
+namespace DorvaLin.Core.Storage.Files.Offline
+{
+    /// <summary>
+    /// Uploads the files changed offline and stores the pending file state.
+    /// </summary>
+    public interface IPendingFileSynchronizationProcess : ISynchronizationProcess
+    {
+    }
+}

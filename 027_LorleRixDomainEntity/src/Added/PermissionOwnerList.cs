@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+
+namespace LorleRix.DomainEntity
+{
+    /// <summary>
+    /// The users, groups or resources of the server, with the ETag of their list.
+    /// </summary>
+    public class PermissionOwnerList<T> : List<T>, IETagObject where T : IPermissionObject
+    {
+        public string ETag { get; set; }
+
+        public PermissionOwnerList()
+        {
+        }
+
+        public PermissionOwnerList(IEnumerable<T> permissionOwners)
+            : base(permissionOwners)
+        {
+        }
+    }
+}

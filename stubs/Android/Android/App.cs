@@ -1,0 +1,362 @@
+// Stand-in for the Android host API: android.app (Application, Activity with the lifecycle methods, Instrumentation for the start to call them).
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.App
+{
+    public enum Result
+    {
+        Canceled = 0,
+        Ok = -1,
+        FirstUser = 1,
+    }
+
+    [Register("android/app/Application", DoNotGenerateAcw = true)]
+    public class Application : ContextWrapper
+    {
+        static Application _current;
+
+        readonly List<IActivityLifecycleCallbacks> _callbacks = new List<IActivityLifecycleCallbacks>();
+
+        public Application()
+            : base((Context)null)
+        {
+            _current = this;
+        }
+
+        protected Application(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+            _current = this;
+        }
+
+        // The application context of the running program: the application the host made last.
+        public static Context Context => _current;
+
+        public override Context ApplicationContext => this;
+
+        public virtual void OnCreate()
+        {
+        }
+
+        public virtual void OnTerminate()
+        {
+        }
+
+        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
+        {
+            lock (_callbacks)
+            {
+                _callbacks.Add(callback);
+            }
+        }
+
+        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
+        {
+            lock (_callbacks)
+            {
+                _callbacks.Remove(callback);
+            }
+        }
+
+        internal void Dispatch(Action<IActivityLifecycleCallbacks> call)
+        {
+            IActivityLifecycleCallbacks[] callbacks;
+            lock (_callbacks)
+            {
+                callbacks = _callbacks.ToArray();
+            }
+            foreach (var callback in callbacks)
+            {
+                call(callback);
+            }
+        }
+
+        [Register("android/app/Application$ActivityLifecycleCallbacks", "", "Android.App.Application/IActivityLifecycleCallbacksInvoker")]
+        public interface IActivityLifecycleCallbacks : IJavaObject
+        {
+            void OnActivityCreated(Activity activity, Bundle savedInstanceState);
+
+            void OnActivityStarted(Activity activity);
+
+            void OnActivityResumed(Activity activity);
+
+            void OnActivityPaused(Activity activity);
+
+            void OnActivityStopped(Activity activity);
+
+            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
+
+            void OnActivityDestroyed(Activity activity);
+        }
+    }
+
+    // An activity: its lifecycle methods tell the application's lifecycle callbacks, as on a device.
+    [Register("android/app/Activity", DoNotGenerateAcw = true)]
+    public class Activity : ContextThemeWrapper
+    {
+        public Activity()
+        {
+        }
+
+        protected Activity(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        public Application Application => ApplicationContext as Application;
+
+        public virtual Intent Intent { get; set; }
+
+        public bool IsFinishing { get; private set; }
+
+        public bool IsDestroyed { get; private set; }
+
+        public virtual ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
+
+        Window _window;
+
+        public View ContentView { get; private set; }
+
+        public Window Window => _window ?? (_window = new Window(this));
+
+        Result _resultCode = Result.Canceled;
+        Intent _resultData;
+
+        public virtual void SetContentView(View view)
+        {
+            ContentView = view;
+            Window.SetContentView(view);
+        }
+
+        public T FindViewById<T>(int id)
+            where T : View
+        {
+            return Window.FindViewById<T>(id);
+        }
+
+        public void SetResult(Result resultCode)
+        {
+            SetResult(resultCode, null);
+        }
+
+        public void SetResult(Result resultCode, Intent data)
+        {
+            _resultCode = resultCode;
+            _resultData = data;
+        }
+
+        public virtual void Finish()
+        {
+            IsFinishing = true;
+        }
+
+        public virtual void StartActivityForResult(Intent intent, int requestCode)
+        {
+            StartActivity(intent);
+        }
+
+        public bool StartActivityIfNeeded(Intent intent, int requestCode)
+        {
+            StartActivity(intent);
+            return true;
+        }
+
+        // No transition is drawn on the host.
+        public void OverridePendingTransition(int enterAnim, int exitAnim)
+        {
+        }
+
+        public void RunOnUiThread(Action action)
+        {
+            var main = Looper.MainLooper;
+            if (main.IsCurrentThread)
+            {
+                action();
+            }
+            else
+            {
+                new Handler(main).Post(action);
+            }
+        }
+
+        protected internal virtual void OnCreate(Bundle savedInstanceState)
+        {
+            Application?.Dispatch(c => c.OnActivityCreated(this, savedInstanceState));
+        }
+
+        protected internal virtual void OnStart()
+        {
+            Application?.Dispatch(c => c.OnActivityStarted(this));
+        }
+
+        protected internal virtual void OnRestart()
+        {
+        }
+
+        protected internal virtual void OnResume()
+        {
+            Application?.Dispatch(c => c.OnActivityResumed(this));
+        }
+
+        protected internal virtual void OnPause()
+        {
+            Application?.Dispatch(c => c.OnActivityPaused(this));
+        }
+
+        protected internal virtual void OnStop()
+        {
+            Application?.Dispatch(c => c.OnActivityStopped(this));
+        }
+
+        protected internal virtual void OnDestroy()
+        {
+            IsDestroyed = true;
+            Application?.Dispatch(c => c.OnActivityDestroyed(this));
+        }
+
+        protected internal virtual void OnNewIntent(Intent intent)
+        {
+        }
+
+        protected internal virtual void OnSaveInstanceState(Bundle outState)
+        {
+            Application?.Dispatch(c => c.OnActivitySaveInstanceState(this, outState));
+        }
+
+        protected internal virtual void OnRestoreInstanceState(Bundle savedInstanceState)
+        {
+        }
+
+        protected internal virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+        }
+
+        public virtual void OnBackPressed()
+        {
+            Finish();
+        }
+
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+        {
+        }
+
+        public virtual void OnConfigurationChanged(Configuration newConfig)
+        {
+        }
+
+        // The window shows once the activity has resumed, and goes with the activity.
+        internal void MakeVisible()
+        {
+            if (!Window.DecorView.IsAttachedToWindow)
+            {
+                Window.DecorView.DispatchAttachedToWindow();
+            }
+        }
+
+        internal void RemoveWindow()
+        {
+            if (Window.DecorView.IsAttachedToWindow)
+            {
+                Window.DecorView.DispatchDetachedFromWindow();
+            }
+        }
+
+        internal void Attach(Context baseContext, Intent intent)
+        {
+            AttachBaseContext(baseContext);
+            Intent = intent;
+        }
+    }
+
+    // Drives an application and its activities through their lifecycle, as the Android framework does.
+    [Register("android/app/Instrumentation", DoNotGenerateAcw = true)]
+    public class Instrumentation : Java.Lang.Object
+    {
+        public void CallApplicationOnCreate(Application app)
+        {
+            app.OnCreate();
+        }
+
+        // Makes the activity of the intent's component, attached to the application, and runs it up to resumed.
+        public Activity StartActivitySync(Application app, Intent intent)
+        {
+            var activity = (Activity)System.Activator.CreateInstance(intent.Component);
+            activity.Attach(app, intent);
+            CallActivityOnCreate(activity, null);
+            CallActivityOnStart(activity);
+            CallActivityOnResume(activity);
+            return activity;
+        }
+
+        public void CallActivityOnCreate(Activity activity, Bundle icicle) => activity.OnCreate(icicle);
+
+        public void CallActivityOnStart(Activity activity) => activity.OnStart();
+
+        public void CallActivityOnRestart(Activity activity) => activity.OnRestart();
+
+        public void CallActivityOnResume(Activity activity)
+        {
+            activity.OnResume();
+            activity.MakeVisible();
+        }
+
+        public void CallActivityOnPause(Activity activity) => activity.OnPause();
+
+        public void CallActivityOnStop(Activity activity) => activity.OnStop();
+
+        public void CallActivityOnDestroy(Activity activity)
+        {
+            activity.RemoveWindow();
+            activity.OnDestroy();
+        }
+
+        public void CallActivityOnNewIntent(Activity activity, Intent intent) => activity.OnNewIntent(intent);
+
+        public void CallActivityOnSaveInstanceState(Activity activity, Bundle outState) => activity.OnSaveInstanceState(outState);
+
+        public void CallActivityOnRestoreInstanceState(Activity activity, Bundle savedInstanceState) => activity.OnRestoreInstanceState(savedInstanceState);
+    }
+}
+
+namespace Android.Content.Res
+{
+    public enum Orientation
+    {
+        Undefined = 0,
+        Portrait = 1,
+        Landscape = 2,
+    }
+
+    [Register("android/content/res/Configuration", DoNotGenerateAcw = true)]
+    public sealed class Configuration : Java.Lang.Object
+    {
+        public Orientation Orientation { get; set; }
+    }
+}
+
+namespace Android.App
+{
+    [Register("android/app/Service", DoNotGenerateAcw = true)]
+    public abstract class Service : ContextWrapper
+    {
+        protected Service()
+            : base((Context)null)
+        {
+        }
+
+        public virtual void OnCreate()
+        {
+        }
+
+        public virtual void OnDestroy()
+        {
+        }
+    }
+}

@@ -1,0 +1,451 @@
+// Stand-in for the Android host API: android.graphics (Color, PointF, Rect, RectF, Paint, Canvas, Bitmap, Drawable, ColorDrawable) and TextPaint; nothing is rasterised on the host.
+using System;
+using Android.Content.Res;
+using Android.Runtime;
+
+namespace Android.Graphics
+{
+    // A colour as its four 8-bit channels, packed as ARGB like an Android color int.
+    public struct Color
+    {
+        readonly int _argb;
+
+        public Color(int argb)
+        {
+            _argb = argb;
+        }
+
+        public Color(int r, int g, int b)
+            : this(r, g, b, 255)
+        {
+        }
+
+        public Color(int r, int g, int b, int a)
+        {
+            _argb = ((a & 0xFF) << 24) | ((r & 0xFF) << 16) | ((g & 0xFF) << 8) | (b & 0xFF);
+        }
+
+        public byte A => (byte)((_argb >> 24) & 0xFF);
+
+        public byte R => (byte)((_argb >> 16) & 0xFF);
+
+        public byte G => (byte)((_argb >> 8) & 0xFF);
+
+        public byte B => (byte)(_argb & 0xFF);
+
+        public static Color Transparent => new Color(0);
+
+        public static Color Black => new Color(0, 0, 0);
+
+        public static Color White => new Color(255, 255, 255);
+
+        public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
+
+        public static Color Rgb(int red, int green, int blue) => new Color(red, green, blue);
+
+        // Reads "#RRGGBB" or "#AARRGGBB".
+        public static Color ParseColor(string colorString)
+        {
+            if (colorString == null || colorString.Length < 7 || colorString[0] != '#' || (colorString.Length != 7 && colorString.Length != 9))
+            {
+                throw new ArgumentException("Unknown color", nameof(colorString));
+            }
+            long value = Convert.ToInt64(colorString.Substring(1), 16);
+            if (colorString.Length == 7)
+            {
+                value |= 0xFF000000;
+            }
+            return new Color(unchecked((int)value));
+        }
+
+        public int ToArgb() => _argb;
+
+        public override bool Equals(object obj) => obj is Color other && other._argb == _argb;
+
+        public override int GetHashCode() => _argb;
+
+        public static bool operator ==(Color left, Color right) => left._argb == right._argb;
+
+        public static bool operator !=(Color left, Color right) => left._argb != right._argb;
+    }
+
+    [Register("android/graphics/PointF", DoNotGenerateAcw = true)]
+    public class PointF : Java.Lang.Object
+    {
+        public PointF()
+        {
+        }
+
+        public PointF(float x, float y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        protected PointF(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        public float X { get; set; }
+
+        public float Y { get; set; }
+    }
+}
+
+namespace Android.Graphics.Drawables
+{
+    [Register("android/graphics/drawable/Drawable", DoNotGenerateAcw = true)]
+    public abstract class Drawable : Java.Lang.Object
+    {
+        protected Drawable()
+        {
+        }
+
+        protected Drawable(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        ColorStateList _tint;
+
+        public virtual void SetTint(int tintColor)
+        {
+            _tint = ColorStateList.ValueOf(new Color(tintColor));
+        }
+    }
+
+    [Register("android/graphics/drawable/ColorDrawable", DoNotGenerateAcw = true)]
+    public class ColorDrawable : Drawable
+    {
+        public ColorDrawable(Color color)
+        {
+            Color = color;
+        }
+
+        public Color Color { get; set; }
+    }
+}
+
+namespace Android.Graphics
+{
+    // A drawing surface of a given size with its save stack of translations; with no screen behind it, what is drawn is not kept.
+    [Register("android/graphics/Canvas", DoNotGenerateAcw = true)]
+    public class Canvas : Java.Lang.Object
+    {
+        readonly System.Collections.Generic.Stack<PointF> _saved = new System.Collections.Generic.Stack<PointF>();
+        float _dx;
+        float _dy;
+
+        public Canvas()
+        {
+        }
+
+        public Canvas(Bitmap bitmap)
+        {
+            Width = bitmap.Width;
+            Height = bitmap.Height;
+        }
+
+        public virtual int Width { get; protected set; }
+
+        public virtual int Height { get; protected set; }
+
+        public int Save()
+        {
+            _saved.Push(new PointF(_dx, _dy));
+            return _saved.Count;
+        }
+
+        public void Restore()
+        {
+            if (_saved.Count == 0)
+            {
+                throw new Java.Lang.IllegalStateException("Underflow in restore - more restores than saves");
+            }
+            var saved = _saved.Pop();
+            _dx = saved.X;
+            _dy = saved.Y;
+        }
+
+        public void RestoreToCount(int saveCount)
+        {
+            while (_saved.Count >= saveCount && _saved.Count > 0)
+            {
+                Restore();
+            }
+        }
+
+        public void Translate(float dx, float dy)
+        {
+            _dx += dx;
+            _dy += dy;
+        }
+
+        public void DrawRect(Rect r, Paint paint)
+        {
+        }
+
+        public void DrawRect(RectF rect, Paint paint)
+        {
+        }
+
+        public void DrawRect(float left, float top, float right, float bottom, Paint paint)
+        {
+        }
+
+        public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint)
+        {
+        }
+
+        public void DrawCircle(float cx, float cy, float radius, Paint paint)
+        {
+        }
+
+        public void DrawArc(RectF oval, float startAngle, float sweepAngle, bool useCenter, Paint paint)
+        {
+        }
+
+        public void DrawText(string text, float x, float y, Paint paint)
+        {
+        }
+    }
+
+    [Register("android/graphics/Rect", DoNotGenerateAcw = true)]
+    public sealed class Rect : Java.Lang.Object
+    {
+        public Rect()
+        {
+        }
+
+        public Rect(int left, int top, int right, int bottom)
+        {
+            Set(left, top, right, bottom);
+        }
+
+        public int Left { get; set; }
+
+        public int Top { get; set; }
+
+        public int Right { get; set; }
+
+        public int Bottom { get; set; }
+
+        public int Width() => Right - Left;
+
+        public int Height() => Bottom - Top;
+
+        public int CenterX() => (Left + Right) >> 1;
+
+        public int CenterY() => (Top + Bottom) >> 1;
+
+        public bool Contains(int x, int y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
+
+        public void Set(int left, int top, int right, int bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
+    }
+
+    [Register("android/graphics/RectF", DoNotGenerateAcw = true)]
+    public class RectF : Java.Lang.Object
+    {
+        public RectF()
+        {
+        }
+
+        public RectF(float left, float top, float right, float bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
+
+        public RectF(Rect r)
+            : this(r.Left, r.Top, r.Right, r.Bottom)
+        {
+        }
+
+        public float Left { get; set; }
+
+        public float Top { get; set; }
+
+        public float Right { get; set; }
+
+        public float Bottom { get; set; }
+
+        public float Width() => Right - Left;
+
+        public float Height() => Bottom - Top;
+
+        public float CenterX() => (Left + Right) * 0.5f;
+
+        public float CenterY() => (Top + Bottom) * 0.5f;
+    }
+
+    [Flags]
+    public enum PaintFlags
+    {
+        AntiAlias = 1,
+        FilterBitmap = 2,
+        Dither = 4,
+        UnderlineText = 8,
+        StrikeThruText = 16,
+    }
+
+    // How to draw: colour, style, stroke and text settings.
+    [Register("android/graphics/Paint", DoNotGenerateAcw = true)]
+    public class Paint : Java.Lang.Object
+    {
+        public Paint()
+        {
+        }
+
+        public Paint(PaintFlags flags)
+        {
+            Flags = flags;
+        }
+
+        public PaintFlags Flags { get; set; }
+
+        public Color Color { get; set; } = Color.Black;
+
+        public int Alpha
+        {
+            get { return Color.A; }
+            set { Color = new Color(Color.R, Color.G, Color.B, value); }
+        }
+
+        public float StrokeWidth { get; set; }
+
+        public float TextSize { get; set; } = 12f;
+
+        public Align TextAlign { get; set; } = Align.Left;
+
+        public bool AntiAlias
+        {
+            get { return (Flags & PaintFlags.AntiAlias) != 0; }
+            set { Flags = value ? Flags | PaintFlags.AntiAlias : Flags & ~PaintFlags.AntiAlias; }
+        }
+
+        public bool StrikeThruText
+        {
+            get { return (Flags & PaintFlags.StrikeThruText) != 0; }
+            set { Flags = value ? Flags | PaintFlags.StrikeThruText : Flags & ~PaintFlags.StrikeThruText; }
+        }
+
+        public Style CurrentStyle { get; private set; } = Style.Fill;
+
+        public void SetStyle(Style style)
+        {
+            CurrentStyle = style;
+        }
+
+        [Register("android/graphics/Paint$Style", DoNotGenerateAcw = true)]
+        public sealed class Style : Java.Lang.Object
+        {
+            Style(string name)
+            {
+                Name = name;
+            }
+
+            public string Name { get; }
+
+            public static Style Fill { get; } = new Style("FILL");
+            public static Style Stroke { get; } = new Style("STROKE");
+            public static Style FillAndStroke { get; } = new Style("FILL_AND_STROKE");
+        }
+
+        [Register("android/graphics/Paint$Align", DoNotGenerateAcw = true)]
+        public sealed class Align : Java.Lang.Object
+        {
+            Align(string name)
+            {
+                Name = name;
+            }
+
+            public string Name { get; }
+
+            public static Align Left { get; } = new Align("LEFT");
+            public static Align Center { get; } = new Align("CENTER");
+            public static Align Right { get; } = new Align("RIGHT");
+        }
+    }
+}
+
+namespace Android.Graphics
+{
+    // A bitmap of a size and pixel format; the stand-in keeps its size, not its pixels.
+    [Register("android/graphics/Bitmap", DoNotGenerateAcw = true)]
+    public sealed class Bitmap : Java.Lang.Object
+    {
+        Bitmap(int width, int height, Config config)
+        {
+            if (width <= 0 || height <= 0)
+            {
+                throw new Java.Lang.IllegalArgumentException("width and height must be > 0");
+            }
+            Width = width;
+            Height = height;
+            BitmapConfig = config;
+        }
+
+        public int Width { get; }
+
+        public int Height { get; }
+
+        public Config BitmapConfig { get; }
+
+        bool _recycled;
+
+        public static Bitmap CreateBitmap(int width, int height, Config config)
+        {
+            return new Bitmap(width, height, config);
+        }
+
+        public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
+        {
+            return new Bitmap(dstWidth, dstHeight, src.BitmapConfig);
+        }
+
+        public void Recycle()
+        {
+            _recycled = true;
+        }
+
+        [Register("android/graphics/Bitmap$Config", DoNotGenerateAcw = true)]
+        public sealed class Config : Java.Lang.Object
+        {
+            Config(string name)
+            {
+                Name = name;
+            }
+
+            public string Name { get; }
+
+            public static Config Alpha8 { get; } = new Config("ALPHA_8");
+            public static Config Rgb565 { get; } = new Config("RGB_565");
+            public static Config Argb8888 { get; } = new Config("ARGB_8888");
+        }
+    }
+}
+
+namespace Android.Text
+{
+    [Register("android/text/TextPaint", DoNotGenerateAcw = true)]
+    public class TextPaint : Android.Graphics.Paint
+    {
+        public TextPaint()
+        {
+        }
+
+        public TextPaint(Android.Graphics.PaintFlags flags)
+            : base(flags)
+        {
+        }
+    }
+}

@@ -1,0 +1,259 @@
+// Stand-in for the Android host API: androidx.recyclerview (RecyclerView, adapter, view holder, layout manager, decorations, scroll listeners).
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Graphics;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace AndroidX.RecyclerView.Widget
+{
+    [Register("androidx/recyclerview/widget/RecyclerView", DoNotGenerateAcw = true)]
+    public class RecyclerView : ViewGroup
+    {
+        public const int ScrollStateIdle = 0;
+        public const int ScrollStateDragging = 1;
+        public const int ScrollStateSettling = 2;
+
+        readonly List<OnScrollListener> _scrollListeners = new List<OnScrollListener>();
+        readonly List<ItemDecoration> _decorations = new List<ItemDecoration>();
+        Adapter _adapter;
+        LayoutManager _layoutManager;
+
+        public RecyclerView(Context context)
+            : base(context)
+        {
+        }
+
+        public RecyclerView(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+        }
+
+        protected RecyclerView(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        public Adapter GetAdapter() => _adapter;
+
+        public virtual void SetAdapter(Adapter adapter)
+        {
+            _adapter = adapter;
+            RequestLayout();
+        }
+
+        public LayoutManager GetLayoutManager() => _layoutManager;
+
+        public virtual void SetLayoutManager(LayoutManager layout)
+        {
+            _layoutManager = layout;
+            RequestLayout();
+        }
+
+        public void AddOnScrollListener(OnScrollListener listener)
+        {
+            _scrollListeners.Add(listener);
+        }
+
+        public void RemoveOnScrollListener(OnScrollListener listener)
+        {
+            _scrollListeners.Remove(listener);
+        }
+
+        public void AddItemDecoration(ItemDecoration decor)
+        {
+            _decorations.Add(decor);
+        }
+
+        public void RemoveItemDecoration(ItemDecoration decor)
+        {
+            _decorations.Remove(decor);
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+        }
+
+        [Register("androidx/recyclerview/widget/RecyclerView$Adapter", DoNotGenerateAcw = true)]
+        public abstract class Adapter : Java.Lang.Object
+        {
+            protected Adapter()
+            {
+            }
+
+            protected Adapter(IntPtr javaReference, JniHandleOwnership transfer)
+                : base(javaReference, transfer)
+            {
+            }
+
+            public event EventHandler DataSetChanged;
+
+            public abstract int ItemCount { get; }
+
+            public bool HasStableIds { get; set; }
+
+            public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
+
+            public abstract void OnBindViewHolder(ViewHolder holder, int position);
+
+            public virtual int GetItemViewType(int position) => 0;
+
+            public virtual long GetItemId(int position) => -1;
+
+            public virtual void OnViewRecycled(Java.Lang.Object holder)
+            {
+            }
+
+            public virtual void OnViewAttachedToWindow(Java.Lang.Object holder)
+            {
+            }
+
+            public virtual void OnViewDetachedFromWindow(Java.Lang.Object holder)
+            {
+            }
+
+            public void NotifyDataSetChanged()
+            {
+                DataSetChanged?.Invoke(this, EventArgs.Empty);
+            }
+
+            public void NotifyItemChanged(int position)
+            {
+                DataSetChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        [Register("androidx/recyclerview/widget/RecyclerView$ViewHolder", DoNotGenerateAcw = true)]
+        public abstract class ViewHolder : Java.Lang.Object
+        {
+            protected ViewHolder(View itemView)
+            {
+                ItemView = itemView ?? throw new Java.Lang.IllegalArgumentException("itemView may not be null");
+            }
+
+            protected ViewHolder(IntPtr javaReference, JniHandleOwnership transfer)
+                : base(javaReference, transfer)
+            {
+            }
+
+            public View ItemView { get; }
+
+            public int AdapterPosition { get; internal set; } = -1;
+
+            public int ItemViewType { get; internal set; }
+        }
+
+        [Register("androidx/recyclerview/widget/RecyclerView$State", DoNotGenerateAcw = true)]
+        public class State : Java.Lang.Object
+        {
+            public int ItemCount { get; internal set; }
+        }
+
+        [Register("androidx/recyclerview/widget/RecyclerView$Recycler", DoNotGenerateAcw = true)]
+        public sealed class Recycler : Java.Lang.Object
+        {
+        }
+
+        [Register("androidx/recyclerview/widget/RecyclerView$LayoutManager", DoNotGenerateAcw = true)]
+        public abstract class LayoutManager : Java.Lang.Object
+        {
+            protected LayoutManager()
+            {
+            }
+
+            protected LayoutManager(IntPtr javaReference, JniHandleOwnership transfer)
+                : base(javaReference, transfer)
+            {
+            }
+
+            public int Width { get; private set; }
+
+            public int Height { get; private set; }
+
+            public abstract LayoutParams GenerateDefaultLayoutParams();
+
+            public virtual void OnLayoutChildren(Recycler recycler, State state)
+            {
+            }
+
+            public virtual bool CanScrollVertically() => false;
+
+            public virtual int ScrollVerticallyBy(int dy, Recycler recycler, State state) => 0;
+
+            public virtual int ComputeVerticalScrollRange(State state) => 0;
+
+            public virtual int ComputeVerticalScrollOffset(State state) => 0;
+
+            public virtual void SetMeasuredDimension(int widthSize, int heightSize)
+            {
+                Width = widthSize;
+                Height = heightSize;
+            }
+        }
+
+        [Register("androidx/recyclerview/widget/RecyclerView$LayoutParams", DoNotGenerateAcw = true)]
+        public class LayoutParams : ViewGroup.MarginLayoutParams
+        {
+            public LayoutParams(int width, int height)
+                : base(width, height)
+            {
+            }
+
+            public LayoutParams(ViewGroup.LayoutParams source)
+                : base(source)
+            {
+            }
+
+            public LayoutParams(Context c, IAttributeSet attrs)
+                : base(c, attrs)
+            {
+            }
+
+            protected LayoutParams(IntPtr javaReference, JniHandleOwnership transfer)
+                : base(javaReference, transfer)
+            {
+            }
+        }
+
+        [Register("androidx/recyclerview/widget/RecyclerView$ItemDecoration", DoNotGenerateAcw = true)]
+        public abstract class ItemDecoration : Java.Lang.Object
+        {
+            public virtual void OnDraw(Canvas c, RecyclerView parent, State state)
+            {
+            }
+
+            public virtual void OnDrawOver(Canvas c, RecyclerView parent, State state)
+            {
+            }
+        }
+
+        [Register("androidx/recyclerview/widget/RecyclerView$OnScrollListener", DoNotGenerateAcw = true)]
+        public abstract class OnScrollListener : Java.Lang.Object
+        {
+            public virtual void OnScrolled(RecyclerView recyclerView, int dx, int dy)
+            {
+            }
+
+            public virtual void OnScrollStateChanged(RecyclerView recyclerView, int newState)
+            {
+            }
+        }
+
+        [Register("androidx/recyclerview/widget/RecyclerView$SmoothScroller", DoNotGenerateAcw = true)]
+        public abstract class SmoothScroller : Java.Lang.Object
+        {
+            protected SmoothScroller(IntPtr javaReference, JniHandleOwnership transfer)
+                : base(javaReference, transfer)
+            {
+            }
+
+            [Register("androidx/recyclerview/widget/RecyclerView$SmoothScroller$ScrollVectorProvider", "", "AndroidX.RecyclerView.Widget.RecyclerView/SmoothScroller/IScrollVectorProviderInvoker")]
+            public interface IScrollVectorProvider : IJavaObject
+            {
+                PointF ComputeScrollVectorForPosition(int targetPosition);
+            }
+        }
+    }
+}

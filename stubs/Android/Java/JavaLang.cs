@@ -1,0 +1,249 @@
+// Stand-in for the Android host API: java.lang (Object, Throwable and the exceptions thrown here, Enum, Class, String, Float, ICharSequence, IComparable); a peer made here has no Java object behind it.
+using System;
+using Android.Runtime;
+using Java.Interop;
+
+namespace Java.Lang
+{
+    [Register("java/lang/Object", DoNotGenerateAcw = true)]
+    public class Object : IJavaObject, IJavaPeerable
+    {
+        static readonly JniPeerMembers _members = new XAPeerMembers("java/lang/Object", typeof(Object));
+
+        IntPtr _handle;
+
+        public Object()
+        {
+        }
+
+        public Object(IntPtr handle, JniHandleOwnership transfer)
+        {
+            SetHandle(handle, transfer);
+        }
+
+        public IntPtr Handle => _handle;
+
+        public virtual JniPeerMembers JniPeerMembers => _members;
+
+        protected virtual IntPtr ThresholdClass => IntPtr.Zero;
+
+        protected virtual Type ThresholdType => GetType();
+
+        protected void SetHandle(IntPtr value, JniHandleOwnership transfer)
+        {
+            _handle = value;
+        }
+
+        // No Java VM: no handle ever names a Java object, so there is no peer to find.
+        public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer)
+            where T : class, IJavaObject
+        {
+            return null;
+        }
+
+        public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer)
+            where T : class, IJavaObject
+        {
+            return GetObject<T>(handle, transfer);
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            _handle = IntPtr.Zero;
+        }
+    }
+
+    [Register("java/lang/Throwable", DoNotGenerateAcw = true)]
+    public class Throwable : System.Exception, IJavaObject, IJavaPeerable
+    {
+        static readonly JniPeerMembers _members = new XAPeerMembers("java/lang/Throwable", typeof(Throwable));
+
+        IntPtr _handle;
+
+        public Throwable()
+        {
+        }
+
+        public Throwable(string message)
+            : base(message)
+        {
+        }
+
+        public Throwable(string message, Throwable cause)
+            : base(message, cause)
+        {
+        }
+
+        public Throwable(IntPtr handle, JniHandleOwnership transfer)
+        {
+            _handle = handle;
+        }
+
+        public IntPtr Handle => _handle;
+
+        public virtual JniPeerMembers JniPeerMembers => _members;
+
+        public void Dispose()
+        {
+        }
+    }
+
+    [Register("java/lang/Exception", DoNotGenerateAcw = true)]
+    public class Exception : Throwable
+    {
+        public Exception()
+        {
+        }
+
+        public Exception(string message)
+            : base(message)
+        {
+        }
+
+        public Exception(string message, Throwable cause)
+            : base(message, cause)
+        {
+        }
+
+        public Exception(IntPtr handle, JniHandleOwnership transfer)
+            : base(handle, transfer)
+        {
+        }
+    }
+
+    [Register("java/lang/Enum", DoNotGenerateAcw = true)]
+    public abstract class Enum : Object
+    {
+        protected Enum(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+    }
+
+    [Register("java/lang/Class", DoNotGenerateAcw = true)]
+    public sealed class Class : Object
+    {
+        public Class(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+    }
+
+    [Register("java/lang/Comparable", "", "Java.Lang.IComparableInvoker")]
+    public interface IComparable : IJavaObject
+    {
+        int CompareTo(Object another);
+    }
+}
+
+namespace Java.Lang
+{
+    [Register("java/lang/RuntimeException", DoNotGenerateAcw = true)]
+    public class RuntimeException : Exception
+    {
+        public RuntimeException(string message)
+            : base(message)
+        {
+        }
+    }
+
+    [Register("java/lang/IllegalStateException", DoNotGenerateAcw = true)]
+    public class IllegalStateException : RuntimeException
+    {
+        public IllegalStateException(string message)
+            : base(message)
+        {
+        }
+    }
+}
+
+namespace Java.Lang
+{
+    [Register("java/lang/IndexOutOfBoundsException", DoNotGenerateAcw = true)]
+    public class IndexOutOfBoundsException : RuntimeException
+    {
+        public IndexOutOfBoundsException(string message)
+            : base(message)
+        {
+        }
+    }
+}
+
+namespace Java.Lang
+{
+    [Register("java/lang/IllegalArgumentException", DoNotGenerateAcw = true)]
+    public class IllegalArgumentException : RuntimeException
+    {
+        public IllegalArgumentException(string message)
+            : base(message)
+        {
+        }
+    }
+
+    [Register("java/lang/Float", DoNotGenerateAcw = true)]
+    public sealed class Float : Object
+    {
+        public Float(float value)
+        {
+            Value = value;
+        }
+
+        public float Value { get; }
+    }
+}
+
+namespace Java.Lang
+{
+    [Register("java/lang/NullPointerException", DoNotGenerateAcw = true)]
+    public class NullPointerException : RuntimeException
+    {
+        public NullPointerException(string message)
+            : base(message)
+        {
+        }
+    }
+}
+
+namespace Java.Lang
+{
+    [Register("java/lang/CharSequence", "", "Java.Lang.ICharSequenceInvoker")]
+    public interface ICharSequence : IJavaObject, System.Collections.Generic.IEnumerable<char>
+    {
+        int Length();
+
+        char CharAt(int index);
+
+        ICharSequence SubSequenceFormatted(int start, int end);
+
+        string ToString();
+    }
+
+    [Register("java/lang/String", DoNotGenerateAcw = true)]
+    public sealed class String : Object, ICharSequence
+    {
+        readonly string _value;
+
+        public String(string value)
+        {
+            _value = value ?? throw new NullPointerException("value");
+        }
+
+        public int Length() => _value.Length;
+
+        public char CharAt(int index) => _value[index];
+
+        public ICharSequence SubSequenceFormatted(int start, int end) => new String(_value.Substring(start, end - start));
+
+        public System.Collections.Generic.IEnumerator<char> GetEnumerator() => _value.GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => _value.GetEnumerator();
+
+        public override string ToString() => _value;
+    }
+}

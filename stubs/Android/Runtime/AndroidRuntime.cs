@@ -1,0 +1,133 @@
+// Stand-in for the Android host API: Android.Runtime (Register attribute, handle ownership, JNIEnv); no Java VM runs here, so JNI calls do nothing.
+using System;
+using System.Collections.Generic;
+using Java.Interop;
+
+namespace Android.Runtime
+{
+    public enum JniHandleOwnership
+    {
+        DoNotTransfer = 0,
+        TransferLocalRef = 1,
+    }
+
+    public interface IJavaObject : IDisposable
+    {
+        IntPtr Handle { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
+    public sealed class RegisterAttribute : Attribute
+    {
+        public RegisterAttribute(string name)
+        {
+            Name = name;
+        }
+
+        public RegisterAttribute(string name, string signature, string connector)
+            : this(name)
+        {
+            Signature = signature;
+            Connector = connector;
+        }
+
+        public string Name { get; }
+        public string Signature { get; set; }
+        public string Connector { get; set; }
+        public bool DoNotGenerateAcw { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue, AllowMultiple = false)]
+    public sealed class GeneratedEnumAttribute : Attribute
+    {
+    }
+
+    public class XAPeerMembers : JniPeerMembers
+    {
+        public XAPeerMembers(string jniPeerTypeName, Type managedPeerType)
+            : base(jniPeerTypeName, managedPeerType)
+        {
+        }
+    }
+
+    public static class JNINativeWrapper
+    {
+        // Java would call the delegate; here it is handed back as it is.
+        public static Delegate CreateDelegate(Delegate dlg)
+        {
+            if (dlg == null)
+            {
+                throw new ArgumentNullException(nameof(dlg));
+            }
+            return dlg;
+        }
+    }
+
+    public struct JValue
+    {
+        readonly long _value;
+
+        public JValue(IntPtr value) { _value = (long)value; }
+        public JValue(int value) { _value = value; }
+        public JValue(long value) { _value = value; }
+        public JValue(bool value) { _value = value ? 1 : 0; }
+        public JValue(float value) { _value = BitConverter.SingleToInt32Bits(value); }
+        public JValue(double value) { _value = BitConverter.DoubleToInt64Bits(value); }
+        public JValue(IJavaObject value) { _value = value == null ? 0 : (long)value.Handle; }
+    }
+
+    // No Java VM: lookups find nothing, calls return the default value, and no Java object or string is made.
+    public static unsafe class JNIEnv
+    {
+        public static IntPtr GetMethodID(IntPtr kls, string name, string signature) => IntPtr.Zero;
+        public static IntPtr GetObjectClass(IntPtr jobject) => IntPtr.Zero;
+        public static string GetClassNameFromInstance(IntPtr jobject) => null;
+        public static bool IsInstanceOf(IntPtr jobject, IntPtr jclass) => false;
+        public static IntPtr NewGlobalRef(IntPtr jobject) => jobject;
+        public static void DeleteGlobalRef(IntPtr jobject) { }
+        public static void DeleteLocalRef(IntPtr jobject) { }
+        public static IntPtr ToLocalJniHandle(IJavaObject value) => value == null ? IntPtr.Zero : value.Handle;
+        public static IntPtr NewString(string text) => IntPtr.Zero;
+        public static string GetString(IntPtr value, JniHandleOwnership transfer) => null;
+        public static IntPtr NewArray<T>(T[] array) => IntPtr.Zero;
+        public static Array GetArray(IntPtr arrayPtr, JniHandleOwnership transfer, Type elementType) => null;
+        public static void CopyArray<T>(IntPtr src, T[] dest) { }
+        public static void CopyArray<T>(T[] src, IntPtr dest) { }
+        public static IntPtr StartCreateInstance(string jniClassName, string signature, params JValue[] parms) => IntPtr.Zero;
+        public static void FinishCreateInstance(IntPtr instance, string signature, params JValue[] parms) { }
+        public static void CallVoidMethod(IntPtr jobject, IntPtr jmethod) { }
+        public static void CallVoidMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) { }
+        public static IntPtr CallObjectMethod(IntPtr jobject, IntPtr jmethod) => IntPtr.Zero;
+        public static IntPtr CallObjectMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) => IntPtr.Zero;
+        public static int CallIntMethod(IntPtr jobject, IntPtr jmethod) => 0;
+        public static int CallIntMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) => 0;
+        public static float CallFloatMethod(IntPtr jobject, IntPtr jmethod) => 0f;
+        public static float CallFloatMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) => 0f;
+        public static bool CallBooleanMethod(IntPtr jobject, IntPtr jmethod) => false;
+        public static bool CallBooleanMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) => false;
+    }
+
+    // A java.util.List seen from C#; with no Java VM a handle never names a list.
+    public static class JavaList<T>
+    {
+        public static IList<T> FromJniHandle(IntPtr handle, JniHandleOwnership transfer) => null;
+        public static IntPtr ToLocalJniHandle(IList<T> items) => IntPtr.Zero;
+    }
+}
+
+namespace Android.Runtime
+{
+    public static class Extensions
+    {
+        // Without a Java VM a peer's Java type is its C# type, so the cast is a checked C# cast.
+        public static TResult JavaCast<TResult>(this IJavaObject instance)
+            where TResult : class, IJavaObject
+        {
+            if (instance == null)
+            {
+                return null;
+            }
+            return instance as TResult ?? throw new InvalidCastException($"Unable to convert instance of type '{instance.GetType().FullName}' to type '{typeof(TResult).FullName}'.");
+        }
+    }
+}

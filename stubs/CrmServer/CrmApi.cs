@@ -1,0 +1,1054 @@
+// Replacement of the CRM server for tests and local runs: answers the REST calls of part 024's client (paths under a version segment such as v6.0/, after any base path) from the in-memory store.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
+
+namespace CrmServer
+{
+    public sealed class CrmApi
+    {
+        private const string SessionCookie = "CRMSESSIONID";
+        private static readonly Regex VersionSegment = new Regex(@"^v\d+(\.\d+)?$", RegexOptions.IgnoreCase);
+
+        private readonly CrmStore _store;
+
+        public CrmApi(CrmStore store)
+        {
+            _store = store;
+        }
+
+        private sealed class Call
+        {
+            public HttpContext Context;
+            public string Method;
+            public string[] Rest;
+            public CrmUser User;
+            public CrmSession Session;
+            public string BaseUrl;
+
+            public string Segment(int index) => index < Rest.Length ? Rest[index] : null;
+
+            public bool Is(params string[] segments)
+            {
+                return Rest.Length == segments.Length
+                       && segments.Select((segment, index) => segment == "*" || string.Equals(segment, Rest[index], StringComparison.OrdinalIgnoreCase)).All(match => match);
+            }
+
+            public string Query(string name)
+            {
+                var value = Context.Request.Query[name].ToString();
+                return string.IsNullOrEmpty(value) ? null : value;
+            }
+        }
+
+        public async Task HandleAsync(HttpContext context)
+        {
+            // The path is decoded whole first, so a "type/guid" reference sent with an encoded slash
+            // splits like the rest.
+            var segments = Uri.UnescapeDataString(context.Request.Path.Value ?? string.Empty).Split('/', StringSplitOptions.RemoveEmptyEntries);
+            int versionIndex = Array.FindIndex(segments, segment => VersionSegment.IsMatch(segment));
+            if (versionIndex < 0)
+            {
+                context.Response.StatusCode = (int)HttpStatusCode.NotFound;
+                return;
+            }
+
+            var call = new Call
+            {
+                Context = context,
+                Method = context.Request.Method.ToUpperInvariant(),
+                Rest = segments.Skip(versionIndex + 1).ToArray(),
+                BaseUrl = context.Request.Scheme + "://" + context.Request.Host + "/" + string.Join("/", segments.Take(versionIndex + 1).Select(Uri.EscapeDataString)) + "/"
+            };
+
+            // The database list is asked for before login, without credentials.
+            if (!call.Is("databases"))
+            {
+                call.User = Authenticate(context.Request);
+                if (call.User == null)
+                {
+                    context.Response.StatusCode = (int)HttpStatusCode.Unauthorized;
+                    context.Response.Headers["WWW-Authenticate"] = "Basic realm=\"CRM\"";
+                    return;
+                }
+
+                call.Session = _store.TouchSession(context.Request.Cookies[SessionCookie], call.User.Name);
+                context.Response.Cookies.Append(SessionCookie, call.Session.Id, new CookieOptions { Path = "/", HttpOnly = true });
+            }
+
+            try
+            {
+                await DispatchAsync(call);
+            }
+            catch (SqlQueryException exception)
+            {
+                await WriteErrorAsync(context, HttpStatusCode.BadRequest, "INVALID_QUERY", exception.Message);
+            }
+            catch (JsonException exception)
+            {
+                await WriteErrorAsync(context, HttpStatusCode.BadRequest, "INVALID_JSON", exception.Message);
+            }
+        }
+
+        /// <summary>
+        /// HTTP Basic credentials checked against the seeded users; a wrong name or password gives
+        /// no user.
+        /// </summary>
+        private CrmUser Authenticate(HttpRequest request)
+        {
+            var header = request.Headers["Authorization"].ToString();
+            if (!header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
+
+            string credentials;
+            try
+            {
+                credentials = Encoding.UTF8.GetString(Convert.FromBase64String(header.Substring(6).Trim()));
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
+
+            int colon = credentials.IndexOf(':');
+            if (colon < 0)
+            {
+                return null;
+            }
+
+            return _store.FindUser(credentials.Substring(0, colon), credentials.Substring(colon + 1));
+        }
+
+        private async Task DispatchAsync(Call call)
+        {
+            var first = call.Segment(0)?.ToLowerInvariant();
+            switch (first)
+            {
+                case "checklogin" when call.Rest.Length == 1:
+                    call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
+                    return;
+                case "databases":
+                    await WriteJsonAsync(call, new JsonArray(new JsonObject { ["Name"] = "CRM", ["IsDefault"] = true }));
+                    return;
+                case "sessions":
+                    await SessionsAsync(call);
+                    return;
+                case "version" when call.Is("version", "server"):
+                    await WriteSeedAsync(call, "version");
+                    return;
+                case "languages":
+                    await WriteSeedAsync(call, "languages");
+                    return;
+                case "property" when call.Method == "POST":
+                    await PropertiesAsync(call);
+                    return;
+                case "user":
+                    await UserAsync(call);
+                    return;
+                case "group" when call.Is("group", "full"):
+                case "resource" when call.Is("resource", "full"):
+                case "tags" when call.Is("tags", "list"):
+                    await WriteJsonAsync(call, new JsonArray());
+                    return;
+                case "metadata":
+                    await MetadataAsync(call);
+                    return;
+                case "settings" when call.Rest.Length >= 3 && string.Equals(call.Rest[1], "app", StringComparison.OrdinalIgnoreCase):
+                    await AppSettingsAsync(call);
+                    return;
+                case "settings" when call.Rest.Length == 2:
+                    await WriteSeedAsync(call, "settings", call.Rest[1].ToLowerInvariant());
+                    return;
+                case "apps":
+                    await AppsAsync(call);
+                    return;
+                case "query" when call.Method == "POST":
+                    await QueryAsync(call);
+                    return;
+                case "smartsearch" when call.Rest.Length == 1:
+                    await SmartSearchAsync(call);
+                    return;
+                case "sync":
+                    await SyncAsync(call);
+                    return;
+                case "type" when call.Rest.Length >= 2:
+                    await TypeAsync(call);
+                    return;
+            }
+
+            call.Context.Response.StatusCode = (int)HttpStatusCode.NotFound;
+        }
+
+        #region Answers
+
+        private static async Task WriteJsonAsync(Call call, JsonNode json, HttpStatusCode status = HttpStatusCode.OK, string eTag = null)
+        {
+            if (eTag != null)
+            {
+                var ifNoneMatch = call.Context.Request.Headers["If-None-Match"].ToString();
+                if (ifNoneMatch.Trim().TrimStart('W', '/').Trim('"') == eTag)
+                {
+                    call.Context.Response.StatusCode = (int)HttpStatusCode.NotModified;
+                    return;
+                }
+                call.Context.Response.Headers["ETag"] = "\"" + eTag + "\"";
+            }
+
+            call.Context.Response.StatusCode = (int)status;
+            call.Context.Response.ContentType = "application/json; charset=utf-8";
+            await call.Context.Response.WriteAsync(json?.ToJsonString() ?? "null", Encoding.UTF8);
+        }
+
+        private static async Task WriteErrorAsync(HttpContext context, HttpStatusCode status, string code, string message)
+        {
+            context.Response.StatusCode = (int)status;
+            context.Response.ContentType = "text/html; charset=utf-8";
+            await context.Response.WriteAsync("<html><body><div id=\"exceptionCode\">" + WebUtility.HtmlEncode(code) + "</div><div id=\"message\">" + WebUtility.HtmlEncode(message) + "</div></body></html>", Encoding.UTF8);
+        }
+
+        private static void NotFound(Call call)
+        {
+            call.Context.Response.StatusCode = (int)HttpStatusCode.NotFound;
+        }
+
+        private async Task WriteSeedAsync(Call call, params string[] path)
+        {
+            JsonNode node = _store.Seed;
+            foreach (var key in path)
+            {
+                node = (node as JsonObject)?[key];
+            }
+
+            if (node == null)
+            {
+                NotFound(call);
+                return;
+            }
+
+            await WriteJsonAsync(call, node.DeepClone(), eTag: Hash(node.ToJsonString()));
+        }
+
+        private static string Hash(string text)
+        {
+            return Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(text))).Substring(0, 16);
+        }
+
+        private static async Task<JsonNode> ReadJsonAsync(Call call)
+        {
+            using (var reader = new StreamReader(call.Context.Request.Body, Encoding.UTF8))
+            {
+                var text = await reader.ReadToEndAsync();
+                return string.IsNullOrWhiteSpace(text) ? null : JsonNode.Parse(text);
+            }
+        }
+
+        private static async Task<byte[]> ReadBytesAsync(Call call)
+        {
+            using (var buffer = new MemoryStream())
+            {
+                await call.Context.Request.Body.CopyToAsync(buffer);
+                return buffer.ToArray();
+            }
+        }
+
+        private static int IntQuery(Call call, string name, int fallback)
+        {
+            return int.TryParse(call.Query(name), NumberStyles.Integer, CultureInfo.InvariantCulture, out var value) ? value : fallback;
+        }
+
+        /// <summary>
+        /// One page (counted from 1) of a list; a page size below 1 means all.
+        /// </summary>
+        private static List<T> Page<T>(List<T> items, int page, int entriesPerPage)
+        {
+            if (entriesPerPage < 1)
+            {
+                return items;
+            }
+            return items.Skip(Math.Max(0, page - 1) * entriesPerPage).Take(entriesPerPage).ToList();
+        }
+
+        #endregion
+
+        #region Session, server and user
+
+        private async Task SessionsAsync(Call call)
+        {
+            if (call.Method == "GET" && call.Rest.Length == 1)
+            {
+                var sessions = new JsonArray();
+                foreach (var session in _store.GetSessions(call.User.Name))
+                {
+                    sessions.Add(new JsonObject
+                    {
+                        ["id"] = session.Id,
+                        ["currentSession"] = session.Id == call.Session.Id,
+                        ["clientDisplayname"] = "DorvaLin",
+                        ["firstAccess"] = session.FirstAccess.ToString("o", CultureInfo.InvariantCulture),
+                        ["lastRefresh"] = session.LastAccess.ToString("o", CultureInfo.InvariantCulture),
+                        ["expired"] = false
+                    });
+                }
+                await WriteJsonAsync(call, sessions);
+                return;
+            }
+
+            if (call.Method == "DELETE")
+            {
+                var ended = _store.EndSession(call.User.Name, call.Segment(1));
+                call.Context.Response.StatusCode = (int)(ended ? HttpStatusCode.NoContent : HttpStatusCode.NotFound);
+                return;
+            }
+
+            NotFound(call);
+        }
+
+        /// <summary>
+        /// The server properties of the groups named in the posted array (all when none are named).
+        /// </summary>
+        private async Task PropertiesAsync(Call call)
+        {
+            var groups = ((await ReadJsonAsync(call)) as JsonArray)?.Select(group => group?.GetValue<string>()).Where(group => group != null).ToList();
+            var properties = new JsonArray();
+            foreach (var property in (_store.Seed["properties"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+            {
+                var group = property["group"]?.GetValue<string>();
+                if (groups == null || groups.Count == 0 || groups.Contains(group, StringComparer.OrdinalIgnoreCase))
+                {
+                    properties.Add(property.DeepClone());
+                }
+            }
+
+            var answer = new JsonObject { ["properties"] = properties };
+            await WriteJsonAsync(call, answer, eTag: Hash(answer.ToJsonString()));
+        }
+
+        private async Task UserAsync(Call call)
+        {
+            if (call.Is("user", "self"))
+            {
+                var user = new JsonObject
+                {
+                    ["fields"] = call.User.Fields.DeepClone(),
+                    ["PrivilegedOperations"] = new JsonArray(call.User.PrivilegedOperations.Select(privilege => (JsonNode)privilege).ToArray()),
+                    ["LicensedModules"] = new JsonArray(call.User.LicensedModules.Select(module => (JsonNode)module).ToArray()),
+                    ["directSuperGroups"] = new JsonArray()
+                };
+                await WriteJsonAsync(call, user, eTag: Hash(user.ToJsonString()));
+                return;
+            }
+
+            if (call.Is("user", "full"))
+            {
+                var users = new JsonArray();
+                foreach (var user in _store.Users)
+                {
+                    users.Add(new JsonObject { ["objectType"] = "USER", ["fields"] = user.Fields.DeepClone() });
+                }
+                await WriteJsonAsync(call, users);
+                return;
+            }
+
+            if (call.Is("user", "self", "logininformation"))
+            {
+                await WriteJsonAsync(call, new JsonObject { ["userName"] = call.User.Name, ["displayName"] = call.User.Fields["DISPLAYNAME"]?.DeepClone() });
+                return;
+            }
+
+            NotFound(call);
+        }
+
+        #endregion
+
+        #region Metadata and apps
+
+        private JsonObject Metadata => _store.Seed["metadata"] as JsonObject ?? new JsonObject();
+
+        private JsonObject TypeMetadata(string objectType)
+        {
+            return Metadata.FirstOrDefault(pair => string.Equals(pair.Key, objectType, StringComparison.OrdinalIgnoreCase)).Value as JsonObject;
+        }
+
+        private async Task MetadataAsync(Call call)
+        {
+            if (call.Is("metadata", "country"))
+            {
+                await WriteSeedAsync(call, "settings", "country");
+                return;
+            }
+
+            if (!call.Is("metadata"))
+            {
+                NotFound(call);
+                return;
+            }
+
+            var wanted = call.Query("object-types")?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            var answer = new JsonObject();
+            foreach (var pair in Metadata)
+            {
+                if (wanted == null || wanted.Contains(pair.Key, StringComparer.OrdinalIgnoreCase))
+                {
+                    answer[pair.Key] = pair.Value?.DeepClone();
+                }
+            }
+
+            await WriteJsonAsync(call, answer, eTag: Hash(answer.ToJsonString()));
+        }
+
+        private async Task AppsAsync(Call call)
+        {
+            var apps = _store.Seed["apps"] as JsonObject ?? new JsonObject();
+            var version = apps["version"]?.ToJsonString() ?? "1";
+            if (call.Is("apps", "version"))
+            {
+                await WriteJsonAsync(call, new JsonObject { ["version"] = version }, eTag: version);
+                return;
+            }
+
+            if (call.Is("apps", "full") && call.Method == "POST")
+            {
+                // The posted whitelist, when given, keeps only the apps it names.
+                var whitelist = ((await ReadJsonAsync(call)) as JsonObject)?["whitelist"] as JsonArray;
+                var names = whitelist?.Select(name => name?.GetValue<string>()).ToList();
+                var answer = new JsonObject();
+                foreach (var pair in apps)
+                {
+                    if (pair.Key == "version")
+                    {
+                        continue;
+                    }
+                    if (pair.Key == "apps" && names != null && names.Count > 0)
+                    {
+                        answer["apps"] = new JsonArray((pair.Value as JsonArray ?? new JsonArray()).OfType<JsonObject>()
+                            .Where(app => names.Contains(app["id"]?.GetValue<string>(), StringComparer.OrdinalIgnoreCase))
+                            .Select(app => (JsonNode)app.DeepClone()).ToArray());
+                        continue;
+                    }
+                    answer[pair.Key] = pair.Value?.DeepClone();
+                }
+                await WriteJsonAsync(call, answer, eTag: Hash(answer.ToJsonString()));
+                return;
+            }
+
+            NotFound(call);
+        }
+
+        private static JsonObject AppSettingValues(JsonObject properties)
+        {
+            return new JsonObject { ["apiVersion"] = "1", ["properties"] = properties };
+        }
+
+        /// <summary>
+        /// The settings of the apps: their schemas (from the seed), the values stored per app in
+        /// the global and the user scope, and the effective values (global, overlaid by the user's).
+        /// </summary>
+        private async Task AppSettingsAsync(Call call)
+        {
+            if (call.Is("settings", "app", "list") && call.Method == "GET")
+            {
+                var schemas = new JsonObject { ["apps"] = _store.Seed["appSettingSchemas"]?.DeepClone() ?? new JsonObject() };
+                await WriteJsonAsync(call, schemas, eTag: Hash(schemas.ToJsonString()));
+                return;
+            }
+
+            var appId = call.Rest[2];
+            if (call.Rest.Length == 3 && call.Method == "GET")
+            {
+                var effective = _store.GetAppSettings(appId, "global", call.User.Name);
+                foreach (var pair in _store.GetAppSettings(appId, "user", call.User.Name).ToList())
+                {
+                    effective[pair.Key] = pair.Value?.DeepClone();
+                }
+                var answer = AppSettingValues(effective);
+                await WriteJsonAsync(call, answer, eTag: Hash(answer.ToJsonString()));
+                return;
+            }
+
+            if (call.Rest.Length != 4)
+            {
+                NotFound(call);
+                return;
+            }
+
+            var scope = call.Rest[3];
+            switch (call.Method)
+            {
+                case "GET":
+                    var values = AppSettingValues(_store.GetAppSettings(appId, scope, call.User.Name));
+                    await WriteJsonAsync(call, values, eTag: Hash(values.ToJsonString()));
+                    return;
+                case "PUT":
+                case "POST":
+                    var body = await ReadJsonAsync(call) as JsonObject ?? new JsonObject();
+                    var properties = body["properties"] as JsonObject ?? new JsonObject();
+                    var removed = (body["removedProperties"] as JsonArray)?.Select(name => name?.GetValue<string>()).Where(name => name != null);
+                    _store.SetAppSettings(appId, scope, call.User.Name, properties, call.Method == "PUT", removed);
+                    call.Context.Response.StatusCode = (int)HttpStatusCode.NoContent;
+                    return;
+            }
+
+            NotFound(call);
+        }
+
+        #endregion
+
+        #region Queries and search
+
+        private async Task QueryAsync(Call call)
+        {
+            var body = await ReadJsonAsync(call) as JsonObject;
+            var sql = body?["query"]?.GetValue<string>();
+            if (string.IsNullOrWhiteSpace(sql))
+            {
+                await WriteErrorAsync(call.Context, HttpStatusCode.BadRequest, "INVALID_QUERY", "The query is empty.");
+                return;
+            }
+
+            var query = SqlQuery.Parse(sql);
+            List<JsonObject> rows;
+            lock (_store.Lock)
+            {
+                rows = query.Run(_store.All(query.ObjectType));
+            }
+            var page = Page(rows, IntQuery(call, "page", 1), IntQuery(call, "entries-per-page", 100));
+            await WriteJsonAsync(call, new JsonArray(page.Select(row => (JsonNode)row).ToArray()));
+        }
+
+        /// <summary>
+        /// Finds the records whose search columns (the type's searchColumnNames in the metadata)
+        /// contain every word of the search term.
+        /// </summary>
+        private async Task SmartSearchAsync(Call call)
+        {
+            var words = (call.Query("query") ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var types = call.Query("object-types")?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            var hits = new List<(CrmRecord Record, string Caption)>();
+            lock (_store.Lock)
+            {
+                foreach (var record in _store.All(null))
+                {
+                    if (types != null && !types.Contains(record.ObjectType, StringComparer.OrdinalIgnoreCase))
+                    {
+                        continue;
+                    }
+
+                    var columns = (TypeMetadata(record.ObjectType)?["searchColumnNames"] as JsonArray)?.Select(column => column?.GetValue<string>()).Where(column => column != null).ToList();
+                    if (columns == null || columns.Count == 0)
+                    {
+                        continue;
+                    }
+
+                    var values = columns.Select(column => record.Fields[column] is JsonValue value ? value.ToString() : null).Where(value => !string.IsNullOrEmpty(value)).ToList();
+                    var text = string.Join(" ", values);
+                    if (words.Length > 0 && words.All(word => text.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0))
+                    {
+                        hits.Add((record, text));
+                    }
+                }
+            }
+
+            int entriesPerPage = IntQuery(call, "entries-per-page", 20);
+            int pageIndex = IntQuery(call, "page", 1);
+            var page = Page(hits, pageIndex, entriesPerPage);
+            var results = new JsonArray();
+            foreach (var (record, caption) in page)
+            {
+                results.Add(new JsonObject
+                {
+                    ["objectType"] = record.ObjectType,
+                    ["GGUID"] = record.Guid,
+                    ["caption"] = caption,
+                    ["detailInfo"] = record.ObjectType
+                });
+            }
+
+            await WriteJsonAsync(call, new JsonObject
+            {
+                ["resultCount"] = page.Count,
+                ["numHits"] = hits.Count,
+                ["numPages"] = entriesPerPage < 1 ? 1 : (hits.Count + entriesPerPage - 1) / entriesPerPage,
+                ["results"] = results
+            });
+        }
+
+        #endregion
+
+        #region Records, links and documents
+
+        private async Task TypeAsync(Call call)
+        {
+            var objectType = call.Rest[1].ToUpperInvariant();
+            var third = call.Segment(2);
+
+            if (call.Rest.Length == 2 && call.Method == "POST")
+            {
+                await CreateAsync(call, objectType);
+                return;
+            }
+
+            if (call.Rest.Length == 3)
+            {
+                switch (third.ToLowerInvariant())
+                {
+                    case "schema" when call.Method == "GET":
+                        await SchemaAsync(call, objectType);
+                        return;
+                    case "description" when call.Method == "GET":
+                        var description = TypeMetadata(objectType);
+                        if (description == null)
+                        {
+                            NotFound(call);
+                            return;
+                        }
+                        await WriteJsonAsync(call, description.DeepClone());
+                        return;
+                    case "list" when call.Method == "GET":
+                        await ListAsync(call, objectType);
+                        return;
+                    case "file" when call.Method == "POST":
+                        await UploadDocumentAsync(call, objectType);
+                        return;
+                    case "saveandreturnsyncrecord" when call.Method == "POST" || call.Method == "PUT":
+                        await SaveAndReturnAsync(call, objectType);
+                        return;
+                }
+
+                await RecordAsync(call, objectType, third);
+                return;
+            }
+
+            var record = _store.Get(objectType, third);
+            var fourth = call.Segment(3)?.ToLowerInvariant();
+
+            if (call.Is("type", "*", "recent", "list") && call.Method == "GET")
+            {
+                var recent = _store.RecentlyUsed(call.User.Name, objectType);
+                await WriteJsonAsync(call, new JsonArray(recent.Select(item => (JsonNode)item.ToJson()).ToArray()));
+                return;
+            }
+
+            if (call.Is("type", "*", "view", "list") && call.Method == "GET")
+            {
+                // No saved views are kept here.
+                await WriteJsonAsync(call, new JsonArray());
+                return;
+            }
+
+            if (record == null)
+            {
+                NotFound(call);
+                return;
+            }
+
+            if (call.Rest.Length == 4)
+            {
+                switch (fourth)
+                {
+                    case "recent" when call.Method == "POST":
+                        _store.MarkRecentlyUsed(call.User.Name, record);
+                        call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
+                        return;
+                    case "file":
+                        await FileAsync(call, record);
+                        return;
+                    case "dossier" when call.Method == "POST":
+                        await CreateLinkAsync(call, record);
+                        return;
+                }
+            }
+
+            if (call.Rest.Length == 5)
+            {
+                if (fourth == "link" && string.Equals(call.Rest[4], "list", StringComparison.OrdinalIgnoreCase) && call.Method == "GET")
+                {
+                    await LinksAsync(call, record);
+                    return;
+                }
+
+                if (fourth == "dossier" && string.Equals(call.Rest[4], "full", StringComparison.OrdinalIgnoreCase) && call.Method == "GET")
+                {
+                    await DossierAsync(call, record);
+                    return;
+                }
+
+                if (fourth == "file" && string.Equals(call.Rest[4], "lock", StringComparison.OrdinalIgnoreCase) && call.Method == "DELETE")
+                {
+                    // The edit is discarded: the stored file stays as it was.
+                    call.Context.Response.StatusCode = (int)HttpStatusCode.NoContent;
+                    return;
+                }
+
+                if (fourth == "dossier" && call.Method == "DELETE")
+                {
+                    var removed = _store.RemoveLink(call.Rest[4]);
+                    call.Context.Response.StatusCode = (int)(removed ? HttpStatusCode.NoContent : HttpStatusCode.NotFound);
+                    return;
+                }
+            }
+
+            NotFound(call);
+        }
+
+        private static JsonObject FieldsOf(JsonNode body)
+        {
+            if (!(body is JsonObject json))
+            {
+                throw new JsonException("A data object is expected.");
+            }
+            return (json["fields"] as JsonObject)?.DeepClone() as JsonObject ?? new JsonObject();
+        }
+
+        /// <summary>
+        /// Stores a new record; the answer carries its address (Location, ending in the new GGUID)
+        /// and its ETag, as the client reads them.
+        /// </summary>
+        private async Task CreateAsync(Call call, string objectType)
+        {
+            var fields = FieldsOf(await ReadJsonAsync(call));
+            fields.Remove("GGUID");
+            var record = _store.Create(objectType, fields);
+            if (call.Query("tag-as-recently-used") != null || call.Context.Request.Query.ContainsKey("tag-as-recently-used"))
+            {
+                _store.MarkRecentlyUsed(call.User.Name, record);
+            }
+
+            call.Context.Response.StatusCode = (int)HttpStatusCode.Created;
+            call.Context.Response.Headers["Location"] = call.BaseUrl + "type/" + record.ObjectType + "/" + record.Guid;
+            call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+        }
+
+        private async Task SaveAndReturnAsync(Call call, string objectType)
+        {
+            var fields = FieldsOf(await ReadJsonAsync(call));
+            var guid = fields["GGUID"]?.GetValue<string>();
+            var existing = guid == null ? null : _store.Get(objectType, guid);
+            if (call.Method == "PUT" && existing == null)
+            {
+                NotFound(call);
+                return;
+            }
+
+            var record = existing != null ? _store.Update(existing, fields) : _store.Create(objectType, fields);
+            call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+            await WriteJsonAsync(call, record.ToJson(), existing != null ? HttpStatusCode.OK : HttpStatusCode.Created);
+        }
+
+        private async Task RecordAsync(Call call, string objectType, string guid)
+        {
+            var record = _store.Get(objectType, guid);
+            if (record == null)
+            {
+                NotFound(call);
+                return;
+            }
+
+            switch (call.Method)
+            {
+                case "GET":
+                    if (call.Context.Request.Query.ContainsKey("tag-as-recently-used"))
+                    {
+                        _store.MarkRecentlyUsed(call.User.Name, record);
+                    }
+                    var fields = call.Query("fields")?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                    await WriteJsonAsync(call, record.ToJson(fields), eTag: record.ETag);
+                    return;
+
+                case "PUT":
+                    // An update made on an older version than the stored one is refused, as the
+                    // If-Match header asks.
+                    var ifMatch = call.Context.Request.Headers["If-Match"].ToString().Trim().Trim('"');
+                    if (!string.IsNullOrEmpty(ifMatch) && ifMatch != record.ETag)
+                    {
+                        call.Context.Response.StatusCode = (int)HttpStatusCode.PreconditionFailed;
+                        return;
+                    }
+                    _store.Update(record, FieldsOf(await ReadJsonAsync(call)));
+                    call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+                    call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
+                    return;
+
+                case "DELETE":
+                    var deleted = record.ToJson();
+                    _store.Delete(objectType, guid);
+                    await WriteJsonAsync(call, deleted);
+                    return;
+            }
+
+            NotFound(call);
+        }
+
+        private async Task SchemaAsync(Call call, string objectType)
+        {
+            var metadata = TypeMetadata(objectType);
+            if (metadata == null)
+            {
+                NotFound(call);
+                return;
+            }
+
+            await WriteJsonAsync(call, new JsonObject
+            {
+                ["name"] = objectType,
+                ["properties"] = new JsonObject { ["fields"] = metadata["fields"]?.DeepClone() ?? new JsonObject() }
+            });
+        }
+
+        /// <summary>
+        /// The records of a type; with interval-start and interval-end, only those whose interval
+        /// fields (the type's "intervalFields" in the metadata, start and end) meet the interval.
+        /// </summary>
+        private async Task ListAsync(Call call, string objectType)
+        {
+            IEnumerable<CrmRecord> records = _store.All(objectType);
+            var start = ParseDate(call.Query("interval-start"));
+            var end = ParseDate(call.Query("interval-end"));
+            var intervalFields = (TypeMetadata(objectType)?["intervalFields"] as JsonArray)?.Select(field => field?.GetValue<string>()).ToList();
+            if ((start != null || end != null) && intervalFields != null && intervalFields.Count == 2)
+            {
+                records = records.Where(record =>
+                {
+                    var recordStart = ParseDate((record.Fields[intervalFields[0]] as JsonValue)?.ToString());
+                    var recordEnd = ParseDate((record.Fields[intervalFields[1]] as JsonValue)?.ToString()) ?? recordStart;
+                    return recordStart != null && (end == null || recordStart <= end) && (start == null || recordEnd >= start);
+                });
+            }
+
+            var fields = call.Query("fields")?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            JsonArray list;
+            lock (_store.Lock)
+            {
+                list = new JsonArray(records.Select(record => (JsonNode)record.ToJson(fields)).ToArray());
+            }
+            await WriteJsonAsync(call, list);
+        }
+
+        private static DateTimeOffset? ParseDate(string text)
+        {
+            return DateTimeOffset.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var date) ? date : (DateTimeOffset?)null;
+        }
+
+        private async Task CreateLinkAsync(Call call, CrmRecord record)
+        {
+            var otherType = call.Query("object-type2");
+            var otherGuid = call.Query("gguid2");
+            if (otherType == null || otherGuid == null || _store.Get(otherType, otherGuid) == null)
+            {
+                NotFound(call);
+                return;
+            }
+
+            var link = _store.AddLink(record.ObjectType, record.Guid, otherType, otherGuid, call.Query("attribute"), call.Query("role1"), call.Query("role2"));
+            call.Context.Response.StatusCode = (int)HttpStatusCode.Created;
+            call.Context.Response.Headers["Location"] = call.BaseUrl + "type/" + record.ObjectType + "/" + record.Guid + "/dossier/" + link.Guid;
+            await Task.CompletedTask;
+        }
+
+        private async Task LinksAsync(Call call, CrmRecord record)
+        {
+            var targetType = call.Query("object-type");
+            var targetGuid = call.Query("gguid");
+            var attribute = call.Query("attribute");
+            var links = _store.Links(record.ObjectType, record.Guid).Where(link =>
+                (targetType == null || link.Touches(targetType, targetGuid ?? (string.Equals(link.ObjectType1, targetType, StringComparison.OrdinalIgnoreCase) ? link.Guid1 : link.Guid2)))
+                && (attribute == null || string.Equals(link.Attribute, attribute, StringComparison.OrdinalIgnoreCase)));
+            await WriteJsonAsync(call, new JsonArray(links.Select(link => (JsonNode)link.ToJson()).ToArray()));
+        }
+
+        /// <summary>
+        /// The records linked to a record, optionally only of the given object types and matching
+        /// the search term.
+        /// </summary>
+        private async Task DossierAsync(Call call, CrmRecord record)
+        {
+            var types = call.Query("object-types")?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            var search = call.Query("search");
+            var linked = new List<JsonNode>();
+            lock (_store.Lock)
+            {
+                foreach (var link in _store.Links(record.ObjectType, record.Guid))
+                {
+                    var isLeft = string.Equals(link.Guid1, record.Guid, StringComparison.OrdinalIgnoreCase);
+                    var other = _store.Get(isLeft ? link.ObjectType2 : link.ObjectType1, isLeft ? link.Guid2 : link.Guid1);
+                    if (other == null || (types != null && !types.Contains(other.ObjectType, StringComparer.OrdinalIgnoreCase)))
+                    {
+                        continue;
+                    }
+                    if (search != null && other.Fields.All(pair => !(pair.Value is JsonValue value) || value.ToString().IndexOf(search, StringComparison.OrdinalIgnoreCase) < 0))
+                    {
+                        continue;
+                    }
+                    var json = other.ToJson();
+                    json["linkGguid"] = link.Guid;
+                    linked.Add(json);
+                }
+            }
+
+            var page = Page(linked, IntQuery(call, "page", 1), IntQuery(call, "entries-per-page", 0));
+            await WriteJsonAsync(call, new JsonArray(page.Select(item => item.DeepClone()).ToArray()));
+        }
+
+        /// <summary>
+        /// A new document from the posted file: a DOCUMENT record holding the content, its name
+        /// taken from the request's Content-Disposition and its extension from the
+        /// ZALDETOR-FILE-EXTENSION header when given.
+        /// </summary>
+        private async Task UploadDocumentAsync(Call call, string objectType)
+        {
+            var content = await ReadBytesAsync(call);
+            var fields = new JsonObject();
+            var disposition = call.Context.Request.Headers["Content-Disposition"].ToString();
+            var match = Regex.Match(disposition, "filename=\"?([^\";]+)\"?");
+            if (match.Success)
+            {
+                fields["FILENAME"] = match.Groups[1].Value;
+            }
+            var extension = call.Context.Request.Headers["ZALDETOR-FILE-EXTENSION"].ToString();
+            if (!string.IsNullOrEmpty(extension))
+            {
+                fields["FILEEXTENSION"] = extension;
+            }
+            var record = _store.Create(objectType, fields);
+            _store.SetFile(record, content, call.Context.Request.ContentType ?? "application/octet-stream");
+
+            call.Context.Response.StatusCode = (int)HttpStatusCode.Created;
+            call.Context.Response.Headers["Location"] = call.BaseUrl + "type/" + record.ObjectType + "/" + record.Guid + "/file";
+            call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+        }
+
+        private async Task FileAsync(Call call, CrmRecord record)
+        {
+            if (call.Method == "GET")
+            {
+                if (record.File == null)
+                {
+                    NotFound(call);
+                    return;
+                }
+                call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
+                call.Context.Response.ContentType = record.FileContentType ?? "application/octet-stream";
+                call.Context.Response.ContentLength = record.File.Length;
+                call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+                await call.Context.Response.Body.WriteAsync(record.File, 0, record.File.Length);
+                return;
+            }
+
+            if (call.Method == "PUT" || call.Method == "POST")
+            {
+                _store.SetFile(record, await ReadBytesAsync(call), call.Context.Request.ContentType ?? "application/octet-stream");
+                call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+                call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
+                return;
+            }
+
+            NotFound(call);
+        }
+
+        #endregion
+
+        #region Synchronization
+
+        private static JsonObject SyncConfiguration(int maxJournalId)
+        {
+            return new JsonObject
+            {
+                ["settings"] = new JsonObject { ["view"] = new JsonObject { ["viewLimit"] = 7, ["viewRecordLimit"] = 500 } },
+                ["state"] = new JsonObject { ["maxJournalId"] = maxJournalId }
+            };
+        }
+
+        private static string Text(JsonObject json, params string[] names)
+        {
+            foreach (var name in names)
+            {
+                var pair = json?.FirstOrDefault(item => string.Equals(item.Key, name, StringComparison.OrdinalIgnoreCase));
+                if (pair?.Value is JsonValue value)
+                {
+                    return value.ToString();
+                }
+            }
+            return null;
+        }
+
+        private async Task SyncAsync(Call call)
+        {
+            bool full = string.Equals(call.Query("type"), "full", StringComparison.OrdinalIgnoreCase);
+
+            // POST sync/start with the device's sync id opens a run.
+            if (call.Is("sync", "start") && call.Method == "POST")
+            {
+                var syncId = await ReadJsonAsync(call) as JsonObject;
+                var id = Text(syncId, "Id") ?? CrmStore.NewGuid();
+                var session = _store.StartSync(id, Text(syncId, "DeviceId"), full);
+                await WriteJsonAsync(call, SyncConfiguration(session.ToJournalId));
+                return;
+            }
+
+            // GET sync/start/{id} opens the next run of a known sync id.
+            if (call.Is("sync", "start", "*") && call.Method == "GET")
+            {
+                var known = _store.GetSync(call.Rest[2]);
+                var session = _store.StartSync(call.Rest[2], known?.DeviceId, full);
+                await WriteJsonAsync(call, SyncConfiguration(session.ToJournalId));
+                return;
+            }
+
+            var run = _store.GetSync(call.Segment(1));
+            if (run == null)
+            {
+                NotFound(call);
+                return;
+            }
+
+            if (call.Is("sync", "*", "operations", "*") || call.Is("sync", "*", "counteroperations", "*"))
+            {
+                var operations = call.Rest[2].StartsWith("counter", StringComparison.OrdinalIgnoreCase) ? run.CounterOperations : run.Operations;
+                const int pageSize = 100;
+                int.TryParse(call.Rest[3], NumberStyles.Integer, CultureInfo.InvariantCulture, out int pageNumber);
+                List<JsonObject> page;
+                lock (_store.Lock)
+                {
+                    page = Page(operations, Math.Max(1, pageNumber), pageSize).Select(operation => (JsonObject)operation.DeepClone()).ToList();
+                }
+                await WriteJsonAsync(call, new JsonObject
+                {
+                    ["TotalPages"] = (operations.Count + pageSize - 1) / pageSize,
+                    ["Operations"] = new JsonArray(page.Select(operation => (JsonNode)operation).ToArray()),
+                    ["Summary"] = new JsonObject { ["GlobalLimit"] = 0, ["Sources"] = new JsonObject() }
+                });
+                return;
+            }
+
+            if ((call.Is("sync", "*", "operation", "results") || call.Is("sync", "*", "counteroperation", "results")) && call.Method == "POST")
+            {
+                await ReadJsonAsync(call);
+                _store.AcknowledgeSync(run, call.Rest[2].StartsWith("counter", StringComparison.OrdinalIgnoreCase));
+                call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
+                return;
+            }
+
+            if (call.Is("sync", "*", "changes") && call.Method == "POST")
+            {
+                var body = await ReadJsonAsync(call) as JsonObject;
+                _store.ApplySyncChanges(run, body?["changes"] as JsonArray ?? new JsonArray());
+                call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
+                return;
+            }
+
+            NotFound(call);
+        }
+
+        #endregion
+    }
+}

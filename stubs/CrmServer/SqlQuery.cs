@@ -1,0 +1,554 @@
+// Replacement of the CRM server for tests and local runs: reads and runs the plain SELECT queries the client posts to "query" (columns, FROM one object type, WHERE, ORDER BY) over the stored records.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+
+namespace CrmServer
+{
+    public sealed class SqlQueryException : Exception
+    {
+        public SqlQueryException(string message) : base(message)
+        {
+        }
+    }
+
+    public sealed class SqlQuery
+    {
+        private sealed class SelectItem
+        {
+            public string Column;
+            public object Literal;
+            public string Alias;
+        }
+
+        private abstract class Expr
+        {
+            public abstract object Evaluate(JsonObject fields);
+        }
+
+        private sealed class ColumnExpr : Expr
+        {
+            public string Name;
+            public override object Evaluate(JsonObject fields) => ValueOf(FindField(fields, Name));
+        }
+
+        private sealed class LiteralExpr : Expr
+        {
+            public object Value;
+            public override object Evaluate(JsonObject fields) => Value;
+        }
+
+        private sealed class FuncExpr : Expr
+        {
+            public Func<JsonObject, object> Body;
+            public override object Evaluate(JsonObject fields) => Body(fields);
+        }
+
+        private readonly List<string> _tokens;
+        private int _position;
+
+        public string ObjectType { get; private set; }
+        private readonly List<SelectItem> _select = new List<SelectItem>();
+        private bool _selectAll;
+        private Expr _where;
+        private readonly List<(string Column, bool Descending)> _orderBy = new List<(string, bool)>();
+
+        private SqlQuery(string sql)
+        {
+            _tokens = Tokenize(sql);
+        }
+
+        public static SqlQuery Parse(string sql)
+        {
+            var query = new SqlQuery(sql ?? string.Empty);
+            query.ParseSelect();
+            return query;
+        }
+
+        public List<JsonObject> Run(IEnumerable<CrmRecord> records)
+        {
+            IEnumerable<CrmRecord> rows = records.Where(record => _where == null || IsTrue(_where.Evaluate(record.Fields)));
+            IOrderedEnumerable<CrmRecord> ordered = null;
+            foreach (var (column, descending) in _orderBy)
+            {
+                Func<CrmRecord, object> key = record => ValueOf(FindField(record.Fields, column));
+                if (ordered == null)
+                {
+                    ordered = descending ? rows.OrderByDescending(key, ValueComparer.Instance) : rows.OrderBy(key, ValueComparer.Instance);
+                }
+                else
+                {
+                    ordered = descending ? ordered.ThenByDescending(key, ValueComparer.Instance) : ordered.ThenBy(key, ValueComparer.Instance);
+                }
+            }
+
+            return (ordered ?? rows).Select(Project).ToList();
+        }
+
+        private JsonObject Project(CrmRecord record)
+        {
+            if (_selectAll)
+            {
+                return record.ToJson();
+            }
+
+            var fields = new JsonObject { ["GGUID"] = record.Guid };
+            foreach (var item in _select)
+            {
+                var name = item.Alias ?? StripPrefix(item.Column);
+                fields[name] = item.Column != null ? FindField(record.Fields, item.Column)?.DeepClone() : JsonValue.Create(item.Literal);
+            }
+
+            return new JsonObject { ["objectType"] = record.ObjectType, ["fields"] = fields, ["ETAG"] = record.ETag };
+        }
+
+        #region Parsing
+
+        private static List<string> Tokenize(string sql)
+        {
+            var tokens = new List<string>();
+            int i = 0;
+            while (i < sql.Length)
+            {
+                char c = sql[i];
+                if (char.IsWhiteSpace(c))
+                {
+                    i++;
+                }
+                else if (c == '\'')
+                {
+                    var text = new StringBuilder("'");
+                    i++;
+                    while (true)
+                    {
+                        if (i >= sql.Length)
+                        {
+                            throw new SqlQueryException("Unclosed string literal.");
+                        }
+                        if (sql[i] == '\'')
+                        {
+                            if (i + 1 < sql.Length && sql[i + 1] == '\'')
+                            {
+                                text.Append('\'');
+                                i += 2;
+                                continue;
+                            }
+                            i++;
+                            break;
+                        }
+                        text.Append(sql[i++]);
+                    }
+                    tokens.Add(text.ToString());
+                }
+                else if (c == '[' || c == '"')
+                {
+                    char close = c == '[' ? ']' : '"';
+                    int end = sql.IndexOf(close, i + 1);
+                    if (end < 0)
+                    {
+                        throw new SqlQueryException("Unclosed name.");
+                    }
+                    tokens.Add(sql.Substring(i + 1, end - i - 1));
+                    i = end + 1;
+                }
+                else if (char.IsLetterOrDigit(c) || c == '_' || c == '.' || c == '@' || c == '-' && i + 1 < sql.Length && char.IsDigit(sql[i + 1]) && IsValueStart(tokens))
+                {
+                    int start = i++;
+                    while (i < sql.Length && (char.IsLetterOrDigit(sql[i]) || sql[i] == '_' || sql[i] == '.' || sql[i] == '@'))
+                    {
+                        i++;
+                    }
+                    tokens.Add(sql.Substring(start, i - start));
+                }
+                else if ((c == '<' || c == '>' || c == '!') && i + 1 < sql.Length && (sql[i + 1] == '=' || c == '<' && sql[i + 1] == '>'))
+                {
+                    tokens.Add(sql.Substring(i, 2));
+                    i += 2;
+                }
+                else if ("=<>(),*".IndexOf(c) >= 0)
+                {
+                    tokens.Add(c.ToString());
+                    i++;
+                }
+                else
+                {
+                    throw new SqlQueryException("Unexpected character '" + c + "'.");
+                }
+            }
+            return tokens;
+        }
+
+        private static bool IsValueStart(List<string> tokens)
+        {
+            if (tokens.Count == 0)
+            {
+                return true;
+            }
+            var last = tokens[tokens.Count - 1];
+            return last == "=" || last == "<" || last == ">" || last == "<=" || last == ">=" || last == "<>" || last == "!=" || last == "(" || last == ",";
+        }
+
+        private string Peek => _position < _tokens.Count ? _tokens[_position] : null;
+
+        private bool PeekIs(string keyword) => string.Equals(Peek, keyword, StringComparison.OrdinalIgnoreCase);
+
+        private bool Accept(string keyword)
+        {
+            if (PeekIs(keyword))
+            {
+                _position++;
+                return true;
+            }
+            return false;
+        }
+
+        private void Expect(string keyword)
+        {
+            if (!Accept(keyword))
+            {
+                throw new SqlQueryException("Expected " + keyword + " at '" + (Peek ?? "end") + "'.");
+            }
+        }
+
+        private string Next()
+        {
+            if (Peek == null)
+            {
+                throw new SqlQueryException("Unexpected end of query.");
+            }
+            return _tokens[_position++];
+        }
+
+        private static readonly HashSet<string> Keywords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "SELECT", "FROM", "WHERE", "ORDER", "BY", "AND", "OR", "NOT", "LIKE", "IS", "NULL", "IN", "AS", "ASC", "DESC", "DISTINCT", "TOP"
+        };
+
+        private void ParseSelect()
+        {
+            Expect("SELECT");
+            Accept("DISTINCT");
+            if (Accept("TOP"))
+            {
+                Next();
+            }
+
+            do
+            {
+                if (Accept("*"))
+                {
+                    _selectAll = true;
+                    continue;
+                }
+
+                var token = Next();
+                var item = new SelectItem();
+                if (token.StartsWith("'"))
+                {
+                    item.Literal = token.Substring(1);
+                }
+                else if (IsNumber(token))
+                {
+                    item.Literal = decimal.Parse(token, CultureInfo.InvariantCulture);
+                }
+                else if (token.EndsWith(".*"))
+                {
+                    _selectAll = true;
+                    continue;
+                }
+                else
+                {
+                    item.Column = token;
+                }
+
+                if (Accept("AS") || (Peek != null && !Keywords.Contains(Peek) && Peek != "," && IsName(Peek)))
+                {
+                    // An alias may stand quoted, as in NAME AS 'NAME'.
+                    item.Alias = Next().TrimStart('\'');
+                }
+                _select.Add(item);
+            }
+            while (Accept(","));
+
+            Expect("FROM");
+            ObjectType = StripPrefix(Next()).ToUpperInvariant();
+            if (Accept("AS") || (Peek != null && !Keywords.Contains(Peek) && IsName(Peek)))
+            {
+                // A table alias such as "FROM ADDRESS A" or "FROM ADDRESS AS A" names the same
+                // object type.
+                Next();
+            }
+
+            if (Accept("WHERE"))
+            {
+                _where = ParseOr();
+            }
+
+            if (Accept("ORDER"))
+            {
+                Expect("BY");
+                do
+                {
+                    var column = Next();
+                    bool descending = Accept("DESC");
+                    if (!descending)
+                    {
+                        Accept("ASC");
+                    }
+                    _orderBy.Add((column, descending));
+                }
+                while (Accept(","));
+            }
+
+            if (Peek != null)
+            {
+                throw new SqlQueryException("Unexpected '" + Peek + "'.");
+            }
+        }
+
+        private Expr ParseOr()
+        {
+            var left = ParseAnd();
+            while (Accept("OR"))
+            {
+                var l = left;
+                var r = ParseAnd();
+                left = new FuncExpr { Body = fields => IsTrue(l.Evaluate(fields)) || IsTrue(r.Evaluate(fields)) };
+            }
+            return left;
+        }
+
+        private Expr ParseAnd()
+        {
+            var left = ParseNot();
+            while (Accept("AND"))
+            {
+                var l = left;
+                var r = ParseNot();
+                left = new FuncExpr { Body = fields => IsTrue(l.Evaluate(fields)) && IsTrue(r.Evaluate(fields)) };
+            }
+            return left;
+        }
+
+        private Expr ParseNot()
+        {
+            if (Accept("NOT"))
+            {
+                var inner = ParseNot();
+                return new FuncExpr { Body = fields => !IsTrue(inner.Evaluate(fields)) };
+            }
+            return ParsePredicate();
+        }
+
+        private Expr ParsePredicate()
+        {
+            if (Accept("("))
+            {
+                var inner = ParseOr();
+                Expect(")");
+                return inner;
+            }
+
+            var left = ParseOperand();
+            var op = Peek?.ToUpperInvariant();
+            switch (op)
+            {
+                case "=":
+                case "<>":
+                case "!=":
+                case "<":
+                case ">":
+                case "<=":
+                case ">=":
+                {
+                    Next();
+                    var right = ParseOperand();
+                    return new FuncExpr { Body = fields => Compare(op, left.Evaluate(fields), right.Evaluate(fields)) };
+                }
+                case "IS":
+                {
+                    Next();
+                    bool negate = Accept("NOT");
+                    Expect("NULL");
+                    return new FuncExpr { Body = fields => (left.Evaluate(fields) == null) != negate };
+                }
+                case "NOT":
+                case "LIKE":
+                case "IN":
+                {
+                    bool negate = Accept("NOT");
+                    if (Accept("LIKE"))
+                    {
+                        var pattern = ParseOperand();
+                        return new FuncExpr { Body = fields => Like(left.Evaluate(fields), pattern.Evaluate(fields)) != negate };
+                    }
+                    Expect("IN");
+                    Expect("(");
+                    var values = new List<Expr>();
+                    do
+                    {
+                        values.Add(ParseOperand());
+                    }
+                    while (Accept(","));
+                    Expect(")");
+                    return new FuncExpr { Body = fields => values.Any(value => Compare("=", left.Evaluate(fields), value.Evaluate(fields))) != negate };
+                }
+                default:
+                    return left;
+            }
+        }
+
+        private Expr ParseOperand()
+        {
+            var token = Next();
+            if (token.StartsWith("'"))
+            {
+                return new LiteralExpr { Value = token.Substring(1) };
+            }
+            if (token.StartsWith("0x", StringComparison.OrdinalIgnoreCase) && token.Length > 2)
+            {
+                // A GUID written as a hexadecimal literal compares with the stored GGUID text.
+                return new LiteralExpr { Value = token.Substring(2) };
+            }
+            if (IsNumber(token))
+            {
+                return new LiteralExpr { Value = decimal.Parse(token, CultureInfo.InvariantCulture) };
+            }
+            if (string.Equals(token, "NULL", StringComparison.OrdinalIgnoreCase))
+            {
+                return new LiteralExpr { Value = null };
+            }
+            if (string.Equals(token, "TRUE", StringComparison.OrdinalIgnoreCase) || string.Equals(token, "FALSE", StringComparison.OrdinalIgnoreCase))
+            {
+                return new LiteralExpr { Value = string.Equals(token, "TRUE", StringComparison.OrdinalIgnoreCase) };
+            }
+            if (!IsName(token) || Keywords.Contains(token))
+            {
+                throw new SqlQueryException("Expected a value at '" + token + "'.");
+            }
+            return new ColumnExpr { Name = token };
+        }
+
+        private static bool IsNumber(string token) => decimal.TryParse(token, NumberStyles.Number, CultureInfo.InvariantCulture, out _) && (char.IsDigit(token[0]) || token[0] == '-');
+
+        private static bool IsName(string token) => token.Length > 0 && (char.IsLetter(token[0]) || token[0] == '_' || token[0] == '@');
+
+        #endregion
+
+        #region Evaluation
+
+        private static string StripPrefix(string name)
+        {
+            if (name == null)
+            {
+                return null;
+            }
+            int dot = name.LastIndexOf('.');
+            return dot >= 0 ? name.Substring(dot + 1) : name;
+        }
+
+        private static JsonNode FindField(JsonObject fields, string name)
+        {
+            var plain = StripPrefix(name);
+            foreach (var pair in fields)
+            {
+                if (string.Equals(pair.Key, plain, StringComparison.OrdinalIgnoreCase) || string.Equals(pair.Key, name, StringComparison.OrdinalIgnoreCase))
+                {
+                    return pair.Value;
+                }
+            }
+            return null;
+        }
+
+        private static object ValueOf(JsonNode node)
+        {
+            if (!(node is JsonValue value))
+            {
+                return node?.ToJsonString();
+            }
+            if (value.TryGetValue(out bool boolean))
+            {
+                return boolean;
+            }
+            if (value.TryGetValue(out decimal number))
+            {
+                return number;
+            }
+            return value.ToString();
+        }
+
+        private static bool IsTrue(object value) => value is bool b ? b : value != null && !(value is decimal d && d == 0);
+
+        private static bool Compare(string op, object left, object right)
+        {
+            if (left == null || right == null)
+            {
+                bool bothNull = left == null && right == null;
+                return op == "=" ? bothNull : (op == "<>" || op == "!=") && !bothNull;
+            }
+
+            int comparison = ValueComparer.Instance.Compare(left, right);
+            switch (op)
+            {
+                case "=": return comparison == 0;
+                case "<>":
+                case "!=": return comparison != 0;
+                case "<": return comparison < 0;
+                case ">": return comparison > 0;
+                case "<=": return comparison <= 0;
+                default: return comparison >= 0;
+            }
+        }
+
+        private static bool Like(object value, object pattern)
+        {
+            if (value == null || pattern == null)
+            {
+                return false;
+            }
+            var regex = "^" + Regex.Escape(ToText(pattern)).Replace("%", ".*").Replace("_", ".") + "$";
+            return Regex.IsMatch(ToText(value), regex, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        }
+
+        private static string ToText(object value) => value is decimal d ? d.ToString(CultureInfo.InvariantCulture) : value is bool b ? (b ? "1" : "0") : value.ToString();
+
+        private static decimal? ToNumber(object value)
+        {
+            if (value is decimal d)
+            {
+                return d;
+            }
+            if (value is bool b)
+            {
+                return b ? 1 : 0;
+            }
+            return decimal.TryParse(value as string, NumberStyles.Number, CultureInfo.InvariantCulture, out var parsed) ? parsed : (decimal?)null;
+        }
+
+        private sealed class ValueComparer : IComparer<object>
+        {
+            public static readonly ValueComparer Instance = new ValueComparer();
+
+            public int Compare(object left, object right)
+            {
+                if (left == null || right == null)
+                {
+                    return left == null ? (right == null ? 0 : -1) : 1;
+                }
+                var leftNumber = ToNumber(left);
+                var rightNumber = ToNumber(right);
+                if ((left is decimal || right is decimal || left is bool || right is bool) && leftNumber.HasValue && rightNumber.HasValue)
+                {
+                    return leftNumber.Value.CompareTo(rightNumber.Value);
+                }
+                return string.Compare(ToText(left), ToText(right), StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DorvaLin.Core.Framework.Scripting;
+using DorvaLin.Core.Framework.Scripting.Caching;
+using DorvaLin.Core.Framework.Scripting.Interop;
+using DorvaLin.Scripting;
+using Jint;
+using Jint.Runtime;
+using DorvaLin.Core.Base.Resource;
+using DorvaLin.Core.Watch.Content;
+using DorvaLin.Core.Watch.Content.Focus;
+using DorvaLin.Core.Watch.Content.PageItem;
+using DorvaLin.Core.Watch.Content.PageValue;
+using DorvaLin.Core.Watch.Storage;
+using Xunit;
+
+namespace DorvaLin.Tests
+{
+    public class DrawingWatchScriptingTests
+    {
+        [Fact]
+        public void WatchContentSerializer_RoundTripsPagesItemsValuesImagesAndDeletions()
+        {
+            var serializer = new WatchContentSerializer();
+            var start = new DateTime(2026, 3, 14, 9, 30, 0, DateTimeKind.Local);
+            var page = new WatchPage("page-1", "hash-1", new IWatchPageItem[]
+                {
+                    new AppWatchPageItem("img-1", "Accounts", "page-2", new Color(10, 20, 30)),
+                    new FieldWatchPageItem("Name", new FormattedWatchPageValue("ACME Ltd.")),
+                    new FieldWatchPageItem("Start", new UnformattedWatchPageValue(start, UnformattedWatchPageValueType.DateTimeWithoutYear)),
+                    new CalendarEntryWatchPageItem("page-3", new FormattedWatchPageValue("Review"), null, new FormattedWatchPageValue("09:30"))
+                },
+                new WatchPageFocusCondition[] { new TodayWatchPageFocusCondition("anchor-today", start) });
+            var content = new WatchContent("page-1", new[] { page }, new[] { new WatchImage("img-1", "h", new byte[] { 1, 2, 255 }) },
+                new[] { "old-page" }, new[] { "old-image" }, start, true);
+
+            var copy = serializer.DeserializeWatchContent(serializer.SerializeWatchContent(content));
+
+            Assert.Equal("page-1", copy.StartPageId);
+            Assert.True(copy.IsPartial);
+            Assert.Equal(start, copy.Timestamp);
+            Assert.Equal(new[] { "old-page" }, copy.PageIdsToDelete);
+            Assert.Equal(new[] { "old-image" }, copy.ImageIdsToDelete);
+            var image = Assert.Single(copy.Images);
+            Assert.Equal(new byte[] { 1, 2, 255 }, image.Image);
+
+            var copiedPage = Assert.Single(copy.Pages);
+            Assert.Equal("hash-1", copiedPage.Hash);
+            var items = copiedPage.PageItems.ToArray();
+            Assert.Equal(4, items.Length);
+            var app = Assert.IsType<AppWatchPageItem>(items[0]);
+            Assert.Equal("page-2", app.TargetPageId);
+            Assert.Equal(new Color(10, 20, 30), app.Color);
+            Assert.Equal("ACME Ltd.", Assert.IsType<FormattedWatchPageValue>(Assert.IsType<FieldWatchPageItem>(items[1]).Value).DisplayValue);
+            var unformatted = Assert.IsType<UnformattedWatchPageValue>(Assert.IsType<FieldWatchPageItem>(items[2]).Value);
+            Assert.Equal(UnformattedWatchPageValueType.DateTimeWithoutYear, unformatted.Type);
+            Assert.Equal(start, Assert.IsType<DateTime>(unformatted.RawValue).ToLocalTime());
+            var entry = Assert.IsType<CalendarEntryWatchPageItem>(items[3]);
+            Assert.Null(entry.Location);
+            var focus = Assert.IsType<TodayWatchPageFocusCondition>(Assert.Single(copiedPage.FocusConditions));
+            Assert.Equal(start, focus.DateTime);
+        }
+
+        /// <summary>
+        /// A form record as scripts see it: field values read and written by name.
+        /// </summary>
+        private class FormRecordScriptObject : ScriptObjectBase
+        {
+            public Dictionary<string, object> Values { get; } = new Dictionary<string, object>();
+
+            [ScriptObjectProperty("objectType")]
+            public string ObjectType => "Opportunity";
+
+            [ScriptObjectMethod("getValue")]
+            public object GetValue(string fieldName)
+            {
+                return Values[fieldName];
+            }
+
+            [ScriptObjectMethod("setValue")]
+            public void SetValue(string fieldName, object value)
+            {
+                Values[fieldName] = value;
+            }
+        }
+
+        [Fact]
+        public void FormScript_OnJint_ReadsFieldValuesOfTheBoxedRecordAndSetsAnother()
+        {
+            var engine = new Engine();
+            var record = new FormRecordScriptObject();
+            record.Values["price"] = 12.5;
+            record.Values["quantity"] = 4;
+            var cache = new ScriptObjectInstanceCache();
+            engine.SetValue("record", ScriptValueBoxer.ToScriptValue(engine, record, cache));
+
+            engine.Execute("if (record.objectType === 'Opportunity') record.setValue('total', record.getValue('price') * record.getValue('quantity'));");
+
+            Assert.Equal(50.0, record.Values["total"]);
+            // The same host object boxes to the same script object, so identity holds in script.
+            engine.SetValue("again", ScriptValueBoxer.ToScriptValue(engine, record, cache));
+            Assert.True(engine.Execute("record === again").GetCompletionValue().AsBoolean());
+            // Values coming back from script are unboxed to .NET: arrays and plain objects.
+            var unboxed = ScriptValueBoxer.FromScriptValue(engine, engine.Execute("[1, 'a', null]").GetCompletionValue());
+            Assert.Equal(new object[] { 1.0, "a", null }, Assert.IsType<object[]>(unboxed));
+        }
+
+        [Fact]
+        public void ScriptError_WithLocalizedMessage_BecomesScriptLocalizedException()
+        {
+            var engine = new Engine();
+
+            var localized = Assert.Throws<JavaScriptException>(() => engine.Execute("throw { message: 'bad', localizedMessage: 'Wert ungültig' };"));
+            var plain = Assert.Throws<JavaScriptException>(() => engine.Execute("throw new Error('bad');"));
+
+            var localizedException = Assert.IsType<ScriptLocalizedException>(ScriptValueBoxer.FromScriptException(localized));
+            Assert.Equal("Wert ungültig", localizedException.LocalizedMessage);
+            Assert.IsType<ScriptException>(ScriptValueBoxer.FromScriptException(plain));
+        }
+    }
+}
