@@ -22,10 +22,13 @@ using Xunit;
 
 namespace DorvaLin.Tests
 {
+    // 024's ServerFeatureSet keeps its configuration and session in static fields, so the tests that
+    // build one must not run side by side.
     /// <summary>
     /// Runs the backend's REST calls through RestSession, HttpSession and the HttpClient based
     /// executor against a message handler written here, which records each request and answers it.
     /// </summary>
+    [Collection("024 ServerFeatureSet")]
     public class BackendTests
     {
         private sealed class RecordedRequest
@@ -267,6 +270,121 @@ namespace DorvaLin.Tests
             Assert.Equal(HttpMethod.Delete, logoff.Method);
             Assert.Equal("/auth/v2/sessions/s2", logoff.Uri.AbsolutePath);
             Assert.Equal("SSOSESSION=abc123", logoff.Headers["Cookie"]);
+        }
+            private sealed class XrmEndpointController : IHttpSessionController, IRestSessionController
+        {
+            public XrmEndpointController(IHttpAuthentication authentication)
+            {
+                Endpoint = new HttpEndpoint("crm.example.test", 443, "https", authentication);
+            }
+
+            public HttpEndpoint Endpoint { get; }
+
+            public Task<HttpFailureResolution> OnAuthenticationFailureAsync(Uri failedUri) => Task.FromResult(HttpFailureResolution.Fail);
+
+            public Task<HttpFailureResolution> OnServerCertificateVerificationFailureAsync(Uri failedUri, LorleRix.Backend.Http.ServerCertificates.ServerCertificate serverCertificate) => Task.FromResult(HttpFailureResolution.Fail);
+
+            public bool Supports(RestApi restApi) => restApi == RestApi.Default;
+
+            public string GetPath(RestApi restApi) => restApi == RestApi.Default ? "/xrm/rest/" : null;
+        }
+
+        [Fact]
+        public async Task Gw_backend_logs_in_on_its_session_refuses_a_wrong_password_and_is_gone_after_logout()
+        {
+            var password = "anna:secret";
+            var handler = new ServerHandler(request =>
+            {
+                if (request.Uri.AbsolutePath != "/xrm/rest/v6.0/checklogin")
+                {
+                    return Answer(HttpStatusCode.NotFound);
+                }
+                var expected = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(password));
+                return request.Headers.TryGetValue("Authorization", out var sent) && sent == expected
+                    ? Answer(HttpStatusCode.OK)
+                    : Answer(HttpStatusCode.Unauthorized);
+            });
+            var httpSessionFactory = new HttpSessionFactory(new HandlerHttpExecutor(handler));
+            var restSessionFactory = new RestSessionFactory(new StaticProductKeyProvider("PRODUCT-KEY"));
+            var backendSession = new BackendSession(httpSessionFactory, restSessionFactory);
+            var controller = new XrmEndpointController(new BasicAuthentication("anna", "secret"));
+            backendSession.Setup(controller, controller);
+            IOnlineBackend backend = new GwBackend(backendSession, null, null, null, null, null, null, null);
+
+            Assert.True(backend.Available);
+            await backend.CheckLogin();
+
+            var login = handler.Requests.Single();
+            Assert.Equal(HttpMethod.Get, login.Method);
+            Assert.Equal("https://crm.example.test/xrm/rest/v6.0/checklogin", login.Uri.AbsoluteUri);
+            Assert.Equal("PRODUCT-KEY", login.Headers["X-ZALDETOR-PRODUCT-KEY"]);
+
+            // The login page checks a password on a one-off session, as BasicSessionAuthenticator does.
+            var oneOff = restSessionFactory.Create(RestApi.Online, "/xrm/rest/",
+                httpSessionFactory.Create(new HttpEndpoint("crm.example.test", 443, "https", new BasicAuthentication("anna", "wrong"))));
+            await Assert.ThrowsAsync<UnauthenticatedException>(() => backend.InvokeOnSessionAsync(oneOff, b => b.CheckLogin()));
+
+            backendSession.Reset();
+
+            Assert.False(backend.Available);
+            await Assert.ThrowsAsync<NotSupportedOnBackendException>(() => backend.CheckLogin());
+            Assert.Equal(2, handler.Requests.Count);
+        }
+    }
+
+    /// <summary>
+    /// GwBackend on the app's backend session against the CRM server replacement: the first calls
+    /// of the app's login path.
+    /// </summary>
+    [Collection("024 ServerFeatureSet")]
+    public class GwBackendServerTests : IClassFixture<CrmServerFixture>
+    {
+        private readonly CrmServerFixture _server;
+
+        public GwBackendServerTests(CrmServerFixture server)
+        {
+            _server = server;
+        }
+
+        private sealed class ServerController : IHttpSessionController, IRestSessionController
+        {
+            public ServerController(Uri address, IHttpAuthentication authentication)
+            {
+                Endpoint = new HttpEndpoint(address.Host, address.Port, address.Scheme, authentication);
+            }
+
+            public HttpEndpoint Endpoint { get; }
+
+            public Task<HttpFailureResolution> OnAuthenticationFailureAsync(Uri failedUri) => Task.FromResult(HttpFailureResolution.Fail);
+
+            public Task<HttpFailureResolution> OnServerCertificateVerificationFailureAsync(Uri failedUri, LorleRix.Backend.Http.ServerCertificates.ServerCertificate serverCertificate) => Task.FromResult(HttpFailureResolution.Fail);
+
+            public bool Supports(RestApi restApi) => restApi == RestApi.Default;
+
+            public string GetPath(RestApi restApi) => restApi == RestApi.Default ? "/genesisrest.svc/" : null;
+        }
+
+        [Fact]
+        public async Task Gw_backend_runs_the_first_calls_of_the_login_path_and_the_user_lacks_the_mobile_licence()
+        {
+            var backendSession = new BackendSession(new HttpSessionFactory(new ManagedHttpExecutorFactory()),
+                new RestSessionFactory(new StaticProductKeyProvider("GENERAL", "DEVICE", "2.1")));
+            var controller = new ServerController(_server.ServerAddress, new BasicAuthentication("ben", "ben-secret"));
+            backendSession.Setup(controller, controller);
+            var serverFeatureSet = new ServerFeatureSet(new GwServerConfiguration(), backendSession);
+            IOnlineBackend backend = new GwBackend(backendSession, null, null, null, null, serverFeatureSet, null, null);
+
+            await backend.CheckLogin();
+            var version = await backend.GetServerVersionInformation();
+            // As AppSession does, the version is kept on the session; the server features follow it.
+            backendSession.Metadata.ServerVersion = version;
+            var user = await backend.GetUserSelf();
+            var generalSettings = await backend.GetGeneralSettings();
+
+            Assert.True(version.IsValid);
+            Assert.Equal("EUR", generalSettings.CurrencySetting.CurrencyCode);
+            Assert.Contains("CHANGEPASSWORD", user.PrivilegedOperations);
+            Assert.False(user.AllowMobileApps);
         }
     }
 }

@@ -4,11 +4,13 @@ using System.Linq;
 using System.Reflection;
 using DorvaLin.Core.Base;
 using DorvaLin.Core.Base.Feature;
+using DorvaLin.Core.Base.Availability;
 using DorvaLin.Core.Base.Feature.DataProvider.BuildTypes;
 using DorvaLin.Core.Base.Feature.DataProvider.Platforms;
 using DorvaLin.Core.Base.Feature.DataProvider.Products;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Resource.Strings;
+using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.Base.Setting;
 using DorvaLin.Core.Base.Setting.Value;
 using DorvaLin.Core.Base.Storage;
@@ -246,6 +248,43 @@ namespace DorvaLin.Tests
             Assert.False(string.IsNullOrEmpty(Strings.Add));
             Assert.Contains("Berlin", string.Format(Strings.ParentsWidgetAddNewParent, "Berlin"));
             Assert.Equal("hours", Strings.DurationUnitHourPlural);
+        }
+
+        /// <summary>
+        /// A session whose owner holds the privileged operations in <see cref="Privileges"/>.
+        /// </summary>
+        public class SessionProxy : DispatchProxy
+        {
+            public static readonly HashSet<string> Privileges = new HashSet<string>();
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                if (targetMethod.Name == "get_Owner")
+                    return DispatchProxy.Create<ISessionOwner, SessionProxy>();
+                if (targetMethod.Name == nameof(ISessionOwner.IsPrivilegedOperationAvailable))
+                    return Privileges.Contains((string) args[0]);
+                return null;
+            }
+        }
+
+        [Fact]
+        public void AutoLoginIsOpenOnServersWithoutThePrivilegeAndElseNeedsTheOwnersPrivilege()
+        {
+            var availability = new AvailabilitySet(null, null, DispatchProxy.Create<IServerFeatureSet, ServerFeatureSetProxy>(), null, null,
+                DispatchProxy.Create<ISession, SessionProxy>());
+            try
+            {
+                Assert.True(availability.AutoLogin);
+                ServerFeatureSetProxy.Available.Add(nameof(IServerFeatureSet.AutoLoginPrivilegedOperation));
+                Assert.False(availability.AutoLogin);
+                SessionProxy.Privileges.Add("ALLOWAUTOLOGIN");
+                Assert.True(availability.AutoLogin);
+            }
+            finally
+            {
+                ServerFeatureSetProxy.Available.Remove(nameof(IServerFeatureSet.AutoLoginPrivilegedOperation));
+                SessionProxy.Privileges.Clear();
+            }
         }
     }
 }

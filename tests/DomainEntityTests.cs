@@ -7,6 +7,7 @@ using LorleRix.DomainEntity.EntityParser;
 using LorleRix.DomainEntity.Journal;
 using LorleRix.DomainEntity.Query;
 using LorleRix.DomainEntity.Query.ComparisonFilter;
+using LorleRix.DomainEntity.Synchronization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -341,6 +342,21 @@ namespace DorvaLin.Tests
             Assert.Equal("FNAME", (string)((FieldName)"MS_CONTACT.FNAME").GetUnqualifiedFieldName());
             Assert.Equal(new FieldName[] { "MAILFIELDSTR1", "MAILFIELDSTR2", "MAILFIELDSTR3", "MAILFIELDSTR4", "MAILFIELDSTR5" }, FieldNames.Address.Email.AllFieldNames);
             Assert.Throws<InvalidFieldIndexException>(() => new IndexedFieldName("PHONE").FieldIndices.ToList());
+        }
+
+        [Fact]
+        public void SyncResultsAreAcknowledgedUnderTheServersOperationNamesWhateverLocalNameSetThem()
+        {
+            // The local stores set Deleted/Updated/CreatedOffline; the server reads Delete/Update/Create.
+            var deleted = JObject.Parse(JsonConvert.SerializeObject(new SuccessfulSyncResult { OperationType = SyncOperationType.Deleted }));
+            var updated = JObject.Parse(JsonConvert.SerializeObject(new FailedSyncResult { OperationType = SyncOperationType.ModifiedOffline }));
+            var created = JObject.Parse(JsonConvert.SerializeObject(new SuccessfulSyncResult { OperationType = SyncOperationType.CreatedOffline }));
+
+            Assert.Equal("Delete", (string) deleted["operation"]);
+            Assert.Equal("Update", (string) updated["operation"]);
+            Assert.Equal("Create", (string) created["operation"]);
+            var read = JsonConvert.DeserializeObject<SuccessfulSyncResult>(@"{ ""operation"": ""Delete"" }");
+            Assert.Equal(SyncOperationType.DELETE, read.OperationType);
         }
     }
 }

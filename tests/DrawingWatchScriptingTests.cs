@@ -8,11 +8,21 @@ using DorvaLin.Scripting;
 using Jint;
 using Jint.Runtime;
 using DorvaLin.Core.Base.Resource;
+using Color = DorvaLin.Core.Base.Resource.Color;
 using DorvaLin.Core.Watch.Content;
 using DorvaLin.Core.Watch.Content.Focus;
 using DorvaLin.Core.Watch.Content.PageItem;
 using DorvaLin.Core.Watch.Content.PageValue;
 using DorvaLin.Core.Watch.Storage;
+using DorvaLin.Core.Base;
+using DorvaLin.Core.Base.Interface;
+using DorvaLin.Core.Drawing.Chart;
+using DorvaLin.Core.Drawing.Interface;
+using DorvaLin.Core.DSL.Model.Widget.Definition.Chart;
+using DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue;
+using DorvaLin.Core.DSL.ViewModel.Widget.Chart;
+using DorvaLin.Core.Framework.Common.Drawing;
+using NGraphics;
 using Xunit;
 
 namespace DorvaLin.Tests
@@ -117,6 +127,63 @@ namespace DorvaLin.Tests
             var localizedException = Assert.IsType<ScriptLocalizedException>(ScriptValueBoxer.FromScriptException(localized));
             Assert.Equal("Wert ungültig", localizedException.LocalizedMessage);
             Assert.IsType<ScriptException>(ScriptValueBoxer.FromScriptException(plain));
+        }
+
+        private class PointsArePixels : IDeviceDependentSizeCalculator
+        {
+            public double ConvertPointsToDrawingPixels(double points) => points;
+
+            public int ConvertPointsToPixels(double points) => (int) points;
+        }
+
+        /// <summary>
+        /// The recording NGraphics canvas with the framework's text call of the renderers.
+        /// </summary>
+        private class RecordingChartCanvas : Canvas, INGraphicsCanvas
+        {
+            public void DrawText(string text, Rect frame, CrossFont font, NGraphics.Color nGraphicsColor,
+                CrossTextHorizontalAlignment horizontalAlignment = CrossTextHorizontalAlignment.Left,
+                CrossTextVerticalAlignment verticalAlignment = CrossTextVerticalAlignment.Top, CrossTextOptions textOptions = CrossTextOptions.NoClip)
+            {
+                DrawText(text, frame, new Font("", font.Size), TextAlignment.Left, null, new SolidBrush(nGraphicsColor));
+            }
+        }
+
+        private static ChartData ChartOf(GroupedValuesChartType type, params decimal[] values)
+        {
+            var items = values.Select((value, index) => (IGroupedWidgetValue) new GroupedWidgetValue("G" + index, value.ToString(), value, new Color(200, (byte) (40 * index), 0), null));
+            return new ChartData(new GroupedWidgetValues(items, value => value.ToString())) { ChartType = type };
+        }
+
+        [Fact]
+        public void ChartRenderer_LaysOutBarsScaledToTheLargestValueAndOneSlicePerValue()
+        {
+            IOC.RegisterSingleton<IDeviceDependentSizeCalculator>(new PointsArePixels());
+            var renderer = new ChartRenderer { CanvasWidth = 400, CanvasHeight = 300, ChartData = ChartOf(GroupedValuesChartType.BAR, 10m, 30m) };
+            var barCanvas = new RecordingChartCanvas();
+
+            renderer.Render(barCanvas);
+
+            var bars = barCanvas.Elements.Where(element => element.Kind == DrawnElementKind.Rectangle).ToList();
+            Assert.Equal(2, bars.Count);
+            Assert.Equal(bars[1].Bounds.Height / 3, bars[0].Bounds.Height, 6);
+            Assert.Equal(bars[0].Bounds.Bottom, bars[1].Bounds.Bottom, 6);
+            Assert.True(bars[0].Bounds.Right < bars[1].Bounds.Left);
+
+            renderer.ChartData = ChartOf(GroupedValuesChartType.PIE, 1m, 3m);
+            var pieCanvas = new RecordingChartCanvas();
+            renderer.Render(pieCanvas);
+
+            // Each slice is filled in its group's colour (and outlined in white): the quarter first,
+            // then the three quarters, whose outline spans the whole circle's width.
+            var slices = pieCanvas.Elements.Where(element => element.Kind == DrawnElementKind.Path && element.Color.R == 200).ToList();
+            Assert.Equal(new[] { 0, 40 }, slices.Select(slice => (int) slice.Color.G));
+            Assert.True(slices[1].Bounds.Width > slices[0].Bounds.Width);
+            // Nothing is drawn for a chart whose values add up to no share at all.
+            renderer.ChartData = ChartOf(GroupedValuesChartType.PIE, 0m, 0m);
+            var emptyCanvas = new RecordingChartCanvas();
+            renderer.Render(emptyCanvas);
+            Assert.Empty(emptyCanvas.Elements);
         }
     }
 }

@@ -14,6 +14,11 @@ using DorvaLin.Core.DSL.Model.Widget.Definition.List;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Summary;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using LorleRix.DomainEntity.Crafty;
+using DorvaLin.Core.DSL.Model.Common;
+using DorvaLin.Core.DSL.Model.Data;
+using LorleRix.DomainEntity;
+using System.Reflection;
+using DorvaLin.Core.Base.Interface;
 using Xunit;
 
 namespace DorvaLin.Tests
@@ -116,6 +121,42 @@ namespace DorvaLin.Tests
             // A state must be an object; the parser wraps the failure of any loader.
             var exception = Assert.Throws<DslParseException>(() => Parse(App("{}").Replace("'states': [ {", "'states': [ 'read', {")));
             Assert.NotNull(exception.InnerException);
+        }
+
+        [Fact]
+        public void ObjectTypesResolveToTheirDefinitionAndAnUnknownTypeIsReportedAsNotFound()
+        {
+            var repository = new ObjectTypeDefinitionRepository();
+            repository.ConfigureStubObjectTypeDefinitions(new ObjectTypeName[] { "ADDRESS" });
+            repository.TryGetObjectTypeDefinition((ObjectTypeName) "ADDRESS", out IObjectTypeDefinition address);
+
+            Assert.Same(address, repository.ResolveByObjectTypeName("address"));
+            Assert.Same(address, repository.ResolveByObjectType(address.ObjectType));
+            Assert.Throws<DefinitionNotFoundException>(() => repository.ResolveByObjectTypeName("APPOINTMENT"));
+        }
+
+        private class ProductAssemblies : IAssemblyRepository
+        {
+            public Assembly CrossCoreAssembly => null;
+            public Assembly CrossProductAssembly { get; set; }
+            public Assembly PlatformCoreAssembly => null;
+            public Assembly PlatformProductAssembly => null;
+            public Assembly[] AppConstructAssemblies => new Assembly[0];
+        }
+
+        [Fact]
+        public void BuiltInDefinitionsLoadFromTheProductAssemblyAndParse()
+        {
+            var serializer = new DefinitionJsonSerializer(new ProductAssemblies
+            {
+                CrossProductAssembly = Assembly.Load("DorvaLin.CrossApp.gW")
+            });
+
+            var internalApps = serializer.SerializeJsonDefinition("internal.json");
+
+            Assert.NotNull(internalApps.Apps);
+            var definitions = new CraftyDefinitionsParser((ISession) null).Parse(new[] { internalApps }, null);
+            Assert.NotNull(definitions);
         }
     }
 }

@@ -9,6 +9,9 @@ using DorvaLin.Core.DSL.ViewModel.Features.LinkActivation;
 using DorvaLin.Core.DSL.ViewModel.VCard;
 using DorvaLin.Core.Framework.Common.Pluggable.AppConstruct;
 using LorleRix.Backend.Server.Configuration;
+using DorvaLin.Core.DSL.ViewModel.Features.BusinessCard;
+using DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.VCardCreator;
+using BusinessCardVCard = DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.VCardParser;
 using Xunit;
 
 namespace DorvaLin.Tests
@@ -116,6 +119,99 @@ namespace DorvaLin.Tests
             Assert.True(lines.TryGetLine("tel", out var line));
             Assert.Equal("+49 721 123", line.Value);
             Assert.False(lines.TryGetLine("EMAIL", out _));
+        }
+    }
+
+    public class DslViewModelBusinessCardTests
+    {
+        private static async Task<string[]> CreateVCardLinesAsync(BusinessCard card)
+        {
+            var vCard = await new VCardCreator(null).CreateAsync(card);
+            return vCard.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        [Fact]
+        public async Task BusinessCardFieldsAreWrittenToTheirVCardProperties()
+        {
+            var card = new BusinessCard.BusinessCardBuilder(BusinessCard.BusinessCardType.Individual)
+                .WithHonorificPrefix("Title", "Dr.")
+                .WithFirstName("First name", "Erika")
+                .WithLastNamePrefix("Prefix", "van")
+                .WithLastName("Last name", "Muster")
+                .WithCompanyName("Company", "Beispiel GmbH")
+                .WithAddress("Business", BusinessCard.BusinessCardAddressType.Work, "Hauptstr. 1", "Karlsruhe", "76131", "Deutschland")
+                .WithEmail("E-mail", BusinessCard.BusinessCardEmailType.Default, "erika@example.org")
+                .WithPhoneNumber("Phone", BusinessCard.BusinessCardPhoneType.Work, "+49 721 3333")
+                .WithPhoneNumber("Mobile", BusinessCard.BusinessCardPhoneType.Mobile, "+49 170 1111")
+                .WithFaxNumber("Fax", BusinessCard.BusinessCardPhoneType.Work, "+49 721 4444")
+                .Build();
+
+            var lines = await CreateVCardLinesAsync(card);
+
+            Assert.Equal("BEGIN:VCARD", lines.First());
+            Assert.Equal("END:VCARD", lines.Last());
+            Assert.Contains("KIND:individual", lines);
+            Assert.Contains("FN;CHARSET=utf-8:Dr. Erika van Muster", lines);
+            Assert.Contains("N;CHARSET=utf-8:van Muster;Erika;;Dr.", lines);
+            // Only one part of ORG is known; the line is still written with an empty department.
+            Assert.Contains("ORG;CHARSET=utf-8:Beispiel GmbH;", lines);
+            Assert.Contains("ADR;WORK;CHARSET=utf-8:;;Hauptstr. 1;Karlsruhe;;76131;Deutschland", lines);
+            Assert.Contains("EMAIL;INTERNET;PREF:erika@example.org", lines);
+            Assert.Contains("TEL;WORK;VOICE:+49 721 3333", lines);
+            Assert.Contains("TEL;CELL;VOICE:+49 170 1111", lines);
+            Assert.Contains("TEL;WORK;FAX:+49 721 4444", lines);
+            // Empty fields give no line at all.
+            Assert.DoesNotContain(lines, line => line.StartsWith("TITLE") || line.StartsWith("BDAY") || line.StartsWith("ADR;HOME"));
+        }
+
+        [Fact]
+        public async Task CompanyCardIsNamedAfterTheCompanyAndReadsBackThroughThePreprocessor()
+        {
+            var card = new BusinessCard.BusinessCardBuilder(BusinessCard.BusinessCardType.Company)
+                .WithCompanyName("Company", "Beispiel GmbH")
+                .WithDepartment("Department", "Vertrieb")
+                .WithPhoneNumber("Phone", BusinessCard.BusinessCardPhoneType.Work, "+49 721 3333")
+                .Build();
+
+            var vCard = await new VCardCreator(null).CreateAsync(card);
+            var lines = new BusinessCardVCard.VCardPreprocessor().Preprocess(vCard);
+
+            Assert.True(lines.TryGetLine("KIND", out var kind));
+            Assert.Equal("org", kind.Value);
+            Assert.True(lines.TryGetLine("FN", out var fullName));
+            Assert.Equal("Beispiel GmbH", fullName.Value);
+            Assert.Equal("utf-8", fullName.Key.Parameters["CHARSET"]);
+            Assert.True(lines.TryGetLine("ORG", out var org));
+            Assert.Equal("Beispiel GmbH;Vertrieb", org.Value);
+            Assert.True(lines.TryGetLine("TEL", out var phone));
+            Assert.Equal("+49 721 3333", phone.Value);
+        }
+    }
+
+    public class DslViewModelVCardPreprocessorTests
+    {
+        [Fact]
+        public void FoldedAndSoftBrokenLinesAreJoinedAndColonsStayInTheValue()
+        {
+            var lines = new BusinessCardVCard.VCardPreprocessor().Preprocess(
+                "BEGIN:VCARD\r\nVERSION:3.0\r\nNOTE:first part\r\n  and second=0D=0A=\r\nthird\r\nURL;TYPE=WORK:https://crm.example.org/a:b\r\nEND:VCARD");
+
+            Assert.True(lines.TryGetLine("NOTE", out var note));
+            Assert.Equal("first part and secondthird", note.Value);
+            Assert.True(lines.TryGetLine("url", out var url));
+            Assert.Equal("https://crm.example.org/a:b", url.Value);
+            Assert.Equal("WORK", url.Key.Parameters["TYPE"]);
+        }
+
+        [Fact]
+        public void TextWithoutOutlineOrWithALineWithoutColonIsMalformed()
+        {
+            var preprocessor = new BusinessCardVCard.VCardPreprocessor();
+
+            Assert.Same(BusinessCardVCard.MalformedVCardException.MissingFileOutline,
+                Assert.Throws<BusinessCardVCard.MalformedVCardException>(() => preprocessor.Preprocess("N:Muster;Erika")));
+            Assert.Same(BusinessCardVCard.MalformedVCardException.MissingColon,
+                Assert.Throws<BusinessCardVCard.MalformedVCardException>(() => preprocessor.Preprocess("BEGIN:VCARD\nVERSION:3.0\nNoColonHere\nEND:VCARD")));
         }
     }
 }

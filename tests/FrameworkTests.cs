@@ -4,6 +4,11 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using DorvaLin.Core.DSL.Model.Data;
+using DorvaLin.Core.Framework.Command;
+using DorvaLin.Core.Framework.Command.Handler;
+using DorvaLin.Core.Framework.Command.Parameter;
+using DorvaLin.Core.Framework.Command.Result;
 using DorvaLin.Core.Framework.Common.Cryptography;
 using DorvaLin.Core.Framework.Common.Web.Hosting;
 using DorvaLin.Core.Framework.Common.Web.Hosting.Handler;
@@ -13,7 +18,12 @@ using DorvaLin.Core.Framework.Common.Web.Hosting.Server;
 using DorvaLin.Core.Framework.Common.Web.Hosting.Server.Routing;
 using DorvaLin.Core.Framework.Common.Web.Hosting.Server.Security;
 using DorvaLin.Core.Framework.Common.Web.Security;
+using DorvaLin.Core.Framework.Form;
+using DorvaLin.Core.Framework.Scripting.Data.Values;
 using DorvaLin.Core.Framework.Scripting.Interop;
+using DorvaLin.Core.Framework.Scripting.Library;
+using DorvaLin.Core.Framework.Widget;
+using LorleRix.DomainEntity;
 using DorvaLin.Core.Framework.Scripting.Interop.Iteration;
 using DorvaLin.Core.Framework.Scripting.ScriptedField;
 using Xunit;
@@ -220,6 +230,158 @@ namespace DorvaLin.Tests
 
             Assert.Equal("https://example.org/", copy.Url);
             Assert.Null(copy.DisplayValue);
+        }
+    }
+
+    /// <summary>
+    /// A command handler as the framework runs it: CanExecute asks IsExecutable with the source
+    /// form and widget of its execution context, ExecuteAsync runs Execute on them, and a typed
+    /// handler falls back to its default parameters when it is handed parameters of another type.
+    /// </summary>
+    public class FrameworkCommandHandlerTests
+    {
+        private sealed class ButtonWidget : WidgetViewModel
+        {
+            public bool Enabled { get; set; }
+        }
+
+        private sealed class Context : ICommandExecutionContext
+        {
+            public IFormViewModel SourceForm => null;
+
+            public WidgetViewModel SourceWidget { get; set; }
+
+            public bool TryGetSourceObject<TSourceObject>(out TSourceObject sourceObject) where TSourceObject : class
+            {
+                sourceObject = SourceWidget as TSourceObject;
+                return sourceObject != null;
+            }
+        }
+
+        private sealed class PageParameters : CommandParameters
+        {
+            public int Page { get; set; }
+        }
+
+        private sealed class OtherParameters : CommandParameters
+        {
+        }
+
+        private sealed class OpenPageHandler : CommandHandler<PageParameters>
+        {
+            public List<WidgetViewModel> ExecutedOn { get; } = new List<WidgetViewModel>();
+
+            protected override bool IsExecutable(IFormViewModel sourceForm, WidgetViewModel sourceWidget)
+            {
+                return (sourceWidget as ButtonWidget)?.Enabled == true;
+            }
+
+            protected override void Execute(IFormViewModel sourceForm, WidgetViewModel sourceWidget)
+            {
+                ExecutedOn.Add(sourceWidget);
+            }
+
+            protected override PageParameters CreateDefaultParameters()
+            {
+                return new PageParameters { Page = 1 };
+            }
+        }
+
+        [Fact]
+        public async Task HandlerIsExecutableOnlyForItsWidgetStateAndExecutesOnTheContextsWidget()
+        {
+            var widget = new ButtonWidget();
+            var handler = new OpenPageHandler();
+            handler.SetState(new Context { SourceWidget = widget }, new PageParameters { Page = 3 });
+
+            Assert.Equal(CommandCanExecuteState.NotExecutable, handler.CanExecute());
+            widget.Enabled = true;
+            Assert.Equal(CommandCanExecuteState.Executable, handler.CanExecute());
+
+            var result = await handler.ExecuteAsync();
+
+            Assert.Equal(CommandResultState.Unknown, result.State);
+            Assert.Same(widget, Assert.Single(handler.ExecutedOn));
+            Assert.Equal(3, handler.Parameters.Page);
+        }
+
+        [Fact]
+        public void ParametersOfAnotherTypeAreReplacedByTheHandlersDefaults()
+        {
+            var handler = new OpenPageHandler();
+
+            handler.SetState(new Context(), new OtherParameters());
+
+            Assert.Equal(1, handler.Parameters.Page);
+            Assert.Equal(CommandCanExecuteState.NotExecutable, handler.CanExecute());
+        }
+    }
+
+    /// <summary>
+    /// Script values reaching the framework: arguments of a script object method are converted
+    /// to the method's parameter types, and a value a script writes into a field is converted to
+    /// the field's type.
+    /// </summary>
+    public class FrameworkScriptValueTests
+    {
+        private sealed class RecordingSetter : ScriptCoreValueSetter
+        {
+            private readonly FieldType _fieldType;
+
+            public RecordingSetter(FieldType fieldType)
+            {
+                _fieldType = fieldType;
+            }
+
+            public object Written { get; private set; } = "nothing";
+
+            protected override FieldType FieldType => _fieldType;
+
+            protected override void SetValue<T>(T value)
+            {
+                Written = value;
+            }
+        }
+
+        private static object Write(FieldType fieldType, object scriptValue)
+        {
+            var setter = new RecordingSetter(fieldType);
+            setter.SetObjectValue(scriptValue);
+            return setter.Written;
+        }
+
+        [Fact]
+        public void DatesBetweenCountsDaysByClockTimeAndCalendarDaysByDate()
+        {
+            var dates = new DatesScriptObject();
+            var between = dates.GetMethods().Single(m => m.Name == "between");
+            var days = (double) (int) DatesScriptObject.Unit.DAYS;
+            var calendarDays = (double) (int) DatesScriptObject.Unit.CALENDAR_DAYS;
+
+            var clockDays = dates.InvokeMethod(between, new object[]
+            {
+                new ScriptValues.DateValue(new DateTime(2026, 3, 1, 10, 0, 0)), new ScriptValues.DateValue(new DateTime(2026, 3, 3, 9, 0, 0)), days
+            });
+            var overMidnight = dates.InvokeMethod(between, new object[]
+            {
+                new ScriptValues.DateValue(new DateTime(2026, 3, 1, 23, 0, 0)), new ScriptValues.DateValue(new DateTime(2026, 3, 2, 1, 0, 0)), calendarDays
+            });
+
+            Assert.Equal(1L, clockDays);
+            Assert.Equal(1L, overMidnight);
+        }
+
+        [Fact]
+        public void ScriptValuesAreWrittenInTheFieldsType()
+        {
+            Assert.Equal((int?) 4, Write(FieldType.Int, 4.0));
+            Assert.Equal((long?) 12, Write(FieldType.Long, "12"));
+            Assert.Equal((decimal?) 2.5m, Write(FieldType.Currency, new ScriptValues.BigNumberValue(2.5m)));
+            Assert.Equal("true", Write(FieldType.String, true));
+            Assert.Equal(new GUID("0123456789ABCDEF0123456789ABCDEF"), Write(FieldType.Gguid, "0123456789ABCDEF0123456789ABCDEF"));
+            Assert.Null(Write(FieldType.DateTime, ScriptValues.DateValue.Invalid));
+            Assert.Null(Write(FieldType.Boolean, ScriptValues.Undefined));
+            Assert.Equal("nothing", Write(FieldType.Bytes, "ignored"));
         }
     }
 }

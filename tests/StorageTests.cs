@@ -2,7 +2,28 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Collections.Generic;
+using System.Reflection;
+using DorvaLin.Core.Storage.Common.Backend;
+using DorvaLin.Core.Storage.Common.Sync;
+using LorleRix.Backend.Server.Feature;
+using DorvaLin.Core.Base.Storage;
+using DorvaLin.Core.Base.Session;
+using DorvaLin.Core.Base.Setting;
+using DorvaLin.Core.Base.Setting.Server;
+using DorvaLin.Core.Storage.Common;
+using DorvaLin.Core.Storage.Common.Backend.Exceptions;
 using DorvaLin.Core.Storage.Common.Migration;
+using DorvaLin.Core.Storage.Files;
+using DorvaLin.Core.Storage.LegacySync.Models;
+using DorvaLin.Core.Storage.OpenSync.Database;
+using DorvaLin.Core.Storage.OpenSync.Database.Serialization;
+using LorleRix.Backend.Services.Dates;
+using LorleRix.Backend.Session;
+using LorleRix.DomainEntity.Synchronization.Operation;
+using VelreRa.Storage;
+using VelreRa.Util;
+using FavorizationState = DorvaLin.Core.Storage.Common.FavorizationState;
 using DorvaLin.Core.Storage.Databases;
 using DorvaLin.Core.Storage.Databases.SQLite;
 using DorvaLin.Core.Storage.Metadata.Storage.Database.Migration;
@@ -119,6 +140,354 @@ namespace DorvaLin.Tests
             Assert.IsType<InvalidMigrationOrderException>(error.InnerException);
             Assert.Equal(14, (await connection.QueryFirstOrDefaultAsync<DatabaseInternal>()).Version);
             await connection.CloseAsync();
+        }
+
+        /// <summary>
+        /// The session's storage as the app joins it: the database repository opens each database
+        /// file from the session folders and maintains it before handing it out.
+        /// </summary>
+        private SQLiteDatabaseRepository CreateRepository(out StorageItemRepository storageItems)
+        {
+            var session = new FolderSession(new TempStorageProvider(_folder));
+            storageItems = new StorageItemRepository(new TempStorageProvider(_folder), session, null, null);
+            var dataObjectUtil = new OfflineDataObjectUtil(new OpenBackendDateTimeHandler(new BackendSession(null, null)));
+            return new SQLiteDatabaseRepository(session, storageItems, new SQLiteConnectionFactory(), new MetadataDatabaseMaintainer(),
+                new OpenSyncDatabaseMaintainer(storageItems, new DateTimeInfoProvider(), dataObjectUtil));
+        }
+
+        [Fact]
+        public async Task LegacyOfflineRecordsMoveIntoTheOpenSyncDatabaseWhenItIsFirstOpened()
+        {
+            var repository = CreateRepository(out var storageItems);
+
+            // An older app kept offline records in the metadata database.
+            var legacyRecord = new DataObject("ADDRESS") { ETag = "e1" };
+            legacyRecord.SetField(FieldNames.Gguid, "0A1");
+            legacyRecord.SetField("NAME", "Miller");
+            var legacyFile = storageItems.MetadataDatabaseFile;
+            await legacyFile.Folder.EnsureExistsAsync();
+            using (var legacy = new SQLite.SQLiteConnection(legacyFile.Path))
+            {
+                legacy.CreateTable<SerializedDataObject>();
+                legacy.Insert(new SerializedDataObject { GGUID = "0A1", ObjectType = "ADDRESS", ETag = "e1", Favorite = true, Content = EntityJsonConverter.Serialize(legacyRecord) });
+            }
+
+            var openSync = await repository.GetOpenSyncDatabaseAsync();
+            var moved = await openSync.Connection.QueryFirstOrDefaultAsync<OpenSyncDataObject>(entry => entry.Gguid == "0A1");
+            Assert.Equal("ADDRESS", moved.ObjectTypeName);
+            Assert.Equal(FavorizationState.Favorized, moved.FavorizationState);
+            Assert.Equal("Miller", EntityJsonConverter.Deserialize<DataObject>(moved.Content).GetField<string>("NAME"));
+            // The move counts as a sync, and the database carries its own sync identity.
+            Assert.NotNull(await openSync.Connection.QueryFirstOrDefaultAsync<OpenSyncMetadata>(entry => entry.Key == "lastSyncTime"));
+            var syncId = (await openSync.Connection.QueryFirstOrDefaultAsync<OpenSyncMetadata>(entry => entry.Key == "syncId")).Value;
+            Assert.False(string.IsNullOrWhiteSpace(syncId));
+            await repository.CloseDatabasesAsync();
+
+            // The old table is gone, so opening again neither copies twice nor renews the identity.
+            using (var legacy = new SQLite.SQLiteConnection(legacyFile.Path))
+            {
+                Assert.Empty(legacy.GetTableInfo(nameof(SerializedDataObject)));
+            }
+            var reopened = await repository.GetOpenSyncDatabaseAsync();
+            Assert.Equal(1, await reopened.Connection.CountAsync<OpenSyncDataObject>());
+            Assert.Equal(syncId, (await reopened.Connection.QueryFirstOrDefaultAsync<OpenSyncMetadata>(entry => entry.Key == "syncId")).Value);
+            await repository.CloseDatabasesAsync();
+        }
+
+        [Fact]
+        public async Task ServerAcknowledgementKeepsOnlyOfflineFavoriteViews()
+        {
+            var repository = CreateRepository(out _);
+            var views = new ViewObjectDatabaseHandler(repository);
+            var kept = new GUID("0B1000000000000000000000000000B1");
+            var dropped = new GUID("0B2000000000000000000000000000B2");
+
+            // Marking a view for offline use stores it even before its content arrives.
+            await views.SetViewFavorizationState("ADDRESS", kept, FavorizationState.Favorized);
+            await views.SetViewFavorizationState("ADDRESS", dropped, FavorizationState.FavorizationInProgress);
+            Assert.Equal(FavorizationState.Favorized, await views.GetViewFavorizationState("ADDRESS", kept));
+            Assert.Equal(kept.ToString(), (await views.GetViewObject("ADDRESS", kept)).GGUID);
+            // Only fully favorized views count as offline views.
+            Assert.Equal(1, await views.GetOfflineViewCount());
+            Assert.Equal(2, (await views.GetStateOfViewFavorites("ADDRESS")).Count);
+
+            // The server confirms both: the favorite stays, the other one leaves the device.
+            await views.AcknowledgeViewOperations(new SyncOperationBase[]
+            {
+                new ViewSyncOperation { RecordId = kept.ToString(), OperationType = SyncOperationType.Acknowledge },
+                new ViewSyncOperation { RecordId = dropped.ToString(), OperationType = SyncOperationType.Acknowledge },
+            });
+            Assert.Equal(FavorizationState.Favorized, await views.GetViewFavorizationState("ADDRESS", kept));
+            Assert.Equal(FavorizationState.NotFavorized, await views.GetViewFavorizationState("ADDRESS", dropped));
+            await Assert.ThrowsAsync<OfflineNotFoundException>(() => views.GetViewObject("ADDRESS", dropped));
+            await repository.CloseDatabasesAsync();
+        }
+
+        [Fact]
+        public async Task SwitchingOfflineOffClearsTheLocalDataBeforeTheFlags()
+        {
+            var session = new FolderSession(new TempStorageProvider(_folder), new SettingStorageProvider(new MemoryValueStorage()).GetForSection("user1"));
+            var settings = new Settings(new SettingStorageProvider(new MemoryValueStorage()), session);
+            var states = new ApplicationStates(new SettingStorageProvider(new MemoryValueStorage()), session);
+            var localBackend = DispatchProxy.Create<ILocalBackend, RecordingProxy>();
+            var features = DispatchProxy.Create<IServerFeatureSet, RecordingProxy>();
+            ((RecordingProxy)(object)features).OpenSyncOfflineAvailable = true;
+            var offline = new OfflineManager(features, settings, states, localBackend);
+
+            settings.DossierOfflineSyncEnabled.Value = true;
+            states.SyncSummary.Value = new SyncOperationSummary();
+            offline.EnableOffline();
+            Assert.True(offline.Enabled);
+            // Switching on starts without dossier types and without the old summary, on the sync framework storage.
+            Assert.False(settings.DossierOfflineSyncEnabled.Value);
+            Assert.Empty(settings.DossierOfflineSyncTypes.Value);
+            Assert.Null(states.SyncSummary.Value);
+            Assert.True(states.UseSyncFrameworkStorage.Value);
+
+            // When the local data can't be cleared, offline stays on.
+            states.LastSyncedTimestamp.Value = 42;
+            ((RecordingProxy)(object)localBackend).Failure = new IOException("locked");
+            await Assert.ThrowsAsync<IOException>(() => offline.DisableOfflineAsync());
+            Assert.True(offline.Enabled);
+            Assert.Equal(42, states.LastSyncedTimestamp.Value);
+
+            ((RecordingProxy)(object)localBackend).Failure = null;
+            await offline.DisableOfflineAsync();
+            Assert.False(offline.Enabled);
+            Assert.Equal(0, states.LastSyncedTimestamp.Value);
+            Assert.Equal(new[] { "ClearOfflineData", "ClearOfflineData" }, ((RecordingProxy)(object)localBackend).Calls);
+        }
+
+        [Fact]
+        public void SyncIdentityAsksOnlyForFeaturesTheServerOffers()
+        {
+            var session = new FolderSession(new TempStorageProvider(_folder), new SettingStorageProvider(new MemoryValueStorage()).GetForSection("user1"));
+            var settings = new Settings(new SettingStorageProvider(new MemoryValueStorage()), session);
+            var features = DispatchProxy.Create<IServerFeatureSet, RecordingProxy>();
+            var appInfo = DispatchProxy.Create<DorvaLin.Core.Base.Interface.IAppInfoProvider, RecordingProxy>();
+            var factory = new DorvaLin.Core.Storage.OpenSync.SyncIdFactory(appInfo, features, settings);
+
+            // A server without any sync feature gets no feature list at all.
+            var plain = factory.Create("s1", "d1", false);
+            Assert.Equal("s1", plain.Id);
+            Assert.Equal("d1", plain.DeviceId);
+            Assert.Equal("9.1", plain.AppVersionId);
+            Assert.Null(plain.Features);
+            Assert.Null(plain.DossierObjectTypes);
+
+            ((RecordingProxy)(object)features).AvailableFeatures.UnionWith(new[] { "SyncFeatureLinks", "SyncFeatureDossier" });
+            settings.DossierOfflineSyncEnabled.Value = true;
+            settings.DossierOfflineSyncTypes.Value = new List<ObjectTypeName> { "ADDRESS" };
+            var delta = factory.Create("s1", "d1", false);
+            Assert.Equal(new[] { SyncFeature.Dossier, SyncFeature.Links }, delta.Features.OrderBy(feature => feature.ToString()));
+            Assert.Equal("30", delta.DossierLastUpdate);
+            Assert.Equal(new ObjectTypeName[] { "ADDRESS" }, delta.DossierObjectTypes);
+
+            // The initial sync never asks for dossier data.
+            var initial = factory.Create("s1", "d1", true);
+            Assert.Equal(new[] { SyncFeature.Links }, initial.Features);
+            Assert.Null(initial.DossierObjectTypes);
+        }
+
+        [Fact]
+        public async Task CombinedBackendFallsBackToTheLocalStoreOnlyWithoutConnection()
+        {
+            var session = new FolderSession(new TempStorageProvider(_folder), new SettingStorageProvider(new MemoryValueStorage()).GetForSection("user1"));
+            var settings = new Settings(new SettingStorageProvider(new MemoryValueStorage()), session);
+            var online = StandIn.Create<LorleRix.Backend.IOnlineBackend>();
+            var local = StandIn.Create<ILocalBackend>();
+            var network = StandIn.Create<DorvaLin.Core.Base.Backend.INetworkStateProvider>();
+            var availability = StandIn.Create<DorvaLin.Core.Base.Availability.IAvailabilitySet>();
+            var openSync = StandIn.Create<DorvaLin.Core.Storage.OpenSync.IOpenSyncConfiguration>();
+            var serverFeatures = StandIn.Create<IServerFeatureSet>();
+            var backend = new CombinedBackend(online, network, local, null, StandIn.Create<ISynchronizationManager>(), availability,
+                serverFeatures, StandIn.Create<DorvaLin.Core.Base.Feature.IFeatureSet>(), openSync, settings);
+            var noConnection = new LorleRix.Backend.Exceptions.NoConnectionException(null);
+            var localList = new DataObjectList();
+            StandIn.Of(local).Answers["GetDataObjectList"] = args => localList;
+            StandIn.Of(online).Answers["GetDataObjectList"] = args => throw noConnection;
+
+            // Offline mode off: a lost connection reaches the caller and the local store is not asked.
+            await Assert.ThrowsAsync<LorleRix.Backend.Exceptions.NoConnectionException>(() => backend.GetDataObjectList("ADDRESS", null, "x", null, 1, 10, null, true, true));
+            Assert.DoesNotContain("GetDataObjectList", StandIn.Of(local).Calls);
+
+            // Offline mode on: the local store answers, without private foreign or uncommitted records.
+            settings.OfflineEnabled.Value = true;
+            Assert.Same(localList, await backend.GetDataObjectList("ADDRESS", null, "x", null, 1, 10, null, true, true));
+            Assert.Equal(new object[] { false, false }, StandIn.Of(local).LastArguments["GetDataObjectList"].Skip(7).Take(2));
+
+            // Any other server failure is never hidden by the offline copy.
+            StandIn.Of(online).Answers["GetDataObjectList"] = args => throw new InvalidOperationException("server");
+            await Assert.ThrowsAsync<InvalidOperationException>(() => backend.GetDataObjectList("ADDRESS", null, "x", null, 1, 10, null, true, true));
+
+            // An offline-editable update goes online first and is stored locally only without connection.
+            StandIn.Of(availability).Answers["get_OfflineEditAvailable"] = args => true;
+            StandIn.Of(openSync).Answers["IsEditable"] = args => true;
+            StandIn.Of(serverFeatures).Answers["get_SyncReturnsCurrentMaxJournalId"] = args => StandIn.Feature(true);
+            StandIn.Of(local).Answers["IsDataObjectCreatePending"] = args => false;
+            var dataObject = new DataObject("ADDRESS");
+            var serverTag = new DataObjectTag("ADDRESS", GUID.Generate(), "1");
+            StandIn.Of(online).Answers["UpdateDataObject"] = args => serverTag;
+            Assert.Same(serverTag, await backend.UpdateDataObject(dataObject, true));
+            Assert.Contains("StoreUpdatedDataObject", StandIn.Of(local).Calls);
+            Assert.DoesNotContain("UpdateDataObject", StandIn.Of(local).Calls);
+
+            var localTag = new DataObjectTag("ADDRESS", serverTag.GGUID, "local");
+            StandIn.Of(online).Answers["UpdateDataObject"] = args => throw noConnection;
+            StandIn.Of(local).Answers["UpdateDataObject"] = args => localTag;
+            Assert.Same(localTag, await backend.UpdateDataObject(dataObject, true));
+            Assert.Equal(new object[] { dataObject, false }, StandIn.Of(local).LastArguments["UpdateDataObject"]);
+        }
+
+        /// <summary>
+        /// Answers an interface's members from a table by member name (Task results wrapped, a
+        /// thrown exception as a faulted task); unanswered members give the default value.
+        /// </summary>
+        public class StandIn : DispatchProxy
+        {
+            public readonly List<string> Calls = new List<string>();
+            public readonly Dictionary<string, object[]> LastArguments = new Dictionary<string, object[]>();
+            public readonly Dictionary<string, Func<object[], object>> Answers = new Dictionary<string, Func<object[], object>>();
+
+            public static T Create<T>() => DispatchProxy.Create<T, StandIn>();
+
+            public static StandIn Of(object proxy) => (StandIn)proxy;
+
+            public static IServerFeature Feature(bool available)
+            {
+                var feature = Create<IServerFeature>();
+                Of(feature).Answers["get_IsAvailable"] = args => available;
+                return feature;
+            }
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                Calls.Add(targetMethod.Name);
+                LastArguments[targetMethod.Name] = args;
+                Type returnType = targetMethod.ReturnType;
+                Type resultType = returnType.IsGenericType && returnType.GetGenericTypeDefinition() == typeof(Task<>) ? returnType.GetGenericArguments()[0] : null;
+                object result;
+                try
+                {
+                    result = Answers.TryGetValue(targetMethod.Name, out var answer) ? answer(args) : null;
+                }
+                catch (Exception exception) when (returnType == typeof(Task) || resultType != null)
+                {
+                    return resultType == null
+                        ? Task.FromException(exception)
+                        : typeof(Task).GetMethods().Single(method => method.Name == "FromException" && method.IsGenericMethod).MakeGenericMethod(resultType).Invoke(null, new object[] { exception });
+                }
+                if (returnType == typeof(Task))
+                    return Task.CompletedTask;
+                if (resultType != null)
+                    return typeof(Task).GetMethod("FromResult").MakeGenericMethod(resultType).Invoke(null, new[] { result ?? (resultType.IsValueType ? Activator.CreateInstance(resultType) : null) });
+                return result ?? (returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null);
+            }
+        }
+
+        /// <summary>
+        /// Answers the few members the offline manager calls on the local backend and the server
+        /// features; every call is recorded.
+        /// </summary>
+        public class RecordingProxy : DispatchProxy
+        {
+            public readonly List<string> Calls = new List<string>();
+            public Exception Failure;
+            public bool OpenSyncOfflineAvailable;
+            public readonly HashSet<string> AvailableFeatures = new HashSet<string>();
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                Calls.Add(targetMethod.Name);
+                switch (targetMethod.Name)
+                {
+                    case "ClearOfflineData":
+                        return Failure != null ? Task.FromException(Failure) : Task.CompletedTask;
+                    case "get_OpenSyncOffline":
+                        var feature = DispatchProxy.Create<IServerFeature, RecordingProxy>();
+                        ((RecordingProxy)(object)feature).OpenSyncOfflineAvailable = OpenSyncOfflineAvailable;
+                        return feature;
+                    case "get_IsAvailable":
+                        return OpenSyncOfflineAvailable;
+                    case "get_Version":
+                        return "9.1";
+                    default:
+                        if (targetMethod.ReturnType == typeof(IServerFeature))
+                        {
+                            var named = DispatchProxy.Create<IServerFeature, RecordingProxy>();
+                            ((RecordingProxy)(object)named).OpenSyncOfflineAvailable = AvailableFeatures.Contains(targetMethod.Name.Substring(4));
+                            return named;
+                        }
+                        throw new NotSupportedException(targetMethod.Name);
+                }
+            }
+        }
+
+        private class MemoryValueStorage : IValueStorage
+        {
+            private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+
+            public IReadOnlyCollection<string> Keys => _values.Keys.ToList();
+            public void StoreString(string key, string value) => _values[key] = value;
+            public void StoreInt(string key, int value) => _values[key] = value;
+            public void StoreLong(string key, long value) => _values[key] = value;
+            public void StoreBool(string key, bool value) => _values[key] = value;
+            public bool TryGetString(string key, out string value) => TryGet(key, out value);
+            public bool TryGetInt(string key, out int value) => TryGet(key, out value);
+            public bool TryGetLong(string key, out long value) => TryGet(key, out value);
+            public bool TryGetBool(string key, out bool value) => TryGet(key, out value);
+            public void Delete(string key) => _values.Remove(key);
+
+            public void Delete(IEnumerable<string> keys)
+            {
+                foreach (string key in keys.ToList())
+                    _values.Remove(key);
+            }
+
+            private bool TryGet<T>(string key, out T value)
+            {
+                bool found = _values.TryGetValue(key, out object stored) && stored is T;
+                value = found ? (T) stored : default(T);
+                return found;
+            }
+        }
+
+        private sealed class TempStorageProvider : StorageProviderBase
+        {
+            private readonly string _root;
+
+            public TempStorageProvider(string root)
+            {
+                _root = root;
+            }
+
+            public override char DirectorySeparator => Path.DirectorySeparatorChar;
+            protected override string DataFolderPath => Path.Combine(_root, "data");
+            protected override string PublicFolderPath => Path.Combine(_root, "public");
+            protected override string SharedFolderPath => Path.Combine(_root, "shared");
+            protected override string CacheFolderPath => Path.Combine(_root, "cache");
+            protected override string TempFolderPath => Path.Combine(_root, "temp");
+            protected override IEnumerable<ICrossPlatformFolder> GetInternalFolders() => new[] { DataFolder, CacheFolder, TempFolder };
+        }
+
+        private sealed class FolderSession : ISession
+        {
+            public FolderSession(IStorageProvider storageProvider, ISettingStorage settingStorage = null)
+            {
+                SettingStorage = settingStorage;
+                DataFolder = storageProvider.DataFolder.GetSubFolder("session");
+                CacheFolder = storageProvider.CacheFolder.GetSubFolder("session");
+            }
+
+            public bool Temporary => false;
+            public event EventHandler Finished;
+            public ISessionToken Token => null;
+            public ISessionOwner Owner => null;
+            public IServerSettings Settings => null;
+            public ISettingStorage SettingStorage { get; }
+            public ICrossPlatformFolder DataFolder { get; }
+            public ICrossPlatformFolder CacheFolder { get; }
+            public ISessionServerPasswordVerifier ServerPasswordVerifier => null;
         }
     }
 }

@@ -6,7 +6,7 @@ namespace DorvaLin.CrossApp.TortaVel
     /// <summary>
     /// Themedefinitionen von TortaVel (Farben, Schriftarten etc.)
     /// </summary>
-    internal class TortaVelTheme : ThemeBase
+    internal class TortaVelTheme : DorvaLin.Core.Base.Theming.ThemeBase
     {
         /// <summary>
         /// Header colour returned wherever the base theme asks for its default; all other theme

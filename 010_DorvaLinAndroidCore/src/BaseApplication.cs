@@ -20,7 +20,6 @@ using DorvaLin.Android.Core.Platform;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Core.Framework;
 using DorvaLin.CrossApp.Core;
-using DorvaLin.CrossApp.Core.Extensions;
 using DorvaLin.CrossApp.Core.Services.Activation;
 
 namespace DorvaLin.Android.Core
@@ -107,7 +106,7 @@ namespace DorvaLin.Android.Core
         /// </summary>
         /// <param name="activationActivity">The activity that has received the activation intent.</param>
         /// <param name="invokeActivationFunc">The activation method that should be invoked.</param>
-        public static async Task HandleActivationActivityAsync(ActivationActivityBase activationActivity, Func<IActivationService, Task> invokeActivationFunc)
+        public static async Task HandleActivationActivityAsync(ActivationActivityBase activationActivity, Func<IActivationService, Task> invokeActivationFunc = null)
         {
             // A null function skips activation, but the main screen is still shown and the
             // activity is still finished.
@@ -197,15 +196,15 @@ namespace DorvaLin.Android.Core
         #endregion
 
         #region IActivityLifecycleCallbacks
-        public void OnActivityCreated(Activity activity, Bundle savedInstanceState)
+        public void OnActivityCreated(global::Android.App.Activity activity, Bundle savedInstanceState)
         {
         }
 
-        public void OnActivityStarted(Activity activity)
+        public void OnActivityStarted(global::Android.App.Activity activity)
         {
         }
 
-        public void OnActivityResumed(Activity activity)
+        public void OnActivityResumed(global::Android.App.Activity activity)
         {
             // We're still running.
             _allActivitiesPaused = false;
@@ -221,7 +220,7 @@ namespace DorvaLin.Android.Core
             }
         }
 
-        public void OnActivitySaveInstanceState(Activity activity, Bundle outState)
+        public void OnActivitySaveInstanceState(global::Android.App.Activity activity, Bundle outState)
         {
         }
 
@@ -231,7 +230,7 @@ namespace DorvaLin.Android.Core
         /// resume running first and clearing the flag. Only if no activity has resumed by then is
         /// the app treated as suspended.
         /// </summary>
-        public void OnActivityPaused(Activity activity)
+        public void OnActivityPaused(global::Android.App.Activity activity)
         {
             // By default, assume that all activities are paused.
             _allActivitiesPaused = true;
@@ -250,11 +249,11 @@ namespace DorvaLin.Android.Core
             });
         }
 
-        public void OnActivityStopped(Activity activity)
+        public void OnActivityStopped(global::Android.App.Activity activity)
         {
         }
 
-        public void OnActivityDestroyed(Activity activity)
+        public void OnActivityDestroyed(global::Android.App.Activity activity)
         {
         }
         #endregion
@@ -381,7 +380,7 @@ namespace DorvaLin.Android.Core
             };
         }
 
-        public void Include(Activity act)
+        public void Include(global::Android.App.Activity act)
         {
             act.Title = act.Title + "";
         }

@@ -11,7 +11,6 @@ using Cirrious.MvvmCross.Binding.Bindings.Target.Construction;
 using Cirrious.MvvmCross.Binding.Droid.Target;
 using Cirrious.MvvmCross.Binding.Droid.Views;
 using DorvaLin.Android.Core.Converters;
-using DorvaLin.Android.Core.Exception;
 using DorvaLin.Android.Core.Features.AddressBookImport;
 using DorvaLin.Android.Core.Features.BarcodeScanner;
 using DorvaLin.Android.Core.Features.BusinessCard.Scanner.Capture;
@@ -22,7 +21,6 @@ using DorvaLin.Android.Core.Features.NfcReader;
 using DorvaLin.Android.Core.Login.Services;
 using DorvaLin.Android.Core.Platform;
 using DorvaLin.Android.Core.Platform.Http;
-using DorvaLin.Android.Core.Platform.MediaPicking;
 using DorvaLin.Android.Core.RadialMenu.Binding;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Controls;
@@ -237,6 +235,13 @@ namespace DorvaLin.Android.Core
 			// Runs after every core registration above, so product registrations for the same
 			// interface are made last.
 			RegisterProductServices();
+		}
+
+		/// <summary>
+		/// Nothing of the Android platform waits for the complete container.
+		/// </summary>
+		public void OnServicesRegistered()
+		{
 		}
 
 		private bool IsGooglePlayServicesInstalled()

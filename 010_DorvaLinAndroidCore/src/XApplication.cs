@@ -226,23 +226,23 @@ namespace DorvaLin.Android.Core
         #endregion
 
         #region IActivityLifecycleCallbacks methods
-        public void OnActivityCreated(Activity activity, global::Android.OS.Bundle savedInstanceState)
+        public void OnActivityCreated(global::Android.App.Activity activity, global::Android.OS.Bundle savedInstanceState)
         {
             
         }
 
-        public void OnActivityDestroyed(Activity activity)
+        public void OnActivityDestroyed(global::Android.App.Activity activity)
         {
             
         }
 
-        public void OnActivityPaused(Activity activity)
+        public void OnActivityPaused(global::Android.App.Activity activity)
         {
             // Pausing one activity does not mean the app is hidden. The decision is deferred.
             CheckApplicationStateOnActivityPause();
         }
 
-        public void OnActivityResumed(Activity activity)
+        public void OnActivityResumed(global::Android.App.Activity activity)
         {
             // This is set again on resume, so the current activity points back to the right one
             // when returning to an activity that was already started.
@@ -250,19 +250,19 @@ namespace DorvaLin.Android.Core
             CheckApplicationStateOnActivityResume();
         }
 
-        public void OnActivitySaveInstanceState(Activity activity, global::Android.OS.Bundle outState)
+        public void OnActivitySaveInstanceState(global::Android.App.Activity activity, global::Android.OS.Bundle outState)
         {
             
         }
 
-        public void OnActivityStarted(Activity activity)
+        public void OnActivityStarted(global::Android.App.Activity activity)
         {
             // This is set on start as well, so the current activity is known before the first
             // resume.
             CrossCurrentActivity.Current.Activity = activity;
         }
 
-        public void OnActivityStopped(Activity activity)
+        public void OnActivityStopped(global::Android.App.Activity activity)
         {
             
         }

@@ -33,6 +33,24 @@ namespace DorvaLin.Core.CrossApplication
             }
         }
 
+        public TAppConstruct Create<TAppConstruct, TAppConstructImplementation, TParam>(TParam parameter)
+            where TAppConstruct : class
+            where TAppConstructImplementation : class, TAppConstruct
+        {
+            // The parameter is handed to the implementation's constructor; failures are wrapped
+            // like those of the parameterless overload.
+            try
+            {
+                return IOC.ConstructFactory<TAppConstructImplementation, TParam>().Invoke(parameter);
+            }
+            catch (Exception ex)
+            {
+                var exceptionMessage = string.Format(MESSAGE_CREATIONERROR, typeof(TAppConstructImplementation).FullName);
+                Logger.Error(exceptionMessage, ex);
+                throw new AppConstructCreationException(exceptionMessage, ex);
+            }
+        }
+
         public TAppConstruct Create<TAppConstruct>(Type appConstructImplementationType)
             where TAppConstruct : class
         {

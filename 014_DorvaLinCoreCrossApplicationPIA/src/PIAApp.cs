@@ -30,7 +30,6 @@ using LorleRix.Backend.Interface.Server.Provider;
 using LorleRix.Backend.Rest.Common.Http;
 using LorleRix.Backend.Rest.Common.Util;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.PermissionRole;
 
 namespace DorvaLin.Core.CrossApplication.PIA
 {

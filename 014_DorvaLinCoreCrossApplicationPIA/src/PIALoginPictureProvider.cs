@@ -1,4 +1,3 @@
-using DorvaLin.Core.Base.Util;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.ViewModel.Login;
 using DorvaLin.Core.Storage.LocalFileStorage;

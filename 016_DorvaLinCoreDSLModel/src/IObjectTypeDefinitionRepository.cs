@@ -19,6 +19,11 @@ namespace DorvaLin.Core.DSL.Model
         bool TryGetObjectTypeDefinition(ObjectTypeName objectTypeName, out IObjectTypeDefinition objectTypeDefinition);
         bool TryGetObjectTypeDefinition(ObjectType objectType, out IObjectTypeDefinition objectTypeDefinition);
         /// <summary>
+        /// The definition of the type; a type without definition throws DefinitionNotFoundException.
+        /// </summary>
+        ObjectTypeDefinition ResolveByObjectTypeName(ObjectTypeName objectTypeName);
+        ObjectTypeDefinition ResolveByObjectType(ObjectType objectType);
+        /// <summary>
         /// Builds a definition for a name the repository does not know.
         /// </summary>
         ObjectTypeDefinition CreateFallbackObjectTypeDefinition(ObjectTypeName objectTypeName);

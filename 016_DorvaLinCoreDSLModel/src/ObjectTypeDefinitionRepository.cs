@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Data;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Description;
@@ -40,6 +41,21 @@ namespace DorvaLin.Core.DSL.Model
         public bool TryGetObjectTypeDefinition(ObjectType objectType, out IObjectTypeDefinition objectTypeDefinition)
         {
             return TryGetObjectTypeDefinition(objectType?.Name, out objectTypeDefinition);
+        }
+
+        public ObjectTypeDefinition ResolveByObjectTypeName(ObjectTypeName objectTypeName)
+        {
+            if (!TryGetObjectTypeDefinition(objectTypeName, out var definition))
+            {
+                throw new DefinitionNotFoundException("ObjectType", objectTypeName);
+            }
+
+            return (ObjectTypeDefinition)definition;
+        }
+
+        public ObjectTypeDefinition ResolveByObjectType(ObjectType objectType)
+        {
+            return ResolveByObjectTypeName(objectType?.Name);
         }
 
         public ObjectTypeDefinition CreateFallbackObjectTypeDefinition(ObjectTypeName objectTypeName)

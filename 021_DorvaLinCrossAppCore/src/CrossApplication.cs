@@ -18,6 +18,7 @@ using DorvaLin.CrossApp.Core.Session;
 using DorvaLin.CrossApp.Core.Session.Security.Verifier;
 using DorvaLin.CrossApp.Core.Session.Storage;
 using IAppSessionDomain = DorvaLin.CrossApp.Core.Session.IAppSession;
+using ILanguageService = DorvaLin.CrossApp.Core.Services.ILanguageService;
 
 namespace DorvaLin.CrossApp.Core
 {
@@ -185,7 +186,7 @@ namespace DorvaLin.CrossApp.Core
                 var verificationResult = await appSession.VerifyAsync();
                 // Only a loaded session is checked. A session just created by login is used
                 // without verification.
-                if (verificationResult != SessionSecurityVerificationResult.Valid)
+                if (verificationResult != SessionSecurityVerificationResult.Success)
                 {
                     //Session is invalid -> Cannot be continued
                     _logger.Info($"App session security verification returned {verificationResult}.");
@@ -272,11 +273,11 @@ namespace DorvaLin.CrossApp.Core
             }
 
             var dialogBuilder = DialogBuilder.CreateDialog(Strings.DialogHintTitle, displayMessage)
-                                             .WithNegativeAction(Strings.LogoutButtonLabel, null);
+                                             .WithNegativeAction(Strings.LogoutButtonLabel);
             if (allowRetry)
-                dialogBuilder = dialogBuilder.WithPositiveAction(Strings.DialogRetry, null);
+                dialogBuilder = dialogBuilder.WithPositiveAction(Strings.DialogRetry);
             if (allowReport)
-                dialogBuilder = dialogBuilder.WithNeutralAction(Strings.LogsSendButton, null);
+                dialogBuilder = dialogBuilder.WithNeutralAction(Strings.LogsSendButton);
 
             var result = await _dialogManager.ShowDialogAsync(dialogBuilder.Build());
 

@@ -133,7 +133,7 @@ namespace DorvaLin.CrossApp.Core
             IOC.RegisterSingletonLazy<LorleRix.Backend.Server.Feature.IServerFeatureSet, LorleRix.Backend.Server.Feature.ServerFeatureSet>();
             IOC.RegisterSingletonLazy<LorleRix.Backend.Session.IBackendSession, LorleRix.Backend.Session.BackendSession>();
             IOC.RegisterSingletonLazy<IAuthBackend, AuthBackend>();
-            IOC.RegisterSingletonLazy<DorvaLin.Core.Base.Resource.Countries.ICountryRepository, DorvaLin.Core.Base.Resource.Countries.CountryRepository>();
+            IOC.RegisterSingletonLazy<DorvaLin.Core.Base.Resource.Countries.ICountryRepository, DorvaLin.Core.Base.CountryRepository>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Base.Availability.IAvailabilitySet, DorvaLin.Core.Base.Availability.AvailabilitySet>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Base.Setting.Server.Property.IServerSettingsPropertyLoader, DorvaLin.Core.Base.Setting.Server.Property.ServerSettingsPropertyLoader>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Base.Feature.DataProvider.BuildTypes.IBuildTypeProvider, DorvaLin.Core.Base.Feature.DataProvider.BuildTypes.BuildTypeProvider>();
@@ -241,6 +241,7 @@ namespace DorvaLin.CrossApp.Core
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Service.ErrorHandling.IGeneralExceptionHandler, DorvaLin.Core.DSL.ViewModel.Service.ErrorHandling.GeneralExceptionHandler>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Widget.Map.IMapPopupContentProvider, DorvaLin.Core.DSL.ViewModel.Widget.Map.MapPopupContentProvider>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Features.LinkActivation.ILinkActivationService, DorvaLin.Core.DSL.ViewModel.Features.LinkActivation.LinkActivationService>();
+            IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Features.ProtocolActivation.IProtocolHandlerService, DorvaLin.Core.DSL.ViewModel.Features.ProtocolActivation.ProtocolHandlerService>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Service.AddressDuplicateCheck.IAddressDuplicateCheckHandler, DorvaLin.Core.DSL.ViewModel.Service.AddressDuplicateCheck.AddressDuplicateCheckHandler>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Data.Selector.ICoreDataObjectSelector, DorvaLin.Core.DSL.ViewModel.Data.Selector.CoreDataObjectSelector>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Service.Suggestion.ISalutationPossibleValuesProvider, DorvaLin.Core.DSL.ViewModel.Service.Suggestion.SalutationPossibleValuesProvider>();

@@ -20,7 +20,6 @@ using DorvaLin.Core.Framework.Data.QueryFilter;
 using DorvaLin.Core.Storage.LegacySync;
 using DorvaLin.CrossApp.Core;
 using DorvaLin.CrossApp.Core.Backend;
-using DorvaLin.CrossApp.Core.Backend.Feature;
 using DorvaLin.CrossApp.Core.Configuration;
 using LorleRix.Backend;
 using LorleRix.Backend.Server.Configuration;

@@ -1,5 +1,3 @@
-using LorleRix.DomainEntity.Resources;
-using LorleRix.DomainEntity.Security;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Settings;
 using LorleRix.Backend.Exceptions;

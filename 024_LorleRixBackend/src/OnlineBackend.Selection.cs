@@ -1,7 +1,4 @@
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Caching;
-using LorleRix.DomainEntity.Files;
-using LorleRix.DomainEntity.Md;
 using LorleRix.DomainEntity.Settings;
 using LorleRix.DomainEntity.Tagging;
 using LorleRix.Backend.Exceptions;
@@ -11,8 +8,6 @@ using LorleRix.Backend.Rest.Calls.Tagging;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using LorleRix.DomainEntity.Resources;
-using LorleRix.DomainEntity.Security;
 using System.Net.Http.Headers;
 using LorleRix.DomainEntity.Query;
 using LorleRix.Backend.Rest.Calls.Crafty.ContentPackages;

@@ -114,7 +114,7 @@ namespace LorleRix.Backend
             ObjectTypeName objectTypeName,
             string searchTerm,
             IReadOnlyCollection<SmartTag> smartTags,
-            Query.Query query,
+            DomainEntity.Query.Query query,
             IReadOnlyCollection<FieldName> fields,
             bool excludePrivateForeignRecords,
             bool includeUncommittedRecords,
@@ -125,10 +125,7 @@ namespace LorleRix.Backend
             // The two record flags are each ANDed with a server feature. If the server lacks that
             // feature, the caller's request is dropped and the query runs without it, rather than
             // throwing NotSupportedOnBackendException as the optional endpoints here do.
-            return await LoadDataObjectsPagedAsync(
-                page, 
-                entriesPerPage, 
-                cancellationToken,
+            return await GetPagedDataObjectListAsync(
                 (effectivePage, effectiveEntriesPerPage) => new GetDataObjectListQueryRestCall(
                     this.SqlQueryBuilderFactory,
                     objectTypeName,
@@ -141,7 +138,10 @@ namespace LorleRix.Backend
                 {
                     ExcludePrivateForeignRecords = excludePrivateForeignRecords && this.ServerFeatureSet.ExcludePrivateForeignRecordsInQuery.IsAvailable,
                     IncludeUncommittedRecords = includeUncommittedRecords && this.ServerFeatureSet.CanQueryUncommittedDataObjects.IsAvailable
-                })
+                },
+                page,
+                entriesPerPage,
+                cancellationToken)
                 .ConfigureAwait(continueOnCapturedContext: false);
         }
 
@@ -227,10 +227,7 @@ namespace LorleRix.Backend
             // helper asks for, so the interval, ordering, fields and team filter stay the same on
             // every page.
             return await this
-                .LoadDataObjectsPagedAsync(
-                    1,
-                    limit,
-                    cancellationToken,
+                .GetPagedDataObjectListAsync(
                     (page, entriesPerPage) => this.CreateGetDataObjectsByIntervalRestCall(
                         objectTypeName,
                         intervalStartTime,
@@ -239,7 +236,10 @@ namespace LorleRix.Backend
                         page,
                         entriesPerPage,
                         fields,
-                        teamFilter))
+                        teamFilter),
+                    1,
+                    limit,
+                    cancellationToken)
                 .ConfigureAwait(continueOnCapturedContext: false);
         }
 
@@ -295,7 +295,7 @@ namespace LorleRix.Backend
         /// <returns>The instances of the type 'DistributionList' which were found.</returns>
         public async Task<DataObjectList> LoadDistributionListsAsync(
             string searchTerm = null,
-            Query.Query query = null,
+            DomainEntity.Query.Query query = null,
             IReadOnlyCollection<FieldName> fields = null,
             IReadOnlyCollection<SmartTag> smartTags = null,
             GUID addressGuid = null,

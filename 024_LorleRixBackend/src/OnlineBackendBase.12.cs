@@ -10,21 +10,12 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using LorleRix.Backend.Exceptions;
-using LorleRix.DomainEntity.AppMessages;
-using LorleRix.DomainEntity.Errors;
-using LorleRix.DomainEntity.Exceptions;
 using LorleRix.DomainEntity.Settings;
 using LorleRix.DomainEntity.Tagging;
-using LorleRix.DomainEntity.Tagging.Providing;
 using LorleRix.Backend.Rest.Calls;
 using LorleRix.Backend.Rest.Calls.Synchronization;
-using LorleRix.DomainEntity.Charts;
 using LorleRix.Backend.Rest.Calls.Crafty.ContentPackages;
 using VelreRa.Extensions;
-using LorleRix.DomainEntity.Crm;
-using LorleRix.DomainEntity.LicenseAudits;
-using LorleRix.DomainEntity.Shop;
-using LorleRix.DomainEntity.TimeTracker;
 
 namespace LorleRix.Backend
 {

@@ -31,14 +31,6 @@ namespace LorleRix.Backend
 
         #endregion Private Classes
 
-        /// <summary>
-        /// Initializes a new instance of the <see cref="OnlineBackendBase"/> class.
-        /// </summary>
-        protected OnlineBackendBase(string scheme, string host, int port, string instanceName, string submodule, BackendType backendType)
-            : base(scheme, host, port, instanceName, submodule, backendType)
-        {
-        }
-
         #region IOnlineBackend
 
         /// <summary>
@@ -189,14 +181,6 @@ namespace LorleRix.Backend
             // This call takes the record id as a string, so the GUID is cast before it is passed
             // on.
             await RunCallWithoutResultAsync(new SaveDataObjectSmartUserTagsRestCall(objectTypeName, (string)gguid, addedTags, removedTags), cancellationToken);
-        }
-
-        public async Task SearchForRelationObjects(ObjectTypeName parentObjectTypeName, GUID parentGuid, string parentETag, ObjectTypeName dependentDataObjectTypeName, IDataObjectList dependentObjects, CancellationToken? cancellationToken)
-        {
-            var restCall = new SearchForRelationObjectsRestCall(parentObjectTypeName, parentGuid, parentETag, dependentDataObjectTypeName, dependentObjects);
-
-            // The response is awaited only so that failures surface; its result is discarded.
-            await RunCallWithResultAsync(restCall, cancellationToken: cancellationToken);
         }
     }
 }

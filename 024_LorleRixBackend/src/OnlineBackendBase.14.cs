@@ -9,36 +9,19 @@ namespace LorleRix.Backend
     using DomainEntity;
     using DomainEntity.Crafty;
     using DomainEntity.Crafty.Settings;
-    using DomainEntity.Data;
-    using DomainEntity.Data.Exceptions.Translated;
-    using DomainEntity.Metadata;
-    using DomainEntity.Operators;
-    using DomainEntity.Security;
     using DomainEntity.Synchronization;
     using DomainEntity.Tagging;
-    using DomainEntity.Userspace.Requests;
-    using Events.Args;
     using Exceptions;
     using MimeKit;
     using Newtonsoft.Json;
     using Rest;
     using Rest.Calls;
     using Rest.Calls.Crafty;
-    using Rest.Calls.Crafty.Operators;
     using Rest.Calls.Crafty.Settings;
     using Rest.Calls.PushNotifications;
     using Rest.Calls.Synchronization;
     using Rest.Calls.Tagging;
-    using ResultData;
-    using RolesAndPermissions;
-    using ServerFeatureLib.Features.AudioNotes;
-    using ServerFeatureLib.Features.ObjectMessaging;
-    using ServerFeatureLib.Features.PushNotifications;
-    using ServerFeatureLib.Features.Tagging;
-    using ServerFeatureLib.Services;
     using Services;
-    using Sessions;
-    using Settings;
     using Utils;
 
     /// <summary>

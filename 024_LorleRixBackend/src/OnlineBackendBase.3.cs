@@ -11,6 +11,7 @@ using LorleRix.DomainEntity.Tagging;
 using LorleRix.DomainEntity.Query;
 using LorleRix.Backend.Rest;
 using LorleRix.Backend.Rest.Calls;
+using LorleRix.Backend.Rest.Calls.DocumentEdit;
 
 namespace LorleRix.Backend
 {
@@ -44,21 +45,16 @@ namespace LorleRix.Backend
             CancellationToken? cancellationToken = null)
         {
             // get from server
-            IHttpResponse<string> response = await RunCallWithResultAsync(new GetResourcesRestCall(foreignEditPermissionsForObjectType), cancellationToken);
+            var call = new GetResourcesWithForeignEditPermissionsRestCall();
+            call.GrantedForeignEditPermissionTypes.AddRange(foreignEditPermissionsForObjectType);
+            var box = await RunCallWithResultAsync(call, cancellationToken);
 
             // check if the new etag is the same as the cached etag (nothing changed)
-            if (cachedEtag == response.ETag)
+            if (cachedEtag == box.ETag)
                 return null;
 
-            // get new information
-            var box = ObjectXmlSerializer.DeserializeRest<PermissionOwnerList<ResourceObject>>(response.ResponseBody);
-            // The etag of the whole list goes on the box, so every owner shares the same
-            // AggregatedEtag. Pass this value back as cachedEtag on the next call so that an
-            // unchanged list can be detected.
-            box.AggregatedEtag = response.ETag;
-
-            // The box is built from the response body only after the etag check. When nothing
-            // changed, nothing is deserialized and the caller's existing data stays as it is.
+            // The etag of the whole list is on the box. Pass this value back as cachedEtag on the
+            // next call so that an unchanged list can be detected.
             return box;
         }
 
@@ -67,8 +63,9 @@ namespace LorleRix.Backend
         /// </summary>
         public async Task DownloadDocument(GUID gguid, ICrossPlatformFile outputFile, CancellationToken? cancellationToken = null)
         {
-            // The content is written to outputFile by the rest call, and nothing is returned.
-            await RunCallWithoutResultAsync(new DownloadDocumentRestCall(gguid, outputFile), cancellationToken);
+            // A document's content is the file of its Document record, written to outputFile, and
+            // nothing is returned.
+            await DownloadDataObjectFile(ObjectTypeNames.Document, gguid, outputFile, cancellationToken);
         }
 
         /// <summary>
@@ -86,7 +83,7 @@ namespace LorleRix.Backend
         {
             // The content is written to outputFile, and the name of that file is replaced by the
             // original name from the server.
-            await RunCallWithoutResultAsync(new DownloadDataObjectFileRestCall(objectTypeName, gguid, outputFile), cancellationToken);
+            await RunCallWithResultAsync(new DownloadDataObjectFileRestCall(objectTypeName, gguid, outputFile), cancellationToken);
         }
 
         /// <summary>
@@ -116,9 +113,11 @@ namespace LorleRix.Backend
         public async Task<IDataObjectList> GetRecentlyUsedDataObjectList(ObjectTypeName objectTypeName, IReadOnlyCollection<FieldName> fields = null, Query query = null, int? limit = null, CancellationToken? cancellationToken = null)
         {
             // fields, query and limit are optional. A null value is passed on to the rest call,
-            // which decides what null means.
-            var restCall = new GetRecentlyUsedDataObjectListRestCall(objectTypeName, fields, query, limit);
-            return await RunCallWithResultAsync(restCall, cancellationToken);
+            // which decides what null means; the call has no limit, so at most limit records of
+            // the answer are kept.
+            var restCall = new GetRecentlyUsedDataObjectListRestCall(QueryModifierService, QueryFilterSerializer, objectTypeName) { Fields = fields, Query = query };
+            var result = await RunCallWithResultAsync(restCall, cancellationToken);
+            return limit.HasValue && result != null ? new DataObjectList(result.Take(limit.Value)) : result;
         }
 
         /// <summary>
@@ -147,10 +146,9 @@ namespace LorleRix.Backend
         /// <exception cref="BackendException" />
         public async Task<DataObjectList> GetDossier(ObjectTypeName objectTypeName, GUID gguid, IEnumerable<ObjectTypeName> objectTypes = null, string searchTerm = null, IEnumerable<IQueryOrdering> orderBy = null, int page = 1, int entriesPerPage = 100, CancellationToken? cancellationToken = null)
         {
-            // orderBy is copied into a list when the call is built, so the sequence is enumerated
-            // once, here. A null orderBy stays null and is passed on as null.
-            var restCall = new GetDossierRestCall(objectTypeName, gguid, objectTypes, searchTerm, orderBy?.ToList(), page, entriesPerPage);
-            var result = await RunCallWithResultAsync(restCall, cancellationToken);
+            // orderBy is copied into a list here, so the sequence is enumerated once. A null orderBy
+            // stays null and is passed on as null.
+            var result = await LoadDossierAsync(objectTypeName, gguid, objectTypes, page, entriesPerPage, searchTerm, cancellationToken, orderBy?.ToList());
             return result;
         }
 
@@ -170,8 +168,7 @@ namespace LorleRix.Backend
             // includeCorporateDossier is passed straight to the rest call, which decides whether
             // the corporate entries are merged in. Unlike GetDossier, this method has no ordering
             // parameter.
-            var restCall = new GetCollectionDossierRestCall(gguid, includeCorporateDossier, objectTypes, searchTerm, page, entriesPerPage);
-            var result = await RunCallWithResultAsync(restCall, cancellationToken);
+            var result = await GetCollectionDossierAsync(gguid, includeCorporateDossier, objectTypes, searchTerm, page, entriesPerPage, cancellationToken);
             return result;
         }
 
@@ -181,7 +178,7 @@ namespace LorleRix.Backend
         /// </summary>
         public async Task<JournalInfoList> GetJournalInfo(ObjectTypeName objectTypeName, IEnumerable<GUID> guids)
         {
-            var restCall = new GetJournalInfoRestCall(objectTypeName, guids);
+            var restCall = new JournalInfoRestCall(TeamFilterSerializer, objectTypeName, guids);
             return await RunCallWithResultAsync(restCall);
         }
 
@@ -191,7 +188,7 @@ namespace LorleRix.Backend
         /// </summary>
         public async Task<DataObjectList> GetMultipleDataObjects(ObjectTypeName objectTypeName, IEnumerable<GUID> guids)
         {
-            var restCall = new GetMultipleDataObjectsRestCall(objectTypeName, guids);
+            var restCall = new MultiGetRestCall(objectTypeName, guids);
             return await RunCallWithResultAsync(restCall);
         }
 
@@ -221,11 +218,28 @@ namespace LorleRix.Backend
         /// <exception cref="BackendException" />
         public async Task<LinkObjectList> GetLinks(ObjectTypeName sourceObjectTypeName, GUID sourceGuid, ObjectTypeName targetObjectTypeName, LinkQueryDescription linkQueryDescription, CancellationToken? cancellationToken = null)
         {
-            // linkQueryDescription is handed to the rest call as is and describes which links
-            // between source and target are returned.
-            var getLinksRest = new GetLinksRestCall(sourceObjectTypeName, sourceGuid, targetObjectTypeName, linkQueryDescription);
-            
-            return await RunCallWithResultAsync(getLinksRest, cancellationToken);
+            // linkQueryDescription describes which links between source and target are returned.
+            var getLinksRest = new GetLinksRestCall(sourceObjectTypeName, sourceGuid)
+            {
+                TargetObjectTypeName = targetObjectTypeName,
+                Attribute = linkQueryDescription?.Attribute,
+                SourceRole = linkQueryDescription?.SourceRole,
+                TargetRole = linkQueryDescription?.TargetRole
+            };
+            var linkTableObjects = await RunCallWithResultAsync(getLinksRest, cancellationToken);
+
+            // The link table holds each link once in table order; it is turned so that the source
+            // record stands on the left, and only links in the asked direction are kept.
+            var links = linkTableObjects
+                .Select(linkTableObject => linkTableObject.Left.ObjectTypeName == sourceObjectTypeName && linkTableObject.Left.Guid == sourceGuid
+                    ? new LinkObject(linkTableObject.Left.ObjectTypeName, linkTableObject.Left.Guid, linkTableObject.Left.Role,
+                                     linkTableObject.Right.ObjectTypeName, linkTableObject.Right.Guid, linkTableObject.Right.Role,
+                                     linkTableObject.Direction.ToLinkDirection(), linkTableObject.Attribute)
+                    : new LinkObject(linkTableObject.Right.ObjectTypeName, linkTableObject.Right.Guid, linkTableObject.Right.Role,
+                                     linkTableObject.Left.ObjectTypeName, linkTableObject.Left.Guid, linkTableObject.Left.Role,
+                                     linkTableObject.Direction.Reverse().ToLinkDirection(), linkTableObject.Attribute))
+                .Where(linkObject => linkQueryDescription?.Direction == null || linkObject.Direction == linkQueryDescription.Direction.Value);
+            return new LinkObjectList(links);
         }
 
         /// <summary>
@@ -235,9 +249,9 @@ namespace LorleRix.Backend
         /// <exception cref="BackendException" />
         public async Task SaveLinks(IReadOnlyCollection<LinkObject> linksToCreate, IReadOnlyCollection<LinkObject> linksToDelete, CancellationToken? cancellationToken = null)
         {
-            // Creation and deletion go out in a single call. A partner link in either collection
-            // is rejected as described in the exceptions above.
-            await RunCallWithoutResultAsync(new SaveLinksRestCall(linksToCreate, linksToDelete), cancellationToken);
+            // Deletions and creations go out link by link; a partner link in either collection is
+            // rejected as described in the exceptions above.
+            await SaveLinksAsync(linksToDelete, linksToCreate, cancellationToken);
         }
 
         /// <summary>
@@ -249,7 +263,7 @@ namespace LorleRix.Backend
         {
             // Deletes the one given link object through its own call, separate from the batch in
             // SaveLinks.
-            await RunCallWithoutResultAsync(new DeleteLinkRestCall(link), cancellationToken);
+            await DeleteLinkObjectAsync(link, cancellationToken);
         }
         #endregion
 
@@ -276,7 +290,7 @@ namespace LorleRix.Backend
         {
             // countryCode is passed through unchanged, and any format check is left to the rest
             // call.
-            return await RunCallWithResultAsync(new GetSalutationsForCountryRestCall(countryCode), cancellationToken);
+            return await RunCallWithResultAsync(new GetMultipleSalutationsByCountryRestCall(countryCode), cancellationToken);
         }
         #endregion
 
@@ -291,7 +305,7 @@ namespace LorleRix.Backend
         {
             // module is a plain string, not an ObjectTypeName, and is forwarded without
             // validation.
-            return await RunCallWithResultAsync(new GetSuggestionRecordsRestCall(module), cancellationToken);
+            return await RunCallWithResultAsync(new GetSuggestedRecordsRestCall(module), cancellationToken);
         }
 
         #endregion
@@ -323,7 +337,7 @@ namespace LorleRix.Backend
         {
             // maxWidth and maxHeight are optional limits forwarded to the rest call. Null means no
             // limit is passed for that dimension.
-            await RunCallWithoutResultAsync(new DownloadDataObjectImageRestCall(objectTypeName, guid, outputFile, maxWidth, maxHeight), cancellationToken);
+            await RunCallWithResultAsync(new GetDataObjectImageRestCall(objectTypeName, guid, outputFile, maxWidth, maxHeight), cancellationToken);
         }
         #endregion
 
@@ -369,7 +383,16 @@ namespace LorleRix.Backend
         {
             // The guid, search term, smart tags, query, paging and fields are all forwarded to one
             // rest call, and filtering is done there.
-            return await RunCallWithResultAsync(new GetAddressesForDistributionListRestCall(distributionListGuid, searchTerm, smartTags, query, page, entriesPerPage, fields), cancellationToken);
+            var call = new GetAddressesForDistributionListRestCall(QueryFilterSerializer, TeamFilterSerializer, SmartTagFilterSerializer, distributionListGuid)
+            {
+                SearchTerm = searchTerm,
+                SmartTags = smartTags,
+                Query = query,
+                Page = page,
+                EntriesPerPage = entriesPerPage,
+                Fields = fields
+            };
+            return await RunCallWithResultAsync(call, cancellationToken);
         }
 
         /// <summary>
@@ -380,7 +403,7 @@ namespace LorleRix.Backend
         {
             // This takes the same filter and paging options as the distribution list member query,
             // but starts from the address side.
-            return await RunCallWithResultAsync(new GetDistributionListsForAddressRestCall(addressGuid, searchTerm, smartTags, query, page, entriesPerPage, fields), cancellationToken);
+            return await LoadDistributionListsAsync(searchTerm, query, fields, smartTags, addressGuid, page, entriesPerPage, cancellationToken);
         }
 
         /// <summary>
@@ -390,7 +413,7 @@ namespace LorleRix.Backend
         {
             // No guid is given here, so the only restriction comes from the optional filters and
             // the paging.
-            return await RunCallWithResultAsync(new GetAllDistributionListsRestCall(searchTerm, smartTags, query, page, entriesPerPage, fields), cancellationToken);
+            return await LoadDistributionListsAsync(searchTerm, query, fields, smartTags, null, page, entriesPerPage, cancellationToken);
         }
 
         /// <summary>
@@ -438,12 +461,11 @@ namespace LorleRix.Backend
         /// <summary>
         /// Runs a call to the Rest Backend.
         /// </summary>
-        protected async Task<T> RunCallWithResultAsync<T>(RestCall<T> restCall, CancellationToken? cancellationToken = null, string ifNoneMatchEtag = null)
+        protected async Task<T> RunCallWithResultAsync<T>(RestCall<T> restCall, CancellationToken? cancellationToken = null, string cachedEtag = null)
         {
-            // The true flag tells RunCall that this call yields a result to return.
-            // ifNoneMatchEtag is forwarded unchanged, and null means no If-None-Match condition is
-            // sent.
-            return await RunCall(restCall, true, ifNoneMatchEtag: ifNoneMatchEtag, cancellationToken: cancellationToken);
+            // The call yields a result to return. cachedEtag is forwarded unchanged, and null
+            // means no If-None-Match condition is sent.
+            return await ExecuteCallAsync(restCall, cachedEtag, cancellationToken);
         }
 
         /// <summary>
@@ -451,9 +473,9 @@ namespace LorleRix.Backend
         /// </summary>
         protected async Task RunCallWithoutResultAsync(RestCall restCall, CancellationToken? cancellationToken = null)
         {
-            // The false flag means no result is read from the response. The caller only waits for
-            // completion or an exception.
-            await RunCall(restCall, false, cancellationToken: cancellationToken);
+            // No result is read from the response. The caller only waits for completion or an
+            // exception.
+            await ExecuteCallAsync(restCall, null, cancellationToken);
         }
 
         #region Email
@@ -471,7 +493,7 @@ namespace LorleRix.Backend
         public async Task<BinaryResponse> GetEmail(GUID emailGguid, CancellationToken? cancellationToken = null)
         {
             // The result is a binary response carrying the whole message, not a parsed object.
-            return await RunCallWithResultAsync(new GetEmailRestCall(emailGguid), cancellationToken);
+            return await RunCallWithResultAsync(new GetEmailRestCall(emailGguid, false), cancellationToken);
         }
 
         /// <summary>
@@ -486,7 +508,7 @@ namespace LorleRix.Backend
         {
             // The body comes back as a binary response whose media type tells the caller how to
             // read the content.
-            return await RunCallWithResultAsync(new GetEmailBodyRestCall(emailGguid), cancellationToken);
+            return await RunCallWithResultAsync(new GetEmailRestCall(emailGguid, true), cancellationToken);
         }
 
         /// <summary>
@@ -515,7 +537,7 @@ namespace LorleRix.Backend
         {
             // id selects the attachment within the email given by guid, and the content is written
             // to outputFile.
-            await RunCallWithoutResultAsync(new DownloadEmailAttachmentRestCall(guid, id, outputFile), cancellationToken);
+            await RunCallWithResultAsync(new GetEmailAttachmentRestCall(guid, id, outputFile), cancellationToken);
         }
 
         #endregion

@@ -79,7 +79,7 @@ namespace LorleRix.Backend
 
 		public async Task<GUID> CreateEmailAsync(
 			Stream emlContent, 
-			ForeignEditPermission foreignEditPermission = null,
+			ForeignEditPermission foreignEditPermission = default,
 			TimeSpan? timeout = default(TimeSpan?),
 			CancellationToken? cancellationToken = null
 		)

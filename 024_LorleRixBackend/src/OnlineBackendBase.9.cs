@@ -312,7 +312,7 @@ namespace LorleRix.Backend
             // When cachedEtag still matches, the documented result is null rather than a stream,
             // so callers must handle a null StreamWithETag as "unchanged".
             var result = await RunCallWithResultAsync(
-                new GetCraftyIconRestCall(iconReference),
+                new Rest.Calls.Crafty.Icons.GetCraftyIconRestCall(iconReference),
                 cancellationToken: cancellationToken,
                 cachedEtag: cachedEtag
             );

@@ -13,6 +13,9 @@ namespace LorleRix.DomainEntity
         
         AddressOverall = 3,
         
-        AddressCorporateGroup = 4
+        AddressCorporateGroup = 4,
+
+        Company = AddressCompany,
+        ContactPerson = AddressContact
     }
 }

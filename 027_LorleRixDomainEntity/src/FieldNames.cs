@@ -466,6 +466,7 @@ namespace LorleRix.DomainEntity
             public static FieldName Rebate { get { return "REBATE"; } }
             public static FieldName Discount { get { return "DISCOUNT"; } }
             public static FieldName DiscountAbsolute { get { return "DISCOUNTABSOLUT"; } }
+            public static FieldName DiscountAbsoluteOldName { get { return "DISCOUNTABSOLUTE"; } }
             public static FieldName MarginalReturn { get { return "MARGINALRETURN"; } }
             public static FieldName MarginalReturnRelative { get { return "MARGINALRETURNRELATIVE"; } }
             public static FieldName Quantity { get { return "QUANTITY"; } }

@@ -3,8 +3,8 @@ namespace LorleRix.DomainEntity
     using Newtonsoft.Json;
 
     /// <summary>
-    /// Most values mirror PermissionRight. Private, at -1, and FullAccess, at 0xFFFF, are values of
-    /// this enum only.
+    /// Most values mirror PermissionRight. Private, at -1, FullAccess, at 0xFFFF, and
+    /// ForeignEditPermissionDefault, at -2, are values of this enum only.
     /// </summary>
     public enum ForeignEditPermission
     {
@@ -22,6 +22,14 @@ namespace LorleRix.DomainEntity
 
         Delete = (int)PermissionRight.Delete,
 
-        FullAccess = 0xFFFF
+        FullAccess = 0xFFFF,
+
+        /// <summary>
+        /// The open backend's levels: All and None are other names for FullAccess and Confidential
+        /// (no access for others); Default, at -2, leaves the server's default in place.
+        /// </summary>
+        ForeignEditPermissionAll = FullAccess,
+        ForeignEditPermissionNone = Confidential,
+        ForeignEditPermissionDefault = -2
     }
 }

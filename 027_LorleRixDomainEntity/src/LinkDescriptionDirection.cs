@@ -12,5 +12,8 @@ namespace LorleRix.DomainEntity
         LeftToRight = (int)LinkDirection.SourceToTarget,
 
         RightToLeft = (int)LinkDirection.TargetToSource,
+
+        SourceTarget = LeftToRight,
+        TargetSource = RightToLeft,
     }
 }

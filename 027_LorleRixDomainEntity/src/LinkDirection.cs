@@ -9,6 +9,13 @@ namespace LorleRix.DomainEntity
 
         SourceToTarget = 1,
 
-        TargetToSource = 2
+        TargetToSource = 2,
+
+        /// <summary>
+        /// Other names for the same directions, as the link hierarchy storage uses them.
+        /// </summary>
+        BothWays = Bidirectional,
+        SourceTarget = SourceToTarget,
+        TargetSource = TargetToSource
     }
 }

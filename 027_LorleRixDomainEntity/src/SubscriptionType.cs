@@ -9,6 +9,16 @@ namespace LorleRix.DomainEntity
 
         EchobotUvzLicense,
 
-        ExchangeSync
+        ExchangeSync,
+
+        Echobot,
+
+        EchoThema,
+
+        EchoPresse,
+
+        Notification,
+
+        Capture
     }
 }

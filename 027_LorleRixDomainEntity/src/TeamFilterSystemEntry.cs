@@ -9,6 +9,10 @@ namespace LorleRix.DomainEntity
 
         ExternalAccess,
 
-        PublicRecords
+        PublicRecords,
+
+        SystemOnlyPersonalData,
+
+        SystemOnlyMissingAccessRight
     }
 }

@@ -9,6 +9,12 @@ namespace LorleRix.DomainEntity
 
         Group = 1,
 
-        Resource = 2
+        Resource = 2,
+
+        Owner = 3,
+
+        Human = 4,
+
+        Robot = 5
     }
 }

@@ -21,6 +21,8 @@ namespace DorvaLin.CrossApp.TortaVel.Strings
 
         public string AddressUnknownCompany => AppSpecificTranslations.AddressUnknownCompany;
 
+        public string AddressAssignCompany => AppSpecificTranslations.AddressAssignCompany;
+
         public string PermissionOwnersWidgetCaption => AppSpecificTranslations.PermissionOwnersWidgetCaption;
 
         public string PermissionOwnersWidgetPublic => AppSpecificTranslations.PermissionOwnersWidgetPublic;

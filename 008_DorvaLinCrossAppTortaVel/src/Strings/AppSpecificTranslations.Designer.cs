@@ -225,6 +225,15 @@ namespace DorvaLin.CrossApp.TortaVel.Strings {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Firma zuordnen.
+        /// </summary>
+        internal static string AddressAssignCompany {
+            get {
+                return ResourceManager.GetString("AddressAssignCompany", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Datenbank.
         /// </summary>
         internal static string DatabaseTenantLabel {

@@ -28,7 +28,6 @@ using DorvaLin.Core.Framework.Common.Drawing;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Geometry;
 using DorvaLin.Core.Framework.Common.Imaging;
-using DorvaLin.Core.Framework.Common.Logging;
 using DorvaLin.Core.Framework.Common.Pages;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.CrossApp.Core;

@@ -10,7 +10,6 @@ using VelreRa.Extensions;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Controls;
 using DorvaLin.Core.Base.Interface;
-using DorvaLin.Core.Framework.Common.Color;
 using DorvaLin.Core.Framework.Common.Pages;
 using DorvaLin.Core.Framework.Common.View;
 
@@ -60,7 +59,7 @@ namespace DorvaLin.Android.Core.Activities
         {
             switch (preferredOrientation)
             {
-                case CrossPreferredDeviceOrientation.None:
+                case CrossPreferredDeviceOrientation.Default:
                     break;
                 case CrossPreferredDeviceOrientation.Portrait:
                     RequestedOrientation = ScreenOrientation.Portrait;
@@ -68,7 +67,7 @@ namespace DorvaLin.Android.Core.Activities
                 case CrossPreferredDeviceOrientation.PortraitUpsideDown:
                     RequestedOrientation = ScreenOrientation.ReversePortrait;
                     break;
-                case CrossPreferredDeviceOrientation.AnyPortrait:
+                case CrossPreferredDeviceOrientation.PortraitAny:
                     RequestedOrientation = ScreenOrientation.SensorPortrait;
                     break;
                 case CrossPreferredDeviceOrientation.LandscapeLeft:
@@ -77,10 +76,10 @@ namespace DorvaLin.Android.Core.Activities
                 case CrossPreferredDeviceOrientation.LandscapeRight:
                     RequestedOrientation = ScreenOrientation.ReverseLandscape;
                     break;
-                case CrossPreferredDeviceOrientation.AnyLandscape:
+                case CrossPreferredDeviceOrientation.LandscapeAny:
                     RequestedOrientation = ScreenOrientation.SensorLandscape;
                     break;
-                case CrossPreferredDeviceOrientation.All:
+                case CrossPreferredDeviceOrientation.Any:
                     RequestedOrientation = ScreenOrientation.FullSensor;
                     break;
             }

@@ -5,7 +5,6 @@ using Android.Content.PM;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
-using Calligraphy;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Activities;
 using DorvaLin.Android.Core.Login.Fragments;

@@ -72,7 +72,7 @@ namespace DorvaLin.Android.Core.Platform
 			}
 		}
 
-		private void ShowDialog(Activity currentActivity, DialogViewModel dialogViewModel, TaskCompletionSource<DialogResult> taskCompletionSource)
+		private void ShowDialog(global::Android.App.Activity currentActivity, DialogViewModel dialogViewModel, TaskCompletionSource<DialogResult> taskCompletionSource)
 		{
 			var dialogBuilder = CreateDialogBuilder(currentActivity, dialogViewModel);
 			var dialog = dialogBuilder.Create();

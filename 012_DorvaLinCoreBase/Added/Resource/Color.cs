@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 
 namespace DorvaLin.Core.Base.Resource
@@ -74,6 +75,50 @@ namespace DorvaLin.Core.Base.Resource
         public override string ToString()
         {
             return GetHex();
+        }
+
+        /// <summary>
+        /// The contrast ratio of the two colours as WCAG defines it, from 1 (same luminance) to 21
+        /// (black on white); the order of the two does not matter. Alpha is not considered.
+        /// </summary>
+        public double ContrastRatio(Color other)
+        {
+            double luminance = GetRelativeLuminance();
+            double otherLuminance = other.GetRelativeLuminance();
+            double lighter = Math.Max(luminance, otherLuminance);
+            double darker = Math.Min(luminance, otherLuminance);
+            return (lighter + 0.05) / (darker + 0.05);
+        }
+
+        private double GetRelativeLuminance()
+        {
+            return 0.2126 * GetLinearComponent(Red) + 0.7152 * GetLinearComponent(Green) + 0.0722 * GetLinearComponent(Blue);
+        }
+
+        private static double GetLinearComponent(byte component)
+        {
+            double value = component / 255.0;
+            return value <= 0.03928 ? value / 12.92 : Math.Pow((value + 0.055) / 1.055, 2.4);
+        }
+
+        public static bool operator ==(Color left, Color right)
+        {
+            return left.Equals(right);
+        }
+
+        public static bool operator !=(Color left, Color right)
+        {
+            return !left.Equals(right);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Color other && Red == other.Red && Green == other.Green && Blue == other.Blue && Alpha == other.Alpha;
+        }
+
+        public override int GetHashCode()
+        {
+            return (Alpha << 24) | (Red << 16) | (Green << 8) | Blue;
         }
     }
 }

@@ -4,6 +4,7 @@ using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.Base.Setting;
 using DorvaLin.Core.Base.Setting.Value;
 using LorleRix.Backend.Server.Feature;
+using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.Base.Availability
 {
@@ -58,6 +59,13 @@ namespace DorvaLin.Core.Base.Availability
 											&& _session.Settings.General.OfflineSyncEnabled;
 
 
+
+		/// <summary>
+		/// Servers without the auto-login privileged operation place no restriction; otherwise the
+		/// session owner needs the ALLOWAUTOLOGIN privilege.
+		/// </summary>
+		public bool AutoLogin => !_serverFeatureSet.AutoLoginPrivilegedOperation.IsAvailable
+								 || (_session?.Owner?.IsPrivilegedOperationAvailable(PrivilegedOperations.AllowAutoLogin) ?? false);
 
 		/// <summary>
 		/// True only when the device is offline and sync is active.

@@ -15,5 +15,6 @@ namespace DorvaLin.Core.Base.Availability
 		bool IsProductCatalogAvailable { get; }
 		bool CanCreateOpportunityPositionViaProductCatalog { get; }
 		bool CanCreateOpportunityPositionGroupViaForm { get; }
+		bool AutoLogin { get; }
 	}
 }

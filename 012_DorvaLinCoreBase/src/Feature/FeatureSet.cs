@@ -399,6 +399,54 @@ namespace DorvaLin.Core.Base.Feature
 	        .Toggle(ToggleValue.On);
 
         /// <summary>
+        /// Features named by the view models and synchronizers; the ones below without a product or
+        /// server condition are decided by their toggle alone, the others are other names for the
+        /// features they return.
+        /// </summary>
+        public IFeature AddressNameBasedFieldCalculation => AFeature().Toggle(ToggleValue.On);
+
+        public IFeature AppIconDownloading => AFeature().Toggle(ToggleValue.On);
+
+        public IFeature AppWhitelisting => AFeature().Toggle(ToggleValue.On);
+
+        public IFeature AutomaticallyAddPermittedContactMethods => AFeature().Toggle(ToggleValue.On);
+
+        public IFeature CombinedMetadataCall => AFeature().Toggle(ToggleValue.On);
+
+        public IFeature DocumentUploadFromSharingAndDragAndDrop => AFeature().Toggle(ToggleValue.On);
+
+        public IFeature FingerprintWhenAppComesToForeground => AFeature().Toggle(ToggleValue.On);
+
+        public IFeature FormattedNotesEditMode => AFeature().Toggle(ToggleValue.On);
+
+        public IFeature ListIconDownloading => AFeature().Toggle(ToggleValue.On);
+
+        public IFeature MandatoryPrimaryLinks => AFeature().Toggle(ToggleValue.On);
+
+        public IFeature OfflineViews => AFeature().Toggle(ToggleValue.On);
+
+        public IFeature SendDeviceIdAtLogin => AFeature().Toggle(ToggleValue.On);
+
+        public IFeature UseSyncFramework => AFeature().Toggle(ToggleValue.On);
+
+        /// <summary>
+        /// The developer page is offered in debug builds only.
+        /// </summary>
+        public IFeature NavigateToDeveloperPageOnNotSupportedServerVersion => AFeature().Toggle(ToggleValue.Debug);
+
+        public IFeature OfflineDossier => DossierOfflineSync;
+
+        public IFeature OpenCardScannerFromApp => BusinessCardScanning;
+
+        public IFeature PrimaryLinkWidget => ParentsWidget;
+
+        public IFeature TimeRecordingCreate => TimeRecording;
+
+        public IFeature TimeRecordingEdit => TimeRecording;
+
+        public IFeature TimeRecordingRead => TimeRecording;
+
+        /// <summary>
         /// The server feature set goes to the base class, which presumably evaluates every Requires
         /// condition against the capabilities the server reports.
         /// </summary>

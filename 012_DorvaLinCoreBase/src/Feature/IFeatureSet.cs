@@ -345,5 +345,45 @@ namespace DorvaLin.Core.Base.Feature
         /// Enables the "in-app" web browser search actions (eg. web page, social media, company register, ...)
         /// </summary>
         IFeature InAppSearchButton { get; }
+    
+        IFeature AddressNameBasedFieldCalculation { get; }
+
+        IFeature AppIconDownloading { get; }
+
+        IFeature AppWhitelisting { get; }
+
+        IFeature AutomaticallyAddPermittedContactMethods { get; }
+
+        IFeature CombinedMetadataCall { get; }
+
+        IFeature DocumentUploadFromSharingAndDragAndDrop { get; }
+
+        IFeature FingerprintWhenAppComesToForeground { get; }
+
+        IFeature FormattedNotesEditMode { get; }
+
+        IFeature ListIconDownloading { get; }
+
+        IFeature MandatoryPrimaryLinks { get; }
+
+        IFeature NavigateToDeveloperPageOnNotSupportedServerVersion { get; }
+
+        IFeature OfflineDossier { get; }
+
+        IFeature OfflineViews { get; }
+
+        IFeature OpenCardScannerFromApp { get; }
+
+        IFeature PrimaryLinkWidget { get; }
+
+        IFeature SendDeviceIdAtLogin { get; }
+
+        IFeature TimeRecordingCreate { get; }
+
+        IFeature TimeRecordingEdit { get; }
+
+        IFeature TimeRecordingRead { get; }
+
+        IFeature UseSyncFramework { get; }
     }
 }

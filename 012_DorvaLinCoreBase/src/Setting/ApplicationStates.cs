@@ -22,6 +22,7 @@ namespace DorvaLin.Core.Base.Setting
         /// values stored under the old key.
         /// </summary>
         public ISetting<long> LastSyncedTimestamp { get; } = ASessionSetting<long>("LastSyncTimestamp").WithDefault(0);
+        public ISetting<bool> MetadataCachingEnabled { get; } = ASessionSetting<bool>("MetadataCachingEnabled");
         public ISetting<SyncOperationSummary> SyncSummary { get; } = ASessionSetting<SyncOperationSummary>("SyncSummary");
         public ISetting<bool> UseSyncFrameworkStorage { get; } = ASessionSetting<bool>("SyncFrameworkEnabled");
         public ISetting<string> LastAddressImportInfo { get; } = ASessionSetting<string>("LastAddressImportSummary").WithDefault(string.Empty);

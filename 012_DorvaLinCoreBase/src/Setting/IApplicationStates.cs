@@ -23,6 +23,11 @@ namespace DorvaLin.Core.Base.Setting
         ISetting<long> LastSyncedTimestamp { get; }
 
         /// <summary>
+        /// True, if the cached metadata may be used for the current user.
+        /// </summary>
+        ISetting<bool> MetadataCachingEnabled { get; }
+
+        /// <summary>
         /// Contains the last sync summary. It is reloaded from the server, if missed (eg. new session).
         /// </summary>
         ISetting<SyncOperationSummary> SyncSummary { get; }

@@ -15,6 +15,11 @@ namespace DorvaLin.Core.Base.Setting
         ISetting<bool> OfflineEnabled { get; }
 
         /// <summary>
+        /// The user who switched offline mode on (an IsNull user object if nobody did); one for all users of the device.
+        /// </summary>
+        ISetting<UserObject> OfflineOwnerUser { get; }
+
+        /// <summary>
         /// True, if synchronizing dossiers during db sync is enabled
         /// </summary>
         ISetting<bool> DossierOfflineSyncEnabled { get; }

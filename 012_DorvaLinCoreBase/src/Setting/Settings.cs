@@ -15,6 +15,8 @@ namespace DorvaLin.Core.Base.Setting
         /// </summary>
         public ISetting<bool> OfflineEnabled { get; } = ASessionSetting<bool>("OfflineEnabled");
 
+        public ISetting<UserObject> OfflineOwnerUser { get; } = AGlobalSetting<UserObject>("OfflineOwnerUser").WithDefault(new UserObject() { IsNull = true });
+
         public ISetting<bool> DossierOfflineSyncEnabled { get; } = ASessionSetting<bool>("DossierOfflineSyncEnabled");
 
         public ISetting<IList<ObjectTypeName>> DossierOfflineSyncTypes { get; } = ASessionSetting<IList<ObjectTypeName>>("DossierOfflineSyncTypes");

@@ -70,7 +70,7 @@ namespace DorvaLin.Core.Base.Utils
             return new DateTime((dateTime.Ticks + (timeSpan.Ticks / 2) + 1) / timeSpan.Ticks * timeSpan.Ticks, dateTime.Kind);
         }
 
-        public static DateTime Floor(DateTime dateTime, TimeSpan timeSpan)
+        public static DateTime Floor(this DateTime dateTime, TimeSpan timeSpan)
         {
             if (timeSpan.Ticks == 0L)
             {

@@ -48,5 +48,28 @@ namespace DorvaLin.Core.CrossApplication.PIA.Strings
         public string IntroductionPageGetToKnowLinkCaption { get; } = string.Empty;
         public string IntroductionPageGetToKnowLinkUrl { get; } = string.Empty;
         public string QrCodeLoginPageCameraInfoText { get; } = string.Empty;
+
+        /// <summary>
+        /// Texts of the newer shell and of company handling that this edition has none of; like the
+        /// texts above they are empty strings.
+        /// </summary>
+        public string AddressAssignCompany => string.Empty;
+        public string AddressCompany => string.Empty;
+        public string AddressDeactivationActivateCompany => string.Empty;
+        public string AddressDeactivationActivateCompanyOfflineMessage => string.Empty;
+        public string AddressDeactivationActivateCompanyWithContactPersonsMessage => string.Empty;
+        public string AddressDeactivationActivateCompanyWithoutContactPersonsMessage => string.Empty;
+        public string AddressDeactivationDeactivateCompany => string.Empty;
+        public string AddressDeactivationDeactivateCompanyOfflineMessage => string.Empty;
+        public string AddressDeactivationDeactivateCompanyWithContactPersonsMessage => string.Empty;
+        public string AddressDeactivationDeactivateCompanyWithoutContactPersonsMessage => string.Empty;
+        public string DatabaseTenantLabel => string.Empty;
+        public string LoginFragmentQrCodeMessageText => string.Empty;
+        public string LoginFragmentTypeSelectionDemo => string.Empty;
+        public string LoginFragmentTypeSelectionProductWebLink => string.Empty;
+        public string LoginProductLinkUrl => string.Empty;
+        public string OnlineHelpUrl => string.Empty;
+        public string PermissionOwnersWidgetExternalPermissionCaption => string.Empty;
+        public string ProtocolScheme => string.Empty;
     }
 }

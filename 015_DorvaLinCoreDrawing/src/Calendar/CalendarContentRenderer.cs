@@ -3,6 +3,7 @@ using System.Linq;
 using VelreRa.Extensions;
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Base.Resource;
+using DorvaLin.Core.Base.Utils;
 using DorvaLin.Core.Drawing.Interface;
 using DorvaLin.Core.Framework.Common.Drawing;
 using DorvaLin.Core.DSL.ViewModel.Service.RowHeight.Interface;

@@ -33,7 +33,7 @@ public sealed class CalendarHeaderRenderer : AbstractCalendarRenderer
 
     private readonly double _recordHeight;
     private readonly double _recordBottomPadding;
-    private readonly CrossFont _font = CrossFont.Create(Dimensions.CalendarFontSize, CrossFontStyle.Normal);
+    private readonly CrossFont _font = CrossFont.Create(Dimensions.CalendarFontSize, CrossFontStyle.Regular);
 
     private readonly double _timeColumnWidth;
     private readonly Color _fontColor;
@@ -226,7 +226,7 @@ public sealed class CalendarHeaderRenderer : AbstractCalendarRenderer
             LabelTextColor,
             CrossTextHorizontalAlignment.Center,
             CrossTextVerticalAlignment.Top,
-            CrossTextOptions.Overflow
+            CrossTextOptions.NoClip
         );
     }
 
@@ -267,7 +267,7 @@ public sealed class CalendarHeaderRenderer : AbstractCalendarRenderer
             _fontColor,
             CrossTextHorizontalAlignment.Left,
             CrossTextVerticalAlignment.Middle,
-            CrossTextOptions.Ellipsis
+            CrossTextOptions.Ellipsize
         );
     }
 

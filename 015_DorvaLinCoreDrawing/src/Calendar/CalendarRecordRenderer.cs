@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using NGraphics;
 using Color = NGraphics.Color;
+using Colors = DorvaLin.Core.Base.Resource.Colors;
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.Model.Container;
@@ -175,7 +176,7 @@ namespace DorvaLin.Core.Drawing.Calendar
 				_textFont, _headerTextColor,
 				CrossTextHorizontalAlignment.Left,
 				CrossTextVerticalAlignment.Middle,
-				CrossTextOptions.SingleLine);
+				CrossTextOptions.None);
 		}
 
 		private void DrawBody(INGraphicsCanvas canvas,

@@ -38,7 +38,7 @@ namespace DorvaLin.Core.Drawing.Chart
                 return;
             base.DrawChart(canvas);
 
-            MaxItemValue = ChartData.Items.Max(item => item.Value);
+            MaxItemValue = (double)ChartData.Items.Max(item => item.Value);
             // The appended ".5" reserves room for one decimal digit; for a maximum of 120 the
             // measured text is "120.5".
             var maxItemValueText = MaxItemValue + ".5";
@@ -89,9 +89,9 @@ namespace DorvaLin.Core.Drawing.Chart
 
         private void DrawChartItems(INGraphicsCanvas canvas, Rect chartDrawAreaRect)
         {
-            List<ChartDataItem> items = ChartData.Items;
+            IReadOnlyList<ChartDataItem> items = ChartData.Items;
             int itemsCount = items.Count;
-            var maxValue = items.Max(item => item.Value);
+            var maxValue = (double)items.Max(item => item.Value);
             // Padding sits before every bar and after the last: itemsCount + 1 gaps. With width
             // 400, ratio 0.05 and 4 items, gaps are 20 and bars (400 - 100) / 4 = 75.
             var paddingWidth = chartDrawAreaRect.Width*ItemPaddingRatio; // We add padding items for starting and ending of X axis
@@ -99,7 +99,7 @@ namespace DorvaLin.Core.Drawing.Chart
 
             for (var index = 0; index < items.Count; index++)
             {
-                double value = items[index].Value;
+                double value = (double)items[index].Value;
                 // Bars scale against the largest value, so the tallest bar fills the full plot
                 // height.
                 double height = chartDrawAreaRect.Height*value/maxValue;

@@ -99,16 +99,16 @@ namespace DorvaLin.Core.Drawing.Chart
             }
             switch (ChartData.ChartType)
             {
-                case DSL.Model.Widget.Definition.Chart.GroupedValueChartType.Bar:
+                case DSL.Model.Widget.Definition.Chart.GroupedValuesChartType.BAR:
                     _barChartRenderer.DrawChart(canvas);
                     break;
-                case DSL.Model.Widget.Definition.Chart.GroupedValueChartType.Funnel:
+                case DSL.Model.Widget.Definition.Chart.GroupedValuesChartType.FUNNEL:
                     _funnelChartRenderer.DrawChart(canvas);
                     break;
-                case DSL.Model.Widget.Definition.Chart.GroupedValueChartType.Pie:
+                case DSL.Model.Widget.Definition.Chart.GroupedValuesChartType.PIE:
                     _pieChartRenderer.DrawChart(canvas);
                     break;
-                case DSL.Model.Widget.Definition.Chart.GroupedValueChartType.Doughnut:
+                case DSL.Model.Widget.Definition.Chart.GroupedValuesChartType.PIE_DONUT:
                     _donutChartRenderer.DrawChart(canvas);
                     break;
             }

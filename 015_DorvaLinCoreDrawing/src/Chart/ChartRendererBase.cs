@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NGraphics;
 using Color = NGraphics.Color;
+using Colors = NGraphics.Colors;
 using DorvaLin.Core.Base;
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Base.Resource;
@@ -80,8 +81,8 @@ namespace DorvaLin.Core.Drawing.Chart
             // Paddings and legend font size are given in points and converted once here to drawing
             // pixels, so every later layout value is in device pixels.
             IDeviceDependentSizeCalculator deviceDependentSizeCalculator = IOC.Construct< IDeviceDependentSizeCalculator>();
-            CanvasPadding = deviceDependentSizeCalculator.ConvertPointsToDrawingPixels(Dimensions.ChartCanvasPadding);
-            PaddingBetweenChartAndLegend = deviceDependentSizeCalculator.ConvertPointsToDrawingPixels(Dimensions.PaddingBetweenChartAndLegend);
+            CanvasPadding = deviceDependentSizeCalculator.ConvertPointsToDrawingPixels(Dimensions.ChartCanvasHorizontalPadding);
+            PaddingBetweenChartAndLegend = deviceDependentSizeCalculator.ConvertPointsToDrawingPixels(Dimensions.ChartPaddingBetweenDrawingAreaAndLegend);
             var legendFontDevicePixelSize = deviceDependentSizeCalculator.ConvertPointsToDrawingPixels(Dimensions.ChartLegendFontSize);
             LegendFont = new Font("", legendFontDevicePixelSize);
             // The legend symbol is a square of the font's pixel size, so symbol width and height
@@ -110,16 +111,16 @@ namespace DorvaLin.Core.Drawing.Chart
             }
             switch (ChartData.LegendPosition)
             {
-                case GroupedValueChartLegendPosition.Top:
+                case GroupedValuesChartLegendPosition.TOP:
                     DrawTopLegend(canvas);
                     break;
-                case GroupedValueChartLegendPosition.Bottom:
+                case GroupedValuesChartLegendPosition.BOTTOM:
                     DrawBottomLegend(canvas);
                     break;
-                case GroupedValueChartLegendPosition.Left:
+                case GroupedValuesChartLegendPosition.LEFT:
                     DrawLeftLegend(canvas);
                     break;
-                case GroupedValueChartLegendPosition.Right:
+                case GroupedValuesChartLegendPosition.RIGHT:
                     DrawRightLegend(canvas);
                     break;
                 default:
@@ -326,7 +327,7 @@ namespace DorvaLin.Core.Drawing.Chart
 
         private bool AreLabelsFittingInDrawArea(INGraphicsCanvas canvas, Rect legendDrawingAreaRectangle)
         {
-            List<ChartDataItem> items = ChartData.Items;
+            IReadOnlyList<ChartDataItem> items = ChartData.Items;
             // Starts with the padding between items (one fewer than the count) and adds each
             // item's wrapped line heights, failing as soon as the total exceeds the height.
             double paddingBetweenLabels = (items.Count - 1) * _legendPadding;

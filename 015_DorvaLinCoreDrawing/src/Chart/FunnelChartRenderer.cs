@@ -34,12 +34,12 @@ namespace DorvaLin.Core.Drawing.Chart
             {
                 return;
             }
-            List<ChartDataItem> items = ChartData.Items;
+            IReadOnlyList<ChartDataItem> items = ChartData.Items;
             if (items == null || !items.Any())
             {
                 return;
             }
-            double total = items.Sum((ChartDataItem item) => item.Value);
+            double total = (double)items.Sum((ChartDataItem item) => item.Value);
             // A total of zero passes this check and makes every height a division by zero.
             if (total < 0.0)
             {
@@ -61,7 +61,7 @@ namespace DorvaLin.Core.Drawing.Chart
 
         private void DrawChartBase(INGraphicsCanvas canvas, double total, double availableHeight, double itemPadding, double angleTangent)
         {
-            List<ChartDataItem> items = ChartData.Items;
+            IReadOnlyList<ChartDataItem> items = ChartData.Items;
             Point currentTopLeft = ChartDrawingAreaRect.TopLeft;
             Point currentTopRight = ChartDrawingAreaRect.TopRight;
             // The gap between items also moves inward along the slope so the sides stay on one
@@ -81,7 +81,7 @@ namespace DorvaLin.Core.Drawing.Chart
                 }
                 // A stage's height is its share of the total, e.g. value 25 of 100 with 400 px
                 // gives 100 px.
-                double h = availableHeight * items[i].Value / total;
+                double h = availableHeight * (double)items[i].Value / total;
                 // Each side moves inward by tan(tilt) times the height; a bottom from one item is
                 // the next item's top.
                 double x = angleTangent * h;

@@ -51,7 +51,7 @@ namespace DorvaLin.Core.Drawing.Chart
 
             // A zero or negative total would make the slice shares meaningless or divide by zero,
             // so the chart is left blank.
-            var total = chartItems.Sum(item => item.Value);
+            var total = (double)chartItems.Sum(item => item.Value);
             if (total <= 0)
             {
                 return;
@@ -75,7 +75,7 @@ namespace DorvaLin.Core.Drawing.Chart
                 var circleSlicePoints = new List<PathOp>(); // outer
                 var circleSlicePointsInner = new List<PathOp>(); // inner
                 // Share of the full circle; a value of 25 out of 100 gives a 90 degree slice.
-                var sliceAngle = (item.Value / total) * 360F;
+                var sliceAngle = ((double)item.Value / total) * 360F;
                 var sliceAngleRadian = sliceAngle * Math.PI / 180d;
                 var endAngle = angle + sliceAngle;
                 var endReached = false;
@@ -169,7 +169,7 @@ namespace DorvaLin.Core.Drawing.Chart
         {
             var textColor = item.FillColor.ToNGraphicsColor().CalculateFontColorFromBackgroundColor();
 
-            var ratio = item.Value / total;
+            var ratio = (double)item.Value / total;
             // P2 formats the share as a percentage with two decimals, e.g. 0.125 becomes 12.50 %.
             var labelText = string.Format("{0:P2}", ratio);
 

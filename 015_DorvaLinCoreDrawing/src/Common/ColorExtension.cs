@@ -2,11 +2,6 @@ namespace DorvaLin.Core.Drawing.Common
 {
     public static class ColorExtension
     {
-        public static NGraphics.Color ToNGraphicsColor(this Base.Resource.Color color)
-        {
-            return new NGraphics.Color {A = color.Alpha, R = color.Red, G = color.Green, B = color.Blue};
-        }
-
         public static NGraphics.Color CalculateFontColorFromBackgroundColor(this NGraphics.Color color)
         {
             // Weights are the Rec. 709 luma coefficients applied to raw 0-255 channels; mid-grey

@@ -4,7 +4,8 @@ namespace DorvaLin.Core.DSL.Model.Data
 {
     /// <summary>
     /// Only Suggestions and StringTreeSuggest carry EnumMember names, "CUSTOMSUGGESTVALUES" and
-    /// "STRINGTREESUGGEST". Values follow declaration order.
+    /// "STRINGTREESUGGEST". Values follow declaration order; the names after StringTreeSuggest share
+    /// the value of the type they name.
     /// </summary>
     public enum FieldType
     {
@@ -28,5 +29,14 @@ namespace DorvaLin.Core.DSL.Model.Data
 
         [EnumMember(Value = "STRINGTREESUGGEST")]
         StringTreeSuggest,
+
+        /// <summary>
+        /// The field view model factory's names for the same types.
+        /// </summary>
+        LongString = Text,
+        ShortString = String,
+        Integer = Int,
+        BinaryAttachment = Bytes,
+        TreeRelationship = StringTreeSuggest,
     }
 }

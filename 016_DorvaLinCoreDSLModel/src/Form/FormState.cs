@@ -2,11 +2,14 @@ namespace DorvaLin.Core.DSL.Model.Form
 {
     /// <summary>
     /// Read is the zero value, so default(FormState) and an uninitialized field of this type mean
-    /// read mode.
+    /// read mode. View is another name for Read; Unspecified is the state of a widget outside any
+    /// form.
     /// </summary>
     public enum FormState
     {
         Read,
-        Edit
+        Edit,
+        Unspecified,
+        View = Read
     }
 }

@@ -1,7 +1,8 @@
 namespace DorvaLin.Core.DSL.Model.Resources
 {
     /// <summary>
-    /// InApp is the zero value, so default(CrossCraftyIconType) is InApp.
+    /// InApp is the zero value, so default(CrossCraftyIconType) is InApp. App, DataObject and Link
+    /// are the names the icon storage uses for InApp, Record and LinkWith.
     /// </summary>
     public enum CrossCraftyIconType
     {
@@ -11,6 +12,10 @@ namespace DorvaLin.Core.DSL.Model.Resources
         LinkWith,
         File,
         Command,
-        Field
+        Field,
+        Default,
+        App = InApp,
+        DataObject = Record,
+        Link = LinkWith
     }
 }

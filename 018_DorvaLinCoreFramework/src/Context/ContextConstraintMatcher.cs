@@ -115,7 +115,7 @@ namespace DorvaLin.Core.Framework.Context
             // Get system type for data object field.
             Type fieldValueSystemType = GetFieldValueType(coreField);
             // Get the data object field value or null.
-            fieldValue = fieldValueSystemType != null ? coreField.GetObjectValue(fieldValueSystemType) : null;
+            fieldValue = fieldValueSystemType != null ? CoreField.GetObjectValue(coreField, fieldValueSystemType) : null;
 
             return fieldValueSystemType != null;
         }

@@ -32,8 +32,6 @@ using DorvaLin.Core.Framework.Scripting;
 using DorvaLin.Core.Framework.Scripting.Data;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Acl;
-using LorleRix.DomainEntity.Messages;
 
 namespace DorvaLin.Core.Framework.Data
 {
@@ -280,7 +278,7 @@ namespace DorvaLin.Core.Framework.Data
         {
             IFieldDefinition CreateDatabaseFieldDefinition(FieldType fieldType)
             {
-                return new FieldDefinition(fieldName, fieldType) { IsDatabaseField = true, Right = FieldRight.All };
+                return new FieldDefinition(fieldName, fieldType) { IsDatabaseField = true, Right = FieldRight.Full };
             }
 
             if (ObjectTypeDefinition?.Fields != null && ObjectTypeDefinition.Fields.TryGetValue(fieldName, out var fieldDefinition))
@@ -302,7 +300,7 @@ namespace DorvaLin.Core.Framework.Data
                 case DateTime _:
                     return CreateDatabaseFieldDefinition(FieldType.DateTime);
                 case int _:
-                    return CreateDatabaseFieldDefinition(FieldType.Integer);
+                    return CreateDatabaseFieldDefinition(FieldType.Int);
                 case decimal _:
                     return CreateDatabaseFieldDefinition(FieldType.Decimal);
             }
@@ -635,7 +633,7 @@ namespace DorvaLin.Core.Framework.Data
             // Reference comparison lets a SavingDataObject match the object it was copied from.
             // For example, an editing copy and the read view of the same unsaved record both yield
             // the same original.
-            return dataObjects.Intersect(otherDataObjects, ReferenceEqualityComparer.Default).Any();
+            return dataObjects.Intersect(otherDataObjects, VelreRa.Collection.ReferenceEqualityComparer.Default).Any();
         }
 
         private IEnumerable<IDataObject> CollectWrappedDataObjects(IDataObject dataObject)

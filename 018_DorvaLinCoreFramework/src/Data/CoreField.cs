@@ -116,7 +116,7 @@ namespace DorvaLin.Core.Framework.Data
         {
             string caption = null;
 
-            if (Definition.FieldType == FieldType.ExternalLink)
+            if (Definition.FieldType == FieldType.Link)
             {
                 caption = GetExternalLinkCaption();
             }
@@ -171,7 +171,7 @@ namespace DorvaLin.Core.Framework.Data
 
         public string GetDisplayValue(ValueFormatOptions valueFormatOptions)
         {
-            return _valueFormatterService.Format(this, _coreDataObject, valueFormatOptions: valueFormatOptions);
+            return _valueFormatterService.Format(this, _coreDataObject, options: valueFormatOptions);
         }
 
         public string GetDisplayValue(IFieldDefinition fieldDefinition,
@@ -198,12 +198,12 @@ namespace DorvaLin.Core.Framework.Data
             catch (Exception e)
             {
                 Logger.Error("Failed getting field right.", e);
-                return FieldRight.Denied;
+                return FieldRight.NoRight;
             }
 
-            if (right > FieldRight.ReadOnly && Locked)
+            if (right > FieldRight.Read && Locked)
             {
-                return FieldRight.ReadOnly;
+                return FieldRight.Read;
             }
 
             return right;

@@ -253,7 +253,7 @@ namespace DorvaLin.Core.Framework.Data
                         return wrapper.GetValue<bool?>(coreObject) ?? effectiveDefaults.GetDefaultValue(fieldDefinition);
                     case FieldType.Decimal:
                         return wrapper.GetValue<decimal?>(coreObject) ?? effectiveDefaults.GetDefaultValue(fieldDefinition);
-                    case FieldType.Date:
+                    case FieldType.DateTime:
                         return wrapper.GetValue<DateTime?>(coreObject) ?? effectiveDefaults.GetDefaultValue(fieldDefinition);
                     case FieldType.Double:
                         // Double fields are read as decimal, not double, and SetValue also
@@ -262,31 +262,26 @@ namespace DorvaLin.Core.Framework.Data
                         return wrapper.GetValue<decimal?>(coreObject) ?? effectiveDefaults.GetDefaultValue(fieldDefinition);
                     case FieldType.Currency:
                         return wrapper.GetValue<decimal?>(coreObject) ?? effectiveDefaults.GetDefaultValue(fieldDefinition);
-                    case FieldType.Guid:
+                    case FieldType.Gguid:
                         // GUID is a reference type here, so ?? applies to it without a nullable
                         // wrapper.
                         return wrapper.GetValue<GUID>(coreObject) ?? effectiveDefaults.GetDefaultValue(fieldDefinition);
-                    case FieldType.Integer:
+                    case FieldType.Int:
                         return wrapper.GetValue<int?>(coreObject) ?? effectiveDefaults.GetDefaultValue(fieldDefinition);
                     case FieldType.Long:
                         return wrapper.GetValue<long?>(coreObject) ?? effectiveDefaults.GetDefaultValue(fieldDefinition);
                     case FieldType.String:
                         return wrapper.GetValue<string>(coreObject) ?? effectiveDefaults.GetDefaultValue(fieldDefinition);
-                    case FieldType.Xml:
+                    case FieldType.Text:
                         return wrapper.GetValue<string>(coreObject) ?? effectiveDefaults.GetDefaultValue(fieldDefinition);
-                    case FieldType.AnsiString:
                         return wrapper.GetValue<string>(coreObject) ?? effectiveDefaults.GetDefaultValue(fieldDefinition);
-                    case FieldType.Picklist:
+                    case FieldType.Suggestions:
                         // Picklist values are read as their int code.
                         return wrapper.GetValue<int?>(coreObject) ?? effectiveDefaults.GetDefaultValue(fieldDefinition);
 
                     // No typed value is read for these, only the default value is provided
-                    case FieldType.Integral:
                     // These types are never read from the object, so the result is the configured
                     // default, or null under the Null defaults.
-                    case FieldType.Date_Unix_32:
-                    case FieldType.Date_Unix_32_Signed:
-                    case FieldType.Date_Unix_64_Signed:
                         return effectiveDefaults.GetDefaultValue(fieldDefinition);
                     // Unhandled field types, including a null definition, give null and never
                     // consult the defaults.
@@ -340,7 +335,7 @@ namespace DorvaLin.Core.Framework.Data
                             wrapper.SetValue(coreObject, (decimal?) Convert.ToDecimal(value));
                         else wrapper.SetValue(coreObject, (decimal?) value);
                         break;
-                    case FieldType.Date:
+                    case FieldType.DateTime:
                         wrapper.SetValue(coreObject, (DateTime?) value); break;
                     case FieldType.Double:
                         if (value != null && !(value is decimal))
@@ -352,14 +347,14 @@ namespace DorvaLin.Core.Framework.Data
                             wrapper.SetValue(coreObject, (decimal?) Convert.ToDecimal(value));
                         else wrapper.SetValue(coreObject, (decimal?) value);
                         break;
-                    case FieldType.Guid:
+                    case FieldType.Gguid:
                         // A string is parsed into a GUID; any other value must already be a GUID
                         // or null.
                         if (value is string id)
                             wrapper.SetValue(coreObject, new GUID(id));
                         else wrapper.SetValue(coreObject, (GUID) value);
                         break;
-                    case FieldType.Integer:
+                    case FieldType.Int:
                         // Unlike Long, there is no conversion, so a boxed long or short here fails
                         // the int unbox and is only logged.
                         wrapper.SetValue(coreObject, (int?) value); break;
@@ -372,11 +367,10 @@ namespace DorvaLin.Core.Framework.Data
                         break;
                     case FieldType.String:
                         wrapper.SetValue(coreObject, (string) value); break;
-                    case FieldType.AnsiString:
                         wrapper.SetValue(coreObject, (string) value); break;
                     // Date, Xml and the Unix date types have no case, so writes to them do
                     // nothing.
-                    case FieldType.Picklist:
+                    case FieldType.Suggestions:
                         wrapper.SetValue(coreObject, (int?) value); break;
 
                     // Not supported, ignore

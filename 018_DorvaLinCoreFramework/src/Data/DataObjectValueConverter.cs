@@ -41,10 +41,10 @@ namespace DorvaLin.Core.Framework.Data
                 // Numeric field types accept any stored numeric representation and convert it to
                 // the requested type; every other stored type falls back to the default.
                 if (fieldDefinition?.FieldType == FieldType.Decimal || 
-                    fieldDefinition?.FieldType == FieldType.Integer ||
+                    fieldDefinition?.FieldType == FieldType.Int ||
                     fieldDefinition?.FieldType == FieldType.Long ||
                     fieldDefinition?.FieldType == FieldType.Currency ||
-                    fieldDefinition?.FieldType == FieldType.Percentage)
+                    fieldDefinition?.FieldType == FieldType.Decimal)
                 {
                     if (wrappedObjectValue is int || wrappedObjectValue is long || wrappedObjectValue is decimal || wrappedObjectValue is double)
                     {
@@ -116,7 +116,7 @@ namespace DorvaLin.Core.Framework.Data
                 {
                     // Only for RELATIONSHIPSTRING we write hex.
                     if (fieldDefinition?.FieldType == FieldType.String &&
-                        (fieldDefinition.MaximumLength == GUID.HEXLENGTH))
+                        (fieldDefinition.MaximumLength == GUID.Null.AsHexadecimal.Length))
                     {
                         return ((GUID)(object)value).AsHexadecimal;
                     }
@@ -159,7 +159,7 @@ namespace DorvaLin.Core.Framework.Data
             // Values already at midnight are treated as carrying the intended day and are kept as
             // they are. Other values take their UTC calendar date; for example, 23:00 local at
             // UTC+1 becomes the same day at 00:00, marked local.
-            if (dateTime.IsAtMidnight())
+            if (DateTimeUtils.IsAtMidnight(dateTime))
             {
                 return dateTime;
             }

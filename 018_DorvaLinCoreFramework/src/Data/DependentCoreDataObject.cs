@@ -9,7 +9,6 @@ using DorvaLin.Core.Framework.Data.ValueType;
 using DorvaLin.Core.Framework.Scripting;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.MetaFields;
 
 namespace DorvaLin.Core.Framework.Data
 {

@@ -5,6 +5,7 @@ using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data.ValueType;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Schema;
+using SelectionValueListFieldType = LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 
 namespace DorvaLin.Core.Framework.Data
 {
@@ -14,43 +15,43 @@ namespace DorvaLin.Core.Framework.Data
         {
             // Day and person-day fields count as durations even without the Duration flag.
             return (fieldDefinition.FormatOption.HasValue && 
-                    fieldDefinition.FormatOption.Value.HasFlag(FormatOption.Duration)) ||
+                    fieldDefinition.FormatOption.Value.HasFlag(FormatOption.DURATION)) ||
                 fieldDefinition.IsDayPersonDay();
         }
 
         public static bool IsDayPersonDay(this IFieldDefinition fieldDefinition)
         {
             return (fieldDefinition.FormatOption.HasValue && 
-                    (fieldDefinition.FormatOption.Value.HasFlag(FormatOption.Day) ||
-                     fieldDefinition.FormatOption.Value.HasFlag(FormatOption.Person))) ||
-                fieldDefinition.CustomFieldType == CustomFieldType.DayPersonDay;
+                    (fieldDefinition.FormatOption.Value.HasFlag(FormatOption.PERSONDAYSITD) ||
+                     fieldDefinition.FormatOption.Value.HasFlag(FormatOption.PERSONDAYSCAS))) ||
+                fieldDefinition.CustomFieldType == CustomFieldType.PersonDays;
         }
 
         public static bool IsUserField(this IFieldDefinition fieldDefinition)
         {
-            return (fieldDefinition.FieldType == FieldType.UserID ||
+            return (fieldDefinition.FieldType == FieldType.UserId ||
                     (fieldDefinition.FieldType == FieldType.String &&
-                     (fieldDefinition.CustomFieldType == CustomFieldType.UserResponsible ||
-                      fieldDefinition.CustomFieldType == CustomFieldType.UserResponsibleAutoFill)));
+                     (fieldDefinition.CustomFieldType == CustomFieldType.User ||
+                      fieldDefinition.CustomFieldType == CustomFieldType.UserWithCustomValues)));
         }
 
         /// <summary>
-        /// ZeroOrMore and MinOne allow several values to be chosen; the other cardinalities allow
+        /// ZeroToN and OneToN allow several values to be chosen; the other cardinalities allow
         /// at most one.
         /// </summary>
         public static bool CanSelectMultiplePossibleValues(this SelectionValueListFieldType.PossibleValueCardinality possibleValueCardinality)
         {
-            return possibleValueCardinality == SelectionValueListFieldType.PossibleValueCardinality.ZeroOrMore ||
-                   possibleValueCardinality == SelectionValueListFieldType.PossibleValueCardinality.MinOne;
+            return possibleValueCardinality == SelectionValueListFieldType.PossibleValueCardinality.ZeroToN ||
+                   possibleValueCardinality == SelectionValueListFieldType.PossibleValueCardinality.OneToN;
         }
 
         /// <summary>
-        /// CanBeEmpty and ZeroOrMore allow no value to be chosen at all.
+        /// ZeroToOne and ZeroToN allow no value to be chosen at all.
         /// </summary>
         public static bool CanBeEmpty(this SelectionValueListFieldType.PossibleValueCardinality possibleValueCardinality)
         {
-            return possibleValueCardinality == SelectionValueListFieldType.PossibleValueCardinality.CanBeEmpty ||
-                   possibleValueCardinality == SelectionValueListFieldType.PossibleValueCardinality.ZeroOrMore;
+            return possibleValueCardinality == SelectionValueListFieldType.PossibleValueCardinality.ZeroToOne ||
+                   possibleValueCardinality == SelectionValueListFieldType.PossibleValueCardinality.ZeroToN;
         }
         
         public static Type GetSimpleValueType(this IFieldDefinition fieldDefinition)
@@ -116,21 +117,17 @@ namespace DorvaLin.Core.Framework.Data
                 case FieldType.DateTime:
                     return typeof(DateTime?);
                 case FieldType.Decimal:
-                case FieldType.Percentage:
                 case FieldType.Currency:
                     return typeof(decimal?);
-                case FieldType.Integer:
-                case FieldType.UserID:
+                case FieldType.Int:
+                case FieldType.UserId:
                     return typeof(int?);
                 case FieldType.Long:
                     return typeof(long?);
                 case FieldType.String:
                 case FieldType.Text:
-                case FieldType.Blob:
+                case FieldType.Bytes:
                     return typeof(string);
-                case FieldType.Picture:
-                case FieldType.File:
-                case FieldType.Prefix:
                 case FieldType.Link:
                     return null;
                 default:
@@ -146,12 +143,12 @@ namespace DorvaLin.Core.Framework.Data
                 return null;
             }
             // User id fields default to null even though their value type is int?.
-            if (fieldDefinition.FieldType == FieldType.UserID)
+            if (fieldDefinition.FieldType == FieldType.UserId)
             {
                 return null;
             }
             // Text-like fields default to an empty string, but blob fields default to null.
-            if (fieldValueType == typeof(string) && fieldDefinition.FieldType != FieldType.Blob)
+            if (fieldValueType == typeof(string) && fieldDefinition.FieldType != FieldType.Bytes)
             {
                 return string.Empty;
             }
@@ -189,7 +186,7 @@ namespace DorvaLin.Core.Framework.Data
 
         public static bool IsCurrencyListField(this IFieldDefinition fieldDefinition)
         {
-            return fieldDefinition.FieldType == FieldType.String && fieldDefinition.CustomFieldType == CustomFieldType.CurrencyList;
+            return fieldDefinition.FieldType == FieldType.String && fieldDefinition.CustomFieldType == CustomFieldType.Currency;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.Model.Views;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using LorleRix.DomainEntity;
 

@@ -164,7 +164,7 @@ namespace DorvaLin.Core.Framework.Data
             var batchedKeys = batch.Changes.Select(change => change.Key.FieldName).ToArray();
             foreach (var change in batch.Changes)
             {
-                var processedEventArgs = new ValueChangedEventArgs(change.Value, batchedKeys);
+                var processedEventArgs = ValueChangedEventArgs.CreateBatched(change.Value.CoreDataObject, change.Value, batchedKeys);
                 InvokeValueChange(change.Key, processedEventArgs);
             }
         }

@@ -90,9 +90,9 @@ namespace DorvaLin.Core.Framework.Form
         private async Task ExecuteEditEventsAsync()
         {
             var hadException = false;
-            // Every Init handler runs even if an earlier one throws, but only one error notice is
+            // Every Edit handler runs even if an earlier one throws, but only one error notice is
             // shown per load.
-            foreach (var eventHandler in GetEventHandlers(FormEventType.Init))
+            foreach (var eventHandler in GetEventHandlers(FormEventType.Edit))
             {
                 try
                 {

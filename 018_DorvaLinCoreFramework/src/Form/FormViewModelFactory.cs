@@ -15,7 +15,6 @@ using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.Model.InApp;
 using DorvaLin.Core.DSL.Model.Intent;
 using DorvaLin.Core.DSL.Model.State;
-using DorvaLin.Core.DSL.Model.System;
 using DorvaLin.Core.DSL.Model.Widget;
 using DorvaLin.Core.DSL.Model.Widget.Definition;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Extension;
@@ -148,7 +147,7 @@ namespace DorvaLin.Core.Framework.Form {
         }
 
         IFormViewModel IFormViewModelFactory.CreateErrorForm(string errorMessage, IntentDefinition intent) {
-            var formDefinition = new FormDefinition(namespaceId: "dorvalin", id: "error");
+            var formDefinition = new FormDefinition(id: "error", inAppId: "dorvalin");
 
             var stateDefinition = new StateDefinition();
 
@@ -404,10 +403,10 @@ namespace DorvaLin.Core.Framework.Form {
                 return new IntentDefinition("dorvalin.internal.OpenExtensionForm");
             }
 
-            return new IntentDefinition(intentId: "dorvalin.internal.OpenExtensionForm",
-                                        formState: hostSourceIntentDefinition.Mode,
-                                        intentType: hostSourceIntentDefinition.Type,
-                                        referenceId: 0);
+            return new IntentDefinition(id: "dorvalin.internal.OpenExtensionForm",
+                                        mode: hostSourceIntentDefinition.Mode,
+                                        type: hostSourceIntentDefinition.Type,
+                                        pagesToKeep: 0);
         }
 
         // Custom widget factory for Extension Point

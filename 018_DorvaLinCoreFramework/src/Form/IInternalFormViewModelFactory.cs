@@ -1,6 +1,7 @@
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Navigation;
 using DorvaLin.Core.DSL.Model.Command;
+using DorvaLin.Core.DSL.Model.Intent;
 
 namespace DorvaLin.Core.Framework.Form
 {

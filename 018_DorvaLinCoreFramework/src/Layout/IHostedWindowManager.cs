@@ -1,4 +1,3 @@
-using Xrm.Framework.Data;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 

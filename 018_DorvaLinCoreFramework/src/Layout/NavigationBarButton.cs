@@ -6,7 +6,6 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Command;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
-using DorvaLin.Core.DSL.Model.Widget.Description.Event;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Handler;

@@ -229,7 +229,7 @@ namespace DorvaLin.Core.Framework.Layout
 
 			// Read after Push so a first frame on an empty history counts as Init rather than
 			// Further.
-			var direction = CanNavigateBack ? NavigationDirection.Further : NavigationDirection.Init;
+			var direction = CanNavigateBack ? NavigationDirection.Forward : NavigationDirection.Replace;
 			ShowCurrentFrame(direction, animateNavigation, layoutInfo);
 
 			NavigateInFrame(newFrame, navigationRequest, layoutInfo, formsToKeep);
@@ -356,7 +356,7 @@ namespace DorvaLin.Core.Framework.Layout
 		{
 			var frameToShow = History.TopFrame;
 
-			frameToShow.DirectionHint = animate ? direction : NavigationDirection.Init;
+			frameToShow.DirectionHint = animate ? direction : NavigationDirection.Replace;
 
 			LayoutIfNeeded(layoutInfo);
 

@@ -190,7 +190,7 @@ namespace DorvaLin.Core.Framework.Navigation
 
             public StateBuilder WithTitle(string title)
             {
-                _headerDefinition.Title = title;
+                _headerDefinition.Title = new ScriptableProperty<string>(title);
                 return this;
             }
 

@@ -38,7 +38,7 @@ namespace DorvaLin.Core.Framework.RadialMenu
 
         internal string CommandId => _contextMenuItemDefinition.Id;
 
-        internal int? Rank => _contextMenuItemDefinition.Rank;
+        internal int? Rank => _contextMenuItemDefinition.Position;
 
         private bool _enabled = true;
 
@@ -140,9 +140,9 @@ namespace DorvaLin.Core.Framework.RadialMenu
             CommandCanExecuteState commandCanExecuteState = _commandHandler.CanExecute();
             switch (commandCanExecuteState)
             {
-                case CommandCanExecuteState.Enabled:
-                // Obscured commands still count as enabled, so the item stays tappable.
-                case CommandCanExecuteState.EnabledButObscured:
+                case CommandCanExecuteState.Executable:
+                // Indeterminate commands still count as enabled, so the item stays tappable.
+                case CommandCanExecuteState.Indeterminate:
                 {
                     return true;
                 }

@@ -9,7 +9,6 @@ using VelreRa.Logging;
 using DorvaLin.Core.Base.Resource.Countries;
 using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.DSL.Model;
-using DorvaLin.Core.DSL.Model.Qualifier;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Permission.Owner;

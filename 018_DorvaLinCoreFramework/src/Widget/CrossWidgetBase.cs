@@ -49,6 +49,12 @@ namespace DorvaLin.Core.Framework.Widget
         }
 
         public TPlatformView GetPlatformView<TPlatformView>() => View.GetPlatformView<TPlatformView>();
+
+        public bool PlatformViewIs<TView>() => View.PlatformViewIs<TView>();
+
+        public bool AllowsHorizontalResizing => View.AllowsHorizontalResizing;
+
+        public bool AllowsVerticalResizing => View.AllowsVerticalResizing;
         
         private bool HasRequestedSpecifiedDimensionSpec(CrossDimensionSpec dimensionSpec) => dimensionSpec != null && !dimensionSpec.Unspecified;
 

@@ -1,7 +1,5 @@
 using System;
 using DorvaLin.Core.DSL.Model.Widget.Definition;
-using DorvaLin.Core.DSL.Model.Widget.Definition.Local.Container;
-using DorvaLin.Core.DSL.Model.Widget.Definition.Local.Container.Layouter.Definition;
 
 namespace DorvaLin.Core.Framework.Widget {
     public interface IWidgetViewModelTypeResolver {

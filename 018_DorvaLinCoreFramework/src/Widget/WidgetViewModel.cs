@@ -62,11 +62,11 @@ namespace DorvaLin.Core.Framework.Widget
         public FormState Mode
         {
             // An explicit override always wins over the owner form's mode; with neither present
-            // the mode is Unspecified.
+            // the mode is Read.
             get =>
                 _modeOverride ??
                 OwnerForm?.Mode ??     // this can be null if the widget is not rendered within a form (e.g. widget toolbar button)
-                FormState.Unspecified; // the state is unknown here
+                FormState.Read; // the state is unknown here
             internal set =>
                 _modeOverride = value;
         }
@@ -90,12 +90,12 @@ namespace DorvaLin.Core.Framework.Widget
         public string AccessibilityId => FormAccessibilityId + "_" + LocalAccessibilityId;
 
         /// <summary>
-        /// Example: form id "order" in EditAccess mode gives "order_edit", so the full id becomes
+        /// Example: form id "order" in Edit mode gives "order_edit", so the full id becomes
         /// "order_edit_" followed by the local id.
         /// </summary>
         private string FormAccessibilityId =>
             (OwnerForm?.Definition?.Id ?? "unknown") + // should not happen, but just if the form is unknown here
-            (Mode == FormState.EditAccess ? "_edit" : string.Empty);
+            (Mode == FormState.Edit ? "_edit" : string.Empty);
 
         /// <summary>
         /// Example: a type named TextWidgetViewModel yields "TextWidget"; every occurrence of

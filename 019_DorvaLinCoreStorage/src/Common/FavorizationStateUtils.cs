@@ -10,7 +10,7 @@ namespace DorvaLin.Core.Storage.Common
       return favorizationState == FavorizationState.Favorized;
     }
 
-    public static FavorizationState ToFavorizationState(bool isFavorite)
+    public static FavorizationState ToFavorizationState(this bool isFavorite)
     {
       return isFavorite ? FavorizationState.Favorized : FavorizationState.NotFavorized;
     }

@@ -17,7 +17,7 @@ namespace DorvaLin.Core.Storage.Databases
         /// <summary>
         /// The table and column names are passed as plain strings.
         /// </summary>
-        void CreateIndex(string indexName, string tableName, string[] columnNames);
+        void CreateIndex(string indexName, string tableName, params string[] columnNames);
         void DropTable<T>();
 
         /// <summary>

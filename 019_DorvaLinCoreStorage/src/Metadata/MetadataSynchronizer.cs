@@ -233,15 +233,15 @@ namespace DorvaLin.Core.Storage.Metadata
             if (craftyDefinitions == null) { throw new InvalidOperationException("Refreshed Crafty definitions are not valid."); }
 
             return new SynchronizedCraftyDefinitions(
-                isCacheUpdated: craftyDefinitionsRefreshResult.Type == MetadataLoaderRefreshResultType.Updated,
+                updated: craftyDefinitionsRefreshResult.Type == MetadataLoaderRefreshResultType.Updated,
                 version: craftyDefinitions.Version,
                 referencedObjectTypes: craftyDefinitions.ReferencedObjectTypes,
                 objectTypeDefinitions: craftyDefinitions.ObjectTypeDefinitions.Values.ToArray(),
                 scriptBundles: GetScriptBundleDefinitions(craftyDefinitions).ToArray(),
                 referencedIcons: craftyDefinitions.ReferencedIcons,
-                customWidgetDefinitions: craftyDefinitions.CustomWidgets.Values.ToArray(),
+                customWidgets: craftyDefinitions.CustomWidgets.Values.ToArray(),
                 referencedServerProperties: craftyDefinitions.Scripting?.AccessedPropertyGroups ?? Array.Empty<string>(),
-                contentPackageHash: craftyDefinitions.WebApi?.ContentPackageHash ?? string.Empty);
+                apiPackageContentHash: craftyDefinitions.WebApi?.ContentPackageHash ?? string.Empty);
         }
 
         private IEnumerable<ScriptingBundleDefinition> GetScriptBundleDefinitions([NotNull] CraftyDefinitions definitions)

@@ -4,12 +4,10 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base;
-using DorvaLin.Core.Base.Extensions;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Storage.Common.Sync;
 using LorleRix.Backend.Exceptions;
 using LorleRix.DomainEntity;
-using LorleRix.DomainEntity.Exceptions;
 using LorleRix.DomainEntity.Synchronization;
 using LorleRix.DomainEntity.Synchronization.Operation;
 

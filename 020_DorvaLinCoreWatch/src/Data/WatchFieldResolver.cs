@@ -12,7 +12,6 @@ using DorvaLin.Core.DSL.Model.Widget.Definition;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Field;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Definition;
-using DorvaLin.Core.Framework.Util;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.Watch.Data

@@ -58,7 +58,7 @@ namespace DorvaLin.CrossApp.Core.Login
 		private bool _operationProgressVisible;
 		private bool _cancelOperationButtonVisible;
 
-		public override CrossPageTransition Transition => CrossPageTransition.SlideFroBottomToTop;
+		public override CrossPageTransition Transition => CrossPageTransition.Slide;
 
 		internal LoginPage(
 			IDialogManager dialogManager,
@@ -445,11 +445,11 @@ namespace DorvaLin.CrossApp.Core.Login
 		private async Task ShowErrorDialogAsync(LoginException loginException, LoginErrorResolution loginErrorResolution)
 		{
 			var dialogSettingsBuilder = DialogBuilder.CreateDialog(Strings.ErrorTitle, loginException.DisplayMessage)
-				.WithPositiveAction(Strings.DialogOkButtonText, null);
+				.WithPositiveAction(Strings.DialogOkButtonText);
 			if (loginException.AllowReport)
 			{
 				dialogSettingsBuilder = dialogSettingsBuilder.WithNeutralAction(
-					Strings.LogsSendButton, null);
+					Strings.LogsSendButton);
 			}
 
 			var loginErrorDialogResult = await _dialogManager.ShowDialogAsync(dialogSettingsBuilder.Build());

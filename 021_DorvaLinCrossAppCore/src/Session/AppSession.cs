@@ -479,7 +479,7 @@ namespace DorvaLin.CrossApp.Core.Session
             // Auto login is only replaced when the server supports the auto login privilege and
             // the user lacks it; otherwise a pending reconfiguration of the current type is
             // handled instead.
-            if (_sessionSecurity.Type == SessionSecurityType.AutoLogin && _serverFeatureSet.AutoLoginPrivilegedOperation.IsAvailable && !_sessionHolder.Owner.IsPrivilegedOperationAvailable("ALLOWAUTOLOGIN"))
+            if (_sessionSecurity.Type == SessionSecurityType.None && _serverFeatureSet.AutoLoginPrivilegedOperation.IsAvailable && !_sessionHolder.Owner.IsPrivilegedOperationAvailable("ALLOWAUTOLOGIN"))
             {
                 await ReconfigureSecurityForRemovedAutoLoginRightAsync();
             }
@@ -693,7 +693,7 @@ namespace DorvaLin.CrossApp.Core.Session
             var isSet = (currentOptions & options) == options;
 
             var newOptions = currentOptions & ~options;
-            if (newOptions == AppSessionOptions.None)
+            if (newOptions == AppSessionOptions.Default)
             {
                 ClearSessionOptions(sessionId);
 

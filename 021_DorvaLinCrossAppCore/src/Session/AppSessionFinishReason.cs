@@ -1,11 +1,12 @@
 namespace DorvaLin.CrossApp.Core.Session
 {
     /// <summary>
-    /// Restart and Logout are the two ways a session can end.
+    /// A session ends by restart, by logout, or by switching to another session.
     /// </summary>
     public enum AppSessionFinishReason
     {
         Restart = 0,
-        Logout = 1
+        Logout = 1,
+        Switch = 2
     }
 }

@@ -74,6 +74,6 @@ namespace DorvaLin.CrossApp.Core.Session
         /// </summary>
         void StoreLastSession(string serverAddress, string tenant, string username);
 
-        (string, string, string) LoadLastSession();
+        (string ServerAddress, string Tenant, string Username) LoadLastSession();
     }
 }

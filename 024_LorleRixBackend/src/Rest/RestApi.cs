@@ -7,6 +7,13 @@ namespace LorleRix.Backend.Rest
 	{
 		Xrm,
 		AuthServer,
-		Sso
+		Sso,
+
+		// The names the app's callers use for the Xrm API.
+		Default = Xrm,
+		Mobile = Xrm,
+		Online = Xrm,
+		Context = Xrm,
+		V30 = Xrm
 	}
 }

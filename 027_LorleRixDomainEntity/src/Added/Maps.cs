@@ -40,11 +40,13 @@ namespace LorleRix.DomainEntity.Maps
     }
 
     /// <summary>
-    /// The markers of a map view session. Serialised through GeoSessionDataPointListConverter.
+    /// The markers of a map view session. Serialised through GeoSessionDataPointListConverter; the
+    /// session id comes from the Location header of the call that opened the session.
     /// </summary>
     [JsonConverter(typeof(GeoSessionDataPointListConverter))]
     public class GeoSessionDataList : List<GeoSessionDataPoint>
     {
+        public string SessionId { get; set; }
     }
 
     /// <summary>

@@ -17,6 +17,12 @@ namespace LorleRix.DomainEntity.Query
         Like,
         NotLike,
         NotLikeOrNull,
-        In
+        In,
+
+        /// <summary>
+        /// Other names for Equal and GreaterThanOrEqual.
+        /// </summary>
+        EqualTo = Equal,
+        GreaterOrEqual = GreaterThanOrEqual
     }
 }

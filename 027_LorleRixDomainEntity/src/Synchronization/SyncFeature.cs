@@ -9,10 +9,10 @@ namespace LorleRix.DomainEntity.Synchronization
 	[JsonConverter(typeof(StringEnumConverter))]
 	public enum SyncFeature
 	{
-		[EnumMember(Value = "LINK")] Link,
-		[EnumMember(Value = "VIEW")] View,
+		[EnumMember(Value = "LINK")] Links,
+		[EnumMember(Value = "VIEW")] Views,
 		[EnumMember(Value = "SETTINGS")] Settings,
-		[EnumMember(Value = "REBATE_AND_PRICE_LISTS")] RebateAndPriceLists,
+		[EnumMember(Value = "REBATE_AND_PRICE_LISTS")] RebateAndPriceListData,
 		[EnumMember(Value = "DOSSIER")] Dossier
 	}
 }

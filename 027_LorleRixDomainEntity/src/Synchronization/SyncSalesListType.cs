@@ -6,6 +6,8 @@ namespace LorleRix.DomainEntity.Synchronization
 	public enum SyncSalesListType
 	{
 		Rebate,
-		Price
+		Price,
+		Rebatelist = Rebate,
+		Pricelist = Price
 	}
 }

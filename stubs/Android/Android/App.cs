@@ -129,6 +129,14 @@ namespace Android.App
         Result _resultCode = Result.Canceled;
         Intent _resultData;
 
+        public LayoutInflater LayoutInflater => LayoutInflater.From(this);
+
+        // The views of the layout resource, inflated into the window's content.
+        public virtual void SetContentView(int layoutResID)
+        {
+            SetContentView(LayoutInflater.Inflate(layoutResID, null));
+        }
+
         public virtual void SetContentView(View view)
         {
             ContentView = view;
@@ -139,6 +147,11 @@ namespace Android.App
             where T : View
         {
             return Window.FindViewById<T>(id);
+        }
+
+        public View FindViewById(int id)
+        {
+            return Window.FindViewById<View>(id);
         }
 
         public void SetResult(Result resultCode)
@@ -238,6 +251,11 @@ namespace Android.App
         {
         }
 
+        // Called once the activity's enter transition is over; the host draws none, so right after the first resume.
+        public virtual void OnEnterAnimationComplete()
+        {
+        }
+
         public virtual void OnBackPressed()
         {
             Finish();
@@ -292,6 +310,7 @@ namespace Android.App
             CallActivityOnCreate(activity, null);
             CallActivityOnStart(activity);
             CallActivityOnResume(activity);
+            activity.OnEnterAnimationComplete();
             return activity;
         }
 
@@ -335,7 +354,7 @@ namespace Android.Content.Res
     }
 
     [Register("android/content/res/Configuration", DoNotGenerateAcw = true)]
-    public sealed class Configuration : Java.Lang.Object
+    public sealed partial class Configuration : Java.Lang.Object
     {
         public Orientation Orientation { get; set; }
     }

@@ -50,6 +50,8 @@ namespace Android.App
 
         public string[] Actions { get; }
         public string[] Categories { get; set; }
+
+        public bool AutoVerify { get; set; }
         public string DataHost { get; set; }
         public string DataMimeType { get; set; }
         public string[] DataMimeTypes { get; set; }

@@ -7,7 +7,7 @@ using Android.Runtime;
 namespace Android.Content
 {
     [Register("android/content/Context", DoNotGenerateAcw = true)]
-    public abstract class Context : Java.Lang.Object
+    public abstract partial class Context : Java.Lang.Object
     {
         public const string InputMethodService = "input_method";
         public const string ConnectivityService = "connectivity";
@@ -46,18 +46,42 @@ namespace Android.Content
 
         public virtual Android.Content.PM.ApplicationInfo ApplicationInfo => PackageManager.GetPackageInfo(PackageName, 0).ApplicationInfo;
 
-        // The package is named after the program that runs the stand-in host.
-        public virtual string PackageName => AppDomain.CurrentDomain.FriendlyName;
+        // The package that the app's manifest (AndroidManifest.xml beside the program) names, else the program's name.
+        public virtual string PackageName => _packageName.Value;
+
+        static readonly Lazy<string> _packageName = new Lazy<string>(() =>
+        {
+            var manifest = System.IO.Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml");
+            return System.IO.File.Exists(manifest)
+                ? (string)System.Xml.Linq.XDocument.Load(manifest).Root.Attribute("package") ?? AppDomain.CurrentDomain.FriendlyName
+                : AppDomain.CurrentDomain.FriendlyName;
+        });
 
         public virtual Java.IO.File FilesDir => AppDir("files");
 
         public virtual Java.IO.File CacheDir => AppDir("cache");
 
-        // No system service runs in the stand-in host.
+        // The system services of the host: connectivity, the input method and notifications; no other runs here.
         public virtual Java.Lang.Object GetSystemService(string name)
         {
-            return null;
+            switch (name)
+            {
+                case ConnectivityService:
+                    return _connectivityManager;
+                case InputMethodService:
+                    return _inputMethodManager;
+                case NotificationService:
+                    return _notificationManager;
+                default:
+                    return null;
+            }
         }
+
+        static readonly Android.App.NotificationManager _notificationManager = new Android.App.NotificationManager();
+
+        static readonly Android.Views.InputMethods.InputMethodManager _inputMethodManager = new Android.Views.InputMethods.InputMethodManager();
+
+        static readonly Android.Net.ConnectivityManager _connectivityManager = new Android.Net.ConnectivityManager();
 
         // An intent that names an activity type starts that activity in this process; no other app runs on the host to take any other intent.
         public virtual void StartActivity(Intent intent)
@@ -73,7 +97,7 @@ namespace Android.Content
             new Android.App.Instrumentation().StartActivitySync(ApplicationContext as Android.App.Application ?? Android.App.Application.Context as Android.App.Application, intent);
         }
 
-        Java.IO.File AppDir(string name)
+        internal Java.IO.File AppDir(string name)
         {
             var dir = new Java.IO.File(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), PackageName, name));
             dir.Mkdirs();
@@ -252,6 +276,10 @@ namespace Android.Content
         public Intent PutExtra(string name, bool value) => Put(b => b.PutBoolean(name, value));
 
         public Intent PutExtra(string name, Bundle value) => Put(b => b.PutBundle(name, value));
+
+        public Intent PutExtra(string name, int[] value) => Put(b => b.PutIntArray(name, value));
+
+        public int[] GetIntArrayExtra(string name) => _extras?.GetIntArray(name);
 
         public Intent PutExtra(string name, IParcelable value) => Put(b => b.PutParcelable(name, value));
 

@@ -35,6 +35,8 @@ namespace Android.Graphics
 
         public static Color Transparent => new Color(0);
 
+        public static explicit operator int(Color color) => color._argb;
+
         public static Color Black => new Color(0, 0, 0);
 
         public static Color White => new Color(255, 255, 255);
@@ -108,6 +110,56 @@ namespace Android.Graphics.Drawables
         }
 
         ColorStateList _tint;
+        Rect _bounds = new Rect();
+
+        // Where the drawable is drawn; a host view sets it before drawing.
+        public Rect Bounds
+        {
+            get { return _bounds; }
+            set { _bounds = value ?? new Rect(); }
+        }
+
+        // The size the drawable would like: none by default (-1), at least nothing (0).
+        public virtual int IntrinsicWidth => -1;
+
+        public virtual int IntrinsicHeight => -1;
+
+        public virtual int MinimumWidth => 0;
+
+        public virtual int MinimumHeight => 0;
+
+        // The drawable's level (0..10000), as progress drawables read it.
+        public int Level { get; private set; }
+
+        public bool SetLevel(int level)
+        {
+            bool changed = Level != level;
+            Level = level;
+            return changed;
+        }
+
+        // The translucency of the drawable: a Format value.
+        public virtual int Opacity => (int)Format.Translucent;
+
+        public virtual void Draw(Canvas canvas)
+        {
+        }
+
+        public virtual void SetAlpha(int alpha)
+        {
+        }
+
+        public virtual void SetColorFilter(ColorFilter colorFilter)
+        {
+        }
+
+        // Asks the host view to draw again; no screen draws here.
+        public void InvalidateSelf()
+        {
+        }
+
+        // A drawable whose state is its own from now on; the stand-in shares no state, so it is this one.
+        public virtual Drawable Mutate() => this;
 
         public virtual void SetTint(int tintColor)
         {
@@ -131,7 +183,7 @@ namespace Android.Graphics
 {
     // A drawing surface of a given size with its save stack of translations; with no screen behind it, what is drawn is not kept.
     [Register("android/graphics/Canvas", DoNotGenerateAcw = true)]
-    public class Canvas : Java.Lang.Object
+    public partial class Canvas : Java.Lang.Object
     {
         readonly System.Collections.Generic.Stack<PointF> _saved = new System.Collections.Generic.Stack<PointF>();
         float _dx;
@@ -231,6 +283,14 @@ namespace Android.Graphics
 
         public int Bottom { get; set; }
 
+        public void Offset(int dx, int dy)
+        {
+            Left += dx;
+            Right += dx;
+            Top += dy;
+            Bottom += dy;
+        }
+
         public int Width() => Right - Left;
 
         public int Height() => Bottom - Top;
@@ -278,6 +338,14 @@ namespace Android.Graphics
 
         public float Bottom { get; set; }
 
+        public void Set(float left, float top, float right, float bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
+
         public float Width() => Right - Left;
 
         public float Height() => Bottom - Top;
@@ -299,7 +367,7 @@ namespace Android.Graphics
 
     // How to draw: colour, style, stroke and text settings.
     [Register("android/graphics/Paint", DoNotGenerateAcw = true)]
-    public class Paint : Java.Lang.Object
+    public partial class Paint : Java.Lang.Object
     {
         public Paint()
         {
@@ -402,9 +470,30 @@ namespace Android.Graphics
 
         bool _recycled;
 
+        int[] _pixels;
+
+        int[] Pixels => _pixels ??= new int[Width * Height];
+
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
             return new Bitmap(width, height, config);
+        }
+
+        // A bitmap of the colours, row by row.
+        public static Bitmap CreateBitmap(int[] colors, int width, int height, Config config)
+        {
+            var bitmap = new Bitmap(width, height, config);
+            Array.Copy(colors, bitmap.Pixels, Math.Min(colors.Length, bitmap.Pixels.Length));
+            return bitmap;
+        }
+
+        // Copies the colours of the area (x, y, width, height) into pixels, rows stride apart from offset.
+        public void GetPixels(int[] pixels, int offset, int stride, int x, int y, int width, int height)
+        {
+            for (int row = 0; row < height; row++)
+            {
+                Array.Copy(Pixels, (y + row) * Width + x, pixels, offset + row * stride, width);
+            }
         }
 
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
@@ -430,6 +519,7 @@ namespace Android.Graphics
             public static Config Alpha8 { get; } = new Config("ALPHA_8");
             public static Config Rgb565 { get; } = new Config("RGB_565");
             public static Config Argb8888 { get; } = new Config("ARGB_8888");
+            public static Config Argb4444 { get; } = new Config("ARGB_4444");
         }
     }
 }

@@ -41,6 +41,12 @@ namespace Android.Net
             return new StringUri(uriString);
         }
 
+        // scheme:ssp#fragment, the scheme-specific part and fragment encoded.
+        public static Uri FromParts(string scheme, string ssp, string fragment)
+        {
+            return Parse(scheme + ":" + System.Uri.EscapeDataString(ssp ?? "") + (fragment != null ? "#" + System.Uri.EscapeDataString(fragment) : ""));
+        }
+
         public static Uri FromFile(Java.IO.File file)
         {
             return new StringUri(new System.Uri(file.AbsolutePath).AbsoluteUri);

@@ -71,6 +71,10 @@ namespace Android.OS
 
         public void PutBundle(string key, Bundle value) => _values[key] = value;
 
+        public void PutIntArray(string key, int[] value) => _values[key] = value;
+
+        public int[] GetIntArray(string key) => Get<int[]>(key, null);
+
         public void PutParcelable(string key, IParcelable value) => _values[key] = value;
 
         public string GetString(string key) => Get<string>(key, null);

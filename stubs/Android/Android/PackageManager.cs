@@ -110,7 +110,7 @@ namespace Android.Runtime
         public bool Handled { get; set; }
     }
 
-    public static class AndroidEnvironment
+    public static partial class AndroidEnvironment
     {
         public static event EventHandler<RaiseThrowableEventArgs> UnhandledExceptionRaiser;
 

@@ -30,7 +30,7 @@ namespace Android.Database
 namespace Android.Content
 {
     [Register("android/content/ContentResolver", DoNotGenerateAcw = true)]
-    public class ContentResolver : Java.Lang.Object
+    public partial class ContentResolver : Java.Lang.Object
     {
         internal ContentResolver()
         {

@@ -1,5 +1,6 @@
 // Stand-in for the Android host API: android.content.res (Resources, ColorStateList) and android.util (DisplayMetrics, TypedValue); the host screen has the baseline density.
 using System;
+using System.Linq;
 using Android.Graphics;
 using Android.Runtime;
 
@@ -18,20 +19,62 @@ namespace Android.Content.Res
 
         public virtual Configuration Configuration { get; }
 
-        // The stand-in host has no compiled app resources: every lookup by id fails as for an unknown id.
-        public virtual int GetDimensionPixelSize(int id) => throw NotFound(id);
+        // The app's compiled resources (ResourceTable): an id that names no value fails as for an unknown id.
+        public virtual int GetDimensionPixelSize(int id) => (int)Math.Round(Dimension(Value(id)));
 
-        public virtual string GetString(int id) => throw NotFound(id);
+        public virtual string GetString(int id) => Value(id);
 
-        public virtual bool GetBoolean(int id) => throw NotFound(id);
+        public virtual bool GetBoolean(int id) => bool.Parse(Value(id));
 
-        public virtual int GetColor(int id, Theme theme) => throw NotFound(id);
+        public virtual int GetColor(int id, Theme theme) => ParseColor(Value(id));
 
-        public virtual ColorStateList GetColorStateList(int id, Theme theme) => throw NotFound(id);
+        public virtual ColorStateList GetColorStateList(int id, Theme theme) => new ColorStateList(new[] { new int[0] }, new[] { GetColor(id, theme) });
 
-        public virtual Android.Graphics.Drawables.Drawable GetDrawable(int id, Theme theme) => throw NotFound(id);
+        // Drawables are blank placeholders: a named one is drawn as a transparent colour.
+        public virtual Android.Graphics.Drawables.Drawable GetDrawable(int id, Theme theme) => ResourceTable.NameOf(id)?.Kind == "drawable" ? new Android.Graphics.Drawables.ColorDrawable(Color.Transparent) : throw NotFound(id);
 
-        public virtual int GetIdentifier(string name, string defType, string defPackage) => 0;
+        public virtual int GetIdentifier(string name, string defType, string defPackage) => ResourceTable.IdOf(defType, name);
+
+        // The bytes of a file resource (res/raw and the like).
+        public virtual System.IO.Stream OpenRawResource(int id) => ResourceTable.StreamOf(id) ?? throw NotFound(id);
+
+        static string Value(int id)
+        {
+            return ResourceTable.ValueOf(id) ?? throw NotFound(id);
+        }
+
+        // "8dp", "12sp", "3px" in pixels on the host screen.
+        float Dimension(string text)
+        {
+            text = text.Trim();
+            var unit = new string(text.SkipWhile(c => char.IsDigit(c) || c == '.' || c == '-').ToArray());
+            float value = float.Parse(text.Substring(0, text.Length - unit.Length), System.Globalization.CultureInfo.InvariantCulture);
+            switch (unit)
+            {
+                case "dp":
+                case "dip":
+                    return value * DisplayMetrics.Density;
+                case "sp":
+                    return value * DisplayMetrics.ScaledDensity;
+                default:
+                    return value;
+            }
+        }
+
+        // "#RGB", "#ARGB", "#RRGGBB" or "#AARRGGBB" as a colour int.
+        static int ParseColor(string text)
+        {
+            var hex = text.Trim().TrimStart('#');
+            if (hex.Length <= 4)
+            {
+                hex = string.Concat(hex.Select(c => new string(c, 2)));
+            }
+            if (hex.Length == 6)
+            {
+                hex = "FF" + hex;
+            }
+            return unchecked((int)uint.Parse(hex, System.Globalization.NumberStyles.HexNumber));
+        }
 
         static NotFoundException NotFound(int id)
         {
@@ -116,6 +159,9 @@ namespace Android.Util
         public int Data { get; set; }
 
         public Java.Lang.String String { get; set; }
+
+        // The id of the resource the value was resolved from; 0 for none.
+        public int ResourceId { get; set; }
 
         public static float ComplexToFloat(int complex)
         {

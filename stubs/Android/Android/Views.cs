@@ -1,6 +1,7 @@
 // Stand-in for the Android host API: android.view (View, ViewGroup, layout parameters, MeasureSpec, MotionEvent, KeyEvent, Window, LayoutInflater); a view keeps its properties, children, listeners and layout parameters.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
@@ -162,6 +163,15 @@ namespace Android.Views
             Clickable = listener != null || Clickable;
         }
 
+        public bool IsFocused => HasFocus;
+
+        // Whether the view draws anything itself; no screen draws here.
+        public void SetWillNotDraw(bool willNotDraw)
+        {
+        }
+
+        public bool HasOnClickListeners => _onClickListener != null || Click != null;
+
         public virtual bool PerformClick()
         {
             if (_onClickListener == null && Click == null)
@@ -283,6 +293,21 @@ namespace Android.Views
             OnDraw(canvas);
         }
 
+        // Called once a layout file's element and its children are all made into views.
+        protected virtual void OnFinishInflate()
+        {
+        }
+
+        internal void FinishInflate()
+        {
+            OnFinishInflate();
+        }
+
+        public static View Inflate(Context context, int resource, ViewGroup root)
+        {
+            return LayoutInflater.From(context).Inflate(resource, root);
+        }
+
         protected virtual void OnAttachedToWindow()
         {
         }
@@ -315,7 +340,12 @@ namespace Android.Views
                 return;
             }
             HasFocus = focused;
+            OnFocusChanged(focused, FocusSearchDirection.Forward, null);
             FocusChange?.Invoke(this, new FocusChangeEventArgs(focused));
+        }
+
+        protected virtual void OnFocusChanged(bool gainFocus, FocusSearchDirection direction, Android.Graphics.Rect previouslyFocusedRect)
+        {
         }
 
         [Register("android/view/View$OnClickListener", "", "Android.Views.View/IOnClickListenerInvoker")]
@@ -369,7 +399,7 @@ namespace Android.Views
     }
 
     [Register("android/view/ViewGroup", DoNotGenerateAcw = true)]
-    public abstract class ViewGroup : View, IViewParent
+    public abstract partial class ViewGroup : View, IViewParent
     {
         readonly List<View> _children = new List<View>();
 
@@ -503,6 +533,15 @@ namespace Android.Views
         protected virtual LayoutParams GenerateDefaultLayoutParams()
         {
             return new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+        }
+
+        // The layout parameters of this group's kind with the size a layout file gives a child.
+        internal LayoutParams LayoutParamsOfSize(int width, int height)
+        {
+            var layoutParams = GenerateDefaultLayoutParams();
+            layoutParams.Width = width;
+            layoutParams.Height = height;
+            return layoutParams;
         }
 
         protected abstract override void OnLayout(bool changed, int l, int t, int r, int b);
@@ -849,10 +888,16 @@ namespace Android.Views
 
     }
 
-    // Inflating needs the app's compiled layout resources, which the stand-in host does not have.
+    // Builds the views of a layout from the app's compiled layout files (Content.Res.ResourceTable), as the
+    // Android inflater does: each element becomes a view of its class made with (Context, IAttributeSet), with its
+    // id, size and text, and its child elements become its children.
     [Register("android/view/LayoutInflater", DoNotGenerateAcw = true)]
     public class LayoutInflater : Java.Lang.Object
     {
+        const string AndroidNs = "http://schemas.android.com/apk/res/android";
+        static readonly string[] FrameworkNamespaces = { "Android.Widget.", "Android.Views.", "Android.Webkit." };
+        static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
+
         LayoutInflater(Context context)
         {
             Context = context;
@@ -876,7 +921,188 @@ namespace Android.Views
 
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
-            throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + resource.ToString("x") + " (no layout resources in the stand-in host)");
+            var layout = Android.Content.Res.ResourceTable.FileOf(resource)
+                ?? throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + resource.ToString("x"));
+            var element = layout.Root;
+            if (element.Name.LocalName == "merge")
+            {
+                if (root == null || !attachToRoot)
+                {
+                    throw new InflateException("<merge /> can be used only with a valid ViewGroup root and attachToRoot=true");
+                }
+                InflateChildren(element, root);
+                return root;
+            }
+            var view = CreateView(element, root);
+            if (root != null && attachToRoot)
+            {
+                root.AddView(view);
+                return root;
+            }
+            return view;
+        }
+
+        View CreateView(System.Xml.Linq.XElement element, ViewGroup parent)
+        {
+            var type = ViewType(element.Name.LocalName);
+            var attrs = new XmlAttributeSet(element);
+            var constructor = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
+            var view = constructor != null
+                ? (View)Invoke(constructor, Context, attrs)
+                : (View)Invoke(type.GetConstructor(new[] { typeof(Context) }) ?? throw new InflateException("Binary XML file: Error inflating class " + element.Name.LocalName), Context);
+
+            var id = attrs.Value("id");
+            if (id != null)
+            {
+                view.Id = Reference(id);
+            }
+            int width = Size(attrs.Value("layout_width")), height = Size(attrs.Value("layout_height"));
+            view.LayoutParameters = parent != null ? parent.LayoutParamsOfSize(width, height) : new ViewGroup.LayoutParams(width, height);
+            if (view is Android.Widget.LinearLayout linear && attrs.Value("orientation") != null)
+            {
+                linear.Orientation = attrs.Value("orientation") == "vertical" ? Android.Widget.Orientation.Vertical : Android.Widget.Orientation.Horizontal;
+            }
+            if (view is Android.Widget.TextView text)
+            {
+                if (attrs.Value("text") != null)
+                {
+                    text.Text = Text(attrs.Value("text"));
+                }
+                if (attrs.Value("hint") != null)
+                {
+                    text.Hint = Text(attrs.Value("hint"));
+                }
+            }
+            if (view is ViewGroup group)
+            {
+                InflateChildren(element, group);
+            }
+            view.FinishInflate();
+            return view;
+        }
+
+        void InflateChildren(System.Xml.Linq.XElement element, ViewGroup parent)
+        {
+            foreach (var child in element.Elements())
+            {
+                if (child.Name.LocalName == "include")
+                {
+                    Inflate(Reference((string)child.Attribute("layout")), parent, true);
+                    continue;
+                }
+                parent.AddView(CreateView(child, parent));
+            }
+        }
+
+        static object Invoke(System.Reflection.ConstructorInfo constructor, params object[] arguments)
+        {
+            try
+            {
+                return constructor.Invoke(arguments);
+            }
+            catch (System.Reflection.TargetInvocationException e) when (e.InnerException != null)
+            {
+                throw new InflateException("Binary XML file: Error inflating class " + constructor.DeclaringType.FullName, e.InnerException);
+            }
+        }
+
+        // A framework view by its short name; any other by its Java name: a bound class's [Register] name, or an app
+        // class's namespace in lower case with its class name (dorvalin.android.core.views.custom.SearchEditText).
+        static Type ViewType(string name)
+        {
+            lock (_types)
+            {
+                if (_types.TryGetValue(name, out var known))
+                {
+                    return known;
+                }
+                Type found = null;
+                var types = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
+                {
+                    try
+                    {
+                        return a.GetTypes();
+                    }
+                    catch (System.Reflection.ReflectionTypeLoadException e)
+                    {
+                        return e.Types.Where(t => t != null).ToArray();
+                    }
+                }).Where(t => typeof(View).IsAssignableFrom(t) && !t.IsAbstract).ToList();
+                if (!name.Contains('.'))
+                {
+                    found = FrameworkNamespaces.Select(ns => typeof(View).Assembly.GetType(ns + name)).FirstOrDefault(t => t != null);
+                }
+                else
+                {
+                    found = types.FirstOrDefault(t => t.GetCustomAttributes(typeof(RegisterAttribute), false).OfType<RegisterAttribute>()
+                            .Any(r => string.Equals(r.Name.Replace('/', '.'), name, StringComparison.OrdinalIgnoreCase)))
+                        ?? types.FirstOrDefault(t => t.Namespace != null && string.Equals(t.Namespace + "." + t.Name, name, StringComparison.OrdinalIgnoreCase));
+                }
+                _types[name] = found ?? throw new InflateException("Binary XML file: Error inflating class " + name);
+                return found;
+            }
+        }
+
+        static int Size(string value)
+        {
+            switch (value)
+            {
+                case null:
+                case "wrap_content":
+                    return ViewGroup.LayoutParams.WrapContent;
+                case "match_parent":
+                case "fill_parent":
+                    return ViewGroup.LayoutParams.MatchParent;
+                default:
+                    var digits = new string(value.TakeWhile(c => char.IsDigit(c) || c == '.').ToArray());
+                    return (int)Math.Round(float.Parse(digits, System.Globalization.CultureInfo.InvariantCulture));
+            }
+        }
+
+        // "@id/name", "@+id/name", "@layout/name": the generated id of the resource.
+        static int Reference(string value)
+        {
+            var parts = value.TrimStart('@', '+').Split('/');
+            var id = Android.Content.Res.ResourceTable.IdOf(parts[0], parts[1]);
+            return id != 0 ? id : throw new InflateException("Binary XML file: unknown resource " + value);
+        }
+
+        static string Text(string value)
+        {
+            if (value.StartsWith("@string/", StringComparison.Ordinal))
+            {
+                return Android.Content.Res.ResourceTable.ValueOf("string", value.Substring(8));
+            }
+            return value;
+        }
+
+        // The attributes of one element of a layout file, as the view's constructor receives them.
+        sealed class XmlAttributeSet : Java.Lang.Object, IAttributeSet
+        {
+            readonly System.Xml.Linq.XElement _element;
+
+            public XmlAttributeSet(System.Xml.Linq.XElement element)
+            {
+                _element = element;
+            }
+
+            public string Value(string name)
+            {
+                return (string)_element.Attribute(System.Xml.Linq.XName.Get(name, AndroidNs));
+            }
+        }
+    }
+
+    public class InflateException : Java.Lang.RuntimeException
+    {
+        public InflateException(string message)
+            : base(message)
+        {
+        }
+
+        public InflateException(string message, System.Exception cause)
+            : base(message + ": " + cause.Message)
+        {
         }
     }
 }

@@ -260,7 +260,7 @@ namespace Android.Widget
     }
 
     [Register("android/widget/TextView", DoNotGenerateAcw = true)]
-    public class TextView : View
+    public partial class TextView : View
     {
         string _text = string.Empty;
 

@@ -10,7 +10,7 @@ using Android.Views;
 namespace AndroidX.RecyclerView.Widget
 {
     [Register("androidx/recyclerview/widget/RecyclerView", DoNotGenerateAcw = true)]
-    public class RecyclerView : ViewGroup
+    public partial class RecyclerView : ViewGroup
     {
         public const int ScrollStateIdle = 0;
         public const int ScrollStateDragging = 1;
@@ -40,8 +40,36 @@ namespace AndroidX.RecyclerView.Widget
 
         public virtual void SetAdapter(Adapter adapter)
         {
+            if (_adapter != null)
+            {
+                _adapter.DataSetChanged -= OnDataSetChanged;
+            }
             _adapter = adapter;
+            if (_adapter != null)
+            {
+                _adapter.DataSetChanged += OnDataSetChanged;
+            }
+            ShowItems();
             RequestLayout();
+        }
+
+        void OnDataSetChanged(object sender, EventArgs e) => ShowItems();
+
+        // With no scrolling screen, every item has its view: one holder per item, made and bound by the adapter.
+        void ShowItems()
+        {
+            RemoveAllViews();
+            int count = _adapter?.ItemCount ?? 0;
+            for (int position = 0; position < count; position++)
+            {
+                int viewType = _adapter.GetItemViewType(position);
+                var holder = _adapter.OnCreateViewHolder(this, viewType);
+                holder.ItemViewType = viewType;
+                holder.AdapterPosition = position;
+                _adapter.OnBindViewHolder(holder, position);
+                AddView(holder.ItemView);
+            }
+            _layoutManager?.OnLayoutChildren(new Recycler(), new State { ItemCount = count });
         }
 
         public LayoutManager GetLayoutManager() => _layoutManager;
@@ -49,6 +77,10 @@ namespace AndroidX.RecyclerView.Widget
         public virtual void SetLayoutManager(LayoutManager layout)
         {
             _layoutManager = layout;
+            if (layout != null)
+            {
+                layout.RecyclerView = this;
+            }
             RequestLayout();
         }
 
@@ -154,6 +186,9 @@ namespace AndroidX.RecyclerView.Widget
         [Register("androidx/recyclerview/widget/RecyclerView$Recycler", DoNotGenerateAcw = true)]
         public sealed class Recycler : Java.Lang.Object
         {
+            internal Recycler()
+            {
+            }
         }
 
         [Register("androidx/recyclerview/widget/RecyclerView$LayoutManager", DoNotGenerateAcw = true)]
@@ -171,6 +206,10 @@ namespace AndroidX.RecyclerView.Widget
             public int Width { get; private set; }
 
             public int Height { get; private set; }
+
+            internal RecyclerView RecyclerView { get; set; }
+
+            public int ItemCount => RecyclerView?.GetAdapter()?.ItemCount ?? 0;
 
             public abstract LayoutParams GenerateDefaultLayoutParams();
 
@@ -255,5 +294,44 @@ namespace AndroidX.RecyclerView.Widget
                 PointF ComputeScrollVectorForPosition(int targetPosition);
             }
         }
+    }
+}
+
+namespace AndroidX.RecyclerView.Widget
+{
+    // Items one under another; every item is shown, so the first and last visible ones are the first and last items.
+    [Register("androidx/recyclerview/widget/LinearLayoutManager", DoNotGenerateAcw = true)]
+    public class LinearLayoutManager : RecyclerView.LayoutManager
+    {
+        public const int Vertical = 1;
+        public const int Horizontal = 0;
+
+        public LinearLayoutManager(Android.Content.Context context)
+        {
+        }
+
+        public LinearLayoutManager(Android.Content.Context context, int orientation, bool reverseLayout)
+        {
+            Orientation = orientation;
+        }
+
+        public int Orientation { get; set; } = Vertical;
+
+        public override RecyclerView.LayoutParams GenerateDefaultLayoutParams() => new RecyclerView.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+
+        public override bool CanScrollVertically() => Orientation == Vertical;
+
+        public int FindFirstVisibleItemPosition() => ItemCount > 0 ? 0 : RecyclerView.NoPosition;
+
+        public int FindLastVisibleItemPosition() => ItemCount > 0 ? ItemCount - 1 : RecyclerView.NoPosition;
+
+        public void ScrollToPositionWithOffset(int position, int offset)
+        {
+        }
+    }
+
+    public partial class RecyclerView
+    {
+        public const int NoPosition = -1;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Android host API: java.lang (Object, Throwable and the exceptions thrown here, Enum, Class, String, Float, ICharSequence, IComparable); a peer made here has no Java object behind it.
+// Stand-in for the Android host API: java.lang (Object, Throwable and the exceptions thrown here, Enum, Class, String, Float, ICharSequence, IComparable); a peer made here has a Java object behind it only where the stand-in's Java side (Runtime/JavaSide.cs) writes that class.
 using System;
 using Android.Runtime;
 using Java.Interop;
@@ -32,13 +32,33 @@ namespace Java.Lang
         protected void SetHandle(IntPtr value, JniHandleOwnership transfer)
         {
             _handle = value;
+            JavaSide.BindPeer(value, this);
         }
 
-        // No Java VM: no handle ever names a Java object, so there is no peer to find.
+        // A handle names an object of the stand-in's Java side (Runtime/JavaSide.cs): its peer, or a new peer of T over it.
         public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer)
             where T : class, IJavaObject
         {
-            return null;
+            if (handle == IntPtr.Zero)
+            {
+                return null;
+            }
+            if (JavaSide.FindPeer(handle) is T peer)
+            {
+                return peer;
+            }
+            if (JavaSide.FromHandle(handle) is T javaObject)
+            {
+                return javaObject;
+            }
+            var type = typeof(T);
+            if (type.IsInterface || type.IsAbstract)
+            {
+                return null;
+            }
+            var constructor = type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
+                null, new[] { typeof(IntPtr), typeof(JniHandleOwnership) }, null);
+            return (T)constructor?.Invoke(new object[] { handle, transfer });
         }
 
         public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer)
@@ -132,6 +152,21 @@ namespace Java.Lang
         public Class(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
+        }
+
+        Class(Type type)
+        {
+            // The Java name of a managed type: its [Register] name, else its lower-cased namespace and its name,
+            // as the app's manifest names its components.
+            var register = (RegisterAttribute)Attribute.GetCustomAttribute(type, typeof(RegisterAttribute), false);
+            Name = register != null ? register.Name.Replace('/', '.') : (type.Namespace ?? "").ToLowerInvariant() + "." + type.Name;
+        }
+
+        public string Name { get; }
+
+        public static Class FromType(Type type)
+        {
+            return new Class(type ?? throw new ArgumentNullException(nameof(type)));
         }
     }
 

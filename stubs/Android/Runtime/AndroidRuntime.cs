@@ -76,7 +76,7 @@ namespace Android.Runtime
         public JValue(IJavaObject value) { _value = value == null ? 0 : (long)value.Handle; }
     }
 
-    // No Java VM: lookups find nothing, calls return the default value, and no Java object or string is made.
+    // No Java VM: strings live on the stand-in's Java side (JavaSide.cs); lookups find nothing and raw calls return the default value.
     public static unsafe class JNIEnv
     {
         public static IntPtr GetMethodID(IntPtr kls, string name, string signature) => IntPtr.Zero;
@@ -87,8 +87,8 @@ namespace Android.Runtime
         public static void DeleteGlobalRef(IntPtr jobject) { }
         public static void DeleteLocalRef(IntPtr jobject) { }
         public static IntPtr ToLocalJniHandle(IJavaObject value) => value == null ? IntPtr.Zero : value.Handle;
-        public static IntPtr NewString(string text) => IntPtr.Zero;
-        public static string GetString(IntPtr value, JniHandleOwnership transfer) => null;
+        public static IntPtr NewString(string text) => JavaSide.ToHandle(text);
+        public static string GetString(IntPtr value, JniHandleOwnership transfer) => JavaSide.FromHandle(value)?.ToString();
         public static IntPtr NewArray<T>(T[] array) => IntPtr.Zero;
         public static Array GetArray(IntPtr arrayPtr, JniHandleOwnership transfer, Type elementType) => null;
         public static void CopyArray<T>(IntPtr src, T[] dest) { }

@@ -30,6 +30,8 @@ namespace Java.Interop
         public JniArgumentValue(bool value) { _value = value ? 1 : 0; }
         public JniArgumentValue(float value) { _value = BitConverter.SingleToInt32Bits(value); }
         public JniArgumentValue(double value) { _value = BitConverter.DoubleToInt64Bits(value); }
+
+        internal long Value => _value;
     }
 
     public sealed class JniType
@@ -62,7 +64,7 @@ namespace Java.Interop
         public JniStaticMethods StaticMethods { get; }
         public JniStaticFields StaticFields { get; }
 
-        // With no Java VM, every method and field lookup fails quietly: calls return the default value.
+        // With no Java VM, calls go to the Java side of the stand-in (Runtime/JavaSide.cs); a class it lacks answers with the default value.
         public sealed unsafe class JniInstanceMethods
         {
             readonly JniPeerMembers _members;
@@ -72,16 +74,22 @@ namespace Java.Interop
                 _members = members;
             }
 
-            public JniObjectReference StartCreateInstance(string constructorSignature, Type declaringType, JniArgumentValue* parameters) => default(JniObjectReference);
+            public JniObjectReference StartCreateInstance(string constructorSignature, Type declaringType, JniArgumentValue* parameters) => new JniObjectReference(Android.Runtime.JavaSide.NewObject(declaringType, constructorSignature, parameters));
             public void FinishCreateInstance(string constructorSignature, IJavaPeerable self, JniArgumentValue* parameters) { }
-            public void InvokeVirtualVoidMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) { }
-            public bool InvokeVirtualBooleanMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => false;
-            public int InvokeVirtualInt32Method(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => 0;
-            public long InvokeVirtualInt64Method(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => 0L;
-            public float InvokeVirtualSingleMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => 0f;
-            public JniObjectReference InvokeVirtualObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => default(JniObjectReference);
-            public JniObjectReference InvokeNonvirtualObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => default(JniObjectReference);
-            public JniObjectReference InvokeAbstractObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => default(JniObjectReference);
+            public void InvokeVirtualVoidMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => Call(encodedMember, self, parameters);
+            public bool InvokeVirtualBooleanMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => Call(encodedMember, self, parameters) is bool b && b;
+            public int InvokeVirtualInt32Method(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => Call(encodedMember, self, parameters) is int i ? i : 0;
+            public long InvokeVirtualInt64Method(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => Call(encodedMember, self, parameters) is long l ? l : 0L;
+            public float InvokeVirtualSingleMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => Call(encodedMember, self, parameters) is float f ? f : 0f;
+            public JniObjectReference InvokeVirtualObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => new JniObjectReference(Android.Runtime.JavaSide.ToHandle(Call(encodedMember, self, parameters)));
+            public JniObjectReference InvokeNonvirtualObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => InvokeVirtualObjectMethod(encodedMember, self, parameters);
+            public JniObjectReference InvokeAbstractObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => InvokeVirtualObjectMethod(encodedMember, self, parameters);
+
+            static object Call(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters)
+            {
+                var handle = (self as Android.Runtime.IJavaObject)?.Handle ?? IntPtr.Zero;
+                return Android.Runtime.JavaSide.Invoke(handle, encodedMember, parameters, out _);
+            }
         }
 
         public sealed unsafe class JniStaticMethods

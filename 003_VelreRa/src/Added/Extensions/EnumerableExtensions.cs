@@ -28,5 +28,45 @@ namespace VelreRa.Extensions
 
             return dictionary;
         }
+
+        /// <summary>
+        /// Null for an empty sequence, the item itself for a single one, otherwise what the combiner
+        /// makes of all of them.
+        /// </summary>
+        public static TItem Combine<TItem>(this IEnumerable<TItem> items, Func<IEnumerable<TItem>, TItem> combiner) where TItem : class
+        {
+            var list = new List<TItem>(items);
+            if (list.Count == 0)
+            {
+                return null;
+            }
+
+            return list.Count == 1 ? list[0] : combiner(list);
+        }
+
+        /// <summary>
+        /// True when the sequence holds exactly one item, which is handed out; otherwise false and
+        /// the default value.
+        /// </summary>
+        public static bool TryGetSingle<TItem>(this IEnumerable<TItem> items, out TItem single)
+        {
+            single = default(TItem);
+            using (var enumerator = items.GetEnumerator())
+            {
+                if (!enumerator.MoveNext())
+                {
+                    return false;
+                }
+
+                var first = enumerator.Current;
+                if (enumerator.MoveNext())
+                {
+                    return false;
+                }
+
+                single = first;
+                return true;
+            }
+        }
     }
 }

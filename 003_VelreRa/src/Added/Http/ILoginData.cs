@@ -12,5 +12,9 @@ namespace VelreRa.Http
         Credentials Credentials { get; }
         IWebProxy Proxy { get; }
         bool UseDefaultCredentials { get; }
+        /// <summary>
+        /// Names one user on one server; user-specific settings are kept apart by it.
+        /// </summary>
+        string Id { get; }
     }
 }

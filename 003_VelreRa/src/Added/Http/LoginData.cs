@@ -8,6 +8,7 @@ namespace VelreRa.Http
         public Credentials Credentials { get; }
         public IWebProxy Proxy { get; set; }
         public bool UseDefaultCredentials { get; set; }
+        public string Id => $"{Credentials?.Tenant}\\{Credentials?.UserName}@{WebService?.Host}:{WebService?.Port}{WebService?.BasePath}";
 
         public LoginData(IWebService webService, Credentials credentials)
         {

@@ -16,7 +16,7 @@ namespace DorvaLin.Android.Core.Login.Services
         private TaskCompletionSource<(string code, string state)> _authenticationTaskCompletionSource;
         private Uri _uri;
 
-        public async Task<(string code, string state)> AuthenticateAsync(Uri authUri, CancellationToken cancellationToken = default)
+        public async Task<(string code, string sessionId)> AuthenticateAsync(Uri authUri, CancellationToken cancellationToken = default)
         {
             try
             {

@@ -15,5 +15,18 @@ namespace DorvaLin.Core.Base.Interface.DeviceInfo
         Mobile,
         WiFi,
         Cable,
+
+        /// <summary>
+        /// Other names for the same ranks, as the platform providers and callers use them.
+        /// </summary>
+        Unknown = None,
+        NotAvailable = None,
+        Cellular = Mobile,
+        TwoG = Mobile,
+        Wwan = Mobile,
+        Wifi = WiFi,
+        Wlan = WiFi,
+        Unmetered = WiFi,
+        Ethernet = Cable,
     }
 }

@@ -13,5 +13,13 @@ namespace DorvaLin.Core.Base.Interface.DeviceInfo
         /// </summary>
         NotConnected,
         Connected,
+
+        /// <summary>
+        /// Other names for the same two states.
+        /// </summary>
+        Offline = NotConnected,
+        Unavailable = NotConnected,
+        Online = Connected,
+        Available = Connected,
     }
 }

@@ -11,6 +11,16 @@ namespace DorvaLin.Core.DSL.Model.Widget.Property
 		MassData,
 		DataObjectMassData,
 		DossierMassData,
-		LinkMassData
+		LinkMassData,
+
+		/// <summary>
+		/// The context matcher's names for the same match types.
+		/// </summary>
+		ObjectTypeContext = ObjectType,
+		DataObjectContext = DataObject,
+		MassDataContext = MassData,
+		DataObjectMassDataContext = DataObjectMassData,
+		DossierMassDataContext = DossierMassData,
+		LinkMassDataContext = LinkMassData
 	}
 }

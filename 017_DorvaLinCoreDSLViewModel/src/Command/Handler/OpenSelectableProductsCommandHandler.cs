@@ -6,6 +6,7 @@ using DorvaLin.Core.Framework.Command.Result;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Team;
+using ITeamFilterFactory = DorvaLin.Core.Framework.Data.Team.ITeamFilterFactory;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model;

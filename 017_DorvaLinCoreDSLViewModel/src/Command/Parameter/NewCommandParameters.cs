@@ -34,6 +34,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Parameter
 
         public IDataObjectInitializationParameters InitializationParameters { get; set; }
 
+        public System.Collections.Generic.Dictionary<LorleRix.DomainEntity.FieldName, object> InitialFieldValues { get; set; }
+
+        public bool OpenAfterSaving { get; set; }
+
         #endregion
         
         #region Constructors & Factories

@@ -4,6 +4,8 @@ using VelreRa.Data;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Stream
 {
+    using Stream = System.IO.Stream;
+
     public class DeleteImageStreamProvider : IStreamProvider
     {
         /// <summary>

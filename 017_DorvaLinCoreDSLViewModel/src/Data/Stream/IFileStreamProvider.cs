@@ -1,4 +1,5 @@
 using LorleRix.DomainEntity;
+using VelreRa.Data;
 using System.Threading.Tasks;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Stream

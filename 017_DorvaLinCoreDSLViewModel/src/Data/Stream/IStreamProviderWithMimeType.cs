@@ -1,4 +1,5 @@
 using LorleRix.DomainEntity;
+using VelreRa.Data;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Stream
 {

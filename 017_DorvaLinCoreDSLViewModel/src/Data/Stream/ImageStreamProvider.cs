@@ -6,6 +6,8 @@ using DorvaLin.Core.DSL.ViewModel.Widget.Internal.ImageQuality;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Stream
 {
+    using Stream = System.IO.Stream;
+
     /// <summary>
     /// Wraps a file stream and re-encodes it as JPEG when the chosen quality asks for compression.
     /// </summary>

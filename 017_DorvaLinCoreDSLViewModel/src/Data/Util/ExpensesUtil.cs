@@ -2,7 +2,6 @@ using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Settings;
 using JetBrains.Annotations;
 using LorleRix.DomainEntity.Schema;
-using LorleRix.Extensions;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 

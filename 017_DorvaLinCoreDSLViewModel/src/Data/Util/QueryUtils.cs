@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Util

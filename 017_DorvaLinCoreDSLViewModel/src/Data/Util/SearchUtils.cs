@@ -4,7 +4,6 @@ using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Session;
-using static DorvaLin.Core.DSL.Constants.ApplicationConstants.VIEW_PARAMETER;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Util
 {

@@ -1,5 +1,6 @@
 namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
 {
+    using Form = DorvaLin.Core.Framework.Form;
     using VelreRa.Extensions;
     using VelreRa.Logging;
     using System;

@@ -17,9 +17,10 @@ using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.Framework;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Team;
+using ITeamFilterFactory = DorvaLin.Core.Framework.Data.Team.ITeamFilterFactory;
 using DorvaLin.Core.Framework.Widget;
 using LorleRix.DomainEntity.Query;
-using static LorleRix.DomainEntity.Query.ComparisonFilter;
+using LorleRix.DomainEntity.Query.ComparisonFilter;
 
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Windows.Input;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Executable;
+using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Widget;
@@ -101,6 +103,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         public string SublabelText => string.Empty;
         public string SublabelIcon => string.Empty;
         public IList<FieldActionButtonViewModel> ActionButtons { get; } = new List<FieldActionButtonViewModel>();
+        IReadOnlyList<FieldActionButtonViewModel> IFieldViewModel.ActionButtons => new ReadOnlyCollection<FieldActionButtonViewModel>(ActionButtons);
+        public ICrossImage Icon => null;
+        public Color? ValueColor => null;
         /// <summary>
         /// A new command is created on each read; focus tracking depends on the view calling these
         /// at the start and end of editing.
@@ -148,6 +153,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         /// <summary>
         /// Explicit implementation exposes the protected base id through the interface.
         /// </summary>
-        string IFieldViewModel.AccessibilityId => base.AccessibilityId;
+        string IWidgetViewModel.AccessibilityId => base.AccessibilityId;
     }
 }

@@ -7,6 +7,7 @@ using DorvaLin.Core.DSL.Model.Command;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.Model.Resources;
+using DorvaLin.Core.DSL.Model.Widget.Definition;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Header;
 using DorvaLin.Core.DSL.Model.Widget.Property;

@@ -21,8 +21,6 @@ using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Navigation;
 using DorvaLin.Core.Framework.RadialMenu;
 using DorvaLin.Core.Framework.Widget.List.Scrolling;
-using DorvaLin.Core.Watch;
-using RelationDirection = DorvaLin.Core.DSL.Model.Widget.Property.RelationDirection;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.List
 {

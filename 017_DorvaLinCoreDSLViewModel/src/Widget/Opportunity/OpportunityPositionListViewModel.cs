@@ -31,6 +31,7 @@ using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Context.Item;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Team;
+using ITeamFilterFactory = DorvaLin.Core.Framework.Data.Team.ITeamFilterFactory;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Layout.Popup;

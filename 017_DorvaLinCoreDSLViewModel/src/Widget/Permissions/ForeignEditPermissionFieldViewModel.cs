@@ -1,3 +1,4 @@
+using DorvaLin.Core.DSL.ViewModel.Data.Permissions;
 using System.Linq;
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Base.Interface.DeviceInfo;

@@ -1,3 +1,4 @@
+using DorvaLin.Core.DSL.ViewModel.Data.Permissions;
 using DorvaLin.Core.DSL.Model.Data;
 using LorleRix.DomainEntity;
 

@@ -14,12 +14,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         PermissionsItemViewModel GetPermissionOwnerAsItemViewModel(IPermissionObject permissionObject);
 
         /// <summary>
-        /// UNDEFINED as right means no right was given; includeInvited decides whether invited
+        /// Unspecified as right means no right was given; includeInvited decides whether invited
         /// entries are included.
         /// </summary>
         Task<IEnumerable<PermissionsItemViewModel>> GetPermissionOwnersAsItemViewModels(ObjectTypeName objectTypeName,
             IList<Permission> permissions, bool includeInvited,
-            PermissionRight right = PermissionRight.UNDEFINED);
+            PermissionRight right = PermissionRight.Unspecified);
 
         Task<IEnumerable<PermissionsItemViewModel>> GetParticipantsAsItemViewModels(IList<Permission> permissions);
 

@@ -1,3 +1,4 @@
+using DorvaLin.Core.DSL.ViewModel.Data.Permissions;
 using System.Collections.ObjectModel;
 using LorleRix.DomainEntity;
 

@@ -1,3 +1,4 @@
+using DorvaLin.Core.DSL.ViewModel.Data.Permissions;
 using VelreRa.Util;
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Framework.Data;

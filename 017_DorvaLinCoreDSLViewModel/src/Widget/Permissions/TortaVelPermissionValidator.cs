@@ -1,3 +1,4 @@
+using DorvaLin.Core.DSL.ViewModel.Data.Permissions;
 using System.Collections.Generic;
 using System.Linq;
 using DorvaLin.Core.DSL.Model.Data;

@@ -18,6 +18,7 @@ using DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker;
 using DorvaLin.Core.DSL.ViewModel.Widget.List;
 using DorvaLin.Core.DSL.ViewModel.Widget.Search;
 using DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField;
+using SearchFieldViewModel = DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField.SearchFieldViewModel;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Common;
 using DorvaLin.Core.Framework.Common.Executable;

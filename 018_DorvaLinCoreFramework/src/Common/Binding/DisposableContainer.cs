@@ -27,7 +27,7 @@ namespace DorvaLin.Core.Framework.Common.Binding
                 this.AddDisposable( onDispose );
             }
 
-            disposables.ForEach( ( d ) =>
+            System.Array.ForEach( disposables, ( d ) =>
             {
                 this.AddDisposable( d );
             } );
@@ -39,7 +39,7 @@ namespace DorvaLin.Core.Framework.Common.Binding
         /// </summary>
         public DisposableContainer ( params System.Action [] onDispose )
         {
-            onDispose.ForEach( ( od ) =>
+            System.Array.ForEach( onDispose, ( od ) =>
             {
                 this.AddDisposable( od );
             } );

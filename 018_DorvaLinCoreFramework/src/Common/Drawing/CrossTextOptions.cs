@@ -12,6 +12,11 @@ namespace DorvaLin.Core.Framework.Common.Drawing
 
         WordWrap = 0x01,
         Ellipsize = 0x02,
-        Strikethrough = 0x04
+        Strikethrough = 0x04,
+
+        /// <summary>
+        /// The text may draw beyond its frame (the NGraphics canvas of part 015 and the table header use it).
+        /// </summary>
+        NoClip = 0x08
     };
 }

@@ -31,7 +31,7 @@ namespace DorvaLin.Core.Framework.Common.Pages
 
       public virtual Base.Resource.Color? BackgroundColor => null;
 
-      public virtual CrossPreferredDeviceOrientation PreferredOrientation => CrossPreferredDeviceOrientation.All;
+      public virtual CrossPreferredDeviceOrientation PreferredOrientation => CrossPreferredDeviceOrientation.Any;
 
       public bool CloseRequested
       {

@@ -92,14 +92,13 @@ namespace DorvaLin.Core.Framework.Context.Processor
                         return (bool)dataObjectFieldValue ? "true" : "false";
 
                     case FieldType.DateTime:
-                        return ((DateTime)dataObjectFieldValue).FormatAsBackendUtcDateTimeString();
+                        return BackendDateTimeUtils.FormatAsBackendUtcDateTimeString((DateTime)dataObjectFieldValue);
 
                     case FieldType.Currency:
                     case FieldType.Decimal:
-                    case FieldType.Language:
                         return ((decimal)dataObjectFieldValue).ToString(CultureInfo.InvariantCulture);
 
-                    case FieldType.CRMReference:
+                    case FieldType.Link:
                         // An unparsable reference becomes an empty string literal, so the SQL
                         // stays valid.
                         if (!LorleRix.DomainEntity.GUID.TryParse(dataObjectFieldValue.ToString(), out LorleRix.DomainEntity.GUID guid))
@@ -107,8 +106,8 @@ namespace DorvaLin.Core.Framework.Context.Processor
 
                         return guid.AsHexadecimal;
 
-                    case FieldType.Integer:
-                    case FieldType.SelectionFromDomain:
+                    case FieldType.Int:
+                    case FieldType.Suggestions:
                         // Integers and domain selections are written with ToString(), which uses
                         // the current culture, while decimals use the invariant culture.
                         return Convert.ToInt32(dataObjectFieldValue).ToString();
@@ -116,16 +115,12 @@ namespace DorvaLin.Core.Framework.Context.Processor
                     case FieldType.Long:
                         return Convert.ToInt64(dataObjectFieldValue).ToString();
 
-                    case FieldType.SelectionFromList:
                     case FieldType.Text:
                         // Only text types are quoted and escaped; the other types are written as
                         // bare literals.
                         return EscapeReplacementString(dataObjectFieldValue.ToString());
 
-                    case FieldType.Date:
-                    case FieldType.AutomaticUser:
-                    case FieldType.ObjectReference:
-                    case FieldType.UnknownField:
+                    case FieldType.UserId:
                         // Sorry, not supported.
                         return "''";
 
@@ -153,10 +148,9 @@ namespace DorvaLin.Core.Framework.Context.Processor
 
                 case FieldType.Currency:
                 case FieldType.Decimal:
-                case FieldType.Integer:
+                case FieldType.Int:
                 case FieldType.Long:
-                case FieldType.Language:
-                case FieldType.SelectionFromDomain:
+                case FieldType.Suggestions:
                     return "0";
 
                 default:

@@ -336,7 +336,7 @@ namespace DorvaLin.Core.Framework.Context.Processor
         private bool TryExtractForeignFieldReference(string targetFieldReference, out IContextItemWithDataObject contextItem, out FieldName fieldName)
         {
             string dataObjectQualification;
-            targetFieldReference.ExtractQualificationAndFieldName(out dataObjectQualification, out fieldName);
+            FieldNameExtensions.ExtractQualificationAndFieldName(targetFieldReference, out dataObjectQualification, out fieldName);
 
             return TryExtractForeignFieldReference(dataObjectQualification, out contextItem);
         }
@@ -396,12 +396,12 @@ namespace DorvaLin.Core.Framework.Context.Processor
         {
             // Only comparison nodes are interesting in a foreign field reference context.
             // For now, surely no support for any other data object field reference content.
-            if (openSqlNode.NodeType == OpenSqlNodeType.ComparisonNode)
+            if (openSqlNode.NodeType == OpenSqlNodeType.BinaryComparison)
             {
                 var comparisonNode = (OpenSqlBinaryComparisonNode) openSqlNode;
 
                 // Only exact comparison between two fields are relevant
-                if (comparisonNode.Children.Count == 2 && comparisonNode.Children[0].NodeType == OpenSqlNodeType.FieldNode && comparisonNode.Children[1].NodeType == OpenSqlNodeType.FieldNode)
+                if (comparisonNode.Children.Count == 2 && comparisonNode.Children[0].NodeType == OpenSqlNodeType.TableField && comparisonNode.Children[1].NodeType == OpenSqlNodeType.TableField)
                 {
                     var sourceTableFieldNode = (OpenSqlTableFieldNode) comparisonNode.Children[0];
                     var targetTableFieldNode = (OpenSqlTableFieldNode) comparisonNode.Children[1];
@@ -409,7 +409,7 @@ namespace DorvaLin.Core.Framework.Context.Processor
                     CheckAndAddForeignFieldNode(sourceTableFieldNode, targetTableFieldNode, foreignQueryTableFieldElements, tableAliases);
                 }
             }
-            else if (openSqlNode.NodeType == OpenSqlNodeType.TableNode)
+            else if (openSqlNode.NodeType == OpenSqlNodeType.Table)
             {
                 var tableNode = (OpenSqlTableNode) openSqlNode;
 

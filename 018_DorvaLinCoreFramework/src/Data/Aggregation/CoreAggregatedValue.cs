@@ -79,7 +79,7 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
 
             // Enum fields backed by a text delegate look their possible values up by string key,
             // so an int 3 must become "3" first.
-            if (value is int && fieldDefinition?.DelegatingFieldDefinition?.PossibleValues != null && fieldDefinition.FieldType == FieldType.Enum)
+            if (value is int && fieldDefinition?.DelegatingFieldDefinition?.PossibleValues != null && fieldDefinition.FieldType == FieldType.Suggestions)
             {
                 if (fieldDefinition.DelegatingFieldDefinition.FieldType == FieldType.Text)
                 {

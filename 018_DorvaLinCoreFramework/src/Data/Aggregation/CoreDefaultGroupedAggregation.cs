@@ -104,7 +104,7 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
 			// Averages cannot be merged from partial results, and only selection-list fields with
 			// string or null groups can be split or matched by text, so every other value passes
 			// through unchanged.
-			if (this.Function == AggregationFunction.Average || _groupFieldDefinition.FieldType != FieldType.SingleSelectionList && _groupFieldDefinition.FieldType != FieldType.MultiSelectionList || !(groupedValue.Group is string) && groupedValue.Group != null)
+			if (this.Function == AggregationFunction.Average || _groupFieldDefinition.FieldType != FieldType.Suggestions && _groupFieldDefinition.FieldType != FieldType.Suggestions || !(groupedValue.Group is string) && groupedValue.Group != null)
 			{
 				groupedValues.Add(groupedValue);
 				return;
@@ -178,11 +178,11 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
 				case AggregationFunction.Sum:
 					newGroupedValue = CreateMergedGroup(existingGroup, groupedValue, (val1, val2) => val1 + val2);
 					break;
-				// FirstValue is merged by taking the smaller of the two values.
-				case AggregationFunction.FirstValue:
+				// Min is merged by taking the smaller of the two values.
+				case AggregationFunction.Min:
 					newGroupedValue = CreateMergedGroup(existingGroup, groupedValue, Math.Min);
 					break;
-				case AggregationFunction.MaxValue:
+				case AggregationFunction.Max:
 					newGroupedValue = CreateMergedGroup(existingGroup, groupedValue, Math.Max);
 					break;
 			}
@@ -209,12 +209,12 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
 				// other field type makes the merge fail.
 				switch (ValueFieldDefinition.FieldType)
 				{
-					case FieldType.Int32:
+					case FieldType.Int:
 						// Convert.ToInt32 rounds half to even and throws on overflow, and the
 						// catch below turns that into a failed merge.
 						valueIndependentOfNumericType = Convert.ToInt32(result);
 						break;
-					case FieldType.Int64:
+					case FieldType.Long:
 						valueIndependentOfNumericType = Convert.ToInt64(result);
 						break;
 					case FieldType.Decimal:
@@ -252,7 +252,7 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
 
 		private IEnumerable<GroupedValue> TransformToSortedGroups(IEnumerable<GroupedValue> groupedValues)
 		{
-			if (_groupFieldDefinition.FieldType != FieldType.SingleSelectionList && _groupFieldDefinition.FieldType != FieldType.MultiSelectionList)
+			if (_groupFieldDefinition.FieldType != FieldType.Suggestions && _groupFieldDefinition.FieldType != FieldType.Suggestions)
 			{
 				return groupedValues;
 			}
@@ -296,7 +296,7 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
 
 			// For single-choice lists the null group is removed here and never added, so it is
 			// always dropped from the result.
-			if (possibleValueCardinality == PossibleValueCardinality.MultipleRequired || possibleValueCardinality == PossibleValueCardinality.MultipleOptional)
+			if (possibleValueCardinality == PossibleValueCardinality.OneToN || possibleValueCardinality == PossibleValueCardinality.ZeroToN)
 			{
 				// For multiple selection lists, we have an empty group.
 				resultingGroupedValues.Add(originalGroupedValues[emptyGroupIndex]);

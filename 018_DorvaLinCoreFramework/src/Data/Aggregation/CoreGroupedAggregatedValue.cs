@@ -46,7 +46,7 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
         /// <param name="groupColor">The group color. Can be null.</param>
         public CoreGroupedAggregatedValue(IValueFormatterService valueFormatterService, GroupedValue groupedValue, ObjectType objectType, IFieldDefinition groupFieldDefinition, IFieldDefinition valueFieldDefinition,
             IQueryFilter queryFilter = null, Color? groupColor = null)
-            : base(valueFormatterService, groupedValue, objectType, valueFieldDefinition)
+            : base(valueFormatterService, groupedValue != null ? new AggregatedValue(groupedValue.Value) : null, objectType, valueFieldDefinition)
         {
             // A null groupedValue leaves the group value null, so CreateGroupQueryFilter later
             // builds the empty-value filter for this group.
@@ -88,10 +88,10 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
             // searches for null instead of comparing against a value.
             if (_groupValue == null)
             {
-                var nullFilter = new NullComparisonFilter(_groupFieldDefinition.FieldName);
+                var nullFilter = new NullComparisonFilter(_groupFieldDefinition.FieldName, ComparisonOperator.IsNull);
                 // In string group by, the COUNT(*) contains the items with empty field value.
                 return IsGroupByStringField()
-                    ? (IQueryFilter)new LogicFilter(LogicFilterType.OR, nullFilter, queryFilterFactory.CreateComparisonFilter(objectType.Name, _groupFieldDefinition.FieldName, _groupFieldDefinition, ComparisonOperator.Equal, string.Empty))
+                    ? (IQueryFilter)new LogicFilter(LogicFilterType.Or, nullFilter, queryFilterFactory.CreateComparisonFilter(objectType.Name, _groupFieldDefinition.FieldName, _groupFieldDefinition, ComparisonOperator.Equal, string.Empty))
                     : nullFilter;
             }
 
@@ -105,7 +105,7 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
             // Multi-value fields store several values in one field, so a record belongs to the
             // group either on an exact match or when the stored text contains the group value,
             // e.g. group "A" also matches "A;B".
-            if (_groupFieldDefinition.PossibleValueCardinality == PossibleValueCardinality.MultiSuggest || _groupFieldDefinition.PossibleValueCardinality == PossibleValueCardinality.MultiChoice)
+            if (_groupFieldDefinition.PossibleValueCardinality == PossibleValueCardinality.ZeroToN || _groupFieldDefinition.PossibleValueCardinality == PossibleValueCardinality.OneToN)
             {
                 return CreateMultiSuggestQueryFilter(queryFilterFactory, objectType);
             }
@@ -124,7 +124,7 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
             // group adds the empty-string alternative.
             return _groupFieldDefinition.IsStringListSuggestField()
                 || _groupFieldDefinition.FieldType == FieldType.String
-                || _groupFieldDefinition.FieldType == FieldType.MultilineString;
+                || _groupFieldDefinition.FieldType == FieldType.Text;
         }
 
         /// <summary>
@@ -160,14 +160,14 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
                 // Example: possible values g1, g2 and g3 with group "g1,g3" give positive nodes
                 // for g1 and g3 and a negated node for g2, AND-ed so that records carry exactly
                 // that combination.
-                return new LogicFilter(LogicFilterType.AND, CreateLike(presentValues).Concat(CreateLike(absentValues, negative: true)));
+                return new LogicFilter(LogicFilterType.And, CreateLike(presentValues).Concat(CreateLike(absentValues, negative: true)));
             }
 
             // Without a comma the group is a single selection value and needs one positive node,
             // provided it parses as a GUID.
             if (GUID.TryParse(groupStringValue, out GUID parsedGuid))
             {
-                return new OpenSqlSelectionValueSearchNode((FieldName) $"TARGET.{_groupFieldDefinition.FieldName}", negative: false, guids: parsedGuid);
+                return new OpenSqlSelectionValueSearchNode((FieldName) $"TARGET.{_groupFieldDefinition.FieldName}", negative: false, selectionValueGuids: parsedGuid);
             }
 
             // A single value that is not a GUID cannot be searched as a selection value, so no
@@ -188,7 +188,7 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
 
         private IQueryFilter CreateMultiSuggestQueryFilter(IQueryFilterFactory queryFilterFactory, ObjectType objectType)
         {
-            return new LogicFilter(LogicFilterType.OR,
+            return new LogicFilter(LogicFilterType.Or,
                         queryFilterFactory.CreateComparisonFilter(objectType.Name, _groupFieldDefinition.FieldName, _groupFieldDefinition, ComparisonOperator.Equal, _groupValue),
                         queryFilterFactory.CreateComparisonFilter(objectType.Name, _groupFieldDefinition.FieldName, _groupFieldDefinition, ComparisonOperator.Like, $"%{_groupValue}%"));
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using VelreRa.Logging;
-using DorvaLin.Core.DSL.Model.Data.Server;
 using DorvaLin.Core.Framework.Common.Threading;
 using LorleRix.DomainEntity;
 

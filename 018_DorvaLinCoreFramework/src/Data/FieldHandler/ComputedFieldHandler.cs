@@ -17,7 +17,7 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
         {
             // No right is granted because the value can never be written; this holds for every
             // subclass unless it overrides.
-            return FieldRight.None;
+            return FieldRight.NoRight;
         }
 
         /// <summary>

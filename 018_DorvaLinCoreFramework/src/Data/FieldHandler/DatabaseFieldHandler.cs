@@ -38,15 +38,15 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
         internal FieldRight GetRight(IDataObject dataObject, IObjectTypeDefinition objectTypeDefinition, IFieldDefinition fieldDefinition)
         {
             if (fieldDefinition == null)
-                return FieldRight.None;
+                return FieldRight.NoRight;
 
             // Relies on the FieldRight ordering: rights at or below ReadOnly are returned
             // unchanged, so the address rules below can only narrow a right, never widen it.
-            if (fieldDefinition.Right <= FieldRight.ReadOnly)
+            if (fieldDefinition.Right <= FieldRight.Read)
                 return fieldDefinition.Right;
 
             if (HasAddressFieldRelations(objectTypeDefinition, fieldDefinition) && !IsEditableAddressField(dataObject, objectTypeDefinition, fieldDefinition))
-                return FieldRight.ReadOnly;
+                return FieldRight.Read;
 
             return fieldDefinition.Right;
         }
@@ -81,12 +81,12 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
 
         private static bool IsContactPerson(IDataObject dataObject, IObjectTypeDefinition objectTypeDefinition)
         {
-            if (objectTypeDefinition.Fields.ContainsKey(FieldNames.Address.GwisCompany) && objectTypeDefinition.Fields.ContainsKey(FieldNames.Address.GwisContact))
+            if (objectTypeDefinition.Fields.ContainsKey(FieldNames.Address.IsCompany) && objectTypeDefinition.Fields.ContainsKey(FieldNames.Address.IsContact))
             {
                 // A missing flag counts as true, so a record with both flags unset is neither a
                 // contact person nor an organisation, and its address fields stay editable.
-                var isCompany = dataObject.GetField<bool?>(FieldNames.Address.GwisCompany) ?? true;
-                var isContact = dataObject.GetField<bool?>(FieldNames.Address.GwisContact) ?? true;
+                var isCompany = dataObject.GetField<bool?>(FieldNames.Address.IsCompany) ?? true;
+                var isContact = dataObject.GetField<bool?>(FieldNames.Address.IsContact) ?? true;
                 return isContact && !isCompany;
             }
             // Without the two flag columns, a contact person is a record that is not an
@@ -104,10 +104,10 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
 
         private static bool IsOrganisation(IDataObject dataObject, IObjectTypeDefinition objectTypeDefinition)
         {
-            if (objectTypeDefinition.Fields.ContainsKey(FieldNames.Address.GwisCompany) && objectTypeDefinition.Fields.ContainsKey(FieldNames.Address.GwisContact))
+            if (objectTypeDefinition.Fields.ContainsKey(FieldNames.Address.IsCompany) && objectTypeDefinition.Fields.ContainsKey(FieldNames.Address.IsContact))
             {
-                var isCompany = dataObject.GetField<bool?>(FieldNames.Address.GwisCompany) ?? true;
-                var isContact = dataObject.GetField<bool?>(FieldNames.Address.GwisContact) ?? true;
+                var isCompany = dataObject.GetField<bool?>(FieldNames.Address.IsCompany) ?? true;
+                var isContact = dataObject.GetField<bool?>(FieldNames.Address.IsContact) ?? true;
                 return !isContact && isCompany;
             }
             // Needs only the organisation flag, unlike the contact check, which also needs the

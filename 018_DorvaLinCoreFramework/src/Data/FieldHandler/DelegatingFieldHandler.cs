@@ -78,7 +78,7 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
             if (!field.ObjectTypeDefinition.Fields.TryGetValue(DelegatedFieldName, out var delegatedFieldDefinition))
             {
                 // Undefined here, unlike DependentFields, which uses Unknown for a missing field.
-                return FieldRight.Undefined;
+                return FieldRight.NoRight;
             }
 
             return DatabaseFieldHandler.Instance.GetRight(field.DataObject, field.ObjectTypeDefinition, delegatedFieldDefinition);

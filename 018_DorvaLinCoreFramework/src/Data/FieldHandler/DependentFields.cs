@@ -65,7 +65,7 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
 
         public FieldRight GetRight(FieldName fieldName)
         {
-            return GetField(fieldName)?.Right ?? FieldRight.Unknown;
+            return GetField(fieldName)?.Right ?? FieldRight.NoRight;
         }
 
         private ICoreField GetField(FieldName fieldName)

@@ -89,7 +89,7 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
 				}
 			}
 
-			return FieldRight.InvalidGui;
+			return FieldRight.Full;
 		}
 
 		/// <summary>

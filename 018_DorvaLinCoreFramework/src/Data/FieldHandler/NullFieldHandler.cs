@@ -26,7 +26,7 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
 
         public FieldRight GetRight(IFieldHandlerField field)
         {
-            return FieldRight.None;
+            return FieldRight.NoRight;
         }
 
         public T GetValue<T>(IFieldHandlerField field)

@@ -50,7 +50,7 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
 
             // Only global script inputs produce dependencies. With any other inputs the script is
             // never re-evaluated on a dependency change.
-            if (_scriptProperty.Inputs is Widget.Property.ScriptGlobalInputsProperty scriptProperties)
+            if (_scriptProperty.Inputs is DorvaLin.Core.DSL.Model.Widget.Property.ScriptGlobalInputsProperty scriptProperties)
             {
                 Dependencies = scriptProperties.Ids.ToDependentDataReferences();
             }
@@ -73,9 +73,9 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
         {
             FieldRight wrappedFieldRight = GetWrappedFieldRight(field);
 
-            if ((int) wrappedFieldRight > (int) FieldRight.ReadWriteGui)
+            if ((int) wrappedFieldRight > (int) FieldRight.Full)
             {
-                return FieldRight.ReadWriteGui;
+                return FieldRight.Full;
             }
 
 	        return wrappedFieldRight;
@@ -135,7 +135,7 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
             // The write-back happens only for rights above ReadWriteGui. Lower rights keep the
             // computed value in memory only.
             FieldRight right = GetWrappedFieldRight(field);
-            if ((int) right <= (int) FieldRight.ReadWriteGui)
+            if ((int) right <= (int) FieldRight.Full)
             {
                 return;
             }

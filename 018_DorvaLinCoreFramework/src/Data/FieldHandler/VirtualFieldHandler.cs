@@ -27,7 +27,7 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
 
         public virtual FieldRight GetRight(IFieldHandlerField field)
         {
-            return FieldRight.InvalidGui;
+            return FieldRight.Full;
         }
 
         public abstract T GetValue<T>(IFieldHandlerField field);

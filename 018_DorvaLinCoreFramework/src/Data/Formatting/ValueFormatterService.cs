@@ -76,29 +76,27 @@ namespace DorvaLin.Core.Framework.Data.Formatting
 
             switch (fieldDefinition.FieldType)
             {
-                case FieldType.Bool:
+                case FieldType.Boolean:
                     return FormatBoolean(field.GetValue<bool?>());
 
                 case FieldType.DateTime:
                     return FormatDateTime(field.GetValue<DateTime?>(), fieldDefinition, options);
 
                 case FieldType.Decimal:
-                case FieldType.Float:
-                case FieldType.LocalCurrency:
+                case FieldType.Double:
+                case FieldType.Currency:
                     return FormatDecimal(field.GetValue<decimal?>(), fieldDefinition, options, coreDataObject);
 
-                case FieldType.Integer:
+                case FieldType.Int:
                     return FormatInteger(field.GetValue<int?>(), fieldDefinition, options, coreDataObject);
 
                 case FieldType.Long:
                     return FormatLong(field.GetValue<long?>(), fieldDefinition, options);
 
-                case FieldType.LongText:
                 case FieldType.Text:
-                case FieldType.UserOrGroupLink:
                     return FormatString(field.GetValue<string>(), fieldDefinition, options);
 
-                case FieldType.UserLink:
+                case FieldType.UserId:
                     return FormatUser(field.GetValue<int?>(), fieldDefinition, options);
             }
 
@@ -110,28 +108,27 @@ namespace DorvaLin.Core.Framework.Data.Formatting
         {
             // A text display value on a non-text field is already readable, so it is returned as
             // is; text fields still go through the suggestion lookup and suffix.
-            if (fieldDefinition.FieldType != FieldType.Text && fieldDefinition.FieldType != FieldType.LongText && possibleValue.DisplayValueOfType<string>())
+            if (fieldDefinition.FieldType != FieldType.Text && fieldDefinition.FieldType != FieldType.Text && possibleValue.DisplayValueOfType<string>())
             {
                 return possibleValue.GetDisplayValue<string>();
             }
             switch (fieldDefinition.FieldType)
             {
                 case FieldType.Decimal:
-                case FieldType.Float:
-                case FieldType.LocalCurrency:
+                case FieldType.Double:
+                case FieldType.Currency:
                     return FormatDecimal(possibleValue.GetDisplayValue<decimal?>(), fieldDefinition, options);
 
-                case FieldType.Integer:
+                case FieldType.Int:
                     return FormatInteger(possibleValue.GetDisplayValue<int?>(), fieldDefinition, options);
 
                 case FieldType.Long:
                     return FormatLong(possibleValue.GetDisplayValue<long?>(), fieldDefinition, options);
 
-                case FieldType.LongText:
                 case FieldType.Text:
                     return FormatString(possibleValue.GetDisplayValue<string>(), fieldDefinition, options);
 
-                case FieldType.UserLink:
+                case FieldType.UserId:
                     // Users are looked up by the stored id, not by the display value.
                     return FormatUser(possibleValue.GetDatabaseValue<int?>(), fieldDefinition, options);
             }
@@ -158,13 +155,13 @@ namespace DorvaLin.Core.Framework.Data.Formatting
                 bool convertSuccessful;
                 (convertedValue, convertSuccessful) = fieldDefinition.FieldType switch
                 {
-                    FieldType.Bool when journalFieldValue.Type == JournalFieldType.Bool => Unwrap<bool?>(),
+                    FieldType.Boolean when journalFieldValue.Type == JournalFieldType.Bool => Unwrap<bool?>(),
                     FieldType.DateTime when journalFieldValue.Type == JournalFieldType.Date || journalFieldValue.Type == JournalFieldType.DateTime || journalFieldValue.Type == JournalFieldType.Time => Unwrap<DateTime?>(),
-                    FieldType.Reference when journalFieldValue.Type == JournalFieldType.Reference => Unwrap<GUID>(),
-                    FieldType.Decimal or FieldType.Float or FieldType.LocalCurrency when journalFieldValue.Type == JournalFieldType.Currency || journalFieldValue.Type == JournalFieldType.Number || journalFieldValue.Type == JournalFieldType.Double => Unwrap<decimal?>(),
-                    FieldType.Integer or FieldType.UserLink when journalFieldValue.Type == JournalFieldType.ReferenceGuid || journalFieldValue.Type == JournalFieldType.ReferenceInt => Unwrap<int?>(),
+                    FieldType.Link when journalFieldValue.Type == JournalFieldType.Reference => Unwrap<GUID>(),
+                    FieldType.Decimal or FieldType.Double or FieldType.Currency when journalFieldValue.Type == JournalFieldType.Currency || journalFieldValue.Type == JournalFieldType.Number || journalFieldValue.Type == JournalFieldType.Double => Unwrap<decimal?>(),
+                    FieldType.Int or FieldType.UserId when journalFieldValue.Type == JournalFieldType.ReferenceGuid || journalFieldValue.Type == JournalFieldType.ReferenceInt => Unwrap<int?>(),
                     FieldType.Long when journalFieldValue.Type == JournalFieldType.ReferenceGuid || journalFieldValue.Type == JournalFieldType.ReferenceInt => Unwrap<long?>(),
-                    FieldType.LongText or FieldType.Text when journalFieldValue.Type == JournalFieldType.String => Unwrap<string>(),
+                    FieldType.Text or FieldType.Text when journalFieldValue.Type == JournalFieldType.String => Unwrap<string>(),
                     _ => ValueTuple.Create<object, bool>(journalFieldValue.Value as string, false),
                 };
 
@@ -223,7 +220,7 @@ namespace DorvaLin.Core.Framework.Data.Formatting
 
             switch (fieldDefinition.FieldType)
             {
-                case FieldType.Bool:
+                case FieldType.Boolean:
                     // The "as" casts give null on a type mismatch, which the helpers turn into
                     // empty text rather than throwing.
                     return FormatBoolean(value as bool?);
@@ -232,22 +229,20 @@ namespace DorvaLin.Core.Framework.Data.Formatting
                     return FormatDateTime(value as DateTime?, fieldDefinition, options);
 
                 case FieldType.Decimal:
-                case FieldType.Float:
-                case FieldType.LocalCurrency:
+                case FieldType.Double:
+                case FieldType.Currency:
                     return FormatDecimal(value as decimal?, fieldDefinition, options, coreDataObject, objectType);
 
-                case FieldType.Integer:
+                case FieldType.Int:
                     return FormatInteger(value as int?, fieldDefinition, options, coreDataObject, objectType);
 
                 case FieldType.Long:
                     return FormatLong(value as long?, fieldDefinition, options);
 
-                case FieldType.LongText:
                 case FieldType.Text:
-                case FieldType.UserOrGroupLink:
                     return FormatString(value as string, fieldDefinition, options);
 
-                case FieldType.UserLink:
+                case FieldType.UserId:
                     return FormatUser(value as int?, fieldDefinition, options);
 
             }
@@ -295,7 +290,7 @@ namespace DorvaLin.Core.Framework.Data.Formatting
 
             // Currency applies to the LocalCurrency type or to a field marked Currency by custom
             // type.
-            bool formatAsCurrency = fieldDefinition.FieldType == FieldType.LocalCurrency || fieldDefinition.CustomFieldType == CustomFieldType.Currency;
+            bool formatAsCurrency = fieldDefinition.FieldType == FieldType.Currency || fieldDefinition.CustomFieldType == CustomFieldType.Currency;
             var decimalFormatOptions = new DecimalFormatOptions(fieldDefinition.Scale, options.HasFlag(ValueFormatOptions.TrimNonSignificantDecimalDigits), formatAsCurrency);
 
             string formattedString = _numberFormatter.Format(value, decimalFormatOptions);

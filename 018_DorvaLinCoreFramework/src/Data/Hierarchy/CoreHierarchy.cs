@@ -303,13 +303,13 @@ namespace DorvaLin.Core.Framework.Data.Hierarchy
             switch (linkDefinition.Direction)
             {
                 case CoreLinkDefinitionDirection.Bidirectional:
-                    linkDirection = LinkDirection.Both;
+                    linkDirection = LinkDirection.Bidirectional;
                     break;
                 case CoreLinkDefinitionDirection.LeftToRight:
-                    linkDirection = LinkDirection.LeftToRight;
+                    linkDirection = LinkDirection.SourceToTarget;
                     break;
                 case CoreLinkDefinitionDirection.RightToLeft:
-                    linkDirection = LinkDirection.RightToLeft;
+                    linkDirection = LinkDirection.TargetToSource;
                     break;
             }
 

@@ -118,7 +118,7 @@ namespace DorvaLin.Core.Framework.Data.Linking
 			var linkRole = new LinkRoleDescription();
 			var linkFields = GetFieldDefinitionsForAttribute(sourceObjectTypeDefinition, targetObjectType.Name, linkDescription.LinkAttribute);
 
-			yield return new CoreAttributedLinkDefinition(linkDescription, linkRole, LinkDescriptionDirection.SourceToTarget, linkFields,
+			yield return new CoreAttributedLinkDefinition(linkDescription, linkRole, LinkDescriptionDirection.LeftToRight, linkFields,
 				sourceObjectTypeDefinition.ObjectType, targetObjectType, false);
 		}
 
@@ -159,7 +159,7 @@ namespace DorvaLin.Core.Framework.Data.Linking
 				// Tables are swapped only for bidirectional links between different types whose
 				// description lacks ordering, when the source name sorts after the target name by
 				// the link table comparer.
-				var reverseTablesForBidirectionalLinks = linkDescriptionDirection == LinkDescriptionDirection.Both && !sameObjectType
+				var reverseTablesForBidirectionalLinks = linkDescriptionDirection == LinkDescriptionDirection.Bidirectional && !sameObjectType
 					&& !_backendLinkHandler.LinkDescriptionContainsEffectiveOrderingForBidirectionalLinks && _backendLinkHandler.LinkTableNameComparer.Compare(sourceObjectTypeDefinition.ObjectType.Name, targetObjectType.Name) > 0;
 
 				var linkFields = GetFieldDefinitionsForAttribute(sourceObjectTypeDefinition, targetObjectType.Name, linkDescription.LinkAttribute);
@@ -167,9 +167,9 @@ namespace DorvaLin.Core.Framework.Data.Linking
 
 				// A bidirectional self-link also gets a mirrored target-to-source definition with
 				// the opposite table order, so both ends of the link are covered.
-				if (sameObjectType && linkDescriptionDirection == LinkDescriptionDirection.Both)
+				if (sameObjectType && linkDescriptionDirection == LinkDescriptionDirection.Bidirectional)
 				{
-					yield return new CoreAttributedLinkDefinition(linkDescription, linkRole, LinkDescriptionDirection.TargetToSource, linkFields, targetObjectType, targetObjectType, !reverseTablesForBidirectionalLinks);
+					yield return new CoreAttributedLinkDefinition(linkDescription, linkRole, LinkDescriptionDirection.RightToLeft, linkFields, targetObjectType, targetObjectType, !reverseTablesForBidirectionalLinks);
 				}
 			}
 		}

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using VelreRa.Logging;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.Storage.Repositories;
 using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;
 using LorleRix.DomainEntity;

@@ -15,13 +15,13 @@ namespace DorvaLin.Core.Framework.Data.QueryFilter
 
             // For Custom Code definition select lists the SelectValueType is "Custom",
             // but the DataBaseValue of the possible value is a GUID, which differs from there handling in Siebel,
-            // since here is acts as a selectValueListType "SingleValue".
+            // since here is acts as a GUID value.
             GUID fromGuid = value as GUID;
-            // A GUID value is always filtered as SingleValue, whatever the field definition's own
+            // A GUID value is always filtered as a Gguid, whatever the field definition's own
             // type is.
             if (fromGuid != null)
             {
-                return CreateComparisonFilter(objectTypeName, fieldName, FieldType.SingleValue,
+                return CreateComparisonFilter(objectTypeName, fieldName, FieldType.Gguid,
                     comparisonOperator, fromGuid);
             }
 
@@ -34,11 +34,11 @@ namespace DorvaLin.Core.Framework.Data.QueryFilter
                 if (fieldDefinition.IsSelectionValueListField() 
                         && GUID.TryParse(fromString, out fromStringGuid))
                 {
-                    return CreateComparisonFilter(objectTypeName, fieldName, FieldType.SingleValue,
+                    return CreateComparisonFilter(objectTypeName, fieldName, FieldType.Gguid,
                         comparisonOperator, fromStringGuid);
                 }
 
-                return CreateComparisonFilter(objectTypeName, fieldName, FieldType.FreeText,
+                return CreateComparisonFilter(objectTypeName, fieldName, FieldType.Text,
                     comparisonOperator, fromString);
             }
 

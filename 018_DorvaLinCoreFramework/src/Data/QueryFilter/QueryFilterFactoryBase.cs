@@ -44,20 +44,18 @@ namespace DorvaLin.Core.Framework.Data.QueryFilter
 
             switch (fieldType)
             {
-                case FieldType.Bool:
+                case FieldType.Boolean:
                     return new BooleanComparisonFilter(fieldName, comparisonOperator, value.ConvertObjectValue<bool>());
 
-                case FieldType.DataTime:
+                case FieldType.DateTime:
                     return new DateTimeComparisonFilter(fieldName, comparisonOperator, value.ConvertObjectValue<DateTime>());
 
-                // Double and PhoneNumber are compared as decimal too, so their values must convert
-                // to decimal.
+                // Double is compared as decimal too, so its values must convert to decimal.
                 case FieldType.Decimal:
                 case FieldType.Double:
-                case FieldType.PhoneNumber:
                     return new DecimalComparisonFilter(fieldName, comparisonOperator, value.ConvertObjectValue<decimal>());
 
-                case FieldType.SingleValue:
+                case FieldType.Gguid:
                     GUID guid;
                     // A value that is not parseable as a GUID yields no filter rather than an
                     // exception.
@@ -68,23 +66,20 @@ namespace DorvaLin.Core.Framework.Data.QueryFilter
                     return new GuidComparisonFilter(fieldName, comparisonOperator, guid);
 
                 case FieldType.Int:
-                // Int and OptionList are converted to int and then widened into a long filter, so
+                // Int and Suggestions are converted to int and then widened into a long filter, so
                 // a value outside the int range fails the conversion before it reaches the filter.
-                case FieldType.OptionList:
+                case FieldType.Suggestions:
                     return new LongComparisonFilter(fieldName, comparisonOperator, value.ConvertObjectValue<int>());
 
                 case FieldType.Long:
                     return new LongComparisonFilter(fieldName, comparisonOperator, value.ConvertObjectValue<long>());
 
-                case FieldType.FreeText:
-                case FieldType.Note:
+                case FieldType.String:
+                case FieldType.Text:
                     return new StringComparisonFilter(fieldName, comparisonOperator, value.ConvertObjectValue<string>());
 
                 // These field types get no filter.
-                case FieldType.Label:
-                case FieldType.Password:
-                case FieldType.Money:
-                case FieldType.MultiValue:
+                case FieldType.Currency:
                     return null;
 
                 default:

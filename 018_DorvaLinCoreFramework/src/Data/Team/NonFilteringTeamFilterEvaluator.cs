@@ -1,5 +1,6 @@
 using DorvaLin.Core.Storage.Common.Filtering;
 using LorleRix.DomainEntity;
+using ITeamFilterEvaluator = DorvaLin.Core.Storage.Common.Filtering.ITeamFilterEvaluator;
 
 namespace DorvaLin.Core.Framework.Data.Team
 {

@@ -8,6 +8,7 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.Framework.Data.Permission.Owner;
 using DorvaLin.Core.Storage.Common.Filtering;
 using LorleRix.DomainEntity;
+using ITeamFilterEvaluator = DorvaLin.Core.Storage.Common.Filtering.ITeamFilterEvaluator;
 
 namespace DorvaLin.Core.Framework.Data.Team
 {

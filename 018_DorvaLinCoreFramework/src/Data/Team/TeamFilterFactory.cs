@@ -76,5 +76,20 @@ namespace DorvaLin.Core.Framework.Data.Team
             _permissionOwnerGuids = permissionOwnerGuids;
             _role = role;
         }
+
+        /// <summary>
+        /// A record passes when one of its permissions is held by an owner of the set and, when the
+        /// filter has a role, in that role.
+        /// </summary>
+        public bool Evaluate(IDataObject dataObject)
+        {
+            foreach (var permission in dataObject.Permissions)
+            {
+                if (_permissionOwnerGuids.Contains(permission.RightOwnerGguid) &&
+                    (_role.IsEmpty || _role.Equals(PermissionRole.CreateFromTag(permission.Role))))
+                    return true;
+            }
+            return false;
+        }
     }
 }

@@ -1,3 +1,4 @@
+using LorleRix.DomainEntity;
 using System;
 using System.Threading.Tasks;
 using VelreRa.Util.Event;
@@ -24,7 +25,7 @@ namespace DorvaLin.Core.Framework.Data.Text
 		/// <summary>
 		/// Editing needs both the base rights and a field right above None on the plain-text field.
 		/// </summary>
-		public override bool Editable => base.Editable && _unformattedField.Right > FieldRightTypeEnum.None;
+		public override bool Editable => base.Editable && _unformattedField.Right > FieldRight.Read;
 
 		public override string UnformattedText
 		{

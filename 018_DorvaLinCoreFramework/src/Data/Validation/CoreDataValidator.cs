@@ -242,13 +242,12 @@ namespace DorvaLin.Core.Framework.Data.Validation
                 // decimal.
                 switch (coreField.Definition.FieldType)
                 {
-                    case FieldType.Integer:
+                    case FieldType.Int:
                         return new NumericCoreFieldValidator<int>(coreField, new IntegerRangeValidator(coreField.Definition));
                     case FieldType.Long:
                         return new NumericCoreFieldValidator<long>(coreField, new LongRangeValidator(coreField.Definition));
                     case FieldType.Currency:
                     case FieldType.Decimal:
-                    case FieldType.Percentage:
                         return new NumericCoreFieldValidator<decimal>(coreField, new DecimalRangeValidator(coreField.Definition));
                     default:
                         return new SimpleCoreFieldValidator(coreField);
@@ -337,7 +336,6 @@ namespace DorvaLin.Core.Framework.Data.Validation
                 switch (Field.Definition.FieldType)
                 {
                     case FieldType.Text:
-                    case FieldType.Memo:
                         return value is string stringValue && !string.IsNullOrEmpty(stringValue);
                     default:
                         return value != null;

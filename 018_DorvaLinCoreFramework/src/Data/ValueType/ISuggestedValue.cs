@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Schema;
+using SelectionValueListFieldType = LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 
 namespace DorvaLin.Core.Framework.Data.ValueType
 {

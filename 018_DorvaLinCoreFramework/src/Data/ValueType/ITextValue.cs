@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using DorvaLin.Core.DSL.Model.Data.Content.CD;
 using DorvaLin.Core.Framework.Data.Text;
 using DorvaLin.Core.Framework.Data.Text.Content;
 

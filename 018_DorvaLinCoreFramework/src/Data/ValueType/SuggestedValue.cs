@@ -39,7 +39,7 @@ namespace DorvaLin.Core.Framework.Data.ValueType
 
             // Only string selection lists may hold several values; every other field type is
             // treated as single-valued.
-            if (coreField.Definition.FieldType == FieldType.SelectionValueStringListFieldType)
+            if (coreField.Definition.FieldType == FieldType.StringTreeSuggest)
             {
                 PossibleValueCardinality cardinality;
                 // A failing cardinality lookup here yields no suggested value, whereas later
@@ -92,7 +92,7 @@ namespace DorvaLin.Core.Framework.Data.ValueType
             catch (Exception ex)
             {
                 Logger.Error($"Failed getting cardinality for field {_coreField.FieldName}.", ex);
-                return PossibleValueCardinality.ExactlyOne;
+                return PossibleValueCardinality.One;
             }
         }
 

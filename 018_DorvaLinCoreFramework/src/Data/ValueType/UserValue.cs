@@ -25,7 +25,7 @@ namespace DorvaLin.Core.Framework.Data.ValueType
         public static IUserValue Create(ICorePermissionOwnerRepository corePermissionOwnerRepository, ICorePermissionRoleRepository corePermissionRoleRepository, IBackendUserFieldHandler backendUserFieldHandler, ICoreField coreField)
             => coreField.Definition.FieldType switch
             {
-                FieldType.String when coreField.Definition.CustomFieldType == CustomFieldType.SystemUserById || coreField.Definition.CustomFieldType == CustomFieldType.SystemUserByUserName
+                FieldType.String when coreField.Definition.CustomFieldType == CustomFieldType.User || coreField.Definition.CustomFieldType == CustomFieldType.UserWithCustomValues
                     => new UserValueFromStringField(corePermissionOwnerRepository, corePermissionRoleRepository, backendUserFieldHandler, coreField),
                 FieldType.UserId => new UserValueFromUserIdField(corePermissionOwnerRepository, corePermissionRoleRepository, coreField),
                 _ => null,
@@ -175,8 +175,8 @@ namespace DorvaLin.Core.Framework.Data.ValueType
                 => CoreField.GetValue<TValue>();
             protected bool SetFieldValue(TValue value)
             {
-                // Any right at or below None blocks the write, and the caller gets false.
-                if (CoreField.Right <= CoreFieldRight.None)
+                // Any right at or below Read blocks the write, and the caller gets false.
+                if (CoreField.Right <= FieldRight.Read)
                     return false;
 
                 CoreField.SetValue(value);
@@ -188,7 +188,7 @@ namespace DorvaLin.Core.Framework.Data.ValueType
         {
             private readonly IBackendUserFieldHandler _backendUserFieldHandler;
 
-            public override bool SupportsCustomValues => CoreField.Definition.CustomFieldType == CustomFieldType.SystemUserByUserName;
+            public override bool SupportsCustomValues => CoreField.Definition.CustomFieldType == CustomFieldType.UserWithCustomValues;
 
             public UserValueFromStringField(ICorePermissionOwnerRepository corePermissionOwnerRepository, ICorePermissionRoleRepository corePermissionRoleRepository, IBackendUserFieldHandler backendUserFieldHandler, ICoreField coreField)
                 : this(corePermissionOwnerRepository, corePermissionRoleRepository, backendUserFieldHandler, coreField, default) { }

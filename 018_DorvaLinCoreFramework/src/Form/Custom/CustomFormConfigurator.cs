@@ -39,7 +39,7 @@ namespace DorvaLin.Core.Framework.Form.Custom
     /// The form has a single state in Show mode; header and content both land in this one
     /// definition.
     /// </summary>
-    private readonly StateDefinition _stateDefinition = new StateDefinition {Mode = FormState.Show};
+    private readonly StateDefinition _stateDefinition = new StateDefinition {Mode = FormState.Read};
 
     private string _appId;
     private FormStyle? _formStyle;
@@ -254,7 +254,7 @@ namespace DorvaLin.Core.Framework.Form.Custom
         Events = new FormEventsDefinition(),
         States = new Dictionary<FormState, StateDefinition>
         {
-          {FormState.Show, _stateDefinition}
+          {FormState.Read, _stateDefinition}
         }
       };
 

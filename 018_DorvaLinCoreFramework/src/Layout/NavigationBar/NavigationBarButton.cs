@@ -38,7 +38,7 @@ namespace DorvaLin.Core.Framework.Layout.NavigationBar
 
         public string RightIcon => string.Empty;
 
-        public ButtonStyle Style => ButtonStyle.Icon;
+        public ButtonStyle Style => ButtonStyle.ICON;
 
         public bool Enabled => IsEnabled();
 

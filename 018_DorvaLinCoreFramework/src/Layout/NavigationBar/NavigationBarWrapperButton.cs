@@ -82,15 +82,15 @@ namespace DorvaLin.Core.Framework.Layout.NavigationBar
         private ButtonStyle CalculateStyle()
         {
             // Does this button have an icon
-            var hasIcon = _wrappedCommandItem.Style == ButtonStyle.Icon || _wrappedCommandItem.Style == ButtonStyle.Mixed;
+            var hasIcon = _wrappedCommandItem.Style == ButtonStyle.ICON || _wrappedCommandItem.Style == ButtonStyle.ICON_AND_CAPTION;
             // Falls back to text when the icon is missing or invalid, so the button never shows
             // empty.
             if (hasIcon && Icon != null && Icon.Valid)
             {
-                return ButtonStyle.Icon;
+                return ButtonStyle.ICON;
             }
 
-            return ButtonStyle.Text;
+            return ButtonStyle.CAPTION;
         }
 
         /// <summary>

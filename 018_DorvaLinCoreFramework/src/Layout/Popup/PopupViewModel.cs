@@ -133,7 +133,7 @@ namespace DorvaLin.Core.Framework.Layout.Popup
             {
                 return _widthRatio;
             }
-            if (_currentLayoutInfo.DisplayClass == DisplayClass.Compact)
+            if (_currentLayoutInfo.DisplayClass == DisplayClass.Small)
             {
                 return WIDTH_RATIO_FULLSCREEN;
             }

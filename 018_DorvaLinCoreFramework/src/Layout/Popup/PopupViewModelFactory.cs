@@ -160,9 +160,9 @@ namespace DorvaLin.Core.Framework.Layout.Popup
                 bool isKeptForm = false)
             {
                 _formContainer = new FormContainer(mainThreadDispatcher, popupViewModel);
-                // initialize is false because callers hand over forms that are already
+                // isFormPreloaded is true because callers hand over forms that are already
                 // initialized.
-                _formContainer.SetForm(formViewModel, initialize: false, isKeptForm: isKeptForm);
+                _formContainer.SetForm(formViewModel, isFormPreloaded: true, isKeptForm: isKeptForm);
                 if (headerVisibilityOverride != null)
                 {
                     _formContainer.SetHeaderVisibilityFromLayout(headerVisibilityOverride.Value);
@@ -205,7 +205,7 @@ namespace DorvaLin.Core.Framework.Layout.Popup
             {
                 // The default SetForm is used here, unlike in the constructor, so the replacement
                 // form is initialized and the kept-form flag is not passed.
-                _formContainer.SetForm(formViewModel);
+                _formContainer.SetForm(formViewModel, isFormPreloaded: false, isKeptForm: false);
                 await LoadAsync();
             }
         }

@@ -73,13 +73,13 @@ namespace DorvaLin.Core.Framework.Scripting.Data
         [ScriptObjectMethod("max")]
         public async Task<object> MaxAsync(IScriptFieldDefinition field)
         {
-            return await AggregateAsync(field?.FieldName, AggregationFunction.Maximum);
+            return await AggregateAsync(field?.FieldName, AggregationFunction.Max);
         }
 
         [ScriptObjectMethod("min")]
         public async Task<object> MinAsync(IScriptFieldDefinition field)
         {
-            return await AggregateAsync(field?.FieldName, AggregationFunction.Minimum);
+            return await AggregateAsync(field?.FieldName, AggregationFunction.Min);
         }
 
         [ScriptObjectMethod("sum")]

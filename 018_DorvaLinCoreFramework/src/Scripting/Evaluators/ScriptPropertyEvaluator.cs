@@ -94,7 +94,7 @@ namespace DorvaLin.Core.Framework.Scripting.Evaluators
                 {
                     _progressTracker?.Start();
 
-                    cachedResult.GetAsync().ContinueOnSameContext(task =>
+                    cachedResult.GetAsync().ContinueOnSameContext(TaskContinuationOptions.None, task =>
                     {
                         // Reading Exception marks a faulted task's exception as observed.
                         var unused = task.Exception;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DorvaLin.Core.Base.Util;
 using DorvaLin.Core.Storage;
 using DorvaLin.Core.Framework.Scripting.Interop;
 using DorvaLin.Core.Framework.Scripting.Modules;

@@ -8,19 +8,15 @@ using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;
 using LorleRix.DomainEntity.Crafty.Scripting;
 using DorvaLin.Core.Base.Backend.Caching;
-using DorvaLin.Core.Base.Exceptions;
 using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.DSL.Model;
-using DorvaLin.Core.DSL.Model.InApp.Multitenant;
 using DorvaLin.Core.DSL.Model.Scripting;
-using DorvaLin.Core.DSL.Parsing;
 using DorvaLin.Core.Framework.InApp.Settings;
 using DorvaLin.Core.Framework.Scripting.Evaluators.Listeners;
 using DorvaLin.Core.Framework.Scripting.Interop;
 using DorvaLin.Core.Framework.Scripting.Settings;
 using DorvaLin.Core.Framework.Scripting.Translation;
 using DorvaLin.Core.Storage;
-using DorvaLin.Core.Storage.Exceptions;
 
 namespace DorvaLin.Core.Framework.Scripting.Modules
 {

@@ -1,5 +1,4 @@
 using DorvaLin.Core.Framework.Form;
-using DorvaLin.Core.Base.Logging;
 using DorvaLin.Core.Framework.WebApp.Interop;
 
 namespace DorvaLin.Core.Framework.WebApp.Api

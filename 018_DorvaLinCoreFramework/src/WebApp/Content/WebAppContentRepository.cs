@@ -1,7 +1,6 @@
 using VelreRa.Extensions;
 using VelreRa.Logging;
 using DorvaLin.Core.Base.Backend.Caching;
-using DorvaLin.Core.Base.Extensions;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Framework.Common.Web.Hosting;
 using DorvaLin.Core.Framework.Common.Web.Hosting.Handler;

@@ -262,9 +262,9 @@ namespace DorvaLin.Core.Framework.WebApp.Data
                 { "label", _coreField.Caption },
                 { "mandatory", _coreField.Definition?.Mandatory ?? false },
                 { "objectTypeName", (string)_coreDataObject.ObjectTypeName },
-                { "readable", _coreField.Right >= FieldRight.Readable },
+                { "readable", _coreField.Right >= FieldRight.Read },
                 { "recommended", _coreField.Definition?.Recommended ?? false },
-                { "updateable", _coreField.Right >= FieldRight.Writable && _coreField.InputState == FieldInputState.Editable },
+                { "updateable", _coreField.Right >= FieldRight.Full && _coreField.InputState == FieldInputState.Editable },
                 { "validationMessage", validationMessage },
                 { "validationState", validationState },
                 { "value", GetFieldValue() },
@@ -359,7 +359,7 @@ namespace DorvaLin.Core.Framework.WebApp.Data
             public override bool IsSupportedField(ICoreField coreField)
             {
                 // Skip fields that are not readable nor privately accessible
-                return coreField.Right > FieldRight.Invisible;
+                return coreField.Right > FieldRight.NoRight;
             }
 
             public override JToken GetValue(ICoreField coreField)
@@ -577,7 +577,7 @@ namespace DorvaLin.Core.Framework.WebApp.Data
                     return false;
 
                 // Ensure this field is at least readable
-                return backendValue.BackendFieldDefinition.Right > FieldRight.Invisible;
+                return backendValue.BackendFieldDefinition.Right > FieldRight.NoRight;
             }
 
             public override JToken GetValue(ICoreField coreField)

@@ -41,7 +41,7 @@ namespace DorvaLin.Core.Framework.WebApp.Data
                 { "mandatory", _fieldDefinition.Mandatory },
                 { "readable", _fieldDefinition.Right >= FieldRight.Read },
                 { "recommended", _fieldDefinition.Recommended },
-                { "updateable", _fieldDefinition.Right >= FieldRight.Write },
+                { "updateable", _fieldDefinition.Right >= FieldRight.Full },
                 { "converter", new WebAppFieldValueConverter(_webAppFieldValueFormatter, _fieldDefinition) }
             };
 

@@ -74,21 +74,19 @@ namespace DorvaLin.Core.Framework.WebApp.Data
 
                 case FieldType.Decimal:
                 case FieldType.Currency:
-                case FieldType.Percentage:
                     return rawValue is decimal ? rawValue : Convert.ToDecimal(rawValue);
 
-                case FieldType.Integer:
-                case FieldType.Lookup:
+                case FieldType.Int:
+                case FieldType.Suggestions:
                     // Lookup values are coerced to int as well; a value outside the int range
                     // throws and is caught in Format.
                     return rawValue is int ? rawValue : Convert.ToInt32(rawValue);
 
-                case FieldType.BigInteger:
+                case FieldType.Long:
                     return rawValue is long ? rawValue : Convert.ToInt64(rawValue);
 
                 case FieldType.Text:
-                case FieldType.Enum:
-                case FieldType.ShortText:
+                case FieldType.String:
                     return rawValue is string ? rawValue : Convert.ToString(rawValue);
                     
                 // Field types not listed here reach the formatter without conversion.

@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DorvaLin.Core.Base.BackgroundRequests;
-using DorvaLin.Core.Base.Operation;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Context;
-using DorvaLin.Core.DSL.Model.Context.Definition.Factory.Specialized;
 using DorvaLin.Core.DSL.Model.Context.Item;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.Model.Form;
@@ -33,8 +30,6 @@ using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;
 using LorleRix.DomainEntity.Query.ComparisonFilter;
-using LorleRix.Extensions;
-using LorleRix.Extensions.Task;
 
 namespace DorvaLin.Core.Framework.WebApp.Navigation
 {
@@ -127,7 +122,7 @@ namespace DorvaLin.Core.Framework.WebApp.Navigation
         private IntentProperty CreateIntentProperty(WebAppRecordNavigationParams navigationParams, out bool openInNewTab)
         {
             string intentId = navigationParams.IntentId;
-            FormState formState = navigationParams.EditMode ? FormState.Edit : FormState.View;
+            FormState formState = navigationParams.EditMode ? FormState.Edit : FormState.Read;
             openInNewTab = navigationParams.OpenInNewTab;
 
             // Without an intent id, a plain view goes to the record-with-list intent and may open
@@ -477,7 +472,7 @@ namespace DorvaLin.Core.Framework.WebApp.Navigation
 
         private Transition CreateSearchNavigationTransition(ObjectTypeName objectTypeName, WebAppSearchQuery searchQuery)
         {
-            var intentDefinition = new IntentDefinition("dorvalin.internal".AppendId("OpenWebAppSearch"), FormState.View, IntentType.Form);
+            var intentDefinition = new IntentDefinition("dorvalin.internal".AppendId("OpenWebAppSearch"), FormState.Read, IntentType.Form);
             var formDefinition = CreateSearchFormDefinition(objectTypeName, searchQuery);
 
             return new Transition(intentDefinition, formDefinition);
@@ -504,7 +499,7 @@ namespace DorvaLin.Core.Framework.WebApp.Navigation
                 States = new Dictionary<FormState, StateDefinition>()
                 {
                     {
-                        FormState.View,
+                        FormState.Read,
                         CreateSearchFormStateDefinition(objectTypeDefinition, showResultsWithEmptySearchTerm, includeRecentlyUsedList)
                     }
                 }

@@ -1,4 +1,3 @@
-using DorvaLin.Core.DSL.Model.Widget.Definition.Local.Container.Layouter.Definition;
 using DorvaLin.Core.Framework.Widget.Container.Layouter;
 
 namespace DorvaLin.Core.Framework.Widget.Container {

@@ -81,7 +81,7 @@ namespace DorvaLin.Core.Framework.Widget.Extensions
             foreach (var extensionForm in _extensionForms)
             {
                 // The initial load passes true, unlike the load on a context change.
-                await extensionForm.LoadAsync(true).ConfigureAwait(false);
+                await extensionForm.LoadAsync(true, false).ConfigureAwait(false);
             }
         }
 
@@ -91,7 +91,7 @@ namespace DorvaLin.Core.Framework.Widget.Extensions
 
             foreach (var extensionForm in _extensionForms)
             {
-                await extensionForm.LoadAsync().ConfigureAwait(false);
+                await extensionForm.LoadAsync(false, false).ConfigureAwait(false);
             }
         }
 

@@ -15,7 +15,7 @@ namespace DorvaLin.Core.Framework.Widget.Header
     /// </summary>
     public class CustomToolbarButtonViewModel : WidgetViewModel<IToolbarCommandItemDefinition>, IToolbarCommandItem
     {
-        public ButtonStyle Style { get; } = ButtonStyle.Text;
+        public ButtonStyle Style { get; } = ButtonStyle.CAPTION;
         public string Description { get; } = string.Empty;
 
         private string _caption;
@@ -59,7 +59,7 @@ namespace DorvaLin.Core.Framework.Widget.Header
         {
             get
             {
-                return Style == ButtonStyle.IconOnly || Style == ButtonStyle.IconText;
+                return Style == ButtonStyle.ICON || Style == ButtonStyle.ICON_AND_CAPTION;
             }
         }
 
@@ -67,7 +67,7 @@ namespace DorvaLin.Core.Framework.Widget.Header
         {
             get
             {
-                return Style == ButtonStyle.Text || Style == ButtonStyle.IconText;
+                return Style == ButtonStyle.CAPTION || Style == ButtonStyle.ICON_AND_CAPTION;
             }
         }
 

@@ -19,7 +19,7 @@ namespace DorvaLin.Core.Framework.Widget.View
 
         /// <summary>
         /// The form state in which the widget view model is expected to occur for this type mapping.
-        /// defaults to <see cref="FormState.Unspecified"/>, which matches all states.
+        /// defaults to <see cref="FormState.Read"/>.
         /// </summary>
         public FormState FormState { get; }
 
@@ -35,7 +35,7 @@ namespace DorvaLin.Core.Framework.Widget.View
         /// </summary>
         public override object Key => WidgetViewModelType;
 
-        protected WidgetViewAttributeBase(Type widgetViewModelType, FormState formState = FormState.Unspecified, FormStyle formStyle = FormStyle.Default)
+        protected WidgetViewAttributeBase(Type widgetViewModelType, FormState formState = FormState.Read, FormStyle formStyle = FormStyle.Default)
         {
             WidgetViewModelType = widgetViewModelType;
             FormState = formState;

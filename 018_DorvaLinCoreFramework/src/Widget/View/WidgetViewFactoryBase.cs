@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using VelreRa.Logging;
 using DorvaLin.Core.DSL.Model.Form;
-using DorvaLin.Core.Pal.View;
 
 namespace DorvaLin.Core.Framework.Widget.View
 {

@@ -12,7 +12,7 @@ namespace DorvaLin.Core.Framework.Widget.View
 		/// Default style.
 		/// </summary>
 		public WidgetViewForAttribute(Type widgetViewModelType,
-			FormState formState = FormState.View,
+			FormState formState = FormState.Read,
 			FormStyle formStyle = FormStyle.Default)
 			: base(widgetViewModelType, formState, formStyle)
 		{

@@ -42,7 +42,7 @@ namespace DorvaLin.Core.Framework.Widget.View
 					return viewTypeEntry;
 			}
 
-			var viewTypeEntryForView = FindViewTypeEntryForState(viewModelType, FormState.View, formStyle);
+			var viewTypeEntryForView = FindViewTypeEntryForState(viewModelType, FormState.Read, formStyle);
 			return viewTypeEntryForView;
 		}
 

@@ -16,7 +16,7 @@ namespace DorvaLin.Core.Framework.Widget.View
 		/// Same defaults as WidgetViewForAttribute: View state and Default style unless given.
 		/// </summary>
 		public WidgetViewTypeSelectorAttribute(Type widgetViewModelType,
-			FormState formState = FormState.View,
+			FormState formState = FormState.Read,
 			FormStyle formStyle = FormStyle.Default)
 			: base(widgetViewModelType, formState, formStyle)
 		{

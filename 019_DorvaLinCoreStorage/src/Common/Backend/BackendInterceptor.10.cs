@@ -28,24 +28,13 @@ namespace DorvaLin.Core.Storage.Common.Backend
             return await _onlineBackend.GetGroups();
         }
 
-        public async Task<ObjectTypeMetadataCollection> GetMetadata(IEnumerable<ObjectTypeName> objectTypeNames,
+        public virtual async Task<ObjectTypeMetadataCollection> GetMetadata(IEnumerable<ObjectTypeName> objectTypeNames,
             string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
             // The cached ETag is passed through untouched, so any comparison with the server's
             // version happens in the online service and not here.
             CheckOnlineStatus();
             return await _onlineBackend.GetMetadata(objectTypeNames, cachedEtag, cancellationToken);
-        }
-
-        public async Task<ContactsInGeoTileList> GetReferrals(string sessionId, double? searchCenterLatitude = null,
-            double? searchCenterLongitude = null, double? searchRadius = null,
-            CancellationToken? cancellationToken = null)
-        {
-            // The search centre and radius are all optional. Null values are passed through rather
-            // than replaced by defaults here.
-            CheckOnlineStatus();
-            return await _onlineBackend.GetReferrals(sessionId, searchCenterLatitude, searchCenterLongitude,
-                searchRadius, cancellationToken);
         }
     }
 }

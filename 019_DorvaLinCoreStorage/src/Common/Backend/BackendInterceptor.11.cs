@@ -50,14 +50,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
             return await ((IMetadataBackend)this._onlineBackend).GetSchema(objectTypeName, cancellationToken);
         }
 
-        async Task<List<DatabaseDescription>> IMetadataBackend.GetServerDatabases(CancellationToken? cancellationToken)
-        {
-            this.CheckOnlineStatus();
-            // Unlike its neighbours this call has no interface cast, so it binds to whatever
-            // GetServerDatabases _onlineBackend's declared type exposes.
-            return await this._onlineBackend.GetServerDatabases(cancellationToken);
-        }
-
         async Task<ServerSupportedLanguageList> IMetadataBackend.GetServerSupportedLanguages(string cachedEtag, CancellationToken? cancellationToken)
         {
             this.CheckOnlineStatus();

@@ -17,23 +17,23 @@ namespace DorvaLin.Core.Storage.Common.Backend
 
         /// <summary>
         /// Pass-through to the wrapped backend: all arguments and the result go through unchanged,
-        /// and any exception from _backend surfaces to the caller through the await. Coordinates
+        /// and any exception from _onlineBackend surfaces to the caller through the await. Coordinates
         /// are passed as corner values only, so the argument order here must match the backend
         /// signature exactly, since all four are doubles and a swap would still compile.
         /// </summary>
         public async Task<GeoSessionDataList> GetContactsInArea(string sessionId, double topLeftLatitude, double bottomRightLatitude, double topLeftLongitude, double bottomRightLongitude, int? zoomLevel = null, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetContactsInArea(sessionId, topLeftLatitude, bottomRightLatitude, topLeftLongitude, bottomRightLongitude, zoomLevel, cancellationToken);
+            return await _onlineBackend.GetContactsInArea(sessionId, topLeftLatitude, bottomRightLatitude, topLeftLongitude, bottomRightLongitude, zoomLevel, cancellationToken);
         }
 
         public async Task<ContactsInGeoTileList> GetContactsInGeoTile(string sessionId, string geoTileId, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetContactsInGeoTile(sessionId, geoTileId, cancellationToken);
+            return await _onlineBackend.GetContactsInGeoTile(sessionId, geoTileId, cancellationToken);
         }
 
         public async Task<ContactsInGeoTileList> GetProximityContacts(string sessionId, double? searchCenterLatitude = null, double? searchCenterLongitude = null, double? searchRadius = null, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetProximityContacts(sessionId, searchCenterLatitude, searchCenterLongitude, searchRadius, cancellationToken);
+            return await _onlineBackend.GetProximityContacts(sessionId, searchCenterLatitude, searchCenterLongitude, searchRadius, cancellationToken);
         }
 
         /// <summary>
@@ -42,12 +42,12 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async Task<GuessedGender> GuessGender(string christianName, CancellationToken? cancellationToken)
         {
-            return await _backend.GuessGender(christianName, cancellationToken);
+            return await _onlineBackend.GuessGender(christianName, cancellationToken);
         }
 
         public async Task<GuessedSalutation> GuessSalutation(IDataObject dataObject, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GuessSalutation(dataObject, cancellationToken);
+            return await _onlineBackend.GuessSalutation(dataObject, cancellationToken);
         }
 
         /// <summary>
@@ -56,22 +56,22 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async Task<GuessedGenderAndSalutation> GuessGenderAndSalutation(string name, string christianName, string preferredLanguage, string gender, string namePrefix = null)
         {
-            return await _backend.GuessGenderAndSalutation(name, christianName, preferredLanguage, gender, namePrefix);
+            return await _onlineBackend.GuessGenderAndSalutation(name, christianName, preferredLanguage, gender, namePrefix);
         }
 
         public async Task<SalutationsCollection> GetSalutationsForCountry(string countryCode, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetSalutationsForCountry(countryCode, cancellationToken);
+            return await _onlineBackend.GetSalutationsForCountry(countryCode, cancellationToken);
         }
 
         public async Task<DataObjectList> GetSuggestionRecords(string module, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetSuggestionRecords(module, cancellationToken);
+            return await _onlineBackend.GetSuggestionRecords(module, cancellationToken);
         }
 
         public async Task<DataObjectList> GetProductVersions(GUID productGuid, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetProductVersions(productGuid, cancellationToken);
+            return await _onlineBackend.GetProductVersions(productGuid, cancellationToken);
         }
 
         /// <summary>
@@ -81,17 +81,17 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async Task<DataObjectList> GetProductPrices(GUID productGuid, int page = 1, int entriesPerPage = 100, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetProductPrices(productGuid, page, entriesPerPage, cancellationToken);
+            return await _onlineBackend.GetProductPrices(productGuid, page, entriesPerPage, cancellationToken);
         }
 
         public async Task<ConflictingItemsDictionary> ExecuteFreeBusySearch(DateTime startTime, DateTime endTime, IEnumerable<GUID> permissionOwnerGuids, IEnumerable<ObjectTypeName> objectTypeNamesToSearch, IEnumerable<DataObjectTag> excludedObjects, CancellationToken? cancellationToken = null)
         {
-            return await _backend.ExecuteFreeBusySearch(startTime, endTime, permissionOwnerGuids, objectTypeNamesToSearch, excludedObjects, cancellationToken);
+            return await _onlineBackend.ExecuteFreeBusySearch(startTime, endTime, permissionOwnerGuids, objectTypeNamesToSearch, excludedObjects, cancellationToken);
         }
 
         public async Task<DataObjectList> GetConflictingAppointments(DateTime startTime, DateTime endTime, IEnumerable<int> permissionOwnerIds, GUID excludedAppointmentGuid, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetConflictingAppointments(startTime, endTime, permissionOwnerIds, excludedAppointmentGuid, cancellationToken);
+            return await _onlineBackend.GetConflictingAppointments(startTime, endTime, permissionOwnerIds, excludedAppointmentGuid, cancellationToken);
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async Task CheckoutDocument(GUID guid, ICrossPlatformFile outputFile, CancellationToken? cancellationToken = null)
         {
-            await _backend.CheckoutDocument(guid, outputFile, cancellationToken);
+            await _onlineBackend.CheckoutDocument(guid, outputFile, cancellationToken);
         }
 
         /// <summary>
@@ -110,12 +110,12 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async virtual Task CheckinDocument(GUID documentGuid, string etag, ICrossPlatformFile fileToCheckin, string fileExtension, bool createNewVersion, CancellationToken? cancellationToken = null)
         {
-            await _backend.CheckinDocument(documentGuid, etag, fileToCheckin, fileExtension, createNewVersion, cancellationToken);
+            await _onlineBackend.CheckinDocument(documentGuid, etag, fileToCheckin, fileExtension, createNewVersion, cancellationToken);
         }
 
         public async Task DiscardDocumentEdit(GUID documentGuid, CancellationToken? cancellationToken = null)
         {
-            await _backend.DiscardDocumentEdit(documentGuid, cancellationToken);
+            await _onlineBackend.DiscardDocumentEdit(documentGuid, cancellationToken);
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async virtual Task<DataObjectList> GetListForLocation(string sessionId, string tileId, string clusterCategory, string orderBy, bool includeDeactivatedContacts = false, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetListForLocation(sessionId, tileId, clusterCategory, orderBy, includeDeactivatedContacts, cancellationToken);
+            return await _onlineBackend.GetListForLocation(sessionId, tileId, clusterCategory, orderBy, includeDeactivatedContacts, cancellationToken);
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async virtual Task<DataObjectList> GetDataObjectsByInterval(ObjectTypeName objectTypeName, DateTime intervalStartTime, DateTime intervalEndTime, string orderByField, int limit = 100, IReadOnlyCollection<FieldName> fields = null, TeamFilter teamFilter = null, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetDataObjectsByInterval(objectTypeName, intervalStartTime, intervalEndTime, orderByField, limit, fields, teamFilter, cancellationToken);
+            return await _onlineBackend.GetDataObjectsByInterval(objectTypeName, intervalStartTime, intervalEndTime, orderByField, limit, fields, teamFilter, cancellationToken);
         }
 
         /// <summary>
@@ -143,12 +143,12 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async virtual Task<IDataObjectList> GetLinkedDataObjects(ObjectTypeName sourceObjectTypeName, GUID sourceGuid, ObjectTypeName targetObjectTypeName, IReadOnlyCollection<LinkQueryDescription> linkQueryDescriptions = null, Query query = null, string searchTerm = null, IReadOnlyCollection<SmartTag> smartTags = null, int page = 1, int entriesPerPage = 100, IReadOnlyCollection<FieldName> fields = null, bool needsLinkAttributes = false, bool excludePrivateForeignRecords = false, bool includeUncommittedRecords = false, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetLinkedDataObjects(sourceObjectTypeName, sourceGuid, targetObjectTypeName, linkQueryDescriptions, query, searchTerm, smartTags, page, entriesPerPage, fields, needsLinkAttributes, excludePrivateForeignRecords, includeUncommittedRecords, cancellationToken);
+            return await _onlineBackend.GetLinkedDataObjects(sourceObjectTypeName, sourceGuid, targetObjectTypeName, linkQueryDescriptions, query, searchTerm, smartTags, page, entriesPerPage, fields, needsLinkAttributes, excludePrivateForeignRecords, includeUncommittedRecords, cancellationToken);
         }
 
         public async virtual Task<IDataObjectList> GetLinkedDataObjects(ObjectTypeName sourceObjectTypeName, IReadOnlyCollection<GUID> sourceGuids, ObjectTypeName targetObjectTypeName, IReadOnlyCollection<LinkQueryDescription> linkQueryDescriptions = null, Query query = null, string searchTerm = null, IReadOnlyCollection<SmartTag> smartTags = null, int page = 1, int entriesPerPage = 100, IReadOnlyCollection<FieldName> fields = null, bool needsLinkAttributes = false, bool excludePrivateForeignRecords = false, bool includeUncommittedRecords = false, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetLinkedDataObjects(sourceObjectTypeName, sourceGuids, targetObjectTypeName, linkQueryDescriptions, query, searchTerm, smartTags, page, entriesPerPage, fields, needsLinkAttributes, excludePrivateForeignRecords, includeUncommittedRecords, cancellationToken);
+            return await _onlineBackend.GetLinkedDataObjects(sourceObjectTypeName, sourceGuids, targetObjectTypeName, linkQueryDescriptions, query, searchTerm, smartTags, page, entriesPerPage, fields, needsLinkAttributes, excludePrivateForeignRecords, includeUncommittedRecords, cancellationToken);
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async virtual Task<CurrentUserObject> GetUserSelf(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetUserSelf(cachedEtag, cancellationToken);
+            return await _onlineBackend.GetUserSelf(cachedEtag, cancellationToken);
         }
 
         /// <summary>
@@ -166,27 +166,27 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async virtual Task<BinaryResponse> GetUserImage(GUID guid, int? imageSize = null, CancellationToken? cancellationToken = null, string ifNoneMatchETag = null)
         {
-            return await _backend.GetUserImage(guid, imageSize, cancellationToken, ifNoneMatchETag);
+            return await _onlineBackend.GetUserImage(guid, imageSize, cancellationToken, ifNoneMatchETag);
         }
 
         public async virtual Task DownloadDataObjectImage(ObjectTypeName objectTypeName, GUID guid, ICrossPlatformFile outputFile, int? maxWidth = null, int? maxHeight = null, CancellationToken? cancellationToken = null)
         {
-            await _backend.DownloadDataObjectImage(objectTypeName, guid, outputFile, maxWidth, maxHeight, cancellationToken);
+            await _onlineBackend.DownloadDataObjectImage(objectTypeName, guid, outputFile, maxWidth, maxHeight, cancellationToken);
         }
 
         public async virtual Task CreateLink(LinkObject linkToCreate, CancellationToken? cancellationToken = null)
         {
-            await _backend.CreateLink(linkToCreate, cancellationToken);
+            await _onlineBackend.CreateLink(linkToCreate, cancellationToken);
         }
 
         public async virtual Task DeleteLink(LinkObject linkToDelete, CancellationToken? cancellationToken = null)
         {
-            await _backend.DeleteLink(linkToDelete, cancellationToken);
+            await _onlineBackend.DeleteLink(linkToDelete, cancellationToken);
         }
 
         public async virtual Task<LinkObjectList> GetLinks(ObjectTypeName sourceObjectTypeName, GUID sourceGuid, ObjectTypeName targetObjectTypeName, LinkQueryDescription linkQueryDescription, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetLinks(sourceObjectTypeName, sourceGuid, targetObjectTypeName, linkQueryDescription, cancellationToken);
+            return await _onlineBackend.GetLinks(sourceObjectTypeName, sourceGuid, targetObjectTypeName, linkQueryDescription, cancellationToken);
         }
 
         /// <summary>
@@ -195,12 +195,12 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async virtual Task SaveLinks(IReadOnlyCollection<LinkObject> linksToCreate, IReadOnlyCollection<LinkObject> linksToDelete, CancellationToken? cancellationToken = null)
         {
-            await _backend.SaveLinks(linksToCreate, linksToDelete, cancellationToken);
+            await _onlineBackend.SaveLinks(linksToCreate, linksToDelete, cancellationToken);
         }
 
         public async virtual Task<ServerVersionInformation> GetServerVersionInformation(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetServerVersionInformation(cachedEtag, cancellationToken);
+            return await _onlineBackend.GetServerVersionInformation(cachedEtag, cancellationToken);
         }
 
         /// <summary>
@@ -209,12 +209,12 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async Task<ReportTemplateList> GetReportTemplates(ObjectTypeName objectTypeName)
         {
-            return await _backend.GetReportTemplates(objectTypeName);
+            return await _onlineBackend.GetReportTemplates(objectTypeName);
         }
 
         public async virtual Task<ServerSupportedLanguageList> GetServerSupportedLanguages(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetServerSupportedLanguages(cachedEtag, cancellationToken);
+            return await _onlineBackend.GetServerSupportedLanguages(cachedEtag, cancellationToken);
         }
 
         /// <summary>
@@ -224,22 +224,22 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async Task GenerateReport(string dataObjectGuid, string templateGuid, ICrossPlatformFile outputFile, bool requestDocumentGuids = false, bool requestMetadata = true, bool requestContent = true, IReadOnlyCollection<FieldName> requestedFields = null, CancellationToken? cancellationToken = null)
         {
-            await _backend.GenerateReport(dataObjectGuid, templateGuid, outputFile, requestDocumentGuids, requestMetadata, requestContent, requestedFields, cancellationToken);
+            await _onlineBackend.GenerateReport(dataObjectGuid, templateGuid, outputFile, requestDocumentGuids, requestMetadata, requestContent, requestedFields, cancellationToken);
         }
 
         public async virtual Task<AddressFieldRelationList> GetAddressFieldRelations(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetAddressFieldRelations(cachedEtag, cancellationToken);
+            return await _onlineBackend.GetAddressFieldRelations(cachedEtag, cancellationToken);
         }
 
         public async virtual Task<GeneralSettingsObject> GetGeneralSettings(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetGeneralSettings(cachedEtag, cancellationToken);
+            return await _onlineBackend.GetGeneralSettings(cachedEtag, cancellationToken);
         }
 
         public async virtual Task<DossierSettingsObject> GetDossierSettings(bool includePlusInfo = false, string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await _backend.GetDossierSettings(includePlusInfo, cachedEtag, cancellationToken);
+            return await _onlineBackend.GetDossierSettings(includePlusInfo, cachedEtag, cancellationToken);
         }
 
     }

@@ -18,7 +18,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
     public abstract partial class BackendInterceptor:IBackend
     {
         /// <summary>
-        /// Every member of this class awaits the matching call on CoreBackend and passes its
+        /// Every member of this class awaits the matching call on _onlineBackend and passes its
         /// arguments through unchanged, so an override can read or alter arguments and results
         /// before delegating. Members that are not virtual (UploadFile, DeleteAddressImage, the
         /// distribution list, survey, mail archive, database and invitation calls) cannot be
@@ -26,7 +26,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public virtual async Task<SmartSearchSettingsObject> GetSmartSearchSettings(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetSmartSearchSettings(cachedEtag, cancellationToken);
+            return await _onlineBackend.GetSmartSearchSettings(cachedEtag, cancellationToken);
         }
         /// <summary>
         /// A cachedEtag of null asks for the full settings; passing the etag of a cached copy lets
@@ -34,11 +34,11 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public virtual async Task<CurrencySettingsObject> GetCurrencySettings(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetCurrencySettings(cachedEtag, cancellationToken);
+            return await _onlineBackend.GetCurrencySettings(cachedEtag, cancellationToken);
         }
         public virtual async Task<CountrySettingsObject> GetCountrySettings(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetCountrySettings(cachedEtag, cancellationToken);
+            return await _onlineBackend.GetCountrySettings(cachedEtag, cancellationToken);
         }
         /// <summary>
         /// Loads the specified properties from server.
@@ -51,7 +51,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         {
             // The result is null when the server's etag equals cachedEtag, so callers must keep
             // using their cached properties in that case instead of treating null as a failure.
-            return await CoreBackend.LoadServerProperties(propertyGroups, cachedEtag, cancellationToken);
+            return await _onlineBackend.LoadServerProperties(propertyGroups, cachedEtag, cancellationToken);
         }
 
         #region virual dependend data objects
@@ -64,7 +64,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         {
             // Dependent records are addressed through their parent's type and guid, not by their
             // own identity.
-            return await CoreBackend.GetDependentDataObjects(parentObjectTypeName, parentGuid, dependentDataObjectTypeName, cancellationToken);
+            return await _onlineBackend.GetDependentDataObjects(parentObjectTypeName, parentGuid, dependentDataObjectTypeName, cancellationToken);
         }
 
         public virtual async Task SaveDependentDataObjects(
@@ -78,7 +78,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         {
             // parentETag ties the save to the version of the parent the caller last read, so it
             // should come from the same load as the dependent objects being saved.
-            await CoreBackend.SaveDependentDataObjects(
+            await _onlineBackend.SaveDependentDataObjects(
                 parentObjectTypeName,
                 parentGuid,
                 parentETag,
@@ -93,11 +93,11 @@ namespace DorvaLin.Core.Storage.Common.Backend
 
         /// <summary>
         /// Not virtual, unlike UploadAddressImage, so uploads through this method always reach
-        /// CoreBackend and a subclass cannot intercept them.
+        /// _onlineBackend and a subclass cannot intercept them.
         /// </summary>
         public async Task<GUID> UploadFile(IStreamProvider streamProvider, string fileExtension, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.UploadFile(streamProvider, fileExtension, cancellationToken);
+            return await _onlineBackend.UploadFile(streamProvider, fileExtension, cancellationToken);
         }
 
         /// <summary>
@@ -106,12 +106,12 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public virtual async Task UploadAddressImage(GUID guid, IStreamProvider streamProvider, string mimeType, string eTagOfAddressRecord, CancellationToken? cancellationToken = null)
         {
-            await CoreBackend.UploadAddressImage(guid, streamProvider, mimeType, eTagOfAddressRecord, cancellationToken);
+            await _onlineBackend.UploadAddressImage(guid, streamProvider, mimeType, eTagOfAddressRecord, cancellationToken);
         }
 
         public async Task DeleteAddressImage(GUID guid, CancellationToken? cancellationToken = null)
         {
-            await CoreBackend.DeleteAddressImage(guid, cancellationToken);
+            await _onlineBackend.DeleteAddressImage(guid, cancellationToken);
         }
         #endregion file up/download
 
@@ -121,12 +121,12 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public virtual async Task<AddressImportResult> ImportContacts(ICrossPlatformFile mappingsFile, ICrossPlatformFile contactsCsvFile, string keyword, bool createPrivateRecords, bool createPublicRecords, IReadOnlyCollection<int> usersWithFullAccess, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.ImportContacts(mappingsFile, contactsCsvFile, keyword, createPrivateRecords, createPublicRecords, usersWithFullAccess, cancellationToken);
+            return await _onlineBackend.ImportContacts(mappingsFile, contactsCsvFile, keyword, createPrivateRecords, createPublicRecords, usersWithFullAccess, cancellationToken);
         }
 
         public virtual async Task<HierarchicalLinkParentList> GetLinkHierarchy(ObjectTypeName objectTypeName, GUID guid, string linkHierarchyId, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetLinkHierarchy(objectTypeName, guid, linkHierarchyId, cancellationToken);
+            return await _onlineBackend.GetLinkHierarchy(objectTypeName, guid, linkHierarchyId, cancellationToken);
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             int entriesPerPage = 100,
             CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetAvailableProducts(searchTerm, query, page, entriesPerPage, cancellationToken);
+            return await _onlineBackend.GetAvailableProducts(searchTerm, query, page, entriesPerPage, cancellationToken);
         }
 
         #region BusinessData
@@ -160,7 +160,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             IReadOnlyCollection<FieldName> fields = null, 
             CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetAddressesForDistributionListAsync(distributionListGuid, searchTerm, smartTags, query, page, entriesPerPage, fields, cancellationToken);
+            return await _onlineBackend.GetAddressesForDistributionListAsync(distributionListGuid, searchTerm, smartTags, query, page, entriesPerPage, fields, cancellationToken);
         }
 
         public async Task<DataObjectList> GetDistributionListsForAddressAsync(
@@ -173,7 +173,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             IReadOnlyCollection<FieldName> fields = null, 
             CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetDistributionListsForAddressAsync(addressGuid, searchTerm, smartTags, query, page, entriesPerPage, fields, cancellationToken);
+            return await _onlineBackend.GetDistributionListsForAddressAsync(addressGuid, searchTerm, smartTags, query, page, entriesPerPage, fields, cancellationToken);
         }
 
         public async Task<DataObjectList> GetAllDistributionListsAsync(
@@ -185,7 +185,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             IReadOnlyCollection<FieldName> fields = null, 
             CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetAllDistributionListsAsync(searchTerm, smartTags, query, page, entriesPerPage, fields, cancellationToken);
+            return await _onlineBackend.GetAllDistributionListsAsync(searchTerm, smartTags, query, page, entriesPerPage, fields, cancellationToken);
         }
 
         /// <summary>
@@ -194,17 +194,17 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async Task AddAddressToDistributionList(GUID distributionListGuid, IEnumerable<GUID> addressGuids)
         {
-            await CoreBackend.AddAddressToDistributionList(distributionListGuid, addressGuids);
+            await _onlineBackend.AddAddressToDistributionList(distributionListGuid, addressGuids);
         }
 
         /// <summary>
         /// The params overload lets callers pass single GUIDs directly; the array is handed on as
-        /// the array, so an empty call still reaches CoreBackend with zero addresses rather than
+        /// the array, so an empty call still reaches _onlineBackend with zero addresses rather than
         /// being skipped here.
         /// </summary>
         public async Task AddAddressToDistributionList(GUID distributionListGuid, params GUID[] addressGuids)
         {
-            await CoreBackend.AddAddressToDistributionList(distributionListGuid, addressGuids);
+            await _onlineBackend.AddAddressToDistributionList(distributionListGuid, addressGuids);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public async Task DeleteAddressFromDistributionList(GUID distributionListGuid, GUID addressGuid)
         {
-            await CoreBackend.DeleteAddressFromDistributionList(distributionListGuid, addressGuid);
+            await _onlineBackend.DeleteAddressFromDistributionList(distributionListGuid, addressGuid);
         }
 
 
@@ -223,33 +223,33 @@ namespace DorvaLin.Core.Storage.Common.Backend
 
         public async Task<IDataObjectList> GetSurveyTemplates(ObjectTypeName objectTypeName, GUID guid, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetSurveyTemplates(objectTypeName, guid, cancellationToken);
+            return await _onlineBackend.GetSurveyTemplates(objectTypeName, guid, cancellationToken);
         }
 
         public async Task CreateSurvey(GUID dataObjectGuid, GUID surveyTemplateGuid, CancellationToken? cancellationToken = null)
         {
-            await CoreBackend.CreateSurvey(dataObjectGuid, surveyTemplateGuid, cancellationToken);
+            await _onlineBackend.CreateSurvey(dataObjectGuid, surveyTemplateGuid, cancellationToken);
         }
         #endregion
 
         #region metadata
         public virtual async Task<Schema> GetSchema(ObjectTypeName objectTypeName, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetSchema(objectTypeName, cancellationToken);
+            return await _onlineBackend.GetSchema(objectTypeName, cancellationToken);
         }
         public virtual async Task<DataObjectDescription> GetDescription(ObjectTypeName objectType, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetDescription(objectType, cancellationToken);
+            return await _onlineBackend.GetDescription(objectType, cancellationToken);
         }
         #endregion
 
         /// <summary>
         /// The only member without a cancellation token; the returned stream is passed to the
-        /// caller as it comes from CoreBackend.
+        /// caller as it comes from _onlineBackend.
         /// </summary>
         public async Task<Stream> GetLoginImage(string name)
         {
-            return await CoreBackend.GetLoginImage(name);
+            return await _onlineBackend.GetLoginImage(name);
         }
 
         /// <summary>
@@ -262,17 +262,17 @@ namespace DorvaLin.Core.Storage.Common.Backend
             ForeignEditPermission foreignEditPermission, 
             CancellationToken? cancellationToken = default)
         {
-            return await CoreBackend.ArchiveMail(emlContent, foreignEditPermission, cancellationToken);
+            return await _onlineBackend.ArchiveMail(emlContent, foreignEditPermission, cancellationToken);
         }
 
         public async Task<List<DatabaseDescription>> GetServerDatabases (CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetServerDatabases(cancellationToken);
+            return await _onlineBackend.GetServerDatabases(cancellationToken);
         }
 
         public async Task SendInvitationManagementRequest(InvitationManagementRequest request, CancellationToken? cancellationToken = null)
         {
-            await CoreBackend.SendInvitationManagementRequest(request, cancellationToken);
+            await _onlineBackend.SendInvitationManagementRequest(request, cancellationToken);
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public virtual async Task<PermissionOwnerList<GroupObject>> GetGroups(IEnumerable<ObjectTypeName> foreignEditPermissionsForObjectType, string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetGroups(foreignEditPermissionsForObjectType, cachedEtag, cancellationToken);
+            return await _onlineBackend.GetGroups(foreignEditPermissionsForObjectType, cachedEtag, cancellationToken);
         }
         /// <summary>
         /// As with the settings calls, cachedEtag lets the backend skip resending an unchanged
@@ -289,24 +289,24 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// </summary>
         public virtual async Task<PermissionOwnerList<UserObject>> GetUsers(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetUsers(cachedEtag, cancellationToken);
+            return await _onlineBackend.GetUsers(cachedEtag, cancellationToken);
         }
         public virtual async Task<PermissionOwnerList<UserObject>> GetUsers(IEnumerable<ObjectTypeName> foreignEditPermissionsForObjectType, string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetUsers(foreignEditPermissionsForObjectType, cachedEtag, cancellationToken);
+            return await _onlineBackend.GetUsers(foreignEditPermissionsForObjectType, cachedEtag, cancellationToken);
         }
 
         public virtual async Task<PermissionOwnerList<GroupObject>> GetGroups(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetGroups(cachedEtag, cancellationToken);
+            return await _onlineBackend.GetGroups(cachedEtag, cancellationToken);
         }
         public virtual async Task<PermissionOwnerList<ResourceObject>> GetResources(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetResources(cachedEtag, cancellationToken);
+            return await _onlineBackend.GetResources(cachedEtag, cancellationToken);
         }
         public virtual async Task<PermissionOwnerList<ResourceObject>> GetResources(IEnumerable<ObjectTypeName> foreignEditPermissionsForObjectType, string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetResources(foreignEditPermissionsForObjectType, cachedEtag, cancellationToken);
+            return await _onlineBackend.GetResources(foreignEditPermissionsForObjectType, cachedEtag, cancellationToken);
         }
 
         #region emails
@@ -319,7 +319,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         {
             // Archived or restricted mails raise an exception instead of returning an empty
             // response, so callers need to handle that case.
-            return await CoreBackend.GetEmail(emailGguid, cancellationToken);
+            return await _onlineBackend.GetEmail(emailGguid, cancellationToken);
         }
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// <returns>The plain text email body view of the mail.</returns>
         public virtual async Task<BinaryResponse> GetEmailBody (GUID emailGguid, CancellationToken? cancellationToken = default)
         {
-            return await CoreBackend.GetEmailBody(emailGguid, cancellationToken);
+            return await _onlineBackend.GetEmailBody(emailGguid, cancellationToken);
         }
 
         /// <summary>
@@ -339,7 +339,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// <returns>Information about all email attachments.</returns>
         public virtual async Task<DataObjectFileInfoList> GetEmailAttachmentInformation (GUID guid, CancellationToken? cancellationToken = null)
         {
-            return await CoreBackend.GetEmailAttachmentInformation(guid, cancellationToken);
+            return await _onlineBackend.GetEmailAttachmentInformation(guid, cancellationToken);
         }
 
         /// <summary>
@@ -353,7 +353,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         {
             // Content is written into outputFile supplied by the caller; nothing is returned, so
             // success is signalled only by the task completing without an exception.
-            await CoreBackend.DownloadEmailAttachment(guid, id, outputFile, cancellationToken);
+            await _onlineBackend.DownloadEmailAttachment(guid, id, outputFile, cancellationToken);
         }
         #endregion
     }

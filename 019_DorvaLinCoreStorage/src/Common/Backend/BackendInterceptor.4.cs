@@ -116,7 +116,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             // the online backend's own call rather than as NoConnectionException.
             if (!Online)
             {
-                throw new NoConnectionException();
+                throw new NoConnectionException(null);
             }
         }
 

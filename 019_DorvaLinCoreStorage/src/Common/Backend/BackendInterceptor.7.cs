@@ -46,7 +46,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 
         // IMetadataBackend
 
-        public async Task<UserTagList> GetAllUserTags(string cachedEtag, CancellationToken? cancellationToken)
+        public virtual async Task<UserTagList> GetAllUserTags(string cachedEtag, CancellationToken? cancellationToken)
         {
             // The cached ETag is forwarded as is, so whether an unchanged tag list comes back
             // empty or in full depends on the online backend, not on this wrapper.
@@ -56,7 +56,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 
         // ICommonBackend
 
-        public async Task<CalendarDuration> GetCalendarDuration(DateTime startDate, DateTime endDate,
+        public virtual async Task<CalendarDuration> GetCalendarDuration(DateTime startDate, DateTime endDate,
             CancellationToken? cancellationToken)
         {
             // Start and end dates are not compared here, so a reversed range is left to the

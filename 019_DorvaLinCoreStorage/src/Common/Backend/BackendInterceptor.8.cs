@@ -28,7 +28,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// server can compare it with its current version. Every method in this part follows the
         /// same order: CheckOnlineStatus first, then the online call.
         /// </summary>
-        public async Task<CraftyAppSettingSchemas> GetCraftyAppSettingSchemas(string cachedEtag = null, CancellationToken? cancellationToken = null)
+        public virtual async Task<CraftyAppSettingSchemas> GetCraftyAppSettingSchemas(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
             // Runs before any network work, so an offline device fails here instead of waiting on
             // a request that cannot succeed.
@@ -52,7 +52,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             return await _onlineBackend.GetCraftyIconPackage(iconReferences, cancellationToken);
         }
 
-        public async Task<CraftyScriptBundle> GetCraftyScriptBundle(string scriptBundleRef, string scriptBundleHash, string cachedEtag = null, CancellationToken? cancellationToken = null)
+        public virtual async Task<CraftyScriptBundle> GetCraftyScriptBundle(string scriptBundleRef, string scriptBundleHash, string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
             CheckOnlineStatus();
             // Both the bundle reference and its hash are passed on, so the lookup is keyed on the
@@ -70,7 +70,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             return await _onlineBackend.GetDataObjectJournal(objectTypeName, guid, page, entriesPerPage, cancellationToken);
         }
 
-        public async Task<SmartTagList> GetDataObjectSmartTags(ObjectTypeName objectTypeName, GUID gguid, SmartTagType? type, string source, string cachedEtag = null, CancellationToken? cancellationToken = null)
+        public virtual async Task<SmartTagList> GetDataObjectSmartTags(ObjectTypeName objectTypeName, GUID gguid, SmartTagType? type, string source, string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
             CheckOnlineStatus();
             return await _onlineBackend.GetDataObjectSmartTags(objectTypeName, gguid, type, source, cachedEtag, cancellationToken);

@@ -21,7 +21,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
     public abstract partial class BackendInterceptor : IBackend, ICommonBackend, IMetadataBackend
     {
 
-        public async Task<CraftyAppSettingValues> GetEffectiveCraftyAppSettings(string appId, string cachedEtag, CancellationToken? cancellationToken = null)
+        public virtual async Task<CraftyAppSettingValues> GetEffectiveCraftyAppSettings(string appId, string cachedEtag, CancellationToken? cancellationToken = null)
         {
             this.CheckOnlineStatus();
 

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using VelreRa.Data;
 using VelreRa.Storage;
 using DorvaLin.Core.Base.Backend;
+using System;
 using DorvaLin.Core.Base.Exceptions;
 using LorleRix.Backend;
 using LorleRix.Backend.Rest;
@@ -23,7 +24,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 		/// </summary>
 		protected bool Online => _networkStateProvider.NetworkConnectionAvailable;
 
-		private readonly IOnlineBackend _onlineBackend;
+		protected readonly IOnlineBackend _onlineBackend;
 		private readonly INetworkStateProvider _networkStateProvider;
 
 		/// <summary>

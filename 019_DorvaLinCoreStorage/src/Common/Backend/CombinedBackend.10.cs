@@ -82,82 +82,38 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// The server call is wrapped in a lambda rather than awaited here, so it runs only if the
         /// shared GetMetadataAsync helper invokes it.
         /// </summary>
-        public override async Task<LorleRix.DomainEntity.Property.ServerProperties> GetMetadataAsync(
+        public override async Task<LorleRix.DomainEntity.Property.ServerProperties> LoadServerProperties(
             IEnumerable<string> propertyGroups, string cachedEtag, CancellationToken? cancellationToken)
         {
             return await GetMetadataAsync(
-                () => base.GetMetadataAsync(propertyGroups, cachedEtag, cancellationToken));
+                () => base.LoadServerProperties(propertyGroups, cachedEtag, cancellationToken));
         }
 
         /// <summary>
         /// Server version information goes through the same metadata helper as the other metadata
         /// calls.
         /// </summary>
-        public override async Task<ServerVersionInformation> GetServerVersionInformationAsync(
+        public override async Task<ServerVersionInformation> GetServerVersionInformation(
             string cachedEtag, CancellationToken? cancellationToken)
         {
             return
                 await
                     GetMetadataAsync(
-                        () => base.GetServerVersionInformationAsync(cachedEtag, cancellationToken));
+                        () => base.GetServerVersionInformation(cachedEtag, cancellationToken));
         }
 
-        /// <summary>
-        /// The base call is deferred in a lambda, as for the other metadata calls.
-        /// </summary>
-        public override async Task<SyncInfo> GetMetadataAsync(ObjectTypeName objectTypeName,
-            string cachedEtag, CancellationToken? cancellationToken)
-        {
-            return
-                await
-                    GetMetadataAsync(
-                        () => base.GetMetadataAsync(objectTypeName, cachedEtag, cancellationToken));
-        }
-
-        /// <summary>
-        /// The current user is fetched through the metadata helper, like the other etag-based
-        /// calls.
-        /// </summary>
-        public override async Task<CurrentUserObject> GetCurrentUserAsync(string cachedEtag,
-            CancellationToken? cancellationToken)
-        {
-            return await GetMetadataAsync(() => base.GetCurrentUserAsync(cachedEtag, cancellationToken));
-        }
 
         /// <summary>
         /// The server call is deferred in a lambda and goes through the metadata helper.
         /// </summary>
-        public override async Task<SmartSearchSettingsObject> GetSmartSearchSettingsAsync(
+        public override async Task<SmartSearchSettingsObject> GetSmartSearchSettings(
             string cachedEtag, CancellationToken? cancellationToken)
         {
             return
                 await
                     GetMetadataAsync(
-                        () => base.GetSmartSearchSettingsAsync(cachedEtag, cancellationToken));
+                        () => base.GetSmartSearchSettings(cachedEtag, cancellationToken));
         }
 
-        /// <summary>
-        /// The base call is deferred in a lambda and goes through the metadata helper.
-        /// </summary>
-        public override async Task<PermissionOwnerList<UserObject>> GetMetadataAsync(string cachedEtag,
-            CancellationToken? cancellationToken)
-        {
-            return await GetMetadataAsync(() => base.GetMetadataAsync(cachedEtag, cancellationToken));
-        }
-
-        /// <summary>
-        /// This overload passes the object types for foreign edit permissions on to the base call
-        /// unchanged.
-        /// </summary>
-        public override async Task<PermissionOwnerList<UserObject>> GetMetadataAsync(
-            IEnumerable<ObjectTypeName> foreignEditPermissionsForObjectType, string cachedEtag, CancellationToken? cancellationToken)
-        {
-            return
-                await
-                    GetMetadataAsync(
-                        () =>
-                            base.GetMetadataAsync(foreignEditPermissionsForObjectType, cachedEtag,
-                                cancellationToken));
-        }
     }
 }

@@ -21,19 +21,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
     /// </summary>
     public partial class CombinedBackend : BackendInterceptor
     {
-        #region Server properties
-
-        /// <summary>
-        /// Returns the server properties
-        /// </summary>
-        public override async Task<ServerProperties> GetServerPropertiesAsync()
-        {
-            // Server properties always come from the sync backend, whether or not offline mode is
-            // enabled.
-            return await _syncBackend.GetServerPropertiesAsync();
-        }
-        #endregion Server properties
-
         #region Combined operations
 
         /// <summary>
@@ -46,19 +33,19 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// <param name="changedField">The name of the field which was changed (optional - can be undefined)</param>
         /// <param name="addressGuid">The guid of the current location of price resolution</param>
         /// <param name="cancellationToken">The (optional) cancellation token</param>
-        public override async Task<IDataObjectList> RecalculateOpportunityPositionsAsync(IDataObjectList opportunityPositions, decimal newValue, FieldName changedField, GUID addressGuid, CancellationToken? cancellationToken)
+        public override async Task<IDataObjectList> RecalculateOpportunityPositions(IDataObjectList opportunityPositions, decimal newValue, FieldName changedField, GUID addressGuid, CancellationToken? cancellationToken)
         {
             // Without offline mode the server result or its exception is returned unchanged; only
             // offline mode may fall back to local pricing.
             if (!OfflineModeEnabled)
             {
-                return await base.RecalculateOpportunityPositionsAsync(opportunityPositions, newValue, changedField, addressGuid, cancellationToken);
+                return await base.RecalculateOpportunityPositions(opportunityPositions, newValue, changedField, addressGuid, cancellationToken);
             }
 
             // Default: Use online recalculation (native Server functionality)
             try
             {
-                return await base.RecalculateOpportunityPositionsAsync(opportunityPositions, newValue, changedField, addressGuid, cancellationToken);
+                return await base.RecalculateOpportunityPositions(opportunityPositions, newValue, changedField, addressGuid, cancellationToken);
             }
             // the connection cannot be established or was broken
             catch (NoConnectionException)
@@ -100,7 +87,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
                 // Dependents are fetched from the server with no cancellation token, so this loop
                 // cannot be cancelled and a NoConnectionException here escapes before anything is
                 // written locally.
-                dependentTypes[dependentDataTypeName] = await base.GetDependentDataObjectsAsync(reloadedDataObject.ObjectTypeName, reloadedDataObject.GGUID, dependentType, null);
+                dependentTypes[dependentDataTypeName] = await base.GetDependentDataObjects(reloadedDataObject.ObjectTypeName, reloadedDataObject.GGUID, dependentType, null);
             }
 
             // Passes null for the dependent map when the type has no dependent types, so the local
@@ -109,7 +96,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             // Queues a full data-object sync after the local refresh, so the refreshed record and
             // its dependents are reconciled with the server; this runs only when the refresh did
             // not throw.
-            await _synchronizationManager.QueueSync(new SyncConfig(SyncType.Full, SyncScope.DataObjects, SyncTrigger.DataSaved));
+            await _synchronizationManager.QueueSync(new SyncConfig(SyncType.Full, SyncScope.DataObjects, SyncTrigger.DataObjectSaved));
         }
 
         /// <summary>
@@ -148,7 +135,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             {
                 // The server call performs the remote-change check on the parent ETag; the local
                 // fallback receives the same ETag.
-                await base.SaveDependentDataObjectsAsync(parentObjectTypeName, parentGuid, parentETag, dependentDataObjectTypeName, dependentObjects, cancellationToken);
+                await base.SaveDependentDataObjects(parentObjectTypeName, parentGuid, parentETag, dependentDataObjectTypeName, dependentObjects, cancellationToken);
             }
             catch (NoConnectionException)
             {
@@ -179,13 +166,13 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// <param name="addedTags">Tags to be added</param>
         /// <param name="removedTags">Tags to be removed</param>
         /// <param name="cancellationToken">The (optional) cancellationToken</param>
-        public override async Task SaveDataObjectSmartUserTagsAsync(ObjectTypeName objectTypeName, GUID gguid, IReadOnlyCollection<string> addedTags, IReadOnlyCollection<string> removedTags, CancellationToken? cancellationToken)
+        public override async Task SaveDataObjectSmartUserTags(ObjectTypeName objectTypeName, GUID gguid, IReadOnlyCollection<string> addedTags, IReadOnlyCollection<string> removedTags, CancellationToken? cancellationToken)
         {
             // Only NoConnectionException triggers the local fallback; other server errors
             // propagate unchanged.
             try
             {
-                await base.SaveDataObjectSmartUserTagsAsync(objectTypeName, gguid, addedTags, removedTags, cancellationToken);
+                await base.SaveDataObjectSmartUserTags(objectTypeName, gguid, addedTags, removedTags, cancellationToken);
 
             }
             catch (NoConnectionException)
@@ -214,11 +201,11 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// <param name="objectTypeName">The type name of the object.</param>
         /// <param name="gguid">The GUID of the data object.</param>
         /// <param name="cancellationToken">The (optional) cancellation token.</param>
-        public override async Task MarkDataObjectAsRecentlyUsedAsync(ObjectTypeName objectTypeName, GUID gguid, CancellationToken? cancellationToken)
+        public override async Task MarkDataObjectAsRecentlyUsed(ObjectTypeName objectTypeName, GUID gguid, CancellationToken? cancellationToken)
         {
             try
             {
-                await base.MarkDataObjectAsRecentlyUsedAsync(objectTypeName, gguid, cancellationToken);
+                await base.MarkDataObjectAsRecentlyUsed(objectTypeName, gguid, cancellationToken);
             }
             catch (NoConnectionException)
             {
@@ -246,21 +233,21 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// <param name="cancellationToken">The (optional) cancellation token.</param>
         /// <returns>Task returning returning reloaded data object.</returns>
         /// <exception cref="NoConnectionException">The connection cannot be established or was broken.</exception>
-        public override async Task<IDataObject> ReloadDataObjectAsync(ObjectTypeName objectTypeName, GUID gguid, bool tagAsRecentlyUsed, bool includeMaxJournalId, bool includeIsFavorite, CancellationToken? cancellationToken)
+        public override async Task<IDataObject> ReloadDataObject(ObjectTypeName objectTypeName, GUID gguid, bool tagAsRecentlyUsed, bool includeMaxJournalId, bool includeIsFavorite, CancellationToken? cancellationToken)
         {
             // Without offline mode there is no local copy to fall back to, so the server call runs
             // bare and NoConnectionException reaches the caller.
             if (!OfflineModeEnabled)
             {
-                return await base.ReloadDataObjectAsync(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, cancellationToken);
+                return await base.ReloadDataObject(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, cancellationToken);
             }
 
             try
             {
-                IDataObject remoteObject = await base.ReloadDataObjectAsync(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, cancellationToken);
+                IDataObject remoteObject = await base.ReloadDataObject(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, cancellationToken);
 
                 // Store remote object in background in local database
-                RefreshDataObjectInOfflineDatabase(remoteObject).Forget();
+                RefreshDataObjectAsync(remoteObject).Forget();
 
                 // applies the information of isFavorite to the returned remote object in case of saving state is not available on current synchronization backend 
                 // by updating with previously saved local favorite state information for the opportunity.
@@ -270,7 +257,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
                     // Overwrites the favorite state on the remote object with the locally stored
                     // one, because the server cannot hold it when favorite handling is unavailable
                     // there.
-                    await UpdateWithFavoriteStateFromDatabase(objectTypeName, gguid, remoteObject);
+                    await SetIsFavorite(objectTypeName, gguid, remoteObject);
                 }
                 return remoteObject;
             }

@@ -14,7 +14,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 {
     public partial class CombinedBackend : BackendInterceptor
     {
-        public override async Task<DataObjectTag> UpdateDataObject(IDataObject dataObject, bool tagAsRecentlyUsed, CancellationToken? cancellationToken = default(CancellationToken?))
+        public override async Task<DataObjectTag> UpdateDataObject(IDataObject dataObject, bool tagAsRecentlyUsed)
         {
             // Without offline editing, or for types not editable offline, the update goes straight
             // to the server with no local fallback.
@@ -63,10 +63,10 @@ namespace DorvaLin.Core.Storage.Common.Backend
 
             try
             {
-                await _synchronizationManager.QueueSync(new SyncConfig(SyncType.Incremental, SyncScope.DataObjects, SyncTrigger.OfflineEdit));
+                await _synchronizationManager.QueueSync(new SyncConfig(SyncType.Incremental, SyncScope.DataObjects, SyncTrigger.DataObjectSaved));
                 // The tag is re-read after queuing the sync so it can reflect the result of that
                 // sync.
-                dataObjectTag = await RefreshDataObjectTag(dataObjectTag.ObjectTypeName, dataObjectTag.GGUID);
+                dataObjectTag = await GetDataObjectTagAsync(dataObjectTag.ObjectTypeName, dataObjectTag.GGUID);
             }
             catch (NoConnectionException)
             {
@@ -75,7 +75,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             return dataObjectTag;
         }
 
-        public override async Task<DataObjectTag> UpdateDependentDataObject(ObjectTypeName parentObjectTypeName, GUID parentGguid, IDataObject dataObject, CancellationToken? cancellationToken = default(CancellationToken?))
+        public override async Task<DataObjectTag> UpdateDependentDataObject(ObjectTypeName parentObjectTypeName, GUID parentGguid, IDataObject dataObject)
         {
             if (!_availabilitySet.OfflineEditAvailable || !_openSyncConfiguration.IsEditable(dataObject.ObjectTypeName))
             {

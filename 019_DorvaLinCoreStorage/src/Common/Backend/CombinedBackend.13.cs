@@ -13,8 +13,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 {
     public partial class CombinedBackend : BackendInterceptor
     {
-        /// <inheritdoc />
-        public async Task<DataObjectTag> UpdateDependentDataObject(ObjectTypeName parentObjectTypeName, GUID parentGguid, IDataObject dataObject)
+        private async Task<DataObjectTag> UpdateDependentDataObjectUsingSync(ObjectTypeName parentObjectTypeName, GUID parentGguid, IDataObject dataObject)
         {
             // The local write always happens first, so the change survives even when the server is
             // unreachable; the push below only tries to send it.
@@ -23,11 +22,11 @@ namespace DorvaLin.Core.Storage.Common.Backend
             try
             {
 
-                await _synchronizationManager.QueueSync(new SyncConfig(SyncType.Push, Sync.SyncScope.DataObjects, SyncTrigger.ForceData));
+                await _synchronizationManager.QueueSync(new SyncConfig(SyncType.Push, Sync.SyncScope.DataObjects, SyncTrigger.DataObjectSaved));
                 // Re-reads the tag after the push so the caller gets the server's version; if
                 // there is no connection the unsynced local tag is returned instead.
                 unsynedUpdatedDataObject =
-                    await RefreshDataObjectTag(unsynedUpdatedDataObject.ObjectTypeName, unsynedUpdatedDataObject.GGUID);
+                    await GetDataObjectTagAsync(unsynedUpdatedDataObject.ObjectTypeName, unsynedUpdatedDataObject.GGUID);
             }
             catch (NoConnectionException)
             { }
@@ -36,19 +35,19 @@ namespace DorvaLin.Core.Storage.Common.Backend
         }
 
         /// <inheritdoc />
-        public async Task UpdateFile(ObjectTypeName objectTypeName, GUID gguid, string etag, ICrossPlatformFile file, string fileExtension, CancellationToken? cancellationToken = null)
+        public override async Task UpdateFile(ObjectTypeName objectTypeName, GUID gguid, string etag, ICrossPlatformFile file, string fileExtension, CancellationToken? cancellationToken = null)
         {
             // Without offline mode there is no local fallback, so a NoConnectionException from the
             // online call reaches the caller.
             if (!OfflineModeEnabled)
             {
-                await UpdateFileOnline(objectTypeName, gguid, etag, file, fileExtension, cancellationToken);
+                await base.UpdateFile(objectTypeName, gguid, etag, file, fileExtension, cancellationToken);
                 return;
             }
 
             try
             {
-                await UpdateFileOnline(objectTypeName, gguid, etag, file, fileExtension, cancellationToken);
+                await base.UpdateFile(objectTypeName, gguid, etag, file, fileExtension, cancellationToken);
             }
             catch (NoConnectionException)
             {
@@ -57,22 +56,22 @@ namespace DorvaLin.Core.Storage.Common.Backend
                 // The pending-files push is fire-and-forget so a slow or failing sync never delays
                 // or fails the file save that already went to local storage.
                 _synchronizationManager.QueueSync(
-                    new SyncConfig(SyncType.Push, SyncScope.PendingFiles, SyncTrigger.ForceData)).Forget();
+                    new SyncConfig(SyncType.Push, SyncScope.PendingFiles, SyncTrigger.DataObjectSaved)).Forget();
             }
         }
 
         /// <inheritdoc />
-        public async Task UpdateFormattedFieldContent(ObjectTypeName objectTypeName, GUID guid, FieldName fieldName, IStreamProvider contentStreamProvider, string etag, CancellationToken? cancellationToken = null)
+        public override async Task UpdateFormattedFieldContent(ObjectTypeName objectTypeName, GUID guid, FieldName fieldName, IStreamProvider contentStreamProvider, string etag, CancellationToken? cancellationToken = null)
         {
             if (!OfflineModeEnabled)
             {
-                await UpdateFormattedFieldContentOnline(objectTypeName, guid, fieldName, contentStreamProvider, etag, cancellationToken);
+                await base.UpdateFormattedFieldContent(objectTypeName, guid, fieldName, contentStreamProvider, etag, cancellationToken);
                 return;
             }
 
             try
             {
-                await UpdateFormattedFieldContentOnline(objectTypeName, guid, fieldName, contentStreamProvider, etag, cancellationToken);
+                await base.UpdateFormattedFieldContent(objectTypeName, guid, fieldName, contentStreamProvider, etag, cancellationToken);
             }
             catch (NoConnectionException)
             {
@@ -92,11 +91,11 @@ namespace DorvaLin.Core.Storage.Common.Backend
 
         /// <inheritdoc />
         /// <exception cref="Exceptions.SavingContactImageNotPossibleException">Thrown if saving the contact image resulted in a connection problem.</exception>
-        public async Task SaveContactImage(GUID guid, IStreamProvider streamProvider, string mimeType, string eTagOfAddressRecord, CancellationToken? cancellationToken = null)
+        public override async Task UploadAddressImage(GUID guid, IStreamProvider streamProvider, string mimeType, string eTagOfAddressRecord, CancellationToken? cancellationToken = null)
         {
             try
             {
-                await SaveContactImageOnline(guid, streamProvider, mimeType, eTagOfAddressRecord, cancellationToken);
+                await base.UploadAddressImage(guid, streamProvider, mimeType, eTagOfAddressRecord, cancellationToken);
             }
             catch (NoConnectionException)
             {

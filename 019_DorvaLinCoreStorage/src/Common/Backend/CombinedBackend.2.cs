@@ -14,7 +14,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// _metadataLoaderRepository, which may serve a cached result keyed by cachedEtag instead
         /// of asking the backend again.
         /// </summary>
-        public async override Task<CurrentUserObject> GetUserSelfAsync(string cachedEtag, CancellationToken? cancellationToken)
+        public async override Task<CurrentUserObject> GetUserSelf(string cachedEtag, CancellationToken? cancellationToken)
         {
             return await _metadataLoaderRepository.UserSelf.GetAsync(cachedEtag, cancellationToken);
         }
@@ -23,7 +23,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// A loader is obtained per set of object type names, so different name sets go through
         /// separate loader instances rather than sharing one.
         /// </summary>
-        public async override Task<ObjectTypeMetadataCollection> GetObjectTypeMetadataAsync(
+        public async override Task<ObjectTypeMetadataCollection> GetMetadata(
             IEnumerable<ObjectTypeName> objectTypeNames,
             string cachedEtag,
             CancellationToken? cancellationToken)
@@ -31,7 +31,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             return await _metadataLoaderRepository.ObjectTypeMetadata(objectTypeNames).GetAsync(cachedEtag, cancellationToken);
         }
 
-        public async override Task<AddressFieldRelationList> GetAddressFieldRelationsAsync(string cachedEtag, CancellationToken? cancellationToken)
+        public async override Task<AddressFieldRelationList> GetAddressFieldRelations(string cachedEtag, CancellationToken? cancellationToken)
         {
             return await _metadataLoaderRepository.AddressFieldRelations.GetAsync(cachedEtag, cancellationToken);
         }
@@ -40,12 +40,12 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// The loader is selected by objectTypeName, so sync state for one object type is fetched
         /// and cached apart from other types.
         /// </summary>
-        public async override Task<SyncInfo> GetSyncInfoAsync(ObjectTypeName objectTypeName, string cachedEtag, CancellationToken? cancellationToken)
+        public async override Task<SyncInfo> GetSyncInfo(ObjectTypeName objectTypeName, string cachedEtag, CancellationToken? cancellationToken)
         {
             return await _metadataLoaderRepository.SyncInfo(objectTypeName).GetAsync(cachedEtag, cancellationToken);
         }
 
-        public async override Task<PermissionOwnerList<UserObject>> GetUsersAsync(string cachedEtag, CancellationToken? cancellationToken)
+        public async override Task<PermissionOwnerList<UserObject>> GetUsers(string cachedEtag, CancellationToken? cancellationToken)
         {
             return await _metadataLoaderRepository.Users.GetAsync(cachedEtag, cancellationToken);
         }
@@ -54,7 +54,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// Unlike GetUsersAsync, this asks for users who have foreign edit permissions on the given
         /// object types; the loader is picked per type set.
         /// </summary>
-        public async override Task<PermissionOwnerList<UserObject>> GetUsersWithForeignAccessAsync(
+        public async override Task<PermissionOwnerList<UserObject>> GetUsers(
             IEnumerable<ObjectTypeName> foreignEditPermissionsForObjectType,
             string cachedEtag,
             CancellationToken? cancellationToken)
@@ -62,7 +62,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             return await _metadataLoaderRepository.UsersWithForeignAccess(foreignEditPermissionsForObjectType).GetAsync(cachedEtag, cancellationToken);
         }
 
-        public async override Task<PermissionOwnerList<GroupObject>> GetGroupsAsync(string cachedEtag, CancellationToken? cancellationToken)
+        public async override Task<PermissionOwnerList<GroupObject>> GetGroups(string cachedEtag, CancellationToken? cancellationToken)
         {
             return await _metadataLoaderRepository.Groups.GetAsync(cachedEtag, cancellationToken);
         }
@@ -70,7 +70,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// <summary>
         /// Same pattern as GetUsersWithForeignAccessAsync, applied to groups.
         /// </summary>
-        public async override Task<PermissionOwnerList<GroupObject>> GetGroupsWithForeignAccessAsync(
+        public async override Task<PermissionOwnerList<GroupObject>> GetGroups(
             IEnumerable<ObjectTypeName> foreignEditPermissionsForObjectType,
             string cachedEtag,
             CancellationToken? cancellationToken)
@@ -78,7 +78,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             return await _metadataLoaderRepository.GroupsWithForeignAccess(foreignEditPermissionsForObjectType).GetAsync(cachedEtag, cancellationToken);
         }
 
-        public async override Task<PermissionOwnerList<ResourceObject>> GetResourcesAsync(string cachedEtag, CancellationToken? cancellationToken)
+        public async override Task<PermissionOwnerList<ResourceObject>> GetResources(string cachedEtag, CancellationToken? cancellationToken)
         {
             return await _metadataLoaderRepository.Resources.GetAsync(cachedEtag, cancellationToken);
         }
@@ -86,7 +86,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// <summary>
         /// Same pattern as GetUsersWithForeignAccessAsync, applied to resources.
         /// </summary>
-        public async override Task<PermissionOwnerList<ResourceObject>> GetResourcesWithForeignAccessAsync(
+        public async override Task<PermissionOwnerList<ResourceObject>> GetResources(
             IEnumerable<ObjectTypeName> foreignEditPermissionsForObjectType,
             string cachedEtag,
             CancellationToken? cancellationToken)

@@ -22,7 +22,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// Metadata reads go through the metadata loader repository in every mode, with the cached
         /// etag passed along.
         /// </summary>
-        public override async Task<UserTagList> GetUserTags(string cachedEtag, CancellationToken? cancellationToken)
+        public override async Task<UserTagList> GetAllUserTags(string cachedEtag, CancellationToken? cancellationToken)
         {
             return await _metadataLoaderRepository.UserTags.GetAsync(cachedEtag, cancellationToken);
         }
@@ -53,14 +53,14 @@ namespace DorvaLin.Core.Storage.Common.Backend
             }
         }
 
-        public override async Task CheckinFile(GUID documentGuid, string etag, ICrossPlatformFile fileToCheckin, string fileExtension, bool createNewVersion,
+        public override async Task CheckinDocument(GUID documentGuid, string etag, ICrossPlatformFile fileToCheckin, string fileExtension, bool createNewVersion,
             CancellationToken? cancellationToken)
         {
             // The server check-in runs first in both branches, so a failed check-in never reaches
             // the offline copy.
             if (OfflineModeEnabled)
             {
-                await base.CheckinFile(documentGuid, etag, fileToCheckin, fileExtension, createNewVersion, cancellationToken);
+                await base.CheckinDocument(documentGuid, etag, fileToCheckin, fileExtension, createNewVersion, cancellationToken);
                 // Update the offline copy, if the "0" file for editing is already available offline
                 if (await _localBackend.HasOfflineFile(ObjectTypeNames.Document, documentGuid, "0"))
                 {
@@ -69,7 +69,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             }
             else
             {
-                await base.CheckinFile(documentGuid, etag, fileToCheckin, fileExtension, createNewVersion, cancellationToken);
+                await base.CheckinDocument(documentGuid, etag, fileToCheckin, fileExtension, createNewVersion, cancellationToken);
             }
         }
 
@@ -91,7 +91,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// Tries the server first and falls back to the local backend only on
         /// NoConnectionException; other exceptions propagate.
         /// </summary>
-        private async Task<DataObjectTag> CreateOfflineDataObject(IDataObject dataObject, bool tagAsRecentlyUsed)
+        private async Task<DataObjectTag> CreateDataObjectUsingOnlineBackend(IDataObject dataObject, bool tagAsRecentlyUsed)
         {
             try
             {

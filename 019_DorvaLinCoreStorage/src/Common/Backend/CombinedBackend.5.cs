@@ -22,7 +22,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
     public partial class CombinedBackend : BackendInterceptor
     {
 
-        public async Task<DataObjectTag> CreateDataObjectOffline(IDataObject dataObject,
+        private async Task<DataObjectTag> CreateDataObjectUsingSync(IDataObject dataObject,
             bool tagAsRecentlyUsed = true)
         {
             // The record is always written locally first, so the returned tag stays valid even
@@ -31,18 +31,18 @@ namespace DorvaLin.Core.Storage.Common.Backend
             try
             {
                 //assuming, the data object has been created since the device is online
-                await _synchronizationManager.QueueSync(new SyncConfig(SyncType.Metadata, SyncScope.DataObjects,
-                    SyncTrigger.CreateNewDataObject));
+                await _synchronizationManager.QueueSync(new SyncConfig(SyncType.Push, SyncScope.DataObjects,
+                    SyncTrigger.DataObjectSaved));
                 // Reloads the tag after the sync was queued so that it reflects the server state;
                 // if there is no connection, the tag returned by the local create is kept.
-                tag = await RefreshDataObjectTag(tag.ObjectTypeName, tag.GGUID);
+                tag = await GetDataObjectTagAsync(tag.ObjectTypeName, tag.GGUID);
             }
             catch (NoConnectionException) { }
 
             return tag;
         }
 
-        public async Task DeleteDataObject(IDataObject dataObject)
+        public override async Task DeleteDataObject(IDataObject dataObject)
         {
             // Without offline mode, the server result or exception is passed through unchanged and
             // the local store is not touched.
@@ -85,7 +85,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             }
         }    
 
-        public async Task DownloadDataObjectImage(ObjectTypeName objectTypeName, GUID guid, ICrossPlatformFile outputFile,
+        public override async Task DownloadDataObjectImage(ObjectTypeName objectTypeName, GUID guid, ICrossPlatformFile outputFile,
             int? maxWidth, int? maxHeight, CancellationToken? cancellationToken = null)
         {
             if (!OfflineModeEnabled)
@@ -107,7 +107,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
             }
         }
 
-        public async Task DownloadDocument(GUID gguid, ICrossPlatformFile outputFile, CancellationToken? cancellationToken = null)
+        public override async Task DownloadDocument(GUID gguid, ICrossPlatformFile outputFile, CancellationToken? cancellationToken = null)
         {
             if (!OfflineModeEnabled)
             {
@@ -171,7 +171,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         }
 
 
-        public async Task DownloadEmailAttachment(GUID guid, string id, ICrossPlatformFile outputFile, CancellationToken? cancellationToken = null)
+        public override async Task DownloadEmailAttachment(GUID guid, string id, ICrossPlatformFile outputFile, CancellationToken? cancellationToken = null)
         {
             if (!OfflineModeEnabled)
             {
@@ -199,56 +199,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
                     }
                 }
             }
-        }
-
-        public async Task<AddressFieldRelationList> GetAddressFieldRelation(string cachedEtag, CancellationToken? cancellationToken = null)
-        {
-            return await GetMetadataAsync(async () =>
-            {
-                var addressFieldRelationFlow = new AddressFieldRelationFlow(LocalBackend);
-                var weakServerCapabilityValidator = new WeakServerCapabilityValidator();
-
-                //We want to use the local service as the metadata provider here and ignore the fetching behaviour
-                var service = new GeoCodeMetadataService(addressFieldRelationFlow, new GeoCodeWebClient(), weakServerCapabilityValidator);
-
-                // The cached app schema revision is passed on, so the metadata is read against the
-                // schema revision already stored on the device.
-                var appSchemaRevision = await LocalBackend.GetCachedAppSchemaRevision();
-                return await service.GetAddressFieldRelation(appSchemaRevision, cachedEtag, cancellationToken);
-            });
-        }
-
-        public async Task<UserTagList> GetUserTagList(string cachedEtag, CancellationToken? cancellationToken = null)
-        {
-            var userTagList = await GetMetadataAsync(async () =>
-            {
-                var userTagFlow = new UserTagFlow(LocalBackend);
-                var weakServerCapabilityValidator = new WeakServerCapabilityValidator();
-
-                //We want to use the local service as the metadata provider here and ignore the fetching behaviour
-                var service = new UserTagMetadataService(userTagFlow, new GeoCodeWebClient(), weakServerCapabilityValidator);
-
-                var appSchemaRevision = await LocalBackend.GetCachedAppSchemaRevision();
-                var tagList = await service.GetUserTagList(appSchemaRevision, cachedEtag, cancellationToken);
-
-                // Static user tags are appended after the list is loaded, so they appear in every
-                // list this method returns.
-                foreach (var staticUserTag in ConnectivityProven.StaticUserTags)
-                {
-                    tagList.Add(staticUserTag);
-                }
-
-                return tagList;
-            });
-
-            // A null result from the metadata loader is turned into a MetadataException rather
-            // than being handed to the caller.
-            if (userTagList == null)
-            {
-                throw new MetadataException(this, "");
-            }
-
-            return userTagList;
         }
     }
 }

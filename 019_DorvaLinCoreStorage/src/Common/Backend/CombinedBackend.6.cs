@@ -19,16 +19,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
     public partial class CombinedBackend : BackendInterceptor
     {
         /// <summary>
-        /// Tags, settings and script bundles have no local fallback; they are always read from the
-        /// server through GetMetadataAsync.
-        /// </summary>
-        private async Task<UserTagList> GetUserTagsInternal(string cachedEtag = null, CancellationToken? cancellationToken = null)
-		{
-			var userTags = await GetMetadataAsync(() => _onlineBackend.GetUserTags(cachedEtag, cancellationToken));
-			return userTags;
-		}
-
-        /// <summary>
         /// Paging arguments are passed unchanged to whichever store answers, so online and fallback
         /// results may differ for the same page.
         /// </summary>
@@ -85,7 +75,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 
 			if (OfflineModeEnabled)
 			{
-				return await GetDataObjectFromOffline(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, fields, cancellationToken);
+				return await GetDataObjectOnlyFromOffline(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, fields, cancellationToken);
 			}
 
 			// Always try to load from server first
@@ -107,7 +97,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 				{
 					// This runs only on the server path; the offline path does not go through this
 					// call.
-					await UpdateWithFavoriteStateFromDatabase(objectTypeName, gguid, result);
+					await SetIsFavorite(objectTypeName, gguid, result);
 				}
 
 				return result;
@@ -115,11 +105,11 @@ namespace DorvaLin.Core.Storage.Common.Backend
 			catch (NoConnectionException)
 			{
 				// Fallback
-				return await GetDataObjectFromOffline(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, fields, cancellationToken);
+				return await GetDataObjectOnlyFromOffline(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, fields, cancellationToken);
 			}
 		}
 
-		public async Task<CurrencySettingsObject> GetCurrencySettings(string cachedEtag = null, CancellationToken? cancellationToken = null)
+		public override async Task<CurrencySettingsObject> GetCurrencySettings(string cachedEtag = null, CancellationToken? cancellationToken = null)
 		{
 			var settings = await GetMetadataAsync(() => _onlineBackend.GetCurrencySettings(cachedEtag, cancellationToken));
 			return settings;
@@ -150,7 +140,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 			}
 		}
 
-		public async Task<CountrySettingsObject
+		public override async Task<CountrySettingsObject
 			> GetCountrySettings(string cachedEtag = null, CancellationToken? cancellationToken = null)
 		{
 			var settings = await GetMetadataAsync(() => _onlineBackend.GetCountrySettings(cachedEtag, cancellationToken));

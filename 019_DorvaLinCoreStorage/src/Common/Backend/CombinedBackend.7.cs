@@ -6,7 +6,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
 	using System.Threading;
 	using System.Threading.Tasks;
 	using DorvaLin.Core.Base;
-	using DorvaLin.Core.Base.Extensions;
 	using LorleRix.Backend;
 	using LorleRix.Backend.Exceptions;
 	using LorleRix.DomainEntity;
@@ -135,21 +134,21 @@ namespace DorvaLin.Core.Storage.Common.Backend
 
 		/// <inheritdoc/>
 		/// <returns>A <see cref="System.Threading.Tasks.Task"/> that represents the asynchronous operation. When the task is completed successfully, the <see cref="System.Threading.Tasks.Task{TResult}.Result"/> property will be set to the dossier settings object (<see cref="LorleRix.DomainEntity.Settings.DossierSettingsObject"/>). When the tast is cancelled, it will be set to <see langword="null"/>.</returns>
-		public override async Task<DossierSettingsObject> GetDossierSettings(String cachedEtag = default(String), CancellationToken? cancellationToken = default(CancellationToken?))
+		public override async Task<DossierSettingsObject> GetDossierSettings(Boolean includePlusInfo = false, String cachedEtag = default(String), CancellationToken? cancellationToken = default(CancellationToken?))
 		{
 			// Settings reads go through GetMetadataAsync with the server call wrapped in a lambda,
 			// so that helper decides whether and when the server is asked. None of the offline
 			// checks in this file are applied here.
-			return await GetMetadataAsync(() => base.GetDossierSettings(cachedEtag, cancellationToken));
+			return await GetMetadataAsync(() => base.GetDossierSettings(includePlusInfo, cachedEtag, cancellationToken));
 		}
 
 		/// <inheritdoc/>
 		/// <returns>A <see cref="System.Threading.Tasks.Task"/> that represents the asynchronous operation. When the task is completed successfully, the <see cref="System.Threading.Tasks.Task{TResult}.Result"/> property will be set to a crafty app setting values object (<see cref="LorleRix.DomainEntity.Crafty.Settings.CraftyAppSettingValues"/>). When the task is cancelled, it will be set to <see langword="null"/>.</returns>
-		public override async Task<CraftyAppSettingValues> GetEffectiveCraftyAppSetting(String appId, String cachedEtag = default(String), CancellationToken? cancellationToken = default(CancellationToken?))
+		public override async Task<CraftyAppSettingValues> GetEffectiveCraftyAppSettings(String appId, String cachedEtag = default(String), CancellationToken? cancellationToken = default(CancellationToken?))
 		{
 			// Same route as the dossier settings: the app setting read goes through
 			// GetMetadataAsync rather than the try and fallback pattern used for records.
-			return await GetMetadataAsync(() => base.GetEffectiveCraftyAppSetting(appId, cachedEtag, cancellationToken));
+			return await GetMetadataAsync(() => base.GetEffectiveCraftyAppSettings(appId, cachedEtag, cancellationToken));
 		}
 
 		/// <inheritdoc/>

@@ -18,18 +18,10 @@ namespace DorvaLin.Core.Storage.Common.Backend
 	  /// Settings are fetched through GetMetadataAsync, so the online call runs inside that wrapper
 	  /// rather than directly; cachedEtag is passed through unchanged.
 	  /// </summary>
-	  public override async Task<GeneralSettingsObject> GetGeneralSettingsAsync(string cachedEtag, CancellationToken? cancellationToken = null)
+	  public override async Task<GeneralSettingsObject> GetGeneralSettings(string cachedEtag, CancellationToken? cancellationToken = null)
     {
-      return await GetMetadataAsync(() => base.GetGeneralSettingsAsync(cachedEtag, cancellationToken));
+      return await GetMetadataAsync(() => base.GetGeneralSettings(cachedEtag, cancellationToken));
     }
-
-    public override async Task<PermissionOwnerList<GroupObject>> GetGroupsWithForeignEditPermissionsForEntityAsync(
-      IEnumerable<ObjectTypeName> foreignEditPermissionsForObjectType, string cachedEtag,
-      CancellationToken? cancellationToken = null)
-    {
-      return await GetMetadataAsync(() => base.GetGroupsWithForeignEditPermissionsForEntityAsync(foreignEditPermissionsForObjectType, cachedEtag, cancellationToken));
-    }
-
 
     public override async Task<BinaryResponse> GetEmailBody(GUID emailGguid, CancellationToken? cancellationToken = null)
     {

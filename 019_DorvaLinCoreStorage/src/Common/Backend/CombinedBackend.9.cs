@@ -19,7 +19,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// Reads linked records from the online server first and, in offline mode, from the local
         /// store when there is no connection.
         /// </summary>
-        public async Task<IDataObjectList> GetLinkedDataObjects(ObjectTypeName sourceObjectTypeName, IReadOnlyCollection<GUID> sourceGuids, ObjectTypeName targetObjectTypeName, IReadOnlyCollection<LinkQueryDescription> linkQueryDescriptions, Query query = null, string searchTerm = null, IReadOnlyCollection<SmartTag> smartTags = null, int page = 0, int entriesPerPage = 0, IReadOnlyCollection<FieldName> fields = null, bool needsLinkAttributes = false, bool excludePrivateForeignRecords = false, bool includeUncommittedRecords = false, CancellationToken? cancellationToken = null)
+        public override async Task<IDataObjectList> GetLinkedDataObjects(ObjectTypeName sourceObjectTypeName, IReadOnlyCollection<GUID> sourceGuids, ObjectTypeName targetObjectTypeName, IReadOnlyCollection<LinkQueryDescription> linkQueryDescriptions, Query query = null, string searchTerm = null, IReadOnlyCollection<SmartTag> smartTags = null, int page = 0, int entriesPerPage = 0, IReadOnlyCollection<FieldName> fields = null, bool needsLinkAttributes = false, bool excludePrivateForeignRecords = false, bool includeUncommittedRecords = false, CancellationToken? cancellationToken = null)
         {
             // Without offline mode there is no local store to fall back to, so connection errors
             // reach the caller unchanged.
@@ -42,7 +42,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// Same online-first, local-fallback order as for linked records, for a single source
         /// record.
         /// </summary>
-        public async Task<LinkObjectList> GetLinks(ObjectTypeName sourceObjectTypeName, GUID sourceGuid, ObjectTypeName targetObjectTypeName, LinkQueryDescription linkQueryDescription, CancellationToken? cancellationToken = null)
+        public override async Task<LinkObjectList> GetLinks(ObjectTypeName sourceObjectTypeName, GUID sourceGuid, ObjectTypeName targetObjectTypeName, LinkQueryDescription linkQueryDescription, CancellationToken? cancellationToken = null)
         {
             if (!OfflineModeEnabled)
             {
@@ -56,25 +56,18 @@ namespace DorvaLin.Core.Storage.Common.Backend
             return await _localBackend.GetLinks(sourceObjectTypeName, sourceGuid, targetObjectTypeName, linkQueryDescription, cancellationToken);
         }
         /// <summary>
-        /// Metadata goes only to the online server; errors are translated by GetMetadataAsync.
-        /// </summary>
-        public async Task<ObjectTypeMetadataCollection> GetObjectMetadata(IEnumerable<ObjectTypeName> objectTypeNames, string cachedEtag = null, CancellationToken? cancellationToken = null)
-        {
-            return await GetMetadataAsync(() => base.GetObjectMetadata(objectTypeNames, cachedEtag, cancellationToken));
-        }
-        /// <summary>
         /// The working calendar is loaded like metadata, so a "not modified" answer for the etag
         /// becomes NotModifiedException.
         /// </summary>
-        public async Task<PublicHolidayCollection> GetWorkingCalendar(DateTime startInterval, DateTime endInterval, string cachedEtag = null, CancellationToken? cancellationToken = null)
+        public override async Task<PublicHolidayCollection> GetPublicHolidays(DateTime startInterval, DateTime endInterval, string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
-            return await GetMetadataAsync(() => base.GetWorkingCalendar(startInterval, endInterval, cachedEtag, cancellationToken));
+            return await GetMetadataAsync(() => base.GetPublicHolidays(startInterval, endInterval, cachedEtag, cancellationToken));
         }
         /// <summary>
         /// Same online-first, local-fallback order; limit is passed through unchanged to whichever
         /// store answers.
         /// </summary>
-        public async Task<IDataObjectList> GetRecentlyUsedDataObjectList(ObjectTypeName objectTypeName, IReadOnlyCollection<FieldName> fields = null, Query query = null, int? limit = null, CancellationToken? cancellationToken = null)
+        public override async Task<IDataObjectList> GetRecentlyUsedDataObjectList(ObjectTypeName objectTypeName, IReadOnlyCollection<FieldName> fields = null, Query query = null, int? limit = null, CancellationToken? cancellationToken = null)
         {
             if (!OfflineModeEnabled)
             {
@@ -87,21 +80,9 @@ namespace DorvaLin.Core.Storage.Common.Backend
             catch (NoConnectionException) { }
             return await _localBackend.GetRecentlyUsedDataObjectList(objectTypeName, fields, query, limit, cancellationToken);
         }
-        public async Task<PermissionOwnerList<ResourceObject>> GetPermissions(string cachedEtag = null, CancellationToken? cancellationToken = null)
-        {
-            return await GetMetadataAsync(() => base.GetPermissions(cachedEtag, cancellationToken));
-        }
-        public async Task<PermissionOwnerList<ResourceObject>> GetPermissions(IEnumerable<ObjectTypeName> foreignEditPermissionsForObjectType, string cachedEtag = null, CancellationToken? cancellationToken = null) 
-        {
-            return await GetMetadataAsync(() => base.GetPermissions(foreignEditPermissionsForObjectType, cachedEtag, cancellationToken));
-        }
-        public async Task<ServerSupportedLanguageList> GetServerSupportedLanguages(string cachedEtag = null, CancellationToken? cancellationToken = null)
+        public override async Task<ServerSupportedLanguageList> GetServerSupportedLanguages(string cachedEtag = null, CancellationToken? cancellationToken = null)
         {
             return await GetMetadataAsync(() => base.GetServerSupportedLanguages(cachedEtag, cancellationToken));
-        }
-        public async Task<ServerVersionInformation> GetVersion(string cachedEtag = null, CancellationToken? cancellationToken = null)
-        {
-            return await GetMetadataAsync(() => base.GetVersion(cachedEtag, cancellationToken));
         }
     }
 }

@@ -156,29 +156,13 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// <inheritdoc />
         public async Task CheckinDocument(GUID documentGuid, string etag, ICrossPlatformFile fileToCheckin, string fileExtension, bool createNewVersion, CancellationToken? cancellationToken = null)
         {
-            // The backend receives the version flag as text rather than a bool; "True" asks for a
-            // new document version and "False" overwrites the current one. Changing the casing or
-            // format changes what is sent with the upload.
-            var additionalRequestData = createNewVersion ? "True" : "False";
-
-            // A check-in is an ordinary file update on the Document object type. The etag is
-            // passed through unchanged, so a stale etag is handled by the wrapped backend, not
-            // here. The flag string goes in the trailing additional request data argument.
-            await this.CombinedBackend.UpdateFile(ObjectTypeNames.Document, documentGuid, etag, fileToCheckin, fileExtension, cancellationToken, additionalRequestData).ConfigureAwait(false);
+            await this.CombinedBackend.CheckinDocument(documentGuid, etag, fileToCheckin, fileExtension, createNewVersion, cancellationToken).ConfigureAwait(false);
         }
 
         /// <inheritdoc />
         public async Task DiscardDocumentEdit(GUID documentGuid, CancellationToken? cancellationToken = default)
         {
-            var content = new DiscardDocumentEditRequestContent(documentGuid);
-            // This uses a fixed 30000 ms (30 second) timeout instead of the default. Discarding an
-            // edit is a single service call that carries only the document guid.
-            var observer = RequestObserverTag.CreateWithTimeout(30000);
-
-            // "Document" and "DiscardDocumentEdit" are the service and operation names sent to the
-            // backend. They must match the server side exactly, because nothing here validates
-            // them.
-            await this.CombinedBackend.ExecuteWcfServiceCall("Document", "DiscardDocumentEdit", content, observer, cancellationToken).ConfigureAwait(false);
+            await this.CombinedBackend.DiscardDocumentEdit(documentGuid, cancellationToken).ConfigureAwait(false);
         }
 
         #endregion
@@ -261,33 +245,13 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// <inheritdoc />
         public async Task<BinaryResponse> GetFormattedFieldContent(ObjectTypeName objectTypeName, GUID guid, FieldName fieldName, CancellationToken? cancellationToken = null)
         {
-            // The request content carries the object type, guid and field, and identifies the
-            // single rich-text field whose formatted body is read.
-            var content = new GetFormattedFieldContentRequestContent(objectTypeName, guid, fieldName);
-            // Reads use the default timeout, while the matching update below uses a fixed 30
-            // second one.
-            var observer = RequestObserverTag.CreateWithDefaultTimeout();
-
-            // The generic service call returns an untyped result, and this cast assumes the
-            // "RichText"/"GetFormattedFieldContent" operation always yields a BinaryResponse. Any
-            // other result type throws InvalidCastException here, not inside the backend.
-            return (BinaryResponse) await this.CombinedBackend.ExecuteWcfServiceCall("RichText", "GetFormattedFieldContent", content, observer, cancellationToken).ConfigureAwait(false);
+            return await this.CombinedBackend.GetFormattedFieldContent(objectTypeName, guid, fieldName, cancellationToken).ConfigureAwait(false);
         }
 
         /// <inheritdoc />
         public async Task UpdateFormattedFieldContent(ObjectTypeName objectTypeName, GUID guid, FieldName fieldName, IStreamProvider contentStreamProvider, string etag, CancellationToken? cancellationToken = null)
-        {            
-            // The content stream comes from a provider rather than an open stream, so the request
-            // can obtain the stream when it is sent. The etag goes with the content so the backend
-            // can compare it against the stored field.
-            var content = new UpdateFormattedFieldContentRequestContent(objectTypeName, guid, fieldName, contentStreamProvider, etag);
-            // The upload of formatted content gets a fixed 30000 ms timeout, the same as
-            // discarding a document edit.
-            var observer = RequestObserverTag.CreateWithTimeout(30000);
-
-            // Nothing is returned. Any failure reaches the caller only as an exception from the
-            // awaited call.
-            await this.CombinedBackend.ExecuteWcfServiceCall("RichText", "UpdateFormattedFieldContent", content, observer, cancellationToken).ConfigureAwait(false);
+        {
+            await this.CombinedBackend.UpdateFormattedFieldContent(objectTypeName, guid, fieldName, contentStreamProvider, etag, cancellationToken).ConfigureAwait(false);
         }
         #endregion
 
@@ -310,28 +274,13 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// <inheritdoc />
         public async Task DownloadDocument(GUID gguid, ICrossPlatformFile outputFile, CancellationToken? cancellationToken = null)
         {
-            // The output file is handed to the request content, so the downloaded bytes are
-            // written by the request itself. This method produces no return value.
-            var content = new DownloadDocumentRequestContent(gguid, outputFile);
-            // Document downloads use the default timeout, while the generic file download below
-            // allows 120 seconds.
-            var observer = RequestObserverTag.CreateWithDefaultTimeout();
-
-            await this.CombinedBackend.ExecuteWcfServiceCall("Document", "DownloadDocument", content, observer, cancellationToken).ConfigureAwait(false);
+            await this.CombinedBackend.DownloadDocument(gguid, outputFile, cancellationToken).ConfigureAwait(false);
         }
 
         /// <inheritdoc />
         public async Task DownloadDataObjectFile(ObjectTypeName objectTypeName, GUID gguid, ICrossPlatformFile outputFile, CancellationToken? cancellationToken = null)
         {
-            var content = new DownloadDataObjectFileRequestContent(objectTypeName, gguid, outputFile);
-            // This uses a fixed 120000 ms (2 minute) timeout, four times the 30 second timeout
-            // used for the document edit and rich-text update calls. It is the longest limit set
-            // in this class.
-            var observer = RequestObserverTag.CreateWithTimeout(120000);
-
-            // The call goes to the "BusinessEntityFile" service instead of "Document", because it
-            // fetches the file attached to a record of any object type, not just documents.
-            await this.CombinedBackend.ExecuteWcfServiceCall("BusinessEntityFile", "DownloadDataObjectFile", content, observer, cancellationToken).ConfigureAwait(false);
+            await this.CombinedBackend.DownloadDataObjectFile(objectTypeName, gguid, outputFile, cancellationToken).ConfigureAwait(false);
         }
         #endregion
 

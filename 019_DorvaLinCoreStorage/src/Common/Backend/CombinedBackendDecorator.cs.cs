@@ -80,17 +80,6 @@ namespace DorvaLin.Core.Storage.Common.Backend
         /// <summary>
         /// Adds addresses to a distribution list
         /// </summary>
-        public async Task AddAddressToDistributionList(GUID distributionListGuid, GUID[] addressGuids)
-        {
-            // The array overload forwards to the array overload of the combined backend, so
-            // behaviour for an empty or duplicate-containing array is whatever that backend does.
-            await this.CombinedBackend.AddAddressToDistributionList(distributionListGuid, addressGuids);
-        }
-
-
-        /// <summary>
-        /// Adds addresses to a distribution list
-        /// </summary>
         public async Task AddAddressToDistributionList(GUID distributionListGuid, IEnumerable<GUID> addressGuids)
         {
             // The sequence is passed on without being enumerated here. A lazily evaluated sequence

@@ -154,7 +154,7 @@ namespace DorvaLin.Core.Storage.Common.Calculators
 
          switch (changedField)
          {
-            case FieldNames.OpportunityPosition.ProductPrice:
+            case var _ when changedField == FieldNames.OpportunityPosition.ProductPrice:
                {
                   // A new list price resets both discounts, and the adjusted price equals the list
                   // price.
@@ -169,7 +169,7 @@ namespace DorvaLin.Core.Storage.Common.Calculators
                     });
                }
                break;
-            case FieldNames.OpportunityPosition.AdjustedPrice:
+            case var _ when changedField == FieldNames.OpportunityPosition.AdjustedPrice:
                {
                   adjustedPrice = newValue;
                   // The percent discount is derived from the new adjusted price. For example,
@@ -184,7 +184,7 @@ namespace DorvaLin.Core.Storage.Common.Calculators
                     });
                }
                break;
-            case FieldNames.OpportunityPosition.Discount:
+            case var _ when changedField == FieldNames.OpportunityPosition.Discount:
                {
                   // A percent discount above 100 is ignored. The prices stay unchanged, and only
                   // the margins are recomputed.
@@ -208,8 +208,8 @@ namespace DorvaLin.Core.Storage.Common.Calculators
                   }
                }
                break;
-            case FieldNames.OpportunityPosition.DiscountAbsolute:
-            case FieldNames.OpportunityPosition.DiscountAbsoluteOldName:
+            case var _ when changedField == FieldNames.OpportunityPosition.DiscountAbsolute:
+            case var _ when changedField == FieldNames.OpportunityPosition.DiscountAbsoluteOldName:
                // An absolute discount larger than the current total is rejected. Only the margins
                // are recomputed from the unchanged values, and totalPrice is not in the set, so
                // the line keeps its old total.
@@ -243,19 +243,19 @@ namespace DorvaLin.Core.Storage.Common.Calculators
                     });
                }
                break;
-            case FieldNames.OpportunityPosition.MarginalReturnRelative:
+            case var _ when changedField == FieldNames.OpportunityPosition.MarginalReturnRelative:
                {
                   marginalReturnRelative = newValue;
                   fieldsToUpdate.Add(FieldNames.OpportunityPosition.MarginalReturn);
                }
                break;
-            case FieldNames.OpportunityPosition.MarginalReturn:
+            case var _ when changedField == FieldNames.OpportunityPosition.MarginalReturn:
                {
                   marginalReturn = newValue;
                   fieldsToUpdate.Add(FieldNames.OpportunityPosition.MarginalReturnRelative);
                }
                break;
-            case FieldNames.OpportunityPosition.Quantity:
+            case var _ when changedField == FieldNames.OpportunityPosition.Quantity:
                {
                   // A negative quantity is not taken. The quantity is kept, and only the margins
                   // are recomputed.

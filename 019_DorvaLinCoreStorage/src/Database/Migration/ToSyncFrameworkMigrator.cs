@@ -88,7 +88,7 @@ namespace DorvaLin.Core.Storage.Database.Migration
 
     private async Task StartSync()
     {
-      await _synchronizationManager.QueueSync( new SyncConfig( SyncType.Full, SyncScope.Full ) );
+      await _synchronizationManager.QueueSync( new SyncConfig( SyncType.Full, SyncScope.Full, SyncTrigger.Manual ) );
     }
   }
 }

@@ -33,7 +33,7 @@ namespace DorvaLin.Core.Storage.Databases.SQLite
       _connection.CreateTable<T>();
     }
 
-    public void CreateIndex(string indexName, string tableName, string[] columnNames)
+    public void CreateIndex(string indexName, string tableName, params string[] columnNames)
     {
       _connection.CreateIndex(indexName, tableName, columnNames);
     }

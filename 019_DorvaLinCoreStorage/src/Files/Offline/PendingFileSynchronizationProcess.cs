@@ -86,7 +86,7 @@ namespace DorvaLin.Core.Storage.Files.Offline
             try
             {
                 return await _onlineBackend.GetDataObject(file.ObjectTypeName, file.Gguid,
-                            favoriteHandlingOnServerAvailable: _availabilitySet.FavoriteHandlingOnServerAvailable);
+                            includeIsFavorite: _availabilitySet.FavoriteHandlingOnServerAvailable);
             }
             catch (NoConnectionException)
             {

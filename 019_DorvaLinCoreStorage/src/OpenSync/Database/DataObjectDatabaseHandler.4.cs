@@ -39,7 +39,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
         }
 
         /// <inheritdoc />
-        public override async Task<bool> HasLaterJournalEntries(IDataObject serverDataObject, int serverMaxJournalId)
+        public async Task<bool> HasLaterJournalEntries(IDataObject serverDataObject, int serverMaxJournalId)
         {
             var existingOpenSyncDataObject = await this.GetOpenSyncDataObject((GUID)serverDataObject.GGUID, serverDataObject.ObjectTypeName);
 

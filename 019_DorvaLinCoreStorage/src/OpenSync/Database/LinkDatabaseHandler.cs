@@ -294,7 +294,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
       // Exact matching applies for same-type queries, undirected links, or when the backend
       // requires it; otherwise a directed link between different types matches either stored
       // direction.
-      if (sameObjectTypeQuery || direction == LinkTableDirection.None || _backendLinkHandler.StrictDirectionMatchingForDirectedLinksBetweenDifferentTypes)
+      if (sameObjectTypeQuery || direction == LinkTableDirection.Bidirectional || _backendLinkHandler.StrictDirectionMatchingForDirectedLinksBetweenDifferentTypes)
       {
         string directionString = direction.ToStringValue();
         return link => link.Direction == directionString;

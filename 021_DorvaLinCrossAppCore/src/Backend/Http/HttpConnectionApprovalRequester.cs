@@ -28,7 +28,7 @@ namespace DorvaLin.CrossApp.Core.Backend.Http
 		/// Asks for approval before a login connection, using the login wording for the
 		/// unknown-authority dialogs.
 		/// </summary>
-		public async Task<bool> RequestEndpointServerTrustApprovalAsync(ServerCertificate serverCertificate, Uri uri, ServerTrustConfiguration currentServerTrust)
+		public async Task<bool> RequestEndpointServerTrustApprovalAsync(ServerCertificate serverCertificate, Uri uri, ServerTrustConfiguration currentServerTrust = null)
 		{
 			return await RequestServerTrustApprovalAsync(serverCertificate, uri, currentServerTrust, Strings.TrustSelfSignedCertificateMessageFirstPageForLogin, Strings.TrustSelfSignedCertificateMessageSecondPageForLogin);
 		}
@@ -56,7 +56,7 @@ namespace DorvaLin.CrossApp.Core.Backend.Http
 
 			//If the thumbprint of the server changes we do need to trust it again, so allow them to be removed
 			if (currentServerTrust != null && !string.Equals(currentServerTrust.TrustedThumbprint, serverCertificate.Certificate.Thumbprint, StringComparison.OrdinalIgnoreCase))
-				ignoredIssues.Remove(ServerCertificateTrustIssue.ApprovedByUser);
+				ignoredIssues.Remove(ServerCertificateTrustIssue.UnknownAuthority);
 
 			async Task<bool> HandleIssueAsync(ServerCertificateTrustIssue issue, Func<Uri, ServerCertificate, Task<bool>> handleIssueFunc)
 			{
@@ -79,11 +79,11 @@ namespace DorvaLin.CrossApp.Core.Backend.Http
 			// Order sets the dialog sequence: unknown authority first, then name, expired,
 			// not-yet-valid and too-long validity. The first refusal returns false and skips every
 			// later dialog.
-			if (!await HandleIssueAsync(ServerCertificateTrustIssue.ApprovedByUser, async (e, cert) => await RequestApprovalForUnknownAuthorityAsync(cert, firstPageTrustText, secondPageTrustText))) return false;
-			if (!await HandleIssueAsync(ServerCertificateTrustIssue.WrongNameOnCertificate, ShowNameMismatchWarningAsync)) return false;
-			if (!await HandleIssueAsync(ServerCertificateTrustIssue.ExpiredValidity, ShowExpiredValidityWarningAsync)) return false;
-			if (!await HandleIssueAsync(ServerCertificateTrustIssue.FutureValidity, ShowFutureValidityWarningAsync)) return false;
-			if (!await HandleIssueAsync(ServerCertificateTrustIssue.LongValidity, ShowTooLongValidityWarningAsync)) return false;
+			if (!await HandleIssueAsync(ServerCertificateTrustIssue.UnknownAuthority, async (e, cert) => await RequestApprovalForUnknownAuthorityAsync(cert, firstPageTrustText, secondPageTrustText))) return false;
+			if (!await HandleIssueAsync(ServerCertificateTrustIssue.NameMismatch, ShowNameMismatchWarningAsync)) return false;
+			if (!await HandleIssueAsync(ServerCertificateTrustIssue.Expired, ShowExpiredValidityWarningAsync)) return false;
+			if (!await HandleIssueAsync(ServerCertificateTrustIssue.NotYetValid, ShowFutureValidityWarningAsync)) return false;
+			if (!await HandleIssueAsync(ServerCertificateTrustIssue.ValidityTooLong, ShowTooLongValidityWarningAsync)) return false;
 
 			return true;
 		}
@@ -91,8 +91,8 @@ namespace DorvaLin.CrossApp.Core.Backend.Http
 		private async Task<bool> RequestApprovalForUnknownAuthorityAsync(ServerCertificate serverCertificate, string firstPageTrustText, string secondPageTrustText)
 		{
 			var builder = DialogBuilder.CreateDialog(Strings.TrustSelfSignedCertificateMessageFirstPageCaption, firstPageTrustText);
-			builder.WithPositiveAction(_cancelActionLabel, null);
-			builder.WithNegativeAction(Strings.TrustSelfSignedCertificateContinueButton, null);
+			builder.WithPositiveAction(_cancelActionLabel);
+			builder.WithNegativeAction(Strings.TrustSelfSignedCertificateContinueButton);
 			var viewModel = builder.Build();
 
 			// Cancel is bound to the positive action and Continue to the negative one, so only a
@@ -119,8 +119,8 @@ namespace DorvaLin.CrossApp.Core.Backend.Http
 			additionalInfoBuilder.AppendLine(serverCertificate.Certificate.Thumbprint);
 
 			var secondPageBuilder = DialogBuilder.CreateDialog(Strings.TrustSelfSignedCertificateMessageSecondPageCaption, additionalInfoBuilder.ToString());
-			secondPageBuilder.WithPositiveAction(_cancelActionLabel, null);
-			secondPageBuilder.WithNegativeAction(Strings.ConnectButtonLabel, null);
+			secondPageBuilder.WithPositiveAction(_cancelActionLabel);
+			secondPageBuilder.WithNegativeAction(Strings.ConnectButtonLabel);
 			var secondPageViewModel = secondPageBuilder.Build();
 
 			// Connect is the negative action, so the method returns true only for a Negative
@@ -175,8 +175,8 @@ namespace DorvaLin.CrossApp.Core.Backend.Http
 			additionalInfoBuilder.Append(message);
 
 			var secondPageBuilder = DialogBuilder.CreateDialog(Strings.ErrorTitle, additionalInfoBuilder.ToString());
-			secondPageBuilder.WithPositiveAction(_cancelActionLabel, null);
-			secondPageBuilder.WithNegativeAction(Strings.ConnectButtonLabel, null);
+			secondPageBuilder.WithPositiveAction(_cancelActionLabel);
+			secondPageBuilder.WithNegativeAction(Strings.ConnectButtonLabel);
 			var secondPageViewModel = secondPageBuilder.Build();
 
 			return await _dialogManager.ShowDialogAsync(secondPageViewModel) == DialogResult.Negative;

@@ -1,6 +1,5 @@
 using System.Threading;
 using System.Threading.Tasks;
-using DorvaLin.Core.DSL.ViewModel.Launch;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.CrossApp.Core.Session.Authentication;

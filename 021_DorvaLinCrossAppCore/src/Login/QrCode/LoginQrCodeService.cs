@@ -36,7 +36,7 @@ namespace DorvaLin.CrossApp.Core.Login.QrCode
             try
             {
                 var barcodeContent =
-                    await _barcodeScanner.ScanAsync(BarcodeFormat.QRCode, cancellationToken).ConfigureAwait(false);
+                    await _barcodeScanner.ScanAsync(BarcodeFormat.QrCode, cancellationToken).ConfigureAwait(false);
 
                 return barcodeContent != null ? ParseQrContent(barcodeContent) : null;
             }

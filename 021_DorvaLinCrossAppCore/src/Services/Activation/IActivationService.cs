@@ -17,7 +17,7 @@ namespace DorvaLin.CrossApp.Core.Services.Activation
         /// </summary>
         bool CanOpenFile(string path, FileOpeningIntent intent);
 
-        void OpenFile(string path, FileOpeningIntent intent = FileOpeningIntent.Default);
+        void OpenFile(string path, FileOpeningIntent intent = FileOpeningIntent.Open);
 
         /// <summary>
         /// Returns a string for the imported file.

@@ -1,8 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using VelreRa.Extensions;
-using DorvaLin.CrossApp.Core.Agreements;
-using DorvaLin.CrossApp.Core.Extensions;
 using VelreRa.Logging;
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
@@ -177,7 +175,7 @@ namespace DorvaLin.CrossApp.Core.Services.PushNotifications
                 .Build();
 
             DialogResult result = await _dialogManager.ShowDialogAsync(dialog).ConfigureAwait(false);
-            return result == DialogResult.Confirm;
+            return result == DialogResult.Positive;
         }
 
         public async Task UnsubscribeAsync()

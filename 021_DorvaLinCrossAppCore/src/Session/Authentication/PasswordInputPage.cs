@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using VelreRa.Extensions;
 using DorvaLin.CrossApp.Core.Pages;
 using DorvaLin.CrossApp.Core.Pages.Controls;
-using DorvaLin.CrossApp.Core.Pages.EmptyPage;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Framework.Common.Controls;

@@ -132,7 +132,7 @@ namespace DorvaLin.CrossApp.Core.Session.Storage
 
 			// Any creation option other than NoCreation also gains Group; NoCreation stays
 			// unchanged.
-			if (opportunityPositionCreationOption != OpportunityPositionCreationOption.NoCreation)
+			if (opportunityPositionCreationOption != OpportunityPositionCreationOption.None)
 				newOption |= OpportunityPositionCreationOption.Group;
 
 			// The new key is written before the old one is deleted, so an interruption leaves the

@@ -30,18 +30,18 @@ namespace LorleRix.Backend.Services.Text
 
             if (objectTypeName == ObjectTypeNames.EMail && fieldName == FieldNames.EMail.Body)
             {
-                return TextFieldDescription.CreateFormattedFromFieldValue(FieldNames.EMail.Body, timestampSupported: timestampAllowedOverride);
+                return TextFieldDescription.CreateFormattedFromFieldValue(FieldNames.EMail.Body, FieldNames.EMail.Body, timestampAllowedOverride: timestampAllowedOverride);
             }
 
-            var formatPossible = fieldDescription.FormatOption.HasFlag(FormatOption.HasFormatField);
+            var formatPossible = fieldDescription.FormatOption.HasFlag(FormatOption.HTML_ENABLED);
             // Formatting applies only when the schema has a STRING format field. Unlike Gw, the
             // stored value is never checked here.
             if (formatPossible && ContainsFormatField(objectTypeName, fieldName))
             {
-                return TextFieldDescription.CreateFormattedFromBackendFieldContent(fieldName, fieldName, timestampSupported: timestampAllowedOverride);
+                return TextFieldDescription.CreateFormattedFromBackendFieldContent(fieldName, fieldName, timestampAllowedOverride: timestampAllowedOverride);
             }
 
-            return TextFieldDescription.CreateUnformatted(fieldName, timestampSupported: timestampAllowedOverride);
+            return TextFieldDescription.CreateUnformatted(fieldName, timestampAllowedOverride: timestampAllowedOverride);
         }
 
         public override TextFieldContentFormat GetContentFormat(IDataObject dataObject, TextFieldDescription description)

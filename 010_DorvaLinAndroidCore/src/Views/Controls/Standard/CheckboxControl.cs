@@ -19,6 +19,12 @@ namespace DorvaLin.Android.Core.Views.Controls.Standard
 
         public event EventHandler CheckedStateChanged;
 
+        public bool Visible
+        {
+            get { return Visibility == ViewStates.Visible; }
+            set { Visibility = value ? ViewStates.Visible : ViewStates.Gone; }
+        }
+
         public string Label
         {
             get { return _label; }

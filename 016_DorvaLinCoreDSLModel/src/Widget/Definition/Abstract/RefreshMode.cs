@@ -4,7 +4,7 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Abstract
 {
     /// <summary>
     /// Each value equals the minutes in its name, for example FifteenMinutes is 15. Never is 0, so
-    /// default(RefreshMode) is Never.
+    /// default(RefreshMode) is Never; Static and Default are other names for Never.
     /// </summary>
     public enum RefreshMode
     {
@@ -28,5 +28,11 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Abstract
 
         [EnumMember(Value = "SIXTY_MINUTES")]
         SixtyMinutes = 60,
+
+        /// <summary>
+        /// The evaluators' names for a value without a definition's refresh: not refreshed.
+        /// </summary>
+        Static = Never,
+        Default = Never,
     }
 }

@@ -2,7 +2,8 @@ using System;
 namespace DorvaLin.Core.DSL.Model.Widget.Definition.Field
 {
     /// <summary>
-    /// Members number 0 to 6 in order; inserting one shifts every number after it.
+    /// Members number 0 to 7 in order; inserting one shifts every number after it. DateTime and
+    /// Link are other names for Datetime and Url.
     /// </summary>
     public enum ScriptedFieldOutputType
     {
@@ -12,6 +13,9 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Field
         Datetime,
         Number,
         Currency,
-        Formatted
+        Formatted,
+        DateTimeWithRelative,
+        DateTime = Datetime,
+        Link = Url
     }
 }

@@ -7,6 +7,8 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Internal
     {
         Warn,
         Info,
-        Error
+        Error,
+        Warning = Warn,
+        Information = Info
     }
 }

@@ -135,7 +135,7 @@ public class ShareAddressAsVCardCommandHandler : CommandHandler<ShareAddressAsVC
         await this._systemServices.ShareFileAsync(vCardFile, fileName);
     }
         
-    private string CreateFileName(BusinessCard businessCard)
+    private string CreateFileName(Features.BusinessCard.BusinessCard businessCard)
     {
         string filenameWithoutExtension;
         if (businessCard.Type == BusinessCard.BusinessCardType.Company)

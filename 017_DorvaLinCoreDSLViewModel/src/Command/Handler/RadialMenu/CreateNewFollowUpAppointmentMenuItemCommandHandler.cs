@@ -10,7 +10,6 @@ using DorvaLin.Core.Framework.Data.Initializer;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
-using Ext;
 using DorvaLin.Core.DSL.ViewModel.Command.Util;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.RadialMenu

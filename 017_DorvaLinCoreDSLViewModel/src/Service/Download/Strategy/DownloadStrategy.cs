@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Team;
+using ITeamFilterFactory = DorvaLin.Core.Framework.Data.Team.ITeamFilterFactory;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Team;
+using ITeamFilterFactory = DorvaLin.Core.Framework.Data.Team.ITeamFilterFactory;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 

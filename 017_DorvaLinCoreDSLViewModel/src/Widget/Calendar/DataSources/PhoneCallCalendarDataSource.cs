@@ -1,5 +1,6 @@
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Team;
+using ITeamFilterFactory = DorvaLin.Core.Framework.Data.Team.ITeamFilterFactory;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 

@@ -2,6 +2,7 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Permission.Owner;
 using DorvaLin.Core.Framework.Data.Team;
+using ITeamFilterFactory = DorvaLin.Core.Framework.Data.Team.ITeamFilterFactory;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;

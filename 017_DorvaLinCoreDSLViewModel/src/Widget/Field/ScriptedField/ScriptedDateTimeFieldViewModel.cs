@@ -5,7 +5,7 @@ using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Data.Formatting.Date;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
 using DorvaLin.Core.Framework.Scripting.Interop;
-using DorvaLin.Core.Framework.Scripting.Interop.ScriptValues;
+using static DorvaLin.Core.Framework.Scripting.Interop.ScriptValues;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ScriptedField

@@ -20,7 +20,7 @@ using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Scripting;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
-using DorvaLin.Core.Framework.Scripting.Interop.ScriptValues;
+using static DorvaLin.Core.Framework.Scripting.Interop.ScriptValues;
 using DorvaLin.Core.Framework.Widget;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ScriptedField

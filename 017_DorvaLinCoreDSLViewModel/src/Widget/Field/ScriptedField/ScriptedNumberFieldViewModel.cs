@@ -4,7 +4,7 @@ using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
 using DorvaLin.Core.Framework.Scripting.Interop;
-using DorvaLin.Core.Framework.Scripting.Interop.ScriptValues;
+using static DorvaLin.Core.Framework.Scripting.Interop.ScriptValues;
 using DorvaLin.Core.Framework.Scripting.ScriptedField;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ScriptedField

@@ -1,3 +1,4 @@
+using DorvaLin.Core.DSL.ViewModel.Data.Permissions;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Decision;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Permission.Owner;

@@ -99,8 +99,8 @@ namespace DorvaLin.Core.Framework.Data.Formatting.Duration
                 {
                     // Either ZALDETOR person-day flag is enough on its own; the custom field type below
                     // is a second, independent way to qualify.
-                    if (fieldDefinition.FormatOption.Value.HasFlag(FormatOption.DurationZaldetorPersonDayWithSeconds) ||
-                        fieldDefinition.FormatOption.Value.HasFlag(FormatOption.DurationZaldetorPersonDayNoSeconds))
+                    if (fieldDefinition.FormatOption.Value.HasFlag(FormatOption.PERSONDAYSITD) ||
+                        fieldDefinition.FormatOption.Value.HasFlag(FormatOption.PERSONDAYSCAS))
                     {
                         return true;
                     }
@@ -167,7 +167,7 @@ namespace DorvaLin.Core.Framework.Data.Formatting.Duration
             var useItdWorkingHours = activities?.ZaldetorPersonDaysUseItdWorkingHours ?? false;
             // ZALDETOR "no seconds" person days span a full 24 hours unless the setting tells them to
             // use ITD working hours.
-            if (formatOption.HasValue && formatOption.Value.HasFlag(FormatOption.DurationZaldetorPersonDayNoSeconds) && !useItdWorkingHours)
+            if (formatOption.HasValue && formatOption.Value.HasFlag(FormatOption.PERSONDAYSCAS) && !useItdWorkingHours)
                 return DEFAULT_PERSON_DAY_HOURS_ZALDETOR;
 
             // Only a configured positive value is accepted. Zero or a negative value would break

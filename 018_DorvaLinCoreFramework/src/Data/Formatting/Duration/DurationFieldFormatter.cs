@@ -85,7 +85,7 @@ namespace DorvaLin.Core.Framework.Data.Formatting.Duration
 
                 // A person-days field without options omits seconds. For the other branches, a
                 // missing option goes to the default strategy.
-                if (!formatOption.HasValue || formatOption.Value.HasFlag(FormatOption.DurationWithSecondsDisabled))
+                if (!formatOption.HasValue || formatOption.Value.HasFlag(FormatOption.HIDE_SECONDS))
                     return _personDaysWithoutSecondsStrategy.GetFormattedDurationValue(value, fieldDefinition);
 
                 return _personDaysWithSecondsStrategy.GetFormattedDurationValue(value, fieldDefinition);
@@ -97,21 +97,21 @@ namespace DorvaLin.Core.Framework.Data.Formatting.Duration
 
             // Person-day flags must be checked before the generic Duration flag. If both were set,
             // testing Duration first would format the value as 24-hour days.
-            if (formatOption.Value.HasFlag(FormatOption.DurationZaldetorPersonDayWithSeconds) || formatOption.Value.HasFlag(FormatOption.DurationZaldetorPersonDayNoSeconds))
+            if (formatOption.Value.HasFlag(FormatOption.PERSONDAYSITD) || formatOption.Value.HasFlag(FormatOption.PERSONDAYSCAS))
             {
                 if (daysOnly)
                     return _personDaysDurationDaysOnlyStrategy.GetFormattedDurationValue(value, fieldDefinition);
-                if (formatOption.Value.HasFlag(FormatOption.DurationWithSecondsDisabled))
+                if (formatOption.Value.HasFlag(FormatOption.HIDE_SECONDS))
                     return _personDaysWithoutSecondsStrategy.GetFormattedDurationValue(value, fieldDefinition);
                 return _personDaysWithSecondsStrategy.GetFormattedDurationValue(value, fieldDefinition);
             }
 
             // Options that carry no duration flag fall through to the plain numeric output below.
-            if (formatOption.Value.HasFlag(FormatOption.Duration))
+            if (formatOption.Value.HasFlag(FormatOption.DURATION))
             {
                 if (daysOnly)
                     return _durationDaysOnlyStrategy.GetFormattedDurationValue(value, fieldDefinition);
-                if (formatOption.Value.HasFlag(FormatOption.DurationWithSecondsDisabled))
+                if (formatOption.Value.HasFlag(FormatOption.HIDE_SECONDS))
                     return _durationWithoutSecondsStrategy.GetFormattedDurationValue(value, fieldDefinition);
                 return _durationWithSecondsStrategy.GetFormattedDurationValue(value, fieldDefinition);
             }

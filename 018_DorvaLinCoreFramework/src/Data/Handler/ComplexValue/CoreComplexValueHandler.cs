@@ -90,7 +90,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.ComplexValue
             // ReSharper disable once HeapView.CanAvoidClosure
             return GetOrCreateComplexValue<TComplexValue>(
                 field.Name,
-                () => ArrayValue.Create<TComplexValue>(field));
+                () => (IComplexValue) ArrayValue.Create<TComplexValue>(field));
         }
 
         private IComplexValue GetSuggestedValue(ICoreField coreField)
@@ -111,8 +111,8 @@ namespace DorvaLin.Core.Framework.Data.Handler.ComplexValue
         {
             // Only plain and long text fields get a text view; a field with no definition also
             // returns null here.
-            if (coreField.Definition?.FieldType != FieldType.PlainText &&
-                coreField.Definition?.FieldType != FieldType.LongText)
+            if (coreField.Definition?.FieldType != FieldType.Text &&
+                coreField.Definition?.FieldType != FieldType.Text)
             {
                 return null;
             }

@@ -680,10 +680,10 @@ namespace DorvaLin.Core.Framework.Data.Handler.Link
 		{
 			switch (linkDirection)
 			{
-				case LinkDirection.LeftToRight:
+				case LinkDirection.SourceToTarget:
 					return CoreLinkDefinitionDirection.LeftToRight;
 				
-				case LinkDirection.RightToLeft:
+				case LinkDirection.TargetToSource:
 					return CoreLinkDefinitionDirection.RightToLeft;
 				
 				// Every link direction other than the two directed ones becomes bidirectional.
@@ -697,10 +697,10 @@ namespace DorvaLin.Core.Framework.Data.Handler.Link
 			switch (definitionDirection)
 			{
 				case CoreLinkDefinitionDirection.LeftToRight:
-					return LinkDirection.LeftToRight;
+					return LinkDirection.SourceToTarget;
 				
 				case CoreLinkDefinitionDirection.RightToLeft:
-					return LinkDirection.RightToLeft;
+					return LinkDirection.TargetToSource;
 
 				default:
 					return LinkDirection.Bidirectional;
@@ -750,7 +750,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Link
 			if (fieldDefinition == null)
 				return null;
 
-			if (fieldDefinition.FieldType != FieldType.Reference || fieldDefinition.TargetObjectType == null)
+			if (fieldDefinition.FieldType != FieldType.Link || fieldDefinition.TargetObjectType == null)
 				return null;
 				
 			// A reference field with a GUID field and no link attribute is tied to its GUID field
@@ -901,7 +901,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Link
 			
 			// we suppress one link change event that is raised by the value changed event
 			// of the respective link field handler
-			using (linkField?.WithSingleValueChange(suppressValueChanged: false))
+			using (linkField?.WithSingleValueChange(false))
 			{
 				// let the link field handler not trigger a value change event, as we don't need it here
 				using (linkField?.WithNoValueChange())
@@ -974,7 +974,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Link
 
 			// we suppress one link change event that is raised by the value changed event
 			// of the respective link field handler
-			using (linkField?.WithSingleValueChange(suppressValueChanged: false))
+			using (linkField?.WithSingleValueChange(false))
 			{
 				// let the link field handler not trigger a value change event, as we don't need it here
 				using (linkField?.WithNoValueChange())
@@ -1225,7 +1225,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Link
 
 			// search for the field in the object data logic which is associated with the modified link
 			var linkFieldDefinition = linkDefinition.FieldDefinitions.FirstOrDefault(
-				definition => definition.FieldType == FieldType.Reference);
+				definition => definition.FieldType == FieldType.Link);
 
 			if (linkFieldDefinition != null)
 			{
@@ -1387,7 +1387,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Link
 				return false;
 
 			var fieldDefinition = linkFieldDefinition.FieldDefinitions.FirstOrDefault(
-				definition => definition.FieldType == FieldType.Reference);
+				definition => definition.FieldType == FieldType.Link);
 
 			if (string.IsNullOrEmpty(fieldDefinition?.GuidField))
 				return false;
@@ -1433,7 +1433,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Link
 				var backingField = this.CoreDataObject[fieldDefinition.BackingField];
 
 				// set only writeable fields
-				if (backingField.Right <= Right.Read)
+				if (backingField.Right <= FieldRight.Read)
 					continue;
 				
 				if (targetDataObject == null)
@@ -1457,7 +1457,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Link
 			foreach (var fieldDefinition in GetFieldDefinitionsWithBackingField(link))
 			{
 				var backingField = this.CoreDataObject[fieldDefinition.BackingField];
-				if (backingField.Right <= Right.Read)
+				if (backingField.Right <= FieldRight.Read)
 					continue;
 				// Removing a link clears its writable backing fields with an empty string, not
 				// null.

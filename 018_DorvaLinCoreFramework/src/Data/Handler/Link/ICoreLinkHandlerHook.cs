@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using DorvaLin.Core.Base.I18N;
 using DorvaLin.Core.Framework.Data.Linking;
 
 namespace DorvaLin.Core.Framework.Data.Handler.Link {

@@ -10,7 +10,6 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data.Handler.Link;
 using DorvaLin.Core.Framework.Data.Linking;
-using DorvaLin.Core.Storage.Data.Key;
 using LorleRix.Backend.Interface;
 using LorleRix.Backend.Interface.Linking;
 using LorleRix.Backend.Interface.Server.Feature;
@@ -50,7 +49,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.PrimaryLink
             // definitions collected here.
             InitializeParentTypes();
 
-            _linkChangeListener = new SuppressableEventListener<ICoreDataObject, CoreLinkChangedEventArgs>(_linkHandler, "LinkChanged", OnLinkChanged);
+            _linkChangeListener = new SuppressableEventListener<ICoreInternalLinkHandler, ICoreDataObject, CoreLinkChangedEventArgs>(_linkHandler, "LinkChanged", OnLinkChanged);
 
             // Only an editing object has dirty links to apply, so only it needs to promote the
             // dirty chain.
@@ -69,7 +68,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.PrimaryLink
         private readonly IServerFeatureSet _serverFeatureSet;
         private readonly IBackendLinkHandler _backendLinkHandler;
         private readonly ICoreInternalLinkHandler _linkHandler;
-        private readonly SuppressableEventListener<ICoreDataObject, CoreLinkChangedEventArgs> _linkChangeListener;
+        private readonly SuppressableEventListener<ICoreInternalLinkHandler, ICoreDataObject, CoreLinkChangedEventArgs> _linkChangeListener;
 
         private readonly IDictionary<ObjectType, ICoreLinkDefinition> _primaryLinkDefinitions = new Dictionary<ObjectType, ICoreLinkDefinition>();
 
@@ -439,6 +438,16 @@ namespace DorvaLin.Core.Framework.Data.Handler.PrimaryLink
             {
                 Caption = caption;
                 _wrappedLink = wrappedLink;  
+            }
+
+            public Task<ICoreDataObject> GetTargetCoreDataObjectAsync()
+            {
+                return _wrappedLink.GetTargetCoreDataObjectAsync();
+            }
+
+            public bool TargetEquals(ICoreDataObject coreDataObject)
+            {
+                return _wrappedLink.TargetEquals(coreDataObject);
             }
 
             #region equality

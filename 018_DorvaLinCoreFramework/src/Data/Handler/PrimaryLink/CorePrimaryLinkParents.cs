@@ -9,7 +9,6 @@ using VelreRa.Logging;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.Storage.Data.Key;
 using LorleRix.Backend.Interface;
 using LorleRix.Backend.Interface.Linking;
 using LorleRix.Backend.Interface.Server.Feature;

@@ -5,7 +5,6 @@ using DorvaLin.Core.Framework.Data.Handler.Editing;
 using DorvaLin.Core.Framework.Data.Handler.Permission;
 using DorvaLin.Core.Framework.Data.Handler.Permission.External;
 using LorleRix.Backend;
-using LorleRix.Backend.Request.Arguments;
 using LorleRix.Backend.Server.Feature;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;

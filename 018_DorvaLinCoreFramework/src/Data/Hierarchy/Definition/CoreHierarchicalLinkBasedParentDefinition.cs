@@ -1,9 +1,7 @@
 using VelreRa.Extensions;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.Model.ObjectModel;
 using DorvaLin.Core.Framework.Data.Linking;
 using LorleRix.DomainEntity;
-using LorleRix.Extensions;
 
 namespace DorvaLin.Core.Framework.Data.Hierarchy.Definition
 {

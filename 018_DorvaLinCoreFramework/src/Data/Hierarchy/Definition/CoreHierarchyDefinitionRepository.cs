@@ -5,11 +5,9 @@ using VelreRa.Extensions;
 using DorvaLin.Core.Base.Backend.Caching;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.Model.ObjectModel;
 using DorvaLin.Core.Framework.Data.Linking;
 using LorleRix.Backend.Services.Linking;
 using LorleRix.DomainEntity;
-using LorleRix.Extensions;
 
 namespace DorvaLin.Core.Framework.Data.Hierarchy.Definition
 {

@@ -1,5 +1,4 @@
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.Storage.Repositories;
 
 namespace DorvaLin.Core.Framework.Data.Linking.BackingValue
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.Storage.Repositories;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.Framework.Data.Linking.BackingValue

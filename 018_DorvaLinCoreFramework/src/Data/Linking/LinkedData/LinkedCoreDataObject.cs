@@ -1,4 +1,3 @@
-using DorvaLin.Core.Storage.Repositories;
 
 namespace DorvaLin.Core.Framework.Data.Linking.LinkedData
 {

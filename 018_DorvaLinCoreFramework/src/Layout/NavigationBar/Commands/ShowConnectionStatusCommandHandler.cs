@@ -117,12 +117,11 @@ namespace DorvaLin.Core.Framework.Layout.NavigationBar.Commands
 
         private void OnSyncStateChanged(object sender, SyncExecutionStateChangedEventArgs eventArgs)
         {
-            // Only scheduled, manual or user-started syncs show the indicator; syncs with other
+            // Only background (scheduled) or manual syncs show the indicator; syncs with other
             // triggers stay hidden.
             _syncRunning = eventArgs.NewState == SyncExecutionState.Running
-                           && (eventArgs.Config.Trigger.HasFlag(SyncTrigger.Scheduled)
-                               || eventArgs.Config.Trigger.HasFlag(SyncTrigger.Manual)
-                               || eventArgs.Config.Trigger.HasFlag(SyncTrigger.UserInteraction));
+                           && (eventArgs.Config.Trigger.HasFlag(SyncTrigger.Background)
+                               || eventArgs.Config.Trigger.HasFlag(SyncTrigger.Manual));
             UpdateIndicator();
         }
 

@@ -17,7 +17,7 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Field
 		/// </summary>
 		private static readonly HashSet<FieldType> UnsupportedFieldTypes = new HashSet<FieldType>
 		{
-			FieldType.NullableBitCombo
+			FieldType.Boolean
 		};
 
 		/// <summary>
@@ -60,8 +60,7 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Field
 				// A missing definition yields null here and falls to the default branch.
 				switch (CoreField.Definition?.FieldType)
 				{
-					case FieldType.CheckBox:
-					case FieldType.RadioButtonCombo:
+					case FieldType.Boolean:
 						// Checkbox and radio values count as present only as a non-empty string,
 						// so an empty string means no value.
 						var stringValue = value as string;

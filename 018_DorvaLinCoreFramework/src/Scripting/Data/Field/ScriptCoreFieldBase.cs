@@ -1,3 +1,4 @@
+using LorleRix.DomainEntity;
 using System.Linq;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Scripting.Interop;
@@ -61,7 +62,7 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Field
 		///   <c>true</c> if the field is readable; otherwise, <c>false</c>.
 		/// </value>
 		[ScriptObjectProperty("readable")]
-		public bool Readable => CoreField.Definition.Right >= SchemaFieldRight.ReadOnly;
+		public bool Readable => CoreField.Definition.Right >= FieldRight.Read;
 
 		/// <summary>
 		/// Gets a value indicating whether the field is updateable.
@@ -191,7 +192,7 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Field
 		{
 			// Strictly greater than ReadOnly, whereas Readable uses greater or equal; ReadOnly
 			// itself therefore allows reading but not writing.
-			return CoreField.Right > SchemaFieldRight.ReadOnly;
+			return CoreField.Right > FieldRight.Read;
 		}
 	}
 }

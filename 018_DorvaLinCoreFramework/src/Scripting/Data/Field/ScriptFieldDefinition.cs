@@ -29,7 +29,7 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Field
 
 		/// <inheritdoc />
 		[ScriptObjectProperty("readable")]
-		public bool Readable => _fieldDefinition.Right >= SchemaFieldRight.ReadOnly;
+		public bool Readable => _fieldDefinition.Right >= FieldRight.Read;
 
 		/// <inheritdoc />
 		[ScriptObjectProperty("updateable")]

@@ -36,7 +36,7 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Values
 
             switch (FieldDefinition.FieldType)
             {
-                case FieldType.Bool:
+                case FieldType.Boolean:
                     // Null counts as false, so scripts always get true or false.
                     return GetValue<bool?>() == true;
 
@@ -61,11 +61,10 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Values
                     var doubleValue = GetValue<decimal?>();
                     return doubleValue == null ? (double?)null : System.Convert.ToDouble(doubleValue.Value);
 
-                case FieldType.GUID:
+                case FieldType.Gguid:
                     return GetValue<LorleRix.DomainEntity.GUID>();
 
                 case FieldType.Int:
-                case FieldType.AutoNumber:
                     return GetValue<int?>();
 
                 case FieldType.Long:
@@ -74,14 +73,11 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Values
                 case FieldType.String:
                     return GetValue<string>();
 
-                case FieldType.SelectionText:
+                case FieldType.Suggestions:
                     // An unset selection text becomes an empty string, not null.
                     return GetValue<string>() ?? string.Empty;
 
-                case FieldType.Binary:
-                case FieldType.File:
-                case FieldType.Image:
-                case FieldType.Sound:
+                case FieldType.Bytes:
                     // Content types are not passed to scripts and read as null.
                     return null;
 

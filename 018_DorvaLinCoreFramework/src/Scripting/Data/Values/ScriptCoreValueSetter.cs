@@ -20,7 +20,7 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Values
             // returns another type would throw here.
             switch (FieldType)
             {
-                case FieldType.Bool:
+                case FieldType.Boolean:
                     SetValue((bool?) ScriptValueConverter.ConvertValue(value, typeof(bool?)));
                     break;
 
@@ -38,7 +38,6 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Values
                     break;
 
                 case FieldType.Int:
-                case FieldType.AutoNumber:
                     SetValue((int?) ScriptValueConverter.ConvertValue(value, typeof(int?)));
                     break;
 
@@ -46,13 +45,13 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Values
                     SetValue((long?) ScriptValueConverter.ConvertValue(value, typeof(long?)));
                     break;
 
-                case FieldType.GUID:
+                case FieldType.Gguid:
                     // GUID is cast without a nullable wrapper, unlike the other value types.
                     SetValue((LorleRix.DomainEntity.GUID) ScriptValueConverter.ConvertValue(value, typeof(LorleRix.DomainEntity.GUID)));
                     break;
 
                 case FieldType.String:
-                case FieldType.SelectionText:
+                case FieldType.Suggestions:
                     SetValue((string) ScriptValueConverter.ConvertValue(value, typeof(string)));
                     break;
             }

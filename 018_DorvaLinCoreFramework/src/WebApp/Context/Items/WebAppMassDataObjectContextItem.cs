@@ -185,7 +185,7 @@ namespace DorvaLin.Core.Framework.WebApp.Context.Items
 
             switch (fieldDefinition.FieldType)
             {
-                case FieldType.Byte:
+                case FieldType.Bytes:
                 case FieldType.Int:
                 case FieldType.Long:
                 case FieldType.Decimal:

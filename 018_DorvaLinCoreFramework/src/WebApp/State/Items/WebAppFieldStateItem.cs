@@ -23,7 +23,7 @@ namespace DorvaLin.Core.Framework.WebApp.State.Items
 
 		bool _fieldListenerRegistered;
 
-		public object InteropObject => TryGetCurrentField(out var field) ? field.InteropObject : null;
+		public object InteropObject => TryGetCurrentField(out var @field) ? @field.InteropObject : null;
 		
 		internal WebAppFieldStateItem(IWebAppDataFactory webAppDataFactory, IContextItemWithDataObject contextItem, FieldName fieldName)
 		{

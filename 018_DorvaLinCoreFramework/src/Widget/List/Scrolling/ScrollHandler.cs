@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using DorvaLin.Core.Framework.Common.View;
 
 namespace DorvaLin.Core.Framework.Widget.List.Scrolling
 {
@@ -43,6 +44,24 @@ namespace DorvaLin.Core.Framework.Widget.List.Scrolling
         public void ItemsChanged()
         {
             _itemsChanged = true;
+        }
+
+        public void OnAttached(IScrollableListView scrollableListView)
+        {
+        }
+
+        public void OnItemsChanged(IScrollableListView scrollableListView)
+        {
+            ItemsChanged();
+        }
+
+        public void OnScrollRangeChanged(IScrollableListView scrollableListView, ScrollRange newScrollRange)
+        {
+            UpdateScrollRange(newScrollRange);
+        }
+
+        public virtual void Dispose()
+        {
         }
 
         protected void InvokeForVisibleItems<TItemType>(Action<TItemType> listItemAction) where TItemType : class

@@ -15,7 +15,6 @@ using DorvaLin.CrossApp.Core.Backend.Http.Client;
 using DorvaLin.CrossApp.Core.Configuration;
 using DorvaLin.CrossApp.Core.Pages.Controls;
 using DorvaLin.CrossApp.Core.Session.Endpoint;
-using DorvaLin.CrossApp.Core.Workflow;
 using LorleRix.Backend.Exceptions;
 using LorleRix.Backend.Http;
 using LorleRix.DomainEntity;

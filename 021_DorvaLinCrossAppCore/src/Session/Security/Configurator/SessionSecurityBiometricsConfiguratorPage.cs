@@ -7,7 +7,6 @@ using DorvaLin.Core.Framework.Common.Controls;
 using DorvaLin.Core.Framework.Common.Controls.Standard;
 using DorvaLin.Core.Framework.Common.Geometry;
 using DorvaLin.Core.Framework.Common.Imaging;
-using DorvaLin.CrossApp.Core.Exceptions;
 using DorvaLin.CrossApp.Core.Pages;
 using DorvaLin.CrossApp.Core.Pages.Controls;
 using DorvaLin.CrossApp.Core.Services;

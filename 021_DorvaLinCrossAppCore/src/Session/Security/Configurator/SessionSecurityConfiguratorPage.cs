@@ -2,15 +2,14 @@ namespace DorvaLin.CrossApp.Core.Session.Security.Configurator
 {
     using System.Collections.Generic;
     using System.Threading.Tasks;
-    using Base.Resource.Strings;
-    using Base.Session;
+    using DorvaLin.Core.Base.Resource.Strings;
+    using DorvaLin.Core.Base.Session;
     using VelreRa.Extensions;
-    using Controls.Standard;
-    using Framework.Common.Controls;
-    using Framework.Common.Controls.Standard;
-    using Framework.Common.Executable;
-    using Framework.Common.Geometry;
-    using Framework.Common.Imaging;
+    using DorvaLin.Core.Framework.Common.Controls;
+    using DorvaLin.Core.Framework.Common.Controls.Standard;
+    using DorvaLin.Core.Framework.Common.Executable;
+    using DorvaLin.Core.Framework.Common.Geometry;
+    using DorvaLin.Core.Framework.Common.Imaging;
     using Pages;
     using Pages.Controls;
 

@@ -103,7 +103,7 @@ namespace DorvaLin.CrossApp.Core.Session.Security.Configurator
         private ICrossControl CreateErrorLabel()
         {
             _errorLabel = _crossAppControlFactory.CreateLabel();
-            _errorLabel.Font = CrossFont.Create(CrossFontSize.Regular);
+            _errorLabel.Font = CrossFont.Create(CrossFontSize.Normal);
             _errorLabel.TextColor = DorvaLin.Core.Base.Resource.Colors.AppControlInputErrorColor;
             // A single space instead of an empty string keeps the label's line height reserved, so
             // showing or clearing the error does not shift the button and link below.

@@ -201,7 +201,7 @@ namespace DorvaLin.CrossApp.Core.Session.Security.Verifier
         private ICrossControl CreateError()
         {
             _errorLabelControl = _crossAppControlFactory.CreateLabel();
-            _errorLabelControl.Font = CrossFont.Create(CrossFontSize.Small, CrossFontStyle.Normal);
+            _errorLabelControl.Font = CrossFont.Create(CrossFontSize.Small, CrossFontStyle.Regular);
             _errorLabelControl.TextColor = Colors.AppControlInputErrorColor;
             // A single space is also what ResetPinError writes, so this is the page's "no error"
             // text.

@@ -121,7 +121,7 @@ namespace DorvaLin.CrossApp.Core.Session.Security.Verifier
         private ICrossControl CreateError()
         {
             _errorLabelControl = _crossAppControlFactory.CreateLabel();
-            _errorLabelControl.Font = CrossFont.Create(CrossFontSize.ExtraSmall);
+            _errorLabelControl.Font = CrossFont.Create(CrossFontSize.Tiny);
             _errorLabelControl.TextColor = Colors.AppControlInputErrorColor;
             // A single space rather than an empty string, presumably so the label keeps its line
             // height and the layout does not jump when an error appears.

@@ -83,7 +83,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Documents.Signing.SignaturePad
         private Action<CrossSignature> _onApply;
 
         public override Color? BackgroundColor => Colors.FormRecordBackground;
-        public override CrossPreferredDeviceOrientation PreferredOrientation => CrossPreferredDeviceOrientation.Landscape;
+        public override CrossPreferredDeviceOrientation PreferredOrientation => CrossPreferredDeviceOrientation.LandscapeAny;
 
         public SignaturePadPage(
             ICrossSignaturePadControlFactory crossSignaturePadControlFactory,

@@ -17,7 +17,7 @@ namespace DorvaLin.Core.Framework.Data.Suggestion.Provider.Default
 {
     public class ScriptedSuggestionProvider : SuggestionProviderBase, IInternalSuggestionProvider
     {
-        private const PossibleValueCardinality DEFAULT_CARDINALITY = PossibleValueCardinality.Multiple;
+        private const PossibleValueCardinality DEFAULT_CARDINALITY = PossibleValueCardinality.ZeroToN;
 
         private IFieldDefinition _fieldDefinition;
         private readonly ISuggestionProvider _wrappedSuggestionProvider;
@@ -34,7 +34,7 @@ namespace DorvaLin.Core.Framework.Data.Suggestion.Provider.Default
         /// </summary>
         internal static bool SupportsField(IFieldDefinition fieldDefinition)
         {
-            return fieldDefinition.FieldType != FieldType.XMOptionLayers && !fieldDefinition.IsUserField();
+            return !fieldDefinition.IsUserField();
         }
 
         internal static IInternalSuggestionProvider CreateFromDefinition(

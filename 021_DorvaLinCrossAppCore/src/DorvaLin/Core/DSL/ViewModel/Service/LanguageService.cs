@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
     /// <summary>
     /// Resolves the working language and keeps backend, display and stored state in step with it.
     /// </summary>
-    public class LanguageService : ILanguageService
+    public class LanguageService : DorvaLin.CrossApp.Core.Services.ILanguageService
     {
         private const string PREFERRED_DISPLAY_FALLBACK_LANGUAGE = "en";
         private const string DEFAULT_FALLBACK_LANGUAGE = "de";

@@ -1,0 +1,333 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+namespace DorvaLin.AndroidHost
+{
+    /// <summary>
+    /// Does the Android host's part for an app over the Android stand-in, and no more: reads the app's manifest,
+    /// creates its application and calls OnCreate, starts the launcher activity, follows the activities the app
+    /// starts (through the application's lifecycle callbacks), delivers intents that the manifest's filters take,
+    /// and shows what the current activity shows. Everything the app does runs on the main looper, as on a device.
+    /// </summary>
+    public sealed class AndroidHost : Java.Lang.Object, Application.IActivityLifecycleCallbacks
+    {
+        static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+
+        readonly XElement _application;
+        readonly Dictionary<int, string> _idNames = new Dictionary<int, string>();
+        readonly List<Activity> _activities = new List<Activity>();
+        readonly Handler _main = new Handler(Looper.MainLooper);
+
+        public AndroidHost(string manifestPath)
+        {
+            var manifest = XDocument.Load(manifestPath).Root;
+            Package = (string)manifest.Attribute("package");
+            _application = manifest.Element("application");
+        }
+
+        public string Package { get; }
+
+        public Application Application { get; private set; }
+
+        /// <summary>The activity in front: the last one resumed that is not finishing.</summary>
+        public Activity Current
+        {
+            get
+            {
+                lock (_activities)
+                {
+                    return _activities.LastOrDefault(a => !a.IsFinishing && !a.IsDestroyed);
+                }
+            }
+        }
+
+        /// <summary>Creates the manifest's application, calls its OnCreate and starts the MAIN/LAUNCHER activity.</summary>
+        public void Start()
+        {
+            OnMain(() =>
+            {
+                var type = JavaType((string)_application.Attribute(AndroidNs + "name"));
+                Application = (Application)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                    new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer }, null);
+                ReadIdNames(type.Assembly);
+                Application.RegisterActivityLifecycleCallbacks(this);
+                new Instrumentation().CallApplicationOnCreate(Application);
+            });
+            var launcher = Components("activity").First(c => Filters(c).Any(f =>
+                Values(f, "action", "name").Contains(Intent.ActionMain) && Values(f, "category", "name").Contains(Intent.CategoryLauncher)));
+            var intent = new Intent(Application, JavaType((string)launcher.Attribute(AndroidNs + "name")));
+            intent.SetAction(Intent.ActionMain);
+            intent.AddCategory(Intent.CategoryLauncher);
+            OnMain(() => Application.StartActivity(intent));
+        }
+
+        /// <summary>
+        /// Hands an intent to the component whose manifest filter takes it (action, category, scheme, host, path,
+        /// MIME type): an activity is started, a receiver gets OnReceive. Returns the component's name, or null.
+        /// </summary>
+        public string Deliver(Intent intent)
+        {
+            foreach (var kind in new[] { "activity", "receiver" })
+            {
+                var component = Components(kind).FirstOrDefault(c => Filters(c).Any(f => Takes(f, intent)));
+                if (component == null)
+                {
+                    continue;
+                }
+                var type = JavaType((string)component.Attribute(AndroidNs + "name"));
+                intent.Component = type;
+                if (kind == "activity")
+                {
+                    OnMain(() => Application.StartActivity(intent));
+                }
+                else
+                {
+                    OnMain(() => ((BroadcastReceiver)Activator.CreateInstance(type, true)).OnReceive(Application, intent));
+                }
+                return type.FullName;
+            }
+            return null;
+        }
+
+        /// <summary>Taps the view with the id (its name in the app's resources) in the current activity.</summary>
+        public bool Tap(string id)
+        {
+            var view = Find(id);
+            return view != null && OnMain(() => view.PerformClick());
+        }
+
+        /// <summary>Types the text into the field with the id, in place of what it holds.</summary>
+        public bool Type(string id, string text)
+        {
+            var view = Find(id);
+            if (view is NumberPicker picker && int.TryParse(text, out var number))
+            {
+                OnMain(() => picker.Pick(number));
+                return true;
+            }
+            if (view is not TextView field)
+            {
+                return false;
+            }
+            OnMain(() => field.TypeText(text));
+            return true;
+        }
+
+        public void Back()
+        {
+            var current = Current;
+            if (current != null)
+            {
+                OnMain(() => current.OnBackPressed());
+            }
+        }
+
+        /// <summary>Waits until the condition holds and the main looper has run what was posted before; false after the timeout.</summary>
+        public bool WaitFor(Func<bool> condition, TimeSpan timeout)
+        {
+            var end = DateTime.UtcNow + timeout;
+            while (DateTime.UtcNow < end)
+            {
+                if (OnMain(condition))
+                {
+                    return true;
+                }
+                Thread.Sleep(50);
+            }
+            return false;
+        }
+
+        /// <summary>What the current activity shows, as text: its name, then its visible views, one a line, indented by depth.</summary>
+        public string Show()
+        {
+            return OnMain(() =>
+            {
+                var current = Current;
+                var text = new StringBuilder();
+                text.AppendLine("== " + (current == null ? "(no activity)" : current.GetType().Name));
+                if (current?.ContentView != null)
+                {
+                    Describe(current.ContentView, 0, text);
+                }
+                return text.ToString();
+            });
+        }
+
+        void Describe(View view, int depth, StringBuilder text)
+        {
+            if (view.Visibility != ViewStates.Visible)
+            {
+                return;
+            }
+            var id = _idNames.TryGetValue(view.Id, out var name) ? "#" + name : null;
+            string line = view switch
+            {
+                EditText field => $"[field {id}] {field.Text}" + (string.IsNullOrEmpty(field.Text) && !string.IsNullOrEmpty(field.Hint) ? $"({field.Hint})" : ""),
+                CompoundButton check => $"[{(check.Checked ? "x" : " ")}] {id} {check.Text}",
+                Button button => $"[button {id}] {button.Text}",
+                TextView label when !string.IsNullOrEmpty(label.Text) || id != null => $"{label.Text}" + (id != null ? $"  {id}" : "") + (label.HasOnClickListeners || label.Clickable ? "  (tap)" : ""),
+                _ when id != null && view is not ViewGroup => $"[{view.GetType().Name} {id}]" + (view.HasOnClickListeners ? "  (tap)" : ""),
+                _ => null,
+            };
+            if (line != null)
+            {
+                text.Append(' ', depth * 2).AppendLine(line.Trim());
+            }
+            if (view is ViewGroup group)
+            {
+                for (int i = 0; i < group.ChildCount; i++)
+                {
+                    Describe(group.GetChildAt(i), line != null ? depth + 1 : depth, text);
+                }
+            }
+        }
+
+        View Find(string id)
+        {
+            var number = _idNames.FirstOrDefault(p => p.Value == id.TrimStart('#')).Key;
+            return number == 0 ? null : OnMain(() => Current?.FindViewById<View>(number));
+        }
+
+        // The app's view ids by name, from its generated resource class.
+        void ReadIdNames(Assembly app)
+        {
+            var ids = app.GetType("_Microsoft.Android.Resource.Designer.ResourceConstant+Id");
+            foreach (var field in ids?.GetFields(BindingFlags.Public | BindingFlags.Static) ?? new FieldInfo[0])
+            {
+                _idNames[(int)field.GetValue(null)] = field.Name;
+            }
+        }
+
+        IEnumerable<XElement> Components(string kind) => _application.Elements(kind);
+
+        static IEnumerable<XElement> Filters(XElement component) => component.Elements("intent-filter");
+
+        static List<string> Values(XElement filter, string element, string attribute) =>
+            filter.Elements(element).Select(e => (string)e.Attribute(AndroidNs + attribute)).Where(v => v != null).ToList();
+
+        // Android's intent resolution: the action must be listed; each category of the intent must be listed; where the
+        // filter names schemes, hosts, paths or MIME types, the intent's data and type must match one of each.
+        bool Takes(XElement filter, Intent intent)
+        {
+            if (!Values(filter, "action", "name").Contains(intent.Action))
+            {
+                return false;
+            }
+            var categories = Values(filter, "category", "name");
+            if (intent.Categories != null && intent.Categories.Any(c => !categories.Contains(c)))
+            {
+                return false;
+            }
+            var schemes = Values(filter, "data", "scheme");
+            var hosts = Values(filter, "data", "host");
+            var prefixes = Values(filter, "data", "pathPrefix");
+            var types = Values(filter, "data", "mimeType");
+            var uri = intent.Data == null ? null : new Uri(intent.Data.ToString(), UriKind.RelativeOrAbsolute);
+            if (schemes.Count > 0 && (uri == null || !uri.IsAbsoluteUri || !schemes.Contains(uri.Scheme)))
+            {
+                return false;
+            }
+            if (schemes.Count == 0 && uri != null && uri.IsAbsoluteUri && uri.Scheme != "content" && uri.Scheme != "file")
+            {
+                return false;
+            }
+            if (hosts.Count > 0 && !hosts.Contains(uri.Host))
+            {
+                return false;
+            }
+            if (prefixes.Count > 0 && !prefixes.Any(p => uri.AbsolutePath.StartsWith(p, StringComparison.Ordinal)))
+            {
+                return false;
+            }
+            if (types.Count > 0 != (intent.Type != null))
+            {
+                return false;
+            }
+            return types.Count == 0 || types.Any(t => t == "*/*" || t == intent.Type || (t.EndsWith("/*") && intent.Type.StartsWith(t.Substring(0, t.Length - 1))));
+        }
+
+        // An app class by its Java name in the manifest: the lower-cased namespace and the class name.
+        Type JavaType(string javaName)
+        {
+            if (javaName.StartsWith("."))
+            {
+                javaName = Package + javaName;
+            }
+            // The app's assemblies lie beside the host (DorvaLin.Android.*.dll); nothing loads them before this.
+            var types = System.IO.Directory.GetFiles(AppContext.BaseDirectory, "DorvaLin.Android.*.dll")
+                .Select(f => Assembly.Load(AssemblyName.GetAssemblyName(f))).SelectMany(a => a.GetTypes());
+            return types.FirstOrDefault(t => string.Equals(t.Namespace + "." + t.Name, javaName, StringComparison.OrdinalIgnoreCase))
+                ?? throw new TypeLoadException("No class " + javaName + " in the app");
+        }
+
+        void OnMain(Action action) => OnMain(() => { action(); return true; });
+
+        T OnMain<T>(Func<T> call)
+        {
+            if (Looper.MainLooper.IsCurrentThread)
+            {
+                return call();
+            }
+            var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            _main.Post(() =>
+            {
+                try
+                {
+                    done.SetResult(call());
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            return done.Task.GetAwaiter().GetResult();
+        }
+
+        public void OnActivityCreated(Activity activity, Bundle savedInstanceState)
+        {
+            lock (_activities)
+            {
+                _activities.Remove(activity);
+                _activities.Add(activity);
+            }
+        }
+
+        public void OnActivityResumed(Activity activity) => OnActivityCreated(activity, null);
+
+        public void OnActivityDestroyed(Activity activity)
+        {
+            lock (_activities)
+            {
+                _activities.Remove(activity);
+            }
+        }
+
+        public void OnActivityStarted(Activity activity)
+        {
+        }
+
+        public void OnActivityPaused(Activity activity)
+        {
+        }
+
+        public void OnActivityStopped(Activity activity)
+        {
+        }
+
+        public void OnActivitySaveInstanceState(Activity activity, Bundle outState)
+        {
+        }
+    }
+}

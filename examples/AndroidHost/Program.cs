@@ -1,0 +1,166 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android.Content;
+
+namespace DorvaLin.AndroidHost
+{
+    /// <summary>
+    /// Starts the gW app as an Android host would and shows what it shows, as text; reads taps, typed text and
+    /// intents from standard input (see the README and "help").
+    /// </summary>
+    public static class Program
+    {
+        const string Help =
+@"tap ID             tap the view with that id (#name as shown)
+type ID TEXT       put TEXT into the field with that id
+back               press the back button
+open FILE          open a file with the app (VIEW; .vcf and .gbt are the app's types)
+share FILE         share a file to the app (SEND)
+link URL           open a link (VIEW), e.g. gw-mobile://... or https://application.example/smartdesign/...
+push KEY=VALUE...  tap a push notification carrying these extras
+shortcut KEY=VALUE...  send the desktop shortcut broadcast with these extras
+show               show the current activity again
+quit               end";
+
+        public static int Main(string[] args)
+        {
+            var manifest = args.FirstOrDefault() ?? Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml");
+            var host = new AndroidHost(manifest);
+            try
+            {
+                host.Start();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("! the app did not start: " + e.GetType().Name + ": " + e.Message);
+                return 1;
+            }
+            Console.WriteLine(Settle(host));
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0)
+                {
+                    continue;
+                }
+                try
+                {
+                    if (!Run(host, words))
+                    {
+                        return 0;
+                    }
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("! " + e.GetType().Name + ": " + e.Message);
+                }
+                Console.WriteLine(Settle(host));
+            }
+            return 0;
+        }
+
+        static bool Run(AndroidHost host, string[] words)
+        {
+            string rest = string.Join(" ", words.Skip(1));
+            switch (words[0])
+            {
+                case "quit":
+                case "exit":
+                    return false;
+                case "help":
+                    Console.WriteLine(Help);
+                    break;
+                case "tap":
+                    Report(host.Tap(words[1]), "no view " + words[1]);
+                    break;
+                case "type":
+                    Report(host.Type(words[1], words.Length > 2 ? words[2] : ""), "no field " + words[1]);
+                    break;
+                case "back":
+                    host.Back();
+                    break;
+                case "open":
+                case "share":
+                    var path = Path.GetFullPath(rest);
+                    var file = new Intent(words[0] == "open" ? Intent.ActionView : Intent.ActionSend);
+                    file.Data = global::Android.Net.Uri.Parse(new Uri(path).AbsoluteUri);
+                    file.Type = MimeType(path);
+                    Deliver(host, file.AddCategory(Intent.CategoryDefault));
+                    break;
+                case "link":
+                    Deliver(host, new Intent(Intent.ActionView, global::Android.Net.Uri.Parse(rest)).AddCategory(Intent.CategoryBrowsable));
+                    break;
+                case "push":
+                    Deliver(host, Extras(new Intent("NOTIFICATION_CLICK"), words.Skip(1)));
+                    break;
+                case "shortcut":
+                    Deliver(host, Extras(new Intent(host.Package + ".DESKTOP_SHORTCUT"), words.Skip(1)));
+                    break;
+                case "show":
+                    break;
+                default:
+                    Console.WriteLine("? " + words[0] + " (help lists the commands)");
+                    break;
+            }
+            return true;
+        }
+
+        static void Deliver(AndroidHost host, Intent intent)
+        {
+            Console.WriteLine(host.Deliver(intent) is string component ? "-> " + component : "! no component of the app takes this intent");
+        }
+
+        static Intent Extras(Intent intent, System.Collections.Generic.IEnumerable<string> pairs)
+        {
+            foreach (var pair in pairs.SelectMany(p => p.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
+            {
+                var parts = pair.Split('=', 2);
+                intent.PutExtra(parts[0], parts.Length > 1 ? parts[1] : "");
+            }
+            return intent;
+        }
+
+        static string MimeType(string path)
+        {
+            switch (Path.GetExtension(path).ToLowerInvariant())
+            {
+                case ".vcf":
+                    return "text/vcard";
+                case ".gbt":
+                    return "application/gbt";
+                default:
+                    return "application/octet-stream";
+            }
+        }
+
+        static void Report(bool done, string failure)
+        {
+            if (!done)
+            {
+                Console.WriteLine("! " + failure);
+            }
+        }
+
+        // What the app shows once it has stopped changing (the app starts and navigates asynchronously).
+        static string Settle(AndroidHost host)
+        {
+            string last = host.Show();
+            var end = DateTime.UtcNow.AddSeconds(15);
+            var stableSince = DateTime.UtcNow;
+            while (DateTime.UtcNow < end && DateTime.UtcNow - stableSince < TimeSpan.FromMilliseconds(700))
+            {
+                Thread.Sleep(100);
+                var now = host.Show();
+                if (now != last)
+                {
+                    last = now;
+                    stableSince = DateTime.UtcNow;
+                }
+            }
+            return last;
+        }
+    }
+}
