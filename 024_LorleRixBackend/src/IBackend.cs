@@ -597,6 +597,10 @@ namespace LorleRix.Backend
 		/// </summary>
 		Task<StreamWithETag> GetCraftyIcon(CraftyIconReference iconReference, string cachedEtag = null, CancellationToken? cancellationToken = null);
 
+		Task<StreamWithETag> GetObjectTypeIcon(ObjectTypeIconType iconType, ObjectTypeName objectTypeName, string subType, int width, int height, string cachedEtag = null, CancellationToken? cancellationToken = null);
+
+		Task<StreamWithETag> GetFileTypeIcon(string fileType, int width, int height, string cachedEtag = null, CancellationToken? cancellationToken = null);
+
 		/// <summary>
 		/// Fetches several icons in one request. Use it instead of repeated GetCraftyIcon calls
 		/// when many icons are needed at once.

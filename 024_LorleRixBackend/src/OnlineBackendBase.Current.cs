@@ -203,6 +203,16 @@ namespace LorleRix.Backend
             return await GetCraftyIconAsync(iconReference, cancellationToken, cachedEtag);
         }
 
+        public async Task<StreamWithETag> GetObjectTypeIcon(ObjectTypeIconType iconType, ObjectTypeName objectTypeName, string subType, int width, int height, string cachedEtag = null, CancellationToken? cancellationToken = null)
+        {
+            return await RunCallWithResultAsync(Rest.Calls.Crafty.GetCraftyIconRestCall.CreateForObjectTypeIcon(iconType, objectTypeName, subType, width, height), cancellationToken, cachedEtag);
+        }
+
+        public async Task<StreamWithETag> GetFileTypeIcon(string fileType, int width, int height, string cachedEtag = null, CancellationToken? cancellationToken = null)
+        {
+            return await RunCallWithResultAsync(Rest.Calls.Crafty.GetCraftyIconRestCall.CreateForFileTypeIcon(fileType, width, height), cancellationToken, cachedEtag);
+        }
+
         public async Task<CraftyIconPackage> GetCraftyIconPackage(IEnumerable<CraftyIconReference> iconReferences, CancellationToken? cancellationToken = null)
         {
             return await GetCraftyIconsAsync(iconReferences, cancellationToken);

@@ -22,6 +22,12 @@ namespace LorleRix.DomainEntity.Crafty
 
         [JsonProperty("version")]
         public string Version { get; set; }
+
+        /// <summary>
+        /// When the tenant's customizations were last changed on the server.
+        /// </summary>
+        [JsonProperty("tenantLastModified")]
+        public System.DateTime? TenantLastModified { get; set; }
     }
 }
 

@@ -55,7 +55,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.IconResolvers {
         public override async Task<Stream> LoadRemoteIconAsync(IBackend backend, Framework.Common.Resources.Icons.CrossIcon icon, int iconPixelSize) {
             var objectType = icon.GetParameterOrDefault(0);
             var subType = icon.GetParameterOrDefault(1);
-            var iconInformation = await backend.GetObjectTypeIcon(ObjectTypeIconType.Default, objectType, subType, iconPixelSize, iconPixelSize);
+            var iconInformation = await backend.GetObjectTypeIcon(ObjectTypeIconType.Record, objectType, subType, iconPixelSize, iconPixelSize);
             return iconInformation.Stream;
         }
 

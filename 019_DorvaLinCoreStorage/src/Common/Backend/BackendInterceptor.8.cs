@@ -42,6 +42,18 @@ namespace DorvaLin.Core.Storage.Common.Backend
             return await _onlineBackend.GetCraftyIcon(iconReference, cachedEtag, cancellationToken);
         }
 
+        public async Task<StreamWithETag> GetObjectTypeIcon(ObjectTypeIconType iconType, ObjectTypeName objectTypeName, string subType, int width, int height, string cachedEtag = null, CancellationToken? cancellationToken = null)
+        {
+            CheckOnlineStatus();
+            return await _onlineBackend.GetObjectTypeIcon(iconType, objectTypeName, subType, width, height, cachedEtag, cancellationToken);
+        }
+
+        public async Task<StreamWithETag> GetFileTypeIcon(string fileType, int width, int height, string cachedEtag = null, CancellationToken? cancellationToken = null)
+        {
+            CheckOnlineStatus();
+            return await _onlineBackend.GetFileTypeIcon(fileType, width, height, cachedEtag, cancellationToken);
+        }
+
         /// <summary>
         /// Takes the whole reference set in one call, so a batch of icons costs a single online
         /// check and a single request.

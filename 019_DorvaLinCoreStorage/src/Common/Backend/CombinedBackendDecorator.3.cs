@@ -221,6 +221,17 @@ namespace DorvaLin.Core.Storage.Common.Backend
 			return await CombinedBackend.GetCraftyIcon(iconReference, cachedEtag, cancellationToken);
 		}
 
+		public async Task<StreamWithETag> GetObjectTypeIcon(ObjectTypeIconType iconType, ObjectTypeName objectTypeName, string subType, int width, int height, string cachedEtag = null,
+			CancellationToken? cancellationToken = null)
+		{
+			return await CombinedBackend.GetObjectTypeIcon(iconType, objectTypeName, subType, width, height, cachedEtag, cancellationToken);
+		}
+
+		public async Task<StreamWithETag> GetFileTypeIcon(string fileType, int width, int height, string cachedEtag = null, CancellationToken? cancellationToken = null)
+		{
+			return await CombinedBackend.GetFileTypeIcon(fileType, width, height, cachedEtag, cancellationToken);
+		}
+
 		public async Task<CraftyIconPackage> GetCraftyIconPackage(IEnumerable<CraftyIconReference> iconReferences,
 			CancellationToken? cancellationToken = null)
 		{

@@ -24,8 +24,8 @@ namespace DorvaLin.CrossApp.Core.Lifecycle.Handler
             var lastLoginTime = lastLoginInformation.LoginTimeStamp;
             // Date and time are formatted separately in the current culture, so the message can
             // place them independently.
-            var formattedDate = $"<b>{_dateFormatter.FormatDateTime(lastLoginTime, dateTimeFormatOptions: DateTimeFormatOption.CurrentCultureShortDate)}</b>";
-            var formattedTime = $"<b>{_dateFormatter.FormatDateTime(lastLoginTime, dateTimeFormatOptions: DateTimeFormatOption.CurrentCultureShortTime)}</b>";
+            var formattedDate = $"<b>{_dateFormatter.FormatDateTime(lastLoginTime, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Short, false)}</b>";
+            var formattedTime = $"<b>{_dateFormatter.FormatDateTime(lastLoginTime, DateTimeFormatOption.TimeOnly | DateTimeFormatOption.NoSeconds, DateTimeFormatLength.Short, false)}</b>";
             return string.Format(LastLoggedOnMessage, $"<b>{lastLoginInformation.ClientName}</b>", formattedDate, formattedTime);
         }
 

@@ -204,7 +204,7 @@ namespace DorvaLin.CrossApp.Core.Lifecycle.Handler
 
             try
             {
-                var syncConfig = new SyncConfig(syncType, SyncScope.Default, SyncTrigger.Application);
+                var syncConfig = new SyncConfig(syncType, SyncScope.Full, SyncTrigger.Background);
                 await _synchronizationManager.QueueSync(syncConfig).ConfigureAwait(false);
 
                 // The scheduled flag is cleared only after a successful queue of a full sync; a

@@ -21,5 +21,10 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Abstract
         /// An Id to find the icon.
         /// </summary>
         FieldIconProperty Icon { get; set; }
+
+        /// <summary>
+        /// The icon's name as written in the definition, for example "platform:field/phone".
+        /// </summary>
+        string IconName { get; set; }
     }
 }

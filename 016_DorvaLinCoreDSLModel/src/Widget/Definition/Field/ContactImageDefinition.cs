@@ -18,6 +18,9 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Field
         [WidgetDefinitionProperty(DefinitionName = "icon")]
         public FieldIconProperty Icon { get; set; }
 
+        [WidgetDefinitionProperty(DefinitionName = "icon")]
+        public string IconName { get; set; }
+
         [WidgetDefinitionProperty(DefinitionName = "caption")]
         public TranslationProperty Caption { get; set; }
     }

@@ -249,14 +249,14 @@ namespace DorvaLin.Core.Framework.Common.Resources.Icons {
 
         private async System.Threading.Tasks.Task<System.IO.Stream> GetObjectTypeIconAsync(LorleRix.Backend.IBackend backend,
             int width, int height) {
-            var iconResponse = await backend.GetObjectTypeIcon(LorleRix.DomainEntity.ObjectTypeIconType.Default,
+            var iconResponse = await backend.GetObjectTypeIcon(LorleRix.DomainEntity.ObjectTypeIconType.Record,
                 GetParameterOrDefault(0), GetParameterOrDefault(1), width, height);
             return iconResponse.Stream;
         }
 
         private async System.Threading.Tasks.Task<System.IO.Stream> GetViewIconAsync(LorleRix.Backend.IBackend backend,
             int width, int height) {
-            var iconResponse = await backend.GetObjectTypeIcon(LorleRix.DomainEntity.ObjectTypeIconType.Filter,
+            var iconResponse = await backend.GetObjectTypeIcon(LorleRix.DomainEntity.ObjectTypeIconType.View,
                 GetParameterOrDefault(0), GetParameterOrDefault(1), width, height);
             return iconResponse.Stream;
         }
