@@ -156,6 +156,127 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public async Task DataObjectStoredThroughTheLocalBackendIsQueriedBackAndQueuedForSync()
+        {
+            var repository = CreateRepository(out _);
+            var session = new FolderSession(new TempStorageProvider(_folder), new SettingStorageProvider(new MemoryValueStorage()).GetForSection("user1"));
+            var settings = new Settings(new SettingStorageProvider(new MemoryValueStorage()), session);
+            var features = StandIn.Create<IServerFeatureSet>();
+            StandIn.Of(features).Answers["get_CanQueryUncommittedDataObjects"] = args => StandIn.Feature(false);
+            var sync = new SyncDatabaseHandler(repository, new DateTimeInfoProvider());
+            var records = new DataObjectDatabaseHandler(repository, StandIn.Create<LorleRix.Backend.Services.Querying.Modifiers.IQueryModifierService>(),
+                new OfflineDataObjectUtil(new OpenBackendDateTimeHandler(new BackendSession(null, null))), session, features,
+                StandIn.Create<DorvaLin.Core.DSL.Model.IObjectTypeDefinitionRepository>(), StandIn.Create<LorleRix.Backend.Services.Linking.IBackendLinkHandler>(),
+                sync, StandIn.Create<DorvaLin.Core.Storage.Common.DatabaseHandler.ILinkDatabaseHandler>(), StandIn.Create<DorvaLin.Core.Storage.Common.Calculators.ILocalCalculators>());
+            ILocalBackend backend = new DatabaseBackend(records, new ViewObjectDatabaseHandler(repository), StandIn.Create<DorvaLin.Core.Storage.Common.DatabaseHandler.ILinkDatabaseHandler>(),
+                StandIn.Create<DorvaLin.Core.Storage.Common.DatabaseHandler.ILinkHierarchyDatabaseHandler>(), sync,
+                StandIn.Create<DorvaLin.Core.Storage.Common.DatabaseHandler.ISalesListDatabaseHandler>(), StandIn.Create<DorvaLin.Core.Storage.Files.Offline.IOfflineFileRepository>(),
+                StandIn.Create<DorvaLin.Core.Storage.Common.Calculators.ILocalCalculators>(), settings);
+
+            // The local store answers only while offline mode is on.
+            await Assert.ThrowsAsync<OfflineNotEnabledException>(() => backend.GetDataObjectList("ADDRESS"));
+            settings.OfflineEnabled.Value = true;
+
+            // Created offline: a new id, readable at once, waiting to be sent.
+            var created = new DataObject("ADDRESS");
+            created.SetField("NAME", "Miller");
+            var tag = await backend.CreateDataObject(created);
+            Assert.NotNull(tag.GGUID);
+            Assert.Equal("Miller", (await backend.GetDataObject("ADDRESS", tag.GGUID)).GetField<string>("NAME"));
+            Assert.True(await backend.IsDataObjectCreatePending("ADDRESS", tag.GGUID));
+
+            // Created on the server first: stored under the server's id with nothing to send.
+            var serverGuid = new GUID("0C1000000000000000000000000000C1");
+            var fromServer = new DataObject("ADDRESS");
+            fromServer.SetField("NAME", "Baker");
+            await backend.StoreCreatedDataObject(fromServer, serverGuid);
+            Assert.False(await backend.IsDataObjectCreatePending("ADDRESS", serverGuid));
+            Assert.Equal(new[] { "Baker", "Miller" }, (await backend.GetDataObjectList("ADDRESS")).Objects.Select(o => o.GetField<string>("NAME")).OrderBy(n => n));
+
+            // An offline edit is read back and queued next to the create; a deleted record is gone.
+            var edited = await backend.GetDataObject("ADDRESS", serverGuid);
+            edited.SetField("NAME", "Baker Ltd");
+            await backend.UpdateDataObject(edited);
+            Assert.Equal("Baker Ltd", (await backend.GetDataObject("ADDRESS", serverGuid)).GetField<string>("NAME"));
+            Assert.Equal(2, (await sync.GetChangesForSync()).Count());
+            await backend.DeleteDataObject(await backend.GetDataObject("ADDRESS", tag.GGUID));
+            await Assert.ThrowsAsync<OfflineNotFoundException>(() => backend.GetDataObject("ADDRESS", tag.GGUID));
+            Assert.Single((await backend.GetDataObjectList("ADDRESS")).Objects);
+            await repository.CloseDatabasesAsync();
+        }
+
+        [Fact]
+        public async Task OpenSyncStepUploadsLocalChangesAndAppliesTheServerOperations()
+        {
+            var repository = CreateRepository(out _);
+            var session = new FolderSession(new TempStorageProvider(_folder));
+            var features = StandIn.Create<IServerFeatureSet>();
+            StandIn.Of(features).Answers["get_CanQueryUncommittedDataObjects"] = args => StandIn.Feature(false);
+            var sync = new SyncDatabaseHandler(repository, new DateTimeInfoProvider());
+            var links = StandIn.Create<DorvaLin.Core.Storage.Common.DatabaseHandler.ILinkDatabaseHandler>();
+            StandIn.Of(links).Answers["GetChangedLinks"] = args => new List<OpenSyncLink>();
+            var records = new DataObjectDatabaseHandler(repository, StandIn.Create<LorleRix.Backend.Services.Querying.Modifiers.IQueryModifierService>(),
+                new OfflineDataObjectUtil(new OpenBackendDateTimeHandler(new BackendSession(null, null))), session, features,
+                StandIn.Create<DorvaLin.Core.DSL.Model.IObjectTypeDefinitionRepository>(), StandIn.Create<LorleRix.Backend.Services.Linking.IBackendLinkHandler>(),
+                sync, links, StandIn.Create<DorvaLin.Core.Storage.Common.Calculators.ILocalCalculators>());
+            var files = StandIn.Create<DorvaLin.Core.Storage.Files.Offline.IOfflineFileRepository>();
+            StandIn.Of(files).Answers["get_RecordFiles"] = args => StandIn.Create<DorvaLin.Core.Storage.Files.Offline.IOfflineRecordFileRepository>();
+            var syncIds = StandIn.Create<DorvaLin.Core.Storage.OpenSync.ISyncIdFactory>();
+            StandIn.Of(syncIds).Answers["Create"] = args => new SyncId { Id = "S1" };
+
+            // Local state: one record created offline, one the server will delete.
+            var localTag = await records.CreateDataObject(new DataObject("ADDRESS"));
+            var deletedGuid = new GUID("0D2000000000000000000000000000D2");
+            await records.StoreCreatedDataObject(new DataObject("ADDRESS"), deletedGuid);
+
+            // The server (one page each, numbered from 1): page 1 creates one record and deletes
+            // the other; the counter pass acknowledges the local create.
+            var serverRecord = new DataObject("ADDRESS") { ETag = "e7" };
+            serverRecord.SetField(FieldNames.Gguid, "0D1000000000000000000000000000D1");
+            serverRecord.SetField("NAME", "Server");
+            var server = StandIn.Create<LorleRix.Backend.IOnlineBackend>();
+            var uploaded = new List<SyncChangeBase>();
+            var acknowledged = new List<SyncResult>();
+            StandIn.Of(server).Answers["InitializeSynchronization"] = args => new SyncConfiguration();
+            StandIn.Of(server).Answers["UploadChangesForSynchronization"] = args => { uploaded.AddRange((IEnumerable<SyncChangeBase>)args[1]); return null; };
+            StandIn.Of(server).Answers["RequestActionsFromSynchronization"] = args => (int)args[1] != 1 ? null : new SyncOperationSet
+            {
+                TotalPages = 1,
+                Operations = new SyncOperationBase[]
+                {
+                    new DataObjectSyncOperation { OperationId = "0E1000000000000000000000000000E1", OperationType = SyncOperationType.Create, ObjectTypeName = "ADDRESS", RecordId = "0D1000000000000000000000000000D1", DataObject = serverRecord },
+                    new DataObjectSyncOperation { OperationId = "0E2000000000000000000000000000E2", OperationType = SyncOperationType.Delete, ObjectTypeName = "ADDRESS", RecordId = deletedGuid.ToString() },
+                }
+            };
+            StandIn.Of(server).Answers["RequestCounterActionsFromSynchronization"] = args => (int)args[1] != 1 ? null : new SyncOperationSet
+            {
+                TotalPages = 1,
+                Operations = new SyncOperationBase[]
+                {
+                    new DataObjectSyncOperation { OperationId = "0E3000000000000000000000000000E3", OperationType = SyncOperationType.Acknowledge, ObjectTypeName = "ADDRESS", RecordId = localTag.GGUID.ToString() },
+                }
+            };
+            StandIn.Of(server).Answers["AcknowledgeActionsToSynchronization"] = args => { acknowledged.AddRange((IEnumerable<SyncResult>)args[1]); return null; };
+
+            var process = new DorvaLin.Core.Storage.OpenSync.OpenSyncSynchronizationProcess(server, records, new ViewObjectDatabaseHandler(repository), sync, links,
+                StandIn.Create<DorvaLin.Core.Storage.Common.DatabaseHandler.ISalesListDatabaseHandler>(), StandIn.Create<DorvaLin.Core.Base.Interface.DeviceInfo.IDeviceInfoProvider>(),
+                files, syncIds, StandIn.Create<DorvaLin.Core.Storage.Files.Document.IDocumentFileRepository>(),
+                StandIn.Create<DorvaLin.Core.Base.Interface.IDeviceDependentSizeCalculator>(), features, StandIn.Create<IApplicationStates>());
+
+            Assert.True(await process.Sync(SyncType.Full));
+
+            // The local create went up; the server's create and delete are in the local store and
+            // both are answered; the acknowledged create is no longer pending.
+            Assert.Single(uploaded);
+            Assert.Equal("Server", (await records.GetDataObject(new GUID("0D1000000000000000000000000000D1"), "ADDRESS")).GetField<string>("NAME"));
+            await Assert.ThrowsAsync<OfflineNotFoundException>(() => records.GetDataObject(deletedGuid, "ADDRESS"));
+            Assert.Equal(new[] { "0E1000000000000000000000000000E1", "0E2000000000000000000000000000E2" }, acknowledged.Select(result => result.OperationId.ToString()).OrderBy(id => id));
+            Assert.False(await sync.IsDataObjectCreatePending("ADDRESS", localTag.GGUID));
+            Assert.False(await sync.HasPendingChanges());
+            await repository.CloseDatabasesAsync();
+        }
+
+        [Fact]
         public async Task LegacyOfflineRecordsMoveIntoTheOpenSyncDatabaseWhenItIsFirstOpened()
         {
             var repository = CreateRepository(out var storageItems);

@@ -290,9 +290,9 @@ namespace DorvaLin.Core.DSL.ViewModel
          // form state and context.
          if (widgetDefinition is IFieldWidgetDefinition fieldDefinition)
          {
-            // Without a form view model the field factory is called with FormState.Undefined
+            // Without a form view model the field factory is called with FormState.Unspecified
             // instead of a null mode.
-            var formState = formViewModel?.Mode ?? FormState.Undefined;
+            var formState = formViewModel?.Mode ?? FormState.Unspecified;
             return _fieldWidgetViewModelFactory.Create(fieldDefinition, formState, context);
          }
 

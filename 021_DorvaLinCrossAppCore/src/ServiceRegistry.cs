@@ -190,6 +190,7 @@ namespace DorvaLin.CrossApp.Core
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Data.Listener.ICoreDataObjectListenerCollectionFactory, DorvaLin.Core.Framework.Data.Listener.CoreDataObjectListenerCollectionFactory>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Data.FieldHandler.IVirtualFieldHandlerRepository, DorvaLin.Core.Framework.Data.FieldHandler.VirtualFieldHandlerRepository>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Data.Suggestion.Provider.ISuggestionProviderRepository, DorvaLin.Core.Framework.Data.Suggestion.Provider.SuggestionProviderRepository>();
+            IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Data.Formatting.Currency.ICurrencyService, DorvaLin.Core.Framework.Data.Formatting.Currency.CurrencyService>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Form.IFormModifierService, DorvaLin.Core.Framework.Form.FormModifierService>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Layout.ILayoutModifierService, DorvaLin.Core.Framework.Layout.LayoutModifierService>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Navigation.INavigationService, DorvaLin.Core.Framework.Navigation.NavigationService>();

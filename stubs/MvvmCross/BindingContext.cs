@@ -7,16 +7,21 @@ using System.Linq;
 using System.Linq.Expressions;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Converters;
+using Cirrious.CrossCore.Core;
 using Cirrious.CrossCore.Platform;
 using Cirrious.MvvmCross.Binding.Bindings.Target;
 using Cirrious.MvvmCross.Binding.Bindings.Target.Construction;
 
-namespace Cirrious.MvvmCross.Binding.BindingContext
+namespace Cirrious.CrossCore.Core
 {
     public interface IMvxDataConsumer
     {
         object DataContext { get; set; }
     }
+}
+
+namespace Cirrious.MvvmCross.Binding.BindingContext
+{
 
     /// <summary>A binding that follows the data context of the binding context it is registered in.</summary>
     public interface IMvxUpdateableBinding : IDisposable

@@ -90,6 +90,16 @@ namespace Cirrious.MvvmCross.Binding.Droid.Target
         {
         }
 
+        /// <summary>The app's Android globals (its application context), as registered with the container.</summary>
+        protected Cirrious.CrossCore.Droid.IMvxAndroidGlobals AndroidGlobals
+        {
+            get
+            {
+                Cirrious.CrossCore.Mvx.TryResolve(out Cirrious.CrossCore.Droid.IMvxAndroidGlobals globals);
+                return globals;
+            }
+        }
+
         public override void SetValue(object value)
         {
             var target = Target;

@@ -110,7 +110,7 @@ namespace DorvaLin.Android.Core.Activities
 
         private LinearLayout.LayoutParams CreateLayoutParams(CrossPageElementSizing verticalSizing)
         {
-            if (verticalSizing == CrossPageElementSizing.WrapContent)
+            if (verticalSizing == CrossPageElementSizing.Wrap)
             {
                 return new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
             }

@@ -4,7 +4,7 @@ using NLog;
 
 namespace DorvaLin.Android.Core.Platform
 {
-    public class Logger : ILogger
+    public class Logger : VelreRa.Logging.ILogger
     {
         /// <summary>
         /// The NLog logger is created on first use, not at construction.

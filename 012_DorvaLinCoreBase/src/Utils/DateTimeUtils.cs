@@ -10,7 +10,7 @@ namespace DorvaLin.Core.Base.Utils
     /// </summary>
     public static class DateTimeUtils
     {
-        public static bool IsAtMidnight(DateTime dateTime)
+        public static bool IsAtMidnight(this DateTime dateTime)
         {
             return dateTime.TimeOfDay == TimeSpan.Zero;
         }
@@ -57,7 +57,7 @@ namespace DorvaLin.Core.Base.Utils
             return CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(dateTime, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
         }
 
-        public static DateTime Round(DateTime dateTime, TimeSpan timeSpan)
+        public static DateTime Round(this DateTime dateTime, TimeSpan timeSpan)
         {
             // A zero span would divide by zero, so the input is returned unchanged.
             if (timeSpan.Ticks == 0L)
@@ -80,7 +80,7 @@ namespace DorvaLin.Core.Base.Utils
             return new DateTime(dateTime.Ticks / timeSpan.Ticks * timeSpan.Ticks, dateTime.Kind);
         }
 
-        public static DateTime Ceil(DateTime dateTime, TimeSpan timeSpan)
+        public static DateTime Ceil(this DateTime dateTime, TimeSpan timeSpan)
         {
             if (timeSpan.Ticks == 0L)
             {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DorvaLin.Core.Base.Service;
+using DorvaLin.Core.DSL.Model.Definition;
 using DorvaLin.Core.DSL.Model.InApp;
 using DorvaLin.Core.DSL.Model.Widget.Custom;
 
@@ -18,6 +19,7 @@ namespace DorvaLin.Core.DSL.Model.Properties
             new ServiceAlias<IWatchInAppDefinitionRepository, IInAppDefinitionRepository>(),
             new ServiceImplementation<ICustomWidgetDefinitionRepository, CustomWidgetDefinitionRepository>(),
             new ServiceImplementation<IDefinitionRepository, DefinitionRepository>(),
+            new ServiceImplementation<IQueryLoader, QueryLoader>(),
         };
     }
 }

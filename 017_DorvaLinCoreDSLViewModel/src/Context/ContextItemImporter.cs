@@ -72,7 +72,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context
             // In create state the new item is initialized with a flag set from the record. Whether
             // that means a copy is decided inside InitializeFromDataObject, so this caller cannot
             // tell.
-            dataObjectContextItem.InitializeFromDataObject(exportedCoreDataObject, formState == FormState.Create);
+            dataObjectContextItem.InitializeFromDataObject(exportedCoreDataObject, formState == FormState.Edit);
             return dataObjectContextItem;
         }
 

@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data
         {
             switch (dossierType)
             {
-                case DossierType.Undefined:
+                case DossierType.Regular:
                 case DossierType.Company:
                 case DossierType.ContactPerson:
                     return DossierDataType.Regular;
@@ -40,7 +40,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data
         }
 
         /// <summary>
-        /// Undefined and any unlisted value fall back to the generic dossier caption instead of
+        /// Regular (no dossier type) and any unlisted value fall back to the generic dossier caption instead of
         /// throwing.
         /// </summary>
         public static string GetCaption([NotNull] this DossierType dossierType)
@@ -65,7 +65,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data
         }
 
         /// <summary>
-        /// Returns Undefined for null, non-address objects, or addresses without an organization.
+        /// Returns Regular for null, non-address objects, or addresses without an organization.
         /// Otherwise it uses the view stored in the application states, or the company or
         /// contact-person default when no states are given.
         /// </summary>
@@ -74,11 +74,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Data
             var objectTypeName = coreDataObject?.ObjectTypeName;
             var isAddress = (string)objectTypeName == "ADDRESS";
             if (!isAddress)
-                return DossierType.Undefined;
+                return DossierType.Regular;
 
             var organizationGuid = GetOrganizationGuid(coreDataObject);
             if (organizationGuid == null)
-                return DossierType.Undefined;
+                return DossierType.Regular;
 
             var addressIsCompany = IsCompany(coreDataObject);
             if (!addressIsCompany)
@@ -104,11 +104,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Data
             var objectTypeName = coreDataObject?.ObjectTypeName;
             var isAddress = (string)objectTypeName == "ADDRESS";
             if (!isAddress)
-                return DossierType.Undefined;
+                return DossierType.Regular;
 
             var organizationGuid = GetOrganizationGuid(coreDataObject);
             if (organizationGuid == null)
-                return DossierType.Undefined;
+                return DossierType.Regular;
 
             var addressIsCompany = IsCompany(coreDataObject);
             if (!addressIsCompany)

@@ -41,7 +41,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form
         public static bool IsRecordForm(this IFormViewModel formViewModel)
         {
             var isOpenRecordIntent = formViewModel?.SourceIntent?.Id == "smartdesign.base.OpenRecord";
-            var isNewRecordIntent = formViewModel?.SourceIntent?.Mode == FormState.New;
+            var isNewRecordIntent = formViewModel?.SourceIntent?.Mode == FormState.Edit;
 
             // A form in New mode counts even when its intent id is not the open-record one. Either
             // way the context must also hold a primary item with a data object.
@@ -185,15 +185,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Form
         {
             switch (alignment)
             {
-                case Alignment.Center:
+                case Alignment.CENTER:
                     // The cast holds because FindToolbar calls this only when Header is a
                     // DefaultHeaderViewModel.
                     return ((DefaultHeaderViewModel) formViewModel.Header).ViewToolbar;
-                case Alignment.Right:
+                case Alignment.RIGHT:
                     return ((DefaultHeaderViewModel) formViewModel.Header).ActionToolbar;
                 // Left, and any other alignment, has no toolbar in the default header. Callers get
                 // null, and nothing is created.
-                case Alignment.Left:
+                case Alignment.LEFT:
                 default:
                     return null;
             }

@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form
         /// <summary>
         /// Always created as confirmed; the parameters carry the outcome.
         /// </summary>
-        public OpenCardScannerModalFormResult() : base(ModalFormResultType.Confirmed)
+        public OpenCardScannerModalFormResult() : base(ModalFormResultType.Positive)
         {
 
         }

@@ -21,12 +21,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Form
         /// </summary>
         public static VCardCompanyAssignmentModalFormResult CreateForSkip()
         {
-            return new VCardCompanyAssignmentModalFormResult(ModalFormResultType.Canceled);
+            return new VCardCompanyAssignmentModalFormResult(ModalFormResultType.Negative);
         }
 
         public static VCardCompanyAssignmentModalFormResult CreateForNewCompany(string companyName)
         {
-            return new VCardCompanyAssignmentModalFormResult(ModalFormResultType.Confirmed)
+            return new VCardCompanyAssignmentModalFormResult(ModalFormResultType.Positive)
             {
                 CompanyName = companyName
             };

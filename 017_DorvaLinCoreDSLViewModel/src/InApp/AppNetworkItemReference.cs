@@ -103,7 +103,7 @@ namespace DorvaLin.Core.DSL.ViewModel.InApp
 
         public static AppNetworkItemReference CreateFromInAppId(string inAppId, string parentGroupId = null)
         {
-            return CreateFromItemId(AppNetworkItemType.InApp, TYPE_INAPP, inAppId, parentGroupId);
+            return CreateFromItemId(AppNetworkItemType.App, TYPE_INAPP, inAppId, parentGroupId);
         }
 
         public static AppNetworkItemReference CreateFromViewId(string viewId, string parentGroupId = null)

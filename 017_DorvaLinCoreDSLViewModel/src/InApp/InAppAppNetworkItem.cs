@@ -2,6 +2,7 @@ using System;
 using JetBrains.Annotations;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Theming;
+using Theme = DorvaLin.Core.Base.Theming.Theme;
 using DorvaLin.Core.DSL.Model.InApp;
 using DorvaLin.Core.DSL.Model.InApp.Network;
 using DorvaLin.Core.Framework.Common.Imaging;

@@ -37,7 +37,7 @@ namespace DorvaLin.Core.DSL.ViewModel.InApp
 		private static bool UsesLegacyHeaders([NotNull] InAppDefinition baseInAppDefinition)
 		{
 			// ReSharper disable once SimplifyConditionalTernaryExpression
-			return baseInAppDefinition.TryGetFormStateDefinition("smartdesign.base.List", FormState.List, out StateDefinition defaultListState)
+			return baseInAppDefinition.TryGetFormStateDefinition("smartdesign.base.List", FormState.Read, out StateDefinition defaultListState)
 				? defaultListState.Header is IConfigurableFormHeaderDefinition
 				: false;
 		}

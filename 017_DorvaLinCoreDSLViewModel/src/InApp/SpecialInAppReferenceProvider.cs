@@ -83,7 +83,7 @@ namespace DorvaLin.Core.DSL.ViewModel.InApp
 		{
 			// Only direct InApp children count; subgroups, views and records are skipped and order
 			// is kept, so the first qualifying child wins.
-			var inAppIdsInGroup = group?.Children.Where(appNetworkItem => appNetworkItem.Type == AppNetworkItemType.InApp).Select(appNetworkItem => appNetworkItem.Reference.ItemId)
+			var inAppIdsInGroup = group?.Children.Where(appNetworkItem => appNetworkItem.Type == AppNetworkItemType.App).Select(appNetworkItem => appNetworkItem.Reference.ItemId)
 				?? Enumerable.Empty<string>();
 
 			return GetFirstDefaultInAppDefinition(inAppIdsInGroup);

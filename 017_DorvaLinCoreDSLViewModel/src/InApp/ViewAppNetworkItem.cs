@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Theming;
+using Theme = DorvaLin.Core.Base.Theming.Theme;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.Model.InApp;
 using DorvaLin.Core.DSL.Model.InApp.Network;

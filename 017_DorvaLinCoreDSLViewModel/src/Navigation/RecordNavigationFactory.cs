@@ -79,7 +79,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Navigation
                     throw new InvalidNavigationException("Target data object for edit form must be an editing object.");
                 }
 
-                IntentProperty intentProperty = new IntentProperty("smartdesign.base.OpenRecord", _formState, IntentType.Portrait);
+                IntentProperty intentProperty = new IntentProperty("smartdesign.base.OpenRecord", _formState, IntentType.Default);
                 _navigationOptions.WithExportedContext(context =>
                 {
                     context.ExportMain(_contextItemFactory.CreateDataObjectContextItem(_targetCoreDataObject));

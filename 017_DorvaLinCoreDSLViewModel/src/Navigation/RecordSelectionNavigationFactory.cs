@@ -83,7 +83,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Navigation
         private Transition CreateTransition(ContextDefinition contextDefinition, string title, bool showRecentlyUsed)
         {
             var intentDefinition = new IntentDefinition(
-                "dorvalin.internal".AppendId("OpenRecordSelection"), FormState.Default, IntentType.OpenForm);
+                "dorvalin.internal".AppendId("OpenRecordSelection"), FormState.Read, IntentType.Default, 0);
 
             var formDefinition = CreateFormDefinition(contextDefinition, title, showRecentlyUsed);
 
@@ -96,7 +96,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Navigation
                 Context = contextDefinition,
                 States = new Dictionary<FormState, StateDefinition>
                 {
-                    { FormState.Default, CreateStateDefinition(title, showRecentlyUsed) }
+                    { FormState.Read, CreateStateDefinition(title, showRecentlyUsed) }
                 }
             };
 

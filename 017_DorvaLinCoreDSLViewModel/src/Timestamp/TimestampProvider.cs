@@ -30,7 +30,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Timestamp
 
             var currentDateTimeInLocalTimeString = _dateFormatter.FormatDateTime(
                 currentDateTimeInLocalTime,
-                DateTimeFormatOption.DateTime,
+                DateTimeFormatOption.Complete,
                 DorvaLin.Core.Framework.Data.Formatting.Date.DateTimeFormatLength.Long, false);
 
             // Uses the session owner, so the stamp names the logged-in user rather than the

@@ -318,7 +318,7 @@ namespace DorvaLin.Core.DSL.ViewModel.VCard
 
         private bool IsVisible(CommandDefinition commandDefinition, CommandParameters commandParameters)
         {
-            return GetCommandExecutability(commandDefinition, commandParameters) == CommandCanExecuteState.Yes;
+            return GetCommandExecutability(commandDefinition, commandParameters) == CommandCanExecuteState.Executable;
         }
 
         private CommandCanExecuteState GetCommandExecutability(CommandDefinition commandDefinition,
@@ -332,7 +332,7 @@ namespace DorvaLin.Core.DSL.ViewModel.VCard
             try
             {
                 // A missing handler counts as not executable.
-                return handler?.CanExecute() ?? CommandCanExecuteState.No;
+                return handler?.CanExecute() ?? CommandCanExecuteState.NotExecutable;
             }
             finally
             {
@@ -371,7 +371,7 @@ namespace DorvaLin.Core.DSL.ViewModel.VCard
 
             // A selection needs both a successful result and a data object; otherwise company
             // stays null.
-            var wasSelected = result.Type == ModalFormResultType.Success && modalFormResult.DataObject != null;
+            var wasSelected = result.Type == ModalFormResultType.Positive && modalFormResult.DataObject != null;
 
             if (wasSelected)
             {
@@ -401,7 +401,7 @@ namespace DorvaLin.Core.DSL.ViewModel.VCard
 
         private static bool NewCompanyCreationRequested(ModalFormResult result)
         {
-            return result?.Type == ModalFormResultType.Success &&
+            return result?.Type == ModalFormResultType.Positive &&
                    result is VCardCompanyAssignmentModalFormResult;
         }
 

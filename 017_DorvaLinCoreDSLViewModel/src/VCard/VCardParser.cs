@@ -261,7 +261,7 @@ namespace DorvaLin.Core.DSL.ViewModel.VCard
 				return;
 			}
 
-			ObjectTypeDefinition type;
+			IObjectTypeDefinition type;
 			if (!_objectTypeDefinitionRepository.TryGetObjectTypeDefinition(ObjectTypeNames.Address, out type))
 			{
 				return;
@@ -278,7 +278,7 @@ namespace DorvaLin.Core.DSL.ViewModel.VCard
 					dataObjectFields[dataBaseFieldName] = Convert.ToBoolean(vCardFieldValue);
 					break;
 
-				case FieldType.Byte:
+				case FieldType.Bytes:
 					dataObjectFields[dataBaseFieldName] = Convert.ToByte(vCardFieldValue);
 					break;
 
@@ -287,7 +287,7 @@ namespace DorvaLin.Core.DSL.ViewModel.VCard
 					break;
 
 				case FieldType.Decimal:
-				case FieldType.CurrencyAmount:
+				case FieldType.Currency:
 					// Uses the invariant culture, so "1.5" parses the same whatever the device
 					// culture is.
 					dataObjectFields[dataBaseFieldName] = Convert.ToDecimal(vCardFieldValue, NumberFormatInfo.InvariantInfo);
@@ -307,14 +307,11 @@ namespace DorvaLin.Core.DSL.ViewModel.VCard
 					dataObjectFields[dataBaseFieldName] = Convert.ToInt64(vCardFieldValue);
 					break;
 
-				case FieldType.Selection:
+				case FieldType.Suggestions:
 				case FieldType.String:
 				case FieldType.Text:
 					dataObjectFields[dataBaseFieldName] = Convert.ToString(vCardFieldValue);
 					break;
-				case FieldType.Decimal2:
-				case FieldType.Boolean2:
-				case FieldType.Decimal5:
 				default:
 					break;
 			}

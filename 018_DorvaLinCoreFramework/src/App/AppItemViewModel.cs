@@ -12,7 +12,7 @@ namespace DorvaLin.Core.Framework.App
       /// </summary>
       public override string Name => _definition.Name?.TranslationValue ?? string.Empty;
       public override ICrossImage Icon { get; }
-      public override Color Color => _definition.Color;
+      public override Color Color => _definition.Color ?? DorvaLin.Core.Base.Theming.Theme.Current.GetInAppColor(_definition.Id);
       /// <summary>
       /// Only standalone apps are visible in the launcher.
       /// </summary>

@@ -2,7 +2,7 @@ namespace DorvaLin.Core.Framework.Form {
     /// <summary>
     /// Immutable result of a modal form: a result type and an optional payload of any type.
     /// </summary>
-    public sealed partial class ModalFormResult {
+    public partial class ModalFormResult {
         private readonly object _resultObject;
 
         public ModalFormResultType Type { get; }

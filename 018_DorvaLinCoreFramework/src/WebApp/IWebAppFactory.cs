@@ -6,8 +6,8 @@ namespace DorvaLin.Core.Framework.WebApp
    public interface IWebAppFactory
    {
       /// <summary>
-      /// Builds the API a web app frame uses, bound to its source form.
+      /// Builds the API a web app host uses, bound to its source form.
       /// </summary>
-      IWebAppSerializedApi CreateSerializedApi(IFormViewModel sourceForm, IWebAppFrame webAppFrame);
+      IWebAppSerializedApi CreateSerializedApi(IFormViewModel sourceForm, IWebAppHost webAppHost);
    }
 }

@@ -13,7 +13,7 @@ namespace DorvaLin.Core.Framework.Widget
     {
         private readonly bool _isFillerView;
         private CrossSize? _requestedSize;
-        private CrossSizeSpec RequestedSizeSpec => IsResizable ? (ViewModel as IResizableWidgetViewModel)?.RequestedSize : null;
+        private CrossSizeSpec RequestedSizeSpec => IsResizable ? ToSizeSpec((ViewModel as IResizableWidgetViewModel)?.RequestedSize) : null;
         protected ICrossView<TPlatformWidgetView> View { get; }
         protected bool RequestsHorizontalDimension => HasRequestedSpecifiedDimensionSpec(RequestedSizeSpec?.WidthSpec);
         protected bool RequestsVerticalDimension => HasRequestedSpecifiedDimensionSpec(RequestedSizeSpec?.HeightSpec);
@@ -44,7 +44,7 @@ namespace DorvaLin.Core.Framework.Widget
         {
             ViewModel = viewModel;
             View = view;
-            _isFillerView = view.PlatformView is IFillerWidgetView;
+            _isFillerView = view.PlatformView is IFillerView;
             IsResizable = viewModel is IResizableWidgetViewModel;
         }
 
@@ -57,6 +57,11 @@ namespace DorvaLin.Core.Framework.Widget
         public bool AllowsVerticalResizing => View.AllowsVerticalResizing;
         
         private bool HasRequestedSpecifiedDimensionSpec(CrossDimensionSpec dimensionSpec) => dimensionSpec != null && !dimensionSpec.Unspecified;
+
+        // Only an exact request becomes a specified dimension; any other request leaves that dimension unspecified.
+        private static CrossSizeSpec ToSizeSpec(CrossSizeRequest request) => request == null ? null : new CrossSizeSpec(ToDimensionSpec(request.Width), ToDimensionSpec(request.Height));
+
+        private static CrossDimensionSpec ToDimensionSpec(CrossDimensionRequest request) => request.Mode == CrossDimensionRequestMode.Exact ? CrossDimensionSpec.CreateExact(request.Value) : CrossDimensionSpec.CreateUnspecified();
 
         public CrossSize Measure(CrossSizeSpec sizeSpec)
         {

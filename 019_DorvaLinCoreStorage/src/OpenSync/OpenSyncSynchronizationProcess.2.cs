@@ -50,45 +50,9 @@ namespace DorvaLin.Core.Storage.OpenSync
         /// </summary>
         private async Task<IEnumerable<SyncResult>> ExecuteDeleteOperations(SyncOperationBase[] operations)
         {
-            var syncResults = new List<SyncResult>();
-
-            // remove sales lists
-            await RemoveSalesLists(operations);
-
-            // remove view objects
-            foreach (var viewOperation in operations.OfType<ViewSyncOperation>())
-            {
-                // The record id doubles as the new checksum because a deleted record has no
-                // content left to checksum.
-                syncResults.Add(new DeletedSyncResult
-                {
-                    OperationId = viewOperation.OperationId,
-                    OperationType = SyncOperationType.Delete,
-                    RecordId = viewOperation.RecordId,
-                    NewChecksum = viewOperation.RecordId
-                });
-            }
-            OpenSyncDataAccessViewMapper.Instance.Delete(operations.OfType<ViewSyncOperation>().Select(x => x.ViewObject));
-
-            // Lazy sequence, enumerated again by the file filter and by CreateTasks.
-            var dataObjectSyncOperations = operations.OfType<DataObjectSyncOperation>();
-
-            // delete files
-            var filesToDelete = dataObjectSyncOperations
-                    .Where(x => !x.DataObject.DataObjectTag.ObjectTypeName.EqualsNoCase(KnownSupportingEntityNames.DocumentCallReport)).Select(x => x.DataObject.DataObjectTag).ToArray();
-
-            // Files and file infos are removed and awaited before the record delete tasks are
-            // created, so these steps still see the data object tags of records that are about to
-            // go.
-            await RemoveOfflineFiles(filesToDelete);
-            await RemoveFileInfos(filesToDelete);
-
-            // execute in parallel
-            var deleteTasks = CreateTasks(dataObjectSyncOperations, ExecuteDeleteOperation, x => x.DataObject.DataObjectTag);
-
-            await BatchTasksAsync(deleteTasks, BatchSize);
-
-            return syncResults;
+            // removes the records with their offline files and file infos, the links, the views
+            // and the sales lists; every operation is answered as deleted
+            return await AcknowledgeOperationsAsync(operations);
         }
 
         /// <summary>
@@ -103,47 +67,14 @@ namespace DorvaLin.Core.Storage.OpenSync
             var addressPriceListOperations = operations.OfType<AddressPriceListOperation>().ToList();
             var addressRebateListOperations = operations.OfType< AddressRebateListOperation >().ToList();
 
-            // These sequences are lazy and each is enumerated only when it is passed on or looped
-            // over below.
-            var depotPriceListTags = priceListOperations.Select(x => CreateSyncSalesTag(x, OpenSyncSalesType.PriceList));
-            var depotRebateListTags = rebateListOperations.Select(x => CreateSyncSalesTag(x, OpenSyncSalesType.RebateList));
+            var depotPriceListTags = priceListOperations.Select(x => CreateSyncSalesTag(x, OpenSyncSalesType.Price));
+            var depotRebateListTags = rebateListOperations.Select(x => CreateSyncSalesTag(x, OpenSyncSalesType.Rebate));
             var addressPriceListTags = addressPriceListOperations.Select(x => CreateSyncSalesTag(x, OpenSyncSalesType.AddressPrice));
             var addressRebateListTags = addressRebateListOperations.Select(x => CreateSyncSalesTag(x, OpenSyncSalesType.AddressRebate));
 
-            // Calculate modified DB columns
-            var modifiedAddressPriceTable = addressPriceListOperations.Select(x => x.RecordId).Distinct();
-            // Distinct keeps a record id that appears in several operations from being passed more
-            // than once.
-            var modifiedAddressRebateTable = addressRebateListOperations.Select(x => x.RecordId).Distinct();
-
-            // remove based on sales tags
-            await DataAccessSalesDetailsMapper.Instance.Connection.RemoveWithSalesTagAsync(depotPriceListTags.Concat(depotRebateListTags));
-
-            // remove address view
-            OpenSyncDataAccessViewMapper.Instance.Delete(operations.OfType<SyncSalesOperation>().Select(x => x.SalesObject));
-
-            // remove address price lists
-            await DataAccessAddressPriceListMapper.Instance.Connection.RemoveByRecordIdsFromDatabaseAsync(modifiedAddressPriceTable);
-
-            // remove address rebate lists
-            await DataAccessAddressRebateListMapper.Instance.Connection.RemoveByRecordIdsFromDatabaseAsync(modifiedAddressRebateTable);
-
-            var addressPriceListTagIds = new List<string>(); 
-            foreach (var tag in addressPriceListTags)
-            {
-                addressPriceListTagIds.Add(tag.Id);
-            }
-
-            var addressRebateListTagIds = new List<string>();
-            foreach (var tag in addressRebateListTags)
-            {
-                addressRebateListTagIds.Add(tag.Id);
-            }
-
-            // remove address based sales detail
-            await DataAccessSalesDetailsMapper.Instance.Connection.RemoveModifiedTable(addressPriceListTagIds);
-
-            await DataAccessSalesDetailsMapper.Instance.Connection.RemoveModifiedTable(addressRebateListTagIds);
+            // remove based on sales tags: a general list by its id, an address list by its id and
+            // sales type
+            await _salesListDatabaseHandler.RemoveSalesList(depotPriceListTags.Concat(depotRebateListTags).Concat(addressPriceListTags).Concat(addressRebateListTags));
         }
 
         /// <summary>
@@ -152,16 +83,8 @@ namespace DorvaLin.Core.Storage.OpenSync
         /// </summary>
         private static OpenSyncSalesTag CreateSyncSalesTag<T>(SyncSalesOperationBase<T> operation, OpenSyncSalesType type) where T : ISyncSalesListBase
         {
-            var recordId = operation.RecordId;
-            if (type == OpenSyncSalesType.AddressPrice)
-            {
-                recordId = recordId.RemoveOccurencesOf(OpenSyncConstants.SyncSalesAddressPriceListPrefix);
-            }
-            else if (type == OpenSyncSalesType.AddressRebate)
-            {
-                recordId = recordId.RemoveOccurencesOf(OpenSyncConstants.SyncSalesAddressRebateListPrefix);
-            }
-            return new OpenSyncSalesTag(recordId, type);
+            // The record id is the list's id, the key the sales list handler stores lists under.
+            return new OpenSyncSalesTag(operation.RecordId, type);
         }
          
         /// <summary>
@@ -170,43 +93,12 @@ namespace DorvaLin.Core.Storage.OpenSync
         /// </summary>
         private async Task RemoveOfflineFiles(DataObjectTag[] dataObjects)
         {
-            var tasks = new List<Task>();
-            foreach (var syncOperation in dataObjects)
-            {
-                IStorageFile currentProcessedFile = null;
-                try
-                {
-                    currentProcessedFile = await GetDataObjectFileAsync(syncOperation);
-                    // Only the start of the delete is awaited here. The tasks are awaited in
-                    // batches after the loop.
-                    tasks.Add(currentProcessedFile.DeleteAsync());
-                }
-                catch(Exception e)
-                {
-                    Logger.LogException(e);
-                }
-                finally
-                {
-                    if (currentProcessedFile != null)
-                    {
-                        currentProcessedFile.Dispose();
-                    }
-                }
-            }
-
-            await BatchTasksAsync(tasks, BatchSize);
+            await MarkOldFilesAsInactive(dataObjects);
         }
 
         private async Task RemoveFileInfos(DataObjectTag[] dataObjects)
         {
-            var tasks = new List<Task>();
-            foreach (var dataObject in dataObjects)
-            {
-                // One removal task is created per tag. They are awaited in batches of BatchSize.
-                tasks.Add(OpenSyncDataAccessFileInfoMapper.Instance.RemoveFileInfosOfParentFromDatabaseAsync(dataObject));
-            }
-
-            await BatchTasksAsync(tasks, BatchSize);
+            await _databaseHandler.RemoveFileInfos(dataObjects);
         }
 
         #endregion ExecuteDeleteOperations
@@ -219,20 +111,19 @@ namespace DorvaLin.Core.Storage.OpenSync
         /// </summary>
         private async Task ExecuteAcknowledges(SyncOperationBase[] operations)
         {
-            await ExecuteDataObjectAcknowledges(operations.OfType<DataObjectSyncOperation>().ToList());
-            await ExecuteViewAcknowledgesClassifiedAsDataObjects(operations.OfType<ViewSyncOperation>().ToList());
+            await ExecuteAcknowledgeQueue(operations);
         }
 
         private async Task ExecuteDataObjectAcknowledges(IEnumerable<DataObjectSyncOperation> dataObjectSyncOperations)
         {
-            // Mark data object operations as done
-            await OpenSyncDataAccessBase.MarkOperationAsDoneFromDatabaseAsync(dataObjectSyncOperations.Select(x => x.OperationId));
+            // Mark data object operations as done: the local changes the server confirmed are cleared
+            await ClearDataObjectsAfterAcknowledge(dataObjectSyncOperations);
         }
 
         private async Task ExecuteViewAcknowledgesClassifiedAsDataObjects(IEnumerable<DataObjectSyncOperation> dataObjectSyncOperations)
         {
             // Mark view operations as done
-            await OpenSyncDataAccessBase.MarkOperationAsDoneFromDatabaseAsync(dataObjectSyncOperations.Select(x => x.OperationId));
+            await UpdateAcknowledgeViews(dataObjectSyncOperations);
         }
 
         #endregion ExecuteAcknowledges
@@ -243,16 +134,14 @@ namespace DorvaLin.Core.Storage.OpenSync
 
         private async Task<IReadOnlyCollection<OpenSyncLink>> GetLinkChangesAsync()
         {
-            return await OpenSyncSyncLinkMapper.Instance.GetChangedElementsFromDatabaseAsync();
+            return await GetDirtyRelationsAsync();
         }
 
         private async Task UploadLinkChanges(IReadOnlyCollection<OpenSyncLink> changedLinks)
         {
-            // The links are uploaded to the backend first. Post-processing runs only after the
-            // upload call returns without an exception.
-            await OpenSyncSyncLinkMapper.Instance.UploadChangedElementsToBackendAsync(changedLinks.Cast<OpenSyncLink>());
-
-            await OpenSyncSyncLinkMapper.Instance.PostProcessUploadedChangesAsync(changedLinks.Cast<OpenSyncLink>());
+            // The links are uploaded to the backend first; the uploaded ones are cleared only
+            // after the upload call returns without an exception.
+            await UploadChangedLinks(changedLinks);
         }
 
         #endregion UploadLinkChanges

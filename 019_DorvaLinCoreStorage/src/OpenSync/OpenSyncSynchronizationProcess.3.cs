@@ -40,8 +40,7 @@ namespace DorvaLin.Core.Storage.OpenSync
         /// </summary>
         private async Task BatchedParallelExecution(IEnumerable<Task> tasks, int batchSize)
         {
-            foreach (var batch in tasks.Batch(batchSize))
-                await Task.WhenAll(batch);
+            await BatchTasksAsync(tasks, batchSize);
         }
 
         private async Task UpdateDataObjectOperations(DataObjectSyncOperation[] operations, ISyncConfiguration syncConfiguration, CancellationToken? cancellationToken)
@@ -67,10 +66,10 @@ namespace DorvaLin.Core.Storage.OpenSync
             // The concrete operation type decides the list type: both price list kinds become
             // Pricelist, both rebate list kinds Rebatelist. Other operation types keep the Type
             // they already carry.
-            syncSalesListOperations.OfType<PriceListOperation>().ForEach(operation => operation.SalesList.Type = SyncSalesListType.Pricelist);
-            syncSalesListOperations.OfType<AddressPriceListOperation>().ForEach(operation => operation.SalesList.Type = SyncSalesListType.Pricelist);
-            syncSalesListOperations.OfType<RebateListOperation>().ForEach(operation => operation.SalesList.Type = SyncSalesListType.Rebatelist);
-            syncSalesListOperations.OfType<AddressRebateListOperation>().ForEach(operation => operation.SalesList.Type = SyncSalesListType.Rebatelist);
+            syncSalesListOperations.OfType<PriceListOperation>().ToList().ForEach(operation => operation.SalesList.Type = SyncSalesListType.Pricelist);
+            syncSalesListOperations.OfType<AddressPriceListOperation>().ToList().ForEach(operation => operation.SalesList.Type = SyncSalesListType.Pricelist);
+            syncSalesListOperations.OfType<RebateListOperation>().ToList().ForEach(operation => operation.SalesList.Type = SyncSalesListType.Rebatelist);
+            syncSalesListOperations.OfType<AddressRebateListOperation>().ToList().ForEach(operation => operation.SalesList.Type = SyncSalesListType.Rebatelist);
             await _salesListDatabaseHandler.StoreSalesList(syncSalesListOperations.Select(operation => operation.SalesList));
         }
 

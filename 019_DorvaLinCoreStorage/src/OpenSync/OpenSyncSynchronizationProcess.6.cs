@@ -59,8 +59,9 @@ namespace DorvaLin.Core.Storage.OpenSync
             // starts. Otherwise the log below would include totals from an earlier run.
             ResetOperationCounters();
             // Page 1 is loaded first and alone because its TotalPages decides how many more pages
-            // exist. With TotalPages 5, pages 2..5 are loaded afterwards.
-            var initialSyncOperationPage = await LoadOperationPage(caller, 1, cancellationToken);
+            // exist. With TotalPages 5, pages 2..5 are loaded afterwards. LoadOperationPage takes
+            // the zero-based index, so index 0 asks for page 1.
+            var initialSyncOperationPage = await LoadOperationPage(caller, 0, cancellationToken);
             if (syncType == SyncType.Initial)
             {
                 StoreSyncSummary(initialSyncOperationPage);

@@ -139,6 +139,7 @@ namespace DorvaLin.Core.Storage.OpenSync
                 {
                     case SyncOperationType.LinkForward:
                     case SyncOperationType.Create:
+                    case SyncOperationType.Update:
                         result.AddRange(
                             await this.ExecuteCreateAndUpdateOperations(
                                 syncConfiguration,
@@ -158,7 +159,7 @@ namespace DorvaLin.Core.Storage.OpenSync
                         await this.ExecuteAcknowledges(syncOperations).ConfigureAwait(false);
                         this._acknowledgeOperationsCount += syncOperations.Length;
                         break;
-                    // Operation types other than Create, LinkForward, Delete and Acknowledge are
+                    // Operation types other than Create, Update, LinkForward, Delete and Acknowledge are
                     // skipped without a result and without being counted.
                     default:
                         // non handled cases
@@ -187,9 +188,7 @@ namespace DorvaLin.Core.Storage.OpenSync
             // every time, whether or not a local copy already exists.
             var documentFile = this._offlineFileRepository.RecordFiles.GetOfflineFile(dataObject.ObjectTypeName, dataObject.GGUID, "0");
             await this.ExecuteRecordFileDownloadAsync(
-                async () => await documentFile
-                    .PutAsync(
-                        await this._onlineBackend.GetContentAsync(dataObject.GGUID, cancellationToken))
+                async () => await this._onlineBackend.DownloadDocument(dataObject.GGUID, documentFile, cancellationToken)
                     .ConfigureAwait(false),
                 cancellationToken).ConfigureAwait(false);
 
@@ -239,13 +238,11 @@ namespace DorvaLin.Core.Storage.OpenSync
                     {
                         downloadTasks.Add(
                             this.ExecuteRecordFileDownloadAsync(
-                                async () => await attachmentFile
-                                    .WriteContentAsync(
-                                        await this._onlineBackend.GetAttachmentContentAsync(
-                                            fileInfo.Id,
+                                async () => await this._onlineBackend.DownloadEmailAttachment(
                                             dataObject.GGUID,
-                                            this._objectRepository,
-                                            cancellationToken).ConfigureAwait(false))
+                                            fileInfo.Id,
+                                            attachmentFile,
+                                            cancellationToken)
                                     .ConfigureAwait(false),
                                 cancellationToken));
                     }
@@ -278,10 +275,13 @@ namespace DorvaLin.Core.Storage.OpenSync
             if (!await bodyFile.ExistsAsync().ConfigureAwait(false))
             {
                 await this.ExecuteRecordFileDownloadAsync(
-                    async () => await bodyFile
-                        .WriteContentAsync(
-                            await this._onlineBackend.GetEmailBodyContentAsync(dataObject.GGUID, cancellationToken).ConfigureAwait(false))
-                        .ConfigureAwait(false),
+                    async () =>
+                    {
+                        using (var body = await this._onlineBackend.GetEmailBody(dataObject.GGUID, cancellationToken).ConfigureAwait(false))
+                        {
+                            await bodyFile.WriteStreamAsync(body.Stream, cancellationToken).ConfigureAwait(false);
+                        }
+                    },
                     cancellationToken).ConfigureAwait(false);
             }
         }

@@ -48,15 +48,13 @@ namespace DorvaLin.Core.Storage.OpenSync
                 int imageMaxDimensionPixels =
                     _deviceDependentSizeCalculator.ConvertPointsToPixels(Dimensions.ProductCatalogImageMaxSize);
 
-                // The existing file's transient key is passed along when present, and null is
-                // passed when the record has no offline image yet.
+                // The image is written to the record's offline "IMAGE" file.
                 var imageFile = _offlineFileRepository.RecordFiles
                     .GetOfflineFile(dataObject.ObjectTypeName, dataObject.GGUID, "IMAGE");
 
                 await ExecuteRecordFileDownloadAsync(
-                    () => LoadImageAsync(dataObject.ObjectTypeName, dataObject.GGUID, FileType.Image,
-                        imageMaxDimensionPixels,
-                        imageFile?.TransientKey),
+                    () => _onlineBackend.DownloadDataObjectImage(dataObject.ObjectTypeName, dataObject.GGUID, imageFile,
+                        imageMaxDimensionPixels, imageMaxDimensionPixels, cancellationToken),
                     cancellationToken);
             }
         }

@@ -26,6 +26,7 @@ namespace DorvaLin.Core.Storage.Properties
             new ServiceAlias<IMetadataLoaderController, IMetadataLoaderRepository>(),
             new ServiceAlias<IMetadataUpdateController, IMetadataLoaderRepository>(),
             new ServiceImplementation<IMetadataRepository, MetadataRepository>(),
+            new ServiceImplementation<IMetadataSynchronizer, MetadataSynchronizer>(),
             new ServiceImplementation<IMetadataCachingController, MetadataCachingController>(),
             new ServiceImplementation<IDocumentCheckoutStorageStrategy, InternalFolderDocumentCheckoutStorageStrategy>(),
             new ServiceImplementation<ReadOnlyDocumentFileCache, ReadOnlyDocumentFileCache>(),

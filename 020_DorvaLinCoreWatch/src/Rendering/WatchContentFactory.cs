@@ -181,8 +181,8 @@ namespace DorvaLin.Core.Watch.Rendering
         /// </summary>
         private async Task<WatchContent> CreateFullWatchContentAsync()
         {
-            var pages = await _contentCache.GetRequiredPagesAsync(Enumerable.Empty<string>());
-            var images = await _contentCache.GetRequiredImagesAsync(Enumerable.Empty<string>());
+            var pages = await _contentCache.GetRequiredPagesAsync(Enumerable.Empty<string>(), null);
+            var images = await _contentCache.GetRequiredImagesAsync(Enumerable.Empty<string>(), null);
 
             return CreateWatchContent(pages, images, Enumerable.Empty<string>(), Enumerable.Empty<string>(), false);
         }
@@ -391,7 +391,7 @@ namespace DorvaLin.Core.Watch.Rendering
             // are not reused across sessions.
             if (!_renderers.TryGetValue(formDefinition, out IWatchFormRenderer renderer))
             {
-                renderer = _watchRendererFactory.CreateFormRenderer(formDefinition, FormState.Create);
+                renderer = _watchRendererFactory.CreateFormRenderer(formDefinition, FormState.Read);
                 _renderers[formDefinition] = renderer;
             }
             return renderer;
@@ -472,7 +472,7 @@ namespace DorvaLin.Core.Watch.Rendering
         private async Task DownloadImagesBatchedAsync(IEnumerable<WatchImageReference> imagesToDownload,
             CancellationToken? cancellationToken)
         {
-            foreach (var batch in imagesToDownload.Batch(IMAGE_BATCH_SIZE))
+            foreach (var batch in imagesToDownload.Chunk(IMAGE_BATCH_SIZE))
             {
                 // Up to 10 downloads run concurrently in each batch. Batches run one after
                 // another. For example, 25 images give batches of 10, 10 and 5.

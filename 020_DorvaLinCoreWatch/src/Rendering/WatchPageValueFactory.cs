@@ -35,13 +35,13 @@ namespace DorvaLin.Core.Watch.Rendering
             // The value is sent as UTC ticks so that the watch does the formatting.
             var serializedValue = (object)dateTime.Value.ToUniversalTime().Ticks;
 
-            // ShowTime is tested before UTCFormat, so a field with both flags is sent as a time.
-            if ((dateTimeFormatOption & DateTimeFormatOption.ShowTime) != 0)
+            // TimeOnly is tested before DateOnly, so a field with both flags is sent as a time.
+            if ((dateTimeFormatOption & DateTimeFormatOption.TimeOnly) != 0)
             {
                 return new UnformattedWatchPageValue(serializedValue, UnformattedWatchPageValueType.Time);
             }
 
-            if ((dateTimeFormatOption & DateTimeFormatOption.UTCFormat) != 0)
+            if ((dateTimeFormatOption & DateTimeFormatOption.DateOnly) != 0)
             {
                 return new UnformattedWatchPageValue(serializedValue, UnformattedWatchPageValueType.Date);
             }

@@ -6,6 +6,7 @@ using DorvaLin.Core.Base.Setting;
 using DorvaLin.Core.Base.Setting.Server;
 using DorvaLin.CrossApp.Core.Session.Security;
 using DorvaLin.CrossApp.Core.Session.Storage;
+using LorleRix.Backend.Session;
 
 namespace DorvaLin.CrossApp.Core.Session
 {
@@ -15,12 +16,18 @@ namespace DorvaLin.CrossApp.Core.Session
     /// </summary>
     internal class SessionHolder : ISessionHolder
     {
+        private readonly IBackendSession _backendSession;
         private IInternalAppSession _appSession;
         private IAppHttpSessionController _appHttpSessionController;
         private ISessionStorage _sessionStorage;
         private SessionToken _token;
 
         public event EventHandler Finished;
+
+        public SessionHolder(IBackendSession backendSession)
+        {
+            _backendSession = backendSession;
+        }
 
         public bool Temporary => _appSession?.Temporary ?? false;
 
@@ -52,6 +59,9 @@ namespace DorvaLin.CrossApp.Core.Session
             Settings = serverSettings;
             _sessionStorage = sessionStorage;
             _token = new SessionToken();
+
+            // The backend's calls go through the session's HTTP and REST controller.
+            _backendSession.Setup(appHttpSessionController, appHttpSessionController);
         }
 
         public void SetOwner(ISessionOwner sessionOwner)
@@ -69,6 +79,7 @@ namespace DorvaLin.CrossApp.Core.Session
             _sessionStorage = null;
             Owner = null;
             _token = null;
+            _backendSession.Reset();
 
             if (token != null)
             {

@@ -5,7 +5,7 @@ namespace LorleRix.DomainEntity.Tagging
 {
     /// <summary>
     /// A tag of a record: {"type": "user"|"aia"|"thirdparty", "value", "source", "category",
-    /// "description", "url"}.
+    /// "description", "url", "iconId"}.
     /// </summary>
     public class SmartTag
     {
@@ -27,6 +27,12 @@ namespace LorleRix.DomainEntity.Tagging
 
         [JsonProperty("url")]
         public string Url { get; }
+
+        /// <summary>
+        /// The id of the tag's icon (tags/icon/{IconId}); set from JSON only.
+        /// </summary>
+        [JsonProperty("iconId")]
+        public string IconId { get; private set; }
 
         [JsonConstructor]
         public SmartTag(SmartTagType type, string value, string source, string category, string description, string url)

@@ -18,6 +18,17 @@ namespace LorleRix.DomainEntity
 
         public PermissionRole Role { get; set; } = PermissionRole.Empty;
 
+        /// <summary>
+        /// Whether the object type of the filter is user-sensitive, as its definition says; set by
+        /// the factory that knows the definitions.
+        /// </summary>
+        public bool IsUserSensitive { get; private set; }
+
+        /// <summary>
+        /// Whether the object type's default role applies instead of Role.
+        /// </summary>
+        public bool UseDefaultObjectTypeRole { get; private set; }
+
         public bool IsEmpty => _entries.Count == 0;
 
         private TeamFilter(ObjectTypeName objectTypeName, IEnumerable<TeamFilterEntry> entries)
@@ -46,6 +57,16 @@ namespace LorleRix.DomainEntity
         public static TeamFilter CreateWithEntries(ObjectTypeName objectTypeName, params TeamFilterEntry[] entries)
         {
             return new TeamFilter(objectTypeName, entries);
+        }
+
+        public static TeamFilter CreateWithEntries(ObjectTypeName objectTypeName, IEnumerable<TeamFilterEntry> entries, PermissionRole role)
+        {
+            return new TeamFilter(objectTypeName, entries) { Role = role };
+        }
+
+        public static TeamFilter CreateWithEntries(ObjectTypeName objectTypeName, IEnumerable<TeamFilterEntry> entries, bool isUserSensitive, bool useDefaultObjectTypeRole)
+        {
+            return new TeamFilter(objectTypeName, entries) { IsUserSensitive = isUserSensitive, UseDefaultObjectTypeRole = useDefaultObjectTypeRole };
         }
 
         public bool ContainsSystemEntry(TeamFilterSystemEntry systemEntry)
@@ -92,7 +113,7 @@ namespace LorleRix.DomainEntity
                     entries.Add(TeamFilterEntry.CreateByOid(user.Oid));
                 }
             }
-            return new TeamFilter(ObjectTypeName, entries) { Role = Role };
+            return new TeamFilter(ObjectTypeName, entries) { Role = Role, IsUserSensitive = IsUserSensitive, UseDefaultObjectTypeRole = UseDefaultObjectTypeRole };
         }
 
         public IEnumerator<TeamFilterEntry> GetEnumerator()

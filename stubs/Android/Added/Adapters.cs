@@ -204,7 +204,7 @@ namespace Android.Widget
     }
 
     [Register("android/widget/GridView", DoNotGenerateAcw = true)]
-    public class GridView : AbsListView
+    public partial class GridView : AbsListView
     {
         public GridView(Context context)
             : base(context)

@@ -144,6 +144,8 @@ namespace Android.Widget
 
         public void SetImageViewResource(int viewId, int srcId) => Actions.Add((viewId, "setImageResource", srcId));
 
+        public void SetImageViewBitmap(int viewId, Android.Graphics.Bitmap bitmap) => Actions.Add((viewId, "setImageBitmap", bitmap));
+
         public void SetInt(int viewId, string methodName, int value) => Actions.Add((viewId, methodName, value));
 
         public void SetOnClickPendingIntent(int viewId, Android.App.PendingIntent pendingIntent) => Actions.Add((viewId, "setOnClickPendingIntent", pendingIntent));

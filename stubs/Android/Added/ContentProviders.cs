@@ -173,8 +173,6 @@ namespace Android.Database
                 _row = row;
             }
 
-            public RowBuilder Add(Java.Lang.Object columnValue) => AddValue(columnValue);
-
             public RowBuilder Add(string columnValue) => AddValue(columnValue);
 
             public RowBuilder Add(long columnValue) => AddValue(columnValue);

@@ -125,7 +125,7 @@ namespace Android.Animation
     }
 
     [Register("android/animation/ValueAnimator", DoNotGenerateAcw = true)]
-    public class ValueAnimator : Animator
+    public partial class ValueAnimator : Animator
     {
         readonly List<IAnimatorUpdateListener> _updateListeners = new List<IAnimatorUpdateListener>();
         float[] _values = new float[0];

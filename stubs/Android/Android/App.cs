@@ -99,7 +99,7 @@ namespace Android.App
 
     // An activity: its lifecycle methods tell the application's lifecycle callbacks, as on a device.
     [Register("android/app/Activity", DoNotGenerateAcw = true)]
-    public class Activity : ContextThemeWrapper
+    public partial class Activity : ContextThemeWrapper
     {
         public Activity()
         {
@@ -231,6 +231,10 @@ namespace Android.App
         protected internal virtual void OnDestroy()
         {
             IsDestroyed = true;
+            lock (_task)
+            {
+                _task.Remove(this);
+            }
             Application?.Dispatch(c => c.OnActivityDestroyed(this));
         }
 
@@ -290,6 +294,10 @@ namespace Android.App
         {
             AttachBaseContext(baseContext);
             Intent = intent;
+            lock (_task)
+            {
+                _task.Add(this);
+            }
         }
     }
 

@@ -28,7 +28,7 @@ namespace Android.Content
 namespace Android.App
 {
     [Register("android/app/Dialog", DoNotGenerateAcw = true)]
-    public class Dialog : Java.Lang.Object
+    public partial class Dialog : Java.Lang.Object
     {
         public Dialog(Context context)
         {
@@ -160,16 +160,14 @@ namespace Android.App
 
             public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(DialogButtonType.Neutral, text, handler);
 
-            public AlertDialog Create()
+            public virtual AlertDialog Create()
             {
-                var dialog = new AlertDialog(_context)
-                {
-                    Title = _title,
-                    Message = _message,
-                    View = _view,
-                    Items = _items,
-                    _itemsHandler = _itemsHandler,
-                };
+                var dialog = NewDialog(_context);
+                dialog.Title = _title;
+                dialog.Message = _message;
+                dialog.View = _view;
+                dialog.Items = _items;
+                dialog._itemsHandler = _itemsHandler;
                 dialog.SetCancelable(_cancelable);
                 foreach (DialogButtonType type in new[] { DialogButtonType.Positive, DialogButtonType.Negative, DialogButtonType.Neutral })
                 {
@@ -181,6 +179,8 @@ namespace Android.App
                 }
                 return dialog;
             }
+
+            protected virtual AlertDialog NewDialog(Context context) => new AlertDialog(context);
 
             public AlertDialog Show()
             {

@@ -35,7 +35,7 @@ namespace Android.Graphics
 
         public static Color Transparent => new Color(0);
 
-        public static explicit operator int(Color color) => color._argb;
+        public static implicit operator int(Color color) => color._argb;
 
         public static Color Black => new Color(0, 0, 0);
 
@@ -98,7 +98,7 @@ namespace Android.Graphics
 namespace Android.Graphics.Drawables
 {
     [Register("android/graphics/drawable/Drawable", DoNotGenerateAcw = true)]
-    public abstract class Drawable : Java.Lang.Object
+    public abstract partial class Drawable : Java.Lang.Object
     {
         protected Drawable()
         {

@@ -18,6 +18,8 @@ namespace Android.Content.PM
         public int Theme { get; set; }
 
         public Android.OS.Bundle MetaData { get; set; } = new Android.OS.Bundle();
+
+        public string LoadLabel(PackageManager pm) => pm.GetApplicationLabel(this);
     }
 
     [Register("android/content/pm/PackageInfo", DoNotGenerateAcw = true)]

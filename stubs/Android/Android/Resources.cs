@@ -44,7 +44,7 @@ namespace Android.Content.Res
         }
 
         // "8dp", "12sp", "3px" in pixels on the host screen.
-        float Dimension(string text)
+        internal float Dimension(string text)
         {
             text = text.Trim();
             var unit = new string(text.SkipWhile(c => char.IsDigit(c) || c == '.' || c == '-').ToArray());

@@ -27,7 +27,7 @@ namespace Android.Text
     {
     }
 
-    public static class TextUtils
+    public static partial class TextUtils
     {
         public static bool IsEmpty(string text) => string.IsNullOrEmpty(text);
 

@@ -255,12 +255,26 @@ namespace Android.Views
         public void Layout(int l, int t, int r, int b)
         {
             bool changed = l != Left || t != Top || r != Right || b != Bottom;
+            int oldWidth = Right - Left, oldHeight = Bottom - Top;
             Left = l;
             Top = t;
             Right = r;
             Bottom = b;
             _layoutRequested = false;
+            if (r - l != oldWidth || b - t != oldHeight)
+            {
+                OnSizeChanged(r - l, b - t, oldWidth, oldHeight);
+            }
             OnLayout(changed, l, t, r, b);
+        }
+
+        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh)
+        {
+        }
+
+        // The host scrolls no view past its edge, so this is never reached.
+        protected virtual void OnOverScrolled(int scrollX, int scrollY, bool clampedX, bool clampedY)
+        {
         }
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
@@ -475,7 +489,12 @@ namespace Android.Views
             {
                 child.DispatchAttachedToWindow();
             }
+            OnViewAdded(child);
             RequestLayout();
+        }
+
+        public virtual void OnViewAdded(View child)
+        {
         }
 
         public virtual void RemoveView(View view)
@@ -1077,7 +1096,7 @@ namespace Android.Views
         }
 
         // The attributes of one element of a layout file, as the view's constructor receives them.
-        sealed class XmlAttributeSet : Java.Lang.Object, IAttributeSet
+        internal sealed class XmlAttributeSet : Java.Lang.Object, IAttributeSet
         {
             readonly System.Xml.Linq.XElement _element;
 
@@ -1089,6 +1108,12 @@ namespace Android.Views
             public string Value(string name)
             {
                 return (string)_element.Attribute(System.Xml.Linq.XName.Get(name, AndroidNs));
+            }
+
+            // An attribute of the app's own (res-auto) or the android namespace, by its name.
+            public string AnyValue(string name)
+            {
+                return (string)_element.Attributes().FirstOrDefault(a => a.Name.LocalName == name && (a.Name.NamespaceName == AndroidNs || a.Name.NamespaceName.StartsWith("http://schemas.android.com/apk/res", StringComparison.Ordinal)));
             }
         }
     }

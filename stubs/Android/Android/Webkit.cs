@@ -39,7 +39,7 @@ namespace Android.Webkit
     }
 
     [Register("android/webkit/WebView", DoNotGenerateAcw = true)]
-    public class WebView : ViewGroup
+    public partial class WebView : ViewGroup
     {
         readonly Dictionary<string, Java.Lang.Object> _javascriptInterfaces = new Dictionary<string, Java.Lang.Object>();
 

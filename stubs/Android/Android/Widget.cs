@@ -176,7 +176,7 @@ namespace Android.Widget
     }
 
     [Register("android/widget/RelativeLayout", DoNotGenerateAcw = true)]
-    public class RelativeLayout : ViewGroup
+    public partial class RelativeLayout : ViewGroup
     {
         public RelativeLayout(Context context)
             : base(context)
@@ -241,7 +241,7 @@ namespace Android.Widget
     }
 
     [Register("android/widget/ScrollView", DoNotGenerateAcw = true)]
-    public class ScrollView : FrameLayout
+    public partial class ScrollView : FrameLayout
     {
         public ScrollView(Context context)
             : base(context)
@@ -596,7 +596,7 @@ namespace Android.Widget
     }
 
     [Register("android/widget/ProgressBar", DoNotGenerateAcw = true)]
-    public class ProgressBar : View
+    public partial class ProgressBar : View
     {
         int _progress;
 

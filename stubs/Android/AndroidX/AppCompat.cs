@@ -55,7 +55,7 @@ namespace AndroidX.ConstraintLayout.Widget
 namespace AndroidX.Fragment.App
 {
     [Register("androidx/fragment/app/FragmentActivity", DoNotGenerateAcw = true)]
-    public class FragmentActivity : Android.App.Activity
+    public partial class FragmentActivity : Android.App.Activity
     {
         public FragmentActivity()
         {

@@ -17,6 +17,11 @@ namespace Java.IO
         {
         }
 
+        public File(string parent, string child)
+            : this(System.IO.Path.Combine(parent, child))
+        {
+        }
+
         public string Path { get; }
 
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);

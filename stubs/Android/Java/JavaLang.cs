@@ -6,7 +6,7 @@ using Java.Interop;
 namespace Java.Lang
 {
     [Register("java/lang/Object", DoNotGenerateAcw = true)]
-    public class Object : IJavaObject, IJavaPeerable
+    public partial class Object : IJavaObject, IJavaPeerable
     {
         static readonly JniPeerMembers _members = new XAPeerMembers("java/lang/Object", typeof(Object));
 
@@ -184,6 +184,15 @@ namespace Java.Lang
     {
         public RuntimeException(string message)
             : base(message)
+        {
+        }
+    }
+
+    [Register("java/lang/UnsupportedOperationException", DoNotGenerateAcw = true)]
+    public class UnsupportedOperationException : RuntimeException
+    {
+        public UnsupportedOperationException()
+            : base(null)
         {
         }
     }

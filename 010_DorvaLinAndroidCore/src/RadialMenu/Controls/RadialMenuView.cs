@@ -6,7 +6,6 @@ using Android.App;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Graphics.Drawables.Shapes;
 using Android.Util;
 using Android.Views;
 using Android.Views.Animations;

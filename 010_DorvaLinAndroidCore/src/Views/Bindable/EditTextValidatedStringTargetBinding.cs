@@ -84,7 +84,7 @@ namespace DorvaLin.Android.Core.Views.Bindable
             {
                 var result = _validatedString.ValidateAndSet(editText.Text);
                 // On failure the text is restored from the model, dropping the rejected input.
-                if (result != ValueValidationResult.Success)
+                if (result != ValueValidationResult.Accepted)
                 {
                     UpdateEditText();
                     // Moves the cursor to the end after the restore; for example, restored text

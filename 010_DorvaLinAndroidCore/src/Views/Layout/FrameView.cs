@@ -5,7 +5,6 @@ using Android.Views;
 using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Views.Bindable;
-using DorvaLin.Android.Core.Views.Util.Bindings;
 using DorvaLin.Android.Core.Views.Widget;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Framework.Layout;

@@ -17,7 +17,7 @@ namespace DorvaLin.Android.Core.Views.Layout
     {
         private readonly bool _shownInPopup;
         private CrossSizeRequest _requestedSize;
-        private IRootAwareWidgetView _rootAwareWidgetView;
+        private IRootAwareWidgetView<Size> _rootAwareWidgetView;
         private Size _lastKnownSize;
 
         public View RootWidgetView { get; private set; }
@@ -82,7 +82,7 @@ namespace DorvaLin.Android.Core.Views.Layout
             parentLayout?.RemoveView(rootWidgetView);
 
             RootWidgetView = rootWidgetView;
-            _rootAwareWidgetView = RootWidgetView as IRootAwareWidgetView;
+            _rootAwareWidgetView = RootWidgetView as IRootAwareWidgetView<Size>;
 
             var formMargin = CalculateFormMargin(rootWidgetView);
 

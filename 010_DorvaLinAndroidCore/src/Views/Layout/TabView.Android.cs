@@ -155,7 +155,7 @@ namespace DorvaLin.Android.Core.Views.Layout
 
 			// Only forward-style navigation with a frame already shown is animated. Back
 			// navigation, and the first frame shown, replace the content at once.
-			if (_tabFrame.ChildCount > 0 && frame.DirectionHint != NavigationDirection.Back)
+			if (_tabFrame.ChildCount > 0 && frame.DirectionHint != NavigationDirection.Backward)
 			{
 				// remove any other views lying around (left over from previous transition)
 				for (var i = _tabFrame.ChildCount - 1; i > 0; i--)

@@ -11,7 +11,7 @@ namespace DorvaLin.Android.Core.Views.Widget
 	public class CrossWidget : CrossWidgetBase<View>
 	{
 		public CrossWidget(IBaseViewModel viewModel, View platformView) : base(viewModel,
-			new CrossView(platformView))
+			CrossView.Create(platformView))
 		{
 		}
 	}

@@ -47,7 +47,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
                 // Dismissal is posted to the main thread because the dialog await may resume
                 // elsewhere; the dismiss task is not awaited, so this method can return before the
                 // form closes.
-                _mainThreadDispatcher.Invoke(() => sourceForm.DismissAsync(ModalFormResultType.Cancel));
+                _mainThreadDispatcher.Invoke(() => sourceForm.DismissAsync(ModalFormResultType.Negative));
             }
         }
 

@@ -18,19 +18,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 		{
 			// Having no source form counts as not dismissable, so the command stays disabled.
 			bool isDismissable = ExecutionContext.SourceForm?.IsDismissable ?? false;
-			return isDismissable ? CommandCanExecuteState.Enabled : CommandCanExecuteState.Disabled;
+			return isDismissable ? CommandCanExecuteState.Executable : CommandCanExecuteState.NotExecutable;
 		}
 
 		public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default(CancellationToken))
 		{
 			// Checked again because execution can be requested without going through CanExecute,
 			// and SourceForm is dereferenced below.
-			if (CanExecute() != CommandCanExecuteState.Enabled)
+			if (CanExecute() != CommandCanExecuteState.Executable)
 			{
 				return CommandResult.Failure;
 			}
 
-			await ExecutionContext.SourceForm.DismissAsync(ModalFormResultType.Ok);
+			await ExecutionContext.SourceForm.DismissAsync(ModalFormResultType.Positive);
 
 			return CommandResult.Success;
 		}

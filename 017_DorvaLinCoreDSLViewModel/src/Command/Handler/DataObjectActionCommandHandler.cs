@@ -79,14 +79,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         {
             if (!TryGetTargetObjectType(out var targetObjectType))
             {
-                return CommandCanExecuteState.Error;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // Until the complete record has loaded, the state is Pending rather than Error, so the
             // command is not reported as failing while the load is still in progress.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out var coreDataObject))
             {
-                return CommandCanExecuteState.Pending;
+                return CommandCanExecuteState.Indeterminate;
             }
 
             // In edit mode the record must already be the editing copy. Outside edit mode any
@@ -96,10 +96,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
                 !IsEditable(coreDataObject) || IsInEditMode() && !coreDataObject.IsEditingObject ||
                 !EvaluateCanExecuteScripts(coreDataObject))
             {
-                return CommandCanExecuteState.Error;
+                return CommandCanExecuteState.NotExecutable;
             }
             
-            return CommandCanExecuteState.Ready;
+            return CommandCanExecuteState.Executable;
         }
 
         /// <summary>
@@ -316,7 +316,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
                 return true;
             }
 
-            var validationResult = await coreDataObject.ValidateAsync(CoreDataValidationType.Save);
+            var validationResult = await coreDataObject.ValidateAsync(CoreDataValidationType.All);
             // Warnings and lower levels do not block saving; only Error-level issues send the
             // record to the edit form. An empty result counts as valid.
             return validationResult.All(issue => issue.Level != ValidationIssueLevel.Error);

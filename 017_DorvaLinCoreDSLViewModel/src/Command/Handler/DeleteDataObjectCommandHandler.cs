@@ -62,10 +62,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
                 || !ExecutionContext.TryGetSourceObject(out ICoreDataObject coreDataObject)
                 || !IsDataObjectDeletable(coreDataObject))
             {
-                return CommandCanExecuteState.CannotExecute;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.CanExecute;
+            return CommandCanExecuteState.Executable;
         }
 
         private bool IsDataObjectDeletable(ICoreDataObject coreDataObject)
@@ -295,7 +295,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
             {
                 if (ExecutionContext.SourceForm != null)
                 {
-                    await ExecutionContext.SourceForm.DismissAsync(ModalFormResultType.Failure);
+                    await ExecutionContext.SourceForm.DismissAsync(ModalFormResultType.Negative);
                 }
 
                 return CommandResult.Failure;

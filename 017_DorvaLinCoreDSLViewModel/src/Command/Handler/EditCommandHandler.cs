@@ -72,22 +72,22 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
             if (executionContext == null ||
                 executionContext.SourceForm?.Mode != Model.Form.FormState.View)
             {
-                return CommandCanExecuteState.False;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // Until the shared task has produced a data object, the state is Pending rather than
             // False.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out var coreDataObject))
             {
-                return CommandCanExecuteState.Pending;
+                return CommandCanExecuteState.Indeterminate;
             }
 
             if (!IsRecordEditable(coreDataObject))
             {
-                return CommandCanExecuteState.False;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.True;
+            return CommandCanExecuteState.Executable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default(CancellationToken))

@@ -101,12 +101,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
     /// </summary>
     public override CommandCanExecuteState CanExecute()
     {
-      if (ExecutionContext.SourceForm?.Mode == FormState.Create || !ExecutionContext.TryGetSourceObject(out ICoreDataObject dataObject) || dataObject == null)
+      if (ExecutionContext.SourceForm?.Mode == FormState.Edit || !ExecutionContext.TryGetSourceObject(out ICoreDataObject dataObject) || dataObject == null)
       {
-        return CommandCanExecuteState.VisibleInvalid;
+        return CommandCanExecuteState.NotExecutable;
       }
 
-      return CommandCanExecuteState.VisibleAndEnabled;
+      return CommandCanExecuteState.Executable;
     }
 
     public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default(CancellationToken))

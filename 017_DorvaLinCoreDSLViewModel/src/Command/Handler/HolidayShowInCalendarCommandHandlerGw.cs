@@ -17,7 +17,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 	/// <summary>
 	/// Handles the open-calendar command for holidays only when the backend is the XRM server.
 	/// </summary>
-	[HandlerForCommand(CommandIds.Holiday.OpenCalendar, Backend = Backend.XrmServer)]
+	[HandlerForCommand(CommandIds.Holiday.OpenCalendar, Backend = LorleRix.Backend.Server.XrmBackend.Gw)]
 	public class HolidayShowInCalendarCommandHandlerGw : CommandHandler
 	{
 		private readonly INavigationDecisionService _navigationDecisionService;
@@ -50,17 +50,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 				&& (coreDataObject?.ObjectTypeName == ObjectTypeNames.Holiday)
 				&& _inAppDefinitionRepository.TryGetInApp("smartdesign.calendar", out _))
 			{
-				return CommandCanExecuteState.Enabled;
+				return CommandCanExecuteState.Executable;
 			}
 
-			return CommandCanExecuteState.Hidden;
+			return CommandCanExecuteState.NotExecutable;
 		}
 
 		public override Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default)
 		{
 			// Execution re-checks the same conditions because the state may have changed since the
 			// command was shown.
-			if (CanExecute() != CommandCanExecuteState.Enabled)
+			if (CanExecute() != CommandCanExecuteState.Executable)
 			{
 				return Task.FromResult(CommandResult.Failure);
 			}

@@ -35,7 +35,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 		public override CommandCanExecuteState CanExecute()
 		{
 			// Hidden when neither intent parameter holds a value.
-			return string.IsNullOrEmpty(GetNavigationIntentId()) ? CommandCanExecuteState.Hidden : CommandCanExecuteState.Enabled;
+			return string.IsNullOrEmpty(GetNavigationIntentId()) ? CommandCanExecuteState.NotExecutable : CommandCanExecuteState.Executable;
 		}
 
 		public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default)

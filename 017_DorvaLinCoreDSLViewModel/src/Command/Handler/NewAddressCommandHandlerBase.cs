@@ -93,7 +93,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 		{
 			// The business card is linked only after a real save, and before the base closes the
 			// form, while the saved record can still be read from it.
-			if(modalFormResult.Type == ModalFormResultType.Saved)
+			if(modalFormResult.Type == ModalFormResultType.Positive)
 			{
 				var addressCommandParameters = commandParameters as INewAddressCommandParameters;
 

@@ -274,7 +274,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         /// </summary>
         private static void OpenAfterSaving(IFormViewModel sourceForm, ModalFormResult modalFormResult)
         {
-            if (modalFormResult.Type != ModalFormResultType.Success)
+            if (modalFormResult.Type != ModalFormResultType.Positive)
                 return;
 
             var coreDataObject = (sourceForm.Context.Primary as IContextItemWithDataObject)?.DataObject;
@@ -282,7 +282,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
                 return; // should not happen
 
             var contextItem = new DataObjectWithCustomMassDataContextItem(new[] { coreDataObject }, coreDataObject, coreDataObject.ObjectTypeDefinition?.ListSummary);
-            var intentProperty = new IntentProperty("smartdesign.base.OpenRecordWithList", FormState.List, IntentType.Loading);
+            var intentProperty = new IntentProperty("smartdesign.base.OpenRecordWithList", FormState.Read, IntentType.Loading);
 
             sourceForm.Navigate(intentProperty, contextItem);
         }

@@ -80,7 +80,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         {
             // A cancelled or missing modal result means nothing was saved, so the "more photos"
             // prompt is skipped.
-            if (modalFormResult == null || modalFormResult.Type == ModalFormResultType.Cancelled)
+            if (modalFormResult == null || modalFormResult.Type == ModalFormResultType.Negative)
             {
                 return Task.FromResult(true);
             }

@@ -64,10 +64,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 			// While the result is still pending, the state is Undefined rather than False.
 			if (!_isAvailableTask.TryGetResult(out bool isAvailable))
 			{
-				return CommandCanExecuteState.Undefined;
+				return CommandCanExecuteState.Indeterminate;
 			}
 
-			return isAvailable ? CommandCanExecuteState.True : CommandCanExecuteState.False;
+			return isAvailable ? CommandCanExecuteState.Executable : CommandCanExecuteState.NotExecutable;
 		}
 
 		public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default(CancellationToken))

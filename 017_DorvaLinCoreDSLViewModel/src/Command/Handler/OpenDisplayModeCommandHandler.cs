@@ -38,10 +38,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 			if ((Parameters != null) && !string.IsNullOrEmpty(Parameters?.NavigationIntentId) && (ExecutionContext.SourceForm?.SourceIntent?.Id != Parameters.NavigationIntentId)
 				&& ExecutionContext.TryGetSourceObject<IMassDataContextItem>(out _))
 			{
-				return CommandCanExecuteState.Enabled;
+				return CommandCanExecuteState.Executable;
 			}
 
-			return CommandCanExecuteState.Hidden;
+			return CommandCanExecuteState.NotExecutable;
 		}
 
 		public override Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default)

@@ -23,10 +23,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
             // open its report externally.
             if (!TryGetReportViewer(out var reportViewerViewModel) || !reportViewerViewModel.CanOpenExternally)
             {
-                return CommandCanExecuteState.Hidden;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Enabled;
+            return CommandCanExecuteState.Executable;
         }
 
         /// <inheritdoc />

@@ -99,19 +99,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         public override CommandCanExecuteState CanExecute()
         {
             // Don't allow to open survey templates inside a new questionnaire
-            var isNewQuestionnaire = ExecutionContext.SourceForm?.Mode == FormState.Create;
+            var isNewQuestionnaire = ExecutionContext.SourceForm?.Mode == FormState.Edit;
 
             // Hidden inside a questionnaire that is still being created, and when the
             // Questionnaire type is unknown or may not be created.
             if (isNewQuestionnaire || !_objectTypeDefinitionRepository.TryGetObjectTypeDefinition(ObjectTypeNames.Questionnaire, out var questionnaireDefinition) || !questionnaireDefinition.CanCreate)
-                return CommandCanExecuteState.DoNotExecute;
+                return CommandCanExecuteState.NotExecutable;
 
             // The source record may still be loading. Unknown lets the command be asked again once
             // the task has a result, instead of being disabled for good.
             if (!_sourceCoreDataObjectCommandTask.TryGetResult(out _))
-                return CommandCanExecuteState.Unknown;
+                return CommandCanExecuteState.Indeterminate;
 
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default)

@@ -32,7 +32,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 			// Anything other than an opportunity position closes the form as canceled.
 			if (positionCoreDataObject == null || positionCoreDataObject.ObjectTypeName != ObjectTypeNames.OpportunityPosition)
 			{
-				sourceForm.DismissAsync(ModalFormResultType.Canceled).Forget();
+				sourceForm.DismissAsync(ModalFormResultType.Negative).Forget();
 				return;
 			}
 
@@ -46,7 +46,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 			await positionCoreDataObject.OnBeforeSaveAsync();
 
 			positionCoreDataObject.MarkAsDirty();
-			sourceForm.DismissAsync(ModalFormResultType.OK).Forget();
+			sourceForm.DismissAsync(ModalFormResultType.Positive).Forget();
 		}
 
 		private async Task<bool> ValidatePositionAsync(IFormViewModel sourceForm, ICoreDataObject coreDataObject)

@@ -62,7 +62,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         {
             if (!_featureSet.EventRegistrationEditing.IsAvailable)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             return base.CanExecute();

@@ -18,7 +18,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
     /// Bound only for the server backend, because the user GUID is looked up in the server's
     /// permission owners.
     /// </summary>
-    [HandlerForCommand("smartdesign.address.saveAddress", Backend = XrmBackend.Server)]
+    [HandlerForCommand("smartdesign.address.saveAddress")]
     public class SaveAddressRecordCommandHandler : SaveChangesCommandHandler
     {
         private static readonly FieldName SysUsernameField = "ADDRESSSYSUSERNAME";

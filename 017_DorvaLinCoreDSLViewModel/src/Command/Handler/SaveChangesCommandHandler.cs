@@ -96,10 +96,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
             // condition again because the state may change between CanExecute and execution.
             if (selectedForm == null || selectedForm.Mode != FormState.Edit)
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Enabled;
+            return CommandCanExecuteState.Executable;
         }
         
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default)
@@ -568,7 +568,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         {
             // The form is dismissed only when the user presses Close in the dialog. Purging runs
             // right after the dialog returns.
-            await ShowDismissEditFormDialogAsync(Strings.ConflictOnSaveItemDeletedMessage, ModalFormResultType.Disposed);
+            await ShowDismissEditFormDialogAsync(Strings.ConflictOnSaveItemDeletedMessage, ModalFormResultType.Negative);
 
             PurgeRecordForms(contextItem.Gguid);
 
@@ -577,7 +577,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 
         private async Task<CommandResult> HandleDataObjectNotFoundAfterSavingAsync(ICoreDataObject coreDataObject, string? errorMessageToDisplay)
         {
-            await ShowDismissEditFormDialogAsync(errorMessageToDisplay ?? Strings.ErrorDataObjectUnavailableAfterSaving, ModalFormResultType.Canceled);
+            await ShowDismissEditFormDialogAsync(errorMessageToDisplay ?? Strings.ErrorDataObjectUnavailableAfterSaving, ModalFormResultType.Negative);
 
             PurgeRecordForms(coreDataObject.GGUID);
 

@@ -121,7 +121,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
                 WindowManager.Purge(
                     form => FormContainsDataObjectWithGuid(form, contextItem.DataObject?.GGUID));
 
-                await sourceForm.DismissAsync(ModalFormResultType.FinishedWithoutSave);
+                await sourceForm.DismissAsync(ModalFormResultType.Negative);
             }
             catch (Exception exception)
             {

@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
     /// Registration saves need the server, because the state is set by a separate backend call
     /// after the record is saved.
     /// </summary>
-    [HandlerForCommand("smartdesign.registration.saveRegistration", Backend = LorleRix.Backend.Server.XrmBackend.Server)]
+    [HandlerForCommand("smartdesign.registration.saveRegistration")]
     public class SaveEventRegistrationCommandHandler : SaveChangesCommandHandler
     {
         private readonly IWindowManager _windowManager;
@@ -47,7 +47,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         {
             if (!_featureSet.EventRegistrationEditing.IsAvailable)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             return base.CanExecute();

@@ -58,19 +58,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         {
             if (!ExecutionContext.TryGetSourceObject<IMassDataContextItemWithObjectTypeFilter>(out var massDataContextItem))
             {
-                return CommandCanExecuteState.NeverExecutable;
+                return CommandCanExecuteState.NotExecutable;
             }
             
             if (!(massDataContextItem is DossierMassDataContextItem dossierMassDataContextItem))
             {
-                return CommandCanExecuteState.AlwaysExecutable;
+                return CommandCanExecuteState.Executable;
             }
 
             // With server support, the dossier kind does not matter, so no section change
             // subscription is needed.
             if (_serverFeatureSet.CollectionDossierSupportsTypeFiltering.IsAvailable)
             {
-                return CommandCanExecuteState.AlwaysExecutable;
+                return CommandCanExecuteState.Executable;
             }
             
             // The dossier is kept so Unload can unsubscribe from the same instance it subscribed
@@ -89,10 +89,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
             
             if (!_dossierMassDataContextItem.IsCollectionDossier)
             {
-                return CommandCanExecuteState.AlwaysExecutable;
+                return CommandCanExecuteState.Executable;
             }
 
-            return CommandCanExecuteState.NeverExecutable;
+            return CommandCanExecuteState.NotExecutable;
         }
 
         private void OnSectionChanged(object sender, EventArgs eventArgs)

@@ -42,10 +42,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
             if (!ExecutionContext.TryGetSourceObject<ViewContentMassDataContextItem>(out var viewContentMassDataContextItem) || 
                 viewContentMassDataContextItem?.ObjectType?.Name != ObjectTypeNames.Address || HideMaps)
             {
-                return CommandCanExecuteState.NeverExecutable;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.AlwaysExecutable;
+            return CommandCanExecuteState.Executable;
         }
 
         public override Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default)

@@ -34,10 +34,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         {
             if (ExecutionContext.SourceForm?.RootWidget is TableViewModel)
             {
-                return CommandCanExecuteState.AlwaysExecutable;
+                return CommandCanExecuteState.Executable;
             }
 
-            return CommandCanExecuteState.NeverExecutable;
+            return CommandCanExecuteState.NotExecutable;
         }
 
         public override Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default)

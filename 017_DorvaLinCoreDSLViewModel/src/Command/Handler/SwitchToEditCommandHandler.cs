@@ -49,7 +49,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
             // unless an edit state is known to exist.
             if (hasEditState != true)
             {
-                return CommandCanExecuteState.NotEnabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // Only a form with an edit state reaches the base rules; they can still disable the

@@ -71,24 +71,24 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         {
             // Offered only while the form is in its default mode; this also refuses when there is
             // no context or form.
-            if (ExecutionContext?.SourceForm?.Mode != FormState.Default)
+            if (ExecutionContext?.SourceForm?.Mode != FormState.Read)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // Undefined while the complete record is still loading, so the state can change once
             // it arrives.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out var coreDataObject))
             {
-                return CommandCanExecuteState.Undefined;
+                return CommandCanExecuteState.Indeterminate;
             }
 
             if (!IsRecordWritable(coreDataObject))
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(

@@ -99,7 +99,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 
         public override CommandCanExecuteState CanExecute()
         {
-            return IsAvailable() ? CommandCanExecuteState.Enabled : CommandCanExecuteState.NotEnabled;
+            return IsAvailable() ? CommandCanExecuteState.Executable : CommandCanExecuteState.NotExecutable;
         }
 
         /// <summary>

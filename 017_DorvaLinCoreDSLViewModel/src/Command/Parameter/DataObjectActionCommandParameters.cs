@@ -26,7 +26,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Parameter
         /// Defaults to continuing on error messages when the definition leaves the mode out.
         /// </summary>
         [CommandParameter(Name = "validationMode")]
-        public ValidationMode ValidationMode { get; set; } = ValidationMode.ContinueOnErrorMessages;
+        public ValidationMode ValidationMode { get; set; } = ValidationMode.Default;
 
         #endregion
         

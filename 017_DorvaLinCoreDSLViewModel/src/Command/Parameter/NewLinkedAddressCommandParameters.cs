@@ -14,5 +14,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Parameter
 		public AddressImage BusinessCardImage { get; set; }
 
 		public ICoreDataObject ParentCompanyDataObject { get; set; }
+
+		public System.Collections.Generic.Dictionary<LorleRix.DomainEntity.FieldName, object> InitialFieldValues { get; set; }
+
+		public bool OpenAfterSaving { get; set; }
 	}
 }

@@ -72,9 +72,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Converter.ServerDateTime
             if (!dateTimeFormatOption.HasValue)
                 return false;
 
-            // A combined date-and-time option also carries the Date flag and is therefore
+            // A combined date-and-time option also carries the DateOnly flag and is therefore
             // converted too.
-            return dateTimeFormatOption.Value.HasFlag(DateTimeFormatOption.Date);
+            return dateTimeFormatOption.Value.HasFlag(DateTimeFormatOption.DateOnly);
         }
 
         private DateTime ConvertToServerDateTime(DateTime dateTime)

@@ -66,7 +66,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         /// </summary>
         /// <param name="coreDataObject">The address data object.</param>
         /// <returns>The address type.</returns>
-        public static AddressType GetAddressType(ICoreDataObject coreDataObject)
+        public static AddressType GetAddressType(this ICoreDataObject coreDataObject)
         {
             return GetAddressType(
                 fieldName => ContainsField(coreDataObject.ObjectTypeDefinition, fieldName),

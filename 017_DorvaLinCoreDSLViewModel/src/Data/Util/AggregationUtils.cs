@@ -25,19 +25,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         {
             switch (function)
             {
-                case AggregationFunction.COUNT:
+                case AggregationFunction.Count:
                     return GroupedValueAggregation.Count;
 
-                case AggregationFunction.MIN:
+                case AggregationFunction.Min:
                     return GroupedValueAggregation.Min;
 
-                case AggregationFunction.MAX:
+                case AggregationFunction.Max:
                     return GroupedValueAggregation.Max;
 
-                case AggregationFunction.AVG:
+                case AggregationFunction.Average:
                     return GroupedValueAggregation.Avg;
 
-                case AggregationFunction.SUM:
+                case AggregationFunction.Sum:
                     return GroupedValueAggregation.Sum;
             }
 
@@ -51,7 +51,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         public static bool TryGetAggregatedFieldDefinition(IObjectTypeDefinitionRepository objectTypeDefinitionRepository, ObjectType objectType, FieldName aggregatedFieldName, AggregationFunction function, out IFieldDefinition aggregatedFieldDefinition)
         {
             aggregatedFieldDefinition = null;
-            if (function == AggregationFunction.COUNT)
+            if (function == AggregationFunction.Count)
             {
                 // COUNT always returns a synthetic integer field named "COUNT", whatever field was
                 // asked for.
@@ -66,7 +66,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                     {
                         // MIN and MAX over a field that is neither DOUBLE nor Decimal are shown as
                         // DOUBLE; AVG and SUM keep the source definition unchanged.
-                        if ((function == AggregationFunction.MIN || function == AggregationFunction.MAX) 
+                        if ((function == AggregationFunction.Min || function == AggregationFunction.Max) 
                             && (fieldDef.FieldType != FieldType.DOUBLE && fieldDef.FieldType != FieldType.Decimal))
                         {
                             // Copies the source definition so that changing its type leaves the

@@ -11,10 +11,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         ///     Sets the value of the field if the value is allowed to be set by the field rights
         /// </summary>
         /// <param name="value">The value to set, or null if the field value is to be set to null</param>
-        public static void CheckRightAndSetValue<T>(ICoreField coreField, T value)
+        public static void CheckRightAndSetValue<T>(this ICoreField coreField, T value)
         {
             // Any right below Write makes the call do nothing, with no error.
-            if (coreField.Right < FieldRight.Write)
+            if (coreField.Right < FieldRight.Full)
                 return;
 
             // Strings longer than the defined maximum are cut, e.g. a limit of 10 keeps the first
@@ -29,7 +29,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         /// Makes the fields read-only at once; disposing the result restores their earlier states,
         /// so wrap the call in using.
         /// </summary>
-        public static IDisposable MakeFieldsReadonly(ICoreDataObject coreDataObject, IEnumerable<FieldName> fieldNames)
+        public static IDisposable MakeFieldsReadonly(this ICoreDataObject coreDataObject, IEnumerable<FieldName> fieldNames)
         {
             TemporaryFieldStates temporaryFieldStates = new TemporaryFieldStates(coreDataObject, FieldInputState.ReadOnly, fieldNames);
             temporaryFieldStates.Apply();

@@ -55,8 +55,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
             {
                 Filter = new LogicFilter(
                     LogicFilterType.And,
-                    new StringComparisonFilter(FieldNames.Expenses.UsedCar, ComparisonOperator.Eq, usedCar),
-                    new StringComparisonFilter(FieldNames.GwsType, ComparisonOperator.Eq, gwsType)
+                    new StringComparisonFilter(FieldNames.Expenses.UsedCar, ComparisonOperator.Equal, usedCar),
+                    new StringComparisonFilter(FieldNames.GwsType, ComparisonOperator.Equal, gwsType)
                 ),
                 OrderBy = new QueryOrdering[]
                 {
@@ -64,12 +64,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                     {
                         // Newest start first, then the highest end reading to break ties between
                         // entries with the same start.
-                        Direction = SortOrderDirection.Desc,
+                        Direction = SortOrderDirection.Descending,
                         Field = FieldNames.Expenses.Start
                     },
                     new QueryOrdering
                     {
-                        Direction = SortOrderDirection.Desc,
+                        Direction = SortOrderDirection.Descending,
                         Field = FieldNames.Expenses.CountKmEnd
                     }
                 },

@@ -19,7 +19,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
 
         private const string TYPEID_TRAVEL = "TRAVEL";
 
-        public static ExpensesType GetExpensesTypeFromCoreDataObject(ICoreDataObject coreDataObject)
+        public static ExpensesType GetExpensesTypeFromCoreDataObject(this ICoreDataObject coreDataObject)
         {
             return GetExpensesType(
                 coreDataObject[LorleRix.DomainEntity.FieldNames.Expenses.ExpensesType]

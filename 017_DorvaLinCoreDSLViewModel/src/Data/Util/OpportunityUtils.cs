@@ -101,7 +101,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
             
             foreach (var searchField in SearchFields)
             {
-                if (!productTypeDefinition.Fields.TryGetValue(searchField, out var fieldDefinition) || fieldDefinition.Right <= FieldRight.None || !fieldDefinition.IsDatabaseField)
+                if (!productTypeDefinition.Fields.TryGetValue(searchField, out var fieldDefinition) || fieldDefinition.Right <= FieldRight.NoRight || !fieldDefinition.IsDatabaseField)
                 {
                     continue;
                 }

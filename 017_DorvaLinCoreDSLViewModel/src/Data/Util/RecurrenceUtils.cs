@@ -145,7 +145,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
             // Sorting by start date ascending puts the first occurrence of the series at the top.
             var query = new Query
             {
-                Filter = new GuidComparisonFilter(FieldNames.Recurrence.PeriodGuid, ComparisonOperator.Eqals, periodGuid),
+                Filter = new GuidComparisonFilter(FieldNames.Recurrence.PeriodGuid, ComparisonOperator.Equal, periodGuid),
                 OrderBy = new[] { new QueryOrdering { Field = FieldNames.StartDt, Direction = SortOrderDirection.Ascending } },
                 TeamFilter = TeamFilter.CreateAllAccessible(objectTypeName)
             };
@@ -182,7 +182,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                 Filter = new LogicFilter(
                     LogicFilterType.And,
                     new GuidsComparisonFilter(FieldNames.Gguid, ComparisonOperator.In, dataObjectGuids),
-                    new NullComparisonFilter(FieldNames.Recurrence.PeriodGuid, ComparisonOperator.IsNotNull)),
+                    new NullComparisonFilter(FieldNames.Recurrence.PeriodGuid, ComparisonOperator.NotNull)),
                 TeamFilter = TeamFilter.CreateAllAccessible(objectTypeName)
             };
 

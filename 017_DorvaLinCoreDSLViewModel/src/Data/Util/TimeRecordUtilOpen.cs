@@ -79,20 +79,20 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         /// </summary>
         public static async Task<DateTime?> GetStartOfWorkTimeAsync(IBackend backend, GUID userGuid, DateTime now)
         {
-            var activeFilter = new ComparisonFilter.BooleanComparisonFilter(FieldName.FromString("IsTemplate"), ComparisonOperator.Equal, false);
-            var userFilter = new ComparisonFilter.GuidComparisonFilter(FieldName.FromString("USERGUID"), ComparisonOperator.Equal, userGuid);
+            var activeFilter = new ComparisonFilter.BooleanComparisonFilter(new FieldName("IsTemplate"), ComparisonOperator.Equal, false);
+            var userFilter = new ComparisonFilter.GuidComparisonFilter(new FieldName("USERGUID"), ComparisonOperator.Equal, userGuid);
             var logicFilter = new LogicFilter(LogicFilterType.And, activeFilter, userFilter);
 
             Query query = new Query
             {
                 Filter = logicFilter,
-                TeamFilter = TeamFilter.CreateAllAccessible(ObjectTypeName.FromString("WORKINGHOURS"))
+                TeamFilter = TeamFilter.CreateAllAccessible(new ObjectTypeName("WORKINGHOURS"))
             };
 
             // Only the first 100 definitions are read; a valid one beyond that page is never
             // considered.
             DataObjectList dataObjectList = await backend.GetDataObjectList(
-                ObjectTypeName.FromString("WORKINGHOURS"),
+                new ObjectTypeName("WORKINGHOURS"),
                 query,
                 page: 1,
                 pageSize: 100)
@@ -115,12 +115,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         {
             bool IsNotYetValid(IDataObject dataObject)
             {
-                if (!dataObject.ContainsField(FieldName.FromString("VALIDFROM")))
+                if (!dataObject.ContainsField(new FieldName("VALIDFROM")))
                 {
                     return false;
                 }
 
-                DateTime? validFrom = dataObject.GetField<DateTime?>(FieldName.FromString("VALIDFROM"));
+                DateTime? validFrom = dataObject.GetField<DateTime?>(new FieldName("VALIDFROM"));
                 // Only dates are compared, so a definition valid from 10:00 already counts for the
                 // whole of that day.
                 return validFrom.HasValue && dateTime.Date < validFrom.Value.Date;
@@ -128,12 +128,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
 
             bool IsNoLongerValid(IDataObject dataObject)
             {
-                if (!dataObject.ContainsField(FieldName.FromString("VALIDTO")))
+                if (!dataObject.ContainsField(new FieldName("VALIDTO")))
                 {
                     return false;
                 }
 
-                DateTime? validTo = dataObject.GetField<DateTime?>(FieldName.FromString("VALIDTO"));
+                DateTime? validTo = dataObject.GetField<DateTime?>(new FieldName("VALIDTO"));
                 return validTo.HasValue && dateTime.Date > validTo.Value.Date;
             }
 
@@ -152,25 +152,25 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
             switch (date.DayOfWeek)
             {
                 case DayOfWeek.Monday:
-                    fromValue = definition.GetField<DateTime?>(FieldName.FromString("MONDAYFROM1"));
+                    fromValue = definition.GetField<DateTime?>(new FieldName("MONDAYFROM1"));
                     break;
                 case DayOfWeek.Tuesday:
-                    fromValue = definition.GetField<DateTime?>(FieldName.FromString("TUESDAYFROM1"));
+                    fromValue = definition.GetField<DateTime?>(new FieldName("TUESDAYFROM1"));
                     break;
                 case DayOfWeek.Wednesday:
-                    fromValue = definition.GetField<DateTime?>(FieldName.FromString("WEDNESDAYFROM1"));
+                    fromValue = definition.GetField<DateTime?>(new FieldName("WEDNESDAYFROM1"));
                     break;
                 case DayOfWeek.Thursday:
-                    fromValue = definition.GetField<DateTime?>(FieldName.FromString("THURSDAYFROM1"));
+                    fromValue = definition.GetField<DateTime?>(new FieldName("THURSDAYFROM1"));
                     break;
                 case DayOfWeek.Friday:
-                    fromValue = definition.GetField<DateTime?>(FieldName.FromString("FRIDAYFROM1"));
+                    fromValue = definition.GetField<DateTime?>(new FieldName("FRIDAYFROM1"));
                     break;
                 case DayOfWeek.Saturday:
-                    fromValue = definition.GetField<DateTime?>(FieldName.FromString("SATURDAYFROM1"));
+                    fromValue = definition.GetField<DateTime?>(new FieldName("SATURDAYFROM1"));
                     break;
                 case DayOfWeek.Sunday:
-                    fromValue = definition.GetField<DateTime?>(FieldName.FromString("SUNDAYFROM1"));
+                    fromValue = definition.GetField<DateTime?>(new FieldName("SUNDAYFROM1"));
                     break;
                 default:
                     fromValue = null;

@@ -15,7 +15,7 @@ using LorleRix.DomainEntity.Query.ComparisonFilter;
 
 namespace DorvaLin.Core.DSL.ViewModel.Definition.Modifier
 {
-    [DefinitionModifier(Backend = XrmBackend.Server)]
+    [DefinitionModifier]
     public partial class EventContextItemModifier : DefinitionModifierBase
     {
         private readonly IServerFeatureSet _serverFeatureSet;

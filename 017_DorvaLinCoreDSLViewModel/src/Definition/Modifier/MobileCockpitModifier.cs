@@ -115,9 +115,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Definition.Modifier
                 States = new Dictionary<FormState, StateDefinition>
                 {
                     {
-                        FormState.Display, new StateDefinition
+                        FormState.Read, new StateDefinition
                         {
-                            Mode = FormState.Display,
+                            Mode = FormState.Read,
                             Header = CreateHeaderDefinition(),
                             Content = new CockpitDefinition()
                         }

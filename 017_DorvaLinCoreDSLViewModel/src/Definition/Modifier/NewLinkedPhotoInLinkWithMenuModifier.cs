@@ -70,7 +70,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Definition.Modifier
             // "linkWithMenu" are examined. Other toolbars are never changed.
             var linkWithMenu = headerDefinition
                     .Children.OfType<IToolbarDefinition>()
-                    .FirstOrDefault(toolbar => toolbar.Alignment == Alignment.Right)?
+                    .FirstOrDefault(toolbar => toolbar.Alignment == Alignment.RIGHT)?
                     .Children.OfType<IToolbarItemListDefinition>().FirstOrDefault(item => item.ContributionPointId == "linkWithMenu");
 
             if(linkWithMenu?.Children.OfType<IToolbarCommandButtonDefinition>().FirstOrDefault(button => (button.Command as CommandProperty)?.Id == COMMANDID_LINK_TO_DOCUMENT) == null)

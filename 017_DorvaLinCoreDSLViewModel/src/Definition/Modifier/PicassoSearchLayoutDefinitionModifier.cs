@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Definition.Modifier
 		{
 			// Only the default state of this one form is rewritten; when the app, form or state is
 			// missing the definitions stay as loaded.
-			StateDefinition stateDefinition = GetStateDefinition(craftyAppDefinitions, "smartdesign.picassosearch", "smartdesign.picassosearch.PicassoSearch", FormState.Default);
+			StateDefinition stateDefinition = GetStateDefinition(craftyAppDefinitions, "smartdesign.picassosearch", "smartdesign.picassosearch.PicassoSearch", FormState.Read);
 			if (stateDefinition == null) return;
 
 			// The original content tree is replaced, so any containers it held are dropped and

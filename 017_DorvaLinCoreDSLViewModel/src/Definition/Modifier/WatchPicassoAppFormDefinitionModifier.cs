@@ -117,7 +117,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Definition.Modifier
 
 			var mainStateDefinition = new StateDefinition
 			{
-				Mode = FormState.Default,
+				Mode = FormState.Read,
 				Content = new VerticalLayoutDefinition
 				{
 					Children = new List<IBaseWidgetDefinition>
@@ -140,7 +140,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Definition.Modifier
 				Context = context,
 				States = new Dictionary<FormState, StateDefinition>
 				{
-					{ FormState.Default, mainStateDefinition }
+					{ FormState.Read, mainStateDefinition }
 				}
 			};
 

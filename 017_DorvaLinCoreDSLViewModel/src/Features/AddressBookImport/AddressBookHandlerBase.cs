@@ -135,7 +135,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.AddressBookImport
 
         private string FormatDateForNotes(DateTime now)
         {
-            return _dateFormatter.FormatDateTime(now.Date, DateTimeFormatOption.Date, DateTimeFormatLength.Short);
+            return _dateFormatter.FormatDateTime(now.Date, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Short);
         }
 
 	    protected void AddNameData(string firstName, string lastName, string prefix, string middleName = null)

@@ -128,9 +128,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.AddressBookImport
 
         private string GetFieldValueAsString(IDataObject record, FieldName fieldName, IObjectTypeDefinition definition)
         {
-            // Fields missing from the definition fall back to Unknown and are written as quoted
+            // Fields missing from the definition fall back to String and are written as quoted
             // strings.
-            FieldType fieldType = FieldType.Unknown;
+            FieldType fieldType = FieldType.String;
             if (definition.Fields.ContainsKey(fieldName))
             {
                 fieldType = definition.Fields[fieldName].FieldType;
@@ -138,20 +138,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.AddressBookImport
 
             switch (fieldType)
             {
-                case FieldType.Date:
+                case FieldType.DateTime:
                     return GetDateTimeFieldAsString(record, fieldName);
-                case FieldType.Bool:
+                case FieldType.Boolean:
                     return GetBoolFieldAsString(record, fieldName);
-                case FieldType.DjdGuid:
-                case FieldType.Guid:
-                case FieldType.SGuid:
-                case FieldType.LinkGuid:
-                case FieldType.ParentGuid:
+                case FieldType.Gguid:
+                case FieldType.Link:
                     // Guid-like values are written unquoted and unescaped.
                     return record.GetField<string>(fieldName);
-                case FieldType.LGuid:
-                    // LGuid columns take the record's GGUID rather than the field's own value.
-                    return record.GGUID;
                 default:
                     string value = record.GetField<string>(fieldName);
                     return EscapeStringValue(value);

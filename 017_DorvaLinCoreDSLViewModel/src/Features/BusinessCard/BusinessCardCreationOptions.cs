@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using static DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.BusinessCard;
 
 namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard;
 

@@ -10,6 +10,7 @@ using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Setting;
 using DorvaLin.Core.Base.Theming;
+using Theme = DorvaLin.Core.Base.Theming.Theme;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Command;
 using DorvaLin.Core.DSL.Model.InApp;

@@ -150,7 +150,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.FileActivation
                 var currentForm = _windowManager.Window.CurrentTab.CurrentFrame.GetForm(currentMainColumn.Value);
                 // Only a record form in read-only mode counts, so a form being edited is never
                 // used as the ancestor.
-                if (currentForm == null || !currentForm.IsRecordForm() || currentForm.Mode != Model.Form.FormState.ReadOnly)
+                if (currentForm == null || !currentForm.IsRecordForm() || currentForm.Mode != Model.Form.FormState.Read)
                 {
                     return false;
                 }

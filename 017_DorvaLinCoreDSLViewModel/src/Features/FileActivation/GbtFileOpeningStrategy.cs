@@ -174,7 +174,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.FileActivation
 
             try
             {
-                return await _backend.GetDataObjectList(objectTypeName, query, requiredFields:requiredFields);
+                return await _backend.GetDataObjectList(objectTypeName, query, fields: requiredFields);
             }
             catch (BackendException backendException)
             {

@@ -143,8 +143,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
 
         public IEnumerable<CrossPageElement> CreateContent()
         {
-            yield return new CrossPageElement(CreateHeader(), CrossPageElementSizing.FitContent);
-            yield return new CrossPageElement(CreateLayoutContainer(), CrossPageElementSizing.FillRemainder);
+            yield return new CrossPageElement(CreateHeader(), CrossPageElementSizing.Wrap);
+            yield return new CrossPageElement(CreateLayoutContainer(), CrossPageElementSizing.Fill);
         }
 
         private ICrossHeaderControl CreateHeader()
@@ -1294,7 +1294,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
             // The details page borrows this page's hosting session. It disposes only its own
             // channel, and the session is disposed in this page's OnUnload.
             var journalDetailsPage = new JournalDetailsPage(_crossControlFactory, _webViewChannelBuilderFactory, _webHostingSession, _currentlySelectedDiff);
-            var popupViewModel = _popupViewModelFactory.CreateFromPage(journalDetailsPage, PopupStyle.Fullscreen);
+            var popupViewModel = _popupViewModelFactory.CreateFromPage(journalDetailsPage, PopupStyle.Overlay);
 
             _windowManager.ShowPopup(popupViewModel);
         }
@@ -1344,8 +1344,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
 
                 _detailControl.Uri = _webHostingSession.ComposeUri(WebPath.FromPathSegments("detail.html"));
             
-                yield return new CrossPageElement(_header, CrossPageElementSizing.FitContent);
-                yield return new CrossPageElement(_detailControl, CrossPageElementSizing.FillRemainder);
+                yield return new CrossPageElement(_header, CrossPageElementSizing.Wrap);
+                yield return new CrossPageElement(_detailControl, CrossPageElementSizing.Fill);
             }
 
             protected override void OnProgressBarChanged()

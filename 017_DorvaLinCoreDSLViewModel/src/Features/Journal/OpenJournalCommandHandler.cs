@@ -89,10 +89,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
                 // The checks short-circuit in order. The source object is looked up only after the
                 // server and privilege checks pass, and IsNew is read only after the lookup has
                 // succeeded.
-                return CommandCanExecuteState.Unavailable;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Available;
+            return CommandCanExecuteState.Executable;
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
         public override Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default)
         {
             // do a final can execute
-            if (CanExecute() != CommandCanExecuteState.Available)
+            if (CanExecute() != CommandCanExecuteState.Executable)
             {
                 // The state may have changed since the command was offered, for example through a
                 // lost privilege or an unsaved record, so availability is checked again before
@@ -134,7 +134,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
                 dataObject.GGUID);
 
             // open the page
-            _windowManager.ShowPopup(_popupViewModelFactory.CreateFromPage(page, PopupStyle.Fullscreen));
+            _windowManager.ShowPopup(_popupViewModelFactory.CreateFromPage(page, PopupStyle.Overlay));
 
             // Success means the popup was requested, not that the history has loaded.
             return Task.FromResult(CommandResult.Success);

@@ -63,7 +63,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.ProtocolActivation
                 return false;
             }
 
-            return !callType.IsNullOrEmpty() && 
+            return !string.IsNullOrEmpty(callType) && 
                    _appConstructTypeResolver.TryGetAppConstructAttributeWithId(callType, out ProtocolHandlerAttribute attribute) &&
                    attribute.RequiresSession;
         }
@@ -92,7 +92,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.ProtocolActivation
                 return;
             }
 
-            if (callType.IsNullOrEmpty())
+            if (string.IsNullOrEmpty(callType))
             {
                 return;
             }
@@ -125,7 +125,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.ProtocolActivation
             parts = null;
             parameters = null;
 
-            if (protocolCall.IsNullOrEmpty())
+            if (string.IsNullOrEmpty(protocolCall))
             {
                 return false;
             }

@@ -60,7 +60,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Custom
         {
             // Textual button: the icon argument is null. Highlighted is set after construction, so
             // the default value false leaves the button unhighlighted.
-            var button = new CustomToolbarButtonViewModel(ButtonStyle.Textual, caption, null, command)
+            var button = new CustomToolbarButtonViewModel(ButtonStyle.CAPTION, caption, null, command)
             {
                 Highlighted = highlighted
             };
@@ -81,7 +81,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Custom
         {
             // The icon name is resolved as a resource through CrossImage.FromResource when the
             // button is created. This overload takes no caption and has no highlighted flag.
-            var button = new CustomToolbarButtonViewModel(ButtonStyle.Icon, CrossImage.FromResource(icon), command);
+            var button = new CustomToolbarButtonViewModel(ButtonStyle.ICON, CrossImage.FromResource(icon), command);
 
             return configurator.WithWidgetInToolbar(toolbarAlignment, button);
         }

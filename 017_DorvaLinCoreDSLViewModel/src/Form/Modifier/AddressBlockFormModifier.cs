@@ -23,7 +23,7 @@ public class AddressBlockFormModifier : FormModifier
 		// The block is only added to address records shown in display mode that already contain a
 		// business card widget.
 		if (formViewModel.IsRecordForm(ObjectTypeNames.Address) &&
-		    formViewModel.Mode == FormState.Display &&
+		    formViewModel.Mode == FormState.Read &&
 		    formViewModel.FindWidgetByType<BusinessCardViewModel>() != null)
 		{
 			AddAddressBlockWidget(formViewModel);

@@ -23,7 +23,7 @@ public class AddressDeactivatedMessageFormModifier : FormModifier
 	{
 		// Only address records in display mode get the notice; edit and create forms are left
 		// unchanged.
-		if (!formViewModel.IsRecordForm(ObjectTypeNames.Address) || formViewModel.Mode != FormState.Display)
+		if (!formViewModel.IsRecordForm(ObjectTypeNames.Address) || formViewModel.Mode != FormState.Read)
 			return;
 
 		AddMessageBlockWidget(formViewModel);

@@ -29,7 +29,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
             // Applies only to supported record forms in update mode; read and create forms are
             // left as they are.
             if (formViewModel.IsSupportedRecordForm() == false ||
-                formViewModel.Mode != FormState.Update)
+                formViewModel.Mode != FormState.Edit)
             {
                 return;
             }

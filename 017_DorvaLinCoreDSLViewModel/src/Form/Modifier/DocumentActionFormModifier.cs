@@ -24,7 +24,7 @@ public class DocumentActionFormModifier : FormModifier
 	public override void OnAfterFormCreated(IFormViewModel formViewModel)
 	{
 		// Only memo documents in display mode get the document actions.
-		if (formViewModel.Mode != FormState.Display || formViewModel.Definition.Id != "smartdesign.document.Memo")
+		if (formViewModel.Mode != FormState.Read || formViewModel.Definition.Id != "smartdesign.document.Memo")
 			return;
 
 		var existingOpenLinkButton = formViewModel.FindWidgetByType<OpenLinkButtonViewModel>();

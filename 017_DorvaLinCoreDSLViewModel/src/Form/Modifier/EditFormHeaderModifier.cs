@@ -28,7 +28,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
             // Default headers are skipped because their buttons are not widgets that can be
             // removed or inserted.
             if (!formViewModel.IsRecordForm() ||
-                formViewModel.Mode != FormState.Update ||
+                formViewModel.Mode != FormState.Edit ||
                 formViewModel.Header == null ||
                 formViewModel.Header is DefaultHeaderViewModel)
             {
@@ -38,7 +38,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
             // Removing first prevents a second cancel button once the new one is added.
             formViewModel.Header.RemoveMatchingWidget(IsCancelButton);
 
-            ContainerViewModel<IToolbarDefinition> leftToolbar = formViewModel.FindToolbar(Alignment.Left);
+            ContainerViewModel<IToolbarDefinition> leftToolbar = formViewModel.FindToolbar(Alignment.LEFT);
             // With no left toolbar the original cancel button stays removed and no replacement is
             // added.
             if (leftToolbar == null)

@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier;
 /// This form modifier caputures the creation of the expenses forms. If a special expenses form is
 /// created and no title is in the form, we set the correct title for the form.
 /// </summary>
-[FormModifier(Backend = XrmBackend.Server)]
+[FormModifier]
 public class ExpensesFormTitleModifier : FormModifier
 {
 	// Services

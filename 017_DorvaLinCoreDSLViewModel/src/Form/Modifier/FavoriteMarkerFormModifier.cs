@@ -47,7 +47,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
         private static bool IsProperRecordForm(IFormViewModel formViewModel)
         {
             return formViewModel.IsSupportedRecordForm() &&
-                   formViewModel.Mode == FormState.RecordView;
+                   formViewModel.Mode == FormState.Read;
         }
 
         private static bool IsProperViewForm(IFormViewModel formViewModel)

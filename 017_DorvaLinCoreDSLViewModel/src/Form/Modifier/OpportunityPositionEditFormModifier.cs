@@ -22,7 +22,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
         public void OnAfterFormCreated(IFormViewModel formViewModel)
         {
             // The cast makes the type name comparison case-insensitive.
-            if ((UpperCaseString)formViewModel.GetRecordObjectTypeName() == ObjectTypeNames.OpportunityPosition && formViewModel.Mode == Model.Form.FormState.Update)
+            if ((UpperCaseString)formViewModel.GetRecordObjectTypeName() == ObjectTypeNames.OpportunityPosition && formViewModel.Mode == Model.Form.FormState.Edit)
             {
                 ChangeApplyButtonLayout();
             }

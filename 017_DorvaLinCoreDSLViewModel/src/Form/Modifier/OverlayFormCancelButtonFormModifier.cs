@@ -109,7 +109,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
             if (formHeaderViewModel.FindWidgetByCondition(
                 widgetViewModel =>
                     widgetViewModel is ToolbarViewModel toolbarViewModel &&
-                    toolbarViewModel.Alignment == Alignment.Right) is not ToolbarViewModel destinationToolbar)
+                    toolbarViewModel.Alignment == Alignment.RIGHT) is not ToolbarViewModel destinationToolbar)
             {
                 return;
             }

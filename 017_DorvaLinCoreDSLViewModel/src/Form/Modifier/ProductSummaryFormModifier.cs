@@ -62,7 +62,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
 
             // In create mode the keyword and product number fields are removed, and only there.
             // Other modes keep them.
-            if (formViewModel.Mode == FormState.Create)
+            if (formViewModel.Mode == FormState.Edit)
             {
                 RemoveKeywordField(formViewModel);
                 RemoveProductNumberField(formViewModel);

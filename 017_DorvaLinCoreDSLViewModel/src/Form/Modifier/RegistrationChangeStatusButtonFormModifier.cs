@@ -26,7 +26,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
 
         public override void OnAfterFormCreated(IFormViewModel formViewModel)
         {
-            if (formViewModel.Mode != FormState.Create ||
+            if (formViewModel.Mode != FormState.Edit ||
                 !IsRegistrationForm(formViewModel) ||
                 !_featureSet.EventRegistrationEditing.IsAvailable ||
                 formViewModel.Header is not DefaultHeaderViewModel header)

@@ -20,7 +20,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
         public override void OnAfterFormCreated(IFormViewModel formViewModel)
         {
             if (!formViewModel.IsRecordForm() ||
-                formViewModel.Mode != FormState.Create ||
+                formViewModel.Mode != FormState.Edit ||
                 formViewModel.GetRecordObjectTypeName() != "GWQUESTIONAIRE")
             {
                 return;

@@ -18,10 +18,10 @@ using LorleRix.DomainEntity.Query;
 namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
 {
     /// <summary>
-    /// Registered only for the CCS backend. It narrows task lists in the ticket app to the
+    /// It narrows task lists in the ticket app to the
     /// configured ticket types.
     /// </summary>
-    [FormModifier(Backend = XrmBackend.CCS)]
+    [FormModifier]
     public sealed class TicketContextItemQueryChangingFormModifier : FormModifier
     {
         private readonly ISession _session;

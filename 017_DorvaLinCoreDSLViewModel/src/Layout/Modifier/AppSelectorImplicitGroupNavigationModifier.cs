@@ -19,7 +19,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
             // Only frames opened by implicit group-selector navigation are removed; a null frame
             // also counts as not applicable.
             var topFrame = tab.History.TopFrame;
-            if (topFrame?.SourceNavigationFlags.HasFlag(NavigationFlags.ImplicitGroupSelectorNav) != true)
+            if (topFrame?.SourceNavigationFlags.HasFlag(NavigationFlags.ImplicitGroupNavigation) != true)
             {
                 //not triggered by implicit group navigation => not applicable
                 return;
@@ -30,7 +30,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
             // is kept.
             if (topFrame.ColumnCount == 1 ||
                 topFrame.ColumnCount == 2 &&
-                topFrame.GetFormContainer(1).SourceNavigationFlags.HasFlag(NavigationFlags.ImplicitAppNav))
+                topFrame.GetFormContainer(1).SourceNavigationFlags.HasFlag(NavigationFlags.ImplicitAppNavigation))
             {
                 // Popping before unloading means the dropped frame is already out of history when
                 // its unload runs.

@@ -50,32 +50,32 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
 
         protected bool IsStartupNavigation(NavigationRequest navigationRequest)
         {
-            return IsNavigationFlagSet(navigationRequest, NavigationFlags.Startup);
+            return IsNavigationFlagSet(navigationRequest, NavigationFlags.StartupNavigation);
         }
 
         protected bool IsAppNavigation(NavigationRequest navigationRequest)
         {
-            return IsNavigationFlagSet(navigationRequest, NavigationFlags.AppNav);
+            return IsNavigationFlagSet(navigationRequest, NavigationFlags.AppNavigation);
         }
 
         protected bool IsImplicitAppNavigation(NavigationRequest navigationRequest)
         {
-            return IsNavigationFlagSet(navigationRequest, NavigationFlags.ImplicitAppNav);
+            return IsNavigationFlagSet(navigationRequest, NavigationFlags.ImplicitAppNavigation);
         }
 
         protected bool IsNewTabNavigation(NavigationRequest navigationRequest)
         {
-            return IsNavigationFlagSet(navigationRequest, NavigationFlags.NewTab);
+            return IsNavigationFlagSet(navigationRequest, NavigationFlags.NewTabNavigation);
         }
 
         protected bool IsRootGroupSelectorNavigation(NavigationRequest navigationRequest)
         {
-            return IsNavigationFlagSet(navigationRequest, NavigationFlags.RootGroupSelectorNav);
+            return IsNavigationFlagSet(navigationRequest, NavigationFlags.RootGroupNavigation);
         }
 
         protected bool IsSubGroupSelectorNavigation(NavigationRequest navigationRequest)
         {
-            return IsNavigationFlagSet(navigationRequest, NavigationFlags.SubGroupSelectorNav);
+            return IsNavigationFlagSet(navigationRequest, NavigationFlags.SubGroupNavigation);
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
 
         protected NavigationRequest CreateImplicitDefaultAppNavigationRequest(IFormViewModel sourceForm)
         {
-            return CreateDefaultAppNavigationRequest(sourceForm, NavigationFlags.ImplicitAppNav);
+            return CreateDefaultAppNavigationRequest(sourceForm, NavigationFlags.ImplicitAppNavigation);
         }
 
         protected NavigationRequest CreateDefaultAppNavigationRequest(IFormViewModel sourceForm)
@@ -119,7 +119,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
                 // together with its group frame.
                 NavigationRequest navigationRequest = CreateNavigationRequest(sourceForm, defaultAppForGroup.InAppId,
                     navigationFlags |
-                    (defaultAppForGroup.IsEmptyInApp ? NavigationFlags.ImplicitAppNav : NavigationFlags.None));
+                    (defaultAppForGroup.IsEmptyInApp ? NavigationFlags.ImplicitAppNavigation : NavigationFlags.None));
                 // The style is set only when a target form exists; an empty default app gets no
                 // toolbar menus.
                 if (defaultAppForGroup.IsEmptyInApp && navigationRequest.TargetForm != null)
@@ -132,7 +132,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
 
             // Reached when the source form is null or its root widget is not an app selector with
             // a group. The request is always flagged implicit.
-            NavigationRequest fallbackRequest = CreateNavigationRequest(sourceForm, "smartdesign.appselection.none", NavigationFlags.ImplicitAppNav);
+            NavigationRequest fallbackRequest = CreateNavigationRequest(sourceForm, "smartdesign.appselection.none", NavigationFlags.ImplicitAppNavigation);
             fallbackRequest.TargetForm.Style = FormStyle.DS_NO_TOOLBAR_MENUS;
             return fallbackRequest;
         }
@@ -144,7 +144,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
             // any flags the caller passed.
             if (appId == "smartdesign.appselection")
             {
-                navigationFlags |= NavigationFlags.RootGroupSelectorNav;
+                navigationFlags |= NavigationFlags.RootGroupNavigation;
             }
 
             NavigationRequest navigationRequest =

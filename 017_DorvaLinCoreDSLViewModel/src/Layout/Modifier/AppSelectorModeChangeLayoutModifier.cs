@@ -79,7 +79,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
                 IFrame frame = historyManipulator.GetFrame(i);
                 // A merged selector is a two-column frame from a root or plain group selector.
                 // Null frames are skipped.
-                if (frame?.ColumnCount == 2 && (frame.SourceNavigationFlags.HasFlag(NavigationFlags.RootGroupSelector) || frame.SourceNavigationFlags.HasFlag(NavigationFlags.GroupSelector)))
+                if (frame?.ColumnCount == 2 && (frame.SourceNavigationFlags.HasFlag(NavigationFlags.RootGroupNavigation) || frame.SourceNavigationFlags.HasFlag(NavigationFlags.SubGroupNavigation)))
                 {
                     yield return i;
                 }
@@ -106,7 +106,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
         private bool ShouldDiscardAppFormOnFrame(IHistoryManipulator historyManipulator, IFrame mergedFrame, int mergedFrameIndex)
         {
             // Check some special conditions, in which any existing included App form in mergedFrame should be discarded.
-            bool appFormHasBeenAutoLoaded = mergedFrame.GetFormContainer(1)?.SourceNavigationFlags.HasFlag(NavigationFlags.ImplicitDefaultAppNavigation) == true;
+            bool appFormHasBeenAutoLoaded = mergedFrame.GetFormContainer(1)?.SourceNavigationFlags.HasFlag(NavigationFlags.ImplicitAppNavigation) == true;
             // This runs before the merged frame is removed, so index + 1 is the frame after it. A
             // following group selector or app frame takes the app form's place, so the form is
             // dropped. Any other follower keeps it. With no follower, only an auto-loaded default
@@ -115,8 +115,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
             {
                 // Discard the current App form, if a new one immediately takes its place
                 IFrame nextFrame = historyManipulator.GetFrame(mergedFrameIndex + 1);
-                if (nextFrame.SourceNavigationFlags.HasFlag(NavigationFlags.GroupSelector) ||
-                    nextFrame.SourceNavigationFlags.HasFlag(NavigationFlags.App))
+                if (nextFrame.SourceNavigationFlags.HasFlag(NavigationFlags.SubGroupNavigation) ||
+                    nextFrame.SourceNavigationFlags.HasFlag(NavigationFlags.AppNavigation))
                 {
                     return true;
                 }
@@ -134,7 +134,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
             if (appForm != null)
             {
                 // The App flag lets a later merge recognise and reuse this frame.
-                IFrame separateAppFrame = historyManipulator.CreateFrame(appForm.SourceIntent, NavigationFlags.App);
+                IFrame separateAppFrame = historyManipulator.CreateFrame(appForm.SourceIntent, NavigationFlags.AppNavigation);
                 historyManipulator.AttachForm(separateAppFrame, 0, appForm, true, NavigationFlags.None);
                 historyManipulator.InsertFrame(mergedFrameIndex, separateAppFrame);
             }
@@ -168,7 +168,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
             {
                 IFrame frame = historyManipulator.GetFrame(i);
                 if (frame?.ColumnCount == 1 &&
-                    (frame.SourceNavigationFlags.HasFlag(NavigationFlags.RootGroupSelector) || frame.SourceNavigationFlags.HasFlag(NavigationFlags.GroupSelector)))
+                    (frame.SourceNavigationFlags.HasFlag(NavigationFlags.RootGroupNavigation) || frame.SourceNavigationFlags.HasFlag(NavigationFlags.SubGroupNavigation)))
                 {
                     yield return i;
                 }
@@ -183,7 +183,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
             historyManipulator.RemoveFrameAt(separateFrameIndex);
 
             IFrame appFrame = historyManipulator.GetFrame(separateFrameIndex);
-            if (appFrame != null && appFrame.SourceNavigationFlags.HasFlag(NavigationFlags.App) && appFrame.ColumnCount == 1)
+            if (appFrame != null && appFrame.SourceNavigationFlags.HasFlag(NavigationFlags.AppNavigation) && appFrame.ColumnCount == 1)
             {
                 // Reuse App form from the next frame, if its intent has the same history representation
                 // as the intent of the default app form.

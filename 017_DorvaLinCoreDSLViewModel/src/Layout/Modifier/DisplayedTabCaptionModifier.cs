@@ -70,7 +70,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
 		{
 			// A frame that was not opened as a new tab, or has no columns, cannot have the App
 			// Selector as its main form.
-			if (frame == null || !frame.SourceNavigationFlags.HasFlag(NavigationFlags.NewTab) || frame.ColumnCount == 0)
+			if (frame == null || !frame.SourceNavigationFlags.HasFlag(NavigationFlags.NewTabNavigation) || frame.ColumnCount == 0)
 			{
 				return false;
 			}

@@ -42,7 +42,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
             }
 
             // New records have no dossier yet.
-            if (navigationRequest.TargetForm.Mode == DorvaLin.Core.DSL.Model.Form.FormState.Create)
+            if (navigationRequest.TargetForm.Mode == DorvaLin.Core.DSL.Model.Form.FormState.Edit)
             {
                 return;
             }

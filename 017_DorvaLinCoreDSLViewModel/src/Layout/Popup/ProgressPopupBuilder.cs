@@ -82,7 +82,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Popup
                 return new DialogPopupButton[0];
             }
             var cancelButton = new DialogPopupCommandButton(Strings.DialogCancel,
-                DialogPopupButtonType.Cancel, new SimpleCommand(this._cancelAction));
+                DialogPopupButtonType.Negative, new SimpleCommand(this._cancelAction));
 
             return new DialogPopupButton[] { cancelButton };
         }

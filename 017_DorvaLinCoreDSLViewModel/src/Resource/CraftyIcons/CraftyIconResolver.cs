@@ -28,10 +28,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.CraftyIcons
             // name is returned either way, so there is something to show while the download
             // happens or if it fails.
             return new CraftyIconDescriptor(
-                remoteIcon: iconDownloadingSupported &&
+                RemoteIcon: iconDownloadingSupported &&
                     (preferRemoteIcons || resourceDescriptor.IsFallback) ? GetRemoteIcon(icon) :
                     null,
-                resourceName: resourceDescriptor.ResourceName);
+                ResourceName: resourceDescriptor.ResourceName);
         }
 
         protected abstract CraftyResourceIconDescriptor GetResourceIconDescriptor(

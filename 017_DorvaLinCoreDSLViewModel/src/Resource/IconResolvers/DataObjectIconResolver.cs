@@ -24,7 +24,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.IconResolvers
             _objectTypeIconResolver = objectTypeIconResolver;
         }
 
-        public override (string ResourceName, bool DepthResource) GetResourceIconDescription(CrossIcon icon)
+        public override (string ResourceName, bool IsFallback) GetResourceIconDescription(CrossIcon icon)
         {
             return _objectTypeIconResolver.GetResourceIconDescription(CreateObjectTypeIcon(icon));
         }
@@ -46,7 +46,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.IconResolvers
             return null;
         }
 
-        public override (bool Success, string ImageName) GetRemoteIconDescription(CrossIcon icon, int iconPixelSize)
+        public override (bool IsRemoteIconAvailable, string IconCacheKey) GetRemoteIconDescription(CrossIcon icon, int iconPixelSize)
         {
             return _objectTypeIconResolver.GetRemoteIconDescription(CreateObjectTypeIcon(icon), iconPixelSize);
         }

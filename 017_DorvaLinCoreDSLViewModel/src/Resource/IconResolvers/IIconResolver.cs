@@ -27,7 +27,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.IconResolvers
         /// <param name="iconDownloadingSupported">Set to true if the server supports icon downloads.</param>
         /// <param name="preferRemoteIcons">Set to true if a remote referenced icon should be preferred over local generic icons.</param>
         /// <returns>A description which icon in which size and optionally a callback for a special icon image rendering.</returns>
-        (string iconName, SpecialIconImageDelegate specialIconImageDelegate, string subType) GetIconDescription(CrossIcon icon, int iconPixelSize, bool iconDownloadingSupported, bool preferRemoteIcons);
+        (string IconCacheKey, SpecialIconImageDelegate SpecialImageDelegate, string ResourceName) GetIconDescription(CrossIcon icon, int iconPixelSize, bool iconDownloadingSupported, bool preferRemoteIcons);
 
         /// <summary>
         /// Loads a remote icon representation for the given icon.

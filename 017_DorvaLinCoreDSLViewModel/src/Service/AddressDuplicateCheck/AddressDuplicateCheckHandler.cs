@@ -168,7 +168,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.AddressDuplicateCheck
 
         private static IntentDefinition CreateIntentDefinition()
         {
-            return new IntentDefinition(IntentDefinitionId, FormState.Default, IntentType.Dialog);
+            return new IntentDefinition(IntentDefinitionId, FormState.Read, DSL.Model.Intent.IntentType.Overlay, 0);
         }
         
         private FormDefinition CreateFormDefinition(DataObjectList candidates, ICoreDataObject coreDataObject, bool isAutomaticCheck)
@@ -210,7 +210,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.AddressDuplicateCheck
             formDefinition.States = new Dictionary<FormState, StateDefinition>
             {
                 {
-                    FormState.Default,
+                    FormState.Read,
                     new StateDefinition
                     {
                         Header = new DefaultHeaderDefinition
@@ -373,7 +373,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.AddressDuplicateCheck
                 return new DuplicateCheckResult(DuplicateCheckResultType.DuplicateSelected, resultObject.CoreDataObject);
             }
 
-            if (modalFormResult != null && modalFormResult.Type == ModalFormResultType.Accepted)
+            if (modalFormResult != null && modalFormResult.Type == ModalFormResultType.Positive)
             {
                 return new DuplicateCheckResult(DuplicateCheckResultType.DuplicateIgnored, null);
             }

@@ -188,7 +188,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FileOpening
         {
             // One equality filter per id, combined with OR, so a single query fetches all listed
             // records. An empty id list gives an OR with no operands.
-            IEnumerable<IQueryFilter> filters = guids.Select(guid => new GuidAsStringComparisonFilter((FieldName)"GGUID", ComparisonOperator.Eq, guid)).Cast<IQueryFilter>();
+            IEnumerable<IQueryFilter> filters = guids.Select(guid => new GuidAsStringComparisonFilter((FieldName)"GGUID", ComparisonOperator.Equal, guid)).Cast<IQueryFilter>();
             LogicFilter logicFilter = new LogicFilter(LogicFilterType.Or, filters);
 
             Query query = new Query {Filter = logicFilter};

@@ -72,7 +72,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FileOpening
 		/// </summary>
 		private async Task SaveBusinessCardImageAsLinkedDocument(ModalFormResult result)
 		{
-			if (result.Type != ModalFormResultType.Saved || result as DataObjectModalFormResult == null)
+			if (result.Type != ModalFormResultType.Positive || result as DataObjectModalFormResult == null)
 			{
 				return;
 			}

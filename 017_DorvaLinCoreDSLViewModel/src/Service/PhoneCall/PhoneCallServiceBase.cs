@@ -309,7 +309,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.PhoneCall
             var navigationPossible =
                 _navigationDecisionService.HasNavigationTarget(
                     null,
-                    new IntentProperty("smartdesign.base.OpenRecord", FormState.Editing),
+                    new IntentProperty("smartdesign.base.OpenRecord", FormState.Edit),
                     coreDataObjectContextItem);
             return navigationPossible;
         }
@@ -422,7 +422,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.PhoneCall
                     return;
                 }
 
-                var openRecordIntentProperty = new IntentProperty("smartdesign.base.OpenRecord", FormState.Editing, IntentType.Navigation);
+                var openRecordIntentProperty = new IntentProperty("smartdesign.base.OpenRecord", FormState.Edit, IntentType.Navigation);
                 var contextItem = _contextItemFactory.CreateDataObjectContextItem(_callRecord);
                 _navigationService.Navigate(
                     null,

@@ -101,7 +101,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.Selector {
         private Transition CreateNavigationTransition(FormDefinition formDefinition) {
             // The intent is always modal, which is what makes OnModalFormFinished fire when the
             // picker closes.
-            var intentDefinition = new IntentDefinition(DefinitionIdExtensions.AppendId("dorvalin.internal", "OpenSelectDataObjects"), FormState.Default, IntentType.Modal);
+            var intentDefinition = new IntentDefinition(DefinitionIdExtensions.AppendId("dorvalin.internal", "OpenSelectDataObjects"), FormState.Read, IntentType.Modal);
             var transition = new Transition(intentDefinition, formDefinition, null);
 
             return transition;
@@ -112,7 +112,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.Selector {
             // passed in.
             return new FormDefinition("dorvalin.internal".AppendId("SelectDataObjects"), "dorvalin.internal") {
                 Context = contextDefinition,
-                States = new Dictionary<FormState, StateDefinition> {{FormState.Default, CreateStateDefinition(headerDefinition, widgetData)}}
+                States = new Dictionary<FormState, StateDefinition> {{FormState.Read, CreateStateDefinition(headerDefinition, widgetData)}}
             };
         }
 

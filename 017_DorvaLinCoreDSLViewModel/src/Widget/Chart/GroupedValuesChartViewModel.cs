@@ -81,11 +81,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart
 			Caption = Definition.Caption ?? string.Empty;
 
 			// The widget stays hidden until data arrives. Afterwards it is hidden when there are
-			// no items, unless AutoHide is ShowAlways.
+			// no items, unless AutoHide is DISABLED.
 			_visibilityConditionToken = VisibilityAggregator.AddConditionFunc(() =>
 				ChartData != null &&
 				(ChartData.Items.Any() ||
-				Definition.AutoHide == AutoHideMode.ShowAlways));
+				Definition.AutoHide == AutoHideMode.DISABLED));
 		}
 
 		public async override Task ApplyContext(IContext context)

@@ -136,9 +136,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Distribution
 
         protected override bool GetHideWhenEmpty()
         {
-            // In create mode the list hides unless ShowOnEmpty is set; otherwise it hides only for
-            // HideOnEmpty. A new list therefore starts hidden by default when empty.
-            return Mode == Model.Form.FormState.Create ? Definition.AutoHide != Model.Widget.Definition.Abstract.AutoHideMode.ShowOnEmpty : Definition.AutoHide == Model.Widget.Definition.Abstract.AutoHideMode.HideOnEmpty;
+            // In create mode the list hides unless DISABLED is set; otherwise it hides only for
+            // ENABLED. A new list therefore starts hidden by default when empty.
+            return Mode == Model.Form.FormState.Create ? Definition.AutoHide != Model.Widget.Definition.Abstract.AutoHideMode.DISABLED : Definition.AutoHide == Model.Widget.Definition.Abstract.AutoHideMode.ENABLED;
         }
 
         protected override string GetEmptyListMessage() => Definition?.EmptyListMessage;

@@ -111,12 +111,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Distribution
 
         protected override bool GetHideWhenEmpty()
         {
-            // In edit mode the list hides when empty unless AutoHide is Create; otherwise it hides
-            // only when AutoHide is Edit.
+            // In edit mode the list hides when empty unless AutoHide is DISABLED; otherwise it hides
+            // only when AutoHide is ENABLED.
             if (OwnerForm.Mode == FormState.Edit)
-                return Definition.AutoHide != AutoHideMode.Create;
+                return Definition.AutoHide != AutoHideMode.DISABLED;
 
-            return Definition.AutoHide == AutoHideMode.Edit;
+            return Definition.AutoHide == AutoHideMode.ENABLED;
         }
 
         protected override string GetEmptyListMessage()

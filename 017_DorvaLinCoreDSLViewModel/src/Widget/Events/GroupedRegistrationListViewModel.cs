@@ -93,7 +93,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Events
                                               Focus = Definition.Focus,
                                               EntryAction = Definition.EntryAction,
                                               InputField = new FieldProperty(FieldNames.EventRegistration.RegistrationState),
-                                              AutoHide = AutoHideMode.NoError
+                                              AutoHide = AutoHideMode.ENABLED
                                             };
 
         var groupedValuesListViewModel = new GroupedValuesListViewModel(_mainThreadDispatcher,

@@ -16,6 +16,7 @@ using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal.Duration;
 using DorvaLinResourceStrings  = DorvaLin.Core.Base.Resource.Strings.Strings;
+using Schema = LorleRix.DomainEntity.Schema;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 {
@@ -87,9 +88,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             var buttons = new DialogPopupButton[]
             {
                 new DialogPopupActionButton(DorvaLinResourceStrings.DialogOkButtonText,
-                                            DialogPopupButtonType.Default,
+                                            DialogPopupButtonType.Positive,
                                             () => Save(formContext),
-                                            PopupClosingStrategy.AfterAction),
+                                            PopupClosingStrategy.CloseAfterAction),
                 new DialogPopupCloseButton()
             };
 

@@ -73,7 +73,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
         protected virtual bool IsEditable
         {
-            get { return Field != null && Field.Right > OperationRight.None; }
+            get { return Field != null && Field.Right > FieldRight.NoRight; }
         }
 
         protected IFieldDefinition FieldDefinition
@@ -298,6 +298,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
             NotifyExtensionsOnAttach();
 
+            foreach (var actionButton in ActionButtons)
+            {
+                actionButton.OnFieldAttached(this, Field);
+            }
+
             UpdateActionButtonStates();
 
             RefreshValidationState();
@@ -473,9 +478,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
         protected bool VisibleWhenEmpty
         {
-            // True only for the AlwaysHidden auto-hide mode; this is used as the "show even when
+            // True only for the DISABLED auto-hide mode; this is used as the "show even when
             // empty" flag in read mode.
-            get { return Definition?.AutoHide == DSL.Model.Widget.Definition.Abstract.AutoHideMode.AlwaysHidden; }
+            get { return Definition?.AutoHide == DSL.Model.Widget.Definition.Abstract.AutoHideMode.DISABLED; }
         }
 
         protected virtual bool VisibleInReadMode
@@ -500,14 +505,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             {
                 case FormState.Read:
                     return Field != null &&
-                           Field.Right > OperationRight.FullyHidden &&
+                           Field.Right > FieldRight.NoRight &&
                            VisibleInReadMode &&
                         IsVisibleByUserSensitivity();
 
                 case FormState.Edit:
                     {
                         bool fieldVisible = Field != null &&
-                                            Field.Right > OperationRight.FullyHidden &&
+                                            Field.Right > FieldRight.NoRight &&
                                             VisibleInEditMode &&
                                             IsVisibleByUserSensitivity();
 
@@ -552,17 +557,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         {
             get
             {
-                var state = Field?.InputState ?? FieldInputState.Enabled;
+                var state = Field?.InputState ?? FieldInputState.Editable;
 
                 if (Disabled || !IsEditable || state == FieldInputState.Disabled)
                     return FieldInputState.Disabled;
 
                 // _contextItemIsPrimary stays false until AttachToContext resolves the item, so an
                 // unbound field reads as read-only here.
-                if (Readonly || !_contextItemIsPrimary || state == FieldInputState.Readonly)
-                    return FieldInputState.Readonly;
+                if (Readonly || !_contextItemIsPrimary || state == FieldInputState.ReadOnly)
+                    return FieldInputState.ReadOnly;
 
-                return FieldInputState.Enabled;
+                return FieldInputState.Editable;
             }
         }
 
@@ -622,7 +627,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             var state = InputState;
             foreach (var buttonViewModel in ActionButtons)
             {
-                buttonViewModel.Enabled = (state == FieldInputState.Enabled);
+                buttonViewModel.Enabled = (state == FieldInputState.Editable);
             }
 
             UpdateActionButtonVisibilities();
@@ -842,7 +847,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         /// </summary>
         protected virtual ValidationIssue CalculateWidgetValidationIssue()
         {
-            if (InputState != FieldInputState.Enabled)
+            if (InputState != FieldInputState.Editable)
             {
                 return null;
             }
@@ -870,10 +875,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         /// </summary>
         private async Task<ValidationIssue> GetFieldValidationIssueAsync()
         {
-            if (Field == null || InputState != FieldInputState.Enabled)
+            if (Field == null || InputState != FieldInputState.Editable)
                 return null;
 
-            var issues = await Field.ValidateAsync(CoreDataValidationType.AutoValidation);
+            var issues = await Field.ValidateAsync(CoreDataValidationType.All);
 
             return issues
                 .OrderBy(validationIssue => validationIssue, ValidationIssuePriorityComparer.Default)
@@ -887,7 +892,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         /// </summary>
         private void ShowValidationState(ValidationIssue fieldValidationIssue, ValidationIssue widgetValidationIssue)
         {
-            if (InputState != FieldInputState.Enabled)
+            if (InputState != FieldInputState.Editable)
             {
                 ClearDisplayedValidationIssue();
                 return;

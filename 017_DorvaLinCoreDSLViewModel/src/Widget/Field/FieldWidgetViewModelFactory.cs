@@ -21,7 +21,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
     /// Maps a field widget definition to a concrete field view model; Create returns null when the
     /// field cannot be resolved or its type has no view model.
     /// </summary>
-    public class FieldWidgetViewModelFactory : IFieldWidgetViewModelFactory
+    public class FieldWidgetViewModelFactory : Framework.Widget.Field.IFieldWidgetViewModelFactory
     {
         private readonly IAppConstructFactory _appConstructFactory;
         private readonly IObjectTypeDefinitionRepository _objectTypeDefinitionRepository;
@@ -70,7 +70,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             var fieldViewModel = ConstructField(fieldWidgetDefinition, objectTypeDefinition!.ObjectType, fieldDefinition!, formState);
 
             // Extensions are registered only while editing; read-only fields never receive them.
-            if (formState == FormState.Editing)
+            if (formState == FormState.Edit)
             {
                 if (fieldViewModel is IExtensibleFieldViewModel extensibleFieldViewModel)
                 {
@@ -187,7 +187,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
                     // While editing, a suggestion source overrides the specific widget kinds
                     // below, so a phone field with suggestions edits as a suggested field.
-                    if (hasSuggestion && (formState == FormState.Editing))
+                    if (hasSuggestion && (formState == FormState.Edit))
                     {
                         return ConstructFieldViewModel<Suggestion.SuggestedFieldViewModel>();
                     }
@@ -197,7 +197,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
                         case PhoneFieldWidgetDefinition _:
                             // Phone numbers edit as plain strings and only display as phone
                             // fields.
-                            return formState == FormState.Editing
+                            return formState == FormState.Edit
                                 ? ConstructFieldViewModel<StringFieldViewModel>()
                                 : ConstructFieldViewModel<PhoneFieldViewModel>();
 

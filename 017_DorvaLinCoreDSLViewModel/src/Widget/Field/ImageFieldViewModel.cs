@@ -116,7 +116,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
 			_contextItem = context.TryGetPrimary<IContextItemWithDataObject>(out var item) ? item : null;
 
-			if (OwnerForm?.Mode == DSL.Model.Form.FormState.Show)
+			if (OwnerForm?.Mode == DSL.Model.Form.FormState.Read)
 			{
 				if (_contextItem?.DataObject != null)
 				{
@@ -142,9 +142,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
 			// In show mode the field hides when no real image has loaded, unless auto-hide is set
 			// to never.
-			if (OwnerForm.Mode == DSL.Model.Form.FormState.Show)
+			if (OwnerForm.Mode == DSL.Model.Form.FormState.Read)
 			{
-				if (!_isNonEmptyImage && Definition?.AutoHide != AutoHideMode.Never)
+				if (!_isNonEmptyImage && Definition?.AutoHide != AutoHideMode.DISABLED)
 				{
 					return false;
 				}

@@ -216,10 +216,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         {
             switch (eventArgs.Change)
             {
-                case CoreLinkChange.LinkChanged:
+                case CoreLinkChange.Added:
                     SetTarget(eventArgs.Link);
                     break;
-                case CoreLinkChange.LinkRemoved:
+                case CoreLinkChange.Removed:
                     SetTarget(null);
                     break;
             }
@@ -342,12 +342,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             {
                 // Editing needs a writable field, a current link whose target is a child node in
                 // this record's editing tree, and data object editing being available.
-                _editActionButton.Visibility = fieldInputState == FieldInputState.Writable && _currentLink != null && DataObject != null && DataObject.Editing.Node.TryGetChild(_currentLink, out _) && _availabilitySet.DataObjectEditingAvailable;
+                _editActionButton.Visibility = fieldInputState == FieldInputState.Editable && _currentLink != null && DataObject != null && DataObject.Editing.Node.TryGetChild(_currentLink, out _) && _availabilitySet.DataObjectEditingAvailable;
             }
 
             if (_removeActionButton != null)
             {
-                _removeActionButton.Visibility = fieldInputState == FieldInputState.Writable && HasValue;
+                _removeActionButton.Visibility = fieldInputState == FieldInputState.Editable && HasValue;
             }
         }
 

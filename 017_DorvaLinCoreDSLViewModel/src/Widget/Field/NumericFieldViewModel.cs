@@ -64,23 +64,23 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
             switch (validationResult.Result)
             {
-                case NumericRangeValidationResult.BelowMinimum:
-                    // CorrectedValue is shown in the message, so the text names the limit the
+                case NumericRangeValidationResult.LessThanMinimum:
+                    // ViolatedLimit is shown in the message, so the text names the limit the
                     // value crossed.
                     return new ValidationIssue(
                         GetFieldCaption(),
                         ValidationIssueLevel.Error,
                         string.Format(
                             Strings.ValidationIssueFieldValueSmallerThanMinimum,
-                            validationResult.CorrectedValue));
+                            validationResult.ViolatedLimit));
 
-                case NumericRangeValidationResult.AboveMaximum:
+                case NumericRangeValidationResult.GreaterThanMaximum:
                     return new ValidationIssue(
                         GetFieldCaption(),
                         ValidationIssueLevel.Error,
                         string.Format(
                             Strings.ValidationIssueFieldValueLargerThanMaximum,
-                            validationResult.CorrectedValue));
+                            validationResult.ViolatedLimit));
             }
             // Any other result, including a value inside the range, gives no issue.
             return null;

@@ -110,7 +110,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
                 // Only read mode listens for data changes, so the join button follows edits made
                 // elsewhere; in edit mode the widget changes the state itself.
-                if (this.Mode == FormState.ReadMode)
+                if (this.Mode == FormState.Read)
                 {
                     _coreDataObject.Changed += OnDataObjectChanged;
                 }
@@ -138,7 +138,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         {
             // Joining is allowed only from a visible, enabled widget in read mode, and only when a
             // link is stored.
-            if (this.Mode != FormState.ReadMode || !this.Visibility || !IsEnabled())
+            if (this.Mode != FormState.Read || !this.Visibility || !IsEnabled())
             {
                 return;
             }
@@ -152,7 +152,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
         private void SetSyncStateField(bool isOnlineMeeting)
         {
-            if (this.Mode != FormState.EditMode || !this.Visibility || !IsEnabled() || _syncStateField == null)
+            if (this.Mode != FormState.Edit || !this.Visibility || !IsEnabled() || _syncStateField == null)
             {
                 return;
             }
@@ -181,9 +181,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         {
             switch (this.Mode)
             {
-                case FormState.ReadMode:
+                case FormState.Read:
                     return IsVisibleInReadMode();
-                case FormState.EditMode:
+                case FormState.Edit:
                     return IsVisibleInEditMode();
                 default:
                     return false;
@@ -222,7 +222,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
         private bool IsEnabled()
         {
-            return this.Mode == FormState.ReadMode || IsChangeable();
+            return this.Mode == FormState.Read || IsChangeable();
         }
 
         public override void OnUnload()

@@ -1,4 +1,8 @@
-using DorvaLin.Core.Base.Feature;
+using DorvaLin.Core.Base.Interface.DeviceInfo;
+using DorvaLin.Core.DSL.Model;
+using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
+using DorvaLin.Core.Framework.Common.Threading;
+using DorvaLin.Core.Framework.Scripting.Evaluators;
 using DorvaLin.Core.Base.Resource;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
@@ -14,7 +18,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             }
         }
 
-        public PercentFieldViewModel(IFeatureSet featureSet) : base(featureSet)
+        public PercentFieldViewModel(IDeviceInfoProvider deviceInfoProvider, IMainThreadDispatcher mainThreadDispatcher, IObjectTypeDefinitionRepository objectTypeDefinitionRepository, IImageProviders imageProviders, IScriptEvaluatorFactory scriptEvaluatorFactory)
+            : base(deviceInfoProvider, mainThreadDispatcher, objectTypeDefinitionRepository, imageProviders, scriptEvaluatorFactory)
         {
         }
 

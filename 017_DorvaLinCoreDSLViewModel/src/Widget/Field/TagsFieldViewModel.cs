@@ -120,7 +120,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         {
             var popupButtonViewModels = new List<PopupButtonViewModel>();
             popupButtonViewModels.Add(new PopupCommandButtonViewModel(Strings.DialogOkButtonText,
-                PopupButtonType.Normal, tagSelectorViewModel.ApplyCommand));
+                PopupButtonType.Neutral, tagSelectorViewModel.ApplyCommand));
             popupButtonViewModels.Add(new PopupCloseButtonViewModel());
 
             // The OK button applies the selection and dismisses the popup; the close button

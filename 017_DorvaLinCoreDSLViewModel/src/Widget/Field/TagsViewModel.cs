@@ -23,9 +23,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         public override void Initialize()
         {
             base.Initialize();
-            // Visibility follows user rights: read rights when creating, edit rights when editing.
+            // Visibility follows user rights: read rights when reading, edit rights when editing.
             // No condition is added for other modes.
-            if (Mode == Model.Form.FormState.Create)
+            if (Mode == Model.Form.FormState.Read)
             {
                 VisibilityAggregator.AddConditionFunc(() => _featureSet.ReadTagsFeature.IsAvailable, false);
             }

@@ -13,7 +13,6 @@ using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Permission.Owner;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
 using LorleRix.DomainEntity;
-using IDataObject = DorvaLin.Core.Framework.Data.IDataObject;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 {

@@ -128,7 +128,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
                 _customPopupFactory.CreateDialogPopup(dialogContent, Title, new DialogPopupButton[] 
                 {
                     new DialogPopupCloseButton(Strings.DialogClose),
-                    new DialogPopupActionButton(Strings.DialogRemoveButtonText, DialogPopupButtonType.Normal, Clear, PopupClosingStrategy.Always)
+                    new DialogPopupActionButton(Strings.DialogRemoveButtonText, DialogPopupButtonType.Neutral, Clear, PopupClosingStrategy.CloseBeforeAction)
                 }).Show();
             }
         }

@@ -282,7 +282,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles
 
             return Mode == FormState.Edit ||
                 HasItems() ||
-                Definition.AutoHide == AutoHideMode.HideAlways;
+                Definition.AutoHide == AutoHideMode.DISABLED;
         }
 
         private bool HasItems() => _listViewModels.Any(list => list.Items != null && list.Items.Any());

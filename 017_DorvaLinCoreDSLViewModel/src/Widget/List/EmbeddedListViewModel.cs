@@ -201,11 +201,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
         private bool IsListEmpty => !( Items?.Any() ?? false );
 
         /// <summary>
-        /// Hides when empty either in OnlyWhenEmpty mode, or in Both mode when HideWhenEmpty is
+        /// Hides when empty either in ENABLED mode, or in INHERIT mode when HideWhenEmpty is
         /// also set.
         /// </summary>
-        protected bool HiddenWhenEmpty => ( Definition.AutoHide == Model.Widget.Definition.Abstract.AutoHideMode.Both && Definition.HideWhenEmpty )
-            || Definition.AutoHide == Model.Widget.Definition.Abstract.AutoHideMode.OnlyWhenEmpty;
+        protected bool HiddenWhenEmpty => ( Definition.AutoHide == Model.Widget.Definition.Abstract.AutoHideMode.INHERIT && Definition.HideWhenEmpty )
+            || Definition.AutoHide == Model.Widget.Definition.Abstract.AutoHideMode.ENABLED;
 
         public override MassDataMessage Message => _emptyListMessage ?? base.Message;
 

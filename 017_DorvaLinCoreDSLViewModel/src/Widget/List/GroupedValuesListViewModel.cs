@@ -141,8 +141,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
         {
 			base.Initialize();
             // Stays hidden until the first load; after that it shows if there are items, or if
-            // AutoHide is BothDevices even when empty.
-            _visibilityConditionToken = VisibilityAggregator.AddConditionFunc(() => _items != null && (_items.Any() || Definition.AutoHide == Model.Widget.Definition.Abstract.AutoHideMode.BothDevices), false);
+            // AutoHide is DISABLED even when empty.
+            _visibilityConditionToken = VisibilityAggregator.AddConditionFunc(() => _items != null && (_items.Any() || Definition.AutoHide == Model.Widget.Definition.Abstract.AutoHideMode.DISABLED), false);
         }
 
         public override async System.Threading.Tasks.Task ApplyContext(IContext context)

@@ -185,9 +185,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Metric
                 return false;
             }
 
-            // With no value the tile stays visible only when AutoHide is Never; any other mode
+            // With no value the tile stays visible only when AutoHide is DISABLED; any other mode
             // hides an empty tile.
-            return HasValue || (Definition?.AutoHide == AutoHideMode.Never);
+            return HasValue || (Definition?.AutoHide == AutoHideMode.DISABLED);
         }
 
         public override async Task ApplyContext(IContext context)

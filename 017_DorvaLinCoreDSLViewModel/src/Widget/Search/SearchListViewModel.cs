@@ -52,9 +52,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search
             await base.LoadInitialAsync(context);
 
             // Empty search shows all records unless the list hides when empty and never
-            // auto-hides, or auto-hides even on an empty search. For example, Never with
-            // HideWhenEmpty gives false, and so does EvenWhenEmptySearch.
-            _emptySearchDisplaysAllRecords = !((Definition.AutoHide == AutoHideMode.Never && Definition.HideWhenEmpty) ||(Definition.AutoHide == AutoHideMode.EvenWhenEmptySearch));
+            // auto-hides, or auto-hides even on an empty search. For example, DISABLED with
+            // HideWhenEmpty gives false, and so does ENABLED.
+            _emptySearchDisplaysAllRecords = !((Definition.AutoHide == AutoHideMode.DISABLED && Definition.HideWhenEmpty) ||(Definition.AutoHide == AutoHideMode.ENABLED));
 
             // This must come after the flag is computed, because it copies the flag into
             // EmptySearchDisabled on the search field.

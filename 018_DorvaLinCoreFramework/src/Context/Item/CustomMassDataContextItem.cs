@@ -489,7 +489,7 @@ namespace DorvaLin.Core.Framework.Context.Item
 
             var query = new Query
             {
-                Filter = new GuidsComparisonFilter(FieldNames.Gguid, ComparisonOperator.IsContainedIn, gguids),
+                Filter = new GuidsComparisonFilter(FieldNames.Gguid, ComparisonOperator.In, gguids),
                 TeamFilter = TeamFilter.CreateAllAccessible(ObjectType.Name)
             };
 

@@ -35,7 +35,7 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
 
             if (fieldDefinition != null)
             {
-                return fieldValue.UnwrapValue<TValue>(fieldDefinition);
+                return DataObjectValueConverter.UnwrapValue<TValue>(fieldValue, fieldDefinition);
             }
 
             if (fieldValue is TValue typedValue)

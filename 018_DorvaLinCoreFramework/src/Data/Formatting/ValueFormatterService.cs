@@ -155,12 +155,12 @@ namespace DorvaLin.Core.Framework.Data.Formatting
                 bool convertSuccessful;
                 (convertedValue, convertSuccessful) = fieldDefinition.FieldType switch
                 {
-                    FieldType.Boolean when journalFieldValue.Type == JournalFieldType.Bool => Unwrap<bool?>(),
-                    FieldType.DateTime when journalFieldValue.Type == JournalFieldType.Date || journalFieldValue.Type == JournalFieldType.DateTime || journalFieldValue.Type == JournalFieldType.Time => Unwrap<DateTime?>(),
-                    FieldType.Link when journalFieldValue.Type == JournalFieldType.Reference => Unwrap<GUID>(),
-                    FieldType.Decimal or FieldType.Double or FieldType.Currency when journalFieldValue.Type == JournalFieldType.Currency || journalFieldValue.Type == JournalFieldType.Number || journalFieldValue.Type == JournalFieldType.Double => Unwrap<decimal?>(),
-                    FieldType.Int or FieldType.UserId when journalFieldValue.Type == JournalFieldType.ReferenceGuid || journalFieldValue.Type == JournalFieldType.ReferenceInt => Unwrap<int?>(),
-                    FieldType.Long when journalFieldValue.Type == JournalFieldType.ReferenceGuid || journalFieldValue.Type == JournalFieldType.ReferenceInt => Unwrap<long?>(),
+                    FieldType.Boolean when journalFieldValue.Type == JournalFieldType.Boolean => Unwrap<bool?>(),
+                    FieldType.DateTime when journalFieldValue.Type == JournalFieldType.Date || journalFieldValue.Type == JournalFieldType.Datetime || journalFieldValue.Type == JournalFieldType.Time => Unwrap<DateTime?>(),
+                    FieldType.Link when journalFieldValue.Type == JournalFieldType.Guid => Unwrap<GUID>(),
+                    FieldType.Decimal or FieldType.Double or FieldType.Currency when journalFieldValue.Type == JournalFieldType.Currency || journalFieldValue.Type == JournalFieldType.Decimal || journalFieldValue.Type == JournalFieldType.Double => Unwrap<decimal?>(),
+                    FieldType.Int or FieldType.UserId when journalFieldValue.Type == JournalFieldType.Integer || journalFieldValue.Type == JournalFieldType.Long => Unwrap<int?>(),
+                    FieldType.Long when journalFieldValue.Type == JournalFieldType.Integer || journalFieldValue.Type == JournalFieldType.Long => Unwrap<long?>(),
                     FieldType.Text or FieldType.Text when journalFieldValue.Type == JournalFieldType.String => Unwrap<string>(),
                     _ => ValueTuple.Create<object, bool>(journalFieldValue.Value as string, false),
                 };

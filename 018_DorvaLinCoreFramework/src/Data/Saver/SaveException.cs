@@ -21,6 +21,12 @@ namespace DorvaLin.Core.Framework.Data.Saver
             InnerBackendException = innerBackendException;
         }
 
+        protected SaveException(string message, Exception innerBackendException = null)
+            : base(message, innerBackendException)
+        {
+            InnerBackendException = innerBackendException;
+        }
+
         public ICoreDataObject MainCoreDataObject { get; }
 
         public bool MainDataObjectWasSaved { get; }

@@ -100,7 +100,7 @@ namespace DorvaLin.Core.Framework.Data.Tagging
             {
                 return await _backend.SearchSmartTags(value: value,
                     page: page,
-                    pageSize: pageSize,
+                    entriesPerPage: pageSize,
                     cancellationToken: cancellationToken);
             }
             catch (Exception ex)

@@ -7,6 +7,7 @@ using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.Framework.Data.Permission.Owner;
 using DorvaLin.Core.Storage.Common.Filtering;
+using LorleRix.Backend.Services.Permission;
 using LorleRix.DomainEntity;
 using ITeamFilterEvaluator = DorvaLin.Core.Storage.Common.Filtering.ITeamFilterEvaluator;
 
@@ -58,12 +59,12 @@ namespace DorvaLin.Core.Framework.Data.Team
         private async Task<HashSet<GUID>> GetPermissionOwnersFromTeamFilterAsync(ObjectTypeName objectTypeName, TeamFilter teamFilter)
         {
             // A HashSet merges an owner that arrives by more than one route, such as the session
-            // user picked both by MySelf and by oid.
+            // user picked both by LoggedInUser and by oid.
             var permissionOwnerGuids = new HashSet<GUID>();
 
             // An empty filter counts as every system entry, so this block and the next two all
             // run, and the user sees own, public and externally shared records.
-            if (!teamFilter.Any() || teamFilter.ContainsSystemEntry(TeamFilterSystemEntry.MySelf))
+            if (!teamFilter.Any() || teamFilter.ContainsSystemEntry(TeamFilterSystemEntry.LoggedInUser))
             {
                 permissionOwnerGuids.Add(_session.Owner.Guid);
                 var users = await _permissionOwnerRepository.GetAllUsers();
@@ -72,14 +73,14 @@ namespace DorvaLin.Core.Framework.Data.Team
                 permissionOwnerGuids.AddRange(await ResolveSuperGroupGuids(new IPermissionObject[] { user }));
             }
 
-            if (!teamFilter.Any() || teamFilter.ContainsSystemEntry(TeamFilterSystemEntry.MySelfAndSubTeam))
+            if (!teamFilter.Any() || teamFilter.ContainsSystemEntry(TeamFilterSystemEntry.PublicRecords))
             {
-                // MySelfAndSubTeam adds only the all-public owner. The session user comes in only
-                // through MySelf or an empty filter.
-                permissionOwnerGuids.Add(PermissionConstants.AllPublicUserGuid);
+                // PublicRecords adds only the all-public owner. The session user comes in only
+                // through LoggedInUser or an empty filter.
+                permissionOwnerGuids.Add(BackendPermissionConstants.AllPublicUserGuid);
             }
 
-            if (!teamFilter.Any() || teamFilter.ContainsSystemEntry(TeamFilterSystemEntry.MySelfAndSubCompanyIndependent))
+            if (!teamFilter.Any() || teamFilter.ContainsSystemEntry(TeamFilterSystemEntry.ExternalAccess))
             {
                 permissionOwnerGuids.AddRange(await GetExternalAccessiblePermissionOwnerGuids(objectTypeName));
             }
@@ -136,7 +137,7 @@ namespace DorvaLin.Core.Framework.Data.Team
             // Oid 0 stands for the all-public pseudo user, which the repository does not list, so
             // it is built here with the all-public GUID.
             if (oid == 0)
-                return new UserObject { Oid = 0, GGUID = PermissionConstants.AllPublicUserGuid };
+                return new UserObject { Oid = 0, GGUID = BackendPermissionConstants.AllPublicUserGuid };
             return allPermissionOwners.FirstOrDefault(owner => owner.Oid == oid);
         }
 

@@ -119,8 +119,8 @@ namespace DorvaLin.Core.Framework.Data.Text
         /// </remarks>
         protected void SetFieldValue(ICoreField coreField, string value)
         {
-            // Writes are skipped for fields whose right is Invisible or lower, without any error.
-            if (coreField.Right > ValueRight.Invisible)
+            // Writes are skipped for fields without any right (NoRight), without any error.
+            if (coreField.Right > FieldRight.NoRight)
             {
                 coreField.SetValue(value);
             }

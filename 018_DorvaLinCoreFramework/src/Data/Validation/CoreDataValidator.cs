@@ -67,7 +67,7 @@ namespace DorvaLin.Core.Framework.Data.Validation
         {
             // Fields below read right yield no issues at all, script or metadata, so hidden fields
             // never block a save.
-            if (coreField.Right < CrmRight.Read)
+            if (coreField.Right < FieldRight.Read)
             {
                 return Array.Empty<ValidationIssue>();
             }
@@ -219,7 +219,7 @@ namespace DorvaLin.Core.Framework.Data.Validation
             }
 
             ScriptInputsProperty.ScriptInputIdCollection ids =
-                new ScriptInputsProperty.ScriptInputIdCollection(globalInputs.Ids.Concat(fieldName));
+                new ScriptInputsProperty.ScriptInputIdCollection(globalInputs.Ids.Append(fieldName));
             return new ScriptProperty(scriptProperty.Source, new ScriptGlobalInputsProperty(ids), scriptProperty.Imports);
         }
 
@@ -332,7 +332,7 @@ namespace DorvaLin.Core.Framework.Data.Validation
             /// </summary>
             protected override bool HasValue()
             {
-                object value = Field.GetFieldValue(null);
+                object value = Field.GetValue<object>();
                 switch (Field.Definition.FieldType)
                 {
                     case FieldType.Text:

@@ -9,6 +9,7 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Common;
 using LorleRix.Backend.Interface;
 using LorleRix.DomainEntity;
+using IDataPermissionOwnerRepository = DorvaLin.Core.Framework.Data.Permission.Owner.IPermissionOwnerRepository;
 
 namespace DorvaLin.Core.Framework.Metadata.PermissionOwner
 {
@@ -17,7 +18,7 @@ namespace DorvaLin.Core.Framework.Metadata.PermissionOwner
     /// cache and, when the per-record-type feature is on, enriched with per-record-type rights
     /// before it is cached.
     /// </summary>
-    public class PermissionOwnerRepository : IPermissionOwnerRepository
+    public class PermissionOwnerRepository : IPermissionOwnerRepository, IDataPermissionOwnerRepository
     {
         private static readonly ILogger Logger = LogManager.Get<PermissionOwnerRepository>();
         private readonly IBackend _backend;
@@ -41,7 +42,7 @@ namespace DorvaLin.Core.Framework.Metadata.PermissionOwner
 
         public async Task<PermissionOwnerList<UserObject>> GetAllUsers()
         {
-            return await _permissionOwnerCache.GetPermissionOwnerList<UserObject>(
+            return (PermissionOwnerList<UserObject>)await _permissionOwnerCache.GetPermissionOwnerList<UserObject>(
                 () =>
                 {
                     return GetMergedPermissionOwners<UserObject>(() => _backend.GetUsers(), types =>
@@ -69,7 +70,7 @@ namespace DorvaLin.Core.Framework.Metadata.PermissionOwner
 
         public async Task<PermissionOwnerList<GroupObject>> GetAllGroups()
         {
-            return await _permissionOwnerCache.GetPermissionOwnerList<GroupObject>(
+            return (PermissionOwnerList<GroupObject>)await _permissionOwnerCache.GetPermissionOwnerList<GroupObject>(
                 () =>
                 {
                     return GetMergedPermissionOwners<GroupObject>(() => _backend.GetGroups(),
@@ -93,7 +94,7 @@ namespace DorvaLin.Core.Framework.Metadata.PermissionOwner
 
         public async Task<PermissionOwnerList<ResourceObject>> GetAllResources()
         {
-            return await _permissionOwnerCache.GetPermissionOwnerList<ResourceObject>(
+            return (PermissionOwnerList<ResourceObject>)await _permissionOwnerCache.GetPermissionOwnerList<ResourceObject>(
                 () =>
                 {
                     return GetMergedPermissionOwners<ResourceObject>(() => _backend.GetResources(),
@@ -210,7 +211,7 @@ namespace DorvaLin.Core.Framework.Metadata.PermissionOwner
             await _mergeSemaphore.WaitAsync();
             try
             {
-                var availableObjectTypes = _objectTypeDefinitionRepository.AvailableObjectTypeNames;
+                var availableObjectTypes = _objectTypeDefinitionRepository.ObjectTypeNames;
                 // One request covers every available record type, so owners can come back once per
                 // type. Each copy's rights are added to the original owner.
                 var objectTypePermissionOwnerList = await getByObjectTypeFunc(availableObjectTypes.ToList());
@@ -248,6 +249,32 @@ namespace DorvaLin.Core.Framework.Metadata.PermissionOwner
 
             return permissionObjects.Where(p => requiredPermissionGuids.Contains(p.GGUID));
         }
+
+        /// <summary>
+        /// Picks the users, groups and resources with the given GUIDs.
+        /// </summary>
+        public async Task<IEnumerable<IPermissionObject>> GetAssociatedPermissionObjects(IEnumerable<GUID> permissionOwnerGuids)
+        {
+            var permissionObjects = await GetAllPermissionObjects();
+
+            var requiredPermissionGuids = new HashSet<GUID>();
+            requiredPermissionGuids.AddRange(permissionOwnerGuids);
+
+            return permissionObjects.Where(p => requiredPermissionGuids.Contains(p.GGUID));
+        }
+
+        // The same lists for the callers that take them as plain sequences.
+        async Task<IEnumerable<UserObject>> IDataPermissionOwnerRepository.GetAllUsers() => await GetAllUsers();
+
+        async Task<IEnumerable<UserObject>> IDataPermissionOwnerRepository.GetAccessibleUsers(ObjectTypeName objectTypeName) => await GetAccessibleUsers(objectTypeName);
+
+        async Task<IEnumerable<GroupObject>> IDataPermissionOwnerRepository.GetAllGroups() => await GetAllGroups();
+
+        async Task<IEnumerable<GroupObject>> IDataPermissionOwnerRepository.GetAccessibleGroups(ObjectTypeName objectTypeName) => await GetAccessibleGroups(objectTypeName);
+
+        async Task<IEnumerable<ResourceObject>> IDataPermissionOwnerRepository.GetAllResources() => await GetAllResources();
+
+        async Task<IEnumerable<ResourceObject>> IDataPermissionOwnerRepository.GetAccessibleResources(ObjectTypeName objectTypeName) => await GetAccessibleResources(objectTypeName);
 
         /// <summary>
         /// Awaited one after another; each call goes through the same cache, so a list that is

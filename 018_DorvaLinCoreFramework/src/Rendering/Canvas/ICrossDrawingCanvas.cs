@@ -57,8 +57,8 @@ namespace DorvaLin.Core.Framework.Rendering.Canvas
         /// </summary>
         /// <param name="image">the image to draw.</param>
         /// <param name="frame">the frame to draw the image in.</param>
-        /// <param name="scaling">determines how to the scale the image to fit into the target frame</param>
-        void DrawImage(ICrossImage image, CrossRect frame, CrossImageScaling scaling, float opacity = 1);
+        /// <param name="scaling">determines how to the scale the image to fit into the target frame (AspectFit if left out)</param>
+        void DrawImage(ICrossImage image, CrossRect frame, CrossImageScaling scaling = CrossImageScaling.AspectFit, float opacity = 1);
 
 
         /// <summary>

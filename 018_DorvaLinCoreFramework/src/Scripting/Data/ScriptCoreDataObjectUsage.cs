@@ -7,7 +7,8 @@ namespace DorvaLin.Core.Framework.Scripting.Data
         /// Standalone is the zero value of this enum.
         /// </summary>
         Standalone,
-        Summary
+        Summary,
+        Validation
 
     }
 }

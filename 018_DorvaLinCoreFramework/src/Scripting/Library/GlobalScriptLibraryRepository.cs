@@ -186,8 +186,7 @@ namespace DorvaLin.Core.Framework.Scripting.Library
 			{
 				return await _backend.GetCraftyScriptBundle(
 					bundleDefinition.Ref,
-					bundleDefinition.Hash,
-					moduleName: null);
+					bundleDefinition.Hash);
 			}
 			catch (NoConnectionException)
 			{

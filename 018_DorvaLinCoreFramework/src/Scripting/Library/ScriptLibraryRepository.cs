@@ -51,7 +51,7 @@ namespace DorvaLin.Core.Framework.Scripting.Library
         {
             ClearSessionLibraries();
 
-            var libraryBundleDefinition = _scriptingDefinitionRepository.Definition?.GlobalLibraries;
+            var libraryBundleDefinition = _scriptingDefinitionRepository.GlobalDefinition?.GlobalLibraries;
             if (libraryBundleDefinition == null)
                 return;
 
@@ -121,7 +121,7 @@ namespace DorvaLin.Core.Framework.Scripting.Library
             return new ScriptLibrarySource(libraryName, librarySourceString, globalObjectName);
         }
 
-        private async Task LoadLibraries(ScriptingLibraryBundleDefinition libraryBundleDefinition)
+        private async Task LoadLibraries(ScriptingBundleDefinition libraryBundleDefinition)
         {
             // Without a bundle reference nothing is downloaded and only internal libraries are
             // available.

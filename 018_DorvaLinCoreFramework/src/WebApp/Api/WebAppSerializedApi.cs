@@ -389,7 +389,7 @@ namespace DorvaLin.Core.Framework.WebApp.Api
         public string GetPrimaryDataObjectContextItem()
         {
             IWebAppContextItem primaryContextItem = _webAppApi.Context?.Primary;
-            if (primaryContextItem == null || primaryContextItem.Type != WebAppContextItemType.Record)
+            if (primaryContextItem == null || primaryContextItem.Type != WebAppContextItemType.DataObject)
             {
                 return SerializeInteropValue(WebAppInteropValues.Undefined);
             }

@@ -18,6 +18,6 @@ namespace DorvaLin.Core.Framework.WebApp.Data
         /// Uses the same field-value serialization as record fields, so aggregates and fields share
         /// one format.
         /// </summary>
-        public JToken Serialize() => WebAppField.SerializeFieldValue(_aggregatedValue.GetAggregatedValue(), _aggregatedValue.FieldDefinition);
+        public JToken Serialize() => WebAppField.SerializeFieldValue(CoreObjectValueAccessors.GetAggregatedValue(_aggregatedValue), _aggregatedValue.FieldDefinition);
     }
 }

@@ -330,8 +330,8 @@ namespace DorvaLin.Core.Framework.WebApp.Data
             }
             if (fieldValue is DateTime)
             {
-                return new JValue(Framework.Data.DataObjectValueConverter.UnwrapValue<DateTime>(
-                    fieldValue, fieldDefinition).DateTimeToUnixTimeMilliseconds());
+                return new JValue(DateTimeUtils.DateTimeToUnixTimeMilliseconds(Framework.Data.DataObjectValueConverter.UnwrapValue<DateTime>(
+                    fieldValue, fieldDefinition)));
             }
 
             return new JValue(fieldValue);
@@ -398,7 +398,7 @@ namespace DorvaLin.Core.Framework.WebApp.Data
 
             private JToken GetSimpleFieldValue(ICoreField coreField, Type fieldValueType)
             {
-                var value = coreField.GetObjectValue(fieldValueType);
+                var value = CoreField.GetObjectValue(coreField, fieldValueType);
                 return BoxFieldValue(value, coreField.Definition);
             }
 
@@ -482,10 +482,10 @@ namespace DorvaLin.Core.Framework.WebApp.Data
                     return;
                 // An unchanged value is not written, so no ValueChanged and no interface refresh
                 // is triggered.
-                if (Equals(coreField.GetObjectValue(valueType), value))
+                if (Equals(CoreField.GetObjectValue(coreField, valueType), value))
                     return;
 
-                coreField.SetObjectValue(valueType, value);
+                CoreField.SetObjectValue(coreField, valueType, value);
             }
 
             public override IEnumerable<JToken> GetPossibleValues(ICoreField coreField)
@@ -803,7 +803,7 @@ namespace DorvaLin.Core.Framework.WebApp.Data
                 if (fieldValueType == typeof(DateTime?))
                 {
                     // The JS WebApp always serializes date time as utc, since we don't know the actual user's display culture
-                    var utcDate = Convert.ToInt64(fieldValueJToken.Value).UnixTimeMillisecondsToDateTime(DateTimeKind.Local);
+                    var utcDate = DateTimeUtils.UnixTimeMillisecondsToDateTime(Convert.ToInt64(fieldValueJToken.Value), DateTimeKind.Local);
                     unboxedFieldValue = Framework.Data.DataObjectValueConverter.WrapValue(utcDate, fieldDefinition);
                     return true;
                 }

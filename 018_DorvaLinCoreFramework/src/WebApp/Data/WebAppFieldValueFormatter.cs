@@ -19,7 +19,7 @@ namespace DorvaLin.Core.Framework.WebApp.Data
         public string Format(ICoreField coreField, ICoreDataObject coreDataObject = null)
         {
             return _valueFormatterService.Format(
-                coreField: coreField,
+                field: coreField,
                 coreDataObject: coreDataObject,
                 fieldDefinition: null,
                 options: ValueFormatOptions.NoSuffix);

@@ -31,13 +31,13 @@ namespace DorvaLin.Core.Framework.WebApp.Data
         {
             // The aggregated value is always written, even when null, while the group value is
             // written only when present.
-            var aggregatedValue = _aggregatedValue.GetAggregatedValue();
+            var aggregatedValue = CoreObjectValueAccessors.GetAggregatedValue(_aggregatedValue);
             var serialization = new JObject()
             {
                 { "aggregatedValue", WebAppField.SerializeFieldValue(aggregatedValue, _aggregatedValue.FieldDefinition) }
             };
 
-            var groupValue = _aggregatedValue.GetGroupValue();
+            var groupValue = CoreObjectValueAccessors.GetGroupValue(_aggregatedValue);
             if (groupValue != null)
             {
                 // The group value is serialized with the group field's definition, not the

@@ -137,7 +137,7 @@ namespace DorvaLin.Core.Framework.WebApp.Navigation
 
                 openInNewTab = false;
                 return new IntentProperty(
-                    intentId: "smartdesign.base.OpenRecord", mode: formState, intentType: IntentType.Form
+                    intentId: "smartdesign.base.OpenRecord", modeOverride: formState, typeOverride: IntentType.Overlay
                 );
             }
 
@@ -162,7 +162,7 @@ namespace DorvaLin.Core.Framework.WebApp.Navigation
             }
 
             openInNewTab = false;
-            return new IntentProperty(intentDefinition.Id, formState, IntentType.Form, 0);
+            return new IntentProperty(intentDefinition.Id, formState, IntentType.Overlay, 0);
         }
 
         private async Task<NavigationRequest> CreateRecordsNavigationRequestAsync(IFormViewModel sourceForm, WebAppRecordsNavigationParams recordsNavigationParams)
@@ -198,7 +198,7 @@ namespace DorvaLin.Core.Framework.WebApp.Navigation
                 return false;
             }
 
-            if (_intentDefinitionRepository.TryGetIntentDefinition(intentId, ref intentDefinition))
+            if (_intentDefinitionRepository.TryGetIntentDefinition(intentId, out intentDefinition))
             {
                 return true;
             }
@@ -366,14 +366,14 @@ namespace DorvaLin.Core.Framework.WebApp.Navigation
                     var query = new Query()
                     {
                         Filter = new GuidsComparisonFilter(
-                            FieldNames.Gguid, ComparisonOperator.Contains, recordsNavigationParams.Gguids
+                            FieldNames.Gguid, ComparisonOperator.In, recordsNavigationParams.Gguids
                         ),
                         TeamFilter = TeamFilter.CreateAllAccessible(objectTypeDefinition.ObjectType.Name)
                     };
 
                     var fieldNames = _fieldResolverService.ResolveFieldsForList(objectTypeDefinition.ObjectType);
                     var dataObjects = await _backend.GetDataObjectList(
-                        objectTypeDefinition.ObjectType.Name, query, fieldNames: fieldNames
+                        objectTypeDefinition.ObjectType.Name, query, fields: fieldNames
                     );
                     coreMassData = _coreDataObjectFactory.CreateCoreMassData(
                         dataObjects, objectTypeDefinition.ObjectType
@@ -472,7 +472,7 @@ namespace DorvaLin.Core.Framework.WebApp.Navigation
 
         private Transition CreateSearchNavigationTransition(ObjectTypeName objectTypeName, WebAppSearchQuery searchQuery)
         {
-            var intentDefinition = new IntentDefinition("dorvalin.internal".AppendId("OpenWebAppSearch"), FormState.Read, IntentType.Form);
+            var intentDefinition = new IntentDefinition("dorvalin.internal".AppendId("OpenWebAppSearch"), FormState.Read, IntentType.Overlay, 0);
             var formDefinition = CreateSearchFormDefinition(objectTypeName, searchQuery);
 
             return new Transition(intentDefinition, formDefinition);
@@ -512,7 +512,7 @@ namespace DorvaLin.Core.Framework.WebApp.Navigation
 
             var contextItem = new DataObjectMassDataContextItemDefinition(objectType)
             {
-                Query = hasQueryParameters ? new ContextItemQueryDefinition(searchQuery.Filter, orderBy: searchQuery.OrderBy) : null
+                Query = hasQueryParameters ? new ContextItemQueryDefinition(searchQuery.Filter, searchQuery.OrderBy, null) : null
             };
 
             contextDefinition.Add(CONTEXTITEM_SEARCH, contextItem);
@@ -523,7 +523,7 @@ namespace DorvaLin.Core.Framework.WebApp.Navigation
                 // search could also return; ordering is not applied to it.
                 var contextItemWithQueryFilter = new LastUsedMassDataContextItemDefinition(objectType)
                 {
-                    Query = hasQueryParameters ? new ContextItemQueryDefinition(searchQuery.Filter) : null
+                    Query = hasQueryParameters ? new ContextItemQueryDefinition(searchQuery.Filter, null, null) : null
                 };
 
                 // Added as non-primary so the search results item stays the form's primary
@@ -598,7 +598,7 @@ namespace DorvaLin.Core.Framework.WebApp.Navigation
                         DataSource = new MassDataContextItemProperty(CONTEXTITEM_RECENTLYUSED),
                         Caption = Strings.LastUsedCaption,
                         MaxItemsShown = 7,
-                        ExtendedListEntryMode = ExtendedListEntryMode.TwoLevel,
+                        ExtendedListEntryMode = ExtendedListEntryMode.Auto,
                         HideWhenEmpty = true,
                         EntryAction = new CommandProperty("dorvalin.internal.Apply")
                     }

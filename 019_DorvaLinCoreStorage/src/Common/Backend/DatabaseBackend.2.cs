@@ -10,7 +10,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 	{
 		/// <summary>
 		/// Runs CheckOfflineStatus before the handler call, as every other store path here except
-		/// CreateFileFromStream does.
+		/// StoreOfflineFile does.
 		/// </summary>
 		public async Task StoreDataObject(IDataObject dataObject, GUID gguid)
 		{
@@ -18,7 +18,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 			await _dataObjectDatabaseHandler.StoreCreatedDataObject(dataObject, gguid);
 		}
 
-		public async Task CreateFileFromStream(ObjectTypeName objectTypeName, GUID gguid, string fileId, ICrossPlatformFile file)
+		public async Task StoreOfflineFile(ObjectTypeName objectTypeName, GUID gguid, string fileId, ICrossPlatformFile file)
 		{
 			await _offlineFileRepository.RecordFiles.StoreOfflineFileAsync(objectTypeName, gguid, fileId, file);
 		}

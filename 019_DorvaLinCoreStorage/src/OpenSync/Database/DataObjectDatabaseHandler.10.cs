@@ -22,60 +22,17 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             var objectTypeNameString = objectTypeName.ToString();
             var hasLimit = (limit.HasValue && limit.Value > 0);
 
-            var openSyncDataObjects = await connection.QueryAsync<OpenSyncDataObject>(
-                                                                  q =>
-                                                                  {
-                                                                      // Only records that have a non-null search entry of
-                                                                      // the same type are returned, so a record without a
-                                                                      // search row never appears here even if it matches
-                                                                      // the filter.
-                                                                      q.Statement = @"
-                                                                                select {os_d.*} 
-                                                                                from OpenSyncDataObject os_d, OpenSyncSearchDataObject os_s
-                                                                                WHERE os_d.Gguid = os_s.Gguid AND os_d.ObjectTypeName = os_s.ObjectTypeName AND os_s.ObjectTypeName = @s1 AND os_s.SearchEntry IS NOT NULL
-                                                                                ORDER BY {os_d.FileName}";
-                                                                      // Parameters are positional; the filter comes first
-                                                                      // and the type name second, which binds to @s1 in
-                                                                      // the statement.
-                                                                      q.Params.AddRange(new[] { queryFilter, objectTypeNameString });
-                                                                      q.AddObjectMapping<OpenSyncDataObject>(
-                                                                                                             od =>
-                                                                                                             new
-                                                                                                                 OpenSyncDataObject
-                                                                                                             {
-                                                                                                                 Gguid = od.Gguid,
-                                                                                                                 ObjectTypeName = od
-                                                                                                                     .ObjectTypeName,
-                                                                                                                 FileName = od
-                                                                                                                     .FileName,
-                                                                                                                 FileExtension = od
-                                                                                                                     .FileExtension,
-                                                                                                                 Size = od.Size,
-                                                                                                                 CreatedAt = od
-                                                                                                                     .CreatedAt,
-                                                                                                                 CreatedBy =
-                                                                                                                     od.
-                                                                                                                     CreatedBy,
-                                                                                                                 ChangedAt =
-                                                                                                                     od.
-                                                                                                                     ChangedAt,
-                                                                                                                 ChangedBy =
-                                                                                                                     od.
-                                                                                                                     ChangedBy,
-                                                                                                                 OpenDocumentExtension = od.OpenDocumentExtension,
-                                                                                                                 HasValidLink = od.HasValidLink,
-                                                                                                                 FavorizationState = od.FavorizationState,
-                                                                                                                 LastChangedType = od.LastChangedType,
-                                                                                                                 CustomProperties = od.CustomProperties
-                                                                                                             });
-                                                                  });
+            // Records of the type that have a search entry; the type name goes in as a parameter.
+            var searchEntryIds = new HashSet<string>((await connection.QueryAsync<OpenSyncSearchDataObject>()).Select(entry => entry.Id));
+            var openSyncDataObjects = (await connection.QueryAsync<OpenSyncDataObject>(dataObject => dataObject.ObjectTypeName == objectTypeNameString))
+                .Where(dataObject => searchEntryIds.Contains($"{dataObject.Gguid}_{dataObject.ObjectTypeName}"));
             var dataObjectList = _dataObjectUtil.CreateDataObjectList(openSyncDataObjects);
             // The filter is applied again in memory after the query, so results must also pass
             // FilterDataObjects.
             var filteredDataObjects = FilterDataObjects(dataObjectList.Objects, queryFilter, false);
 
-            // A limit of zero or less is treated as no limit. The limit is applied after ordering
-            // by file name and after filtering, so it keeps the first matches in that order.
+            // A limit of zero or less is treated as no limit. The limit is applied after filtering,
+            // so it keeps the first matches in stored order.
             if (hasLimit)
                 filteredDataObjects = filteredDataObjects.Take(limit.Value);
 
@@ -147,7 +104,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             // Entries with an Unknown state are left out. ToDictionary throws if two records share
             // the same Gguid, so the source must hold at most one row per Gguid.
             var favorites = (await GetFavoriteAndFavorizationInProgressOpenSyncDataObjects(updatedType))
-                            .Where(syncDataObject => syncDataObject.FavorizationState != FavorizationState.Unknown)
+                            .Where(syncDataObject => syncDataObject.FavorizationState != FavorizationState.NotFavorized)
                             .ToDictionary(syncDataObject => (GUID)syncDataObject.Gguid, syncView => syncView.FavorizationState);
 
             return favorites;

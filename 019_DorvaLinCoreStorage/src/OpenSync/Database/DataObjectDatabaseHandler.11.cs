@@ -42,7 +42,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             }
             else
             {
-                var result = await connection.QueryAsync<OpenSyncDataObject>((expr) => { return expr.ObjectTypeName == objectTypeName; });
+                var result = await connection.QueryAsync<OpenSyncDataObject>(expr => expr.ObjectTypeName == objectTypeName);
                 var list = _dataObjectUtil.CreateDataObjectList(result);
                 return list.Objects;
             }

@@ -98,7 +98,9 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             {
                 foreach (var dataObject in dataObjects)
                 {
-                    _.Delete(dataObject);
+                    var objectTypeName = dataObject.ObjectTypeName;
+                    var gguid = dataObject.Gguid;
+                    _.Delete<OpenSyncDataObject>(row => row.ObjectTypeName == objectTypeName && row.Gguid == gguid);
                 }
             });
 

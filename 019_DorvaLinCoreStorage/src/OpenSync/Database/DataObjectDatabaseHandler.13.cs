@@ -111,7 +111,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             {
                 return;
             }
-            openSyncDataObject.FavorizationState = FavorizationState.FavorizationInProgress;
+            openSyncDataObject.FavorizationState = Common.FavorizationState.FavorizationInProgress;
             await connection.InsertOrReplaceAsync(openSyncDataObject);
         }
 

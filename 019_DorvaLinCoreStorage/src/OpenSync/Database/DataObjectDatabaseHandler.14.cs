@@ -16,7 +16,6 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
     using DorvaLin.Core.Storage.OpenSync.Database.Model;
 
     using LorleRix.DomainEntity;
-    using LorleRix.DomainEntity.Exceptions;
     using LorleRix.DomainEntity.Synchronization;
 
     using Common = DorvaLin.Core.Storage.Common;
@@ -30,6 +29,8 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 
         private async Task CreateOfflineSaveableDataObjectWithGuid(IDataObject dataObject, GUID gguid)
         {
+            // The record is stored under the given id.
+            dataObject.SetField(FieldNames.Gguid, gguid.ToString());
             OpenSyncDataObject createdDataObject = this._dataObjectUtil.CreateOpenSyncDataObject(dataObject);
             await this.InsertOrReplaceDataObject(dataObject, createdDataObject);
         }
@@ -57,7 +58,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             await connection.InsertOrReplaceAllAsync(
                 fileInfoList
                     .Select(
-                        file => OpenSyncFileInfo.CreateEntryFrom(file)));
+                        file => OpenSyncFileInfo.CreateExisting(objectTypeName, gguid, file)));
         }
 
         private async Task UpdateOfflineSaveableDataObject(IDataObject dataObject)

@@ -55,7 +55,8 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
         if(!SearchColumnsDiffer(previousSearchColumns, currentSearchColumns))
           continue;
 
-        var allDataObjects = await LoadDataObjects((string) objectTypeName, string.Empty);
+        // every record of the type (no search term)
+        var allDataObjects = await SearchDataObjectsAsync((string) objectTypeName, string.Empty);
 
         await UpdateSearchTable(allDataObjects);
         // The new columns are stored only after the rebuild, so if the rebuild throws, the next

@@ -38,21 +38,21 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 			// The output order follows the first occurrence of each object in the search result.
 			foreach (var item in searchResult)
 			{
-				if (foundDataObjects.Contains(Tuple.Create(item.ObjectTypeName, item.Guid)))
+				if (foundDataObjects.Contains(Tuple.Create((ObjectTypeName)item.ObjectTypeName, (GUID)item.Guid)))
 				{
 					continue;
 				}
 
-				var result = await DataObjectDatabase.GetDataObjectAsync(item.ObjectTypeName, item.Guid);
+				var result = await GetOpenSyncDataObject((GUID)item.Guid, (ObjectTypeName)item.ObjectTypeName);
 
 				if (result == null)
 				{
 					continue;
 				}
 
-				foundDataObjects.Add(Tuple.Create(item.ObjectTypeName, item.Guid));
+				foundDataObjects.Add(Tuple.Create((ObjectTypeName)item.ObjectTypeName, (GUID)item.Guid));
 
-				dataObjects.Add(result.Item2.CommonDataObject);
+				dataObjects.Add(_dataObjectUtil.CreateDataObject(result));
 			}
 
 			return dataObjects;
@@ -81,7 +81,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 				if (!includeUncommitted)
 				{
 					//NOTE: uncommitted data objects are retrieved by including them in the search_data table, therefore, we need to explicitely filter out uncommitted data objects by default
-					if (dataObject.IsUncommittedDataObject() && supportsUncommittedDataObjects)
+					if (dataObject.TryGetField(FieldNames.IsSystemUncommitted, out var uncommitted) && true.Equals(uncommitted) && supportsUncommittedDataObjects)
 					{
 						return false;
 					}
@@ -90,7 +90,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 				// With no filter every remaining item passes.
 				if (queryFilter != null)
 				{
-					return dataObject.Matches(queryFilter);
+					return queryFilter.IsSatisfiedBy(dataObject);
 				}
 
 				return true;
@@ -100,8 +100,8 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 		private IEnumerable<IDataObject> SearchDataObjects(IEnumerable<IDataObject> dataObjects, FieldName searchFieldName, string searchTerm)
 		{
 			return from dataObject in dataObjects
-				   let value = DatabaseUtility.ConvertNullSafe<string>(dataObject.GetField(searchFieldName))
-				   where value != null && DataSearch.Matches(searchTerm, value)
+				   let value = dataObject.GetField(searchFieldName)?.ToString()
+				   where value != null && value.IndexOf(searchTerm, StringComparison.CurrentCultureIgnoreCase) >= 0
 				   select dataObject;
 		}
 
@@ -185,7 +185,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 			// UpdateDirtySearchTableRows.
 			dataObject.LastUsed = DateTime.UtcNow;
 
-			await DataObjectDatabase.UpdateEntryAsync(dataObject);
+			await (await GetConnectionAsync()).InsertOrReplaceAsync(dataObject);
 		}
 
 		/// <summary>
@@ -199,7 +199,10 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 
 			// Each object is indexed in its own call, so one object that yields no entry does not
 			// affect the others.
-			var uncommittedDataObjects = await DataObjectDatabase.GetUncommittedAndFavorizationInProgressDataObjectsAsync(minCreationTime);
+			var connection = await GetConnectionAsync();
+			var uncommittedDataObjects = _dataObjectUtil.CreateDataObjectList(await connection.QueryAsync<OpenSyncDataObject>(dataObject =>
+				(dataObject.ChangeType == SyncOperationType.Create || dataObject.FavorizationState == FavorizationState.FavorizationInProgress)
+				&& dataObject.LastUsed >= minCreationTime)).Objects;
 
 			foreach (var dataObject in uncommittedDataObjects)
 			{
@@ -207,7 +210,8 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 			}
 
 			//Take a snapshot of dependent data objects as well (which don't have to be uncommitted)
-			var setDependentDataObjects = await DataObjectDatabase.GetDependentDataObjectsAsync(minCreationTime);
+			var setDependentDataObjects = _dataObjectUtil.CreateDataObjectList(await connection.QueryAsync<OpenSyncDataObject>(dataObject =>
+				dataObject.ParentGuid != null && dataObject.LastUsed >= minCreationTime)).Objects;
 
 			foreach (var dataObject in setDependentDataObjects)
 			{
@@ -232,29 +236,35 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 		/// </summary>
 		private async Task<IReadOnlyCollection<ObjectTypeName>> GetSearchColumnObjectTypeNamesAsync()
 		{
-			return (await SearchDatabase.SearchColumnDatabase.GetValuesAsync(OpenSyncDatabase.Constants.SearchColumns.SearchColumnObjectTypeNamesConfigurationKey))
-				.Select(item => new ObjectTypeName(item))
-				.ToList();
+			return await GetSearchColumnObjectTypesAsync();
 		}
 
 		private async Task SetSearchColumnObjectTypeNamesAsync(IEnumerable<ObjectTypeName> searchTypes)
 		{
-			await SearchDatabase.SearchColumnDatabase.StoreAsync(OpenSyncDatabase.Constants.SearchColumns.SearchColumnObjectTypeNamesConfigurationKey, searchTypes.Select(searchType => (string)searchType));
+			await (await GetConnectionAsync()).InsertOrReplaceAsync(new OpenSyncMetadata
+			{
+				Key = OpenSyncMetadata.SearchColumnObjectTypeNames,
+				Value = string.Join(",", searchTypes.Select(searchType => (string)searchType))
+			});
 		}
 
 		private async Task<IReadOnlyCollection<FieldName>> GetOldSearchColumnsAsync(ObjectTypeName objectTypeName)
 		{
-			return (await SearchDatabase.SearchColumnDatabase.GetValuesAsync(SearchColumnsConfigurationKey(objectTypeName))).Select(item => new FieldName(item)).ToList();
+			return await LoadTrackingColumns(objectTypeName);
 		}
 
 		private async Task SetSearchColumnsAsync(ObjectTypeName objectTypeName, IEnumerable<FieldName> searchColumns)
 		{
-			await SearchDatabase.SearchColumnDatabase.UpdateObjectRow(objectTypeName, searchColumns);
+			await (await GetConnectionAsync()).InsertOrReplaceAsync(new OpenSyncMetadata
+			{
+				Key = OpenSyncMetadata.SearchColumns((string)objectTypeName),
+				Value = string.Join(",", searchColumns.Select(searchColumn => (string)searchColumn))
+			});
 		}
 
 		private async Task DeleteSearchColumnsAsync(ObjectTypeName objectTypeName)
 		{
-			await SearchDatabase.SearchColumnDatabase.RemoveObjectRow(objectTypeName);
+			await RemoveRecordsBaseOnObjectType(objectTypeName);
 		}
 
 		private OpenSyncSearchDataObject CreateSearchEntry(IDataObject dataObject)
@@ -264,7 +274,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 			if (!_definitionRepository.TryGetObjectTypeDefinition(dataObject.ObjectTypeName, out objectTypeDefinition))
 			{
 				//"transient"/default data type should be skipped because it has no search columns
-				Debug.Assert(dataObject is ILocalDataObject, "Should not see this loading a non-transient object");
+
 				return null;
 			}
 
@@ -282,15 +292,9 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 
 		private async Task RemoveSearchEntry(string objectTypeName, string gguid)
 		{
-			await SearchDatabase.SearchDataEntryDatabase.UpdateSearchDataEntry((table, sqlParameterCreateFunc) =>
-			{
-				DbCommand command = table.CreateCommand();
-				command.CommandText = string.Format(CultureInfo.InvariantCulture, "DELETE FROM {0} WHERE {1}=@{2} AND {3}=@{4}", table.GetTableSelectorSql(), table.GetFieldNameSql(SearchDataEntryDatabase.FieldNames.ObjectTypeName), SearchDataEntryDatabase.FieldNames.ObjectTypeName, table.GetFieldNameSql(SearchDataEntryDatabase.FieldNames.Guid), SearchDataEntryDatabase.FieldNames.Guid);
-				command.Parameters.Add(sqlParameterCreateFunc(SearchDataEntryDatabase.FieldNames.ObjectTypeName, objectTypeName));
-				command.Parameters.Add(sqlParameterCreateFunc(SearchDataEntryDatabase.FieldNames.Guid, gguid));
-
-				return command;
-			});
+			// The search row's id is "<gguid>_<type>" (see OpenSyncSearchDataObject).
+			var searchEntryId = $"{gguid}_{objectTypeName}";
+			await (await GetConnectionAsync()).DeleteAsync<OpenSyncSearchDataObject>(entry => entry.Id == searchEntryId);
 		}
 
 		private async Task UpdateSearchTable(IEnumerable<IDataObject> dataObjects)
@@ -303,7 +307,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 				return;
 			}
 
-			await SearchDatabase.SearchDataEntryDatabase.UpdateSearchEntriesAsync(searchEntries);
+			await (await GetConnectionAsync()).InsertOrReplaceAllAsync(searchEntries);
 		}
 
 		/// <summary>
@@ -312,22 +316,9 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 		/// </summary>
 		public async Task UpdateDataObjectList(DataObjectList dataObjectList, int? maxJournalIdOfList = null)
 		{
-			// When no list-level max journal id is passed, the next one from the database is used
-			// as the threshold, so a local copy is skipped only when its own MaxJournalId is
-			// strictly greater than that value.
-			List<IDataObject> dataObjectsOfDifferentMaxJournalId = await FilterOutDataObjectsWithNewerMaxJournalIdInTheDatabase(dataObjectList, maxJournalIdOfList ?? await DataObjectDatabase.GetNextMaxJournalId());
-
-			// If every object was skipped, neither the store nor the search table is touched, but
-			// listeners are still notified below.
-			if (dataObjectsOfDifferentMaxJournalId.Any())
-			{
-				var newDataObjectList = new DataObjectList(dataObjectsOfDifferentMaxJournalId);
-
-				await DataObjectDatabase.UpdateEntriesAsync(newDataObjectList);
-				await UpdateSearchTable(newDataObjectList);
-			}
-
-			OnDatabaseChanged();
+			// When a list-level max journal id is passed, a local copy is kept only when its own
+			// MaxJournalId is strictly greater than that value; favorite states stay.
+			await InsertOrReplaceAll(dataObjectList, maxJournalIdOfList);
 		}
 
 		/// <summary>
@@ -353,23 +344,24 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 		{
 			// A missing local copy never blocks the server version, so a record deleted locally is
 			// written back when a later delta update brings it again.
-			OpenSyncDataObject localDataObject = (await DataObjectDatabase.GetDataObjectAsync(serverDataObject.ObjectTypeName, serverDataObject.Guid))?.Item2;
 			//localDateObject can be null when it has been deleted by user, then subsequent delta updates populate this method with a null localDataObject
-			return localDataObject != null && localDataObject.MaxJournalId > serverMaxJournalId;
+			return await HasLaterJournalEntries(serverDataObject, serverMaxJournalId);
 		}
 
 		public async Task RemoveDataObject(GUID gguid, ObjectTypeName objectTypeName)
 		{
-			OpenSyncDataObject dataObject = await DataObjectDatabase.RemoveAndGetDataObject(gguid, objectTypeName);
-			// A missing object returns quietly without a search update or notification; otherwise
-			// its search rows are deleted by type and guid.
-			if (dataObject == null)
+			var objectTypeNameString = objectTypeName.ToString();
+			var gguidString = gguid.ToString();
+			var removedCount = await (await GetConnectionAsync()).DeleteAsync<OpenSyncDataObject>(
+				dataObject => dataObject.ObjectTypeName == objectTypeNameString && dataObject.Gguid == gguidString);
+			// A missing object returns quietly without a search update; otherwise its search rows
+			// are deleted by type and guid.
+			if (removedCount == 0)
             {
 				return;
             }
 
-			await RemoveSearchEntry(objectTypeName: dataObject.ObjectTypeName, gguid: dataObject.Guid);
-			OnDatabaseChanged();
+			await RemoveSearchEntry(objectTypeName: objectTypeNameString, gguid: gguidString);
 		}
 
 		public async Task RemoveDataObjects(IEnumerable<DataObjectTag> dataObjectTags)
@@ -378,7 +370,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 			// notification.
 			foreach (var dataObjectTag in dataObjectTags)
 			{
-				await RemoveDataObject(dataObjectTag.Guid, dataObjectTag.ObjectTypeName);
+				await RemoveDataObject(dataObjectTag.GGUID, dataObjectTag.ObjectTypeName);
 			}
 		}
 
@@ -417,7 +409,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 			// A null dataObject is ignored without any error.
 			if (dataObject != null)
 			{
-				var existingDataObject = await DataObjectDatabase.GetDataObjectAsync(dataObject.ObjectTypeName, dataObject.Guid);
+				var existingDataObject = await GetOpenSyncDataObject(dataObject.GGUID, dataObject.ObjectTypeName);
 				OpenSyncDataObject openSyncDataObject;
 
 				if (existingDataObject == null)
@@ -430,15 +422,15 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 					}
 
 					addedDataObject = true;
-					openSyncDataObject = new OpenSyncDataObject(dataObject);
+					openSyncDataObject = _dataObjectUtil.CreateOpenSyncDataObject(dataObject);
 				}
 				else
 				{
 					//NOTE: if there are change for this data object, we do not overwrite the data object based on the the authoritative server side, we wait until the changes have been committed first (digression: one could argue that local modifications should be disallowed for data objects whose data is not 100% up to date; then we could always overwrite them)
-					if (existingDataObject.Item2.ChangeType == SyncOperationType.None || forceOverwriteExistingChanges)
+					if (existingDataObject.ChangeType == SyncOperationType.None || forceOverwriteExistingChanges)
 					{
-						openSyncDataObject = existingDataObject.Item2;
-						OpenSyncDataObject.ReplaceJsonDocument(openSyncDataObject, dataObject);
+						openSyncDataObject = existingDataObject;
+						_dataObjectUtil.InitializeOpenSyncDataObject(dataObject, openSyncDataObject);
 					}
 					else
 					{
@@ -446,33 +438,9 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 					}
 				}
 
-				await DataObjectDatabase.UpdateEntryAsync(openSyncDataObject);
+				await (await GetConnectionAsync()).InsertOrReplaceAsync(openSyncDataObject);
 
-				if (dataObject is DataObjectListItem)
-				{
-					// If linking the search entries of a list item fails, the row just written is
-					// removed again so that no stored object is left without matching search
-					// entries; the exception itself is swallowed.
-					try
-					{
-						await UpdateLinkedDataObjectSearchEntries((DataObjectListItem)dataObject);
-					}
-					catch
-					{
-						await DataObjectDatabase.RemoveAndGetDataObject(dataObject.Guid, dataObject.ObjectTypeName);
-					}
-				}
-				else
-				{
-					await UpdateSearchTable(new[] { dataObject });
-				}
-
-				// Listeners are notified only when a new row was inserted, not when an existing
-				// one was overwritten.
-				if (addedDataObject)
-				{
-					OnDatabaseChanged();
-				}
+				await UpdateSearchTable(new[] { dataObject });
 			}
 		}
 
@@ -501,16 +469,17 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 		/// <param name="tags">Tags.</param>
 		public async Task ClearChangesForAcknowledged(IList<DataObjectTag> tags)
 		{
+			// records deleted locally leave the store, the others keep their data without a pending change
+			await AcceptDataObjects(tags);
 		}
 
 		private async Task<IReadOnlyList<OpenSyncDataObject>> GetFavoriteOpenSyncDataObjects(ObjectTypeName objectTypeName)
 		{
 			// The two conditions are concatenated into one selection on favorized state and type,
 			// which does not include objects still in progress.
-			return SelectionBuilder
-				.Where(DataObjectDatabase.FieldNames.FavorizationState, ComparisonOperator.EqualTo, FavorizationState.Favorized, false)
-				.Concat(SelectionBuilder.Where(DataObjectDatabase.FieldNames.ObjectTypeName, ComparisonOperator.EqualTo, objectTypeName, false))
-				.QueryFromSelection(DataObjectDatabase);
+			var objectTypeNameString = objectTypeName.ToString();
+			return await (await GetConnectionAsync()).QueryAsync<OpenSyncDataObject>(dataObject =>
+				dataObject.FavorizationState == FavorizationState.Favorized && dataObject.ObjectTypeName == objectTypeNameString);
 		}
 
 		/// <summary>
@@ -519,51 +488,37 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 		/// </summary>
 		private async Task<IReadOnlyList<OpenSyncDataObject>> GetFavoriteAndFavorizationInProgressOpenSyncDataObjects(ObjectTypeName objectTypeName)
 		{
-			return SelectionBuilder
-				.Where(DataObjectDatabase.FieldNames.FavorizationState, ComparisonOperator.EqualTo, FavorizationState.Favorized, false)
-				.Concat(SelectionBuilder.Where(DataObjectDatabase.FieldNames.FavorizationState, ComparisonOperator.EqualTo, FavorizationState.FavorizationInProgress, false))
-				.Concat(SelectionBuilder.Where(DataObjectDatabase.FieldNames.ObjectTypeName, ComparisonOperator.EqualTo, objectTypeName, false))
-				.QueryFromSelection(DataObjectDatabase);
+			var objectTypeNameString = objectTypeName.ToString();
+			return await (await GetConnectionAsync()).QueryAsync<OpenSyncDataObject>(dataObject =>
+				(dataObject.FavorizationState == FavorizationState.Favorized || dataObject.FavorizationState == FavorizationState.FavorizationInProgress)
+				&& dataObject.ObjectTypeName == objectTypeNameString);
 		}
 
 		public async Task StoreFileInfoList(ObjectTypeName objectTypeName, GUID gguid, DataObjectFileInfoList fileInfoList)
 		{
 			//Remove old file infos (old file infos are irrelevant in this case, because the data in the server complelety replaces them)
-			await DataObjectDatabase.FileInfoDatabase.DeleteFileInfos(objectTypeName, gguid);
-
-			List<OpenSyncFileInfo> openSyncFileInfoList = new List<OpenSyncFileInfo>();
-			foreach (var fileInfo in fileInfoList)
-			{
-				OpenSyncFileInfo openSyncFileInfo = new OpenSyncFileInfo();
-				openSyncFileInfo.ObjectTypeName = objectTypeName;
-				openSyncFileInfo.Guid = gguid;
-				openSyncFileInfo.Uri = fileInfo.FileUrl;
-				openSyncFileInfo.Rel = fileInfo.Rel;
-				openSyncFileInfo.ContentType = fileInfo.ContentType;
-				openSyncFileInfo.IsActivityStream = fileInfo.IsActivityStream;
-				openSyncFileInfo.FileName = fileInfo.FileName; //Text
-				openSyncFileInfo.FileSize = fileInfo.FileSize; //Int64 (value in bytes)
-				openSyncFileInfo.ValidUntilDate = fileInfo.ValidUntil; //DateTime (date/time)
-
-				openSyncFileInfoList.Add(openSyncFileInfo);
-			}
-
-			await DataObjectDatabase.FileInfoDatabase.StoreFileInfos(openSyncFileInfoList);
+			await KeepFileInfoListInSync(fileInfoList, objectTypeName, gguid);
 		}
 
 		public async Task<IEnumerable<OpenSyncFileInfo>> GetFileInfoListForPendingUploads()
 		{
-			return await DataObjectDatabase.FileInfoDatabase.GetFileInfosForPendingUpload();
+			return await GetOpenSyncFileInfosForUpload();
 		}
 
 		public async Task<OpenSyncFileInfo> GetFileInfoForPendingUpload(ObjectTypeName objectTypeName, GUID gguid, string fileId)
 		{
-			return await DataObjectDatabase.FileInfoDatabase.GetFileInfoForPendingUpload(objectTypeName, gguid, fileId);
+			var objectTypeNameString = objectTypeName.ToString();
+			var gguidString = gguid.ToString();
+			return await (await GetConnectionAsync()).QueryFirstOrDefaultAsync<OpenSyncFileInfo>(row => row.Status == OpenSyncFileInfoStatus.PendingUpload
+				&& row.ObjectTypeName == objectTypeNameString && row.Gguid == gguidString && row.Id == fileId);
 		}
 
 		public async Task RemoveFileInfos(IEnumerable<DataObjectTag> dataObjectTags)
 		{
-			await DataObjectDatabase.FileInfoDatabase.RemoveFileInfos(dataObjectTags);
+			foreach (var dataObjectTag in dataObjectTags)
+			{
+				await RemoveFileInfo(dataObjectTag.ObjectTypeName, dataObjectTag.GGUID);
+			}
 		}
 
 		public async Task<DataObjectList> GetFavorites(ObjectTypeName objectTypeName, LorleRix.DomainEntity.Query.Query query = null)
@@ -571,33 +526,29 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 			IReadOnlyList<OpenSyncDataObject> favoriteOpenSyncDataObjects = await GetFavoriteOpenSyncDataObjects(objectTypeName);
 			// Search columns are passed as null because these entries are used only to load the
 			// objects and not for indexing.
-			var favoriteSearchEntries = favoriteOpenSyncDataObjects.Select(item => new OpenSyncSearchDataObject(item.CommonDataObject, (IEnumerable<FieldName>)null));
-			IEnumerable<IDataObject> filteredDataObjects = await LoadDataObjects(favoriteSearchEntries);
+			IEnumerable<IDataObject> filteredDataObjects = _dataObjectUtil.CreateDataObjectList(favoriteOpenSyncDataObjects).Objects;
 			//We just do a ToList here to optimize for the common case
 			if (query != null)
 			{
 				// ToList evaluates the filter once, so the ordering and the linking below do not
 				// run the lazy filter again.
-				filteredDataObjects = FilterDataObjects(filteredDataObjects, query.QueryFilter, false).ToList();
+				filteredDataObjects = FilterDataObjects(filteredDataObjects, _queryModifierService.ProcessFilter(query.Filter, objectTypeName), false).ToList();
 
-				if (query.QueryOrderings != null)
+				if (query.OrderBy != null)
 				{
-					filteredDataObjects = OrderDataObjects(filteredDataObjects, query.QueryOrderings);
+					filteredDataObjects = OrderDataObjects(filteredDataObjects, query.OrderBy);
 				}
 			}
 
-			// Only objects that GetLinkedDataObjectList returns are kept in the result.
-			var linkedDataObjectList = await GetLinkedDataObjectList(new DataObjectList(filteredDataObjects), CancellationToken.None);
-			var filteredDataObjectList = new DataObjectList(linkedDataObjectList.Select(item => item.DataObject));
-
-			return filteredDataObjectList;
+			return new DataObjectList(filteredDataObjects);
 		}
 
 		public async Task<FavorizationState> GetFavorizationState(ObjectTypeName objectTypeName, GUID gguid)
 		{
 			IReadOnlyList<OpenSyncDataObject> favoriteOpenSyncDataObjects = await GetFavoriteAndFavorizationInProgressOpenSyncDataObjects(objectTypeName);
-			var result = favoriteOpenSyncDataObjects.FirstOrDefault(item => item.CommonDataObject.Guid == gguid);
-			return result == null ? FavorizationState.Default : result.FavorizationState;
+			var gguidString = gguid?.ToString();
+			var result = favoriteOpenSyncDataObjects.FirstOrDefault(item => item.Gguid == gguidString);
+			return result == null ? FavorizationState.NotFavorized : result.FavorizationState;
 		}
 
 		public async Task<IDictionary<GUID, FavorizationState>> GetStateOfDataObjectFavorites(ObjectTypeName objectTypeName)
@@ -605,34 +556,34 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 			IReadOnlyList<OpenSyncDataObject> favoriteOpenSyncDataObjects = await GetFavoriteAndFavorizationInProgressOpenSyncDataObjects(objectTypeName);
 
 			// Each guid must be unique per type, or ToDictionary throws.
-			return favoriteOpenSyncDataObjects.ToDictionary(item => item.Guid, item => item.FavorizationState);
+			return favoriteOpenSyncDataObjects.ToDictionary(item => (GUID)item.Gguid, item => item.FavorizationState);
 		}
 
 		public async Task SetDataObjectFavorizationInProgress(IDataObject dataObject)
 		{
 			//Take the passed data object, there is no guarantee that we have it ready in the database as required
-			if (dataObject.Guid == null)
+			if (dataObject.GGUID == null)
 			{
 				return;
 			}
 			
-			var existingDataObject = await DataObjectDatabase.GetDataObjectAsync(dataObject.ObjectTypeName, dataObject.Guid);
+			var existingDataObject = await GetOpenSyncDataObject(dataObject.GGUID, dataObject.ObjectTypeName);
 			OpenSyncDataObject openSyncDataObject = null;
 
 			if (existingDataObject == null)
 			{
-				openSyncDataObject = new OpenSyncDataObject(dataObject);
+				openSyncDataObject = _dataObjectUtil.CreateOpenSyncDataObject(dataObject);
 			}
 			else
 			{
-				openSyncDataObject = existingDataObject.Item2;
+				openSyncDataObject = existingDataObject;
 			}
 
 			// Only the favorization state changes; the other fields of an existing row keep their
 			// stored values, and the row is not re-indexed.
 			openSyncDataObject.FavorizationState = FavorizationState.FavorizationInProgress;
 
-			await DataObjectDatabase.UpdateEntryAsync(openSyncDataObject);
+			await (await GetConnectionAsync()).InsertOrReplaceAsync(openSyncDataObject);
 		}
 	}
 }

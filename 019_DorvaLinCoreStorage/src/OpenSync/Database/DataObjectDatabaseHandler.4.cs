@@ -23,7 +23,8 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
         /// <inheritdoc />
         public async Task AcceptDataObjects(IList<DataObjectTag> tags)
         {
-            var dataObjectsWithoutChanges = await this.GetOpenSyncDataObjects(tags);
+            // Tags without a stored record are skipped.
+            var dataObjectsWithoutChanges = (await this.GetOpenSyncDataObjects(tags)).Where(data => data != null).ToList();
 
             // remove already deleted data objects...
             var deletedObjects = dataObjectsWithoutChanges.Where(data => data.ChangeType == SyncOperationType.Delete).ToList();

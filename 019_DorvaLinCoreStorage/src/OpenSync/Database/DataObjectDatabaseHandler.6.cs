@@ -43,15 +43,14 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             }
             else
             {
-                // The paged query builds its WHERE text by hand, so single quotes in the type name
-                // are doubled to keep the SQL literal intact.
+                // The type name goes into the query as a parameter.
                 openSyncDataObjects = await database.QueryAsync<OpenSyncDataObject>(builder =>
                 {
-                    builder.Where = $"{QueryColumnDefinitions.ObjectTypeName} = '{objectTypeNameString?.Replace("'", "''")}'";
+                    builder.Where(dataObject => dataObject.ObjectTypeName == objectTypeNameString);
                     // Pages are 1-based: with 20 entries per page, page 3 skips 40 rows and takes
                     // the next 20. Page 0 would give a negative skip.
-                    builder.Skip = entriesPerPage * (page - 1);
-                    builder.Take = entriesPerPage;
+                    builder.Skip(entriesPerPage * (page - 1));
+                    builder.Take(entriesPerPage);
                 });
             }
             return new DataObjectList(_dataObjectUtil.CreateDataObjectList(openSyncDataObjects).Objects);

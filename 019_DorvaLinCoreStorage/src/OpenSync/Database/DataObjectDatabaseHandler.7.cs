@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
-using DorvaLin.Core.Base.Extensions;
 using DorvaLin.Core.Storage.Common;
 using DorvaLin.Core.Storage.Common.Backend.Exceptions;
 using DorvaLin.Core.Storage.Common.DatabaseHandler;
@@ -22,7 +21,9 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 		{
 			IDatabaseConnection connection = await GetConnectionAsync();
 			string typeString = objectTypeName.ToString();
-			IReadOnlyList<OpenSyncDataObject> data = await connection.QueryAsync<OpenSyncDataObject>(d => d.ObjectTypeName == typeString);
+			// Only records whose StartDate/EndDate overlap the requested interval.
+			IReadOnlyList<OpenSyncDataObject> data = await connection.QueryAsync<OpenSyncDataObject>(d => d.ObjectTypeName == typeString
+				&& d.StartDate <= intervalEndTime && d.EndDate >= intervalStartTime);
 			DataObjectList dataObjectList = _dataObjectUtil.CreateDataObjectList(data);
 
 			// Query filter runs first, then team rules, so team rules only see records that

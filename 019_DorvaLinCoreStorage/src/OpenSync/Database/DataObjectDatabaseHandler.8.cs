@@ -21,13 +21,10 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
         {
             var result = await GetFavoriteOpenSyncDataObjects(objectTypeName);
 
-            // With a filter, matching is a plain substring test on each object's string form,
-            // case-sensitive, over favourites only.
+            // With a filter, only the favourites that satisfy it are returned.
             if (query?.Filter != null)
             {
-                var queryResult = result.Select(x => x.DataObject).Where(o => o.ToString().Contains(query.Filter.Value.ToString()));
-                // The filtered branch builds the list directly rather than through
-                // _dataObjectUtil, so any conversion that helper applies is skipped here.
+                var queryResult = FilterDataObjects(_dataObjectUtil.CreateDataObjectList(result).Objects, query.Filter, false);
                 return new DataObjectList(queryResult);
             }
 
@@ -45,29 +42,28 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 
         public async Task<OpenSyncFileInfo> GetOpenSyncFileInfo(string fileId, ObjectTypeName objectTypeName, GUID gguid)
         {
-            using (var connection = await GetConnectionAsync())
+            var connection = await GetConnectionAsync();
             {
                 var objectTypeNameString = objectTypeName.ToString();
                 var gguidString = gguid.ToString();
 
-                // Only Active rows match; a file that exists but is pending or in another state
-                // returns null.
+                // Only Existing rows match; a file that is pending upload returns null.
                 return await connection.QueryFirstOrDefaultAsync<OpenSyncFileInfo>(
-                    row => (int)row.Status == (int)OpenSyncFileInfoStatus.Active &&
+                    row => (int)row.Status == (int)OpenSyncFileInfoStatus.Existing &&
                     row.ObjectTypeName == objectTypeNameString && row.Gguid == gguidString && row.Id == fileId);
             }
         }
 
         public async Task<DataObjectFileInfoList> GetOpenSyncFileInfoList(ObjectTypeName objectTypeName, GUID gguid)
         {
-            using (var connection = await GetConnectionAsync())
+            var connection = await GetConnectionAsync();
             {
                 var objectTypeNameString = objectTypeName.ToString();
                 var gguidString = gguid.ToString();
                 var result = await connection.QueryAsync<OpenSyncFileInfo>(
-                    source => source.Filter(row => (int)row.Status == (int)OpenSyncFileInfoStatus.Active &&
-                                                    row.ObjectTypeName == objectTypeNameString &&
-                                                    row.Gguid == gguidString));
+                    row => (int)row.Status == (int)OpenSyncFileInfoStatus.Existing &&
+                           row.ObjectTypeName == objectTypeNameString &&
+                           row.Gguid == gguidString);
 
                 var openSyncFileInfo = new DataObjectFileInfoList();
                 openSyncFileInfo.AddRange(result.Select((OpenSyncFileInfo info) =>
@@ -81,7 +77,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 
         public async Task<IEnumerable<OpenSyncFileInfo>> GetOpenSyncFileInfosForUpload()
         {
-            using (var connection = await GetConnectionAsync())
+            var connection = await GetConnectionAsync();
             {
                 // Returns pending uploads across all object types and records, not scoped to one
                 // object.

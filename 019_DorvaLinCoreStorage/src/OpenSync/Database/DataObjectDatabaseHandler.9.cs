@@ -117,7 +117,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 
             await Task.WhenAll(tags.Select(async (tag, index) =>
             {
-                dataObjects[index] = await GetOpenSyncDataObject(tag.GGuid, tag.ObjectTypeName);
+                dataObjects[index] = await GetOpenSyncDataObject(tag.GGUID, tag.ObjectTypeName);
             }));
 
             // Tags with no stored record are dropped, so the list can be shorter than the tags and

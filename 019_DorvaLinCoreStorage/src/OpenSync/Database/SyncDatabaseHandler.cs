@@ -106,7 +106,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
         }
 
         /// <summary>
-        /// Records that are synchronized or scheduled for disposal do not count as unsent changes.
+        /// Records with no change (None) or only a scheduled refresh (Refresh) do not count as unsent changes.
         /// </summary>
         public async Task<bool> HasPendingChanges()
         {
@@ -114,12 +114,12 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             
             var pendingObjectsCount =
                 await connection.CountAsync<OpenSyncDataObject>(dataObject =>
-                    dataObject.ChangeType != OpenSyncDataObject.ObjectChangeType.Synchronized
-                    && dataObject.ChangeType != OpenSyncDataObject.ObjectChangeType.DispsoseScheduled);
+                    dataObject.ChangeType != SyncOperationType.None
+                    && dataObject.ChangeType != SyncOperationType.Refresh);
             var pendingViewObjectsCount =
                 await connection.CountAsync<OpenSyncView>(view =>
-                    view.ChangeType != OpenSyncView.ObjectChangeType.Synchronized
-                    && view.ChangeType != OpenSyncView.ObjectChangeType.DispsoseScheduled);
+                    view.ChangeType != SyncOperationType.None
+                    && view.ChangeType != SyncOperationType.Refresh);
 
             // The result is true as soon as either table has at least one pending row.
             return pendingObjectsCount + pendingViewObjectsCount > 0;
@@ -134,7 +134,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             var pendingCount = await connection.CountAsync<OpenSyncDataObject>(
                 dataObject => dataObject.Gguid == gguidString
                               && dataObject.ObjectTypeName == objectTypeNameString
-                              && (int) dataObject.ChangeType == (int) ChangeType.Create);
+                              && (int) dataObject.ChangeType == (int) SyncOperationType.Create);
 
             return pendingCount > 0;
         }
@@ -146,13 +146,13 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
         {
             var connection = await GetConnectionAsync();
             var dataObjects = await connection.QueryAsync<OpenSyncDataObject>(
-                dataObject => dataObject.ChangeType != OpenSyncDataObject.ObjectChangeType.Synchronized);
+                dataObject => dataObject.ChangeType != SyncOperationType.None);
             // This projection is deferred, so the JSON in each ChangeDelta is deserialized only
             // when the result is enumerated. It runs again on each further enumeration.
             var syncChanges = dataObjects.Select(CreateSyncChangeObject);
             var views = await connection.QueryAsync<OpenSyncView>(
-                view => view.ChangeType != OpenSyncView.ObjectChangeType.Synchronized
-                        && view.ChangeType != OpenSyncView.ObjectChangeType.DispsoseScheduled);
+                view => view.ChangeType != SyncOperationType.None
+                        && view.ChangeType != SyncOperationType.Refresh);
             var syncViews = views.Select(view => view.ToSyncViewObjectChange());
 
             return syncChanges.Concat(syncViews);
@@ -198,7 +198,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             
             switch (change.ChangeType)
             {
-                case OpenSyncDataObject.ObjectChangeType.Delete:
+                case SyncOperationType.Delete:
                     return new SyncChangeDelete(syncDataObjectChangeDelta);
 
                 default:

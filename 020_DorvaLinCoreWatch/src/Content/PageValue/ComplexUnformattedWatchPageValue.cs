@@ -15,5 +15,10 @@ namespace DorvaLin.Core.Watch.Content.PageValue
             Format = format;
             Values = values;
         }
+
+        public ComplexUnformattedWatchPageValue(string format, params WatchPageValue[] values)
+            : this(format, (IEnumerable<WatchPageValue>)values)
+        {
+        }
     }
 }

@@ -80,8 +80,7 @@ namespace DorvaLin.Core.Watch.Rendering.Renderer
 			TeamFilter teamFilter = TeamFilter.CreateWithEntries(objectTypeDefinition.ObjectType.Name,
 				new[]
 				{
-					TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.Own),
-					TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.OwnIfNoTeam)
+					TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.LoggedInUser)
 				});
 			ICoreMassData massData =
 				await

@@ -154,7 +154,7 @@ namespace DorvaLin.Core.Watch.Rendering.Renderer
             {
                 if (!string.IsNullOrEmpty(Definition.EmptyListMessage))
                 {
-                    return !Definition.HideWhenEmpty && Definition.AutoHide != DSL.Model.Widget.Definition.Abstract.AutoHideMode.True;
+                    return !Definition.HideWhenEmpty && Definition.AutoHide != DSL.Model.Widget.Definition.Abstract.AutoHideMode.ENABLED;
                 }
             }
 

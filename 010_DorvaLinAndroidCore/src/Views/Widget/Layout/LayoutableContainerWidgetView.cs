@@ -32,7 +32,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout
     [WidgetViewFor(typeof(SuggestedRecordsViewModel))]
     [WidgetViewFor(typeof(PicassoSearchLayoutViewModel))]
     [WidgetViewFor(typeof(SimpleLayoutableContainerViewModel))]
-    public class LayoutableContainerWidgetView : LayoutableContainerView, IBindingOwnerWidgetView, IFullSizeRootWidgetView, IRootAwareWidgetView
+    public class LayoutableContainerWidgetView : LayoutableContainerView, IBindingOwnerWidgetView, IFullSizeRootWidgetView, IRootAwareWidgetView<Size>
     {
         /// <summary>
         /// Assumes the view was created with an Activity context; any other Context makes this cast

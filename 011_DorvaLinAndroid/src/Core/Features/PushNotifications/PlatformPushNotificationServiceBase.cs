@@ -58,10 +58,10 @@ public abstract class PlatformPushNotificationServiceBase : IPlatformPushNotific
         CreateNotificationChannel();
         await PermissionUtils.CheckAndRequestNotificationPermissionAsync();
 
-        // Only when badges are requested and notifications are blocked is the user sent to
+        // Only when the caller asks for it and notifications are blocked is the user sent to
         // settings after the permission prompt.
         if (!SystemNotificationsEnabled() &&
-            options.HasFlag(PushNotificationOptions.Badges))
+            options.HasFlag(PushNotificationOptions.OpenSystemSettingsIfDisabled))
         {
             OpenSystemNotificationSettings();
         }

@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Field
     /// badges use.
     /// </summary>
     [JsonConverter(typeof(ScriptableDorvaLinModelInterfaceConverter))]
-    public interface IStandardEmailFieldWidgetDefinition : IAbstractFieldDefinition
+    public interface IStandardEmailFieldWidgetDefinition : IAbstractFieldDefinition, IAutoHidingDefinition
     {        
         ScriptableProperty<ColorProperty> Color { get; set; }
     }

@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Field
     /// member.
     /// </summary>
     [JsonConverter(typeof(ScriptableDorvaLinModelInterfaceConverter))]
-    public interface IStandardPhoneFieldWidgetDefinition : IAbstractFieldDefinition
+    public interface IStandardPhoneFieldWidgetDefinition : IAbstractFieldDefinition, IAutoHidingDefinition
     {
         StandardPhoneFieldKind Kind { get; set; }
         ScriptableProperty<ColorProperty> Color { get; set; }

@@ -26,5 +26,8 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Field
 
         [WidgetDefinitionProperty(DefinitionName = "caption")]
         public TranslationProperty Caption { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "autoHide")]
+        public AutoHideMode AutoHide { get; set; }
     }
 }

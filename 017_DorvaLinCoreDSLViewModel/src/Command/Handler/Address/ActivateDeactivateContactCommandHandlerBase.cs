@@ -56,11 +56,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address
             if (ExecutionContext.SourceForm.Mode != Model.Form.FormState.Read || 
                 !ExecutionContext.TryGetSourceObject<ICoreDataObject>(out var coreDataObject) ||
                 coreDataObject.ObjectTypeName != ObjectTypeNames.Address)
-                return CommandCanExecuteState.Hidden;
+                return CommandCanExecuteState.NotExecutable;
 
             // Until the complete object has loaded, the command is shown but disabled.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out var result))
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
 
             // Hidden when the object is not writable, when the field already holds the target
             // value, or when the user lacks edit rights on that field.
@@ -68,10 +68,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address
                 result[FieldNames.Address.Deactivated].GetValue<bool>() == DeactivatedFieldNewValue ||
                 result[FieldNames.Address.Deactivated].Right < AccessRightFlags.Edit)
             {
-                return CommandCanExecuteState.Hidden;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Enabled;
+            return CommandCanExecuteState.Executable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(System.Threading.CancellationToken cancellationToken = default)
@@ -79,7 +79,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address
             // CanExecute is checked again after the await because the form state or the object may
             // have changed in the meantime.
             var result = await _completeCoreDataObjectCommandTask.GetResultAsync();
-            if (CanExecute() != CommandCanExecuteState.Enabled || result == null)
+            if (CanExecute() != CommandCanExecuteState.Executable || result == null)
                 return CommandResult.Failure;
 
             var isCompany = result.GetAddressType() == AddressUtil.AddressType.Company;

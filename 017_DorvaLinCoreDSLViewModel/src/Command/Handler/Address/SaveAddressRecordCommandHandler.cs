@@ -16,7 +16,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address
     /// Before an address is saved on the Crm backend, the system user named on the address is
     /// resolved and that user's identifier is stored.
     /// </summary>
-    [HandlerForCommand("smartdesign.address.saveAddress", Backend = Backend.Crm)]
+    [HandlerForCommand("smartdesign.address.saveAddress")]
     public class SaveAddressRecordCommandHandler : SaveChangesCommandHandler
     {
         private static readonly FieldName SysUsernameField = "ADDRESSSYSUSERNAME";

@@ -58,7 +58,7 @@ public class ShareAddressAsVCardCommandHandler : CommandHandler<ShareAddressAsVC
         // re-checked when a property changes.
         if (!_completeCoreDataObjectCommandTask.TryGetResult(out var contactCoreDataObject))
         {
-            return CommandCanExecuteState.NotExecutableUntilPropertyChanged;
+            return CommandCanExecuteState.Indeterminate;
         }
 
         // Only objects of the address type can be exported, and a missing object also disables the
@@ -68,7 +68,7 @@ public class ShareAddressAsVCardCommandHandler : CommandHandler<ShareAddressAsVC
             return CommandCanExecuteState.NotExecutable;
         }
 
-        return CommandCanExecuteState.ExecutableAndImmediatelyLeaving;
+        return CommandCanExecuteState.Executable;
     }
         
     public sealed class ShareAddressAsVCardCommandParameters : CommandParameters
@@ -101,7 +101,7 @@ public class ShareAddressAsVCardCommandHandler : CommandHandler<ShareAddressAsVC
                 DialogResult dialogResult = await this._dialogManager.ShowDialogAsync(dialog);
                 // Only an explicit cancel aborts; any other dialog result goes on to share without
                 // the image.
-                if (dialogResult == DialogResult.NegativeResult)
+                if (dialogResult == DialogResult.Negative)
                 {
                     return CommandResult.Failure;
                 }

@@ -52,7 +52,7 @@ public class StartAddressImportCommandHandler : CommandHandler
             DialogResult negativeResult = await this._windowManager.ShowDialogAsync(dialog);
             // Any result other than an explicit "Yes", including a dismissed dialog, cancels the
             // import.
-            if (negativeResult != DialogResult.PositiveResult)
+            if (negativeResult != DialogResult.Positive)
             {
                 return CommandResult.Failure;
             }

@@ -9,6 +9,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.AddressDuplicateCheck
         /// <summary>
         /// Cancelled tells whoever opened the duplicate check not to save.
         /// </summary>
-        protected override ModalFormResultType Result => ModalFormResultType.Cancelled;
+        protected override ModalFormResultType Result => ModalFormResultType.Negative;
     }
 }

@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.AddressDuplicateCheck
             return CommandCanExecuteState.Executable;
         }
 
-        public override async Task ExecuteAsync()
+        protected override async Task ExecuteAsync(IFormViewModel sourceForm, Framework.Widget.WidgetViewModel sourceWidget)
         {
             // CanExecute is checked again because the form may have stopped being dismissable
             // after the button was enabled.

@@ -9,6 +9,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.AddressDuplicateCheck
         /// <summary>
         /// Confirmed tells whoever opened the duplicate check to go on and save.
         /// </summary>
-        protected override ModalFormResultType Result => ModalFormResultType.Confirmed;
+        protected override ModalFormResultType Result => ModalFormResultType.Positive;
     }
 }

@@ -46,27 +46,27 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.BusinessCard
                 !addressDefinition.CanCreate ||
                     !_businessCardScannerService.IsAvailable)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             if (!_scanningAvailableTask.TryGetResult(out var isScanningAvailable))
             {
-                return CommandCanExecuteState.IndeterminateUntilInvalidation;
+                return CommandCanExecuteState.Indeterminate;
             }
 
             if (!isScanningAvailable)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
             
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = new CancellationToken())
         {
             // Re-checks availability because execution may be triggered without a fresh
             // CanExecute; an indeterminate state also counts as failure.
-            if (CanExecute() != CommandCanExecuteState.Yes)
+            if (CanExecute() != CommandCanExecuteState.Executable)
             {
                 return CommandResult.Failure;
             }

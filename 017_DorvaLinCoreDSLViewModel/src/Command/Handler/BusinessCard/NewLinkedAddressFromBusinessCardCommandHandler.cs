@@ -47,26 +47,26 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.BusinessCard
                     IsHiddenOnLinkSearchForm() ||
                         !_businessCardScannerService.IsAvailable)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             if (!_scanningAvailableTask.TryGetResult(out var isScanningAvailable))
             {
-                return CommandCanExecuteState.IndeterminateUntilInvalidation;
+                return CommandCanExecuteState.Indeterminate;
             }
 
             if (!isScanningAvailable)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = new CancellationToken())
         {
             // The source object is fetched again here because CanExecute discards it.
-            if (CanExecute() != CommandCanExecuteState.Yes || !TryGetSourceCoreDataObject(out var sourceCoreDataObject))
+            if (CanExecute() != CommandCanExecuteState.Executable || !TryGetSourceCoreDataObject(out var sourceCoreDataObject))
             {
                 return CommandResult.Failure;
             }

@@ -57,27 +57,27 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.CompanyAssignment
         {
             if (!_deviceInfoProvider.ConnectionToTheServerAvailable)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            if (ExecutionContext.SourceForm?.Mode != Model.Form.FormState.VIEW)
+            if (ExecutionContext.SourceForm?.Mode != Model.Form.FormState.Read)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // Reports Loading until the complete object is available, so the command can be
             // enabled later once loading finishes.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out var coreDataObject))
             {
-                return CommandCanExecuteState.Loading;
+                return CommandCanExecuteState.Indeterminate;
             }
 
             if (coreDataObject == null || !IsSingleContact(coreDataObject))
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         private bool IsSingleContact(ICoreDataObject coreDataObject)
@@ -98,7 +98,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.CompanyAssignment
 
         private void OpenTargetSelector()
         {
-            ExecutionContext.SourceForm?.Navigate(new IntentProperty(INTENTID_COMPANY_SEARCH), new NavigationOptions(NavigationFlags.NONE)
+            ExecutionContext.SourceForm?.Navigate(new IntentProperty(INTENTID_COMPANY_SEARCH), new NavigationOptions(NavigationFlags.None)
                 .WithFormParameters(formParameters =>
                 {
                     // The search result arrives through the dismissing event of the opened form.
@@ -112,7 +112,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.CompanyAssignment
         /// </summary>
         internal async Task HandleAddressSearchResponse(FormDismissingEvent dismissingEvent)
         {
-            if (dismissingEvent.Result?.Type == ModalFormResultType.OK && dismissingEvent.Result.TryGetResultObject<DataObjectResult>(out var dataObjectResult) && dataObjectResult.CoreDataObject != null)
+            if (dismissingEvent.Result?.Type == ModalFormResultType.Positive && dismissingEvent.Result.TryGetResultObject<DataObjectResult>(out var dataObjectResult) && dataObjectResult.CoreDataObject != null)
             {
                 await dismissingEvent.Form.ExecuteWithProgressAsync(async () =>
                 {

@@ -51,24 +51,24 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.CompanyAssignment
             var formViewModel = ExecutionContext.SourceForm;
             if (formViewModel == null || formViewModel.Mode != FormMode.Normal)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // The completed data object is loaded asynchronously; until the task has a result the
             // state stays indeterminate and is re-evaluated on invalidation.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out var coreDataObject))
             {
-                return CommandCanExecuteState.IndeterminateUntilInvalidation;
+                return CommandCanExecuteState.Indeterminate;
             }
 
             // Only contact persons carry a company assignment, so every other address type
             // disables the command.
             if (coreDataObject == null || !IsContactPerson(coreDataObject))
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         private bool IsContactPerson(ICoreDataObject coreDataObject)

@@ -40,17 +40,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
         public override CommandCanExecuteState CanExecute()
         {
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out ICoreDataObject cachedDataObject))
-                return CommandCanExecuteState.Waiting;
+                return CommandCanExecuteState.Indeterminate;
 
             // Both checks return false for a null record, so a missing record disables the
             // command.
             if (!RecordIsEditable(cachedDataObject) ||
                 !RecordNotClosed(cachedDataObject))
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         private bool RecordIsEditable(ICoreDataObject coreDataObject)

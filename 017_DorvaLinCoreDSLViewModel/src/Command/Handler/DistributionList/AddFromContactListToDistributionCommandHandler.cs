@@ -58,7 +58,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
             // Disabled when the source is a mass data item, so the command works only on a single
             // contact before the base checks run.
             if (ExecutionContext.TryGetSourceObject(out IMassDataContextItem massDataContextItem))
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
 
             return base.CanExecute();
         }

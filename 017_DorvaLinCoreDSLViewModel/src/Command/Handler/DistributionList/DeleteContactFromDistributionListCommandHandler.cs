@@ -51,16 +51,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
             // than hidden.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out var sourceRecord))
             {
-                return CommandCanExecuteState.ShowAsDisabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // Read-only or closed lists hide the command entirely.
             if (!RecordIsEditable(sourceRecord) || !RecordNotClosed(sourceRecord))
             {
-                return CommandCanExecuteState.Hidden;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Enabled;
+            return CommandCanExecuteState.Executable;
         }
 
         private bool RecordIsEditable(ICoreDataObject coreDataObject)

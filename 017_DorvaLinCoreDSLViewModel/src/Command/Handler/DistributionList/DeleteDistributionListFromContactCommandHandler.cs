@@ -92,7 +92,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
     /// Handler for the Crm backend. The Type field is compared directly with the handler's native
     /// type string, with no schema lookup.
     /// </summary>
-    [HandlerForCommand("dorvalin.internal.delete_distribution_from_contact", Backend = Backend.Crm)]
+    [HandlerForCommand("dorvalin.internal.delete_distribution_from_contact", Backend = Backend.Gw)]
     public class GwDeleteDistributionListFromContactCommandHandler : DeleteDistributionListFromContactCommandHandler
     {
         public GwDeleteDistributionListFromContactCommandHandler(IBackend backend, ICoreDataObjectSelector coreDataObjectSelector, IWindowManager windowManager,
@@ -103,7 +103,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
 
         protected override IQueryFilter CreateFilterToShowOnlyDistributionListsWithProductType()
         {
-            return new StringComparisonFilter(FieldNames.EmailDistributionList.Type, ComparisonOperator.Equals, this.BackendDistributionListHandler.NativeDistributionListType);
+            return new StringComparisonFilter(FieldNames.EmailDistributionList.Type, ComparisonOperator.Equal, this.BackendDistributionListHandler.NativeDistributionListType);
         }
 
         protected override IQueryFilter CreateFilterToFilterOutClosedDistributionLists()
@@ -115,7 +115,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
                 ObjectTypeDefinitionRepository.TryGetObjectTypeDefinition(ObjectTypeNames.EmailDistributionList, out var distributionListObjectTypeDefinition)
                     ? distributionListObjectTypeDefinition.Fields[FieldNames.EmailDistributionList.Status].PossibleValues.LastOrDefault()
                     : null;
-            return new StringComparisonFilter(FieldNames.EmailDistributionList.Status, ComparisonOperator.NotEquals, closedPossibleValue?.GetDatabaseValue<string>());
+            return new StringComparisonFilter(FieldNames.EmailDistributionList.Status, ComparisonOperator.NotEqual, closedPossibleValue?.GetDatabaseValue<string>());
         }
     }
 }

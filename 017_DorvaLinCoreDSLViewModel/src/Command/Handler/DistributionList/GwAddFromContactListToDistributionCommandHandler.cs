@@ -18,7 +18,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
     /// Handler for the Crm backend when adding contacts to a list. It compares the type as a plain
     /// string, with no schema lookup.
     /// </summary>
-    [HandlerForCommand("smartdesign.distribution.add_from_contact_list_to_distribution", Backend = Backend.Crm)]
+    [HandlerForCommand("smartdesign.distribution.add_from_contact_list_to_distribution", Backend = Backend.Gw)]
     public class GwAddFromContactListToDistributionCommandHandler : AddFromContactListToDistributionCommandHandler
     {
         public GwAddFromContactListToDistributionCommandHandler(IBackend backend, ICoreDataObjectSelector coreDataObjectSelector, IWindowManager windowManager,
@@ -29,7 +29,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
 
         protected override IQueryFilter CreateFilterToShowOnlyDistributionListsWithProductType()
         {
-            return new StringComparisonFilter(FieldNames.EmailDistributionList.Type, ComparisonOperator.Equals, this.BackendDistributionListHandler.NativeDistributionListType);
+            return new StringComparisonFilter(FieldNames.EmailDistributionList.Type, ComparisonOperator.Equal, this.BackendDistributionListHandler.NativeDistributionListType);
         }
 
         protected override IQueryFilter CreateFilterToFilterOutClosedDistributionLists()
@@ -48,7 +48,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
                 // the filter compares against null.
                 closedPossibleValue = statusFieldDefinition.PossibleValues?.LastOrDefault();
             }
-            return new StringComparisonFilter(FieldNames.EmailDistributionList.Status, ComparisonOperator.NotEquals, closedPossibleValue?.GetDatabaseValue<string>());
+            return new StringComparisonFilter(FieldNames.EmailDistributionList.Status, ComparisonOperator.NotEqual, closedPossibleValue?.GetDatabaseValue<string>());
         }
     }
 }

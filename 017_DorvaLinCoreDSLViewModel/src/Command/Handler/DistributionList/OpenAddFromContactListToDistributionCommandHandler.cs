@@ -22,7 +22,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
     /// Handler for the OpenAccess backend when adding contacts to a list. It uses the same
     /// display-id mapping as the OpenAccess delete handler.
     /// </summary>
-    [HandlerForCommand("smartdesign.distribution.add_from_contact_list_to_distribution", Backend = Backend.OpenAccess)]
+    [HandlerForCommand("smartdesign.distribution.add_from_contact_list_to_distribution", Backend = Backend.Open)]
     public class OpenAddFromContactListToDistributionCommandHandler : AddFromContactListToDistributionCommandHandler
     {
         public OpenAddFromContactListToDistributionCommandHandler(IBackend backend, ICoreDataObjectSelector coreDataObjectSelector, IWindowManager windowManager,
@@ -42,7 +42,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
             }
 
             string displayId = GetValueForDistributionTypeByDisplayID(distributionListObjectTypeDefinition, FieldNames.EmailDistributionList.Type, this.BackendDistributionListHandler.NativeDistributionListType);
-            return new GuidAsStringComparisonFilter(FieldNames.EmailDistributionList.Type, ComparisonOperator.Equals, displayId);
+            return new GuidAsStringComparisonFilter(FieldNames.EmailDistributionList.Type, ComparisonOperator.Equal, displayId);
         }
 
         protected override IQueryFilter CreateFilterToFilterOutClosedDistributionLists()
@@ -56,7 +56,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
             // NotEquals filter compares against null.
             string closedStatusDisplayID = GetValueForDistributionTypeByDisplayID(distributionListObjectTypeDefinition,
                                                       FieldNames.EmailDistributionList.Status, "Closed");
-            return new GuidAsStringComparisonFilter(FieldNames.EmailDistributionList.Status, ComparisonOperator.NotEquals, closedStatusDisplayID);
+            return new GuidAsStringComparisonFilter(FieldNames.EmailDistributionList.Status, ComparisonOperator.NotEqual, closedStatusDisplayID);
         }
 
         /// <summary>

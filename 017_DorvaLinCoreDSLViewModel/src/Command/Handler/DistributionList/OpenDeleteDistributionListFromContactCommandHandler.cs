@@ -19,7 +19,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
     /// both filters first map a display id to the value stored in the database and then compare it
     /// as a GUID string.
     /// </summary>
-    [HandlerForCommand("dorvalin.internal.delete_distribution_from_contact", Backend = Backend.OpenAccess)]
+    [HandlerForCommand("dorvalin.internal.delete_distribution_from_contact", Backend = Backend.Open)]
     public class OpenDeleteDistributionListFromContactCommandHandler : DeleteDistributionListFromContactCommandHandler
     {
         public OpenDeleteDistributionListFromContactCommandHandler(IBackend backend, ICoreDataObjectSelector coreDataObjectSelector, IWindowManager windowManager,
@@ -38,7 +38,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
             }
 
             string displayId = GetValueForDistributionTypeByDisplayID(distributionListObjectTypeDefinition, FieldNames.EmailDistributionList.Type, this.BackendDistributionListHandler.NativeDistributionListType);
-            return new GuidAsStringComparisonFilter(FieldNames.EmailDistributionList.Type, ComparisonOperator.Equals, displayId);
+            return new GuidAsStringComparisonFilter(FieldNames.EmailDistributionList.Type, ComparisonOperator.Equal, displayId);
         }
 
         protected override IQueryFilter CreateFilterToFilterOutClosedDistributionLists()
@@ -52,7 +52,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DistributionList
             // Crm handler.
             string closedStatusDisplayID = GetValueForDistributionTypeByDisplayID(distributionListObjectTypeDefinition,
                                                       FieldNames.EmailDistributionList.Status, "Closed");
-            return new GuidAsStringComparisonFilter(FieldNames.EmailDistributionList.Status, ComparisonOperator.NotEquals, closedStatusDisplayID);
+            return new GuidAsStringComparisonFilter(FieldNames.EmailDistributionList.Status, ComparisonOperator.NotEqual, closedStatusDisplayID);
         }
 
         /// <summary>

@@ -55,30 +55,30 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Documents
         public override CommandCanExecuteState CanExecute()
         {
             // A record still in NEW mode has not been saved and has no stored file to download.
-            if (ExecutionContext.SourceForm?.Mode == Model.Form.FormState.NEW)
+            if (ExecutionContext.SourceForm?.Mode == Model.Form.FormState.Edit)
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             if (!ExecutionContext.TryGetSourceObject<ICoreDataObject>(out var documentObject) ||
                 documentObject.ObjectTypeName != ObjectTypeNames.Document)
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // The complete record is still loading, so the command reports Executing rather than
             // Disabled until the task has a result.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out var completeCoreDataObject))
             {
-                return CommandCanExecuteState.Executing;
+                return CommandCanExecuteState.Indeterminate;
             }
 
             if (!IsArchiveDocument(completeCoreDataObject))
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Enabled;
+            return CommandCanExecuteState.Executable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default)

@@ -53,26 +53,26 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Documents
 
         public override CommandCanExecuteState CanExecute()
         {
-            if (ExecutionContext.SourceForm?.Mode is DSL.Model.Form.FormState.Overview)
-                return CommandCanExecuteState.No;
+            if (ExecutionContext.SourceForm?.Mode is DSL.Model.Form.FormState.Read)
+                return CommandCanExecuteState.NotExecutable;
 
             // The cast assumes every source object of this command is also an ICoreXrmObject; any
             // other type throws here instead of returning No.
             if (!ExecutionContext.TryGetSourceObject(out ICoreDataObject coreDataObject) ||
                 ((ICoreXrmObject)coreDataObject).ObjectTypeName != ObjectTypeNames.Document)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // The complete record is loaded asynchronously, so the command reports Waiting until
             // it has arrived rather than deciding on a partial object.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out ICoreDataObject cachedDataObject))
-                return CommandCanExecuteState.Waiting;
+                return CommandCanExecuteState.Indeterminate;
 
             if (!CanOverwriteArchiveDocument(cachedDataObject))
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
 
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         private bool CanOverwriteArchiveDocument(ICoreDataObject coreDataObject)

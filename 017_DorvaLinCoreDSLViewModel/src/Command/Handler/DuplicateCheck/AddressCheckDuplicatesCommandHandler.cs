@@ -121,7 +121,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DuplicateCheck
         private bool IsDataObjectOnEditForm(IFormViewModel sourceForm, ICoreDataObject coreDataObject)
         {
             return sourceForm != null
-                    && sourceForm.Mode == DSL.Model.Form.FormState.EDIT
+                    && sourceForm.Mode == DSL.Model.Form.FormState.Edit
                     && sourceForm.Context.TryGetPrimary<Framework.Context.Item.IContextItemWithDataObject>(out var contextItemWithDataObject)
                     && contextItemWithDataObject.DataObject != null
                     && contextItemWithDataObject.DataObject.ObjectType == coreDataObject.ObjectType

@@ -18,11 +18,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DuplicateCheck
             // A missing source form counts as not dismissable.
             if (!(ExecutionContext.SourceForm?.IsDismissable ?? false))
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
             else
             {
-                return CommandCanExecuteState.Yes;
+                return CommandCanExecuteState.Executable;
             }
         }
 
@@ -30,12 +30,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.DuplicateCheck
         {
             // Checks again here because execution can be invoked without going through CanExecute
             // first.
-            if (CanExecute() != CommandCanExecuteState.Yes)
+            if (CanExecute() != CommandCanExecuteState.Executable)
             {
                 return CommandResult.Failure;
             }
 
-            await ExecutionContext.SourceForm.DismissAsync(ModalFormResultType.OK);
+            await ExecutionContext.SourceForm.DismissAsync(ModalFormResultType.Positive);
             return CommandResult.Success;
         }
     }

@@ -92,22 +92,22 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Duplication
                 _blacklistedObjectTypeNames.Contains(coreDataObject.ObjectTypeName) ||
                 !coreDataObject.ObjectTypeDefinition.CanEdit)
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // Hidden, not Disabled, while the complete record is not available from the task,
             // since its Duplication state cannot be judged yet.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out ICoreDataObject completeCoreDataObject))
             {
-                return CommandCanExecuteState.Hidden;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             if (!completeCoreDataObject.Duplication.IsDuplicatable)
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Available;
+            return CommandCanExecuteState.Executable;
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Duplication
 
             // CanExecute is run again after the await because the form mode or record may have
             // changed, and a null complete record cannot be copied.
-            if (CanExecute() != CommandCanExecuteState.Available || completeCoreDataObject == null)
+            if (CanExecute() != CommandCanExecuteState.Executable || completeCoreDataObject == null)
             {
                 await _windowManager.ShowDialogAsync(Strings.ErrorTitle, Strings.ErrorMessageDuplicationFailed);
                 return CommandResult.Failure;
@@ -199,7 +199,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Duplication
         /// </summary>
         private Task DuplicationEditFormDismissedAsync(ModalFormResult modalFormResult)
         {
-            if (modalFormResult.Type != ModalFormResultType.Success)
+            if (modalFormResult.Type != ModalFormResultType.Positive)
             {
                 return Task.CompletedTask;
             }

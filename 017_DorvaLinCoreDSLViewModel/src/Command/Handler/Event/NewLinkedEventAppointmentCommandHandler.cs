@@ -19,7 +19,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Event
 	/// Creates an appointment linked to the event being viewed; the OnlineOnly backend and the
 	/// connection check in the base class both require a live server.
 	/// </summary>
-	[HandlerForCommand("smartdesign.event.new_linked_appointment_for_event", Backend = XrmBackend.OnlineOnly)]
+	[HandlerForCommand("smartdesign.event.new_linked_appointment_for_event")]
     public class NewLinkedEventAppointmentCommandHandler : NewLinkedEventRecordCommandHandlerBase
     {
 		/// <summary>

@@ -51,16 +51,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Event
 		public override CommandCanExecuteState CanExecute()
         {
             var baseCanExecute = base.CanExecute();
-            if (baseCanExecute != CommandCanExecuteState.Ok)
+            if (baseCanExecute != CommandCanExecuteState.Executable)
             {
                 return baseCanExecute;
             }
 
             // An event still being created has no stored record to link to; a missing source form
             // counts as not in create mode.
-            return ExecutionContext.TryGetSourceObject(out ICoreDataObject dataObject) && dataObject.ObjectType.Name == ObjectTypeNames.Event && ExecutionContext.SourceForm?.Mode != FormState.Create
-                ? CommandCanExecuteState.Ok
-                : CommandCanExecuteState.Disabled;
+            return ExecutionContext.TryGetSourceObject(out ICoreDataObject dataObject) && dataObject.ObjectType.Name == ObjectTypeNames.Event && ExecutionContext.SourceForm?.Mode != FormState.Edit
+                ? CommandCanExecuteState.Executable
+                : CommandCanExecuteState.NotExecutable;
         }
 
 		/// <summary>

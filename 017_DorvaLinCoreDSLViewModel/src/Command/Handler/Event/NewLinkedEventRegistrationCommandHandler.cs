@@ -19,7 +19,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Event
 	/// Creates an event registration linked to the event being viewed; it is registered for the
 	/// online backend only, and the base class also checks the connection before running.
 	/// </summary>
-	[HandlerForCommand("smartdesign.event.new_linked_registration_for_event", Backend = XrmBackend.OnlineOnly)]
+	[HandlerForCommand("smartdesign.event.new_linked_registration_for_event")]
     public class NewLinkedEventRegistrationCommandHandler : NewLinkedEventRecordCommandHandlerBase
     {
 		/// <summary>

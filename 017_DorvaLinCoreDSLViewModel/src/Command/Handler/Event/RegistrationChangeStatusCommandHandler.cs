@@ -18,6 +18,7 @@ using DorvaLin.Core.Framework.Widget.Command;
 using DorvaLin.Core.Framework.Widget.Header;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
+using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 using Strings = DorvaLin.Core.Base.Resource.Strings.Strings;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Event
@@ -55,7 +56,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Event
             // keeps the action hidden rather than just disabled.
             if (!_featureSet.EventRegistrationEditing.IsAvailable)
             {
-                return CommandCanExecuteState.None;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             return base.CanExecute();

@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Event
     /// Saves an event registration; runs only against the server backend, and needs the editing
     /// feature and a live connection.
     /// </summary>
-    [HandlerForCommand("smartdesign.registration.saveRegistration", Backend = XrmBackend.Server)]
+    [HandlerForCommand("smartdesign.registration.saveRegistration")]
     public class SaveEventRegistrationCommandHandler : SaveChangesCommandHandler
     {
         private readonly IWindowManager _windowManager;
@@ -44,7 +44,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Event
         {
             // When the feature is unavailable the command is disabled outright, without asking the
             // base save rules.
-            return _featureSet.EventRegistrationEditing.IsAvailable ? base.CanExecute() : CommandCanExecuteState.No;
+            return _featureSet.EventRegistrationEditing.IsAvailable ? base.CanExecute() : CommandCanExecuteState.NotExecutable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = new CancellationToken())

@@ -5,6 +5,7 @@ using VelreRa.Logging;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model;
+using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Command.ExecutionContext;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
@@ -23,8 +24,8 @@ using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Lead
 {
-    [HandlerForCommand("smartdesign.lead.convert_lead_into_opportunity", Backend = XrmBackend.Smart)]
-    [HandlerForCommand("smartdesignx.lead.convert_lead_into_opportunity", Backend = XrmBackend.Dataverse)]
+    [HandlerForCommand("smartdesign.lead.convert_lead_into_opportunity")]
+    [HandlerForCommand("smartdesignx.lead.convert_lead_into_opportunity")]
     public class ConvertLeadIntoOpportunityCommandHandler
         : CommandHandler
     {
@@ -68,31 +69,31 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Lead
                 || !TryGetObjectTypeDefinition(ObjectTypeNames.Opportunity, out var objectTypeDefinition)
                 || !objectTypeDefinition.CanCreate)
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // While the complete record is still loading the command reports Pending rather than
             // Disabled, so it can become enabled once the data arrives.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out var result))
             {
-                return CommandCanExecuteState.Pending;
+                return CommandCanExecuteState.Indeterminate;
             }
 
             // The pending task resolves to the complete record; only an editable lead can be
             // converted, so any other type or a read-only lead disables the command.
             if (result.ObjectTypeName != ObjectTypeNames.Lead || !result.Editable)
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Enabled;
+            return CommandCanExecuteState.Executable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default)
         {
             // Pending is allowed through here because the record is awaited below and checked
             // again there.
-            if (CanExecute() == CommandCanExecuteState.Disabled)
+            if (CanExecute() == CommandCanExecuteState.NotExecutable)
             {
                 return CommandResult.Failure;
             }
@@ -189,8 +190,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Lead
             // The status flag is set on an editable clone, and that clone is what gets saved.
             var editableLeadCoreDataObject = _coreDataObjectFactory.CloneForEditing(leadCoreDataObject);
             await LeadUtils.SetStatusFlagAsync(editableLeadCoreDataObject,
-                flag: LeadUtils.LeadStatusFlag.Converted,
-                isActive: true);
+                LeadUtils.LeadStatusFlag.Converted,
+                true);
             // UpdateAsync takes a token source rather than a token, so the caller's token is
             // forwarded by cancelling this source when it fires.
             var cancellationTokenSource = new CancellationTokenSource();

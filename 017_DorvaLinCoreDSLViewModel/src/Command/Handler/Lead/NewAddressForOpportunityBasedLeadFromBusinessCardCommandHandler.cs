@@ -66,21 +66,21 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Lead
         public override CommandCanExecuteState CanExecute()
         {
             if (!CanCreateObjectType(ObjectTypeNames.Opportunity) || !CanCreateObjectType(ObjectTypeNames.Address) || !_businessCardScannerService.IsAvailable)
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             // Until the capture check finishes the state is Unknown rather than No, so the command
             // is not hidden while the answer is pending.
             if (!_scanningAvailableTask.TryGetResult(out bool scanningAvailable))
-                return CommandCanExecuteState.Unknown;
+                return CommandCanExecuteState.Indeterminate;
             if (!scanningAvailable)
-                return CommandCanExecuteState.No;
-            return CommandCanExecuteState.Yes;
+                return CommandCanExecuteState.NotExecutable;
+            return CommandCanExecuteState.Executable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default)
         {
             // CanExecute is checked again because ExecuteAsync can be called directly without
             // going through the command binding.
-            if (CanExecute() != CommandCanExecuteState.Yes)
+            if (CanExecute() != CommandCanExecuteState.Executable)
                 return CommandResult.Failure;
             // Saving data objects needs editing availability; without it the user gets a
             // connection error dialog instead of a failed save.

@@ -79,19 +79,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Lead
                 // Unknown means the lead data object is still loading, so the command's state
                 // cannot be decided yet.
                 if (!_completeCoreDataObjectCommandTask.TryGetResult(out var coreDataObject))
-                    return CommandCanExecuteState.Unknown;
+                    return CommandCanExecuteState.Indeterminate;
 
-                return coreDataObject != null && coreDataObject.ObjectTypeName == ObjectTypeNames.Lead && coreDataObject.Editable ? CommandCanExecuteState.Enabled : CommandCanExecuteState.Disabled;
+                return coreDataObject != null && coreDataObject.ObjectTypeName == ObjectTypeNames.Lead && coreDataObject.Editable ? CommandCanExecuteState.Executable : CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Disabled;
+            return CommandCanExecuteState.NotExecutable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = new CancellationToken())
         {
             // Unknown does not block execution; only Disabled does. The lead is checked again once
             // the full data object is available.
-            if (CanExecute() == CommandCanExecuteState.Disabled)
+            if (CanExecute() == CommandCanExecuteState.NotExecutable)
                 return CommandResult.Failure;
 
             // Downloading the card images and saving the links both need the backend, so the

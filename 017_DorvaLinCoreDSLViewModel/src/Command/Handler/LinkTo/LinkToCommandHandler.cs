@@ -70,7 +70,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.LinkTo
                 return CommandCanExecuteState.Executable;
             }
 
-            return CommandCanExecuteState.NonExecutable;
+            return CommandCanExecuteState.NotExecutable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default(CancellationToken))
@@ -187,10 +187,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.LinkTo
             {
                 // Role names compare case-insensitively, so "left" and "Left" match too.
                 if (string.Equals(targetRole, "LEFT", StringComparison.OrdinalIgnoreCase))
-                    return trySetAsAttributedLinkDefinition(CoreLinkDefinitionResolveMethod.ByAttributeExcludeStaticLinks, out attributedLinkDefinition);
+                    return trySetAsAttributedLinkDefinition(CoreLinkDefinitionResolveMethod.SameObjectTypeAutomaticLeftTarget, out attributedLinkDefinition);
 
                 if (string.Equals(targetRole, "RIGHT", StringComparison.OrdinalIgnoreCase))
-                    return trySetAsAttributedLinkDefinition(CoreLinkDefinitionResolveMethod.ByAttributeOnly, out attributedLinkDefinition);
+                    return trySetAsAttributedLinkDefinition(CoreLinkDefinitionResolveMethod.SameObjectTypeAutomaticRightTarget, out attributedLinkDefinition);
             }
 
             return sourceCoreDataObject.Links.TryResolveAttributedLinkDefinition(targetObjectType, attribute, sourceRole, targetRole,

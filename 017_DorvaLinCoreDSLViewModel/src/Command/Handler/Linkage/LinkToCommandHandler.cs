@@ -56,7 +56,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Linkage
                 var targetObjectTypeDefinition = _objectTypeDefinitionRepository.GetByObjectType(targetObjectType);
                 // Linking is only offered while the form displays a record, never during editing,
                 // and only when the source type permits links to the target type.
-                return sourceForm.Mode == FormState.Display && sourceObjectTypeDefinition.CanLinkTo(targetObjectTypeDefinition);
+                return sourceForm.Mode == FormState.Read && sourceObjectTypeDefinition.CanLinkTo(targetObjectTypeDefinition);
             }
             catch (DefinitionNotFoundException)
             {

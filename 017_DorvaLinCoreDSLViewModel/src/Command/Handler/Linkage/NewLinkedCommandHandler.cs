@@ -67,7 +67,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Linkage
                 return false;
 
             // Record forms have to be in display mode so an unsaved edit is not linked.
-            if (sourceForm != null && sourceForm.IsRecordForm() && sourceForm.Mode != FormState.Display)
+            if (sourceForm != null && sourceForm.IsRecordForm() && sourceForm.Mode != FormState.Read)
                 return false;
 
             ObjectType sourceObjectType;
@@ -109,7 +109,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Linkage
             // caller's dictionary.
             var additionalFieldValues = parameters?.InitialFieldValues != null ? new Dictionary<FieldName, object>(parameters.InitialFieldValues) : null;
 
-            var modalResult = new NewDataObjectModalFormResult(ModalFormResultType.Accept, initializers, targetObjectType)
+            var modalResult = new NewDataObjectModalFormResult(ModalFormResultType.Positive, initializers, targetObjectType)
             {
                 ParentDataObject = parentDataObject,
                 File = parameters?.FilePickerResult?.SingleFile,

@@ -52,7 +52,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Linkage
         private Task OnAfterLinkingProcessFinished(IFormViewModel sourceForm, ILinkCommandParameters commandParameters, ModalFormResult modalFormResult)
         {
             // A cancelled or missing form result ends the flow without asking for more photos.
-            if (modalFormResult == null || modalFormResult.Type == ModalFormResultType.Cancel)
+            if (modalFormResult == null || modalFormResult.Type == ModalFormResultType.Negative)
             {
                 return Task.FromResult(true);
             }

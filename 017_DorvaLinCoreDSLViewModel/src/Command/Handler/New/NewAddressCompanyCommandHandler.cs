@@ -22,8 +22,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
     /// command reaches this handler.
     /// </summary>
     [HandlerForCommand( "smartdesign.address.new_company" )]
-    [HandlerForCommand( "smartdesign.address.customer.new_customer_company", Backend = XrmBackend.Server )]
-    [HandlerForCommand( "smartdesign.address.supplier.new_supplier_company", Backend = XrmBackend.Server )]
+    [HandlerForCommand( "smartdesign.address.customer.new_customer_company" )]
+    [HandlerForCommand( "smartdesign.address.supplier.new_supplier_company" )]
     public class NewAddressCompanyCommandHandler : NewAddressCommandHandlerBase
     {
         public NewAddressCompanyCommandHandler(

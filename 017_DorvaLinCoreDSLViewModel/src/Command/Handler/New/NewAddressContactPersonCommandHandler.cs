@@ -69,11 +69,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
                 addressObjectTypeDefinition.CanCreate &&
                 TryGetCompanyCoreDataObjectAsync( out ICoreDataObject yetIncompleteCompanyCoreDataObject ) &&
                 yetIncompleteCompanyCoreDataObject.ObjectType == addressObjectTypeDefinition.ObjectType &&
-                !( ExecutionContext.SourceForm?.Mode == FormState.Create ) )
+                !( ExecutionContext.SourceForm?.Mode == FormState.Edit ) )
             {
-                return CommandCanExecuteState.Yes;
+                return CommandCanExecuteState.Executable;
             }
-            return CommandCanExecuteState.No;
+            return CommandCanExecuteState.NotExecutable;
         }
 
         /// <summary>

@@ -20,9 +20,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
     /// variants are bound only for the server backend.
     /// </summary>
     [HandlerForCommand( "smartdesign.address.new_contact" )]
-    [HandlerForCommand( "smartdesign.address.customer.new_customer_contact", Backend = XrmBackend.Server )]
-    [HandlerForCommand( "smartdesign.address.supplier.new_supplier_contact", Backend = XrmBackend.Server )]
-    [HandlerForCommand( "smartdesign.address.employee.new", Backend = XrmBackend.Server )]
+    [HandlerForCommand( "smartdesign.address.customer.new_customer_contact" )]
+    [HandlerForCommand( "smartdesign.address.supplier.new_supplier_contact" )]
+    [HandlerForCommand( "smartdesign.address.employee.new" )]
     public class NewAddressSingleContactCommandHandler : NewAddressCommandHandlerBase
     {
         public NewAddressSingleContactCommandHandler(

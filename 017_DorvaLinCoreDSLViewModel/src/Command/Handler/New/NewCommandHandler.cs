@@ -100,10 +100,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
 				!HasRightsToCreateObjectType(objectTypeToCreate) ||
 				!EvaluateCanExecuteScripts(objectTypeToCreate))
 			{
-				return CommandCanExecuteState.Disabled;
+				return CommandCanExecuteState.NotExecutable;
 			}
 
-			return CommandCanExecuteState.Enabled;
+			return CommandCanExecuteState.Executable;
 		}
 
 		public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default(CancellationToken))
@@ -281,7 +281,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
 		{
 			// Only issues at Error level block the silent save; warnings and infos still let it go
 			// through.
-			if ((await coreDataObject.ValidateAsync(CoreDataValidationType.Update)).Any(issue => issue.Level == Framework.Common.Validation.Data.ValidationIssueLevel.Error))
+			if ((await coreDataObject.ValidateAsync(CoreDataValidationType.All)).Any(issue => issue.Level == Framework.Common.Validation.Data.ValidationIssueLevel.Error))
 			{
 				return null;
 			}
@@ -348,7 +348,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
 			// Anything other than a successful result carrying a DataObjectEditingResult,
 			// including a null result from a dismissed form, completes the command as a failure.
 			if (modalFormResult != null &&
-					modalFormResult.Type == ModalFormResultType.Success &&
+					modalFormResult.Type == ModalFormResultType.Positive &&
 					modalFormResult.TryGetResultObject<DataObjectEditingResult>(out var result))
 			{
 				// The result is set before navigating, so the awaiting caller resumes with the

@@ -40,7 +40,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
             // The feature check comes first, so an unavailable feature always disables the
             // command, whatever the base handler would report.
             if (!_featureSet.DistributionListCreation.IsAvailable)
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
 
             // Only reached when the feature is available; the remaining rules are left to the base
             // handler.

@@ -57,7 +57,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
             // Read once, because subclasses compute Feature through a property on each access.
             var feature = Feature;
             if (feature != null && !feature.IsAvailable)
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
 
             return base.CanExecute();
         }

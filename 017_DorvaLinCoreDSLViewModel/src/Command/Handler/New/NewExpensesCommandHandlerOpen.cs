@@ -20,7 +20,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
     /// This generic "new expenses" command is registered only for the Dynamics CRM 2011 backend.
     /// The expense type is inferred from the form the command was launched from.
     /// </summary>
-    [HandlerForCommand("tortavel.itdexpenses.new_expenses", Backend = XrmBackend.DynamicsCrm2011)]
+    [HandlerForCommand("tortavel.itdexpenses.new_expenses", Backend = XrmBackend.Open)]
     public class NewExpensesCommandHandlerOpen : NewExpensesCommandHandlerBase
     {
         /// <summary>

@@ -16,8 +16,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
     /// <summary>
     /// One handler serves both backends, with a separate command id for each.
     /// </summary>
-    [HandlerForCommand("smartdesign.expenses.new_lumpsum", Backend = XrmBackend.Sql)]
-    [HandlerForCommand("tortavel.itdexpenses.new_fixed_expenses", Backend = XrmBackend.DynamicsCrm2011)]
+    [HandlerForCommand("smartdesign.expenses.new_lumpsum")]
+    [HandlerForCommand("tortavel.itdexpenses.new_fixed_expenses")]
     public class NewExpensesLumpSumCommandHandler : NewExpensesCommandHandlerBase
     {
         /// <summary>

@@ -16,8 +16,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
     /// <summary>
     /// One handler serves both backends, with a separate command id for each.
     /// </summary>
-    [HandlerForCommand("smartdesign.expenses.new_perdiemexpenses", Backend = XrmBackend.Sql)]
-    [HandlerForCommand("tortavel.itdexpenses.new_per_diem_expenses", Backend = XrmBackend.DynamicsCrm2011)]
+    [HandlerForCommand("smartdesign.expenses.new_perdiemexpenses")]
+    [HandlerForCommand("tortavel.itdexpenses.new_per_diem_expenses")]
     public class NewExpensesPerDiemCommandHandler : NewExpensesCommandHandlerBase
     {
         /// <summary>

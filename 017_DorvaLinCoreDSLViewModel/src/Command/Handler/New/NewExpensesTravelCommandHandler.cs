@@ -17,8 +17,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
     /// <summary>
     /// One handler serves both backends, with a separate command id for each.
     /// </summary>
-    [HandlerForCommand("smartdesign.expenses.new_travelexpenses", Backend = XrmBackend.Sql)]
-    [HandlerForCommand("tortavel.itdexpenses.new_travel_expenses", Backend = XrmBackend.DynamicsCrm2011)]
+    [HandlerForCommand("smartdesign.expenses.new_travelexpenses")]
+    [HandlerForCommand("tortavel.itdexpenses.new_travel_expenses")]
     public class NewExpensesTravelCommandHandler : NewExpensesCommandHandlerBase
     {
         /// <summary>

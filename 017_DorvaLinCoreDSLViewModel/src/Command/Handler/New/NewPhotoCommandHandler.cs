@@ -65,8 +65,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New {
         public override CommandCanExecuteState CanExecute() {
             // The same check is repeated in ExecuteAsync, so both must be kept in step.
             return _objectTypeDefinitionRepository.TryGetObjectTypeDefinition(ObjectTypeNames.Document, out var documentDefinition) && documentDefinition.CanCreate
-                       ? CommandCanExecuteState.CanExecute
-                       : CommandCanExecuteState.CannotExecute;
+                       ? CommandCanExecuteState.Executable
+                       : CommandCanExecuteState.NotExecutable;
         }
 
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default) {

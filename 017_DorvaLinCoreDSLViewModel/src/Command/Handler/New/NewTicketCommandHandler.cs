@@ -81,7 +81,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
             if (!_serverFeatureSet.TicketHotlineTimesCalculationEndpoint.IsAvailable ||
                 !_serverFeatureSet.TicketServiceAgreementSearch.IsAvailable)
             {
-                return CommandCanExecuteState.Unavailable;
+                return CommandCanExecuteState.NotExecutable;
             }
             return base.CanExecute();
         }

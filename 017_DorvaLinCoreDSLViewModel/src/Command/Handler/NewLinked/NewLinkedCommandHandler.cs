@@ -112,13 +112,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
                 TryGetSourceCoreDataObject(out ICoreDataObject sourceCoreDataObject) &&
                 !LinkSearchFormController.IsCreationDisallowed() && 
                 LinkDefinitionsFromParametersAndLinkSearchFormMatch(sourceCoreDataObject, objectType) &&
-                ExecutionContext.SourceForm?.Mode != FormState.Insert && 
+                ExecutionContext.SourceForm?.Mode != FormState.Edit && 
                 CanExecuteNewCommand(objectType))
             {
-                return CommandCanExecuteState.Yes;
+                return CommandCanExecuteState.Executable;
             }
 
-            return CommandCanExecuteState.No;
+            return CommandCanExecuteState.NotExecutable;
         }
         
         /// <inheritdoc />
@@ -126,7 +126,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
         {
             // CanExecute is checked again here because the state may have changed since the UI
             // last asked.
-            if (CanExecute() != CommandCanExecuteState.Yes)
+            if (CanExecute() != CommandCanExecuteState.Executable)
             {
                 return CommandResult.Failure;
             }
@@ -356,7 +356,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
                 return false;
             }
 
-            return parameterNewCommandHandler.CanExecute() == CommandCanExecuteState.Yes;
+            return parameterNewCommandHandler.CanExecute() == CommandCanExecuteState.Executable;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using DorvaLin.Core.Base.Availability;
 using Models = DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Command.Handler;
+using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Layout;
 using LorleRix.DomainEntity;

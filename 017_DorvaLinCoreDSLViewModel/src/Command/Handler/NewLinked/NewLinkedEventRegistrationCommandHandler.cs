@@ -5,6 +5,7 @@ using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Result;
 using DorvaLin.Core.Framework.Data;
+using DorvaLin.Core.Framework.Data.Linking;
 using DorvaLin.Core.Framework.Data.Initializer;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
@@ -17,7 +18,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
     /// Runs the new-linked flow for a registration from an event, and only while the server can be
     /// reached.
     /// </summary>
-    [HandlerForCommand("smartdesign.event.new_linked_registration_for_event", Backend = LorleRix.Backend.Server.XrmBackend.All)]
+    [HandlerForCommand("smartdesign.event.new_linked_registration_for_event")]
     public class NewLinkedEventRegistrationCommandHandler : NewLinkedCommandHandler
     {
         private readonly IWindowManager _windowManager;
@@ -53,7 +54,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
         /// </summary>
         protected override IDataObjectInitializerCollection CreateCustomInitializers(ObjectType targetObjectType)
         {
-            return _dataObjectInitializerFactory.CreateEventRegistrationInitializers(targetObjectType, ExecutionContext.SourceForm);
+            return _dataObjectInitializerFactory.CreateEventRegistrationInitializers(targetObjectType, Definition.InAppId);
         }
 
         /// <summary>

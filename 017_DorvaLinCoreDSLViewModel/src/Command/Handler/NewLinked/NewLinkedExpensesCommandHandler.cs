@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
     /// Only used on the server backend; the expense kind depends on which link search form the
     /// command was started from.
     /// </summary>
-    [HandlerForCommand("tortavel.itdexpenses.new_linked", Backend = XrmBackend.Server)]
+    [HandlerForCommand("tortavel.itdexpenses.new_linked")]
     public class NewLinkedExpensesCommandHandlerOpen : NewLinked.NewLinkedCommandHandler
     {
         /// <summary>
@@ -51,7 +51,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
     }
     
 
-    [HandlerForCommand("smartdesign.expenses.new_linked_expenses", Backend = XrmBackend.Gateway)]
+    [HandlerForCommand("smartdesign.expenses.new_linked_expenses", Backend = XrmBackend.Gw)]
     public sealed class NewLinkedExpensesReceiptCommandHandlerGw : NewLinkedExpensesCommandHandlerBase
     {
         /// <summary>

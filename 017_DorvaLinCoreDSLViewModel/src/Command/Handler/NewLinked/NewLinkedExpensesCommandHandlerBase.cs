@@ -59,7 +59,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
             if (feature != null &&
                 !feature.IsAvailable)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
             
             return base.CanExecute();

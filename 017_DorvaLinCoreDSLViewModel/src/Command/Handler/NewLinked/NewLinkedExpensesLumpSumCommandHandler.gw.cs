@@ -26,7 +26,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
     /// The id here is the linked variant; the plain creation command it forwards to is
     /// NewCommandId.
     /// </summary>
-    [HandlerForCommand("smartdesign.expenses.new_linked_lumpsum", Backend = XrmBackend.Server)]
+    [HandlerForCommand("smartdesign.expenses.new_linked_lumpsum", Backend = XrmBackend.Gw)]
     public sealed class NewLinkedExpensesLumpSumCommandHandlerGw : NewLinkedExpensesCommandHandlerBase
     {
         /// <summary>

@@ -25,7 +25,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
     /// Registered only for the server backend. The linked travel command id maps to the plain
     /// creation command in NewCommandId.
     /// </summary>
-    [HandlerForCommand("smartdesign.expenses.new_linked_travelexpenses", Backend = XrmBackend.Server)]
+    [HandlerForCommand("smartdesign.expenses.new_linked_travelexpenses", Backend = XrmBackend.Gw)]
     public sealed class NewLinkedExpensesTravelCommandHandlerGw : NewLinkedExpensesCommandHandlerBase
     {
         /// <summary>

@@ -79,10 +79,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
                 && !LinkSearchFormController.IsCreationDisallowed()
                 && ExecutionContext.SourceForm?.Mode != FormState.Edit)
             {
-                return CommandCanExecuteState.True;
+                return CommandCanExecuteState.Executable;
             }
 
-            return CommandCanExecuteState.False;
+            return CommandCanExecuteState.NotExecutable;
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
 	/// Handler only registered for the server backend; ticket creation relies on server endpoints
 	/// checked in CanExecute.
 	/// </summary>
-	[HandlerForCommand("smartdesign.ticket.new_linked_ticket", Backend = XrmBackend.Server)]
+	[HandlerForCommand("smartdesign.ticket.new_linked_ticket")]
 	public class NewLinkedTicketCommandHandler : NewLinkedCommandHandler
 	{
 		private readonly IObjectTypeDefinitionRepository _objectTypeDefinitionRepository;
@@ -60,7 +60,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
 			if (!_serverFeatureSet.TicketHotlineTimesCalculationEndpoint.IsAvailable
 			    || !_serverFeatureSet.TicketServiceAgreementSearch.IsAvailable)
 			{
-				return CommandCanExecuteState.No;
+				return CommandCanExecuteState.NotExecutable;
 				    // Server must support ticket hotline times calculation endpoint and ticket service agreement endpoint to be able to create linked ticket
 			}
 

@@ -53,7 +53,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.NewLinked
 
 			// An invalid appointment time span disables the command even if the base class would
 			// allow it.
-			return isValid ? base.CanExecute() : CommandCanExecuteState.No;
+			return isValid ? base.CanExecute() : CommandCanExecuteState.NotExecutable;
 		}
 
 		#endregion

@@ -20,7 +20,7 @@ using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Storage.Common.Backend;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
-using FormMode = DorvaLin.Core.Framework.Form.FormMode;
+using FormMode = DorvaLin.Core.DSL.Model.Form.FormState;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Opportunity
 {
@@ -73,7 +73,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Opportunity
             // Checked first because without the catalog no other condition matters.
             if (!_availabilitySet.IsProductCatalogAvailable)
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // Disabled unless the source is an opportunity whose positions may be edited, and not
@@ -82,10 +82,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Opportunity
                 !IsOpportunityWithPositionEditingEnabled(coreDataObject) ||
                 OnNewPositionWidgetWithFormEventsInReadMode())
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Enabled;
+            return CommandCanExecuteState.Executable;
         }
 
         /// <summary>

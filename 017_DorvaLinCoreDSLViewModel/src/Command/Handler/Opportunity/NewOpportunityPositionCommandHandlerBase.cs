@@ -18,7 +18,7 @@ using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Widget;
 using LorleRix.DomainEntity;
-using FormMode = DorvaLin.Core.Framework.Form.FormMode;
+using FormMode = DorvaLin.Core.DSL.Model.Form.FormState;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Opportunity
 {
@@ -77,10 +77,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Opportunity
                 !PositionsEditable(coreDataObject) ||
                 OnNewPositionWidgetWithFormEventsInReadMode())
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Enabled;
+            return CommandCanExecuteState.Executable;
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Opportunity
             var dataObjectContextItem = _contextItemFactory.CreateDataObjectContextItem(newOpportunityPosition);
             // Navigation goes through the source form, so ExecutionContext.SourceForm must be set
             // by this point.
-            ExecutionContext.SourceForm.Navigate(new Model.Widget.Property.IntentProperty(PositionEditIntentId, Model.Form.FormState.New), dataObjectContextItem);
+            ExecutionContext.SourceForm.Navigate(new Model.Widget.Property.IntentProperty(PositionEditIntentId, Model.Form.FormState.Edit), dataObjectContextItem);
 
             return CommandResult.Success;
         }

@@ -15,7 +15,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Opportunity
 	/// <summary>
 	/// Registered only for the CRMLocal backend.
 	/// </summary>
-	[HandlerForCommand("smartdesign.opportunity.new_opportunity_position_group", Backend = LorleRix.Backend.Server.XrmBackend.CRMLocal)]
+	[HandlerForCommand("smartdesign.opportunity.new_opportunity_position_group")]
 	public class NewOpportunityPositionGroupCommandHandler : NewOpportunityPositionCommandHandlerBase
 	{
 		private readonly IFeatureSet _featureSet;

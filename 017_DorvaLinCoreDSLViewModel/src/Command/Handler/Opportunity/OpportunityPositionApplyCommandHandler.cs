@@ -53,7 +53,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Opportunity
                 !(sourceCoreDataObject is IDependentCoreDataObject) ||
                 sourceCoreDataObject.ObjectTypeName != ObjectTypeNames.OpportunityPosition)
             {
-                ExecutionContext?.SourceForm.DismissAsync(ModalFormResultType.Back).Forget();
+                ExecutionContext?.SourceForm.DismissAsync(ModalFormResultType.Negative).Forget();
                 return CommandResult.Failure;
             }
 
@@ -104,13 +104,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Opportunity
 
                 Logger.Error("Failed to save opportunity position in read mode", ex);
 
-                ExecutionContext.SourceForm?.DismissAsync(ModalFormResultType.Back).Forget();
+                ExecutionContext.SourceForm?.DismissAsync(ModalFormResultType.Negative).Forget();
                 return CommandResult.Failure;
             }
 
             // The form is only dismissed forward after the position has been applied without an
             // exception.
-            ExecutionContext.SourceForm?.DismissAsync(ModalFormResultType.Forward).Forget();
+            ExecutionContext.SourceForm?.DismissAsync(ModalFormResultType.Positive).Forget();
             return CommandResult.Success;
         }
 

@@ -44,10 +44,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.RadialMenu
 			if (_completeCoreDataObjectCommandTask.TryGetResult(out ICoreDataObject coreDataObject))
 			{
 				return HasPhoneNumber(coreDataObject)
-					? CommandCanExecuteState.Yes
-					: CommandCanExecuteState.No;
+					? CommandCanExecuteState.Executable
+					: CommandCanExecuteState.NotExecutable;
 			}
-			return CommandCanExecuteState.TryAgain;
+			return CommandCanExecuteState.Indeterminate;
 		}
 
 		public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = new CancellationToken())

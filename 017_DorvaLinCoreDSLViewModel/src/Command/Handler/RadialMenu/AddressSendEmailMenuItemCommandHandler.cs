@@ -37,9 +37,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.RadialMenu
 			// TryAgain keeps the item pending until the record is loaded, then Yes or No follows
 			// from the standard e-mail address.
 			if (_completeCoreDataObjectCommandTask.TryGetResult(out ICoreDataObject coreDataObject)) {
-				return !string.IsNullOrEmpty(GetEMailAddress(coreDataObject)) ? CommandCanExecuteState.Yes : CommandCanExecuteState.No;
+				return !string.IsNullOrEmpty(GetEMailAddress(coreDataObject)) ? CommandCanExecuteState.Executable : CommandCanExecuteState.NotExecutable;
 			}
-			return CommandCanExecuteState.TryAgain;
+			return CommandCanExecuteState.Indeterminate;
 		}
 
 		public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = new CancellationToken()) {

@@ -97,7 +97,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.RadialMenu
 
             // Only an explicit Yes counts as consent; No, or any other result such as a dismissed
             // dialog, returns false.
-            return result == DialogResult.Yes;
+            return result == DialogResult.Positive;
         }
 
         /// <summary>

@@ -85,7 +85,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.RadialMenu
         /// Order matters: editing availability is checked before loading the source record, so
         /// offline users get a dialog instead of a failed fetch.
         /// </summary>
-        public override async Task ExecuteAsync()
+        protected override async Task ExecuteAsync(IFormViewModel sourceForm, Framework.Widget.WidgetViewModel sourceWidget)
         {
             if (!_availabilitySet.DataObjectEditingAvailable)
             {

@@ -34,7 +34,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.RadialMenu
                 return CommandCanExecuteState.NotExecutable;
 
             return !CompleteCoreDataObjectCommandTask.TryGetResult(out ICoreDataObject coreDataObject)
-                ? CommandCanExecuteState.Waiting
+                ? CommandCanExecuteState.Indeterminate
                 : IsExecutable(coreDataObject) ? CommandCanExecuteState.Executable : CommandCanExecuteState.NotExecutable;
         }
 

@@ -26,15 +26,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.RadialMenu
       // document is distinguished from one that can never be viewed.
       if (!CompleteCoreDataObjectCommandTask.TryGetResult(out ICoreDataObject coreDataObject))
       {
-        return CommandCanExecuteState.TaskNotCompleted;
+        return CommandCanExecuteState.Indeterminate;
       }
 
       if (IsExecutable(coreDataObject))
       {
-        return CommandCanExecuteState.Yes;
+        return CommandCanExecuteState.Executable;
       }
 
-      return CommandCanExecuteState.No;
+      return CommandCanExecuteState.NotExecutable;
     }
 
     protected override bool IsExecutable(ICoreDataObject coreDataObject)

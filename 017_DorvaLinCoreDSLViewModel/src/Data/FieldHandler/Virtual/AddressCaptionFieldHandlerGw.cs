@@ -7,7 +7,7 @@ using DorvaLin.Core.DSL.Model.Data;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 {
-   [VirtualFieldHandler(Backend = XrmBackend.GW)]
+   [VirtualFieldHandler(Backend = XrmBackend.Gw)]
    public class AddressCaptionFieldHandlerGw : ComputedFieldHandler<string>
    {
 		#region Overrides of FieldHandlerBase

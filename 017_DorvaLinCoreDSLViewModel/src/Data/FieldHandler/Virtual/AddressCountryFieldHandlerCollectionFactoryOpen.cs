@@ -51,7 +51,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
                     .Select(pair => new PossibleValue(pair.IsoCode, pair.Name, null, null));
                 fieldDefinition.PossibleValues = new PossibleValues(countryPossibleValues);
                 // Only one country may be chosen per address field.
-                fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.Single;
+                fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.One;
             }
         }
     }

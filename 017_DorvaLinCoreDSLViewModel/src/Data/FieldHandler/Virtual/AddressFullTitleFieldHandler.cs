@@ -22,9 +22,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             get { return "FULLTITLE"; }
         }
 
-        public override IEnumerable<FieldName> DependentFieldNames
+        public override DependentDataReferences Dependencies
         {
-            get { return new FieldName[] { "ISCOMPANY", "ADDRESSTERM", "TITLE" }; }
+            get { return DependentDataReferences.WithFields(new FieldName[] { "ISCOMPANY", "ADDRESSTERM", "TITLE" }); }
         }
 
         protected override string GetValue(IDataObject dataObject, IDependentFields dependentFields)

@@ -10,7 +10,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Computed only on the client. An address counts as a company only when GWISCOMPANY is set and
     /// GWISCONTACT is not.
     /// </summary>
-    [VirtualFieldHandler(ServerConstraint = ServerConstraint.OnlyOnClient)]
+    [VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.Gw)]
     public class AddressIsCompanyFieldHandlerGw : ComputedFieldHandler<bool>
     {
         public override ObjectTypeName ObjectTypeName
@@ -23,9 +23,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             get { return "ISCOMPANY"; }
         }
 
-        public override IEnumerable<FieldName> DependentFieldNames
+        public override DependentDataReferences Dependencies
         {
-            get { return new FieldName[] { "GWISCOMPANY", "GWISCONTACT" }; }
+            get { return DependentDataReferences.WithFields(new FieldName[] { "GWISCOMPANY", "GWISCONTACT" }); }
         }
 
         protected override bool GetValue(IDataObject dataObject, IDependentFields dependentFields)

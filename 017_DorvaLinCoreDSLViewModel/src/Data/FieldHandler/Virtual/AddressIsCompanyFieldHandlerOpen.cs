@@ -8,14 +8,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Computed read-only flag for the Open server: an address counts as a company exactly when its
     /// ISORGANISATION field is set.
     /// </summary>
-    [VirtualFieldHandler(ServerConstraint = ServerConstraint.Open)]
+    [VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.Open)]
     public class AddressIsCompanyFieldHandlerOpen : ComputedFieldHandler<bool>
     {
         public override ObjectTypeName ObjectTypeName => (ObjectTypeName) "ADDRESS";
         public override FieldName FieldName => (FieldName) "ISCOMPANY";
 
-        public override System.Collections.Generic.IEnumerable<FieldName> DependentFieldNames =>
-            new[] {(FieldName) "ISORGANISATION"};
+        public override DependentDataReferences Dependencies =>
+            DependentDataReferences.WithFields(new[] {(FieldName) "ISORGANISATION"});
 
         protected override bool GetValue(IDataObject dataObject, IDependentFields dependentFields)
         {

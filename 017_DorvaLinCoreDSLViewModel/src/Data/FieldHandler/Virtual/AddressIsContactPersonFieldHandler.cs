@@ -9,14 +9,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// On the Gw server every address that is not flagged as a company is treated as a contact
     /// person.
     /// </summary>
-    [VirtualFieldHandler(ServerConstraint = ServerConstraint.Gw)]
+    [VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.Gw)]
     public class AddressIsContactPersonFieldHandlerGw : ComputedFieldHandler<bool>
     {
         public override ObjectTypeName ObjectTypeName => (ObjectTypeName) "ADDRESS";
         public override FieldName FieldName => (FieldName) "ISCONTACTPERSON";
 
-        public override System.Collections.Generic.IEnumerable<FieldName> DependentFieldNames =>
-            new[] {(FieldName) "GWISCOMPANY"};
+        public override DependentDataReferences Dependencies =>
+            DependentDataReferences.WithFields(new[] {(FieldName) "GWISCOMPANY"});
 
         protected override bool GetValue(IDataObject dataObject, IDependentFields dependentFields)
         {
@@ -29,14 +29,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// On the Open server a contact person is a non-organisation address that is linked to a
     /// primary organisation.
     /// </summary>
-    [VirtualFieldHandler(ServerConstraint = ServerConstraint.Open)]
+    [VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.Open)]
     public class AddressIsContactPersonFieldHandlerOpen : ComputedFieldHandler<bool>
     {
         public override ObjectTypeName ObjectTypeName => (ObjectTypeName) "ADDRESS";
         public override FieldName FieldName => (FieldName) "ISCONTACTPERSON";
 
-        public override System.Collections.Generic.IEnumerable<FieldName> DependentFieldNames =>
-            new[] {(FieldName) "ISORGANISATION", (FieldName) "PRIMARYORGANISATION"};
+        public override DependentDataReferences Dependencies =>
+            DependentDataReferences.WithFields(new[] {(FieldName) "ISORGANISATION", (FieldName) "PRIMARYORGANISATION"});
 
         protected override bool GetValue(IDataObject dataObject, IDependentFields dependentFields)
         {
@@ -44,7 +44,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             // An empty or missing PRIMARYORGANISATION counts as no organisation, as HasContent
             // decides.
             var organisationExisting =
-                dependentFields.GetValue<string>((FieldName) "PRIMARYORGANISATION").HasContent();
+                !string.IsNullOrEmpty(dependentFields.GetValue<string>((FieldName) "PRIMARYORGANISATION"));
 
             // Example: ISORGANISATION false with PRIMARYORGANISATION filled gives true; either
             // organisation flag set or an empty link gives false.

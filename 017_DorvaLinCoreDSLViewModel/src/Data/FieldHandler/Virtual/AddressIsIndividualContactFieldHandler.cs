@@ -8,14 +8,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// <summary>
     /// On the Gw server an individual contact is an address flagged both as company and as contact.
     /// </summary>
-    [VirtualFieldHandler(ServerConstraint = ServerConstraint.Gw)]
+    [VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.Gw)]
     public class AddressIsIndividualContactFieldHandlerGw : ComputedFieldHandler<bool>
     {
         public override ObjectTypeName ObjectTypeName => (ObjectTypeName) "ADDRESS";
         public override FieldName FieldName => (FieldName) "ISINDIVIDUALCONTACT";
 
-        public override System.Collections.Generic.IEnumerable<FieldName> DependentFieldNames =>
-            new[] {(FieldName) "GWISCOMPANY", (FieldName) "GWISCONTACT"}
+        public override DependentDataReferences Dependencies =>
+            DependentDataReferences.WithFields(new[] {(FieldName) "GWISCOMPANY", (FieldName) "GWISCONTACT"})
             ;
 
         protected override bool GetValue(IDataObject dataObject, IDependentFields dependentFields)
@@ -33,20 +33,20 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Open variant: the complement of the contact-person rule among non-organisation addresses,
     /// meaning no primary organisation is linked.
     /// </summary>
-    [VirtualFieldHandler(ServerConstraint = ServerConstraint.Open)]
+    [VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.Open)]
     public class AddressIsIndividualContactFieldHandlerOpen : ComputedFieldHandler<bool>
     {
         public override ObjectTypeName ObjectTypeName => (ObjectTypeName) "ADDRESS";
         public override FieldName FieldName => (FieldName) "ISINDIVIDUALCONTACT";
 
-        public override System.Collections.Generic.IEnumerable<FieldName> DependentFieldNames =>
-            new[] {(FieldName) "ISORGANISATION", (FieldName) "PRIMARYORGANISATION"};
+        public override DependentDataReferences Dependencies =>
+            DependentDataReferences.WithFields(new[] {(FieldName) "ISORGANISATION", (FieldName) "PRIMARYORGANISATION"});
 
         protected override bool GetValue(IDataObject dataObject, IDependentFields dependentFields)
         {
             var companyIndicator = dependentFields.GetValue<bool>((FieldName) "ISORGANISATION");
             var organisationExisting =
-                dependentFields.GetValue<string>((FieldName) "PRIMARYORGANISATION").HasContent();
+                !string.IsNullOrEmpty(dependentFields.GetValue<string>((FieldName) "PRIMARYORGANISATION"));
 
             // Together with the contact-person handler this splits non-organisation addresses by
             // whether PRIMARYORGANISATION has content, so at most one of the two is true.

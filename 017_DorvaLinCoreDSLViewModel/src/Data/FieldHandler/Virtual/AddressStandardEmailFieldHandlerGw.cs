@@ -15,7 +15,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Selection field for the address's default e-mail slot on the Gatewall backend, stored
     /// through the delegated StandardEmailIndex as an integer.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.Gatewall)]
+    [VirtualFieldHandler(Backend = XrmBackend.Gw)]
     public class AddressStandardEmailFieldHandlerGw : DelegatingFieldHandler<string, int?>
     {
         public override ObjectTypeName ObjectTypeName => (ObjectTypeName)"ADDRESS";
@@ -26,7 +26,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         public override void ExtendFieldDefinition(FieldDefinition fieldDefinition, ObjectTypeDefinition objectTypeDefinition)
         {
             fieldDefinition.PossibleValues = new PossibleValues(GetSuggestions(objectTypeDefinition));
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroOrOne;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroToOne;
             fieldDefinition.DisplayName = Strings.AddressDefaultEmailLabel;
         }
 

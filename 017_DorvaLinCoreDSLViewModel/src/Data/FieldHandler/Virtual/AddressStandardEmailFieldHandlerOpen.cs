@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// <summary>
     /// Open-backend counterpart of the Gatewall handler; it sets no display name of its own.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.OPEN)]
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
     public class AddressStandardEmailFieldHandlerOpen : DelegatingFieldHandler<string, int?>
     {
         public override ObjectTypeName ObjectTypeName => (ObjectTypeName)"ADDRESS";
@@ -24,7 +24,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         public override void ExtendFieldDefinition(FieldDefinition fieldDefinition, ObjectTypeDefinition objectTypeDefinition)
         {
             fieldDefinition.PossibleValues = new PossibleValues(GetSuggestions(objectTypeDefinition));
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroOrOne;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroToOne;
         }
 
         private IEnumerable<PossibleValue> GetSuggestions(ObjectTypeDefinition objectTypeDefinition)

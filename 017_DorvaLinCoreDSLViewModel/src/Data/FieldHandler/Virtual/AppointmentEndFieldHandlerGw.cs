@@ -1,3 +1,4 @@
+using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.DSL.Model.Data;
 using LorleRix.Backend.Server;
 using LorleRix.DomainEntity;
@@ -9,7 +10,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Gatewall stores whole-day ends at UTC midnight; this converts them to and from an exclusive
     /// local midnight.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.Gatewall)]
+    [VirtualFieldHandler(Backend = XrmBackend.Gw)]
     public class AppointmentEndFieldHandlerGw : AppointmentTimeFieldHandlerBase
     {
         public override FieldName FieldName => FieldNames.Appointment.End;

@@ -1,3 +1,4 @@
+using DorvaLin.Core.Framework.Data.FieldHandler;
 using System;
 using LorleRix.Backend.Server;
 using DorvaLin.Core.DSL.Model.Data;
@@ -5,7 +6,7 @@ using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 {
-    [VirtualFieldHandler(Backend = XrmBackend.OPEN)]
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
     public class AppointmentEndFieldHandlerOpen : AppointmentTimeFieldHandlerBase
     {
         public override FieldName FieldName => FieldNames.Appointment.End;

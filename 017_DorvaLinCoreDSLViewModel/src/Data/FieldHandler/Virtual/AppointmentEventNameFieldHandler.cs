@@ -14,7 +14,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Registered for the server backend only, because the event link field it relies on is added
     /// with a server link attribute.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.Server)]
+    [VirtualFieldHandler]
     public class AppointmentEventNameFieldHandler : AsyncComputedFieldHandler<string>
     {
         private readonly IObjectTypeDefinitionRepository _objectTypeDefinitionRepository;

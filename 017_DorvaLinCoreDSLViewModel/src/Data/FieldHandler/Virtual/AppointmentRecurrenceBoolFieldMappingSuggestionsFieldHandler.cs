@@ -62,7 +62,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             PossibleValueCardinality? cardinality = field.Definition.PossibleValueCardinality;
             // For single choice only the first true field in mapping order is shown; with no true
             // field the default pair gives a null key.
-            if (cardinality == PossibleValueCardinality.Single || cardinality == PossibleValueCardinality.SingleOrNone)
+            if (cardinality == PossibleValueCardinality.One || cardinality == PossibleValueCardinality.ZeroToOne)
             {
                 return _suggestionToFieldMap
                     .FirstOrDefault(mapping => field.DependentFields.GetValue<bool?>(mapping.Value) == true)
@@ -95,7 +95,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 
         private IEnumerable<string> GetSelection(PossibleValueCardinality? cardinality, string value)
         {
-            if (cardinality == PossibleValueCardinality.Single || cardinality == PossibleValueCardinality.SingleOrNone)
+            if (cardinality == PossibleValueCardinality.One || cardinality == PossibleValueCardinality.ZeroToOne)
             {
                 // Single choice takes the value as one key without splitting; a null value matches
                 // no key and clears all fields.

@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         public override void ExtendFieldDefinition(FieldDefinition fieldDefinition, ObjectTypeDefinition objectTypeDefinition)
         {
             fieldDefinition.DisplayName = string.Empty;
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.Single;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.One;
             fieldDefinition.PossibleValues = new PossibleValues(CreatePossibleValues());
         }
 

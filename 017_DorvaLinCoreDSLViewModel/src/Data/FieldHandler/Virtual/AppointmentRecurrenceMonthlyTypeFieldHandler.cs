@@ -28,7 +28,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 
         public override void ExtendFieldDefinition(FieldDefinition fieldDefinition, ObjectTypeDefinition objectTypeDefinition)
         {
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ChooseOne;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.One;
             fieldDefinition.PossibleValues = new PossibleValues(CreatePossibleValues());
             // The label is left empty.
             fieldDefinition.DisplayName = string.Empty;

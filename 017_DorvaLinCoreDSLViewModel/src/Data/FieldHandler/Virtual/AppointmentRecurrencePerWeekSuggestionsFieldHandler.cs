@@ -24,7 +24,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             fieldDefinition.DisplayName = Strings.RecurrenceWeekDay;
             // OneOrMany because a weekly recurrence may fall on several weekdays at once, each
             // setting its own flag.
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.OneOrMany;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.OneToN;
         }
 
         /// <summary>

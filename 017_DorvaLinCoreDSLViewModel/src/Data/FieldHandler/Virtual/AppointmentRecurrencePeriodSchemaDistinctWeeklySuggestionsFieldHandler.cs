@@ -27,7 +27,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         public override void ExtendFieldDefinition(FieldDefinition fieldDefinition, ObjectTypeDefinition objectTypeDefinition)
         {
             base.ExtendFieldDefinition(fieldDefinition, objectTypeDefinition);
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ChooseOne;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.One;
         }
 
         /// <summary>

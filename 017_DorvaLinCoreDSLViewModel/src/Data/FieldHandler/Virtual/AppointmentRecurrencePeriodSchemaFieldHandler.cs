@@ -24,7 +24,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             fieldDefinition.PossibleValues = new PossibleValues(CreatePossibleValues());
             // OneOrNone lets the user clear the period, which the printable schema shows as no
             // recurrence.
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.OneOrNone;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroToOne;
         }
 
         private IEnumerable<IPossibleValue> CreatePossibleValues()

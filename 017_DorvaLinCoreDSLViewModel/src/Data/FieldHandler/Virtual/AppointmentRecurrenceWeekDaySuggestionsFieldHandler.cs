@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             fieldDefinition.DisplayName = Strings.RecurrenceOnTheWeekDay;
             // OneOnly because exactly one day kind applies, unlike the multi-select per-week
             // handler.
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.OneOnly;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.One;
         }
 
         protected override IEnumerable<KeyValuePair<string, FieldName>> CreateSuggestionToFieldMappings()

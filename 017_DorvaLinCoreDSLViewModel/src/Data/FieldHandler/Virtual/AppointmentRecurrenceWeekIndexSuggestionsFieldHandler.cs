@@ -15,7 +15,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 	public class AppointmentRecurrenceWeekIndexSuggestionsFieldHandler
 		: AppointmentRecurrenceBoolFieldMappingSuggestionsFieldHandler
 	{
-		public override FieldName FieldName => FieldName.Of("RECURRENCEWEEKINDEX_SUGGESTIONS");
+		public override FieldName FieldName => new FieldName("RECURRENCEWEEKINDEX_SUGGESTIONS");
 
 		public override void ExtendFieldDefinition(FieldDefinition fieldDefinition,
 			ObjectTypeDefinition objectTypeDefinition)
@@ -25,7 +25,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 			fieldDefinition.DisplayName = Strings.RecurrenceMonthlyEvery;
 			// Only one week choice may be selected at a time, so the mapped boolean fields act as
 			// a single choice.
-			fieldDefinition.PossibleValueCardinality = SelectionValueListFieldType.PossibleValueCardinality.SinglePossibleValue;
+			fieldDefinition.PossibleValueCardinality = SelectionValueListFieldType.PossibleValueCardinality.One;
 		}
 
 		/// <summary>

@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 	/// Start time handler used only for the GroupWise backend; the Open backend has its own
 	/// variant.
 	/// </summary>
-	[VirtualFieldHandler(Backend = XrmBackend.GroupWise)]
+	[VirtualFieldHandler(Backend = XrmBackend.Gw)]
 	public class AppointmentStartFieldHandlerGw : AppointmentTimeFieldHandlerBase
 	{
 		public override FieldName FieldName => FieldNames.Appointment.Start;

@@ -16,7 +16,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 	public sealed class BirthdayDescriptionFieldHandler
 		: ComputedFieldHandler<string>
 	{
-		public static readonly FieldName DescriptionFieldName = FieldName.Of("BIRTHDAY_DESCRIPTION");
+		public static readonly FieldName DescriptionFieldName = new FieldName("BIRTHDAY_DESCRIPTION");
 
 		public override ObjectTypeName ObjectTypeName { get; } = ObjectTypeNames.Address;
 

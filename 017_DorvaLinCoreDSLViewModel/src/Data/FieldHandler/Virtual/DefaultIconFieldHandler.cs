@@ -10,9 +10,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 	[VirtualFieldHandler]
 	public class DefaultIconFieldHandler : ComputedFieldHandler<string>
 	{
-		public override ObjectTypeName ObjectTypeName => ObjectTypeName.Of(FieldHandlerConstants.AllObjectTypeNames);
+		public override ObjectTypeName ObjectTypeName => new ObjectTypeName(FieldHandlerConstants.AllObjectTypeNames);
 
-		public override FieldName FieldName => FieldName.Of("ICON");
+		public override FieldName FieldName => new FieldName("ICON");
 
 		public override DependentDataReferences Dependencies => DependentDataReferences.Empty;
 

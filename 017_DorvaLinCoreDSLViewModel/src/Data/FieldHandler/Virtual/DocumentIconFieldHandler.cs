@@ -12,15 +12,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 	[VirtualFieldHandler]
 	public class DocumentIconFieldHandler : ComputedFieldHandler<string>
 	{
-		public override ObjectTypeName ObjectTypeName => ObjectTypeName.Of("DOCUMENT");
+		public override ObjectTypeName ObjectTypeName => new ObjectTypeName("DOCUMENT");
 
-		public override FieldName FieldName => FieldName.Of("ICON");
+		public override FieldName FieldName => new FieldName("ICON");
 
-		public override DependentDataReferences Dependencies { get; } = DependentDataReferences.WithFields(FieldName.Of("GWFILETYPE"), FieldName.Of("TYPE"));
+		public override DependentDataReferences Dependencies { get; } = DependentDataReferences.WithFields(new FieldName("GWFILETYPE"), new FieldName("TYPE"));
 
 		protected override string GetValue(IDataObject dataObject, IDependentFields dependentFields)
 		{
-			string documentType = dependentFields.GetValue<string>(FieldName.Of("TYPE"));
+			string documentType = dependentFields.GetValue<string>(new FieldName("TYPE"));
 
 			// Empty types and "ARCHIVE", in any case, use the file type when it exists.
 			if (string.IsNullOrEmpty(documentType)
@@ -28,7 +28,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 				)
 			{
 				// Special case of GroupWise and DMS Archive documents (type null or "ARCHIVE")
-				var fileType = dependentFields.GetValue<string>(FieldName.Of("GWFILETYPE"));
+				var fileType = dependentFields.GetValue<string>(new FieldName("GWFILETYPE"));
 
 				if (!string.IsNullOrEmpty(fileType))
 				{

@@ -10,14 +10,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 	/// GroupWise only; a mail merge document shows its subject, and any other document its file
 	/// type.
 	/// </summary>
-	[VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.GroupWise)]
+	[VirtualFieldHandler]
 	public class DocumentSummaryDescriptionFieldHandler : ComputedFieldHandler<string>
 	{
 		public override ObjectTypeName ObjectTypeName => ObjectTypeNames.Document;
 
-		public override FieldName FieldName => FieldName.Of("SUMMARYDESCRIPTION");
+		public override FieldName FieldName => new FieldName("SUMMARYDESCRIPTION");
 
-		public override DependentDataReferences Dependencies { get; } = DependentDataReferences.WithFields(FieldNames.Document.Type, FieldNames.Document.FileType, FieldName.Of("GWMAILMERGESUBJECT"));
+		public override DependentDataReferences Dependencies { get; } = DependentDataReferences.WithFields(FieldNames.Document.Type, FieldNames.Document.FileType, new FieldName("GWMAILMERGESUBJECT"));
 
 		public override void ExtendFieldDefinition(FieldDefinition fieldDefinition,
 			ObjectTypeDefinition objectTypeDefinition)
@@ -32,7 +32,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 			// The type match ignores case; a null type falls through to the file type.
 			if (string.Equals("MAILMERGE", documentType, StringComparison.OrdinalIgnoreCase))
 			{
-				return dependentFields.GetValue<string>(FieldName.Of("GWMAILMERGESUBJECT"));
+				return dependentFields.GetValue<string>(new FieldName("GWMAILMERGESUBJECT"));
 			}
 
 			return dependentFields.GetValue<string>(FieldNames.Document.FileType);

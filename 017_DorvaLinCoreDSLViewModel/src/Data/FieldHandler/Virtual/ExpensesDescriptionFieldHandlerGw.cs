@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Computes the description for expense records on the GetWeb backend as "sum, user", dropping
     /// whichever part is empty.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.GetWeb)]
+    [VirtualFieldHandler(Backend = XrmBackend.Gw)]
     public class ExpensesDescriptionFieldHandlerGw : ComputedFieldHandler<string>
     {
         public override ObjectTypeName ObjectTypeName => ObjectTypeNames.Expenses;

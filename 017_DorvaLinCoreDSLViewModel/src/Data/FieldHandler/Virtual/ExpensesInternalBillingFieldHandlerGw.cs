@@ -1,3 +1,4 @@
+using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Framework.Data.Formatting.Date;
 using LorleRix.Backend.Server;
@@ -9,7 +10,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Internal billing summary on GetWeb; formatting of the billed timestamp and user is left to
     /// the base class.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.GetWeb)]
+    [VirtualFieldHandler(Backend = XrmBackend.Gw)]
     public sealed class ExpensesInternalBillingFieldHandlerGw : AbstractBillingFieldHandlerGw
     {
         public override ObjectTypeName ObjectTypeName { get; } = ObjectTypeNames.Expenses;

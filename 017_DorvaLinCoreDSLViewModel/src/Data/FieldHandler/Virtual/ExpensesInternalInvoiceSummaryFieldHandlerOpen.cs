@@ -1,3 +1,4 @@
+using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Formatting.Date;
 
 using LorleRix.Backend.Server;

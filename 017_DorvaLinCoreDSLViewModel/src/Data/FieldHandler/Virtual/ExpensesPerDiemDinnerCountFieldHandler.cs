@@ -10,7 +10,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Holds the per-diem dinner count in the handler instance itself; nothing is computed from
     /// other fields.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.GetWeb)]
+    [VirtualFieldHandler(Backend = XrmBackend.Gw)]
     public class ExpensesPerDiemDinnerCountFieldHandler : VirtualFieldHandler<int?>, IStatefulVirtualFieldHandler
     {
         /// <summary>

@@ -1,3 +1,4 @@
+using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Formatting.Date;
@@ -11,7 +12,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Text form of the expense start, with a time for per-diem expenses and a date with day name
     /// for all other types.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.GetWeb)]
+    [VirtualFieldHandler(Backend = XrmBackend.Gw)]
     public class ExpensesStartDateStringFieldHandlerGw : ComputedFieldHandler<string>
     {
         private readonly IDateFormatter _dateFormatter;

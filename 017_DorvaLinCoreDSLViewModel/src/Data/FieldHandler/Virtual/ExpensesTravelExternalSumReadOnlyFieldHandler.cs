@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// <summary>
     /// Read-only copy of the external sum so it can be shown without being editable.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.GetWeb)]
+    [VirtualFieldHandler(Backend = XrmBackend.Gw)]
     public class ExpensesTravelExternalSumReadOnlyFieldHandler : ComputedFieldHandler<decimal?>
     {
         public override ObjectTypeName ObjectTypeName => ObjectTypeNames.Expenses;
@@ -28,7 +28,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             base.ExtendFieldDefinition(fieldDefinition, objectTypeDefinition);
 
             // Set the field as ReadOnly
-            fieldDefinition.Right = FieldRight.ReadOnly;
+            fieldDefinition.Right = FieldRight.Read;
 
             // If the type has no external sum field, the display name keeps whatever the base set.
             if (objectTypeDefinition.Fields.TryGetValue(FieldNames.Expenses.ExternalSum, out var field))

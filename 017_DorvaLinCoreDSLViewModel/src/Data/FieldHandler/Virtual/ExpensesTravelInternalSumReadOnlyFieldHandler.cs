@@ -8,7 +8,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
   /// Exposes the internal sum as a field that can never be edited, mirroring the writable internal
   /// sum field.
   /// </summary>
-  [VirtualFieldHandler(Backend = XmvmVirtualFieldHandlerBackends.Server)]
+  [VirtualFieldHandler]
   public class ExpensesTravelInternalSumReadOnlyFieldHandler
       : ComputedFieldHandler<decimal?>
   {
@@ -37,7 +37,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     {
       base.ExtendFieldDefinition(fieldDefinition, objectTypeDefinition);
       // Always read-only, whatever the base definition set.
-      fieldDefinition.Right = FieldRight.ReadOnlyAlways;
+      fieldDefinition.Right = FieldRight.Read;
       // copy display name from separate Egal custom field.
       FieldDefinition internalSumFieldDefinition;
       // If the internal sum field is absent from the object type, the display name set by the base

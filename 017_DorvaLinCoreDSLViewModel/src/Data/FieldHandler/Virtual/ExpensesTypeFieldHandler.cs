@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
   /// <summary>
   /// Provides the <see cref="ExpensesType"/> as a type id string.
   /// </summary>
-  [VirtualFieldHandler(Backend = XmvmVirtualFieldHandlerBackends.Server)]
+  [VirtualFieldHandler]
   public class ExpensesTypeFieldHandler
       : VirtualFieldHandler<string>
   {

@@ -1,3 +1,4 @@
+using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Formatting.Date;
 using LorleRix.DomainEntity;
 
@@ -7,7 +8,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
   /// Update summary for expenses on the open backend, built from the update user and update
   /// timestamp.
   /// </summary>
-  [VirtualFieldHandler(Backend = XmvmVirtualFieldHandlerBackends.Open)]
+  [VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.Open)]
   public class ExpensesUpdateSummaryFieldHandlerOpen
       : AbstractUserAndTimestampFieldHandler
   {

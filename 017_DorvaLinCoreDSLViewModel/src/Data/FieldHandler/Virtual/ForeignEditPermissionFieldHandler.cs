@@ -57,7 +57,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 
             fieldDefinition.PossibleValues = new PossibleValues(possibleValues);
             // Single cardinality makes the field a one-of choice instead of a multi-select.
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.Single;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.One;
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         }
     }
 
-    [VirtualFieldHandler(ServerConstraint = ServerConstraint.Gw)]
+    [VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.Gw)]
     public class ForeignEditPermissionFieldHandlerGw : ForeignEditPermissionFieldHandlerBase
     {
         public ForeignEditPermissionFieldHandlerGw(IAccessRightRepository accessRightRepository)
@@ -102,7 +102,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         { }
     }
 
-    [VirtualFieldHandler(ServerConstraint = ServerConstraint.Open)]
+    [VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.Open)]
     public class ForeignEditPermissionFieldHandlerOpen : ForeignEditPermissionFieldHandlerBase
     {
         public ForeignEditPermissionFieldHandlerOpen(IAccessRightRepository accessRightRepository)

@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
   /// <summary>
   /// Provides the <see cref="DefaultDescription"/> for Holiday on GW.
   /// </summary>
-  [VirtualFieldHandler(Backend = XmvmVirtualFieldHandlerBackends.Server)]
+  [VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.Gw)]
   public class HolidayDescriptionFieldHandlerGw
       : ComputedFieldHandler<string>
   {

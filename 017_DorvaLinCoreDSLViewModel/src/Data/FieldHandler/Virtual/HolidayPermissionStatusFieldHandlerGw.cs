@@ -8,7 +8,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
   /// <summary>
   /// Provides the permission status text for Holiday on GW.
   /// </summary>
-  [VirtualFieldHandler(Backend = XmvmVirtualFieldHandlerBackends.Server)]
+  [VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.Gw)]
   public class HolidayPermissionStatusFieldHandlerGw
       : ComputedFieldHandler<string>
   {

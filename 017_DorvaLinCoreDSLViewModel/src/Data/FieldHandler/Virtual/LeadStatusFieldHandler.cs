@@ -49,7 +49,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     {
       get
       {
-        return FieldInputState.Inactivated;
+        return FieldInputState.Disabled;
       }
     }
 
@@ -70,7 +70,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
       var leadStatuses = GetLeadStatuses(objectTypeDefinition.AppId)
         .Select(status => new PossibleValue(status));
       fieldDefinition.PossibleValues = new PossibleValues(leadStatuses);
-      fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.Single;
+      fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.One;
     }
 
     #region get value

@@ -8,7 +8,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
   /// <summary>
   /// The lead summary description repeats the lead status text.
   /// </summary>
-  [VirtualFieldHandler(Backend = XmvmVirtualFieldHandlerBackends.Server)]
+  [VirtualFieldHandler]
   public class LeadSummaryDescriptionFieldHandler
       : ComputedFieldHandler<string>
   {

@@ -3,7 +3,7 @@ using DorvaLin.Core.Framework.Data.FieldHandler;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 {
-  [VirtualFieldHandler(Backend = XmvmVirtualFieldHandlerBackends.Open)]
+  [VirtualFieldHandler(Backend = LorleRix.Backend.Server.XrmBackend.Open)]
   public class OpportunityPositionDiscountAbsoluteFieldHandlerOpen
       : ComputedFieldHandler<decimal?>
   {

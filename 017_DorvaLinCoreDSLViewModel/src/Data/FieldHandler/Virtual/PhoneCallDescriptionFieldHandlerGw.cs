@@ -10,7 +10,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// <summary>
     /// Used only for the GUIWERK backend; the OPEN backend has its own handler for the same field.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.GUIWERK)]
+    [VirtualFieldHandler(Backend = XrmBackend.Gw)]
     public class PhoneCallDescriptionFieldHandlerGw : ComputedFieldHandler<string>
     {
         private readonly IDateFormatter _dateFormatter;

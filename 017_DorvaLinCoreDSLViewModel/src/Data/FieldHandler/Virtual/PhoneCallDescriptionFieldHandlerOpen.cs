@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Used only for the OPEN backend, where the description shows just the start time, not an
     /// interval.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.OPEN)]
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
     public class PhoneCallDescriptionFieldHandlerOpen : ComputedFieldHandler<string>
     {
         private readonly IDateFormatter _dateFormatter;

@@ -12,7 +12,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Direction codes are public because the state handler matches against them; changing these
     /// strings breaks that mapping.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.OPEN)]
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
     public class PhoneCallDirectionFieldHandlerOpen : DatabaseExtendingFieldHandler
     {
         public const string DirectionIn = "go_in";
@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         public override void ExtendFieldDefinition(FieldDefinition fieldDefinition, ObjectTypeDefinition objectTypeDefinition)
         {
             // Optional, so a call may have no direction; the state then reads as pending.
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.OptionalSingleValue;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroToOne;
             fieldDefinition.PossibleValues = new PossibleValues(CreatePossibleValues());
         }
 

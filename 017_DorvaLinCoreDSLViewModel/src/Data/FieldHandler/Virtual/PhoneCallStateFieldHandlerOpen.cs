@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Combined call state derived from status plus direction, and split back into both when
     /// written.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.OPEN)]
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
     public class PhoneCallStateFieldHandlerOpen : VirtualFieldHandler<string>
     {
         private const string STATE_PENDING = "pending_call";
@@ -36,7 +36,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 
         public override void ExtendFieldDefinition(FieldDefinition fieldDefinition, ObjectTypeDefinition objectTypeDefinition)
         {
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.OptionalSingleValue;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroToOne;
             fieldDefinition.DisplayName = Strings.PhoneCallFieldCaptionState;
             fieldDefinition.PossibleValues = new PossibleValues(CreatePossibleValues());
         }

@@ -12,7 +12,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Status codes are public because the state handler switches on them; renaming one breaks the
     /// state mapping.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.OPEN)]
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
     public class PhoneCallStatusFieldHandlerOpen : DatabaseExtendingFieldHandler
     {
         public const string StatusOpen = "open";
@@ -24,7 +24,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         public override void ExtendFieldDefinition(FieldDefinition fieldDefinition, ObjectTypeDefinition objectTypeDefinition)
         {
             // Mandatory, unlike direction, so a call always carries one of these three codes.
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.MandatorySingleValue;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.One;
             fieldDefinition.PossibleValues = new PossibleValues(CreatePossibleValues());
         }
 

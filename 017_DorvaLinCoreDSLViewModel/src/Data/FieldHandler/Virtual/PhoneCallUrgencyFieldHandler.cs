@@ -31,7 +31,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
                 new PossibleValue("2", Strings.PhoneCallUrgencyUrgent, null, null),
                 new PossibleValue("3", Strings.PhoneCallUrgencyHigh, null, null)
             });
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.OptionalSingleValue;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroToOne;
         }
 
         protected override string GetValue(IDataObject dataObject, IDependentFields dependentFields)

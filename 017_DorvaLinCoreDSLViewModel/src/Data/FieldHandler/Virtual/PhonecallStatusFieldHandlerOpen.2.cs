@@ -60,7 +60,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             var possibleValues = _states.Select(state => new PossibleValue(key: state.Key, displayValue: state.DisplayValue));
             fieldDefinition.PossibleValues = new PossibleValues(possibleValues);
             // Exactly one state must be chosen.
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.Exact1;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.One;
             fieldDefinition.DisplayName = Strings.PhoneCallFieldCaptionState;
         }
 

@@ -30,7 +30,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             // The list is rebuilt on each call, so the current feature state decides whether
             // markers are shown.
             fieldDefinition.PossibleValues = new PossibleValues(CreatePossibleValues());
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.Collection;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroToN;
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         public override void ExtendFieldDefinition(FieldDefinition fieldDefinition, ObjectTypeDefinition objectTypeDefinition)
         {
             fieldDefinition.PossibleValues = new PossibleValues(CreatePossibleValues());
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.Collection;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroToN;
         }
 
         protected override string GetValue(IDataObject dataObject, IDependentFields dependentFields)

@@ -24,7 +24,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             if (fieldDefinition.FieldTypeName != "INTSUGGEST")
             {
                 fieldDefinition.FieldTypeName = "INTSUGGEST";
-                fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.Collection;
+                fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroToN;
                 // The allowed factors are -1, 0 and 1, each shown as its own number.
                 fieldDefinition.PossibleValues = new PossibleValues(new[]
                 {

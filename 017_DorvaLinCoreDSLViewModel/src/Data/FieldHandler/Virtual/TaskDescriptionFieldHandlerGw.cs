@@ -46,7 +46,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
                 return _dateFormatter.FormatDateTime(
                     respondUntil,
                     DateTimeFormatOption.DateAndTime | DateTimeFormatOption.RelativeDate,
-                    DateTimeFormatLength.Full,
+                    DateTimeFormatLength.Long,
                     true);
             }
 

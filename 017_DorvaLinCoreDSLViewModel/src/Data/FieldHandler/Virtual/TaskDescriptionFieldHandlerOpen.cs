@@ -14,7 +14,7 @@ using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 {
-    [VirtualFieldHandler(Backend = XrmBackend.XrmOutlook)]
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
     public class TaskDescriptionFieldHandlerOpen : ComputedFieldHandler<string>
     {
         private readonly IDateFormatter _dateFormatter;
@@ -58,7 +58,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             var dueDateValue = dependentFields.GetValue<DateTime?>(FieldNames.Task.Start);
             var formattedDueDateValue = dueDateValue == null
                 ? string.Empty
-                : _dateFormatter.FormatDateTime(dueDateValue, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Full, true);
+                : _dateFormatter.FormatDateTime(dueDateValue, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Long, true);
 
             // The milestone label comes from the in-app translations; when that entry or its
             // translation is missing, only the date is shown.

@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// <summary>
     /// Milestones get their own icon variant; a null flag gets the plain task icon.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.XrmOutlook)]
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
     public sealed class TaskIconFieldHandlerOpen : ComputedFieldHandler<string>
     {
         public override ObjectTypeName ObjectTypeName => ObjectTypeNames.Task;

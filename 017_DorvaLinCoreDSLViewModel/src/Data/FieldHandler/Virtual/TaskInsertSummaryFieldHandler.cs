@@ -8,7 +8,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// <summary>
     /// Shows who created the task and when, by reading the insert user and insert timestamp fields.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.XrmOutlook)]
+    [VirtualFieldHandler]
     public class TaskInsertSummaryFieldHandler : AbstractUserAndTimestampFieldHandler
     {
         public override ObjectTypeName ObjectTypeName => ObjectTypeNames.Task;

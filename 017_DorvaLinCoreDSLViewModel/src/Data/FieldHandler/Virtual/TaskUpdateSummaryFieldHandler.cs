@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// Shows who last changed the task and when, by reading the update user and update timestamp
     /// fields.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.XrmOutlook)]
+    [VirtualFieldHandler]
     public class TaskUpdateSummaryFieldHandler : AbstractUserAndTimestampFieldHandler
     {
         public override ObjectTypeName ObjectTypeName => ObjectTypeNames.Task;

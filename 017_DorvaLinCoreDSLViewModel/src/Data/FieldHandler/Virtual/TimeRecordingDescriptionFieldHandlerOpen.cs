@@ -14,7 +14,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// <summary>
     /// Start date and activity type joined by ", ", with either left out when it is empty.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.XrmOutlook)]
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
     public class TimeRecordingDescriptionFieldHandlerOpen : ComputedFieldHandler<string>
     {
         private readonly IDateFormatter _dateFormatter;
@@ -64,7 +64,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
                 : _dateFormatter.FormatDateTime(
                     startDate,
                     durationOnly ? DateTimeFormatOption.DateOnly : DateTimeFormatOption.DateAndTime,
-                    DateTimeFormatLength.Full,
+                    DateTimeFormatLength.Long,
                     true);
         }
     }

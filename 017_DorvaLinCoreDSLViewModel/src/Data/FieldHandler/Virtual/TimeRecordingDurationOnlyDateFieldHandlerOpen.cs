@@ -10,7 +10,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// <summary>
     /// Field handler which transforms the start time into a date only string for display in time entries which are only entered per date and not per time.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.LorleRix)]
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
     public class TimeRecordingDurationOnlyDateFieldHandlerOpen : ComputedFieldHandler<string>
     {
         /// <summary>

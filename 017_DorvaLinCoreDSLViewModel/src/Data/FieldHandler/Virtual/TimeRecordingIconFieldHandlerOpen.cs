@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// <summary>
     /// Field handler which determines the icon for time entries by use of the DURATIONONLY field.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.LorleRix)]
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
     public class TimeRecordingIconFieldHandlerOpen : ComputedFieldHandler<string>
     {
         /// <inheritdoc />

@@ -10,7 +10,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// <summary>
     /// Field handler which generates a summary of the TimeRecording Object.
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.LorleRix)]
+    [VirtualFieldHandler]
     public class TimeRecordingsExternalInvoiceSummaryFieldHandler : AbstractUserAndTimestampFieldHandler
     {
         /// <inheritdoc />

@@ -32,7 +32,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             });
 
             // Single cardinality lets a to-do carry exactly one priority code at a time.
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.Single;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.One;
         }
     }
 }

@@ -12,7 +12,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     /// <summary>
     /// Field handler which handles the todo working status (which is not stored in the database).
     /// </summary>
-    [VirtualFieldHandler(Backend = XrmBackend.LorleRix)]
+    [VirtualFieldHandler(Backend = XrmBackend.Open)]
     public class TodoWorkingStatusHandlerOpen : VirtualFieldHandler<string>
     {
         /// <summary>
@@ -61,7 +61,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             });
             // Only one working status may be chosen, matching the single percentage it is derived
             // from.
-            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.Single;
+            fieldDefinition.PossibleValueCardinality = PossibleValueCardinality.One;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using LorleRix.Backend;
+using LorleRix.DomainEntity;
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data;
@@ -39,7 +40,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default
 
                         // Only fields with some right above NONE get a number; a field the user
                         // cannot see or edit is left untouched.
-                        if (field.Right > RIGHT.NONE)
+                        if (field.Right > FieldRight.NoRight)
                         {
                             var newAutoNumber =
                                 await

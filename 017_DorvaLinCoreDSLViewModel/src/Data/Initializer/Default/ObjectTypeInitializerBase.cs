@@ -63,7 +63,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default
 
       /// <summary>
       ///    Checks the <see cref="CoreField.Right">field right</see> ensuring that the <see cref="CoreField" /> is at least
-      ///    writable (<see cref="CoreFieldRight.Editable" />) and then sets a
+      ///    writable (<see cref="FieldRight.Full" />) and then sets a
       ///    <see cref="SelectionValueListFieldType.IPossibleValue">suggested value</see> for the field of type
       ///    <see cref="ISuggestedValue" />.
       /// </summary>
@@ -76,7 +76,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default
          var coreField = coreDataObject[fieldName];
          // Fields below Editable are left untouched, so an initializer never overwrites a
          // read-only or hidden value.
-         if(coreField.Right < CoreFieldRight.Editable)
+         if(coreField.Right < FieldRight.Full)
          {
             return;
          }
@@ -111,7 +111,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default
       protected void CheckRightAndSetUserValue(ICoreDataObject coreDataObject, FieldName fieldName, string username)
       {
          var coreField = coreDataObject[fieldName];
-         if(coreField.Right < CoreFieldRight.Editable)
+         if(coreField.Right < FieldRight.Full)
          {
             return;
          }
@@ -123,7 +123,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default
       protected void CheckRightAndSetUserValue(ICoreDataObject coreDataObject, FieldName fieldName, int oid)
       {
          var coreField = coreDataObject[fieldName];
-         if(coreField.Right < CoreFieldRight.Editable)
+         if(coreField.Right < FieldRight.Full)
          {
             return;
          }

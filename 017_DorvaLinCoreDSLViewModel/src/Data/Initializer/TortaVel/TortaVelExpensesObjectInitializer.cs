@@ -74,7 +74,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.TortaVel
 			
 			var vatRateField = coreDataObject[FieldNames.Expenses.VatRate];
 			// Without write access the VAT rate is left unchanged.
-			if (vatRateField.Right < FieldRight.ReadWrite)
+			if (vatRateField.Right < FieldRight.Full)
 			{
 				return;
 			}

@@ -166,7 +166,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
             // Rights at or below Disabled leave the tax field untouched. Otherwise the first
             // possible value is preselected, and the field stays empty when no possible values
             // exist.
-            if (field.Right <= FieldRight.Disabled)
+            if (field.Right <= FieldRight.NoRight)
             {
                 return;
             }
@@ -421,12 +421,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
                 var internalSum = coreDataObject[FieldNames.Expenses.InternalSum]?.GetValue<double>();
 
                 externalSumCoreField.SetValue(internalSum);
-                externalSumCoreField.InputState = FieldInputState.Modifiable;
+                externalSumCoreField.InputState = FieldInputState.Editable;
             }
             else
             {
                 externalSumCoreField.SetValue(0);
-                externalSumCoreField.InputState = FieldInputState.Locked;
+                externalSumCoreField.InputState = FieldInputState.ReadOnly;
             }
         }
 

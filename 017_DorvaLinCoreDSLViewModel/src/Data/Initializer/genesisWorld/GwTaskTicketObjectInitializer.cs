@@ -185,7 +185,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
 
 				// The backend is only asked for a number when the field is writable, avoiding a
 				// request whose result could not be stored.
-				if (autoNumberField.Right < NoFieldRight.Write)
+				if (autoNumberField.Right < FieldRight.Full)
 				{
 					return;
 				}
@@ -502,7 +502,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
 		/// </summary>
 		private void SetSuggestedValueToDatabaseLanguageValue(ICoreField field, string valueInDatabaseLanguage)
 		{
-			if (field.Right < NoFieldRight.Write)
+			if (field.Right < FieldRight.Full)
 			{
 				return;
 			}
@@ -533,7 +533,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
 		                            string value,
 		                            bool addToSuggestionsIfMissing = false)
 		{
-			if (field.Right < NoFieldRight.Write)
+			if (field.Right < FieldRight.Full)
 			{
 				return;
 			}
@@ -566,7 +566,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
 
 		private void CopyFieldValue(ICoreField targetField, ICoreField sourceField)
 		{
-			if (targetField.Right < NoFieldRight.Write)
+			if (targetField.Right < FieldRight.Full)
 			{
 				return;
 			}
@@ -634,7 +634,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
 		{
 			if (linkField == null ||
 				linkTarget == null ||
-				linkField.Right < NoFieldRight.Write)
+				linkField.Right < FieldRight.Full)
 			{
 				return;
 			}

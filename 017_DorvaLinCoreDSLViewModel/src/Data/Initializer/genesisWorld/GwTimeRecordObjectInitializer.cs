@@ -245,7 +245,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
             var query = new Query
             {
                 Filter = new LogicFilter(LogicFilterType.And,
-                    new DateTimeComparisonFilter(FieldNames.TimeRecord.End, ComparisonOperator.LessEqualThan, _dateTimeInfoProvider.Now.Date),
+                    new DateTimeComparisonFilter(FieldNames.TimeRecord.End, ComparisonOperator.LessThanOrEqual, _dateTimeInfoProvider.Now.Date),
                     new GuidComparisonFilter(FieldNames.TimeRecord.UserGuid, ComparisonOperator.Equal, _session.Owner.Guid)),
                 OrderBy = new[]
                 {

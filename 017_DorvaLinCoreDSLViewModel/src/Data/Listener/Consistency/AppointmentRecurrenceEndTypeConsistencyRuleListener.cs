@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency
     /// Defines a data object listener that handles all <c>Appointment</c>
     /// recurrence rule in-editing consistency checks.
     /// </summary>
-    [CoreDataObjectListener(ObjectTypeNames.Appointment, EditingOnly = true)]
+    [CoreDataObjectListener("APPOINTMENT", EditingOnly = true)]
     public class AppointmentRecurrenceEndTypeConsistencyRuleListener : ConsistencyRuleListener
     {
         /// <summary>

@@ -15,7 +15,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency
     /// Defines a listener object that handles all <c>Appointment</c>
     /// recurrence rule in-editing consistency checks.
     /// </summary>
-    [CoreDataObjectListener(ObjectTypeNames.Appointment, EditingOnly = true)]
+    [CoreDataObjectListener("APPOINTMENT", EditingOnly = true)]
     public class AppointmentRecurrenceSchemaConsistencyListener : ConsistencyRuleListener
     {
         private readonly IDateTimeInfoProvider _dateTimeInfoProvider;

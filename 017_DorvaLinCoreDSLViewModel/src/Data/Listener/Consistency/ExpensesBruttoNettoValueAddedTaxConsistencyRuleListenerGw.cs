@@ -14,7 +14,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency
 	/// <summary>
 	/// Runs only while the object is being edited.
 	/// </summary>
-	[CoreDataObjectListener("ITDSPESEN", Backend = XrmBackend.Server, EditingOnly = true)]
+	[CoreDataObjectListener("ITDSPESEN", Backend = XrmBackend.Gw, EditingOnly = true)]
 	public class ExpensesBruttoNettoValueAddedTaxConsistencyRuleListenerGw : ConsistencyRuleListener
 	{
         protected override IEnumerable<IConsistencyRule> CreateRules( IObjectTypeDefinition objectTypeDefinition )

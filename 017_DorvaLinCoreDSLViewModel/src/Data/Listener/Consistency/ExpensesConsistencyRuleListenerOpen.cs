@@ -15,7 +15,7 @@ using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency
 {
-  [CoreDataObjectListener("ITDEXPENSES", Backend = XrmBackend.Server, EditingOnly = true)]
+  [CoreDataObjectListener("ITDEXPENSES", Backend = XrmBackend.Open, EditingOnly = true)]
   public class ExpensesConsistencyRuleListenerOpen : ConsistencyRuleListener
   {
     protected override IEnumerable<IConsistencyRule> CreateRules(IObjectTypeDefinition objectTypeDefinition)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DorvaLin.Core.Base.Utils;
+using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency.Rules;
 using DorvaLin.Core.Framework.Data.Listener;
 using DorvaLin.Core.Framework.Data.Permission.Owner;
@@ -10,7 +11,7 @@ using LorleRix.DomainEntity;
 namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency
 {
     //rule handling for the parameter TIME
-    [CoreDataObjectListener("ITDTIME", Backend = XrmBackend.Crm, EditingOnly = true)]
+    [CoreDataObjectListener("ITDTIME", Backend = XrmBackend.Open, EditingOnly = true)]
     public class TimeRecordingConsistencyRuleListenerOpen : ConsistencyRuleListener
     {
         /// <summary>

@@ -18,7 +18,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Offers salutation suggestions for the address term and letter that depend on the country of
     /// the standard address.
     /// </summary>
-    [CoreDataObjectListener(FieldNames.DataObject.Name.Address, Backend = XrmBackend.Backend, EditingOnly = true)]
+    [CoreDataObjectListener(FieldNames.DataObject.Name.Address, EditingOnly = true)]
     public class AddressCountryDependentSuggestionsListener : CoreDataObjectListenerBase
     {
         private readonly IServerFeatureSet _serverFeatureSet;

@@ -41,7 +41,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 			var coreField = coreDataObject[FieldNames.Address.Country.Index(index)];
 			// Only fields the user may fully write are changed, and only when a country is set and
 			// the block holds no other address data.
-			if (coreField.Right < PermissionRight.Full || !HasValue(coreField)
+			if (coreField.Right < FieldRight.Full || !HasValue(coreField)
 				|| HasAddressValue(coreDataObject, index))
 			{
 				return;

@@ -52,7 +52,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
             foreach (var fn in FieldNamesToWrite)
             {
                 // Anything below full permission counts as not writable.
-                if (Address[fn].Right != PermissionRight.Full)
+                if (Address[fn].Right != FieldRight.Full)
                 {
                     return true;
                 }

@@ -18,7 +18,7 @@ using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 {
-	[CoreDataObjectListener(DomainEntityNames.ADDRESS, EditingOnly = true)]
+	[CoreDataObjectListener(FieldNames.DataObject.Name.Address, EditingOnly = true)]
 	public class AddressNameAndGenderListener : AddressFieldListenerBase
 	{
 		/// <summary>
@@ -368,7 +368,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
 		private void EnableFields()
 		{
-			SetFieldInputStates(FieldInputState.Enabled);
+			SetFieldInputStates(FieldInputState.Editable);
 		}
 
 		private void SetFieldInputStates(FieldInputState fieldInputState)

@@ -279,7 +279,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         protected void AddTypeAsPermittedContactMethod(params string[] newValues)
         {
             var field = Address[FieldNames.Address.PermittedContactMethod];
-            if (field.Right <= FieldRight.NotAvailable)
+            if (field.Right <= FieldRight.NoRight)
             {
                 return;
             }

@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// <summary>
     /// Runs on ADDRESS only against the mobile server.
     /// </summary>
-    [CoreDataObjectListener("ADDRESS", ServerConstraint = ServerConstraint.MOBILE_SERVER)]
+    [CoreDataObjectListener("ADDRESS", Backend = LorleRix.Backend.Server.XrmBackend.Gw)]
     public class AddressPermittedContactListenerGW : AddressPermittedContactListenerBase
     {
         public AddressPermittedContactListenerGW(IWindowManager windowManager, IFeatureSet featureSet) : base(windowManager, featureSet) { }

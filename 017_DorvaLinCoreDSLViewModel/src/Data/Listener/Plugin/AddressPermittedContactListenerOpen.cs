@@ -8,7 +8,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// <summary>
     /// Registered for ADDRESS records, only under the offline server constraint.
     /// </summary>
-    [CoreDataObjectListener("ADDRESS", ServerConstraint = LorleRix.Backend.Interface.Server.ServerConstraint.OFFLINE)]
+    [CoreDataObjectListener("ADDRESS", Backend = LorleRix.Backend.Server.XrmBackend.Open)]
     public class AddressPermittedContactListenerOpen : AddressPermittedContactListenerBase
     {
         public AddressPermittedContactListenerOpen(IWindowManager windowManager, IFeatureSet featureSet) : base(windowManager, featureSet)

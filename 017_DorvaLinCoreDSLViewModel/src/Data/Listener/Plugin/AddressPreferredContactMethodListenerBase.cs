@@ -53,7 +53,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         {
             // Batched changes and an allowed field at ReadOnly or below are skipped, so only
             // single edits sync and a locked field is never written.
-            if (this._settingCalculatedValue || ((CoreDataObjectFieldValuesChangedEventArgs)eventArgs).Batched || this._allowedContactMethodField.Right <= FieldRight.ReadOnly) return;
+            if (this._settingCalculatedValue || ((CoreDataObjectFieldValuesChangedEventArgs)eventArgs).Batched || this._allowedContactMethodField.Right <= FieldRight.Read) return;
             var preferredContactMethodsAccessor = this._preferredContactMethodField?.GetValue<ISuggestedValue>();
             var allowedContactMethodsAccessor   = this._allowedContactMethodField?.GetValue<ISuggestedValue>();
             if (preferredContactMethodsAccessor == null || allowedContactMethodsAccessor == null) return;
@@ -77,7 +77,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         private void AllowedContactMethodFieldOnValueChanged(object sender, ValueChangedEventArgs eventArgs)
         {
             // Mirrors the other handler: the preferred field is only cleared when it is editable.
-            if (this._settingCalculatedValue || ((CoreDataObjectFieldValuesChangedEventArgs)eventArgs).Batched || this._preferredContactMethodField.Right <= FieldRight.ReadOnly) return;
+            if (this._settingCalculatedValue || ((CoreDataObjectFieldValuesChangedEventArgs)eventArgs).Batched || this._preferredContactMethodField.Right <= FieldRight.Read) return;
             var preferredContactMethodsAccessor = this._preferredContactMethodField.GetValue<ISuggestedValue>();
             var allowedContactMethodsAccessor   = this._allowedContactMethodField.GetValue<ISuggestedValue>();
             if (preferredContactMethodsAccessor == null || allowedContactMethodsAccessor == null) return;

@@ -7,7 +7,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// <summary>
     /// Registered for ADDRESS on the GW back end, only while editing.
     /// </summary>
-    [CoreDataObjectListener("ADDRESS", Backend = XrmBackend.GW, EditingOnly = true)]
+    [CoreDataObjectListener("ADDRESS", Backend = XrmBackend.Gw, EditingOnly = true)]
     public class AddressPreferredContactMethodListenerGw : AddressPreferredContactMethodListenerBase
     {
         /// <summary>

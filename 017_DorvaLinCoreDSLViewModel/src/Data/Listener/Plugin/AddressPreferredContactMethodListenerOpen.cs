@@ -7,7 +7,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// <summary>
     /// Registered for ADDRESS on the OPEN back end, only while editing.
     /// </summary>
-    [CoreDataObjectListener("ADDRESS", Backend = XrmBackend.OPEN, EditingOnly = true)]
+    [CoreDataObjectListener("ADDRESS", Backend = XrmBackend.Open, EditingOnly = true)]
     public class AddressPreferredContactMethodListenerOpen : AddressPreferredContactMethodListenerBase
     {
         /// <summary>

@@ -178,7 +178,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 					var genderCoreField = _coreDataObject[FieldNames.Address.Gender];
 					// Only fields the user may change are written. Any right below Change leaves
 					// the gender as it is.
-					if (genderCoreField.Right < Right.Change)
+					if (genderCoreField.Right < FieldRight.Full)
 					{
 						return;
 					}
@@ -284,12 +284,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 						{
 							// Overwrites a field only when it differs from the guess and the user
 							// holds exactly the Change right.
-							if (guessedSalutation.AddressTerm != oldAddressTerm && addressTermField.Right == Right.Change)
+							if (guessedSalutation.AddressTerm != oldAddressTerm && addressTermField.Right == FieldRight.Full)
 							{
 								addressTermField.SetValue(guessedSalutation.AddressTerm);
 								adjustedFieldCaptions.Add(addressTermField.Caption);
 							}
-							if (guessedSalutation.AddressLetter != oldAddressLetter && addressLetterField.Right == Right.Change)
+							if (guessedSalutation.AddressLetter != oldAddressLetter && addressLetterField.Right == FieldRight.Full)
 							{
 								addressLetterField.SetValue(guessedSalutation.AddressLetter);
 								adjustedFieldCaptions.Add(addressLetterField.Caption);
@@ -690,7 +690,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
 			private void EnableFields()
 			{
-				SetFieldInputStates(FieldInputState.Normal);
+				SetFieldInputStates(FieldInputState.Editable);
 			}
 
 			private void SetFieldInputStates(FieldInputState fieldInputState)

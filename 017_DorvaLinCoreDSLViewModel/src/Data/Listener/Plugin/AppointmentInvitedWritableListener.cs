@@ -7,7 +7,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 	/// <summary>
 	/// Invited users may view appointments but never edit them.
 	/// </summary>
-	[CoreDataObjectListener(DomainEntityNames.APPOINTMENT)]
+	[CoreDataObjectListener("APPOINTMENT")]
 	public class AppointmentInvitedWritableListener : CoreDataObjectListenerBase
 	{
 		public override bool OnWritableQueried(ICoreDataObject coreDataObject)

@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Removes an owner's role-less direct permission entry once the same owner also has a
     /// PARTICIPANT entry on the appointment.
     /// </summary>
-    [CoreDataObjectListener("APPOINTMENT", Backend = XrmBackend.MobileService, EditingOnly = true)]
+    [CoreDataObjectListener("APPOINTMENT", EditingOnly = true)]
     public class AppointmentParticipantChangeListener : CoreDataObjectListenerBase
     {
         private bool _permissionsChanging;

@@ -72,10 +72,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
       // _accessibleResources.
       await LoadAccessibleResources();
 
-      if (eventArgs.Action == CoreDirectPermissionsChangedEventAction.Add)
+      if (eventArgs.Action == CoreDirectPermissionsChangedEventAction.Added)
         AddRoomsToLocation(eventArgs.Entries);
 
-      if (eventArgs.Action == CoreDirectPermissionsChangedEventAction.Remove)
+      if (eventArgs.Action == CoreDirectPermissionsChangedEventAction.Removed)
         RemoveRoomsFromLocation(eventArgs.Entries);
     }
 

@@ -10,7 +10,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
   /// Recurring appointments stay writable only when the server offers recurrence endpoints; without
   /// them only appointments with no period schema can be edited.
   /// </summary>
-  [CoreDataObjectListener("APPOINTMENT", Backend = XrmBackend.Server)]
+  [CoreDataObjectListener("APPOINTMENT")]
   public class AppointmentRecurrenceWritableListener : CoreDataObjectListenerBase
   {
     readonly IServerFeatureSet _serverFeatureSet;

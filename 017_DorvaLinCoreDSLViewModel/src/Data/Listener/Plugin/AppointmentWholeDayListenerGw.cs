@@ -10,7 +10,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 	/// Adjusts whole-day appointment times for the Gw server, which stores them with a time offset
 	/// that must be undone after load and reapplied before save.
 	/// </summary>
-	[CoreDataObjectListener("APPOINTMENT", ServerConstraint = ServerConstraint.Gw)]
+	[CoreDataObjectListener("APPOINTMENT", Backend = LorleRix.Backend.Server.XrmBackend.Gw)]
 	public class AppointmentWholeDayListenerGw : AppointmentWholeDayListenerBase
 	{
 		protected override void FixTimesForWholeDayAppointmentInitially(ICoreDataObject coreDataObject)

@@ -6,7 +6,7 @@ using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 {
-	[CoreDataObjectListener("APPOINTMENT", ServerConstraint = ServerConstraint.Open)]
+	[CoreDataObjectListener("APPOINTMENT", Backend = LorleRix.Backend.Server.XrmBackend.Open)]
 	public class AppointmentWholeDayListenerOpen : AppointmentWholeDayListenerBase
 	{
 		protected override void FixTimesForWholeDayAppointmentInitially(ICoreDataObject coreDataObject)

@@ -8,7 +8,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 	/// <summary>
 	/// VAL-4201 - Terminliste XAL 5.4.12: Berechtigung für Termin entfernen, wenn Termin wiederholend
 	/// </summary>
-	[CoreDataObjectListener("APPOINTMENT", ServerConstraint = ServerConstraint.Open)]
+	[CoreDataObjectListener("APPOINTMENT", Backend = LorleRix.Backend.Server.XrmBackend.Open)]
 	public class AppointmentWritableListener : CoreDataObjectListenerBase
 	{
 		public override bool OnWritableQueried(ICoreDataObject coreDataObject)

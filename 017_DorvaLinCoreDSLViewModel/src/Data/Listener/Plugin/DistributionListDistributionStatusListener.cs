@@ -17,7 +17,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         public override void OnDataObjectSet(ICoreDataObject coreDataObject)
         {
             var statusField = coreDataObject[FieldNames.EmailDistributionList.Status];
-            statusField.MutableDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroOrOne;
+            statusField.MutableDefinition.PossibleValueCardinality = PossibleValueCardinality.ZeroToOne;
 
             var possibleServerValues = statusField.GetValue<ISuggestedValue>();
             var possibleValues = statusField.Definition.PossibleValues;

@@ -32,7 +32,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
             var typeField = coreDataObject[FieldNames.EmailDistributionList.Type];
 
             // Only an empty type is filled, so a type already chosen is never overwritten.
-            if (string.IsNullOrEmpty(typeField.GetValue<string>()) && typeField.Right >= DataObjectRight.None)
+            if (string.IsNullOrEmpty(typeField.GetValue<string>()) && typeField.Right >= FieldRight.NoRight)
             {
                 typeField.SetValue(_backendDistributionListHandler.NativeDistributionListType);
             }

@@ -12,7 +12,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Only for objects being edited on this backend; registering person and bill-to party default
     /// to the registered person.
     /// </summary>
-    [CoreDataObjectListener("REGISTRATION", Backend = XrmBackend.Excell, EditingOnly = true)]
+    [CoreDataObjectListener("REGISTRATION", EditingOnly = true)]
     public class EventRegistrationRegisteredPersonLinkListener : CoreDataObjectListenerBase
     {
         public override void OnCreate(ICoreDataObject coreDataObject)
@@ -33,7 +33,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         {
             // Only a newly set link is copied; clearing or other changes leave the other fields
             // alone.
-            if (eventArgs.Change != CoreLinkChange.Set)
+            if (eventArgs.Change != CoreLinkChange.Added)
             {
                 return;
             }

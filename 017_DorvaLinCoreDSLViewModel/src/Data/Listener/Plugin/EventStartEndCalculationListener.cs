@@ -12,7 +12,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Only for events being edited on this backend; the shared rule keeps event start and end
     /// consistent.
     /// </summary>
-    [CoreDataObjectListener("EVENT", Backend = XrmBackend.Excell, EditingOnly = true)]
+    [CoreDataObjectListener("EVENT", EditingOnly = true)]
     public class EventStartEndCalculationListener : ConsistencyRuleListener
     {
         protected override IEnumerable<IConsistencyRule> CreateRules(IObjectTypeDefinition objectTypeDefinition)

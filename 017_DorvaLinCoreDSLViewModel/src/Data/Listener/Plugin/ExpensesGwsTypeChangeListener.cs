@@ -10,7 +10,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Rewrites the keyword's leading type word when the type field changes, keeping the rest of
     /// the keyword intact.
     /// </summary>
-    [CoreDataObjectListener(ListDataName.Expenses, Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener("ITDSPESEN", EditingOnly = true)]
     public class ExpensesGwsTypeChangeListener : CoreDataObjectListenerBase
     {
         private ICoreField _gwsTypeField;

@@ -12,7 +12,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// <summary>
     /// Before saving, fills the user id from the typed user name when no id is set yet.
     /// </summary>
-    [CoreDataObjectListener(ListDataName.Expenses, Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener("ITDSPESEN", EditingOnly = true)]
     public class ExpensesItdUserNameListener : CoreDataObjectListenerBase
     {
         private readonly IPermissionOwnerRepository _permissionOwnerRepository;

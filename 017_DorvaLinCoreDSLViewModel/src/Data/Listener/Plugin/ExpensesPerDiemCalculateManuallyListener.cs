@@ -12,7 +12,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// For per-diem expenses, turning manual calculation off sets it back from the company per-diem
     /// setting.
     /// </summary>
-    [CoreDataObjectListener(ListDataName.Expenses, Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener("ITDSPESEN", EditingOnly = true)]
     public class ExpensesPerDiemCalculateManuallyListener : CoreDataObjectListenerBase
     {
         private readonly ISession _session;

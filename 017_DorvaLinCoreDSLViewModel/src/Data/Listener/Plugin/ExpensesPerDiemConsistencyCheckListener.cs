@@ -20,7 +20,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// overnight flag and the meal allowance sums in line with the dates, meals and country, and it
     /// rejects saves that lack a user, a country or rates for the year.
     /// </summary>
-    [CoreDataObjectListener("ITDSPESEN", EditingOnly = true, Backend = XrmBackend.Server)]
+    [CoreDataObjectListener("ITDSPESEN", EditingOnly = true)]
     public class ExpensesPerDiemConsistencyCheckListener : CoreDataObjectListenerBase
     {
         /// <summary>

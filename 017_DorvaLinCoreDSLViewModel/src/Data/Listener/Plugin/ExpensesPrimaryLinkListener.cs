@@ -17,7 +17,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// <summary>
     /// Class to handle automatic changes on Expense entities.
     /// </summary>
-    [CoreDataObjectListener("ITDSPESEN", Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener("ITDSPESEN", EditingOnly = true)]
     public class ExpensesPrimaryLinkListener : CoreDataObjectListenerBase
     {
         private readonly IDataObjectRepository _dataObjectRepository;

@@ -14,7 +14,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Initiates recalculation of external sum field in expenses of type receipt
     /// whenever internal sum field or externally billed field is changed.
     /// </summary>
-    [CoreDataObjectListener(domainEntityName: "ITDSPESEN", Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener(objectTypeName: "ITDSPESEN", EditingOnly = true)]
     public class ExpensesReceiptCalculationListener : CoreDataObjectListenerBase
     {
         private ICoreDataObject _coreDataObject;

@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Keeps the external sum of a travel expense equal to fixed km times external km price while
     /// it is billed externally, and 0 otherwise.
     /// </summary>
-    [CoreDataObjectListener(domainEntityName: "ITDSPESEN", Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener(objectTypeName: "ITDSPESEN", EditingOnly = true)]
     public class ExpensesTravelExternalSumCalculationListener : CoreDataObjectListenerBase
     {
         private ICoreDataObject _coreDataObject;

@@ -10,7 +10,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// <summary>
     /// Initiates the copying of the last recorded km counter to the fixed km value of a travel expense.
     /// </summary>
-    [CoreDataObjectListener(domainEntityName: "ITDSPESEN", Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener(objectTypeName: "ITDSPESEN", EditingOnly = true)]
     public class ExpensesTravelExternallyBilledListener : CoreDataObjectListenerBase
     {
         private ICoreDataObject _coreDataObject;        

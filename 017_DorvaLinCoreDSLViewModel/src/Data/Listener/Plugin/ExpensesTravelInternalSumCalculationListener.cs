@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Dispatches the recalculation of the internal sum, which is calculated as product of
     /// km counter and internal km price.
     /// </summary>
-    [CoreDataObjectListener(domainEntityName: "ITDSPESEN", Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener(objectTypeName: "ITDSPESEN", EditingOnly = true)]
     public class ExpensesTravelInternalSumCalculationListener : CoreDataObjectListenerBase
     {
         private ICoreDataObject _coreDataObject;

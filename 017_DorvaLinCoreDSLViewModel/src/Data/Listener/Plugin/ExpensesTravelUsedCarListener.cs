@@ -15,7 +15,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// <summary>
     /// Initiates the copying of the last recorded km counter to the KM start field of a travel expense.
     /// </summary>
-    [CoreDataObjectListener(domainEntityName: "ITDSPESEN", Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener(objectTypeName: "ITDSPESEN", EditingOnly = true)]
     public class ExpensesTravelUsedCarListener : CoreDataObjectListenerBase
     {
         private readonly IBackend _backend;

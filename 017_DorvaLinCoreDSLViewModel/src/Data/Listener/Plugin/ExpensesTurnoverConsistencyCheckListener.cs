@@ -12,7 +12,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// of per diem and receipt expenses that are billed externally, and clears the external sum
     /// when an expense is no longer billed externally.
     /// </summary>
-    [CoreDataObjectListener(domainEntityName: "ITDSPESEN", Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener(objectTypeName:"ITDSPESEN", EditingOnly = true)]
     public class ExpensesTurnoverConsistencyCheckListener : CoreDataObjectListenerBase
     {
         private ICoreDataObject _coreDataObject;

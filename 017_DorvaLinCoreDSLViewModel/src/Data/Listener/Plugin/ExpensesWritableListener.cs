@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// <summary>
     /// Without EditingOnly, so this also applies outside editing.
     /// </summary>
-    [CoreDataObjectListener(domainEntityName: "ITDSPESEN", Backend = XrmBackend.Server)]
+    [CoreDataObjectListener(objectTypeName: "ITDSPESEN")]
     public class ExpensesWritableListener : CoreDataObjectListenerBase
     {
         private readonly IFeatureSet _featureSet;

@@ -15,7 +15,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Registered only for HOLIDAY objects on the Xrm backend, and only while the object is being
     /// edited.
     /// </summary>
-    [CoreDataObjectListener("HOLIDAY", Backend = XrmBackend.Xrm, EditingOnly = true)]
+    [CoreDataObjectListener("HOLIDAY", EditingOnly = true)]
     public class HolidayDurationListener : CoreDataObjectListenerBase
     {
         private readonly IBackend _backend;
@@ -152,7 +152,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         {
             bool holidayDurationManual = _durationManualField.GetValue<bool?>() ?? false;
 
-            _durationField.InputState = holidayDurationManual ? FieldInputState.Writeable : FieldInputState.Readonly;
+            _durationField.InputState = holidayDurationManual ? FieldInputState.Editable : FieldInputState.ReadOnly;
         }
 
         private async Task<double?> CalculateDurationAsync(DateTime startDate, DateTime endDate)

@@ -66,7 +66,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
             // Acts only on a link being set through a user edit, not a batched one, and only for a
             // registered implicit definition.
             if (!eventArgs.Batched
-                && eventArgs.Change == CoreLinkChange.LinkSet
+                && eventArgs.Change == CoreLinkChange.Added
                 && _linkDefinitions != null
                 && _linkDefinitions.Contains(eventArgs.Link.Definition))
             {

@@ -15,8 +15,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 	/// The listener listens on status fields collected and qualified and does
 	/// additional processing for these status fields.
 	/// </summary>
-	[CoreDataObjectListener("GWSLLEAD", Backend = XrmBackend.Server, EditingOnly = true)]
-	[CoreDataObjectListener("SDX_LEAD",  Backend = XrmBackend.OnlineCrm, EditingOnly = true)]
+	[CoreDataObjectListener("GWSLLEAD", EditingOnly = true)]
+	[CoreDataObjectListener("SDX_LEAD", EditingOnly = true)]
 	public class LeadStatusFieldsListener : CoreDataObjectListenerBase
 	{
 		/// <summary>
@@ -108,7 +108,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 			// other change kinds leave it as is.
 			switch (eventArgs.Change)
 			{
-				case CoreLinkChange.Linked:
+				case CoreLinkChange.Added:
 
 					// Defer evaluation to event processing as evaluation can not be done in
 					// link change event callback
@@ -120,7 +120,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 						});
 					break;
 
-				case CoreLinkChange.Unlinked:
+				case CoreLinkChange.Removed:
 
 					// Defer evaluation to event processing as evaluation can not be done in
 					// link change event callback

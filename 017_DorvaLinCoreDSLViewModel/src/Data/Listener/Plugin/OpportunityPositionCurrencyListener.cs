@@ -93,7 +93,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
         private void SetCurrencyFieldState(IDependentCoreDataObject positionCoreDataObject, bool enabled)
         {
-            positionCoreDataObject[FieldNames.Currency].InputState = enabled ? FieldInputState.Active : FieldInputState.Inactive;
+            positionCoreDataObject[FieldNames.Currency].InputState = enabled ? FieldInputState.Editable : FieldInputState.Disabled;
         }
 
         private void ListenToCurrencyChanges(IDependentCoreDataObject positionCoreDataObject)

@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 	/// 
 	/// hier: GWOPPORTUNITYPOS
 	/// </summary>
-	[CoreDataObjectListener("GWOPPORTUNITYPOS", ServerConstraint = ServerConstraint.Open)]
+	[CoreDataObjectListener("GWOPPORTUNITYPOS", Backend = LorleRix.Backend.Server.XrmBackend.Open)]
 	public class OpportunityPositionFieldRemoveListenerOpen : CoreDataObjectListenerBase
 	{
 		/// <summary>

@@ -66,7 +66,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
         private FieldInputState DisabledStateToFieldInputState(bool disabled)
         {
-            return disabled ? FieldInputState.Inactive : FieldInputState.Active;
+            return disabled ? FieldInputState.Disabled : FieldInputState.Editable;
         }
 
         private bool ProductSetFromLinkField(ICoreDataObject opportunityCoreDataObject)

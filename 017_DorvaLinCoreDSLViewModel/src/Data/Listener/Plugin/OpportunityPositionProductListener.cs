@@ -51,7 +51,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
             }
 
             // Unlinking a product resets the copied product values right away, without a deferral.
-            if(eventArgs.Change == CoreLinkChange.Delete)
+            if(eventArgs.Change == CoreLinkChange.Removed)
             {
                 _opportunityPositionHelper.ResetProductValues(positionCoreDataObject);
                 return;

@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// For the Gateway backend, the three vendor links are mirrored into the matching vendor guid
     /// and info fields.
     /// </summary>
-    [CoreDataObjectListener("GWOPPORTUNITY", EditingOnly = true, Backend = XrmBackend.Gateway)]
+    [CoreDataObjectListener("GWOPPORTUNITY", EditingOnly = true, Backend = XrmBackend.Gw)]
     public class OpportunityVendorListener : CoreDataObjectListenerBase
     {
         public override void OnDataObjectSet(ICoreDataObject coreDataObject)
@@ -33,10 +33,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
             switch (eventArgs.Change)
             {
-                case CoreLinkChange.Add:
+                case CoreLinkChange.Added:
                     HandleVendorLinkAdded(coreDataObject, linkAttribute, eventArgs.Link);
                     break;
-                case CoreLinkChange.Remove:
+                case CoreLinkChange.Removed:
                     HandleVendorLinkRemoved(coreDataObject, linkAttribute);
                     break;
             }

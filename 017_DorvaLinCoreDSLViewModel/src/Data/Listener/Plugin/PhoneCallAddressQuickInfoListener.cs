@@ -41,7 +41,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
                 return;
             }
 
-            if (eventArgs.Change == CoreLinkChange.Add)
+            if (eventArgs.Change == CoreLinkChange.Added)
             {
                 // Fire and forget: loading the target object is asynchronous and the link event
                 // cannot await it.
@@ -77,7 +77,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         }
     }
 
-    [CoreDataObjectListener("GWPHONECALL", EditingOnly = true, Backend = XrmBackend.Gateway)]
+    [CoreDataObjectListener("GWPHONECALL", EditingOnly = true, Backend = XrmBackend.Gw)]
     public class PhoneCallAddressQuickInfoListenerGw : PhoneCallAddressQuickInfoListenerBase
     {
         protected override bool TryGetCallerPhoneNumber(

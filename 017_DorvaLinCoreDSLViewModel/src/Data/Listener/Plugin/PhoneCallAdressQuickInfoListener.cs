@@ -54,7 +54,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 				return;
 			}
 
-			if (eventArgs.Change == CoreLinkChange.Add)
+			if (eventArgs.Change == CoreLinkChange.Added)
 			{
 				// The address is loaded in the background so the link change is not blocked; any
 				// later failure is not reported.

@@ -14,7 +14,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Implements <see cref="CoreDataObjectListenerBase"/> for the event handling of type listener
     /// <see cref="CoreDataObjectListenerAttribute"/> on the entity object TASK.
     /// </summary>
-    [CoreDataObjectListener(nameof(ModuleLinkTypeConstants.TASK), Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener("TASK", Backend = XrmBackend.Gw, EditingOnly = true)]
     public sealed class TaskTicketFieldInputStateListenerGw : CoreDataObjectListenerBase
     {
         private readonly IServerFeatureSet _serverFeatureSet;

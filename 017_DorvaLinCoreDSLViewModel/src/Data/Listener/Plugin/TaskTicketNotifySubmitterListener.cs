@@ -12,7 +12,7 @@ using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 {
-    [CoreDataObjectListener("TASK", Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener("TASK", EditingOnly = true)]
     public class TaskTicketNotifySubmitterListener : CoreDataObjectListenerBase
     {
         private readonly ISession _session;

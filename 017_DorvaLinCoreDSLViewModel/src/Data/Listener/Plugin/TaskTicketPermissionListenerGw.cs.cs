@@ -9,7 +9,7 @@ using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 {
-    [CoreDataObjectListener("TASK", Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener("TASK", Backend = XrmBackend.Gw, EditingOnly = true)]
     public sealed class TaskTicketPermissionListenerGw : CoreDataObjectListenerBase
     {
         /// <summary>

@@ -24,7 +24,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// ticket's product usage link and copies the usage's product, version and version id onto the
     /// ticket.
     /// </summary>
-    [CoreDataObjectListener("TASK", EditingOnly = true, Backend = XrmBackend.Server)]
+    [CoreDataObjectListener("TASK", EditingOnly = true)]
     public class TaskTicketProductUsageToProductListener : CoreDataObjectListenerBase
     {
         private static readonly ILogger Logger = LogManager.Get<TaskTicketProductUsageToServiceAgreementListener>();
@@ -60,7 +60,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         {
             // Unlinking the product usage leaves the ticket's product, version and version id as
             // they are; only a new link triggers the copy.
-            if (eventArgs.Change != CoreLinkChange.Linked)
+            if (eventArgs.Change != CoreLinkChange.Added)
             {
                 return;
             }

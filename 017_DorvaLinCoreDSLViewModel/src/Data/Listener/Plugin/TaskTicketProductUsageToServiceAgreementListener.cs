@@ -19,7 +19,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Attached only to TASK objects being edited against the server backend; only tickets with a
     /// product-usage link are acted on.
     /// </summary>
-    [CoreDataObjectListener("TASK", Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener("TASK", EditingOnly = true)]
     public class TaskTicketProductUsageToServiceAgreementListener : CoreDataObjectListenerBase
     {
         private static readonly ILogger Logger = LogManager.Get<TaskTicketProductUsageToServiceAgreementListener>();
@@ -64,7 +64,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         {
             // Only a newly set product usage triggers a lookup; removals and other changes leave
             // the agreement as it is.
-            if (eventArgs.Change != CoreLinkChange.NewLink)
+            if (eventArgs.Change != CoreLinkChange.Added)
             {
                 return;
             }

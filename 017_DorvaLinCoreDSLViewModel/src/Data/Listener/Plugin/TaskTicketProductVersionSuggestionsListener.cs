@@ -16,7 +16,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Handles ticket tasks only; the field references are cached per data object in
     /// OnDataObjectSet.
     /// </summary>
-    [CoreDataObjectListener("TASK", Backend = XrmBackend.Server, EditingOnly = true)]
+    [CoreDataObjectListener("TASK", EditingOnly = true)]
     public class TaskTicketProductVersionSuggestionsListener : CoreDataObjectListenerBase
     {
         private readonly IBackend _backend;

@@ -12,7 +12,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Applies only to TASK objects; attached when an object is set and acts only on ticket tasks
     /// being edited.
     /// </summary>
-    [CoreDataObjectListener("TASK", Backend = LorleRix.Backend.Server.XrmBackend.None)]
+    [CoreDataObjectListener("TASK")]
     public class TaskTicketServiceAgreementListener : CoreDataObjectListenerBase
     {
         private readonly ISession _session;

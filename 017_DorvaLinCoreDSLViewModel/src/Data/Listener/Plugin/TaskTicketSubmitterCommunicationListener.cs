@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Applies to TASK objects only and reacts only when a submitter link is added; removal leaves
     /// the communication field as it is.
     /// </summary>
-    [CoreDataObjectListener("TASK", Backend = LorleRix.Backend.Server.XrmBackend.None)]
+    [CoreDataObjectListener("TASK")]
     public class TaskTicketSubmitterCommunicationListener : CoreDataObjectListenerBase
     {
         private readonly ISession _session;

@@ -8,7 +8,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// <summary>
     /// EditingOnly replaces the explicit editing check the other TASK listeners make.
     /// </summary>
-    [CoreDataObjectListener("TASK", EditingOnly = true, Backend = LorleRix.Backend.Server.XrmBackend.None)]
+    [CoreDataObjectListener("TASK", EditingOnly = true)]
     public class TaskTicketTeamAssignmentListener : CoreDataObjectListenerBase
     {
         public override void OnDataObjectSet(ICoreDataObject coreDataObject)

@@ -10,7 +10,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 	/// <summary>
 	/// Übernimmt beim Speichern die internen Notizen als formatierte Notizen, wenn diese leer sind.
 	/// </summary>
-	[CoreDataObjectListener("TASK", ServerConstraint = ServerConstraint.Gw)]
+	[CoreDataObjectListener("TASK", Backend = LorleRix.Backend.Server.XrmBackend.Gw)]
 	public class TicketInernalNotesListener : CoreDataObjectListenerBase
 	{
 		/// <summary>

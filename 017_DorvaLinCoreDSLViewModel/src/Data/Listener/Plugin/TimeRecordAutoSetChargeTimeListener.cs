@@ -19,7 +19,7 @@ using DorvaLin.Core.Framework.Data.ValueType;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 {
-  [CoreDataObjectListener("ITDTIME", Backend = XrmBackend.Server, EditingOnly = true)]
+  [CoreDataObjectListener("ITDTIME", EditingOnly = true)]
   public class TimeRecordAutoSetChargeTimeListener : CoreDataObjectListenerBase
   {
     private static readonly ILogger Logger = LogManager.Get<TimeRecordAutoSetChargeTimeListener>();

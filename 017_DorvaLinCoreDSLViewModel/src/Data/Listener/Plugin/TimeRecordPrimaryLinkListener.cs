@@ -15,7 +15,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// project management hierarchy while the record is edited.
     /// </summary>
     [CoreDataObjectListenerAttribute("ITDTIME",
-        Backend = XrmBackend.Server,
         EditingOnly = true)]
     public class TimeRecordPrimaryLinkListener : CoreDataObjectListenerBase
     {

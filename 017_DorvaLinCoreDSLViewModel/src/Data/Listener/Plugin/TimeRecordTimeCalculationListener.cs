@@ -14,7 +14,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// and rounds the charged duration up to the charge granularity.
     /// </summary>
     [CoreDataObjectListenerAttribute("ITDTIME",
-        Backend = XrmBackend.Server,
         EditingOnly = true)]
     public class TimeRecordTimeCalculationListener : CoreDataObjectListenerBase
     {

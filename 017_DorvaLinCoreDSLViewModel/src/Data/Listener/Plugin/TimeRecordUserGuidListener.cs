@@ -13,7 +13,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Fills the user id from the user name before save.
     /// </summary>
     [CoreDataObjectListenerAttribute("ITDTIME",
-        Backend = XrmBackend.Server,
         EditingOnly = true)]
     public class TimeRecordUserGuidListener : CoreDataObjectListenerBase
     {

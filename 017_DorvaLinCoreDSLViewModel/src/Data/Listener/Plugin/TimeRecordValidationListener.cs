@@ -15,7 +15,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// Blocks the save of a time record whose start and end fail the shared validity rules.
     /// </summary>
     [CoreDataObjectListenerAttribute("ITDTIME",
-        Backend = XrmBackend.Server,
         EditingOnly = true)]
     public class TimeRecordValidationListener : CoreDataObjectListenerBase
     {

@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// in the field's possible values, not by their stored text.
     /// </summary>
     [CoreDataObjectListenerAttribute("TODO",
-        Backend = XrmBackend.Server,
+        Backend = XrmBackend.Gw,
         EditingOnly = true)]
     public class TodoWorkingStatusPercentListenerGw : CoreDataObjectListenerBase
     {

@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     /// For any object type that has both fields, a change of type clears the status, because the
     /// old status may not be valid for the new type.
     /// </summary>
-    [CoreDataObjectListenerForAllObjectTypeNamesAttribute(Backend = XrmBackend.Server,
+    [CoreDataObjectListenerForAllObjectTypeNamesAttribute(Backend = XrmBackend.Gw,
         EditingOnly = true)]
     public class TypeStatusListenerGw : CoreDataObjectListenerBase
     {

@@ -253,7 +253,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.AddressCreation
         private async Task CompanyAssignmentDismissedAsync(ModalFormResult modalFormResult,
             BusinessCardCreationEntry creationEntry, TaskCompletionSource<ICoreDataObject> taskCompletionSource)
         {
-            if (modalFormResult.Type == ModalFormResultType.Cancel)
+            if (modalFormResult.Type == ModalFormResultType.Negative)
             {
                 taskCompletionSource.SetCanceled();
                 return;

@@ -154,7 +154,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Presenter
         /// </summary>
         public static readonly IntentDefinition Intent = new IntentDefinition("smartdesign.mybusinesscard.ShowBusinessCard")
         {
-            Mode = Model.Form.FormState.Modal,
+            Mode = Model.Form.FormState.Read,
             PagesToKeep = 1,
             Type = IntentType.Singleton
         };

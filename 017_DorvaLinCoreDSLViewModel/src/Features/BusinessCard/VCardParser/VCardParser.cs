@@ -304,38 +304,32 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.VCardParser
                 case FieldType.Boolean:
                     dataObjectFields[dataBaseFieldName] = Convert.ToBoolean(vCardFieldValue);
                     break;
-                case FieldType.FixedList:
+                case FieldType.Bytes:
                     dataObjectFields[dataBaseFieldName] = Convert.ToByte(vCardFieldValue);
                     break;
-                case FieldType.Date:
+                case FieldType.DateTime:
                     dataObjectFields[dataBaseFieldName] = ExtractDateTime(vCardFieldValue);
                     break;
                 case FieldType.Currency:
                 case FieldType.Decimal:
                     dataObjectFields[dataBaseFieldName] = Convert.ToDecimal(vCardFieldValue, System.Globalization.NumberFormatInfo.InvariantInfo);
                     break;
-                case FieldType.FloatingPoint:
+                case FieldType.Double:
                     dataObjectFields[dataBaseFieldName] = Convert.ToDouble(vCardFieldValue, System.Globalization.NumberFormatInfo.InvariantInfo);
                     break;
                 case FieldType.Integer:
                     dataObjectFields[dataBaseFieldName] = Convert.ToInt32(vCardFieldValue);
                     break;
-                case FieldType.LongInteger:
+                case FieldType.Long:
                     dataObjectFields[dataBaseFieldName] = Convert.ToInt64(vCardFieldValue);
                     break;
-                case FieldType.ProductHierarchy:
+                case FieldType.StringTreeSuggest:
                 case FieldType.Text:
-                case FieldType.TextWithFixedLength:
+                case FieldType.String:
                     dataObjectFields[dataBaseFieldName] = Convert.ToString(vCardFieldValue);
                     break;
                 // These field types are never filled from a card.
-                case FieldType.WorkflowAction:
-                case FieldType.Style:
-                case FieldType.Call:
-                case FieldType.List:
-                case FieldType.ListRow:
                 case FieldType.UserId:
-                case FieldType.SubList:
                     break;
             }
         }

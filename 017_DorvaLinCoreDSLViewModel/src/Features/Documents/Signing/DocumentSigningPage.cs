@@ -81,7 +81,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Documents.Signing
       {
          yield return new CrossPageElement(CreateHeader());
 
-         yield return new CrossPageElement(CreateWebView(), CrossPageElementSizing.FillAvailable);
+         yield return new CrossPageElement(CreateWebView(), CrossPageElementSizing.Fill);
       }
 
       private ICrossWebViewControl CreateWebView()
@@ -176,7 +176,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Documents.Signing
          }
          else
          {
-            _windowManager.ShowPopup(_popupViewModelFactory.CreateFromPage(page, PopupStyle.Well));
+            _windowManager.ShowPopup(_popupViewModelFactory.CreateFromPage(page, PopupStyle.Dialog));
          }
       }
 

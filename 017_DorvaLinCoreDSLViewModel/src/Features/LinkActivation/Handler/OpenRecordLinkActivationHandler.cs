@@ -205,7 +205,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.LinkActivation.Handler
         {
             // The command runs with an empty execution context. The override sets the object type
             // to create on the command parameters.
-            await _commandHandlerFactory.ExecuteOnceAsync<NewCommandParameters>(commandId, ExecutionContext.EmptyCommandExecutionContext.Default,
+            await _commandHandlerFactory.ExecuteOnceAsync<NewCommandParameters>(commandId, Command.ExecutionContext.EmptyCommandExecutionContext.Default,
                 new CommandParametersOverride<NewCommandParameters>(parameters => parameters.ObjectTypeToCreate = objectType));
         }
     }

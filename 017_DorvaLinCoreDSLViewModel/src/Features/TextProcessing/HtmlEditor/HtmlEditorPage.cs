@@ -149,7 +149,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.HtmlEditor
         {
             yield return new CrossPageElement(this.CreateHeaderControl());
             yield return new CrossPageElement(this.CreateToolbarControl());
-            yield return new CrossPageElement(this.CreateWebViewControl(), CrossPageElementSizing.FillAvailableSpace);
+            yield return new CrossPageElement(this.CreateWebViewControl(), CrossPageElementSizing.Fill);
         }
 
         private ICrossHeaderControl CreateHeaderControl()

@@ -111,7 +111,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.PlainTextEditor
                 yield return new CrossPageElement(CreateToolbarControl());
 
             yield return new CrossPageElement(CreateWebViewControl(),
-                sizing: CrossPageElementSizing.FillRemainingSpace);
+                sizing: CrossPageElementSizing.Fill);
         }
 
         private bool HasToolbarItems()

@@ -61,12 +61,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.TextViewer
         /// </summary>
         public IEnumerable<CrossPageElement> CreateContent()
         {
-            yield return new CrossPageElement(CreateHeader(), CrossPageElementSizing.Fixed);
+            yield return new CrossPageElement(CreateHeader(), CrossPageElementSizing.Wrap);
 
             if (HasWarningMessage())
-                yield return new CrossPageElement(CreateWarningMessage(), CrossPageElementSizing.Fixed);
+                yield return new CrossPageElement(CreateWarningMessage(), CrossPageElementSizing.Wrap);
 
-            yield return new CrossPageElement(CreateWebView(), CrossPageElementSizing.Innate);
+            yield return new CrossPageElement(CreateWebView(), CrossPageElementSizing.Wrap);
         }
 
         ICrossHeaderControl CreateHeader()

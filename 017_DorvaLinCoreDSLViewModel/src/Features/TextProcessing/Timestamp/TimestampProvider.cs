@@ -24,8 +24,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.Timestamp
         {
             var now = _dateTimeInfoProvider.Now;
 
-            var nowString = _dateFormatter.FormatDateTime(now, DateTimeFormatOption.Inactivity,
-                DateTimeFormatLength.StandardPrecise, false);
+            var nowString = _dateFormatter.FormatDateTime(now, DateTimeFormatOption.Complete,
+                DateTimeFormatLength.Long, false);
 
             // Reads the session owner on every call, so a change of user is reflected in the next
             // stamp.

@@ -290,7 +290,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Popup.Selectors
 
                 if (!string.IsNullOrEmpty(_cancelButtonCaption))
                 {
-                    yield return new DialogPopupActionButton(_cancelButtonCaption, DialogPopupButtonType.Cancel, () => taskCompletionSource.TrySetResult(SelectorPopupResult<TItem>.Cancelled));
+                    yield return new DialogPopupActionButton(_cancelButtonCaption, DialogPopupButtonType.Negative, () => taskCompletionSource.TrySetResult(SelectorPopupResult<TItem>.Cancelled));
                 }
             }
         }
@@ -380,7 +380,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Popup.Selectors
                 if (!string.IsNullOrEmpty(_cancelButtonCaption))
                 {
                     yield return new DialogPopupActionButton(
-                        _cancelButtonCaption, DialogPopupButtonType.Cancel, () =>
+                        _cancelButtonCaption, DialogPopupButtonType.Negative, () =>
                             taskCompletionSource.TrySetResult(SelectorPopupResult<IReadOnlyCollection<TItem>>.Cancelled));
                 }
             }

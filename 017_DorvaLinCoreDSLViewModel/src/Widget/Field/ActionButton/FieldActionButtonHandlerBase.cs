@@ -8,7 +8,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton
 {
     public abstract class FieldActionButtonHandlerBase : IFieldActionButtonHandler
     {
-        public abstract IEnumerable<FieldActionButtonViewModel> CreateActionButtons(IObjectTypeDefinition objectTypeDefinition, IFieldDefinition fieldDefinition, IFieldViewModel fieldViewModel, IContext context);
+        public abstract FieldActionButtonViewModel CreateActionButton(IObjectTypeDefinition objectTypeDefinition, IFieldDefinition fieldDefinition, IFieldViewModel fieldViewModel, IContext context);
 
         /// <summary>
         /// Returns the primary context item's data object. Returns null when there is no context or

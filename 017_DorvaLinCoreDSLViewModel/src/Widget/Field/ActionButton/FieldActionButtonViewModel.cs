@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Executable;
+using DorvaLin.Core.Framework.Data;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton
 {
@@ -66,7 +67,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton
         /// </summary>
         public IAsyncCommand ExecuteCommand { get; protected set; }
 
-        private FieldActionButtonViewModel(string icon, ActionButtonType type)
+        protected FieldActionButtonViewModel(string icon, ActionButtonType type)
         {
             _icon = icon;
             Type = type;
@@ -117,6 +118,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton
 
             // Sets visibility from the field's current state right away.
             UpdateVisibility(fieldViewModel.HasValue);
+        }
+
+        /// <summary>
+        /// Called by the owning field view model each time it is attached to a data object's field.
+        /// </summary>
+        public virtual void OnFieldAttached(IFieldViewModel fieldViewModel, ICoreField coreField)
+        {
         }
 
         public override void OnUnload()

@@ -16,11 +16,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton
     }
 
     /// <summary>
-    /// Produces the action buttons for one field; it may return none.
+    /// Produces the action button for one field.
     /// </summary>
     public interface IFieldActionButtonHandler
     {
-        IEnumerable<FieldActionButtonViewModel> CreateActionButtons(IObjectTypeDefinition objectTypeDefinition, IFieldDefinition fieldDefinition, 
+        FieldActionButtonViewModel CreateActionButton(IObjectTypeDefinition objectTypeDefinition, IFieldDefinition fieldDefinition, 
             IFieldViewModel fieldViewModel, IContext context);
     }
 
@@ -30,7 +30,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton
     public interface IFieldDefinitionBasedActionButtonHandler : IFieldActionButtonHandler
     {
         /// <summary>
-        /// Lets the caller ask whether this handler applies before calling CreateActionButtons.
+        /// Lets the caller ask whether this handler applies before calling CreateActionButton.
         /// </summary>
         bool CanHandleField(IObjectTypeDefinition objectTypeDefinition, IFieldDefinition fieldDefinition);
     }

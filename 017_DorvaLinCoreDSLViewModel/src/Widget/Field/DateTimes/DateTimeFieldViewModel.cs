@@ -179,11 +179,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes
             var inputState = InputState;
 
             foreach (var dateActionButton in DateActionButtons) {
-                dateActionButton.Enabled = inputState == FieldInputState.Active;
+                dateActionButton.Enabled = inputState == FieldInputState.Editable;
             }
 
             foreach (var timeActionButton in TimeActionButtons) {
-                timeActionButton.Enabled = inputState == FieldInputState.Active;
+                timeActionButton.Enabled = inputState == FieldInputState.Editable;
             }
         }
 
@@ -195,7 +195,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes
             }
 
             // The picker starts at the stored date, or at today when the field is empty.
-            var datePickerViewModel = new DatePickerViewModel(_dateFormatter, DateValue ?? _dateProvider.Today);
+            var datePickerViewModel = new DatePickerViewModel(DateValue ?? _dateProvider.Today);
 
             var buttons = CreatePopupButtons(() => SetPickedDate(datePickerViewModel), ClearDate);
 
@@ -221,7 +221,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes
         
         private IEnumerable<DialogPopupButton> CreatePopupButtons(Action setAction, Action clearAction)
         {
-            yield return new DialogPopupActionButton(Strings.DialogOkButtonText, DialogPopupButtonType.Safe, setAction, PopupClosingStrategy.ClosingWhenActionSucceeded);
+            yield return new DialogPopupActionButton(Strings.DialogOkButtonText, DialogPopupButtonType.Positive, setAction, PopupClosingStrategy.CloseAfterAction);
 
             yield return new DialogPopupCloseButton();
 
@@ -229,7 +229,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes
             // no accessor it is allowed.
             if (!Mandatory && (_accessor?.ValueRemovable ?? true))
             {
-                yield return new DialogPopupActionButton(Strings.DialogRemoveButtonText, DialogPopupButtonType.Destructive, clearAction, PopupClosingStrategy.ClosingWhenActionSucceeded);
+                yield return new DialogPopupActionButton(Strings.DialogRemoveButtonText, DialogPopupButtonType.Negative, clearAction, PopupClosingStrategy.CloseAfterAction);
             }
         }
 

@@ -48,12 +48,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ScriptedField
       }
     }
 
-    private string FormatDate(DateTime dateTime) => _dateFormatter.FormatDateTime(new DateTime?(dateTime), GetDateFormatOptions());
+    private string FormatDate(DateTime dateTime) => _dateFormatter.FormatDateTime(new DateTime?(dateTime), GetDateFormatOptions(), DateTimeFormatLength.Short);
 
     /// <summary>
     /// Date output shows the time-zone option only; any other output type shows the time without
     /// seconds.
     /// </summary>
-    private DateTimeFormatOption GetDateFormatOptions() => Definition.OutputType != ScriptedFieldOutputType.Date ? DateTimeFormatOption.DisplayTimeWithoutSeconds | DateTimeFormatOption.DisplayTime : DateTimeFormatOption.DisplayTimeZone;
+    private DateTimeFormatOption GetDateFormatOptions() => Definition.OutputType != ScriptedFieldOutputType.Date ? DateTimeFormatOption.NoSeconds | DateTimeFormatOption.Complete : DateTimeFormatOption.DateOnly;
   }
 }

@@ -179,9 +179,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ScriptedField
 
     private bool IsVisible()
     {
-      // In view mode only Never keeps the field always shown; in edit mode everything but Always
+      // In view mode only DISABLED keeps the field always shown; in edit mode everything but ENABLED
       // does. Otherwise it shows only when the formatted value is non-empty.
-      if ((Mode == FormState.View && Definition?.AutoHide == AutoHideMode.Never) || (Mode == FormState.Edit && Definition?.AutoHide != AutoHideMode.Always))
+      if ((Mode == FormState.View && Definition?.AutoHide == AutoHideMode.DISABLED) || (Mode == FormState.Edit && Definition?.AutoHide != AutoHideMode.ENABLED))
         return true;
       return HasValue;
     }

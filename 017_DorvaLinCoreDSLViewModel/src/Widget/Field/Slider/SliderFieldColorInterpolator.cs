@@ -4,9 +4,11 @@ using DorvaLin.Core.Framework.Common.Drawing.Colors;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
 {
+    using IColorInterpolator = DorvaLin.Core.Framework.Common.Drawing.Colors.IColorInterpolator;
+
     public class SliderFieldColorInterpolator : IColorInterpolator
     {
-        private readonly IColorInterpolator _colorInterpolator;
+        private readonly Base.Resource.IColorInterpolator _colorInterpolator;
 
         public Color StartColor { get; }
 
@@ -60,12 +62,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
         /// <summary>
         /// Every value maps to the default range colour.
         /// </summary>
-        private IColorInterpolator CreateConstantInterpolator()
+        private Base.Resource.IColorInterpolator CreateConstantInterpolator()
         {
-            return new ConstantColorInterpolator(StartValue, EndValue, Colors.SliderFieldRangeDefault);
+            return new ConstantColorInterpolator((double) StartValue, (double) EndValue, Colors.SliderFieldRangeDefault);
         }
 
-        private IColorInterpolator CreateColorInterpolator(decimal gradientStart, decimal gradientEnd, Color startColor, Color middleColor, Color endColor)
+        private Base.Resource.IColorInterpolator CreateColorInterpolator(decimal gradientStart, decimal gradientEnd, Color startColor, Color middleColor, Color endColor)
         {
             // The orange stop sits halfway between the gradient bounds, e.g. 10 and 30 give 20.
             decimal gradientMiddle = gradientStart + (gradientEnd - gradientStart) / 2;
@@ -73,13 +75,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
             // Two linear segments: start colour to orange over the first half, then orange to end
             // colour over the second.
             return new MultiColorInterpolator(
-                new LinearColorInterpolator(gradientStart, startColor, gradientMiddle, middleColor),
-                new LinearColorInterpolator(gradientMiddle, middleColor, gradientEnd, endColor));
+                new LinearColorInterpolator((double) gradientStart, startColor, (double) gradientMiddle, middleColor),
+                new LinearColorInterpolator((double) gradientMiddle, middleColor, (double) gradientEnd, endColor));
         }
 
         public Color ColorAt(decimal value)
         {
-            return _colorInterpolator.ColorAt(value);
+            return _colorInterpolator.ColorAt((double) value);
         }
     }
 }

@@ -20,6 +20,8 @@ using DorvaLin.Core.DSL.Model.Data;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
 {
+    using IColorInterpolator = DorvaLin.Core.Framework.Common.Drawing.Colors.IColorInterpolator;
+
     public class SliderFieldViewModel : FieldViewModel
     {
         private static readonly decimal MINVALUE_PERCENT = 0.0M;
@@ -147,7 +149,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
             base.Initialize();
             MinValue = 0;
             MaxValue = 0;
-            _colorInterpolator = new ConstantColorInterpolator(MinValue, MaxValue, Colors.SliderFieldRangeDefault);
+            _colorInterpolator = new SliderFieldColorInterpolator(MinValue, MaxValue, SliderFieldColorScheme.None);
             if (Definition is ISliderFieldWidgetDefinition definition)
             {
                 _isPercentField = definition.Percent;
@@ -185,8 +187,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
                         return isMin ? int.MinValue : int.MaxValue;
                     case DorvaLin.Core.DSL.Model.Data.FieldType.Long:
                         return isMin ? long.MinValue : long.MaxValue;
-                    case DorvaLin.Core.DSL.Model.Data.FieldType.NullableBigDecimal:
-                    case DorvaLin.Core.DSL.Model.Data.FieldType.NullableMoney:
+                    case DorvaLin.Core.DSL.Model.Data.FieldType.Double:
+                    case DorvaLin.Core.DSL.Model.Data.FieldType.Currency:
                         return isMin ? Decimal.MinValue : Decimal.MaxValue;
                     case DorvaLin.Core.DSL.Model.Data.FieldType.Decimal:
                         return null;
@@ -210,8 +212,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
                             return Convert.ToInt32(definitionValue.Value);
                         case DorvaLin.Core.DSL.Model.Data.FieldType.Long:
                             return Convert.ToInt64(definitionValue.Value);
-                        case DorvaLin.Core.DSL.Model.Data.FieldType.NullableBigDecimal:
-                        case DorvaLin.Core.DSL.Model.Data.FieldType.NullableMoney:
+                        case DorvaLin.Core.DSL.Model.Data.FieldType.Double:
+                        case DorvaLin.Core.DSL.Model.Data.FieldType.Currency:
                         case DorvaLin.Core.DSL.Model.Data.FieldType.Decimal:
                             return Convert.ToDecimal(definitionValue.Value);
                     }
@@ -291,8 +293,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
             }
             switch (FieldDefinition.FieldType)
             {
-                case DorvaLin.Core.DSL.Model.Data.FieldType.NullableBigDecimal:
-                case DorvaLin.Core.DSL.Model.Data.FieldType.NullableMoney:
+                case DorvaLin.Core.DSL.Model.Data.FieldType.Double:
+                case DorvaLin.Core.DSL.Model.Data.FieldType.Currency:
                 case DorvaLin.Core.DSL.Model.Data.FieldType.Decimal:
                     // A stored null is shown as MinValue, so while Field and FieldDefinition are
                     // set, Value is null only for unhandled field types.
@@ -319,8 +321,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
             }
             switch (FieldDefinition.FieldType)
             {
-                case DorvaLin.Core.DSL.Model.Data.FieldType.NullableBigDecimal:
-                case DorvaLin.Core.DSL.Model.Data.FieldType.NullableMoney:
+                case DorvaLin.Core.DSL.Model.Data.FieldType.Double:
+                case DorvaLin.Core.DSL.Model.Data.FieldType.Currency:
                 case DorvaLin.Core.DSL.Model.Data.FieldType.Decimal:
                     Field.SetValue(value);
                     break;
@@ -473,8 +475,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
             // With no gradient limits defined, the gradient spans the whole value range.
             decimal gradientStart = widgetDefinition?.GradientStart ?? MinValue;
             decimal gradientEnd = widgetDefinition?.GradientEnd ?? MaxValue;
-            SliderFieldColorScheme colorScheme = widgetDefinition?.ColorScheme ?? SliderFieldColorScheme.WhiteToGreenToOrangeToRed;
-            if (colorScheme == SliderFieldColorScheme.Helen)
+            SliderFieldColorScheme colorScheme = widgetDefinition?.ColorScheme ?? SliderFieldColorScheme.None;
+            if (colorScheme == SliderFieldColorScheme.None)
             {
                 // This scheme is built from the value range only, and any gradient limits are
                 // ignored.
@@ -611,14 +613,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
 
             switch (FieldDefinition.FieldType)
             {
-                case DorvaLin.Core.DSL.Model.Data.FieldType.NullableBigDecimal:
+                case DorvaLin.Core.DSL.Model.Data.FieldType.Double:
                 case DorvaLin.Core.DSL.Model.Data.FieldType.Decimal:
-                case DorvaLin.Core.DSL.Model.Data.FieldType.NullableMoney:
+                case DorvaLin.Core.DSL.Model.Data.FieldType.Currency:
                 {
                     var decimalValueEditor = new DecimalFieldValueEditor(_deviceInfoProvider,
                         () => Value,
                         () => FieldDefinition,
-                        () => ValueFormatOptions.NoTruncation);
+                        () => ValueFormatOptions.Default);
                     ValueEditor = decimalValueEditor;
                     _valueEditorStartAction = decimalValueEditor.StartEditing;
                     _valueEditorFinishAction = () => FinishAndConvertEditingResult<decimal>(decimalValueEditor, value => value);
@@ -829,8 +831,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
                     return CreateValidationIssue(validationResult, FormatValue(Convert.ToDecimal(edgeValue)));
                 }
                 case DorvaLin.Core.DSL.Model.Data.FieldType.Decimal:
-                case DorvaLin.Core.DSL.Model.Data.FieldType.NullableMoney:
-                case DorvaLin.Core.DSL.Model.Data.FieldType.NullableBigDecimal:
+                case DorvaLin.Core.DSL.Model.Data.FieldType.Currency:
+                case DorvaLin.Core.DSL.Model.Data.FieldType.Double:
                 {
                     var rangeValidator = _rangeValidator as DecimalRangeValidator;
                     if (rangeValidator == null)
@@ -850,11 +852,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
         {
             switch (validationresult)
             {
-                case NumericRangeValidationResult.ValueTooSmall:
+                case NumericRangeValidationResult.LessThanMinimum:
                     return new ValidationIssue(GetFieldCaption(),
                                                ValidationIssueLevel.Warning,
                                                string.Format(Strings.ValidationIssueFieldValueSmallerThanMinimum, edgeValue));
-                case NumericRangeValidationResult.ValueTooLarge:
+                case NumericRangeValidationResult.GreaterThanMaximum:
                     return new ValidationIssue(GetFieldCaption(),
                                                ValidationIssueLevel.Warning,
                                                string.Format(Strings.ValidationIssueFieldValueLargerThanMaximum, edgeValue));

@@ -76,9 +76,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.StandardAddress
         {
             switch (Definition.Kind)
             {
-                case StandardPhoneFieldKind.Phone2:
+                case StandardPhoneFieldKind.StandardPhone2:
                     return 2;
-                case StandardPhoneFieldKind.Phone3:
+                case StandardPhoneFieldKind.StandardPhone3:
                     return 3;
 
                 // Phone1

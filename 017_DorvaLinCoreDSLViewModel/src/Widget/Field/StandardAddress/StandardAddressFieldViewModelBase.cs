@@ -100,7 +100,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.StandardAddress
             }
         }
 
-        public FieldInputState InputState => FieldInputState.Enabled;
+        public FieldInputState InputState => FieldInputState.Editable;
         public FieldState FieldState => FieldState.Default;
         public string SublabelText => string.Empty;
         public Color SublabelTextColor => Color.Transparent;
@@ -119,15 +119,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.StandardAddress
         }
 
         /// <summary>
-        /// Visible only in Processing mode with a resolved target field; there it shows when it has
-        /// a value, or always when AutoHide is ProcessedTasks.
+        /// Visible only in Read mode with a resolved target field; there it shows when it has
+        /// a value, or always when AutoHide is DISABLED.
         /// </summary>
         private bool GetVisible()
         {
             if (_targetField != null &&
-                (OwnerForm?.Mode == FormState.Processing))
+                (OwnerForm?.Mode == FormState.Read))
             {
-                return HasValue || Definition?.AutoHide == AutoHideMode.ProcessedTasks;
+                return HasValue || Definition?.AutoHide == AutoHideMode.DISABLED;
             }
 
             return false;
@@ -212,6 +212,20 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.StandardAddress
             // The title may depend on the target field, so it is raised on every re-resolution,
             // even when the target is unchanged.
             OnPropertyChanged(nameof(Title));
+        }
+
+        /// <summary>
+        /// The widget caption, otherwise the caption of the field currently shown.
+        /// </summary>
+        private string GetTitle()
+        {
+            var caption = Definition?.Caption?.Value;
+            if (!string.IsNullOrEmpty(caption))
+            {
+                return caption;
+            }
+
+            return _targetField?.Caption ?? string.Empty;
         }
 
         private void OnTargetFieldChanged(object sender, ValueChangedEventArgs eventArgs)

@@ -134,7 +134,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.StandardAddress
 
         private int[] GetDefaultPhoneIndices()
         {
-            return Definition.Kind == StandardPhoneFieldKind.Mobile ? DefaultMobileIndices : DefaultLandlineIndices;
+            return Definition.Kind == StandardPhoneFieldKind.StandardPhone2 ? DefaultMobileIndices : DefaultLandlineIndices;
         }
 
         private int GetStandardAddressIndex()
@@ -144,14 +144,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.StandardAddress
 
         private int? GetOtherStandardPhoneIndex()
         {
-            var kind = Definition.Kind == StandardPhoneFieldKind.Mobile ? StandardPhoneFieldKind.Landline : StandardPhoneFieldKind.Mobile;
+            var kind = Definition.Kind == StandardPhoneFieldKind.StandardPhone2 ? StandardPhoneFieldKind.StandardPhone1 : StandardPhoneFieldKind.StandardPhone2;
             return GetStandardPhoneIndex(kind);
         }
 
         private int? GetStandardPhoneIndex(StandardPhoneFieldKind kind)
         {
             // Standard phone index 2 holds the mobile choice and index 1 the landline choice.
-            return kind == StandardPhoneFieldKind.Mobile
+            return kind == StandardPhoneFieldKind.StandardPhone2
                 ? DataObject[FieldNames.Address.StandardPhoneIndex.Index(2)].GetValue<int?>()
                 : DataObject[FieldNames.Address.StandardPhoneIndex.Index(1)].GetValue<int?>();
         }

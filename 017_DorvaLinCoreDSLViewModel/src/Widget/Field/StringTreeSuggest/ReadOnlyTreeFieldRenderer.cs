@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.StringTreeSuggest
     public class ReadOnlyTreeFieldRenderer : ViewRendererBase, IBindableRenderer
     {
         private static readonly CrossFont Font =
-                    CrossFont.Create(CrossFontSize.Default, CrossFontStyle.Regular);
+                    CrossFont.Create(CrossFontSize.Normal, CrossFontStyle.Regular);
 
         private const int DOT_RADIUS = 3;
         private const int INDENT_X = 16;
@@ -107,7 +107,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.StringTreeSuggest
                 canvas.DrawText(dot.Caption, dot.Rect, Font, Colors.FieldWidgetValueText,
                     CrossTextHorizontalAlignment.Left,
                     CrossTextVerticalAlignment.Top,
-                    CrossTextOptions.SingleLine);
+                    CrossTextOptions.None);
             }
         }
     }

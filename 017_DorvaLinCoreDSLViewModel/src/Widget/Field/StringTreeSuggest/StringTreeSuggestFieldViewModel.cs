@@ -56,7 +56,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.StringTreeSuggest
 
             // The accept button runs the content's AcceptCommand; the close button is passed
             // without a command of its own.
-            var popup = _popupViewModelFactory.CreateFromWidget(popupContentViewModel, null, GetFieldCaption(), new List<DialogPopupButton>{new DialogPopupCommandButton(Strings.DialogOkButtonText, DialogPopupButtonType.Accept, popupContentViewModel.AcceptCommand), new DialogPopupCloseButton()});
+            var popup = _popupViewModelFactory.CreateFromWidget(popupContentViewModel, null, GetFieldCaption(), new List<DialogPopupButton>{new DialogPopupCommandButton(Strings.DialogOkButtonText, DialogPopupButtonType.Positive, popupContentViewModel.AcceptCommand), new DialogPopupCloseButton()});
 
             _windowManager.ShowPopup(popup);
         }

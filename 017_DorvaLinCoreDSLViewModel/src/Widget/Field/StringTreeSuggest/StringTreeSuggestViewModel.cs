@@ -164,7 +164,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.StringTreeSuggest
 			}
 
 			object[] values = _scriptEvaluatorFactory
-				.CreateForScriptProperty<object[]>(() => _formViewModel?.ScriptContext, _fieldDefinition.SuggestionScript, ScriptEvaluatorOptions.None)
+				.CreateForScriptProperty<object[]>(() => _formViewModel?.ScriptContext, _fieldDefinition.SuggestionScript, ScriptEvaluatorOptions.Default)
 				.GetValue(null);
 
 			// Non-string results are ignored and duplicates keep their first index; for example,

@@ -117,7 +117,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Suggestion
                     // always sees the owner form's current context.
                     _customSuggestionEvaluator = ScriptEvaluatorFactory.CreateForScriptProperty<object[]>(
                         new ScriptContextProvider(() => OwnerForm.ScriptContext), Definition.Suggestions,
-                        ScriptEvaluatorOptions.None, OwnerForm.ProgressTracker);
+                        ScriptEvaluatorOptions.Default, OwnerForm.ProgressTracker);
                     var scriptedSuggestionProvider = ScriptedSuggestionProvider.CreateFromEvaluator(Field, _customSuggestionEvaluator);
                     // When no provider is created, the custom value stays null and Value falls
                     // back to the field's own value.
@@ -128,9 +128,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Suggestion
                 }
             }
 
-            // Multi-select is offered only inside a widget container, and only when the value
+            // Multi-select is offered only for suggestion fields, and only when the value
             // itself accepts several entries.
-            MultiSelect = FieldDefinition?.FieldType == FieldType.WidgetContainer &&
+            MultiSelect = FieldDefinition?.FieldType == FieldType.Suggestions &&
                           Value != null && Value.CanSetMultiple;
 
             if (Value != null)
@@ -175,7 +175,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Suggestion
                 AddActionButton(_selectorActionButton);
             }
             _selectorActionButton = new FieldActionButtonViewModel(selectorIcon,
-                ShowSuggestionSelector, MultiSelect ? ActionButtonType.Add : ActionButtonType.Dropdown);
+                ShowSuggestionSelector, ActionButtonType.AboveTheLine);
             // Index 0 puts the selector ahead of any other action buttons.
             AddActionButton(_selectorActionButton, 0);
         }
@@ -230,12 +230,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Suggestion
             // meaning multi-select or custom entry.
             if (suggestionSelectorViewModel.AcceptButtonVisible)
             {
-                standardButtons.Add(new DialogPopupCommandButton(Strings.DialogOkButtonText, DialogPopupButtonType.Confirm,
+                standardButtons.Add(new DialogPopupCommandButton(Strings.DialogOkButtonText, DialogPopupButtonType.Positive,
                     suggestionSelectorViewModel.AcceptCommand));
             }
             if (suggestionSelectorViewModel.RemoveButtonVisible)
             {
-                standardButtons.Add(new DialogPopupCommandButton(Strings.DialogRemoveButtonText, DialogPopupButtonType.Destructive,
+                standardButtons.Add(new DialogPopupCommandButton(Strings.DialogRemoveButtonText, DialogPopupButtonType.Negative,
                     suggestionSelectorViewModel.RemoveCommand));
             }
             // Close is always added last, so even a selector with no other buttons can be
@@ -244,6 +244,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Suggestion
 
             var popupViewModel = _popupViewModelFactory.CreateFromWidget(
                 suggestionSelectorViewModel,
+                    contentWidgetDefinition: null,
                     title: Title,
                     buttons: standardButtons);
             return popupViewModel;

@@ -166,7 +166,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Suggestion
 
         private SuggestionItemViewModel CreateSuggestionItemViewModel(IPossibleValue possibleValue, bool selected)
         {
-            var formattedValue = _valueFormatterService.Format(possibleValue, FieldDefinition, ValueFormatOptions.None);
+            var formattedValue = _valueFormatterService.Format(possibleValue, FieldDefinition, ValueFormatOptions.Default);
 
             return new SuggestionItemViewModel(() => possibleValue, formattedValue, selected);
         }

@@ -69,8 +69,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ValueEditors
             if (scale != null)
             {
                 char placeholderChar = '0';
-                // With HideTrailingZeros and scale 2, 1.50 shows as "1.5" instead of "1.50".
-                if (_getValueFormatOptionsFunc?.Invoke().HasFlag(ValueFormatOptions.HideTrailingZeros) == true)
+                // With TrimNonSignificantDecimalDigits and scale 2, 1.50 shows as "1.5" instead of "1.50".
+                if (_getValueFormatOptionsFunc?.Invoke().HasFlag(ValueFormatOptions.TrimNonSignificantDecimalDigits) == true)
                 {
                     placeholderChar = '#';
                 }

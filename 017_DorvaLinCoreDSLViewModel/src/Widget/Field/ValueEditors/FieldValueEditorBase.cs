@@ -144,18 +144,18 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ValueEditors
                     if (modified)
                     {
                         _changedValue = modifiedEditorValue;
-                        return ValueValidationResult.ModifiedByValidationLogic;
+                        return ValueValidationResult.Modified;
                     }
                     else
                     {
                         _changedValue = inputValue;
-                        return ValueValidationResult.Valid;
+                        return ValueValidationResult.Accepted;
                     }
                 }
                 else
                 {
                     // Invalid input leaves the earlier pending text in place.
-                    return ValueValidationResult.Invalid;
+                    return ValueValidationResult.Rejected;
                 }
             }
             finally

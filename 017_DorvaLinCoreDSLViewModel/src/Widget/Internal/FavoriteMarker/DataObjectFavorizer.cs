@@ -23,6 +23,8 @@ using LorleRix.DomainEntity.Synchronization;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
 {
+    using FavorizationState = DorvaLin.Core.Storage.Common.FavorizationState;
+
     /// <summary>
     /// Marks and unmarks records as favorites, storing the flag locally and, when the server offers
     /// offline sync, pushing it up through a sync run.
@@ -73,7 +75,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
             }
             catch (BackendException)
             {
-                return FavorizationState.Unset;
+                return FavorizationState.NotFavorized;
             }
         }
 

@@ -2,6 +2,8 @@ using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
 {
+    using FavorizationState = DorvaLin.Core.Storage.Common.FavorizationState;
+
     public static class FavorizationStateExtension
     {
         /// <summary>
@@ -13,7 +15,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
             {
                 case FavorizationState.Favorized:
                     return "overlay_offline_available";
-                case FavorizationState.Favorizing:
+                case FavorizationState.FavorizationInProgress:
                     return "overlay_offline_favorization_in_progress";
                 default:
                     return string.Empty;

@@ -25,6 +25,8 @@ using LorleRix.DomainEntity.Synchronization;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
 {
+    using FavorizationState = DorvaLin.Core.Storage.Common.FavorizationState;
+
     public class FavorizingHandler : IFavorizingHandler
     {
         private readonly IWindowManager _windowManager;
@@ -168,7 +170,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
                 // Drops this type's cached states so the next overlay update reads the new
                 // InProgress state.
                 ScheduleInvalidateFavoriteCache(_dataObjectFavoriteCache, coreDataObject.ObjectTypeName);
-                TriggerDataObjectFavoriteChanged(coreDataObject, FavorizationState.InProgress);
+                TriggerDataObjectFavoriteChanged(coreDataObject, FavorizationState.FavorizationInProgress);
 
                 await _dataObjectFavorizer.Favorize(coreDataObject);
             }
@@ -186,14 +188,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
                 var favorizationState = await GetFavorizationStateAsync(coreDataObject);
                 // Any result other than Available, including a state still InProgress, is raised
                 // as NotAvailable and reported as a failure.
-                if (favorizationState == FavorizationState.Available)
+                if (favorizationState == FavorizationState.Favorized)
                 {
-                    TriggerDataObjectFavoriteChanged(coreDataObject, FavorizationState.Available);
+                    TriggerDataObjectFavoriteChanged(coreDataObject, FavorizationState.Favorized);
                     ShowNotification(Strings.NotificationMarkAsFavourite, "notification_icon_mark_favorite");
                 }
                 else
                 {
-                    TriggerDataObjectFavoriteChanged(coreDataObject, FavorizationState.NotAvailable);
+                    TriggerDataObjectFavoriteChanged(coreDataObject, FavorizationState.NotFavorized);
                     ShowNotification(Strings.NotificationMarkAsFavouriteFailed, "notification_icon_warning");
                 }
             }
@@ -206,9 +208,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
                 // For views the user is told at the start that marking has begun.
                 ShowNotification(Strings.NotificationForStartingMarkViewAsOffline, "notification_icon_mark_favorite");
 
-                await _localBackend.SetViewFavorizationState(coreViewObject.ObjectTypeName, coreViewObject.GGUID, FavorizationState.InProgress);
+                await _localBackend.SetViewFavorizationState(coreViewObject.ObjectTypeName, coreViewObject.GGUID, FavorizationState.FavorizationInProgress);
                 ScheduleInvalidateFavoriteCache(_viewFavoriteCache, coreViewObject.ObjectTypeName);
-                TriggerViewFavoriteChanged(coreViewObject, FavorizationState.InProgress);
+                TriggerViewFavoriteChanged(coreViewObject, FavorizationState.FavorizationInProgress);
 
                 await _viewObjectFavorizer.Favorize(coreViewObject);
             }
@@ -221,14 +223,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
                 ScheduleInvalidateFavoriteCache(_viewFavoriteCache, coreViewObject.ObjectTypeName);
                 // The result comes from the stored state, not from whether the favorizer threw.
                 var favorizationState = await GetFavorizationStateAsync(coreViewObject);
-                if (favorizationState == FavorizationState.Available)
+                if (favorizationState == FavorizationState.Favorized)
                 {
-                    TriggerViewFavoriteChanged(coreViewObject, FavorizationState.Available);
+                    TriggerViewFavoriteChanged(coreViewObject, FavorizationState.Favorized);
                     ShowNotification(Strings.NotificationMarkViewAsFavourite, "notification_icon_mark_favorite");
                 }
                 else
                 {
-                    TriggerViewFavoriteChanged(coreViewObject, FavorizationState.NotAvailable);
+                    TriggerViewFavoriteChanged(coreViewObject, FavorizationState.NotFavorized);
                     ShowNotification(Strings.NotificationMarkAsFavouriteFailed, "notification_icon_warning");
                 }
             }
@@ -244,7 +246,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
                 // Invalidation is queued, so list updates already waiting on the queue may still
                 // show the old icon.
                 ScheduleInvalidateFavoriteCache(_dataObjectFavoriteCache, coreDataObject.ObjectTypeName);
-                TriggerDataObjectFavoriteChanged(coreDataObject, FavorizationState.NotAvailable);
+                TriggerDataObjectFavoriteChanged(coreDataObject, FavorizationState.NotFavorized);
                 ShowNotification(Strings.NotificationUnmarkAsFavourite, "notification_icon_unmark_favorite");
             }
             catch (Exception exception)
@@ -262,7 +264,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
             {
                 await _viewObjectFavorizer.Unfavorize(coreViewObject);
                 ScheduleInvalidateFavoriteCache(_viewFavoriteCache, coreViewObject.ObjectTypeName);
-                TriggerViewFavoriteChanged(coreViewObject, FavorizationState.NotAvailable);
+                TriggerViewFavoriteChanged(coreViewObject, FavorizationState.NotFavorized);
                 ShowNotification(Strings.NotificationUnmarkViewAsFavourite, "notification_icon_unmark_favorite");
             }
             catch (Exception exception)
@@ -389,13 +391,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
         {
             switch (favorizationState)
             {
-                case FavorizationState.Available:
+                case FavorizationState.Favorized:
                     return "overlay_offline_available";
 
-                case FavorizationState.InProgress:
+                case FavorizationState.FavorizationInProgress:
                     return "overlay_offline_favorization_in_progress";
 
-                // NotAvailable and any other state show no overlay.
+                // NotFavorized and any other state show no overlay.
                 default:
                     return string.Empty;
             }

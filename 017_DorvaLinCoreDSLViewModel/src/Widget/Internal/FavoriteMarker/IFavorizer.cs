@@ -6,6 +6,8 @@ using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
 {
+    using FavorizationState = DorvaLin.Core.Storage.Common.FavorizationState;
+
     public delegate void FavoriteStateChangedEventHandler<T>(FavoriteStateChangedEventArgs<T> eventArgs);
 
     /// <summary>

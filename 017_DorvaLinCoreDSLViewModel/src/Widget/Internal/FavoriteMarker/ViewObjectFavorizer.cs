@@ -17,6 +17,8 @@ using LorleRix.DomainEntity.Synchronization;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
 {
+    using FavorizationState = DorvaLin.Core.Storage.Common.FavorizationState;
+
     /// <summary>
     /// Marks views as offline favourites, checking connection and view limits before and after a
     /// repository sync.
@@ -54,7 +56,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
             {
                 // A backend failure is reported as not favorizable instead of being thrown to the
                 // UI.
-                return FavorizationState.NotFavorizable;
+                return FavorizationState.NotFavorized;
             }
         }
 
@@ -65,7 +67,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
                 // The view is marked not favorizable locally so the UI does not show it as pending
                 // while offline.
                 await _localBackend.SetViewFavorizationState(viewObject.ObjectTypeName, viewObject.GGUID,
-                    FavorizationState.NotFavorizable);
+                    FavorizationState.NotFavorized);
                 await _windowManager.ShowDialogAsync(Strings.DialogHintTitle,
                     Strings.ErrorMessageRequireInternetConnection);
                 return false;
@@ -74,7 +76,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
             if (await ReachedMaximumViewLimit(viewSettings))
             {
                 await _localBackend.SetViewFavorizationState(viewObject.ObjectTypeName, viewObject.GGUID,
-                    FavorizationState.NotFavorizable);
+                    FavorizationState.NotFavorized);
                 await ShowToManyViewsNotification(viewSettings);
 
                 return false;

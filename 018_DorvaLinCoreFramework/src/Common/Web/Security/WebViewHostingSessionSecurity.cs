@@ -14,10 +14,10 @@ namespace DorvaLin.Core.Framework.Common.Web.Security {
             "localhost", "127.0.0.1", "::1",
         }, System.StringComparer.OrdinalIgnoreCase);
 
-        private readonly IWebSecurity _webSecurity;
+        private readonly IWebClientSecurity _webSecurity;
 
         public WebViewHostingSessionSecurity(IWebHostingSession hostingSession) {
-            _webSecurity = hostingSession.CreateClientSecurity();
+            _webSecurity = hostingSession.ClientSecurity;
         }
 
         public WebViewSecurityAction GetActionForHost(string host, int port) => WebViewSecurityAction.Default;

@@ -45,17 +45,17 @@ namespace DorvaLin.Core.Framework.Data.Formatting.Date
                 return string.Empty;
 
             var value = dateTime.Value;
-            var showSeconds = (formatOptions & DateTimeFormatOption.NOSECONDS) == 0;
+            var showSeconds = (formatOptions & DateTimeFormatOption.NoSeconds) == 0;
 
-            // The flags are checked in priority order: TIMEONLY, then DATENOYEAR, then DATEONLY,
+            // The flags are checked in priority order: TimeOnly, then DateWithoutYear, then DateOnly,
             // and only when none is set is date plus time returned.
-            if ((formatOptions & DateTimeFormatOption.TIMEONLY) != 0)
+            if ((formatOptions & DateTimeFormatOption.TimeOnly) != 0)
                 return FormatTime(value, showSeconds);
 
-            if ((formatOptions & DateTimeFormatOption.DATENOYEAR) != 0)
+            if ((formatOptions & DateTimeFormatOption.DateWithoutYear) != 0)
                 return FormatDateWithoutYear(value, formatLength, allowRelativeFormatting);
 
-            if ((formatOptions & DateTimeFormatOption.DATEONLY) != 0)
+            if ((formatOptions & DateTimeFormatOption.DateOnly) != 0)
                 return FormatDate(value, formatLength, allowRelativeFormatting);
 
             return FormatDateTime(value, formatLength, showSeconds, allowRelativeFormatting);
@@ -123,7 +123,7 @@ namespace DorvaLin.Core.Framework.Data.Formatting.Date
             var endString = "";
 
             // Intervals always omit seconds and use the short length.
-            DateTimeFormatOption formatOptions = (dateOnly ? DateTimeFormatOption.DATEONLY : DateTimeFormatOption.DATETIME) | DateTimeFormatOption.NOSECONDS;
+            DateTimeFormatOption formatOptions = (dateOnly ? DateTimeFormatOption.DateOnly : DateTimeFormatOption.Complete) | DateTimeFormatOption.NoSeconds;
 
             if (startDateTime.HasValue)
                 startString = FormatDateTime(startDateTime, formatOptions, DateTimeFormatLength.Short, allowRelativeFormatting);

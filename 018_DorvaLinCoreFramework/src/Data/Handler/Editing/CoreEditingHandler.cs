@@ -273,7 +273,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Editing
             // record, so it must be saved here.
             return HasOwner &&
                 link.TargetEquals(_owner.CoreDataObject) &&
-                (IsChildToOwnerLink(link) || (change == CoreLinkChange.Remove && !link.Definition.HasTargetReferenceAsFieldDependency));
+                (IsChildToOwnerLink(link) || (change == CoreLinkChange.Removed && !link.Definition.HasTargetReferenceAsFieldDependency));
         }
 
         private void CollectAdditionalLinkChangesToOwner(ICoreLinkChanges linkChanges)

@@ -153,8 +153,8 @@ namespace DorvaLin.Core.Framework.Data.Handler.Recurrences
                 Query query = new Query
                 {
                     Filter = new LogicFilter(LogicFilterType.And,
-                                    new GuidComparisonFilter(FieldNames.Gguid, ComparisonOperator.Equals, CoreDataObject.GGUID),
-                                    new NullComparisonFilter(FieldNames.Recurrence.PeriodSchema, ComparisonOperator.Unequals)),
+                                    new GuidComparisonFilter(FieldNames.Gguid, ComparisonOperator.Equal, CoreDataObject.GGUID),
+                                    new NullComparisonFilter(FieldNames.Recurrence.PeriodSchema, ComparisonOperator.NotNull)),
                     TeamFilter = TeamFilter.CreateAllAccessible(ObjectTypeNames.Appointment)
                 };
 
@@ -192,8 +192,8 @@ namespace DorvaLin.Core.Framework.Data.Handler.Recurrences
                 Query query = new Query
                 {
                     Filter = new LogicFilter(LogicFilterType.And,
-                                    new GuidComparisonFilter(FieldNames.Gguid, ComparisonOperator.Equals, CoreDataObject.GGUID),
-                                    new NullComparisonFilter(FieldNames.Recurrence.PeriodGuid, ComparisonOperator.Unequals)),
+                                    new GuidComparisonFilter(FieldNames.Gguid, ComparisonOperator.Equal, CoreDataObject.GGUID),
+                                    new NullComparisonFilter(FieldNames.Recurrence.PeriodGuid, ComparisonOperator.NotNull)),
                     TeamFilter = TeamFilter.CreateAllAccessible(ObjectTypeNames.Appointment)
                 };
 

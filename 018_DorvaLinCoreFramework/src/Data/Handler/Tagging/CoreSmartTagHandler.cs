@@ -146,9 +146,9 @@ namespace DorvaLin.Core.Framework.Data.Handler.Tagging
                     return SmartTagType.User;
                 case CoreTagType.ThirdParty:
                     return SmartTagType.ThirdParty;
-                // Aia tags are stored as static smart tags on the backend.
+                // Aia tags are the backend's aia smart tags.
                 case CoreTagType.Aia:
-                    return SmartTagType.Static;
+                    return SmartTagType.Aia;
             }
 
             // Unmapped types return null, which loads tags of every type.

@@ -108,20 +108,20 @@ namespace DorvaLin.Core.Framework.Data.Permission.Entry
         {
             switch (backendInvitationStatus)
             {
-                case InvitationStatus.Organizer:
+                case LorleRix.DomainEntity.InvitationStatus.Organizer:
                     return CorePermissionInvitationStatus.Organizer;
-                case InvitationStatus.Tentative:
-                case InvitationStatus.UserTentative:
+                case LorleRix.DomainEntity.InvitationStatus.Tentative:
+                case LorleRix.DomainEntity.InvitationStatus.UserTentative:
                     return CorePermissionInvitationStatus.Tentative;
-                case InvitationStatus.Accepted:
-                case InvitationStatus.UserAccepted:
+                case LorleRix.DomainEntity.InvitationStatus.Accept:
+                case LorleRix.DomainEntity.InvitationStatus.UserAccept:
                     return CorePermissionInvitationStatus.Accepted;
-                case InvitationStatus.Declined:
-                case InvitationStatus.UserDeclined:
+                case LorleRix.DomainEntity.InvitationStatus.Decline:
+                case LorleRix.DomainEntity.InvitationStatus.UserDecline:
                     return CorePermissionInvitationStatus.Declined;
-                case InvitationStatus.Requested:
+                case LorleRix.DomainEntity.InvitationStatus.NoResponseReceived:
                     return CorePermissionInvitationStatus.NoResponse;
-                case InvitationStatus.NotRequired:
+                case LorleRix.DomainEntity.InvitationStatus.Uninvite:
                     return CorePermissionInvitationStatus.Uninvited;
                 default:
                     return CorePermissionInvitationStatus.Unknown;

@@ -9,27 +9,27 @@ namespace DorvaLin.Core.Framework.Data.Permission.Invitation
     internal static class CorePermissionInvitationStatusExtensions
     {
         /// <summary>
-        /// Uninvited maps to NotRequired and NoResponse to Requested; Unknown and any unlisted
-        /// value become None.
+        /// Uninvited maps to Uninvite and NoResponse to NoResponseReceived; Unknown and any
+        /// unlisted value become Unknown.
         /// </summary>
         public static InvitationStatus ToBackendInvitationStatus(this CorePermissionInvitationStatus invitationStatus)
         {
             switch (invitationStatus)
             {
                 case CorePermissionInvitationStatus.Uninvited:
-                    return InvitationStatus.NotRequired;
+                    return InvitationStatus.Uninvite;
                 case CorePermissionInvitationStatus.Declined:
-                    return InvitationStatus.Declined;
+                    return InvitationStatus.Decline;
                 case CorePermissionInvitationStatus.NoResponse:
-                    return InvitationStatus.Requested;
+                    return InvitationStatus.NoResponseReceived;
                 case CorePermissionInvitationStatus.Tentative:
                     return InvitationStatus.Tentative;
                 case CorePermissionInvitationStatus.Accepted:
-                    return InvitationStatus.Accepted;
+                    return InvitationStatus.Accept;
                 case CorePermissionInvitationStatus.Organizer:
                     return InvitationStatus.Organizer;
                 default:
-                    return InvitationStatus.None;
+                    return InvitationStatus.Unknown;
             }
         }
 
@@ -42,9 +42,9 @@ namespace DorvaLin.Core.Framework.Data.Permission.Invitation
             switch (invitationStatus)
             {
                 case CorePermissionInvitationStatus.Accepted:
-                    return InvitationStatus.UserAccepted;
+                    return InvitationStatus.UserAccept;
                 case CorePermissionInvitationStatus.Declined:
-                    return InvitationStatus.UserDeclined;
+                    return InvitationStatus.UserDecline;
                 case CorePermissionInvitationStatus.Tentative:
                     return InvitationStatus.UserTentative;
                 default:

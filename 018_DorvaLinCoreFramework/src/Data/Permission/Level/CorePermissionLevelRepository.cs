@@ -159,7 +159,7 @@ namespace DorvaLin.Core.Framework.Data.Permission.Level
             ForeignAccessPermissionMap
                 = new Dictionary<ForeignEditPermission, CoreForeignAccessPermissionLevelType>
                 {
-                    {ForeignEditPermission.Unrestricted, CoreForeignAccessPermissionLevelType.Unrestricted},
+                    {ForeignEditPermission.FullAccess, CoreForeignAccessPermissionLevelType.Unrestricted},
                     {ForeignEditPermission.Delete, CoreForeignAccessPermissionLevelType.Delete},
                     {ForeignEditPermission.Edit, CoreForeignAccessPermissionLevelType.Edit},
                     {ForeignEditPermission.Move, CoreForeignAccessPermissionLevelType.Move},

@@ -14,7 +14,7 @@ namespace DorvaLin.Core.Framework.Data.Permission.Owner
     {
         private readonly IEnumerable<ICorePermissionOwner>[] _permissionOwnerLists;
 
-        public CorePermissionOwnerCollection(IEnumerable<IEnumerable<ICorePermissionOwner>> permissionOwnerLists)
+        public CorePermissionOwnerCollection(params IEnumerable<ICorePermissionOwner>[] permissionOwnerLists)
         {
             // The outer sequence is copied once, but the inner lists are enumerated live on every
             // lookup.

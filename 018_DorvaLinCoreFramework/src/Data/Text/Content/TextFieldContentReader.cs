@@ -10,6 +10,7 @@ using LorleRix.Backend.Rest;
 using LorleRix.Backend.Server.Feature;
 using LorleRix.Backend.Services.Text;
 using DorvaLin.Core.Storage.Files;
+using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.Framework.Data.Text.Content
 {
@@ -70,22 +71,22 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 		private async Task SetFormattedContentAsync(TextFieldContent content, ICoreField sourceField, TextFieldDescription description)
 		{
 			var format = _backendTextFieldHandler.GetContentFormat(sourceField.CoreDataObject.WrappedDataObject, description);
-			if (format == TextFieldContentFormat.HtmlFile || format == TextFieldContentFormat.EmailFile)
+			if (format == TextFieldContentFormat.Rtf || format == TextFieldContentFormat.Rvf)
 			{
 				Logger.Warn($"Text field content format {format} not supported");
-				// HtmlFile and EmailFile formats fall back to the plain-text field and become
+				// Rtf and Rvf formats fall back to the plain-text field and become
 				// read-only, so formatted content is never edited here.
 				await SetFallbackUnformattedContentAsync(content, sourceField, description, TextFieldProblem.UnsupportedFormat);
 			}
-			else if (format == TextFieldContentFormat.PlainText && !string.IsNullOrEmpty(description.UnformattedContentFieldName))
+			else if (format == TextFieldContentFormat.Plain && !string.IsNullOrEmpty(description.UnformattedContentFieldName))
 			{
-				// PlainText format with an unformatted field configured reads that field directly
+				// Plain format with an unformatted field configured reads that field directly
 				// instead of going through ContentAccess.
 				await SetUnformattedContentAsync(content, sourceField, description);
 
 				// The plain text is shown, but formatting is switched off when the server lacks
 				// the formatted endpoint, because formatted edits could not be saved there.
-				if (description.ContentAccess == TextFieldContentAccess.Backend && !_serverFeatureSet.FormattedTextFieldEndpoint.IsAvailable)
+				if (description.ContentAccess == TextFieldContentAccess.BackendFormattedFieldContent && !_serverFeatureSet.FormattedTextFieldEndpoint.IsAvailable)
 				{
 					Logger.Warn("Formatting content not supported on server");
 					content.DisableFormatting();
@@ -95,13 +96,13 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 			{
 				switch (description.ContentAccess)
 				{
-					case TextFieldContentAccess.File:
+					case TextFieldContentAccess.FieldValue:
 						await SetContentFromFieldValueAsync(content, sourceField, description, format);
 						break;
-					case TextFieldContentAccess.Backend:
+					case TextFieldContentAccess.BackendFormattedFieldContent:
 						await SetContentFromBackendFormattedContentAsync(content, sourceField, description);
 						break;
-					case TextFieldContentAccess.EmailBody:
+					case TextFieldContentAccess.BackendEmailBody:
 						await SetContentFromBackendEmailBodyAsync(content, sourceField, description);
 						break;
 					// An unknown access mode makes the content unavailable without trying the
@@ -118,7 +119,7 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 		{
 			var fieldContent = sourceField.CoreDataObject[description.FormattedContentFieldName];
 			// Without read rights nothing is loaded at all, not even the plain fallback.
-			if (fieldContent.Right == CoreFieldValueRights.None)
+			if (fieldContent.Right == FieldRight.NoRight)
 			{
 				Logger.Warn("Text field content unavailable due to insufficient access rights");
 				content.MakeUnavailable(TextFieldProblem.NoReadRights);
@@ -129,15 +130,15 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 			{
 				switch (format)
 				{
-					case TextFieldContentFormat.PlainText:
+					case TextFieldContentFormat.Plain:
 						await AddBodyFromFieldValueAsync(content, fieldContent, "text/plain");
 						break;
 
-					case TextFieldContentFormat.HtmlFieldValue:
+					case TextFieldContentFormat.Html:
 						await AddBodyFromFieldValueAsync(content, fieldContent, "text/html");
 						break;
 
-					case TextFieldContentFormat.EmailFieldValue:
+					case TextFieldContentFormat.Mhtml:
 						var message = fieldContent.GetValue<string>();
 						// The raw message is written to a file first and read back as a stream,
 						// because the converter takes a stream.
@@ -158,7 +159,7 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 
 				// Checked only after the body is set, so a failure while writing falls to the
 				// catch and the fallback's problem wins.
-				if (fieldContent.Right < CoreFieldValueRights.Write)
+				if (fieldContent.Right < FieldRight.Full)
 				{
 					Logger.Warn("Text field content readonly due to insufficient access rights");
 					content.MakeReadonly(TextFieldProblem.NoEditRights);
@@ -301,7 +302,7 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 			}
 
 			var fieldContent = sourceField.CoreDataObject[description.UnformattedContentFieldName];
-			if (fieldContent.Right == CoreFieldValueRights.None)
+			if (fieldContent.Right == FieldRight.NoRight)
 			{
 				Logger.Warn("Text field content unavailable due to insufficient access rights");
 				content.MakeUnavailable(TextFieldProblem.NoReadRights);
@@ -312,7 +313,7 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 			{
 				await AddBodyFromFieldValueAsync(content, fieldContent, "text/plain");
 
-				if (fieldContent.Right < CoreFieldValueRights.Write)
+				if (fieldContent.Right < FieldRight.Full)
 				{
 					Logger.Warn("Text field content readonly due to insufficient access rights");
 					content.MakeReadonly(TextFieldProblem.NoEditRights);

@@ -63,8 +63,8 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 			if (description.Formatted)
 				switch (description.ContentAccess)
 				{
-					case TextFieldContentAccess.FileStorage:	return rootSavingDataObject.IsFieldDirty(description.FormattedContentFieldName);
-					case TextFieldContentAccess.Service:		return rootSavingDataObject.IsFormattedTextFieldDirty(description.FormattedBackendAccessFieldName);
+					case TextFieldContentAccess.FieldValue:	return rootSavingDataObject.IsFieldDirty(description.FormattedContentFieldName);
+					case TextFieldContentAccess.BackendFormattedFieldContent:		return rootSavingDataObject.IsFormattedTextFieldDirty(description.FormattedBackendAccessFieldName);
 				}
 
 			return false;
@@ -76,9 +76,9 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 			{
 				var unformattedContentField=sourceField.CoreDataObject[description.UnformattedContentFieldName];
 
-				// Plain text is written only when the field grants at least Create rights;
-				// SetFieldValue would accept any right above None.
-				if ((int)unformattedContentField.Right>=(int)Rights.Create)
+				// Plain text is written only when the field grants full rights; SetFieldValue
+				// would accept any right above NoRight.
+				if ((int)unformattedContentField.Right>=(int)FieldRight.Full)
 				{
 					var unformattedContent=await _textFieldContentConverter.ConvertContentToPlainTextAsync(content);
 
@@ -96,7 +96,7 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 
 			// Without a readable plain-text field there is nothing to try, so the formatted
 			// content is always written.
-			if (unformattedContentField!=null && (int)unformattedContentField.Right>(int)Rights.None)
+			if (unformattedContentField!=null && (int)unformattedContentField.Right>(int)FieldRight.NoRight)
 			{
 				var unformattedContent=await _textFieldContentConverter.ConvertContentToPlainTextAsync(content);
 
@@ -137,7 +137,7 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 			//different access methods need to be handled explicitly, because if service is used, normal (save-time) writing does not take place
 			switch (description.ContentAccess)
 			{
-				case TextFieldContentAccess.FileStorage:
+				case TextFieldContentAccess.FieldValue:
 					var formattedContentField=sourceField.CoreDataObject[description.FormattedContentFieldName];
 
 					SetFieldValue(formattedContentField, null);
@@ -145,7 +145,7 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 
 				// Service content is not written at save time, so pending formatted writes are
 				// discarded here instead.
-				case TextFieldContentAccess.Service:
+				case TextFieldContentAccess.BackendFormattedFieldContent:
 					rootSavingDataObject.ClearDirtyFormattedTextFields();
 					break;
 			}
@@ -169,8 +169,8 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 		{
 			var format=description.PreferredFormat;
 
-			// Only HTML is stored; any other preferred format writes no formatted content.
-			if (format==TextFieldContentFormat.HTML)
+			// Only MHTML is stored; any other preferred format writes no formatted content.
+			if (format==TextFieldContentFormat.Mhtml)
 			{
 				//using constant extension for temporary mime-message file, to allow HTML-embedding (however, HTML could be stored directly)
 				var targetFile=_storageItemRepository.FieldContentFolder.GetFile((string)GUID.Generate(), new ContentType("message/rfc822", (string)null));
@@ -183,14 +183,14 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 				//depending on writing target, set field or backend field
 				switch (description.ContentAccess)
 				{
-					case TextFieldContentAccess.FileStorage:
+					case TextFieldContentAccess.FieldValue:
 						var formattedContentField=sourceField.CoreDataObject[description.FormattedContentFieldName];
 
 						//can simply set the value 
 						SetFieldValue(formattedContentField, await targetFile.ReadStringAsync());
 						break;
 
-					case TextFieldContentAccess.Service:
+					case TextFieldContentAccess.BackendFormattedFieldContent:
 						// With no saving data object the service write is skipped.
 						if (sourceField.CoreDataObject.TryGetWrappedSavingDataObject(out var rootSavingDataObject))
 							rootSavingDataObject.SetFormattedTextFieldContent(description.FormattedBackendAccessFieldName, targetFile, content.ETag);
@@ -203,7 +203,7 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 		private void SetFieldValue(ICoreField coreField, string fieldValue)
 		{
 			// Fields with no rights are left untouched rather than failing.
-			if ((int)coreField.Right>(int)Rights.None)
+			if ((int)coreField.Right>(int)FieldRight.NoRight)
 				coreField.SetValue(fieldValue);
 		}
 	}

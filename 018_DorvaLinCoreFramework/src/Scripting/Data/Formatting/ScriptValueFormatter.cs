@@ -131,21 +131,21 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Formatting
 		/// <returns>The formatted date value.</returns>
 		private string FormatDateValue(DateTime value, ScriptValueFormatOptions formatting)
 		{
-			var formatOptions = DateTimeFormatOption.DateDefault;
+			var formatOptions = default(DateTimeFormatOption);
 			bool preferRelativeDays;
 
 			// Time is dropped only when explicitly disabled and seconds were not requested, so
 			// Seconds = true keeps the time even with Time = false.
 			if (formatting?.DateFormat?.Time == false && formatting?.DateFormat?.Seconds != true)
-				formatOptions |= DateTimeFormatOption.DontIncludeTime;
+				formatOptions |= DateTimeFormatOption.DateOnly;
 
 			if (formatting?.DateFormat?.Date == false)
-				formatOptions |= DateTimeFormatOption.DontIncludeDate;
+				formatOptions |= DateTimeFormatOption.TimeOnly;
 
 			// With any date format given, seconds are shown only when explicitly requested;
 			// without a date format the default is kept.
 			if (formatting?.DateFormat != null && formatting.DateFormat.Seconds != true)
-				formatOptions |= DateTimeFormatOption.DontIncludeSeconds;
+				formatOptions |= DateTimeFormatOption.NoSeconds;
 
 			// Relative days are preferred unless explicitly disabled, including when no format
 			// options are given.
@@ -161,7 +161,7 @@ namespace DorvaLin.Core.Framework.Scripting.Data.Formatting
 		/// <returns>The formatted decimal.</returns>
 		private string FormatDecimalValue(decimal? value, ScriptValueFormatOptions formatting)
 		{
-			return _numberFormatter.Format(value, formatOptions: new DecimalFormatOptions(formatting?.DecimalPlaces, false, false));
+			return _numberFormatter.Format(value, options: new DecimalFormatOptions(formatting?.DecimalPlaces, false, false));
 		}
 
 		/// <summary>

@@ -192,7 +192,7 @@ namespace DorvaLin.Core.Framework.WebApp.Context.Items
             {
                 // Pushes the current value immediately to this callback alone, so a page can
                 // render without waiting for a change.
-                callback(webAppField);
+                callback.Invoke(webAppField);
             }
 
             return eventRegistration;

@@ -90,7 +90,7 @@ namespace DorvaLin.Core.Framework.WebApp.Context.Items
             if (!includeSummary)
                 return fieldNames;
 
-            FieldName[] summaryFields = _fieldResolverService
+            var summaryFields = _fieldResolverService
                 .ResolveDatabaseFields(objectTypeDefinition.ObjectType, SummaryConfiguration.Create(objectTypeDefinition).ReferencedFields);
 
             return summaryFields

@@ -35,7 +35,7 @@ namespace DorvaLin.Core.Framework.WebApp.State.Items
 
 			// The script context is read through a delegate at evaluation time, so it follows the
 			// owner form's current context rather than the one present at construction.
-			_evaluator = scriptEvaluatorFactory.CreateForScriptProperty(
+			_evaluator = scriptEvaluatorFactory.CreateForScriptProperty<TScriptValue>(
 				new ScriptContextProvider(() => ownerForm.ScriptContext), scriptProperty,
 				ScriptEvaluatorOptions.Default);
 		}

@@ -68,8 +68,8 @@ namespace DorvaLin.Core.Framework.Widget.Container.Layouter
             var padding = formViewModel?.Definition?.States != null &&
                           formViewModel.Definition.States.TryGetValue(formViewModel.Mode, out var stateDefinition)
                 ? stateDefinition.Padding
-                : DSL.Model.Form.FormPadding.Apply;
-            _basePadding = padding == DSL.Model.Form.FormPadding.Apply ? Dimensions.FormMargin : 0.0;
+                : DSL.Model.Form.FormPadding.Default;
+            _basePadding = padding == DSL.Model.Form.FormPadding.Default ? Dimensions.FormMargin : 0.0;
         }
 
         public void EnableConditionalScroller()

@@ -40,6 +40,15 @@ namespace DorvaLin.Core.Framework.Widget.List.Scrolling
 			return FirstVisibleIndex * 397 ^ LastVisibleIndex;
 		}
 
+		/// <summary>
+		/// Throws when the range does not lie within a list of the given number of items.
+		/// </summary>
+		public void ValidateRange(int itemCount)
+		{
+			if (FirstVisibleIndex > LastVisibleIndex || LastVisibleIndex >= itemCount)
+				throw new ArgumentOutOfRangeException(nameof(itemCount), $"Scroll range {FirstVisibleIndex}..{LastVisibleIndex} is not within {itemCount} items.");
+		}
+
 		public static readonly ScrollRange Invalid = new ScrollRange(-1, -1);
 	}
 }

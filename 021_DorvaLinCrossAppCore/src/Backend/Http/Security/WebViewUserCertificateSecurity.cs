@@ -43,7 +43,7 @@ namespace DorvaLin.CrossApp.Core.Backend.Http.Security
 				return WebViewSecurityAction.Allow;
 			}
 
-			return WasUriPreviouslyDenied(host, port) ? WebViewSecurityAction.Deny : WebViewSecurityAction.Prompt;
+			return WasUriPreviouslyDenied(host, port) ? WebViewSecurityAction.Deny : WebViewSecurityAction.Default;
 		}
 
 		private bool IsUriOnBackendServer(string host, int port)
@@ -61,7 +61,7 @@ namespace DorvaLin.CrossApp.Core.Backend.Http.Security
 		public WebViewSecurityAction GetActionForCertificate(string host, int port, byte[] serverCertificateHash)
 		{
 			// Not supported
-			return WebViewSecurityAction.Prompt;
+			return WebViewSecurityAction.Default;
 		}
 
 		public WebViewSecurityAction GetActionForCertificate(string host, int port, ServerCertificate serverCertificate)
@@ -101,7 +101,7 @@ namespace DorvaLin.CrossApp.Core.Backend.Http.Security
 			}
 
 			// We don't show UI here, we do it in process using a task continuation later.
-			return WebViewSecurityAction.Prompt;
+			return WebViewSecurityAction.Default;
 		}
 
 		public async Task<WebViewSecurityAction> RequestApprovalAsync(string host, int port, ServerCertificate serverCertificate)
@@ -111,10 +111,10 @@ namespace DorvaLin.CrossApp.Core.Backend.Http.Security
 
 			// The check runs again here, so a decision stored while this request waited is used
 			// without asking the user a second time.
-			if (checkAction != WebViewSecurityAction.Prompt)
+			if (checkAction != WebViewSecurityAction.Default)
 			{
 				// No further handling required, as prompting is only really required when the action is eventually
-				// decided to be WebViewSecurityAction.Prompt.
+				// decided to be WebViewSecurityAction.Default.
 				return checkAction;
 			}
 

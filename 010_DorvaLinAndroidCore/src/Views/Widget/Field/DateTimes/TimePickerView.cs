@@ -12,7 +12,7 @@ using DorvaLin.Core.Framework.Form;
 
 namespace DorvaLin.Android.Core.Views.Widget.Field.DateTimes
 {
-    [WidgetViewFor(typeof(TimePickerViewModel), FormState.Display, FormStyle.Default)]
+    [WidgetViewFor(typeof(TimePickerViewModel), FormState.Read, FormStyle.Default)]
     public class TimePickerView : BindingOwnerFrameLayout, TimePicker.IOnTimeChangedListener
     {
         public delegate void OnSelectedTimeChanged(System.TimeSpan newValue);

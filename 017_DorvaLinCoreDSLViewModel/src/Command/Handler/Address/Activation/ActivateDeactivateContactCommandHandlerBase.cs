@@ -62,13 +62,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.Activation
             if (ExecutionContext.SourceForm.Mode != FormState.Edit ||
                 !ExecutionContext.TryGetSourceObject(out address) ||
                 address.ObjectTypeName != ObjectTypeNames.Address)
-                return CommandCanExecuteState.DisableCommand;
+                return CommandCanExecuteState.NotExecutable;
 
             ICoreDataObject extendedAddress;
             // While the completed object is not yet available, this reports an unspecified state
             // instead of disabling, so the command stays undecided until loading finishes.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out extendedAddress))
-                return CommandCanExecuteState.UnspecifiedCanExecuteState;
+                return CommandCanExecuteState.Indeterminate;
 
             // Enabled only when the record is writable, its Deactivated flag differs from the
             // value this command would set, and the field's right, read as an int, is at least
@@ -76,9 +76,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.Activation
             if (!(extendedAddress.WrappedDataObject.Writable &&
                 extendedAddress[FieldNames.Address.Deactivated].GetValue<bool>() != DeactivatedFieldNewValue &&
                 (int)extendedAddress[FieldNames.Address.Deactivated].Right >= 32768))
-                return CommandCanExecuteState.DisableCommand;
+                return CommandCanExecuteState.NotExecutable;
 
-            return CommandCanExecuteState.EnableCommand;
+            return CommandCanExecuteState.Executable;
         }
 
         // ReSharper disable once AsyncConverter.AsyncMethodNamingConvention
@@ -87,7 +87,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.Activation
             var coreDataObject = await _completeCoreDataObjectCommandTask.GetResultAsync();
             // CanExecute is checked again after awaiting the completed object, because the form
             // mode, writability or flag may have changed in the meantime.
-            if (CanExecute() != CommandCanExecuteState.EnableCommand || coreDataObject == null)
+            if (CanExecute() != CommandCanExecuteState.Executable || coreDataObject == null)
                 return CommandResult.Failure;
 
             var isCompany = AddressUtil.GetAddressType(coreDataObject) == AddressUtil.AddressType.Company;
@@ -127,7 +127,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.Activation
                 // takes a CancellationTokenSource, not a token.
                 cancellationToken.Register(() => cancellationTokenSource.Cancel());
                 await ExecutionContext.ExecuteWithProgressAsync(
-                    () => _dataObjectRepository.UpdateAsync(editingCoreDataObject, wait: false, cancellationToken: cancellationTokenSource));
+                    () => _dataObjectRepository.UpdateAsync(editingCoreDataObject, false, cancellationTokenSource));
                 return true;
             }
             catch (Exception e)

@@ -39,7 +39,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
                 ExecutionContext.SourceForm.DismissAsync(
                     ModalFormResult.CreateWithResultObject(
                         BusinessCardCompanyAssignmentResult.CreateForNewCompany(companyName),
-                        ModalFormResultType.Ok));
+                        ModalFormResultType.Positive));
             });
 
             return Task.FromResult(CommandResult.Success);
@@ -48,7 +48,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
 
     /// <summary>
     /// Closes the company picker with a result that skips assigning a company. It still uses
-    /// ModalFormResultType.Ok, so the caller tells the two cases apart by the result object.
+    /// ModalFormResultType.Positive, so the caller tells the two cases apart by the result object.
     /// </summary>
     [HandlerForCommand("dorvalin.internal.business_card_skip_company_assignment")]
     public class BusinessCardCompanyAssignmentSkipCommandHandler : CommandHandler
@@ -66,7 +66,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
                 ExecutionContext.SourceForm?.DismissAsync(
                     ModalFormResult.CreateWithResultObject(
                         BusinessCardCompanyAssignmentResult.CreateForSkipCompanyAssignment(),
-                        ModalFormResultType.Ok));
+                        ModalFormResultType.Positive));
             });
 
             return Task.FromResult(CommandResult.Success);

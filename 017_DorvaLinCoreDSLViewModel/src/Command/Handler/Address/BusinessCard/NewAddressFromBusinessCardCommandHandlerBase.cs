@@ -47,17 +47,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
                     out var addressObjectType)
                 || !addressObjectType.CanCreate)
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Enabled;
+            return CommandCanExecuteState.Executable;
         }
 
         sealed public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = new CancellationToken())
         {
             // ExecuteAsync can be invoked without a prior CanExecute check, so the create
             // permission is checked again here.
-            if (CanExecute() != CommandCanExecuteState.Enabled)
+            if (CanExecute() != CommandCanExecuteState.Executable)
             {
                 return CommandResult.Failure;
             }

@@ -70,7 +70,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
         public override CommandCanExecuteState CanExecute()
         {
             var canExecuteState = base.CanExecute();
-            if (canExecuteState != CommandCanExecuteState.Enabled)
+            if (canExecuteState != CommandCanExecuteState.Executable)
             {
                 return canExecuteState;
             }
@@ -80,10 +80,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
             // executing the command.
             if (!_nfcReader.Available)
             {
-                return CommandCanExecuteState.Disabled;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Enabled;
+            return CommandCanExecuteState.Executable;
         }
 
         // ========================================================================

@@ -23,7 +23,6 @@ using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;
 using LorleRix.DomainEntity.Query.ComparisonFilter;
-using CoreApplicationContext = DorvaLin.Core.DSL.Context.ApplicationContext;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
 {
@@ -61,7 +60,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
             // unchanged.
             var canExecute= base.CanExecute();
 
-            if (canExecute != CommandCanExecuteState.Yes)
+            if (canExecute != CommandCanExecuteState.Executable)
             {
                 return canExecute;
             }
@@ -70,22 +69,22 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
             // capture check.
             if (!_businessCardScannerService.IsAvailable)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
             
             // While the capture check has not finished the command reports Preparing rather than
             // No, so it is not shown as permanently disabled.
             if (!_scanningAvailableTask.TryGetResult(out var result))
             {
-                return CommandCanExecuteState.Preparing;
+                return CommandCanExecuteState.Indeterminate;
             }
 
             if (!result)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
             
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         /// <inheritdoc />

@@ -75,7 +75,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
         {
             var canExecute = base.CanExecute();
 
-            if (canExecute != CommandCanExecuteState.Yes)
+            if (canExecute != CommandCanExecuteState.Executable)
             {
                 return canExecute;
             }
@@ -87,10 +87,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
                  out var documentObjectTypeDefinition)
              || !documentObjectTypeDefinition.CanRead)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
             
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         /// <inheritdoc />
@@ -136,13 +136,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
             // Only archive documents whose file type is jpg, jpeg or png are offered, matched as
             // exact strings.
             IQueryFilter documentQueryFilter =
-                new StringComparisonFilter(FieldNames.Document.Type, ComparisonOperator.Equals, "ARCHIVE");
+                new StringComparisonFilter(FieldNames.Document.Type, ComparisonOperator.Equal, "ARCHIVE");
             IQueryFilter documentImageQueryFilter =
-                new StringComparisonFilter(FieldNames.Document.FileType, ComparisonOperator.Equals, "jpg");
+                new StringComparisonFilter(FieldNames.Document.FileType, ComparisonOperator.Equal, "jpg");
             IQueryFilter documentImageJpegQueryFilter =
-                new StringComparisonFilter(FieldNames.Document.FileType, ComparisonOperator.Equals, "jpeg");
+                new StringComparisonFilter(FieldNames.Document.FileType, ComparisonOperator.Equal, "jpeg");
             IQueryFilter documentImagePngQueryFilter =
-                new StringComparisonFilter(FieldNames.Document.FileType, ComparisonOperator.Equals, "png");
+                new StringComparisonFilter(FieldNames.Document.FileType, ComparisonOperator.Equal, "png");
 
             var query = new Query
             {

@@ -60,17 +60,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
         public override CommandCanExecuteState CanExecute()
         {
             CommandCanExecuteState baseCanExecuteState = base.CanExecute();
-            if (baseCanExecuteState != CommandCanExecuteState.Yes)
+            if (baseCanExecuteState != CommandCanExecuteState.Executable)
             {
                 return baseCanExecuteState;
             }
 
             if (!_businessCardScannerService.IsAvailable)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
         public override CommandCanExecuteState CanExecute()
         {
             CommandCanExecuteState baseCanExecuteState = base.CanExecute();
-            if (baseCanExecuteState != CommandCanExecuteState.Yes)
+            if (baseCanExecuteState != CommandCanExecuteState.Executable)
             {
                 return baseCanExecuteState;
             }
@@ -50,15 +50,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
             // No, so the command is not shown as plainly unavailable.
             if (!_scanningAvailableTask.TryGetResult(out scanningAvailable))
             {
-                return CommandCanExecuteState.CannotDetermine;
+                return CommandCanExecuteState.Indeterminate;
             }
 
             if (!scanningAvailable)
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         protected override async Task<BusinessCardDataObject> GetBusinessCardAsync(CancellationToken cancellationToken)

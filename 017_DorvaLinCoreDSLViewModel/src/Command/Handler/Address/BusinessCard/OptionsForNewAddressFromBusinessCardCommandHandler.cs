@@ -27,7 +27,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
         /// </summary>
         public override async Task<CommandResult> ExecuteAsync(CancellationToken cancellationToken = default(CancellationToken))
         {
-            if (CanExecute() != CommandCanExecuteState.Yes)
+            if (CanExecute() != CommandCanExecuteState.Executable)
             {
                 return CommandResult.Failure;
             }

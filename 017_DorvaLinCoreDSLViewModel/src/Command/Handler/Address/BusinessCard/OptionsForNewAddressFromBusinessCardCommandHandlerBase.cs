@@ -32,10 +32,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
                     out addressObjectTypeDefinition) ||
                 !CanExecute(addressObjectTypeDefinition))
             {
-                return CommandCanExecuteState.No;
+                return CommandCanExecuteState.NotExecutable;
             }
 
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         /// <summary>

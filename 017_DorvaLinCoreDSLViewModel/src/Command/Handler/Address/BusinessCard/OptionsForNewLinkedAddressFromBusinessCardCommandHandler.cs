@@ -64,7 +64,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
         public override async Task<Framework.Command.Result.CommandResult> ExecuteAsync(
             CancellationToken cancellationToken = default(CancellationToken))
         {
-            if (CanExecute() != CommandCanExecuteState.Yes)
+            if (CanExecute() != CommandCanExecuteState.Executable)
             {
                 return Framework.Command.Result.CommandResult.Failure;
             }
@@ -83,7 +83,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
             await ExecutionContext.SourceForm.DismissAsync(
                 Framework.Form.ModalFormResult.CreateWithResultObject(
                     new Data.DataObjectResult(null),
-                    Framework.Form.ModalFormResultType.OK));
+                    Framework.Form.ModalFormResultType.Positive));
 
             var commandHandlers =
                 CreateCommandHandlers(

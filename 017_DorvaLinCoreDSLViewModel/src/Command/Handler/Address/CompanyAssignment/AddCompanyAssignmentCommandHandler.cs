@@ -56,21 +56,21 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.CompanyAssignment
             var form = ExecutionContext.SourceForm;
 
             if (form == null ||
-                form.Mode != FormMode.Edit)
-                return CommandCanExecuteState.Never;
+                form.Mode != DSL.Model.Form.FormState.Edit)
+                return CommandCanExecuteState.NotExecutable;
 
             // Busy, not Never, while the complete data object is still being loaded, so the
             // command becomes available once loading finishes.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out var coreDataObject))
-                return CommandCanExecuteState.Busy;
+                return CommandCanExecuteState.Indeterminate;
 
             // Only single contacts can be attached to a company; other address types never offer
             // the command.
             if (coreDataObject == null ||
                 !IsSingleContact(coreDataObject))
-                return CommandCanExecuteState.Never;
+                return CommandCanExecuteState.NotExecutable;
 
-            return CommandCanExecuteState.Yes;
+            return CommandCanExecuteState.Executable;
         }
 
         private bool IsSingleContact(ICoreDataObject coreDataObject)
@@ -109,7 +109,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.CompanyAssignment
         {
             // Only an OK result that carries a non-null company object proceeds; cancelling or
             // dismissing the search, or returning no object, leaves the contact person unchanged.
-            if (dismissingEvent.Result?.Type == ModalFormResultType.Ok &&
+            if (dismissingEvent.Result?.Type == ModalFormResultType.Positive &&
                 dismissingEvent.Result.TryGetResultObject<DataObjectResult>(out var dataObjectResult) &&
                 dataObjectResult.CoreDataObject != null)
             {

@@ -52,19 +52,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.CompanyAssignment
         public override CommandCanExecuteState CanExecute()
         {
             var formViewModel = ExecutionContext.SourceForm;
-            if (formViewModel == null || formViewModel.Mode != FormMode.Display)
+            if (formViewModel == null || formViewModel.Mode != DSL.Model.Form.FormState.Read)
             {
-                return CommandCanExecuteState.CanNotExecute;
+                return CommandCanExecuteState.NotExecutable;
             }
 
             // Undefined means the object is still loading, so the command stays undecided and does
             // not fall back to disabled.
             if (!_completeCoreDataObjectCommandTask.TryGetResult(out var coreDataObject))
             {
-                return CommandCanExecuteState.Undefined;
+                return CommandCanExecuteState.Indeterminate;
             }
 
-            return coreDataObject != null && IsContactPerson(coreDataObject) ? CommandCanExecuteState.CanExecute : CommandCanExecuteState.CanNotExecute;
+            return coreDataObject != null && IsContactPerson(coreDataObject) ? CommandCanExecuteState.Executable : CommandCanExecuteState.NotExecutable;
         }
 
         private bool IsContactPerson(ICoreDataObject coreDataObject)

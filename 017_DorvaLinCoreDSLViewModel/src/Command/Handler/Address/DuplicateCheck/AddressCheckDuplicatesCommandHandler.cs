@@ -151,7 +151,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.DuplicateCheck
 
                         // The form is closed as saved so the caller treats the duplicate as the
                         // outcome of the form.
-                        await sourceForm.DismissAsync(ModalFormResult.CreateWithResultObject(editingResult, ModalFormResultType.Saved));
+                        await sourceForm.DismissAsync(ModalFormResult.CreateWithResultObject(editingResult, ModalFormResultType.Positive));
                     }
                     break;
                 // Cancelling leaves both the form and the address untouched.

@@ -22,9 +22,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.DuplicateCheck
             // command is disabled in both cases.
             if (!(ExecutionContext.SourceForm?.IsDismissable ?? false))
             {
-                return CommandCanExecuteState.CanExecuteFalse;
+                return CommandCanExecuteState.NotExecutable;
             }
-            return CommandCanExecuteState.CanExecuteTrue;
+            return CommandCanExecuteState.Executable;
         }
 
         /// <inheritdoc />
@@ -32,11 +32,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.DuplicateCheck
         {
             // CanExecute is checked again here because the command may be run directly, and the
             // form could have become non-dismissable since the last check.
-            if (CanExecute() == Framework.Command.CommandCanExecuteState.CanExecuteTrue)
+            if (CanExecute() == Framework.Command.CommandCanExecuteState.Executable)
             {
                 // The form is dismissed with the Saved result, so the caller treats it as saved
                 // and no separate save step runs here.
-                await ExecutionContext.SourceForm.DismissAsync(ModalFormResultType.Saved);
+                await ExecutionContext.SourceForm.DismissAsync(ModalFormResultType.Positive);
                 return CommandResult.Success;
             }
             return CommandResult.Failure;

@@ -4,6 +4,8 @@ using DorvaLin.Core.Framework.Common.Drawing.Colors;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue.GroupColors
 {
+	using IColorInterpolator = DorvaLin.Core.Framework.Common.Drawing.Colors.IColorInterpolator;
+
 	/// <summary>
 	/// Spreads the anchor colours evenly across a known number of groups.
 	/// </summary>

@@ -59,7 +59,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency.Rules
 
                 // Checked before ShallSetValue, so derivation logic never runs for fields the user
                 // may not change.
-                if (coreField.Right < Right.Changeable)
+                if (coreField.Right < FieldRight.Full)
                 {
                     // Nothing to do, if field is not changeable
                     return;

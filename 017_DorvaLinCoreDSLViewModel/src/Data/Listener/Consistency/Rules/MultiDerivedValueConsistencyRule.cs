@@ -67,7 +67,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency.Rules
 
                     // Read-only targets are skipped individually; the remaining targets are still
                     // processed.
-                    if (coreField.Right < Right.Changeable)
+                    if (coreField.Right < FieldRight.Full)
                     {
                         // Nothing to do, if field is not changeable
                         continue;

@@ -5,6 +5,7 @@ using DorvaLin.Core.Base.Availability;
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Base.Resource;
+using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.ViewModel.Data.Saver.Handler.Util;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Saver.Handler;

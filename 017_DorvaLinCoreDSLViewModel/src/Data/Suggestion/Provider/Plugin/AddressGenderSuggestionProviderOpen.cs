@@ -12,7 +12,6 @@ using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider;
 using DorvaLin.Core.DSL.Model;
 using XRM_ObjectNames = LorleRix.DomainEntity.ObjectTypeNames;
-using static DorvaLin.Core.DSL.Constants.ApplicationConstants.VIEW_PARAMETER;
 using DorvaLin.Core.Base.Resource.Strings;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
@@ -21,7 +20,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
     /// Offers the address gender choices from the field definition, dropping the diverse entry
     /// unless the setting turns it on.
     /// </summary>
-    [SuggestionProvider(Backend = LorleRix.Backend.Server.XrmBackend.OpenScope)]
+    [SuggestionProvider(Backend = LorleRix.Backend.Server.XrmBackend.Open)]
     public class AddressGenderSuggestionProviderOpen : SuggestionProviderBase
     {
         private readonly ISession _session;
@@ -32,7 +31,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 
         public override ObjectTypeName ObjectTypeName => ObjectTypeNames.Address;
 
-        public override FieldName FieldName => FieldName.FromString("GENDER");
+        public override FieldName FieldName => new FieldName("GENDER");
 
         public override bool CustomValueAllowed => false;
 
@@ -54,7 +53,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 
         public override PossibleValueCardinality GetCardinality(IDataObject dataObject, IFieldDefinition fieldDefinition, IDependentFields dependentFields)
         {
-            return PossibleValueCardinality.ONE;
+            return PossibleValueCardinality.One;
         }
 
         /// <summary>

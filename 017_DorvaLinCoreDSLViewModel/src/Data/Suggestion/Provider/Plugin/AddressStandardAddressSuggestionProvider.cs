@@ -29,7 +29,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 
         public FieldName FieldName => FieldNames.Address.StandardAddressIndex;
 
-        public SelectionValueListFieldType.PossibleValueCardinality Cardinality => SelectionValueListFieldType.PossibleValueCardinality.Single;
+        public SelectionValueListFieldType.PossibleValueCardinality Cardinality => SelectionValueListFieldType.PossibleValueCardinality.One;
 
         public bool CustomValueAllowed => false;
 

@@ -8,9 +8,6 @@ using DorvaLin.Core.Framework.Data.Suggestion.Provider;
 using DorvaLin.Core.DSL.Model;
 using XRM_ObjectNames = LorleRix.DomainEntity.ObjectTypeNames;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
-using DYN = LorleRix.DomainEntity.DynamicClusterFieldNames.Address;
-using static LorleRix.DomainEntity.Field.DataTypeDefinitions;
-using static DorvaLin.Core.DSL.Constants.ApplicationConstants.VIEW_PARAMETER;
 using DorvaLin.Core.Base.Resource.Strings;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
@@ -100,7 +97,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 
         public override PossibleValueCardinality GetCardinality(IDataObject dataObject, IFieldDefinition fieldDefinition, IDependentFields dependentFields)
         {
-            return PossibleValueCardinality.SINGLE;
+            return PossibleValueCardinality.One;
         }
 
         public override IPossibleValueCollection GetSuggestions(IDataObject dataObject, IFieldDefinition fieldDefinition, IDependentFields dependentFields)

@@ -12,7 +12,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
     /// <summary>
     /// Variant whose choices depend on the company and contact flags of the address.
     /// </summary>
-    [SuggestionProvider(Backend = LorleRix.Backend.Server.XrmBackend.GwScope)]
+    [SuggestionProvider(Backend = LorleRix.Backend.Server.XrmBackend.Gw)]
     public class AddressStandardAddressSuggestionProviderGw : AddressStandardAddressSuggestionProviderBase
     {
 
@@ -21,7 +21,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
         /// A change to either flag raises Changed, so the choices switch between two and three
         /// slots.
         /// </summary>
-        public override DependentDataReferences Dependencies { get; } = DependentDataReferences.WithFields(FieldName.FromString("GWISCOMPANY"), FieldName.FromString("GWISCONTACT"));
+        public override DependentDataReferences Dependencies { get; } = DependentDataReferences.WithFields(new FieldName("GWISCOMPANY"), new FieldName("GWISCONTACT"));
 
         public AddressStandardAddressSuggestionProviderGw(IAppSpecificStrings appSpecificStrings) : base(appSpecificStrings)
         {

@@ -8,7 +8,7 @@ using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 {
-   [SuggestionProvider(Backend = XrmBackend.Server)]
+   [SuggestionProvider(Backend = XrmBackend.Open)]
    public class AddressStandardAddressSuggestionProviderOpen : AddressStandardAddressSuggestionProviderBase
    {
       private readonly ISession _session;

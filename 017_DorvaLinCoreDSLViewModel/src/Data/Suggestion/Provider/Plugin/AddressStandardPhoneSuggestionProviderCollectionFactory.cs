@@ -58,7 +58,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 
          public override SelectionValueListFieldType.PossibleValueCardinality GetCardinality(IDataObject dataObject, IFieldDefinition fieldDefinition, IDependentFields dependentFields)
          {
-            return SelectionValueListFieldType.PossibleValueCardinality.ManyStrict;
+            return SelectionValueListFieldType.PossibleValueCardinality.OneToN;
          }
 
          /// <summary>
@@ -87,7 +87,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
                var definition = dependentFields.GetDefinition(FieldNames.Address.Phone.Index(index));
                if (definition == null)
                   continue;
-               var value = !string.IsNullOrEmpty(definition.DisplayName) ? definition.DisplayName : definition.FieldName;
+               var value = !string.IsNullOrEmpty(definition.DisplayName) ? definition.DisplayName : (string) definition.FieldName;
                yield return new SelectionValueListFieldType.PossibleValue(index.ToString(CultureInfo.InvariantCulture), value);
             }
          }

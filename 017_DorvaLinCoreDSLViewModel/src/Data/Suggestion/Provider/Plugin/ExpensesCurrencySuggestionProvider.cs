@@ -29,7 +29,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 
       public override SelectionValueListFieldType.PossibleValueCardinality GetCardinality(IDataObject dataObject, DorvaLin.Core.DSL.Model.Data.IFieldDefinition fieldDefinition, IDependentFields dependentFields)
       {
-         return SelectionValueListFieldType.PossibleValueCardinality.ZeroOrOne;
+         return SelectionValueListFieldType.PossibleValueCardinality.ZeroToOne;
       }
 
       public override SelectionValueListFieldType.IPossibleValueCollection GetSuggestions(IDataObject dataObject, DorvaLin.Core.DSL.Model.Data.IFieldDefinition fieldDefinition, IDependentFields dependentFields)

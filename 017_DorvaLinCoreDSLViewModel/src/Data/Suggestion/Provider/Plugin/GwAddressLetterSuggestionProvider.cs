@@ -28,7 +28,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 
       public override SelectionValueListFieldType.PossibleValueCardinality GetCardinality(IDataObject dataObject, IFieldDefinition fieldDefinition, IDependentFields dependentFields)
       {
-         return SelectionValueListFieldType.PossibleValueCardinality.ManyStrict;
+         return SelectionValueListFieldType.PossibleValueCardinality.OneToN;
       }
 
       public override SelectionValueListFieldType.IPossibleValueCollection GetSuggestions(IDataObject dataObject, IFieldDefinition fieldDefinition, IDependentFields dependentFields)

@@ -49,7 +49,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 
         public override PossibleValueCardinality GetCardinality(IDataObject dataObject, Model.Data.IFieldDefinition fieldDefinition, Framework.Data.FieldHandler.IDependentFields dependentFields)
         {
-            return PossibleValueCardinality.ZeroOrMore;
+            return PossibleValueCardinality.ZeroToN;
         }
 
         public override IPossibleValueCollection GetSuggestions(IDataObject dataObject, Model.Data.IFieldDefinition fieldDefinition, IDependentFields dependentFields)

@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
     /// Used only with the Server backend; the field name is a synthetic key for version choices
     /// rather than a real product usage field.
     /// </summary>
-    [SuggestionProvider(Backend = XrmBackend.Server)]
+    [SuggestionProvider]
     public class ProductUsageVersionSuggestionProvider : SuggestionProviderBase
     {
         public override ObjectTypeName ObjectTypeName => ObjectTypeNames.ProductUsage;
@@ -33,7 +33,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 
         public override PossibleValueCardinality GetCardinality(IDataObject dataObject, Model.Data.IFieldDefinition fieldDefinition, IDependentFields dependentFields)
         {
-            return PossibleValueCardinality.ZeroOrMore;
+            return PossibleValueCardinality.ZeroToN;
         }
 
         public override IPossibleValueCollection GetSuggestions(IDataObject dataObject, Model.Data.IFieldDefinition fieldDefinition, IDependentFields dependentFields)

@@ -16,7 +16,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 
         public override FieldName FieldName => FieldNames.Receipt.Status;
 
-        protected override PossibleValueCardinality Cardinality => PossibleValueCardinality.ExactlyOne;
+        protected override PossibleValueCardinality Cardinality => PossibleValueCardinality.One;
 
         /// <summary>
         /// The first argument is the stored code and the second the localized label, so renaming

@@ -90,7 +90,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 
 		public override SelectionValueListFieldType.PossibleValueCardinality GetCardinality(IDataObject dataObject, IFieldDefinition fieldDefinition, IDependentFields dependentFields)
 		{
-			return SelectionValueListFieldType.PossibleValueCardinality.Single;
+			return SelectionValueListFieldType.PossibleValueCardinality.One;
 		}
 
 		public override SelectionValueListFieldType.IPossibleValueCollection GetSuggestions(IDataObject dataObject,

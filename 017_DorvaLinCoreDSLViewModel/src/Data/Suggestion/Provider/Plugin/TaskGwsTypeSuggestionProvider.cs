@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using DorvaLin.Core.Base.Session;
+using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider;
 using LorleRix.DomainEntity;
@@ -13,7 +14,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
     /// Splits the field's suggested task types into ticket and non-ticket types, depending on
     /// whether the task's ticket flag is set.
     /// </summary>
-    [SuggestionProvider(Backend = XrmBackend.All)]
+    [SuggestionProvider]
     public class TaskGwsTypeSuggestionProvider : SuggestionProviderBase
     {
         private readonly ISession _session;
@@ -64,7 +65,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
             // chosen; for a ticket task the type is optional (cardinality zero).
             return !_featureSet.Ticket.IsAvailable || !dependentFields.GetValue<bool>(FieldNames.Task.Ticket)
                 ? PossibleValueCardinality.One
-                : PossibleValueCardinality.Zero;
+                : PossibleValueCardinality.ZeroToOne;
         }
 
         public override IPossibleValueCollection GetSuggestions(IDataObject dataObject, IFieldDefinition fieldDefinition,

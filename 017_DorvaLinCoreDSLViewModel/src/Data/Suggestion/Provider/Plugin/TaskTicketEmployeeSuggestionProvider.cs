@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
     /// <summary>
     /// Lists the members of the group picked in the task's team field.
     /// </summary>
-    [SuggestionProvider(Backend = XrmBackend.All)]
+    [SuggestionProvider]
     public class TaskTicketEmployeeSuggestionProvider : TaskTicketUserSuggestionProviderBase
     {
         public TaskTicketEmployeeSuggestionProvider(IObjectTypeDefinitionRepository objectTypeDefinitionRepository,

@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
     /// <summary>
     /// Passes through the values defined on the field itself and does not filter them.
     /// </summary>
-    [SuggestionProvider(Backend = XrmBackend.All)]
+    [SuggestionProvider]
     public class TaskTicketProductVersionSuggestionProvider : SuggestionProviderBase
     {
         #region --- SuggestionProviderBase ---

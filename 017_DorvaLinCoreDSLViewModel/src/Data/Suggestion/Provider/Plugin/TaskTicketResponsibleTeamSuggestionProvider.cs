@@ -12,7 +12,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
     /// <summary>
     /// Offers only accessible groups that are listed as level 1 groups in the ticket settings.
     /// </summary>
-    [SuggestionProvider(Backend = XrmBackend.All)]
+    [SuggestionProvider]
     public class TaskTicketResponsibleTeamSuggestionProvider : TaskTicketGroupSuggestionProviderBase
     {
         private readonly ISession _session;

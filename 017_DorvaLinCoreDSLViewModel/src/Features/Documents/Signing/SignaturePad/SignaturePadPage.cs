@@ -105,7 +105,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Documents.Signing.SignaturePad
 
         public IEnumerable<CrossPageElement> CreateContent()
         {
-            yield return new CrossPageElement(CreateHeader(), CrossPageElementSizing.FixedSize);
+            yield return new CrossPageElement(CreateHeader(), CrossPageElementSizing.Wrap);
 
             ICrossControl signaturePadControl = CreateSignaturePad();
             // Only the restricted mode wraps the pad in a container that caps and centres it;
@@ -115,11 +115,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Documents.Signing.SignaturePad
                 ICrossLayoutableContainerControl signaturePadContainerControl = _crossControlFactory.CreateLayoutableContainer();
                 signaturePadContainerControl.Layouter = new SignaturePadLayouter();
                 signaturePadContainerControl.Children = new[] { signaturePadControl };
-                yield return new CrossPageElement(signaturePadContainerControl, CrossPageElementSizing.FillContainer);
+                yield return new CrossPageElement(signaturePadContainerControl, CrossPageElementSizing.Fill);
             }
             else
             {
-                yield return new CrossPageElement(signaturePadControl, CrossPageElementSizing.FillContainer);
+                yield return new CrossPageElement(signaturePadControl, CrossPageElementSizing.Fill);
             }
         }
 

@@ -37,7 +37,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton.Handler
 		/// </summary>
 		public bool CanHandleField(IObjectTypeDefinition objectTypeDefinition, IFieldDefinition fieldDefinition)
 		{
-			return fieldDefinition.FieldType == FieldType.AutoIncrement
+			return fieldDefinition.FieldType == FieldType.String
 				   && !string.IsNullOrEmpty(objectTypeDefinition.AutoNumberField)
 				   && fieldDefinition.FieldName.Equals(objectTypeDefinition.AutoNumberField)
 				   && _featureSet.AutoNumberGeneration.IsAvailable;

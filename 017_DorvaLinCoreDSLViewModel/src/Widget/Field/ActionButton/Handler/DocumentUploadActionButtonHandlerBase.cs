@@ -37,7 +37,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton.Handler
       _commandHandlerFactory      = commandHandlerFactory;
     }
 
-    public bool CanHandleField(ObjectTypeDefinition objectTypeDefinition, IFieldDefinition fieldDefinition)
+    public bool CanHandleField(IObjectTypeDefinition objectTypeDefinition, IFieldDefinition fieldDefinition)
     {
       // The type names are compared as UpperCaseString, so a difference in letter case alone still
       // matches the Document type.
@@ -48,7 +48,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton.Handler
              _featureSet.DocumentUpload.IsAvailable;
     }
 
-    public override FieldActionButtonViewModel CreateActionButton(ObjectTypeDefinition objectTypeDefinition,
+    public override FieldActionButtonViewModel CreateActionButton(IObjectTypeDefinition objectTypeDefinition,
       IFieldDefinition fieldDefinition, IFieldViewModel fieldViewModel, Framework.Context.IContext context)
     {
       return new LinkFieldActionButtonViewModel(IconId, CommandId, _commandHandlerFactory,
@@ -110,7 +110,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton.Handler
       {
         // A cancelled form, a result that is not a data object result, or a missing object leaves
         // the link as it was.
-        if (modalFormResult?.Type != ModalFormResultType.Ok ||
+        if (modalFormResult?.Type != ModalFormResultType.Positive ||
             !(modalFormResult is DataObjectModalFormResult dataObjectModalFormResult) ||
             dataObjectModalFormResult.DataObject == null)
           return;

@@ -1,6 +1,7 @@
 using System;
 using VelreRa.Util;
 using DorvaLin.Core.Framework.Data;
+using DorvaLin.Core.Framework.Data.Formatting;
 using DorvaLin.Core.Framework.Data.Formatting.Date;
 using LorleRix.DomainEntity;
 
@@ -104,13 +105,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes.Accessors
                     // All-day appointments show only the date, with the offset applied; timed ones
                     // use the field's own display text.
                     if (WholeDay)
-                        return _dateFormatter.FormatDateTime(Date, DateTimeFormatOption.WithoutYearIfNotHappenedInFuture | DateTimeFormatOption.Date, DateTimeFormatLength.Short, true);
+                        return _dateFormatter.FormatDateTime(Date, DateTimeFormatOption.DateWithoutYear | DateTimeFormatOption.DateOnly, DateTimeFormatLength.Short, true);
                     else
-                        return _coreField.GetDisplayValue();
+                        return _coreField.GetDisplayValue(ValueFormatOptions.Default);
                 }
             }
 
-            public string FormattedDate => _dateFormatter.FormatDateTime(Date, DateTimeFormatOption.WithoutYearIfNotHappenedInFuture | DateTimeFormatOption.Date, DateTimeFormatLength.Short, false);
+            public string FormattedDate => _dateFormatter.FormatDateTime(Date, DateTimeFormatOption.DateWithoutYear | DateTimeFormatOption.DateOnly, DateTimeFormatLength.Short, false);
 
             public string FormattedTime
             {
@@ -119,7 +120,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes.Accessors
                     if (WholeDay)
                         return string.Empty;
                     else
-                        return _dateFormatter.FormatDateTime(DateTime, DateTimeFormatOption.WithoutYearIfNotHappenedInFuture | DateTimeFormatOption.Time, DateTimeFormatLength.Short, false);
+                        return _dateFormatter.FormatDateTime(DateTime, DateTimeFormatOption.DateWithoutYear | DateTimeFormatOption.TimeOnly, DateTimeFormatLength.Short, false);
                 }
             }
 

@@ -58,11 +58,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes.Accessors
         
         public abstract bool ValueRemovable { get; }
 
-        public string FormattedDateTime => CoreField.GetDisplayValue(ValueFormatOptions.DefaultNone);
+        public string FormattedDateTime => CoreField.GetDisplayValue(ValueFormatOptions.Default);
 
         public string FormattedDate => _dateFormatter.FormatDateTime(DateTime, LorleRix.DomainEntity.DateTimeFormatOption.DateOnly, DateTimeFormatLength.Short);
 
-        public string FormattedTime => _dateFormatter.FormatDateTime(DateTime, LorleRix.DomainEntity.DateTimeFormatOption.TimeOnly | LorleRix.DomainEntity.DateTimeFormatOption.WithoutSeconds, DateTimeFormatLength.Short);
+        public string FormattedTime => _dateFormatter.FormatDateTime(DateTime, LorleRix.DomainEntity.DateTimeFormatOption.TimeOnly | LorleRix.DomainEntity.DateTimeFormatOption.NoSeconds, DateTimeFormatLength.Short);
 
         public event EventHandler Changed
         {

@@ -99,7 +99,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.Modules
         {
             // Suggestions are only computed while the field is in input state; in any other state
             // no handlers are registered.
-            if (_fieldWithValueEditor == null || _fieldWithValueEditor.InputState != FieldInputState.Input) return;
+            if (_fieldWithValueEditor == null || _fieldWithValueEditor.InputState != FieldInputState.Editable) return;
 
             _coreDataObject = coreDataObject;
 
@@ -218,7 +218,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.Modules
             }
             catch (Exception e)
             {
-                Logging.For(this).Error("Error formatting number.", e);
+                VelreRa.Logging.LogManager.Get<AddressPhoneNumberFormatFieldWidgetExtension>().Error("Error formatting number.", e);
             }
         }
 

@@ -24,7 +24,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.Modules
 
         public static bool SupportsField(IObjectTypeDefinition objectTypeDefinition, IFieldDefinition fieldDefinition)
         {
-            return fieldDefinition.FieldType == FieldType.EntityName &&
+            return fieldDefinition.FieldType == FieldType.String &&
                    !string.IsNullOrEmpty((string) objectTypeDefinition.AutoNumberField) &&
                    fieldDefinition.FieldName.Equals(objectTypeDefinition.AutoNumberField);
         }

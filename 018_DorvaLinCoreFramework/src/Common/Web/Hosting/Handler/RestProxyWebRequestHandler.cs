@@ -143,7 +143,7 @@ namespace DorvaLin.Core.Framework.Common.Web.Hosting.Handler
 			remoteRequestHeaders.Add(new HttpHeader("Host", $"{_backendSession.HttpSession.ServerHost}:{_backendSession.HttpSession.ServerPort}"));
 			// The product key is added before the copy loop, which skips any client-supplied value
 			// of the same name.
-			remoteRequestHeaders.Add(new HttpHeader("X-ZALDETOR-PRODUCT-KEY", _productKeyProvider.Get()));
+			remoteRequestHeaders.Add(new HttpHeader("X-ZALDETOR-PRODUCT-KEY", _productKeyProvider.Get(false, false)));
 
 			foreach (var header in request.Headers)
 			{

@@ -53,9 +53,8 @@ namespace DorvaLin.Core.Framework.Common.Web.Hosting.Handler
 			{
 				return Task.FromResult(WebResponse.CreateNotFound());
 			}
-			// Caching is disallowed on the response here, even when a cache duration was given to
-			// the content.
-			return Task.FromResult(WebResponse.CreateSuccess(content, cacheAllowed: false));
+			// The cache duration given to the content decides the response's caching headers.
+			return Task.FromResult(WebResponse.CreateSuccess(content));
 		}
 	}
 }

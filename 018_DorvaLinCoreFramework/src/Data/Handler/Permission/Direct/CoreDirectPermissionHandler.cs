@@ -201,12 +201,12 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.Direct
 			// stored permissions for owners the user could not pick still load. Entries whose
 			// owner is unknown are skipped.
 			if (!GetAllOwners().TryGetByGuid(permission.RightOwnerGguid, out permissionOwner) ||
-			    !TryGetLevel(permission.AccessRight, true, out level))
+			    !TryGetLevel((PermissionRight)permission.AccessRight, true, out level))
 			{
 				return false;
 			}
 
-			var role = _corePermissionRoleRepository.GetRole(permission.Role);
+			var role = _corePermissionRoleRepository.GetRole(PermissionRole.CreateFromTag(permission.Role));
 
 			entry = CreateEntry(permissionOwner, level, role, permission);
 
@@ -232,8 +232,8 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.Direct
 			var backendEntry = new Permission
 			{
 				RightOwnerGguid = permissionOwner.Gguid,
-				AccessRight = internalLevel.BackendLevel.GetValueOrDefault(),
-				Role = role.IsEmpty ? PermissionRole.Empty : PermissionRole.CreateFromId(role.Id)
+				AccessRight = (Permission.Right)internalLevel.BackendLevel.GetValueOrDefault(),
+				Role = (role.IsEmpty ? PermissionRole.Empty : PermissionRole.CreateFromId(role.Id)).ToTag()
 			};
 
 			newEntry = CreateEntry(availableOwner, internalLevel, role, backendEntry);
@@ -726,12 +726,12 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.Direct
 			ICorePermissionOwner permissionOwner;
 			ICoreDirectPermissionLevel level;
 
-			if (!GetAllOwners().TryGetByGuid(backendEntry.RightOwnerGguid, out permissionOwner) || !TryGetLevel(backendEntry.AccessRight, true, out level))
+			if (!GetAllOwners().TryGetByGuid(backendEntry.RightOwnerGguid, out permissionOwner) || !TryGetLevel((PermissionRight)backendEntry.AccessRight, true, out level))
 			{
 				return null;
 			}
 
-			var role = _corePermissionRoleRepository.GetRole(backendEntry.Role);
+			var role = _corePermissionRoleRepository.GetRole(PermissionRole.CreateFromTag(backendEntry.Role));
 
 			return CreateEntry(permissionOwner, level, role, backendEntry);
 		}

@@ -93,7 +93,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.External {
 				return true;
 			// When the appointment has no sync permission yet, it stays editable so one can be
 			// created; otherwise both update rights and participant editing are needed.
-			return ((syncPermissions.AccessRight >= PermissionRight.SyncUpdate) && (syncPermissions.IsParticipantEditingAllowed));
+			return ((syncPermissions.AccessRight >= PermissionRight.Edit) && (syncPermissions.IsParticipantEditingAllowed));
 		}
 		public ICoreExternalPermissionEntry? Organizer => Entries.FirstOrDefault(entry => entry.InvitationStatus == CorePermissionInvitationStatus.Organizer);
 		public bool CurrentUserIsOrganizer {
@@ -121,7 +121,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.External {
 			CoreExternalPermissionOwnerType? ownerType = null;
 			// The backend does not separate users from resources here, so an entry is marked as a
 			// resource only when its GUID matches a known internal resource.
-			if (backendExternalOwner.Type == SyncPermissionOwnerType.InternalUserOrResource
+			if (backendExternalOwner.Type == SyncPermissionOwnerType.User
 				&& backendExternalOwner.Guid != (GUID)null
 				&& AvailableInternalOwners.TryGetByGuid(backendExternalOwner.Guid, out var ownerEntry)
 				&& (ownerEntry.Type == CorePermissionOwnerType.Resource))
@@ -132,8 +132,8 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.External {
 			// Only users and resources map to a backend owner type; any other owner type is
 			// refused with false.
 			SyncPermissionOwnerType? backendOwnerType = permissionOwner.Type switch {
-				CorePermissionOwnerType.User => SyncPermissionOwnerType.InternalUserOrResource,
-				CorePermissionOwnerType.Resource => SyncPermissionOwnerType.InternalResource,
+				CorePermissionOwnerType.User => SyncPermissionOwnerType.User,
+				CorePermissionOwnerType.Resource => SyncPermissionOwnerType.Resource,
 				_ => null
 			};
 			if (!backendOwnerType.HasValue)
@@ -148,11 +148,11 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.External {
 			// An address GUID is kept only by handlers that support the address owner type;
 			// otherwise the participant is stored as a plain external address without a GUID.
 			if (SupportsAddressOwnerType && addressGuid != (GUID)null) {
-				backendOwnerType = SyncPermissionOwnerType.ExternalOwner_ExchangeSyncAddressGuid;
+				backendOwnerType = SyncPermissionOwnerType.Address;
 				backendOwnerGuid = addressGuid;
 			}
 			else {
-				backendOwnerType = SyncPermissionOwnerType.ExternalOwner;
+				backendOwnerType = SyncPermissionOwnerType.EmailAddress;
 				backendOwnerGuid = null;
 			}
 			return Set(displayName, emailAddress, backendOwnerType, backendOwnerGuid, invitationStatus);
@@ -160,7 +160,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.External {
 		private bool Set(string displayName, string emailAddress, SyncPermissionOwnerType ownerType, GUID? permissionOwnerGuid, CorePermissionInvitationStatus invitationStatus) {
 			return UpdateBackendSyncPermission(createIfNotSet: true, backendOwnerList => {
 				if (invitationStatus == CorePermissionInvitationStatus.Organizer) {
-					if (backendOwnerList.Any(backendOwner => (backendOwner.InvitationStatus == InvitationStatus.Responsible))) {
+					if (backendOwnerList.Any(backendOwner => (backendOwner.InvitationStatus == InvitationStatus.Organizer))) {
 						// Setting a new organizer is not possible as we already have an organizer.
 						return false;
 					}
@@ -169,7 +169,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.External {
 				var newBackendInvitationStatus = invitationStatus.ToBackendInvitationStatus();
 				var newBackendUserInvitationStatus = invitationStatus.ToBackendUserInvitationStatus();
 				// Changing the data is not possible if the owner already has the new invitation status or is the organizer.
-				if (foundBackendOwners.Any(backendOwner => ((backendOwner.InvitationStatus == newBackendInvitationStatus) || (backendOwner.InvitationStatus == newBackendUserInvitationStatus) || (backendOwner.InvitationStatus == InvitationStatus.Responsible))))
+				if (foundBackendOwners.Any(backendOwner => ((backendOwner.InvitationStatus == newBackendInvitationStatus) || (backendOwner.InvitationStatus == newBackendUserInvitationStatus) || (backendOwner.InvitationStatus == InvitationStatus.Organizer))))
 					return false;
 				// A replaced owner keeps its required flag; a newly added owner is required unless
 				// it is being added as organizer. For example, inviting an existing optional
@@ -218,12 +218,12 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.External {
 				return false;
 			// When no permission existed yet, it is created with full sync rights, editing
 			// allowed, and organizer status derived from whether the session owner was just added
-			// as Responsible.
+			// as Organizer.
 			var newSyncPermission = new SyncPermission(
-				syncPermission?.AccessRight ?? PermissionRight.SyncMask,
+				syncPermission?.AccessRight ?? PermissionRight.FullAccess,
 				backendOwnerList,
 				syncPermission?.ICalUid,
-				syncPermission?.IsOrganizer ?? backendOwnerList.Any(owner => ((owner.Guid == _session.Owner.Guid) && (owner.InvitationStatus == InvitationStatus.Responsible))),
+				syncPermission?.IsOrganizer ?? backendOwnerList.Any(owner => ((owner.Guid == _session.Owner.Guid) && (owner.InvitationStatus == InvitationStatus.Organizer))),
 				syncPermission?.IsParticipantEditingAllowed ?? true
 			);
 			// The write is suppressed so our own assignment does not re-enter
@@ -298,7 +298,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.External {
 					return CoreDataObjectWritabilityOverride.None;
 				// Editing needs both update rights on the sync permission and a direct permission
 				// entry for the session owner; the organizer may also delete.
-				if (!((syncPermissions.AccessRight >= PermissionRight.SyncUpdate && CoreDataObject.Permissions.Direct.Entries.Any(entry => entry.Owner.Gguid == _session.Owner.Guid))))
+				if (!((syncPermissions.AccessRight >= PermissionRight.Edit && CoreDataObject.Permissions.Direct.Entries.Any(entry => entry.Owner.Gguid == _session.Owner.Guid))))
 					return CoreDataObjectWritabilityOverride.DisableEditingAndDeletion;
 				return CurrentUserIsOrganizer ? CoreDataObjectWritabilityOverride.IgnoreBackendWritableAndAllowEditingAndDeletion : CoreDataObjectWritabilityOverride.IgnoreBackendWritableAndAllowEditing;
 			}
@@ -342,7 +342,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.External {
 				if ((entry?.IsInternalOwner == true) && (entry.OwnerGuid != (GUID)null) && (_originalSyncPermissions is not null)) {
 					var entryOwner = _originalSyncPermissions.ExternalOwners.FirstOrDefault(owner => (owner.Guid == entry.OwnerGuid));
 					return entryOwner?.InvitationStatus switch {
-						InvitationStatus.Accepted or InvitationStatus.NonResponsive or InvitationStatus.Invited or InvitationStatus.Tentative => true,
+						InvitationStatus.Accept or InvitationStatus.NoResponseReceived or InvitationStatus.Tentative => true,
 						_ => false,
 					};
 				}

@@ -157,7 +157,7 @@ namespace DorvaLin.Core.Framework.Data.Text.Content.Formats
                     _content.MarkNonEmptyContent();
                 }
 
-                if (context.TagId == HtmlTagId.Img && !context.IsEndTag)
+                if (context.TagId == HtmlTagId.Image && !context.IsEndTag)
                 {
                     _content.MarkNonEmptyContent();
                     // The tag is written without its attributes here, so each attribute is copied
@@ -422,7 +422,7 @@ namespace DorvaLin.Core.Framework.Data.Text.Content.Formats
 
             private void ContentIdReplacingTagCallback(HtmlTagContext context, HtmlWriter htmlWriter)
             {
-                if (context.TagId == HtmlTagId.Img && !context.IsEndTag)
+                if (context.TagId == HtmlTagId.Image && !context.IsEndTag)
                 {
                     context.WriteTag(htmlWriter, false);
 

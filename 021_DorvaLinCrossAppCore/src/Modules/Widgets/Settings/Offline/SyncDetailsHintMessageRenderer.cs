@@ -85,8 +85,8 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings.Offline
 
             canvas.DrawRectangle(_containerRect, CrossPen.Clear, CrossBrush.CreateSolid(_backgroundColor), 0);
             canvas.DrawImage(_icon, _iconRect);
-            // NoWrap is used even though the height was measured for wrapped text at maxWidth.
-            canvas.DrawText(Message, _messageRect, CrossFont.Create(FONT_SIZE), Colors.FieldGroupCaptionTextColor, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Top, CrossTextOptions.NoWrap);
+            // No wrapping (CrossTextOptions.None) is used even though the height was measured for wrapped text at maxWidth.
+            canvas.DrawText(Message, _messageRect, CrossFont.Create(FONT_SIZE), Colors.FieldGroupCaptionTextColor, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Top, CrossTextOptions.None);
         }
 
         private CrossRect GetIconRect()

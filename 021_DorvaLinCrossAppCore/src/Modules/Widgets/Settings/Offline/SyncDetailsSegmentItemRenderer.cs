@@ -87,10 +87,10 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings.Offline
         canvas.DrawRectangle(segmentItem.SquareRect, CrossPen.Clear, CrossBrush.CreateSolid(segmentItem.Color), 4);
         canvas.DrawText(segmentItem.NameText, segmentItem.NameRect, CrossFont.Create(TEXT_SIZE_ITEM_NAME),
                 Colors.SyncSummaryNameTextColor, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Top,
-                CrossTextOptions.Single);
+                CrossTextOptions.None);
         canvas.DrawText(segmentItem.StatusText, segmentItem.StatusRect, CrossFont.Create(TEXT_SIZE_ITEM_STATUS),
           Colors.SyncSummaryStatusTextColor, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Top,
-                CrossTextOptions.Single);
+                CrossTextOptions.None);
       }
     }
   }

@@ -61,7 +61,7 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings.Offline
       var message = crossControlFactory.CreateMessage();
       message.Title = Strings.DialogHintTitle;
       message.Message = Strings.SettingsDossierRecordTypesDialogMessage;
-      message.MessageFontSize = CrossFontSize.Micro;
+      message.MessageFontSize = CrossFontSize.Tiny;
       message.BackgroundColor = Colors.MessageBlockInfoBackgroundColor;
       message.Dismissable = true;
       return message;
@@ -130,7 +130,7 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings.Offline
     {
       if (_customForm != null)
       {
-        await _customForm.DismissAsync(new ModalFormResult(ModalFormResultType.Canceled))
+        await _customForm.DismissAsync(new ModalFormResult(ModalFormResultType.Negative))
           .ConfigureAwait(true);
       }
     }

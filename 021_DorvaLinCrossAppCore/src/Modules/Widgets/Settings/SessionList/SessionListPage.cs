@@ -9,6 +9,7 @@ using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Framework.Common.Controls;
 using DorvaLin.Core.Framework.Common.Controls.Header;
 using DorvaLin.Core.Framework.Common.Controls.Web;
+using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Common.Pages;
 using DorvaLin.Core.Framework.Common.Threading;
@@ -24,6 +25,9 @@ using DorvaLin.Core.Framework.Data.Formatting.Date;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Layout.Popup;
+using DorvaLin.Core.Framework.Layout.Popup.Button;
+using DorvaLin.Core.Framework.Widget.Command;
+using DorvaLin.Core.Framework.Widget.Header;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Auth;
@@ -77,8 +81,8 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings.SessionList
 		{
 			// Header is created before the web view, so by the time hosting starts and touches the
 			// progress bar, _header is set and OnProgressBarChanged can forward to it.
-			yield return new CrossPageElement(CreateHeader(), CrossPageElementSizing.Auto);
-			yield return new CrossPageElement(CreateWebView(), CrossPageElementSizing.Stretched);
+			yield return new CrossPageElement(CreateHeader(), CrossPageElementSizing.Wrap);
+			yield return new CrossPageElement(CreateWebView(), CrossPageElementSizing.Fill);
 		}
 
 		private ICrossHeaderControl CreateHeader()
@@ -99,6 +103,23 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings.SessionList
 			_header.ProgressBar = ProgressBar;
 
 			return _header;
+		}
+
+		/// <summary>
+		/// The header's overflow menu: logging off all sessions, after the confirmation.
+		/// </summary>
+		private void DisplayOverflowMenu()
+		{
+			var commandList = new CommandListViewModel(new ICommandItem[]
+			{
+				new CustomToolbarButtonViewModel(Strings.SessionListLogOffAllSessionsCommandLabel,
+					new SimpleCommand(() => PromptLogoffAllSessionsAsync().Forget()))
+			});
+
+			var popup = _popupViewModelFactory.CreateFromWidget(commandList, null, Strings.DialogOverflowMenuTitle,
+				new DialogPopupButton[] { new DialogPopupCloseButton() });
+
+			_windowManager.ShowPopup(popup);
 		}
 
 		private async Task PromptLogoffAllSessionsAsync()
@@ -149,7 +170,7 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings.SessionList
 
 				// The page script fetches its data from this route; each GET rebuilds the JSON
 				// from the backend, so a reload always shows the current session list.
-				_webHostingSession.RegisterHandler("GET", WebPath.FromPathSegments("sessions"), WebDynamicRouteType.Temporal, new SessionListWebRequestHandler(GetSessionsAsync));
+				_webHostingSession.RegisterHandler("GET", WebPath.FromPathSegments("sessions"), WebDynamicRouteType.ExactPath, new SessionListWebRequestHandler(GetSessionsAsync));
 
 				webView.Uri = _webHostingSession.ComposeUri(WebPath.FromPathSegments("index.html"));
 			}
@@ -196,8 +217,8 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings.SessionList
 				["displayName"] = session.ClientDisplayName,
 				["currentSession"] = session.CurrentSession,
 				["scopes"] = string.Join(" | ", session.Scopes),
-				["firstAccess"] = _dateFormatter.FormatDateTime(session.FirstAccess, DateTimeFormatOption.LongDate, DateTimeFormatLength.Short),
-				["lastRefresh"] = _dateFormatter.FormatDateTime(session.LastRefresh, DateTimeFormatOption.LongDate, DateTimeFormatLength.Short),
+				["firstAccess"] = _dateFormatter.FormatDateTime(session.FirstAccess, DateTimeFormatOption.Complete, DateTimeFormatLength.Short),
+				["lastRefresh"] = _dateFormatter.FormatDateTime(session.LastRefresh, DateTimeFormatOption.Complete, DateTimeFormatLength.Short),
 				["externalProvider"] = session.ExternalProvider,
 			};
 

@@ -9,6 +9,7 @@ using DorvaLin.Core.DSL.ViewModel.Login;
 using LorleRix.Backend.Interface;
 using LorleRix.Backend.Rest.Common.Util;
 using LorleRix.DomainEntity;
+using DorvaLin.Core.DSL.ViewModel.Service;
 
 namespace DorvaLin.Core.DSL.Customer.Implementation
 {

@@ -1,4 +1,5 @@
 using LorleRix.DomainEntity;
+using DorvaLin.Core.DSL.ViewModel.Service;
 
 namespace DorvaLin.Core.DSL.Customer.Implementation.Security
 {

@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using System.Linq;
+using DorvaLin.Core.DSL.Model;
+using DorvaLin.Core.DSL.Model.Data;
+using DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual;
+using DorvaLin.Core.DSL.ViewModel.Data.Util;
+using DorvaLin.Core.Framework.Data;
+using DorvaLin.Core.Framework.Data.FieldHandler;
+using DorvaLin.Core.Framework.Data.Listener;
+using DorvaLin.Core.Framework.Data.Suggestion.Provider;
+using LorleRix.DomainEntity;
+using Xunit;
+
+namespace DorvaLin.Tests
+{
+    /// <summary>
+    /// Field editing on records as CoreDataObjectFactory builds them, with the view model part's
+    /// virtual field handlers plugged in the way VirtualFieldHandlerRepository hands them out.
+    /// </summary>
+    public class DslViewModelDataFieldEditingTests
+    {
+        private sealed class HandlerRepository : IVirtualFieldHandlerRepository
+        {
+            private readonly IVirtualFieldHandler[] _handlers;
+
+            public HandlerRepository(params IVirtualFieldHandler[] handlers)
+            {
+                _handlers = handlers;
+            }
+
+            public void ExtendObjectTypeDefinitions(IReadOnlyDictionary<ObjectTypeName, ObjectTypeDefinition> objectTypeDefinitions) { }
+
+            public IVirtualFieldHandler GetFieldHandler(ObjectTypeName objectTypeName, FieldName fieldName) =>
+                _handlers.FirstOrDefault(handler => handler.ObjectTypeName == objectTypeName && handler.FieldName == fieldName);
+
+            public IEnumerable<FieldName> ResolveDependentFields(ObjectTypeName objectTypeName, FieldName fieldName) =>
+                GetFieldHandler(objectTypeName, fieldName)?.Dependencies.FieldNames ?? (IEnumerable<FieldName>) new[] { fieldName };
+
+            public IEnumerable<FieldName> ResolveDependentFields(ObjectTypeName objectTypeName, IEnumerable<FieldName> fields) =>
+                fields.SelectMany(field => ResolveDependentFields(objectTypeName, field)).Distinct();
+        }
+
+        private sealed class NoListeners : ICoreDataObjectListenerCollectionFactory
+        {
+            public IReadOnlyCollection<ICoreDataObjectListener> Create(ObjectTypeName objectTypeName, bool editingObject) => new ICoreDataObjectListener[0];
+        }
+
+        private sealed class NoSuggestions : ISuggestionProviderRepository
+        {
+            public bool HasSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => false;
+            public ISuggestionProvider GetSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => null;
+        }
+
+        private static ICoreDataObject CreateEditingRecord(ObjectTypeName objectTypeName, DataObject stored,
+            IEnumerable<FieldDefinition> fields, params IVirtualFieldHandler[] handlers)
+        {
+            var definitions = new ObjectTypeDefinitionRepository();
+            definitions.ConfigureStubObjectTypeDefinitions(new[] { objectTypeName });
+            var definition = definitions.ResolveByObjectTypeName(objectTypeName);
+            foreach (var field in fields)
+            {
+                definition.AddField(field);
+            }
+
+            definitions.TryGetObjectType(objectTypeName, out ObjectType objectType);
+            // Services that creating a record and editing its fields do not reach are null.
+            var factory = new CoreDataObjectFactory(null, new HandlerRepository(handlers), definitions, null, new NoListeners(), null, null,
+                new NoSuggestions(), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+            return factory.CloneForEditing(factory.Create(stored, objectType));
+        }
+
+        [Fact]
+        public void PhoneCallStateIsReadFromStatusAndDirectionAndWritingItSplitsItBackIntoBoth()
+        {
+            var stored = new DataObject((ObjectTypeName) "GWPHONECALL");
+            stored.SetField("STATUS", "not_proceeded");
+            stored.SetField("DIRECTION", "go_in");
+            var stateField = new FieldDefinition("STATE", FieldType.String) { Right = FieldRight.Full };
+            var record = CreateEditingRecord("GWPHONECALL", stored, new[] { stateField }, new PhoneCallStateFieldHandlerOpen());
+
+            Assert.Equal("missed_call", record["STATE"].GetValue<string>());
+
+            record["STATE"].SetValue("finished_call");
+
+            Assert.Equal("proceeded", record["STATUS"].GetValue<string>());
+            Assert.Equal("go_out", record["DIRECTION"].GetValue<string>());
+            Assert.Equal("finished_call", record["STATE"].GetValue<string>());
+            Assert.True(record.TryGetWrappedSavingDataObject(out var saving));
+            Assert.True(saving.IsFieldDirty("STATUS"));
+            Assert.True(saving.IsFieldDirty("DIRECTION"));
+
+            // A state the list does not know is stored as a pending outgoing call.
+            record["STATE"].SetValue("no_such_state");
+            Assert.Equal("open", record["STATUS"].GetValue<string>());
+            Assert.Equal("pending_call", record["STATE"].GetValue<string>());
+        }
+
+        [Fact]
+        public void CheckedSettingCutsTextToTheFieldsMaximumLengthAndLeavesReadOnlyFieldsUnchanged()
+        {
+            var stored = new DataObject((ObjectTypeName) "ADDRESS");
+            stored.SetField("NAME", "Old");
+            stored.SetField("TOWN1", "Bonn");
+            var name = new FieldDefinition("NAME", FieldType.String) { Right = FieldRight.Full, MaximumLength = 5, IsDatabaseField = true };
+            var town = new FieldDefinition("TOWN1", FieldType.String) { Right = FieldRight.Read, IsDatabaseField = true };
+            var record = CreateEditingRecord("ADDRESS", stored, new[] { name, town });
+
+            record["NAME"].CheckRightAndSetValue("Schneider");
+            record["TOWN1"].CheckRightAndSetValue("Berlin");
+
+            Assert.Equal("Schne", record["NAME"].GetValue<string>());
+            Assert.Equal("Bonn", record["TOWN1"].GetValue<string>());
+        }
+
+        [Fact]
+        public void GwAddressCountsAsCompanyOnlyWhenTheCompanyFlagIsSetWithoutTheContactFlag()
+        {
+            var handler = new AddressIsCompanyFieldHandlerGw();
+            bool IsCompany(bool companyFlag, bool contactFlag)
+            {
+                var stored = new DataObject((ObjectTypeName) "ADDRESS");
+                stored.SetField("GWISCOMPANY", companyFlag);
+                stored.SetField("GWISCONTACT", contactFlag);
+                var isCompany = new FieldDefinition("ISCOMPANY", FieldType.Boolean) { Right = FieldRight.Full };
+                return CreateEditingRecord("ADDRESS", stored, new[] { isCompany }, handler)["ISCOMPANY"].GetValue<bool>();
+            }
+
+            Assert.True(IsCompany(true, false));
+            Assert.False(IsCompany(true, true));
+            Assert.False(IsCompany(false, false));
+            Assert.Equal(new FieldName[] { "GWISCOMPANY", "GWISCONTACT" }, handler.Dependencies.FieldNames);
+        }
+    }
+}

@@ -1,0 +1,319 @@
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using DorvaLin.Core.Base.Feature;
+using DorvaLin.Core.DSL.ViewModel.Data.Saver.Handler.Primary;
+using DorvaLin.Core.DSL.ViewModel.Data.Saver.Progress;
+using DorvaLin.Core.Framework.Data.Loader;
+using DorvaLin.Core.Framework.Data.Saver;
+using DorvaLin.Core.Framework.Data.Saver.Handler;
+using System.Linq;
+using System.Threading.Tasks;
+using DorvaLin.Core.DSL.Model;
+using DorvaLin.Core.DSL.Model.Data;
+using DorvaLin.Core.Framework.Data;
+using DorvaLin.Core.Framework.Data.FieldHandler;
+using DorvaLin.Core.Framework.Data.Listener;
+using DorvaLin.Core.Framework.Data.Permission.Entry;
+using DorvaLin.Core.Framework.Data.Permission.Invitation;
+using DorvaLin.Core.Framework.Data.Permission.Owner;
+using DorvaLin.Core.Framework.Metadata.PermissionOwner;
+using LorleRix.Backend.Services.Permission;
+using DorvaLin.Core.Framework.Data.Suggestion.Provider;
+using LorleRix.DomainEntity;
+using Xunit;
+
+namespace DorvaLin.Tests
+{
+    /// <summary>
+    /// The data objects of DorvaLin.Core.Framework as CoreDataObjectFactory builds them: a record
+    /// cloned for editing wraps a SavingDataObject, and a field value set on it goes through the
+    /// field's handler into that SavingDataObject, which a save then sends.
+    /// </summary>
+    public class FrameworkDataTests
+    {
+        // No app constructs: no virtual fields, listeners or suggestion providers.
+        private sealed class NoVirtualFields : IVirtualFieldHandlerRepository
+        {
+            public void ExtendObjectTypeDefinitions(IReadOnlyDictionary<ObjectTypeName, ObjectTypeDefinition> objectTypeDefinitions) { }
+            public IVirtualFieldHandler GetFieldHandler(ObjectTypeName objectTypeName, FieldName fieldName) => null;
+            public IEnumerable<FieldName> ResolveDependentFields(ObjectTypeName objectTypeName, FieldName fieldName) => Enumerable.Empty<FieldName>();
+            public IEnumerable<FieldName> ResolveDependentFields(ObjectTypeName objectTypeName, IEnumerable<FieldName> fields) => Enumerable.Empty<FieldName>();
+        }
+
+        private sealed class NoListeners : ICoreDataObjectListenerCollectionFactory
+        {
+            public IReadOnlyCollection<ICoreDataObjectListener> Create(ObjectTypeName objectTypeName, bool editingObject) => new ICoreDataObjectListener[0];
+        }
+
+        private sealed class NoSuggestions : ISuggestionProviderRepository
+        {
+            public bool HasSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => false;
+            public ISuggestionProvider GetSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => null;
+        }
+
+        private static ICoreDataObjectFactory CreateFactory(ObjectTypeDefinitionRepository definitions)
+        {
+            // Services that creating a record and setting a database field do not reach are null.
+            return new CoreDataObjectFactory(null, new NoVirtualFields(), definitions, null, new NoListeners(), null, null, new NoSuggestions(),
+                null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+        }
+
+        [Fact]
+        public void FieldChangeOnAnEditingRecordRaisesItsEventsAndIsWrittenToTheSavingDataObject()
+        {
+            var definitions = new ObjectTypeDefinitionRepository();
+            definitions.ConfigureStubObjectTypeDefinitions(new ObjectTypeName[] { "ADDRESS" });
+            definitions.TryGetObjectType("ADDRESS", out ObjectType address);
+            var factory = CreateFactory(definitions);
+
+            var stored = new DataObject((ObjectTypeName) "ADDRESS");
+            stored.SetField("NAME", "Old Name");
+            var record = factory.CloneForEditing(factory.Create(stored, address));
+            var field = record["NAME"];
+
+            var fieldEvents = new List<ValueChangedEventArgs>();
+            var recordEvents = new List<CoreDataObjectFieldValuesChangedEventArgs>();
+            field.ValueChanged += (sender, eventArgs) => fieldEvents.Add(eventArgs);
+            record.FieldValuesChanged += (coreDataObject, eventArgs) => recordEvents.Add(eventArgs);
+
+            field.SetValue("New Name");
+
+            Assert.Equal("New Name", field.GetValue<string>());
+            Assert.Equal("NAME", (string) Assert.Single(fieldEvents).FieldName);
+            Assert.Contains((FieldName) "NAME", Assert.Single(recordEvents).ChangedFieldNames);
+            Assert.True(record.TryGetWrappedSavingDataObject(out var saving));
+            Assert.True(saving.IsFieldDirty("NAME"));
+            Assert.Equal("New Name", saving.GetField<string>("NAME"));
+            Assert.Equal("Old Name", stored.GetField<string>("NAME"));
+        }
+    
+        [Fact]
+        public void ParticipantInvitationStatesMapBetweenTheSyncPermissionAndTheClientStates()
+        {
+            CorePermissionInvitationStatus StatusOf(InvitationStatus backendStatus)
+                => new CoreExternalPermissionEntry(new SyncPermissionOwner(SyncPermissionOwnerType.EmailAddress, "Ann", "ann@example.org", backendStatus, true)).InvitationStatus;
+
+            Assert.Equal(CorePermissionInvitationStatus.Accepted, StatusOf(InvitationStatus.Accept));
+            Assert.Equal(CorePermissionInvitationStatus.Accepted, StatusOf(InvitationStatus.UserAccept));
+            Assert.Equal(CorePermissionInvitationStatus.Declined, StatusOf(InvitationStatus.UserDecline));
+            Assert.Equal(CorePermissionInvitationStatus.NoResponse, StatusOf(InvitationStatus.NoResponseReceived));
+            Assert.Equal(CorePermissionInvitationStatus.Uninvited, StatusOf(InvitationStatus.Uninvite));
+            Assert.Equal(CorePermissionInvitationStatus.Unknown, StatusOf(InvitationStatus.Unknown));
+
+            // The user's own answers go back as the User values; the other states as the plain ones.
+            Assert.Equal(InvitationStatus.UserDecline, CorePermissionInvitationStatus.Declined.ToBackendUserInvitationStatus());
+            Assert.Equal(InvitationStatus.Decline, CorePermissionInvitationStatus.Declined.ToBackendInvitationStatus());
+            Assert.Equal(InvitationStatus.NoResponseReceived, CorePermissionInvitationStatus.NoResponse.ToBackendUserInvitationStatus());
+            Assert.Equal(InvitationStatus.Uninvite, CorePermissionInvitationStatus.Uninvited.ToBackendInvitationStatus());
+        }
+    
+        private sealed class ServerOwners : DorvaLin.Core.Framework.Metadata.PermissionOwner.IPermissionOwnerRepository
+        {
+            public PermissionOwnerList<UserObject> Users { get; } = new PermissionOwnerList<UserObject>();
+            public PermissionOwnerList<GroupObject> Groups { get; } = new PermissionOwnerList<GroupObject>();
+
+            public Task<PermissionOwnerList<UserObject>> GetAllUsers() => Task.FromResult(Users);
+            public Task<PermissionOwnerList<UserObject>> GetAccessibleUsers(ObjectTypeName objectTypeName) => Task.FromResult(Users);
+            public Task<PermissionOwnerList<GroupObject>> GetAllGroups() => Task.FromResult(Groups);
+            public Task<PermissionOwnerList<GroupObject>> GetAccessibleGroups(ObjectTypeName objectTypeName) => Task.FromResult(Groups);
+            public Task<PermissionOwnerList<ResourceObject>> GetAllResources() => Task.FromResult(new PermissionOwnerList<ResourceObject>());
+            public Task<PermissionOwnerList<ResourceObject>> GetAccessibleResources(ObjectTypeName objectTypeName) => GetAllResources();
+            public Task<IEnumerable<GroupObject>> GetAllGroupsForPermissionOwner(IPermissionObject permissionObject) => Task.FromResult(Enumerable.Empty<GroupObject>());
+            public Task<IEnumerable<IPermissionObject>> GetAssociatedPermissionObjects(IEnumerable<LorleRix.DomainEntity.Permission> permissions) => Task.FromResult(Enumerable.Empty<IPermissionObject>());
+            public Task InitializePermissionOwners() => Task.CompletedTask;
+        }
+
+        [Fact]
+        public async Task PermissionOwnersComeWithTheirGroupsAndMembersAndTheAllUsersGroupStandsForAllUsers()
+        {
+            var server = new ServerOwners();
+            var sales = new GroupObject { Oid = 5, GGUID = "11111111111111111111111111111111", DisplayName = "Sales" };
+            var allUsers = new GroupObject { Oid = -8, GGUID = "22222222222222222222222222222222", DisplayName = "All users" };
+            var ann = new UserObject { Oid = 1, GGUID = "33333333333333333333333333333333", DisplayName = "Ann" };
+            ann.DirectSuperGroups.Add(sales.GGUID);
+            server.Users.Add(ann);
+            server.Groups.Add(sales);
+            server.Groups.Add(allUsers);
+            ICorePermissionOwnerRepository repository = new CorePermissionOwnerRepository(server, new OpenBackendPermissionHandler(null), null);
+
+            Assert.Empty(repository.GetAll());
+            await repository.InitializeAsync();
+
+            Assert.True(repository.GetAll(CorePermissionOwnerType.User).TryGetByGuid(ann.GGUID, out var annOwner));
+            Assert.Equal("Sales", Assert.Single(annOwner.AllGroups).DisplayName);
+            Assert.True(repository.GetAll(CorePermissionOwnerType.Group).TryGetById(5, out var salesOwner));
+            Assert.Same(annOwner, Assert.Single(salesOwner.DirectMembers));
+            var allUsersOwner = repository.GetAllOfTypeOwner(CorePermissionOwnerType.User);
+            Assert.Equal(-8, allUsersOwner.Id);
+            Assert.True(allUsersOwner.AllOfTypeOwner);
+            Assert.False(annOwner.AllOfTypeOwner);
+        }
+
+        /// <summary>
+        /// The backend as the saving handler and the loader call it: an update stores the record
+        /// with a new ETag, and the stored record is read back.
+        /// </summary>
+        public class SavingBackend : DispatchProxy
+        {
+            public ISavingDataObject Sent;
+            public string SentETag;
+            public DataObject Stored;
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                switch (targetMethod.Name)
+                {
+                    case nameof(LorleRix.Backend.IBackend.UpdateDataObject):
+                        Sent = (ISavingDataObject) args[0];
+                        SentETag = Sent.ETag;
+                        Stored = new DataObject(Sent.ObjectTypeName) { ETag = "etag-2" };
+                        foreach (var field in Sent.Fields)
+                            Stored.SetField(field.Key, field.Value);
+                        return Task.FromResult(new DataObjectTag(Sent.ObjectTypeName, Sent.GGUID, Stored.ETag));
+                    case nameof(LorleRix.Backend.IBackend.GetDataObject):
+                        return Task.FromResult<IDataObject>(Stored);
+                }
+                throw new System.NotSupportedException(targetMethod.Name);
+            }
+        }
+
+        /// <summary>Every feature (of the app or the server) is off.</summary>
+        public class FeaturesOff : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+                => targetMethod.ReturnType == typeof(bool) ? (object) false : Create(targetMethod.ReturnType, typeof(FeaturesOff));
+        }
+
+        /// <summary>Answers every call with nothing: null, zero, false, an empty sequence or a done task.</summary>
+        public class Nothing : DispatchProxy
+        {
+            internal static object Of(System.Type type)
+            {
+                if (type == typeof(void))
+                    return null;
+                if (type == typeof(Task))
+                    return Task.CompletedTask;
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
+                    return typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(type.GetGenericArguments()[0])
+                        .Invoke(null, new[] { Of(type.GetGenericArguments()[0]) });
+                if (type.IsArray)
+                    return System.Array.CreateInstance(type.GetElementType(), 0);
+                if (type.IsGenericType && type.IsInterface && type.GetGenericArguments().Length == 1
+                    && type.IsAssignableFrom(type.GetGenericArguments()[0].MakeArrayType()))
+                    return System.Array.CreateInstance(type.GetGenericArguments()[0], 0);
+                return type.IsValueType ? System.Activator.CreateInstance(type) : null;
+            }
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args) => Of(targetMethod.ReturnType);
+        }
+
+        // The factory with the services its data handlers use; those this save does not need answer nothing.
+        private static ICoreDataObjectFactory CreateFactoryWithHandlerServices(ObjectTypeDefinitionRepository definitions, LorleRix.Backend.IBackend backend)
+        {
+            var given = new Dictionary<System.Type, object>
+            {
+                { typeof(IVirtualFieldHandlerRepository), new NoVirtualFields() },
+                { typeof(IObjectTypeDefinitionRepository), definitions },
+                { typeof(ICoreDataObjectListenerCollectionFactory), new NoListeners() },
+                { typeof(ISuggestionProviderRepository), new NoSuggestions() },
+                { typeof(LorleRix.Backend.IBackend), backend },
+                { typeof(LorleRix.Backend.Server.Feature.IServerFeatureSet), DispatchProxy.Create<LorleRix.Backend.Server.Feature.IServerFeatureSet, FeaturesOff>() },
+            };
+            var constructor = typeof(CoreDataObjectFactory).GetConstructors().Single();
+            var arguments = constructor.GetParameters()
+                .Select(parameter => given.TryGetValue(parameter.ParameterType, out var service)
+                    ? service
+                    : NothingOrNull(parameter.ParameterType))
+                .ToArray();
+            return (ICoreDataObjectFactory) constructor.Invoke(arguments);
+        }
+
+        // Interfaces with internal members can't be answered by a proxy; those stay null.
+        private static object NothingOrNull(System.Type type)
+        {
+            try
+            {
+                return DispatchProxy.Create(type, typeof(Nothing));
+            }
+            catch (System.TypeLoadException)
+            {
+                return null;
+            }
+        }
+
+        // What 017's DataObjectSavingProgressFactory gives for a save that is not interactive.
+        private sealed class BackgroundProgress : DorvaLin.Core.Framework.Data.Saver.Progress.IDataObjectSavingProgressFactory
+        {
+            public DorvaLin.Core.Framework.Data.Saver.Progress.IDataObjectSavingProgress CreateProgress(IDataObjectSavingHandler savingHandler, bool interactive)
+                => new BackgroundDataObjectSavingProgress();
+        }
+
+        private sealed class Handlers : IDataObjectSavingHandlerRepository
+        {
+            public IEnumerable<IDataObjectPrimarySavingHandler> PrimaryHandlers { get; set; }
+            public IEnumerable<IDataObjectSecondarySavingHandler> SecondaryHandlers { get; set; }
+        }
+
+        // Records the GUID and ETag a secondary handler is given after the primary save.
+        private sealed class RecordingSecondaryHandler : IDataObjectSecondarySavingHandler
+        {
+            public string SeenGuid;
+            public string SeenETag;
+            public bool VisualizeSavingProgress => false;
+            public string ProgressCaption => string.Empty;
+            public bool Cancelable => false;
+            public bool RequiresUpToDateEtag => true;
+            public bool EtagChangesAfterSaving => true;
+            public Task<bool> CanHandleAsync(ICoreDataObject coreDataObject, ISavingDataObject savingDataObject) => Task.FromResult(true);
+            public bool IsDirty(ICoreDataObject coreDataObject, ISavingDataObject savingDataObject) => true;
+            public void ClearDirty(ICoreDataObject coreDataObject, ISavingDataObject savingDataObject) { }
+            public Task SaveAsync(ICoreDataObject coreDataObject, ISavingDataObject savingDataObject, CancellationToken? cancellationToken)
+            {
+                SeenGuid = savingDataObject.GGUID;
+                SeenETag = savingDataObject.ETag;
+                return Task.CompletedTask;
+            }
+        }
+
+        [Fact]
+        public async Task ChangedRecordSavedThroughTheRepositoryReachesTheBackendThroughItsSavingHandler()
+        {
+            var definitions = new ObjectTypeDefinitionRepository();
+            definitions.ConfigureStubObjectTypeDefinitions(new ObjectTypeName[] { "ADDRESS" });
+            definitions.TryGetObjectType("ADDRESS", out ObjectType address);
+            var backend = DispatchProxy.Create<LorleRix.Backend.IBackend, SavingBackend>();
+            var factory = CreateFactoryWithHandlerServices(definitions, backend);
+            var server = (SavingBackend) (object) backend;
+            var secondary = new RecordingSecondaryHandler();
+            var handlers = new Handlers
+            {
+                PrimaryHandlers = new IDataObjectPrimarySavingHandler[] { new UpdateDataObjectHandler(backend, DispatchProxy.Create<IFeatureSet, FeaturesOff>()) },
+                SecondaryHandlers = new IDataObjectSecondarySavingHandler[] { secondary },
+            };
+            var tracker = new ObjectTypeTracker();
+            IDataObjectRepository repository = new DataObjectRepository(new CoreDataObjectLoader(backend, null, null, null, null, null, null), factory,
+                new CoreDataObjectSaver(handlers, new BackgroundProgress(), new CoreDataObjectLoader(backend, null, null, null, null, null, null)),
+                backend, tracker);
+            var addressesChanged = tracker.GetUpdateTrackerToken("ADDRESS");
+
+            var stored = new DataObject((ObjectTypeName) "ADDRESS") { ETag = "etag-1" };
+            stored.SetField("GGUID", "44444444444444444444444444444444");
+            stored.SetField("NAME", "Old Name");
+            var record = factory.CloneForEditing(factory.Create(stored, address));
+            record["NAME"].SetValue("New Name");
+
+            var saved = await repository.UpdateAsync(record, interactive: false);
+
+            Assert.True(server.Sent.IsFieldDirty("NAME"));
+            Assert.Equal("New Name", server.Stored.GetField<string>("NAME"));
+            Assert.Equal("etag-1", server.SentETag);
+            // The primary handler's result gives the secondary handlers the record's GUID and new ETag.
+            Assert.Equal("44444444444444444444444444444444", secondary.SeenGuid);
+            Assert.Equal("etag-2", secondary.SeenETag);
+            Assert.Equal("New Name", saved["NAME"].GetValue<string>());
+            Assert.False(saved.IsEditingObject);
+            Assert.True(addressesChanged.HasChanges());
+        }
+    }
+}
