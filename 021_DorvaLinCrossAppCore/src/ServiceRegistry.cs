@@ -239,7 +239,8 @@ namespace DorvaLin.CrossApp.Core
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.IFieldWidgetExtensionFactory, DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.FieldWidgetExtensionFactory>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Widget.Calendar.ICalendarRowHeightProvider, DorvaLin.Core.DSL.ViewModel.Widget.Calendar.CalendarRowHeightProvider>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Data.Permissions.IAccessRightRepository, DorvaLin.Core.DSL.ViewModel.Data.Permissions.AccessRightRepository>();
-            IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Service.ErrorHandling.IGeneralExceptionHandler, DorvaLin.Core.DSL.ViewModel.Service.ErrorHandling.GeneralExceptionHandler>();
+            IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Service.ErrorHandling.IGeneralExceptionHandler, DorvaLin.Core.DSL.ViewModel.GeneralExceptionHandling.GeneralExceptionHandler>();
+            IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.GeneralExceptionHandling.IGeneralExceptionHandler, DorvaLin.Core.DSL.ViewModel.GeneralExceptionHandling.GeneralExceptionHandler>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Widget.Map.IMapPopupContentProvider, DorvaLin.Core.DSL.ViewModel.Widget.Map.MapPopupContentProvider>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Features.LinkActivation.ILinkActivationService, DorvaLin.Core.DSL.ViewModel.Features.LinkActivation.LinkActivationService>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Features.ProtocolActivation.IProtocolHandlerService, DorvaLin.Core.DSL.ViewModel.Features.ProtocolActivation.ProtocolHandlerService>();

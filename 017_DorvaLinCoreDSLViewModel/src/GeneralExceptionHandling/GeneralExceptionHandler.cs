@@ -7,7 +7,7 @@ using LorleRix.Backend.Exceptions;
 
 namespace DorvaLin.Core.DSL.ViewModel.GeneralExceptionHandling
 {
-	public class GeneralExceptionHandler : IGeneralExceptionHandler
+	public class GeneralExceptionHandler : IGeneralExceptionHandler, Service.ErrorHandling.IGeneralExceptionHandler
 	{
 		private readonly IDialogManager _dialogManager;
 
