@@ -315,5 +315,64 @@ namespace DorvaLin.Tests
             Assert.False(saved.IsEditingObject);
             Assert.True(addressesChanged.HasChanges());
         }
+
+        // A custom navigation target (e.g. a map or a scanner) for one intent only.
+        private sealed class MapNavigationFactory : DorvaLin.Core.Framework.Navigation.ICustomNavigationRequestFactory
+        {
+            public bool CanCreate(DorvaLin.Core.Framework.Form.IFormViewModel sourceForm, DorvaLin.Core.DSL.Model.Widget.Property.IntentProperty intentProperty) => intentProperty.Id == "map.show";
+
+            public bool TryCreate(DorvaLin.Core.Framework.Form.IFormViewModel sourceForm, DorvaLin.Core.DSL.Model.Widget.Property.IntentProperty intentProperty,
+                DorvaLin.Core.Framework.Navigation.NavigationFlags navigationFlags, out DorvaLin.Core.Framework.Navigation.NavigationRequest navigationRequest)
+            {
+                navigationRequest = new DorvaLin.Core.Framework.Navigation.NavigationRequest(null, sourceForm, null, navigationFlags);
+                return true;
+            }
+        }
+
+        // No in-app defines a transition for any intent.
+        private sealed class NoTransitions : DorvaLin.Core.Framework.Navigation.ITransitionResolverService
+        {
+            public IEnumerable<DorvaLin.Core.Framework.Navigation.Transition> GetPossibleTransitionsForIntent(string sourceInAppId,
+                DorvaLin.Core.DSL.Model.Widget.Property.IntentProperty intentProperty, bool considerTransitionsFromSourceInAppOnly = false)
+                => Enumerable.Empty<DorvaLin.Core.Framework.Navigation.Transition>();
+
+            public IEnumerable<DorvaLin.Core.Framework.Navigation.Transition> GetAllTransitionsForIntent(DorvaLin.Core.DSL.Model.Widget.Property.IntentProperty intentProperty)
+                => Enumerable.Empty<DorvaLin.Core.Framework.Navigation.Transition>();
+        }
+
+        [Fact]
+        public void IntentLeadsToTheCustomNavigationTargetFirstAndToAnInvalidNavigationWhenNothingMatches()
+        {
+            var decisions = new DorvaLin.Core.Framework.Navigation.NavigationDecisionService(null, new NoTransitions(), null, null);
+            decisions.RegisterFactory(new MapNavigationFactory());
+            var options = new DorvaLin.Core.Framework.Navigation.NavigationOptions(DorvaLin.Core.Framework.Navigation.NavigationFlags.AppNavigation);
+
+            var request = decisions.CreateNavigationRequest(null, new DorvaLin.Core.DSL.Model.Widget.Property.IntentProperty("map.show"), options);
+
+            Assert.Equal(DorvaLin.Core.Framework.Navigation.NavigationFlags.AppNavigation, request.Flags);
+            Assert.True(decisions.HasNavigationTarget(null, new DorvaLin.Core.DSL.Model.Widget.Property.IntentProperty("map.show"), null));
+            Assert.False(decisions.HasNavigationTarget(null, new DorvaLin.Core.DSL.Model.Widget.Property.IntentProperty("address.open"), null));
+            var error = Assert.Throws<DorvaLin.Core.Framework.Navigation.InvalidNavigationException>(
+                () => decisions.CreateNavigationRequest(null, new DorvaLin.Core.DSL.Model.Widget.Property.IntentProperty("address.open"), options));
+            Assert.Contains("address.open", error.Message);
+        }
+
+        [Fact]
+        public async Task EditingRecordValidatesItsMandatoryFieldUntilTheFieldHasAValue()
+        {
+            var definitions = new ObjectTypeDefinitionRepository();
+            definitions.ConfigureStubObjectTypeDefinitions(new ObjectTypeName[] { "ADDRESS" });
+            definitions.TryGetObjectType("ADDRESS", out ObjectType address);
+            definitions.TryGetObjectTypeDefinition("ADDRESS", out IObjectTypeDefinition addressDefinition);
+            ((ObjectTypeDefinition) addressDefinition).AddField(new FieldDefinition("NAME", FieldType.Text) { IsDatabaseField = true, Mandatory = true });
+            var factory = CreateFactory(definitions);
+
+            var record = factory.CloneForEditing(factory.Create(new DataObject((ObjectTypeName) "ADDRESS"), address));
+
+            var issue = Assert.Single(await record.ValidateAsync(DorvaLin.Core.Framework.Data.Validation.CoreDataValidationType.Metadata));
+            Assert.Equal(DorvaLin.Core.Framework.Common.Validation.Data.ValidationIssueLevel.Error, issue.Level);
+            record["NAME"].SetValue("Ada");
+            Assert.Empty(await record.ValidateAsync(DorvaLin.Core.Framework.Data.Validation.CoreDataValidationType.Metadata));
+        }
     }
 }

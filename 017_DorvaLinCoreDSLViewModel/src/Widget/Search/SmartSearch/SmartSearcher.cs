@@ -68,6 +68,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
             return new SmartSearcherParameters(CalculateAvailableObjectTypeNames().ToArray());
         }
 
+        private IEnumerable<ObjectTypeName> CalculateAvailableObjectTypeNames()
+        {
+            // The configured types that the metadata knows, in the configured order, without the blocked ones.
+            var configuredObjectTypeNames = _session.Settings?.SmartSearch?.ObjectTypes ?? Enumerable.Empty<ObjectTypeName>();
+            return configuredObjectTypeNames.Intersect(_objectTypeDefinitionRepository.ObjectTypeNames).Except(_blacklistedObjectTypeNames);
+        }
+
         public IEnumerable<ObjectTypeName> SearchableObjectTypeNames => Parameters.ObjectTypeNames;
 
         public bool TrySplitFilterFromSearchTerm(string enteredSearchTerm, out ObjectTypeName objectTypeName, out string searchTerm)
