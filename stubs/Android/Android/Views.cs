@@ -471,25 +471,7 @@ namespace Android.Views
 
         public virtual void AddView(View child, int index, LayoutParams @params)
         {
-            if (child.Parent != null)
-            {
-                throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
-            }
-            child.LayoutParameters = @params;
-            if (index < 0 || index > _children.Count)
-            {
-                _children.Add(child);
-            }
-            else
-            {
-                _children.Insert(index, child);
-            }
-            child.Parent = this;
-            if (IsAttachedToWindow)
-            {
-                child.DispatchAttachedToWindow();
-            }
-            OnViewAdded(child);
+            AddViewInLayout(child, index, @params, false);
             RequestLayout();
         }
 
