@@ -130,5 +130,23 @@ namespace DorvaLin.Tests
             Assert.False(IsCompany(false, false));
             Assert.Equal(new FieldName[] { "GWISCOMPANY", "GWISCONTACT" }, handler.Dependencies.FieldNames);
         }
+
+        [Fact]
+        public async System.Threading.Tasks.Task OpenPositionDropsTheFieldsTheServerRejectsBeforeItIsSaved()
+        {
+            var stored = new DataObject((ObjectTypeName) "GWOPPORTUNITYPOS");
+            stored.SetField("ISGROUP", true);
+            stored.SetField("POSITIONINGROUP", 2);
+            stored.SetField("FOREIGNEDITPERMISSION", 1);
+            stored.SetField("QUANTITY", 3m);
+            var record = CreateEditingRecord("GWOPPORTUNITYPOS", stored, new FieldDefinition[0]);
+
+            await new DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin.OpportunityPositionFieldRemoveListenerOpen().OnBeforeSave(record);
+
+            Assert.False(record.WrappedDataObject.ContainsField("ISGROUP"));
+            Assert.False(record.WrappedDataObject.ContainsField("POSITIONINGROUP"));
+            Assert.False(record.WrappedDataObject.ContainsField("FOREIGNEDITPERMISSION"));
+            Assert.True(record.WrappedDataObject.ContainsField("QUANTITY"));
+        }
     }
 }

@@ -7,7 +7,7 @@ using DorvaLin.Core.Base.Theming;
 using DorvaLin.Core.DSL.ViewModel.Data.Hierarchy;
 using DorvaLin.Core.DSL.ViewModel.Data.Initializer.TortaVel;
 using DorvaLin.Core.DSL.ViewModel.Data.Linking;
-using DorvaLin.Core.DSL.ViewModel.Data.Wrapper;
+using DorvaLin.Core.DSL.ViewModel.Data.DependentObjects;
 using DorvaLin.Core.DSL.ViewModel.Service.Download.Strategy;
 using DorvaLin.Core.DSL.ViewModel.Service.PhoneCall;
 using DorvaLin.Core.DSL.ViewModel.Widget.Cockpit;

@@ -194,7 +194,7 @@ namespace DorvaLin.Android.Core
 
 			IOC.RegisterSingletonLazy<IDocumentFileEditStrategy, UnchangedFilePickingDocumentFileEditStrategy>();
 
-			IOC.RegisterSingletonLazy<IWebAppStyleProvider, WebAppStyleProvider>();
+			IOC.RegisterSingletonLazy<IWebAppPlatformStyleProvider, WebAppStyleProvider>();
 
 			IOC.RegisterSingletonLazy<IWebAppDialogManager, WebAppDialogManager>();
 

@@ -212,7 +212,7 @@ namespace DorvaLin.Core.CrossApplication
             // the value at registration time.
             IOC.RegisterSingletonLazy<ISession>(() => Session);
 
-            IOC.RegisterSingletonLazy<ICountryHandler, CountryHandler>();
+            IOC.RegisterSingletonLazy<ICountryRepository, CountryRepository>();
             IOC.RegisterSingletonLazy<IAvailabilitySet, AvailabilitySet>();
             IOC.RegisterSingletonLazy<IAppConfiguration, AppConfiguration>();
 
@@ -284,26 +284,20 @@ namespace DorvaLin.Core.CrossApplication
             IOC.RegisterSingletonLazy<IPermissionOwnerRepository, PermissionOwnerRepository>();
 
             IOC.RegisterSingletonLazy<ICurrencyService, CurrencyService>();
-            IOC.RegisterSingletonLazy<IValueFormatterService, ValueFormatterService>();
-            IOC.RegisterSingletonLazy<Framework.Data.Formatting.Duration.IDurationFieldFormatter, Framework.Data.Formatting.Duration.DurationFieldFormatter>();
 
             IOC.RegisterSingletonLazy<IObjectTypeTracker, ObjectTypeTracker>();
             // Fully qualified to pick the team filter factory from the framework data namespace
             // explicitly.
             IOC.RegisterSingletonLazy<Core.Framework.Data.ITeamFilterFactory, Core.Framework.Data.TeamFilterFactory>();
-            IOC.RegisterSingletonLazy<IDateFormatter, DateFormatter>();
 
-            IOC.RegisterSingletonLazy<IDefinitionModifierService, DefinitionModifierService>();
 
             IOC.RegisterSingletonLazy<ICoreDataObjectListenerCollectionFactory, CoreDataObjectListenerCollectionFactory>();
             IOC.RegisterSingletonLazy<IVirtualFieldHandlerRepository, VirtualFieldHandlerRepository>();
             IOC.RegisterSingletonLazy<Core.Framework.Data.Suggestion.Provider.ISuggestionProviderRepository, Core.Framework.Data.Suggestion.Provider.SuggestionProviderRepository>();
 
-            IOC.RegisterSingletonLazy<Framework.Data.Loader.ICoreDataObjectLoader, Framework.Data.Loader.CoreDataObjectLoader>();
 
             IOC.RegisterSingletonLazy<Framework.Form.IFormModifierService, Framework.Form.FormModifierService>();
             IOC.RegisterSingletonLazy<ILayoutModifierService, LayoutModifierService>();
-            IOC.RegisterSingletonLazy<Framework.Layout.History.IHistoryManipulatorFactory, Framework.Layout.History.HistoryManipulatorFactory>();
 
             IOC.RegisterSingletonLazy<INavigationService, NavigationService>();
             IOC.RegisterSingletonLazy<ITransitionResolverService, TransitionResolverService>();
@@ -313,7 +307,6 @@ namespace DorvaLin.Core.CrossApplication
             IOC.RegisterSingletonLazy<IFieldResolverService, FieldResolverService>();
 
             IOC.RegisterSingletonLazy<IWebAppFactory, WebAppFactory>();
-            IOC.RegisterSingletonLazy<IWebAppNavigationFactory, WebAppNavigationFactory>();
 
             IOC.RegisterSingletonLazy<IScriptLibraryRepository, ScriptLibraryRepository>();
 
@@ -322,8 +315,9 @@ namespace DorvaLin.Core.CrossApplication
             // Framework service declarations are registered at this point in the sequence, between
             // the radial menu factory and the context services.
             RegisterServiceDeclarations(FrameworkAssemblyInfo.ServiceDeclarations);
+            // These declare the framework's own services (value, date and duration formatting, definition modifier,
+            // data object loader, history manipulator, web app navigation, context factory), which are internal to it.
 
-            IOC.RegisterSingletonLazy<IContextFactory, ContextFactory>();
             // The interface comes from the framework context namespace, while the implementation
             // comes from the view model context namespace. Both namespaces are imported, so the
             // full names make clear which type is meant on each side.

@@ -7,7 +7,7 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.ViewModel.Converter.ServerDateTime;
 using DorvaLin.Core.DSL.ViewModel.Data.Initializer.TortaVel;
 using DorvaLin.Core.DSL.ViewModel.Data.Linking;
-using DorvaLin.Core.DSL.ViewModel.Data.Wrapper;
+using DorvaLin.Core.DSL.ViewModel.Data.DependentObjects;
 using DorvaLin.Core.DSL.ViewModel.Login;
 using DorvaLin.Core.DSL.ViewModel.Login.Information;
 using DorvaLin.Core.DSL.ViewModel.Service;

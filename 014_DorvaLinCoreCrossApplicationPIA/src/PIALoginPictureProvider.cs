@@ -15,7 +15,7 @@ namespace DorvaLin.Core.CrossApplication.PIA
         /// </summary>
         protected override string DefaultHeroResourceName { get; } = "login_product_logo";
 
-        public PIALoginPictureProvider(IInAppDefinitionRepository inAppDefinitionRepository, IStorageItemRepository storageItemRepository,
+        public PIALoginPictureProvider(IDefinitionRepository inAppDefinitionRepository, IStorageItemRepository storageItemRepository,
             IBackend backend) : base(inAppDefinitionRepository, storageItemRepository, backend)
         {
         }

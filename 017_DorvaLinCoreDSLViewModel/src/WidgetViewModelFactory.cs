@@ -86,12 +86,12 @@ namespace DorvaLin.Core.DSL.ViewModel
    public class WidgetViewModelFactory : IWidgetViewModelFactory
    {
       private readonly IConditionHandlerRepository _conditionHandlerRepository;
-      private readonly Widget.Field.IFieldWidgetViewModelFactory _fieldWidgetViewModelFactory;
+      private readonly Framework.Widget.Field.IFieldWidgetViewModelFactory _fieldWidgetViewModelFactory;
       private readonly Widget.Header.IToolbarItemViewModelFactory _toolbarItemViewModelFactory;
 
       public WidgetViewModelFactory(
          IConditionHandlerRepository conditionHandlerRepository,
-         Widget.Field.IFieldWidgetViewModelFactory fieldWidgetViewModelFactory,
+         Framework.Widget.Field.IFieldWidgetViewModelFactory fieldWidgetViewModelFactory,
          Widget.Header.IToolbarItemViewModelFactory toolbarItemViewModelFactory)
       {
          _conditionHandlerRepository = conditionHandlerRepository;
@@ -102,15 +102,20 @@ namespace DorvaLin.Core.DSL.ViewModel
       public WidgetViewModel CreateWidgetViewModel(
          IBaseWidgetDefinition widgetDefinition,
          IFormViewModel formViewModel,
-         IContext context,
-         ICustomWidgetFactory customWidgetFactory)
+         IContext context = null,
+         FormState? modeOverride = null,
+         ICustomWidgetFactory customWidgetFactory = null)
       {
+         // Without an explicit context the form's own context is used (IWidgetViewModelFactory).
+         context = context ?? formViewModel?.Context;
+
          // Children are built before the parent's own model exists. If no model is found for this
          // element the whole subtree built here is thrown away and null is returned.
          var childViewModels = CreateChildViewModels(
             widgetDefinition,
             formViewModel,
             context,
+            modeOverride,
             customWidgetFactory);
 
          var viewModel = CreateViewModel(
@@ -123,6 +128,12 @@ namespace DorvaLin.Core.DSL.ViewModel
          // The caller then leaves it out, and a parent built through CreateChildViewModels simply
          // has one child fewer.
          if (viewModel == null) return null;
+
+         // The mode is set before Initialize, so overrides of Initialize already see it.
+         if (modeOverride.HasValue)
+         {
+            viewModel.Mode = modeOverride.Value;
+         }
 
          // Initialize must run before InitializeConditions, so the condition handlers see a model
          // that already holds its definition and form.
@@ -153,6 +164,7 @@ namespace DorvaLin.Core.DSL.ViewModel
          IBaseWidgetDefinition parentWidgetDefinition,
          IFormViewModel formViewModel,
          IContext context,
+         FormState? modeOverride,
          ICustomWidgetFactory customWidgetFactory)
       {
          var childDefinitions = parentWidgetDefinition.CollectChildren();
@@ -166,6 +178,7 @@ namespace DorvaLin.Core.DSL.ViewModel
                childDefinition,
                formViewModel,
                context,
+               modeOverride,
                customWidgetFactory);
 
             if (viewModel != null)

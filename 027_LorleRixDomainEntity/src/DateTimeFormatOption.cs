@@ -18,6 +18,12 @@ namespace LorleRix.DomainEntity
         
         TimeOnly = 1 << 12,
         
-        Duration = 1 << 13
+        Duration = 1 << 13,
+
+        /// <summary>
+        /// An end date that is a deadline (TodoObjectInitializer fills it with today). Its bit is not in the
+        /// server's precision values known here, so no field definition carries it yet.
+        /// </summary>
+        Deadline = 1 << 14
     }
 }

@@ -1,6 +1,7 @@
+using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 using VelreRa.Extensions;
-using DorvaLin.Core.Base.Enumeration;
 using DorvaLin.Core.Drawing.Interface;
 using NGraphics;
 
@@ -29,6 +30,14 @@ namespace DorvaLin.Android.Core.Platform
         {
             var stream = _containingAssembly.FindAndReadResourceStream(imagePath);
             return _currentPlatform.LoadImage(stream);
+        }
+
+        /// <summary>
+        /// The resource's stream as it is stored, for callers that decode it themselves.
+        /// </summary>
+        public Task<Stream> GetImageStream(string imagePath)
+        {
+            return Task.FromResult(_containingAssembly.FindAndReadResourceStream(imagePath));
         }
     }
 }

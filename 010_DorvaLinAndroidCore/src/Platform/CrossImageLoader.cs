@@ -29,7 +29,7 @@ namespace DorvaLin.Android.Core.Platform
 		/// </summary>
 		public static IPlatformImageLoader Instance => _instance ?? (_instance = IOC.Resolve<IPlatformImageLoader>());
 
-		public CrossImageLoader(ITaskExecutor taskExecutor, IMainThreadDispatcher mainThreadDispatcher) : base(taskExecutor, mainThreadDispatcher)
+		public CrossImageLoader(DorvaLin.Core.Base.Interface.ICrossDispatcher crossDispatcher, IMainThreadDispatcher mainThreadDispatcher) : base(crossDispatcher, mainThreadDispatcher)
 		{
 		}
 
@@ -61,7 +61,7 @@ namespace DorvaLin.Android.Core.Platform
 			return Task.FromResult<ICrossBitmap>(new CrossBitmap(drawable, true));
 		}
 
-		protected override Task<ICrossBitmap> LoadBitmapFromStreamAsync(Stream stream, CrossBitmapDecodeOptions decodeOptions)
+		protected Task<ICrossBitmap> LoadBitmapFromStreamAsync(Stream stream, CrossBitmapDecodeOptions decodeOptions)
 		{
 			var drawable = CreateDrawable(decodeOptions, bitmapOptions =>
 			{

@@ -16,7 +16,7 @@ namespace DorvaLin.Android.Core.Platform
 	{
 		private static readonly ILogger Logger = LogManager.Get<DialogManager>();
 
-		public DialogManager(ITaskExecutor taskExecutor) : base(taskExecutor)
+		public DialogManager(DorvaLin.Core.Base.Interface.ICrossDispatcher crossDispatcher) : base(crossDispatcher)
 		{
 		}
 

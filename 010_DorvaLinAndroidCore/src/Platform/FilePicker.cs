@@ -17,7 +17,7 @@ using DorvaLin.Core.DSL.ViewModel.Service.MediaPicking;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Layout.Popup;
-using DorvaLin.Core.Storage.LocalFileStorage;
+using DorvaLin.Core.Storage.Files;
 using Uri = Android.Net.Uri;
 
 namespace DorvaLin.Android.Core.Platform

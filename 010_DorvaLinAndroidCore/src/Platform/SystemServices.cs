@@ -148,6 +148,34 @@ namespace DorvaLin.Android.Core.Platform
             return "application/octet-stream";
         }
 
+        /// <summary>
+        /// Offers the file to other apps through the system share sheet; the filename is the title
+        /// shown with it.
+        /// </summary>
+        public override Task ShareFileAsync(ICrossPlatformFile file, string filename = null)
+        {
+            var intent = CreateIntent(Intent.ActionSend, null, ActivityFlags.GrantReadUriPermission);
+            intent.SetType(GuessMimeTypeForFileExport(file, null));
+            intent.PutExtra(Intent.ExtraStream, CreateDocumentFileUri(file));
+            intent.PutExtra(Intent.ExtraTitle, string.IsNullOrEmpty(filename) ? file.Name : filename);
+
+            LaunchIntent(AppActivity.Instance, Intent.CreateChooser(intent, string.IsNullOrEmpty(filename) ? file.Name : filename));
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Offers the link as plain text through the system share sheet.
+        /// </summary>
+        public override Task ShareUriAsync(System.Uri uri)
+        {
+            var intent = new Intent(Intent.ActionSend);
+            intent.SetType("text/plain");
+            intent.PutExtra(Intent.ExtraText, uri.AbsoluteUri);
+
+            LaunchIntent(AppActivity.Instance, Intent.CreateChooser(intent, (string)null));
+            return Task.CompletedTask;
+        }
+
         protected override void PlatformOpenUri(System.Uri uri)
         {
             Intent intent = new Intent(Intent.ActionView, global::Android.Net.Uri.Parse(uri.AbsoluteUri));

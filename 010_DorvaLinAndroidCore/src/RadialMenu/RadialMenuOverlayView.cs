@@ -62,8 +62,8 @@ namespace DorvaLin.Android.Core.RadialMenu
 			// When the gesture has finished, the menu opens in both directions; while it is still
 			// running, the menu grows from the centre out.
 			var displayBehaviour = openRadialMenuParameter.GestureFinished
-				? RadialMenuDisplayBehaviour.BothDirections
-				: RadialMenuDisplayBehaviour.FromCenterOut;
+				? RadialMenuDisplayBehaviour.AutoMove
+				: RadialMenuDisplayBehaviour.SemiAutoMove;
 
 			// A centre point at the origin means that none was given, so the default position is
 			// used.
@@ -80,12 +80,12 @@ namespace DorvaLin.Android.Core.RadialMenu
 
 		private RadialMenuItem CreateRadialMenuItem(RadialMenuViewModel radialMenuViewModel, RadialMenuItemViewModel radialMenuItemViewModel)
 		{
-			var iconResourceId = Context.GetDrawableId(radialMenuItemViewModel.Icon);
+			var icon = radialMenuItemViewModel.Icon;
 			var color = radialMenuItemViewModel.Color.ToAndroidColor();
 
 			var menuItem = new RadialMenuItem(
 				radialMenuItemViewModel.Title,
-				iconResourceId,
+				icon,
 				new OnRadialMenuItemClickListener(() => radialMenuViewModel.ExecuteItemCommand.ExecuteAsync(radialMenuItemViewModel)),
 				radialMenuItemViewModel.Enabled,
 				color

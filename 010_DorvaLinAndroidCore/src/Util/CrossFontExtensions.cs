@@ -6,17 +6,17 @@ namespace DorvaLin.Android.Core.Util
     public static class CrossFontExtensions
     {
         /// <summary>
-        /// Any style not listed, including regular, maps to Normal.
+        /// Regular is the bold weight of the app's light font; Light maps to Normal.
         /// </summary>
         public static TypefaceStyle ToNativeFontStyle(this CrossFontStyle style)
         {
             switch (style)
             {
-                case CrossFontStyle.Bold:
+                case CrossFontStyle.Regular:
                     return TypefaceStyle.Bold;
-                case CrossFontStyle.BoldItalic:
+                case CrossFontStyle.RegularItalic:
                     return TypefaceStyle.BoldItalic;
-                case CrossFontStyle.Italic:
+                case CrossFontStyle.LightItalic:
                     return TypefaceStyle.Italic;
                 default:
                     return TypefaceStyle.Normal;

@@ -86,7 +86,7 @@ namespace DorvaLin.Android.Core.Util
             {
                 return true;
             }
-            return resources.Configuration?.Keyboard != KeyboardType.Nokeys;
+            return resources.Configuration?.Keyboard != global::Android.Content.Res.KeyboardType.Nokeys;
         }
 
         private static InputMethodManager GetInputMethodManager(this Context context)

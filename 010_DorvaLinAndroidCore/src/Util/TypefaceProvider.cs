@@ -17,13 +17,13 @@ namespace DorvaLin.Android.Core.Util
                 string appendName;
                 switch (style)
                 {
-                    case CrossFontStyle.Bold_Italic:
+                    case CrossFontStyle.LightItalic:
                         appendName = "LightItalic";
                         break;
                     case CrossFontStyle.Regular:
                         appendName = "Regular";
                         break;
-                    case CrossFontStyle.Italic:
+                    case CrossFontStyle.RegularItalic:
                         appendName = "Italic";
                         break;
                     default:

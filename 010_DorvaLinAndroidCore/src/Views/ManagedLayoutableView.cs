@@ -31,8 +31,8 @@ namespace DorvaLin.Android.Core.Views
             // A spec stored by MeasureManaged wins over the native specs, so a managed caller's
             // exact point values are never lost to a pixel round trip.
             var crossMeasureSpec = _measureSizeSpec ?? new CrossSizeSpec(
-               widthMeasureSpec.ToCrossDimensionSpec(Context, AutoWidth),
-               heightMeasureSpec.ToCrossDimensionSpec(Context));
+               GraphicsPrimitiveExtensions.ToCrossDimensionSpec(widthMeasureSpec, Context, AutoWidth),
+               GraphicsPrimitiveExtensions.ToCrossDimensionSpec(heightMeasureSpec, Context));
 
             var nativeSize = OnMeasure(crossMeasureSpec).ToNativeSize(Context);
             SetMeasuredDimension(nativeSize.Width, nativeSize.Height);

@@ -228,13 +228,24 @@ namespace DorvaLin.Android.Core.Watch
             WearableClass.CapabilityApi.RemoveCapabilityListener(_apiClient, this, _capabilityWatchApp);
         }
 
+        /// <summary>
+        /// Raised when the watch app comes into reach, so it is given its content at once.
+        /// </summary>
+        public event EventHandler SyncRequested;
+
         public void OnCapabilityChanged(ICapabilityInfo capabilityInfo)
         {
+            var wasAvailable = _watchAppAvailable;
             // Available whenever at least one node advertises the watch app capability.
             _watchAppAvailable = capabilityInfo.Nodes.Any();
 
             if (_watchAppAvailable)
             {
+                if (!wasAvailable)
+                {
+                    SyncRequested?.Invoke(this, EventArgs.Empty);
+                }
+
                 Logger.Info("Successfully connected to watch app");
             }
             else

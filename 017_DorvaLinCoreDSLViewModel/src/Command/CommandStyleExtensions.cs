@@ -6,21 +6,22 @@ namespace DorvaLin.Core.DSL.ViewModel.Command
     public static class CommandStyleExtensions
     {
         /// <summary>
-        /// Styles without a counterpart here, including any added later, fall back to the normal
-        /// button style.
+        /// 016's ButtonStyle tells only what a button shows; the display styles map onto it, and
+        /// the others (emphasis styles such as Destructive, Important, PreferredAction, and any
+        /// added later) fall back to the normal button, caption and icon.
         /// </summary>
         public static ButtonStyle ToButtonStyle(this CommandStyle commandStyle)
         {
             switch (commandStyle)
             {
-                case CommandStyle.Destructive:
-                    return ButtonStyle.Destructive;
-                case CommandStyle.Important:
-                    return ButtonStyle.Important;
-                case CommandStyle.PreferredAction:
-                    return ButtonStyle.PreferredAction;
+                case CommandStyle.Icon:
+                    return ButtonStyle.ICON;
+                case CommandStyle.Caption:
+                    return ButtonStyle.CAPTION;
+                case CommandStyle.IconAndCaption:
+                    return ButtonStyle.ICON_AND_CAPTION;
                 default:
-                    return ButtonStyle.Normal;
+                    return ButtonStyle.ICON_AND_CAPTION;
             }
         }
     }

@@ -7,6 +7,7 @@ using DorvaLin.Core.DSL.Model.Context;
 using DorvaLin.Core.DSL.Model.Context.Item;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Context.Item;
+using static DorvaLin.Core.DSL.ViewModel.Context.Item.AggregationContextItem;
 using DorvaLin.Core.DSL.ViewModel.Data.Hierarchy;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Context.Item;

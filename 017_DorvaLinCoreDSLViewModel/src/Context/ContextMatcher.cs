@@ -238,9 +238,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Context
                 ObjectType importedObjectType = ((DataObjectMassDataContextItemDefinition)imported).ObjectType;
                 return AcceptsObjectType(exportedObjectType, importedObjectType);
             }
-            if (TypesMatch<IDataObjectMassDataCompatibleContextItem, DataObjectMassDataContextItemDefinition>(exported, imported))
+            if (TypesMatch<IMassDataContextItemWithObjectType, DataObjectMassDataContextItemDefinition>(exported, imported))
             {
-                ObjectType exportedObjectType = ((IDataObjectMassDataCompatibleContextItem)exported).ObjectType;
+                ObjectType exportedObjectType = ((IMassDataContextItemWithObjectType)exported).ObjectType;
                 ObjectType importedObjectType = ((DataObjectMassDataContextItemDefinition)imported).ObjectType;
                 return AcceptsObjectType(exportedObjectType, importedObjectType);
             }

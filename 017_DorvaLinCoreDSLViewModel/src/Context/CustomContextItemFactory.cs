@@ -15,7 +15,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context
 		}
 
 		/// <summary>
-		/// Builds the item from a fresh "do" definition typed by the object's ObjectType, then
+		/// Builds the item from a fresh record definition typed by the object's ObjectType, then
 		/// fills it from that object. A null coreDataObject throws before the factory is called.
 		/// </summary>
 		public DataObjectContextItem CreateDataObjectContextItem(
@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context
 			IContext sourceContext,
 			ICoreDataObject coreDataObject)
 		{
-			var definition = new DataObjectContextItemDefinition("do", coreDataObject.ObjectType);
+			var definition = new DataObjectContextItemDefinition(coreDataObject.ObjectType);
 			DataObjectContextItem dataObjectContextItem =
 				CreateContextItem<DataObjectContextItem>(inAppId, sourceContext, definition);
 			dataObjectContextItem.InitializeFromDataObject(coreDataObject);
@@ -31,7 +31,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context
 		}
 
 		/// <summary>
-		/// Builds a "dossierMD" item whose data source is a reference to the given object, not the
+		/// Builds a dossier item whose data source is a reference to the given object, not the
 		/// object's loaded data.
 		/// </summary>
 		public DossierMassDataContextItem CreateDossierMassDataContextItem(
@@ -39,7 +39,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context
 			IContext sourceContext,
 			ICoreDataObject coreDataObject)
 		{
-			var definition = new DossierMassDataContextItemDefinition("dossierMD");
+			var definition = new DossierMassDataContextItemDefinition();
 			DossierMassDataContextItem dossierMassDataContextItem = CreateContextItem<DossierMassDataContextItem>(inAppId, sourceContext, definition);
 			dossierMassDataContextItem.InitializeDataObjectSource(new CoreDataObjectReference(coreDataObject));
 			return dossierMassDataContextItem;
@@ -48,10 +48,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context
 		private TContextItem CreateContextItem<TContextItem>(string inAppId, IContext sourceContext, ContextItemDefinition definition) where TContextItem : class, Framework.Context.Item.IContextItem
 		{
 			return
-				_contextItemFactory.CreateContextItem<TContextItem>(
-					inAppId,
-					sourceContext,
-					definition);
+				_contextItemFactory.CreateContextItem<TContextItem>(definition);
 		}
 	}
 }

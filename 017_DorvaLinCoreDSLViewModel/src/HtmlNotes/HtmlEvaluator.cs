@@ -52,7 +52,7 @@ namespace DorvaLin.Core.DSL.ViewModel.HtmlNotes
         private string GetHtmlBody(string htmlString)
         {
             var bodyMatch = _getBodyRegex.Match(htmlString);
-            if(bodyMatch.Success.IsFalse() || bodyMatch.Groups.Count <= 1)
+            if(!bodyMatch.Success || bodyMatch.Groups.Count <= 1)
             {
                 // Without a body element the whole string is searched.
                 return htmlString;

@@ -50,9 +50,9 @@ namespace DorvaLin.Core.DSL.ViewModel.InApp
 			// them only on await.
 			try
 			{
-				// The app selection in-app is pushed as unpopable; every other in-app clears the
-				// back stack so Back cannot return to the selector.
-				var navigationFlags = string.Equals(_inAppDefinition.Id, "smartdesign.appselection") ? NavigationFlags.Unpopable : NavigationFlags.ResetBackStack;
+				// The app selection in-app is marked as a root group (selector) navigation; every other
+				// in-app as an app navigation.
+				var navigationFlags = string.Equals(_inAppDefinition.Id, "smartdesign.appselection") ? NavigationFlags.RootGroupNavigation : NavigationFlags.AppNavigation;
 				return System.Threading.Tasks.Task.FromResult(
 					_navigationDecisionService
 						.CreateInAppInitialNavigationRequest(

@@ -81,7 +81,7 @@ namespace DorvaLin.Core.DSL.ViewModel.InApp
 							sourceForm,
 							intent,
 							new NavigationOptions()
-								.WithFlag(NavigationFlags.ResetBackStack)
+								.WithFlag(NavigationFlags.AppNavigation)
 								.WithExportedContext(context => context.ExportMain(contextItemToExport)));
 			}
 			catch (InvalidAppNetworkNavigationException)

@@ -113,11 +113,11 @@ namespace DorvaLin.Core.DSL.ViewModel.InApp
                 }
 
                 return _navigationDecisionService.CreateNavigationRequest(
-                    sourceFormViewModel: sourceForm,
-                    intentPropertyToFulfill: targetDestination,
-                    options: new NavigationOptions()
+                    sourceForm: sourceForm,
+                    intentProperty: targetDestination,
+                    navigationOptions: new NavigationOptions()
                         .WithFormParameters(SetFormParameters)
-                        .WithFlag(NavigationFlags.Forward)
+                        .WithFlag(NavigationFlags.None)
                         .WithExportedContext(context => context.ExportMain(contextItemToExport)));
             }
             catch (InvalidAppNetworkNavigationException)

@@ -5,17 +5,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout
     public static class LayoutExtensions
     {
         /// <summary>
-        /// Medium and Expanded give 3 columns, Compact gives 2, and Small or any unknown value
+        /// Large and XLarge give 3 columns, Medium gives 2, and Small or any unknown value
         /// gives 1.
         /// </summary>
         public static int GetAllowedColumnCount(this DisplayClass displayClass)
         {
             switch (displayClass)
             {
-                case DisplayClass.Medium:
-                case DisplayClass.Expanded:
+                case DisplayClass.Large:
+                case DisplayClass.XLarge:
                     return 3;
-                case DisplayClass.Compact:
+                case DisplayClass.Medium:
                     return 2;
                 case DisplayClass.Small:
                 default:

@@ -77,11 +77,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
             if (heroFromCompanyFolder == null)
             {
                 HeroStretchMode = HeroStretchMode.None;
-                return new CrossImage(defaultHeroAssetUrl);
+                return CrossImage.FromResource(defaultHeroAssetUrl);
             }
 
             HeroStretchMode = HeroStretchMode.Fill;
-            return new CrossImage(heroFromCompanyFolder);
+            return CrossImage.FromFile(heroFromCompanyFolder);
         }
 
         public async Task<ICrossImage> GetLogoAsync()
@@ -99,11 +99,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
 
             if (logoFile == null)
             {
-                return new CrossImage(defaultLogoAssetUrl);
+                return CrossImage.FromResource(defaultLogoAssetUrl);
             }
 
-            // The default asset is passed along with the downloaded logo file.
-            return new CrossImage(logoFile, defaultLogoAssetUrl);
+            // The default asset is passed along with the downloaded logo file, as its fallback.
+            return new CrossImageBuilder().AddImageFile(logoFile).AddImageResource(defaultLogoAssetUrl).Build();
         }
 
         private async Task<ICrossPlatformFile> GetAHeroImageFile()

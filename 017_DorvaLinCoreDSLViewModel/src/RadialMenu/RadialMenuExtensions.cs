@@ -16,16 +16,16 @@ namespace DorvaLin.Core.DSL.ViewModel.RadialMenu
 {
     /// <summary>
     /// Extension methods that open a radial menu for a list entry, a referenced record or any data
-    /// source, and only while the source form is in Form mode.
+    /// source, and only while the source form is a full form (not shown as a popup).
     /// </summary>
     public static class RadialMenuExtensions
     {
         public static Task ShowForMassDataListItemAsync(this IRadialMenuViewModelFactory radialMenuViewModelFactory, IWindowManager windowManager, IFormViewModel sourceForm,
             WidgetViewModel sourceWidget, MassDataListItemViewModel massDataListItemViewModel, OpenRadialMenuParameter openRadialMenuParameter)
         {
-            // A null sourceForm has a null Mode, so it fails the Form check too. Skipping the menu
-            // returns a completed task, so callers can always await the result.
-            if (openRadialMenuParameter == null || massDataListItemViewModel?.Object == null || sourceForm?.Mode != FormMode.Form)
+            // No menu opens inside a popup or without a source form. Skipping the menu returns a
+            // completed task, so callers can always await the result.
+            if (openRadialMenuParameter == null || massDataListItemViewModel?.Object == null || sourceForm?.PopupStyle != null || sourceForm == null)
             {
                 return Task.FromResult(true);
             }
@@ -44,7 +44,7 @@ namespace DorvaLin.Core.DSL.ViewModel.RadialMenu
         {
             // A null or empty Gguid (after the string conversion) gives no menu, because the
             // partial record could not be identified.
-            if (openRadialMenuParameter == null || listItemViewModel == null || sourceForm?.Mode != FormMode.Form || dataObjectType == null || string.IsNullOrEmpty((string)dataObjectGguid))
+            if (openRadialMenuParameter == null || listItemViewModel == null || sourceForm?.PopupStyle != null || sourceForm == null || dataObjectType == null || string.IsNullOrEmpty((string)dataObjectGguid))
             {
                 return Task.FromResult(true);
             }
@@ -59,7 +59,7 @@ namespace DorvaLin.Core.DSL.ViewModel.RadialMenu
         public static Task ShowForDataSourceAsync(this IRadialMenuViewModelFactory radialMenuViewModelFactory, IWindowManager windowManager, IFormViewModel sourceForm,
             WidgetViewModel sourceWidget, IRadialMenuDataSource radialMenuDataSource, ICrossImage centerImage, OpenRadialMenuParameter openRadialMenuParameter)
         {
-            if (openRadialMenuParameter == null || sourceForm?.Mode != FormMode.Form || radialMenuDataSource == null)
+            if (openRadialMenuParameter == null || sourceForm?.PopupStyle != null || sourceForm == null || radialMenuDataSource == null)
             {
                 return Task.FromResult(true);
             }

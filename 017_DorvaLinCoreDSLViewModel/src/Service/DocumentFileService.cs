@@ -208,7 +208,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
             if(documentFile?.DownloadState == DocumentFileDownloadState.Downloaded)
             {
                 await documentFile.DeleteAsync();
-                documentFile.DownloadState = DocumentFileDownloadState.Deleted;
+                documentFile.DownloadState = DocumentFileDownloadState.NotDownloaded;
             }
         }
         

@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Validation
     /// </summary>
     public sealed class DecimalFieldConverter : IFieldConverter<decimal?>
     {
-        private readonly System.Globalization.CultureInfo _formatCulture;
+        private readonly IDeviceCulture _formatCulture;
         private readonly char _decimalSeparator;
 
         public DecimalFieldConverter(IDeviceInfoProvider deviceInfoProvider)

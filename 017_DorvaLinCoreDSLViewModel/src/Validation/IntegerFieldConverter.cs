@@ -7,7 +7,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Validation
     {
         public bool AllowsNegativeValue { get; set; } = true;
 
-        private readonly System.Globalization.CultureInfo _formatCulture;
+        private readonly IDeviceCulture _formatCulture;
 
         public IntegerFieldConverter(IDeviceInfoProvider deviceInfoProvider)
         {

@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Validation
         public double MinValue { get; set; }
         public double MaxValue { get; set; }
 
-        private readonly CultureInfo _formatCulture;
+        private readonly IDeviceCulture _formatCulture;
 
         public SliderFieldConverter(IDeviceInfoProvider deviceInfoProvider)
         {

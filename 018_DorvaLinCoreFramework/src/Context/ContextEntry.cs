@@ -28,9 +28,10 @@ namespace DorvaLin.Core.Framework.Context
         public IContextItem ImportSourceContextItem { get; }
 
         /// <summary>
-        /// The import source is null for entries created directly instead of imported.
+        /// The import source is null for entries created directly instead of imported; an entry is
+        /// not primary unless told so.
         /// </summary>
-        public ContextEntry(string name, IContextItem contextItem, bool primary, IContextItem importSourceContextItem = null)
+        public ContextEntry(string name, IContextItem contextItem, bool primary = false, IContextItem importSourceContextItem = null)
         {
             Name = name;
             Item = contextItem;

@@ -26,6 +26,12 @@ namespace DorvaLin.Core.Storage.LocalFileStorage
         ICrossPlatformFolder WatchFolder { get; }
 
         /// <summary>
+        /// The server's custom login images (hero images and logo), kept outside any session since
+        /// they are shown before login.
+        /// </summary>
+        ICrossPlatformFolder CustomLoginFolder { get; }
+
+        /// <summary>
         /// Only the file is described here; its folder is created on open by
         /// SQLiteDatabaseRepository.
         /// </summary>

@@ -15,6 +15,7 @@ namespace DorvaLin.Core.Storage.LocalFileStorage
         private readonly ISession _session;
 
         private const string PATH_GLOBALDATA_WEBCONTENT = "WebContent";
+        private const string PATH_GLOBALDATA_CUSTOMLOGIN = "CustomLogin";
 
         private const string PATH_SESSIONDATA_OFFLINE = "Offline";
         private const string PATH_SESSIONDATA_METADATA = "Metadata";
@@ -58,6 +59,7 @@ namespace DorvaLin.Core.Storage.LocalFileStorage
         /// </summary>
         public ICrossPlatformFile OpenSyncDatabaseFile => GetSessionDataFolder(PATH_SESSIONDATA_OFFLINE).GetSubFolder(PATH_SESSIONDATA_DATABASE).GetFile(FILE_OPENSYNCDB);
         public ICrossPlatformFolder WatchFolder => GetSessionDataFolder(PATH_SESSIONDATA_WATCH);
+        public ICrossPlatformFolder CustomLoginFolder => GetGlobalDataFolder(PATH_GLOBALDATA_CUSTOMLOGIN);
 
         public ICrossPlatformFolder DesktopShortcutsFolder => GetSharedDataFolder(PATH_SHARED_DESKTOPSHORTCUT);
         public ICrossPlatformFolder CallerIdentificationFolder => GetSharedDataFolder(PATH_SHARED_CALLERIDENTIFICATION);

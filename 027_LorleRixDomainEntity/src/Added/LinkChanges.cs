@@ -10,9 +10,9 @@ namespace LorleRix.DomainEntity
     {
         public static LinkChanges Empty { get; } = new LinkChanges(Enumerable.Empty<LinkObject>(), Enumerable.Empty<LinkObject>());
 
-        public IEnumerable<LinkObject> LinksToAdd { get; }
+        public IReadOnlyCollection<LinkObject> LinksToAdd { get; }
 
-        public IEnumerable<LinkObject> LinksToRemove { get; }
+        public IReadOnlyCollection<LinkObject> LinksToRemove { get; }
 
         public bool Any => LinksToAdd.Any() || LinksToRemove.Any();
 

@@ -163,6 +163,7 @@ namespace Android.App
     {
         UpdateCurrent = 134217728,
         Immutable = 67108864,
+        Mutable = 33554432,
     }
 
     // An intent that another process (the home screen) may send later on the app's behalf.

@@ -19,6 +19,14 @@ namespace Android.Content
         }
 
         public bool HasAction(string action) => _actions.Contains(action);
+
+        readonly List<string> _categories = new List<string>();
+        readonly List<string> _dataTypes = new List<string>();
+
+        public void AddCategory(string category) => _categories.Add(category);
+
+        // A MIME type the filter takes; "*/*" or "image/*" take a whole family.
+        public void AddDataType(string type) => _dataTypes.Add(type);
     }
 
     public abstract partial class Context

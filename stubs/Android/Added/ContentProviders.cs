@@ -256,6 +256,13 @@ namespace Java.IO
     {
         public long Length() => System.IO.File.Exists(Path) ? new FileInfo(Path).Length : 0;
 
+        public static char SeparatorChar => System.IO.Path.DirectorySeparatorChar;
+
+        public static string Separator => SeparatorChar.ToString();
+
+        // The absolute path with "." and ".." resolved and symbolic links followed.
+        public string CanonicalPath => new FileInfo(AbsolutePath).ResolveLinkTarget(true)?.FullName ?? AbsolutePath;
+
         public File ParentFile => System.IO.Path.GetDirectoryName(AbsolutePath) is string parent ? new File(parent) : null;
 
         public bool CreateNewFile()

@@ -21,7 +21,7 @@ namespace Android.Graphics
 
     // The outline as a list of points: lines are kept as they are, cubic curves as short line pieces.
     [Register("android/graphics/Path", DoNotGenerateAcw = true)]
-    public class Path : Java.Lang.Object
+    public partial class Path : Java.Lang.Object
     {
         const int CurvePieces = 32;
 
@@ -88,6 +88,15 @@ namespace AndroidX.Core.View.Animation
     [Register("androidx/core/view/animation/PathInterpolatorCompat", DoNotGenerateAcw = true)]
     public static class PathInterpolatorCompat
     {
+        // A cubic Bezier curve from (0,0) to (1,1) with the two control points given.
+        public static Android.Views.Animations.IInterpolator Create(float controlX1, float controlY1, float controlX2, float controlY2)
+        {
+            var path = new Android.Graphics.Path();
+            path.MoveTo(0, 0);
+            path.CubicTo(controlX1, controlY1, controlX2, controlY2, 1f, 1f);
+            return Create(path);
+        }
+
         // The path must run from (0,0) to (1,1) with x never going back, as on Android.
         public static Android.Views.Animations.IInterpolator Create(Android.Graphics.Path path)
         {

@@ -137,7 +137,7 @@ namespace Android.Views
             {
                 throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
             }
-            child.LayoutParameters = @params;
+            child.LayoutParameters = CheckedLayoutParams(@params);
             if (index < 0 || index > _children.Count)
             {
                 _children.Add(child);
@@ -295,7 +295,11 @@ namespace Android.Widget
 
         public int CurrentTextColor => TextColors?.DefaultColor ?? unchecked((int)0xFF000000);
 
-        public Typeface Typeface => _typeface;
+        public Typeface Typeface
+        {
+            get => _typeface;
+            set => SetTypeface(value);
+        }
 
         public int CompoundDrawablePadding { get; set; }
 

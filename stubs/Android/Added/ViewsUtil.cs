@@ -141,6 +141,11 @@ namespace Android
         {
             public const int Content = 16908290;
         }
+
+        public static class Color
+        {
+            public const int Transparent = 17170445;
+        }
     }
 }
 
@@ -184,6 +189,8 @@ namespace Android.Graphics
         public int Bottom { get; }
 
         public static Insets Of(int left, int top, int right, int bottom) => new Insets(left, top, right, bottom);
+
+        public static Insets None { get; } = new Insets(0, 0, 0, 0);
     }
 }
 
@@ -195,6 +202,11 @@ namespace Android.Graphics.Drawables
         public BitmapDrawable(Bitmap bitmap)
         {
             Bitmap = bitmap;
+        }
+
+        public BitmapDrawable(Android.Content.Res.Resources res, Bitmap bitmap)
+            : this(bitmap)
+        {
         }
 
         public Bitmap Bitmap { get; }
@@ -264,6 +276,7 @@ namespace Java.Lang
     public class Thread : Object
     {
         readonly IRunnable _runnable;
+        System.Threading.Thread _thread;
 
         public Thread(IRunnable runnable)
         {
@@ -272,7 +285,19 @@ namespace Java.Lang
 
         public void Start()
         {
-            new System.Threading.Thread(() => _runnable.Run()) { IsBackground = true }.Start();
+            _thread = new System.Threading.Thread(() => _runnable.Run()) { IsBackground = true };
+            _thread.Start();
+        }
+
+        // Waits until the thread's run has ended.
+        public void Join()
+        {
+            _thread?.Join();
+        }
+
+        public static void Sleep(long millis)
+        {
+            System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(millis));
         }
     }
 }
@@ -336,6 +361,9 @@ namespace Android.Views
     {
         // Milliseconds a press lasts before it counts as long.
         public static int LongPressTimeout => 400;
+
+        // How long a touch may stay down and still be a tap.
+        public static int TapTimeout => 100;
     }
 }
 

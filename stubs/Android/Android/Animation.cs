@@ -146,6 +146,7 @@ namespace Android.Animation
         public void SetFloatValues(params float[] values)
         {
             _values = values ?? new float[0];
+            _intValues = false;
         }
 
         public override Animator SetDuration(long duration)
@@ -167,7 +168,7 @@ namespace Android.Animation
             {
                 return;
             }
-            AnimatedValue = new Java.Lang.Float(_values[_values.Length - 1]);
+            AnimatedValue = _intValues ? new Java.Lang.Integer((int)_values[_values.Length - 1]) : new Java.Lang.Float(_values[_values.Length - 1]);
             foreach (var listener in _updateListeners.ToArray())
             {
                 listener.OnAnimationUpdate(this);

@@ -61,7 +61,7 @@ namespace Android.Content
 
         public virtual Java.IO.File CacheDir => AppDir("cache");
 
-        // The system services of the host: connectivity, the input method and notifications; no other runs here.
+        // The system services of the host: connectivity, the input method, notifications and location; no other runs here.
         public virtual Java.Lang.Object GetSystemService(string name)
         {
             switch (name)
@@ -72,6 +72,8 @@ namespace Android.Content
                     return _inputMethodManager;
                 case NotificationService:
                     return _notificationManager;
+                case LocationService:
+                    return _locationManager;
                 default:
                     return null;
             }
@@ -82,6 +84,8 @@ namespace Android.Content
         static readonly Android.Views.InputMethods.InputMethodManager _inputMethodManager = new Android.Views.InputMethods.InputMethodManager();
 
         static readonly Android.Net.ConnectivityManager _connectivityManager = new Android.Net.ConnectivityManager();
+
+        static readonly Android.Locations.LocationManager _locationManager = new Android.Locations.LocationManager();
 
         // An intent that names an activity type starts that activity in this process; no other app runs on the host to take any other intent.
         public virtual void StartActivity(Intent intent)
@@ -172,7 +176,7 @@ namespace Android.Content
 
     // An intent keeps its action, data, type, categories, flags and extras.
     [Register("android/content/Intent", DoNotGenerateAcw = true)]
-    public class Intent : Java.Lang.Object, IParcelable
+    public partial class Intent : Java.Lang.Object, IParcelable
     {
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
@@ -284,6 +288,16 @@ namespace Android.Content
         public Intent PutExtra(string name, Bundle value) => Put(b => b.PutBundle(name, value));
 
         public Intent PutExtra(string name, int[] value) => Put(b => b.PutIntArray(name, value));
+
+        public Intent PutExtra(string name, string[] value) => Put(b => b.PutStringArray(name, value));
+
+        // The activity that would take the intent: on the host, only an activity of this app named by the intent.
+        public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm)
+        {
+            return Component != null && typeof(Android.App.Activity).IsAssignableFrom(Component)
+                ? new ComponentName(Android.App.Application.Context?.PackageName, Component.FullName)
+                : null;
+        }
 
         public int[] GetIntArrayExtra(string name) => _extras?.GetIntArray(name);
 

@@ -8,7 +8,7 @@ namespace Android.Graphics
     // A colour as its four 8-bit channels, packed as ARGB like an Android color int.
     public struct Color
     {
-        readonly int _argb;
+        int _argb;
 
         public Color(int argb)
         {
@@ -25,7 +25,11 @@ namespace Android.Graphics
             _argb = ((a & 0xFF) << 24) | ((r & 0xFF) << 16) | ((g & 0xFF) << 8) | (b & 0xFF);
         }
 
-        public byte A => (byte)((_argb >> 24) & 0xFF);
+        public byte A
+        {
+            get => (byte)((_argb >> 24) & 0xFF);
+            set => _argb = (_argb & 0x00FFFFFF) | (value << 24);
+        }
 
         public byte R => (byte)((_argb >> 16) & 0xFF);
 
@@ -308,6 +312,8 @@ namespace Android.Graphics
             Right = right;
             Bottom = bottom;
         }
+
+        public void SetEmpty() => Set(0, 0, 0, 0);
     }
 
     [Register("android/graphics/RectF", DoNotGenerateAcw = true)]

@@ -7,9 +7,16 @@ using Android.Runtime;
 namespace Android.Net
 {
     [Register("android/net/Uri", DoNotGenerateAcw = true)]
-    public abstract class Uri : Java.Lang.Object
+    public abstract class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         protected Uri()
+        {
+        }
+
+        // A Uri travels in intents as a parcelable; the host keeps the object itself in the bundle.
+        public int DescribeContents() => 0;
+
+        public void WriteToParcel(Android.OS.Parcel dest, Android.OS.ParcelableWriteFlags flags)
         {
         }
 

@@ -73,6 +73,8 @@ namespace Android.OS
 
         public void PutIntArray(string key, int[] value) => _values[key] = value;
 
+        public void PutStringArray(string key, string[] value) => _values[key] = value;
+
         public int[] GetIntArray(string key) => Get<int[]>(key, null);
 
         public void PutParcelable(string key, IParcelable value) => _values[key] = value;

@@ -8,6 +8,14 @@ namespace Android.Text.Method
     public interface IKeyListener : IJavaObject
     {
         InputTypes InputType { get; }
+
+        void ClearMetaKeyState(Android.Views.View view, IEditable content, Android.Views.MetaKeyStates states);
+
+        bool OnKeyDown(Android.Views.View view, IEditable text, Android.Views.Keycode keyCode, Android.Views.KeyEvent e);
+
+        bool OnKeyOther(Android.Views.View view, IEditable text, Android.Views.KeyEvent e);
+
+        bool OnKeyUp(Android.Views.View view, IEditable text, Android.Views.Keycode keyCode, Android.Views.KeyEvent e);
     }
 
     [Register("android/text/method/TransformationMethod", "", "Android.Text.Method.ITransformationMethodInvoker")]
@@ -21,9 +29,30 @@ namespace Android.Text.Method
     }
 
     [Register("android/text/method/BaseKeyListener", DoNotGenerateAcw = true)]
+    // The host turns no key into text (text comes in through SetText), so a key listener handles no key: the view's
+    // own key handling runs.
     public abstract class BaseKeyListener : Java.Lang.Object, IKeyListener
     {
         public abstract InputTypes InputType { get; }
+
+        public virtual void ClearMetaKeyState(Android.Views.View view, IEditable content, Android.Views.MetaKeyStates states)
+        {
+        }
+
+        public virtual bool OnKeyDown(Android.Views.View view, IEditable text, Android.Views.Keycode keyCode, Android.Views.KeyEvent e)
+        {
+            return false;
+        }
+
+        public virtual bool OnKeyOther(Android.Views.View view, IEditable text, Android.Views.KeyEvent e)
+        {
+            return false;
+        }
+
+        public virtual bool OnKeyUp(Android.Views.View view, IEditable text, Android.Views.Keycode keyCode, Android.Views.KeyEvent e)
+        {
+            return false;
+        }
     }
 
     // Lets only digits through, and a sign and a decimal separator where allowed.

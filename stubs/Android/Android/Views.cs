@@ -256,6 +256,7 @@ namespace Android.Views
         {
             bool changed = l != Left || t != Top || r != Right || b != Bottom;
             int oldWidth = Right - Left, oldHeight = Bottom - Top;
+            int oldLeft = Left, oldTop = Top, oldRight = Right, oldBottom = Bottom;
             Left = l;
             Top = t;
             Right = r;
@@ -266,6 +267,10 @@ namespace Android.Views
                 OnSizeChanged(r - l, b - t, oldWidth, oldHeight);
             }
             OnLayout(changed, l, t, r, b);
+            if (changed)
+            {
+                RaiseLayoutChange(l, t, r, b, oldLeft, oldTop, oldRight, oldBottom);
+            }
         }
 
         protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh)
@@ -676,7 +681,18 @@ namespace Android.Views
     {
         Unknown = 0,
         Back = 4,
+        Num0 = 7,
+        Num1 = 8,
+        Num2 = 9,
+        Num3 = 10,
+        Num4 = 11,
+        Num5 = 12,
+        Num6 = 13,
+        Num7 = 14,
+        Num8 = 15,
+        Num9 = 16,
         Enter = 66,
+        Del = 67,
     }
 
     public enum KeyEventActions
@@ -686,7 +702,7 @@ namespace Android.Views
     }
 
     [Register("android/view/KeyEvent", DoNotGenerateAcw = true)]
-    public class KeyEvent : Java.Lang.Object
+    public partial class KeyEvent : Java.Lang.Object
     {
         public KeyEvent(KeyEventActions action, Keycode code)
         {
@@ -886,6 +902,14 @@ namespace Android.Views
         public WindowManagerFlags Flags { get; set; }
 
         public GravityFlags Gravity { get; set; }
+
+        // The style resource of the window's enter and exit animations.
+        public int WindowAnimations { get; set; }
+
+        // Margins as fractions of the screen's width and height.
+        public float HorizontalMargin { get; set; }
+
+        public float VerticalMargin { get; set; }
 
     }
 

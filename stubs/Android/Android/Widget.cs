@@ -96,7 +96,7 @@ namespace Android.Widget
     }
 
     [Register("android/widget/LinearLayout", DoNotGenerateAcw = true)]
-    public class LinearLayout : ViewGroup
+    public partial class LinearLayout : ViewGroup
     {
         public LinearLayout(Context context)
             : base(context)
@@ -381,7 +381,7 @@ namespace Android.Widget
     }
 
     [Register("android/widget/EditText", DoNotGenerateAcw = true)]
-    public class EditText : TextView
+    public partial class EditText : TextView
     {
         public EditText(Context context)
             : base(context)
@@ -391,6 +391,12 @@ namespace Android.Widget
 
         public EditText(Context context, IAttributeSet attrs)
             : base(context, attrs)
+        {
+            Focusable = true;
+        }
+
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr)
+            : base(context, attrs, defStyleAttr)
         {
             Focusable = true;
         }
@@ -417,6 +423,11 @@ namespace Android.Widget
             }
             SelectionStart = start;
             SelectionEnd = stop;
+            OnSelectionChanged(start, stop);
+        }
+
+        protected virtual void OnSelectionChanged(int selStart, int selEnd)
+        {
         }
     }
 
@@ -633,7 +644,7 @@ namespace Android.Widget
 
     // A seek bar keeps its progress in [Min, Max] and tells its listener and handlers when it changes.
     [Register("android/widget/SeekBar", DoNotGenerateAcw = true)]
-    public class SeekBar : ProgressBar
+    public partial class SeekBar : ProgressBar
     {
         IOnSeekBarChangeListener _listener;
 

@@ -20,6 +20,8 @@ namespace Android.Galdalor.Tasks
 
         internal static Task FromException(Java.Lang.Exception exception) => new DoneTask(null, exception);
 
+        internal static Task FromResult(Java.Lang.Object result) => new DoneTask(result, null);
+
         sealed class DoneTask : Task
         {
             readonly Java.Lang.Object _result;

@@ -76,7 +76,13 @@ namespace Java.Lang
         protected virtual void Dispose(bool disposing)
         {
             _handle = IntPtr.Zero;
+            _disposed = true;
         }
+
+        bool _disposed;
+
+        // A peer made in .NET stands for its Java object until it is disposed; a peer over a handle, while the handle is set.
+        public JniObjectReference PeerReference => new JniObjectReference(_disposed ? IntPtr.Zero : _handle != IntPtr.Zero ? _handle : new IntPtr(-1));
     }
 
     [Register("java/lang/Throwable", DoNotGenerateAcw = true)]

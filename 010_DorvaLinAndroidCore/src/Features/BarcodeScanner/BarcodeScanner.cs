@@ -119,14 +119,14 @@ public class BarcodeScanner : IBarcodeScanner
 
     private IEnumerable<ZXing.BarcodeFormat> ConvertFormats(BarcodeFormat allowedFormats)
     {
-        // A value holding every bit of All yields no formats at all, even if Qr is also set.
+        // A value holding every bit of All yields no formats at all, even if QrCode is also set.
         if (allowedFormats.HasFlag(BarcodeFormat.All))
         {
             yield break;
         }
 
-        // Qr is the only format mapped here, so other flags without All add nothing.
-        if (allowedFormats.HasFlag(BarcodeFormat.Qr))
+        // QrCode is the only format mapped here, so other flags without All add nothing.
+        if (allowedFormats.HasFlag(BarcodeFormat.QrCode))
         {
             yield return ZXing.BarcodeFormat.QR_CODE;
         }

@@ -9,7 +9,7 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.ViewModel.Features.DesktopShortcut;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.Framework.Common.Imaging;
-using DorvaLin.Core.Storage.LocalFileStorage;
+using DorvaLin.Core.Storage.Files;
 
 namespace DorvaLin.Android.Core.Features.DesktopShortcut
 {

@@ -6,7 +6,7 @@ using Android.Graphics.Pdf;
 using Android.OS;
 using VelreRa.Storage;
 using DorvaLin.Core.DSL.ViewModel.Features.Documents;
-using DorvaLin.Core.Storage.LocalFileStorage;
+using DorvaLin.Core.Storage.Files;
 using File = Java.IO.File;
 
 namespace DorvaLin.Android.Core.Features.Documents

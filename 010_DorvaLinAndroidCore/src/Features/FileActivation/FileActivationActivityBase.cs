@@ -53,7 +53,7 @@ namespace DorvaLin.Android.Core.Features.FileActivation
                 return;
             }
 
-            var openingIntent = intent.Action == Intent.ActionSend ? FileOpeningIntent.Send : FileOpeningIntent.ContentShow;
+            var openingIntent = intent.Action == Intent.ActionSend ? FileOpeningIntent.Upload : FileOpeningIntent.Open;
             activationService.OpenFile(_importedFilePath, openingIntent);
         }
 

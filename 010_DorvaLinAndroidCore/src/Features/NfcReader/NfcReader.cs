@@ -122,16 +122,16 @@ namespace DorvaLin.Android.Core.Features.NfcReader
 			switch (tnf)
 			{
 				case NdefRecord.TnfAbsoluteUri:
-					return NfcRecordType.AbsoluteUri;
+					return NfcRecordType.AbsoluteUrl;
 
 				case NdefRecord.TnfEmpty:
 					return NfcRecordType.Empty;
 
 				case NdefRecord.TnfExternalType:
-					return NfcRecordType.ExternalType;
+					return NfcRecordType.External;
 
 				case NdefRecord.TnfMimeMedia:
-					return NfcRecordType.MimeMedia;
+					return NfcRecordType.Mime;
 
 				case NdefRecord.TnfWellKnown:
 					return NfcRecordType.WellKnown;

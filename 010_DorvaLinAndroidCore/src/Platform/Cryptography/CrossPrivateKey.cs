@@ -57,7 +57,7 @@ namespace DorvaLin.Android.Core.Platform.Cryptography
 
 		public RSA AsDotNetPrivateKey()
 		{
-			if (_dotNetPrivateKey != null)
+			if (_dotNetPrivateKey == null)
 			{
 				throw new PlatformNotSupportedException();
 			}

@@ -1,4 +1,5 @@
 using Android.Graphics;
+using DorvaLin.Core.Framework.Common.Imaging;
 
 namespace DorvaLin.Android.Core.RadialMenu.Controls
 {
@@ -8,7 +9,7 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
 
 		public string Title { get; }
 
-		public int IconResourceId { get; set; }
+		public ICrossImage Icon { get; set; }
 
 		public Color Color
 		{
@@ -31,10 +32,10 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
 
 		public IOnRadialMenuItemClickListener ClickListener { get; }
 
-		public RadialMenuItem(string title, int iconResourceId, IOnRadialMenuItemClickListener clickListener, bool isEnabled = true, Color? color = null)
+		public RadialMenuItem(string title, ICrossImage icon, IOnRadialMenuItemClickListener clickListener, bool isEnabled = true, Color? color = null)
 		{
 			Title = title;
-			IconResourceId = iconResourceId;
+			Icon = icon;
 
 			ClickListener = clickListener;
 			Enabled = isEnabled;

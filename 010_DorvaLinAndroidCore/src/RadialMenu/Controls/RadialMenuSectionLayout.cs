@@ -7,6 +7,8 @@ using Android.Views;
 using Android.Widget;
 using Java.Lang;
 using Object = Java.Lang.Object;
+using DorvaLin.Android.Core.Util;
+using DorvaLin.Core.Framework.Common.Imaging;
 
 namespace DorvaLin.Android.Core.RadialMenu.Controls
 {
@@ -36,7 +38,7 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
 			TextView = FindViewById<TextView>(Resource.Id.radialmenu_text);
 		}
 
-		public float SetupSection(int iconId, int iconSize, string text, float fontSize)
+		public float SetupSection(ICrossImage icon, int iconSize, string text, float fontSize)
 		{
 			// The section starts 10% of the icon size lower, and StartShowAnimation slides it back
 			// up.
@@ -46,7 +48,7 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
 			imageViewParams.AddRule(LayoutRules.CenterHorizontal);
 			ImageView.LayoutParameters = imageViewParams;
 
-			ImageView.SetImageResource(iconId);
+			icon.SetToImageView(ImageView);
 
 			// The label width is capped at 1.4 times the icon size. For example, a 40 px icon
 			// limits the text to 56 px.
@@ -100,10 +102,10 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
 		/// Must run before StartShowAnimation, because it sets the icon size that the animation
 		/// relies on.
 		/// </summary>
-		public void CalculateAndSetPosition(int iconId, int iconSize, string menuName, int textSize, float initRotation,
+		public void CalculateAndSetPosition(ICrossImage icon, int iconSize, string menuName, int textSize, float initRotation,
 			int i, float diameter, float centerX, float centerY, ViewGroup radialLayout, int statusBarHeight)
 		{
-			var width = SetupSection(iconId, iconSize, menuName, textSize);
+			var width = SetupSection(icon, iconSize, menuName, textSize);
 			_iconSize = iconSize;
 			var radialLayoutTranslationX = radialLayout.TranslationX;
 			var radialLayoutTranslationY = radialLayout.TranslationY;

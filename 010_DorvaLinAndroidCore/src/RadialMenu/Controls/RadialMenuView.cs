@@ -865,7 +865,7 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
 	            // The layout is positioned from the touch center and the status bar height, so
 	            // _centerX, _centerY and _statusBarHeight must be set before this runs, as Show
 	            // does.
-	            sectionLayout.CalculateAndSetPosition(item.IconResourceId, CalculateIconSize(), item.Title, CalculateTextSize(), startAngle, i, _diameter, _centerX, _centerY, _radialLayoutView, _statusBarHeight);
+	            sectionLayout.CalculateAndSetPosition(item.Icon, CalculateIconSize(), item.Title, CalculateTextSize(), startAngle, i, _diameter, _centerX, _centerY, _radialLayoutView, _statusBarHeight);
 	            sectionLayout.Alpha = INVISIBLE_ALPHA;
 	            _sectionIcons[i] = sectionLayout;
 	        }
@@ -1043,7 +1043,7 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
 
             int indexOfMenuItem = _items.IndexOf(item);
             RadialMenuSectionLayout section = _sectionIcons[indexOfMenuItem];
-            section.SetupSection(item.IconResourceId, CalculateIconSize(), item.Title, CalculateTextSize());
+            section.SetupSection(item.Icon, CalculateIconSize(), item.Title, CalculateTextSize());
             // The section is rebuilt with the current diameter and size factors, then its show
             // animation plays again.
             section.StartShowAnimation();
@@ -1063,7 +1063,7 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
         /// The soft button bar height is estimated as the real display height minus the usable
         /// height. It is 0 when the two are equal.
         /// </summary>
-        private int CalculateSoftButtonsBarHeight(Activity activity)
+        private int CalculateSoftButtonsBarHeight(global::Android.App.Activity activity)
         {
             var metrics = new DisplayMetrics();
             activity.WindowManager.DefaultDisplay.GetMetrics(metrics);

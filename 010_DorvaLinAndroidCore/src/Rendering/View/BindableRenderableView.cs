@@ -5,7 +5,6 @@ using Android.Util;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Rendering.Binding;
 using Cirrious.MvvmCross.Binding.BindingContext;
-using Cirrious.MvvmCross.Core;
 
 namespace DorvaLin.Android.Core.Rendering.View
 {

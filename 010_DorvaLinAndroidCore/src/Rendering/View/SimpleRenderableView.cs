@@ -21,7 +21,7 @@ namespace DorvaLin.Android.Core.Rendering.View
     /// Widget view for SimpleRenderableViewModel. The renderer comes from a bound factory, and the
     /// item source from a bound data context.
     /// </summary>
-    [WidgetViewFor(typeof(SimpleRenderableViewModel), FormState.Null, FormStyle.Null)]
+    [WidgetViewFor(typeof(SimpleRenderableViewModel), FormState.Read, FormStyle.Default)]
     public sealed class SimpleRenderableView : RenderableView, IBindingOwnerWidgetView, IMvxLayoutInflater
     {
         #region Variables

@@ -200,7 +200,7 @@ namespace DorvaLin.Android.Core.Views.Bindable
             ListViewEventHandler listItemClick = this.ListItemClick;
             if (null == listItemClick)
                 return;
-            listItemClick((object)listView, (object)listViewItem);
+            listItemClick(listView, listViewItem);
         }
 
         protected virtual void OnListItemLongClick(
@@ -210,7 +210,7 @@ namespace DorvaLin.Android.Core.Views.Bindable
             ListViewEventHandler itemLongClick = this.ListItemLongClick;
             if (null == itemLongClick)
                 return;
-            itemLongClick((object)listView, (object)listViewItem);
+            itemLongClick(listView, listViewItem);
         }
 
         protected virtual void OnListItemIconClick(
@@ -220,7 +220,7 @@ namespace DorvaLin.Android.Core.Views.Bindable
             ListViewEventHandler listItemIconClick = this.ListItemIconClick;
             if (null == listItemIconClick)
                 return;
-            listItemIconClick((object)listview, (object)listviewitem);
+            listItemIconClick(listview, listviewitem);
         }
     }
 }

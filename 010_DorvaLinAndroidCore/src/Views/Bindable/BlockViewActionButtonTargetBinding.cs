@@ -75,7 +75,7 @@ namespace DorvaLin.Android.Core.Views.Bindable
             if (actionButtonViewModel == null)
             {
                 blockView.ActionCommand = null;
-                blockView.ActionIcon = new CrossImage();
+                blockView.ActionIcon = CrossImage.Empty;
                 blockView.ActionVisible = false;
             }
             else

@@ -2,6 +2,7 @@ using System;
 using Cirrious.MvvmCross.Binding;
 using Cirrious.MvvmCross.Binding.Bindings.Target;
 using DorvaLin.Android.Core.Views.Widget.Field.DateTimes;
+using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes;
 
 namespace DorvaLin.Android.Core.Views.Bindable

@@ -48,9 +48,9 @@ namespace DorvaLin.Android.Core.Views.Controls
             return new CaptionedTextBlockControl(Context);
         }
 
-        public ICrossSearchBoxControl CreateSearchBox()
+        public DorvaLin.Core.Framework.Common.Controls.Text.ICrossSearchBoxControl CreateSearchBox()
         {
-            return new SearchBoxControl(Context);
+            return new Text.SearchBoxControl(Context);
         }
 
         public ICrossAutoSizeListControl CreateAutoSizeList()
@@ -100,6 +100,16 @@ namespace DorvaLin.Android.Core.Views.Controls
         public ICrossSpacerControl CreateSpacer()
         {
             return new SpacerControl(Context);
+        }
+
+        public ICrossDropdownControl CreateDropdown()
+        {
+            return new DropdownControl(Context);
+        }
+
+        public ICrossCheckboxControl CreateCheckbox()
+        {
+            return new CheckboxControl(Context);
         }
 
         /// <summary>

@@ -11,8 +11,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using VelreRa.Extensions;
-using Cirrious.CrossCore.Droid.Platform;
-using Cirrious.CrossCore.Droid.Views;
 using Cirrious.MvvmCross.Binding.Attributes;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;

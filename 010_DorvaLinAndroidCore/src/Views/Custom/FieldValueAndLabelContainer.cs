@@ -163,7 +163,7 @@ namespace DorvaLin.Android.Core.Views.Custom
 
         private void Init()
         {
-            Orientation = Orientation.Horizontal;
+            Orientation = global::Android.Widget.Orientation.Horizontal;
             Inflate(Context, Resource.Layout.Widget_Field_Common_LabelAndValueContainer, this);
             StoreViews();
             StoreCaptionTextSizes();
@@ -686,7 +686,7 @@ namespace DorvaLin.Android.Core.Views.Custom
                     var actionButton = new FieldValueAndLabelContainerActionButton(Context);
                     actionButton.SetBindings(actionButtonViewModel);
 
-                    if (actionButtonViewModel.Type == ActionButtonType.Above)
+                    if (actionButtonViewModel.Type == ActionButtonType.AboveTheLine)
                     {
                         _aboveLineActionButtonContainerView.AddView(actionButton);
                     }

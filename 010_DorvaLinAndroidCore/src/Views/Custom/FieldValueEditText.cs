@@ -221,7 +221,7 @@ namespace DorvaLin.Android.Core.Views.Custom
                 // Rejected input is not kept. The box is rewritten with the editor's current
                 // value, so invalid characters disappear as they are typed.
                 var validationResult = ValueEditor.ValidateAndSet(Text);
-                if (validationResult != ValueValidationResult.Success)
+                if (validationResult != ValueValidationResult.Accepted)
                 {
                     UpdateTextBox();
                 }
@@ -365,7 +365,7 @@ namespace DorvaLin.Android.Core.Views.Custom
                 // Checked only for decimals, against the default keyboard when the manager is
                 // requested. Changing the keyboard later picks a different cached instance on the
                 // next Get.
-                var requiresDecimalSeparatorWorkaround = inputType == FieldValueEditorInputType.Decimal &&
+                var requiresDecimalSeparatorWorkaround = inputType == FieldValueEditorInputType.DecimalNumber &&
                     IsUsingSamsungKeyboard();
                 // Example keys: "de-DE_Decimal" and "de-DE_Decimal_S". The "_S" suffix keeps the
                 // replacing variant separate from the plain one.
@@ -401,7 +401,7 @@ namespace DorvaLin.Android.Core.Views.Custom
                         // allowed for whole numbers.
                         allowedChars = "0123456789" + numberFormat.NegativeSign;
                         break;
-                    case FieldValueEditorInputType.Decimal:
+                    case FieldValueEditorInputType.DecimalNumber:
                         allowedChars = "0123456789" + numberFormat.NegativeSign + numberFormat.NumberGroupSeparator +
                                        numberFormat.NumberDecimalSeparator;
                         break;
@@ -451,7 +451,7 @@ namespace DorvaLin.Android.Core.Views.Custom
                 {
                     case FieldValueEditorInputType.WholeNumber:
                         return InputTypes.ClassNumber | InputTypes.NumberFlagSigned;
-                    case FieldValueEditorInputType.Decimal:
+                    case FieldValueEditorInputType.DecimalNumber:
                         return InputTypes.ClassNumber | InputTypes.NumberFlagDecimal | InputTypes.NumberFlagSigned;
                     default:
                         return InputTypes.ClassText | InputTypes.TextFlagNoSuggestions;

@@ -92,13 +92,13 @@ namespace DorvaLin.Android.Core.Views.Custom
                 // changes do not replace it, because the Switch methods act only in Normal state.
                 switch (_fieldState)
                 {
-                    case FieldState.Recommended:
+                    case FieldState.Warning:
                         ShowRecommendedIndicator();
                         break;
-                    case FieldState.Mandatory:
+                    case FieldState.Error:
                         ShowMandatoryIndicator();
                         break;
-                    case FieldState.Normal:
+                    case FieldState.Default:
                         HandleDefaultState();
                         break;
                 }
@@ -166,7 +166,7 @@ namespace DorvaLin.Android.Core.Views.Custom
 
         public void SwitchToFocusedState()
         {
-            if (FieldState == FieldState.Normal)
+            if (FieldState == FieldState.Default)
             {
                 _animatedLineView.SetBackgroundColor(Colors.FieldWidgetInputLineFocused.ToAndroidColor());
                 DoAnimation();
@@ -185,7 +185,7 @@ namespace DorvaLin.Android.Core.Views.Custom
         {
             // A colored indicator is left visible. Only the focus bar is hidden when the field
             // returns to normal.
-            if (FieldState == FieldState.Normal)
+            if (FieldState == FieldState.Default)
             {
                 _animatedLineView.SetBackgroundColor(Colors.FieldWidgetInputLine.ToAndroidColor());
                 _animatedLineView.Visibility = ViewStates.Gone;

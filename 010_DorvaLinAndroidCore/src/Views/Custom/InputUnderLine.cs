@@ -63,13 +63,13 @@ namespace DorvaLin.Android.Core.Views.Custom
 		{
 			switch (_fieldState)
 			{
-				case FieldState.RECOMMENDED:
+				case FieldState.Warning:
 					ShowRecommendedIndicator();
 					break;
-				case FieldState.MANDATORY:
+				case FieldState.Error:
 					ShowMandatoryIndicator();
 					break;
-				case FieldState.NORMAL:
+				case FieldState.Default:
 					HandleDefaultState();
 					break;
 			}
@@ -136,7 +136,7 @@ namespace DorvaLin.Android.Core.Views.Custom
 		{
 			// Focus changes only affect the line in NORMAL state, so recommended and mandatory
 			// colours persist while focused.
-			if (FieldState == FieldState.NORMAL)
+			if (FieldState == FieldState.Default)
 			{
 				_animatedLineView.SetBackgroundColor(Colors.FieldWidgetInputLineFocused.ToAndroidColor());
 				DoAnimation();
@@ -154,7 +154,7 @@ namespace DorvaLin.Android.Core.Views.Custom
 
 		public void SwitchToNormalState()
 		{
-			if (FieldState == FieldState.NORMAL)
+			if (FieldState == FieldState.Default)
 			{
 				_animatedLineView.SetBackgroundColor(Colors.FieldWidgetInputLine.ToAndroidColor());
 				_animatedLineView.Visibility = ViewStates.Gone;

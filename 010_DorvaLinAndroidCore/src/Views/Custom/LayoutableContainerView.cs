@@ -135,8 +135,8 @@ namespace DorvaLin.Android.Core.Views.Custom
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
             var availableSize = new CrossSizeSpec(
-                widthMeasureSpec.ToCrossDimensionSpec(Context, AutoWidth),
-                heightMeasureSpec.ToCrossDimensionSpec(Context));
+                GraphicsPrimitiveExtensions.ToCrossDimensionSpec(widthMeasureSpec, Context, AutoWidth),
+                GraphicsPrimitiveExtensions.ToCrossDimensionSpec(heightMeasureSpec, Context));
 
             var internallyVisibleSize = CalculateVisibleSize(widthMeasureSpec, heightMeasureSpec,
                 out var abortLayout);
@@ -159,7 +159,7 @@ namespace DorvaLin.Android.Core.Views.Custom
 
         private CrossSize CalculateVisibleSize(int widthMeasureSpec, int heightMeasureSpec, out bool abortLayout)
         {
-            double GetFinalVisibleDimension(double visibleDimension, int dimensionMeasureSpec, CrossDimensionSpec? availableDimensionSpec)
+            double GetFinalVisibleDimension(double visibleDimension, int dimensionMeasureSpec, CrossDimensionSpec availableDimensionSpec)
             {
                 // A visible size already known from the parent wins over the measure spec.
                 if (visibleDimension > 0d)
@@ -179,11 +179,11 @@ namespace DorvaLin.Android.Core.Views.Custom
                     }
                 }
                 
-                if (availableDimensionSpec.HasValue && availableDimensionSpec.Value.Mode == CrossDimensionSpecMode.Exact)
+                if (availableDimensionSpec != null && availableDimensionSpec.Mode == CrossDimensionSpecMode.Exact)
                 {
-                    if (availableDimensionSpec.Value.Dimension > 0d)
+                    if (availableDimensionSpec.Dimension > 0d)
                     {
-                        return availableDimensionSpec.Value.Dimension;
+                        return availableDimensionSpec.Dimension;
                     }
                 }
 
@@ -192,8 +192,8 @@ namespace DorvaLin.Android.Core.Views.Custom
             }
             
             abortLayout = false;
-            var internallyVisibleWidth = Context.ConvertPixelsToPoints(_parentVisibleSize.Width);
-            var internallyVisibleHeight = Context.ConvertPixelsToPoints(_parentVisibleSize.Height);
+            double internallyVisibleWidth = Context.ConvertPixelsToPoints(_parentVisibleSize.Width);
+            double internallyVisibleHeight = Context.ConvertPixelsToPoints(_parentVisibleSize.Height);
             
             // A layouter that ignores the visible size gets whatever is stored, even zeros, and
             // never aborts.

@@ -2,8 +2,6 @@ using Android.Content;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using DorvaLin.Android.BindingContext.Core;
-using DorvaLin.Android.Core.Controls.Form.Fields.Base;
 using DorvaLin.Core.Framework.Common.Binding;
 using LinearLayout = Android.Widget.LinearLayout;
 

@@ -126,11 +126,11 @@ namespace DorvaLin.Android.Core.Views.Custom
             {
                 var contentWidth = textWidth + rightIconWidth;
 
-                if (Alignment == Alignment.Left)
+                if (Alignment == Alignment.LEFT)
                 {
                     position.X = 0;
                 }
-                else if (Alignment == Alignment.Right)
+                else if (Alignment == Alignment.RIGHT)
                 {
                     position.X = maxTextWidth - contentWidth;
                 }

@@ -142,7 +142,7 @@ namespace DorvaLin.Android.Core.Views.Custom
                 // their colour and tap handling.
                 builder.SetSpan(new StyleSpan(GetStyle(text.Style)), start, end, SpanTypes.ExclusiveExclusive);
 
-                if (text.Style.HasFlag(RichTextTextStyle.Preformatted))
+                if (text.Style.HasFlag(RichTextTextStyle.Monospace))
                     builder.SetSpan(CreateMonospaceSpan(), start, end, SpanTypes.ExclusiveExclusive);
 
                 var link = contentNode as RichTextLink;
@@ -175,7 +175,7 @@ namespace DorvaLin.Android.Core.Views.Custom
                 return TypefaceStyle.Italic;
             if (style == RichTextTextStyle.Bold)
                 return TypefaceStyle.Bold;
-            if (style.HasFlag(RichTextTextStyle.BoldItalic))
+            if (style.HasFlag(RichTextTextStyle.Bold | RichTextTextStyle.Italic))
                 return TypefaceStyle.BoldItalic;
             return TypefaceStyle.Normal;
         }

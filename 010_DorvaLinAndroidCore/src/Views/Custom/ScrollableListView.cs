@@ -6,6 +6,7 @@ using Android.Views;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.Framework.Common.View;
+using DorvaLin.Core.Framework.Widget.List.Scrolling;
 
 namespace DorvaLin.Android.Core.Views.Custom
 {
@@ -15,6 +16,23 @@ namespace DorvaLin.Android.Core.Views.Custom
 	[Register("dorvaLin.android.core.views.custom.ScrollableListView")]
 	public class ScrollableListView : BindableListView, IScrollableListView
 	{
+		private IScrollHandler _scrollHandler;
+		private ListScrollHandlerNotifierTargetBinding _scrollHandlerBinding;
+
+		/// <summary>
+		/// Follows this list's scrolling and items for the handler, as the "ListScrollHandler" binding does.
+		/// </summary>
+		public IScrollHandler ScrollHandler
+		{
+			get { return _scrollHandler; }
+			set
+			{
+				_scrollHandler = value;
+				_scrollHandlerBinding = _scrollHandlerBinding ?? new ListScrollHandlerNotifierTargetBinding(this);
+				_scrollHandlerBinding.SetValue(value);
+			}
+		}
+
 		/// <summary>
 		/// Initializes a new instance of the <see cref="DorvaLin.Android.Core.Views.Custom.ScrollableListView"/> class.
 		/// </summary>

@@ -9,6 +9,7 @@ using AndroidX.RecyclerView.Widget;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.Framework.Common.View;
+using DorvaLin.Core.Framework.Widget.List.Scrolling;
 
 namespace DorvaLin.Android.Core.Views.Custom
 {
@@ -23,6 +24,22 @@ namespace DorvaLin.Android.Core.Views.Custom
         private ItemDecoration _separatorItemDecoration;
 
         private EventHandler<MotionEventArgs> _itemTouchIntercepted;
+        private IScrollHandler _scrollHandler;
+        private RecyclerViewScrollHandlerNotifierTargetBinding _scrollHandlerBinding;
+
+        /// <summary>
+        /// Follows this list's scrolling and items for the handler, as the "RecyclerViewScrollHandler" binding does.
+        /// </summary>
+        public IScrollHandler ScrollHandler
+        {
+            get => _scrollHandler;
+            set
+            {
+                _scrollHandler = value;
+                _scrollHandlerBinding ??= new RecyclerViewScrollHandlerNotifierTargetBinding(this);
+                _scrollHandlerBinding.SetValue(value);
+            }
+        }
 
         public bool ItemSeparatorsVisible
         {

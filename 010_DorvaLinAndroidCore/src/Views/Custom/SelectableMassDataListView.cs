@@ -73,7 +73,7 @@ namespace DorvaLin.Android.Core.Views.Custom
 		{
 			// Matching uses Equals on a fresh copy of the items. The row is also checked when no
 			// scroll is requested.
-			var index = ItemsSource.ToList().IndexOf(Selected);
+			var index = ItemsSource.Cast<object>().ToList().IndexOf(Selected);
 
 			if (index > -1)
 			{

@@ -55,7 +55,7 @@ namespace DorvaLin.Android.Core.Views.Entry
             Inflate(context, Resource.Layout.EntryFrame, this);
             IsTablet = Resources.GetBoolean(Resource.Boolean.isTablet);
             LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
-            Orientation = IsTablet ? Orientation.Horizontal : Orientation.Vertical;
+            Orientation = IsTablet ? global::Android.Widget.Orientation.Horizontal : global::Android.Widget.Orientation.Vertical;
             SetBackgroundColor(Colors.FormBackground.ToAndroidColor());
         }
 

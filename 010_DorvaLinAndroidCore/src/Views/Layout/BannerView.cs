@@ -1,7 +1,7 @@
 using Android.Content;
 using Android.Util;
 using Android.Widget;
-using Cirrious.MvvmCross.Core;
+using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using _Microsoft.Android.Resource.Designer;
 using DorvaLin.Android.Core.Views.Bindable;

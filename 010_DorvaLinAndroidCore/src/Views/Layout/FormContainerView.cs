@@ -257,7 +257,7 @@ namespace DorvaLin.Android.Core.Views.Layout
         {
             switch(_popupStyle)
             {
-                case PopupStyle.PopupDialog:
+                case PopupStyle.Dialog:
                     SetupPopupFormLayout(formView);
                     break;
                 default:
@@ -295,7 +295,7 @@ namespace DorvaLin.Android.Core.Views.Layout
 		    layoutParams.AddRule(LayoutRules.AlignParentRight);
             switch (_popupStyle)
             {
-                case PopupStyle.PopupDialog:
+                case PopupStyle.Dialog:
                     {
                         var progressBarPadding = Context.ConvertPointsToPixels(Dimensions.PopupDialogPadding);
                         layoutParams.LeftMargin = progressBarPadding;
@@ -304,7 +304,7 @@ namespace DorvaLin.Android.Core.Views.Layout
                         layoutParams.RightMargin = layoutParams.LeftMargin;
                         break;
                     }
-                case PopupStyle.PopupTooltip:
+                case PopupStyle.Overlay:
                     {
                         var formMargin = Context.ConvertPointsToPixels(Dimensions.FormMargin);
                         layoutParams.LeftMargin = formMargin;

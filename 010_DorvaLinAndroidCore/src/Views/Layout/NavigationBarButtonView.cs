@@ -212,19 +212,19 @@ public sealed class NavigationBarButtonView : TextView, IBindingOwnerView
     /// </summary>
     private void UpdateLayout()
     {
-        if(DataContext.Style == ButtonStyle.TextWithIcon)
+        if(DataContext.Style == ButtonStyle.ICON_AND_CAPTION)
             CompoundDrawablePadding = (int)(Context.Resources.DisplayMetrics.Density * Dimensions.NavigationBarIconCaptionPadding);
         else
             CompoundDrawablePadding = 0;
 
         // set a caption if present
-        if(DataContext.Style is ButtonStyle.Text or ButtonStyle.TextWithIcon)
+        if(DataContext.Style is ButtonStyle.CAPTION or ButtonStyle.ICON_AND_CAPTION)
         {
             Text = DataContext.Caption;
         }
 
         // set an icon drawable
-        if(DataContext.Style is ButtonStyle.Icon or ButtonStyle.TextWithIcon)
+        if(DataContext.Style is ButtonStyle.ICON or ButtonStyle.ICON_AND_CAPTION)
         {
             // The icon loads asynchronously; the caption is already shown before it arrives.
             UpdateDrawableAsync().Forget();

@@ -26,7 +26,7 @@ using Rect = Android.Graphics.Rect;
 namespace DorvaLin.Android.Core.Views.Layout
 {
     /// <summary>
-    /// Notification banner that slides in from the top when stacked and up from the bottom
+    /// Notification banner that slides in from the top when at the top and up from the bottom
     /// otherwise, and hides itself after sliding out.
     /// </summary>
     [Register("dorvaLin.android.core.views.layout.NotificationView")]
@@ -198,7 +198,7 @@ namespace DorvaLin.Android.Core.Views.Layout
             // Remembered so OnSlideOutEnded can return the view here for the next showing.
             this._initialY = this.GetY();
 
-            if (DisplayPosition == NotificationPosition.Stacked)
+            if (DisplayPosition == NotificationPosition.Top)
             {
                 // Starts one height above its place and moves down by that height.
                 this.SetY(-this.Height);
@@ -211,7 +211,7 @@ namespace DorvaLin.Android.Core.Views.Layout
             }
             else
             {
-                // Non-stacked banners start at the bottom of the visible window area and rise by
+                // Bottom banners start at the bottom of the visible window area and rise by
                 // their own height.
                 var contentHeight = CalculateContentHeight();
 
@@ -236,7 +236,7 @@ namespace DorvaLin.Android.Core.Views.Layout
 
                 var windowRect = new Rect();
 
-                ((Activity)Context).Window.DecorView.RootView.GetWindowVisibleDisplayFrame(windowRect);
+                ((global::Android.App.Activity)Context).Window.DecorView.RootView.GetWindowVisibleDisplayFrame(windowRect);
 
                 // Example: a visible frame ending at 1920 px with a 72 px status bar gives a start
                 // Y of 1848.
@@ -254,7 +254,7 @@ namespace DorvaLin.Android.Core.Views.Layout
                 return;
             }
 
-            if (DisplayPosition == NotificationPosition.Stacked)
+            if (DisplayPosition == NotificationPosition.Top)
             {
                 this.Animate()
                     .WithLayer()

@@ -54,7 +54,7 @@ namespace DorvaLin.Android.Core.Views.Layout
         /// </summary>
         private LinearLayout.LayoutParams CreateLayoutParams(CrossPageElementSizing verticalSizing)
         {
-            if(verticalSizing == CrossPageElementSizing.Default)
+            if(verticalSizing == CrossPageElementSizing.Wrap)
                 return new LinearLayout.LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
 
             return new LinearLayout.LayoutParams(LayoutParams.MatchParent, 0, 1f);

@@ -206,9 +206,9 @@ namespace DorvaLin.Android.Core.Views.Layout
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            if (Style == PopupStyle.Action)
+            if (Style == PopupStyle.Overlay)
             {
-                // Action popups use the overlay theme, and OnActivityCreated later gives them the
+                // Overlay popups use the overlay theme, and OnActivityCreated later gives them the
                 // overlay animation.
                 SetStyle(StyleNormal, Resource.Style.OverlayDialogTheme);
             }
@@ -217,7 +217,7 @@ namespace DorvaLin.Android.Core.Views.Layout
         public override void OnActivityCreated(Bundle savedInstanceState)
         {
             base.OnActivityCreated(savedInstanceState);
-            if (Style == PopupStyle.Action)
+            if (Style == PopupStyle.Overlay)
             {
                 Dialog.Window.Attributes.WindowAnimations = Resource.Style.OverlayDialogAnimation;
             }
@@ -233,9 +233,9 @@ namespace DorvaLin.Android.Core.Views.Layout
             // DismissByTappingOutside controls outside taps, SetCancelable in CreateDialogBuilder,
             // and the back key in OnKey, so one flag decides every user-initiated way to cancel.
             dialog.SetCanceledOnTouchOutside(DismissByTappingOutside);
-            if (Style == PopupStyle.Popover)
+            if (Style == PopupStyle.Dialog)
             {
-                // Popovers wrap their content. OnStart then calls UpdatePopupDimensionAndStyle,
+                // Dialog popups wrap their content. OnStart then calls UpdatePopupDimensionAndStyle,
                 // which sets the size again from AutoWidth and AutoHeight.
                 dialog.Window.SetLayout(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             }
@@ -283,13 +283,13 @@ namespace DorvaLin.Android.Core.Views.Layout
             {
                 switch (button.ButtonType)
                 {
-                    case PopupButtonType.Default:
+                    case PopupButtonType.Positive:
                         SetActionForButtonType(DialogButtonType.Positive, button);
                         break;
                     case PopupButtonType.Neutral:
                         SetActionForButtonType(DialogButtonType.Neutral, button);
                         break;
-                    case PopupButtonType.Destructive:
+                    case PopupButtonType.Negative:
                         SetActionForButtonType(DialogButtonType.Negative, button);
                         break;
                     default:
@@ -354,7 +354,7 @@ namespace DorvaLin.Android.Core.Views.Layout
         private AlertDialog.Builder CreateDialogBuilder()
         {
             var dialogView = CreateFormContainer();
-            if (Style == PopupStyle.Popover)
+            if (Style == PopupStyle.Dialog)
             {
                 dialogView = WrapDialogViewWithTitle(dialogView);
             }
@@ -386,7 +386,7 @@ namespace DorvaLin.Android.Core.Views.Layout
 
         private void HeightChanged(int newHeight)
         {
-            if (Style != PopupStyle.Popover)
+            if (Style != PopupStyle.Dialog)
             {
                 return;
             }
@@ -464,11 +464,11 @@ namespace DorvaLin.Android.Core.Views.Layout
 
             switch (buttonType)
             {
-                case PopupButtonType.Default:
+                case PopupButtonType.Positive:
                     return (this.Dialog as AlertDialog).GetButton((int)DialogButtonType.Positive);
                 case PopupButtonType.Neutral:
                     return (this.Dialog as AlertDialog).GetButton((int)DialogButtonType.Neutral);
-                case PopupButtonType.Destructive:
+                case PopupButtonType.Negative:
                     return (this.Dialog as AlertDialog).GetButton((int)DialogButtonType.Negative);
                 default:
                     return null;
@@ -484,13 +484,13 @@ namespace DorvaLin.Android.Core.Views.Layout
                 EventHandler<DialogClickEventArgs> DefaultClickHandler = delegate { };
                 switch (button.ButtonType)
                 {
-                    case PopupButtonType.Default:
+                    case PopupButtonType.Positive:
                         dialogBuilder.SetPositiveButton(button.Caption, DefaultClickHandler);
                         break;
                     case PopupButtonType.Neutral:
                         dialogBuilder.SetNeutralButton(button.Caption, DefaultClickHandler);
                         break;
-                    case PopupButtonType.Destructive:
+                    case PopupButtonType.Negative:
                         dialogBuilder.SetNegativeButton(button.Caption, DefaultClickHandler);
                         break;
                     default:
@@ -507,7 +507,7 @@ namespace DorvaLin.Android.Core.Views.Layout
         private void UpdatePopupDimensionAndStyle()
         {
             UpdatePopupDimension();
-            if (Style == PopupStyle.Action)
+            if (Style == PopupStyle.Overlay)
             {
                 UpdatePopupMargins();
             }

@@ -53,7 +53,7 @@ namespace DorvaLin.Android.Core.Views.Layout
 
         public RootWidgetContainerView(Context context, View rootWidgetView, PopupStyle? popupStyle, bool autoHeight, bool scrollerEnabled, CrossSizeRequest requestedSize) : base(context)
         {
-            _shownInPopup = popupStyle == PopupStyle.WithoutHeader;
+            _shownInPopup = popupStyle == PopupStyle.Dialog;
             ScrollerEnabled = scrollerEnabled;
             _requestedSize = requestedSize;
 
@@ -182,12 +182,12 @@ namespace DorvaLin.Android.Core.Views.Layout
         }
 
         /// <summary>
-        /// Only a Physical request gives a fixed pixel size; any other mode or no request leads to
+        /// Only an Exact request gives a fixed pixel size; any other mode or no request leads to
         /// MatchParent.
         /// </summary>
         private bool TryGetSpecifiedNativeDimension(CrossDimensionRequest? dimensionRequest, out int nativeDimension)
         {
-            if (dimensionRequest != null && dimensionRequest.Value.Mode == CrossDimensionRequestMode.Physical)
+            if (dimensionRequest != null && dimensionRequest.Value.Mode == CrossDimensionRequestMode.Exact)
             {
                 nativeDimension = Context.ConvertPointsToPixels(dimensionRequest.Value.Value);
 

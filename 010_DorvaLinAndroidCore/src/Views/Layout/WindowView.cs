@@ -213,9 +213,9 @@ namespace DorvaLin.Android.Core.Views.Layout
 
             if (_notificationView != null)
             {
-                // A size-width notification is first measured without constraints and measured
+                // A wrap-content notification is first measured without constraints and measured
                 // again at the allocated width only when it would be wider than the window.
-                if (_notificationView.DisplayWidth == NotificationWidth.Size)
+                if (_notificationView.DisplayWidth == NotificationWidth.WrapContent)
                 {
                     _notificationView.Measure(unconstrainedSpec, unconstrainedSpec);
 
@@ -250,9 +250,9 @@ namespace DorvaLin.Android.Core.Views.Layout
 
             if (_notificationView != null)
             {
-                if (_notificationView.DisplayWidth == NotificationWidth.Size)
+                if (_notificationView.DisplayWidth == NotificationWidth.WrapContent)
                 {
-                    // Centers a size-width notification horizontally. For example, a 1080 px
+                    // Centers a wrap-content notification horizontally. For example, a 1080 px
                     // window and a 600 px notification give x = 240. If the notification is wider
                     // than the window, it starts at 0.
                     var x = Math.Max(0, MeasuredWidth - _notificationView.MeasuredWidth) / 2;

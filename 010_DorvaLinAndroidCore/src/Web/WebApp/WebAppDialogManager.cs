@@ -85,7 +85,7 @@ namespace DorvaLin.Android.Core.Web.WebApp
             button.SetOnClickListener(buttonClickListener);
 
             if (action.Primary)
-                button.Typeface = TypefaceProvider.Get(layoutInflater.Context, DorvaLin.Core.Framework.Common.Drawing.CrossFontStyle.Bold);
+                button.Typeface = TypefaceProvider.Get(layoutInflater.Context, DorvaLin.Core.Framework.Common.Drawing.CrossFontStyle.Regular);
 
             return button;
         }

@@ -3,10 +3,10 @@ using DorvaLin.Core.Framework.WebApp.Styling;
 namespace DorvaLin.Android.Core.Web.WebApp
 {
     /// <summary>
-    /// Fixed font settings given to web apps; the stylesheet path is relative to the local web
-    /// server.
+    /// Fixed font settings given to web apps (the platform part of 018's web app style provider);
+    /// the stylesheet path is relative to the local web server.
     /// </summary>
-    public class WebAppStyleProvider : IWebAppStyleProvider
+    public class WebAppStyleProvider : IWebAppPlatformStyleProvider
     {
         public string FontFamily
         {
@@ -18,7 +18,7 @@ namespace DorvaLin.Android.Core.Web.WebApp
             get { return "/static/fonts/Lato.css"; }
         }
 
-        public string FontSizeBig
+        public string FontSizeLarge
         {
             get { return "22px"; }
         }

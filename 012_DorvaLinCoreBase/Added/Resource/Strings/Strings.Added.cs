@@ -2145,5 +2145,35 @@ namespace DorvaLin.Core.Base.Resource.Strings {
                 return ResourceManager.GetString("XbusinessError", resourceCulture);
             }
         }
+
+        public static string SettingsAddressBookImportButtonText {
+            get {
+                return ResourceManager.GetString("SettingsAddressBookImportButtonText", resourceCulture);
+            }
+        }
+
+        public static string SettingsAddressBookImportSectionCaption {
+            get {
+                return ResourceManager.GetString("SettingsAddressBookImportSectionCaption", resourceCulture);
+            }
+        }
+
+        public static string SettingsAddressBookImportSectionExplanation {
+            get {
+                return ResourceManager.GetString("SettingsAddressBookImportSectionExplanation", resourceCulture);
+            }
+        }
+
+        public static string SettingsAddressBookImportUploadInProgressText {
+            get {
+                return ResourceManager.GetString("SettingsAddressBookImportUploadInProgressText", resourceCulture);
+            }
+        }
+
+        public static string SettingsOnlineHelpButtonCaption {
+            get {
+                return ResourceManager.GetString("SettingsOnlineHelpButtonCaption", resourceCulture);
+            }
+        }
     }
 }

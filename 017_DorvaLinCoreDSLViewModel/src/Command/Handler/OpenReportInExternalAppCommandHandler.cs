@@ -1,5 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
+using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.ViewModel.Widget.Report;
 using DorvaLin.Core.Framework;
 using DorvaLin.Core.Framework.Command;
@@ -11,9 +12,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
     /// <summary>
     /// One handler serves the popup and the internal open-externally commands alike.
     /// </summary>
-    [HandlerForCommand(CommandIds.Report.OpenReportInPopup)]
-    [HandlerForCommand(CommandIds.Report.Base.OpenReportInPopup)]
-    [HandlerForCommand(CommandIds.Internal.OpenReportInExternal)]
+    [HandlerForCommand(DefaultDefinitionIds.Commands.Report.OpenInPopUp)]
+    [HandlerForCommand(DefaultDefinitionIds.Commands.Report.OpenInPopUpBase)]
+    [HandlerForCommand("dorvalin.internal.open_report_in_external")]
     public class OpenReportInExternalAppCommandHandler: CommandHandler
     {
         /// <inheritdoc />

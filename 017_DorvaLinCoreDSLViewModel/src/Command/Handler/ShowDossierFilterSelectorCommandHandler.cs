@@ -135,7 +135,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
                 // The items are copied to an array so ApplySelectorFilterItems sees the selection
                 // at the moment OK was pressed.
                 ApplySelectorFilterItems(selector.Items.ToArray());
-            }, PopupClosingStrategy.AfterActionExecution);
+            }, PopupClosingStrategy.CloseAfterAction);
             
             var popupViewModel = _popupViewModelFactory.CreateFromWidget(selector, null, popupTitle, new DialogPopupButton[]
             {

@@ -28,14 +28,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Condition.Handler
                 return false;
 
             // When settings force manual calculation the checkbox is always shown.
-            if(_session.Settings.Expenses.PerDiemCalculationType == PerDiemComputationType.AlwaysCalculatedManually)
+            if(_session.Settings.Expenses.PerDiemCalculationType == PerDiemComputationType.AlwaysComputedManually)
                 return true;
 
-            var isNotForced = _session.Settings.Expenses.PerDiemCalculationType == PerDiemComputationType.NotForced;
+            var isNotForced = _session.Settings.Expenses.PerDiemCalculationType == PerDiemComputationType.DecidePerDataSet;
             var calculateManually = dataObject[FieldNames.Expenses.CalculateManually]?.GetValue<bool?>() ?? false;
 
             // Otherwise it is shown only when the record is calculated manually and the setting is
-            // not NotForced.
+            // not DecidePerDataSet.
             return calculateManually && !isNotForced;
         }
     }

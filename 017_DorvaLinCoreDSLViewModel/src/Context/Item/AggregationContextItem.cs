@@ -81,7 +81,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
         {
             // HasChanges resets the token, so each change raises ChangeDetected once rather than
             // on every later check.
-            if (this._changeTrackerToken != null && this._changeTrackerToken.HasChanges(resetToken: true))
+            if (this._changeTrackerToken != null && this._changeTrackerToken.HasChanges(updateVersionAutomatically: true))
             {
                 this.ChangeDetected?.Invoke(this);
             }

@@ -316,13 +316,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
 
             try
             {
-                GroupedValueList aggregatedData = await Backend.GetAggregatedDataObjects(ObjectType.Name, aggregationFieldName, backendFunction,
+                GroupedValueList aggregatedData = await Backend.GetAggregatedDataObjects(ObjectType.Name, aggregationFieldName, backendFunction, (FieldName)null,
                                                                                          cancellationToken: cancellationToken,
                                                                                          query: Query);
 
                 // When the backend returns no values, or a null list, the aggregation is built
                 // from null, meaning no value, rather than failing.
-                return new CoreUngroupedAggregation(ValueFormatterService, aggregatedData?.Values?.FirstOrDefault(), function, ObjectType, aggregationFieldDefinition);
+                return new CoreUngroupedAggregation(ValueFormatterService, new AggregatedValue(aggregatedData?.Values?.FirstOrDefault()?.Value), function, ObjectType, aggregationFieldDefinition);
             }
             catch (OperationCanceledException)
             {

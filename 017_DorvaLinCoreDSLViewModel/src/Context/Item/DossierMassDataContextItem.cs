@@ -193,7 +193,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
 
         private ColumnConfiguration CreateColumnConfiguration(string caption, FieldName fieldName)
         {
-            return new ColumnConfiguration(caption, fieldName, isSortable: true);
+            return new ColumnConfiguration(caption, fieldName, isDatabaseField: true);
         }
 
         public void InitializeDependencies(IContextItemDependencies dependencies)
@@ -400,7 +400,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
         {
             var sourceCoreDataObject = await GetSourceAsync();
             // Only the corporate group view sets the legalForm flag. Overall sends false.
-            var legalForm = DossierType == DossierType.CorporateGroupMembers;
+            var legalForm = DossierType == DossierType.AddressCorporateGroup;
 
             // The collection request is keyed by the organization GUID, not by the source GUID.
             // The custom ordering is not passed here.
@@ -521,7 +521,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
         /// </summary>
         private bool GetIsCollectionDossier()
         {
-            return DossierType == DossierType.CorporateGroupMembers || DossierType == DossierType.Overall;
+            return DossierType == DossierType.AddressCorporateGroup || DossierType == DossierType.AddressOverall;
         }
 
         private async Task InitializeDossierTypesAsync()
@@ -593,7 +593,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
 
             if (!IsCompany(coreDataObject))
             {
-                return applicationStates?.ContactPersonDossierType.Value ?? DossierType.OrganizationMembers;
+                return applicationStates?.ContactPersonDossierType.Value ?? DossierType.ContactPerson;
             }
 
             return applicationStates?.CompanyDossierType.Value ?? DossierType.Company;
@@ -613,11 +613,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
 
             yield return defaultDossierType;
 
-            yield return DossierType.Overall;
+            yield return DossierType.AddressOverall;
 
             if (_serverFeatureSet.CorporateGroupDossier.IsAvailable)
             {
-                yield return DossierType.CorporateGroupMembers;
+                yield return DossierType.AddressCorporateGroup;
             }
         }
 
@@ -637,7 +637,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
 
             if (!IsCompany(coreDataObject))
             {
-                return DossierType.OrganizationMembers;
+                return DossierType.ContactPerson;
             }
 
             return DossierType.Company;
@@ -966,8 +966,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
             return dossierType switch
             {
                 DossierType.Company                  => Strings.DossierAddressCompanyScope,
-                DossierType.CorporateGroupMembers => Strings.DossierAddressCorporateScope,
-                DossierType.Overall                  => Strings.DossierAddressOverallScope,
+                DossierType.AddressCorporateGroup => Strings.DossierAddressCorporateScope,
+                DossierType.AddressOverall                  => Strings.DossierAddressOverallScope,
                 _                                    => Strings.DossierCaption,
             };
         }

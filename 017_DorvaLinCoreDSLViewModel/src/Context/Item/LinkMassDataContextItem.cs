@@ -495,10 +495,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
 
 			try
 			{
-				GroupedValueList aggregations = await _backend.GetAggregatedLinkedDataObjects(ObjectType.Name, aggregationFieldName, backendAggregationFunction, null, SourceObjectType.Name, SourceGguid, LinkQueryDescriptions, Query, true, cancellationToken);
+				GroupedValueList aggregations = await _backend.GetAggregatedLinkedDataObjects(ObjectType.Name, aggregationFieldName, backendAggregationFunction, (FieldName)null, SourceObjectType.Name, SourceGguid, LinkQueryDescriptions, Query, true, cancellationToken);
 				// A null or empty result list yields an aggregation built from a null value rather
 				// than an error.
-				return new CoreUngroupedAggregation(_valueFormatterService, aggregations?.Values?.FirstOrDefault(), function, ObjectType, aggregationFieldDefinition);
+				return new CoreUngroupedAggregation(_valueFormatterService, new AggregatedValue(aggregations?.Values?.FirstOrDefault()?.Value), function, ObjectType, aggregationFieldDefinition);
 			}
 			catch (OperationCanceledException)
 			{

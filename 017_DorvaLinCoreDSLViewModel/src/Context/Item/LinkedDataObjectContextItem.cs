@@ -188,7 +188,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
 		{
 			// Clearing the link removes the object immediately; any other change reloads it
 			// through the event's deferral so the asynchronous reload is awaited by the sender.
-			if (eventArgs.Change == CoreLinkChange.Clear)
+			if (eventArgs.Change == CoreLinkChange.Removed)
 				HandleDataObjectRemoved();
 			else
 				eventArgs.ExecuteDeferral(HandleDataObjectChangedAsync);

@@ -116,17 +116,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
             {
                 coreDataObject.SetCustomFieldHandler(
                     SummaryConfiguration.Caption.FieldName,
-                    FieldType.Custom,
+                    FieldType.String,
                     _captionFieldHandler);
 
                 coreDataObject.SetCustomFieldHandler(
                     SummaryConfiguration.Description.FieldName,
-                    FieldType.Custom,
+                    FieldType.String,
                     _descriptionFieldHandler);
 
                 coreDataObject.SetCustomFieldHandler(
                     SummaryConfiguration.Icon.FieldName,
-                    FieldType.Custom,
+                    FieldType.String,
                     _iconFieldHandler);
             }
         }

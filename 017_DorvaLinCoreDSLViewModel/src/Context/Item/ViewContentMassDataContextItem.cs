@@ -149,7 +149,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
                 if (viewSettings.ExceedsOfflineRecordCount(offlineView))
                 {
                     Message = new MassDataMessage(
-                        MassDataMessageType.Notification,
+                        MassDataMessageType.Info,
                          string.Format(DorvaLin.Core.Base.Resource.Strings.Strings.NotificationOfflineToManyRecordsInView, viewSettings.ViewRecordLimit));
                 }
             }

@@ -1,5 +1,6 @@
 using System;
 using VelreRa.Extensions;
+using DorvaLin.Core.Base.Utils;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using LorleRix.DomainEntity;
@@ -58,7 +59,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Converter.ServerDateTime
         private DateTimeFormatOption? GetDateTimeFormatOption(ObjectTypeName objectTypeName, FieldName fieldName)
         {
             if (!_objectTypeDefinitionRepository.TryGetObjectTypeDefinition(objectTypeName,
-                out ObjectTypeDefinition objectTypeDefinition))
+                out IObjectTypeDefinition objectTypeDefinition))
                 return null;
 
             if (!objectTypeDefinition.Fields.TryGetValue(fieldName, out FieldDefinition fieldDefinition))

@@ -129,7 +129,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.DependentObjects
             // Since the lorlerix data object framework lacks support for template creation, we create an empty data object and then set fields on the object ourselves.
             var positionDataObject = new DataObject(ObjectTypeNames.OpportunityPosition);
             PopulateEmptyPositionFields(positionDataObject, opportunityCoreDataObject, isGroup);
-            return _coreDataObjectFactory.CreateDependent(opportunityCoreDataObject, positionDataObject);
+            return _coreDataObjectFactory.CreateDependent(opportunityCoreDataObject, positionDataObject, true);
         }
 
         #endregion

@@ -22,6 +22,7 @@ using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Form.Custom;
 using DorvaLin.Core.DSL.ViewModel.Widget.Header;
 using LorleRix.DomainEntity;
+using LorleRix.DomainEntity.Query;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Linking
 {
@@ -118,7 +119,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Linking
             ICoreLinkDefinition _linkDefinition;
             FieldName _sourceLinkFieldName;
             IntentProperty _linkSearchIntentProperty;
-            Query.Query _searchQuery;
+            Query _searchQuery;
             LinkSearchFormCallback _callback;
             string _title;
 
@@ -170,7 +171,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Linking
                 return this;
             }
 
-            public ILinkSearchNavigationBuilder WithQuery(Query.Query searchQuery)
+            public ILinkSearchNavigationBuilder WithQuery(Query searchQuery)
             {
                 _searchQuery = searchQuery;
                 return this;
@@ -199,7 +200,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Linking
                 // Runs before any branch, so creation from the search screen is turned off on
                 // every path, standard or custom, whenever the source form is itself still being
                 // created and nested creation is unavailable.
-                if (_sourceForm?.Mode == FormState.Create && !_featureSet.NestedCreation.IsAvailable)
+                if (_sourceForm?.Mode == FormState.Edit && !_featureSet.NestedCreation.IsAvailable)
                 {
                     WithCreationDisabled();
                 }
@@ -475,19 +476,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Linking
                     : ConvertToUpperCamelCase(id.Substring(firstUnderscoreIndex + 1));
             }
 
-            async Task<Query.Query> GetDefaultLinkSearchQueryAsync(ICoreDataObject sourceCoreDataObject, FieldName sourceLinkFieldName, ObjectType targetObjectType, IntentProperty intentProperty)
+            async Task<Query> GetDefaultLinkSearchQueryAsync(ICoreDataObject sourceCoreDataObject, FieldName sourceLinkFieldName, ObjectType targetObjectType, IntentProperty intentProperty)
             {
                 var filter = await _specialLinkSearchConfigurationProvider.GetFilterAsync(sourceCoreDataObject, sourceLinkFieldName, targetObjectType, intentProperty);
 
                 return filter == null
                     ? null
-                    : new Query.Query()
+                    : new Query()
                     {
                         Filter = filter
                     };
             }
 
-            Task ApplyLinkSearchQueryAsync(IFormViewModel linkSearchForm, Query.Query searchQuery)
+            Task ApplyLinkSearchQueryAsync(IFormViewModel linkSearchForm, Query searchQuery)
             {
                 if (searchQuery != null)
                 {
@@ -521,10 +522,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Linking
                 }
 
                 // The configured context item replaces the normal intent's content, so a minimal
-                // Normal definition carrying only the id is built for the custom form.
+                // Default definition carrying only the id is built for the custom form.
                 var intentDefinition = new IntentDefinition(intentProperty.Id)
                 {
-                    Type = IntentType.Normal
+                    Type = IntentType.Default
                 };
 
                 var formContent = CreateCustomFormContent(intentDefinition, contextItem);

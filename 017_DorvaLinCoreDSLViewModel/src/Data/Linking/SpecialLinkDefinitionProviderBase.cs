@@ -68,9 +68,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Linking
 
         protected bool TryResolveLinkAttribute(ICoreDataObject sourceCoreDataObject, ObjectType targetObjectType, string linkAttribute, string sourceRole, string targetRole, out ICoreAttributedLinkDefinition linkDefinition)
         {
-            // All lookups resolve with the Predecessor method, so both directions and the implicit
+            // All lookups resolve with the Default method (roles given explicitly), so both directions and the implicit
             // links behave alike.
-            return sourceCoreDataObject.Links.TryResolveAttributedLinkDefinition(targetObjectType, linkAttribute, sourceRole, targetRole, out linkDefinition, CoreLinkDefinitionResolveMethod.Predecessor);
+            return sourceCoreDataObject.Links.TryResolveAttributedLinkDefinition(targetObjectType, linkAttribute, sourceRole, targetRole, out linkDefinition, CoreLinkDefinitionResolveMethod.Default);
         }
     }
 }

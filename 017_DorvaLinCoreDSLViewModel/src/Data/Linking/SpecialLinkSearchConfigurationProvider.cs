@@ -143,7 +143,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Linking
       return new LogicFilter(
         LogicFilterType.Or,
         new NullComparisonFilter(FieldNames.ProductUsage.MaintenanceEnd, ComparisonOperator.IsNull),
-        new DateTimeLiteralComparisonFilter(FieldNames.ProductUsage.MaintenanceEnd, ComparisonOperator.GreaterOrEqual, DateTimeLiteral.Now));
+        new DateTimeLiteralComparisonFilter(FieldNames.ProductUsage.MaintenanceEnd, ComparisonOperator.GreaterOrEqual, DateTimeLiteral.Today));
     }
 
     /// <summary>

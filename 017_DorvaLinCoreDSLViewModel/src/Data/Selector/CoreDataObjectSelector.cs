@@ -54,10 +54,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Selector
                 navigationRequestFactory(
                     dismissedEvent =>
                     {
-                        // Only a Values result carrying a DataObjectResult yields a record; a null
+                        // Only a Positive result carrying a DataObjectResult yields a record; a null
                         // Result or any other type resolves to null. TrySetResult keeps a second
                         // dismissal from throwing.
-                        if (dismissedEvent.Result?.Type == ModalFormResultType.Values && dismissedEvent.Result.TryGetResultObject<DataObjectResult>(out var resultObject))
+                        if (dismissedEvent.Result?.Type == ModalFormResultType.Positive && dismissedEvent.Result.TryGetResultObject<DataObjectResult>(out var resultObject))
                             taskCompletionSource.TrySetResult(resultObject.CoreDataObject);
                         else
                             taskCompletionSource.TrySetResult(null);

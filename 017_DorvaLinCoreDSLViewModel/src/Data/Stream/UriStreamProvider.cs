@@ -47,7 +47,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Stream
 
                             // we don't just return the stream, because Android
                             // would "forget" about our ICloseWithGarbageCollection
-                            var file = _storageItemRepository.GetTemporaryFile("VCardPhoto.tmp", null);
+                            var file = _storageItemRepository.GetTemporaryFile("VCardPhoto.tmp", default);
                             await file.WriteStreamAsync(stream);
                             return await file.ReadStreamAsync();
                         }

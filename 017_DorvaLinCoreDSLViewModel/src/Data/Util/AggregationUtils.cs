@@ -67,13 +67,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                         // MIN and MAX over a field that is neither DOUBLE nor Decimal are shown as
                         // DOUBLE; AVG and SUM keep the source definition unchanged.
                         if ((function == AggregationFunction.Min || function == AggregationFunction.Max) 
-                            && (fieldDef.FieldType != FieldType.DOUBLE && fieldDef.FieldType != FieldType.Decimal))
+                            && (fieldDef.FieldType != FieldType.Double && fieldDef.FieldType != FieldType.Decimal))
                         {
                             // Copies the source definition so that changing its type leaves the
                             // repository's shared definition as it was.
                             aggregatedFieldDefinition = new MutableFieldDefinition(fieldDef, null)
                             {
-                                FieldType = FieldType.DOUBLE
+                                FieldType = FieldType.Double
                             };
                         }
                         else

@@ -45,8 +45,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
             if (EndsOnNextDay(startDt.Value, endDt.Value) && endDt.Value.IsAtMidnight())
             {
                 return string.Format(Strings.TimeFormatWithoutEndDate,
-                    dateFormatter.FormatDateTime(startDt, DateTimeFormatOption.Date | DateTimeFormatOption.Year | DateTimeFormatOption.ShortWeekday, DateTimeFormatLength.Short, false),
-                    dateFormatter.FormatDateTime(startDt, DateTimeFormatOption.Time | DateTimeFormatOption.DistinguishAM, DateTimeFormatLength.Short, false));
+                    dateFormatter.FormatDateTime(startDt, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Short, false),
+                    dateFormatter.FormatDateTime(startDt, DateTimeFormatOption.TimeOnly, DateTimeFormatLength.Short, false));
             }
 
             return dateFormatter.FormatInterval(startDt, endDt, false, true);

@@ -32,7 +32,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
             }
 
             var usedCarValue = coreDataObject[FieldNames.Expenses.UsedCar];
-            if (!usedCarValue.Right.CanRead())
+            if (usedCarValue.Right <= FieldRight.NoRight)
             {
                 return null;
             }
@@ -81,7 +81,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
             {
                 // Only the first row of one-item pages is fetched, which is the latest match under
                 // the ordering above.
-                result = await _backend.GetDataObjectList(ObjectTypeNames.Expenses, query, pageSize: 1, pageIndex: 1);
+                result = await _backend.GetDataObjectList(ObjectTypeNames.Expenses, query, entriesPerPage: 1, page: 1);
             }
             catch (BackendException)
             {

@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
     /// </summary>
     public static class OpportunityPositionUtils
     {
-        public static bool IsGroup(IDependentCoreDataObject positionCoreDataObject)
+        public static bool IsGroup(this IDependentCoreDataObject positionCoreDataObject)
         {
             // An unset flag is read as a plain position, not a group.
             return positionCoreDataObject[FieldNames.OpportunityPosition.IsGroup].GetValue<bool?>() ?? false;
@@ -19,7 +19,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         /// No null default here, unlike IsGroup, so callers get whatever GetValue returns for an
         /// unset group.
         /// </summary>
-        public static GUID GetGroupGuid(IDependentCoreDataObject positionCoreDataObject)
+        public static GUID GetGroupGuid(this IDependentCoreDataObject positionCoreDataObject)
         {
             return positionCoreDataObject[FieldNames.OpportunityPosition.GroupGuid].GetValue<GUID>();
         }
@@ -27,7 +27,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         /// <summary>
         /// Null when the position has no index within a group.
         /// </summary>
-        public static int? GetPositionInGroup(IDependentCoreDataObject positionCoreDataObject)
+        public static int? GetPositionInGroup(this IDependentCoreDataObject positionCoreDataObject)
         {
             return positionCoreDataObject[FieldNames.OpportunityPosition.PositionInGroup].GetValue<int?>();
         }

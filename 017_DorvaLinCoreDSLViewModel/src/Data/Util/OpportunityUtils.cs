@@ -76,13 +76,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                 // Wildcard-only terms and missing fields also take this path.
                 if (!serverFeatureSet.AvailableProductsEndpointSupportsWhereFilter.IsAvailable || !searchFields.Any() || isWildCardOnlySearch)
                 {
-                    return await backend.GetAvailableProducts(searchTerm, searchQueryFilter: query, page: page, entriesPerPage: entriesPerPage, cancellationToken: cancellationToken);
+                    return await backend.GetAvailableProducts(searchTerm, query: query, page: page, entriesPerPage: entriesPerPage, cancellationToken: cancellationToken);
                 }
                 else
                 {
                     query.Filter = CreateProductSearchQueryFilter(searchTerm, searchFields);
                     // The search is carried entirely by the filter, so no separate term is passed.
-                    return await backend.GetAvailableProducts(null, searchQueryFilter: query, page: page, entriesPerPage: entriesPerPage, cancellationToken: cancellationToken);   
+                    return await backend.GetAvailableProducts(null, query: query, page: page, entriesPerPage: entriesPerPage, cancellationToken: cancellationToken);   
                 }
             }
             catch (Exception e)

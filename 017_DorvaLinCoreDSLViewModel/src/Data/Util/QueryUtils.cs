@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         /// <summary>
         /// Return a new query by overriding the original query by override query (override filter and ordering, and keep the search from original query)
         /// </summary>
-        public static Query Override(Query originalQuery, Query overrideQuery, bool mergeFilter = true, LogicFilterType filterMergeOperator = LogicFilterType.And)
+        public static Query Override(this Query originalQuery, Query overrideQuery, bool mergeFilter = true, LogicFilterType filterMergeOperator = LogicFilterType.And)
         {
             // A null override returns the original instance itself, not a copy. The same applies
             // to a null original below.
@@ -48,7 +48,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         /// <summary>
         /// Return a new query by override original query with query filter
         /// </summary>
-        public static Query OverrideFilter(Query originalQuery, IQueryFilter queryFilter, bool mergeFilter = true, LogicFilterType filterMergeOperator = LogicFilterType.And)
+        public static Query OverrideFilter(this Query originalQuery, IQueryFilter queryFilter, bool mergeFilter = true, LogicFilterType filterMergeOperator = LogicFilterType.And)
         {
             if (queryFilter == null)
             {
@@ -68,7 +68,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         /// <summary>
         /// Return a new query by override origianl query ordering
         /// </summary>
-        public static Query OverrideOrderBy(Query query, IReadOnlyList<IQueryOrdering> orderBy)
+        public static Query OverrideOrderBy(this Query query, IReadOnlyList<IQueryOrdering> orderBy)
         {
             // A null ordering keeps the query unchanged. A null query with an ordering gives a new
             // query with only that ordering.

@@ -155,9 +155,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
             var dataObjectList = await backend.GetDataObjectList(
                 objectTypeName,
                 query,
-                simpleColumns: new[] { FieldNames.Gguid },
-                startRow: 1,
-                pageSize: 1,
+                fields: new[] { FieldNames.Gguid },
+                page: 1,
+                entriesPerPage: 1,
                 cancellationToken: cancellationToken);
 
             // Yields null when no accessible record matches the period GUID.
@@ -189,7 +189,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
             var dataObjectList = await backend.GetDataObjectList(
                 objectTypeName,
                 query,
-                simpleColumns: new[] { FieldNames.Gguid },
+                fields: new[] { FieldNames.Gguid },
                 cancellationToken: cancellationToken);
 
             // Distinct removes duplicate GUIDs before the list is returned.

@@ -32,14 +32,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                 Field = FieldNames.TimeRecord.End
             };
 
-            // The All system entry keeps the team filter from hiding records; the user filter
+            // The all-accessible team filter keeps records from being hidden; the user filter
             // above limits the result to the owner.
-            TeamFilter teamFilter = TeamFilter.CreateWithEntries(
-                ObjectTypeNames.TimeRecord,
-                new[]
-                {
-                    TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.All)
-                });
+            TeamFilter teamFilter = TeamFilter.CreateAllAccessible(ObjectTypeNames.TimeRecord);
 
             var query = new Query
             {
@@ -58,8 +53,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                         ObjectTypeNames.TimeRecord,
                         query,
                         page: 1,
-                        pageSize: 1,
-                        fieldNames: new[] { FieldNames.TimeRecord.End }
+                        entriesPerPage: 1,
+                        fields: new[] { FieldNames.TimeRecord.End }
                     )
                     .ConfigureAwait(false);
             }
@@ -79,8 +74,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         /// </summary>
         public static async Task<DateTime?> GetStartOfWorkTimeAsync(IBackend backend, GUID userGuid, DateTime now)
         {
-            var activeFilter = new ComparisonFilter.BooleanComparisonFilter(new FieldName("IsTemplate"), ComparisonOperator.Equal, false);
-            var userFilter = new ComparisonFilter.GuidComparisonFilter(new FieldName("USERGUID"), ComparisonOperator.Equal, userGuid);
+            var activeFilter = new BooleanComparisonFilter(new FieldName("IsTemplate"), ComparisonOperator.Equal, false);
+            var userFilter = new GuidComparisonFilter(new FieldName("USERGUID"), ComparisonOperator.Equal, userGuid);
             var logicFilter = new LogicFilter(LogicFilterType.And, activeFilter, userFilter);
 
             Query query = new Query
@@ -95,7 +90,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                 new ObjectTypeName("WORKINGHOURS"),
                 query,
                 page: 1,
-                pageSize: 100)
+                entriesPerPage: 100)
                 .ConfigureAwait(false);
 
             var definition = FindFirstValidWorkingHourDefinition(now, dataObjectList);

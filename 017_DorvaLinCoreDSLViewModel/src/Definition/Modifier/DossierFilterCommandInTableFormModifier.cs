@@ -4,6 +4,7 @@ using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.Model.InApp;
 using DorvaLin.Core.DSL.Model.State;
 using DorvaLin.Core.DSL.Model.Widget.Definition;
+using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Header;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.Framework.Definition;
@@ -65,7 +66,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Definition.Modifier
 
             // Only the first left-aligned toolbar receives the button.
             var leftAlignedToolbar = legacyHeaderDefinition.Children.OfType<IToolbarDefinition>()
-                .FirstOrDefault(toolbar => toolbar.Alignment == Model.Widget.Definition.Abstract.Alignment.Left);
+                .FirstOrDefault(toolbar => toolbar.Alignment == Model.Widget.Definition.Abstract.Alignment.LEFT);
             if (leftAlignedToolbar != null)
             {
                 leftAlignedToolbar.Children.Add(selectColumnsDefinition);
@@ -74,7 +75,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Definition.Modifier
             {
                 leftAlignedToolbar = new ToolbarDefinition()
                 {
-                    Alignment = Model.Widget.Definition.Abstract.Alignment.Left,
+                    Alignment = Model.Widget.Definition.Abstract.Alignment.LEFT,
                     Children = { selectColumnsDefinition }
                 };
                 legacyHeaderDefinition.Children.Add(leftAlignedToolbar);

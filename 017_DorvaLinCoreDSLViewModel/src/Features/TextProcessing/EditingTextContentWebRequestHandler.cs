@@ -220,7 +220,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing
 
             // The file name is always "index" plus the extension, so saving again with the same
             // type overwrites the old body.
-            var bodyFile = _textContentFolder.GetFile(BODY_FILENAME + "." + extension, webRequest.BodyContentType.Value);
+            var bodyFile = _textContentFolder.GetFile(BODY_FILENAME + "." + extension, (ContentType) webRequest.BodyContentType.Value);
             using (var bodyStream = await bodyFile.GetWritableStreamAsync())
             {
                 await webRequest.CopyBodyToAsync(bodyStream);

@@ -110,7 +110,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
                 ((CommandProperty)actionProperty).Id == APPLY_COMMAND_ID;
         }
 
-        private bool IsApplyLinkButton(WidgetViewModel widgetViewModel)
+        private bool IsApplyLinkButton(IWidgetViewModel widgetViewModel)
         {
             var toolbarCommandButtonViewModel = widgetViewModel as ToolbarCommandButtonViewModel;
 

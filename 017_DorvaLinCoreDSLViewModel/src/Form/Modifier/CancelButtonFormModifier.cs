@@ -7,7 +7,7 @@ using DorvaLin.Core.Framework.Widget.Container;
 namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
 {
     /// <summary>
-    /// Sets the style of the cancel toolbar button to Plain.
+    /// Sets the style of the cancel toolbar button to CAPTION (caption only).
     /// </summary>
     [FormModifier]
     public class CancelButtonFormModifier : IFormModifier
@@ -31,11 +31,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
             }
 
             // Only the first cancel button found is restyled.
-            cancelButtonViewModel.ButtonDefinition.Style = ButtonStyle.Plain;
+            cancelButtonViewModel.ButtonDefinition.Style = ButtonStyle.CAPTION;
 
         }
 
-        private bool IsCancelButton(WidgetViewModel widgetViewModel)
+        private bool IsCancelButton(IWidgetViewModel widgetViewModel)
         {
             var toolbarCommandButtonViewModel = widgetViewModel as ToolbarCommandButtonViewModel;
 

@@ -30,7 +30,7 @@ public class DocumentActionFormModifier : FormModifier
 		var existingOpenLinkButton = formViewModel.FindWidgetByType<OpenLinkButtonViewModel>();
 		// The replacement only applies when the existing open link button points at the document
 		// file resource field; buttons bound to other fields stay as they are.
-		if (existingOpenLinkButton is not { BaseDefinition: OpenLinkButtonDefinition { Ref.Name: FieldNames.Document.FileResource } })
+		if (!(existingOpenLinkButton?.BaseDefinition is OpenLinkButtonDefinition openLinkButtonDefinition && openLinkButtonDefinition.Ref?.Name == FieldNames.Document.FileResource))
 			return;
 
 		var definition = new DocumentActionsDefinition();

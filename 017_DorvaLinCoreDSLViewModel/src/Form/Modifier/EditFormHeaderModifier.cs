@@ -51,7 +51,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
             leftToolbar.AddChild(cancelButtonViewModel, 0);
         }
 
-        private bool IsCancelButton(WidgetViewModel widgetViewModel)
+        private bool IsCancelButton(IWidgetViewModel widgetViewModel)
         {
             var toolbarCommandButtonViewModel = widgetViewModel as ToolbarCommandButtonViewModel;
 
@@ -68,7 +68,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
         private ToolbarCommandButtonDefinition CreateCancelButtonDefinition()
         {
             var cancelButtonDefinition = new ToolbarCommandButtonDefinition {
-                                                                                Style = ButtonStyle.Plain
+                                                                                Style = ButtonStyle.CAPTION
                                                                             };
 
             cancelButtonDefinition.Command = new CommandProperty("smartdesign.base.cancel");

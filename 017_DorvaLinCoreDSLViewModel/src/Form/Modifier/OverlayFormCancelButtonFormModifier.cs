@@ -43,9 +43,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
 
         public override void OnAfterFormCreated(IFormViewModel formViewModel)
         {
-            // Both conditions have to fail before the form is skipped, so a full popup gets the
+            // Both conditions have to fail before the form is skipped, so an overlay popup gets the
             // button even when it was not opened through an overlay intent.
-            if (formViewModel.SourceIntent?.Type != IntentType.Overlay && formViewModel.PopupStyle != PopupStyle.Full)
+            if (formViewModel.SourceIntent?.Type != IntentType.Overlay && formViewModel.PopupStyle != PopupStyle.Overlay)
             {
                 return;
             }
@@ -114,7 +114,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
                 return;
             }
 
-            var cancelButton = new ToolbarCommandButtonDefinition { Style = ButtonStyle.SecondaryDark, Command = new CommandProperty("smartdesign.base.cancel") };
+            var cancelButton = new ToolbarCommandButtonDefinition { Style = ButtonStyle.CAPTION, Command = new CommandProperty("smartdesign.base.cancel") };
             var cancelWidgetViewModel = _widgetViewModelFactory.CreateWidgetViewModel(cancelButton, formViewModel);
 
             // Index 0 puts cancel first, ahead of the toolbar's existing buttons.

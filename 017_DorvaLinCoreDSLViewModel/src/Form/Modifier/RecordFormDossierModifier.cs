@@ -53,13 +53,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
                 select contextItemName);
 
             formViewModel.RemoveMatchingWidget(
-                (WidgetViewModel widget) => IsDossierViewer(widget, dossierContextItemNames)
+                (IWidgetViewModel widget) => IsDossierViewer(widget, dossierContextItemNames)
             );
         }
 
-        private bool IsDossierViewer(WidgetViewModel widget, ICollection<string> dossierContextItemNames)
+        private bool IsDossierViewer(IWidgetViewModel widget, ICollection<string> dossierContextItemNames)
         {
-            string dataSourceName = (widget.BaseDefinition as IMassDataViewerDefinition)?.DataSource?.ContextItemName;
+            string dataSourceName = (widget.Definition as IMassDataViewerDefinition)?.DataSource?.ContextItemName;
             // A widget counts as a dossier viewer only if it is a mass-data viewer whose data
             // source names one of those items.
             return !String.IsNullOrEmpty(dataSourceName) && dossierContextItemNames.Contains(dataSourceName);

@@ -74,9 +74,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
             return new Query
             {
                 Filter = new LogicFilter(
-                    LogicFilterType.OR,
+                    LogicFilterType.Or,
                     ticketTypes.Select(
-                        ticketType => new ComparisonFilter.StringComparisonFilter(
+                        ticketType => new LorleRix.DomainEntity.Query.ComparisonFilter.StringComparisonFilter(
                             FieldNames.GwsType,
                             ComparisonOperator.Equal,
                             ticketType)))

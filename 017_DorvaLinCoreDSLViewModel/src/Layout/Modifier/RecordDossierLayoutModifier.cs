@@ -1,3 +1,4 @@
+using System.Linq;
 using DorvaLin.Core.DSL.Model.Command;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Context.Item;
@@ -47,15 +48,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
                 return;
             }
 
-            var dossierContextItem = navigationRequest.TargetForm.Context.GetContextItemOfType<DossierMassDataContextItem>();
+            var dossierContextItem = navigationRequest.TargetForm.Context.GetContextItemsOfType<DossierMassDataContextItem>().FirstOrDefault();
             if (dossierContextItem is null)
             {
                 return;
             }
 
-            // Unnamed navigation that hands the dossier context item to the new form as its main
+            // A plain navigation (no flags) that hands the dossier context item to the new form as its main
             // context.
-            var additionalOptions = new NavigationOptions(NavigationFlags.Unnamed)
+            var additionalOptions = new NavigationOptions(NavigationFlags.None)
                 .WithExportedContext(context => context.ExportMain(dossierContextItem));
             var request = _navigationDecisionService.CreateNavigationRequest(navigationRequest.TargetForm, DossierIntentProperty, additionalOptions);
             frame.Navigate(request, layoutInfo);

@@ -250,7 +250,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FilePicking
         {
             // Cancel reports null so the waiting ChoosePhoto task completes instead of hanging.
             var popUp = _popupViewModelFactory.CreateFromWidget(commandListViewModel, null, caption ?? string.Empty
-                , new DialogPopupButton[] { new DialogPopupActionButton(Strings.DialogCancel, DialogPopupButtonType.Negative, () => { onPhotoPicked.Invoke(null); }, PopupClosingStrategy.Close) }
+                , new DialogPopupButton[] { new DialogPopupActionButton(Strings.DialogCancel, DialogPopupButtonType.Negative, () => { onPhotoPicked.Invoke(null); }, PopupClosingStrategy.CloseAfterAction) }
             );
 
             _windowManager.ShowPopup(popUp);

@@ -49,7 +49,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.Fingerprint
 
             var authenticationResult = await GetAuthentificationResult(message, _cancellationTokenSource.Token, needBlur);
             fingerprintAuthenticationData.FingerprintAuthenticationResult = authenticationResult;
-            if (authenticationResult == FingerprintAuthenticationResult.Success)
+            if (authenticationResult == FingerprintAuthenticationResult.Succeeded)
             {
                 // Builds the login from the saved details, not the current session, so this works
                 // before anyone is signed in.

@@ -278,7 +278,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.PhoneCall
         {
             return CanCreatePhoneCallRecords &&
                    fromDataObject != null &&
-                   fromDataObject.ObjectTypeName.In(ObjectTypeNames.Address, ObjectTypeNames.PhoneCall) &&
+                   (fromDataObject.ObjectTypeName == ObjectTypeNames.Address || fromDataObject.ObjectTypeName == ObjectTypeNames.PhoneCall) &&
                    _settings.AutoCreatePhoneCallEnabled.Value;
         }
 
@@ -422,7 +422,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.PhoneCall
                     return;
                 }
 
-                var openRecordIntentProperty = new IntentProperty("smartdesign.base.OpenRecord", FormState.Edit, IntentType.Navigation);
+                var openRecordIntentProperty = new IntentProperty("smartdesign.base.OpenRecord", FormState.Edit, IntentType.Default);
                 var contextItem = _contextItemFactory.CreateDataObjectContextItem(_callRecord);
                 _navigationService.Navigate(
                     null,

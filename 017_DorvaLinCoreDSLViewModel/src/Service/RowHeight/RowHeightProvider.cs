@@ -15,8 +15,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.RowHeight
         private readonly ISession _session;
         private readonly double _workingHoursDefaultHeight;
         private readonly double _nonWorkingHoursDefaultHeight;
-        private int StartWorkingHour => _session.Settings.Calendar.StartWorkingHour;
-        private int EndWorkingHour => _session.Settings.Calendar.EndWorkingHour;
+        private int StartWorkingHour => _session.Settings.Activities.CalendarStartWorkingHour;
+        private int EndWorkingHour => _session.Settings.Activities.CalendarEndWorkingHour;
 
         private bool IsNotWorkingHour(int hour)
         {

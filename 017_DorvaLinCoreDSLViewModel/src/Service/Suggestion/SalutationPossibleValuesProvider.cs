@@ -152,10 +152,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.Suggestion
 			return new PossibleValues(items
 				.SelectMany(item => item.Value)
 				.Select(value => new PossibleValue(
-					key: value,
-					displayValue: null,
-					image: null,
-					definition: null)));
+					databaseValue: value,
+					displayValue: null)));
 		}
 	}
 }

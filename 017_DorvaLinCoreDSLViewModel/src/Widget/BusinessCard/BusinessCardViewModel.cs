@@ -147,7 +147,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.BusinessCard
         public override void Initialize()
         {
             base.Initialize();
-            VisibilityAggregator.AddConditionFunc(() => Mode == FormState.Active, false);
+            VisibilityAggregator.AddConditionFunc(() => Mode == FormState.Edit, false);
         }
 
         /// <summary>
@@ -378,7 +378,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.BusinessCard
         /// </summary>
         public override void OnShownAgain()
         {
-            if (Mode == FormState.Active)
+            if (Mode == FormState.Edit)
             {
                 SetImageAsync().Forget();
                 foreach (AddressActionViewModel addressActionViewModel in Actions)

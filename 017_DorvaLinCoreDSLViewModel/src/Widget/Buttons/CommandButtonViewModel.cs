@@ -45,10 +45,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Buttons
         private ICommandHandlerWithCustomContent _commandHandlerWithCustomContent;
 
         public string Caption => GetCaption();
-        public bool CaptionVisible => GetButtonStyle() == ButtonStyle.Caption || GetButtonStyle() == ButtonStyle.CaptionAndIcon;
+        public bool CaptionVisible => GetButtonStyle() == ButtonStyle.CAPTION || GetButtonStyle() == ButtonStyle.ICON_AND_CAPTION;
 
         public ICrossImage Icon => GetIconImage();
-        public bool IconVisible => GetButtonStyle() == ButtonStyle.Icon || GetButtonStyle() == ButtonStyle.CaptionAndIcon;
+        public bool IconVisible => GetButtonStyle() == ButtonStyle.ICON || GetButtonStyle() == ButtonStyle.ICON_AND_CAPTION;
 
         public ICommand TapCommand { get; }
 
@@ -65,7 +65,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Buttons
 
             // Visibility starts false and is only recomputed through this token, so the button
             // stays hidden until the handler raises CanExecuteChanged after Initialize.
-            _visibilityConditionToken = VisibilityAggregator.AddConditionFunc(IsVisible, initialEvaluationResult: false);
+            _visibilityConditionToken = VisibilityAggregator.AddConditionFunc(IsVisible);
 
             TapCommand = new AsyncCommand(ExecuteCommandAsync);
         }
@@ -106,7 +106,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Buttons
         {
             // A null handler compares as not Enabled, so a button without a resolvable command is
             // never visible.
-            var canExecute = _commandHandler?.CanExecute() == CommandCanExecuteState.Enabled;
+            var canExecute = _commandHandler?.CanExecute() == CommandCanExecuteState.Executable;
             return canExecute && OwnerForm != null && _contextMatcher.Matches(OwnerForm.Context, OwnerForm.Mode, Definition?.Command?.Context);
         }
 
@@ -124,21 +124,21 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Buttons
 
         /// <summary>
         /// Precedence runs from the widget's own style, then the command's style, and falls back to
-        /// CaptionAndIcon when both are Default.
+        /// ICON_AND_CAPTION when both are NONE.
         /// </summary>
         private ButtonStyle GetButtonStyle()
         {
-            if (Definition != null && Definition.Style != ButtonStyle.Default)
+            if (Definition != null && Definition.Style != ButtonStyle.NONE)
             {
                 return Definition.Style;
             }
 
-            if (_commandDefinition != null && _commandDefinition.Style.ToButtonStyle() != ButtonStyle.Default)
+            if (_commandDefinition != null && _commandDefinition.Style.ToButtonStyle() != ButtonStyle.NONE)
             {
                 return _commandDefinition.Style.ToButtonStyle();
             }
 
-            return ButtonStyle.CaptionAndIcon;
+            return ButtonStyle.ICON_AND_CAPTION;
         }
 
         /// <summary>

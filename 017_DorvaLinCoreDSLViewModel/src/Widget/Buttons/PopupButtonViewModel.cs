@@ -53,7 +53,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Buttons
             base.Initialize();
             // Starts hidden; it becomes visible only once the condition is evaluated and a Child
             // exists.
-            VisibilityAggregator.AddConditionFunc(IsVisible, initialEvaluationResult: false);
+            VisibilityAggregator.AddConditionFunc(IsVisible);
         }
 
         private bool IsVisible()
@@ -79,11 +79,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Buttons
                     Title = new ScriptableProperty<string>(GetPopupTitle()),
                     ActionDefaults = new ActionProperty[] { new CommandProperty("dorvalin.internal.Close") }
                 };
-                _popupFormViewModel = _formViewModelFactory.CreateNestedForm(OwnerForm, header, Definition.Child, IntentType.View);
+                _popupFormViewModel = _formViewModelFactory.CreateNestedForm(OwnerForm, header, Definition.Child, IntentType.Default);
             }
 
             // There are no dialog buttons; closing relies on the header's close action.
-            var popupViewModel = _popupViewModelFactory.CreateFromForm(_popupFormViewModel, string.Empty, Enumerable.Empty<DialogPopupButton>(), PopupStyle.TitledDialog, true);
+            var popupViewModel = _popupViewModelFactory.CreateFromForm(_popupFormViewModel, string.Empty, Enumerable.Empty<DialogPopupButton>(), PopupStyle.Dialog, true);
             _windowManager.ShowPopup(popupViewModel);
         }
 

@@ -22,7 +22,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
 
         public string RightIcon => string.Empty;
 
-        public ButtonStyle Style => ButtonStyle.Standard;
+        public ButtonStyle Style => ButtonStyle.CAPTION;
 
         public bool Enabled => true;
 

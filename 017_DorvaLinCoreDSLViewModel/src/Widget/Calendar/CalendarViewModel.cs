@@ -203,16 +203,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
         {
             if (_serverFeatureSet.CalendarViews.IsAvailable)
             {
-                AddToolbarImageButton(Alignment.Left, "menu_icon_viewoverflow", ShowCalendarViewSelectorCommand);
+                AddToolbarImageButton(Alignment.LEFT, "menu_icon_viewoverflow", ShowCalendarViewSelectorCommand);
             }
 
-            AddToolbarImageButton(Alignment.Left, "command_settings", ShowRecordTypeFilterPopupCommand);
+            AddToolbarImageButton(Alignment.LEFT, "command_settings", ShowRecordTypeFilterPopupCommand);
             AddToolbarSwitchViewButton();
-            AddToolbarImageButton(Alignment.Left, "command_calendar_select_date", ShowDatePickerCommand);
+            AddToolbarImageButton(Alignment.LEFT, "command_calendar_select_date", ShowDatePickerCommand);
             AddToolbarGoToTodayButton();
-            _resetTeamButtonViewModel = AddToolbarImageButton(Alignment.Right, "command_user_reset", ResetTeamCommand);
-            AddToolbarImageButton(Alignment.Right, "command_user_team", ShowTeamSelectorCommand);
-            AddToolbarImageButton(Alignment.Right, "command_new", CreateNewRecordCommand);
+            _resetTeamButtonViewModel = AddToolbarImageButton(Alignment.RIGHT, "command_user_reset", ResetTeamCommand);
+            AddToolbarImageButton(Alignment.RIGHT, "command_user_team", ShowTeamSelectorCommand);
+            AddToolbarImageButton(Alignment.RIGHT, "command_new", CreateNewRecordCommand);
 
             UpdateTeamButtonVisibilities();
             UpdateSwitchViewButtonCaption();
@@ -415,6 +415,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
 
         }
 
+        /// <summary>
+        /// Fills the owner lookups with the users, groups and resources already at hand.
+        /// </summary>
+        private void InitializePermissionObjects()
+        {
+            AddPermissionObjects(GetPermissionObjects(_permissionOwnerRepository.GetAllUsers));
+            AddPermissionObjects(GetPermissionObjects(_permissionOwnerRepository.GetAllGroups));
+            AddPermissionObjects(GetPermissionObjects(_permissionOwnerRepository.GetAllResources));
+        }
+
         private void AddPermissionObjects<T>(IEnumerable<T> permissionObjects) where T : IPermissionObject
         {
             foreach (var permissionObject in permissionObjects)
@@ -476,7 +486,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
                 new DialogPopupActionButton(Strings.DialogOkButtonText,
                     DialogPopupButtonType.Positive,
                     () => ApplySelectedTeamFromTeamSelector(teamSelectorViewModel),
-                    PopupClosingStrategy.AfterActionExecuted),
+                    PopupClosingStrategy.CloseAfterAction),
                 new DialogPopupCloseButton()
             };
 
@@ -902,7 +912,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
             var teamFilterValue = coreView.GetField<ArrayFieldValueList>(FieldNames.ViewObject.TeamFilter);
             // Only integer ids that are already in the owner lookup are kept; unknown ids are
             // dropped.
-            return teamFilterValue?.OfType<int>().SelectByTry(TryGetOwner);
+            return teamFilterValue?.OfType<int>().SelectByTry<int, IPermissionObject>(TryGetOwner);
         }
 
         private static IEnumerable<string> GetTypesToShow(ICoreViewObject coreView)
@@ -1098,13 +1108,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
             // or only the session user when the filter is empty.
             foreach (var permissionOwnerGuid in GetPermissionOwnerGuidsForNewRecord())
             {
-                initializationParameters.AddPermissionEntry(permissionOwnerGuid, defaultRole.Id, CoreDirectPermissionLevelType.Default);
+                initializationParameters.AddPermissionEntry(permissionOwnerGuid, defaultRole.Id, CoreDirectPermissionLevelType.FullAccess);
             }
 
             var newCommandHandler = _commandHandlerFactory.Create<NewCommandParameters>("smartdesign.base.new",
-                context:
+                executionContext:
                 new FormCommandExecutionContext(OwnerForm, this),
-                appliedParameters: parameters =>
+                parametersOverride: parameters =>
                 {
                     parameters.ObjectTypeToCreate = MainObjectType;
                     parameters.InitializationParameters = initializationParameters.Build();
@@ -1114,7 +1124,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
                 // An object type the new command rejects, or one without a form to open it, is
                 // reported to the user instead of creating a record that cannot be edited.
                 if (newCommandHandler.CanExecute() ==
-                    CommandCanExecuteState.InvalidObjectType ||
+                    CommandCanExecuteState.NotExecutable ||
                     !HasEditFormForObjectType(MainObjectType))
                 {
                     // The dialog names the type by its singular display name, falling back to its

@@ -20,6 +20,7 @@ using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.Coloring;
 using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources;
 using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.Model.Container;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes;
+using DatePickerViewModel = DorvaLin.Core.DSL.ViewModel.Widget.Field.DatePickerViewModel;
 using DorvaLin.Core.DSL.ViewModel.Widget.Header;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal.ObjectTypeSelector;
 using DorvaLin.Core.Framework.Command;
@@ -181,12 +182,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
 
             fromHeaderViewModel.Initialize(new ConfigurableFormHeaderDefinition(), OwnerForm);
 
-            _leftToolbarViewModel = CreateToolbar(Alignment.Left);
-            _rightToolbarViewModel = CreateToolbar(Alignment.Right);
+            _leftToolbarViewModel = CreateToolbar(Alignment.LEFT);
+            _rightToolbarViewModel = CreateToolbar(Alignment.RIGHT);
 
             InitializeToolbar();
 
-            var titleDefinition = new TitleDefinition { Alignment = Alignment.Center };
+            var titleDefinition = new TitleDefinition { Alignment = Alignment.CENTER };
             _titleViewModel.Initialize(titleDefinition, OwnerForm);
             _titleViewModel.Caption = Title;
 
@@ -208,23 +209,23 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
             // created yet.
             if (_titleViewModel != null)
             {
-                _titleViewModel.Visibility = displayClass == DisplayClass.PhonePortrait ? false : true;
+                _titleViewModel.Visibility = displayClass == DisplayClass.Small ? false : true;
             }
 
             if (_switchViewButtonViewModel != null)
             {
-                _switchViewButtonViewModel.Visibility = displayClass == DisplayClass.PhonePortrait ? false : true;
+                _switchViewButtonViewModel.Visibility = displayClass == DisplayClass.Small ? false : true;
             }
 
             if (_todayButtonViewModel != null)
             {
-                _todayButtonViewModel.Visibility = displayClass == DisplayClass.PhonePortrait ? false : true;
+                _todayButtonViewModel.Visibility = displayClass == DisplayClass.Small ? false : true;
             }
         }
 
         protected CustomToolbarButtonViewModel AddToolbarImageButton(Alignment alignment, string iconName, ICommand command)
         {
-            var viewModel = new CustomToolbarButtonViewModel(ButtonStyle.Image,
+            var viewModel = new CustomToolbarButtonViewModel(ButtonStyle.ICON,
                 CrossImage.FromResource(iconName), command);
             viewModel.Initialize(definition: null, ownerForm: OwnerForm);
             AddToolbarWidget(alignment, viewModel);
@@ -237,7 +238,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
         protected void AddToolbarGoToTodayButton()
         {
             _todayButtonViewModel =
-                AddToolbarTextButton(Alignment.Left, Strings.CalendarToday, GoToTodayCommand);
+                AddToolbarTextButton(Alignment.LEFT, Strings.CalendarToday, GoToTodayCommand);
         }
 
         private CustomToolbarButtonViewModel AddToolbarTextButton(Alignment alignment, string caption, ICommand command)
@@ -257,10 +258,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
         {
             switch (alignment)
             {
-                case Alignment.Left:
+                case Alignment.LEFT:
                     _leftToolbarViewModel?.AddChild(widgetViewModel);
                     break;
-                case Alignment.Right:
+                case Alignment.RIGHT:
                     _rightToolbarViewModel?.AddChild(widgetViewModel);
                     break;
             }
@@ -501,10 +502,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
 
         private void ShowDatePicker()
         {
-            var datePicker = new DatePickerViewModel(_dateFormatter, DateTimeInfoProvider.Today);
+            var datePicker = new DatePickerViewModel(DateTimeInfoProvider.Today);
             var okButton = new DialogPopupActionButton(Strings.DialogOkButtonText, DialogPopupButtonType.Positive,
                 () => GoToDate(datePicker.SelectedDate));
-            var buttons = new[] { okButton, new DialogPopupCloseButton() };
+            var buttons = new DialogPopupButton[] { okButton, new DialogPopupCloseButton() };
 
             var popup = PopupViewModelFactory.CreateFromWidget(datePicker, null, Strings.CalendarJumpToDatePopupLabel, buttons);
             // The picker popup takes 90 percent of the width. Its OK button jumps to the picked
@@ -521,7 +522,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
         protected void AddToolbarSwitchViewButton()
         {
             _switchViewButtonViewModel =
-                AddToolbarTextButton(Alignment.Left, string.Empty, OnViewModeChangedCommand);
+                AddToolbarTextButton(Alignment.LEFT, string.Empty, OnViewModeChangedCommand);
         }
         protected void SetViewMode(CalendarViewMode? viewMode) 
         {
@@ -587,7 +588,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
         /// </summary>
         private void UpdateIsWeeklyView(DisplayClass displayClass)
         {
-            IsWeeklyView = displayClass != DisplayClass.PhonePortrait && _viewMode != CalendarViewMode.Day;
+            IsWeeklyView = displayClass != DisplayClass.Small && _viewMode != CalendarViewMode.Day;
         }
 
         public ICommand ShowRecordTypeFilterPopupCommand => new SimpleCommand(ShowTypeFilterSelector);
@@ -610,7 +611,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
 
             var okButton = new DialogPopupActionButton(Strings.DialogOkButtonText, DialogPopupButtonType.Positive,
                 () => { CalendarTypeFilterSelected(selectorViewModel); });
-            var buttons = new[] { okButton, new DialogPopupCloseButton() };
+            var buttons = new DialogPopupButton[] { okButton, new DialogPopupCloseButton() };
 
             var popup = PopupViewModelFactory.CreateFromWidget(selectorViewModel, null,
                 Strings.CalendarFilterPopupCaption, buttons);

@@ -179,7 +179,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart
 		private void NavigateToTableView(ChartDataItem tappedChartDataItem)
 		{
 			// Tapping only opens the table when the form is in Show mode.
-			if (Mode != FormState.Show)
+			if (Mode != FormState.Read)
 			{
 				return;
 			}

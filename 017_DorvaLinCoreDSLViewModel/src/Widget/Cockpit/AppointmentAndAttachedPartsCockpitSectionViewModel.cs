@@ -60,7 +60,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
 					new[] { FieldNames.Gguid },
 					teamFilter);
 
-				return mainDataObjects.Objects.Select(dataObject => dataObject.GGUID);
+				return mainDataObjects.Objects.Select(dataObject => (GUID)dataObject.GGUID);
 			}
 			catch (BackendException)
 			{

@@ -11,7 +11,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
 	{
 		public string Caption { get; set; }
 
-		protected override BlockStyle? ChildrenBlockStyleOverride => BlockStyle.Float;
+		protected override BlockStyle? ChildrenBlockStyleOverride => BlockStyle.Inline;
 
 		public override void Initialize()
 		{

@@ -126,11 +126,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
                 ReplaceMassData(_coreDataObjectFactory.CreateCoreMassData(dataObjectList, ObjectType));
                 // The empty check runs after replacing the data, so it reflects the freshly loaded
                 // records.
-                Message = IsEmpty() ? new MassDataMessage(MassDataMessageType.NoDataAvailable, CockpitTheSectionIsEmpty) : MassDataMessage.None;
+                Message = IsEmpty() ? new MassDataMessage(MassDataMessageType.Plain, CockpitTheSectionIsEmpty) : MassDataMessage.None;
             }
             catch (AnswerNotDefinedException)
             {
-                Message = new MassDataMessage(MassDataMessageType.NoDataAvailable, CockpitDataForTheSectionIsNotSaved);
+                Message = new MassDataMessage(MassDataMessageType.Plain, CockpitDataForTheSectionIsNotSaved);
             }
         }
 

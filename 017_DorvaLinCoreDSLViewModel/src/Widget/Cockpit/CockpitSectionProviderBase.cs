@@ -201,10 +201,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
                 cockpitSectionViewModel = this.SecondarySections[objectTypeName];
                 // The -1 passed here and to LoadMainData is the same value for both paths; the
                 // tags are built from every object the section returns.
-                requestResult = await cockpitSectionViewModel.LoadSecondaryData(objectTypeName, intervalStart, intervalEnd, -1, (IEnumerable<FieldName>) requestedFields, backend);
+                requestResult = await cockpitSectionViewModel.LoadSecondaryData(objectTypeName, intervalStart, intervalEnd, -1, requestedFields, backend);
             }
             else
-                requestResult = await cockpitSectionViewModel.LoadMainData(intervalStart, intervalEnd, -1, (IEnumerable<FieldName>) requestedFields, backend);
+                requestResult = await cockpitSectionViewModel.LoadMainData(intervalStart, intervalEnd, -1, requestedFields, backend);
             return ((IEnumerable<IDataObject>) requestResult.Objects)
                 .Select(dataObject => new DataObjectTag((ObjectTypeName) dataObject.ObjectTypeName, (GUID) dataObject.GGUID));
         }

@@ -206,7 +206,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
             {
                 Caption = new TranslationProperty(title),
                 DataSource = new MassDataContextItemProperty(baseContextItemName + objectTypeName),
-                ExtendedListEntryMode = ExtendedListEntryMode.Read,
+                ExtendedListEntryMode = ExtendedListEntryMode.Auto,
 
             };
             return embeddedListDefinition;
@@ -267,7 +267,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
         /// </summary>
         protected TeamFilter CreateTeamFilter() =>
             MainObjectTypeDefinition?.IsUserSensitive == true
-                ? _teamFilterFactory.CreateWithDefaultRole(MainObjectTypeName, new[] { TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.Owner), TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.CurrentUserTeam) })
+                ? _teamFilterFactory.CreateWithDefaultRole(MainObjectTypeName, new[] { TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.LoggedInUser), TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.PublicRecords) })
                 : null;
 
         /// <summary>

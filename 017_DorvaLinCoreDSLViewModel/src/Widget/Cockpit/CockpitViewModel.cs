@@ -168,7 +168,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
         private void UpdateHeaderTitle()
         {
             if (HeaderTitle != null)
-                HeaderTitle.Caption = _dateFormatter.FormatDateTime(DisplayedDate, DateTimeFormatOption.DateOnly);
+                HeaderTitle.Caption = _dateFormatter.FormatDateTime(DisplayedDate, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Long);
         }
 
         public ICommand RefreshCommand { get; }

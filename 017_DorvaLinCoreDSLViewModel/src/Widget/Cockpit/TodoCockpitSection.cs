@@ -45,8 +45,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
 				await backend.GetDataObjectList(
 					MainObjectTypeName, 
 					query, 
-					limit: limit, 
-					requiredFields: requiredFields);
+					entriesPerPage: limit, 
+					fields: requiredFields);
 
 			return mainDataObjectList;
 		}

@@ -2,6 +2,7 @@ using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Service.ImageLoading;
 using DorvaLin.Core.DSL.ViewModel.Widget.List;
 using DorvaLin.Core.Framework.Data;
+using DorvaLin.Core.Framework.Data.Summaries;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.ContactPersonList
 {
@@ -9,8 +10,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.ContactPersonList
     {
         public override bool IsNavigatable => true;
 
-        public ContactPersonsListItemViewModel(ICoreDataObject dataObject, ListSummary listSummary, IImageLoaderProvider imageLoaderProvider)
-            : base(dataObject, listSummary, imageLoaderProvider)
+        public ContactPersonsListItemViewModel(ICoreDataObject dataObject, SummaryConfiguration summaryConfiguration, IImageLoaderProvider imageLoaderProvider)
+            : base(dataObject, summaryConfiguration, null, true)
         {
             // Every entry gets the same fixed user icon, loaded through the address image loader
             // and keyed by the record's GGUID.

@@ -74,7 +74,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.ContactPersonList
                         new QueryOrdering
                         {
                             Field = new FieldName("NAME"),
-                            Direction = SortOrderDirection.Asc
+                            Direction = SortOrderDirection.Ascending
                         }
                     };
                 }

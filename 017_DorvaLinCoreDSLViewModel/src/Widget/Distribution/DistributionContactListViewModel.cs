@@ -64,9 +64,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Distribution
         {
             base.InitializeList();
 
-            // Only a list being created tracks updates to email distribution lists, so contacts
-            // added before the first save are followed.
-            if (Mode == Model.Form.FormState.Create)
+            // Only a list in edit mode (also while it is being created) tracks updates to email
+            // distribution lists, so contacts added before the save are followed.
+            if (Mode == Model.Form.FormState.Edit)
             {
                 InitializeUpdateTracker(ObjectTypeNames.EmailDistributionList);
             }
@@ -136,9 +136,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Distribution
 
         protected override bool GetHideWhenEmpty()
         {
-            // In create mode the list hides unless DISABLED is set; otherwise it hides only for
-            // ENABLED. A new list therefore starts hidden by default when empty.
-            return Mode == Model.Form.FormState.Create ? Definition.AutoHide != Model.Widget.Definition.Abstract.AutoHideMode.DISABLED : Definition.AutoHide == Model.Widget.Definition.Abstract.AutoHideMode.ENABLED;
+            // In edit mode (also while creating) the list hides unless DISABLED is set; otherwise it
+            // hides only for ENABLED. A new list therefore starts hidden by default when empty.
+            return Mode == Model.Form.FormState.Edit ? Definition.AutoHide != Model.Widget.Definition.Abstract.AutoHideMode.DISABLED : Definition.AutoHide == Model.Widget.Definition.Abstract.AutoHideMode.ENABLED;
         }
 
         protected override string GetEmptyListMessage() => Definition?.EmptyListMessage;

@@ -108,7 +108,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Distribution
                 var ordering = new QueryOrdering
                 {
                     Field = FieldNames.InsertTimestamp,
-                    Direction = SortOrderDirection.Desc
+                    Direction = SortOrderDirection.Descending
                 };
                 var query = new Query { OrderBy = new[] { ordering } };
 

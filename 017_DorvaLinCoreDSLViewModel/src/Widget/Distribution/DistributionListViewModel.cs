@@ -70,7 +70,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Distribution
             // list first.
             var massDataContextItemDefinition = new MassDataContextItemDefinition
             {
-                Query = new ContextItemQueryDefinition(order: new[] { new QueryOrdering { Field = FieldNames.InsertTimestamp, Direction = SortOrderDirection.Desc } })
+                Query = new ContextItemQueryDefinition(null, new[] { new QueryOrdering { Field = FieldNames.InsertTimestamp, Direction = SortOrderDirection.Descending } }, null)
             };
 
             // Initialize runs before SetSourceAddress, so the injected item is configured and then

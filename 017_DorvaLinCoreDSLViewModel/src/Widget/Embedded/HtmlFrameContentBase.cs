@@ -21,7 +21,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Embedded
 		public async Task InjectStyleAsync(string style)
 		{
 			var jsStyleInjectionScript = CreateStyleInjectionScript(style);
-			await ExecuteJavaScript(jsStyleInjectionScript, HtmlFrameContentExecutionTime.AfterCompletion);
+			await ExecuteJavaScript(jsStyleInjectionScript, HtmlFrameContentExecutionTime.AfterLoaded);
 		}
 
 		private TaskCompletionSource<bool> _loadingFinishedTask = new TaskCompletionSource<bool>();
@@ -45,12 +45,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Embedded
 		}
 
 		/// <summary>
-		/// Only AfterCompletion waits, and only while a load is in progress; other times run at
+		/// Only AfterLoaded waits, and only while a load is in progress; other times run at
 		/// once.
 		/// </summary>
 		protected async Task WaitUntilExecutionTime(HtmlFrameContentExecutionTime executionTime)
 		{
-			if (executionTime == HtmlFrameContentExecutionTime.AfterCompletion && _loadingFinishedTask != null)
+			if (executionTime == HtmlFrameContentExecutionTime.AfterLoaded && _loadingFinishedTask != null)
 			{
 				await _loadingFinishedTask.Task;
 			}

@@ -449,7 +449,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Embedded
         public void ExecuteJavaScript(string javaScriptSource)
         {
             ScheduleContentAction((Action<IHtmlFrameContent>)(
-                content => content.ExecuteJavaScript(javaScriptSource, HtmlFrameContentExecutionTime.ReadyState)
+                content => content.ExecuteJavaScript(javaScriptSource, HtmlFrameContentExecutionTime.AfterLoaded)
             ));
         }
 

@@ -206,9 +206,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Embedded
 
                 foreach(var item in group)
                 {
-                    // Uses the lightweight validation type for each mapped field, and the fields
+                    // Uses the metadata (lightweight, script-free) validation for each mapped field, and the fields
                     // are checked one after another.
-                    var issues = await contextItem.DataObject[item.Name].ValidateAsync(Framework.Data.Validation.CoreDataValidationType.Lightweight);
+                    var issues = await contextItem.DataObject[item.Name].ValidateAsync(Framework.Data.Validation.CoreDataValidationType.Metadata);
 
                     // add issues
                     validationIssues.AddRange(issues);

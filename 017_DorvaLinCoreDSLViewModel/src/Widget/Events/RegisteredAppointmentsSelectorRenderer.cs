@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Events
         private const int TITLE_MIN_WIDTH = 16;
         private const int TITLE_MAX_LINES = 3;
 
-        private readonly CrossFont _font = CrossFont.Create(CrossFontSize.Normal, CrossFontStyle.None);
+        private readonly CrossFont _font = CrossFont.Create(CrossFontSize.Normal, CrossFontStyle.Light);
 
         private readonly ICrossImage _radioButtonUnchecked = CrossImage.FromResource("control_radio_unchecked");
         private readonly ICrossImage _radioButtonUncheckedDisabled = CrossImage.FromResource("control_radio_unchecked_disabled");
@@ -147,14 +147,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Events
                             !node.Enabled ? _checkBoxUncheckedDisabled : _checkBoxUnchecked
                             : !node.Enabled ? _checkBoxCheckedDisabled : _checkBoxChecked
                         : throw new InvalidOperationException();
-                    canvas.DrawImage(icon, iconRect, CrossImageScaling.Original);
+                    canvas.DrawImage(icon, iconRect, CrossImageScaling.AspectFit);
                 }
 
                 if (_nodeTextRects.TryGetValue(node, out var textRect))
                 {
                     var textColor = node.Enabled ? Colors.FieldWidgetValueText : Colors.FieldWidgetDisabledText;
                     canvas.DrawText(node.Title, textRect, _font, textColor, CrossTextHorizontalAlignment.Left,
-                        CrossTextVerticalAlignment.Top, CrossTextOptions.IncludeSurrogates);
+                        CrossTextVerticalAlignment.Top, CrossTextOptions.None);
                 }
             }
         }

@@ -598,7 +598,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Events
             var dateTimeFormatOption = appointmentRegistrationObject[FieldNames.EventRegistration.RegistrationDate].Definition?.DateTimeFormatOption;
             // When the field defines a format, the current time is truncated to it, so the stored
             // value fits what the field can hold.
-            appointmentRegistrationObject[FieldNames.EventRegistration.RegistrationDate].SetValue(dateTimeFormatOption.HasValue ? _dateTimeInfoProvider.Now.TruncateToFormat(dateTimeFormatOption.Value) : _dateTimeInfoProvider.Now);
+            appointmentRegistrationObject[FieldNames.EventRegistration.RegistrationDate].SetValue(dateTimeFormatOption.HasValue ? DorvaLin.Core.Base.Utils.DateTimeUtils.TruncateToFormat(_dateTimeInfoProvider.Now, dateTimeFormatOption.Value) : _dateTimeInfoProvider.Now);
             var registrationState = appointmentRegistrationObject[FieldNames.EventRegistration.RegistrationState]
                 .GetValue<ISuggestedValue>();
             var stateToSetSuggestedValue =
@@ -634,7 +634,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Events
             // registration again.
             if (appointmentRegistrationObject.Links.TryResolveAttributedLinkDefinition(
                     eventRegistrationCoreDataObject.ObjectType, "EV_REG_APP_REG", null, null, out var reverseLinkDefinition,
-                    CoreLinkDefinitionResolveMethod.OnlyAttributeName))
+                    CoreLinkDefinitionResolveMethod.Default))
             {
                 await appointmentRegistrationObject.Links
                     .AddLinkAsync(eventRegistrationCoreDataObject, reverseLinkDefinition);

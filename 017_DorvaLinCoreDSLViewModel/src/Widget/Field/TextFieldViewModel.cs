@@ -366,33 +366,33 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             {
                 switch (problem.Value)
                 {
-                    case TextFieldProblem.DataLoadingFailed:
-                    case TextFieldProblem.Unknown:
+                    case TextFieldProblem.FailedParsingContent:
+                    case TextFieldProblem.UnsupportedConfiguration:
                         return Mode == FormState.Edit
                             ? Strings.TextFieldProblemMessageEditLoadingFailed
                             : Strings.TextFieldProblemMessageReadLoadingFailed;
-                    case TextFieldProblem.UnsuportedFormat:
+                    case TextFieldProblem.UnsupportedFormat:
                         return Mode == FormState.Edit
                             ? Strings.TextFieldProblemMessageEditUnsupportedFormat
                             : Strings.TextFieldProblemMessageReadUnsupportedFormat;
-                    case TextFieldProblem.NoRights:
+                    case TextFieldProblem.NoReadRights:
                         return Mode == FormState.Edit
                             ? Strings.TextFieldProblemMessageEditNoRights
                             : Strings.TextFieldProblemMessageReadNoRights;
                     // Read-only fields show no message in read mode, so the viewer gets no warning
                     // for them.
-                    case TextFieldProblem.ReadOnly:
+                    case TextFieldProblem.NoEditRights:
                         return Mode == FormState.Edit
                             ? Strings.TextFieldProblemMessageEditNoRights
                             : string.Empty;
-                    case TextFieldProblem.ImageFileDataLoadingFailed:
+                    case TextFieldProblem.FailedLoadingContentFromServer:
                         return Mode == FormState.Edit
                             ? Strings.TextFieldProblemMessageEditFailedLoadingContentFromServer
                             : Strings.TextFieldProblemMessageReadFailedLoadingContentFromServer;
                     // Same message in both modes.
-                    case TextFieldProblem.NoServerConnection:
+                    case TextFieldProblem.NoConnection:
                         return Strings.FormattedTextFieldNoConnectionErrorMessage;
-                    case TextFieldProblem.MissingServerSupport:
+                    case TextFieldProblem.MissingFormattedContentServerSupport:
                         return Mode == FormState.Edit
                             ? Strings.TextFieldProblemMessageEditMissingFormattedContentServerSupport
                             : Strings.TextFieldProblemMessageReadMissingFormattedContentServerSupport;
@@ -493,9 +493,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
                 // The old handler is removed before the new one is registered so only one handler
                 // serves the content path. PreviewUri is raised even though the URI is unchanged,
                 // so the view reloads the new content.
-                _webHostingSession.UnregisterHandlers(WebHttpMethod.Get, WebPath.FromPathSegments("content"));
+                _webHostingSession.UnregisterHandlers("GET", WebPath.FromPathSegments("content"));
 
-                _webHostingSession.RegisterHandler(WebHttpMethod.Get, WebPath.FromPathSegments("content"), WebDynamicRouteType.Partial, new TextContentWebRequestHandler(content.Folder));
+                _webHostingSession.RegisterHandler("GET", WebPath.FromPathSegments("content"), WebDynamicRouteType.ExactAndSubPaths, new TextContentWebRequestHandler(content.Folder));
                 OnPropertyChanged(nameof(PreviewUri));
             });
         }
@@ -504,7 +504,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         {
             MainThreadDispatcher.Invoke(() =>
             {
-                _webHostingSession.UnregisterHandlers(WebHttpMethod.Get, WebPath.FromPathSegments("content"));
+                _webHostingSession.UnregisterHandlers("GET", WebPath.FromPathSegments("content"));
 
                 OnPropertyChanged(nameof(PreviewUri));
             });
@@ -527,13 +527,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             _webHostingSession.MapFolder(WebPath.Root,
                 new ResourceFolderWebRequestHandler(GetType(), "FormattedText/WebContent"));
 
-            _webHostingSession.RegisterHandler(WebHttpMethod.Get, WebPath.FromPathSegments("content"), WebDynamicRouteType.Partial,
+            _webHostingSession.RegisterHandler("GET", WebPath.FromPathSegments("content"), WebDynamicRouteType.ExactAndSubPaths,
                 new TextContentWebRequestHandler(content.Folder));
 
             MainThreadDispatcher.Invoke(() =>
             {
                 PreviewChannel = channel;
-                PreviewUri = _webHostingSession.ComposeUri("index.html");
+                PreviewUri = _webHostingSession.ComposeUri(WebPath.FromRelativePath("index.html"));
             });
         }
 
@@ -575,7 +575,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             get
             {
                 // Matches the viewer-or-editor choice in OnContentTappedAsync.
-                return (Mode != FormState.Edit || InputState != FieldInputState.None)
+                return (Mode != FormState.Edit || InputState != FieldInputState.Editable)
                     ? Strings.TextFieldShowAllButtonCaption
                     : Strings.TextFieldShowAllAndEditButtonCaption;
             }
@@ -602,7 +602,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
                 return;
             }
 
-            if (Mode != FormState.Edit || InputState != FieldInputState.None)
+            if (Mode != FormState.Edit || InputState != FieldInputState.Editable)
             {
                 var viewerPage = new TextContentViewerPage(_webViewChannelBuilderFactory, _webHostingSessionFactory,
                         _crossControlFactory, content.Folder)

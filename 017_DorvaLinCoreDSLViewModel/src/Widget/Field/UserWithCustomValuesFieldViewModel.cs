@@ -3,7 +3,9 @@ using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout;
+using DorvaLin.Core.Framework.Common.Pluggable.AppConstruct;
 using DorvaLin.Core.Framework.Layout.Popup;
+using DorvaLin.Core.Framework.Layout.Popup.Custom;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
 using LorleRix.Backend.Services.Permission;
 
@@ -15,15 +17,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
     /// </summary>
     public class UserWithCustomValuesFieldViewModel : UserFieldViewModel
     {
-        public UserWithCustomValuesFieldViewModel(IFormViewModelFactory formViewModelFactory,
-            IPopupViewModelFactory popupViewModelFactory,
-            IWindowManager windowManager, 
-            IBackendPermissionHandler backendPermissionHandler,
-            IMainThreadDispatcher mainThreadDispatcher,
+        public UserWithCustomValuesFieldViewModel(IMainThreadDispatcher mainThreadDispatcher,
             IObjectTypeDefinitionRepository objectTypeDefinitionRepository,
             IImageProviders imageProviders,
-            IScriptEvaluatorFactory scriptEvaluatorFactory) 
-            : base(formViewModelFactory, popupViewModelFactory, windowManager, backendPermissionHandler, mainThreadDispatcher, objectTypeDefinitionRepository, imageProviders, scriptEvaluatorFactory)
+            IScriptEvaluatorFactory scriptEvaluatorFactory,
+            IAppConstructFactory appConstructFactory,
+            ICustomPopupFactory customPopupFactory) 
+            : base(mainThreadDispatcher, objectTypeDefinitionRepository, imageProviders, scriptEvaluatorFactory, appConstructFactory, customPopupFactory)
         {
         }
     }

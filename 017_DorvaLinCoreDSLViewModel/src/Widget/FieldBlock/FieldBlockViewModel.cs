@@ -19,7 +19,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.FieldBlock
 
     public string Caption => Definition.Caption;
 
-    protected override BlockStyle? ChildrenBlockStyleOverride => BlockStyle.Single;
+    protected override BlockStyle? ChildrenBlockStyleOverride => BlockStyle.Box;
 
     public override ILayouter Layouter { get; } = new VerticalLayouter {Spacing = 0d};
   }

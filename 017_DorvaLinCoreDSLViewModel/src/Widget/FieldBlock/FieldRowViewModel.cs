@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.FieldBlock
 {
   public class FieldRowViewModel : LayoutableContainerViewModel<IFieldRowDefinition>
   {
-    protected override BlockStyle? ChildrenBlockStyleOverride => BlockStyle.Single;
+    protected override BlockStyle? ChildrenBlockStyleOverride => BlockStyle.Box;
 
     public override ILayouter Layouter { get; } = new VerticalLayouter {Spacing = 0d};
 

@@ -53,7 +53,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
         {
             // On record forms of a record-type owner, the delete action from the menu actions is
             // yielded ahead of the configured favourites, so it is always among them when present.
-            if (Mode == FormState.RECORD && OwnerForm?.IsRecordForm() == true)
+            if (Mode == FormState.Read && OwnerForm?.IsRecordForm() == true)
             {
                 // Only the first menu action whose id matches is taken; a null menu list yields no
                 // delete action.

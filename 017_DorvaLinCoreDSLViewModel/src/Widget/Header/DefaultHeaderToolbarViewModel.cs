@@ -53,9 +53,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 		public IEnumerable<ActionProperty> DefaultActions { get; set; }
 
 		/// <summary>
-		/// An Unknow alignment in the definition falls back to Here.
+		/// A NONE alignment in the definition falls back to RIGHT (as in ToolbarViewModel).
 		/// </summary>
-		public Alignment Alignment { get { return Definition.Alignment != Alignment.Unknow ? Definition.Alignment : Alignment.Here; } }
+		public Alignment Alignment { get { return Definition.Alignment != Alignment.NONE ? Definition.Alignment : Alignment.RIGHT; } }
 
 		private HashSet<string> _favoriteIds;
 
@@ -278,7 +278,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 			var toolbarItemListDefinition = new ToolbarItemListDefinition
 			{
 				Icon = new CommandIconProperty(CrossCraftyCommandIcons.GetMobileInternalIcon(MenuIconId)),
-				Style = ButtonStyle.Icon,
+				Style = ButtonStyle.ICON,
 				ContributionPointId = MenuContributionPointId,
 			};
 

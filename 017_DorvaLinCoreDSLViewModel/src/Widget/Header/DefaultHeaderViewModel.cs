@@ -124,7 +124,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
             // resolved by the title view model.
             TitleDefinition titleDefinition = new TitleDefinition
             {
-                Alignment = Alignment.Center,
+                Alignment = Alignment.CENTER,
                 Caption = titleProperty
             };
 
@@ -156,7 +156,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 
             var definition = new ToolbarDefinition
             {
-                Alignment = toolbarType == DefaultHeaderToolbarType.View ? Alignment.Left : Alignment.Right
+                Alignment = toolbarType == DefaultHeaderToolbarType.View ? Alignment.LEFT : Alignment.RIGHT
             };
             // All three action lists are handed on unchanged. Splitting them into menu, favourites
             // and defaults is left to the toolbar.

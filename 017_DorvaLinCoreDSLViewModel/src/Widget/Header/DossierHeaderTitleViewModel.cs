@@ -8,10 +8,12 @@ using DorvaLin.Core.DSL.ViewModel.Context.Item;
 using DorvaLin.Core.DSL.ViewModel.Data;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using DorvaLin.Core.Framework.Common.Executable;
+using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Context.Item;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Popup;
+using DorvaLin.Core.Framework.Layout.Popup.Button;
 using DorvaLin.Core.Framework.Widget.Command;
 using LorleRix.Backend.Interface.Server.Feature;
 using LorleRix.DomainEntity;
@@ -206,9 +208,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
         {
             public string Caption { get; set; }
             public string Description { get; }
-            public string Icon { get; }
+            public ICrossImage Icon { get; }
             public string RightIcon { get; }
-            public DSL.Model.Widget.Definition.Abstract.ButtonStyle Style => DSL.Model.Widget.Definition.Abstract.ButtonStyle.None;
+            public DSL.Model.Widget.Definition.Abstract.ButtonStyle Style => DSL.Model.Widget.Definition.Abstract.ButtonStyle.NONE;
             public bool Enabled => true;
             public bool Visibility => true;
             public ICommand ExecuteCommand { get; set; }
@@ -218,10 +220,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 
         private static CommandListViewModel CreateCommandList(IEnumerable<ICommandItem> commands)
         {
-            var commandListViewModel = new CommandListViewModel();
-            commandListViewModel.SetCommands(commands);
+            var commandListViewModel = new CommandListViewModel(commands);
 
             return commandListViewModel;
+        }
+
+        private PopupViewModel CreatePopup(CommandListViewModel commandListViewModel)
+        {
+            return _popupViewModelFactory.CreateFromWidget(commandListViewModel, null, Caption,
+                new DialogPopupButton[] { new DialogPopupCloseButton() });
         }
     }
 }

@@ -67,8 +67,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 
             // The expression pairs each header property with the matching property of the title
             // view model.
-            _titlePropertyChain = PropertyChain.Create(PropertyChainDirection.TargetUpdated,
-                PropertyChainInitialUpdate.TargetOnly, () =>
+            _titlePropertyChain = PropertyChain.Create(PropertyChainDirection.RightToLeft,
+                PropertyChainInitialUpdate.RightToLeft, () =>
                     //This PropertyChain will be updated on every Property Change. This does not seem efficient, but is logically correct.
                     Title == _titleViewModel.Caption
                     && TitleRightIcon == _titleViewModel.RightIcon
@@ -89,7 +89,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 
         public void OnOverflowItemVisibilitiesChanged()
         {
-            ContentChanged?.Invoke(this, new ContentChangedEventArgs(HeaderContentItem.Overflow));
+            ContentChanged?.Invoke(this, new ContentChangedEventArgs(HeaderContentItem.OverflowItems));
         }
 
         public override void OnUnload()

@@ -256,7 +256,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
             }
         }
 
-        public Alignment Alignment => Alignment.Center;
+        public Alignment Alignment => Alignment.CENTER;
 
         public Alignment TextAlignment => ((IAlignedItemDefinition)Definition).Alignment;
 

@@ -59,8 +59,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 
         protected override ButtonStyle GetDefinitionButtonStyle()
         {
-            // Undefined marks a style left unset; only then is the base item's style used.
-            return ButtonDefinition.Style != ButtonStyle.Undefined
+            // NONE marks a style left unset; only then is the base item's style used.
+            return ButtonDefinition.Style != ButtonStyle.NONE
                 ? ButtonDefinition.Style
                 : base.GetDefinitionButtonStyle();
         }

@@ -18,13 +18,14 @@ using DorvaLin.Core.Framework.Command.Result;
 using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Condition;
 using DorvaLin.Core.Framework.Context;
+using DorvaLin.Core.Framework.Widget.Command;
 using DorvaLin.Core.Framework.Widget.Header;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 {
     // ReSharper disable once ClassNeverInstantiated.Global
     public class ToolbarCommandItemViewModel :
-        ToolbarExecutableItemViewModel<IToolbarCommandItemDefinition>, IToolbarCommandItem
+        ToolbarExecutableItemViewModel<IToolbarCommandItemDefinition>, IToolbarCommandItem, ICommandViewModel
     {
         private readonly ICommandDefinitionRepository _commandDefinitionRepository;
         private readonly ICommandHandlerFactory _commandHandlerFactory;
@@ -50,10 +51,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
         public string RightIcon => string.Empty;
         public bool Enabled => true;
         public bool IsIconVisible =>
-            (Style == ButtonStyle.IconOnly || Style == ButtonStyle.CaptionAndIcon) &&
+            (Style == ButtonStyle.ICON || Style == ButtonStyle.ICON_AND_CAPTION) &&
             GetIcon() != null;
         public bool IsCaptionVisible =>
-            Style == ButtonStyle.CaptionOnly || Style == ButtonStyle.CaptionAndIcon;
+            Style == ButtonStyle.CAPTION || Style == ButtonStyle.ICON_AND_CAPTION;
         public bool VisibilityIndeterminate => GetVisibilityIndeterminateState();
         public bool Highlighted => Definition?.Command?.Highlighted ?? false;
         public Color? IconTintColor => Highlighted ? Colors.FormHeaderHighlightedItemIconTintColor : (Color?)null;
@@ -206,8 +207,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 
         protected virtual ButtonStyle GetDefinitionButtonStyle()
         {
-            // With no definition the style falls back to IconOnly.
-            return _commandDefinition?.Style.ToButtonStyle() ?? ButtonStyle.IconOnly;
+            // With no definition the style falls back to ICON.
+            return _commandDefinition?.Style.ToButtonStyle() ?? ButtonStyle.ICON;
         }
 
         private string GetCaption()
@@ -259,14 +260,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 
         private bool GetVisibleState()
         {
-            // Visible only when the handler exists, is available in this context and reports Yes;
+            // Visible only when the handler exists, is available in this context and reports Executable;
             // Indeterminate counts as hidden.
-            return _commandHandlerAvailable && GetHandlerCanExecuteState() == CommandCanExecuteState.Yes;
+            return _commandHandlerAvailable && GetHandlerCanExecuteState() == CommandCanExecuteState.Executable;
         }
 
         private CommandCanExecuteState GetHandlerCanExecuteState()
         {
-            return _commandHandler?.CanExecute() ?? CommandCanExecuteState.No;
+            return _commandHandler?.CanExecute() ?? CommandCanExecuteState.NotExecutable;
         }
 
         private bool GetVisibilityIndeterminateState()

@@ -15,6 +15,7 @@ using DorvaLin.Core.Framework.Condition;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Popup;
+using DorvaLin.Core.Framework.Layout.Popup.Button;
 using DorvaLin.Core.Framework.Widget;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
@@ -65,12 +66,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 
 		public bool IsIconVisible
 		{
-			get { return Style == ButtonStyle.IconOnly || Style == ButtonStyle.IconWithCaption; }
+			get { return Style == ButtonStyle.ICON || Style == ButtonStyle.ICON_AND_CAPTION; }
 		}
 
 		public bool IsCaptionVisible
 		{
-			get { return Style == ButtonStyle.CaptionOnly || Style == ButtonStyle.IconWithCaption; }
+			get { return Style == ButtonStyle.CAPTION || Style == ButtonStyle.ICON_AND_CAPTION; }
 		}
 
 		public override bool AllowRepeatedExecution
@@ -225,6 +226,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 		private CommandListViewModel CreateCommandList(IList<ICommandItem> commands)
 		{
 			return new CommandListViewModel(commands);
+		}
+
+		private PopupViewModel CreatePopup(CommandListViewModel commandListViewModel)
+		{
+			return _popupViewModelFactory.CreateFromWidget(commandListViewModel, null, Caption,
+				new DialogPopupButton[] { new DialogPopupCloseButton() });
 		}
 
 		private bool HasVisibleItems()

@@ -1,4 +1,5 @@
 using VelreRa.Util;
+using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Header;
 using DorvaLin.Core.DSL.Model.Widget.Property;
@@ -6,6 +7,7 @@ using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Form;
+using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 {
@@ -22,7 +24,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
         /// <summary>
         /// For executing actions.
         /// </summary>
-        private readonly ITaskExecutor _taskExecutor;
+        private readonly ICrossDispatcher _crossDispatcher;
 
         /// <summary>
         /// The repository of <see cref="ICommandDefinition"/>s to retrieve <see cref="ICommandDefinition"/> to join them with the UI.
@@ -40,24 +42,32 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
         private readonly IDateTimeInfoProvider _dateTimeInfoProvider;
 
         /// <summary>
+        /// Resolves the buttons' icons.
+        /// </summary>
+        private readonly IImageProviders _imageProviders;
+
+        /// <summary>
         /// Initializes.
         /// </summary>
         /// <param name="contextMatcher">For evaluating button visibility.</param>
-        /// <param name="taskExecutor">For executing actions.</param>
+        /// <param name="crossDispatcher">For executing actions.</param>
         /// <param name="commandDefinitionRepository">The repository of <see cref="ICommandDefinition"/>s.</param>
         /// <param name="commandHandlerFactory">The handler factory to create a command handler for execution.</param>
         /// <param name="dateTimeInfoProvider">Provider of date time info.</param>
+        /// <param name="imageProviders">Resolves the buttons' icons.</param>
         public ToolbarItemViewModelFactory(IContextMatcher contextMatcher,
-                                           ITaskExecutor taskExecutor,
+                                           ICrossDispatcher crossDispatcher,
                                            ICommandDefinitionRepository commandDefinitionRepository,
                                            ICommandHandlerFactory commandHandlerFactory,
-                                           IDateTimeInfoProvider dateTimeInfoProvider)
+                                           IDateTimeInfoProvider dateTimeInfoProvider,
+                                           IImageProviders imageProviders)
         {
             _contextMatcher = contextMatcher;
-            _taskExecutor = taskExecutor;
+            _crossDispatcher = crossDispatcher;
             _commandDefinitionRepository = commandDefinitionRepository;
             _commandHandlerFactory = commandHandlerFactory;
             _dateTimeInfoProvider = dateTimeInfoProvider;
+            _imageProviders = imageProviders;
         }
 
         /// <summary>
@@ -78,7 +88,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 
             // The definition is used only for this check. The new button does not receive the
             // definition.
-            return new ToolbarCommandButtonViewModel(_taskExecutor, _commandDefinitionRepository, _commandHandlerFactory, _dateTimeInfoProvider);
+            return new ToolbarCommandButtonViewModel(_crossDispatcher, _commandDefinitionRepository, _commandHandlerFactory, _dateTimeInfoProvider, _imageProviders);
         }
     }
 }

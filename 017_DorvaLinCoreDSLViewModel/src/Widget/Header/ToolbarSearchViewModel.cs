@@ -225,7 +225,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
         /// </summary>
         private void InitializeSearchButton()
         {
-            _showSearchButtonViewModel = new CustomToolbarButtonViewModel(ButtonStyle.Icon,
+            _showSearchButtonViewModel = new CustomToolbarButtonViewModel(ButtonStyle.ICON,
                 _searchableWidget.SearchCommandTitle,
                 CrossImage.FromResource(SHOWSEARCH_ICON),
                 new SimpleCommand(ShowSearchField))
@@ -297,7 +297,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
         /// On these display classes the field belongs in the toolbar; on the others it goes inside
         /// the widget.
         /// </summary>
-        private static readonly DisplayClass[] ToolbarSearchBarDisplayClasses = { DisplayClass.Regular, DisplayClass.Large };
+        private static readonly DisplayClass[] ToolbarSearchBarDisplayClasses = { DisplayClass.Medium, DisplayClass.Large, DisplayClass.XLarge };
         private void UpdateSearchWidgetVisibilities(DisplayClass displayClass)
         {
             // Both are null until initialization has run, for example when the header is not a

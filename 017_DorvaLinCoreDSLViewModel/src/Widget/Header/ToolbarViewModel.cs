@@ -13,8 +13,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
     public class ToolbarViewModel : ContainerViewModel<IToolbarDefinition>, IFormHeaderItem
     {
         /// <inheritdoc />
-        public Alignment Alignment => Definition.Alignment == Alignment.None
-                                           ? Alignment.Right
+        public Alignment Alignment => Definition.Alignment == Alignment.NONE
+                                           ? Alignment.RIGHT
                                            : Definition.Alignment;
 
         /// <inheritdoc />

@@ -238,9 +238,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal
             ProductImage = _imageProviders.DataObjectImages.Get(
                 productObjectType,
                 productGuid,
-                imageSize: Dimensions.ProductCatalogImageMaxSize,
-                imageResource: "product_placeholder",
-                cached: true,
+                imageMaxDimension: Dimensions.ProductCatalogImageMaxSize,
+                fallbackResourceName: "product_placeholder",
+                refreshCached: false,
                 progressTracker: _ownerForm?.ProgressTracker);
         }
 

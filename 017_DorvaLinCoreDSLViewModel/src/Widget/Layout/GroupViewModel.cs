@@ -22,7 +22,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout
 		/// <summary>
 		/// Children of a group never get block styling, whatever they request.
 		/// </summary>
-		protected override BlockStyle? ChildrenBlockStyleOverride => BlockStyle.Never;
+		protected override BlockStyle? ChildrenBlockStyleOverride => BlockStyle.Inline;
 
 		public override ILayouter Layouter { get; } = new VerticalLayouter { Spacing = 0d };
 

@@ -130,7 +130,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles
             var editLinkTargetAction = TargetRole.Editable && _availabilitySet.DataObjectEditingAvailable && sourceCoreDataObject.Editing.Node.TryGetChild(linkedCoreDataObject.Link, out ICoreEditingChildNode unused) ? _editLinkTargetAction : null;
             // The final flag is true only when the owning form is in display mode; without an
             // owning form it is false.
-            return new LinkListItemViewModel(linkedCoreDataObject, _summaryConfiguration, removeLinkAction, editLinkTargetAction, _imageProviders, OwnerForm?.Mode == FormState.Display);
+            return new LinkListItemViewModel(linkedCoreDataObject, _summaryConfiguration, removeLinkAction, editLinkTargetAction, _imageProviders, OwnerForm?.Mode == FormState.Read);
         }
 
         private void OnItemSelected(LinkListItemViewModel itemViewModel)

@@ -127,18 +127,18 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List {
 
 			// In the rolling-year mode only upcoming birthdays are described; shorter periods also
 			// show birthdays already past within the period.
-			if (((IBirthdayListDefinition)this.Definition).ShowMode == ShowMode.ThisYear)
+			if (((IBirthdayListDefinition)this.Definition).ShowMode == ShowMode.All)
 			{
 				customMassDataContextItem.OverrideField(
 					BirthdayDescriptionFieldHandler.DescriptionFieldName,
-					FieldType.Date,
+					FieldType.DateTime,
 					this._birthdayDescriptionFieldHandlerOnlyUpcoming);
 			}
 			else
 			{
 				customMassDataContextItem.OverrideField(
 					BirthdayDescriptionFieldHandler.DescriptionFieldName,
-					FieldType.Date,
+					FieldType.DateTime,
 					this._birthdayDescriptionFieldHandlerIncludePast);
 			}
 
@@ -196,19 +196,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List {
 					start = start.AddDays(1);
 					end = start;
 					break;
-				case ShowMode.ThisWeek:
+				case ShowMode.Week:
 					start = this.GetStartOfWeek(start);
 					// Seven days from Monday minus one second gives the following Sunday at
 					// 23:59:59, e.g. Monday 2018-03-26 ends on 2018-04-01.
 					end = start.AddDays(7).AddSeconds(-1);
 					break;
-				case ShowMode.ThisMonth:
+				case ShowMode.Month:
 					start = new DateTime(start.Year, start.Month, 1);
 					// First of next month minus one second lands on the last day of this month,
 					// e.g. March 1 gives March 31.
 					end = start.AddMonths(1).AddSeconds(-1);
 					break;
-				case ShowMode.ThisYear:
+				case ShowMode.All:
 					// The year is a rolling twelve months from today, not the calendar year:
 					// 2018-03-28 ends on 2019-03-27.
 					end = start.AddYears(1).AddSeconds(-1);
@@ -230,11 +230,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List {
 					return DorvaLin.Core.Base.Resource.Strings.Strings.BirthdayListLeftSideCaptionToday;
 				case ShowMode.Tomorrow:
 					return DorvaLin.Core.Base.Resource.Strings.Strings.BirthdayListLeftSideCaptionTomorrow;
-				case ShowMode.ThisWeek:
+				case ShowMode.Week:
 					return DorvaLin.Core.Base.Resource.Strings.Strings.BirthdayListLeftSideCaptionThisWeek;
-				case ShowMode.ThisMonth:
+				case ShowMode.Month:
 					return DorvaLin.Core.Base.Resource.Strings.Strings.BirthdayListLeftSideCaptionThisMonth;
-				case ShowMode.ThisYear:
+				case ShowMode.All:
 					return DorvaLin.Core.Base.Resource.Strings.Strings.BirthdayListLeftSideCaptionAll;
 				default:
 					return DorvaLin.Core.Base.Resource.Strings.Strings.ListCaption;

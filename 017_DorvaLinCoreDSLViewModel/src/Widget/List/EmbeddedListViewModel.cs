@@ -220,7 +220,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
             // Requiring Loaded keeps the message from showing before data has arrived; a null
             // value falls back to base.Message.
             _emptyListMessage = ContextItem != null && ContextItem.Loaded && showEmptyListMessage
-                ? new MassDataMessage( MassDataMessageType.Empty, emptyListMessage )
+                ? new MassDataMessage( MassDataMessageType.Plain, emptyListMessage )
                 : null;
 
             OnPropertyChanged( nameof( Message ) );

@@ -22,7 +22,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
 
             // Example: MaxItemsShown 5 requests 6; a sixth result shows there are more items than
             // fit.
-            if( extendedListEntryMode != ExtendedListEntryMode.Never )
+            if( extendedListEntryMode != ExtendedListEntryMode.Hide )
             {
                 // Request one more item than shown to be able to check if a extended list entry is needed
                 objectLimit++;
@@ -77,8 +77,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
         {
             // No entry inside popups, in Never mode, or in WhenCountHigherMax mode when everything
             // already fits; any other mode always adds it.
-            if( popupStyle != null || extendedListEntryMode == ExtendedListEntryMode.Never
-                || extendedListEntryMode == ExtendedListEntryMode.WhenCountHigherMax && !hasMoreItemsThanAllowed )
+            if( popupStyle != null || extendedListEntryMode == ExtendedListEntryMode.Hide
+                || extendedListEntryMode == ExtendedListEntryMode.Auto && !hasMoreItemsThanAllowed )
             {
                 return;
             }

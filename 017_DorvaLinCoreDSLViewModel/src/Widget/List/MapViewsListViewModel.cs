@@ -39,10 +39,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
             // the default, an empty list.
             switch ((Definition as IMapViewsListDefinition)?.MapMode)
             {
-                case MapMode.Map:
+                case MapMode.VIEW:
                     return await LoadMapViewsAsync();
 
-                case MapMode.ProximitySearch:
+                case MapMode.PROXIMITY:
                     return CreateProximityView().Yield();
 
                 default:
@@ -89,7 +89,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
         {
             // Only map mode exports a context item; proximity search and an unknown or missing
             // definition yield null, so picking the proximity entry passes nothing on.
-            if ((Definition as IMapViewsListDefinition)?.MapMode != MapMode.Map)
+            if ((Definition as IMapViewsListDefinition)?.MapMode != MapMode.VIEW)
                 return null;
 
             // The list item holds a partial object, so the full view is created here before it is

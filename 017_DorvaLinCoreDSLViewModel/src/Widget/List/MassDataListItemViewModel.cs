@@ -43,6 +43,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
 
 		public override bool NavigatesForward { get; }
 
+		/// <summary>
+		/// Whether tapping the row opens the record; the views show the arrow and enable the row by it.
+		/// </summary>
+		public virtual bool IsNavigatable => NavigatesForward;
+
 		public bool Deactivated { get; }
 
 		/// <summary>

@@ -29,7 +29,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
             }
 
             scrollableListView.SetHighlightedItem(itemIndex);
-            scrollableListView.ScrollToItem(itemIndex);
+            scrollableListView.ScrollToItem(itemIndex, true);
         }
 
         public void OnItemsChanged(IScrollableListView scrollableListView)
@@ -47,7 +47,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
             if (!_initialItemsHashCode.HasValue ||
                 GenerateCurrentItemsHashCode() == _initialItemsHashCode.Value)
             {
-                scrollableListView.ScrollToItem(itemIndex);
+                scrollableListView.ScrollToItem(itemIndex, true);
             }
         }
 

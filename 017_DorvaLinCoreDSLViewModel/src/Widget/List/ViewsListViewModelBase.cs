@@ -9,6 +9,7 @@ using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Widget.Definition.List;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.DSL.ViewModel.Command.ExecutionContext;
+using DorvaLin.Core.DSL.ViewModel.Command.Util;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Threading;

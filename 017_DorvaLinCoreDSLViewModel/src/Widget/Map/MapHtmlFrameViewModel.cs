@@ -103,7 +103,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Map
                 viewObject = null;
 
             GeoLocation geoLocation = null;
-            if (Definition?.MapMode == MapMode.CenterDevicePosition)
+            if (Definition?.MapMode == MapMode.PROXIMITY)
                 geoLocation = await GetGeoLocation();
 
             return new MapViewSessionParameters
@@ -122,9 +122,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Map
 
         private string GetSqlAreaConstraint(GeoLocation location)
         {
-            // The area constraint applies only in CenterDevicePosition mode with a known position;
+            // The area constraint applies only in PROXIMITY (device position) mode with a known position;
             // otherwise null is returned and no area filter is sent.
-            if (Definition?.MapMode == MapMode.CenterDevicePosition && location != null)
+            if (Definition?.MapMode == MapMode.PROXIMITY && location != null)
             {
                 // kmToLat is treated as an angle in radians: rad2deg turns it into about 0.27
                 // degrees, so the latitude band is the device latitude ±0.27.
@@ -262,7 +262,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Map
 
 	        foreach (var queryOrder in queryOrderings)
 	        {
-		        var sortDirection = queryOrder.Direction == SortOrderDirection.Desc ? "DESC" : "ASC";
+		        var sortDirection = queryOrder.Direction == SortOrderDirection.Descending ? "DESC" : "ASC";
 				yield return $"{queryOrder.Field} {sortDirection}";
 	        }
         }

@@ -41,7 +41,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Map
 			}
 
             var html = new StringBuilder();
-		    if (mapsPopupStyle == MapsPopupStyle.Details)
+		    if (mapsPopupStyle == MapsPopupStyle.Attached)
 		    {
                 html.Append("<div style=\"pointer-events:none;\">");
             }
@@ -54,9 +54,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Map
             // address part must stay after the name part and before the outer closing div.
             var userImage = GetUserImagePart(contactImage);
 
-            if (mapsPopupStyle == MapsPopupStyle.Details)
+            if (mapsPopupStyle == MapsPopupStyle.Attached)
             {
-                // Only the Details style gets this click target, while the outer div turns off
+                // Only the Attached style gets this click target, while the outer div turns off
                 // pointer events. Clearing onclick after the first call keeps the handler from
                 // firing twice.
                 html.Append($"<div height=\"0px\" id=\"popupContainer\" onclick=\"contactLinkClicker('{(string)dataObject.GGUID}'); this.onclick=null;\"></div>");
@@ -71,9 +71,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Map
             html.Append(userImage);
             html.Append(namePart);
             html.Append(addressPart);
-			// Only the Detailed style shows the link, which is a different style from Details
-			// above.
-			if (mapsPopupStyle == MapsPopupStyle.Detailed)
+			// Only the Floating style shows the link; the Attached popup is clicked as a whole
+			// (above).
+			if (mapsPopupStyle == MapsPopupStyle.Floating)
 			{
                 html.Append(contactLinkPart);
             }

@@ -11,6 +11,7 @@ using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource;
+using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Map;
@@ -42,6 +43,7 @@ using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Maps;
 using LorleRix.DomainEntity.Query;
+using LorleRix.DomainEntity.Query.ComparisonFilter;
 using LorleRix.DomainEntity.Tagging;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Map
@@ -802,12 +804,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Map
             DialogPopupButton[] buttons = new DialogPopupButton[] { okButton, new DialogPopupCloseButton() };
 
             PopupViewModel popupViewModel = _popupViewModelFactory.CreateFromWidget(_startingPointViewModel,
-                                                                                    widgetDefinition: null,
+                                                                                    contentWidgetDefinition: null,
                                                                                     Strings.ProximitySearchSetStartingPointButtonText,
                                                                                     buttons,
                                                                                     context: null,
-                                                                                    defaultIconColor: null,
-                                                                                    PopupStyle.Default);
+                                                                                    backgroundColor: null,
+                                                                                    PopupStyle.Dialog);
             _windowManager.ShowPopup(popupViewModel);
         }
 

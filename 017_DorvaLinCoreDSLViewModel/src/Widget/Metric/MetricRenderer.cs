@@ -273,7 +273,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Metric
 			}
 
 			// The value line is always laid out, even when Value is null or empty.
-			_valueFont = ScaleFont(measuringCanvas, width, Value, CrossFontStyle.Bold);
+			_valueFont = ScaleFont(measuringCanvas, width, Value, CrossFontStyle.Regular);
 			_valueRect = CalculateTextRect(Value, _valueFont, 1);
 
 			// A divider appears when either a reference caption or a reference value is shown, so
@@ -331,8 +331,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Metric
 					}
 
 					canvas.DrawText(text, rect.Value, font, color, CrossTextHorizontalAlignment.Left,
-						CrossTextVerticalAlignment.Center,
-						multiline ? CrossTextOptions.DontClip : CrossTextOptions.LimitLinesAndShowEllipsis);
+						CrossTextVerticalAlignment.Middle,
+						multiline ? CrossTextOptions.NoClip : (CrossTextOptions.WordWrap | CrossTextOptions.Ellipsize));
 				}
 
 				DrawText(Caption, _captionRect, NormalFont, _captionColor, true);

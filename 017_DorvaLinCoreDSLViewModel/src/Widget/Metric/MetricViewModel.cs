@@ -249,7 +249,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Metric
         private void NavigateToValueTableView()
         {
             // Drill-down is only allowed in read-only mode, so taps while editing do nothing.
-            if (Mode != FormState.ReadOnly)
+            if (Mode != FormState.Read)
             {
                 return;
             }
@@ -265,7 +265,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Metric
 
         private void NavigateToReferenceValueTableView()
         {
-            if (Mode != FormState.ReadOnly)
+            if (Mode != FormState.Read)
             {
                 return;
             }

@@ -17,7 +17,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
         public string Description => string.Empty;
         public ICrossImage Icon => null;
         public string RightIcon => string.Empty;
-        public ButtonStyle Style => ButtonStyle.Actionsheet;
+        public ButtonStyle Style => ButtonStyle.CAPTION;
         public bool Enabled => true;
         public bool Visibility => true;
         public ICommand ExecuteCommand { get; }

@@ -228,7 +228,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
             var result = await popupBuilder.Build().ShowAsync();
 
             // A cancel or any other result leaves the group unchanged.
-            if (result.Type == SelectorPopupResultType.Select && result.Value != null)
+            if (result.Type == SelectorPopupResultType.Selected && result.Value != null)
             {
                 MoveToGroup(result.Value);
             }

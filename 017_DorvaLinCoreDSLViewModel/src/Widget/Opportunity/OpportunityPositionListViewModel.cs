@@ -373,7 +373,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
                     _disableInlineCreationScriptEvaluator = _scriptEvaluatorFactory.CreateForScriptableProperty<bool>(
                         scriptContextProvider: new ScriptContextProvider(() => OwnerForm?.ScriptContext),
                         scriptableProperty: Definition.DisableInlineCreation, 
-                        options: ScriptEvaluatorOptions.None);
+                        options: ScriptEvaluatorOptions.Default);
 
                     _disableInlineCreationScriptEvaluator.ValueChanged += OnDisableInlineCreationValueChanged;
                 }
@@ -633,7 +633,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
                     this._disableInlineEditScriptEvaluator = this._scriptEvaluatorFactory.CreateForScriptableProperty<bool>(
                         scriptContextProvider: new ScriptContextProvider(() => OwnerForm?.ScriptContext),
                         scriptableProperty: Definition.DisableInlineEdit,
-                        options: ScriptEvaluatorOptions.None);
+                        options: ScriptEvaluatorOptions.Default);
 
                     this._disableInlineEditScriptEvaluator.ValueChanged += this.OnDisableInlineEditValueChanged;
                 }

@@ -19,6 +19,7 @@ using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.Field;
 using LorleRix.DomainEntity;
+using IFieldWidgetViewModelFactory = DorvaLin.Core.Framework.Widget.Field.IFieldWidgetViewModelFactory;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
 {
@@ -73,7 +74,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
                     return string.Empty;
                 }
 
-                return _discountField.GetDisplayValue(_discountFieldDefinition, ValueFormatOptions.WithoutCurrencySymbol);
+                return _discountField.GetDisplayValue(_discountFieldDefinition, ValueFormatOptions.NoSuffix);
             }
         }
 
@@ -254,8 +255,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
             // each entry for null.
             var fields = new ObservableCollection<FieldViewModel>
             {
-                await CreateFieldViewModelAsync(positionContext, ownerForm, _quantityField.FieldName, ValueFormatOptions.WithoutUnit, _quantityFieldDefinition),
-                await CreateFieldViewModelAsync(positionContext, ownerForm, _discountField.FieldName, ValueFormatOptions.WithoutUnit | ValueFormatOptions.WithoutCurrencySymbol, null),
+                await CreateFieldViewModelAsync(positionContext, ownerForm, _quantityField.FieldName, ValueFormatOptions.NoSuffix, _quantityFieldDefinition),
+                await CreateFieldViewModelAsync(positionContext, ownerForm, _discountField.FieldName, ValueFormatOptions.NoSuffix, null),
                 await CreateFieldViewModelAsync(positionContext, ownerForm, _productPriceField.FieldName, ValueFormatOptions.Default, null),
                 await CreateFieldViewModelAsync(positionContext, ownerForm, TotalPriceField.FieldName, ValueFormatOptions.Default, null)
             };

@@ -15,17 +15,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
             switch (invitationStatus) {
                 case InvitationStatus.Unknown:
                     return Strings.ParticipantStatusUnknown;
-                case InvitationStatus.Organiser:
+                case InvitationStatus.Organizer:
                     return Strings.ParticipantStatusOrganizer;
-                case InvitationStatus.Open:
+                case InvitationStatus.NoResponseReceived:
                     return Strings.ParticipantStatusOpen;
                 case InvitationStatus.Tentative:
                     return Strings.ParticipantStatusTentative;
-                case InvitationStatus.Accepted:
+                case InvitationStatus.Accept:
                     return Strings.ParticipantStatusYes;
-                case InvitationStatus.Declined:
+                case InvitationStatus.Decline:
                     return Strings.ParticipantStatusNo;
-                case InvitationStatus.Uninvited:
+                case InvitationStatus.Uninvite:
                     return Strings.ParticipantStatusUninvited;
                 default:
                     return string.Empty;

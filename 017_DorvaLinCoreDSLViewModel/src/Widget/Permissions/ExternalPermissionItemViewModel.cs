@@ -18,10 +18,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         public ICrossImage Icon {
             get {
                 if (_syncPermissionOwner.Type != SyncPermissionOwnerType.Resource) {
-                    return new CrossImage("permissionowner_user");
+                    return CrossImage.FromResource("permissionowner_user");
                 }
 
-                return new CrossImage("permissionowner_resource");
+                return CrossImage.FromResource("permissionowner_resource");
             }
         }
 
@@ -40,7 +40,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         }
 
         /// <summary>
-        /// Statuses without a case here, such as Unknown, Organiser and Uninvited, get no status
+        /// Statuses without a case here, such as Unknown, Organizer and Uninvite, get no status
         /// icon.
         /// </summary>
         private string DetermineIcon(InvitationStatus invitationStatus) {
@@ -48,11 +48,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
             switch (invitationStatus) {
                 case InvitationStatus.Tentative:
                     return "participant_status_tentative";
-                case InvitationStatus.Accepted:
+                case InvitationStatus.Accept:
                     return "participant_status_yes";
-                case InvitationStatus.Declined:
+                case InvitationStatus.Decline:
                     return "participant_status_no";
-                case InvitationStatus.Open:
+                case InvitationStatus.NoResponseReceived:
                     return "participant_status_open";
                 default:
                     return string.Empty;

@@ -65,7 +65,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         {
             base.Initialize();
 
-            if (Mode == FormState.Update)
+            if (Mode == FormState.Edit)
             {
                 ReadonlyAggregator.ValueChanged += OnReadonlyEnabledChanged;
                 EnabledAggregator.ValueChanged += OnReadonlyEnabledChanged;
@@ -228,7 +228,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         /// </summary>
         private void UpdateChildStates()
         {
-            if (OwnerForm?.Mode == FormState.Update)
+            if (OwnerForm?.Mode == FormState.Edit)
             {
                 if (_moreRightsViewModel != null)
                 {

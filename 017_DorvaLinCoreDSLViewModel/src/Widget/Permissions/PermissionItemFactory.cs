@@ -92,7 +92,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         {
             // A zero right means no filter by right; invited permissions are dropped unless
             // includeInvited is set.
-            return permissions.Where(permission => (right == 0 || permission.AccessRight == right) && (includeInvited || _permissionDecision.HasInvitedRole(objectTypeName, permission) == false)).ToList();
+            return permissions.Where(permission => (right == 0 || (PermissionRight)permission.AccessRight == right) && (includeInvited || _permissionDecision.HasInvitedRole(objectTypeName, permission) == false)).ToList();
         }
 
         private IList<ICoreDataObject> CreateAddressDataObjectsForUsers(IEnumerable<IUserObject> permissionUsers)

@@ -184,7 +184,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
             // A permission belongs to this section only if it comes from a permission owner,
             // carries exactly this section's right, and is not an invited role for the object
             // type. Other permissions are left for other sections.
-            return PermissionDecision.IsPermissionOwner(p) && p.AccessRight == AccessRight.PermissionRight && !PermissionDecision.HasInvitedRole(_objectTypeName, p);
+            return PermissionDecision.IsPermissionOwner(p) && (PermissionRight)p.AccessRight == AccessRight.PermissionRight && !PermissionDecision.HasInvitedRole(_objectTypeName, p);
         }
 
         public override Permission CreatePermissionFor(PermissionsItemViewModelBase permissionSelectorItemViewModel)
@@ -193,7 +193,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
             return new Permission
             {
                 RightOwnerGguid = permissionSelectorItemViewModel.Object.GGUID,
-                AccessRight = AccessRight.PermissionRight
+                AccessRight = (Permission.Right)AccessRight.PermissionRight
             };
         }
 

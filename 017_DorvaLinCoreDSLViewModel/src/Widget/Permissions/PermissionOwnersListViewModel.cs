@@ -169,7 +169,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
 
             // && binds tighter than ||, so create or edit mode makes items openable even when
             // conflict checking is off.
-            bool permissionItemIsOpenable = ConflictCheckingAllowed && _permissionConflictChecker.ConflictCheckingAllowed(_coreDataObject) || Mode == FormState.CreateOrEdit;
+            bool permissionItemIsOpenable = ConflictCheckingAllowed && _permissionConflictChecker.ConflictCheckingAllowed(_coreDataObject) || Mode == FormState.Edit;
 
             permissionItemViewModels.Sort(PermissionItemViewModelComparer.Default);
 
@@ -235,7 +235,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
             base.OnShownAgain();
 
             // Conflicts are only rechecked when returning in display mode.
-            if (Mode == FormState.Display)
+            if (Mode == FormState.Read)
             {
                 CheckConflictsDelayed();
             }

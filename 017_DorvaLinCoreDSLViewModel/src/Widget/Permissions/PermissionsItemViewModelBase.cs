@@ -66,7 +66,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         private void SetImage()
         {
             CrossImageBuilder imgBuilder = new CrossImageBuilder();
-            imgBuilder.AddImageResource(GetDefaultIconForUserType(Object.UserType), CrossImageLoaderFlags.IsResourceImage);
+            imgBuilder.AddImageResource(GetDefaultIconForUserType(Object.UserType), CrossImageLoaderFlags.ContinueWithNextSourceAfterLoading);
 
             // Only user objects with an address record get the extra image. Other owners show only
             // the type icon.
@@ -89,7 +89,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
                 case UserType.Group:
                     return "permissionowner_group";
 
-                case UserType.Device:
+                case UserType.Resource:
                     return "permissionowner_resource";
 
                 default:
@@ -234,12 +234,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         }
 
         /// <summary>
-        /// Undefined sorts first (0) and Declined last (2). Every other status, and null, sorts in
+        /// Unknown sorts first (0) and Declined last (2). Every other status, and null, sorts in
         /// between (1).
         /// </summary>
         private static int GetInvitationStatusSortKey(CorePermissionInvitationStatus? invitationStatus)
         {
-            if (invitationStatus == CorePermissionInvitationStatus.Undefined)
+            if (invitationStatus == CorePermissionInvitationStatus.Unknown)
             {
                 return 0;
             }

@@ -251,7 +251,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
             // The popup closes only after SaveSelection completes, so the selection is applied
             // before the dialog goes away.
             Action onClick = () => { SaveSelection(selectorWidgetViewModel); };
-            popupButton.Add(new DialogPopupActionButton(Strings.DialogOkButtonText, DialogPopupButtonType.Positive, onClick, PopupClosingStrategy.ClosesAfterActionCompletion));
+            popupButton.Add(new DialogPopupActionButton(Strings.DialogOkButtonText, DialogPopupButtonType.Positive, onClick, PopupClosingStrategy.CloseAfterAction));
             popupButton.Add(new DialogPopupCloseButton());
 
             var customFormContent = new PermissionSelectorFormContent(selectorWidgetViewModel);
@@ -292,7 +292,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         /// </summary>
         private bool PermissionHasNonManagedRole(Permission permission)
         {
-            return !permission.Role.IsEmpty && !PermissionDecision.HasParticipantRole(_objectTypeName, permission) && !PermissionDecision.HasInvitedRole(_objectTypeName, permission);
+            return !PermissionRole.CreateFromTag(permission.Role).IsEmpty && !PermissionDecision.HasParticipantRole(_objectTypeName, permission) && !PermissionDecision.HasInvitedRole(_objectTypeName, permission);
         }
 
         /// <summary>
@@ -377,11 +377,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
             {
                 if (dictContainingPermissionRolesOfParticipants.ContainsKey(role.RightOwnerGguid))
                 {
-                    dictContainingPermissionRolesOfParticipants[role.RightOwnerGguid].Add(role.Role);
+                    dictContainingPermissionRolesOfParticipants[role.RightOwnerGguid].Add(PermissionRole.CreateFromTag(role.Role));
                 }
                 else
                 {
-                    dictContainingPermissionRolesOfParticipants[role.RightOwnerGguid] = new List<PermissionRole> { role.Role };
+                    dictContainingPermissionRolesOfParticipants[role.RightOwnerGguid] = new List<PermissionRole> { PermissionRole.CreateFromTag(role.Role) };
                 }
             }
             return dictContainingPermissionRolesOfParticipants;
@@ -445,7 +445,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
                     foreach (var role in storedPermissionRoles)
                     {
                         var permission = CreatePermissionFor(newPermission);
-                        permission.Role = role;
+                        permission.Role = role.ToTag();
                         yield return permission;
                     }
                 }
@@ -527,7 +527,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
 
             // New records get the validator's defaults applied before items are built, so the
             // initial list reflects them.
-            if (OwnerForm.Mode == FormState.New)
+            if (OwnerForm.Mode == FormState.Edit && CoreDataObject?.IsNew == true)
             {
                 PermissionValidator.ApplyAdditionalValidation(CoreDataObject?.ObjectType, _permissions);
             }
@@ -595,7 +595,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         {
             // Items can be opened when conflict checking is allowed both here and by the checker,
             // and always on new records.
-            bool isOpenable = (ConflictCheckingAllowed && _permissionConflictChecker.ConflictCheckingAllowed(CoreDataObject)) || Mode == FormState.New;
+            bool isOpenable = (ConflictCheckingAllowed && _permissionConflictChecker.ConflictCheckingAllowed(CoreDataObject)) || (Mode == FormState.Edit && CoreDataObject?.IsNew == true);
             foreach (var viewModel in permissionItemViewModelList)
             {
                 viewModel.IsOpenable = isOpenable;
@@ -660,7 +660,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
             // Listing permissions requires a running FormContext, which exists only in readonly state.
             // In any other mode, we can't list permissions, because the form gets unloaded
             // when the SelectionManager returns to this form after a selection operation.
-            if (Mode == FormState.Readonly)
+            if (Mode == FormState.Read)
             {
                 CheckConflictsDelayed();
             }
@@ -678,7 +678,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
             public void Configure(ICustomFormConfigurator configurator)
             {
                 configurator
-                    .WithStyle(FormStyle.PopUp)
+                    .WithStyle(FormStyle.Content)
                     .WithRootWidget(() =>
                     {
                         configurator.AddWidget(_widgetViewModel);

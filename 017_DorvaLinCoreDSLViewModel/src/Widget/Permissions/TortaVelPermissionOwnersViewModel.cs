@@ -64,7 +64,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
             // The widget stays visible for a new record even with no owners, so permissions can be
             // set before the first save.
             VisibilityAggregator.AddConditionFunc(
-                () => IsPrivate || HasElement || Mode == FormState.New,
+                () => IsPrivate || HasElement || (Mode == FormState.Edit && _coreDataObject?.IsNew == true),
                 false
             );
         }

@@ -198,7 +198,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
                    Colors.RecordSummaryCaptionColor,
                    CrossTextHorizontalAlignment.Left,
                    CrossTextVerticalAlignment.Top,
-                   CrossTextOptions.WordEllipsis);
+                   (CrossTextOptions.WordWrap | CrossTextOptions.Ellipsize));
             }
 
             if (HasDescription)
@@ -208,7 +208,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
                    Colors.RecordSummaryDescriptionColor,
                    CrossTextHorizontalAlignment.Left,
                    CrossTextVerticalAlignment.Top,
-                   CrossTextOptions.WordEllipsis);
+                   (CrossTextOptions.WordWrap | CrossTextOptions.Ellipsize));
             }
 
             foreach (var badge in _badgeList)
@@ -226,8 +226,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
                     _badgeFont,
                     badge.TextColor,
                     CrossTextHorizontalAlignment.Center,
-                    CrossTextVerticalAlignment.Center,
-                    CrossTextOptions.SingleLine);
+                    CrossTextVerticalAlignment.Middle,
+                    CrossTextOptions.None);
             }
         }
 

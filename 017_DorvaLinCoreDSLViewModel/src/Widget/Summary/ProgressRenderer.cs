@@ -154,7 +154,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
             if (DisplayEmptyMessage)
             {
                 var fmSize = measuringCanvas.MeasureText(Resource.Strings.Strings.NoDataRecordsAvailableMessage,
-                    CrossFont.Create(EMPTY_MESSAGE_TEXT_SIZE, CrossFontStyle.Bold));
+                    CrossFont.Create(EMPTY_MESSAGE_TEXT_SIZE, CrossFontStyle.Regular));
                 // The message fills the full width and is at least EMPTY_MESSAGE_MIN_HEIGHT tall.
                 // For example, 19 px of text plus 20 of padding gives 39, which is raised to 100.
                 _progressRect = new CrossRect(CrossPoint.Origin,
@@ -288,8 +288,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
                 _progressFontSize = ScaleFont(canvas, _circleRadius, FormattedProgress);
             }
 
-            canvas.DrawText(FormattedProgress, progressFmRect, CrossFont.Create(_progressFontSize.Value, CrossFontStyle.Bold), Resource.Colors.ProgressWidgetValueColor,
-                CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Center, CrossTextOptions.None);
+            canvas.DrawText(FormattedProgress, progressFmRect, CrossFont.Create(_progressFontSize.Value, CrossFontStyle.Regular), Resource.Colors.ProgressWidgetValueColor,
+                CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Middle, CrossTextOptions.None);
         }
         #endregion
 
@@ -297,7 +297,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
         {
             // The rect is shifted down by the same padding that Measure added to the height.
             var textRect = _progressRect.Offset(0, EMPTY_MESSAGE_PADDING_TOP);
-            canvas.DrawText(Resource.Strings.Strings.NoDataRecordsAvailableMessage, textRect, CrossFont.Create(16, CrossFontStyle.Bold), Resource.Colors.ProgressWidgetEmptyMessageColor, CrossTextHorizontalAlignment.Center);
+            canvas.DrawText(Resource.Strings.Strings.NoDataRecordsAvailableMessage, textRect, CrossFont.Create(16, CrossFontStyle.Regular), Resource.Colors.ProgressWidgetEmptyMessageColor, CrossTextHorizontalAlignment.Center);
         }
     }
 }

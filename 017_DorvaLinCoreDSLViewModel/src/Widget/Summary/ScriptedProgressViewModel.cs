@@ -81,13 +81,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
             // message shows.
             if (Definition.Value != null)
             {
-                _valueEvaluator = _scriptEvaluatorFactory.CreateForScriptableProperty<int?>(new ScriptContextProvider(() => OwnerForm.ScriptContext), Definition.Value, ScriptEvaluatorOptions.None);
+                _valueEvaluator = _scriptEvaluatorFactory.CreateForScriptableProperty<int?>(new ScriptContextProvider(() => OwnerForm.ScriptContext), Definition.Value, ScriptEvaluatorOptions.Default);
                 _valueEvaluator.ValueChanged += OnValueChanged;
             }
 
             _colorPropertyChain = ValueEvaluatorPropertyChainBuilder.To(
                     ValueEvaluatorPropertyChainBuilder.Create(_mainThreadDispatcher).For(this, viewModel => viewModel.Color),
-                    _scriptEvaluatorFactory.CreateNullableForScriptableProperty<ColorProperty, Color>(new ScriptContextProvider(() => OwnerForm?.ScriptContext), Definition?.Color, ScriptEvaluatorOptions.None),
+                    _scriptEvaluatorFactory.CreateNullableForScriptableProperty<ColorProperty, Color>(new ScriptContextProvider(() => OwnerForm?.ScriptContext), Definition?.Color, ScriptEvaluatorOptions.Default),
                     true)
                  .Apply();
         }

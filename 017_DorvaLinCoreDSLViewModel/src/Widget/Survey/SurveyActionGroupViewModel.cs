@@ -156,10 +156,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Survey
 			htmlFrame.SurveyUrl = url;
 
 			var surveyPopup = _popupViewModelFactory.CreateFromForm(
-				form: formViewModel,
-				caption: string.Empty,
+				formViewModel: formViewModel,
+				title: string.Empty,
 				buttons: Enumerable.Empty<DialogPopupButton>(),
-				popupStyle: PopupStyle.Fullscreen
+				style: PopupStyle.Overlay
 			);
 			surveyPopup.OnClosed += OnSurveyPopupClosed;
 			_windowManager.ShowPopup(surveyPopup);

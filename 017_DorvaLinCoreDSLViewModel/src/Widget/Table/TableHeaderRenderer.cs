@@ -49,7 +49,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
 
         public override void Draw(ICrossCanvas canvas)
         {
-            if (_configuration.Columns == null || _configuration.DisplayMode == TableDisplayMode.Rows)
+            if (_configuration.Columns == null || _configuration.DisplayMode == TableDisplayMode.Summary)
             {
                 return;
             }
@@ -152,7 +152,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
 
                     canvas.DrawText(currentColumnOrderRankNumber, currentColumnOrderRankNumberRect, columnFont,
                         Colors.TableWidgetHeaderTextColor, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Middle,
-                        clipOptions: CrossTextOptions.Fade);
+                        clipOptions: CrossTextOptions.Ellipsize);
                 }
             }
             else
@@ -222,7 +222,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
         /// </summary>
         public void OnTapped(CrossPoint location)
         {
-            if (_configuration.Columns == null || _configuration.DisplayMode == TableDisplayMode.Rows)
+            if (_configuration.Columns == null || _configuration.DisplayMode == TableDisplayMode.Summary)
             {
                 return;
             }
@@ -254,7 +254,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
         /// </summary>
         public (bool needsScrollbar, double scrollbarSize) CalculateHorizontalScrollbar(CrossDimension listWidth)
         {
-            if (_configuration.Columns == null || !_configuration.Columns.Any() || _configuration.DisplayMode == TableDisplayMode.Rows)
+            if (_configuration.Columns == null || !_configuration.Columns.Any() || _configuration.DisplayMode == TableDisplayMode.Summary)
             {
                 return (false, 0);
             }

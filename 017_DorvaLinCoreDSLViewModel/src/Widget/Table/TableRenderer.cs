@@ -77,7 +77,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
         /// </summary>
         public (bool needsScrollbar, double scrollbarSize) CalculateHorizontalScrollbar(CrossDimension listWidth)
         {
-            if (DisplayMode == TableDisplayMode.Rows)
+            if (DisplayMode == TableDisplayMode.Summary)
             {
                 return (false, 0);
             }

@@ -137,7 +137,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
 
             // Column cells are single-line, so long values are cut with an ellipsis instead of
             // wrapping.
-            var options = CrossTextOptions.Ellipsis;
+            var options = CrossTextOptions.Ellipsize;
 
             if (deactivated)
             {
@@ -145,7 +145,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
             }
 
             CrossRect textRect = cellRect.Shrink(Base.Resource.Dimensions.TableCellLeftPadding, 0.0, 0, 0);
-            canvas.DrawText(text, textRect, CrossFont.Create(CrossFontSize.Medium), Base.Resource.Colors.ListWidgetItemMainText, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Center, options);
+            canvas.DrawText(text, textRect, CrossFont.Create(CrossFontSize.Normal), Base.Resource.Colors.ListWidgetItemMainText, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Middle, options);
         }
 
         /// <summary>

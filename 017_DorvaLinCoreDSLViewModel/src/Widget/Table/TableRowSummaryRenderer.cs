@@ -48,7 +48,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
 
             // measure text
 
-            CrossSize captionSize = MeasureStringWithLimit(values.Caption, CrossFontSize.Medium, measuringCanvas, renderRect);
+            CrossSize captionSize = MeasureStringWithLimit(values.Caption, CrossFontSize.Normal, measuringCanvas, renderRect);
             // Each text is limited to MAX_LINES at the available width, so a long description
             // cannot make the row grow without limit.
             CrossSize descriptionSize = MeasureStringWithLimit(values.Description, CrossFontSize.Small, measuringCanvas, renderRect);
@@ -103,7 +103,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
             }
 
             // draw texts
-            CrossTextOptions textOptions = CrossTextOptions.WordWrap | CrossTextOptions.Ellipsis;
+            CrossTextOptions textOptions = CrossTextOptions.WordWrap | CrossTextOptions.Ellipsize;
             
             if (deactivated)
             {
@@ -112,7 +112,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
 
             if (_captionRect != null)
             {
-                canvas.DrawText(values.Caption, _captionRect.Value, CrossFont.Create(CrossFontSize.Medium), Base.Resource.Colors.ListWidgetItemMainText, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Top, textOptions);
+                canvas.DrawText(values.Caption, _captionRect.Value, CrossFont.Create(CrossFontSize.Normal), Base.Resource.Colors.ListWidgetItemMainText, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Top, textOptions);
             }
 
             if (_descriptionRect != null)

@@ -211,7 +211,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
         /// </summary>
         private void InitializeSearchToolbarItem()
         {
-            var toolbar = OwnerForm.FindToolbar(Alignment.Right);
+            var toolbar = OwnerForm.FindToolbar(Alignment.RIGHT);
             if (toolbar == null)
             {
                 return;

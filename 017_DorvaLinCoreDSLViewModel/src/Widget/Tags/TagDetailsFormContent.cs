@@ -48,7 +48,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Tags
         {
             public override Color BackgroundColor => Color.Transparent;
 
-            private readonly CrossFont _normalFont = CrossFont.Create(CrossFontSize.Medium);
+            private readonly CrossFont _normalFont = CrossFont.Create(CrossFontSize.Normal);
             private readonly CrossFont _smallFont = CrossFont.Create(CrossFontSize.Small);
             private readonly ICrossImage _categoryIcon = CrossImage.FromResource("widget_tags_category");
             private readonly TagViewModel _tagViewModel;

@@ -32,7 +32,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Tags
 
         public void Configure(ICustomFormConfigurator configurator)
         {
-            configurator.WithTitle(_caption).WithStyle(FormStyle.Popup).WithToolbarButton(Alignment.Right, new AsyncCommand(CloseAsync), Strings.DialogClose, true)
+            configurator.WithTitle(_caption).WithStyle(FormStyle.Popup).WithToolbarButton(Alignment.RIGHT, new AsyncCommand(CloseAsync), Strings.DialogClose, true)
                 .WithRootWidget(() => configurator.AddRenderableWidget(() => new TagsRenderer(Dimensions.TagGroupPopupContentPadding), _tagsViewModel));
         }
 

@@ -122,12 +122,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Tags
 		/// Tapping a tag opens details only in read mode; in any other mode the command is null so
 		/// the view ignores taps. A new command is built on every read.
 		/// </summary>
-		public ICommand<TagViewModel> OnTagTappedCommand => Mode != FormState.ReadOnly ? null : new SimpleCommand<TagViewModel>(ShowTagDetails);
-		public bool DisplayAllTagsActionVisible => Mode == FormState.ReadOnly;
+		public ICommand<TagViewModel> OnTagTappedCommand => Mode != FormState.Read ? null : new SimpleCommand<TagViewModel>(ShowTagDetails);
+		public bool DisplayAllTagsActionVisible => Mode == FormState.Read;
 		public ICommand DisplayAllTagsActionCommand => new SimpleCommand(ShowAllTagsInPopup);
 		public ICrossImage DisplayAllTagsActionIcon { get; } = CrossImage.FromResource("command_expand");
 		public ICommand<TagViewModel> OnTagRemovedCommand => null; // Tags removal is handled in separate editable selector
-		public bool LimitDisplayedTags => Mode == FormState.ReadOnly;
+		public bool LimitDisplayedTags => Mode == FormState.Read;
 
 		public ICommand ShowSelectorCommand => new SimpleCommand(ShowSelector);
 
@@ -217,7 +217,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Tags
 		{
 			switch (Mode)
 			{
-				case FormState.ReadOnly:
+				case FormState.Read:
 				{
 					var tagFilter = GetTagFilter();
 
@@ -232,7 +232,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Tags
 					return CreateTags(coreTags, tagsTypeToCreateGroups);
 				}
 
-				case FormState.Editable:
+				case FormState.Edit:
 				{
 					var coreTags = await GetEditableUserTagsAsync().ConfigureAwait(false);
 					return CreateTags(coreTags, CoreTagType.User);

@@ -11,6 +11,13 @@ namespace DorvaLin.Core.Framework.Common.Executable
     {
         private readonly Func<Task> _execute;
         private readonly Func<bool> _canExecute;
+        private DateTime? _lastExecutionTime;
+
+        /// <summary>
+        /// With a positive value, an execution starting sooner than this many milliseconds after
+        /// the last one is dropped (set by callers whose handler disallows repeated execution).
+        /// </summary>
+        public int RepeatedExecutionDelayMSecs { get; set; }
 
         public AsyncCommand(Func<Task> execute, Func<bool> canExecute = null)
         {
@@ -37,6 +44,16 @@ namespace DorvaLin.Core.Framework.Common.Executable
                 return Task.CompletedTask;
             }
 
+            if (RepeatedExecutionDelayMSecs > 0)
+            {
+                var now = DateTime.UtcNow;
+                if (_lastExecutionTime.HasValue && now - _lastExecutionTime.Value < TimeSpan.FromMilliseconds(RepeatedExecutionDelayMSecs))
+                {
+                    return Task.CompletedTask;
+                }
+                _lastExecutionTime = now;
+            }
+
             return _execute();
         }
     }
@@ -48,6 +65,13 @@ namespace DorvaLin.Core.Framework.Common.Executable
     {
         private readonly Func<T, Task> _execute;
         private readonly Func<T, bool> _canExecute;
+        private DateTime? _lastExecutionTime;
+
+        /// <summary>
+        /// With a positive value, an execution starting sooner than this many milliseconds after
+        /// the last one is dropped (list item taps, action buttons).
+        /// </summary>
+        public int RepeatedExecutionDelayMSecs { get; set; }
 
         public AsyncCommand(Func<T, Task> execute, Func<T, bool> canExecute = null)
         {
@@ -82,6 +106,16 @@ namespace DorvaLin.Core.Framework.Common.Executable
             if ((_canExecute != null && !_canExecute(parameter)) || _execute == null)
             {
                 return Task.CompletedTask;
+            }
+
+            if (RepeatedExecutionDelayMSecs > 0)
+            {
+                var now = DateTime.UtcNow;
+                if (_lastExecutionTime.HasValue && now - _lastExecutionTime.Value < TimeSpan.FromMilliseconds(RepeatedExecutionDelayMSecs))
+                {
+                    return Task.CompletedTask;
+                }
+                _lastExecutionTime = now;
             }
 
             return _execute(parameter);

@@ -39,6 +39,13 @@ namespace DorvaLin.Core.Framework.Common.Executable
     {
         private readonly Action<T> _execute;
         private readonly Func<T, bool> _canExecute;
+        private DateTime? _lastExecutionTime;
+
+        /// <summary>
+        /// With a positive value, an execution starting sooner than this many milliseconds after
+        /// the last one is dropped (list item taps).
+        /// </summary>
+        public int RepeatedExecutionDelayMSecs { get; set; }
 
         public SimpleCommand(Action<T> execute, Func<T, bool> canExecute = null)
         {
@@ -57,6 +64,16 @@ namespace DorvaLin.Core.Framework.Common.Executable
         {
             if (_canExecute == null || _canExecute(parameter))
             {
+                if (RepeatedExecutionDelayMSecs > 0)
+                {
+                    var now = DateTime.UtcNow;
+                    if (_lastExecutionTime.HasValue && now - _lastExecutionTime.Value < TimeSpan.FromMilliseconds(RepeatedExecutionDelayMSecs))
+                    {
+                        return;
+                    }
+                    _lastExecutionTime = now;
+                }
+
                 _execute?.Invoke(parameter);
             }
         }

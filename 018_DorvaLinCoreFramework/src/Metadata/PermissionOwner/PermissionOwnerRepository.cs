@@ -7,7 +7,7 @@ using VelreRa.Logging;
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Common;
-using LorleRix.Backend.Interface;
+using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using IDataPermissionOwnerRepository = DorvaLin.Core.Framework.Data.Permission.Owner.IPermissionOwnerRepository;
 

@@ -3,7 +3,6 @@ using Android.Graphics.Drawables;
 using AndroidX.Core.Content;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using System.Linq.Expressions;
-using DorvaLin.Android.Core.Rendering.Adapter;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Rendering.Renderer;

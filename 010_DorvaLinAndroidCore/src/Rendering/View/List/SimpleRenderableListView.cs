@@ -4,8 +4,6 @@ using Android.Widget;
 using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using AndroidX.Core.Content;
-using DorvaLin.Android.Core.Rendering.List;
-using DorvaLin.Android.Core.Rendering.ViewModel;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Rendering.Renderer;
@@ -19,7 +17,7 @@ namespace DorvaLin.Android.Core.Rendering.View.List
     /// Registered as the widget view for SimpleRenderableListViewModel in the Localized form state,
     /// whatever the form style.
     /// </summary>
-    [WidgetViewFor(typeof(SimpleRenderableListViewModel), FormState.Localized, FormStyle.Any)]
+    [WidgetViewFor(typeof(SimpleRenderableListViewModel), FormState.Read, FormStyle.Default)]
     public sealed class SimpleRenderableListView : BindingOwnerRenderableListViewBase<IRenderer>
     {
         public SimpleRenderableListView(Context context)

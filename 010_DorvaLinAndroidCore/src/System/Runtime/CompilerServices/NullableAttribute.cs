@@ -13,6 +13,8 @@ namespace System.Runtime.CompilerServices
         Inherited = false)]
     internal sealed partial class NullableAttribute : System.Attribute
     {
+        public readonly byte[] NullableFlags;
+
         /// <summary>
         /// A single flag byte stored as a one-element array, so readers always get an array.
         /// </summary>

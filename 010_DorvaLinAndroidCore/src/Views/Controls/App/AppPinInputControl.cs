@@ -150,7 +150,7 @@ namespace DorvaLin.Android.Core.Views.Controls.App
         }
 
 
-        private Paint CreatePaint(Color color, Paint.Style style)
+        private Paint CreatePaint(global::Android.Graphics.Color color, Paint.Style style)
         {
             var paint = new Paint
                         {

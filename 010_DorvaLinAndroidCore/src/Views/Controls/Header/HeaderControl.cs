@@ -13,7 +13,6 @@ using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Controls.Panel;
 using DorvaLin.Android.Core.Views.Custom;
-using DorvaLin.Android.Core.Views.Dialog;
 using DorvaLin.Android.Core.Views.Layout;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Framework.Common.Controls.Header;

@@ -30,7 +30,7 @@ namespace DorvaLin.Android.Core.Views.Controls.List
             set { Visibility = value ? ViewStates.Visible : ViewStates.Gone; }
         }
 
-        public IReadOnlyList<ICrossListItem> Items
+        public IEnumerable<ICrossListItem> Items
         {
             // Returns a new list copy on each read, or null when no source is set; changes to the
             // copy do not reach the control.
@@ -45,8 +45,8 @@ namespace DorvaLin.Android.Core.Views.Controls.List
         {
             // Middle dividers appear only between rows, never above the first row or below the
             // last.
-            get { return ShowDividers == Widget.ShowDividers.Middle; }
-            set { ShowDividers = value ? Widget.ShowDividers.Middle : Widget.ShowDividers.None; }
+            get { return ShowDividers == global::Android.Widget.ShowDividers.Middle; }
+            set { ShowDividers = value ? global::Android.Widget.ShowDividers.Middle : global::Android.Widget.ShowDividers.None; }
         }
 
         public ICommand ItemSelectedCommand
@@ -74,10 +74,10 @@ namespace DorvaLin.Android.Core.Views.Controls.List
         /// </summary>
         protected override void CreateBindingsForItem(BindingOwnerListViewItem view, ICrossListItem viewModel)
         {
-            var itemMainText = view.FindViewById<Widget.TextView>(Resource.Id.itemMainText);
-            var itemSecondaryText = view.FindViewById<Widget.TextView>(Resource.Id.itemSecondaryText);
-            var itemIcon = view.FindViewById<Widget.ImageView>(Resource.Id.itemIcon);
-            var itemNavigationArrow = view.FindViewById<Widget.ImageView>(Resource.Id.itemArrow);
+            var itemMainText = view.FindViewById<global::Android.Widget.TextView>(Resource.Id.itemMainText);
+            var itemSecondaryText = view.FindViewById<global::Android.Widget.TextView>(Resource.Id.itemSecondaryText);
+            var itemIcon = view.FindViewById<global::Android.Widget.ImageView>(Resource.Id.itemIcon);
+            var itemNavigationArrow = view.FindViewById<global::Android.Widget.ImageView>(Resource.Id.itemArrow);
 
             var bindingSet = view.CreateBindingSet<BindingOwnerListViewItem, ICrossListItem>();
             bindingSet.Bind(itemMainText)

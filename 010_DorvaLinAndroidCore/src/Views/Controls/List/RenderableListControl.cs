@@ -5,6 +5,7 @@ using DorvaLin.Core.Framework.Common.Controls.List;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Rendering.Renderer;
 using Android.Content;
+using AndroidX.Core.Content;
 
 namespace DorvaLin.Android.Core.Views.Controls.List
 {
@@ -21,7 +22,7 @@ namespace DorvaLin.Android.Core.Views.Controls.List
             set { Visibility = value ? global::Android.Views.ViewStates.Visible : global::Android.Views.ViewStates.Gone; }
         }
 
-        public new IList<TItem> Items
+        public new IEnumerable<TItem> Items
         {
             // Returns null unless the adapter source is a List of TItem, which is what the setter
             // always stores.
@@ -42,6 +43,17 @@ namespace DorvaLin.Android.Core.Views.Controls.List
             }
         }
 
+        /// <summary>
+        /// Rows created afterwards show the list item background (pressed and activated states) instead of their
+        /// renderer's.
+        /// </summary>
+        public bool ItemHighlightingEnabled { get; set; }
+
+        /// <summary>
+        /// The tapped row stays highlighted (activated) until another row is tapped.
+        /// </summary>
+        public bool KeepSelectedItemHighlighting { get; set; }
+
         public RenderableListControl(Context context) : base(context)
         {
             // Separators are on by default for this list.
@@ -51,7 +63,28 @@ namespace DorvaLin.Android.Core.Views.Controls.List
         protected override RenderableListItemView CreateListItemView()
         {
             // Row views created later take their clickable state from the current command here.
-            return new RenderableListItemView(Context) { Clickable = ItemSelectedCommand != null };
+            var itemView = new RenderableListItemView(Context) { Clickable = ItemSelectedCommand != null };
+            if (ItemHighlightingEnabled)
+            {
+                itemView.Background = ContextCompat.GetDrawable(Context, Resource.Drawable.ListWidgetItemBackground);
+                itemView.IgnoreRendererBackground = true;
+            }
+            itemView.Click += OnItemViewClick;
+            return itemView;
+        }
+
+        private void OnItemViewClick(object sender, System.EventArgs eventArgs)
+        {
+            if (!KeepSelectedItemHighlighting)
+            {
+                return;
+            }
+
+            for (var index = 0; index < ChildCount; index++)
+            {
+                GetChildAt(index).Activated = false;
+            }
+            ((global::Android.Views.View)sender).Activated = true;
         }
 
         private void OnItemSelectedCommandChanged()

@@ -161,7 +161,7 @@ namespace DorvaLin.Android.Core.Views.Controls.Text
             _messageView = FindViewById<TextView>(Resource.Id.message);
             // Default font size; it must run after the message view is found, since the setter
             // uses it.
-            MessageFontSize = CrossFontSize.Size18;
+            MessageFontSize = CrossFontSize.Normal;
             _dismissIconView = FindViewById<ImageView>(Resource.Id.dismissIcon);
             // Tapping the dismiss icon only hides the banner locally; nothing is reported to the
             // view model.
@@ -177,11 +177,11 @@ namespace DorvaLin.Android.Core.Views.Controls.Text
             switch (_level)
             {
                 case DorvaLin.Core.DSL.Model.Widget.Definition.Internal.MessageBlockLevel.Info:
-                    return new CrossImage("message_info");
+                    return CrossImage.FromResource("message_info");
                 case DorvaLin.Core.DSL.Model.Widget.Definition.Internal.MessageBlockLevel.Warn:
-                    return new CrossImage("message_warn");
+                    return CrossImage.FromResource("message_warn");
                 case DorvaLin.Core.DSL.Model.Widget.Definition.Internal.MessageBlockLevel.Error:
-                    return new CrossImage("message_error");
+                    return CrossImage.FromResource("message_error");
                 default:
                     // Unknown levels return null, which hides the icon view.
                     return null;

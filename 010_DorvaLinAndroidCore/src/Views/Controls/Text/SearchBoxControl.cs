@@ -14,7 +14,6 @@ using AndroidX.AppCompat.Widget;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Controls.List;
 using DorvaLin.Android.Core.Views.Custom;
-using DorvaLin.Android.Core.Views.Extensions;
 using DorvaLin.Android.Core.Views.Layout;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Framework.Common;

@@ -18,16 +18,13 @@ using DorvaLin.Android.Core.Views.Custom;
 using Android.Util;
 using System;
 using DorvaLin.Android.Core.Converters;
-using DorvaLin.Android.Core.Graphics;
 using Math = System.Math;
 using Google.Android.Material.Button;
-using DorvaLin.Android.Core.Layout;
 using DorvaLin.Core.DSL.ViewModel.Widget.Search;
 using System.Collections.Generic;
 using System.Linq;
 using AndroidX.AppCompat.View;
 using Google.Android.Material.Chip;
-using DorvaLin.CrossApp.Backend.Drawing;
 
 namespace DorvaLin.Android.Core.Views.Widget.Appselection
 {

@@ -18,7 +18,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Buttons
     /// Inflated from LayoutId; SetBindings must run after inflation because it looks up the child
     /// views by id.
     /// </summary>
-    [WidgetViewFor(typeof(CommandButtonViewModel), FormState.DEFAULT, FormStyle.DEFAULT)]
+    [WidgetViewFor(typeof(CommandButtonViewModel), FormState.Read, FormStyle.Default)]
     [InflateWidgetView]
     [Register("dorvaLin.android.core.views.widget.buttons.CommandButtonView")]
     public class CommandButtonView : LinearLayout, IBindingOwnerWidgetView

@@ -9,7 +9,6 @@ using Android.Content;
 using Android.Runtime;
 using Android.Views;
 using Android.Util;
-using DorvaLin.Android.Core.Views.Widget.ObjectList;
 using Android.Widget;
 
 namespace DorvaLin.Android.Core.Views.Widget.Calendar

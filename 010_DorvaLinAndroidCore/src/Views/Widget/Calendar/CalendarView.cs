@@ -25,15 +25,13 @@ using AndroidX.ConstraintLayout.Widget;
 using AndroidX.CoordinatorLayout.Widget;
 using AndroidX.Core.View;
 using DorvaLin.Core.Base;
-using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.CalendarPlanner;
-using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.Record;
 using DorvaLin.Core.Framework.Common.View;
 using View = Android.Views.View;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 
 namespace DorvaLin.Android.Core.Views.Widget.Calendar
 {
-    [WidgetViewFor(typeof(CalendarViewModel), FormState.Base, FormStyle.Base)]
+    [WidgetViewFor(typeof(CalendarViewModel), FormState.Read, FormStyle.Default)]
     public class CalendarView : BindingOwnerCoordinatorLayout, IBindingOwnerWidgetView, IScrollableWidgetView,
         IScrollableView, IFillerView, IChildOwnerWidgetView
     {

@@ -20,7 +20,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Calendar
     /// Widget view for the team list: a search box, a no-results label and a multi-choice list
     /// whose checked rows mirror the view model's selected teams.
     /// </summary>
-    [WidgetViewFor(typeof(TeamSelectorViewModel), FormState.DEFAULT, FormStyle.DEFAULT)]
+    [WidgetViewFor(typeof(TeamSelectorViewModel), FormState.Read, FormStyle.Default)]
     public class TeamSelectorView : BindingOwnerRelativeLayout, IBindingOwnerWidgetView
     {
         private readonly TeamSelectorListView _listView;

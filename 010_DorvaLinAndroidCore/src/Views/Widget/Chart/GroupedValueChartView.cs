@@ -7,7 +7,6 @@ using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Drawing.Chart;
-using DorvaLin.Core.DSL.ViewModel.Tile;
 using DorvaLin.Core.DSL.ViewModel.Widget.Chart;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;

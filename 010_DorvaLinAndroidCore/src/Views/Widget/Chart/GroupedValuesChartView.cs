@@ -4,8 +4,6 @@ using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Custom;
-using DorvaLin.Android.Core.Views.Widget.Button;
-using DorvaLin.Android.Core.Views.Widget.Cockpit.MaterialReservations;
 using DorvaLin.Core.DSL.ViewModel.Widget.Chart;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;

@@ -9,9 +9,6 @@ using DorvaLin.Core.Framework.Widget;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using DorvaLin.Android.Core.Views.Widget.Button;
-using DorvaLin.Android.Core.Views.Widget.Cockpit.Appointment;
-using DorvaLin.Android.Core.Views.Widget.Cockpit.MaterialReservations;
 using DorvaLin.Core.Framework.Common.View;
 
 namespace DorvaLin.Android.Core.Views.Widget.Cockpit

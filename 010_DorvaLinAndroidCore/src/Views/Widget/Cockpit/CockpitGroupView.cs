@@ -6,8 +6,6 @@ using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Custom;
-using DorvaLin.Android.Core.Views.Widget.Button;
-using DorvaLin.Android.Core.Views.Widget.Cockpit.MaterialReservations;
 using DorvaLin.Core.DSL.ViewModel.Widget.Cockpit;
 using DorvaLin.Core.Framework.Common.View;
 using DorvaLin.Core.Framework.Widget;

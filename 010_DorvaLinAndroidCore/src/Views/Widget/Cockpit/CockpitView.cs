@@ -8,7 +8,6 @@ using System.Linq;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Core.DSL.ViewModel.Widget.Cockpit;
 using DorvaLin.Core.Framework.Widget.View;
-using DorvaLin.Core.Framework.Renderer;
 using AndroidX.Core.Content;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Bindable;

@@ -1,7 +1,6 @@
 using System;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Document;
-using DorvaLin.Core.DSL.ViewModel.Widget.Similarity;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
@@ -12,7 +11,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Document
     /// Picks the view for DocumentActionsViewModel at runtime, because one view model has two
     /// layouts.
     /// </summary>
-    [WidgetViewTypeSelector(typeof(DocumentActionsViewModel), FormState.NotInitialized, FormStyle.NotSet)]
+    [WidgetViewTypeSelector(typeof(DocumentActionsViewModel), FormState.Read, FormStyle.Default)]
     public class DocumentActionsViewSelector : IWidgetViewTypeSelector
     {
         public Type SelectViewType(WidgetViewModel widgetViewModel)

@@ -17,7 +17,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Email
     /// Registered as the view for EmailAttachmentListViewModel, with no constraint on form state or
     /// form style.
     /// </summary>
-    [WidgetViewFor(typeof(EmailAttachmentListViewModel), FormState.NotInitialized, FormStyle.NotSet)]
+    [WidgetViewFor(typeof(EmailAttachmentListViewModel), FormState.Read, FormStyle.Default)]
     public class EmailAttachmentListView : BindingOwnerRelativeLayout, IBindingOwnerWidgetView
     {
         private readonly TextView _caption;

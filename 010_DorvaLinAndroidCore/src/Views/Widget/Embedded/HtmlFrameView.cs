@@ -11,18 +11,14 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
 using DorvaLin.Android.Core.Platform;
-using DorvaLin.Android.Core.Services.Storage;
 using DorvaLin.Android.Core.Views.Bindable;
-using DorvaLin.Core.DSL.Model.Binding.Attributes;
 using DorvaLin.Core.DSL.Model.Form;
-using DorvaLin.Core.DSL.ViewModel.Binding;
 using DorvaLin.Core.DSL.ViewModel.Widget.Embedded;
 using DorvaLin.Core.DSL.ViewModel.Widget.Map;
 using DorvaLin.Core.Framework.Common.View;
 using DorvaLin.Core.Framework.Common.Web.Security;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.Framework.Widget.Utils;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Core.Framework.Widget.Web;
 
@@ -31,8 +27,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
 	/// <summary>
 	/// Registered as the view for both plain and map HTML frame view models, in any form state.
 	/// </summary>
-	[WidgetViewFor(typeof(HtmlFrameViewModel), FormState.Any)]
-	[WidgetViewFor(typeof(MapHtmlFrameViewModel), FormState.Any)]
+	[WidgetViewFor(typeof(HtmlFrameViewModel), FormState.Read)]
+	[WidgetViewFor(typeof(MapHtmlFrameViewModel), FormState.Read)]
 	public class HtmlFrameView : WebView, IBindingOwnerWidgetView, IMvxLayoutInflater, IScrollableWidgetView, IWebFrameView, IReusableWidgetView,
 		IConditionalReusableView
 	{

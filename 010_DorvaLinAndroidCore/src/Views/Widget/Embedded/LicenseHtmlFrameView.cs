@@ -16,7 +16,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
 
     using DorvaLin.Core.Framework.Widget;
 
-    [WidgetViewFor(typeof(LicenseHtmlViewModel), FormState.Default, FormStyle.Default)]
+    [WidgetViewFor(typeof(LicenseHtmlViewModel), FormState.Read, FormStyle.Default)]
     public class LicenseHtmlFrameView : HtmlFrameView
     {
         public LicenseHtmlFrameView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)

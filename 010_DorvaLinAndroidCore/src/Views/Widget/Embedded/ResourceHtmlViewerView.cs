@@ -5,20 +5,17 @@ using Android.Webkit;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
-using DorvaLin.Android.Core.Services.Storage;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Embedded;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
-using DorvaLin.Core.Platform;
-using DorvaLin.Core.Storage.Directory;
 using Xamarin.Essentials;
 using File = Java.IO.File;
 
 namespace DorvaLin.Android.Core.Views.Widget.Embedded
 {
-	[WidgetViewFor(typeof(ResourceHtmlViewerViewModel), FormState.Any)]
+	[WidgetViewFor(typeof(ResourceHtmlViewerViewModel), FormState.Read)]
 	public class ResourceHtmlViewerView : HtmlFrameView
 	{
 		public ResourceHtmlViewerView(Context context) : base(context)

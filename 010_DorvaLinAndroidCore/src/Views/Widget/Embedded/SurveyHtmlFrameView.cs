@@ -7,19 +7,16 @@ using Android.Webkit;
 using Java.Interop;
 using Org.Json;
 using DorvaLin.Android.Core.Platform;
-using DorvaLin.Android.Core.Services.Storage;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Embedded;
-using DorvaLin.Core.Framework.Common.Serialization.Json;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Core.Framework.Widget.Utils;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Core.Framework.Widget.Web;
 
 namespace DorvaLin.Android.Core.Views.Widget.Embedded
 {
-	[WidgetViewFor(typeof(SurveyHtmlFrameViewModel), FormState.Any)]
+	[WidgetViewFor(typeof(SurveyHtmlFrameViewModel), FormState.Read)]
 	public class SurveyHtmlFrameView :  HtmlFrameView
 	{
 		private Context _activityContext;

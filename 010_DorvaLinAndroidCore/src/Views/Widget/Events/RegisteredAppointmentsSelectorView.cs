@@ -12,7 +12,7 @@ using DorvaLin.Core.Framework.Form;
 
 namespace DorvaLin.Android.Core.Views.Widget.Events
 {
-    [WidgetViewFor(typeof(RegisteredAppointmentsSelectorViewModel), FormState.Display, FormStyle.Default)]
+    [WidgetViewFor(typeof(RegisteredAppointmentsSelectorViewModel), FormState.Read, FormStyle.Default)]
     public class RegisteredAppointmentsSelectorView : BlockView, IBindingOwnerWidgetView
     {
         private readonly BindingOwnerRenderableView _renderableView;

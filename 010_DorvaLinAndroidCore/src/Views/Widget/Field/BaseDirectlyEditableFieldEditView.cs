@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
-using DorvaLin.Android.Core.Binding;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 
 namespace DorvaLin.Android.Core.Views.Widget.Field

@@ -83,7 +83,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field
         void UpdateInputState()
         {
             // Every state other than Enabled disables the field and its children.
-            Enabled = InputState == FieldInputState.Enabled;
+            Enabled = InputState == FieldInputState.Editable;
         }
 
         public override bool Enabled

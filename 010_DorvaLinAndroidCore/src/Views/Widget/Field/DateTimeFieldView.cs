@@ -8,7 +8,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field
 	/// <summary>
 	/// Field view for the DateTimeField in ReadOnly state.
 	/// </summary>
-	[WidgetViewFor(typeof(DateTimeFieldViewModel), DSL.Model.Form.FormState.ReadOnly, Framework.Form.FormStyle.Default)]
+	[WidgetViewFor(typeof(DateTimeFieldViewModel), DSL.Model.Form.FormState.Read, Framework.Form.FormStyle.Default)]
 	public sealed class DateTimeFieldView : BaseFieldReadView<DateTime?, DateTimeFieldViewModel>
 	{
 		/// <summary>

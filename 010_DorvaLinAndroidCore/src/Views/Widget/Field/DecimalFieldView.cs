@@ -7,7 +7,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field
 	/// <summary>
 	/// Field view for the decimal in ReadOnly state.
 	/// </summary>
-	[WidgetViewFor(typeof(DecimalFieldViewModel), DSL.Model.Form.FormState.ReadOnly, Framework.Form.FormStyle.Default)]
+	[WidgetViewFor(typeof(DecimalFieldViewModel), DSL.Model.Form.FormState.Read, Framework.Form.FormStyle.Default)]
 	public sealed class DecimalFieldView : BaseFieldReadView<decimal?, DecimalFieldViewModel>
 	{
 		/// <summary>

@@ -7,7 +7,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field
 	/// <summary>
 	/// Field view for the DurationField read.
 	/// </summary>
-	[WidgetViewFor(typeof(DurationFieldViewModel), DSL.Model.Form.FormState.ReadOnly, Framework.Form.FormStyle.Default)]
+	[WidgetViewFor(typeof(DurationFieldViewModel), DSL.Model.Form.FormState.Read, Framework.Form.FormStyle.Default)]
 	public class DurationFieldView : BaseFieldReadView<decimal?, DurationFieldViewModel>
 	{
 		/// <summary>

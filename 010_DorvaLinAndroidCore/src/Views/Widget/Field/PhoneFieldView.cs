@@ -17,7 +17,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field
         public PhoneFieldView(Context context) : base(context)
         {
             // Blocking descendant focus keeps the tappable number from taking focus.
-            DescendantFocusability = DescendantFocusability.BlockDescendants; // workaround for Android 4.1.2: otherwise disabled TextView is focusable
+            DescendantFocusability = DescendantFocusability.BlocksDescendants; // workaround for Android 4.1.2: otherwise disabled TextView is focusable
         }
         #endregion
 

@@ -2,7 +2,6 @@ using Android.Content;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using Cirrious.CrossCore.Droid.Platform;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Core.DSL.Model.Form;

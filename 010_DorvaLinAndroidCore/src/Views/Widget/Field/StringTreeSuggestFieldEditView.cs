@@ -1,5 +1,4 @@
 using Android.Content;
-using Cirrious.CrossCore.Droid.Platform;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Core.DSL.Model.Form;

@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Flexbox;
 using Android.Views;
-using Cirrious.CrossCore.Droid.Platform;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Core.DSL.Model.Form;

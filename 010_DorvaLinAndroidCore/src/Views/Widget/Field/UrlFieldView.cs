@@ -17,7 +17,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field
         {
             // Children cannot take focus, so the underlined link text does not grab focus inside
             // the form.
-            DescendantFocusability = global::Android.Views.DescendantFocusability.BlockDescendants;
+            DescendantFocusability = global::Android.Views.DescendantFocusability.BlocksDescendants;
             _valueView = FindViewById<TextView>(Resource.Id.value);
             _valueView.PaintFlags = PaintFlags.UnderlineText;
         }

@@ -25,7 +25,7 @@ namespace DorvaLin.Android.Core.Views.Widget.FieldGroup
     /// <summary>
     /// Captioned block whose child field views go into a FieldGroupFieldsView set as its content.
     /// </summary>
-    [WidgetViewForAttribute(typeof(FieldGroupViewModel), FormState.SaveState, FormStyle.Compact)]
+    [WidgetViewForAttribute(typeof(FieldGroupViewModel), FormState.Read, FormStyle.Default)]
     public sealed class FieldGroupView : BlockView, IBindingOwnerWidgetView, IChildOwnerWidgetView
     {
         private readonly FieldGroupFieldsView _fieldGroupContainer;
@@ -94,7 +94,7 @@ namespace DorvaLin.Android.Core.Views.Widget.FieldGroup
     /// Same child container as FieldGroupView, but built by inflating widget_field_group with its
     /// own caption TextView instead of deriving from BlockView.
     /// </summary>
-    [WidgetViewForAttribute(typeof(TagsViewModel), FormState.SaveState, FormStyle.Compact)]
+    [WidgetViewForAttribute(typeof(TagsViewModel), FormState.Read, FormStyle.Default)]
     public sealed class TagsView : BindingOwnerRelativeLayout, IBindingOwnerWidgetView, IChildOwnerWidgetView
     {
         private readonly TextView _caption;

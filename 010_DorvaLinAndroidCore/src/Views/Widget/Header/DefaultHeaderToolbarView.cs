@@ -15,7 +15,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Header
     /// Registers this view for DefaultHeaderToolbarViewModel. DefaultHeaderView places it on the
     /// left or right by its Alignment.
     /// </summary>
-    [WidgetViewFor( typeof( DefaultHeaderToolbarViewModel ), FormState.Default, DorvaLin.Core.Framework.Form.FormStyle.Default )]
+    [WidgetViewFor( typeof( DefaultHeaderToolbarViewModel ), FormState.Read, DorvaLin.Core.Framework.Form.FormStyle.Default )]
     public class DefaultHeaderToolbarView
         : ToolbarView
         , IBindingOwnerWidgetView

@@ -20,7 +20,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Header
     /// Registered under a Java name, so layouts can inflate it by that name.
     /// </summary>
     [
-        WidgetViewFor( typeof( DefaultHeaderViewModel ), FormState.Default, DorvaLin.Core.Framework.Form.FormStyle.Default ),
+        WidgetViewFor( typeof( DefaultHeaderViewModel ), FormState.Read, DorvaLin.Core.Framework.Form.FormStyle.Default ),
         Register( "dorvaLin.android.core.views.widget.header.DefaultHeaderView" ),
         InflateWidgetView
     ]
@@ -110,10 +110,10 @@ namespace DorvaLin.Android.Core.Views.Widget.Header
                 {
                     switch ( toolbarViewModel.Alignment )
                     {
-                        case DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.Alignment.Left:
+                        case DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.Alignment.LEFT:
                             _leftToolbarView = child.PlatformView as DefaultHeaderToolbarView;
                             break;
-                        case DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.Alignment.Right:
+                        case DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.Alignment.RIGHT:
                             _rightToolbarView = child.PlatformView as DefaultHeaderToolbarView;
                             break;
                     }

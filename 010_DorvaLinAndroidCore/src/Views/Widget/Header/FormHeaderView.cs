@@ -17,7 +17,7 @@ using DorvaLin.Core.DSL.Model.Form;
 namespace DorvaLin.Android.Core.Views.Widget.Header
 {
     [
-        WidgetViewFor( typeof( FormHeaderViewModel ), FormState.Default, DorvaLin.Core.Framework.Form.FormStyle.Default ),
+        WidgetViewFor( typeof( FormHeaderViewModel ), FormState.Read, DorvaLin.Core.Framework.Form.FormStyle.Default ),
         Register( "dorvaLin.android.core.views.widget.header.FormHeaderView" ),
         InflateWidgetView
     ]
@@ -101,7 +101,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Header
                 {
                     switch ( formHeaderItemViewModel.Alignment )
                     {
-                        case DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.Alignment.Left:
+                        case DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.Alignment.LEFT:
                             leftItemView = childPlatformView;
                             var leftLayoutParams = new RelativeLayout.LayoutParams( LayoutParams.WrapContent, _headerHeight );
                             leftLayoutParams.AddRule( LayoutRules.AlignParentLeft );
@@ -113,7 +113,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Header
                         case DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.Alignment.Middle:
                             middleItemView = childPlatformView;
                             break;
-                        case DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.Alignment.Right:
+                        case DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.Alignment.RIGHT:
                             rightItemView = childPlatformView;
                             var rightLayoutParams = new RelativeLayout.LayoutParams( LayoutParams.WrapContent, _headerHeight );
                             rightLayoutParams.AddRule( LayoutRules.AlignParentRight );

@@ -19,7 +19,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Header
     /// Lays out its children left to right in a single row at the fixed header height, with no gap
     /// between items.
     /// </summary>
-    [WidgetViewForAttribute(typeof(ToolbarViewModel), FormState.SaveState, FormStyle.Compact)]
+    [WidgetViewForAttribute(typeof(ToolbarViewModel), FormState.Read, FormStyle.Default)]
     public class ToolbarView : ViewGroup, IChildOwnerWidgetView
     {
         private readonly int _headerHeight;

@@ -6,7 +6,6 @@ using AndroidX.Core.Content;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
-using DorvaLin.Android.Core.Converter;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Cockpit;
@@ -19,7 +18,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal
     /// Used only in display state, where it stacks the appointment and parts child widgets
     /// vertically.
     /// </summary>
-    [WidgetViewFor(typeof(AppointmentAndAttachedPartsCockpitSectionWidgetViewModel), FormState.Display)]
+    [WidgetViewFor(typeof(AppointmentAndAttachedPartsCockpitSectionWidgetViewModel), FormState.Read)]
     public sealed class AppointmentAndAttachedPartsCockpitSectionView : BindingOwnerLinearLayout, IChildOwnerWidgetView,
         IScrollableWidgetView, IFillerWidgetView
     {

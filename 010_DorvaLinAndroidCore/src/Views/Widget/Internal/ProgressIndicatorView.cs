@@ -4,7 +4,6 @@ using Cirrious.CrossCore.Droid;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal;
-using DorvaLin.Core.Framework.Attributes;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Android.Core.Views.Bindable;

@@ -13,7 +13,6 @@ using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal;
-using DorvaLin.Core.Framework.Attributes;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 

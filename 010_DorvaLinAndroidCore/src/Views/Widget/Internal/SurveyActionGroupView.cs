@@ -5,7 +5,6 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
 using DorvaLin.Core.DSL.ViewModel.Widget.Survey;
-using DorvaLin.Core.Framework.Attributes;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Android.Core.Views.Bindable;

@@ -11,6 +11,7 @@ using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.Framework.Common.Controls;
 using DorvaLin.Core.Framework.Widget.Container;
+using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using Object = System.Object;
 
@@ -33,7 +34,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout {
 		}
 
 		public ControlContainerView(Context context) : base(context) {
-			ItemSpacing = Dimensions.ControlContainerItemSpacing;
+			ItemSpacing = (float)Dimensions.ControlContainerItemSpacing;
 			Orientation = LayoutOrientation.Vertical;
 		}
 

@@ -6,6 +6,7 @@ using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Layout;
+using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using Object = System.Object;
 
@@ -15,7 +16,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout {
 	/// layouter.
 	/// </summary>
 	[WidgetViewFor(typeof(GroupViewModel), FormState.View)]
-	public sealed class GroupView : BlockView, IChildOwnerWidgetView {
+	public sealed class GroupView : BlockView, IBindingOwnerWidgetView, IChildOwnerWidgetView {
 		private readonly LayoutableContainerView _layoutableContainerView;
 
 

@@ -25,10 +25,12 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout
 		}
 	}
 
-	[WidgetViewFor(typeof(SingleControlContainerViewModel), FormState.New, FormStyle.Default)]
+	[WidgetViewFor(typeof(SingleControlContainerViewModel), FormState.Read, FormStyle.Default)]
 	public class SingleControlContainerView : FrameLayout, IBindingOwnerWidgetView, IScrollableWidgetView
 	{
 		public IMvxBindingContext BindingContext { get; set; }
+
+		public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
 		/// <summary>
 		/// Write-only in practice: the getter always returns null, and each set replaces the hosted

@@ -4,8 +4,6 @@ using Android.Util;
 using Android.Widget;
 using Cirrious.CrossCore.Converters;
 using Cirrious.MvvmCross.Binding.BindingContext;
-using DorvaLin.Android.Core.Converter;
-using DorvaLin.Android.Core.DslForms.Widgets;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles;

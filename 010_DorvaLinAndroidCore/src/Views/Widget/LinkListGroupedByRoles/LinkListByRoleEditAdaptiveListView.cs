@@ -1,4 +1,5 @@
 using Android.Content;
+using Cirrious.MvvmCross.Binding.BindingContext;
 using Android.Runtime;
 using Android.Util;
 using Android.Widget;

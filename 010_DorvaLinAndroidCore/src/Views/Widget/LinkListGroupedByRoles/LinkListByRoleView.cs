@@ -9,6 +9,7 @@ using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Widget.List;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles;
+using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using Object = System.Object;
 

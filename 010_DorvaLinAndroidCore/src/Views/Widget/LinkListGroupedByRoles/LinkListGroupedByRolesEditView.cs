@@ -7,8 +7,6 @@ using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
-using DorvaLin.Android.Core.Converter;
-using DorvaLin.Android.Core.DslForms.Widgets;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles;

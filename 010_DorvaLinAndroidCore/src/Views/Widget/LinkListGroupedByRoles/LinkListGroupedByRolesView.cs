@@ -11,6 +11,7 @@ using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles;
+using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using Object = System.Object;
 

@@ -4,6 +4,7 @@ using Android.Views;
 using Android.Widget;
 using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.Binding.BindingContext;
+using Android.Runtime;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles;
 using Object = System.Object;

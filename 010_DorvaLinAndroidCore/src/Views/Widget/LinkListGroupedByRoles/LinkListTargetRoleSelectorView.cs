@@ -8,6 +8,7 @@ using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles;
 using DorvaLin.Core.Framework.Common.View;
+using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using Object = System.Object;
 

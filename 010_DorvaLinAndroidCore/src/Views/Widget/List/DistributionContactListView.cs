@@ -11,7 +11,7 @@ using DorvaLin.Core.Framework.Form;
 
 namespace DorvaLin.Android.Core.Views.Widget.List
 {
-    [WidgetViewFor(typeof(DistributionContactListViewModel), FormState.Read, FormStyle.Regular)]
+    [WidgetViewFor(typeof(DistributionContactListViewModel), FormState.Read, FormStyle.Default)]
     public sealed class DistributionContactListView : DistributionListViewBase
     {
         public DistributionContactListView(Context context) 

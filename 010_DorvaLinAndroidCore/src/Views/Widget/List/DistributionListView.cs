@@ -11,7 +11,7 @@ using DorvaLin.Core.Framework.Form;
 
 namespace DorvaLin.Android.Core.Views.Widget.List
 {
-    [WidgetViewFor(typeof(DistributionListViewModel), FormState.Read, FormStyle.Regular)]
+    [WidgetViewFor(typeof(DistributionListViewModel), FormState.Read, FormStyle.Default)]
     public sealed class DistributionListView : DistributionListViewBase
     {
         public DistributionListView(Context context) 

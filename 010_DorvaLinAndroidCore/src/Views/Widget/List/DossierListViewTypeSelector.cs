@@ -7,7 +7,7 @@ using DorvaLin.Core.Framework.Widget.View;
 
 namespace DorvaLin.Android.Core.Views.Widget.List
 {
-	[WidgetViewTypeSelector(typeof(DossierListViewModel), FormState.New, FormStyle.Default)]
+	[WidgetViewTypeSelector(typeof(DossierListViewModel), FormState.Read, FormStyle.Default)]
 	public class DossierListViewTypeSelector : IWidgetViewTypeSelector
 	{
 		/// <summary>

@@ -13,7 +13,7 @@ using DorvaLin.Core.Framework.Widget.View;
 
 namespace DorvaLin.Android.Core.Views.Widget.List
 {
-    [WidgetViewFor(typeof(GroupedValuesListViewModel), FormState.Online, FormStyle.Default)]
+    [WidgetViewFor(typeof(GroupedValuesListViewModel), FormState.Read, FormStyle.Default)]
     public class GroupedValuesListView : BlockView, IBindingOwnerWidgetView
     {
         private readonly TextView _messageView;

@@ -5,7 +5,6 @@ using Android.Widget;
 using Cirrious.CrossCore.Converters;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
-using Cirrious.MvvmCross.Binding.Droid.ResourceHelpers;
 using Cirrious.MvvmCross.Binding.Droid.Views;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Custom;
@@ -20,8 +19,8 @@ using DorvaLin.Core.Framework.Widget.View;
 namespace DorvaLin.Android.Core.Views.Widget.List
 {
     [Register("dorvaLin.android.core.views.widget.list.ListView")]
-    [WidgetViewFor(typeof(ListViewModel), FormState.Online, FormStyle.Default)]
-    [WidgetViewFor(typeof(MapListViewModel), FormState.Online, FormStyle.Default)]
+    [WidgetViewFor(typeof(ListViewModel), FormState.Read, FormStyle.Default)]
+    [WidgetViewFor(typeof(MapListViewModel), FormState.Read, FormStyle.Default)]
     [InflateWidgetView]
     public class ListView : BindingOwnerLinearLayout, IBindingOwnerWidgetView, IScrollableWidgetView, IScrollableView, IFillerView
     {

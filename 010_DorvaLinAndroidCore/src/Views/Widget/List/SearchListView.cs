@@ -12,7 +12,7 @@ using DorvaLin.Core.Framework.Form;
 
 namespace DorvaLin.Android.Core.Views.Widget.List
 {
-    [WidgetViewFor(typeof(SearchListViewModel), FormState.Read, FormStyle.Regular)]
+    [WidgetViewFor(typeof(SearchListViewModel), FormState.Read, FormStyle.Default)]
     public class SearchListView : BindingOwnerLinearLayout, IBindingOwnerWidgetView
     {
         private readonly TextView _caption;

@@ -25,7 +25,7 @@ using Object = Java.Lang.Object;
 
 namespace DorvaLin.Android.Core.Views.Widget.Map
 {
-    [WidgetViewFor(typeof(MapViewModel), FormState.Default, FormStyle.Default)]
+    [WidgetViewFor(typeof(MapViewModel), FormState.Read, FormStyle.Default)]
     public class MapView : WebView, IBindingOwnerWidgetView
     {
         private string _mapHtmlText;

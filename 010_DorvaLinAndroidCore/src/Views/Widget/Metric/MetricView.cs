@@ -1,6 +1,4 @@
 using Android.Content;
-using Cirrious.CrossCore.Droid.Platform;
-using Cirrious.CrossCore.Exceptions;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;

@@ -18,7 +18,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
     /// Registered as the view for the group selector view model in new-state, default-style forms;
     /// the widget framework picks it through this attribute.
     /// </summary>
-    [WidgetViewFor(typeof(OpportunityPositionGroupSelectorViewModel), FormState.New, FormStyle.Default)]
+    [WidgetViewFor(typeof(OpportunityPositionGroupSelectorViewModel), FormState.Read, FormStyle.Default)]
     public sealed class OpportunityPositionGroupSelectorView : BindingOwnerFrameLayout, IBindingOwnerWidgetView
     {
         private readonly DropdownControl _dropdownView;

@@ -138,7 +138,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
 			while (nextView != null)
 			{
 				var widget = nextView as OpportunityPositionItemEditableField;
-				if (widget == null || widget.InputState != FieldInputState.DISABLED)
+				if (widget == null || widget.InputState != FieldInputState.Disabled)
 				{
 					return nextView;
 				}
@@ -194,7 +194,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
 		/// </summary>
 		public override bool RequestFocus(FocusSearchDirection direction, Rect previouslyFocusedRect)
 		{
-			if (InputState == FieldInputState.DISABLED)
+			if (InputState == FieldInputState.Disabled)
 			{
 				return false;
 			}
@@ -247,7 +247,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
 
 	        // Moving from read-only to edit while already focused selects the text, so typing
 	        // replaces the value.
-	        if (oldInputState == FieldInputState.READ_ONLY && InputState == FieldInputState.EDIT && _valueView.IsFocused)
+	        if (oldInputState == FieldInputState.ReadOnly && InputState == FieldInputState.Editable && _valueView.IsFocused)
 	        {
 	            SelectAll();
 	        }
@@ -255,18 +255,18 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
 
 	    private void UpdateEnabledState()
 	    {
-	        _valueView.Enabled = !(InputState == FieldInputState.DISABLED);
+	        _valueView.Enabled = !(InputState == FieldInputState.Disabled);
 	    }
 
 	    private void UpdateReadOnlyState()
 	    {
 	        // Editable only in EDIT; read-only and disabled states both block typing.
-	        _valueView.Readonly = InputState == FieldInputState.EDIT ? false : true;
+	        _valueView.Readonly = InputState == FieldInputState.Editable ? false : true;
 	    }
 
         private void UpdateEditTextColor()
         {
-            if (InputState == FieldInputState.READ_ONLY)
+            if (InputState == FieldInputState.ReadOnly)
             {
                 _valueView.SetTextColor(BaseResource.Colors.FieldWidgetDisabledText);
             }
@@ -281,7 +281,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
 
 	    private void UpdateReadTextColor()
 	    {
-	        if (InputState == FieldInputState.EDIT)
+	        if (InputState == FieldInputState.Editable)
 	        {
 	            _valueShowOnly.SetTextColor(BaseResource.Colors.FieldWidgetValueText);
 	        }

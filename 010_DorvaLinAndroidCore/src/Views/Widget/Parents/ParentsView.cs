@@ -20,8 +20,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Parents
     /// The same view is registered for the read and the edit parent view models, both under the
     /// read state, so either model resolves to this layout.
     /// </summary>
-    [WidgetViewFor(typeof(ParentsReadViewModel), FormState.Read, FormStyle.Regular)]
-    [WidgetViewFor(typeof(ParentsEditViewModel), FormState.Read, FormStyle.Regular)] // Don't know why, but we're supposed to set both read *and* edit
+    [WidgetViewFor(typeof(ParentsReadViewModel), FormState.Read, FormStyle.Default)]
+    [WidgetViewFor(typeof(ParentsEditViewModel), FormState.Read, FormStyle.Default)] // Don't know why, but we're supposed to set both read *and* edit
     public sealed class ParentsView : BindingOwnerRelativeLayout, IBindingOwnerWidgetView, IChildOwnerWidgetView
     {
         private readonly TextView _caption;

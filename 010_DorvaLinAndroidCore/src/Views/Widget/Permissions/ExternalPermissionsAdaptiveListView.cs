@@ -4,9 +4,7 @@ using Android.Util;
 using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Views.Bindable;
-using DorvaLin.Android.Core.Views.Bindable.TargetBinding;
 using DorvaLin.Android.Core.Views.Custom;
-using DorvaLin.Android.Core.Views.Custom.BindableProperty;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions;
 
 namespace DorvaLin.Android.Core.Views.Widget.Permissions {

@@ -11,7 +11,6 @@ using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions;
 using DorvaLin.Core.Framework.Widget;
-using DorvaLin.Android.Core.Views.Bindable.TargetBinding;
 using DorvaLin.Core.Framework.Widget.View;
 
 namespace DorvaLin.Android.Core.Views.Widget.Permissions {

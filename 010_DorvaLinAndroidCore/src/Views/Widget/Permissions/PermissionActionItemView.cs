@@ -5,7 +5,6 @@ using Android.Views;
 using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Microsoft.Maui.Graphics;
-using DorvaLin.Android.Core.Util.App;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions;
 using View = Android.Views.View;

@@ -26,7 +26,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions {
 				} else if (_state == Available) {
 					SetBackgroundColor(Colors.ParticipantAvailabilityAvailable.ToAndroidColor());
 				} else {
-					SetBackgroundColor(Color.Transparent);
+					SetBackgroundColor(global::Android.Graphics.Color.Transparent);
 				}
 			}
 		}

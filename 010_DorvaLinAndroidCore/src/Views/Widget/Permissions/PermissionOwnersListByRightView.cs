@@ -16,8 +16,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions
     /// Registered for edit state in smart forms for both the plain and the TortaVel view model, so
     /// the TortaVel model must expose every property bound in SetBindings below.
     /// </summary>
-    [WidgetViewFor(typeof(PermissionOwnersListByRightViewModel), FormState.EditState, FormStyle.SmartForm)]
-    [WidgetViewFor(typeof(TortaVelPermissionOwnersListByRightViewModel), FormState.EditState, FormStyle.SmartForm)]
+    [WidgetViewFor(typeof(PermissionOwnersListByRightViewModel), FormState.Edit, FormStyle.Default)]
+    [WidgetViewFor(typeof(TortaVelPermissionOwnersListByRightViewModel), FormState.Edit, FormStyle.Default)]
     public class PermissionOwnersListByRightView : BindingOwnerLinearLayout, IBindingOwnerWidgetView
     {
         private readonly TextView _caption;

@@ -19,7 +19,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions
     /// Registers this view for the owners list view model in normal state with content style; the
     /// widget factory picks the view by this triple.
     /// </summary>
-    [WidgetViewFor(typeof(PermissionOwnersListViewModel), FormState.Normal, FormStyle.Content)]
+    [WidgetViewFor(typeof(PermissionOwnersListViewModel), FormState.Read, FormStyle.Content)]
     public sealed class PermissionOwnersListView : BindingOwnerFrameLayout, IBindingOwnerWidgetView
     {
         private readonly InternalPermissionAdaptiveListView _listView;

@@ -5,7 +5,6 @@ using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
-using DorvaLin.Android.Core.Services;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Android.Core.Views.Widget.Permissions.Internal.Lists;
 using DorvaLin.Core.DSL.Model.Form;
@@ -15,7 +14,6 @@ using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Android.Core.Views.Bindable;
-using DorvaLin.Core.Framework.Service.Event.EventArgs;
 using Cirrious.MvvmCross.Binding.Droid.Target;
 
 

@@ -5,7 +5,6 @@ using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
-using DorvaLin.Android.Core.Services;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Android.Core.Views.Widget.Permissions.Internal.Lists;
 using DorvaLin.Core.DSL.Model.Form;
@@ -21,7 +20,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions
     /// <summary>
     /// Read-only participant list shown in normal state; the edit state uses its own view.
     /// </summary>
-    [WidgetViewFor(typeof(TortaVelParticipantsViewModel), FormState.Normal, FormStyle.Content)]
+    [WidgetViewFor(typeof(TortaVelParticipantsViewModel), FormState.Read, FormStyle.Content)]
     public class TortaVelParticipantsView: BlockView, IBindingOwnerWidgetView
     {
         private readonly InternalPermissionAdaptiveListView _listView;

@@ -13,7 +13,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions
     /// <summary>
     /// Edit-state smart form view for TortaVelPermissionOwnersViewModel.
     /// </summary>
-    [WidgetViewFor(typeof(TortaVelPermissionOwnersViewModel), FormState.EditState, FormStyle.SmartForm)]
+    [WidgetViewFor(typeof(TortaVelPermissionOwnersViewModel), FormState.Edit, FormStyle.Default)]
     public class TortaVelPermissionOwnersEditView : TortaVelPermissionOwnersView
     {
         public TortaVelPermissionOwnersEditView(Context context) : base(context)

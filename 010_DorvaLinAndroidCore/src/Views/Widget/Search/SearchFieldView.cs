@@ -14,7 +14,7 @@ using View = Android.Views.View;
 
 namespace DorvaLin.Android.Core.Views.Widget.Search
 {
-    [WidgetViewFor(typeof(SearchFieldViewModel), FormState.All, FormStyle.Detail)]
+    [WidgetViewFor(typeof(SearchFieldViewModel), FormState.Read, FormStyle.Default)]
     public sealed class SearchFieldView : BindingOwnerLinearLayout, IBindingOwnerWidgetView
     {
         private readonly SearchEditText _searchBox;

@@ -19,7 +19,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Search
     /// Registered as the view for a SearchListViewModel on a form in Normal state with Calligraph
     /// style; SetBindings expects that view model type.
     /// </summary>
-    [WidgetViewFor(typeof(SearchListViewModel), FormState.Normal, FormStyle.Calligraph)]
+    [WidgetViewFor(typeof(SearchListViewModel), FormState.Read, FormStyle.Default)]
     public class SearchListView : BindingOwnerLinearLayout, IBindingOwnerWidgetView
     {
         public SearchListView(Context context)

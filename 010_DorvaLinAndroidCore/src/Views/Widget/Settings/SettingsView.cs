@@ -3,18 +3,14 @@ using Android.Views;
 using AndroidX.AppCompat.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
-using Cirrious.MvvmCross.Binding.Droid.Interfaces;
 using Cirrious.MvvmCross.Binding.Droid.Views;
-using Cirrious.MvvmCross.Binding.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
-using DorvaLin.Android.Core.Modules.Settings;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.CrossApp.Core.Modules.Widgets.Settings;
-using DorvaLin.Android.Core.Widget;
 using View = Android.Views.View;
 using Android.Graphics;
 using Android.Widget;
@@ -25,7 +21,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Settings
 	/// Registers this view for SettingsViewModel in any form state, so the widget framework builds
 	/// it for every settings widget.
 	/// </summary>
-	[WidgetViewFor(typeof(SettingsViewModel), FormState.Any)]
+	[WidgetViewFor(typeof(SettingsViewModel), FormState.Read)]
 	public sealed class SettingsView : BindingOwnerLinearLayout, IBindingOwnerWidgetView, IChildOwnerWidgetView
 	{
 		/// <summary>

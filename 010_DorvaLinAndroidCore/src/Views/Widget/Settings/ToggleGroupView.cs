@@ -13,7 +13,7 @@ using Binding = Cirrious.MvvmCross.Binding.Binding;
 
 namespace DorvaLin.Android.Core.Views.Widget.Settings
 {
-    [WidgetViewFor(typeof(ToggleGroupViewModel), FormState.All, FormStyle.Detail)]
+    [WidgetViewFor(typeof(ToggleGroupViewModel), FormState.Read, FormStyle.Default)]
     public sealed class ToggleGroupView : BindingOwnerLinearLayout, IChildOwnerWidgetView
     {
         public ToggleGroupView(Context context) 

@@ -14,7 +14,7 @@ using View = Android.Views.View;
 
 namespace DorvaLin.Android.Core.Views.Widget.Settings
 {
-    [WidgetViewFor(typeof(ToggleSettingViewModelBase), FormState.All, FormStyle.Detail)]
+    [WidgetViewFor(typeof(ToggleSettingViewModelBase), FormState.Read, FormStyle.Default)]
     public sealed class ToggleSettingView : BindingOwnerLinearLayout, IBindingOwnerWidgetView
     {
         private readonly TextView _toggleCaption;

@@ -14,7 +14,7 @@ namespace DorvaLin.Android.Core.Views.Widget.SmartSearch
 	/// <summary>
 	/// Used for SmartSearchTableViewModel in every form state.
 	/// </summary>
-	[WidgetViewFor(typeof(SmartSearchTableViewModel), FormState.None)]
+	[WidgetViewFor(typeof(SmartSearchTableViewModel), FormState.Read)]
 	public class SmartSearchTableView : SmartSearchViewBase
 	{
 		private readonly ImageButton _objectTypeImageButton;

@@ -14,7 +14,7 @@ namespace DorvaLin.Android.Core.Views.Widget.StringTreeSuggest
 	/// <summary>
 	/// Used for StringTreeSuggestViewModel in every form state.
 	/// </summary>
-	[WidgetViewFor(typeof(StringTreeSuggestViewModel), FormState.None)]
+	[WidgetViewFor(typeof(StringTreeSuggestViewModel), FormState.Read)]
 	public class StringTreeSuggestView : BindingOwnerLinearLayout, IBindingOwnerWidgetView
 	{
 		public StringTreeSuggestView(Context context) : base(context)

@@ -6,7 +6,6 @@ using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Binding;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Rendering.View;
-using DorvaLin.Android.Core.Rendering.View.Summary;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Custom;

@@ -17,7 +17,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Summary
     /// Vertical stack whose first child is always the drawn headline and second the container for
     /// child widgets; the add order in the constructor fixes that layout.
     /// </summary>
-    [WidgetViewFor(typeof(RecordSummaryViewModel), DorvaLin.Core.DSL.Model.Form.FormState.Present)]
+    [WidgetViewFor(typeof(RecordSummaryViewModel), DorvaLin.Core.DSL.Model.Form.FormState.Read)]
     public sealed class RecordSummaryView : StackPanelControl, IBindingOwnerWidgetView, IChildOwnerWidgetView
     {
         readonly BindingOwnerRenderableView _headlineView;

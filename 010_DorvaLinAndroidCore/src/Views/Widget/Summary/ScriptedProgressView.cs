@@ -12,7 +12,7 @@ using DorvaLin.Core.Framework.Widget.View;
 
 namespace DorvaLin.Android.Core.Views.Widget.Summary
 {
-    [WidgetViewFor(typeof (ScriptedProgressViewModel), DorvaLin.Core.DSL.Model.Form.FormState.Present)]
+    [WidgetViewFor(typeof (ScriptedProgressViewModel), DorvaLin.Core.DSL.Model.Form.FormState.Read)]
     public class ScriptedProgressView : BindingOwnerRenderableView, IBindingOwnerWidgetView
     {
         public ScriptedProgressView (Context context) : base (context)

@@ -27,5 +27,11 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Distribution
 
         [WidgetDefinitionProperty(DefinitionName = "actions")]
         public IList<ActionProperty> Actions { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "caption")]
+        public TranslationProperty Caption { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "autoHide")]
+        public AutoHideMode AutoHide { get; set; }
     }
 }

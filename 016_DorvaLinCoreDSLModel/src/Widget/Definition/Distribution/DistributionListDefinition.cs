@@ -23,5 +23,11 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Distribution
 
         [WidgetDefinitionProperty(DefinitionName = "emptyListMessage")]
         public TranslationProperty EmptyListMessage { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "caption")]
+        public TranslationProperty Caption { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "autoHide")]
+        public AutoHideMode AutoHide { get; set; }
     }
 }

@@ -8,7 +8,7 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Distribution
     /// <summary>
     /// Has the same members as IDistributionListDefinition, plus a list of actions.
     /// </summary>
-    public interface IDistributionContactListDefinition : IListBaseDefinition
+    public interface IDistributionContactListDefinition : IListBaseDefinition, ICaptionedItemDefinition, IAutoHidingDefinition
     {
         TranslationProperty ExtendedListEntryCaption { get; set; }
 

@@ -1,3 +1,4 @@
+using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
 using DorvaLin.Core.DSL.Model.Widget.Definition.List;
 using DorvaLin.Core.DSL.Model.Widget.Property;
 
@@ -7,7 +8,7 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Distribution
     /// The three ExtendedListEntry members describe one extra list entry: its caption, the intent
     /// it triggers and its mode.
     /// </summary>
-    public interface IDistributionListDefinition : IListBaseDefinition
+    public interface IDistributionListDefinition : IListBaseDefinition, ICaptionedItemDefinition, IAutoHidingDefinition
     {
         TranslationProperty ExtendedListEntryCaption { get; set; }
 

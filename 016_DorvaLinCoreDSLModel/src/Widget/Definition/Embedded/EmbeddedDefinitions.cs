@@ -8,6 +8,14 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Embedded
     [WidgetDefinitionFullName("smartdesign.base.ResourceHtmlViewer")]
     public class ResourceHtmlViewerDefinition : UrlTemplateComponentDefinition
     {
+        [WidgetDefinitionProperty(DefinitionName = "resourcePath")]
+        public string ResourcePath { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "resourceName")]
+        public string ResourceName { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "resourceAssembly")]
+        public AssemblyProperty ResourceAssembly { get; set; }
     }
 
     /// <summary>

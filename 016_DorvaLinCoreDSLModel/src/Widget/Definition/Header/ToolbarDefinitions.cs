@@ -8,7 +8,7 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Header
     /// <summary>
     /// A widget offering the commands contributed to a contribution point.
     /// </summary>
-    public interface IToolbarItemContainerDefinition : IContributionPointDefinition
+    public interface IToolbarItemContainerDefinition : IContributionPointDefinition, IMultipleChildOwnerWidgetDefinition
     {
     }
 
@@ -73,5 +73,8 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Header
 
         [WidgetDefinitionProperty(DefinitionName = "contributionPointId")]
         public string ContributionPointId { get; set; }
+
+        [WidgetDefinitionProperty(DefinitionName = "children")]
+        public IList<IBaseWidgetDefinition> Children { get; set; }
     }
 }

@@ -1,4 +1,6 @@
 using DorvaLin.Core.DSL.Model.Widget.Attribute;
+using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
+using DorvaLin.Core.DSL.Model.Widget.Property;
 
 namespace DorvaLin.Core.DSL.Model.Widget.Definition.List
 {
@@ -18,7 +20,9 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.List
     /// The positions of a receipt.
     /// </summary>
     [WidgetDefinitionFullName("smartdesign.opportunity.ReceiptPositionsList")]
-    public class ReceiptPositionsListDefinition : ListBaseDefinition
+    public class ReceiptPositionsListDefinition : ListBaseDefinition, ICaptionedItemDefinition
     {
+        [WidgetDefinitionProperty(DefinitionName = "caption")]
+        public TranslationProperty Caption { get; set; }
     }
 }

@@ -2,6 +2,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Service;
 using DorvaLin.Core.DSL.ViewModel.Service;
+using DorvaLin.Core.DSL.ViewModel.Widget.Document;
 using DorvaLin.Core.Storage.Files.Document;
 
 namespace DorvaLin.Core.DSL.ViewModel.Basic.Document.Strategy

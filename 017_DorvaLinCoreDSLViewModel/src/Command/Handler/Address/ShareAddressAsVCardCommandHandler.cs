@@ -124,7 +124,7 @@ public class ShareAddressAsVCardCommandHandler : CommandHandler<ShareAddressAsVC
 
     private async Task ShareAddressAsVCardAsync(ICoreDataObject coreDataObject, BusinessCardCreationOptions options)
     {
-        BusinessCard businessCard = await this._businessCardFactory.CreateAsync(coreDataObject, options);
+        Features.BusinessCard.BusinessCard businessCard = await this._businessCardFactory.CreateAsync(coreDataObject, options);
         string vCardString = await this._vCardCreator.CreateAsync(businessCard);
 
         string fileName = this.CreateFileName(businessCard);
@@ -138,7 +138,7 @@ public class ShareAddressAsVCardCommandHandler : CommandHandler<ShareAddressAsVC
     private string CreateFileName(Features.BusinessCard.BusinessCard businessCard)
     {
         string filenameWithoutExtension;
-        if (businessCard.Type == BusinessCard.BusinessCardType.Company)
+        if (businessCard.Type == Features.BusinessCard.BusinessCard.BusinessCardType.Company)
         {
             filenameWithoutExtension = businessCard.CompanyName;
         }

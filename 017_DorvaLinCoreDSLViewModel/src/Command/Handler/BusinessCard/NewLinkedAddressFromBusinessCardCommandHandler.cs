@@ -24,16 +24,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.BusinessCard
         private readonly IObjectTypeDefinitionRepository _objectTypeDefinitionRepository;
         private readonly IBusinessCardScannerService _businessCardScannerService;
         private readonly IBusinessCardAddressCreationService _businessCardAddressCreationService;
+        private readonly IDataObjectRepository _dataObjectRepository;
         private readonly CommandTask<bool> _scanningAvailableTask;
 
         public NewLinkedAddressFromBusinessCardCommandHandler(
             IObjectTypeDefinitionRepository objectTypeDefinitionRepository,
             IBusinessCardScannerService businessCardScannerService,
-            IBusinessCardAddressCreationService businessCardAddressCreationService)
+            IBusinessCardAddressCreationService businessCardAddressCreationService,
+            IDataObjectRepository dataObjectRepository)
         {
             _objectTypeDefinitionRepository = objectTypeDefinitionRepository;
             _businessCardScannerService = businessCardScannerService;
             _businessCardAddressCreationService = businessCardAddressCreationService;
+            _dataObjectRepository = dataObjectRepository;
 
             _scanningAvailableTask = new CommandTask<bool>(this, _businessCardScannerService.CanCaptureAsync);
         }
@@ -77,8 +80,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.BusinessCard
                 return CommandResult.Failure;
             }
 
-            // The new address is linked by the source object's type name and GGUID.
-            await _businessCardAddressCreationService.CreateAddressAsync(businessCard, sourceCoreDataObject.ObjectTypeName, sourceCoreDataObject.GGUID);
+            // The source object becomes the new address's direct ancestor, which links the two.
+            await _businessCardAddressCreationService.CreateAddressAsync(businessCard,
+                newAddressInitializationParametersConfigurator: builder => builder.SetDirectAncestor(_dataObjectRepository, sourceCoreDataObject));
 
             return CommandResult.Success;
         }

@@ -85,7 +85,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New {
             // When no mode is given, the picker offers every source.
             var filePickMode = Parameters?.FilePickMode ?? FilePickMode.All;
 
-            var filePickerResult = await _filePicker.ChoosePhoto(Definition?.Label, filePickMode).YieldAndAwaitAsync().ConfigureAwait(false);
+            var filePickerResult = await InteractableTaskExecutor.YieldAndAwaitAsync(_filePicker.ChoosePhoto(Definition?.Label, filePickMode)).ConfigureAwait(false);
 
             // A cancelled picker may yield a null result or null files. Both cases, like an empty
             // selection, end as a failure without any dialog.

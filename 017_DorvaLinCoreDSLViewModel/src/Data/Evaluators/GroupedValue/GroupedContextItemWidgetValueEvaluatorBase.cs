@@ -232,26 +232,26 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue
             GroupedContextItemWidgetValueEvaluatorOptions options)
         {
             // Always perform grouping on values, possibly NULL
-            CoreGroupedAggregationListingOptions groupOptions = CoreGroupedAggregationListingOptions.GroupValues;
+            CoreGroupedAggregationListingOptions groupOptions = CoreGroupedAggregationListingOptions.None;
 
             // Consider multiple selection when grouping values
             if (!options.ConsiderMultiselect)
             {
                 // The flag is set when multiselect is NOT considered: each selection set is then
                 // split into separate groups.
-                groupOptions |= CoreGroupedAggregationListingOptions.PartitionMultiselectionSets;
+                groupOptions |= CoreGroupedAggregationListingOptions.ResolveMultiSelectionGroups;
             }
 
             // Ignore entries of NULL values
             if (options.IgnoreGroupsWithMissingValues)
             {
-                groupOptions |= CoreGroupedAggregationListingOptions.IgnoreEntriesWithNullValues;
+                groupOptions |= CoreGroupedAggregationListingOptions.IgnoreGroupsWithNullValues;
             }
 
             // Ignore zero units
             if (options.IgnoreGroupsWithZeroValues)
             {
-                groupOptions |= CoreGroupedAggregationListingOptions.IgnoreEntriesWithZeroValues;
+                groupOptions |= CoreGroupedAggregationListingOptions.IgnoreGroupsWithZeroValues;
             }
 
             return groupsAggregation.GetGroups(groupOptions);
@@ -304,7 +304,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue
                     DorvaLin.Core.DSL.Model.Data.FieldType.Long => IsWholeNumber() ? (object)Convert.ToInt64(value) : null,
                     DorvaLin.Core.DSL.Model.Data.FieldType.Decimal => value,
                     DorvaLin.Core.DSL.Model.Data.FieldType.Currency => value,
-                    DorvaLin.Core.DSL.Model.Data.FieldType.Upords => value,
+                    DorvaLin.Core.DSL.Model.Data.FieldType.Double => value,
                     _ => null
                 };
 

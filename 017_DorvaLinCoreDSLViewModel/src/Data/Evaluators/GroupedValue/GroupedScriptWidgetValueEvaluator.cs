@@ -81,7 +81,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue
             // given and the options allow dates.
             if (formatOptions.DateFormat == null)
             {
-                if (_options.ValueFormatOptions?.ValueFormatOptions.HasFlag(ValueFormatOptions.SupportDateFormat) == true)
+                if (_options.ValueFormatOptions?.ValueFormatOptions.HasFlag(ValueFormatOptions.Default) == true)
                 {
                     formatOptions.DateFormat = new ScriptDateFormatOptions
                     {

@@ -63,12 +63,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue
 					if (function == AggregationFunction.Count)
 					{
 						builder.WithMissingValuePlaceholder(0.ToString(CultureInfo.InvariantCulture))
-							.WithValueFormatOptions(ValueFormatOptions.DecimalToIntelligibleText);
+							.WithValueFormatOptions(ValueFormatOptions.TrimNonSignificantDecimalDigits);
 					}
 					else
 					{
 						builder.WithMissingValuePlaceholder(Strings.GroupedValuesUnavailableValue)
-							.WithValueFormatOptions(ValueFormatOptions.DefaultValueFormatting);
+							.WithValueFormatOptions(ValueFormatOptions.Default);
 					}
 
 					return builder.Build();
@@ -139,7 +139,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue
 		{
 			evaluator = null;
 
-			if (context == null || !context.TryGet(contextItemProperty.ContextItemName, out var contextItem))
+			if (context == null || !context.TryGet<IContextItem>(contextItemProperty.ContextItemName, out var contextItem))
 			{
 				return false;
 			}
@@ -188,7 +188,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue
 					GroupColors = colors,
 					DefaultDecimalPlaces = 2,
 					ValueFormatOptions = new CoreAggregatedValueFormatOptions.Builder()
-						.WithValueFormatOptions(ValueFormatOptions.YAxisLabelValue)
+						.WithValueFormatOptions(ValueFormatOptions.TrimNonSignificantDecimalDigits)
 						.Build()
 				});
 			}
@@ -200,7 +200,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue
 		{
 			evaluator = null;
 
-			if (context == null || !context.TryGet(contextItemProperty.ContextItemName, out var contextItem))
+			if (context == null || !context.TryGet<IContextItem>(contextItemProperty.ContextItemName, out var contextItem))
 			{
 				return false;
 			}
@@ -219,7 +219,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue
 					GroupColors = colors,
 					InterpolateGroupColors = interpolateGroupColors,
 					ValueFormatOptions = new CoreAggregatedValueFormatOptions.Builder()
-						.WithValueFormatOptions(ValueFormatOptions.DoubleBarChartValue)
+						.WithValueFormatOptions(ValueFormatOptions.Default)
 						.Build()
 				};
 			}

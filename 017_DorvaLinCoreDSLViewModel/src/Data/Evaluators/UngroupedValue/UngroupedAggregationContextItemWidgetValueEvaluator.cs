@@ -151,7 +151,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.UngroupedValue
             if (aggregation.Function == AggregationFunction.Count)
             {
                 // If we did not find anything, use 0 in the correct format.
-                options.WithMissingValuePlaceholder(0.ToString(CultureInfo.InvariantCulture)).WithValueFormatOptions(ValueFormatOptions.OmitUnit);
+                options.WithMissingValuePlaceholder(0.ToString(CultureInfo.InvariantCulture)).WithValueFormatOptions(ValueFormatOptions.NoSuffix);
             }
             else
             {

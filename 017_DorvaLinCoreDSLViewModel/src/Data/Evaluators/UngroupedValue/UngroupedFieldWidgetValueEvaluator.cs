@@ -65,7 +65,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.UngroupedValue
                 return string.Empty;
 
             // A null raw value shows as empty rather than as whatever DisplayValue would give.
-            if (_coreField.GetFieldValue(CoreObjectValueAccessors.CoreObjectValueDefaults.Null) == null)
+            if (CoreObjectValueAccessors.GetFieldValue(_coreField, CoreObjectValueAccessors.CoreObjectValueDefaults.Null) == null)
                 return string.Empty;
 
             // With no unit, the field's own display text is used. Otherwise a copy of the

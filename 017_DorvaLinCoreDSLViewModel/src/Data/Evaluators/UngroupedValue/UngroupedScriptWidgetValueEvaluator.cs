@@ -56,7 +56,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.UngroupedValue
 
         private IValueEvaluator<ScriptUngroupedValueResult> CreateValueEvaluator()
         {
-            return ScriptEvaluatorFactory.CreateForScriptProperty(ScriptContextProvider, _script, ScriptEvaluatorOptions);
+            return ScriptEvaluatorFactory.CreateForScriptProperty<ScriptUngroupedValueResult>(ScriptContextProvider, _script, ScriptEvaluatorOptions);
         }
 
         private void OnScriptValueChanged(IValueEvaluator valueEvaluator)

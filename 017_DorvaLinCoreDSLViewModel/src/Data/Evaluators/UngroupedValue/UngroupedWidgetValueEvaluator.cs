@@ -28,7 +28,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.UngroupedValue
         {
             ScriptEvaluatorFactory = scriptEvaluatorFactory;
             ScriptContextProvider = scriptContextProvider;
-            ScriptEvaluatorOptions = ScriptEvaluatorOptions.None;
+            ScriptEvaluatorOptions = ScriptEvaluatorOptions.Default;
 
             _customUnitProperty = customUnitProperty;
         }

@@ -41,7 +41,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 			}
 
 			// Example result: the formatted date and time, then ", " and the user name.
-			return _dateFormatter.FormatDateTime(toBeFormattedDateTime, DateTimeFormatOption.DateTime, DateTimeFormatLength.Medium,
+			return _dateFormatter.FormatDateTime(toBeFormattedDateTime, DateTimeFormatOption.Complete, DateTimeFormatLength.Short,
 					true) + ", " + user;
 		}
 

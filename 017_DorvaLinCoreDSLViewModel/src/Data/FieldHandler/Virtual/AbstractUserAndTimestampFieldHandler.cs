@@ -34,7 +34,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 			{
 				// The user name comes first here, for example the user followed by ", " and a
 				// short date and time with seconds.
-				var formattedTimestamp = _dateFormatter.FormatDateTime(timestamp, DateTimeFormatOption.ShortDateTimeWithSeconds, DateTimeFormatLength.Medium, true);
+				var formattedTimestamp = _dateFormatter.FormatDateTime(timestamp, DateTimeFormatOption.Complete, DateTimeFormatLength.Short, true);
 				return user + ", " + formattedTimestamp;
 			}
 

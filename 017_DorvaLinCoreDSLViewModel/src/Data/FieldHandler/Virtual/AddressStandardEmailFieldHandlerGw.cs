@@ -19,7 +19,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     public class AddressStandardEmailFieldHandlerGw : DelegatingFieldHandler<string, int?>
     {
         public override ObjectTypeName ObjectTypeName => (ObjectTypeName)"ADDRESS";
-        public override FieldType FieldType => FieldType.Selection;
+        public override FieldType FieldType => FieldType.Suggestions;
         public override CustomFieldType CustomFieldType => CustomFieldType.None;
         public override FieldName DelegatedFieldName => FieldNames.Address.StandardEmailIndex;
 

@@ -26,7 +26,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             private readonly int _standardPhoneFieldIndex;
 
             public override ObjectTypeName ObjectTypeName => ObjectTypeNames.Address;
-            public override FieldType FieldType => FieldType.Selection;
+            public override FieldType FieldType => FieldType.Suggestions;
             public override CustomFieldType CustomFieldType => CustomFieldType.None;
             public override FieldName DelegatedFieldName { get; }
 

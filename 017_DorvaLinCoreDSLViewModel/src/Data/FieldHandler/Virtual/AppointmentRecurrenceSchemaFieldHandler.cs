@@ -121,7 +121,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         private string FormatDate(DateTime date)
         {
             // The year is left out, so start and end in different years read alike.
-            return _dateFormatter.FormatDateTime(date, DateTimeFormatOption.ShowDatePartOnlyWithoutYear, DateTimeFormatLength.Short);
+            return _dateFormatter.FormatDateTime(date, DateTimeFormatOption.DateWithoutYear, DateTimeFormatLength.Short);
         }
 
         private readonly IDateFormatter _dateFormatter;

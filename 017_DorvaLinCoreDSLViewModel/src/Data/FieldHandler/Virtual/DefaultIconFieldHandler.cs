@@ -18,7 +18,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 
 		protected override string GetValue(IDataObject dataObject, IDependentFields dependentFields)
 		{
-			return CrossIconUrls.CreateObjectTypeIconUrl(dataObject.ObjectTypeName, categoryName: null);
+			return CrossIconUrls.CreateObjectTypeIconUrl(dataObject.ObjectTypeName, subType: null);
 		}
 	}
 }

@@ -47,7 +47,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 			if (!string.IsNullOrEmpty(documentType))
 				return CrossIconUrls.CreateObjectTypeIconUrl(dataObject.ObjectTypeName, documentType);
 
-			return CrossIconUrls.CreateObjectTypeIconUrl(dataObject.ObjectTypeName, categoryName: null);
+			return CrossIconUrls.CreateObjectTypeIconUrl(dataObject.ObjectTypeName, subType: null);
 		}
 	}
 }

@@ -58,11 +58,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 				// all-day entries do not read as "00:00".
 				if ( sortFieldDefinition != null && !IsAppointmentStartingOrEndingAtMidnight( dataObject, sortFieldDefinition.FieldName, sortDateFieldValue.Value ) )
 				{
-					description = _dateFormatter.FormatDateTime( sortDateFieldValue, sortFieldDefinition.DateTimeFormatOption, DateTimeFormatLength.Medium, true );
+					description = _dateFormatter.FormatDateTime( sortDateFieldValue, sortFieldDefinition.DateTimeFormatOption, DateTimeFormatLength.Short, true );
 				}
 				else
 				{
-					description = _dateFormatter.FormatDateTime( sortDateFieldValue, DateTimeFormatOption.NumericDateWithoutTimeZone, DateTimeFormatLength.Medium, true );
+					description = _dateFormatter.FormatDateTime( sortDateFieldValue, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Short, true );
 				}
 			}
 

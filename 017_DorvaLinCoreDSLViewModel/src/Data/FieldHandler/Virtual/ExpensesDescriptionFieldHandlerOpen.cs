@@ -95,12 +95,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 
         private string FormatInterval(DateTime? start, DateTime? end)
         {
-            return _dateFormatter.FormatInterval(start, end, isDate: true);
+            return _dateFormatter.FormatInterval(start, end, dateOnly: true);
         }
 
         private string FormatDate(DateTime? date)
         {
-            return _dateFormatter.FormatDateTime(date, DateTimeFormatOption.UseNormalDateWithDayName);
+            return _dateFormatter.FormatDateTime(date, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Long);
         }
 
         private string GetExpensesTypeDisplayValue(ExpensesType? type)

@@ -45,10 +45,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             }
 
             var format = UseDateTimeFormat(dependentFields)
-                ? DateTimeFormatOption.UseNormalDateAndTime
-                : DateTimeFormatOption.UseNormalDateWithDayName;
+                ? DateTimeFormatOption.Complete
+                : DateTimeFormatOption.DateOnly;
 
-            return _dateFormatter.FormatDateTime(start, format);
+            return _dateFormatter.FormatDateTime(start, format, DateTimeFormatLength.Long);
         }
 
         public override void ExtendFieldDefinition(FieldDefinition fieldDefinition, ObjectTypeDefinition objectTypeDefinition)

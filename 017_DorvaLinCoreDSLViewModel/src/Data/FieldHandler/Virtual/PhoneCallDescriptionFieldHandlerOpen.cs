@@ -40,7 +40,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         {
             var from = dependentFields.GetValue<System.DateTime?>((FieldName)"START_DT");
             // A null start is passed on as is, so its output depends on the formatter.
-            return _dateFormatter.FormatDateTime(from, DateTimeFormatOption.ScreenDateTimeFormat, DateTimeFormatLength.Short, true);
+            return _dateFormatter.FormatDateTime(from, DateTimeFormatOption.Complete, DateTimeFormatLength.Short, true);
         }
     }
 }

@@ -15,8 +15,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     {
         public override ObjectTypeName ObjectTypeName => "GWPHONECALL";
 
-        public override FieldType FieldType => FieldType.SelectionValueList;
-        public override CustomFieldType CustomFieldType => CustomFieldType.NotCustom;
+        public override FieldType FieldType => FieldType.Suggestions;
+        public override CustomFieldType CustomFieldType => CustomFieldType.None;
         
         public override FieldName DelegatedFieldName => "URGENCY";
 

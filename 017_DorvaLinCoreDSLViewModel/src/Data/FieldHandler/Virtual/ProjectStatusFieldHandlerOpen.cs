@@ -25,9 +25,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 
         public override ObjectTypeName ObjectTypeName => ObjectTypeNames.Project;
 
-        public override FieldType FieldType => FieldType.SelectionValueList;
+        public override FieldType FieldType => FieldType.Suggestions;
 
-        public override CustomFieldType CustomFieldType => CustomFieldType.Standard;
+        public override CustomFieldType CustomFieldType => CustomFieldType.None;
 
         public override FieldName DelegatedFieldName => (FieldName)"PRJSTATUS";
 

@@ -17,7 +17,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         public override void ExtendFieldDefinition(FieldDefinition fieldDefinition, ObjectTypeDefinition objectTypeDefinition)
         {
             // The field type is always set to integer suggestion, whatever the schema provides.
-            fieldDefinition.FieldType = FieldType.IntegerSuggestion;
+            fieldDefinition.FieldType = FieldType.Suggestions;
 
             // Choices are added only when the schema has not already declared the field as
             // INTSUGGEST, so a list defined there is kept.

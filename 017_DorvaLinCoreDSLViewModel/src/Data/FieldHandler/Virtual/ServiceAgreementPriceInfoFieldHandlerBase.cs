@@ -17,7 +17,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         private FieldDefinition _formatFieldDefinition;
 
         public override FieldType FieldType => FieldType.String;
-        public override CustomFieldType CustomFieldType => CustomFieldType.PlainType;
+        public override CustomFieldType CustomFieldType => CustomFieldType.None;
         public override DependentDataReferences Dependencies { get; } = DependentDataReferences.WithFields("CURRENCYNAT");
 
         protected ServiceAgreementPriceInfoFieldHandlerBase(IObjectTypeDefinitionRepository objectTypeDefinitionRepository, IValueFormatterService valueFormatterService)
@@ -58,7 +58,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
         {
             // Defaults of precision 19 and scale 2 apply when the service agreement definition or
             // its amount field cannot be found.
-            _formatFieldDefinition = new FieldDefinition(FieldName, FieldType.Number, CustomFieldType.PlainType)
+            _formatFieldDefinition = new FieldDefinition(FieldName, FieldType.Decimal, CustomFieldType.None)
             {
                 Precision = 19,
                 Scale = 2

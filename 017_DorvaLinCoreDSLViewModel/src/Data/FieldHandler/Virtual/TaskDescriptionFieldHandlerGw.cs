@@ -45,7 +45,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
                 // day.
                 return _dateFormatter.FormatDateTime(
                     respondUntil,
-                    DateTimeFormatOption.DateAndTime | DateTimeFormatOption.RelativeDate,
+                    DateTimeFormatOption.Complete,
                     DateTimeFormatLength.Long,
                     true);
             }

@@ -63,7 +63,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
                 ? string.Empty
                 : _dateFormatter.FormatDateTime(
                     startDate,
-                    durationOnly ? DateTimeFormatOption.DateOnly : DateTimeFormatOption.DateAndTime,
+                    durationOnly ? DateTimeFormatOption.DateOnly : DateTimeFormatOption.Complete,
                     DateTimeFormatLength.Long,
                     true);
         }

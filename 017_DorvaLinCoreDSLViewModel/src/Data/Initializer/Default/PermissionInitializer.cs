@@ -45,7 +45,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default
                  coreDataObject.Permissions.External.ReplacesDirectPermissions)
          {
             SetExchangePermissions(coreDataObject, initializationParameters.PermissionsEntries);
-            SetForeignAccessPermission(coreDataObject, CoreForeignAccessPermissionLevelType.NoAccess);
+            SetForeignAccessPermission(coreDataObject, CoreForeignAccessPermissionLevelType.Private);
          }
          else
          {
@@ -72,7 +72,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default
          // invite-owner should have administrative rights.
          if(TryGetPermissionOwnerByGuid(_session.Owner.Guid, out var ownerPermissionOwner))
          {
-            coreDataObject.Permissions.External.Set(ownerPermissionOwner, CorePermissionInvitationStatus.OwnerAccepted);
+            coreDataObject.Permissions.External.Set(ownerPermissionOwner, CorePermissionInvitationStatus.Organizer);
          }
 
          // optional permissions indirect by lookup(s) should have lesser rights.
@@ -84,7 +84,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default
             {
                if(TryGetPermissionOwnerByGuid(initialPermissionEntry.PermissionOwnerGuid, out var organizationPermissionOwner))
                {
-                  coreDataObject.Permissions.External.Set(organizationPermissionOwner, CorePermissionInvitationStatus.OwnerRequested);
+                  coreDataObject.Permissions.External.Set(organizationPermissionOwner, CorePermissionInvitationStatus.NoResponse);
                }
             }
          }
@@ -124,7 +124,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default
          }
 
          // sets the all permission level for the current user
-         AddPermissionEntry(coreDataObject, _session.Owner.Guid, corePermissionRole, CoreDirectPermissionLevelType.All);
+         AddPermissionEntry(coreDataObject, _session.Owner.Guid, corePermissionRole, CoreDirectPermissionLevelType.FullAccess);
       }
 
       private void AddPermissionEntry(ICoreDataObject coreDataObject, GUID permissionOwnerGuid, string roleId, CoreDirectPermissionLevelType levelType)
@@ -169,7 +169,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default
       {
          // A null level falls back to NoFirstLevelRead; a level the object does not offer leaves
          // the current level as it is.
-         if(coreDataObject.Permissions.ForeignAccess.TryGetLevel(foreignAccessPermissionLevelType ?? CoreForeignAccessPermissionLevelType.NoFirstLevelRead,
+         if(coreDataObject.Permissions.ForeignAccess.TryGetLevel(foreignAccessPermissionLevelType ?? CoreForeignAccessPermissionLevelType.Confidential,
                  out var foreignAccessLevel))
          {
             coreDataObject.Permissions.ForeignAccess.Level = foreignAccessLevel;

@@ -38,7 +38,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.PlatformIndependent
         {
             ICoreField startField = coreDataObject[(FieldName)"START_DT"];
             // A date-only start field is cleared to null; a field with a time gets today.
-            startField.CheckRightAndSetValue(!startField.Definition.DateTimeFormatOption.HasFlag(DateTimeFormatOption.NoTime)
+            startField.CheckRightAndSetValue(!startField.Definition.DateTimeFormatOption.HasFlag(DateTimeFormatOption.DateOnly)
                 ? _dateTimeInfoProvider.Today
                 : default(System.DateTime?));
         }
@@ -51,7 +51,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.PlatformIndependent
             // null and any other field gets the start of tomorrow.
             endField.CheckRightAndSetValue(endField.Definition.DateTimeFormatOption.HasFlag(DateTimeFormatOption.Deadline) 
                 ? dateTime
-                : endField.Definition.DateTimeFormatOption.HasFlag(DateTimeFormatOption.NoTime)
+                : endField.Definition.DateTimeFormatOption.HasFlag(DateTimeFormatOption.DateOnly)
                     ? default(System.DateTime?)
                     : dateTime.AddDays(1).Date);
         }

@@ -370,7 +370,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
 
         private bool IsPerDiemExpenseCalculatedManually()
         {
-            return _session.Settings.Expenses.PerDiemCalculationType == PerDiemComputationType.Manually;
+            return _session.Settings.Expenses.PerDiemCalculationType == PerDiemComputationType.AlwaysComputedManually;
         }
 
         private void SetDefaultPerDiemFields(ICoreDataObject coreDataObject)

@@ -573,11 +573,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
 
 			// HTML sources contribute only their unformatted text, so markup is never copied into
 			// the target.
-			string value = sourceField.Definition?.FieldType == FieldType.HtmlField
+			string value = sourceField.Definition?.FieldType == FieldType.Text
 							   ? sourceField.GetValue<ITextValue>()?.UnformattedText
 							   : sourceField.GetValue<string>();
 
-			if (targetField.Definition?.FieldType == FieldType.HtmlField)
+			if (targetField.Definition?.FieldType == FieldType.Text)
 			{
 				var targetFieldValue = targetField.GetValue<ITextValue>();
 
@@ -691,7 +691,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
 
 			var query = new Query
 						{
-							Filter = new StringComparisonFilter(FieldNames.GwsType, ComparisonOperator.Equals, databaseValueOfProjectType),
+							Filter = new StringComparisonFilter(FieldNames.GwsType, ComparisonOperator.Equal, databaseValueOfProjectType),
 							TeamFilter = TeamFilter.CreateAllAccessible(ObjectTypeNames.Project)
 						};
 

@@ -254,7 +254,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
                         Direction = SortOrderDirection.Descending, Field = FieldNames.TimeRecord.End
                     },
                 },
-                TeamFilter = TeamFilter.CreateWithEntries(ObjectTypeNames.TimeRecord, TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.MyActive))
+                TeamFilter = TeamFilter.CreateWithEntries(ObjectTypeNames.TimeRecord, TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.LoggedInUser))
             };
 
             try

@@ -238,7 +238,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency
                     return null;
                 }
 
-                var ownerRepository = _corePermissionOwnerRepository.GetAll(CorePermissionOwnerType.Employee);
+                var ownerRepository = _corePermissionOwnerRepository.GetAll(CorePermissionOwnerType.User);
 
                 // An unknown display name clears the user id rather than keeping the previous one.
                 if (!ownerRepository.TryGetByDisplayName(userName, out var owner))

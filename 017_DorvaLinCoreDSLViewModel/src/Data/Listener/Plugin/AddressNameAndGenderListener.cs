@@ -256,7 +256,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 			try
 			{
 
-				var newValues = await _backend.GetSalutation(name, christianName, preferredLanguage, needSendGender ? gender : "", namePrefix);
+				var newValues = await _backend.GuessGenderAndSalutation(name, christianName, preferredLanguage, needSendGender ? gender : "", namePrefix);
 				SetNewValues(newValues);
 			}
 			catch (BackendException)
@@ -319,7 +319,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 		/// An unknown server gender aborts the whole update, so term and letter are not written
 		/// either. Only fields that actually change are reported.
 		/// </summary>
-		private void SetNewValues(Salutation newValues)
+		private void SetNewValues(GuessedGenderAndSalutation newValues)
 		{
 			var changedFields = new List<string>();
 

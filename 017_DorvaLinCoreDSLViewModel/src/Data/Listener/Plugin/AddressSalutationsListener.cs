@@ -184,7 +184,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 					}
 
 					_determiningGender = true;
-					using (CoreFieldUtils.MakeFieldsReadonly(_coreDataObject, FieldNames.Address.Gender))
+					using (CoreFieldUtils.MakeFieldsReadonly(_coreDataObject, new[] { FieldNames.Address.Gender }))
 					{
 						try
 						{

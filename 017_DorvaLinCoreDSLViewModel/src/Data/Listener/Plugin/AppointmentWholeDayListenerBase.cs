@@ -1,4 +1,5 @@
 using System;
+using DorvaLin.Core.Base.Utils;
 using VelreRa.Extensions;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data;

@@ -1,4 +1,5 @@
 using System;
+using DorvaLin.Core.Base.Utils;
 using VelreRa.Extensions;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Listener;

@@ -15,7 +15,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 		{
 			// An appointment is writable only while it has no period schema, so recurring
 			// appointments cannot be edited.
-			return !coreDataObject[FieldNames.Appointment.PeriodSchema].GetValue<int?>().HasValue;
+			return !coreDataObject[FieldNames.Recurrence.PeriodSchema].GetValue<int?>().HasValue;
 		}
 	}
 }

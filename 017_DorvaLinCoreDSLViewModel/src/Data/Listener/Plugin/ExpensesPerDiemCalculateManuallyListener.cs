@@ -52,9 +52,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
             // Only an explicit false triggers the reset; null and true are left alone.
             if (changedCalculateManually != null && changedCalculateManually == false)
             {
-                // The flag becomes true only for FixedDietNullBased; any other calculation type
+                // The flag becomes true only when the company always computes manually; any other type
                 // keeps it false.
-                var fixedDietNullBased = _session.Settings.Expenses.PerDiemCalculationType == PerDiemComputationType.FixedDietNullBased;
+                var fixedDietNullBased = _session.Settings.Expenses.PerDiemCalculationType == PerDiemComputationType.AlwaysComputedManually;
 
                 _coreDataObject.BatchChange(()=>
                 {

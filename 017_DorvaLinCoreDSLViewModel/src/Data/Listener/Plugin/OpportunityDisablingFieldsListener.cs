@@ -19,7 +19,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 			coreDataObject[(FieldName)"RELATIVEAMOUNT"].InputState = FieldInputState.ReadOnly;
 			// Probability is locked only when a probability type is present and equals 1;
 			// otherwise it stays as defined.
-			if (coreDataObject.ContainsFieldValue((FieldName)"PROBABILITYTYPE") &&
+			if (coreDataObject.WrappedDataObject.ContainsField((FieldName)"PROBABILITYTYPE") &&
 				coreDataObject[(FieldName)"PROBABILITYTYPE"].GetValue<int>() == 1)
 			{
 				coreDataObject[(FieldName)"PROBABILITY"].InputState = FieldInputState.ReadOnly;

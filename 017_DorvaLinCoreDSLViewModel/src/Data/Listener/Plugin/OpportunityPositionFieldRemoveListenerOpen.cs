@@ -41,7 +41,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 		{
 			// Clearing the value instead of setting it empty keeps the field out of the data sent
 			// to the server.
-			coreDataObject[fieldName].RemoveValue();
+			coreDataObject.WrappedDataObject.RemoveField(fieldName);
 		}
 	}
 }

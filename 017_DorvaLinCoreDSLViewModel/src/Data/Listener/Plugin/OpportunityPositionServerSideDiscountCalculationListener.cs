@@ -130,12 +130,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
                         var dialogResult = await _dialogManager.ShowDialogAsync(messageDialogViewModel)
                             .ConfigureAwait(false);
-                        // DialogOption1 is the positive action, which means Retry only when the
+                        // Positive is the positive action, which means Retry only when the
                         // dialog was built as retriable.
-                        if (retriable && dialogResult == DialogResult.DialogOption1)
+                        if (retriable && dialogResult == DialogResult.Positive)
                         {
                             Debug.WriteLine(
-                                $"User requested to retry the server side position calculation. position.gguid = {positionCoreDataObject.GetGuidValue(LorleRix.DomainEntity.FieldNames.Gguid)}");
+                                $"User requested to retry the server side position calculation. position.gguid = {positionCoreDataObject.GGUID}");
                             continue;
                         }
 

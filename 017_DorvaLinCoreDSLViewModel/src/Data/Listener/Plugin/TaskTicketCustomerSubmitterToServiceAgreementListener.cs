@@ -137,7 +137,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         private void OnSourceAddressLinkChanged(ICoreDataObject coreDataObject, CoreLinkChangedEventArgs eventArgs)
         {
             // Only a reset of the customer or submitter link clears the agreement.
-            if (eventArgs.Change == CoreLinkChange.AfterReset)
+            if (eventArgs.Change == CoreLinkChange.Removed)
             {
                 eventArgs.ExecuteDeferral(() => RemoveServiceAgreementLinkAsync(coreDataObject));
             }

@@ -124,7 +124,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
             if (!_coreDataObject.Permissions.Direct.AvailablePermissionOwners.TryGetByDisplayName(displayName, out var permissionOwner))
                 return;
 
-            if (!_coreDataObject.Permissions.Direct.TryGetLevel(CoreDirectPermissionLevelType.Reader, out var level))
+            if (!_coreDataObject.Permissions.Direct.TryGetLevel(CoreDirectPermissionLevelType.Read, out var level))
                 return;
 
             _coreDataObject.Permissions.Direct.Set(permissionOwner, level);

@@ -28,8 +28,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
         private void OnProductLinkChanged(ICoreDataObject coreDataObject, CoreLinkChangedEventArgs eventArgs)
         {
-            // Any link change other than an update, such as removal, clears the section.
-            if (eventArgs.Change != CoreLinkChange.Updated)
+            // Any link change other than a newly set product, such as removal, clears the section.
+            if (eventArgs.Change != CoreLinkChange.Added)
             {
                 coreDataObject[FieldNames.Task.Section].SetValue<string>(null);
             }

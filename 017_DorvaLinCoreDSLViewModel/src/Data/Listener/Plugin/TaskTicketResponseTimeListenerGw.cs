@@ -156,7 +156,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
                 {
                     void SetFieldValue(FieldName fieldName, object fieldValue)
                     {
-                        _coreDataObject[fieldName].SetFieldValue(fieldValue);
+                        CoreObjectValueAccessors.SetFieldValue(_coreDataObject[fieldName], fieldValue);
                     }
 
                     bool ShouldUpdateDateField()

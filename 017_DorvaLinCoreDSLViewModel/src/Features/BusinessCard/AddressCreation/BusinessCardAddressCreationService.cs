@@ -235,6 +235,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.AddressCreation
             var taskCompletionSource = new TaskCompletionSource<ICoreDataObject>();
 
             _navigationService.Navigate(
+                sourceForm: null,
                 intentProperty: new IntentProperty("dorvalin.internal.ShowBusinessCardCompanyAssignmentSearch"),
                 navigationOptions: new NavigationOptions().WithFormParameters(formParameters =>
                 {
@@ -465,7 +466,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.AddressCreation
 
             try
             {
-                await _dataObjectRepository.UpdateAsync(documentCoreDataObject, isCalledInCoreDataObjectContext: false);
+                await _dataObjectRepository.UpdateAsync(documentCoreDataObject, interactive: false);
             }
             catch (Exception ex)
             {

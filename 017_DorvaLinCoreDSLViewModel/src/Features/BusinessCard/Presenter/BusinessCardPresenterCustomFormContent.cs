@@ -149,14 +149,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Presenter
         public const string AppID = "smartdesign.mybusinesscard";
         
         /// <summary>
-        /// Singleton modal intent, so at most one instance of this screen is open, and one page is
-        /// kept below it.
+        /// Read-mode intent of the screen; one page is kept below it.
         /// </summary>
         public static readonly IntentDefinition Intent = new IntentDefinition("smartdesign.mybusinesscard.ShowBusinessCard")
         {
             Mode = Model.Form.FormState.Read,
             PagesToKeep = 1,
-            Type = IntentType.Singleton
+            Type = IntentType.Default
         };
 
         private readonly IWebHostingSessionFactory _webHostingSessionFactory;
@@ -289,8 +288,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Presenter
             configurator.WithAppId(AppID)
                 .WithIntentDefinition(Intent)
                 .WithTitle(inApp.Name)
-                .WithStyle(FormStyle.Transparent)
-                .WithWidgetsInToolbar(Alignment.End, CreateActionMenu(),
+                .WithStyle(FormStyle.Default)
+                .WithWidgetsInToolbar(Alignment.RIGHT, CreateActionMenu(),
                     () => configurator.AddWidget(CreateConfigureBusinessCardCommand()),
                     () => configurator.AddWidget(CreateNewFromBusinessCardCommand()),
                     () => configurator.AddWidget(CreateShareBusinessCardCommand()))
@@ -302,13 +301,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Presenter
             return new ToolbarItemListDefinition
             {
                 Icon = new CommandIconProperty(CrossCraftyCommandIcons.GetMobileInternalIcon("overflow")),
-                Style = ButtonStyle.Highlighted
+                Style = ButtonStyle.ICON
             };
         }
 
         private WidgetViewModel CreateConfigureBusinessCardCommand()
         {
-            return new CustomToolbarButtonViewModel(ButtonStyle.Normal, Strings.BusinessCardPresenterConfigureActionTitle, CrossImage.FromResource("command_edit"),
+            return new CustomToolbarButtonViewModel(ButtonStyle.ICON_AND_CAPTION, Strings.BusinessCardPresenterConfigureActionTitle, CrossImage.FromResource("command_edit"),
                 new AsyncCommand(ConfigureBusinessCardAsync));
         }
 
@@ -473,10 +472,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Presenter
                 FaxAction(businessCard.FaxNumbers);
 
                 SelectorPopupResult<IReadOnlyCollection<BusinessCardCreationOptionsSelectorItem>> result = await popup.Build().ShowAsync();
-                // None means the popup was cancelled, and the stored options are left unchanged.
+                // Cancelled leaves the stored options unchanged.
                 switch (result.Type)
                 {
-                    case SelectorPopupResultType.None:
+                    case SelectorPopupResultType.Cancelled:
                         return;
 
                     // The extra button is Reset. Deleting the stored options makes later reads
@@ -554,7 +553,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Presenter
 
         private WidgetViewModel CreateShareBusinessCardCommand()
         {
-            return new CustomToolbarButtonViewModel(ButtonStyle.Normal, Strings.BusinessCardPresenterShareVCardCommandLabel,
+            return new CustomToolbarButtonViewModel(ButtonStyle.ICON_AND_CAPTION, Strings.BusinessCardPresenterShareVCardCommandLabel,
                 CrossImage.FromResource("command_contact_send"), new AsyncCommand(ShareBusinessCardAsync));
         }
 
@@ -578,7 +577,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Presenter
         /// </summary>
         private BusinessCardCreationOptions GetBusinessCardCreationOptions()
         {
-            string json = _session.SettingStorage.Read<string>(KEY_BUSINESS_CARD_CREATION_OPTIONS);
+            string json = _session.SettingStorage.Read<string>(KEY_BUSINESS_CARD_CREATION_OPTIONS, null);
             if (string.IsNullOrEmpty(json))
             {
                 return BusinessCardCreationOptions.NoPrivateInformation;
@@ -789,7 +788,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Presenter
             // Any earlier handler for this path is removed first, so the page gets the newly
             // generated barcode and not the one registered on a previous show.
             _webHostingSession.UnregisterHandlers("GET", path);
-            _webHostingSession.RegisterHandler("GET", path, WebDynamicRouteType.File, new BarcodeSvgWebRequestHandler(barcode));
+            _webHostingSession.RegisterHandler("GET", path, WebDynamicRouteType.ExactPath, new BarcodeSvgWebRequestHandler(barcode));
 
             await Invoke_ShowQrCode(token, path.ToString());
         }
@@ -841,7 +840,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Presenter
                 return businessCard.Birthday;
             }
 
-            return _dateFormatter.FormatDateTime(birthday, format: DateTimeFormatOption.Date | DateTimeFormatOption.NoTime | DateTimeFormatOption.IgnoreRelativeText);
+            return _dateFormatter.FormatDateTime(birthday, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Short, allowRelativeFormatting: false);
         }
 
         /// <summary>

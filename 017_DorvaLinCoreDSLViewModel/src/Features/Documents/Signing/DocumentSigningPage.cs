@@ -79,7 +79,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Documents.Signing
 
       public IEnumerable<CrossPageElement> CreateContent()
       {
-         yield return new CrossPageElement(CreateHeader());
+         yield return new CrossPageElement(CreateHeader(), CrossPageElementSizing.Wrap);
 
          yield return new CrossPageElement(CreateWebView(), CrossPageElementSizing.Fill);
       }
@@ -116,7 +116,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Documents.Signing
             // in CreatePageDescription and CreateSignatureDescription.
             _webHostingSession.MapFolder(WebPath.Root, new ResourceFolderWebRequestHandler(typeof(DocumentSigningPage), @"WebContent"));
             
-            _webHostingSession.RegisterHandler("GET", WebPath.FromPathSegments("pages"), WebDynamicRouteType.Parameterized, new SignableDocumentRequestHandler(_signableDocument));
+            _webHostingSession.RegisterHandler("GET", WebPath.FromPathSegments("pages"), WebDynamicRouteType.ExactAndSubPaths, new SignableDocumentRequestHandler(_signableDocument));
 
             webView.Channel = _channel;
             webView.Uri = _webHostingSession.ComposeUri(WebPath.Root);

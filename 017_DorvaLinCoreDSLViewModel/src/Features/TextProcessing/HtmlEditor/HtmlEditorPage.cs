@@ -147,8 +147,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.HtmlEditor
 
         public IEnumerable<CrossPageElement> CreateContent()
         {
-            yield return new CrossPageElement(this.CreateHeaderControl());
-            yield return new CrossPageElement(this.CreateToolbarControl());
+            yield return new CrossPageElement(this.CreateHeaderControl(), CrossPageElementSizing.Wrap);
+            yield return new CrossPageElement(this.CreateToolbarControl(), CrossPageElementSizing.Wrap);
             yield return new CrossPageElement(this.CreateWebViewControl(), CrossPageElementSizing.Fill);
         }
 
@@ -238,8 +238,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.HtmlEditor
                 this._webHostingSession.MapFolder(
                     WebPath.Root,
                     new ResourceFolderWebRequestHandler(
-                        resourceBaseType: typeof(HtmlEditorPage),
-                        resourceRootName: "WebContent"));
+                        baseType: typeof(HtmlEditorPage),
+                        baseFolder: "WebContent"));
 
                 // The custom editor folder is optional. When the provider returns null, no
                 // "editor" path is mapped.
@@ -254,9 +254,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.HtmlEditor
                 // GET on "content" reads the stored text content. PUT and POST go to a single
                 // editing handler, which also stores uploaded resources.
                 this._webHostingSession.RegisterHandler(
-                    WebRequestMethod.Get,
+                    "GET",
                     WebPath.FromPathSegments("content"),
-                    WebDynamicRouteType.FixedPath,
+                    WebDynamicRouteType.ExactPath,
                     new TextContentWebRequestHandler(this._textContentFolder));
 
                 this._contentWebRequestHandler = new EditingTextContentWebRequestHandler(
@@ -265,14 +265,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.HtmlEditor
                     new TextContentWebRequestHandlerResourcePostProcessor(
                         this.ProcessUploadedFileAsync));
                 this._webHostingSession.RegisterHandler(
-                    WebRequestMethod.Put,
+                    "PUT",
                     WebPath.FromPathSegments("content"),
-                    WebDynamicRouteType.None,
+                    WebDynamicRouteType.ExactPath,
                     this._contentWebRequestHandler);
                 this._webHostingSession.RegisterHandler(
-                    WebRequestMethod.Post,
+                    "POST",
                     WebPath.FromPathSegments("content"),
-                    WebDynamicRouteType.None,
+                    WebDynamicRouteType.ExactPath,
                     this._contentWebRequestHandler);
 
                 // Setting the Uri is the last step, so every route above is registered before the
@@ -386,8 +386,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.HtmlEditor
             await this._imageManipulationService.ResizeImageAsync(
                 source,
                 target,
-                maximumWidth: MAX_IMAGE_DIMENSION,
-                maximumHeight: MAX_IMAGE_DIMENSION);
+                maxWidth: MAX_IMAGE_DIMENSION,
+                maxHeight: MAX_IMAGE_DIMENSION);
         }
 
         [InvokesWebMethod("executeCommand")]
@@ -573,9 +573,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.HtmlEditor
                 .Build()
                 .ShowAsync();
 
-            // Cancelling the selector produces a result other than Valid, and the image is left as
-            // it is.
-            if (result.Type == ResultType.Valid)
+            // Cancelling the selector produces a result other than Selected, and the image is left
+            // as it is.
+            if (result.Type == SelectorPopupResultType.Selected)
             {
                 await this.Invoke_ResizeImage(result.Value);
             }

@@ -103,15 +103,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.PlainTextEditor
 
         public IEnumerable<CrossPageElement> CreateContent()
         {
-            yield return new CrossPageElement(CreateHeaderControl());
+            yield return new CrossPageElement(CreateHeaderControl(), CrossPageElementSizing.Wrap);
 
             // The toolbar only holds the timestamp action, so it is left out entirely when that
             // option is not set.
             if (HasToolbarItems())
-                yield return new CrossPageElement(CreateToolbarControl());
+                yield return new CrossPageElement(CreateToolbarControl(), CrossPageElementSizing.Wrap);
 
             yield return new CrossPageElement(CreateWebViewControl(),
-                sizing: CrossPageElementSizing.Fill);
+                verticalSizing: CrossPageElementSizing.Fill);
         }
 
         private bool HasToolbarItems()
@@ -179,10 +179,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.PlainTextEditor
 
                 // GET reads content by id, while PUT takes no id segment and stores the edited
                 // text.
-                _webHostingSession.RegisterHandler("GET", WebPath.FromPathSegments("content"), routeType: WebDynamicRouteType.Id,
-                    handler: new TextContentWebRequestHandler(_textContentFolder));
-                _webHostingSession.RegisterHandler("PUT", WebPath.FromPathSegments("content"), routeType: WebDynamicRouteType.None,
-                    handler: new EditingTextContentWebRequestHandler(_storageItemRepository, _textContentFolder));
+                _webHostingSession.RegisterHandler("GET", WebPath.FromPathSegments("content"), routeType: WebDynamicRouteType.ExactAndSubPaths,
+                    requestHandler: new TextContentWebRequestHandler(_textContentFolder));
+                _webHostingSession.RegisterHandler("PUT", WebPath.FromPathSegments("content"), routeType: WebDynamicRouteType.ExactPath,
+                    requestHandler: new EditingTextContentWebRequestHandler(_storageItemRepository, _textContentFolder));
 
                 // The Uri is set last, so the channel, folders and content handlers are already in
                 // place when the web view makes its first request.

@@ -155,7 +155,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.TextViewer
                 // serves the stored text.
                 _webHostingSession.RegisterHandler("GET",
                     WebPath.FromPathSegments("content"),
-                    WebDynamicRouteType.Greedy,
+                    WebDynamicRouteType.ExactAndSubPaths,
                     new TextContentWebRequestHandler(_textContentFolder));
 
                 // Setting the Uri last means the page loads only after every route is registered.

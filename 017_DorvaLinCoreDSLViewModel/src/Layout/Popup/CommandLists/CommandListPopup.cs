@@ -11,6 +11,7 @@ using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Popup;
+using DorvaLin.Core.Framework.Layout.Popup.Button;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.Command;
 using DorvaLin.Core.Framework.Widget.View;
@@ -64,20 +65,20 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Popup.CommandLists
 
             // The popup has no owning form, so the command view models are created with the form
             // the popup supplies through OwnerForm when it loads.
-            var popupViewModel = _popupViewModelFactory.Create<CommandPopupListViewModel>((FormViewModel)null, caption: _caption, formFactorType: FormFactorType.Inline);
-            popupViewModel.CommandListViewModel = new CommandPopupListViewModel(CreateCommandViewModels, commandViewModel =>
+            var commandListViewModel = new CommandPopupListViewModel(CreateCommandViewModels, commandViewModel =>
             {
                 commandSelectionSource.TrySetResult(commandViewModel);
             });
+            var popupViewModel = _popupViewModelFactory.CreateFromWidget(commandListViewModel, null, _caption, Array.Empty<DialogPopupButton>());
 
-            popupViewModel.Closed += closedPopupViewModel =>
+            popupViewModel.OnClosed += closedPopupViewModel =>
             {
                 // A close with no prior pick yields null, which ShowAsync turns into
-                // CommandResult.Cancelled.
+                // CommandResult.Failure.
                 commandSelectionSource.TrySetResult(null);
             };
 
-            _windowManager.RequestPopup(popupViewModel);
+            _windowManager.ShowPopup(popupViewModel);
 
             var viewModel = await commandSelectionSource.Task;
 
@@ -87,8 +88,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Popup.CommandLists
             // The selected command runs only after the popup has been unloaded, so it executes
             // without the popup's context.
             return viewModel == null 
-                ? CommandResult.Cancelled 
-                : await viewModel.CommandItemSelected();
+                ? CommandResult.Failure 
+                : await viewModel.ExecuteAsync();
         }
 
         /// <summary>

@@ -271,7 +271,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Popup.Selectors
                 // Awaiting before closing keeps the popup on screen until a pick, a button or a
                 // null selection settles the result; whichever of these comes first wins, because
                 // every path uses TrySetResult and later attempts are ignored.
-                var result = await taskCompletionSource.YieldAndAwaitAsync();
+                var result = await InteractableTaskExecutor.YieldAndAwaitAsync(taskCompletionSource);
 
                 popupViewModel.Close();
 
@@ -341,7 +341,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Popup.Selectors
 
                 _windowManager.ShowPopup(popupViewModel);
 
-                var result = await taskCompletionSource.YieldAndAwaitAsync();
+                var result = await InteractableTaskExecutor.YieldAndAwaitAsync(taskCompletionSource);
 
                 popupViewModel.Close();
 

@@ -115,7 +115,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items
 
             imageBuilder.AddImageFileTask(
                 () => LoadImageAsync(guid, imageSize, allowLoadingFromBackend),
-                CrossImageLoaderFlags.CanReLoadFromServer);
+                CrossImageLoaderFlags.None);
         }
 
         /// <summary>
@@ -143,6 +143,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items
             }
             await RefreshImageAsync(ImageFileName(dataObjectGuid, null),
                 () => LoadImageFromBackend(dataObjectGuid, null));
+        }
+
+        /// <summary>
+        /// Reads the cached file of the size; on a cache miss it is downloaded only when allowed.
+        /// </summary>
+        private Task<ICrossPlatformFile> LoadImageAsync(GUID guid, double? iconPointSize, bool allowLoadingFromBackend)
+        {
+            return LoadImageAsync(ImageFileName(guid, iconPointSize), () => allowLoadingFromBackend
+                ? LoadImageFromBackend(guid, iconPointSize)
+                : Task.FromResult<Stream>(null));
         }
 
         /// <summary>

@@ -98,14 +98,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items
                 // The file is fetched lazily through the backend when the builder runs the task,
                 // not when the image is built here.
                 imageBuilder.AddImageFileTask(() => remoteIconFile.GetStorageFileAsync(_backend),
-                                              specialImageDelegate != null ? CrossImageLoaderFlags.Background : CrossImageLoaderFlags.None);
+                                              specialImageDelegate != null ? CrossImageLoaderFlags.ContinueWithNextSourceAfterLoading : CrossImageLoaderFlags.None);
 
                 specialImageDelegate?.Invoke(_imageProviders, imageBuilder);
 
                 if (!string.IsNullOrEmpty(descriptor.ResourceName))
                 {
                     imageBuilder.AddImageResource(descriptor.ResourceName,
-                                                  specialImageDelegate != null ? CrossImageLoaderFlags.Fallback : CrossImageLoaderFlags.None);
+                                                  specialImageDelegate != null ? CrossImageLoaderFlags.StopBeforeLoadingIfAPreviousSourceIsLoaded : CrossImageLoaderFlags.None);
                 }
             }
             else
@@ -113,7 +113,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items
                 if (!string.IsNullOrEmpty(descriptor.ResourceName))
                 {
                     imageBuilder.AddImageResource(descriptor.ResourceName, specialImageDelegate != null
-                                                                               ? CrossImageLoaderFlags.Background
+                                                                               ? CrossImageLoaderFlags.ContinueWithNextSourceAfterLoading
                                                                                : CrossImageLoaderFlags.None);
                 }
 

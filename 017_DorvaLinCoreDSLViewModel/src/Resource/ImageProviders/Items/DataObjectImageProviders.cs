@@ -110,7 +110,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items
                 _objectTypeName = objectTypeName;
                 _dataObjectsWithoutImagesCache = new SessionAwareUniqueValueCache<LorleRix.DomainEntity.GUID>(sessionAwareCacheManager);
 
-                StorageFolder = new[] { "DataObjectImages", _objectTypeName };
+                StorageFolder = new string[] { "DataObjectImages", _objectTypeName };
                 _dataObjectsWithoutImageCacheLock = new ReaderWriterLockSlim();
             }
 

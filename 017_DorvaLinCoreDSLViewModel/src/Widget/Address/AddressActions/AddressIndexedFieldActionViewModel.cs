@@ -21,7 +21,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Address.AddressActions
         /// The action is visible when any of the indexed fields holds a non-empty string; with no
         /// matching fields it is false.
         /// </summary>
-        public override bool Visibility => Fields.Aggregate(false, (visibility, field) => visibility | FieldHasValue(field));
+        public override bool Visibility => Fields.Aggregate(false, (visibility, coreField) => visibility | FieldHasValue(coreField));
 
         /// <summary>
         /// A new command is created on every read of this property.

@@ -47,12 +47,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources
         {
             var teamFilterEntryList = new List<TeamFilterEntry>
             {
-                TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.Self),
+                TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.LoggedInUser),
             };
 
             if (userIdList == null || !userIdList.Any())
             {
-                teamFilterEntryList.Add(TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.UserTeam));
+                teamFilterEntryList.Add(TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.PublicRecords));
             }
             else
             {

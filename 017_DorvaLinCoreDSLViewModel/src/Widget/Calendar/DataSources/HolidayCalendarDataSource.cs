@@ -15,7 +15,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources
 			: base(backend, coreDataObjectFactory, teamFilterFactory)
 		{
 			// Permission status is fetched with each holiday beyond the base fields.
-			RequiredFields.Add(FieldName.From("CASTWPERMISSIONSTATUS"));
+			RequiredFields.Add(new FieldName("CASTWPERMISSIONSTATUS"));
 		}
 	}
 }

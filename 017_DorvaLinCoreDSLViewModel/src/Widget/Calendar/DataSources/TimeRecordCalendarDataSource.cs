@@ -8,6 +8,7 @@ using DorvaLin.Core.DSL.Model;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;
+using ComparisonFilter = LorleRix.DomainEntity.Query.ComparisonFilter;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources
 {
@@ -65,9 +66,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources
             {
                 Filter = new LogicFilter(LogicFilterType.And,
                     new ComparisonFilter.GuidsComparisonFilter(FieldNames.TimeRecord.UserGuid,
-                        ComparisonOperator.Part, validUserGuids),
+                        ComparisonOperator.In, validUserGuids),
                     new ComparisonFilter.DateTimeComparisonFilter(FieldNames.TimeRecord.Start,
-                        ComparisonOperator.SmallerOrEqual, endDayOfInterval),
+                        ComparisonOperator.LessThanOrEqual, endDayOfInterval),
                     new ComparisonFilter.DateTimeComparisonFilter(FieldNames.TimeRecord.End,
                         ComparisonOperator.GreaterOrEqual, startDayOfInterval)
                     ),
@@ -93,7 +94,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources
             FieldNames.Keyword,
             FieldNames.TimeRecord.Start,
             FieldNames.TimeRecord.End,
-            FieldName.From("OWNERNAME"),
+            new FieldName("OWNERNAME"),
         };
 
         /// <summary>
@@ -104,7 +105,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources
         private TeamFilter CreateTeamFilter(IReadOnlyCollection<int> userIds) =>
             userIds.Any()
             ? TeamFilter.CreateWithEntries(ObjectTypeName, userIds.Select(TeamFilterEntry.CreateByOid))
-            : TeamFilter.CreateWithEntries(ObjectTypeName, new[] { TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.OwnEntries) });
+            : TeamFilter.CreateWithEntries(ObjectTypeName, new[] { TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.LoggedInUser) });
 
         // assumes we have permission to read those fields
         private IReadOnlyCollection<FieldName> ResolveFields() =>

@@ -18,7 +18,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources
 			// fields to draw appointments.
 			RequiredFields.Add(FieldNames.Appointment.WholeDay);
 			RequiredFields.Add(FieldNames.ForeignEditPermission);
-			RequiredFields.Add(FieldName.From("CASAWAY"));
+			RequiredFields.Add(new FieldName("CASAWAY"));
 			RequiredFields.Add(FieldNames.Recurrence.PeriodSchema);
 		}
 	}

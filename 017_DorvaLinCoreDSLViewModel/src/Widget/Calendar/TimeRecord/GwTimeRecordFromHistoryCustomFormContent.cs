@@ -47,7 +47,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
             // most 50 earlier records are listed.
             configurator
                 .WithTitle(Strings.TimeRecordingCalendarNewTimeRecordFromHistoryDialogTitle)
-                .WithToolbarButton(Alignment.Right, new SimpleCommand(Close), Strings.DialogCancel)
+                .WithToolbarButton(Alignment.RIGHT, new SimpleCommand(Close), Strings.DialogCancel)
                 .WithPrimaryContextItem("historyMD",
                     new GwTimeRecordHistoryMassDataContextItem(_backend, _coreDataObjectFactory, _session, _objectTypeDefinitionRepository))
                 .WithRootWidget(() => configurator.AddWidget(new EmbeddedListDefinition

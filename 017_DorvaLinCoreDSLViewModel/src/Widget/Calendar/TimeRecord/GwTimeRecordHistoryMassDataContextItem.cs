@@ -240,13 +240,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
 			{
 				Query query = new Query
 				{
-					Filter = new GuidsComparisonFilter(FieldNames.Gguid, ComparisonOperator.Equals, guids),
+					Filter = new GuidsComparisonFilter(FieldNames.Gguid, ComparisonOperator.In, guids),
 					TeamFilter = TeamFilter.CreateAllAccessible(objectTypeName)
 				};
 				// Each type is fetched in a single page of at most 100 objects, which covers the
 				// up to 50 history guids plus their parents only as long as the total stays within
 				// that limit.
-				return (await _backend.GetDataObjectList(objectTypeName, query, "", null, 1, 100, fields, everyObjectField: false)).Objects;
+				return (await _backend.GetDataObjectList(objectTypeName, query, "", null, 1, 100, fields)).Objects;
 			}
 			catch (Exception exception)
 			{

@@ -50,6 +50,7 @@ using DorvaLin.Core.Framework.Widget;
 using LorleRix.Backend;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Query;
+using ComparisonFilter = LorleRix.DomainEntity.Query.ComparisonFilter;
 using Query = LorleRix.DomainEntity.Query.Query;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
@@ -124,13 +125,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
         {
             // Buttons are added in order, so their position in the toolbar follows the order of
             // these calls.
-            AddToolbarImageButton(Alignment.Left, "command_settings", ShowRecordTypeFilterPopupCommand);
+            AddToolbarImageButton(Alignment.LEFT, "command_settings", ShowRecordTypeFilterPopupCommand);
             AddToolbarSwitchViewButton();
-            AddToolbarImageButton(Alignment.Left, "command_calendar_select_date", ShowDatePickerCommand);
+            AddToolbarImageButton(Alignment.LEFT, "command_calendar_select_date", ShowDatePickerCommand);
             AddToolbarGoToTodayButton();
-            AddToolbarWidget(Alignment.Right,
+            AddToolbarWidget(Alignment.RIGHT,
                              new SimpleRenderableViewModel(CreateSummaryRenderer, _summaryViewModel));
-            AddToolbarImageButton(Alignment.Right, "command_new", CreateNewRecordCommand);
+            AddToolbarImageButton(Alignment.RIGHT, "command_new", CreateNewRecordCommand);
 
             // This runs after the switch-view button is added, so the button's caption matches the
             // current view.
@@ -160,9 +161,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
 
             // An invalid slot is rejected before the choice popup, so the user never picks an
             // option for a slot that cannot be booked.
-            if (!validationResult.isValid)
+            if (!validationResult.Valid)
             {
-                await WindowManager.ShowDialogAsync(Strings.ErrorTitle, validationResult.errorMessage);
+                await WindowManager.ShowDialogAsync(Strings.ErrorTitle, validationResult.ErrorMessage);
                 return;
             }
 
@@ -177,7 +178,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
                                                            .ShowAsync();
 
             // Cancelling or dismissing the popup creates nothing.
-            if (result.Type != SelectorPopupResultType.Ok)
+            if (result.Type != SelectorPopupResultType.Selected)
             {
                 return;
             }
@@ -222,7 +223,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
 
             // A null result, a non-OK result or a result without a data object is all treated as a
             // cancel.
-            if (editFormResult == null || editFormResult.Type != ModalFormResultType.Ok ||
+            if (editFormResult == null || editFormResult.Type != ModalFormResultType.Positive ||
                 !editFormResult.TryGetResultObject(out DataObjectResult dataObjectResult))
             {
                 return;
@@ -261,9 +262,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
 
             // The copy is created only when the snapped times pass the same grid validation as a
             // tapped slot.
-            if (!validationResult.isValid)
+            if (!validationResult.Valid)
             {
-                await WindowManager.ShowDialogAsync(Strings.ErrorTitle, validationResult.errorMessage);
+                await WindowManager.ShowDialogAsync(Strings.ErrorTitle, validationResult.ErrorMessage);
                 return;
             }
 
@@ -614,7 +615,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
         /// </summary>
         private class GwTimeRecordingCalendarSummaryRenderer : ViewRendererBase, IBindableRenderer
         {
-            private readonly CrossFont _font = CrossFont.Create(CrossFontSize.Default,
+            private readonly CrossFont _font = CrossFont.Create(CrossFontSize.Normal,
                                                                 CrossFontStyle.Regular);
 
             private GwTimeRecordingCalendarSummary _summary;

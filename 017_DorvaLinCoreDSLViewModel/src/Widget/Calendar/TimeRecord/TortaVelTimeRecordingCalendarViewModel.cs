@@ -61,11 +61,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
         /// </summary>
         protected override void InitializeToolbar()
         {
-            AddToolbarImageButton(Alignment.Right, "command_settings", ShowRecordTypeFilterPopupCommand);
+            AddToolbarImageButton(Alignment.RIGHT, "command_settings", ShowRecordTypeFilterPopupCommand);
             AddToolbarSwitchViewButton();
-            AddToolbarImageButton(Alignment.Right, "command_calendar_select_date", ShowDatePickerCommand);
+            AddToolbarImageButton(Alignment.RIGHT, "command_calendar_select_date", ShowDatePickerCommand);
             AddToolbarGoToTodayButton();
-            AddToolbarImageButton(Alignment.Bottom, "command_new", CreateNewRecordCommand);
+            AddToolbarImageButton(Alignment.NONE, "command_new", CreateNewRecordCommand);
             // The switch-view button has to exist before its caption can be set, so this call
             // stays after AddToolbarSwitchViewButton.
             UpdateSwitchViewButtonCaption();

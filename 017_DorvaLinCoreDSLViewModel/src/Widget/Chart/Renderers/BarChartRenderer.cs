@@ -91,7 +91,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
 				if (ChartData.ShowDataLabel && _dataLabelHeight.HasValue)
 				{
 					CrossRect valueRect = new CrossRect(itemRect.Left, itemRect.Top - _dataLabelHeight.Value, itemRect.Width, _dataLabelHeight.Value);
-					canvas.DrawText(items[i].FormattedValue, valueRect, ValueFont, Colors.ChartDarkTextColor, CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Top, CrossTextOptions.WordBreak);
+					canvas.DrawText(items[i].FormattedValue, valueRect, ValueFont, Colors.ChartDarkTextColor, CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Top, CrossTextOptions.WordWrap);
 					AddDrawnItem(items[i], valueRect.TopLeft, valueRect.TopRight, valueRect.BottomRight, valueRect.BottomLeft);
 				}
 			}
@@ -110,7 +110,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
 				double left = xAxisLabelContainerDrawAreaRect.Left + _chartPadding + i * _itemPadding + i * xAxisLabelContainerDrawAreaRect.Width;
 				double top = xAxisLabelContainerDrawAreaRect.Top + X_AXIS_LABEL_SPACING;
 				CrossRect labelRect = CreateRectangleForTextDrawing(left, top, xAxisLabelContainerDrawAreaRect.Size.Width, xAxisLabelContainerDrawAreaRect.Size.Height - X_AXIS_LABEL_SPACING);
-				canvas.DrawText(ChartData.Items[i].Label, labelRect, ValueFont, Colors.ChartDarkTextColor, CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Center, CrossTextOptions.WordBreak);
+				canvas.DrawText(ChartData.Items[i].Label, labelRect, ValueFont, Colors.ChartDarkTextColor, CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Middle, CrossTextOptions.WordWrap);
 			}
 		}
 
@@ -147,7 +147,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
 
 				if (lastAlignTopRect == null || !labelRect.Intersects(lastAlignTopRect.Value))
 				{
-					canvas.DrawText(ChartData.FormatValue((decimal)label.Value), labelRect, ValueFont, Colors.ChartDarkTextColor, CrossTextHorizontalAlignment.Right, CrossTextVerticalAlignment.Top, CrossTextOptions.WordBreak);
+					canvas.DrawText(ChartData.FormatValue((decimal)label.Value), labelRect, ValueFont, Colors.ChartDarkTextColor, CrossTextHorizontalAlignment.Right, CrossTextVerticalAlignment.Top, CrossTextOptions.WordWrap);
 				}
 
 				if (label.AlignTop)

@@ -181,8 +181,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
 					_messageFont,
 					Colors.ChartDarkTextColor,
 					CrossTextHorizontalAlignment.Center,
-					CrossTextVerticalAlignment.Center,
-					CrossTextOptions.BreakLines);
+					CrossTextVerticalAlignment.Middle,
+					CrossTextOptions.WordWrap);
 				return;
 			}
 

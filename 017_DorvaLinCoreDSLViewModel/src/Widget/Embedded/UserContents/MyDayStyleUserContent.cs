@@ -29,7 +29,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Embedded.UserContents
 
             // The script runs once the document has loaded, so the my-day element styles are
             // applied to a parsed page.
-            await content.ExecuteJavaScript(styleScript, Framework.Widget.Web.HtmlFrameContentExecutionTime.DocumentLoaded);
+            await content.ExecuteJavaScript(styleScript, Framework.Widget.Web.HtmlFrameContentExecutionTime.AfterLoaded);
         }
 
         private string CreateStyleScript(IWebViewModel webViewModel)

@@ -1,6 +1,7 @@
 using VelreRa.Util;
 using LorleRix.Backend;
 using LorleRix.Backend.Server.Feature;
+using DorvaLin.Core.Base.Resource.Countries;
 using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.Accessories.Dropdowns;
@@ -19,9 +20,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Accessories {
 
         private readonly IWindowManager _windowManager;
 
-        public FieldWidgetAccessoryRepository(IMainThreadDispatcher mainThreadDispatcher, IDelayedExecutorFactory delayedExecutorFactory, IBackend backend, ISession session, IWindowManager windowManager, IServerFeatureSet serverFeatureSet) {
+        public FieldWidgetAccessoryRepository(IMainThreadDispatcher mainThreadDispatcher, IDelayedExecutorFactory delayedExecutorFactory, IBackend backend, ISession session, IWindowManager windowManager, IServerFeatureSet serverFeatureSet, ICountryRepository countryRepository) {
             this._windowManager = windowManager;
-            this.Dropdowns = new FieldDropdownRepository(mainThreadDispatcher, delayedExecutorFactory, backend, session, windowManager, serverFeatureSet);
+            this.Dropdowns = new FieldDropdownRepository(mainThreadDispatcher, delayedExecutorFactory, backend, session, windowManager, serverFeatureSet, countryRepository);
         }
     }
 }

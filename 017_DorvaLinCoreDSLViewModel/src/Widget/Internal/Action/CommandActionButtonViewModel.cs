@@ -14,6 +14,7 @@ using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Popup;
+using DorvaLin.Core.Framework.Layout.Popup.Button;
 using DorvaLin.Core.Framework.Widget.Command;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.Action
@@ -118,9 +119,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.Action
             if (CommandHandlers == null || !CommandHandlers.Any())
                 return;
             
-            // Only handlers reporting Enabled count; null handlers are skipped.
+            // Only handlers reporting Executable count; null handlers are skipped.
             var availableCommandHandlers = CommandHandlers.Where(commandHandler =>
-                                               commandHandler?.CanExecute() == CommandCanExecuteState.Enabled)
+                                               commandHandler?.CanExecute() == CommandCanExecuteState.Executable)
                                            .ToArray();
 
             var amountCommandActions = availableCommandHandlers.Length;
@@ -197,6 +198,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.Action
             var popup = CreatePopup(commandList);
 
             _windowManager.ShowPopup(popup);
+        }
+
+        private PopupViewModel CreatePopup(CommandListViewModel commandListViewModel)
+        {
+            return _popupViewModelFactory.CreateFromWidget(commandListViewModel, null, null,
+                new DialogPopupButton[] { new DialogPopupCloseButton() });
         }
 
         private CommandListViewModel CreateCommandList(IEnumerable<ICommandItem> commands)

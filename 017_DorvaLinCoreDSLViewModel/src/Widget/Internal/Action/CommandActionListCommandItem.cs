@@ -41,12 +41,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.Action
             Description = (string)commandHandler.Definition.Description;
             Icon = imageProviders.GetIconImage(commandHandler.Definition.Icon, IconImageOptions.Default);
             
-            // Any style beyond the three listed falls back to the default ButtonStyle.
+            // Any style beyond the three listed falls back to the default ButtonStyle. 016's ButtonStyle has no
+            // emphasis (neutral/primary/danger) members; the emphasised items show icon and caption.
             Style = commandHandler.Definition.Style switch
             {
-                CommandStyle.Neutral => ButtonStyle.Neutral,
-                CommandStyle.Primary => ButtonStyle.Primary,
-                CommandStyle.Danger => ButtonStyle.Danger,
+                CommandStyle.Neutral => ButtonStyle.ICON_AND_CAPTION,
+                CommandStyle.Primary => ButtonStyle.ICON_AND_CAPTION,
+                CommandStyle.Danger => ButtonStyle.ICON_AND_CAPTION,
                 _ => default(ButtonStyle)
             };
 			

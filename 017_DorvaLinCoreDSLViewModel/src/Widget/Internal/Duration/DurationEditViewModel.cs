@@ -78,7 +78,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.Duration
         /// Seconds stay part of the TimeSpan even when hidden; they simply keep their initialized
         /// value.
         /// </summary>
-        public bool SecondsVisibility => !FormatOption.HasFlag(FormatOption.DurationHideSeconds);
+        public bool SecondsVisibility => !FormatOption.HasFlag(FormatOption.HIDE_SECONDS);
         public int DayMaxValue => 999;
         public int DayMinValue => 0;
         public int HourMaxValue => GetHourMaxValue();

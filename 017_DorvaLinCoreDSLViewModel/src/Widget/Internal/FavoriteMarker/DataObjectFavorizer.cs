@@ -63,7 +63,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
         #region Methods
 
         /// <summary>
-        /// Returns Unset when the local backend throws, so callers never see a BackendException
+        /// Returns NotFavorized when the local backend throws, so callers never see a BackendException
         /// here.
         /// </summary>
         public async Task<FavorizationState> GetFavorizationStateAsync(ICoreDataObject favorizableObject)
@@ -83,7 +83,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
         {
             // Only documents need file handling; other object types go straight to saving the
             // flag.
-            if (dataObject.ObjectTypeName == ObjectTypeName.Document)
+            if (dataObject.ObjectTypeName == ObjectTypeNames.Document)
             {
                 var documentFile = await _documentFileService.GetReadOnlyFileAsync(dataObject);
                 if (documentFile == null)
@@ -96,7 +96,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
                 if (documentFile.IsArchiveFile)
                 {
                     await _documentFileService.DownloadWithProgressAsync(documentFile);
-                    if (documentFile.DownloadState == DocumentFileDownloadState.Error)
+                    if (documentFile.DownloadState == DocumentFileDownloadState.Failed)
                     {
                         // A failed download aborts before the flag is saved, so a favorite never
                         // exists without its offline file.
@@ -181,15 +181,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
                 await
                     _synchronizationManager
                         .QueueSync(new SyncConfig(
-                            SyncType.DataSyncUp,
-                            SyncScope.Self,
-                            SyncTrigger.FavorizeBackendObject));
+                            SyncType.Push,
+                            SyncScope.DataObjects,
+                            SyncTrigger.FavoriteChanged));
 
                 _synchronizationManager
                     .QueueSync(new SyncConfig(
-                        SyncType.DataSyncDown,
-                        SyncScope.Self,
-                        SyncTrigger.FavorizeBackendObject))
+                        SyncType.Pull,
+                        SyncScope.DataObjects,
+                        SyncTrigger.FavoriteChanged))
                     .Forget();
 
                 // An object being edited keeps its own IsFavorite value; only the local store is

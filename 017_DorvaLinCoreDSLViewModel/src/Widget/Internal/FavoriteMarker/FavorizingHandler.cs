@@ -407,13 +407,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
 
         private void OnSyncStateChanged(object sender, SyncExecutionStateChangedEventArgs eventArgs)
         {
-            // Only successful execution syncs that include data objects can change favourite
-            // states. Syncs started by favourite management are skipped because marking and
-            // unmarking already invalidate their own type.
-            if (eventArgs.NewState != SyncExecutionState.Successful ||
-                eventArgs.Config.Type != SyncType.Execution ||
+            // Only successful quick or full syncs (Full carries the Quick bit) that include data
+            // objects can change favourite states. Syncs started by a favourite change are skipped
+            // because marking and unmarking already invalidate their own type.
+            if (eventArgs.NewState != SyncExecutionState.Succeeded ||
+                !eventArgs.Config.Type.HasFlag(SyncType.Quick) ||
                 !eventArgs.Config.IncludesDataObjects ||
-                eventArgs.Config.Trigger == SyncTrigger.FavoriteManagement)
+                eventArgs.Config.Trigger == SyncTrigger.FavoriteChanged)
             {
                 return;
             }

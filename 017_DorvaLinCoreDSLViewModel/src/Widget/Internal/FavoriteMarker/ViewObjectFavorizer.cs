@@ -84,8 +84,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
             await UpdateViewFavoriteAsync(viewObject, true);
             // Awaited, unlike in Unfavorize, so the checks below read the state after the queued
             // sync has been handled.
-            await _syncManager.QueueSync(new SyncConfig(SyncType.Repository, SyncScope.FavoriteViews,
-                SyncTrigger.Favorization));
+            await _syncManager.QueueSync(new SyncConfig(SyncType.SynchronizeAllViews, SyncScope.DataObjects,
+                SyncTrigger.FavoriteChanged));
 
             return await CheckViewsAfterFavorization(viewObject);
         }
@@ -182,8 +182,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker
             await UpdateViewFavoriteAsync(coreViewObject, false);
             // The sync is not awaited; the caller returns once the local state is written, and any
             // failure of this sync is not observed here.
-            _syncManager.QueueSync(new SyncConfig(SyncType.Repository, SyncScope.FavoriteViews,
-                SyncTrigger.Favorization)).Forget();
+            _syncManager.QueueSync(new SyncConfig(SyncType.SynchronizeAllViews, SyncScope.DataObjects,
+                SyncTrigger.FavoriteChanged)).Forget();
         }
 
         private async Task UpdateViewFavoriteAsync(ICoreViewObject coreViewObject, bool newIsFavorite)

@@ -210,9 +210,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ImageQuality
 
             _popIsUpOpen = true;
             var popupViewModel = _popupViewModelFactory.CreateFromWidget(SelectorViewModel,
-                                                                         configuration: null,
-                                                                         header: Title,
-                                                                         popupButtons: new DialogPopupButton[] { new DialogPopupCloseButton() });
+                                                                         contentWidgetDefinition: null,
+                                                                         title: Title,
+                                                                         buttons: new DialogPopupButton[] { new DialogPopupCloseButton() });
             // Closing the popup in any way clears the flag so the selector can be opened again.
             popupViewModel.OnClosed += OnSelectorCanceled;
             _windowManager.ShowPopup(popupViewModel);

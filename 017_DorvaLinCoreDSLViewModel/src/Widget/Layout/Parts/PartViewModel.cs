@@ -155,7 +155,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Parts
 
                     // The initial value comes from the target, so the child's NeedsScroller
                     // overwrites this part's default of true.
-                    _needsScrollerPropertyChain = PropertyChain.Create<bool>(PropertyChainDirection.TwoWayIfPossible, PropertyChainInitialUpdate.FromTargetSetting, () => NeedsScroller == conditionalScrollingWidgetViewModel.NeedsScroller);
+                    _needsScrollerPropertyChain = PropertyChain.Create(PropertyChainDirection.TwoWay, PropertyChainInitialUpdate.RightToLeft, () => NeedsScroller == conditionalScrollingWidgetViewModel.NeedsScroller);
 
                     _attachedToChildNeedsScroller = true;
                 }

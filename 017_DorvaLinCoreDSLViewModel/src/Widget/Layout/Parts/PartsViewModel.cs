@@ -259,7 +259,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Parts
 
             // Compares by reference, so a refresh that yields the same part instances in the same
             // order leaves Parts, the selector and the selection untouched.
-            if (Parts.SequenceEqual(visibleParts, ReferenceEqualityComparer.Default))
+            if (Parts.SequenceEqual(visibleParts, VelreRa.Collection.ReferenceEqualityComparer.Default))
             {
                 return;
             }
@@ -362,6 +362,26 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Parts
 
         public ICommand OpenPartSelectorCommand => new SimpleCommand(OpenPartSelector);
 
+        /// <summary>
+        /// Lists the visible parts in a selector popup; choosing one closes the popup and selects it.
+        /// </summary>
+        private void OpenPartSelector()
+        {
+            PopupViewModel popup = null;
+            PartSelectorItem[] items = Parts.Select(part => new PartSelectorItem(part)).ToArray();
+            var selector = new SelectorViewModel(
+                new SimpleCommand<PartSelectorItem>(item =>
+                {
+                    popup?.Close();
+                    SelectPart(item.Part);
+                }),
+                items,
+                items.FirstOrDefault(item => item.Part == SelectedPart));
+
+            popup = _popupViewModelFactory.CreateFromWidget(selector, null, null, Array.Empty<Framework.Layout.Popup.Button.DialogPopupButton>());
+            _windowManager.ShowPopup(popup);
+        }
+
         private void UpdatePartSelectorVisibility()
         {
             PartSelectorVisibility = GetPartSelectorVisibility();
@@ -383,7 +403,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Parts
             }
             switch (Definition.PartsVisibilityMode)
             {
-                case PartsVisibilityMode.Visible:
+                case PartsVisibilityMode.Always:
                     return CrossViewVisibility.Visible;
                 case PartsVisibilityMode.Collapsed:
                     return CrossViewVisibility.Collapsed;
@@ -419,7 +439,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Parts
         {
             PartsLayouter.EnableConditionalScroller();
 
-            _needsRootScrollerPropertyChain = PropertyChain.Create(PropertyChainDirection.OneWay, PropertyChainInitialUpdate.Immediately,
+            _needsRootScrollerPropertyChain = PropertyChain.Create(PropertyChainDirection.RightToLeft, PropertyChainInitialUpdate.RightToLeft,
                 () => NeedsScroller == Layouter.NeedsScroller);
         }
 
@@ -442,7 +462,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Parts
                 return;
             }
 
-            _selectedPartNeedsScrollerPropertyChain = PropertyChain.Create(PropertyChainDirection.OneWay, PropertyChainInitialUpdate.Immediately,
+            _selectedPartNeedsScrollerPropertyChain = PropertyChain.Create(PropertyChainDirection.RightToLeft, PropertyChainInitialUpdate.RightToLeft,
                 () => PartsLayouter.CurrentPartNeedsScroller == partViewModel.NeedsScroller);
         }
 

@@ -44,7 +44,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List.DossierList
     /// <summary>
     /// This class represents the ViewModel to the DossierList.
     /// </summary>
-    public class DossierListViewModel : WidgetViewModel<IDossierListDefinition>, IMassDataListViewModel, IEmbeddedListViewModel
+    public class DossierListViewModel : WidgetViewModel<IDossierListDefinition>, IMassDataListViewModel, IEmbeddedListViewModel, IMassDataContextItemViewerViewModel
     {
         private readonly ICommandHandlerFactory _commandHandlerFactory;
         private readonly IWindowManager _windowManager;
@@ -317,7 +317,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List.DossierList
         {
             // Types without a known definition are dropped, and the rest are sorted by plural
             // display name.
-            return from definition in objectTypes.SelectByTry(TryGetObjectTypeDefinition)
+            return from definition in objectTypes.SelectByTry<ObjectType, IObjectTypeDefinition>(TryGetObjectTypeDefinition)
                    orderby definition.DisplayNamePlural ascending
                    select definition;
         }
@@ -414,7 +414,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List.DossierList
 
         private void NavigateToDossierList(DossierListNavigationTarget target, ObjectType objectType)
         {
-            var intentProperty = new IntentProperty("smartdesign.base.ShowTable", FormState.Open);
+            var intentProperty = new IntentProperty("smartdesign.base.ShowTable", FormState.Read);
 
             OwnerForm?.Navigate(
                 intentProperty,
@@ -465,7 +465,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List.DossierList
             ContextItemDefinition definition;
             // Overall and corporate group dossiers query records through a dossier filter over all
             // accessible teams; other dossier types follow the links of the source record.
-            if (_contextItem.DossierType == DossierType.OverallDossier || _contextItem.DossierType == DossierType.CorporateGroupDossier)
+            if (_contextItem.DossierType == DossierType.AddressOverall || _contextItem.DossierType == DossierType.AddressCorporateGroup)
             {
                 definition = new DataObjectMassDataContextItemDefinition(objectType)
                 {
@@ -506,10 +506,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List.DossierList
             string dossierType;
             switch (_contextItem.DossierType)
             {
-                case DossierType.OverallDossier:
+                case DossierType.AddressOverall:
                     dossierType = "OVERALL";
                     break;
-                case DossierType.CorporateGroupDossier:
+                case DossierType.AddressCorporateGroup:
                     dossierType = "CORPORATEGROUP";
                     break;
                 // Any dossier type other than overall and corporate group is queried as a single

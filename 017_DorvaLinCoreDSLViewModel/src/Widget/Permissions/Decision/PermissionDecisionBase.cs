@@ -28,7 +28,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Decision
 
 			// An empty invited role never matches, so a permission with an empty role is not
 			// treated as invited.
-			return !invitedRole.IsEmpty && invitedRole.Equals(permission.Role);
+			return !invitedRole.IsEmpty && invitedRole.Equals(PermissionRole.CreateFromTag(permission.Role));
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Decision
 		/// </summary>
 		public override bool IsParticipant(Permission permission)
 		{
-			return permission.Role.Equals(ParticipantRole);
+			return PermissionRole.CreateFromTag(permission.Role).Equals(ParticipantRole);
 		}
 
 		public override bool IsPermissionOwner(Permission permission)
@@ -32,7 +32,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Decision
 			//right now ony appointment has participant role
 			if(objectTypeName == ObjectTypeNames.Appointment)
 			{
-				return permission.Role.Equals(ParticipantRole);
+				return PermissionRole.CreateFromTag(permission.Role).Equals(ParticipantRole);
 			}
 
 			return false;

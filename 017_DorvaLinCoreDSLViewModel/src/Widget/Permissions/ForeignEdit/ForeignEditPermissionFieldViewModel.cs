@@ -156,13 +156,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.ForeignEdit
         }
 
         /// <summary>
-        /// Picks the highest available level type; it is applied only when above Reviewer, so a
-        /// record whose levels top out at Reviewer stays unchanged.
+        /// Picks the highest available level type; it is applied only when above Read, so a
+        /// record whose levels top out at Read stays unchanged.
         /// </summary>
         private void SetForeignAccessPermissionToMax()
         {
             var maxLevel = DataObject.Permissions.ForeignAccess.AvailableLevels.OrderByDescending(level => level.Type).FirstOrDefault();
-            if (maxLevel == null || maxLevel.Type <= CoreForeignAccessPermissionLevelType.Reviewer)
+            if (maxLevel == null || maxLevel.Type <= CoreForeignAccessPermissionLevelType.Read)
             {
                 return;
             }
@@ -183,7 +183,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.ForeignEdit
         }
 
         /// <summary>
-        /// In edit mode with a foreign level below Controller, someone must hold a direct
+        /// In edit mode with a foreign level below Edit, someone must hold a direct
         /// Edit-or-higher right; otherwise the current user gets the highest such level.
         /// </summary>
         private void EnsureHasUsersWithEditRight()
@@ -192,16 +192,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.ForeignEdit
             {
                 return;
             }
-            // Controller or higher for others already grants editing, so no direct entry is
+            // Edit or higher for others already grants editing, so no direct entry is
             // needed.
-            if (DataObject.Permissions.ForeignAccess.Level.Type >= CoreForeignAccessPermissionLevelType.Controller)
+            if (DataObject.Permissions.ForeignAccess.Level.Type >= CoreForeignAccessPermissionLevelType.Edit)
             {
                 return;
             }
 
-            // Contacts and pending invitations do not count as users who can edit.
+            // Resources and pending invitations do not count as users who can edit.
             var hasUsersWithEditRight = DataObject.Permissions.Direct.Entries.Any(entry =>
-                entry.Owner.Type != CorePermissionOwnerType.Contact && entry.Level.Type >= CoreDirectPermissionLevelType.Edit && !entry.Invited);
+                entry.Owner.Type != CorePermissionOwnerType.Resource && entry.Level.Type >= CoreDirectPermissionLevelType.Edit && !entry.Invited);
             if (hasUsersWithEditRight)
             {
                 return;

@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Invitation
     public static class PermissionInvitationUtils
     {
         /// <summary>
-        /// None and NotReacted share the same "no response" label; unknown statuses yield an empty
+        /// Unknown and NoResponse share the same "no response" label; unknown statuses yield an empty
         /// string.
         /// </summary>
         public static string GetInvitationStatusDescription(CorePermissionInvitationStatus invitationStatus)
@@ -22,9 +22,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Invitation
             {
                 case CorePermissionInvitationStatus.Organizer:
                     return Strings.PermissionInvitationStatusOrganizerLabel;
-                case CorePermissionInvitationStatus.NotReacted:
+                case CorePermissionInvitationStatus.NoResponse:
                     return Strings.PermissionInvitationStatusNoResponseLabel;
-                case CorePermissionInvitationStatus.None:
+                case CorePermissionInvitationStatus.Unknown:
                     return Strings.PermissionInvitationStatusNoResponseLabel;
                 case CorePermissionInvitationStatus.Accepted:
                     return Strings.PermissionInvitationStatusAcceptedLabel;
@@ -47,9 +47,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Invitation
         {
             switch (invitationStatus)
             {
-                case CorePermissionInvitationStatus.NotReacted:
+                case CorePermissionInvitationStatus.NoResponse:
                     return "participant_status_open";
-                case CorePermissionInvitationStatus.None:
+                case CorePermissionInvitationStatus.Unknown:
                     return "participant_status_open";
                 case CorePermissionInvitationStatus.Accepted:
                     return "participant_status_yes";
@@ -63,7 +63,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Invitation
         }
 
         /// <summary>
-        /// The order matters: internal statuses mark every invited owner as NotReacted first, then
+        /// The order matters: internal statuses mark every invited owner as NoResponse first, then
         /// the external pass replaces that with the recorded answer where one exists.
         /// </summary>
         public static void ApplyInternalAndExternalInvitationStatuses(ICoreDataObject coreDataObject, IReadOnlyList<IInternalPermissionItemViewModel> permissionItemViewModels)
@@ -90,14 +90,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Invitation
             {
                 if (invitedGuids.Contains(permissionItemViewModel.OwnerGuid))
                 {
-                    permissionItemViewModel.SetInvitationStatus(CorePermissionInvitationStatus.NotReacted);
+                    permissionItemViewModel.SetInvitationStatus(CorePermissionInvitationStatus.NoResponse);
                 }
             }
         }
 
         /// <summary>
         /// Overwrites any status set from the direct entries, so external answers such as Accepted
-        /// or Declined take priority over NotReacted. Items with no matching external entry keep
+        /// or Declined take priority over NoResponse. Items with no matching external entry keep
         /// whatever status they already had.
         /// </summary>
         public static void ApplyExternalInvitationStatuses(ICoreDataObject coreDataObject, IEnumerable<IInternalPermissionItemViewModel> permissionItemViewModels)
@@ -114,7 +114,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Invitation
             // ToDictionarySafe is used because one owner may appear in several external entries.
             var externalInvitationStatuses = coreDataObject.Permissions.External.Entries
                 .Where(entry => entry.IsInternalOwner && entry.OwnerGuid != null)
-                .ToDictionarySafe(entry => entry.OwnerGuid!, entry => entry);
+                .ToDictionarySafe(entry => entry.OwnerGuid!);
 
             foreach (var permissionItemViewModel in permissionItemViewModels)
             {

@@ -42,7 +42,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Validation
             }
             else if (!PermissionSelectingViewModel.ForeignEditPermission.IsAdvancedOrMoreEditable())
             {
-                if (selectedItems.Where(item => item.Object.UserType != UserType.Internal)
+                if (selectedItems.Where(item => item.Object.UserType != UserType.User)
                     .TryGetSingle(out var externalItem))
                     PermissionSelectingViewModel.Disable(externalItem.Yield());
             }

@@ -19,12 +19,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Validation
         }
 
         /// <summary>
-        /// Only a responsibility right counts, and not when it carries an invited role or belongs
+        /// Only a full access right (the responsible one) counts, and not when it carries an invited role or belongs
         /// to a resource owner on a record that is not advanced-editable.
         /// </summary>
         public override bool IsPartOfAtLeastOneOf(ICoreDataObject coreDataObject, Permission permission)
         {
-            return permission.AccessRight == PermissionRight.Responsibility
+            return permission.AccessRight == Permission.Right.Full
                    && !_permissionDecision.HasInvitedRole((coreDataObject as ICoreXrmObject)?.ObjectTypeName,
                        permission)
                    && !IsResourceOfNonForeignEditableRecord(coreDataObject, permission);
@@ -41,19 +41,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Validation
                    permission.RightOwnerGguid != null &&
                    coreDataObject.Permissions.Direct.AvailablePermissionOwners
                        .TryGetByGuid(permission.RightOwnerGguid, out var permissionOwner) &&
-                   permissionOwner.Type == CorePermissionOwnerType.ResourceOwner;
+                   permissionOwner.Type == CorePermissionOwnerType.Resource;
         }
 
         /// <summary>
-        /// Asks whether a responsibility permission with an empty role is handled by the current
+        /// Asks whether a full access permission with an empty role is handled by the current
         /// target.
         /// </summary>
         public override bool NeedAtLeastOneSelected => PermissionSelectingViewModelValidatorTarget
             .IsHandledByMe(
                 new Permission
                 {
-                    AccessRight = PermissionRight.Responsibility,
-                    Role = PermissionRole.Empty
+                    AccessRight = Permission.Right.Full,
+                    Role = PermissionRole.Empty.ToTag()
                 });
     }
 }

@@ -57,7 +57,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Validation
         /// <summary>
         /// True only when the target handles the participant role.
         /// </summary>
-        public override bool NeedAtLeastOneSelected => PermissionSelectingViewModelValidatorTarget.IsHandledByMe(new Permission { Role = TortaVelPermissionDecision.ParticipantRole });
+        public override bool NeedAtLeastOneSelected => PermissionSelectingViewModelValidatorTarget.IsHandledByMe(new Permission { Role = TortaVelPermissionDecision.ParticipantRole.ToTag() });
 
         public override bool ShouldDisableCurrentUser => true;
 
@@ -65,7 +65,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Validation
 
         private void PutCurrentUserToFullAccess()
         {
-            _permissions.Add(new Permission { RightOwnerGguid = _session.Owner.Guid, AccessRight = PermissionRight.Full, Role = PermissionRole.Empty });
+            _permissions.Add(new Permission { RightOwnerGguid = _session.Owner.Guid, AccessRight = Permission.Right.Full, Role = PermissionRole.Empty.ToTag() });
         }
 
         private bool CurrentUserIsMissing()

@@ -31,8 +31,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField
 
 		private class SearchFieldTagSuggestionItemRenderer : ViewRendererBase, IBindableRenderer
 		{
-			private static readonly CrossFont TitleFont = CrossFont.Create(Dimensions.TagSuggestionItemTitleFontSize, CrossFontStyle.Normal);
-			private static readonly CrossFont CategoryFont = CrossFont.Create(Dimensions.TagSuggestionItemCategoryFontSize, CrossFontStyle.Normal);
+			private static readonly CrossFont TitleFont = CrossFont.Create(Dimensions.TagSuggestionItemTitleFontSize, CrossFontStyle.Light);
+			private static readonly CrossFont CategoryFont = CrossFont.Create(Dimensions.TagSuggestionItemCategoryFontSize, CrossFontStyle.Light);
 
 			/// <summary>
 			/// Each item renderer loads its own instance of the icon.
@@ -140,7 +140,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField
 						Colors.ListWidgetItemMainText,
 						CrossTextHorizontalAlignment.Left,
 						CrossTextVerticalAlignment.Middle,
-						CrossTextOptions.Truncate);
+						CrossTextOptions.Ellipsize);
 				}
 				else
 				{
@@ -165,7 +165,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField
 						Colors.ListWidgetItemMainText,
 						CrossTextHorizontalAlignment.Left,
 						CrossTextVerticalAlignment.Top,
-						CrossTextOptions.Truncate);
+						CrossTextOptions.Ellipsize);
 					// The icon and category text are drawn below the title, sharing the same top.
 					contentTop += titleHeight;
 
@@ -188,7 +188,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField
 						Colors.ListWidgetItemSecondaryText,
 						CrossTextHorizontalAlignment.Left,
 						CrossTextVerticalAlignment.Middle,
-						CrossTextOptions.Truncate);
+						CrossTextOptions.Ellipsize);
 				}
 			}
 		}

@@ -37,7 +37,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
             configurator
                 .WithTitle(_title)
                 .WithStyle(FormStyle.Overlay)
-                .WithToolbarButton(Alignment.Left, new SimpleCommand(Cancel), Strings.DialogClose)
+                .WithToolbarButton(Alignment.LEFT, new SimpleCommand(Cancel), Strings.DialogClose)
                 .WithRootWidget(() => configurator.AddWidget(_smartSearchFieldListViewModel));
         }
 
@@ -45,7 +45,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
         {
             // The result carries the item's data object, which the opener reads back as an
             // ICoreDataObject.
-            Close(ModalFormResult.CreateWithResultObject(listItem.Object, ModalFormResultType.Ok));
+            Close(ModalFormResult.CreateWithResultObject(listItem.Object, ModalFormResultType.Positive));
         }
 
         private void Cancel()

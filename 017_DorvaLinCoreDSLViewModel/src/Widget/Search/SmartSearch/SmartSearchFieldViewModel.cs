@@ -130,7 +130,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
                     viewModel))
                 .ShowModalAsync();
 
-            if (result?.Type == ModalFormResultType.Ok)
+            if (result?.Type == ModalFormResultType.Positive)
             {
                 // Any result object that is not an ICoreDataObject is ignored and nothing is
                 // navigated.

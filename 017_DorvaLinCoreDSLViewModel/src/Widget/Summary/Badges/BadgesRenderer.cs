@@ -17,7 +17,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Badges
     public class BadgesRenderer : ViewRendererBase, IBindableRenderer
     {
         private IEnumerable<IBadgeViewModel> _badges;
-        private readonly CrossFont _badgeFont = CrossFont.Create(CrossFontSize.Small, CrossFontStyle.Normal);
+        private readonly CrossFont _badgeFont = CrossFont.Create(CrossFontSize.Small, CrossFontStyle.Light);
 
         private readonly List<RenderableBadge> _badgeList = new List<RenderableBadge>();
 
@@ -58,7 +58,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Badges
                     continue;
                 }
                 canvas.DrawRectangle(badge.Rect, CrossPen.Clear, CrossBrush.CreateSolid(badge.BackgroundColor), 0d);
-                canvas.DrawText(badge.Text, badge.Rect, _badgeFont, badge.TextColor, CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Center, CrossTextOptions.SingleLine);
+                canvas.DrawText(badge.Text, badge.Rect, _badgeFont, badge.TextColor, CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Middle, CrossTextOptions.None);
             }
         }
 
@@ -151,7 +151,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Badges
 
             // In Exactly mode the given width is reported; otherwise it is the right edge of the
             // widest line.
-            return new CrossSize(widthSpec.Mode == CrossDimensionSpecMode.Exactly ? totalWidth : System.Linq.Enumerable.Max<RenderableBadge>(_badgeList, badge =>badge.Rect.Right), System.Linq.Enumerable.Max<RenderableBadge>(_badgeList, badge =>badge.Rect.Bottom));
+            return new CrossSize(widthSpec.Mode == CrossDimensionSpecMode.Exact ? totalWidth : System.Linq.Enumerable.Max<RenderableBadge>(_badgeList, badge =>badge.Rect.Right), System.Linq.Enumerable.Max<RenderableBadge>(_badgeList, badge =>badge.Rect.Bottom));
         }
 
         private void CalculateBadgeSizes(ICrossMeasuringCanvas measuringCanvas)

@@ -183,7 +183,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Progress
 
             var textSize = measuringCanvas.MeasureText(Strings.Strings.NoDataRecordsAvailableMessage,
                                                        CrossFont.Create(EMPTY_MESSAGE_TEXT_SIZE,
-                                                                        CrossFontStyle.Italic));
+                                                                        CrossFontStyle.LightItalic));
             _progressRect = new CrossRect(CrossPoint.Origin,
                                           new CrossSize(sizeSpec.WidthSpec.Dimension,
                                                         Math.Max(textSize.Height + EMPTY_MESSAGE_PADDING_TOP, EMPTY_MESSAGE_MIN_HEIGHT)));
@@ -306,17 +306,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Progress
             if (_progressFontSize == null)
                 _progressFontSize = ScaleFont(canvas, _circleRadius, FormattedProgress);
 
-            canvas.DrawText(FormattedProgress, textBoundingBox, CrossFont.Create(_progressFontSize.Value, CrossFontStyle.Italic), Colors.ProgressWidgetValueColor,
-                            CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Center, CrossTextOptions.Default);
+            canvas.DrawText(FormattedProgress, textBoundingBox, CrossFont.Create(_progressFontSize.Value, CrossFontStyle.LightItalic), Colors.ProgressWidgetValueColor,
+                            CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Middle, CrossTextOptions.None);
         }
 
         private void DrawEmptyMessage(ICrossCanvas canvas)
         {
             // The text is pushed 20 down inside the rect measured with that padding included.
             var noRecordsFoundRect = _progressRect.Offset(0, EMPTY_MESSAGE_PADDING_TOP);
-            canvas.DrawText(Strings.Strings.NoDataRecordsAvailableMessage, noRecordsFoundRect, CrossFont.Create(EMPTY_MESSAGE_TEXT_SIZE, CrossFontStyle.Italic),
+            canvas.DrawText(Strings.Strings.NoDataRecordsAvailableMessage, noRecordsFoundRect, CrossFont.Create(EMPTY_MESSAGE_TEXT_SIZE, CrossFontStyle.LightItalic),
                             Colors.ProgressWidgetEmptyMessageColor, CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Top,
-                            CrossTextOptions.Multiline);
+                            CrossTextOptions.WordWrap);
         }
     }
 }

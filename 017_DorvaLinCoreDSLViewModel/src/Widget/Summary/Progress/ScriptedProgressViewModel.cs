@@ -80,7 +80,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Progress
                 _valueEvaluator =
                     _scriptEvaluatorFactory.CreateForScriptableProperty<int?>(() => OwnerForm.ScriptContext,
                                                                               Definition.Value,
-                                                                              ScriptEvaluatorOptions.None);
+                                                                              ScriptEvaluatorOptions.Default);
                 _valueEvaluator.ValueChanged += OnValueChanged;
             }
 
@@ -89,7 +89,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Progress
                                                   .For(this, viewModel => viewModel.Color),
                 _scriptEvaluatorFactory.CreateNullableForScriptableProperty(() => OwnerForm?.ScriptContext,
                                                                             Definition?.Color,
-                                                                            ScriptEvaluatorOptions.None))
+                                                                            ScriptEvaluatorOptions.Default))
                                                           .Apply();
         }
 

@@ -5,6 +5,7 @@ using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.Model.Form;
+using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Widget;

@@ -154,7 +154,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
         protected virtual void UpdateInputState()
         {
             // Every state other than ENABLED disables the field.
-            this.Enabled = InputState == FieldInputState.ENABLED;
+            this.Enabled = InputState == FieldInputState.Editable;
         }
 
         public override bool Enabled

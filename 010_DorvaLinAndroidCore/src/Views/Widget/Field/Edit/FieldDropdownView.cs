@@ -26,7 +26,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
 		{
 			Clickable = true;
 			Focusable = true;
-			DescendantFocusability = DescendantFocusability.BlockDescendants;
+			DescendantFocusability = DescendantFocusability.BlocksDescendants;
 
 			// A 1-point padding converted to pixels for the device density, leaving the
 			// background's border visible around the list.

@@ -74,7 +74,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
 
 			// Only the Default input state counts as editable; every other state uses the disabled
 			// text color for both lines.
-			bool editable = InputState == FieldInputState.Default;
+			bool editable = InputState == FieldInputState.Editable;
 
 			void UpdateTextColor(int id, Color editableColor)
 			{

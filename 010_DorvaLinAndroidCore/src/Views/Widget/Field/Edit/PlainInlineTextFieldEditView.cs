@@ -49,7 +49,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
         // ============================================================================================================
         // BaseDirectlyEditableFieldEditView
         // ============================================================================================================
-        protected override void AdditionalBindings(BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, TextFieldViewModel> set)
+        protected override void AdditionalBindings(Cirrious.MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, TextFieldViewModel> set)
         {
             set.Bind(this).For(view => view.MaximumLength).To(vm => vm.MaxLength).OneWay();
 
@@ -57,7 +57,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
             set.Bind(ValueLabelContainerView.ValueView).For(view => view.EditingFinishedCommand).To(vm => vm.EditingFinishedCommand).OneWay();
         }
 
-        protected override void ValueBinding(BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, TextFieldViewModel> set)
+        protected override void ValueBinding(Cirrious.MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, TextFieldViewModel> set)
         {
             // Two-way on the unformatted text, so what the user types goes back to the view model
             // unformatted.

@@ -59,7 +59,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
             return _valueView ?? (_valueView = LayoutInflater.Inflate(Resource.Layout.Widget_Field_PlainTextPreviewContent_Edit, null) as TextView);
         }
 
-        protected override void SetContentBindings(BindingContext.MvxFluentBindingDescriptionSet<TextFieldEditView, TextFieldViewModel> set)
+        protected override void SetContentBindings(Cirrious.MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<TextFieldEditView, TextFieldViewModel> set)
         {
             // Bound before the text so the line limit is in place when the text first arrives.
             set.Bind(this).For(view => view.VisibleRows).To(vm => vm.VisibleRows).OneWay();
@@ -67,7 +67,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
             set.Bind(_valueView).For(view => view.Text).To(vm => vm.UnformattedText).OneWay();
         }
 
-        protected override void SetAccessibilityBindings(BindingContext.MvxFluentBindingDescriptionSet<TextFieldEditView, TextFieldViewModel> set)
+        protected override void SetAccessibilityBindings(Cirrious.MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<TextFieldEditView, TextFieldViewModel> set)
         {
             base.SetAccessibilityBindings(set);
 

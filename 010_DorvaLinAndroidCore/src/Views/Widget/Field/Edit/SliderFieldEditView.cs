@@ -24,7 +24,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
     /// <summary>
     /// Registered as the default editor for slider fields in the default form state and style.
     /// </summary>
-    [WidgetViewFor(typeof(SliderFieldViewModel), FormState.Default, FormStyle.Default)]
+    [WidgetViewFor(typeof(SliderFieldViewModel), FormState.Read, FormStyle.Default)]
     class SliderFieldEditView : BaseDirectlyEditableFieldEditView<SliderFieldViewModel>
     {
         /// <summary>
@@ -204,17 +204,17 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
             ValueLabelContainerView.RemoveCaption();
         }
 
-        protected override void CaptionBinding(BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, SliderFieldViewModel> set)
+        protected override void CaptionBinding(Cirrious.MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, SliderFieldViewModel> set)
         {
             set.Bind(_captionView).For(v => v.Text).To(vm => vm.Title).OneWay();
         }
 
-        protected override void CaptionIsVisibleBinding(BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, SliderFieldViewModel> set)
+        protected override void CaptionIsVisibleBinding(Cirrious.MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, SliderFieldViewModel> set)
         {
             set.Bind(_captionView).For(t => t.Visibility).To(vm => vm.IsCaptionVisible).WithConversion("Visibility").OneWay();
         }
 
-        protected override void AdditionalBindings(BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, SliderFieldViewModel> set)
+        protected override void AdditionalBindings(Cirrious.MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, SliderFieldViewModel> set)
         {
             // Keeps the base bindings before adding the slider bindings.
             base.AdditionalBindings(set);
@@ -232,12 +232,12 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
             set.Bind(ValueLabelContainerView.ValueView).For(view => view.EditingFinishedCommand).To(vm => vm.EditingFinishedCommand).OneWay();
         }
 
-        protected override void FieldStateBinding(BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, SliderFieldViewModel> set)
+        protected override void FieldStateBinding(Cirrious.MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, SliderFieldViewModel> set)
         {
             set.Bind(this).For(view => view.FieldState).To(vm => vm.FieldState).OneWay();
         }
 
-        protected override void SublabelBindings(BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, SliderFieldViewModel> set)
+        protected override void SublabelBindings(Cirrious.MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<BaseFieldEditView, SliderFieldViewModel> set)
         {
             set.Bind(_sublabelView.IconView).For("DrawableName").To(vm => vm.SublabelIcon).OneWay();
             set.Bind(_sublabelView).For(view => view.Text).To(vm => vm.SublabelText).OneWay();
@@ -315,7 +315,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
         {
             // The same tint is used for thumb, progress and background track, so the whole SeekBar
             // shows a single colour.
-            var colorState = ColorStateList.ValueOf(InputState == FieldInputState.Enabled ? SliderColor.ToAndroidColor() : Colors.SliderFieldDisabledColor.ToAndroidColor());
+            var colorState = ColorStateList.ValueOf(InputState == FieldInputState.Editable ? SliderColor.ToAndroidColor() : Colors.SliderFieldDisabledColor.ToAndroidColor());
 
             _seekBarView.ThumbTintList = colorState;
             _seekBarView.ProgressTintList = colorState;

@@ -22,7 +22,6 @@ using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using Color = DorvaLin.Core.Base.Resource.Color;
-using DorvaLin.Android.Core.Resources;
 
 namespace DorvaLin.Android.Core.Views.Widget.Field.Read
 {
@@ -107,7 +106,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
 
       // The colour binding exists only when the subclass turns on colouring, so that ValueColor
       // never builds a colour view otherwise.
-      if (ValueColoring != FieldValueColoring.Disabled)
+      if (ValueColoring != FieldValueColoring.None)
       {
         set.Bind(this).For(view => view.ValueColor).To((TViewModelType vm) => vm.ValueColor).OneWay();
       }
@@ -402,7 +401,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
           // In background mode the row moves down 1 point, and the icon moves with it. The colour
           // rect is only anchored here and gets its right and bottom edges after the value is
           // measured.
-          case FieldValueColoring.Backgrounded:
+          case FieldValueColoring.Background:
             var offset = Context.ConvertPointsToPixels(1);
             currentTop += offset;
             _iconRect?.Offset(0, offset);
@@ -414,7 +413,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
             insets.Item3 += _colorInsets.Right;
             insets.Item4 += _colorInsets.Bottom;
             break;
-          case FieldValueColoring.Marginal:
+          case FieldValueColoring.Bar:
             var s = Context.ConvertPointsToPixels(Dimensions.FieldWidgetColoredBarWidth);
             var o = Context.ConvertPointsToPixels(Dimensions.FieldWidgetColoredBarSpacing);
             // The marginal bar starts half the top padding down for a TextView, to line up roughly
@@ -440,12 +439,12 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
         {
           // An empty value keeps a zero-width background, so no coloured strip is drawn for blank
           // text.
-          case FieldValueColoring.Backgrounded:
+          case FieldValueColoring.Background:
             // Value width with right inset.
             var right = valuePresenterHorizontalMeasuredBounds.Width() > 0 ? valuePresenterHorizontalMeasuredBounds.Right + _colorInsets.Right : _colorRect.Left;
             _colorRect.Set(_colorRect.Left, _colorRect.Top, right, valuePresenterHorizontalMeasuredBounds.Bottom + _colorInsets.Bottom);
             break;
-          case FieldValueColoring.Marginal:
+          case FieldValueColoring.Bar:
             // The bar height follows the measured value, so it is only known after measuring.
             _colorRect.Set(_colorRect.Left, _colorRect.Top, _colorRect.Right, valuePresenterHorizontalMeasuredBounds.Bottom);
             break;
@@ -522,7 +521,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
       set { _valueColor = value; UpdateValueColor(); }
     }
 
-    protected virtual FieldValueColoring ValueColoring => FieldValueColoring.Disabled;
+    protected virtual FieldValueColoring ValueColoring => FieldValueColoring.None;
 
     private void UpdateValueColor()
     {
@@ -536,7 +535,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
       _colorView.SetBackgroundColor(ValueColor.HasValue ? ValueColor.Value.ToAndroidColor() : global::Android.Graphics.Color.Transparent);
       // The background mode also changes the text colour for contrast and enables padding insets
       // that are used on the next measure.
-      if (ValueColoring == FieldValueColoring.Backgrounded)
+      if (ValueColoring == FieldValueColoring.Background)
       {
         UpdateValueForegroundColor();
         // Color insets configuration

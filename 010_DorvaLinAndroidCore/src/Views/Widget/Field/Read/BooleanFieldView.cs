@@ -55,7 +55,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
 
         protected override FieldValueColoring ValueColoring
         {
-            get { return FieldValueColoring.ValueWidget; }
+            get { return FieldValueColoring.Background; }
         }
 
         /// <summary>

@@ -3,8 +3,6 @@ using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
-using DorvaLin.Android.Core.Views.Behaviors;
-using DorvaLin.Android.Core.Views.Behaviors.ViewFlipper;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ScriptedField;
@@ -50,7 +48,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
         /// Colouring is applied to the value widget, which reaches this view through the foreground
         /// colour override.
         /// </summary>
-        protected override FieldValueColoring ValueColoring => FieldValueColoring.ValueWidget;
+        protected override FieldValueColoring ValueColoring => FieldValueColoring.Background;
 
         public FieldDisplayValueView(Context context)
             : base(context)

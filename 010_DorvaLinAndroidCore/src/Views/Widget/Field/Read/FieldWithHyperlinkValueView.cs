@@ -27,14 +27,14 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
             get { return Resource.Layout.Widget_Field_Read_Presenter_DisplayValue; }
         }
 
-        protected override FieldValueColoring ValueColoring => FieldValueColoring.ValueWidget;
+        protected override FieldValueColoring ValueColoring => FieldValueColoring.Background;
 
         public FieldWithHyperlinkValueView(Context context)
             : base(context)
         {
             // Children cannot take focus, so focus stays on the field view itself instead of
             // moving to the link text.
-            DescendantFocusability = DescendantFocusability.BlockDescendants;
+            DescendantFocusability = DescendantFocusability.BlocksDescendants;
             _valueView = FindViewById<TextView>(Resource.Id.fieldWidgetValue);
         }
 

@@ -7,10 +7,8 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using VelreRa.Extensions;
-using DorvaLin.Android.Core.DSL.View;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Bindable;
-using DorvaLin.Android.Core.Views.Widget.Field.Util;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using DorvaLin.Core.Framework.Common;
@@ -20,7 +18,6 @@ using DorvaLin.Core.Framework.Widget.View;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Converters;
 using Cirrious.MvvmCross.Binding.BindingContext;
-using Cirrious.MvvmCross.Binding.Converters;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 
 namespace DorvaLin.Android.Core.Views.Widget.Field.Read

@@ -1,13 +1,9 @@
-using Android.Annotation;
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using DorvaLin.Android.Core.DSL.Drawing;
-using DorvaLin.Android.Core.DSL.View;
 using DorvaLin.Android.Core.Util;
-using DorvaLin.Android.Core.Views.Widget.Field.Util;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using DorvaLin.Core.Framework.Widget.View;
 using Cirrious.CrossCore;

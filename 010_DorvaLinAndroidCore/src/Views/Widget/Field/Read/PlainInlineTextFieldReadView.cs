@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Widget;
-using DorvaLin.Android.Core.Views.Widget.Field.Util;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Binding.BindingContext;

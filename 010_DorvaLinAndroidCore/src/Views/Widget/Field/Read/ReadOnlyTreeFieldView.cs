@@ -12,7 +12,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
 	/// <summary>
 	/// Read-only field whose value is drawn by a tree renderer instead of text.
 	/// </summary>
-	[WidgetViewFor(typeof(ReadOnlyTreeFieldViewModel), FormState.New, FormStyle.Default)]
+	[WidgetViewFor(typeof(ReadOnlyTreeFieldViewModel), FormState.Read, FormStyle.Default)]
 	public class ReadOnlyTreeFieldView : BaseFieldReadView<ReadOnlyTreeFieldViewModel>
 	{
 		private readonly BindableRenderableView _valueView;

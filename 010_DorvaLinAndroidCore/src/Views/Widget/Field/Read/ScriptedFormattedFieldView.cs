@@ -12,6 +12,7 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 using Java.Lang;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Controls.Text;
+using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ScriptedField;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ScriptedField.Formatted;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ScriptedField.Formatted.Content;
@@ -40,7 +41,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
         private bool _previousNodeWasParagraph;
 
         protected override int ValuePresenterLayoutId => Resource.Layout.Widget_Field_Read_Presenter_DisplayValue;
-        protected override FieldValueColoring ValueColoring => FieldValueColoring.NONE;
+        protected override FieldValueColoring ValueColoring => FieldValueColoring.None;
 
         public RichText Text
         {
@@ -157,7 +158,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
                 // that follows.
                 builder.SetSpan(new StyleSpan(GetStyle(text.Style)), start, end, SpanTypes.ExclusiveExclusive);
 
-                if (text.Style.HasFlag(RichTextTextStyle.CODE))
+                if (text.Style.HasFlag(RichTextTextStyle.Monospace))
                 {
                     builder.SetSpan(CreateMonospaceSpan(), start, end, SpanTypes.ExclusiveExclusive);
                 }
@@ -189,11 +190,11 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
         /// becomes bold italic, and anything else is normal.
         /// </summary>
         private TypefaceStyle GetStyle(RichTextTextStyle style) =>
-            style == RichTextTextStyle.BOLD
+            style == RichTextTextStyle.Bold
                 ? TypefaceStyle.Bold
-                : style == RichTextTextStyle.ITALIC
+                : style == RichTextTextStyle.Italic
                     ? TypefaceStyle.Italic
-                    : style.HasFlag(RichTextTextStyle.BOLD_ITALIC)
+                    : style.HasFlag((RichTextTextStyle.Bold | RichTextTextStyle.Italic))
                         ? TypefaceStyle.BoldItalic
                         : TypefaceStyle.Normal;
 

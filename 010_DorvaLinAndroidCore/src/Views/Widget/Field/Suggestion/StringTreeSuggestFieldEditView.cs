@@ -9,14 +9,13 @@ using DorvaLin.Android.Core.Views.Widget.Field.Edit;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.StringTreeSuggest;
 using DorvaLin.Core.Framework.Widget.View;
-using DorvaLin.Core.Framework.Widget.View.Attributes;
 
 namespace DorvaLin.Android.Core.Views.Widget.Field.Suggestion
 {
 	/// <summary>
 	/// Edit view for the tree-suggest field when the form is editable.
 	/// </summary>
-	[WidgetViewFor(typeof(StringTreeSuggestFieldViewModel), FormState.Editable)]
+	[WidgetViewFor(typeof(StringTreeSuggestFieldViewModel), FormState.Edit)]
 	public class StringTreeSuggestFieldEditView : BaseLabelAndValueFieldEditView<StringTreeSuggestFieldViewModel>
 	{
 		public StringTreeSuggestFieldEditView(Context context) : base(context)

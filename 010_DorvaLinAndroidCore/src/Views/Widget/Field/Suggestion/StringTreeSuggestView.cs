@@ -11,14 +11,13 @@ using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.StringTreeSuggest;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
-using DorvaLin.Core.Framework.Widget.View.Attributes;
 
 namespace DorvaLin.Android.Core.Views.Widget.Field.Suggestion
 {
     /// <summary>
     /// Read-mode view that shows the tree of suggestions directly in the form.
     /// </summary>
-    [WidgetViewFor(typeof(StringTreeSuggestViewModel), FormState.Readable)]
+    [WidgetViewFor(typeof(StringTreeSuggestViewModel), FormState.Read)]
     public class StringTreeSuggestView : BindingOwnerLinearLayout, IBindingOwnerWidgetView
     {
         public StringTreeSuggestView(Context context) : base(context)

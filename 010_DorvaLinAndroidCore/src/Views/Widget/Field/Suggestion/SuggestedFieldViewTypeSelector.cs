@@ -1,4 +1,3 @@
-using DorvaLin.Android.Core.Core;
 using DorvaLin.Android.Core.Views.Widget.Field.Read;
 using System;
 using DorvaLin.Core.DSL.Model.Form;
@@ -6,11 +5,10 @@ using DorvaLin.Core.DSL.ViewModel.Widget.Field.StringTreeSuggest;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.Suggestion;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
-using DorvaLin.Core.Framework.Widget.View.Attributes;
 
 namespace DorvaLin.Android.Core.Views.Widget.Field.Suggestion
 {
-    [WidgetViewTypeSelector(typeof(SuggestedFieldViewModel),FormState.Readable)]
+    [WidgetViewTypeSelector(typeof(SuggestedFieldViewModel),FormState.Read)]
     public class SuggestedFieldViewTypeSelector : IWidgetViewTypeSelector
     {
         /// <summary>
@@ -26,9 +24,9 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Suggestion
 
             switch (widgetViewModel.Mode)
             {
-                case FormState.Readable:
+                case FormState.Read:
                     return viewModel.MultiSelect ? typeof(SuggestedMultiStringFieldView) : typeof(FieldDisplayValueView);
-                case FormState.Editable:
+                case FormState.Edit:
                     return viewModel.MultiSelect ? typeof(SuggestedMultiStringFieldEditView) : typeof(SuggestedFieldEditView);
                 default:
                     // Modes other than Readable and Editable get no view.

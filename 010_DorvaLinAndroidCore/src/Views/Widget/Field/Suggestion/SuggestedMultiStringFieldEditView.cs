@@ -4,11 +4,9 @@ using Android.Views;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
-using DorvaLin.Android.Core.Core;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Custom;
-using DorvaLin.Android.Core.Views.Util.Converter;
 using DorvaLin.Android.Core.Views.Widget.Field.Edit;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
@@ -16,15 +14,12 @@ using DorvaLin.Core.DSL.ViewModel.Widget.Field.StringTreeSuggest;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.Suggestion;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
-using DorvaLin.Core.Framework.Widget.View.Attributes;
-using DorvaLin.Core.Framework.Widget.ViewModel;
 using DorvaLin.Android.Core.Views.Widget.Field.Read;
 using Android.Flexbox;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.ForeignEdit;
 using Android.OS;
 using Java.Lang;
 using Java.Lang.Reflect;
-using DorvaLin.Android.Core.Views.Widget.Field.Picker.Suggest;
 using Android.Flexbox.Extensions;
 
 namespace DorvaLin.Android.Core.Views.Widget.Field.Suggestion

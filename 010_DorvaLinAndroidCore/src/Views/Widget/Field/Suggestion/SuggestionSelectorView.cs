@@ -8,14 +8,9 @@ using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.Suggestion;
 using DorvaLin.Core.Framework.Common.Binding;
-using DorvaLin.Core.Framework.Common.Value;
-using DorvaLin.Core.Framework.Extensions;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Android.Core.Views.Custom;
-using DorvaLin.Core.DSL.ViewModel.Module.General.Plugin;
-using DorvaLin.Core.Framework.Widget.QuestionnaireLayoutEngine;
-using DorvaLin.Android.Core.Drawing.Text.Expression;
 
 namespace DorvaLin.Android.Core.Views.Widget.Field.Suggestion
 {

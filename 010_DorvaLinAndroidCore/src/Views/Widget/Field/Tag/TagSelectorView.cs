@@ -25,7 +25,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Tag
     /// Tag picker for a form field. The list's checked rows follow the view model's Selections, and
     /// typed search text goes to its SearchTerm.
     /// </summary>
-    [WidgetViewFor(typeof(TagSelectorViewModel), FormState.Default, FormStyle.Default)]
+    [WidgetViewFor(typeof(TagSelectorViewModel), FormState.Read, FormStyle.Default)]
     [InflateWidgetView]
     [Register("dorvaLin.android.core.views.widget.field.tag.TagSelectorView")]
     public class TagSelectorView : BindingOwnerLinearLayout, IBindingOwnerWidgetView

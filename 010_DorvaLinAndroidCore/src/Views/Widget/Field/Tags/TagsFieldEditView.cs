@@ -6,7 +6,6 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Android.Core.Views.Widget.Field.Edit;
-using DorvaLin.Core.Base.Extension;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using DorvaLin.Core.DSL.Model.Form;
@@ -21,7 +20,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Tags
     /// Edit state for tag fields: the tags show as flexbox chips, and tapping the value opens the
     /// tag selector.
     /// </summary>
-    [WidgetViewForAttribute(typeof(TagsFieldViewModel), FormState.Edit, FormStyle.Compact)]
+    [WidgetViewForAttribute(typeof(TagsFieldViewModel), FormState.Edit, FormStyle.Default)]
     public class TagsFieldEditView : BaseLabelAndValueFieldEditView<TagsFieldViewModel>
     {
         private readonly FlexboxLayout _flexbox;

@@ -6,7 +6,6 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Android.Core.Views.Widget.Field.Read;
-using DorvaLin.Core.Base.Extension;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using DorvaLin.Core.DSL.Model.Form;
@@ -20,7 +19,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Tags
     /// Read state for tag fields: the value list is shown in a TagContainerView that stretches
     /// horizontally.
     /// </summary>
-    [WidgetViewForAttribute(typeof(TagsFieldViewModel), FormState.SaveState, FormStyle.Compact)]
+    [WidgetViewForAttribute(typeof(TagsFieldViewModel), FormState.Read, FormStyle.Default)]
     public sealed class TagsFieldReadView : BaseFieldReadView<TagsFieldViewModel>
     {
         private readonly TagContainerView _tagContainerView;

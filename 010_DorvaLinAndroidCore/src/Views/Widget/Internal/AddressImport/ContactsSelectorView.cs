@@ -15,7 +15,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal.AddressImport
     /// <summary>
     /// Registers this view for ContactsSelectorViewModel in the default form state and style.
     /// </summary>
-    [WidgetViewFor( typeof( ContactsSelectorViewModel ), FormState.Default, DorvaLin.Core.Framework.Form.FormStyle.Default )]
+    [WidgetViewFor( typeof( ContactsSelectorViewModel ), FormState.Read, DorvaLin.Core.Framework.Form.FormStyle.Default )]
     public class ContactsSelectorView
         : BindingOwnerRelativeLayout
         , IBindingOwnerWidgetView

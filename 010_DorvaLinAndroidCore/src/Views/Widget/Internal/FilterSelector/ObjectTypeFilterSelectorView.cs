@@ -13,7 +13,7 @@ using DorvaLin.Core.Framework.Widget.View;
 
 namespace DorvaLin.Android.Core.Views.Widget.Internal.FilterSelector
 {
-    [WidgetViewFor(typeof(ObjectTypeFilterSelectorViewModel), FormState.Common, FormStyle.Default)]
+    [WidgetViewFor(typeof(ObjectTypeFilterSelectorViewModel), FormState.Read, FormStyle.Default)]
     public class ObjectTypeFilterSelectorView : BindingOwnerRelativeLayout, IBindingOwnerWidgetView, IScrollableWidgetView, IFillerWidgetView
     {
         private ObjectTypeFilterSelectorListView _listView;

@@ -10,7 +10,6 @@ using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Custom;
-using DorvaLin.Android.Core.Views.Util;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal.ImageQuality;
 using DorvaLin.Core.Framework;

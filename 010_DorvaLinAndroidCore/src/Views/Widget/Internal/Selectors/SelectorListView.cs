@@ -23,7 +23,7 @@ using DorvaLin.Core.Framework.Rendering.Renderer;
 
 namespace DorvaLin.Android.Core.Views.Widget.Internal.Selectors
 {
-	[WidgetViewFor(typeof(SelectorListViewModel), FormState.New, FormStyle.Default)]
+	[WidgetViewFor(typeof(SelectorListViewModel), FormState.Read, FormStyle.Default)]
 	public sealed class SelectorListView : BindingOwnerFrameLayout, IBindingOwnerWidgetView, IScrollableWidgetView
 	{
 		private readonly SelectorListRecyclerView _recyclerView;
@@ -60,7 +60,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal.Selectors
 		/// Recycler for the selector items; each row is inflated from the item layout and bound to
 		/// its own item view model.
 		/// </summary>
-		private class SelectorListRecyclerView : BindableLinearRecyclerView<SelectorListItemView>
+		private class SelectorListRecyclerView : BindableRecyclerView<SelectorListItemView>
 		{
 			private readonly LayoutInflater _layoutInflater;
 

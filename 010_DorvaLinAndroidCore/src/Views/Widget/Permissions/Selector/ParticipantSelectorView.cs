@@ -17,7 +17,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions.Selector
     /// <summary>
     /// Reuses the tabbed selector layout from the base class but binds only visibility.
     /// </summary>
-    [WidgetViewFor(typeof(ParticipantSelectorViewModel), FormState.Normal, FormStyle.Content)]
+    [WidgetViewFor(typeof(ParticipantSelectorViewModel), FormState.Read, FormStyle.Content)]
     public class ParticipantSelectorView : PermissionOwnerSelectorView
     {
         public ParticipantSelectorView(Context context) : base(context)

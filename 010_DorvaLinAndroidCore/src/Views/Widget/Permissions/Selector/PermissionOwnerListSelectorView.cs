@@ -16,7 +16,6 @@ using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal.UserSelector;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Selector;
-using DorvaLin.Core.Framework.Service.Event.EventArgs;
 using DorvaLin.Core.Framework.Common.View;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Widget;
@@ -24,7 +23,7 @@ using DorvaLin.Core.Framework.Widget.View;
 
 namespace DorvaLin.Android.Core.Views.Widget.Permissions.Selector
 {
-    [WidgetViewFor(typeof(PermissionOwnerListSelectorViewModelBase), FormState.Normal, FormStyle.Content)]
+    [WidgetViewFor(typeof(PermissionOwnerListSelectorViewModelBase), FormState.Read, FormStyle.Content)]
     public class PermissionOwnerListSelectorView: BindingOwnerRelativeLayout, IBindingOwnerWidgetView, IScrollableWidgetView, IFillerView
     {
         private readonly PermissionOwnerListSelectorListView _listView;

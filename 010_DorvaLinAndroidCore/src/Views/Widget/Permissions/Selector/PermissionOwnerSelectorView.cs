@@ -22,7 +22,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions.Selector
     /// Hosts child pages as tabs; each child view model must be a PermissionSelectorPageViewModel,
     /// or AddOneTab throws.
     /// </summary>
-    [WidgetViewFor(typeof(PermissionOwnerSelectorViewModel), FormState.Normal, FormStyle.Content)]
+    [WidgetViewFor(typeof(PermissionOwnerSelectorViewModel), FormState.Read, FormStyle.Content)]
     public class PermissionOwnerSelectorView : BindingOwnerRelativeLayout, IBindingOwnerWidgetView, IChildOwnerWidgetView,
         IScrollableWidgetView, IFillerView
     {

@@ -9,20 +9,16 @@ using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Microsoft.Maui.Graphics;
 using DorvaLin.Android.Core.Rendering.View;
-using DorvaLin.Android.Core.Util.Layout;
 using DorvaLin.Android.Core.Views.Bindable;
-using DorvaLin.Android.Core.Views.Controls.Click;
 using DorvaLin.Android.Core.Views.Controls.Text;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.DSL.Model.Form;
-using DorvaLin.Core.DSL.Model.Conditions.Text;
-using DorvaLin.Core.DSL.ViewModel.Widget.Label;
 using DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField;
 using DorvaLin.Core.Framework.Widget.View;
 
 namespace DorvaLin.Android.Core.Views.Widget.Search.SearchField
 {
-	[DorvaLin.Core.Framework.Widget.View.WidgetViewFor(typeof(DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField.SearchFieldViewModel), FormState.Display)]
+	[DorvaLin.Core.Framework.Widget.View.WidgetViewFor(typeof(DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField.SearchFieldViewModel), FormState.Read)]
 	public sealed class SearchFieldView : BindingOwnerFrameLayout, IBindingOwnerWidgetView
 	{
 		private readonly SearchBoxControl _searchBox; 

@@ -15,7 +15,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Search.SmartSearch
     /// <summary>
     /// A tappable field that shows a caption and opens the search through OpenSearchCommand.
     /// </summary>
-    [WidgetViewFor(typeof(SmartSearchFieldViewModel), FormState.Normal, FormStyle.Calligraph)]
+    [WidgetViewFor(typeof(SmartSearchFieldViewModel), FormState.Read, FormStyle.Default)]
     public class SmartSearchFieldView : BindingOwnerLinearLayout, IBindingOwnerWidgetView
     {
         public SmartSearchFieldView(Context context) : base(context)

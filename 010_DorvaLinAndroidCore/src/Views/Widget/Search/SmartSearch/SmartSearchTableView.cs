@@ -1,6 +1,5 @@
 using DorvaLin.Core.Framework.Common.View;
 using DorvaLin.Core.Framework.Form;
-using DorvaLin.Core.Framework.Form.View;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch;
@@ -20,7 +19,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Search.SmartSearch
     /// Search screen with an object-type filter; the search runs only through the keyboard action
     /// because the start button is hidden.
     /// </summary>
-    [WidgetViewFor(typeof(SmartSearchTableViewModel), FormState.Normal, FormStyle.Calligraph)]
+    [WidgetViewFor(typeof(SmartSearchTableViewModel), FormState.Read, FormStyle.Default)]
     public class SmartSearchTableView : SmartSearchViewBase
     {
         public SmartSearchTableView(Context context)

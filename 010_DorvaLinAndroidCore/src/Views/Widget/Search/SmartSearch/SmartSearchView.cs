@@ -10,7 +10,6 @@ using DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Core.Framework.Common.View;
-using DorvaLin.Core.Framework.Form.View;
 
 namespace DorvaLin.Android.Core.Views.Widget.Search.SmartSearch
 {
@@ -18,8 +17,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Search.SmartSearch
     /// Serves both the plain search and the field-list search view models, so both must expose the
     /// members bound below.
     /// </summary>
-    [WidgetViewFor(typeof(SmartSearchViewModel), FormState.Normal, FormStyle.Calligraph)]
-    [WidgetViewFor(typeof(SmartSearchFieldListViewModel), FormState.Normal, FormStyle.Calligraph)]
+    [WidgetViewFor(typeof(SmartSearchViewModel), FormState.Read, FormStyle.Default)]
+    [WidgetViewFor(typeof(SmartSearchFieldListViewModel), FormState.Read, FormStyle.Default)]
     public class SmartSearchView : SmartSearchViewBase
     {
         public SmartSearchView(Context context)

@@ -17,7 +17,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Summary.Badges
 	/// Renders the badges through BadgesRenderer in display state and binds only its own visibility
 	/// to the view model.
 	/// </summary>
-	[global::DorvaLin.Core.Framework.Widget.View.WidgetViewFor(typeof(BadgesViewModel), FormState.Display)]
+	[global::DorvaLin.Core.Framework.Widget.View.WidgetViewFor(typeof(BadgesViewModel), FormState.Read)]
 	public class BadgesView : BindingOwnerRenderableView, IBindingOwnerWidgetView
 	{
 		public BadgesView(Context context)

@@ -4,12 +4,8 @@ using Android.Util;
 using Android.Views;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Rendering.View;
-using DorvaLin.Android.Core.Util.Layout;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Custom;
-using DorvaLin.Android.Core.Views.Widget.Label;
-using DorvaLin.Android.Core.Views.Widget.Separator;
-using DorvaLin.Core.DSL.Model.Conditions.Text;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Summary.Headline;
 using DorvaLin.Core.Framework.Form;
@@ -21,10 +17,12 @@ namespace DorvaLin.Android.Core.Views.Widget.Summary.Headline
 	/// <summary>
 	/// A container whose child arrangement comes from the bound Layouter.
 	/// </summary>
-	[global::DorvaLin.Core.Framework.Widget.View.WidgetViewFor(typeof(HeadlineViewModel), FormState.Display)]
+	[global::DorvaLin.Core.Framework.Widget.View.WidgetViewFor(typeof(HeadlineViewModel), FormState.Read)]
 	public sealed class HeadlineView : LayoutableContainerView, IBindingOwnerWidgetView, IChildOwnerWidgetView
 	{
 		public IMvxBindingContext BindingContext { get; set; }
+
+		public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
 		public HeadlineView(Context context) : base(context)
 		{
@@ -60,7 +58,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Summary.Headline
 		}
 	}
 
-	[global::DorvaLin.Core.Framework.Widget.View.WidgetViewFor(typeof(HeadlineTitleViewModel), FormState.Display)]
+	[global::DorvaLin.Core.Framework.Widget.View.WidgetViewFor(typeof(HeadlineTitleViewModel), FormState.Read)]
 	public class HeadlineTitleView : BindingOwnerRenderableView, IBindingOwnerWidgetView
 	{
 		public HeadlineTitleView(Context context): base(context)

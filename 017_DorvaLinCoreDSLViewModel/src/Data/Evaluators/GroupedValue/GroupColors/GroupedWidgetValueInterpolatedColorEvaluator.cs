@@ -1,10 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Framework.Common.Drawing.Colors;
 
 namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue.GroupColors
 {
-	using IColorInterpolator = DorvaLin.Core.Framework.Common.Drawing.Colors.IColorInterpolator;
+	using IColorInterpolator = DorvaLin.Core.Base.Resource.IColorInterpolator;
 
 	/// <summary>
 	/// Spreads the anchor colours evenly across a known number of groups.
@@ -40,12 +41,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue.GroupColors
 			var targetIndex = index * (_colors.Count - 1m) / (_itemCount - 1m);
 			// The interpolator is built lazily on first use and then reused.
 			_colorInterpolator = _colorInterpolator ?? CreateColorIterpolator();
-			return _colorInterpolator.ColorAt(targetIndex);
+			return _colorInterpolator.ColorAt((double)targetIndex);
 		}
 
 		private IColorInterpolator CreateColorIterpolator()
 		{
-			return new MultiColorInterpolator(GenerateColorInterpolators());
+			return new MultiColorInterpolator(GenerateColorInterpolators().ToArray());
 
 			IEnumerable<IColorInterpolator> GenerateColorInterpolators()
 			{

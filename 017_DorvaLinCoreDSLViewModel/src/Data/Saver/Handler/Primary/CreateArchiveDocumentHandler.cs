@@ -30,7 +30,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Saver.Handler.Primary
 
         public override bool VisualizeSavingProgress { get { return true; } }
 
-        public override string ProgressCaption { get { return Strings.Strings.UploadInProgressUploadTitle; } }
+        public override string ProgressCaption { get { return Strings.UploadInProgressUploadTitle; } }
 
         public override bool Cancelable { get { return true; } }
 
@@ -74,17 +74,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Saver.Handler.Primary
             }
             catch (RequestEntityTooLargeException exception)
             {
-                exception.ErrorMessageToDisplay = Strings.Strings.ErrorMessageDocumentFileToLarge;
+                exception.ErrorMessageToDisplay = Strings.ErrorMessageDocumentFileToLarge;
                 throw;
             }
             catch (NoConnectionException exception)
             {
-                exception.ErrorMessageToDisplay = Strings.Strings.ErrorMessageRequireInternetConnection;
+                exception.ErrorMessageToDisplay = Strings.ErrorMessageRequireInternetConnection;
                 throw;
             }
             catch (BackendException exception)
             {
-                exception.ErrorMessageToDisplay = Strings.Strings.ErrorMessageFileCouldNotBeImported;
+                exception.ErrorMessageToDisplay = Strings.ErrorMessageFileCouldNotBeImported;
                 throw;
             }
         }

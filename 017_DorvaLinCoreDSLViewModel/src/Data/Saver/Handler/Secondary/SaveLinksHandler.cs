@@ -254,7 +254,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Saver.Handler.Secondary
 				// The link is rebuilt from the recurrence's side, so source and target swap and
 				// Forward and Reverse are inverted to keep the same relation. Any other direction
 				// value stays as it is.
-				var direction = compatibleLink.Direction == LinkDirection.Forward ? LinkDirection.Reverse : compatibleLink.Direction == LinkDirection.Reverse ? LinkDirection.Forward : compatibleLink.Direction;
+				var direction = compatibleLink.Direction == LinkDirection.SourceToTarget ? LinkDirection.TargetToSource : compatibleLink.Direction == LinkDirection.TargetToSource ? LinkDirection.SourceToTarget : compatibleLink.Direction;
 				// A source that is not saved yet has no GUID, so the saving object's GUID is used
 				// instead.
 				var guid = compatibleLink.Source.Guid ?? sourceCoreDataObject.GGUID; // Source GUIDs are sometimes missing.

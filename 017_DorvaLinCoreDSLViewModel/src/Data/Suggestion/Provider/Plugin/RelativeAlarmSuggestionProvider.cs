@@ -110,7 +110,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 				// alarm" or "unknown".
 				return CreateNullAlarmPossibleValue(dataObject, dependentFields)
 					.Yield()
-					.Concat(new SelectionValueListFieldType.PossibleValue(0, Strings.AlarmSuggestionJustWhenStarts))
+					.Append(new SelectionValueListFieldType.PossibleValue(0, Strings.AlarmSuggestionJustWhenStarts))
 					.Concat(CreateFractionalSuggestions())
 					.Concat(CreateWholeDaySuggestions());
 			}
@@ -127,7 +127,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 
 			return CreateNullAlarmPossibleValue(dataObject, dependentFields)
 				.Yield()
-				.Concat(new SelectionValueListFieldType.PossibleValue(0, Strings.AlarmSuggestionOnDayOfEvent))
+				.Append(new SelectionValueListFieldType.PossibleValue(0, Strings.AlarmSuggestionOnDayOfEvent))
 				.Concat(CreateWholeDaySuggestions());
 		}
 
@@ -185,7 +185,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Suggestion.Provider.Plugin
 			// time, such as 540 as 09:00. The date part is hidden, so the base date never appears.
 			string dateFormatString =
 				_dateFormatter.FormatDateTime(DateTime.MinValue.AddMinutes(wholeDayOffset),
-					DateTimeFormatOption.HideDate | DateTimeFormatOption.HideSeconds);
+					DateTimeFormatOption.TimeOnly | DateTimeFormatOption.NoSeconds, DateTimeFormatLength.Short);
 
 			// Zero minutes is kept rather than subtracting the offset, because that would give a
 			// negative lead time. The label still shows the clock time so it matches the other

@@ -122,9 +122,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview
 			var previousSaveImageAsArchiveDocument = _overviewSummaryViewModel?.SaveImageAsArchiveDocument ?? false;
 			_overviewSummaryViewModel = CreateSummaryViewModel(previousSaveImageAsArchiveDocument);
 
-			configurator.WithTitle(Strings.BusinessCardScannerOverviewFormTitle).WithStyle(FormStyle.None)
-						.WithToolbarButton(Left, new SimpleCommand(Cancel), Strings.DialogClose, false)
-						.WithToolbarButton(Right, new SimpleCommand(Continue), Strings.BusinessCardScannerOverviewFormAcceptButton, true)
+			configurator.WithTitle(Strings.BusinessCardScannerOverviewFormTitle).WithStyle(FormStyle.Default)
+						.WithToolbarButton(LEFT, new SimpleCommand(Cancel), Strings.DialogClose, false)
+						.WithToolbarButton(RIGHT, new SimpleCommand(Continue), Strings.BusinessCardScannerOverviewFormAcceptButton, true)
 						.WithRootWidget(() =>
 						{
 							configurator.AddVerticalLayoutWidget(() =>
@@ -356,9 +356,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview
 		{
 			// The note being mapped serves as the title, so the user sees which text is being
 			// assigned.
-			configurator.WithTitle(_itemToMap.Content).WithStyle(FormStyle.None)
-						.WithToolbarButton(Left, new SimpleCommand(ShowOverview), Strings.BusinessCardScannerFormBackButton, false)
-						.WithToolbarIconButton(Right, new SimpleCommand(RemoveItemToMap), "command_delete")
+			configurator.WithTitle(_itemToMap.Content).WithStyle(FormStyle.Default)
+						.WithToolbarButton(LEFT, new SimpleCommand(ShowOverview), Strings.BusinessCardScannerFormBackButton, false)
+						.WithToolbarIconButton(RIGHT, new SimpleCommand(RemoveItemToMap), "command_delete")
 						.WithRootWidget(() =>
 						{
 							configurator.AddVerticalLayoutWidget(() =>
@@ -402,7 +402,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview
 		{
 			// Notes are removed by the position of the first note equal to the item's content.
 			// With duplicate note texts, the first match is the one removed.
-			_fields.RemoveNote(_fields.Notes.IndexOf(_itemToMap.Content));
+			_fields.RemoveNote(_fields.Notes.ToList().IndexOf(_itemToMap.Content));
 			ShowOverview();
 		}
 
@@ -413,7 +413,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview
 		private void OnUnmappedFieldSelected(BusinessCardMapEmptyFieldItemViewModel item)
 		{
 			_fields.SetField(item.FieldId, _itemToMap.Content);
-			_fields.RemoveNote(_fields.Notes.IndexOf(_itemToMap.Content));
+			_fields.RemoveNote(_fields.Notes.ToList().IndexOf(_itemToMap.Content));
 			ShowOverview();
 		}
 
@@ -441,8 +441,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview
 
 		private void ConfigureMerge(ICustomFormConfigurator configurator)
 		{
-			configurator.WithTitle(string.Format(Strings.BusinessCardScannerMergeFormTitle, _itemToMerge.FieldName)).WithStyle(FormStyle.None)
-						.WithToolbarButton(Left, new SimpleCommand(() =>
+			configurator.WithTitle(string.Format(Strings.BusinessCardScannerMergeFormTitle, _itemToMerge.FieldName)).WithStyle(FormStyle.Default)
+						.WithToolbarButton(LEFT, new SimpleCommand(() =>
 						{
 							// Going back from Merge reuses the same note. Nothing has been written
 							// yet, so it is still in the notes list.
@@ -489,13 +489,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview
 			// removed, and only then is the old field value re-added as a note. Re-adding before
 			// the removal could shift the index that IndexOf finds.
 			_fields.SetField(_itemToMerge.FieldId, selectedOption.StringValue);
-			_fields.RemoveNote(_fields.Notes.IndexOf(_itemToMap.Content));
+			_fields.RemoveNote(_fields.Notes.ToList().IndexOf(_itemToMap.Content));
 			// This is true only when exactly one side of the chosen option holds a value. Of the
 			// three options offered, that is the third: the note replaces the field. The replaced
 			// field value is then kept as an unrecognised note instead of being lost.
 			if (HasSingleValue(selectedOption))
 			{
-				_fields.AddNotes(_itemToMerge.FieldValue);
+				_fields.AddNotes(new[] { _itemToMerge.FieldValue });
 			}
 			ShowOverview();
 		}
@@ -511,7 +511,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview
 		/// </summary>
 		private void SetResult(BusinessCardPreviewResult result)
 		{
-			_customForm?.DismissAsync(ModalFormResult.CreateWithResultObject(result, None));
+			_customForm?.DismissAsync(ModalFormResult.CreateWithResultObject(result, Positive));
 		}
 
 		private enum PreviewFormState

@@ -2,6 +2,7 @@ using VelreRa.Util;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.Accessories.Dropdowns.Modules;
 using LorleRix.Backend;
+using DorvaLin.Core.Base.Resource.Countries;
 using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Layout;
@@ -22,6 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Accessories.Dropdowns
         private readonly ISession _session;
         private readonly IWindowManager _windowManager;
         private readonly IServerFeatureSet _serverFeatureSet;
+        private readonly ICountryRepository _countryRepository;
 
         public FieldDropdownRepository(
             IMainThreadDispatcher mainThreadDispatcher,
@@ -29,7 +31,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Accessories.Dropdowns
             IBackend backend,
             ISession session,
             IWindowManager windowManager,
-            IServerFeatureSet serverFeatureSet)
+            IServerFeatureSet serverFeatureSet,
+            ICountryRepository countryRepository)
         {
             _mainThreadDispatcher = mainThreadDispatcher;
             _delayedExecutorFactory = delayedExecutorFactory;
@@ -37,6 +40,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Accessories.Dropdowns
             _session = session;
             _windowManager = windowManager;
             _serverFeatureSet = serverFeatureSet;
+            _countryRepository = countryRepository;
         }
 
         public IFieldDropdownViewModel GetDropdown(IObjectTypeDefinition objectTypeDefinition, IFieldDefinition fieldDefinition)
@@ -49,7 +53,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Accessories.Dropdowns
                 // dropdown talks to server endpoints that may be absent.
                 if (_session.Settings.General.UvzEnabled && _serverFeatureSet.UvzEndpoints.IsAvailable)
                 {
-                    return new AddressUvzSearchDropdownViewModel(_mainThreadDispatcher, _delayedExecutorFactory, _backend, _windowManager);
+                    return new AddressUvzSearchDropdownViewModel(_mainThreadDispatcher, _delayedExecutorFactory, _backend, _windowManager, _countryRepository);
                 }
             }
             else if (objectTypeDefinition.ObjectType.Name == ObjectTypeNames.Appointment && fieldDefinition.FieldName == FieldNames.Appointment.AppointmentGroup)

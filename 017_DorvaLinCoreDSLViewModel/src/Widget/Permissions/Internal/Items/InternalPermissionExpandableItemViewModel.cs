@@ -119,7 +119,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Internal.Items
                 _ => string.Empty
             };
 
-            crossImageBuilder.AddImageResource(imageIconName, CrossImageLoaderFlags.Colored);
+            crossImageBuilder.AddImageResource(imageIconName, CrossImageLoaderFlags.ContinueWithNextSourceAfterLoading);
 
             var addressGuid = Object.Owner.AddressGuid;
 

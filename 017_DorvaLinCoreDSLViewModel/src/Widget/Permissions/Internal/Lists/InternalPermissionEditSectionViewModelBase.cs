@@ -130,7 +130,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Internal.Lists
 			Readonly = readOnly;
 			Disabled = disabled;
 
-			OnPropertyChanged(NameOf.Property(() => ChangePermissionsButtonVisible));
+			OnPropertyChanged(nameof(ChangePermissionsButtonVisible));
 
 			// Null until Initialize has registered the condition, so SetState may run earlier
 			// without failing.
@@ -162,7 +162,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Internal.Lists
 			// The list is replaced rather than mutated, so a reader of Items keeps a consistent
 			// snapshot.
 			_items = new List<IInternalPermissionExpandableItemViewModel>(items);
-			OnPropertyChanged(NameOf.Property(() => Items));
+			OnPropertyChanged(nameof(Items));
 
 			_visibilityToken?.Reevaluate();
 		}
@@ -405,7 +405,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Internal.Lists
 			public void Configure(ICustomFormConfigurator configurator)
 			{
 				configurator
-					.WithStyle(FormStyle.Popup)
+					.WithStyle(FormStyle.Content)
 					.WithRootWidget(() => configurator.AddWidget(_widgetViewModel));
 			}
 

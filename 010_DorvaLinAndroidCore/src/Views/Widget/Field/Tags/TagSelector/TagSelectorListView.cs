@@ -5,7 +5,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using DorvaLin.Android.Core.Views.Bindable;
-using DorvaLin.Android.Core.Views.Widget.Field.SuggestedList;
 
 namespace DorvaLin.Android.Core.Views.Widget.Field.Tags.TagSelector
 {

@@ -9,7 +9,6 @@ using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using DorvaLin.Android.Core.Views.Bindable;
-using DorvaLin.Android.Core.Views.Widget.Field.SuggestedList;
 using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
 using DorvaLin.Core.Framework.Common.View;
@@ -17,11 +16,9 @@ using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Android.Core.Util;
-using DorvaLin.Android.Core.Views.Bindable.TouchListeners;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Android.Core.Views.Widget.Field.Edit;
 using Android.Runtime;
-using DorvaLin.Core.Base.Extension;
 using App.DorvaLin.Droid.Core.Views.Widget.Field.Global;
 
 namespace DorvaLin.Android.Core.Views.Widget.Field.Tags.TagSelector
@@ -30,7 +27,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Tags.TagSelector
     /// Searchable, checkable list of tags. The list and search box come from the inflated layout.
     /// </summary>
     [InflateWidgetView]
-    [WidgetViewForAttribute(typeof(TagSelectorViewModel), FormState.SaveState, FormStyle.Compact)]
+    [WidgetViewForAttribute(typeof(TagSelectorViewModel), FormState.Read, FormStyle.Default)]
     [Register("dorvaLin.android.core.views.widget.field.tags.tagselector.TagSelectorView")]
     public class TagSelectorView : BindingOwnerLinearLayout, IBindingOwnerWidgetView, IScrollableWidgetView
     {

@@ -5,19 +5,15 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using DorvaLin.Core.Base.Resource;
-using DorvaLin.Core.Base.Util.String;
 using DorvaLin.Core.DSL.ViewModel.Rendering.Renderers;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Lists;
 using DorvaLin.Android.Core.Rendering.View;
 using DorvaLin.Android.Core.Util;
-using DorvaLin.Android.Core.Util.Layout;
-using DorvaLin.Android.Core.Util.List;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Custom;
 using AndroidX.ConstraintLayout.Widget;
 using View = Android.Views.View;
 using Cirrious.MvvmCross.Binding.BindingContext;
-using DorvaLin.Core.DSL.ViewModel.Widget.Userform.Custom;
 using FormRendererViewModel = DorvaLin.Core.DSL.ViewModel.Form.FormRendererViewModel;
 
 namespace DorvaLin.Android.Core.Views.Widget.Permissions.External.Lists

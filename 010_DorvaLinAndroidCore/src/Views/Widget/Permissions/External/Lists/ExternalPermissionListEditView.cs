@@ -14,8 +14,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions.External.Lists
 	/// A list of editable sections. Each section item is inflated from a layout and binds itself
 	/// through CreateBindings.
 	/// </summary>
-	[global::DorvaLin.Core.Framework.Widget.View.WidgetViewFor(typeof(ExternalPermissionListEditViewModel), FormState.Display)]
-	public class ExternalPermissionListEditView : BindableLinearRecyclerView<ExternalPermissionListEditSectionView>, IBindingOwnerWidgetView
+	[global::DorvaLin.Core.Framework.Widget.View.WidgetViewFor(typeof(ExternalPermissionListEditViewModel), FormState.Read)]
+	public class ExternalPermissionListEditView : BindableRecyclerView<ExternalPermissionListEditSectionView>, IBindingOwnerWidgetView
 	{
 		public IMvxBindingContext BindingContext { get; set; }
 

@@ -15,7 +15,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions.External.Lists
 	/// A read-only list of external permissions, with an icon and an invitation state icon on each
 	/// row.
 	/// </summary>
-	[DorvaLin.Core.Framework.Widget.View.WidgetViewFor(typeof(ExternalPermissionListReadViewModel), DorvaLin.Core.DSL.Model.Form.FormState.Display)]
+	[DorvaLin.Core.Framework.Widget.View.WidgetViewFor(typeof(ExternalPermissionListReadViewModel), DorvaLin.Core.DSL.Model.Form.FormState.Read)]
 	[global::Android.Runtime.Register("dorvaLin.android.core.views.widget.permissions.external.lists.ExternalPermissionListReadView")]
 	public class ExternalPermissionListReadView : AdaptiveListView<ExternalPermissionListItemViewModel>, IBindingOwnerWidgetView
 	{

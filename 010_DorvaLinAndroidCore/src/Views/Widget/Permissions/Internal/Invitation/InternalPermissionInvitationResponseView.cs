@@ -19,7 +19,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions.Internal.Invitation
     /// Used when an InternalPermissionInvitationResponseViewModel is shown in the default state
     /// with the default style.
     /// </summary>
-    [WidgetViewFor(typeof(InternalPermissionInvitationResponseViewModel), FormState.Default, FormStyle.Default)]
+    [WidgetViewFor(typeof(InternalPermissionInvitationResponseViewModel), FormState.Read, FormStyle.Default)]
     public class InternalPermissionInvitationResponseView :
         LayoutableContainerView,
         IBindingOwnerWidgetView

@@ -43,8 +43,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview.Map
             {
                 var bindingSet = bindingFactory.CreateBindingSet<BusinessCardMapAssignedFieldListItemRenderer, BusinessCardMapAssignedFieldItemViewModel>();
 
-                bindingSet.Bind(renderer => renderer.FieldName).To(viewModel => viewModel.FieldName);
-                bindingSet.Bind(renderer => renderer.FieldValue).To(viewModel => viewModel.FieldValue);
+                bindingSet.Bind(renderer => renderer.FieldName, viewModel => viewModel.FieldName);
+                bindingSet.Bind(renderer => renderer.FieldValue, viewModel => viewModel.FieldValue);
 
                 bindingSet.Apply();
             }

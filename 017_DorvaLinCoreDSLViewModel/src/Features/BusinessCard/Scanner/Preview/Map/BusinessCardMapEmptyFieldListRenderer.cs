@@ -33,7 +33,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview.Map
             {
                 var bindingSet = bindingFactory.CreateBindingSet<BusinessCardMapEmptyFieldListItemRenderer, BusinessCardMapEmptyFieldItemViewModel>();
 
-                bindingSet.Bind(renderer => renderer.FieldName).To(viewModel => viewModel.FieldName);
+                bindingSet.Bind(renderer => renderer.FieldName, viewModel => viewModel.FieldName);
 
                 bindingSet.Apply();
             }

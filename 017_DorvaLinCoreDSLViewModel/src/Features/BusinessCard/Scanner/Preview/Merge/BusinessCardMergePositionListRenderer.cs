@@ -37,8 +37,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview.Merg
             {
                 var bindingSet = bindingFactory.CreateBindingSet<BusinessCardMergePositionListItemRenderer, BusinessCardMergePositionListItemViewModel>();
 
-                bindingSet.Bind(renderer => renderer.LeftValue).To(viewModel => viewModel.LeftValue);
-                bindingSet.Bind(renderer => renderer.RightValue).To(viewModel => viewModel.RightValue);
+                bindingSet.Bind(renderer => renderer.LeftValue, viewModel => viewModel.LeftValue);
+                bindingSet.Bind(renderer => renderer.RightValue, viewModel => viewModel.RightValue);
 
                 bindingSet.Apply();
             }

@@ -31,7 +31,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview.Over
         {
             private const double ICON_SIZE = 24;
             private const double ICON_TEXT_SPACE = 8;
-            private readonly CrossFont _font = CrossFont.Create(CrossFontSize.Medium, CrossFontStyle.Regular);
+            private readonly CrossFont _font = CrossFont.Create(CrossFontSize.Normal, CrossFontStyle.Regular);
 
             public string Content { get; set; }
             public string IconName { get; set; }
@@ -73,7 +73,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview.Over
                             new CrossRect(0, (int)((canvas.Size.Height - ICON_SIZE)/2), ICON_SIZE, ICON_SIZE)
                             ;
                     canvas.DrawImage(CrossImage.FromResource(IconName), iconRect,
-                            CrossImageScaling.Uniform);
+                            CrossImageScaling.AspectFit);
                 }
 
                 var availWidth = canvas.Size.Width - ICON_SIZE - ICON_TEXT_SPACE;
@@ -86,10 +86,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview.Over
                     var mainTextRect = new CrossRect(new CrossPoint(32, 0),
                             new CrossSize(availWidth, canvas.Size.Height));
 
-                    canvas.DrawText(Content, mainTextRect, CrossFont.Create(CrossFontSize.Medium),
+                    canvas.DrawText(Content, mainTextRect, CrossFont.Create(CrossFontSize.Normal),
                             Colors.ListWidgetItemMainText,
                             CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Middle,
-                            CrossTextOptions.Ellipsis);
+                            CrossTextOptions.Ellipsize);
                 }
             }
         }

@@ -193,11 +193,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview.Over
 
         public override void Draw(ICrossCanvas canvas)
         {
-            // Images scale uniformly into their fixed 200 by 126 slot.
-            canvas.DrawImage(FrontImage, _frontImageRect, CrossImageScaling.Uniform);
+            // Images scale uniformly (aspect fit) into their fixed 200 by 126 slot.
+            canvas.DrawImage(FrontImage, _frontImageRect, CrossImageScaling.AspectFit);
             if (HasBackImage())
             {
-                canvas.DrawImage(BackImage, _backImageRect, CrossImageScaling.Uniform);
+                canvas.DrawImage(BackImage, _backImageRect, CrossImageScaling.AspectFit);
             }
 
             if (SaveImageAsArchiveDocumentCheckboxVisible)
@@ -206,10 +206,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview.Over
                     _saveAsArchiveDocumentLabelRect,
                     CrossFont.Create(CHECKBOX_TEXT_FONT_SIZE),
                     Colors.ControlCheckboxCaptionColor, CrossTextHorizontalAlignment.Left,
-                    CrossTextVerticalAlignment.Middle, CrossTextOptions.Clip);
-                // The icon is drawn centered and unscaled inside its 32-unit box.
+                    CrossTextVerticalAlignment.Middle, CrossTextOptions.None);
+                // The icon is fitted, keeping its shape, into its 32-unit box.
                 canvas.DrawImage(SaveImageAsArchiveDocumentCheckBoxIcon, _saveAsArchiveDocumentCheckboxRect,
-                    CrossImageScaling.Center);
+                    CrossImageScaling.AspectFit);
             }
 
             if (ScanBackImageButtonVisible)

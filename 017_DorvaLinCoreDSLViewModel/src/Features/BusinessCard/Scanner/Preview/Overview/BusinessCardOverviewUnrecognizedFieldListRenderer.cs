@@ -43,7 +43,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview.Over
             {
                 var bindingSet = bindingFactory.CreateBindingSet<BusinessCardOverviewUnrecognizedFieldListItemRenderer, BusinessCardOverviewUnrecognizedFieldListItemViewModel>();
 
-                bindingSet.Bind(renderer => renderer.Content).To(viewModel => viewModel.Content);
+                bindingSet.Bind(renderer => renderer.Content, viewModel => viewModel.Content);
 
                 bindingSet.Apply();
             }

@@ -134,9 +134,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Accessories.Dropdowns.Modules
             // Only the first page of at most 100 linked appointments is read, so groups used only
             // beyond that are not offered.
             return await _backend.GetLinkedDataObjects(
-                objectType: ObjectTypeNames.Event, 
-                objectGuid: eventGuid,
-                linkedObjectType: ObjectTypeNames.Appointment,
+                sourceObjectTypeName: ObjectTypeNames.Event, 
+                sourceGuid: eventGuid,
+                targetObjectTypeName: ObjectTypeNames.Appointment,
                 linkQueryDescriptions: new[]
                 {
                     new LinkQueryDescription()
@@ -148,14 +148,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Accessories.Dropdowns.Modules
                 {
                     TeamFilter = TeamFilter.CreateAllAccessible(ObjectTypeNames.Appointment)
                 }, 
-                dataProvider: null,
-                smartTags: null,
                 page: 1, 
-                maxObjects: 100,
-                selectFields: new []{FieldNames.Appointment.AppointmentGroup}, 
-                excludeBinaryData: false,
-                includeCompleteLinkedObjects: false, 
-                includeCompleteObjects: false);
+                entriesPerPage: 100,
+                fields: new []{FieldNames.Appointment.AppointmentGroup});
         }
 
         protected override async Task OnItemSelectedAsync(ICrossListItem item)
