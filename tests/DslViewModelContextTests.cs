@@ -21,17 +21,6 @@ namespace DorvaLin.Tests
     /// </summary>
     public class DslViewModelContextMatcherTests
     {
-        private sealed class NoListeners : ICoreDataObjectListenerCollectionFactory
-        {
-            public IReadOnlyCollection<ICoreDataObjectListener> Create(ObjectTypeName objectTypeName, bool editingObject) => new ICoreDataObjectListener[0];
-        }
-
-        private sealed class NoSuggestions : ISuggestionProviderRepository
-        {
-            public bool HasSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => false;
-            public ISuggestionProvider GetSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => null;
-        }
-
         [Fact]
         public void RecordIsImportedOnlyIntoEntriesOfItsTypeAndAMissingRequiredEntryFailsTheMatch()
         {

@@ -40,17 +40,6 @@ namespace DorvaLin.Tests
                 fields.SelectMany(field => ResolveDependentFields(objectTypeName, field)).Distinct();
         }
 
-        private sealed class NoListeners : ICoreDataObjectListenerCollectionFactory
-        {
-            public IReadOnlyCollection<ICoreDataObjectListener> Create(ObjectTypeName objectTypeName, bool editingObject) => new ICoreDataObjectListener[0];
-        }
-
-        private sealed class NoSuggestions : ISuggestionProviderRepository
-        {
-            public bool HasSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => false;
-            public ISuggestionProvider GetSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => null;
-        }
-
         private static ICoreDataObject CreateEditingRecord(ObjectTypeName objectTypeName, DataObject stored,
             IEnumerable<FieldDefinition> fields, params IVirtualFieldHandler[] handlers)
         {

@@ -24,25 +24,6 @@ namespace DorvaLin.Tests
     /// </summary>
     public class DslViewModelFavoriteTests
     {
-        private sealed class NoHandlers : IVirtualFieldHandlerRepository
-        {
-            public void ExtendObjectTypeDefinitions(IReadOnlyDictionary<ObjectTypeName, ObjectTypeDefinition> objectTypeDefinitions) { }
-            public IVirtualFieldHandler GetFieldHandler(ObjectTypeName objectTypeName, FieldName fieldName) => null;
-            public IEnumerable<FieldName> ResolveDependentFields(ObjectTypeName objectTypeName, FieldName fieldName) => new[] { fieldName };
-            public IEnumerable<FieldName> ResolveDependentFields(ObjectTypeName objectTypeName, IEnumerable<FieldName> fields) => fields;
-        }
-
-        private sealed class NoListeners : ICoreDataObjectListenerCollectionFactory
-        {
-            public IReadOnlyCollection<ICoreDataObjectListener> Create(ObjectTypeName objectTypeName, bool editingObject) => new ICoreDataObjectListener[0];
-        }
-
-        private sealed class NoSuggestions : ISuggestionProviderRepository
-        {
-            public bool HasSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => false;
-            public ISuggestionProvider GetSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => null;
-        }
-
         private sealed class Feature : IServerFeature
         {
             public bool IsAvailable { get; set; }

@@ -51,25 +51,6 @@ namespace DorvaLin.Tests
             }
         }
 
-        private sealed class NoHandlers : IVirtualFieldHandlerRepository
-        {
-            public void ExtendObjectTypeDefinitions(IReadOnlyDictionary<ObjectTypeName, ObjectTypeDefinition> objectTypeDefinitions) { }
-            public IVirtualFieldHandler GetFieldHandler(ObjectTypeName objectTypeName, FieldName fieldName) => null;
-            public IEnumerable<FieldName> ResolveDependentFields(ObjectTypeName objectTypeName, FieldName fieldName) => new[] { fieldName };
-            public IEnumerable<FieldName> ResolveDependentFields(ObjectTypeName objectTypeName, IEnumerable<FieldName> fields) => fields;
-        }
-
-        private sealed class NoListeners : ICoreDataObjectListenerCollectionFactory
-        {
-            public IReadOnlyCollection<ICoreDataObjectListener> Create(ObjectTypeName objectTypeName, bool editingObject) => new ICoreDataObjectListener[0];
-        }
-
-        private sealed class NoSuggestions : ISuggestionProviderRepository
-        {
-            public bool HasSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => false;
-            public ISuggestionProvider GetSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => null;
-        }
-
         private readonly Fake<LorleRix.Backend.IBackend> _backend;
         private readonly Fake<INavigationDecisionService> _navigationDecision;
         private readonly Fake<INavigationService> _navigation;

@@ -41,17 +41,6 @@ namespace DorvaLin.Tests
             public IEnumerable<FieldName> ResolveDependentFields(ObjectTypeName objectTypeName, IEnumerable<FieldName> fields) => Enumerable.Empty<FieldName>();
         }
 
-        private sealed class NoListeners : ICoreDataObjectListenerCollectionFactory
-        {
-            public IReadOnlyCollection<ICoreDataObjectListener> Create(ObjectTypeName objectTypeName, bool editingObject) => new ICoreDataObjectListener[0];
-        }
-
-        private sealed class NoSuggestions : ISuggestionProviderRepository
-        {
-            public bool HasSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => false;
-            public ISuggestionProvider GetSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => null;
-        }
-
         private static ICoreDataObjectFactory CreateFactory(ObjectTypeDefinitionRepository definitions)
         {
             // Services that creating a record and setting a database field do not reach are null.
