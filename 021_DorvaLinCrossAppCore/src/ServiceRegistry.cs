@@ -211,6 +211,7 @@ namespace DorvaLin.CrossApp.Core
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Context.IContextMatcher, DorvaLin.Core.DSL.ViewModel.Context.ContextMatcher>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Context.IContextItemImporter, DorvaLin.Core.DSL.ViewModel.Context.ContextItemImporter>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Widget.Field.IFieldWidgetViewModelFactory, DorvaLin.Core.DSL.ViewModel.Widget.Field.FieldWidgetViewModelFactory>();
+            IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Widget.Header.IToolbarItemViewModelFactory, DorvaLin.Core.DSL.ViewModel.Widget.Header.ToolbarItemViewModelFactory>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Navigation.INavigationHelper, DorvaLin.Core.DSL.ViewModel.Navigation.NavigationHelper>();
             IOC.RegisterSingletonLazy<Lifecycle.IApplicationLifecycleService, Lifecycle.ApplicationLifecycleService>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.RadialMenu.IRadialMenuItemViewModelCollectionFactory, DorvaLin.Core.DSL.ViewModel.RadialMenu.RadialMenuItemViewModelCollectionFactory>();

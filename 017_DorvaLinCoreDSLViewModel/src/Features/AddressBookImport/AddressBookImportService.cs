@@ -163,7 +163,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.AddressBookImport
 					new Permission
 					{
 						RightOwnerGguid = _session.Owner.Guid,
-						AccessRight = PermissionRight.FullAccess
+						AccessRight = (Permission.Right)PermissionRight.FullAccess
 					}
 				});
 			}
@@ -285,7 +285,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.AddressBookImport
 						bool importContactImages = GetImportContactImagesSetting(addressImportForm);
 						bool ignoreDuplicates = GetIgnoreDuplicatesSetting(addressImportForm);
 
-						ForeignEditPermission foreignEditPermission = ForeignEditPermission.Default;
+						ForeignEditPermission foreignEditPermission = ForeignEditPermission.ForeignEditPermissionDefault;
 
 						IContextItemWithDataObject contextItemWithDataObject;
 
@@ -305,7 +305,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.AddressBookImport
 						// Default share settings apply when the address type is user-sensitive or
 						// its definition is unknown, and the foreign edit permission is still
 						// Default. Otherwise no user list is passed.
-						bool importWithDefaultShareSettings = !addressesAreNotUserSensitive && foreignEditPermission == ForeignEditPermission.Default;
+						bool importWithDefaultShareSettings = !addressesAreNotUserSensitive && foreignEditPermission == ForeignEditPermission.ForeignEditPermissionDefault;
 						int[] usersWithFullAccess = importWithDefaultShareSettings ? GetUsersFromPermissionWidget(addressImportForm) : null;
 						
 						// Every form value (group, selection, tags, flags, permissions) is read
@@ -846,7 +846,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.AddressBookImport
 			// With Default foreign edit permission the list is locked and reset to the current
 			// user alone with full access. The reset is skipped when the list already holds
 			// exactly that single owner.
-			bool readOnly = addressDataObject.ForeignEditPermission == ForeignEditPermission.Default;
+			bool readOnly = addressDataObject.ForeignEditPermission == (int)ForeignEditPermission.ForeignEditPermissionDefault;
 			SetPermissionWidgetReadOnly(addressImportForm, readOnly);
 
 			if (readOnly && (addressDataObject.Permissions.Count != 1 || addressDataObject.Permissions.First().RightOwnerGguid != _session.Owner.Guid))
@@ -856,7 +856,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.AddressBookImport
 					new Permission
 					{
 						RightOwnerGguid = _session.Owner.Guid,
-						AccessRight = PermissionRight.FullAccess
+						AccessRight = (Permission.Right)PermissionRight.FullAccess
 					}
 				});
 			}

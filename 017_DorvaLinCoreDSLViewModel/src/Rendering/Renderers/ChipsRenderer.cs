@@ -20,7 +20,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Rendering.Renderers
 		private readonly CrossFont _font = CrossFont.Create (18);
 		private readonly List<RenderableChipGroup> _chipGroups = new List<RenderableChipGroup> ();
 
-		private CrossBrush? _hoverOverlayBrush;
+		private CrossBrush _hoverOverlayBrush;
 		private RenderableChip _hoveredChip;
 		private bool _removeButtonHovered;
 		private bool _displayLimited;
@@ -227,9 +227,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Rendering.Renderers
 				height = ContentLimitHeight.Value;
 			}
 
-			// Exactly always takes the spec height, even if that is taller than the content.
+			// Exact always takes the spec height, even if that is taller than the content.
 			// AtMost only shrinks.
-			if (sizeSpec.HeightSpec.Mode == CrossDimensionSpecMode.Exactly ||
+			if (sizeSpec.HeightSpec.Mode == CrossDimensionSpecMode.Exact ||
 				sizeSpec.HeightSpec.Mode == CrossDimensionSpecMode.AtMost && height > sizeSpec.HeightSpec.Dimension)
 			{
 				height = sizeSpec.HeightSpec.Dimension;
@@ -271,7 +271,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Rendering.Renderers
 					canvas.Size.Width, ContentLimitGradientHeight.Value);
 						
 				canvas.DrawRectangle (fadeOverlayRect, CrossPen.Clear,
-					CrossBrush.CreateGradient (Color.Transparent, BackgroundColor, CrossGradientDirection.Downwards));
+					CrossBrush.CreateGradient (Color.Transparent, BackgroundColor, CrossGradientDirection.Vertical));
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Rendering.Renderers
 				// Icon
 				var iconRect = new CrossRect (chip.Rect.Origin.Offset (chip.BorderPen.Width), new CrossSize (ChipIconSize));
 				canvas.DrawRectangle(iconRect, CrossPen.Clear, chip.IconBackgroundBrush);
-				canvas.DrawImage(chip.Icon, iconRect, CrossImageScaling.Fill, 1);
+				canvas.DrawImage(chip.Icon, iconRect, CrossImageScaling.Stretch, 1);
 
 				// Text
 				textExtent = textExtent.Shrink (ChipIconSize, 0, 0, 0);
@@ -333,7 +333,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Rendering.Renderers
 				// The overlay brush is created lazily and cached. A ChipHoverOverlayColor that
 				// changes later is not picked up.
 				var hoverOverlayBrush = _hoverOverlayBrush ?? (_hoverOverlayBrush =
-					                        CrossBrush.CreateSolid(ChipHoverOverlayColor)).Value;
+					                        CrossBrush.CreateSolid(ChipHoverOverlayColor));
 				canvas.DrawRectangle(chip.Rect, CrossPen.Clear, hoverOverlayBrush);
 			}
 			

@@ -32,7 +32,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Tags
 
         public void Configure(ICustomFormConfigurator configurator)
         {
-            configurator.WithTitle(_caption).WithStyle(FormStyle.Popup).WithToolbarButton(Alignment.RIGHT, new AsyncCommand(CloseAsync), Strings.DialogClose, true)
+            configurator.WithTitle(_caption).WithStyle(FormStyle.Default).WithToolbarButton(Alignment.RIGHT, new AsyncCommand(CloseAsync), Strings.DialogClose, true)
                 .WithRootWidget(() => configurator.AddRenderableWidget(() => new TagsRenderer(Dimensions.TagGroupPopupContentPadding), _tagsViewModel));
         }
 
@@ -97,18 +97,18 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Tags
                         // then all other types together.
                         switch (tag.Key)
                         {
-                            case CoreTagType.Internal:
+                            case CoreTagType.ThirdParty:
                                 return 1;
-                            case CoreTagType.Group:
+                            case CoreTagType.User:
                                 return 2;
-                            case CoreTagType.TransponderGroup:
+                            case CoreTagType.Aia:
                                 return 3;
                             default:
                                 return 4;
                         }
                     }))
                     {
-                        if (tagGroup.Key == CoreTagType.TransponderGroup)
+                        if (tagGroup.Key == CoreTagType.Aia)
                         {
                             // Transponder tags are split into one group per source, sources
                             // compared and ordered ignoring case in the current culture.

@@ -224,7 +224,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Tags
         {
             // IndexOf finds the item by reference or equality in the current list; an item from an
             // older list that is no longer present gives -1 and is ignored.
-            int index = Tags.IndexOf(suggestionItemViewModel);
+            int index = Tags.ToList().IndexOf(suggestionItemViewModel);
             if (index < 0)
             {
                 return;

@@ -50,7 +50,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Tags
 
 			public int Compare(TagViewModel left, TagViewModel right)
 			{
-				// Workcenter tags sort first, then User, then Smart, and any other type last,
+				// Third-party tags sort first, then User, then Aia, and any other type last,
 				// whatever the enum's own numeric order.
 				int GetTypeOrder(CoreTagType tagType)
 				{
@@ -58,9 +58,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Tags
 					{
 						case CoreTagType.User:
 							return 1;
-						case CoreTagType.Smart:
+						case CoreTagType.Aia:
 							return 2;
-						case CoreTagType.Workcenter:
+						case CoreTagType.ThirdParty:
 							return 0;
 						default:
 							return 3;
@@ -227,7 +227,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Tags
 					// other type are dropped even though the comparer can rank them.
 					var tagsTypeToCreateGroups = tagFilter.type.HasValue
 												? new[] { tagFilter.type.Value }
-												: new[] { CoreTagType.Workcenter, CoreTagType.User, CoreTagType.Smart };
+												: new[] { CoreTagType.ThirdParty, CoreTagType.User, CoreTagType.Aia };
 
 					return CreateTags(coreTags, tagsTypeToCreateGroups);
 				}
@@ -340,11 +340,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Tags
 				{
 					new DialogPopupActionButton(
 						Strings.DialogOkButtonText,
-						callback: () => userTagEditor.Replace(selectorViewModel.SelectedTags)),
+						DialogPopupButtonType.Positive,
+						() => userTagEditor.Replace(selectorViewModel.SelectedTags),
+						PopupClosingStrategy.CloseAfterAction),
 					new DialogPopupCloseButton()
 				});
 
 			_windowManager.ShowPopup(popup);
+		}
+
+		private void ShowTagDetails(TagViewModel tagViewModel)
+		{
+			_customPopupFactory.CreateOverlayPopup(new TagDetailsFormContent(tagViewModel))
+				.Show();
 		}
 
 		private void ShowAllTagsInPopup()
