@@ -55,7 +55,7 @@ namespace DorvaLin.Tests
 
             public Assembly ProductAssembly => typeof(TestPlatformRegistry).Assembly;
 
-            public Type StorageProviderType => typeof(TempStorageProvider);
+            public Type StorageProviderType => typeof(RegistryStorageProvider);
 
             public void Initialize()
             {
@@ -109,26 +109,11 @@ namespace DorvaLin.Tests
             }
         }
 
-        private sealed class TempStorageProvider : StorageProviderBase
+        private sealed class RegistryStorageProvider : TempStorageProvider
         {
-            private readonly string _root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "registry-" + Guid.NewGuid().ToString("N"));
-
-            public override char DirectorySeparator => System.IO.Path.DirectorySeparatorChar;
-            protected override string DataFolderPath => System.IO.Path.Combine(_root, "data");
-            protected override string PublicFolderPath => System.IO.Path.Combine(_root, "public");
-            protected override string SharedFolderPath => System.IO.Path.Combine(_root, "shared");
-            protected override string CacheFolderPath => System.IO.Path.Combine(_root, "cache");
-            protected override string TempFolderPath => System.IO.Path.Combine(_root, "temp");
-            protected override System.Collections.Generic.IEnumerable<ICrossPlatformFolder> GetInternalFolders() => new[] { DataFolder, CacheFolder, TempFolder };
-        }
-
-        private class ImmediateDispatcher : IMainThreadDispatcher
-        {
-            public void Invoke(Action action) => action();
-
-            public Task<T> InvokeAsync<T>(Func<T> func) => Task.FromResult(func());
-
-            public void Post(Action action) => action();
+            public RegistryStorageProvider() : base(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "registry-" + Guid.NewGuid().ToString("N")))
+            {
+            }
         }
 
         private static T Absent<T>() where T : class => DispatchProxy.Create<T, CrossAppStartTests.AbsentService>();

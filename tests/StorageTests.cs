@@ -573,24 +573,6 @@ namespace DorvaLin.Tests
             }
         }
 
-        private sealed class TempStorageProvider : StorageProviderBase
-        {
-            private readonly string _root;
-
-            public TempStorageProvider(string root)
-            {
-                _root = root;
-            }
-
-            public override char DirectorySeparator => Path.DirectorySeparatorChar;
-            protected override string DataFolderPath => Path.Combine(_root, "data");
-            protected override string PublicFolderPath => Path.Combine(_root, "public");
-            protected override string SharedFolderPath => Path.Combine(_root, "shared");
-            protected override string CacheFolderPath => Path.Combine(_root, "cache");
-            protected override string TempFolderPath => Path.Combine(_root, "temp");
-            protected override IEnumerable<ICrossPlatformFolder> GetInternalFolders() => new[] { DataFolder, CacheFolder, TempFolder };
-        }
-
         private sealed class FolderSession : ISession
         {
             public FolderSession(IStorageProvider storageProvider, ISettingStorage settingStorage = null)

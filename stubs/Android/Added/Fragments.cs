@@ -26,20 +26,11 @@ namespace Android.Content
         void OnShow(IDialogInterface dialog);
     }
 
-    public class DialogKeyEventArgs : EventArgs
+    public class DialogKeyEventArgs : View.KeyEventArgs
     {
-        public DialogKeyEventArgs(bool handled, Keycode keyCode, KeyEvent e)
+        public DialogKeyEventArgs(bool handled, Keycode keyCode, KeyEvent e) : base(handled, keyCode, e)
         {
-            Handled = handled;
-            KeyCode = keyCode;
-            Event = e;
         }
-
-        public bool Handled { get; set; }
-
-        public Keycode KeyCode { get; }
-
-        public KeyEvent Event { get; }
     }
 }
 
