@@ -31,6 +31,7 @@ using DorvaLin.Android.Core.Views.Widget.Field.DateTimes;
 using DorvaLin.Android.Core.Web.Hosting.Server;
 using DorvaLin.Android.Core.Web.Hosting.Server.Security;
 using DorvaLin.Android.Core.Web.WebApp;
+using DorvaLin.Android.Core.Watch;
 using DorvaLin.CrossApp.Core;
 using DorvaLin.CrossApp.Core.Backend.Http.Client;
 using DorvaLin.CrossApp.Core.Pages.Controls;

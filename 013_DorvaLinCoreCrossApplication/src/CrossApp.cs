@@ -58,7 +58,7 @@ using DorvaLin.Core.Framework.Lifecycle;
 using DorvaLin.Core.DSL.ViewModel.RadialMenu;
 using DorvaLin.Core.DSL.ViewModel.Service;
 using DorvaLin.Core.DSL.ViewModel.Widget.Map;
-using DorvaLin.Core.DSL.ViewModel.Data.Wrapper;
+using DorvaLin.Core.DSL.ViewModel.Data.DependentObjects;
 using DorvaLin.Core.DSL.ViewModel.Lifecycle.Handler;
 using DorvaLin.Core.DSL.ViewModel.Data.Linking;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker;
@@ -143,7 +143,7 @@ namespace DorvaLin.Core.CrossApplication
             assemblyRepository.PlatformProductAssembly = _platformApp.ProductAssembly;
             // Only the assembly holding AppConstructAssemblyInfo is listed. App constructs defined
             // in any other assembly are not part of this array.
-            assemblyRepository.AppConstructAssemblies = new[] { typeof(AppConstructAssemblyInfo).GetTypeInfo().Assembly };
+            assemblyRepository.AppConstructAssemblies = new[] { typeof(DSL.ViewModel.Properties.AppConstructAssemblyInfo).GetTypeInfo().Assembly };
 
             // Registered as a ready instance, so every consumer shares this one repository with
             // the assemblies set above.
@@ -217,17 +217,17 @@ namespace DorvaLin.Core.CrossApplication
             IOC.RegisterSingletonLazy<IAppConfiguration, AppConfiguration>();
 
             IOC.RegisterSingletonLazy<IObjectTypeNameConfiguration, ObjectTypeNameConfiguration>();
-            IOC.RegisterSingletonLazy<IServerSettingsPropertyLoader, ServerSettingsPropertyLoader>();
+            IOC.RegisterSingletonLazy<Base.Setting.Server.Property.IServerSettingsPropertyLoader, Base.Setting.Server.Property.ServerSettingsPropertyLoader>();
 
             IOC.RegisterSingletonLazy<IBuildTypeProvider, BuildTypeProvider>();
 
             IOC.RegisterSingletonLazy<IDefinitionJsonSerializer, DefinitionJsonSerializer>();
-            IOC.RegisterSingletonLazy<IInAppDefinitionRepository, InAppDefinitionRepository>();
+            IOC.RegisterSingletonLazy<IInAppDefinitionRepository, DSL.Model.InApp.InAppDefinitionRepository>();
             IOC.RegisterSingletonLazy<ICommandDefinitionRepository, CommandDefinitionRepository>();
             IOC.RegisterSingletonLazy<IScriptingDefinitionRepository, ScriptingDefinitionRepository>();
             IOC.RegisterSingletonLazy<IObjectTypeDefinitionRepository, ObjectTypeDefinitionRepository>();
-            IOC.RegisterSingletonLazy<IObjectTypeLoader, ObjectTypeLoader>();
-            IOC.RegisterSingletonLazy<ILoaderFactory, LoaderFactory>();
+            // The object type loader and loader factory of the older definition pipeline are not registered: no class implements
+            // IObjectTypeLoader, and 016's LoaderFactory is another version's copy left out of the build (see 016's csproj).
             IOC.RegisterSingletonLazy<IAppsJsonParser, AppsJsonParser>();
 
             // Offline
@@ -236,43 +236,42 @@ namespace DorvaLin.Core.CrossApplication
             IOC.RegisterSingletonLazy<Storage.LocalFileStorage.Document.Strategy.IDocumentViewStorageStrategy, Storage.LocalFileStorage.Document.Strategy.CachingDocumentViewStorageStrategy>();
 
             IOC.RegisterSingletonLazy<ISQLiteConnectionFactory, SQLiteConnectionFactory>();
-            IOC.RegisterSingletonLazy<IApplicationStates, Storage.SettingStorage.ApplicationStates>();
+            IOC.RegisterSingletonLazy<IApplicationStates, Base.Setting.ApplicationStates>();
             // The interface key maps to the chooser proxy. The concrete
             // DataObjectSynchronizationProcess is registered separately under its own class type
             // further down. Code asking for the interface therefore gets the proxy, and only code
             // asking for the class gets the process directly.
             IOC.RegisterSingletonLazy<IDataObjectSynchronizationProcess, DataObjectSynchronizationProcessChooserProxy>();
 
-            IOC.RegisterSingletonLazy<ILocalBackend, DatabaseBackend>();
+            IOC.RegisterSingletonLazy<Storage.Common.Backend.ILocalBackend, DatabaseBackend>();
             IOC.RegisterSingletonLazy<ILocalFileStorageMaintainer, LocalFileStorageMaintainer>();
-            IOC.RegisterSingletonLazy<ISettings, Storage.SettingStorage.Settings>();
+            IOC.RegisterSingletonLazy<ISettings, Base.Setting.Settings>();
             // Both the interface and the implementation come from the setting storage namespace,
             // which is referenced by prefix rather than imported.
             IOC.RegisterSingletonLazy<Storage.SettingStorage.IOfflineTransitionHandler, Storage.SettingStorage.OfflineTransitionHandler>();
 
-            IOC.RegisterSingletonLazy<Storage.Database.Migration.IMetadataDatabaseMaintainer, Storage.Database.Migration.MetadataDatabaseMaintainer>();
+            IOC.RegisterSingletonLazy<Storage.Metadata.Storage.Database.Migration.IMetadataDatabaseMaintainer, Storage.Metadata.Storage.Database.Migration.MetadataDatabaseMaintainer>();
             IOC.RegisterSingletonLazy<IOpenSyncDatabaseMaintainer, OpenSyncDatabaseMaintainer>();
-            IOC.RegisterSingletonLazy<IMetadataDatabaseHandler, MetadataDatabaseHandler>();
+            // The metadata database handler, primary link database handler and metadata synchronization process of the older
+            // storage are not registered: 019 leaves every copy of them out (another version's database handler base, see 019's csproj).
             IOC.RegisterSingletonLazy<IDataObjectDatabaseHandler, DataObjectDatabaseHandler>();
             IOC.RegisterSingletonLazy<IViewObjectDatabaseHandler, ViewObjectDatabaseHandler>();
             IOC.RegisterSingletonLazy<ISyncDatabaseHandler, SyncDatabaseHandler>();
             IOC.RegisterSingletonLazy<ILinkDatabaseHandler, LinkDatabaseHandler>();
-            IOC.RegisterSingletonLazy<IPrimaryLinkDatabaseHandler, PrimaryLinkDatabaseHandler>();
             IOC.RegisterSingletonLazy<ISalesListDatabaseHandler, SalesListDatabaseHandler>();
 
             IOC.RegisterSingletonLazy<IOfflineFileRepository, OfflineFileRepository>();
 
             IOC.RegisterSingletonLazy<ISynchronizationManager, SynchronizationManager>();
 
-            IOC.RegisterSingletonLazy<IMetadataSynchronizationProcess, MetadataSynchronizationProcess>();
             // Keyed by the concrete class rather than an interface, so resolving
-            // IDataObjectSynchronizationProcess never returns this registration.
-            IOC.RegisterSingletonLazy<DataObjectSynchronizationProcess, DataObjectSynchronizationProcess>();
+            // IDataObjectSynchronizationProcess never returns this registration. The chooser proxy takes this class.
+            IOC.RegisterSingletonLazy<Storage.LegacySync.LegacyDataObjectSynchronizationProcess, Storage.LegacySync.LegacyDataObjectSynchronizationProcess>();
             IOC.RegisterSingletonLazy<IOpenSyncSynchronizationProcess, OpenSyncSynchronizationProcess>();
             IOC.RegisterSingletonLazy<IStorageItemRepository, StorageItemRepository>();
             IOC.RegisterSingletonLazy<IPendingDocumentFileRepository, PendingDocumentFileRepository>();
             IOC.RegisterSingletonLazy<IPendingFileSynchronizationProcess, PendingFileSynchronizationProcess>();
-            IOC.RegisterSingletonLazy<IDocumentFileRepository, DocumentFileRepository>();
+            IOC.RegisterSingletonLazy<Storage.Files.Document.IDocumentFileRepository, Storage.Files.Document.DocumentFileRepository>();
             IOC.RegisterSingletonLazy<IOpenSyncConfiguration, OpenSyncConfiguration>();
 
             IOC.RegisterSingletonLazy<IOpportunityPositionRecalculator, OpportunityPositionRecalculator>();
@@ -340,8 +339,8 @@ namespace DorvaLin.Core.CrossApplication
             IOC.RegisterSingletonLazy<ILastLoginMessageFormatter, LastLoginMessageFormatter>();
             IOC.RegisterSingletonLazy<ILastLoginHelper, LastLoginHelper>();
             
-            IOC.RegisterSingletonLazy<ILinkHandler, LinkHandler>();
-            IOC.RegisterSingletonLazy<ILinkSearchNavigationRequestFactory, LinkSearchNavigationRequestFactory>();
+            // The older link flow (LinkHandler, LinkSearchNavigationRequestFactory) is left out of 017's build with the link
+            // command handlers that alone use it (see 017's csproj); it is not registered.
             IOC.RegisterSingletonLazy<ILinkSearchQueryFilterFactory, LinkSearchQueryFilterFactory>();
 
             IOC.RegisterSingletonLazy<IFavorizingHandler, FavorizingHandler>();
@@ -349,16 +348,16 @@ namespace DorvaLin.Core.CrossApplication
             IOC.RegisterSingletonLazy<IViewObjectFavorizer, ViewObjectFavorizer>();
             IOC.RegisterSingletonLazy<IDocumentFileService, DocumentFileService>();
             IOC.RegisterSingletonLazy<ITeamFilterEvaluator, TeamFilterEvaluator>();
-            IOC.RegisterSingletonLazy<IReportService, ReportService>();
+            IOC.RegisterSingletonLazy<DSL.ViewModel.Service.Report.IReportService, DSL.ViewModel.Service.Report.ReportService>();
             IOC.RegisterSingletonLazy<IAppViewModelRepository, AppViewModelRepository>();
 
             IOC.RegisterSingletonLazy<IImageLoaderProvider, ImageLoaderProvider>();
-            IOC.RegisterSingletonLazy<IPermissionItemFactory, PermissionItemFactory>();
+            IOC.RegisterSingletonLazy<DSL.ViewModel.Widget.Permissions.IPermissionItemFactory, DSL.ViewModel.Widget.Permissions.PermissionItemFactory>();
             IOC.RegisterSingletonLazy<ISmartSearcher, SmartSearcher>();
             IOC.RegisterSingletonLazy<ISmartSearchTypeParameterResolver, SmartSearchTypeParameterResolver>();
 
             IOC.RegisterSingletonLazy<IPublicHolidayProvider, PublicHolidayProvider>();
-            IOC.RegisterSingletonLazy<ILanguageService, LanguageService>();
+            IOC.RegisterSingletonLazy<ILanguageService, DSL.Customer.Implementation.LanguageService>();
 
             IOC.RegisterSingletonLazy<IDataObjectSavingHandlerRepository, DSL.ViewModel.Data.Saver.Handler.DataObjectSavingHandlerRepository>();
             IOC.RegisterSingletonLazy<IDataObjectSavingProgressFactory, DSL.ViewModel.Data.Saver.Progress.DataObjectSavingProgressFactory>();
@@ -367,7 +366,8 @@ namespace DorvaLin.Core.CrossApplication
 
             IOC.RegisterSingletonLazy<ICreateAddressFromVCardHelper, CreateAddressFromVCardHelper>();
 
-            IOC.RegisterSingletonLazy<IFieldActionButtonRepository, FieldActionButtonRepository>();
+            // The field action button repository is internal to 017 in this version; its field widget accessory repository
+            // makes and hands out the one instance (ActionButtons), and nothing resolves it from the container.
 
             IOC.RegisterSingletonLazy<IRowHeightProvider, DSL.ViewModel.Service.RowHeight.RowHeightProvider>();
 
@@ -380,14 +380,14 @@ namespace DorvaLin.Core.CrossApplication
             IOC.RegisterSingletonLazy<IZaldetorMimeMessageTinker, ZaldetorMimeMessageTinker>();
             IOC.RegisterSingletonLazy<IFingerprintLoginInformation, FingerprintLoginInformation>();
 
-            IOC.RegisterSingletonLazy<IParentsListItemViewModelFactory, ParentsListItemViewModelFactory>();
+            // The older parents list item factory is left out of 017's build with the older parents list it serves (see 017's csproj).
 
-            IOC.RegisterSingletonLazy<IAccessRightRepository, AccessRightRepository>();
+            IOC.RegisterSingletonLazy<DSL.ViewModel.Data.Permissions.IAccessRightRepository, DSL.ViewModel.Data.Permissions.AccessRightRepository>();
             IOC.RegisterSingletonLazy<IGeneralExceptionHandler, GeneralExceptionHandler>();
             IOC.RegisterSingletonLazy<IMapPopupContentProvider, MapPopupContentProvider>();
             IOC.RegisterSingletonLazy<IHtmlEvaluator, HtmlEvaluator>();
 
-            IOC.RegisterSingletonLazy<IProtocolHandlerService, ProtocolHandlerService>();
+            IOC.RegisterSingletonLazy<DSL.ViewModel.Features.ProtocolActivation.IProtocolHandlerService, DSL.ViewModel.Features.ProtocolActivation.ProtocolHandlerService>();
 
             IOC.RegisterSingletonLazy<IMdmAppConfigService, MdmAppConfigService>();
 
@@ -422,8 +422,8 @@ namespace DorvaLin.Core.CrossApplication
             IOC.RegisterSingletonLazy<IVCardParser, VCardParser>();
             // The strategy factory and the parsers above are registered together with the services
             // below that are registered alongside them.
-            IOC.RegisterSingletonLazy<IFileOpeningStrategyFactory, FileOpeningStrategyFactory>();
-            IOC.RegisterSingletonLazy<IFileOpeningService, FileOpeningService>();
+            IOC.RegisterSingletonLazy<DSL.ViewModel.Features.FileActivation.IFileOpeningStrategyFactory, DSL.ViewModel.Features.FileActivation.FileOpeningStrategyFactory>();
+            IOC.RegisterSingletonLazy<DSL.ViewModel.Features.FileActivation.IFileOpeningService, DSL.ViewModel.Features.FileActivation.FileOpeningService>();
             IOC.RegisterSingletonLazy<ICardScannerOpeningService, CardScannerOpeningService>();
         }
     }

@@ -16,17 +16,19 @@ using DorvaLin.Core.DSL.ViewModel.Service.PhoneCall;
 using DorvaLin.Core.DSL.ViewModel.Widget.Cockpit;
 using DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions;
+using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Validation;
 using DorvaLin.Core.Framework;
 using DorvaLin.Core.Framework.Data.Initializer;
 using DorvaLin.Core.Framework.Data.QueryFilter;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Storage.Common.Backend;
-using DorvaLin.Core.Storage.Database.Sync;
+using DorvaLin.Core.Storage.LegacySync;
 using DorvaLin.Core.Storage.LocalFileStorage;
 using LorleRix.Backend.Interface;
 using LorleRix.Backend.Interface.Linking;
 using LorleRix.Backend.Interface.QueryModifier;
 using LorleRix.Backend.Interface.Server.Provider;
+using LorleRix.Backend.Services.Querying.Serializers;
 using LorleRix.Backend.Rest.Common.Http;
 using LorleRix.Backend.Rest.Common.Util;
 using LorleRix.DomainEntity;
@@ -52,10 +54,10 @@ namespace DorvaLin.Core.CrossApplication.PIA
         /// </summary>
         public void RegisterComponents()
         {
-            IOC.RegisterSingletonLazy<IOnlineBackend, OpenBackend>();
+            IOC.RegisterSingletonLazy<LorleRix.Backend.IOnlineBackend, LorleRix.Backend.OpenBackend>();
             // IBackend and IOnlineBackend are separate registrations, so the combined and the
             // online backend are distinct instances.
-            IOC.RegisterSingletonLazy<IBackend, CombinedBackend>();
+            IOC.RegisterSingletonLazy<LorleRix.Backend.IBackend, CombinedBackend>();
             IOC.RegisterSingletonLazy<IServerTypeProvider, OpenServerTypeProvider>();
 
 
@@ -83,7 +85,7 @@ namespace DorvaLin.Core.CrossApplication.PIA
 
             IOC.RegisterSingletonLazy<IPermissionValidator, TortaVelPermissionValidator>();
             IOC.RegisterSingletonLazy<IPermissionSelectorValidator, TortaVelPermissionSelectorValidator>();
-            IOC.RegisterSingletonLazy<ITeamFilterStringBuilder, OpenTeamFilterStringBuilder>();
+            IOC.RegisterSingletonLazy<ITeamFilterStringBuilder, OpenTeamFilterSerializer>();
             IOC.RegisterSingletonLazy<IServerDateTimeConverter, OpenServerDateTimeConverter>();
 
             IOC.RegisterSingletonLazy<IOpportunityPositionHelper, OpportunityPositionHelperOpen>();

@@ -15,22 +15,22 @@ namespace DorvaLin.Core.CrossApplication.PIA
 
     internal class PIAWidgetViewModelFactory : WidgetViewModelFactory
     {
-        public PIAWidgetViewModelFactory(IObjectTypeDefinitionRepository objectTypeDefinitionRepository, IConditionHandlerRepository conditionHandlerRepository, ISuggestionProviderRepository suggestionProviderRepository, DorvaLin.Core.Base.Feature.IFeatureSet featureSet, IFieldActionButtonRepository fieldActionButtonRepository) : base(objectTypeDefinitionRepository, conditionHandlerRepository, suggestionProviderRepository, featureSet, fieldActionButtonRepository)
+        public PIAWidgetViewModelFactory(IConditionHandlerRepository conditionHandlerRepository, Framework.Widget.Field.IFieldWidgetViewModelFactory fieldWidgetViewModelFactory, DSL.ViewModel.Widget.Header.IToolbarItemViewModelFactory toolbarItemViewModelFactory) : base(conditionHandlerRepository, fieldWidgetViewModelFactory, toolbarItemViewModelFactory)
         {
         }
 
-        protected override WidgetViewModel CreateMatchingViewModel(IBaseWidgetDefinition widgetDefinition, IContext context, FormState formState)
+        protected override WidgetViewModel CreateMatchingViewModel(IBaseWidgetDefinition widgetDefinition, Framework.Form.IFormViewModel formViewModel, IContext context)
         {
             // Checked before the base call so permissions widgets never reach the default
             // construction; subclasses of PermissionsDefinition match too.
             if (widgetDefinition is PermissionsDefinition)
             {
-                // The context and form state are not handed to this view model.
+                // The form and context are not handed to this view model.
                 return IOC.Construct<TortaVelPermissionsViewModel>();
             }
 
             // All other widgets, and a null definition, go to the base factory.
-            return base.CreateMatchingViewModel(widgetDefinition, context, formState);
+            return base.CreateMatchingViewModel(widgetDefinition, formViewModel, context);
         }
     }
 }

@@ -62,6 +62,7 @@ using DorvaLin.Core.DSL.ViewModel.Widget.Internal.UserSelector;
 using DorvaLin.Core.DSL.ViewModel.Widget.Layout;
 using DorvaLin.Core.DSL.ViewModel.Widget.Layout.Parts;
 using DorvaLin.Core.DSL.ViewModel.Widget.List;
+using DorvaLin.Core.DSL.ViewModel.Widget.List.DossierList;
 using DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles;
 using DorvaLin.Core.DSL.ViewModel.Widget.Map;
 using DorvaLin.Core.DSL.ViewModel.Widget.Metric;
@@ -74,6 +75,8 @@ using DorvaLin.Core.DSL.ViewModel.Widget.Search.PicassoSearch;
 using DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch;
 using DorvaLin.Core.DSL.ViewModel.Widget.Summary;
 using DorvaLin.Core.DSL.ViewModel.Widget.Summary.Badges;
+using DorvaLin.Core.DSL.ViewModel.Widget.Summary.Headline;
+using DorvaLin.Core.DSL.ViewModel.Widget.Summary.Progress;
 using DorvaLin.Core.DSL.ViewModel.Widget.Table;
 using DorvaLin.Core.Framework.Condition;
 using DorvaLin.Core.Framework.Context;
@@ -297,7 +300,7 @@ namespace DorvaLin.Core.DSL.ViewModel
          }
          if (widgetDefinition is TagSelectorWidgetDefinition)
          {
-            return IOC.Construct<Widget.Field.TagsViewModel>();
+            return IOC.Construct<Widget.Tags.TagsViewModel>();
          }
          // All field definitions not caught above go to the field factory, which also gets the
          // form state and context.
@@ -485,7 +488,7 @@ namespace DorvaLin.Core.DSL.ViewModel
 
          if (widgetDefinition is SearchFieldWidgetDefinition)
          {
-            return IOC.Construct<SearchFieldViewModel>();
+            return IOC.Construct<Widget.Search.SearchField.SearchFieldViewModel>();
          }
          // A scripted field picks its model by output type, see CreateScriptedFieldViewModel.
          if (widgetDefinition is ScriptedFieldWidgetDefinition scriptedFieldWidgetDefinition)

@@ -160,6 +160,15 @@ namespace DorvaLin.CrossApp.Core
             return Task.CompletedTask;
         }
 
+        /// <summary>
+        /// The window manager closes the session window on logout (IWindowManager.Close): the
+        /// session finishes with Logout, so CrossApplication removes it and shows the login page.
+        /// </summary>
+        public void Close()
+        {
+            FinishSessionAsync(AppSessionFinishReason.Logout);
+        }
+
         public void OnAppSuspending()
         {
             if (IsSessionShown)

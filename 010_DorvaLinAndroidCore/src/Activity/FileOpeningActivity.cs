@@ -15,7 +15,6 @@ using VelreRa.Extensions;
 using VelreRa.Storage;
 using Newtonsoft.Json;
 using DorvaLin.Android.Core.Views;
-using DorvaLin.Android.Core.Views.Generic;
 using DorvaLin.Core.Base;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Setting.Value;

@@ -4,8 +4,9 @@ using DorvaLin.Core.Framework.Common.Devices.Barcode;
 using ZXing;
 using ZXing.Common;
 using ZXing.Mobile;
-using ZXing.Rendering.SvgRenderer;
+using static ZXing.Rendering.SvgRenderer;
 using EncodingOptions = ZXing.Common.EncodingOptions;
+using BarcodeFormat = ZXing.BarcodeFormat;
 
 namespace DorvaLin.Android.Core.Platform
 {

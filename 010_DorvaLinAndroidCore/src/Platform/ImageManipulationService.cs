@@ -11,9 +11,23 @@ namespace DorvaLin.Android.Core.Platform
     {
         static readonly ILogger Logger = LogManager.Get("CrossImageFactory");
         
-        protected override async System.Threading.Tasks.Task<byte[]> LoadAndScaleBitmap(ICrossPlatformFile inputFile, int width, int height, bool usePngAsOutputFormat)
+        protected override async System.Threading.Tasks.Task ResizeImageAsync(ICrossPlatformFile inputFile, ICrossPlatformFile outputFile, int width, int height, bool usePngAsOutputFormat, int jpegCompressionQualityPercent)
         {
-            var data = await LoadImageFromFile(inputFile);
+            var resizedImage = await LoadAndScaleBitmap(inputFile, width, height, usePngAsOutputFormat);
+
+            using (var imageStream = new MemoryStream(resizedImage))
+            {
+                await outputFile.WriteStreamAsync(imageStream);
+            }
+        }
+
+        private async System.Threading.Tasks.Task<byte[]> LoadAndScaleBitmap(ICrossPlatformFile inputFile, int width, int height, bool usePngAsOutputFormat)
+        {
+            byte[] data;
+            using (var inputStream = await inputFile.ReadStreamAsync())
+            {
+                data = StreamAsArray(inputStream);
+            }
 
             // Calculate aspect ratio and new image height
             var resizedBitmap = DecodeScaledBitmapFromImageBytes(data, width, height);
@@ -66,12 +80,9 @@ namespace DorvaLin.Android.Core.Platform
                 var bitmap = BitmapFactory.DecodeByteArray(bitmapBytes, 0, bitmapBytes.Length, options);
 
                 // Calculate aspect ratio and new height
-                var ratio = CalculateRatio(width, height, options.OutWidth, options.OutHeight);
-                
                 // Example: a 4000x3000 source with a ratio of 0.25 becomes 1000x750; casts
                 // truncate fractional pixels.
-                var newHeight = options.OutHeight * ratio;
-                var newWidth = options.OutWidth * ratio;
+                CalculateOutputSize(width, height, options.OutWidth, options.OutHeight, out var newWidth, out var newHeight, out _);
 
                 return Bitmap.CreateScaledBitmap(bitmap, (int) newWidth, (int) newHeight, true);
             }
@@ -116,14 +127,21 @@ namespace DorvaLin.Android.Core.Platform
             return await BitmapFactory.DecodeStreamAsync(stream);
         }
 
-        public override async System.Threading.Tasks.Task<Stream> CompressImage(Stream originalImage, int maxDimension, int desiredQualityInPercent)
+        private static byte[] StreamAsArray(Stream inputStream)
+        {
+            var output = new MemoryStream();
+            inputStream.CopyTo(output);
+            return output.ToArray();
+        }
+
+        protected override async System.Threading.Tasks.Task<Stream> CompressImageAsync(Stream originalImage, int width, int height, int desiredQualityInPercent)
         {
             var originalImageData = StreamAsArray(originalImage);
             
             var resultStream = new MemoryStream();
             
-            // The same value bounds both dimensions so the longer side fits maxDimension.
-            var image = DecodeScaledBitmapFromImageBytes(originalImageData, maxDimension, maxDimension);
+            // The base passes the same value for both, so the longer side fits maxDimension.
+            var image = DecodeScaledBitmapFromImageBytes(originalImageData, width, height);
             
             image.Compress(Bitmap.CompressFormat.Jpeg, desiredQualityInPercent, resultStream);
             

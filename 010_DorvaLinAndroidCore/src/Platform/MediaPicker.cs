@@ -11,7 +11,6 @@ using AndroidX.Activity.Result.Contract;
 using VelreRa.Storage;
 using VelreRa.Util;
 using Java.Lang;
-using DorvaLin.Core.Base.Util;
 using DorvaLin.Core.DSL.ViewModel.Service.MediaPicking;
 using DorvaLin.Android.Core.Activities;
 using DorvaLin.Android.Core.Util;

@@ -42,7 +42,7 @@ namespace DorvaLin.Android.Core.Platform
         public void DrawText(string text, Rect frame, CrossFont font, NGraphics.Color nGraphicsColor,
         CrossTextHorizontalAlignment horizontalAlignment = CrossTextHorizontalAlignment.Left,
             CrossTextVerticalAlignment verticalAlignment = CrossTextVerticalAlignment.Top,
-            CrossTextOptions textOptions = CrossTextOptions.LineBreakMode | CrossTextOptions.EllipsizeEnd)
+            CrossTextOptions textOptions = CrossTextOptions.WordWrap | CrossTextOptions.Ellipsize)
         {
             var color = new Color(nGraphicsColor.R, nGraphicsColor.G, nGraphicsColor.B, nGraphicsColor.A);
             // Frame coordinates are truncated toward zero to whole pixels. X 10.7 and Width 20.5
@@ -69,8 +69,8 @@ namespace DorvaLin.Android.Core.Platform
             // A wrap or ellipsize width is passed only when the matching option flag is set.
             // Otherwise it is null.
             var textLayout = CreateTextLayout(text, textPaint,
-                options.HasFlag(CrossTextOptions.LineBreakMode) ? new int?(textRect.Width()) : null,
-                options.HasFlag(CrossTextOptions.EllipsizeEnd) ? new int?(textRect.Width()) : null);
+                options.HasFlag(CrossTextOptions.WordWrap) ? new int?(textRect.Width()) : null,
+                options.HasFlag(CrossTextOptions.Ellipsize) ? new int?(textRect.Width()) : null);
             DrawTextLayout(textLayout, textPaint, textRect, horizontalAlignment, verticalAlignment, options);
         }
 
@@ -113,7 +113,7 @@ namespace DorvaLin.Android.Core.Platform
                     var lineBottom = textLayout.GetLineTop(lineIndex + 1);
                     // With ellipsizing on, a line that would extend past the frame is not drawn,
                     // and neither is any line after it.
-                    if (options.HasFlag(CrossTextOptions.EllipsizeEnd) && textRect.Height() < lineBottom)
+                    if (options.HasFlag(CrossTextOptions.Ellipsize) && textRect.Height() < lineBottom)
                     {
                         return;
                     }
@@ -130,7 +130,7 @@ namespace DorvaLin.Android.Core.Platform
                         lineStart = lineEnd;
                     }
 
-                    if (options.HasFlag(CrossTextOptions.EllipsizeEnd))
+                    if (options.HasFlag(CrossTextOptions.Ellipsize))
                     {
                         if (textLayout.GetEllipsisCount(lineIndex) > 0)
                         {
@@ -201,7 +201,7 @@ namespace DorvaLin.Android.Core.Platform
 
             switch (verticalAlignment)
             {
-                case CrossTextVerticalAlignment.Center:
+                case CrossTextVerticalAlignment.Middle:
                     // Frame height 100 and layout height 40 give Top + 30. When the layout is
                     // taller than the frame the offset goes negative, and the clip hides the
                     // overflow.
@@ -292,13 +292,13 @@ namespace DorvaLin.Android.Core.Platform
                 string filenameStyle;
                 switch (font.Style)
                 {
-                    case CrossFontStyle.Thin:
+                    case CrossFontStyle.LightItalic:
                         filenameStyle = "LightItalic";
                         break;
-                    case CrossFontStyle.Normal:
+                    case CrossFontStyle.Regular:
                         filenameStyle = "Regular";
                         break;
-                    case CrossFontStyle.Bold:
+                    case CrossFontStyle.RegularItalic:
                         filenameStyle = "Italic";
                         break;
                     case CrossFontStyle.Light:

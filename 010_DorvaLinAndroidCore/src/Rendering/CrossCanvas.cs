@@ -84,6 +84,28 @@ namespace DorvaLin.Android.Core.Rendering
 				paint);
 		}
 
+		public void DrawHairline(CrossPoint from, CrossPoint to, Color color)
+		{
+			if (!CanDraw)
+			{
+				return;
+			}
+
+			// One pixel wide, without anti-aliasing (as a hairline pen in GetPenPaint).
+			var paint = new Paint
+			{
+				Color = color.ToAndroidColor(),
+				StrokeWidth = 1f
+			};
+
+			_nativeCanvas.DrawLine(
+				_context.ConvertPointsToPixels(from.X),
+				_context.ConvertPointsToPixels(from.Y),
+				_context.ConvertPointsToPixels(to.X),
+				_context.ConvertPointsToPixels(to.Y),
+				paint);
+		}
+
 		public void DrawRectangle(CrossRect frame, CrossPen pen, CrossBrush brush, double cornerRadius = 0f)
 		{
 			if (!CanDraw || frame.Size.IsEmpty)
@@ -250,7 +272,7 @@ namespace DorvaLin.Android.Core.Rendering
 				return CrossSize.Empty;
 			}
 
-			var textLayout = CreateTextLayout(text, font, _context.ConvertPointsToPixels(maxWidth), CrossTextOptions.MultipleLines);
+			var textLayout = CreateTextLayout(text, font, _context.ConvertPointsToPixels(maxWidth), CrossTextOptions.WordWrap);
 			return MeasureTextLayout(textLayout);
 		}
 
@@ -263,7 +285,7 @@ namespace DorvaLin.Android.Core.Rendering
 				return CrossSize.Empty;
 			}
 
-			var textLayout = CreateTextLayout(text, font, _context.ConvertPointsToPixels(maxWidth), CrossTextOptions.MultipleLines);
+			var textLayout = CreateTextLayout(text, font, _context.ConvertPointsToPixels(maxWidth), CrossTextOptions.WordWrap);
 			// Truncated means the full layout has more lines than allowed; the height is then
 			// measured only up to the top of the line after the last allowed one.
 			textIsTruncated = textLayout.LineCount > maxNumLines;
@@ -284,8 +306,8 @@ namespace DorvaLin.Android.Core.Rendering
 			var textLayout = CreateTextLayout(
 				text,
 				paint,
-				options.HasFlag(CrossTextOptions.MultipleLines) ? nativeFrame.Width() : default(int?),
-				options.HasFlag(CrossTextOptions.Ellipsized) ? nativeFrame.Width() : default(int?));
+				options.HasFlag(CrossTextOptions.WordWrap) ? nativeFrame.Width() : default(int?),
+				options.HasFlag(CrossTextOptions.Ellipsize) ? nativeFrame.Width() : default(int?));
 
 
 			DrawTextLayout(textLayout, paint, nativeFrame, horizontalAlignment, verticalAlignment, options);
@@ -387,7 +409,7 @@ namespace DorvaLin.Android.Core.Rendering
 
 					// With ellipsis on, drawing stops at the first line whose bottom falls below
 					// the frame, so no partly clipped line shows.
-					if (options.HasFlag(CrossTextOptions.Ellipsized) && textRect.Height() < currentLineBottom)
+					if (options.HasFlag(CrossTextOptions.Ellipsize) && textRect.Height() < currentLineBottom)
 					{
 						// No more point in drawing because we are cut off
 						return;
@@ -400,7 +422,7 @@ namespace DorvaLin.Android.Core.Rendering
 					// translated origin.
 					var baseLine = currentLineBottom - textLayout.GetLineDescent(i);
 
-					if (options.HasFlag(CrossTextOptions.Ellipsized))
+					if (options.HasFlag(CrossTextOptions.Ellipsize))
 					{
 						if (textLayout.GetEllipsisCount(i) > 0)
 						{
@@ -469,7 +491,7 @@ namespace DorvaLin.Android.Core.Rendering
 
 			switch (verticalAlignment)
 			{
-				case CrossTextVerticalAlignment.Center:
+				case CrossTextVerticalAlignment.Middle:
 					translateY = textFrame.Top + ((textFrame.Height() - textLayout.Height) / 2);
 					break;
 				case CrossTextVerticalAlignment.Bottom:
@@ -593,7 +615,7 @@ namespace DorvaLin.Android.Core.Rendering
 
 			if (TryGetBitmap(image, out var bitmap))
 			{
-				DrawBitmap(bitmap, location, null, CrossImageScaling.None, opacity);
+				DrawBitmap(bitmap, location, null, CrossImageScaling.Stretch, opacity);
 			}
 		}
 
@@ -666,7 +688,7 @@ namespace DorvaLin.Android.Core.Rendering
 
 		private async Task<CrossImageLoader.CrossBitmap> LoadBitmapAsync(ICrossImage image)
 		{
-			return await ((ICrossImageLoader<View, CrossImageLoader.CrossBitmap>)CrossImageLoader.Instance).GetPlatformBitmapAsync(image, default(CrossBitmapDecodeOptions));
+			return await ((ICrossImageLoader<global::Android.Views.View, CrossImageLoader.CrossBitmap>)CrossImageLoader.Instance).GetPlatformBitmapAsync(image, default(CrossBitmapDecodeOptions));
 		}
 
 		#endregion

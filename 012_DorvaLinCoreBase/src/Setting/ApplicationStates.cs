@@ -25,6 +25,7 @@ namespace DorvaLin.Core.Base.Setting
         public ISetting<bool> MetadataCachingEnabled { get; } = ASessionSetting<bool>("MetadataCachingEnabled");
         public ISetting<SyncOperationSummary> SyncSummary { get; } = ASessionSetting<SyncOperationSummary>("SyncSummary");
         public ISetting<bool> UseSyncFrameworkStorage { get; } = ASessionSetting<bool>("SyncFrameworkEnabled");
+        public ISetting<long> FingerprintGoingIntoBackgroundTimestamp { get; } = AGlobalSetting<long>("FingerprintGoingIntoBackgroundTimestamp");
         public ISetting<string> LastAddressImportInfo { get; } = ASessionSetting<string>("LastAddressImportSummary").WithDefault(string.Empty);
         /// <summary>
         /// Enum settings are stored as their int value, so renumbering DossierType changes what

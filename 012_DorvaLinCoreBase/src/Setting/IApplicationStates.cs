@@ -38,6 +38,11 @@ namespace DorvaLin.Core.Base.Setting
         ISetting<bool> UseSyncFrameworkStorage { get; }
 
         /// <summary>
+        /// Ticks of the moment the app last went into the background (the fingerprint check on return reads it).
+        /// </summary>
+        ISetting<long> FingerprintGoingIntoBackgroundTimestamp { get; }
+
+        /// <summary>
         /// The dossier type for the company view/list. Can be set to unset by the user, when a picture or menu
         /// shows, asking for which dossier type to set. This setting gets (and has to) determined from another server setting
         /// and allowed (write/read) dossier types.

@@ -10,6 +10,10 @@ namespace DorvaLin.Core.DSL.Model.Form
         Read,
         Edit,
         Unspecified,
+        /// <summary>
+        /// A search form (another version's mode; NewLeadCustomerFromBusinessCardCommandHandler is not offered in one).
+        /// </summary>
+        Search,
         View = Read
     }
 }

@@ -92,7 +92,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Initialization
                 // Demo accounts leave the saved last-login details and autologin state untouched.
                 if (!IsDemoLogin(loginData))
                 {
-                    SaveLastLoginInformation(loginData);
+                    await SaveLastLoginInformation(loginData);
                 }
                 // License and offline checks need CurrentUser, so they run after
                 // InitializeSession.
@@ -189,7 +189,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Initialization
             }
         }
 
-        private void SaveLastLoginInformation(LoginData loginData)
+        private async Task SaveLastLoginInformation(LoginData loginData)
         {
             _lastLoginInformation.UserName.Value = loginData.Credentials.UserName;
             _lastLoginInformation.Tenant.Value = loginData.Credentials.Tenant;
@@ -199,7 +199,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Initialization
 
             if (_settings.AutologinEnabled.Value && _availabilitySet.AutoLogin)
             {
-                _lastLoginInformation.SavePasswordToSecureStorage(loginData.Credentials.Password);
+                await _lastLoginInformation.SavePasswordToSecureStorage(loginData.Credentials.Password);
                 _lastLoginInformation.AutologinEnabled.Value = true;
             }
             else
@@ -208,7 +208,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Initialization
                 // had been active and is no longer permitted.
                 bool hadAutologinEnabled = _lastLoginInformation.AutologinEnabled.Value && _settings.AutologinEnabled.Value;
 
-                _lastLoginInformation.DeletePasswordFromSecureStorage();
+                await _lastLoginInformation.DeletePasswordFromSecureStorage();
                 _settings.AutologinEnabled.Value = false;
                 _lastLoginInformation.AutologinEnabled.Value = false;
                 if (hadAutologinEnabled)

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using DorvaLin.Core.DSL.ViewModel.Service.SecureCredentialsStorage;
 using DorvaLin.Core.Storage.SettingStorage;
 using ISecureCredentialsStorageService = DorvaLin.Core.DSL.ViewModel.Service.SecureCredentialsStorage.ISecureCredentialsStorageService;
@@ -17,28 +18,28 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
 
         public Setting<string> UserName { get; }
 
-        public string GetPasswordFromSecureStorage()
+        public async Task<string> GetPasswordFromSecureStorage()
         {
             var storageKey = GetSecureStoragePasswordKey();
-            return storageKey != null ? _secureCredentialsStorageService.GetValue(storageKey) : null;
+            return storageKey != null ? await _secureCredentialsStorageService.GetValueAsync(storageKey) : null;
         }
 
-        public bool SavePasswordToSecureStorage(string password)
+        public async Task<bool> SavePasswordToSecureStorage(string password)
         {
             var storageKey = GetSecureStoragePasswordKey();
             if (storageKey != null)
             {
-                return _secureCredentialsStorageService.StoreValue(storageKey, password);
+                return await _secureCredentialsStorageService.StoreValueAsync(storageKey, password);
             }
             return false;
         }
 
-        public void DeletePasswordFromSecureStorage()
+        public async Task DeletePasswordFromSecureStorage()
         {
             var storageKey = GetSecureStoragePasswordKey();
             if (storageKey != null)
             {
-                _secureCredentialsStorageService.DeleteValue(storageKey);
+                await _secureCredentialsStorageService.DeleteValueAsync(storageKey);
             }
         }
 
@@ -62,7 +63,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
             
         }
 
-        public bool MigratePasswordToSecureStorage()
+        public async Task<bool> MigratePasswordToSecureStorage()
         {
             if (_legacyPasswordSetting.Value == null || _legacyPasswordSetting.Value.Equals(MIGRATED_STRING))
             {
@@ -73,7 +74,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
             // The marker is written before saving, so a failed secure save is not retried and that
             // password is lost; the return value reports the failure.
             _legacyPasswordSetting.Value = MIGRATED_STRING;
-            return SavePasswordToSecureStorage(password);
+            return await SavePasswordToSecureStorage(password);
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using DorvaLin.Core.Storage.SettingStorage;
 
 namespace DorvaLin.Core.DSL.ViewModel.Login
@@ -14,12 +15,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
         Setting<int> Port { get; }
         Setting<bool> Ssl { get; }
 
-        string GetPasswordFromSecureStorage();
-        bool SavePasswordToSecureStorage(string password);
-        void DeletePasswordFromSecureStorage();
+        Task<string> GetPasswordFromSecureStorage();
+        Task<bool> SavePasswordToSecureStorage(string password);
+        Task DeletePasswordFromSecureStorage();
         /// <summary>
         /// The bool reports whether moving the password into secure storage succeeded.
         /// </summary>
-        bool MigratePasswordToSecureStorage();
+        Task<bool> MigratePasswordToSecureStorage();
     }
 }

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using DorvaLin.Core.Storage.SettingStorage;
 
 namespace DorvaLin.Core.DSL.ViewModel.Login
@@ -24,14 +25,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
         /// <summary>
         /// Retrieves the password in a thread-safe manner
         /// </summary>
-        string GetPasswordFromSecureStorage();
+        Task<string> GetPasswordFromSecureStorage();
         /// <summary>
         /// Saves the password in a thread-safe manner
         /// </summary>
-        bool SavePasswordToSecureStorage(string password);
+        Task<bool> SavePasswordToSecureStorage(string password);
         /// <summary>
         /// Deletes the password in a thread-safe manner
         /// </summary>
-        void DeletePasswordFromSecureStorage();
+        Task DeletePasswordFromSecureStorage();
     }
 }

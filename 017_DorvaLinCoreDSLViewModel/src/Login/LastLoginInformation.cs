@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using DorvaLin.Core.DSL.ViewModel.Service.SecureCredentialsStorage;
 using DorvaLin.Core.Storage.SettingStorage;
 
@@ -114,12 +115,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
         /// Gets the saved password for this login from secure storage
         /// </summary>
         /// <returns>The password if it exists, null otherwise</returns>
-        public string GetPasswordFromSecureStorage()
+        public async Task<string> GetPasswordFromSecureStorage()
         {
             string key = GetSecureStoragePasswordKey();
             // A null key means user, host or port is not saved. Null is returned without touching
             // secure storage.
-            return key == null ? null : _secureCredentialsStorageService.GetValue(key);
+            return key == null ? null : await _secureCredentialsStorageService.GetValueAsync(key);
         }
 
         /// <summary>
@@ -127,23 +128,23 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
         /// </summary>
         /// <param name="password">The password to save</param>
         /// <returns>True if successful, false otherwise</returns>
-        public bool SavePasswordToSecureStorage(string password)
+        public async Task<bool> SavePasswordToSecureStorage(string password)
         {
             string key = GetSecureStoragePasswordKey();
             // The short-circuit means nothing is written when the key is null, and false is
             // returned.
-            return key != null && _secureCredentialsStorageService.StoreValue(key, password);
+            return key != null && await _secureCredentialsStorageService.StoreValueAsync(key, password);
         }
 
         /// <summary>
         /// Deletes the password from secure storage
         /// </summary>
-        public void DeletePasswordFromSecureStorage()
+        public async Task DeletePasswordFromSecureStorage()
         {
             string key = GetSecureStoragePasswordKey();
             if (key != null)
             {
-                _secureCredentialsStorageService.DeleteValue(key);
+                await _secureCredentialsStorageService.DeleteValueAsync(key);
             }
         }
 
@@ -151,7 +152,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
         /// Migrates the Application.Properties password to Secure Storage if it exists
         /// </summary>
         /// <returns>True if migration was successful, False otherwise</returns>
-        public bool MigratePasswordToSecureStorage()
+        public async Task<bool> MigratePasswordToSecureStorage()
         {
             // A null value or the sentinel means there is nothing to move, and that counts as
             // success.
@@ -167,7 +168,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
 
             // This needs UserName, Host and Port to be saved already. Otherwise it returns false
             // and autologin is switched off.
-            bool success =  SavePasswordToSecureStorage(password);
+            bool success =  await SavePasswordToSecureStorage(password);
 
             if (!success)
             {

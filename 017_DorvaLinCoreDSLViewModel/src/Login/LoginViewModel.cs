@@ -120,7 +120,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
             CreateInputControls();
             SetLoginInformation();
             LogEnvironmentInformation();
-            VersionNumber = _appInfoProvider.VersionInfo;
+            VersionNumber = _appInfoProvider.Version;
             ChangeToDefaultState();
             // Maintenance starts at construction so it can overlap with the user typing.
             // MaintainLocalStorage awaits it after the version check, so it has always finished
@@ -305,7 +305,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
 
         private Task StartMaintenanceTask()
         {
-            return Task.Run(async () => await _localFileStorageMaintainer.ExecuteStartupMaintenance());
+            return Task.Run(async () => await _localFileStorageMaintainer.MaintainGlobalAsync());
         }
 
         private void CreateInputControls()
@@ -326,7 +326,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
                 Logger.Info("device language: {0}", _deviceInfoProvider.DeviceLanguage);
                 Logger.Info("network connected: {0}", _deviceInfoProvider.NetworkConnectionAvailable);
                 Logger.Info("wifi connected: {0}", _deviceInfoProvider.IsNetworkConnectionAtLeast(NetworkConnectionType.Wifi));
-                Logger.Info("app version: {0}", _appInfoProvider.VersionInfo);
+                Logger.Info("app version: {0}", _appInfoProvider.Version);
                 Logger.Info("product version: {0}", _productInformationProvider.ProductVersion);
                 Logger.Info("fingerprint login enabled: {0}", _fingerprintService.FingerprintLoginEnabled);
             });
@@ -630,7 +630,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
             await Task.Delay(300);
 
             var result = await _fingerprintService.AuthenticateAsync(Strings.LoginFingerprintDialog);
-            if (result.FingerprintAuthenticationResult == FingerprintAuthenticationResult.Success)
+            if (result.FingerprintAuthenticationResult == FingerprintAuthenticationResult.Succeeded)
             {
                 LoginFormState = LoginFormStates.Loading;
                 return result.LoginData;

@@ -19,13 +19,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
 	public class AppViewModelRepository : IAppViewModelRepository
 	{
 		private readonly IInAppDefinitionRepository _inAppDefinitionRepository;
+		private readonly IDefinitionRepository _definitionRepository;
 		private readonly IImageLoaderProvider _imageLoaderProvider;
 		private readonly SessionAwareKeyValueCache<string, AppViewModel> _appViewModelCache;
 
 
-		public AppViewModelRepository(IInAppDefinitionRepository inAppDefinitionRepository, IImageLoaderProvider imageLoaderProvider, SessionAwareKeyValueCache<string, AppViewModel> appViewModelCache)
+		public AppViewModelRepository(IInAppDefinitionRepository inAppDefinitionRepository, IDefinitionRepository definitionRepository, IImageLoaderProvider imageLoaderProvider, SessionAwareKeyValueCache<string, AppViewModel> appViewModelCache)
 		{
 			_inAppDefinitionRepository = inAppDefinitionRepository;
+			_definitionRepository = definitionRepository;
 			_imageLoaderProvider = imageLoaderProvider;
 			_appViewModelCache = appViewModelCache;
 		}
@@ -40,7 +42,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
 		/// </summary>
 		public IEnumerable<AppViewModel> GetApps(string parentGroupId = null)
 		{
-			if (_inAppDefinitionRepository.AppNetwork == null)
+			if (_definitionRepository.AppNetwork == null)
 			{
 				return GetAllStandaloneApps();
 			}
@@ -55,7 +57,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
 
 		private IEnumerable<AppViewModel> GetAppsInGroup(string parentGroupId)
 		{
-			AppNetworkGroupItemDefinition group = _inAppDefinitionRepository.AppNetwork.GetGroupDefinition(parentGroupId);
+			AppNetworkGroupItemDefinition group = _definitionRepository.AppNetwork.GetGroupDefinition(parentGroupId);
 
 			// An unknown group id yields an empty sequence rather than an error.
 			if (group == null || group.Children.Any() == false)
@@ -83,7 +85,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
 		        {
 		            return _inAppDefinitionRepository[itemDefinition.Id].Standalone;                                                                        
 		        }
-		        catch (DefinitionNotFoundException)
+		        catch (KeyNotFoundException)
 		        {
 		            return false;
 		        }
@@ -135,7 +137,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
 			}
 		    
 			// Items directly under the root get no group wrapper, matching top-level apps.
-			if (itemDefinition.ParentGroup != null && itemDefinition.ParentGroup != _inAppDefinitionRepository.AppNetwork.Root)
+			if (itemDefinition.ParentGroup != null && itemDefinition.ParentGroup != _definitionRepository.AppNetwork.Root)
 			{
 				var appItemViewModel = appViewModel as AppItemViewModel;
 				if (appItemViewModel != null)
@@ -164,7 +166,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
 		{
 			if (appReference.IsGroup)
 			{
-				AppNetworkGroupItemDefinition groupData = _inAppDefinitionRepository.AppNetwork.GetGroupDefinition(appReference.Id);
+				AppNetworkGroupItemDefinition groupData = _definitionRepository.AppNetwork.GetGroupDefinition(appReference.Id);
 				return CreateAppGroupViewModel(groupData);
 			}
 			else
@@ -196,7 +198,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
 			{
 				inAppDefinition = _inAppDefinitionRepository[appId];
 			}
-			catch (DefinitionNotFoundException)
+			catch (KeyNotFoundException)
 			{
 				// if we are not in the app network we need to produce an inapp definition!!
 				inAppDefinition = new InAppDefinition(appId) { Name = string.Empty, Color = ColorRepository.GetColorForApp(appId), Forms = new Dictionary<string, Model.Form.FormDefinition>(), Standalone = false };

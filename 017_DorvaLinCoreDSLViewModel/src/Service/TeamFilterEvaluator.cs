@@ -67,7 +67,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
             var result = new HashSet<GUID>();
 
             // Use an empty filter today for Default Group Access, i.e. get all
-            if ((!teamFilter.Any()) || teamFilter.ContainsSystemEntry(TeamFilterSystemEntry.Me))
+            if ((!teamFilter.Any()) || teamFilter.ContainsSystemEntry(TeamFilterSystemEntry.LoggedInUser))
             {
                 // The user's own GUID and the GUIDs of all groups the user belongs to are added,
                 // so records shared with one of those groups also count as "mine".
@@ -75,12 +75,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
                 result.AddRange(await ResolveSuperGroupGuids(new[] { _session.CurrentUser }));
             }
 
-            if (((!teamFilter.Any()) || teamFilter.ContainsSystemEntry(TeamFilterSystemEntry.AllPublic)))
+            if (((!teamFilter.Any()) || teamFilter.ContainsSystemEntry(TeamFilterSystemEntry.PublicRecords)))
             {
-                result.Add(Permission.AllPublic.RightOwnerGguid);
+                result.Add(LorleRix.Backend.Services.Permission.BackendPermissionConstants.AllPublicUserGuid);
             }
 
-            if ((!teamFilter.Any()) || teamFilter.ContainsSystemEntry(TeamFilterSystemEntry.AllPublicExternal))
+            if ((!teamFilter.Any()) || teamFilter.ContainsSystemEntry(TeamFilterSystemEntry.ExternalAccess))
             {
                 // External owners are only added when the filter is user sensitive, even when the
                 // filter is empty.
@@ -164,7 +164,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
                 return new UserObject
                     {
                         Oid = 0,
-                        GGUID = Permission.AllPublic.RightOwnerGguid
+                        GGUID = LorleRix.Backend.Services.Permission.BackendPermissionConstants.AllPublicUserGuid
                     };
             }
 

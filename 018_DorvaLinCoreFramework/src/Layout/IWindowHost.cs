@@ -9,5 +9,9 @@ namespace DorvaLin.Core.Framework.Layout
 		/// Completes with the value the modal page returns when it closes.
 		/// </summary>
 		System.Threading.Tasks.Task<T> ShowModalPageAsync<T>(DorvaLin.Core.Framework.Common.Pages.ICrossPage<T> page);
+		/// <summary>
+		/// Closes the hosted window and ends what the host shows with it (the session).
+		/// </summary>
+		void Close();
 	}
 }

@@ -62,6 +62,13 @@ namespace DorvaLin.Core.Framework.Layout
         /// </summary>
         void Purge(System.Func<IFormViewModel, bool> purgedFormCondition);
 
+
+        /// <summary>
+        /// Closes the current window (on logout): the host ends what it shows with it, and the
+        /// window is unloaded.
+        /// </summary>
+        void Close();
+
         #endregion
 
         #region Popups

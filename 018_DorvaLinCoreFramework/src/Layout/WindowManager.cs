@@ -63,6 +63,12 @@ namespace DorvaLin.Core.Framework.Layout
             _window?.OnUnload();
             _window = null;
         }
+        public void Close()
+        {
+            // Without a host (before InitializeWindowHost) the window is only unloaded.
+            _windowHost?.Close();
+            Reset();
+        }
         public void Navigate(NavigationRequest navigationRequest)
         {
             // A null request is ignored rather than passed to the window.

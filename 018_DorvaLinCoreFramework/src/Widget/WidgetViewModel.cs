@@ -67,7 +67,7 @@ namespace DorvaLin.Core.Framework.Widget
                 _modeOverride ??
                 OwnerForm?.Mode ??     // this can be null if the widget is not rendered within a form (e.g. widget toolbar button)
                 FormState.Read; // the state is unknown here
-            internal set =>
+            set =>
                 _modeOverride = value;
         }
 
@@ -163,7 +163,7 @@ namespace DorvaLin.Core.Framework.Widget
         /// and registers value change handlers.
         /// Must be called after the widget definition and widget view models have been created.
         /// </summary>
-        internal void InitializeConditions(IConditionHandlerRepository conditionHandlerRepository)
+        public void InitializeConditions(IConditionHandlerRepository conditionHandlerRepository)
         {
             // Common aggregator mechanism, but the individual condition handler factories are different
 

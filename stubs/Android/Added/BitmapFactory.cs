@@ -83,7 +83,7 @@ namespace Android.Graphics
                     return null;
                 }
             }
-            return Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888);
+            return Bitmap.Decode(bytes, width, height);
         }
 
         static (int Width, int Height)? ReadSize(byte[] b)

@@ -280,7 +280,7 @@ namespace Java.IO
 namespace Java.Net
 {
     [Register("java/net/URLConnection", DoNotGenerateAcw = true)]
-    public abstract class URLConnection : Java.Lang.Object
+    public abstract partial class URLConnection : Java.Lang.Object
     {
         // The MIME type by the name's extension, from the machine's list of common types; null if unknown.
         public static string GuessContentTypeFromName(string fname)

@@ -51,12 +51,12 @@ namespace AndroidX.Browser.CustomTabs
 
     public class CustomTabsActivityManager
     {
-        public CustomTabsActivityManager(Activity parentActivity)
+        public CustomTabsActivityManager(global::Android.App.Activity parentActivity)
         {
             ParentActivity = parentActivity;
         }
 
-        public Activity ParentActivity { get; }
+        public global::Android.App.Activity ParentActivity { get; }
 
         public CustomTabsSession Session { get; private set; }
 

@@ -4,9 +4,9 @@ namespace Xamarin.Essentials
 {
     public static class Platform
     {
-        static Android.App.Application _application;
+        static global::Android.App.Application _application;
 
-        public static void Init(Android.App.Application application)
+        public static void Init(global::Android.App.Application application)
         {
             _application = application;
         }

@@ -148,7 +148,7 @@ namespace Java.Security
     }
 
     [Register("java/security/GeneralSecurityException", DoNotGenerateAcw = true)]
-    public class GeneralSecurityException : Java.Lang.Exception
+    public partial class GeneralSecurityException : Java.Lang.Exception
     {
         public GeneralSecurityException(string message)
             : base(message)
@@ -245,17 +245,6 @@ namespace Java.Security.Cert
                     throw new CertificateException(e.Message);
                 }
             }
-        }
-
-        sealed class HostX509Certificate : X509Certificate
-        {
-            public HostX509Certificate(System.Security.Cryptography.X509Certificates.X509Certificate2 certificate)
-                : base(IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
-            {
-                Certificate = certificate;
-            }
-
-            public System.Security.Cryptography.X509Certificates.X509Certificate2 Certificate { get; }
         }
     }
 }

@@ -19,6 +19,21 @@ namespace Android.Widget
             : base(context, attrs)
         {
         }
+
+        public Switch(Context context, IAttributeSet attrs, int defStyleAttr)
+            : base(context, attrs, defStyleAttr)
+        {
+        }
+
+        public Switch(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
+            : base(context, attrs, defStyleAttr, defStyleRes)
+        {
+        }
+
+        protected Switch(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
     }
 
     [Register("android/widget/CheckedTextView", DoNotGenerateAcw = true)]

@@ -112,7 +112,7 @@ namespace Android.Graphics
 {
     // A 3x3 transformation matrix; the stand-in keeps the scale that callers set.
     [Register("android/graphics/Matrix", DoNotGenerateAcw = true)]
-    public class Matrix : Java.Lang.Object
+    public partial class Matrix : Java.Lang.Object
     {
         public float ScaleX { get; private set; } = 1;
 

@@ -93,7 +93,7 @@ namespace Android.Graphics.Drawables
 namespace Java.Lang
 {
     // java.lang.Math: angles in radians, as the JVM computes them.
-    public static class Math
+    public static partial class Math
     {
         public static double Cos(double a) => System.Math.Cos(a);
 
@@ -182,7 +182,7 @@ namespace Android.Views
 
     // The screen the app shows on: its size is the app's display metrics; no part of it is kept by system bars.
     [Register("android/view/Display", DoNotGenerateAcw = true)]
-    public class Display : Java.Lang.Object
+    public partial class Display : Java.Lang.Object
     {
         readonly Context _context;
 
@@ -208,7 +208,7 @@ namespace Android.Views
         }
     }
 
-    sealed class HostWindowManager : Java.Lang.Object, IWindowManager
+    internal sealed class HostWindowManager : Java.Lang.Object, IWindowManager
     {
         public HostWindowManager(Context context)
         {

@@ -77,7 +77,7 @@ namespace Android.Views
     }
 
     [Register("android/view/Surface", DoNotGenerateAcw = true)]
-    public class Surface : Java.Lang.Object
+    public partial class Surface : Java.Lang.Object
     {
         public bool IsValid => false;
     }

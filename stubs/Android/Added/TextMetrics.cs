@@ -104,9 +104,10 @@ namespace Android.Graphics
 {
     public partial class Canvas
     {
-        // Draws the bitmap with its top left corner at (left, top); the host draws nothing.
+        // Draws the bitmap with its top left corner at (left, top): onto the pixels of the bitmap the canvas draws into.
         public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint)
         {
+            _target?.Draw(bitmap, (int)Math.Round(left + _dx), (int)Math.Round(top + _dy));
         }
     }
 }

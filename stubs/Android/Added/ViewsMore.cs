@@ -467,7 +467,7 @@ namespace Android.Animation
 namespace Java.Lang
 {
     [Register("java/lang/Integer", DoNotGenerateAcw = true)]
-    public sealed class Integer : Object
+    public sealed partial class Integer : Object
     {
         public Integer(int value)
         {

@@ -135,7 +135,7 @@ namespace Android.OS
 namespace Android
 {
     // android.R: the framework's own resource ids.
-    public static class Resource
+    public static partial class Resource
     {
         public static class Id
         {
@@ -357,7 +357,7 @@ namespace Android.Views
     }
 
     [Register("android/view/ViewConfiguration", DoNotGenerateAcw = true)]
-    public class ViewConfiguration : Java.Lang.Object
+    public partial class ViewConfiguration : Java.Lang.Object
     {
         // Milliseconds a press lasts before it counts as long.
         public static int LongPressTimeout => 400;

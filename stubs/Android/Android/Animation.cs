@@ -273,6 +273,16 @@ namespace Android.Animation
             }
         }
 
+        // The target goes to every child animator.
+        public override void SetTarget(Java.Lang.Object target)
+        {
+            base.SetTarget(target);
+            foreach (var child in _children)
+            {
+                child.SetTarget(target);
+            }
+        }
+
         void Add(Animator anim)
         {
             if (!_children.Contains(anim))

@@ -74,6 +74,10 @@ namespace Android.Content
                     return _notificationManager;
                 case LocationService:
                     return _locationManager;
+                case CameraService:
+                    return _cameraManager;
+                case WindowService:
+                    return new Android.Views.HostWindowManager(this);
                 default:
                     return null;
             }
@@ -186,6 +190,7 @@ namespace Android.Content
         public const string ActionSendto = "android.intent.action.SENDTO";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string ActionCreateDocument = "android.intent.action.CREATE_DOCUMENT";
+        public const string ActionOpenDocument = "android.intent.action.OPEN_DOCUMENT";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";

@@ -201,6 +201,7 @@ namespace Android.Graphics
         {
             Width = bitmap.Width;
             Height = bitmap.Height;
+            _target = bitmap;
         }
 
         public virtual int Width { get; protected set; }
@@ -314,10 +315,12 @@ namespace Android.Graphics
         }
 
         public void SetEmpty() => Set(0, 0, 0, 0);
+
+        public bool IsEmpty => Left >= Right || Top >= Bottom;
     }
 
     [Register("android/graphics/RectF", DoNotGenerateAcw = true)]
-    public class RectF : Java.Lang.Object
+    public partial class RectF : Java.Lang.Object
     {
         public RectF()
         {
@@ -453,9 +456,9 @@ namespace Android.Graphics
 
 namespace Android.Graphics
 {
-    // A bitmap of a size and pixel format; the stand-in keeps its size, not its pixels.
+    // A bitmap of a size and pixel format, with its ARGB pixels (made when first used; Added/BitmapPixels.cs).
     [Register("android/graphics/Bitmap", DoNotGenerateAcw = true)]
-    public sealed class Bitmap : Java.Lang.Object
+    public sealed partial class Bitmap : Java.Lang.Object
     {
         Bitmap(int width, int height, Config config)
         {
@@ -504,7 +507,12 @@ namespace Android.Graphics
 
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
         {
-            return new Bitmap(dstWidth, dstHeight, src.BitmapConfig);
+            var scaled = new Bitmap(dstWidth, dstHeight, src.BitmapConfig);
+            if (src._pixels != null)
+            {
+                Resample(src.Pixels, src.Width, src.Height, scaled.Pixels, dstWidth, dstHeight, filter);
+            }
+            return scaled;
         }
 
         public void Recycle()
@@ -533,7 +541,7 @@ namespace Android.Graphics
 namespace Android.Text
 {
     [Register("android/text/TextPaint", DoNotGenerateAcw = true)]
-    public class TextPaint : Android.Graphics.Paint
+    public partial class TextPaint : Android.Graphics.Paint
     {
         public TextPaint()
         {

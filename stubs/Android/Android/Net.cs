@@ -7,7 +7,7 @@ using Android.Runtime;
 namespace Android.Net
 {
     [Register("android/net/Uri", DoNotGenerateAcw = true)]
-    public abstract class Uri : Java.Lang.Object, Android.OS.IParcelable
+    public abstract partial class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         protected Uri()
         {

@@ -75,6 +75,10 @@ namespace Android.OS
 
         public void PutStringArray(string key, string[] value) => _values[key] = value;
 
+        public void PutByteArray(string key, byte[] value) => _values[key] = value;
+
+        public byte[] GetByteArray(string key) => Get<byte[]>(key, null);
+
         public int[] GetIntArray(string key) => Get<int[]>(key, null);
 
         public void PutParcelable(string key, IParcelable value) => _values[key] = value;
@@ -179,7 +183,24 @@ namespace Android.OS
 
         internal static Looper Create(string name) => new Looper(name);
 
-        internal void Enqueue(Action action) => _queue.Add(action);
+        internal void Enqueue(Action action)
+        {
+            if (!_queue.IsAddingCompleted)
+            {
+                _queue.Add(action);
+            }
+        }
+
+        // Takes no more actions; the loop ends after the ones already queued.
+        public void Quit() => _queue.CompleteAdding();
+
+        internal void Join()
+        {
+            if (System.Threading.Thread.CurrentThread != _thread)
+            {
+                _thread.Join();
+            }
+        }
 
         void Loop()
         {
@@ -229,6 +250,18 @@ namespace Android.OS
         public void Start()
         {
             Looper = Looper.Create(_name);
+        }
+
+        // Ends the looper once what was posted before has run.
+        public bool QuitSafely()
+        {
+            Looper?.Quit();
+            return Looper != null;
+        }
+
+        public void Join()
+        {
+            Looper?.Join();
         }
     }
 }

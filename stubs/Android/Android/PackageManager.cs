@@ -36,6 +36,7 @@ namespace Android.Content.PM
     public class PackageManager : Java.Lang.Object
     {
         public const string FeatureCamera = "android.hardware.camera";
+        public const string FeatureCameraAny = "android.hardware.camera.any";
         public const string FeatureLocation = "android.hardware.location";
         public const string FeatureTelephony = "android.hardware.telephony";
 

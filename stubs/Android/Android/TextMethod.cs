@@ -114,5 +114,7 @@ namespace Java.Util.Concurrent
         public static TimeUnit Milliseconds { get; } = new TimeUnit(1);
 
         public static TimeUnit Seconds { get; } = new TimeUnit(1000);
+
+        public long ToMillis(long duration) => duration * _millis;
     }
 }

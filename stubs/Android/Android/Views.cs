@@ -211,7 +211,10 @@ namespace Android.Views
             return true;
         }
 
-        public bool RequestFocus()
+        public bool RequestFocus() => RequestFocus(FocusSearchDirection.Down, null);
+
+        // The overload that subclasses override (a plain RequestFocus goes through it, as on Android).
+        public virtual bool RequestFocus(FocusSearchDirection direction, Android.Graphics.Rect previouslyFocusedRect)
         {
             if (!Focusable || Visibility != ViewStates.Visible)
             {
@@ -350,6 +353,7 @@ namespace Android.Views
         {
             OnDetachedFromWindow();
             IsAttachedToWindow = false;
+            RaiseViewDetachedFromWindow();
         }
 
         void SetFocus(bool focused)

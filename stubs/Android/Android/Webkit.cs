@@ -23,7 +23,7 @@ namespace Android.Webkit
     }
 
     [Register("android/webkit/WebSettings", DoNotGenerateAcw = true)]
-    public class WebSettings : Java.Lang.Object
+    public partial class WebSettings : Java.Lang.Object
     {
         public bool JavaScriptEnabled { get; set; }
 
@@ -211,7 +211,11 @@ namespace Android.Webkit
     {
         public abstract string Host { get; }
 
+        public abstract int Port { get; }
+
         public abstract void Cancel();
+
+        public abstract void Proceed(Java.Security.IPrivateKey privateKey, Java.Security.Cert.X509Certificate[] chain);
 
         public abstract void Ignore();
     }
@@ -308,7 +312,7 @@ namespace Android.Net.Http
     }
 
     [Register("android/net/http/SslCertificate", DoNotGenerateAcw = true)]
-    public class SslCertificate : Java.Lang.Object
+    public partial class SslCertificate : Java.Lang.Object
     {
         public SslCertificate(Java.Security.Cert.X509Certificate certificate)
         {
@@ -319,7 +323,7 @@ namespace Android.Net.Http
     }
 
     [Register("android/net/http/SslError", DoNotGenerateAcw = true)]
-    public class SslError : Java.Lang.Object
+    public partial class SslError : Java.Lang.Object
     {
         public SslError(SslErrorType error, SslCertificate certificate, string url)
         {

@@ -446,6 +446,18 @@ namespace Android.Widget
             Clickable = true;
         }
 
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr)
+            : base(context, attrs, defStyleAttr)
+        {
+            Clickable = true;
+        }
+
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
+            : base(context, attrs, defStyleAttr, defStyleRes)
+        {
+            Clickable = true;
+        }
+
         protected Button(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
@@ -464,6 +476,21 @@ namespace Android.Widget
 
         protected CompoundButton(Context context, IAttributeSet attrs)
             : base(context, attrs)
+        {
+        }
+
+        protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr)
+            : base(context, attrs, defStyleAttr)
+        {
+        }
+
+        protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
+            : base(context, attrs, defStyleAttr, defStyleRes)
+        {
+        }
+
+        protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
         {
         }
 

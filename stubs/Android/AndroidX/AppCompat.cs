@@ -36,6 +36,11 @@ namespace AndroidX.ConstraintLayout.Widget
         {
         }
 
+        public ConstraintLayout(Context context, IAttributeSet attrs, int defStyleAttr)
+            : base(context, attrs, defStyleAttr)
+        {
+        }
+
         protected ConstraintLayout(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {

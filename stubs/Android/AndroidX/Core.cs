@@ -28,13 +28,13 @@ namespace AndroidX.Core.Content
             }
         }
 
-        public static int CheckSelfPermission(Context context, string permission)
+        public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission)
         {
             if (permission == null)
             {
                 throw new Java.Lang.IllegalArgumentException("permission must be non-null");
             }
-            return (int)context.PackageManager.CheckPermission(permission, context.PackageName);
+            return context.PackageManager.CheckPermission(permission, context.PackageName);
         }
     }
 }
@@ -44,7 +44,7 @@ namespace AndroidX.Core.App
     public static class ActivityCompat
     {
         // The answer comes back through the activity, as after the system's permission dialog.
-        public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
+        public static void RequestPermissions(global::Android.App.Activity activity, string[] permissions, int requestCode)
         {
             var results = permissions.Select(p => activity.PackageManager.CheckPermission(p, activity.PackageName)).ToArray();
             activity.RunOnUiThread(() => activity.OnRequestPermissionsResult(requestCode, permissions, results));

@@ -59,6 +59,7 @@ namespace AndroidX.RecyclerView.Widget
         void ShowItems()
         {
             RemoveAllViews();
+            _holders.Clear();
             int count = _adapter?.ItemCount ?? 0;
             for (int position = 0; position < count; position++)
             {
@@ -67,6 +68,7 @@ namespace AndroidX.RecyclerView.Widget
                 holder.ItemViewType = viewType;
                 holder.AdapterPosition = position;
                 _adapter.OnBindViewHolder(holder, position);
+                _holders.Add(holder);
                 AddView(holder.ItemView);
             }
             _layoutManager?.OnLayoutChildren(new Recycler(), new State { ItemCount = count });
@@ -102,6 +104,30 @@ namespace AndroidX.RecyclerView.Widget
         public void RemoveItemDecoration(ItemDecoration decor)
         {
             _decorations.Remove(decor);
+        }
+
+        // The child's bounds with the space its decorations take around it and its margins.
+        public void GetDecoratedBoundsWithMargins(View view, Rect outBounds)
+        {
+            int left = 0, top = 0, right = 0, bottom = 0;
+            var offsets = new Rect();
+            foreach (var decoration in _decorations)
+            {
+                offsets.SetEmpty();
+                decoration.GetItemOffsets(offsets, view, this, new State { ItemCount = _adapter?.ItemCount ?? 0 });
+                left += offsets.Left;
+                top += offsets.Top;
+                right += offsets.Right;
+                bottom += offsets.Bottom;
+            }
+            if (view.LayoutParameters is ViewGroup.MarginLayoutParams margins)
+            {
+                left += margins.LeftMargin;
+                top += margins.TopMargin;
+                right += margins.RightMargin;
+                bottom += margins.BottomMargin;
+            }
+            outBounds.Set(view.Left - left, view.Top - top, view.Right + right, view.Bottom + bottom);
         }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
@@ -259,6 +285,12 @@ namespace AndroidX.RecyclerView.Widget
         [Register("androidx/recyclerview/widget/RecyclerView$ItemDecoration", DoNotGenerateAcw = true)]
         public abstract class ItemDecoration : Java.Lang.Object
         {
+            // The space the decoration takes around the item's view; none unless a decoration says so.
+            public virtual void GetItemOffsets(Rect outRect, View view, RecyclerView parent, State state)
+            {
+                outRect.SetEmpty();
+            }
+
             public virtual void OnDraw(Canvas c, RecyclerView parent, State state)
             {
             }

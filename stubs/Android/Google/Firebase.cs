@@ -71,6 +71,11 @@ namespace Java.IO
             : base(message)
         {
         }
+
+        public IOException(string message, Java.Lang.Throwable cause)
+            : base(message, cause)
+        {
+        }
     }
 }
 

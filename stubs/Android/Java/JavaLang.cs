@@ -111,6 +111,9 @@ namespace Java.Lang
             _handle = handle;
         }
 
+        // The cause a Java throwable was made with (its inner exception here).
+        public Throwable Cause => InnerException as Throwable;
+
         public IntPtr Handle => _handle;
 
         public virtual JniPeerMembers JniPeerMembers => _members;
@@ -190,6 +193,11 @@ namespace Java.Lang
     {
         public RuntimeException(string message)
             : base(message)
+        {
+        }
+
+        public RuntimeException(string message, Throwable cause)
+            : base(message, cause)
         {
         }
     }

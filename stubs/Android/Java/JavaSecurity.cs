@@ -5,7 +5,7 @@ using Android.Runtime;
 namespace Java.Security.Cert
 {
     [Register("java/security/cert/Certificate", DoNotGenerateAcw = true)]
-    public abstract class Certificate : Java.Lang.Object
+    public abstract partial class Certificate : Java.Lang.Object
     {
         protected Certificate(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
@@ -14,7 +14,7 @@ namespace Java.Security.Cert
     }
 
     [Register("java/security/cert/X509Certificate", DoNotGenerateAcw = true)]
-    public abstract class X509Certificate : Certificate
+    public abstract partial class X509Certificate : Certificate
     {
         protected X509Certificate(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
@@ -27,6 +27,16 @@ namespace Java.Security.Cert
     {
         public CertificateException(string message)
             : base(message)
+        {
+        }
+
+        public CertificateException(Java.Lang.Throwable cause)
+            : base(cause?.ToString(), cause)
+        {
+        }
+
+        public CertificateException(string message, Java.Lang.Throwable cause)
+            : base(message, cause)
         {
         }
 

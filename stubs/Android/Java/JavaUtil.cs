@@ -18,5 +18,9 @@ namespace Java.Util
         }
 
         public long Time { get; set; }
+
+        public bool After(Date when) => Time > when.Time;
+
+        public bool Before(Date when) => Time < when.Time;
     }
 }

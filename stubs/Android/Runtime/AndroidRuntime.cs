@@ -86,13 +86,14 @@ namespace Android.Runtime
         public static IntPtr NewGlobalRef(IntPtr jobject) => jobject;
         public static void DeleteGlobalRef(IntPtr jobject) { }
         public static void DeleteLocalRef(IntPtr jobject) { }
-        public static IntPtr ToLocalJniHandle(IJavaObject value) => value == null ? IntPtr.Zero : value.Handle;
+        public static IntPtr ToLocalJniHandle(IJavaObject value) => JavaSide.ToHandle(value);
         public static IntPtr NewString(string text) => JavaSide.ToHandle(text);
         public static string GetString(IntPtr value, JniHandleOwnership transfer) => JavaSide.FromHandle(value)?.ToString();
-        public static IntPtr NewArray<T>(T[] array) => IntPtr.Zero;
-        public static Array GetArray(IntPtr arrayPtr, JniHandleOwnership transfer, Type elementType) => null;
-        public static void CopyArray<T>(IntPtr src, T[] dest) { }
-        public static void CopyArray<T>(T[] src, IntPtr dest) { }
+        // An array handed to the Java side is kept there as it is; reading it back gives the same elements.
+        public static IntPtr NewArray<T>(T[] array) => JavaSide.ToHandle(array);
+        public static Array GetArray(IntPtr arrayPtr, JniHandleOwnership transfer, Type elementType) => JavaSide.FromHandle(arrayPtr) as Array;
+        public static void CopyArray<T>(IntPtr src, T[] dest) { if (JavaSide.FromHandle(src) is T[] source && !ReferenceEquals(source, dest)) Array.Copy(source, dest, Math.Min(source.Length, dest.Length)); }
+        public static void CopyArray<T>(T[] src, IntPtr dest) { if (JavaSide.FromHandle(dest) is T[] target && !ReferenceEquals(src, target)) Array.Copy(src, target, Math.Min(src.Length, target.Length)); }
         public static IntPtr StartCreateInstance(string jniClassName, string signature, params JValue[] parms) => IntPtr.Zero;
         public static void FinishCreateInstance(IntPtr instance, string signature, params JValue[] parms) { }
         public static void CallVoidMethod(IntPtr jobject, IntPtr jmethod) { }

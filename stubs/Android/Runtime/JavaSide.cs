@@ -65,7 +65,8 @@ namespace Android.Runtime
             {
                 return IntPtr.Zero;
             }
-            if (javaObject is IJavaObject peer)
+            // A peer made in .NET without a Java object yet gets a handle of its own here, as its Java peer would.
+            if (javaObject is IJavaObject peer && peer.Handle != IntPtr.Zero)
             {
                 return peer.Handle;
             }

@@ -18,7 +18,7 @@ namespace DorvaLin.CrossApp.TortaVel.Modules.Widgets
     {
         public TortaVelWidgetViewModelFactory(
             IConditionHandlerRepository conditionHandlerRepository,
-            IFieldWidgetViewModelFactory fieldWidgetViewModelFactory,
+            DorvaLin.Core.Framework.Widget.Field.IFieldWidgetViewModelFactory fieldWidgetViewModelFactory,
             IToolbarItemViewModelFactory toolbarItemViewModelFactory)
             : base(conditionHandlerRepository, fieldWidgetViewModelFactory, toolbarItemViewModelFactory)
         {

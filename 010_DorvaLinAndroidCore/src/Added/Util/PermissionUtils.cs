@@ -35,7 +35,7 @@ namespace DorvaLin.Android.Core.Util
         public static Task<bool> CheckAndRequestNotificationPermissionAsync()
         {
             if (Build.VERSION.SdkInt < BuildVersionCodes.Tiramisu ||
-                ContextCompat.CheckSelfPermission(Application.Context, PostNotificationsPermission) == (int)Permission.Granted)
+                ContextCompat.CheckSelfPermission(Application.Context, PostNotificationsPermission) == Permission.Granted)
             {
                 return Task.FromResult(true);
             }

@@ -494,15 +494,15 @@ namespace DorvaLin.Android.Core.Features.AddressBookImport
             switch (type)
             {
                 case PhoneDataKind.FaxHome:
-                    return CommonPhoneDataType.HomeFax;
+                    return CommonPhoneDataType.FaxHome;
                 case PhoneDataKind.FaxWork:
-                    return CommonPhoneDataType.Fax;
+                    return CommonPhoneDataType.FaxWork;
                 case PhoneDataKind.Home:
                     return CommonPhoneDataType.Home;
                 case PhoneDataKind.Mobile:
                     return CommonPhoneDataType.Mobile;
                 case PhoneDataKind.Work:
-                    return CommonPhoneDataType.Work;
+                    return CommonPhoneDataType.WorkPhone;
                 case PhoneDataKind.WorkMobile:
                     return CommonPhoneDataType.WorkMobile;
                 case PhoneDataKind.Assistant:
@@ -529,7 +529,7 @@ namespace DorvaLin.Android.Core.Features.AddressBookImport
             switch (type)
             {
                 case EmailDataKind.Home:
-                    return CommonEmailDataType.Home;
+                    return CommonEmailDataType.Personal;
                 case EmailDataKind.Work:
                     return CommonEmailDataType.Work;
                 default:
@@ -557,7 +557,7 @@ namespace DorvaLin.Android.Core.Features.AddressBookImport
             switch (type)
             {
                 case WebsiteDataKind.Home:
-                    return CommonWebsiteDataType.Home;
+                    return CommonWebsiteDataType.Personal;
                 case WebsiteDataKind.Work:
                     return CommonWebsiteDataType.Work;
                 default:
@@ -663,17 +663,17 @@ namespace DorvaLin.Android.Core.Features.AddressBookImport
             switch (protocol)
             {
                 case (IMProtocolDataKind.Msn):
-                    return CommonInstantMessagingType.AIM;
+                    return CommonInstantMessagingType.Msn;
                 case (IMProtocolDataKind.Skype):
                     if (type == IMTypeDataKind.Home)
                     {
-                        return CommonInstantMessagingType.MSNHome;
+                        return CommonInstantMessagingType.SkypeHome;
                     }
-                    return CommonInstantMessagingType.MSNWork;
+                    return CommonInstantMessagingType.SkypeWork;
                 case (IMProtocolDataKind.Aim):
-                    return CommonInstantMessagingType.Skype;
+                    return CommonInstantMessagingType.Aim;
                 case (IMProtocolDataKind.Icq):
-                    return CommonInstantMessagingType.Google;
+                    return CommonInstantMessagingType.Icq;
                 default:
                     return CommonInstantMessagingType.Other;
             }

@@ -28,9 +28,8 @@ using DorvaLin.Android.NativeHelpers;
 using DorvaLin.CrossApp.Core.Backend.Http.Client;
 using LorleRix.Backend.Http.Exceptions;
 using LorleRix.Backend.Http.ServerCertificates;
-using LorleRix.Domain.Exception;
-using LorleRix.Meta;
 using String = System.String;
+using X509Certificate = Java.Security.Cert.X509Certificate;
 
 namespace DorvaLin.Android.Core.Platform.Http
 {
@@ -250,17 +249,17 @@ namespace DorvaLin.Android.Core.Platform.Http
                 if (sslException is SSLHandshakeException)
                 {
                     if (ContainsCause<CertificateExpiredException>(sslException))
-                        trustIssue = ServerCertificateTrustIssue.CertificateExpired;
+                        trustIssue = ServerCertificateTrustIssue.Expired;
                     else if (ContainsCause<CertificateNotYetValidException>(sslException))
-                        trustIssue = ServerCertificateTrustIssue.CertificateNotYetValid;
+                        trustIssue = ServerCertificateTrustIssue.NotYetValid;
                     else if (ContainsCause<CertPathValidatorException>(sslException))
-                        trustIssue = ServerCertificateTrustIssue.InvalidRootCertificate;
+                        trustIssue = ServerCertificateTrustIssue.UnknownAuthority;
                 }
                 else if (sslException is SSLPeerUnverifiedException)
                 {
                     // A peer that cannot be verified after the handshake is treated as a host name
                     // mismatch.
-                    trustIssue = ServerCertificateTrustIssue.InvalidHostName;
+                    trustIssue = ServerCertificateTrustIssue.NameMismatch;
                 }
 
                 if (trustIssue.HasValue)
@@ -492,16 +491,16 @@ namespace DorvaLin.Android.Core.Platform.Http
                 if (exception is CertPathValidatorException cpvException)
                 {
                     if (cpvException.Cause is CertificateExpiredException &&
-                        IsIssueIgnored(ServerCertificateTrustIssue.CertificateExpired))
+                        IsIssueIgnored(ServerCertificateTrustIssue.Expired))
                         return null;
 
                     if (cpvException.Cause is CertificateNotYetValidException &&
-                        IsIssueIgnored(ServerCertificateTrustIssue.CertificateNotYetValid))
+                        IsIssueIgnored(ServerCertificateTrustIssue.NotYetValid))
                         return null;
 
                     // An untrusted root is accepted only when it is ignored and the leaf
                     // certificate's thumbprint matches the configured one.
-                    if (IsIssueIgnored(ServerCertificateTrustIssue.InvalidRootCertificate) &&
+                    if (IsIssueIgnored(ServerCertificateTrustIssue.UnknownAuthority) &&
                         chain != null && chain.Length > 0 && IsTrustedCertificate(chain[0]))
                         return null;
 
@@ -518,11 +517,11 @@ namespace DorvaLin.Android.Core.Platform.Http
                     // expired nor not yet valid, unless those issues are ignored too. An expired
                     // certificate with a trusted thumbprint still fails unless CertificateExpired
                     // is ignored.
-                    if (IsIssueHandleable(ServerCertificateTrustIssue.InvalidRootCertificate,
+                    if (IsIssueHandleable(ServerCertificateTrustIssue.UnknownAuthority,
                             IsTrustedCertificate) &&
-                        IsIssueNotHandleable(ServerCertificateTrustIssue.CertificateExpired,
+                        IsIssueNotHandleable(ServerCertificateTrustIssue.Expired,
                             CertificateIsExpired) && IsIssueNotHandleable(
-                            ServerCertificateTrustIssue.CertificateNotYetValid,
+                            ServerCertificateTrustIssue.NotYetValid,
                             CertificateIsNotValidYet))
                         return null;
 
@@ -538,10 +537,10 @@ namespace DorvaLin.Android.Core.Platform.Http
                             return true;
 
                         if (validatorException.Cause is CertificateExpiredException)
-                            return IsIssueIgnored(ServerCertificateTrustIssue.CertificateExpired);
+                            return IsIssueIgnored(ServerCertificateTrustIssue.Expired);
 
                         if (validatorException.Cause is CertificateNotYetValidException)
-                            return IsIssueIgnored(ServerCertificateTrustIssue.CertificateNotYetValid);
+                            return IsIssueIgnored(ServerCertificateTrustIssue.NotYetValid);
 
                         return IsIssueIgnored(issue) && checkIssueHandleable(certificate);
                     }
@@ -611,7 +610,7 @@ namespace DorvaLin.Android.Core.Platform.Http
                 try
                 {
                     // Ignoring this issue accepts every host name.
-                    if (_serverTrustConfiguration.IgnoredIssues.Contains(ServerCertificateTrustIssue.InvalidHostName))
+                    if (_serverTrustConfiguration.IgnoredIssues.Contains(ServerCertificateTrustIssue.NameMismatch))
                         return true;
 
                     var defaultHostnameVerifier = HttpsURLConnection.DefaultHostnameVerifier;

@@ -141,12 +141,12 @@ namespace DorvaLin.Android.Core.Platform.Http
 			// Expired, which beats HostnameMismatch, which beats IssuerNotTrusted.
 			if (sslError.HasError(SslErrorType.Untrusted))
 			{
-				error = ServerCertificateTrustIssue.IssuerNotTrusted;
+				error = ServerCertificateTrustIssue.UnknownAuthority;
 			}
 
 			if (sslError.HasError(SslErrorType.Idmismatch))
 			{
-				error = ServerCertificateTrustIssue.HostnameMismatch;
+				error = ServerCertificateTrustIssue.NameMismatch;
 			}
 
 			if (sslError.HasError(SslErrorType.DateInvalid) 
@@ -263,19 +263,19 @@ namespace DorvaLin.Android.Core.Platform.Http
 
 			// Issuer trust cannot be rechecked here, so it is only reported when the failure named
 			// it.
-			if (failedTrustIssue == ServerCertificateTrustIssue.IssuerNotTrusted)
+			if (failedTrustIssue == ServerCertificateTrustIssue.UnknownAuthority)
 			{
 				trustIssues.Add(failedTrustIssue);
 			}
 
 			// Hostname
 			{
-				if (!trustIssues.Contains(ServerCertificateTrustIssue.HostnameMismatch))
+				if (!trustIssues.Contains(ServerCertificateTrustIssue.NameMismatch))
 				{
-					if (failedTrustIssue == ServerCertificateTrustIssue.HostnameMismatch
+					if (failedTrustIssue == ServerCertificateTrustIssue.NameMismatch
 					    || !ServerCertificateValidator.HasValidHostname(x509Certificate, uri.Host, false))
 					{
-						trustIssues.Add(ServerCertificateTrustIssue.HostnameMismatch);
+						trustIssues.Add(ServerCertificateTrustIssue.NameMismatch);
 					}
 				}
 			}

@@ -43,6 +43,15 @@ namespace DorvaLin.Core.DSL.Model.Widget.Property
             IsCancel = isCancel;
         }
 
+        /// <summary>
+        /// A command placed at another command's contribution point with its context (the photo commands the definition modifiers add
+        /// beside the document commands); style, icon and texts come from the command's definition.
+        /// </summary>
+        public CommandProperty(string id, string parentContributionPointId, ContextMatchProperties context)
+            : base(id, parentContributionPointId, context)
+        {
+        }
+
         public CommandProperty(JObject commandJson) : base(commandJson)
         {
             Id = commandJson.Value<string>("command");

@@ -114,7 +114,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
             public string Description { get; }
             public ICrossImage Icon { get; }
             public string RightIcon { get; }
-            public DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.ButtonStyle Style => Model.Widget.Definition.Abstract.ButtonStyle.Accent;
+            public DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.ButtonStyle Style => Model.Widget.Definition.Abstract.ButtonStyle.ICON_AND_CAPTION;
             public bool Enabled => true;
             public bool Visibility => true;
             public ICommand ExecuteCommand { get; }

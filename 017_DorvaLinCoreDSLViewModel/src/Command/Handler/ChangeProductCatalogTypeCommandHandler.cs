@@ -176,7 +176,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 
 				Description = string.Empty;
 				RightIcon = string.Empty;
-				Style = ButtonStyle.Flat;
+				Style = ButtonStyle.CAPTION;
 				Enabled = true;
 			}
 		}
@@ -213,7 +213,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 
 				Description = string.Empty;
 				RightIcon = string.Empty;
-				Style = ButtonStyle.Flat;
+				Style = ButtonStyle.CAPTION;
 				Enabled = true;
 			}
 		}
@@ -241,7 +241,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 
 				Description = string.Empty;
 				RightIcon = string.Empty;
-				Style = ButtonStyle.Flat;
+				Style = ButtonStyle.CAPTION;
 				Enabled = true;
 			}
 		}

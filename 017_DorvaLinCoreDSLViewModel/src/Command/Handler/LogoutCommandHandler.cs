@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using DorvaLin.Core.DSL.ViewModel.Login;
 using DorvaLin.Core.Framework.Command.Handler;
 using DorvaLin.Core.Framework.Form;
@@ -25,10 +26,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         /// Autologin is turned off and the stored password deleted before the window closes, so the
         /// next start cannot log in again with the old credentials. The user is cleared last.
         /// </summary>
-        protected override void Execute(IFormViewModel sourceForm, WidgetViewModel sourceWidget)
+        protected override async Task ExecuteAsync(IFormViewModel sourceForm, WidgetViewModel sourceWidget)
         {
             _lastLoginInformation.AutologinEnabled.Value = false;
-            _lastLoginInformation.DeletePasswordFromSecureStorage();
+            await _lastLoginInformation.DeletePasswordFromSecureStorage();
             _windowManager.Close();
             _session.CurrentUser = null;
         }

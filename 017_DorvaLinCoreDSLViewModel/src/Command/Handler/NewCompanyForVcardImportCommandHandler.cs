@@ -7,7 +7,7 @@ using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.DSL.ViewModel.Form;
 using DorvaLin.Core.DSL.ViewModel.VCard;
 using DorvaLin.Core.DSL.ViewModel.Widget.SearchField;
-using static DorvaLin.Core.DSL.ViewModel.VCard.NameFormatExtractorHelper;
+using DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 {

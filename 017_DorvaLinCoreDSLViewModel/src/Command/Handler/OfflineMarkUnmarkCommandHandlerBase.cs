@@ -12,8 +12,10 @@ using DorvaLin.Core.Framework.Command.Handler;
 using DorvaLin.Core.Framework.Command.Result;
 using DorvaLin.Core.Framework.Command.Util;
 using DorvaLin.Core.Framework.Data;
+using DorvaLin.Core.Storage.Common;
 using DorvaLin.Core.Storage.Common.Backend;
 using LorleRix.Backend;
+using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 {
@@ -108,7 +110,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 			if (ExecutionContext.TryGetSourceObject(out ICoreDataObject dataObject))
 			{
 				// Sync records are excluded.
-				if (dataObject.IsSyncRecord)
+				if (dataObject[FieldNames.Appointment.IsSyncRecord].GetValue<bool>())
 				{
 					return false;
 				}
@@ -142,7 +144,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 		{
 			try
 			{
-				return await _localBackend.IsFavorite(coreDataObject.GGUID, coreDataObject.ObjectTypeName);
+				var favorizationState = await _localBackend.GetDataObjectFavorizationState(coreDataObject.ObjectTypeName, coreDataObject.GGUID);
+				return favorizationState.ToIsFavorite();
 			}
 			catch (BackendException)
 			{

@@ -183,7 +183,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 
             // The popup only has a close button. Picking an item starts creation but does not
             // close the popup here.
-            var popupViewModel = _popupViewModelFactory.CreateFromWidget(commandListViewModel, title: dialogTitle, buttons: new[] { new DialogPopupCloseButton() });
+            var popupViewModel = _popupViewModelFactory.CreateFromWidget(commandListViewModel, contentWidgetDefinition: null, title: dialogTitle, buttons: new[] { new DialogPopupCloseButton() });
 
             _windowManager.ShowPopup(popupViewModel);
         }
@@ -200,7 +200,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         private ICommandItem CreateSurveyCommandItem(string caption, IDataObject templateDataObject, ICoreDataObject sourceCoreDataObject, string gwDataObject)
         {
             var surveyTemplateItemViewModel = new SurveyTemplateItemViewModel(
-                ButtonStyle.GridPrimary,
+                ButtonStyle.ICON_AND_CAPTION,
                 _imageProviders.GetIconImage(GetIcon(gwDataObject), IconImageOptions.Default),
                 new AsyncCommand(async () => await CreateSurveyAsync(sourceCoreDataObject, templateDataObject))
             )

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using VelreRa.Extensions;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
+using DorvaLin.Core.DSL.Model.InApp;
 using DorvaLin.Core.Framework.Definition;
 using DorvaLin.Core.Framework.Definition.Modifier;
 using LorleRix.Backend.Server;
@@ -23,12 +24,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Definition.Modifier
         /// </summary>
         private static readonly Regex BracketRegex = new Regex(@"^([^\)^\(]*)\((.*)\)$", RegexOptions.Compiled, TimeSpan.FromSeconds(1));
         
-        public override void OnMetadataLoaded(IInAppDefinitionRepository inAppDefinitionRepository, IObjectTypeDefinitionRepository objectTypeDefinitionRepository)
+        public override void OnObjectTypesLoaded(ICraftyAppDefinitions craftyAppDefinitions, ICraftyObjectTypeDefinitions craftyObjectTypeDefinitions)
         {
-            base.OnMetadataLoaded(inAppDefinitionRepository, objectTypeDefinitionRepository);
+            base.OnObjectTypesLoaded(craftyAppDefinitions, craftyObjectTypeDefinitions);
 
             // Without an Address type or its fields there is nothing to rename.
-            if (!objectTypeDefinitionRepository.TryGetObjectTypeDefinition(ObjectTypeNames.Address, out IObjectTypeDefinition objectTypeDefinition) || objectTypeDefinition.Fields == null)
+            if (!craftyObjectTypeDefinitions.ObjectTypeDefinitions.TryGetValue(ObjectTypeNames.Address, out ObjectTypeDefinition objectTypeDefinition) || objectTypeDefinition.Fields == null)
             {
                 return;
             }

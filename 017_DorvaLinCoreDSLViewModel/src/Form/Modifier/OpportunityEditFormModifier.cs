@@ -1,6 +1,7 @@
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model.Form;
+using DorvaLin.Core.DSL.Model.Widget.Definition.List;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Opportunity;
 using DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles;
 using DorvaLin.Core.DSL.ViewModel.Widget.Opportunity;

@@ -19,8 +19,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Lifecycle.Handler
         }
 
         /// <summary>
-        /// Runs only when offline mode is on, and rewrites search rows only if some object types
-        /// are marked dirty.
+        /// Runs only when offline mode is on; the database handler picks the search rows to rewrite.
         /// </summary>
         public override async Task OnLoginAsync()
         {
@@ -29,10 +28,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Lifecycle.Handler
                 return;
             }
 
-            if ((await _dataObjectDatabaseHandler.GetDirtySearchColumnObjectTypeNames()).Any())
-            {
-                await _dataObjectDatabaseHandler.UpdateDirtySearchTableRows();
-            }
+            await _dataObjectDatabaseHandler.UpdateDirtySearchTableRows();
         }
     }
 }

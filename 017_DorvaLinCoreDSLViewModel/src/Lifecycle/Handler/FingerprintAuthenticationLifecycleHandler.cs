@@ -79,13 +79,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Lifecycle.Handler
             }
 
             var result = await _fingerprintService.AuthenticateAsync(Strings.LoginFingerprintDialog, true);
-            if (result.FingerprintAuthenticationResult == AuthenticationResult.Success)
+            if (result.FingerprintAuthenticationResult == FingerprintAuthenticationResult.Succeeded)
             {
                 return;
             }
 
             // Any result other than success, cancellation included, logs the user out.
-            _commandHandlerFactory.ExecuteOnceAsync("dorvalin.internal.Logout", EmptyCommandExecutionContext.Default, null).Forget();
+            _commandHandlerFactory.ExecuteOnceAsync("dorvalin.internal.Logout", EmptyCommandExecutionContext.Default).Forget();
         }
 
         private bool IntervalPassed()

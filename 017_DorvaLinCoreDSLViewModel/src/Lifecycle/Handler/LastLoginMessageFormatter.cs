@@ -24,8 +24,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Lifecycle.Handler
             var dateTime = lastLoginInformation.LoginTimeStamp;
 
             return string.Format(Strings.LastLoggedOnMessage, "<b>" + lastLoginInformation.ClientName + "</b>",
-                "<b>" + _dateFormatter.FormatDateTime(dateTime, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Medium, true) + "</b>",
-                "<b>" + _dateFormatter.FormatDateTime(dateTime, DateTimeFormatOption.ExtendedDateTime, DateTimeFormatLength.Medium, true) + "</b>");
+                "<b>" + _dateFormatter.FormatDateTime(dateTime, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Short, true) + "</b>",
+                "<b>" + _dateFormatter.FormatDateTime(dateTime, DateTimeFormatOption.Complete, DateTimeFormatLength.Short, true) + "</b>");
         }
     }
 }

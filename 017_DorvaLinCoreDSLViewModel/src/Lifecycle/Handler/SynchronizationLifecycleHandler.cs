@@ -39,7 +39,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Lifecycle.Handler
         /// </summary>
         private bool _fullSyncOnNetworkChange;
 
-        private bool OfflineDisabled => !_settings.OfflineEnabledAndLoggedIn;
+        private bool OfflineDisabled => !_settings.OfflineEnabled.Value;
 
         public SynchronizationLifecycleHandler(ISynchronizationManager synchronizationManager,
                                                IApplicationStates applicationStates,
@@ -107,7 +107,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Lifecycle.Handler
                 syncType = LorleRix.DomainEntity.Synchronization.SyncType.Delta;
             }
 
-            return new SyncConfig(syncType, SyncScope.Everything);
+            return new SyncConfig(syncType, SyncScope.Full, LorleRix.DomainEntity.Synchronization.SyncTrigger.Background);
         }
 
         private static bool HasConnectionAgain(NetworkConnectionTypeChangedEventArgs connectionChangedEvent)
@@ -180,7 +180,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Lifecycle.Handler
 
             try
             {
-                await _synchronizationManager.QueueSync(new SyncConfig(LorleRix.DomainEntity.Synchronization.SyncType.Full, SyncScope.Everything));
+                await _synchronizationManager.QueueSync(new SyncConfig(LorleRix.DomainEntity.Synchronization.SyncType.Full, SyncScope.Full, LorleRix.DomainEntity.Synchronization.SyncTrigger.Background));
             }
             catch (Exception exception)
             {

@@ -60,7 +60,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.Fingerprint
                 var credentials = new Credentials
                 {
                     UserName = _fingerprintLoginInformation.UserName.Value,
-                    Password = _fingerprintLoginInformation.GetPasswordFromSecureStorage(),
+                    Password = await _fingerprintLoginInformation.GetPasswordFromSecureStorage(),
                     Tenant = _fingerprintLoginInformation.Tenant.Value
                 };
 

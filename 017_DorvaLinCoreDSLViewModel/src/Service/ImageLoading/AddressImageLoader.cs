@@ -65,7 +65,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
         {
             if (!_featureSet.AddressImageLoading.IsAvailable)
             {
-                return new CrossImage(fallbackResourceName);
+                return CrossImage.FromResource(fallbackResourceName);
             }
 
             var allowLoadingFromBackend = CanDownloadListImages();
@@ -108,12 +108,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
             var nonEmptyFallbackResourceName = fallbackResourceName ?? string.Empty;
             if (_addressWithoutImageSessionAwareCache.Contains(guid))
             {
-                return new CrossImage(nonEmptyFallbackResourceName);
+                return CrossImage.FromResource(nonEmptyFallbackResourceName);
             }
 
             var lazyImageBitmapLoader = new AsyncLazy<ICrossPlatformFile>(() => LoadImage(guid, iconPointSize, allowLoadingFromBackend));
 
-            return new CrossImage(lazyImageBitmapLoader, nonEmptyFallbackResourceName);
+            return new CrossImageBuilder().AddImageFileTask(() => lazyImageBitmapLoader.Value).AddImageResource(nonEmptyFallbackResourceName).Build();
         }
 
         private Task<ICrossPlatformFile> LoadImage(GUID guid, double? iconPointSize, bool allowLoadingFromBackend)

@@ -152,9 +152,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
         public ICrossImage CreateGroupImage()
         {
             if (_appIconStyleLazy.Value == AppIconStyle.Flat)
-                return new CrossImage("in_app_flat_appselector");
+                return CrossImage.FromResource("in_app_flat_appselector");
 
-            return new CrossImage("in_app_appselector");
+            return CrossImage.FromResource("in_app_appselector");
         }
 
         private ICrossImage CreatePaperAppImage(InAppDefinition inAppDefinition)
@@ -166,12 +166,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
                 fallbackAppIconName = "in_app_documents";
 
             if (!ShouldDownloadAppIcon(inAppDefinition, PaperAppIconBlacklist))
-                return new CrossImage(fallbackAppIconName);
+                return CrossImage.FromResource(fallbackAppIconName);
 
-            return new CrossImage(
-                new AsyncLazy<ICrossPlatformFile>(() => LoadAppIconFile(inAppDefinition)),
-                fallbackAppIconName,
-                null);
+            var lazyAppIconFile = new AsyncLazy<ICrossPlatformFile>(() => LoadAppIconFile(inAppDefinition));
+            return new CrossImageBuilder().AddImageFileTask(() => lazyAppIconFile.Value).AddImageResource(fallbackAppIconName).Build();
         }
 
         private ICrossImage CreateFlatAppImage(InAppDefinition inAppDefinition)
@@ -180,10 +178,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
             // built-in is shown while it loads.
             if (ShouldDownloadAppIcon(inAppDefinition, FlatAppIconBlacklist))
             {
-                return new CrossImage(
-                    new AsyncLazy<ICrossPlatformFile>(() => LoadAppIconFile(inAppDefinition)),
-                    null,
-                    null);
+                var lazyAppIconFile = new AsyncLazy<ICrossPlatformFile>(() => LoadAppIconFile(inAppDefinition));
+                return new CrossImageBuilder().AddImageFileTask(() => lazyAppIconFile.Value).Build();
             }
 
             string fallbackAppIconName;
@@ -191,7 +187,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
             if (!FlatAppIconMapping.TryGetValue(inAppDefinition.Id, out fallbackAppIconName))
                 fallbackAppIconName = "in_app_flat_placeholder";
 
-            return new CrossImage(fallbackAppIconName);
+            return CrossImage.FromResource(fallbackAppIconName);
         }
 
         /// <summary>

@@ -135,7 +135,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
         {
             return _storageItemRepository.ImageCacheFolder
                                          .GetSubFolder(imageCacheFolderName)
-                                         .GetFile(imageFileName, null);
+                                         .GetFile(imageFileName, default(ContentType));
         }
 
         private async Task ExecuteImageOperation(ICrossPlatformFile imageFile, Func<Task<Stream>> getStreamFunc, Func<ICrossPlatformFile, Func<Task<Stream>>, Task> saveStreamToFileStrategy)
@@ -214,7 +214,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
 
         private async Task<ICrossPlatformFile> GetNewTempFile(string imageFileName)
         {
-            var tempFile = _storageItemRepository.GetTemporaryFile(imageFileName, null);
+            var tempFile = _storageItemRepository.GetTemporaryFile(imageFileName, default(ContentType));
 
             // A leftover temp file from an earlier refresh is deleted, so the existence check
             // after saving reflects only this attempt.

@@ -68,9 +68,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
             if (coreDataObject == null)
                 return null;
 
-            // An explicit list summary wins over the one from the object type definition; with
-            // neither, the default icon field is read.
-            listSummary = listSummary ?? coreDataObject.ObjectTypeDefinition?.ListSummary;
+            // An explicit list summary names the icon field (this version's object type definitions
+            // hold no list summary); without one, the default icon field is read.
             var iconPropertyName = listSummary?.Icon;
             if (string.IsNullOrEmpty(iconPropertyName))
                 iconPropertyName = FieldNames.DefaultIcon;
@@ -125,12 +124,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
             if (isMissingDownloadableIcon && TryCreateDownloadedObjectTypeIcon(coreDataObject, iconResourceName, out image))
                 return image;
 
-            return new CrossImage(iconResourceName);
+            return CrossImage.FromResource(iconResourceName);
         }
 
         private bool TryCreateDownloadedObjectTypeIcon(ICoreDataObject coreDataObject, string fallbackIconResourceName, out ICrossImage image)
         {
-            var recordIconHash = coreDataObject.ObjectTypeDefinition?.Icons?.RecordIconHash;
+            var recordIconHash = coreDataObject.ObjectTypeDefinition?.Icons?.RecordIcon?.Hash;
             return TryCreateDownloadedIcon(coreDataObject.ObjectTypeName, ObjectTypeIconType.Record, recordIconHash, fallbackIconResourceName, out image);
         }
 
@@ -158,19 +157,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
             if (isMissingDownloadableIcon && TryCreateDownloadedViewIcon(coreViewObject, iconResourceName, out image))
                 return image;
 
-            return new CrossImage(iconResourceName);
+            return CrossImage.FromResource(iconResourceName);
         }
 
         private bool TryCreateDownloadedViewIcon(ICoreViewObject coreViewObject, string fallbackIconResourceName, out ICrossImage image)
         {
             image = null;
-            ObjectTypeDefinition objectTypeDefinition;
+            IObjectTypeDefinition objectTypeDefinition;
             // Without a known object type definition, there is no view icon hash to download, so
             // the built-in name is used.
             if (!_objectTypeDefinitionRepository.TryGetObjectTypeDefinition(coreViewObject.ObjectTypeName, out objectTypeDefinition))
                 return false;
 
-            var viewIconHash = objectTypeDefinition?.Icons?.ViewIconHash;
+            var viewIconHash = objectTypeDefinition?.Icons?.ViewIcon?.Hash;
             return TryCreateDownloadedIcon(coreViewObject.ObjectTypeName, ObjectTypeIconType.View, viewIconHash, fallbackIconResourceName, out image);
         }
 
@@ -199,11 +198,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
             if (string.IsNullOrEmpty(iconHash) || !_featureSet.ListIconDownloading.IsAvailable)
                 return false;
 
-            // The built-in name is passed as the third argument here, unlike the app-icon images.
-            image = new CrossImage(
-                new AsyncLazy<ICrossPlatformFile>(() => LoadIconAsync(objectTypeName, iconType, iconHash)), 
-                null, 
-                fallbackIconResourceName);
+            // The built-in name is the source tried after the download, as with the app-icon images.
+            var lazyIconFile = new AsyncLazy<ICrossPlatformFile>(() => LoadIconAsync(objectTypeName, iconType, iconHash));
+            image = new CrossImageBuilder().AddImageFileTask(() => lazyIconFile.Value).AddImageResource(fallbackIconResourceName).Build();
             return true;
         }
 

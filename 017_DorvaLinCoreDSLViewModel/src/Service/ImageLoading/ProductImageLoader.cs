@@ -59,15 +59,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
             // no server call, for as long as the session cache keeps it.
             if (_productsWithoutImagesCache.Contains(productGuid))
             {
-                return new CrossImage(FALLBACK_PRODUCT_IMAGE_RESOURCE_NAME);
+                return CrossImage.FromResource(FALLBACK_PRODUCT_IMAGE_RESOURCE_NAME);
             }
             // The download is deferred until the image is first awaited; with refreshIfExists a
             // cached file is fetched again instead of reused.
-            return new CrossImage(new AsyncLazy<ICrossPlatformFile>(() =>
+            var lazyImageFile = new AsyncLazy<ICrossPlatformFile>(() =>
                 refreshIfExists
                     ? RefreshImageAsync(imageFileName, imageFile => LoadImageFromBackend(productGuid, imageFile), progressTracker) 
                     : LoadImageAsync(imageFileName, imageFile => LoadImageFromBackend(productGuid, imageFile), progressTracker)
-            ), FALLBACK_PRODUCT_IMAGE_RESOURCE_NAME);
+            );
+            return new CrossImageBuilder().AddImageFileTask(() => lazyImageFile.Value).AddImageResource(FALLBACK_PRODUCT_IMAGE_RESOURCE_NAME).Build();
         }
 
         private async Task LoadImageFromBackend(GUID guid, ICrossPlatformFile outputFile)

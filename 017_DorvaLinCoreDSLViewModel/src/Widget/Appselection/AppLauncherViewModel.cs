@@ -210,9 +210,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Appselection
             {
                 try
                 {
-                    // BackToNavigationLocations is set on the sub-group navigation.
+                    // The request is flagged as a sub-group navigation, so going back returns to the
+                    // app selection it was opened from.
                     return Task.FromResult(NavigationDecisionService.CreateSubGroupNavigationRequest(sourceForm,
-                        options => options.WithFlag(NavigationFlags.BackToNavigationLocations).WithFormParameters(
+                        options => options.WithFlag(NavigationFlags.SubGroupNavigation).WithFormParameters(
                             parameters => parameters.WithParameter(new AppSelectorFormParameter(this)))));
                 }
                 catch (Exception ex)

@@ -193,7 +193,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart
 			// For example, a caption "Sales" and a label "North" give the title "Sales - North".
 			var tableCaption = StringUtil.Join(" - ", Caption, tappedChartDataItem.Label);
 
-			var navigationOptions = new NavigationOptions(NavigationFlags.AddToNavigationStack)
+			var navigationOptions = new NavigationOptions(NavigationFlags.None)
 				.WithExportedContext(context => context.ExportMain(itemsContextItem))
 				.WithFormParameters(formParametersBuilder =>
 				{

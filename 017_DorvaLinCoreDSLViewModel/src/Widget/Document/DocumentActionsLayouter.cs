@@ -15,9 +15,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
         private double _childWidth;
         private int _columnCount;
 
-        public override CrossSize Measure(CrossSizeSpec sizeSpec, CrossSize actualSize, CrossSize visibleSize)
+        public override CrossSize Measure(CrossSizeSpec sizeSpec, CrossSize visibleSize)
         {
-            if (ChildWidgets == null || ChildWidgets.Length == 0)
+            if (Children == null || Children.Length == 0)
             {
                 return CrossSize.Empty;
             }
@@ -28,7 +28,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
 
             // We use the size spec, that was given to determine the childWidth.
             // We recalculate it so the buttons will fit the predefined width given if a button is too large.
-            foreach (var childWidget in ChildWidgets)
+            foreach (var childWidget in Children)
             {
                 var actualChildSize = childWidget.Measure(new CrossSizeSpec(sizeSpec.WidthSpec, CrossDimensionSpec.CreateExact(_childHeight)));
                 _childWidth = System.Math.Max(_childWidth, actualChildSize.Width);
@@ -47,7 +47,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
 
             // With the column count, we can precalculate the height, because we know how many lines
             // and how much place we will need.
-            var lineCount = System.Math.Ceiling((float)VisibleChildWidgets.Count() / _columnCount);
+            var lineCount = System.Math.Ceiling((float)Children.Count(child => child.IsVisible) / _columnCount);
             // Example: 5 visible buttons in 2 columns give 3 lines, so with spacing 8 the height
             // is 3*48 + 2*8 = 160.
             var height = lineCount * _childHeight;
@@ -96,7 +96,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
 
             // Only visible children get a cell, matching the visible count used for the height in
             // Measure; Layout relies on the width and column count stored by Measure.
-            foreach (var childWidget in ChildWidgets.Where(childWidget => childWidget.IsVisible))
+            foreach (var childWidget in Children.Where(childWidget => childWidget.IsVisible))
             {
                 childWidget.Layout(new CrossRect(x, y, _childWidth, _childHeight));
 

@@ -10,6 +10,7 @@ using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Storage.Files.Document;
 using Strings = DorvaLin.Core.Base.Resource.Strings;
+using DorvaLin.Core.DSL.ViewModel.Basic.Document.Strategy;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
 {
@@ -40,7 +41,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
             // an unchanged one may be overwritten by the picked file, so the user is asked first.
             if (await HashChangedSinceDownload(documentFile))
             {
-                await openCommand.ExecuteAsync();                
+                await openCommand.ExecuteAsync(null);                
             }
             else
             {

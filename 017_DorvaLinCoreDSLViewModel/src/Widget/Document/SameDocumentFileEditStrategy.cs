@@ -1,6 +1,7 @@
 using DorvaLin.Core.DSL.ViewModel.Service;
 using DorvaLin.Core.Storage.Files.Document;
 using System.Threading.Tasks;
+using DorvaLin.Core.DSL.ViewModel.Basic.Document.Strategy;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
 {

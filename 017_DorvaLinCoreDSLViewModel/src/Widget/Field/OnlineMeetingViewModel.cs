@@ -51,7 +51,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
         public bool IsOnlineMeeting
         {
-            get { return SyncStatus == SyncStateValue.OnlineMeeting; }
+            get { return SyncStatus == SyncStateConstants.MicrosoftTeams; }
             // Ignored unless the form is in edit mode, visible, enabled and has a sync state
             // field.
             set { SetSyncStateField(value); }
@@ -159,7 +159,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
             // Switching off writes back the original status instead of a fixed value, so the
             // record keeps its earlier sync state.
-            _syncStateField.SetValue(isOnlineMeeting ? SyncStateValue.OnlineMeeting : _originalSyncStatus);
+            _syncStateField.SetValue(isOnlineMeeting ? SyncStateConstants.MicrosoftTeams : _originalSyncStatus);
             RecalculateState();
         }
 
@@ -203,7 +203,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             // An appointment that was already an online meeting stays visible even when it can no
             // longer be changed.
             return IsOnlineMeetingManagementActive &&
-                (IsChangeable() || _originalSyncStatus == SyncStateValue.OnlineMeeting);
+                (IsChangeable() || _originalSyncStatus == SyncStateConstants.MicrosoftTeams);
         }
 
         private bool IsChangeable()
@@ -211,8 +211,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             // Only records never synced, imported unchanged, or without a status may be switched.
             switch (_originalSyncStatus)
             {
-                case SyncStateValue.NoSync:
-                case SyncStateValue.ImportedUnchanged:
+                case SyncStateConstants.ExchangeSyncDoNotConvert:
+                case SyncStateConstants.ExchangeSyncNotSpecified:
                 case null:
                     return true;
                 default:

@@ -34,6 +34,7 @@ using DorvaLin.Core.Framework.Data.Saver;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Layout.Popup;
+using DorvaLin.Core.Framework.Layout.Popup.Button;
 using DorvaLin.Core.Framework.Navigation;
 using DorvaLin.Core.Framework.RadialMenu;
 using DorvaLin.Core.Framework.Widget;
@@ -630,6 +631,21 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles
 
             return !TryGetExistingLink(linkDefinition, out var existingLink)
                 || _linkSourceCoreDataObject.Links.CanRemoveLink(existingLink);
+        }
+
+        /// <summary>
+        /// Shows the roles a link can be added to in a selector popup; choosing one closes it and
+        /// opens the link search for that role (OnNewTargetRoleSelectedAsync).
+        /// </summary>
+        private void OpenNewTargetRoleSelector()
+        {
+            var selectorViewModel = new LinkListTargetRoleSelectorViewModel(GetAddableTargetRoles(),
+                new AsyncCommand<LinkListTargetRole>(OnNewTargetRoleSelectedAsync));
+            selectorViewModel.Initialize(new BaseWidgetDefinition(), OwnerForm);
+
+            _linkAttributeSelectorPopup = _popupViewModelFactory.CreateFromWidget(selectorViewModel, null, Caption,
+                new DialogPopupButton[] { new DialogPopupCloseButton() });
+            _windowManager.ShowPopup(_linkAttributeSelectorPopup);
         }
 
         internal async Task OnNewTargetRoleSelectedAsync(LinkListTargetRole targetRole)

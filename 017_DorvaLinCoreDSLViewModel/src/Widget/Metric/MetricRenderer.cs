@@ -10,7 +10,7 @@ using DorvaLin.Core.Framework.Rendering.Renderer;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Metric
 {
-	public class MetricRenderer : ViewRendererBase, ITapInteractiveRenderer
+	public class MetricRenderer : ViewRendererBase, ITapInteractiveRenderer, IBindableRenderer
 	{
 		#region Properties/Fields
 		public Color Background

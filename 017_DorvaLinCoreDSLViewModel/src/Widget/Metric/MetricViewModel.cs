@@ -201,7 +201,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Metric
 
             _backgroundColorPropertyChain = await ValueEvaluatorPropertyChainBuilder.Create(_mainThreadDispatcher)
                                                                                     .For(this, viewModel => viewModel.BackgroundColor)
-                                                                                    .To(_scriptEvaluatorFactory.CreateNullableForScriptableProperty(new ScriptContextProvider(GetScriptContext), Definition?.Color))
+                                                                                    .To(_scriptEvaluatorFactory.CreateNullableForScriptableProperty<ColorProperty, Color>(new ScriptContextProvider(GetScriptContext), Definition?.Color))
                                                                                     .ApplyAsync();
 
             RefreshMode refreshMode = Definition?.Refresh ?? RefreshMode.Default;

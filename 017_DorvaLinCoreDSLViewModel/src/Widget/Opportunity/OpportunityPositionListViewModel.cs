@@ -36,6 +36,8 @@ using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Layout.Popup;
 using DorvaLin.Core.Framework.Layout.Popup.Custom;
+using DorvaLin.Core.Framework.Layout.Popup.Button;
+using DorvaLin.Core.Framework.Widget.Command;
 using DorvaLin.Core.Framework.Navigation;
 using DorvaLin.Core.Framework.Scripting;
 using DorvaLin.Core.Framework.Scripting.Evaluators;
@@ -246,7 +248,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
                 if (!_deviceInfoProvider.ConnectionToTheServerAvailable && !FeatureSet.OpportunityPositionOfflineEdit.IsAvailable)
                     return false;
 
-                return !CoreDataObject.IsCpqOpportunity() && !CoreDataObject.PositionDisplayLocked();
+                return !OpportunityUtils.IsCpqOpportunity(CoreDataObject) && !OpportunityUtils.PositionDisplayLocked(CoreDataObject);
             }
         }
 
@@ -263,6 +265,18 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
             ShowCreateOpportunityPositionSelector();
         }
         
+        /// <summary>
+        /// Offers the ways to create a position (GetCommandItemsForOpportunityPositionSelector) in a
+        /// command list popup; choosing one closes it and runs the entry.
+        /// </summary>
+        private void ShowCreateOpportunityPositionSelector()
+        {
+            var commandListViewModel = new CommandListViewModel(GetCommandItemsForOpportunityPositionSelector());
+            var popup = _popupViewModelFactory.CreateFromWidget(commandListViewModel, null, Caption,
+                new DialogPopupButton[] { new DialogPopupCloseButton() });
+            _windowManager.ShowPopup(popup);
+        }
+
         private List<ICommandItem> GetCommandItemsForOpportunityPositionSelector()
         {
             var commandItemsForPositionSelector = new List<ICommandItem>();
@@ -275,7 +289,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
             // The plain "new position" entry is placed first whenever the setting allows it. It is
             // also added when nothing else is available, so the selector never opens with no
             // entries.
-            if (_settings.OpportunityPositionCreation.Value.HasFlag(OpportunityPositionCreationOption.AllowCreatingNew) || !commandItemsForPositionSelector.Any())
+            if (_settings.OpportunityPositionCreation.Value.HasFlag(OpportunityPositionCreationOption.Position) || !commandItemsForPositionSelector.Any())
                 commandItemsForPositionSelector.Insert(0, new OpportunityNewPositionSelectorItem(Strings.OpportunityPositionNewCommandTitle, CreateNewPosition));
             return commandItemsForPositionSelector;
         }
@@ -432,11 +446,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
                         backend: _backend,
                         serverFeatureSet: _serverFeatureSet,
                         objectTypeDefinitionRepository: _objectTypeDefinitionRepository,
-                        term: _productSearchTerm,
-                        searchFields: FieldNames.Keyword,
-                        searchIn: contextItem, 
+                        searchTerm: _productSearchTerm,
+                        orderByFieldName: FieldNames.Keyword,
+                        teamFilter: contextItem, 
                         page: 1,
-                        pageLength: PRODUCT_SEARCH_PREVIEW_ITEM_COUNT + 1,
+                        entriesPerPage: PRODUCT_SEARCH_PREVIEW_ITEM_COUNT + 1,
                         cancellationToken: cancellationToken);
 
                 this.SetProductSearchResults(CreateProductSearchItems(productDataObjectList.Objects));

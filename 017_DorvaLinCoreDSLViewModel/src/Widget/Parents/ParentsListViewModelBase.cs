@@ -256,7 +256,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
 		{
 			// A cancelled or failed search, or a result without a record, leaves the parent
 			// unchanged.
-			if (modalFormResult?.Type == ModalFormResultType.Succeeded
+			if (modalFormResult?.Type == ModalFormResultType.Positive
 			    && modalFormResult.TryGetResultObject<DataObjectResult>(out var dataObjectResult)
 			    && dataObjectResult.CoreDataObject != null)
 			{
@@ -305,7 +305,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
 			var quickEditItem = CoreDataObjectFactory.CloneForEditing(_coreDataObject);
 
 			var contextItem = ContextItemFactory.CreateDataObjectContextItem(quickEditItem);
-			var quickEditContext = ContextFactory.CreateContext(CreateAdditionalContextEntriesForQuickEditing().Concat(
+			var quickEditContext = ContextFactory.CreateContext(CreateAdditionalContextEntriesForQuickEditing().Append(
 				new ContextEntry("do", contextItem)).ToArray());
 
 			var definition = CloneDefinitionForQuickEditing();
@@ -418,7 +418,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
 			// slots are still listed so the user can fill them.
 			if (!IsEditing && !_accessor.HasParents)
 			{
-				Message = new MassDataMessage(MassDataMessageType.InfoWithoutData, Strings.ParentsWidgetNoParentText);
+				Message = new MassDataMessage(MassDataMessageType.Info, Strings.ParentsWidgetNoParentText);
 				return;
 			}
 

@@ -311,8 +311,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
         }
 
         /// <summary>
-        /// Maps the mode to parent types: One marks every type. Combined modes mark two types, for
-        /// example ProjectOrTask marks project and task, not address. A null or unknown mode marks
+        /// Maps the mode to parent types: All marks every type. Combined modes mark two types, for
+        /// example ProjectTask marks project and task, not address. A null or unknown mode marks
         /// nothing.
         /// </summary>
         private bool IsMandatoryByWidgetMandatoryMode(ObjectTypeName parentObjectTypeName)
@@ -323,7 +323,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
             {
                 case PrimaryLinkedParentsMandatoryMode.None:
                     return false;
-                case PrimaryLinkedParentsMandatoryMode.One:
+                case PrimaryLinkedParentsMandatoryMode.All:
                     return true;
                 case PrimaryLinkedParentsMandatoryMode.Address:
                     return parentObjectTypeName == ObjectTypeNames.Address;
@@ -331,10 +331,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
                     return parentObjectTypeName == ObjectTypeNames.Project;
                 case PrimaryLinkedParentsMandatoryMode.Task:
                     return parentObjectTypeName == ObjectTypeNames.Task;
-                case PrimaryLinkedParentsMandatoryMode.ProjectOrAddress:
+                case PrimaryLinkedParentsMandatoryMode.AddressProject:
                     return parentObjectTypeName == ObjectTypeNames.Address ||
                            parentObjectTypeName == ObjectTypeNames.Project;
-                case PrimaryLinkedParentsMandatoryMode.ProjectOrTask:
+                case PrimaryLinkedParentsMandatoryMode.ProjectTask:
                     return parentObjectTypeName == ObjectTypeNames.Project ||
                            parentObjectTypeName == ObjectTypeNames.Task;
                 default:

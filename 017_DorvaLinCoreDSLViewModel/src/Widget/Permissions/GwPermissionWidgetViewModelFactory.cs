@@ -191,16 +191,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
             }
             else if (externalPermissionsReplaceDirectPermissions)
             {
-                // With no owner types given, the read list is not restricted to external and
-                // report groups, presumably showing every external owner because these permissions
-                // stand in for direct ones.
+                // With no owner types given, the read list is not restricted to external owners,
+                // showing every owner because these permissions stand in for direct ones.
                 externalPermissionsList = new ExternalPermissionListReadViewModel(_session, null);
             }
             else
             {
-                // When internal sharing is shown alongside, the read list is limited to external
-                // groups and report groups.
-                externalPermissionsList = new ExternalPermissionListReadViewModel(_session, CoreExternalPermissionOwnerType.ExternalGroup, CoreExternalPermissionOwnerType.ReportGroup);
+                // When internal sharing is shown alongside, the read list is limited to the external
+                // owners (addresses and e-mail addresses); users and resources are in the internal widget.
+                externalPermissionsList = new ExternalPermissionListReadViewModel(_session, new[] { CoreExternalPermissionOwnerType.Address, CoreExternalPermissionOwnerType.EmailAddress });
             }
 
             // Children are initialised with an empty definition before being grouped, since they

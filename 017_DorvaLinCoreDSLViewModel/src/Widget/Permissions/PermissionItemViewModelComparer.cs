@@ -26,15 +26,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         private static int GetInvitationStatusSortKey(IPermissionItemViewModel item)
         {
             // A null item and an item with no invitation state both map to 1, sorting right after
-            // invited entries.
+            // invited entries that have not responded.
             switch (item?.InvitationStatus)
             {
-                    //Invited on top so we can see the open requests
-                case CorePermissionInvitationStatus.Invited:
+                    //Invited (no response yet) on top so we can see the open requests
+                case CorePermissionInvitationStatus.NoResponse:
                     return 0;
                 case null:
                     return 1;
-                case CorePermissionInvitationStatus.RemoveMarked:
+                    // Marked for removal: an entry that held an invitation is uninvited rather than dropped.
+                case CorePermissionInvitationStatus.Uninvited:
                     return 2;
                 case CorePermissionInvitationStatus.Declined:
                     return 3;

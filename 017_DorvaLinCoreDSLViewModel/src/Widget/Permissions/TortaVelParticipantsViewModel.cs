@@ -40,6 +40,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         {
         }
 
+        /// <summary>
+        /// Adds a visibility condition (called by TortaVelPermissionsViewModel, as GwInternalPermissionsViewModel's).
+        /// </summary>
+        public void SetVisibilityCondition(Func<bool> visibilityFunc)
+        {
+            VisibilityAggregator.AddConditionFunc(visibilityFunc, false);
+        }
+
         protected override string PermissionSelectorDialogCaption => Strings.ParticipantsWidgetCaption;
 
         public override bool ChangePermissionsButtonVisible => true;
@@ -99,16 +107,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         }
 
         /// <summary>
-        /// Participants added here always get external rights and the participant role, whatever
-        /// the access right given to the base class.
+        /// Participants added here always get the participant role and no access level of their own
+        /// (Undefinded: the role, not a right, makes them participants), whatever the access right
+        /// given to the base class.
         /// </summary>
         public override Permission CreatePermissionFor(PermissionsItemViewModelBase permissionSelectorItemViewModel)
         {
             return new Permission()
             {
                 RightOwnerGguid = permissionSelectorItemViewModel.Object.GGUID,
-                AccessRight = PermissionRight.External,
-                Role = TortaVelPermissionDecision.ParticipantRole
+                AccessRight = Permission.Right.Undefinded,
+                Role = TortaVelPermissionDecision.ParticipantRole.ToTag()
             };
         }
     }

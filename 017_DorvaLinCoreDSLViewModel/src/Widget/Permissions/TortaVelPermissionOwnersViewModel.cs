@@ -54,7 +54,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
             _appSpecificStrings = appSpecificStrings;
             _permissionDecision = permissionDecision;
 
-            (this as IAutoCreateChildrenWidgetViewModel).VisibleWhenNoVisibleChildrenPresented = true;
+            VisibleWhenNoVisibleChildrenPresented = true;
         }
 
         public override void Initialize()
@@ -67,6 +67,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
                 () => IsPrivate || HasElement || (Mode == FormState.Edit && _coreDataObject?.IsNew == true),
                 false
             );
+        }
+
+        /// <summary>
+        /// Adds a visibility condition (called by TortaVelPermissionsViewModel, as GwInternalPermissionsViewModel's).
+        /// </summary>
+        public void SetVisibilityCondition(Func<bool> visibilityFunc)
+        {
+            VisibilityAggregator.AddConditionFunc(visibilityFunc, false);
         }
 
         private bool HasElement { get; set; }
@@ -118,7 +126,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
                 _permissionOwnersListFullRightViewModel = AddListWidget(AccessRight.FullAccess, permissionFormParameter);
                 _permissionOwnersListReadRightViewModel = AddListWidget(AccessRight.Read, permissionFormParameter);
 
-                AddChildWidget(_foreignEditPermissionFieldViewModel, ownerForm: OwnerForm);
+                AddChildWidget(_foreignEditPermissionFieldViewModel);
             }
 
             // Children must be added before the base load so they are loaded with it.

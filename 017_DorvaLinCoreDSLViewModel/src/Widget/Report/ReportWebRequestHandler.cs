@@ -158,12 +158,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Report
 			ICrossPlatformFile contentFile)
 		{
 			await _backend.GenerateReport(
-					dataObject: _reportContent.DataObjectGuid,
-					templateFile: _reportContent.TemplateGuid,
-					targetFile: contentFile,
-					printContent: false,
-					printPageNumbers: false,
-					printBarcodeTop: true,
+					dataObjectGuid: _reportContent.DataObjectGuid,
+					templateGuid: _reportContent.TemplateGuid,
+					outputFile: contentFile,
+					requestDocumentGuids: false,
+					requestMetadata: false,
+					requestContent: true,
 					requestedFields: requestedFields)
 				.ConfigureAwait(false);
 		}

@@ -178,7 +178,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search
             // This is hidden while a search is active, including an empty search, and hidden when
             // the extended-list entry is always shown, because that entry already links to the
             // full list.
-            DisplayAllCommandVisible = (Definition.ExtendedListEntryMode != ExtendedListEntryMode.Always) && !searchActive;
+            DisplayAllCommandVisible = (Definition.ExtendedListEntryMode != ExtendedListEntryMode.Show) && !searchActive;
         }
 
         private void DisplayAllResults()

@@ -4,6 +4,7 @@ using DorvaLin.Core.Base.Setting;
 using DorvaLin.Core.DSL.ViewModel.Widget.Internal;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Popup;
+using DorvaLin.Core.Framework.Layout.Popup.Button;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
 using DorvaLin.Core.Framework.Common.Executable;
@@ -82,6 +83,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Settings
 			_popupViewModelFactory = popupViewModelFactory;
 		}
 		
+		/// <summary>
+		/// Shows the choices in a selector popup under PopupCaption; choosing one calls ItemSelected,
+		/// which closes it.
+		/// </summary>
+		private void ShowSelectorPopUp()
+		{
+			_selectorPopUp = _popupViewModelFactory.CreateFromWidget(SelectorViewModel, null, PopupCaption, System.Array.Empty<DialogPopupButton>());
+			_windowManager.ShowPopup(_selectorPopUp);
+		}
+
 		internal void ItemSelected(TItemType newlySelectedItem)
 		{
 			// The selector, the stored setting and the display value are updated before the popup

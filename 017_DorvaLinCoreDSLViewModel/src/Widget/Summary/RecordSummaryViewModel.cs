@@ -47,7 +47,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
         /// Children are always rendered without a block style of their own, whatever style the
         /// summary itself uses.
         /// </summary>
-        protected override BlockStyle? ChildrenBlockStyleOverride => BlockStyle.None;
+        protected override BlockStyle? ChildrenBlockStyleOverride => BlockStyle.Inline;
 
         public override ILayouter Layouter => _layouter;
 
@@ -65,7 +65,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
 
             // Padding depends on BlockStyle, so it is set only after base.LoadInitialAsync; solid
             // blocks get inner padding, all other styles get zero.
-            _layouter.Padding = BlockStyle == BlockStyle.Solid 
+            _layouter.Padding = BlockStyle == BlockStyle.Box 
                 ? Dimensions.RecordSummaryPadding
                 : 0;
 
@@ -230,7 +230,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
                 && OwnerForm.Context.TryGetPrimary(out IContextItemWithDataObject contextItem)
                 && contextItem.DataObject != null)
             {
-                var image = _imageProviders.GetIconImage(Icons.Create, IconImageOptions.Default);
+                var image = CrossImage.FromResource("command_new");
                 var radialMenuDataSource = new RadialMenuCoreDataObjectSource(contextItem);
                 await _radialMenuViewModelFactory.ShowForDataSourceAsync(_windowManager, OwnerForm, this, radialMenuDataSource, image, openRadialMenuParameter);
             }

@@ -56,7 +56,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
 
             // Columns start left of zero by the horizontal scroll offset, so scrolled-away columns
             // get negative X.
-            var columnX = -_configuration.RenderOffset;
+            double columnX = -_configuration.RenderOffset;
 
             foreach (var column in _configuration.Columns)
             {
@@ -152,7 +152,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
 
                     canvas.DrawText(currentColumnOrderRankNumber, currentColumnOrderRankNumberRect, columnFont,
                         Colors.TableWidgetHeaderTextColor, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Middle,
-                        clipOptions: CrossTextOptions.Ellipsize);
+                        options: CrossTextOptions.Ellipsize);
                 }
             }
             else
@@ -161,7 +161,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
 
                 canvas.DrawText(column.Caption, textCellRect, columnFont,
                     Colors.TableWidgetHeaderTextColor, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Middle,
-                    clipOptions: CrossTextOptions.NoClip);
+                    options: CrossTextOptions.NoClip);
             }
         }
 
@@ -227,7 +227,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
                 return;
             }
 
-            var columnX = -_configuration.RenderOffset;
+            double columnX = -_configuration.RenderOffset;
 
             foreach (var column in _configuration.Columns)
             {

@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
     /// Owns the shared configuration and passes it to the header and every row renderer; its
     /// setters write through and trigger redraws.
     /// </summary>
-    public class TableRenderer : IListRenderer, IDisposable
+    public class TableRenderer : IListRenderer, IBindableRenderer, IDisposable
     {
         private readonly TableRenderConfiguration _configuration = new TableRenderConfiguration();
         private readonly TableHeaderRenderer _headerRenderer;

@@ -158,7 +158,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
                 return RendererHitTestResult.CreateCustomArea(RendererCustomAreaIds.ListRadialMenu);
             }
 
-            return new RendererHitTestResult(RendererAreaType.None);
+            return new RendererHitTestResult(RendererAreaType.RenderedContent);
         }
         
         private (ICrossImage crossImage, float opacity) GetOverlayIcon()

@@ -81,7 +81,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
             _captionRect = captionSize.Height > 0 ? new CrossRect(renderRect.Origin, captionSize) : (CrossRect?)null;
             // The description is anchored to the bottom of the text block, so the spacing sits
             // between it and the caption.
-            _descriptionRect = descriptionSize.Height > 0 ? new CrossRect(renderRect.BottomLeft.Offset(y: -descriptionSize.Height), descriptionSize) : (CrossRect?)null;
+            _descriptionRect = descriptionSize.Height > 0 ? new CrossRect(renderRect.BottomLeft.Offset(0, -descriptionSize.Height), descriptionSize) : (CrossRect?)null;
 
             return boundsRect.Size;
         }

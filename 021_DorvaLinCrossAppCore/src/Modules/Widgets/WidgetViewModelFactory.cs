@@ -11,7 +11,7 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets
 {
     public class WidgetViewModelFactory : DorvaLin.Core.DSL.ViewModel.WidgetViewModelFactory
     {
-        public WidgetViewModelFactory(IConditionHandlerRepository conditionHandlerRepository, IFieldWidgetViewModelFactory fieldWidgetViewModelFactory, IToolbarItemViewModelFactory toolbarItemViewModelFactory) : base(conditionHandlerRepository, fieldWidgetViewModelFactory, toolbarItemViewModelFactory)
+        public WidgetViewModelFactory(IConditionHandlerRepository conditionHandlerRepository, DorvaLin.Core.Framework.Widget.Field.IFieldWidgetViewModelFactory fieldWidgetViewModelFactory, IToolbarItemViewModelFactory toolbarItemViewModelFactory) : base(conditionHandlerRepository, fieldWidgetViewModelFactory, toolbarItemViewModelFactory)
         {
         }
 

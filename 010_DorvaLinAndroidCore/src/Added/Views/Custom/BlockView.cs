@@ -40,6 +40,7 @@ namespace DorvaLin.Android.Core.Views.Custom
             _captionRow = new LinearLayout(context) { Orientation = Orientation.Horizontal, Visibility = ViewStates.Gone };
             _captionView = new TextView(context);
             _captionView.SetTextColor(Colors.BlockCaptionTextColor.ToAndroidColor());
+            _captionView.Click += OnCaptionClick;
             _captionRow.AddView(_captionView, new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1f));
 
             var actionSize = context.ConvertPointsToPixels(Dimensions.BlockCaptionDropdownSize);
@@ -95,6 +96,11 @@ namespace DorvaLin.Android.Core.Views.Custom
         }
 
         public ICommand ActionCommand { get; set; }
+
+        /// <summary>
+        /// Run when the caption is tapped (EmbeddedListView: the list's section selection).
+        /// </summary>
+        public ICommand CaptionTapCommand { get; set; }
 
         public ICrossImage ActionIcon
         {
@@ -153,6 +159,13 @@ namespace DorvaLin.Android.Core.Views.Custom
         private void UpdateCaptionRow()
         {
             _captionRow.Visibility = string.IsNullOrEmpty(_captionView.Text) && !_actionVisible ? ViewStates.Gone : ViewStates.Visible;
+        }
+
+        private void OnCaptionClick(object sender, EventArgs eventArgs)
+        {
+            var command = CaptionTapCommand;
+            if (command != null && command.CanExecute(null))
+                command.Execute(null);
         }
 
         private void OnActionButtonClick(object sender, EventArgs eventArgs)

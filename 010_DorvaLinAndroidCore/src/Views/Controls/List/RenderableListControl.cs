@@ -6,6 +6,7 @@ using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Rendering.Renderer;
 using Android.Content;
 using AndroidX.Core.Content;
+using DorvaLin.Android.Core.Util;
 
 namespace DorvaLin.Android.Core.Views.Controls.List
 {
@@ -104,6 +105,15 @@ namespace DorvaLin.Android.Core.Views.Controls.List
 
         protected override void CreateItemBindings(RenderableListItemView listItemView)
         {
+        }
+
+        /// <summary>
+        /// The height in pixels that itemCount rows take by the list renderer's estimated item height; 0 without one.
+        /// </summary>
+        public int EstimateHeight(int itemCount)
+        {
+            var estimatedItemHeight = ListRenderer?.EstimatedItemHeight;
+            return estimatedItemHeight.HasValue ? Context.ConvertPointsToPixels(estimatedItemHeight.Value * itemCount) : 0;
         }
     }
 }

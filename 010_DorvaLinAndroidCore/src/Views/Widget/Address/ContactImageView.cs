@@ -19,7 +19,6 @@ using DorvaLin.Core.DSL.ViewModel.Widget.Address;
 using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
-using LorleRix.DomainEntity.Metadata;
 using Resource = DorvaLin.Android.Core.Resource;
 
 namespace DorvaLin.Android.Core.Views.Widget.Address

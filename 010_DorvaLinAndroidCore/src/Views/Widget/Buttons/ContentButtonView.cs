@@ -8,7 +8,6 @@ using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Core.DSL.ViewModel.Widget.Buttons;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
-using LorleRix.DomainEntity.DynamicMember;
 using _Microsoft.Android.Resource.Designer;
 using Resource = _Microsoft.Android.Resource.Designer.Resource;
 
@@ -27,6 +26,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Buttons
         private TextView _captionView;
 
         public IMvxBindingContext BindingContext { get; set; }
+
+        public LayoutInflater LayoutInflater => ((global::Android.App.Activity)Context).LayoutInflater;
 
         public ContentButtonView(Context context)
             : base(context)

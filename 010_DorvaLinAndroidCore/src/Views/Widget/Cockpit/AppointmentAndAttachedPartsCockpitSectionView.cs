@@ -18,7 +18,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Cockpit
     /// visibility.
     /// </summary>
     [WidgetViewForAttribute(typeof(AppointmentAndAttachedPartsCockpitSectionWidgetViewModel))]
-    public sealed class AppointmentAndAttachedPartsCockpitSectionView : BindingOwnerLinearLayout, IChildOwnerWidgetView
+    public sealed class AppointmentAndAttachedPartsCockpitSectionView : BindingOwnerLinearLayout, IBindingOwnerWidgetView, IChildOwnerWidgetView
     {
         public AppointmentAndAttachedPartsCockpitSectionView(Context context) : base(context)
         {

@@ -21,7 +21,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Cockpit
     /// previous day.
     /// </summary>
     [WidgetViewForAttribute(typeof(CockpitViewModel))]
-    public sealed class CockpitView : BindingOwnerFrameLayout, IChildOwnerWidgetView
+    public sealed class CockpitView : BindingOwnerFrameLayout, IBindingOwnerWidgetView, IChildOwnerWidgetView
     {
         private readonly LinearLayout _cockpitSectionContainerLinearLayout;
         private readonly ScrollView _containerScrollView;

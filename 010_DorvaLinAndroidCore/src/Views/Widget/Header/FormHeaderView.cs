@@ -110,7 +110,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Header
                             childPlatformView.LayoutParameters = leftLayoutParams;
                             AddView( childPlatformView );
                             break;
-                        case DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.Alignment.Middle:
+                        case DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.Alignment.CENTER:
                             middleItemView = childPlatformView;
                             break;
                         case DorvaLin.Core.DSL.Model.Widget.Definition.Abstract.Alignment.RIGHT:

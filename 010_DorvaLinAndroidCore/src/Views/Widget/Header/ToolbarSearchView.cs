@@ -18,6 +18,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Header
     [WidgetViewFor(typeof(ToolbarSearchViewModel))]
     public sealed class ToolbarSearchView
         : ViewGroup,
+            IBindingOwnerWidgetView,
             IChildOwnerWidgetView,
             IDefaultHeaderItemView
     {

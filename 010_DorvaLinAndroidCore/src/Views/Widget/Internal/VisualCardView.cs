@@ -57,7 +57,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal
 
         // IChildOwnerWidgetView
 
-        public void SetChildren(IEnumerable<ICrossWidget<WidgetView>> children)
+        public void SetChildren(IEnumerable<ICrossWidgetView<WidgetView>> children)
         {
             var androidViews = children.Select(child => child.PlatformView);
             foreach (var androidView in androidViews)

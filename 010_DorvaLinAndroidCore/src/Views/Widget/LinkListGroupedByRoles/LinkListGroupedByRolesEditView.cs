@@ -67,7 +67,7 @@ namespace DorvaLin.Android.Core.Views.Widget.LinkListGroupedByRoles
         /// Children are appended in the order given, after any views already in the container, so
         /// calling this twice adds them twice.
         /// </summary>
-        public void SetChildren(IEnumerable<ICrossWidget<View>> children)
+        public void SetChildren(IEnumerable<ICrossWidgetView<View>> children)
         {
             foreach (var view in children.Select(child => child.PlatformView))
             {

@@ -47,8 +47,8 @@ namespace DorvaLin.Android.Core.Views.Widget.List
             // The action icon paths go through ActionButton, so the three bindings follow that
             // nested object rather than the list model.
             bindingSet.Bind(ActionIconView).For("CrossImage").To(vm => vm.ActionButton.Icon).OneWay();
-            bindingSet.Bind(ActionIconView).For("Click").To(vm => vm.ActionButton.ExecuteCommand).OneWay();
-            bindingSet.Bind(ActionIconView).For(view => view.Visibility).To(vm => vm.ActionButton.Visibility).WithConversion("Visibility").OneWay();
+            bindingSet.Bind(ActionIconView).For("Click").To(vm => vm.ActionButton.Command).OneWay();
+            bindingSet.Bind(ActionIconView).For(view => view.Visibility).To(vm => vm.ActionButton.Visible).WithConversion("Visibility").OneWay();
             
             bindingSet.Apply();
         }

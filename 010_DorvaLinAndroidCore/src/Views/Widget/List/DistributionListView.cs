@@ -43,8 +43,8 @@ namespace DorvaLin.Android.Core.Views.Widget.List
             bindingSet.Bind(MessageView).For(view => view.Message).To(vm => vm.Message).OneWay();
             
             bindingSet.Bind(ActionIconView).For("CrossImage").To(vm => vm.ActionButton.Icon).OneWay();
-            bindingSet.Bind(ActionIconView).For("Click").To(vm => vm.ActionButton.ExecuteCommand).OneWay();
-            bindingSet.Bind(ActionIconView).For(view => view.Visibility).To(vm => vm.ActionButton.Visibility).WithConversion("Visibility").OneWay();
+            bindingSet.Bind(ActionIconView).For("Click").To(vm => vm.ActionButton.Command).OneWay();
+            bindingSet.Bind(ActionIconView).For(view => view.Visibility).To(vm => vm.ActionButton.Visible).WithConversion("Visibility").OneWay();
             bindingSet.Apply();
         }
     }

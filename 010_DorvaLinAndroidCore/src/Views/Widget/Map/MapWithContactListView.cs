@@ -19,7 +19,7 @@ using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 namespace DorvaLin.Android.Core.Views.Widget.Map
 {
 	[WidgetViewForAttribute(typeof(MapWithContactsListViewModel))]
-	public sealed partial class MapWithContactListView: BindingOwnerRelativeLayout, IChildOwnerWidgetView
+	public sealed partial class MapWithContactListView: BindingOwnerRelativeLayout, IBindingOwnerWidgetView, IChildOwnerWidgetView
 	{
 		private Handler _handler;
 		private View _mapView;
@@ -69,7 +69,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Map
 				// layout params use directly.
 				this._listWidth = this.Context.ConvertPointsToPixels(value);
 				// Before SetChildren runs, _listLayoutParams is still null.
-				UpdateWidth();
+				UpdateListViewWidth();
 			}
 		}
 	

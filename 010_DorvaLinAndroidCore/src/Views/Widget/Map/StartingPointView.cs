@@ -17,7 +17,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Map
 	/// Address and country entry form bound to StartingPointViewModel.
 	/// </summary>
 	[WidgetViewForAttribute(typeof(StartingPointViewModel))]
-	public class StartingPointView: BindingOwnerLinearLayout
+	public class StartingPointView: BindingOwnerLinearLayout, IBindingOwnerWidgetView
 	{
 		private FieldValueAndLabelContainer CityEditor { get; set; }
 		private FieldValueAndLabelContainer CountryEditor { get; set; }

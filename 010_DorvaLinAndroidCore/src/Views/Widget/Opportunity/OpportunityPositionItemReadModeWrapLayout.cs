@@ -87,12 +87,12 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
 		private bool NeedsToBeDiscountWidth(OpportunityPositionWrapClass wrapClass, View child)
 		{
 			// discount should be neither stretched nor compressed
-			return wrapClass == OpportunityPositionWrapClass.FourInRow && IndexOfChild(child) == DISCOUNT_INDEX;
+			return wrapClass == OpportunityPositionWrapClass.FourColumns && IndexOfChild(child) == DISCOUNT_INDEX;
 		}
 
 		protected override int CalcualteWholeLayoutHeight()
 		{
-			if (!HasDiscount && WrapClass == OpportunityPositionWrapClass.OneInRow)
+			if (!HasDiscount && WrapClass == OpportunityPositionWrapClass.OneColumn)
 			{
 				// With one field per row and no discount text, the discount row has zero height,
 				// so it is dropped from the row count before the base computes the total height.
@@ -107,7 +107,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
 			// in a row leaves 400 - 30 = 370.
 			int deductedWidth = width - Spacing * ((int)wrapClass - 1);
 
-			if (wrapClass == OpportunityPositionWrapClass.FourInRow)
+			if (wrapClass == OpportunityPositionWrapClass.FourColumns)
 			{
 				// The discount keeps its fixed width and the other three share the rest. With 370
 				// left and a discount of 70, each gets (370 - 70) / 3 = 100.

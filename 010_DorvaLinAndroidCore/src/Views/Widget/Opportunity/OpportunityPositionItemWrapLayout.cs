@@ -129,7 +129,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
                 return matchingWrapClass;
             }
             // When no class fits, the layout falls back to a single column.
-            return OpportunityPositionWrapClass.One;
+            return OpportunityPositionWrapClass.OneColumn;
         }
         #endregion
 

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
-using Android.Views.Accessibility;
 using Android.Widget;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Android.Core.Views.Custom;

@@ -62,7 +62,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Parents
         /// Children are appended in the order given and never removed, so calling this twice adds
         /// the same views again.
         /// </summary>
-        public void SetChildren(IEnumerable<ICrossWidget<global::Android.Views.View>> children)
+        public void SetChildren(IEnumerable<ICrossWidgetView<global::Android.Views.View>> children)
         {
             var views = children.Select(child => child.PlatformView);
             foreach (var view in views)

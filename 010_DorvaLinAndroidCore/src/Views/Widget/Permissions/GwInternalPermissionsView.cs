@@ -47,7 +47,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions {
 		/// Each call appends to the container and never clears it, so calling it twice adds the
 		/// children twice.
 		/// </summary>
-		public void SetChildren(IEnumerable<ICrossWidget<View>> children) {
+		public void SetChildren(IEnumerable<ICrossWidgetView<View>> children) {
 			// Takes each widget's platform view; a view that already has a parent cannot be added
 			// here.
 			foreach (View view in children.Select(child => child.PlatformView)) {

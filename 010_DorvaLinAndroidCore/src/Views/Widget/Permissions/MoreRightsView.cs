@@ -16,7 +16,7 @@ using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 /// model.
 /// </summary>
 [WidgetViewFor(typeof(MoreRightsViewModel))]
-public class MoreRightsView : BindingOwnerRelativeLayout
+public class MoreRightsView : BindingOwnerRelativeLayout, IBindingOwnerWidgetView
 {
     private readonly TextView _message;
 

@@ -53,7 +53,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions
         /// Children are appended after any views already in the container; calling this twice adds
         /// the same set again rather than replacing it.
         /// </summary>
-        public void SetChildren(System.Collections.Generic.IEnumerable<ICrossWidget<View>> children)
+        public void SetChildren(System.Collections.Generic.IEnumerable<ICrossWidgetView<View>> children)
         {
             foreach (View child in children.Select(child => child.PlatformView))
             {

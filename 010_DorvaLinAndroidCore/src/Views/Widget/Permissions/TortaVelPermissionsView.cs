@@ -39,7 +39,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions
             set.Apply();
         }
 
-        public void SetChildren(System.Collections.Generic.IEnumerable<ICrossWidget<View>> children)
+        public void SetChildren(System.Collections.Generic.IEnumerable<ICrossWidgetView<View>> children)
         {
             // Delegates to the shared helper so spacing between children matches other inlined
             // widget containers.

@@ -9,7 +9,6 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Core.DSL.ViewModel.Widget.Cockpit;
-using Binding = Cirrious.MvvmCross.Binding.Binding;
 
 namespace DorvaLin.Android.Core.Views.Widget.Settings
 {

@@ -8,8 +8,7 @@ using DorvaLin.Core.DSL.Model.Form;
 using DorvaLin.Core.Framework.Form;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.View;
-using DorvaLin.CrossApp.Core.Modules.Widgets.Settings;
-using Binding = Cirrious.MvvmCross.Binding.Binding;
+using DorvaLin.Core.DSL.ViewModel.Widget.Settings;
 using View = Android.Views.View;
 
 namespace DorvaLin.Android.Core.Views.Widget.Settings

@@ -110,9 +110,9 @@ namespace DorvaLin.Android.Core.Views.Widget.Table
             bindingSet.Bind(this).For(view => view.Visibility).To(vm => vm.Visibility).WithConversion("Visibility").OneWay();
             
             bindingSet.Bind(_searchBoxView.EditText).For(t => t.Text).To(vm => vm.SearchField.SearchTerm).TwoWay();
-            bindingSet.Bind(_searchBoxView.EditText).For(t => t.Hint).To(vm => vm.SearchField.SearchPlaceHolderText).OneWay();
+            bindingSet.Bind(_searchBoxView.EditText).For(t => t.Hint).To(vm => vm.SearchField.Placeholder).OneWay();
             
-            bindingSet.Bind(_searchBoxView).For(nameof(SearchEditText.Search)).To(vm => vm.SearchField.ExecuteSearchCommand);
+            bindingSet.Bind(_searchBoxView).For("Search").To(vm => vm.SearchField.ExecuteSearchCommand);
             bindingSet.Bind(_searchBoxView.ClearSearchButton).For(nameof(View.Click)).To(vm => vm.SearchField.ClearSearchCommand);
 
             bindingSet.Bind(_searchBoxView).For(view => view.Visibility).To(vm => vm.SearchFieldVisible).WithConversion("Visibility").OneWay();

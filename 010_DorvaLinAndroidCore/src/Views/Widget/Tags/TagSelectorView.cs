@@ -1,6 +1,7 @@
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
+using System.Collections.Generic;
 using Android.Widget;
 using Java.Lang;
 using Cirrious.MvvmCross.Binding.BindingContext;

@@ -13,6 +13,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Tags
     using DorvaLin.Android.Core.Views.Bindable;
     using DorvaLin.Android.Core.Views.Custom;
     using DorvaLin.Core.Base.Resource;
+    using DorvaLin.Core.DSL.Model.Form;
     using DorvaLin.Core.DSL.ViewModel.Widget.Tags;
     using DorvaLin.Core.Framework.Widget;
     using DorvaLin.Core.Framework.Widget.View;
@@ -21,10 +22,12 @@ namespace DorvaLin.Android.Core.Views.Widget.Tags
     /// <summary>
     /// Edit-state tag widget: rendered tags, an edit icon and an input line inside one container.
     /// </summary>
-    [WidgetViewFor(typeof(TagsViewModel))]
+    [WidgetViewFor(typeof(TagsViewModel), FormState.Edit)]
     public class TagsEditView : BlockView, IBindingOwnerWidgetView
     {
         private readonly BindableRenderableView _renderableView;
+
+        public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
         public TagsEditView(Context context) : base(context)
         {

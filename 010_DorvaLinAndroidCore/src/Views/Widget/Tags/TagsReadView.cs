@@ -1,6 +1,7 @@
 namespace DorvaLin.Android.Core.Views.Widget.Tags
 {
     using global::Android.Content;
+    using global::Android.Views;
 
     using Cirrious.MvvmCross.Binding.BindingContext;
 
@@ -16,10 +17,12 @@ namespace DorvaLin.Android.Core.Views.Widget.Tags
     /// Read-state counterpart of TagsEditView, registered for FormState.Read; it has no input line
     /// and no selector.
     /// </summary>
-    [WidgetViewFor(typeof(TagsViewModel), formState = (int)FormState.Read)]
+    [WidgetViewFor(typeof(TagsViewModel), formState: FormState.Read)]
     public sealed class TagsReadView : BlockView, IBindingOwnerWidgetView
     {
         private readonly BindableRenderableView _renderableView;
+
+        public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
         public TagsReadView(Context context) : base(context)
         {

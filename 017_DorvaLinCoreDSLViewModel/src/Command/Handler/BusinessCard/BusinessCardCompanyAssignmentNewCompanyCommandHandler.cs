@@ -5,7 +5,7 @@ using DorvaLin.Core.Framework.Command.Handler;
 using DorvaLin.Core.Framework.Command.Result;
 using DorvaLin.Core.Framework.Common.Threading;
 using DorvaLin.Core.Framework.Form;
-using DorvaLin.Core.DSL.ViewModel.Widget.Search;
+using DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField;
 using DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.AddressCreation;
 using DorvaLin.Core.DSL.ViewModel.Form;
 

@@ -140,11 +140,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Duplication
                 await ExecutionContext.ExecuteWithProgressAsync(
                     async () =>
                     {
-                        // The copy is saved when possible; only DuplicateLinks decides whether
-                        // linked records are copied too.
+                        // The copy takes the record's permissions; only DuplicateLinks decides whether
+                        // linked records are copied too. It stays unsaved until its edit form commits it.
                         duplicatedCoreDataObject = await completeCoreDataObject.Duplication.DuplicateAsync(
-                            saveAfterDuplicationWhenPossible: true,
-                            copyLinkedObjects: DuplicateLinks,
+                            duplicatePermissions: true,
+                            duplicateLinks: DuplicateLinks,
                             cancellationToken: cancellationToken);
                     });
 
@@ -169,9 +169,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Duplication
         private void NavigateToDataRecordInEditMode(ICoreDataObject coreDataObject)
         {
             var intentProperty = new IntentProperty(
-                name: "smartdesign.base.OpenRecord",
-                formState: FormState.Edit,
-                intentType: IntentType.DirectNavigation);
+                intentId: "smartdesign.base.OpenRecord",
+                modeOverride: FormState.Edit,
+                typeOverride: IntentType.Default);
 
             IDataObjectContextItem contextItem = _contextItemFactory.CreateDataObjectContextItem(coreDataObject);
 
@@ -179,8 +179,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Duplication
 
             _navigationService.Navigate(
                 sourceForm: ExecutionContext?.SourceForm,
-                intent: intentProperty,
-                options: new NavigationOptions(NavigationFlags.None)
+                intentProperty: intentProperty,
+                navigationOptions: new NavigationOptions(NavigationFlags.None)
                     .WithExportedContext(context => { context.ExportMain(contextItem); })
                     .WithFormParameters(formParameters =>
                     {
@@ -211,7 +211,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Duplication
 
             // Navigates from the original source form to the record returned by editing, which is
             // the saved copy.
-            _navigationHelper.NavigateTo(dataObjectEditingResult.CoreDataObject, ExecutionContext.SourceForm, intent: null);
+            _navigationHelper.NavigateTo(dataObjectEditingResult.CoreDataObject, ExecutionContext.SourceForm);
 
             return Task.CompletedTask;
         }

@@ -11,9 +11,11 @@ using DorvaLin.Core.DSL.ViewModel.Command.ExecutionContext;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Handler;
 using DorvaLin.Core.Framework.Command.Result;
+using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Layout;
 using DorvaLin.Core.Framework.Layout.Popup;
+using DorvaLin.Core.Framework.Layout.Popup.Button;
 using DorvaLin.Core.Framework.Widget.Command;
 using DorvaLin.Core.Framework.Widget.Header;
 using LorleRix.Backend;
@@ -90,6 +92,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Event
                 }
 
                 var popupViewModel = _popupViewModelFactory.CreateFromWidget(commandsViewModel,
+                    contentWidgetDefinition: null,
                     title: Strings.DialogOverflowMenuTitle,
                     buttons: new[] { new DialogPopupCloseButton() });
 
@@ -124,11 +127,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Event
         private IReadOnlyList<CustomToolbarButtonViewModel> CreateCommandItems(IPossibleValueCollection registrationStatePossibleValues,
             CancellationToken cancellationToken)
         {
-            // One flat button per possible value, labelled with its display value. Each button
+            // One caption-only button per possible value, labelled with its display value. Each button
             // captures its own value and the token, and sends the database value when tapped.
             // ToArray builds the list once, so the popup never re-enumerates the collection.
             return registrationStatePossibleValues.Select(possibleValue =>
-                new CustomToolbarButtonViewModel(DSL.Model.Widget.Definition.Abstract.ButtonStyle.Flat,
+                new CustomToolbarButtonViewModel(DSL.Model.Widget.Definition.Abstract.ButtonStyle.CAPTION,
                     possibleValue.GetDisplayValue<string>(),
                     null,
                     new AsyncCommand(() => ChangeStateAsync(possibleValue, cancellationToken)))).ToArray();
@@ -140,7 +143,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Event
             {
                 // Without a source object there is no registration GGUID to send, so the selection
                 // is dropped silently with no message.
-                if (!ExecutionContext.TryGetSourceObject(out var sourceObject))
+                if (!ExecutionContext.TryGetSourceObject(out ICoreXrmObject sourceObject))
                 {
                     return;
                 }

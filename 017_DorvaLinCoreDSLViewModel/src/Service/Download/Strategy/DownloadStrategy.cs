@@ -36,13 +36,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.Download.Strategy
 
         protected TeamFilter CreateTeamFilter(IList<int> userIdList)
         {
-            // The current object entry is always included; with no user ids the filter falls back
-            // to the current owner.
-            var teamFilterEntries = new List<TeamFilterEntry> { TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.CurrentObject) };
+            // The logged-in user's entry is always included; with no user ids the filter falls back
+            // to the public records.
+            var teamFilterEntries = new List<TeamFilterEntry> { TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.LoggedInUser) };
 
             if (userIdList == null || !userIdList.Any())
             {
-                teamFilterEntries.Add(TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.CurrentOwner));
+                teamFilterEntries.Add(TeamFilterEntry.CreateSystemEntry(TeamFilterSystemEntry.PublicRecords));
             }
             else
             {

@@ -21,7 +21,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.Download.Strategy
             RequiredFields.Add("FOREIGNEDITPERMISSION");
             RequiredFields.Add("CASAWAY");
             RequiredFields.Add("SYNCSTATE");
-            RequiredFields.Add(FieldNames.Appointment.PeriodSchema);
+            RequiredFields.Add(FieldNames.Recurrence.PeriodSchema);
         }
     }
 

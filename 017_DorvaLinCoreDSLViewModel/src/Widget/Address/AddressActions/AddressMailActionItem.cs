@@ -48,7 +48,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Address.AddressActions
             get { return string.Empty; }
         }
 
-        public ButtonStyle Style => ButtonStyle.ContentStyle;
+        public ButtonStyle Style => ButtonStyle.CAPTION;
 
         public bool Enabled => _messagingService.CanSendEmail;
 

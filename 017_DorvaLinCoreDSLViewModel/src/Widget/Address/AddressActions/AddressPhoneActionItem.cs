@@ -42,7 +42,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Address.AddressActions
 
 		public string RightIcon => string.Empty;
 
-		public ButtonStyle Style => ButtonStyle.default_hyperlink;
+		public ButtonStyle Style => ButtonStyle.CAPTION;
 
 		/// <summary>
 		/// Re-evaluated on each read, so the button is disabled whenever the service reports that

@@ -35,7 +35,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Address.AddressActions
 
 		public string RightIcon => string.Empty;
 
-		public ButtonStyle Style => ButtonStyle.default_hyperlink;
+		public ButtonStyle Style => ButtonStyle.CAPTION;
 
 		/// <summary>
 		/// Unlike the phone entry, this is not tied to any device capability check.

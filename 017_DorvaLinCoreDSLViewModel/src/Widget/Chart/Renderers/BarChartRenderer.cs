@@ -84,7 +84,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
 					CrossBrush.CreateSolid(items[i].FillColor),
 					0);
 
-				AddDrawnItem(items[i], itemRect.TopLeft, itemRect.TopRight, itemRect.BottomRight, itemRect.BottomLeft);
+				AddDrawnItem(items[i], new[] { itemRect.TopLeft, itemRect.TopRight, itemRect.BottomRight, itemRect.BottomLeft });
 
 				// Labels draw in the band above each bar; the text area is also registered as a
 				// tap target for the same item.
@@ -92,7 +92,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
 				{
 					CrossRect valueRect = new CrossRect(itemRect.Left, itemRect.Top - _dataLabelHeight.Value, itemRect.Width, _dataLabelHeight.Value);
 					canvas.DrawText(items[i].FormattedValue, valueRect, ValueFont, Colors.ChartDarkTextColor, CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Top, CrossTextOptions.WordWrap);
-					AddDrawnItem(items[i], valueRect.TopLeft, valueRect.TopRight, valueRect.BottomRight, valueRect.BottomLeft);
+					AddDrawnItem(items[i], new[] { valueRect.TopLeft, valueRect.TopRight, valueRect.BottomRight, valueRect.BottomLeft });
 				}
 			}
 		}

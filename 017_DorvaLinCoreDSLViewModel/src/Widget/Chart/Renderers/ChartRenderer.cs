@@ -98,19 +98,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
 
 			switch (chartType)
 			{
-				case GroupedValuesChartType.HorizontalBar:
+				case GroupedValuesChartType.BAR:
 					_renderers[chartType] = new BarChartRenderer();
 					break;
 
-				case GroupedValuesChartType.Pie:
+				case GroupedValuesChartType.PIE:
 					_renderers[chartType] = new PieChartRenderer();
 					break;
 
-				case GroupedValuesChartType.Donut:
+				case GroupedValuesChartType.PIE_DONUT:
 					_renderers[chartType] = new DonutChartRenderer { InnerDiameterRatio = 0.5 };
 					break;
 
-				case GroupedValuesChartType.Funnel:
+				case GroupedValuesChartType.FUNNEL:
 					_renderers[chartType] = new FunnelChartRenderer();
 					break;
 

@@ -74,8 +74,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
                 var maximumLegendLabelRectangleSize = CalculateMaximumLabelRectangleSize(canvas, LegendFont);
                 switch (ChartData.LegendPosition)
                 {
-                    case GroupedValuesChartLegendPosition.TopCenter:
-                    case GroupedValuesChartLegendPosition.BottomCenter:
+                    case GroupedValuesChartLegendPosition.TOP:
+                    case GroupedValuesChartLegendPosition.BOTTOM:
                         // A top or bottom legend stacks above or below the chart, so its row block
                         // adds to the default height.
                         var verticalDrawAreaHeight = CalculateVerticalDrawAreaHeight(canvas, width,
@@ -84,8 +84,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
                             ? verticalDrawAreaHeight + _defaultChartHeight + 2 * _canvasVerticalPadding
                             : crossSizeSpec.HeightSpec.Dimension;
                         break;
-                    case GroupedValuesChartLegendPosition.Left:
-                    case GroupedValuesChartLegendPosition.Right:
+                    case GroupedValuesChartLegendPosition.LEFT:
+                    case GroupedValuesChartLegendPosition.RIGHT:
                         // A side legend sits next to the chart, so the taller of the chart and the
                         // legend list sets the height.
                         var verticalLegendHeight = CalculateVerticalLegendHeight(maximumLegendLabelRectangleSize.Height);
@@ -115,16 +115,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
             {
                 switch (ChartData.LegendPosition)
                 {
-                    case GroupedValuesChartLegendPosition.TopCenter:
+                    case GroupedValuesChartLegendPosition.TOP:
                         DrawTopLegend(canvas);
                         break;
-                    case GroupedValuesChartLegendPosition.BottomCenter:
+                    case GroupedValuesChartLegendPosition.BOTTOM:
                         DrawBottomLegend(canvas);
                         break;
-                    case GroupedValuesChartLegendPosition.Left:
+                    case GroupedValuesChartLegendPosition.LEFT:
                         DrawLeftLegend(canvas);
                         break;
-                    case GroupedValuesChartLegendPosition.Right:
+                    case GroupedValuesChartLegendPosition.RIGHT:
                         DrawRightLegend(canvas);
                         break;
                 }

@@ -119,5 +119,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
                 }
             }
         }
+
+        /// <summary>
+        /// Draws the item's value centred in its funnel band, in a colour readable on the band.
+        /// </summary>
+        private void DrawLabel(ICrossCanvas canvas, string text, Color fillColor, CrossPoint topLeft, double width, double height)
+        {
+            var textColor = fillColor.SelectForegroundColorByWebCompatibleLuminance(Colors.ChartDarkTextColor, Colors.ChartLightTextColor);
+            canvas.DrawText(text, new CrossRect(topLeft, new CrossSize(width, height)), ValueFont, textColor,
+                CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Middle, CrossTextOptions.Ellipsize);
+        }
     }
 }

@@ -155,6 +155,29 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
             }
         }
 
+        /// <summary>
+        /// Draws the item's value in the middle of its slice, in a colour readable on the slice. The
+        /// font shrinks one point at a time until the label fits inside the slice; a label that
+        /// does not fit even at MIN_FONT_SIZE is left out.
+        /// </summary>
+        private void DrawLabel(ICrossCanvas canvas, ChartDataItem item, double innerRadius, double outerRadius,
+            double angleRadian, double sliceAngleRadian, CrossPoint middlePoint, IReadOnlyList<CrossPoint> slicePoints)
+        {
+            var labelText = item.FormattedValue;
+            var textColor = item.FillColor.SelectForegroundColorByWebCompatibleLuminance(Colors.ChartDarkTextColor, Colors.ChartLightTextColor);
+
+            for (var fontSize = ValueFont.Size; fontSize >= MIN_FONT_SIZE; fontSize--)
+            {
+                var font = CrossFont.Create(fontSize, ValueFont.Style);
+                var labelRect = CreateLabelRectangle(canvas, innerRadius, outerRadius, angleRadian, sliceAngleRadian, middlePoint, labelText, font);
+                if (IsRectangleFittingInPath(labelRect, slicePoints))
+                {
+                    canvas.DrawText(labelText, labelRect, font, textColor, CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Middle);
+                    return;
+                }
+            }
+        }
+
         protected virtual double CalculateLabelPositionOnRadius(double outerRadius, double innerRadius)
         {
             // For a full pie, labels sit at 65% of the radius, for example at 65 for a radius of

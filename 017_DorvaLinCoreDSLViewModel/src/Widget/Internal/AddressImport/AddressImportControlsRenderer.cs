@@ -245,7 +245,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.AddressImport
         {
             canvas.DrawText(CurrentGroup?.Name ?? "", _groupsRect, CrossFont.Create(SELECTOR_FONT_SIZE),
                 Colors.RecordSummaryCaptionColor,
-                options: CrossTextOptions.NoPadding);
+                options: CrossTextOptions.None);
 
             canvas.DrawHairline(_selectorLineFrom, _selectorLineTo, Colors.FieldWidgetInputLine);
 
@@ -257,14 +257,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.AddressImport
 
             canvas.DrawText(UploadContactImagesOptionLabel, _uploadContactImagesOptionLabelRect, CrossFont.Create(CHECKBOX_TEXT_FONT_SIZE), Colors.RecordSummaryCaptionColor,
                 verticalAlignment: CrossTextVerticalAlignment.Middle,
-                options: CrossTextOptions.NoPadding);
+                options: CrossTextOptions.None);
 
             canvas.DrawImage(IgnoreDuplicatesCheckBoxIcon,
                 _ignoreDuplicatesOptionCheckboxRect);
 
             canvas.DrawText(IgnoreDuplicatesOptionLabel, _ignoreDuplicatesOptionLabelRect, CrossFont.Create(CHECKBOX_TEXT_FONT_SIZE), Colors.RecordSummaryCaptionColor,
                 verticalAlignment: CrossTextVerticalAlignment.Middle,
-                options: CrossTextOptions.NoPadding);
+                options: CrossTextOptions.None);
 
             canvas.DrawRectangle(_selectContactsButtonRect,
                 CrossPen.Create(Colors.SettingsButtonColor),
@@ -278,7 +278,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.AddressImport
             canvas.DrawText(ContactsNumberToImportSubLabel, _subLabelRect, CrossFont.Create(SUBLABEL_FONT_SIZE),
                 Colors.RecordSummaryCaptionColor,
                 horizontalAlignment: CrossTextHorizontalAlignment.Center,
-                options: CrossTextOptions.NoVerticalPadding);
+                options: CrossTextOptions.None);
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
     /// Product list source for an opportunity that switches between all products, one view and
     /// favourites.
     /// </summary>
-    public interface IProductCatalogContextItem : IMassDataContextItemWithObjectType
+    public interface IProductCatalogContextItem : IMassDataContextItemWithObjectType, IMassDataContextItemWithPaging, IMassDataContextItemWithSearchLocation
     {
         ICoreDataObject OpportunityCoreDataObject { get; }
 

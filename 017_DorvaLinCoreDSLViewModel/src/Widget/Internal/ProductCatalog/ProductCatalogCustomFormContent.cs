@@ -236,7 +236,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
             if (this._sourceOpportunityIsEditingObject)
             {
                 configurator.WithToolbarButton(
-                    Alignment.Right,
+                    Alignment.RIGHT,
                     new SimpleCommand(this.Close),
                     Strings.DialogClose);
             }
@@ -244,11 +244,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
             {
                 configurator
                     .WithToolbarButton(
-                        Alignment.Right,
+                        Alignment.RIGHT,
                         new SimpleCommand(this.Close),
                         Strings.DialogCancel)
                     .WithToolbarButton(
-                        Alignment.Left,
+                        Alignment.LEFT,
                         new AsyncCommand(this.SaveAsync),
                         Strings.OpportunityPositionEditApplyCaption,
                         true);

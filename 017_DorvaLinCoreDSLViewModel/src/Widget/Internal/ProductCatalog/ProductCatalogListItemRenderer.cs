@@ -12,7 +12,7 @@ using DorvaLin.Core.Base.Resource.Strings;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
 {
-    public class ProductCatalogListItemRenderer : ChildOwnerViewRendererBase, ITapInteractiveRenderer
+    public class ProductCatalogListItemRenderer : ChildOwnerViewRendererBase, ITapInteractiveRenderer, IBindableRenderer
     {
         private const double MARGIN_ITEM = 16;
         private const double PADDING_ITEM_CONTENT = 16;
@@ -121,14 +121,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
         public void CreateBindings(IRendererBindingFactory bindingFactory)
         {
             var set = bindingFactory.CreateBindingSet<ProductCatalogListItemRenderer, ProductCatalogListItemViewModel>();
-            set.Bind(renderer => renderer.ProductName).To(vm => vm.ProductName);
-            set.Bind(renderer => renderer.ProductNumber).To(vm => vm.ProductNumber);
-            set.Bind(renderer => renderer.ProductDescription).To(vm => vm.ProductDescription);
-            set.Bind(renderer => renderer.ProductPrice).To(vm => vm.ProductPrice);
-            set.Bind(renderer => renderer.DiscountPercent).To(vm => vm.DiscountPercent);
-            set.Bind(renderer => renderer.DiscountedProductPrice).To(vm => vm.DiscountedProductPrice);
-            set.Bind(renderer => renderer.HintMessage).To(vm => vm.HintMessage);
-            set.Bind(renderer => renderer.ProductImage).To(vm => vm.ProductImage);
+            set.Bind(renderer => renderer.ProductName, vm => vm.ProductName);
+            set.Bind(renderer => renderer.ProductNumber, vm => vm.ProductNumber);
+            set.Bind(renderer => renderer.ProductDescription, vm => vm.ProductDescription);
+            set.Bind(renderer => renderer.ProductPrice, vm => vm.ProductPrice);
+            set.Bind(renderer => renderer.DiscountPercent, vm => vm.DiscountPercent);
+            set.Bind(renderer => renderer.DiscountedProductPrice, vm => vm.DiscountedProductPrice);
+            set.Bind(renderer => renderer.HintMessage, vm => vm.HintMessage);
+            set.Bind(renderer => renderer.ProductImage, vm => vm.ProductImage);
             set.Apply();
         }
 
@@ -487,7 +487,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
             // shown there.
             if (!string.IsNullOrEmpty(DiscountedProductPrice))
             {
-                var discountedPriceSize = measuringCanvas.MeasureText(DiscountedProductPrice, CrossFont.Create(FONTSIZE_PRICE, CrossFontStyle.Bold), contentWidth);
+                var discountedPriceSize = measuringCanvas.MeasureText(DiscountedProductPrice, CrossFont.Create(FONTSIZE_PRICE, CrossFontStyle.Regular), contentWidth);
                 return discountedPriceSize;
             }
             if (!string.IsNullOrEmpty(ProductPrice))
@@ -536,7 +536,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
                 return;
             }
             canvas.DrawText(ProductName, _productNameRect, CrossFont.Create(FONTSIZE_TITLE, CrossFontStyle.Regular), Colors.FieldGroupCaptionTextColor, CrossTextHorizontalAlignment.Left,
-                                                    CrossTextVerticalAlignment.Top, CrossTextOptions.Default | CrossTextOptions.NoClip);
+                                                    CrossTextVerticalAlignment.Top, CrossTextOptions.None | CrossTextOptions.NoClip);
         }
 
         private void DrawProductNumber(ICrossCanvas canvas)
@@ -546,7 +546,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
                 return;
             }
             canvas.DrawText(ProductNumberLabel, _productNumberRect, CrossFont.Create(FONTSIZE_NUMBER, CrossFontStyle.Regular), Colors.FieldGroupCaptionTextColor, CrossTextHorizontalAlignment.Left,
-                CrossTextVerticalAlignment.Top, CrossTextOptions.Default | CrossTextOptions.NoClip);
+                CrossTextVerticalAlignment.Top, CrossTextOptions.None | CrossTextOptions.NoClip);
         }
 
         private void DrawProductImage(ICrossCanvas canvas)
@@ -556,7 +556,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
                 return;
 
             }
-            canvas.DrawImage(ProductImage, _productImageRect, CrossImageScaling.Fill, 1.0f);
+            canvas.DrawImage(ProductImage, _productImageRect, CrossImageScaling.AspectFill, 1.0f);
         }
 
         private void DrawProductDescription(ICrossCanvas canvas)
@@ -566,7 +566,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
                 return;
             }
             canvas.DrawText(ProductDescription, _productDescriptionRect, CrossFont.Create(FONTSIZE_DESCRIPTION, CrossFontStyle.Regular), Colors.FieldGroupCaptionTextColor,
-                CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Top, CrossTextOptions.Default | CrossTextOptions.NoClip);
+                CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Top, CrossTextOptions.None | CrossTextOptions.NoClip);
         }
 
         private void DrawProductPrice(ICrossCanvas canvas)
@@ -588,10 +588,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
             {
                 textColor = Colors.ProductCatalogDiscountedPriceTextColor;
                 priceToDraw = DiscountedProductPrice;
-                font = CrossFont.Create(FONTSIZE_PRICE, CrossFontStyle.Bold);
+                font = CrossFont.Create(FONTSIZE_PRICE, CrossFontStyle.Regular);
             }
             canvas.DrawText(priceToDraw, _productPriceRect, font, textColor, CrossTextHorizontalAlignment.Left,
-                CrossTextVerticalAlignment.Center, CrossTextOptions.Default);
+                CrossTextVerticalAlignment.Middle, CrossTextOptions.None);
         }
 
         private void DrawDiscountPercent(ICrossCanvas canvas)
@@ -601,7 +601,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
                 return;
             }
             canvas.DrawText(DiscountPercent, _discountPercentRect, CrossFont.Create(FONTSIZE_DISCOUNT_PERCENT, CrossFontStyle.Regular), Colors.ProductCatalogDiscountPercentTextColor, CrossTextHorizontalAlignment.Right,
-            CrossTextVerticalAlignment.Center, CrossTextOptions.Default);
+            CrossTextVerticalAlignment.Middle, CrossTextOptions.None);
         }
 
         private void DrawOriginalProductPrice(ICrossCanvas canvas)
@@ -611,7 +611,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
                 return;
             }
             canvas.DrawText(ProductPrice, _originalProductPriceRect, CrossFont.Create(FONTSIZE_ORIGINAL_PRICE, CrossFontStyle.Regular), Colors.FieldGroupCaptionTextColor, CrossTextHorizontalAlignment.Left,
-                CrossTextVerticalAlignment.Center, CrossTextOptions.Default | CrossTextOptions.StrikeOut);
+                CrossTextVerticalAlignment.Middle, CrossTextOptions.None | CrossTextOptions.Strikethrough);
         }
 
         private void DrawMoreLessButton(ICrossCanvas canvas)
@@ -701,13 +701,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
                 {
                     return;
                 }
-                canvas.DrawText(Text, _containerRect, Font, Colors.BusinessCardCompanyLinkColorActive, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Center, CrossTextOptions.None);
+                canvas.DrawText(Text, _containerRect, Font, Colors.BusinessCardCompanyLinkColorActive, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Middle, CrossTextOptions.None);
                 
                 // The 24 icon sits 4 in from the right and top of the 32 icon area at the button's
                 // right end.
                 var productNumberX = _containerRect.Right - IconRectSize.Width + IconPadding;
                 var productNumberY = _containerRect.Top + IconPadding;
-                canvas.DrawImage(Icon, new CrossRect(productNumberX, productNumberY, SIZE_ARROW_ICON, SIZE_ARROW_ICON), CrossImageScaling.BestFit, 1.0f);
+                canvas.DrawImage(Icon, new CrossRect(productNumberX, productNumberY, SIZE_ARROW_ICON, SIZE_ARROW_ICON), CrossImageScaling.AspectFit, 1.0f);
             }
 
             private void ToggleDescriptionExpandedState()
@@ -783,7 +783,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
                 }
                 canvas.DrawRectangle(_containerRect, CrossPen.Clear, CrossBrush.CreateSolid(BackgroundColor));
                 canvas.DrawImage(Icon, _iconRect);
-                canvas.DrawText(_productCatalogHintMessage.Message, _messageRect, Font, Colors.FieldGroupCaptionTextColor, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Top, CrossTextOptions.Default | CrossTextOptions.NoClip);
+                canvas.DrawText(_productCatalogHintMessage.Message, _messageRect, Font, Colors.FieldGroupCaptionTextColor, CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Top, CrossTextOptions.None | CrossTextOptions.NoClip);
             }
 
             private CrossRect GetIconRect(CrossRect containerRect)
@@ -813,8 +813,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
             {
                 get
                 {
-                    // Any type other than Info gets the warning background and icon.
-                    if (_productCatalogHintMessage.HintMessageType != HintMessageType.Info)
+                    // The one-position hint is informational; any other type gets the warning background and icon.
+                    if (_productCatalogHintMessage.HintMessageType != ProductCatalogHintMessageType.AlreadyContainedInOnePosition)
                     {
                         return Colors.MessageBlockWarnBackgroundColor;
                     }
@@ -826,7 +826,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
             {
                 get
                 {
-                    if (_productCatalogHintMessage.HintMessageType != HintMessageType.Info)
+                    if (_productCatalogHintMessage.HintMessageType != ProductCatalogHintMessageType.AlreadyContainedInOnePosition)
                     {
                         return WarningIcon;
                     }

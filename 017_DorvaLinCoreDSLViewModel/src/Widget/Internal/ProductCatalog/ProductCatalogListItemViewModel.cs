@@ -230,7 +230,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
 				var quantityField = AssociatedQuantityField;
 				// Without a position adding is always allowed; with one, only while its quantity
 				// field is active.
-				AddButtonEnabled = quantityField == null || quantityField.InputState == FieldInputState.Active;
+				AddButtonEnabled = quantityField == null || quantityField.InputState == FieldInputState.Editable;
 			});
 		}
 
@@ -451,7 +451,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
 					// shows blank instead of "0".
 					_empty = true;
 					validatedValue = default(decimal);
-					return ValueValidationResult.Success;
+					return ValueValidationResult.Accepted;
 				}
 
 				// Both '.' and ',' become the culture's separator so either key works; thousands
@@ -465,9 +465,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
 				_empty = !success && !(Value > 0.0M);
 				if (!success)
 				{
-					return ValueValidationResult.Error;
+					return ValueValidationResult.Rejected;
 				}
-				return ValueValidationResult.Success;
+				return ValueValidationResult.Accepted;
 			}
 
 			private bool MatchesScale(decimal value)

@@ -154,7 +154,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
         {
             switch (eventArgs.Action)
             {
-                case MassDataChangedAction.Clear:
+                case MassDataChangedAction.Reset:
                     ClearItems();
                     break;
                 case MassDataChangedAction.Append:

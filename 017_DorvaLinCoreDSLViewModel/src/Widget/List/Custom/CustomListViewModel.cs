@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List.Custom
         where T : IListBaseDefinition, ICaptionedItemDefinition
     {
         protected readonly IMainThreadDispatcher MainThreadDispatcher;
-        private readonly IDataObjectRepository _dataObjectRepository;
+        protected readonly IDataObjectRepository DataObjectRepository;
 
         private ObservableCollection<TItem> _items = new ObservableCollection<TItem>();
         private IVersionTrackerToken _updateTrackerToken;
@@ -52,7 +52,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List.Custom
         protected CustomListViewModel(IMainThreadDispatcher mainThreadDispatcher, IDataObjectRepository dataObjectRepository)
         {
             MainThreadDispatcher = mainThreadDispatcher;
-            _dataObjectRepository = dataObjectRepository;
+            DataObjectRepository = dataObjectRepository;
         }
 
         public override void Initialize()
@@ -102,7 +102,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List.Custom
         /// </summary>
         protected void InitializeUpdateTracker(ObjectTypeName objectTypeName)
         {
-            _updateTrackerToken = _dataObjectRepository.ObjectTypeTracker.GetUpdateTrackerToken(objectTypeName);
+            _updateTrackerToken = DataObjectRepository.ObjectTypeTracker.GetUpdateTrackerToken(objectTypeName);
         }
 
         public override void OnShownAgain()

@@ -117,7 +117,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents.Accessor
         {
             // IndexOf returns -1 when the definition is not in the hierarchy; that and the top
             // level (0) have no level above.
-            var indexOfThisHierarchyDefinition = _hierarchy.Definition.Parents.IndexOf(hierarchyItem.ParentDefinition);
+            var indexOfThisHierarchyDefinition = _hierarchy.Definition.Parents.ToList().IndexOf(hierarchyItem.ParentDefinition);
 
             if (indexOfThisHierarchyDefinition <= 0)
                 return null;

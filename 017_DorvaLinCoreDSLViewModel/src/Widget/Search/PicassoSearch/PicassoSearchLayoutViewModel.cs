@@ -30,7 +30,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.PicassoSearch
 		public override void Initialize()
 		{
 			base.Initialize();
-			OwnerForm.Style = FormStyle.Light;
+			OwnerForm.Style = FormStyle.Default;
 
 			// The form background follows the layouter, which switches between single and multiple
 			// column colors.

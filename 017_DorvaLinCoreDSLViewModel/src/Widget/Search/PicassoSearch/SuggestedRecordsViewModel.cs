@@ -152,7 +152,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.PicassoSearch
 				DataSource = new MassDataContextItemProperty(contextItemName),
 				Caption = caption,
 				MaxItemsShown = 5,
-				ExtendedListEntryMode = ExtendedListEntryMode.InsideList,
+				ExtendedListEntryMode = ExtendedListEntryMode.Auto,
 				HideWhenEmpty = true
 			};
 

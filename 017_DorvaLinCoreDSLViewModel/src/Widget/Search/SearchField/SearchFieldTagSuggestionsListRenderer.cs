@@ -114,7 +114,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField
 					case CoreTagType.ThirdParty:
 						color = Colors.TagThirdPartyBorder;
 						break;
-					case CoreTagType.Dorvivio:
+					case CoreTagType.Aia:
 						color = Colors.TagDorvivioBorder;
 						break;
 					default:

@@ -36,7 +36,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
         {
             configurator
                 .WithTitle(_title)
-                .WithStyle(FormStyle.Overlay)
+                .WithStyle(FormStyle.Default)
                 .WithToolbarButton(Alignment.LEFT, new SimpleCommand(Cancel), Strings.DialogClose)
                 .WithRootWidget(() => configurator.AddWidget(_smartSearchFieldListViewModel));
         }

@@ -54,7 +54,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
             IRadialMenuViewModelFactory radialMenuViewModelFactory, 
             IWindowManager windowManager)
             : base(
-                mainThreedDispatcher: mainThreadDispatcher,
+                mainThreadDispatcher: mainThreadDispatcher,
                 coreDataObjectFactory: coreDataObjectFactory,
                 captionFieldHandler: captionFieldHandler,
                 descriptionFieldHandler: descriptionFieldHandler,
@@ -90,16 +90,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
             if (_objectTypeFilter != null && _objectTypeFilter.Any())
             {
                 return await SmartSearcher.ExecuteSearch(
-                    query: SearchTerm,
-                    pageIndexToLoad: PageIndexToLoad,
+                    searchTerm: SearchTerm,
+                    pageIndex: PageIndexToLoad,
                     pageSize: 50,
-                    types: _objectTypeFilter,
+                    filter: _objectTypeFilter,
                     cancellationToken: cancellationToken);
             }
 
             return await SmartSearcher.ExecuteSearch(
-                query: SearchTerm,
-                pageIndexToLoad: PageIndexToLoad,
+                searchTerm: SearchTerm,
+                pageIndex: PageIndexToLoad,
                 pageSize: 50,
                 cancellationToken: cancellationToken);
         }

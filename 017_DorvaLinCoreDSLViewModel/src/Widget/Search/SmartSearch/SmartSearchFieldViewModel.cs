@@ -101,7 +101,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
                 //
                 _dialogManager.ShowDialog(
                     title: Strings.DialogHintTitle,
-                    message: Strings.ErrorMessageSearchRequiresInternetConnection);
+                    text: Strings.ErrorMessageSearchRequiresInternetConnection);
                 return;
             }
 

@@ -28,6 +28,7 @@ using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Core.Framework.Layout.Popup;
+using DorvaLin.Core.Framework.Layout.Popup.Button;
 using DorvaLin.Core.Framework.Data.Loader;
 using DorvaLin.Core.Framework.RadialMenu;
 
@@ -114,6 +115,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
         public ICommand FilterChangeCommand => new SimpleCommand(ShowChangePopup);
 
         private ICommand SelectFilterCommand => new SimpleCommand<FilterItem>(SelectAFilter);
+
+        /// <summary>
+        /// Shows the type picker in a popup; choosing an entry selects it and closes the popup.
+        /// </summary>
+        private void ShowChangePopup()
+        {
+            _popup = _popupViewModelFactory.CreateFromWidget(_filterSelector, null, null, Array.Empty<DialogPopupButton>());
+            WindowManager.ShowPopup(_popup);
+        }
 
         /// <summary>
         /// Called from the search-text validation when a prefix names a type. Prefixes that match
@@ -265,7 +275,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
                 {
                     validatedValue = inputValue;
 
-                    return ValueValidationResult.Valid;
+                    return ValueValidationResult.Accepted;
                 }
 
                 // Only the part after the prefix is kept as the search text, and the recognised
@@ -273,9 +283,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
                 validatedValue = searchTerm;
                 _setFilterAction(filterOrNull);
 
-                // The cleaned term is still reported as AcceptiveInvalid, so the caller can tell
-                // that a type prefix was split off rather than typed as plain text.
-                return ValueValidationResult.AcceptiveInvalid;
+                // The cleaned term is reported as Modified, so the caller can tell that a type
+                // prefix was split off rather than typed as plain text.
+                return ValueValidationResult.Modified;
             }
         }
     }

@@ -312,13 +312,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
             StripEmphasisFromFieldValue(dataObject, FieldNames.SmartSearch.DetailInfo);
             var coreDataObject = _coreDataObjectFactory.CreatePartial(dataObject);
             coreDataObject.SetCustomFieldHandler(_summaryConfiguration.Caption.FieldName,
-                DorvaLin.Core.DSL.Model.Data.FieldType.VirtualString,
+                DorvaLin.Core.DSL.Model.Data.FieldType.String,
                 _captionFieldHandler);
             coreDataObject.SetCustomFieldHandler(_summaryConfiguration.Description.FieldName,
-                DorvaLin.Core.DSL.Model.Data.FieldType.VirtualString,
+                DorvaLin.Core.DSL.Model.Data.FieldType.String,
                 _descriptionFieldHandler);
             coreDataObject.SetCustomFieldHandler(_summaryConfiguration.Icon.FieldName,
-                DorvaLin.Core.DSL.Model.Data.FieldType.VirtualString,
+                DorvaLin.Core.DSL.Model.Data.FieldType.String,
                 _iconFieldHandler);
             //If there is a PopupStyle set then this is a form and no detail view, so we have to set overrideShowDetailIcon to false 
             return new MassDataListItemViewModel(coreDataObject, _summaryConfiguration, _imageProviders, OwnerForm?.PopupStyle == null);

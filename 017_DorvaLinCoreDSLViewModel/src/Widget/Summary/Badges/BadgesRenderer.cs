@@ -83,9 +83,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Badges
             CalculateBadgeSizes(measuringCanvas);
 
             var totalWidth = 0d;
-            // With a minimum width, the widest badge is used so every badge fits on a line by
+            // With the smallest fit, the widest badge is used so every badge fits on a line by
             // itself.
-            if (widthSpec.Mode == CrossDimensionSpecMode.Minimum)
+            if (widthSpec.Mode == CrossDimensionSpecMode.UnspecifiedSmallestFit)
             {
                 totalWidth = System.Linq.Enumerable.Max<RenderableBadge>(_badgeList, (RenderableBadge badge) =>badge.Size?.Width ?? 0d);
             }

@@ -181,7 +181,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Progress
                 return CrossSize.Empty;
             }
 
-            var textSize = measuringCanvas.MeasureText(Strings.Strings.NoDataRecordsAvailableMessage,
+            var textSize = measuringCanvas.MeasureText(Base.Resource.Strings.Strings.NoDataRecordsAvailableMessage,
                                                        CrossFont.Create(EMPTY_MESSAGE_TEXT_SIZE,
                                                                         CrossFontStyle.LightItalic));
             _progressRect = new CrossRect(CrossPoint.Origin,
@@ -314,7 +314,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Progress
         {
             // The text is pushed 20 down inside the rect measured with that padding included.
             var noRecordsFoundRect = _progressRect.Offset(0, EMPTY_MESSAGE_PADDING_TOP);
-            canvas.DrawText(Strings.Strings.NoDataRecordsAvailableMessage, noRecordsFoundRect, CrossFont.Create(EMPTY_MESSAGE_TEXT_SIZE, CrossFontStyle.LightItalic),
+            canvas.DrawText(Base.Resource.Strings.Strings.NoDataRecordsAvailableMessage, noRecordsFoundRect, CrossFont.Create(EMPTY_MESSAGE_TEXT_SIZE, CrossFontStyle.LightItalic),
                             Colors.ProgressWidgetEmptyMessageColor, CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Top,
                             CrossTextOptions.WordWrap);
         }

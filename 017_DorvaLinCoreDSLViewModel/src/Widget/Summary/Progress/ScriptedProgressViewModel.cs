@@ -4,6 +4,7 @@ using DorvaLin.Core.Base;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Summary;
+using DorvaLin.Core.DSL.Model.Widget.Property;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Evaluators;
 using DorvaLin.Core.Framework.Common.Progress;
@@ -87,7 +88,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Progress
             _colorPropertyChain = ValueEvaluatorPropertyChainBuilder.To<ScriptedProgressViewModel, Color>(
                 ValueEvaluatorPropertyChainBuilder.Create(_mainThreadDispatcher)
                                                   .For(this, viewModel => viewModel.Color),
-                _scriptEvaluatorFactory.CreateNullableForScriptableProperty(() => OwnerForm?.ScriptContext,
+                _scriptEvaluatorFactory.CreateNullableForScriptableProperty<ColorProperty, Color>(() => OwnerForm?.ScriptContext,
                                                                             Definition?.Color,
                                                                             ScriptEvaluatorOptions.Default))
                                                           .Apply();

@@ -13,7 +13,7 @@ namespace DorvaLin.Core.Framework.Common.Text.RangeEditing
     /// The suggestions a text control shows below itself: the items, how they are rendered and
     /// scrolled, how many are shown at most, and what choosing one does.
     /// </summary>
-    public class CrossTextControlSuggestions
+    public class CrossTextControlSuggestions : IDisposable
     {
         private bool _visible;
 
@@ -53,6 +53,17 @@ namespace DorvaLin.Core.Framework.Common.Text.RangeEditing
         }
 
         public event EventHandler VisibilityChanged;
+
+        /// <summary>
+        /// Hides the suggestions and drops the items and their selection command (the owner of the
+        /// scroll handler disposes it).
+        /// </summary>
+        public void Dispose()
+        {
+            Visible = false;
+            Items = new BaseViewModel[0];
+            ItemSelectedCommand = null;
+        }
 
         /// <summary>
         /// Replaces the items; choosing one of them calls onItemSelected with it.

@@ -11,6 +11,15 @@ namespace DorvaLin.Core.Framework.Data.Permission.Invitation
         Tentative,
         Declined,
         NoResponse,
-        Uninvited
+        Uninvited,
+
+        /// <summary>
+        /// Names of another version's states that 017's permission lists still sort or filter by, with no
+        /// counterpart above (the backend conversion produces none of them).
+        /// </summary>
+        TimedOut,
+        Reminded,
+        ForwardedToAdditionalUsers,
+        Blocked
     }
 }

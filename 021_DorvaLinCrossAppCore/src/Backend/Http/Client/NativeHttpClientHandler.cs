@@ -15,7 +15,24 @@ namespace DorvaLin.CrossApp.Core.Backend.Http.Client
 
         public bool DisableCaching { get; set; }
 
-        public ServerTrustConfiguration? CustomServerTrust { get; set; }
+        private ServerTrustConfiguration? _customServerTrust;
+
+        /// <summary>
+        /// Setting it lets the platform handler apply the new trust to its client (OnCustomServerTrustChanged).
+        /// </summary>
+        public ServerTrustConfiguration? CustomServerTrust
+        {
+            get { return _customServerTrust; }
+            set
+            {
+                _customServerTrust = value;
+                OnCustomServerTrustChanged();
+            }
+        }
+
+        protected virtual void OnCustomServerTrustChanged()
+        {
+        }
 
         /// <summary>
         /// The default is 30000 ms, which is 30 seconds. This is a handler property, separate from

@@ -7,8 +7,9 @@ namespace LorleRix.Backend.Services.Querying.Serializers
 {
     /// <summary>
     /// Serializes a team filter as distinct user oids, optionally followed by ";'roleId'".
+    /// Also the team filter string builder of the older REST calls (026), which the older shell registers.
     /// </summary>
-    public class OpenTeamFilterSerializer : ITeamFilterSerializer
+    public class OpenTeamFilterSerializer : ITeamFilterSerializer, LorleRix.Backend.Rest.Common.Util.ITeamFilterStringBuilder
     {
         private readonly IBackendSession _backendSession;
  
@@ -31,6 +32,11 @@ namespace LorleRix.Backend.Services.Querying.Serializers
             serializedTeamFilterEntries = AppendRoleIfNeeded(teamFilter, serializedTeamFilterEntries);
  
             return serializedTeamFilterEntries;
+        }
+
+        public string BuildTeamFilterString(TeamFilter teamFilter)
+        {
+            return Serialize(teamFilter);
         }
  
         private IEnumerable<string> GetTeamFilterEntryStrings(TeamFilter teamFilter)

@@ -21,7 +21,7 @@ namespace DorvaLin.Android.Core.Features.BusinessCard.Scanner.Capture
 
         public async Task<bool> IsAvailableAsync()
         {
-            return await _deviceInfoProvider.HasCapabilityAsync(DeviceCapability.GotCamera);
+            return await _deviceInfoProvider.HasCapabilityAsync(DeviceCapability.Camera);
         }
 
         public async Task<BusinessCardCaptureResult> CaptureAsync(ICrossPlatformFile targetFile)

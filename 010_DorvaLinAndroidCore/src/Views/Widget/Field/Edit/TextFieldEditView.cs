@@ -213,7 +213,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
             }
         }
 
-        private void SetStateColor(Color color)
+        private void SetStateColor(global::Android.Graphics.Color color)
         {
             _captionView.SetTextColor(color);
             _sublabelView.SetTextColor(color);
@@ -231,7 +231,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
             }
             else
             {
-                _overlayView.SetBackgroundColor(Color.Transparent);
+                _overlayView.SetBackgroundColor(global::Android.Graphics.Color.Transparent);
             }
         }
 

@@ -19,7 +19,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Edit
             // type is chosen.
             switch ((widgetViewModel as TextFieldViewModel)?.DisplayType)
             {
-                case TextFieldDisplayType.Plain:
+                case TextFieldDisplayType.PlainInline:
                     return typeof(PlainInlineTextFieldEditView);
                 case TextFieldDisplayType.PlainPreview:
                     return typeof(PlainPreviewTextFieldEditView);

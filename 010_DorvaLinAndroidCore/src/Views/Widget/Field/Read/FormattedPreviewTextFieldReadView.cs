@@ -46,7 +46,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
         {
             // Colouring goes to the decoration background, and no foreground colour override is
             // given for the preview.
-            get { return FieldValueColoring.DecorationBackground; }
+            get { return FieldValueColoring.Bar; }
         }
 
         public int FormattedPreviewHeight

@@ -32,7 +32,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
         /// </summary>
         protected override bool ValuePresenterHorizontalStretched => true;
 
-        protected override FieldValueColoring ValueColoring => FieldValueColoring.LabelColor;
+        protected override FieldValueColoring ValueColoring => FieldValueColoring.Background;
 
         public LinkFieldView(Context context) : base(context)
         {

@@ -16,7 +16,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
 
         protected override int ValuePresenterLayoutId => Resource.Layout.Widget_Field_Read_Presenter_DisplayValue;
 
-        protected override FieldValueColoring ValueColoring => FieldValueColoring.LabelColor;
+        protected override FieldValueColoring ValueColoring => FieldValueColoring.Background;
 
         public PlainInlineTextFieldReadView(Context context) : base(context)
         {

@@ -23,7 +23,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
         protected override int ValuePresenterLayoutId => Resource.Layout.Widget_Field_Read_Presenter_PlainPreviewText;
         protected override bool ValuePresenterInline => true;
         protected override int? ValuePresenterMainValueChildViewId => Resource.Id.textFieldWidgetValue;
-        protected override FieldValueColoring ValueColoring => FieldValueColoring.NONE;
+        protected override FieldValueColoring ValueColoring => FieldValueColoring.None;
 
         /// <summary>
         /// Null means "use the default"; setting 5 or null both cap the preview at 5 lines.

@@ -12,13 +12,13 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
             // A view model of another type, or a display type with no case below, returns null.
             switch (((widgetViewModel as TextFieldViewModel)?.DisplayType))
             {
-                case TextFieldDisplayType.INLINE:
+                case TextFieldDisplayType.PlainInline:
                     return typeof(PlainInlineTextFieldReadView);
 
-                case TextFieldDisplayType.PREVIEW:
+                case TextFieldDisplayType.PlainPreview:
                     return typeof(PlainPreviewTextFieldReadView);
 
-                case TextFieldDisplayType.FORMATTED:
+                case TextFieldDisplayType.FormattedPreview:
                     return typeof(FormattedPreviewTextFieldReadView);
             }
 

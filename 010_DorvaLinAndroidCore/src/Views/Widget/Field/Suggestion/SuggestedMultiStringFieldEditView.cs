@@ -19,8 +19,6 @@ using Android.Flexbox;
 using DorvaLin.Core.DSL.ViewModel.Widget.Permissions.ForeignEdit;
 using Android.OS;
 using Java.Lang;
-using Java.Lang.Reflect;
-using Android.Flexbox.Extensions;
 
 namespace DorvaLin.Android.Core.Views.Widget.Field.Suggestion
 {

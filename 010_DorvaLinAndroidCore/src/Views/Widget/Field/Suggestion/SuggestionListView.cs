@@ -13,7 +13,6 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Plugin.CurrentActivity;
-using LorleRix.Domain.Entity;
 using DorvaLin.Android.Core.Util;
 using Xamarin.Essentials;
 using DorvaLin.Android.Core.Views.Bindable;

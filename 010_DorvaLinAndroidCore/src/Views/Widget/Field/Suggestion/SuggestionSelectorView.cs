@@ -60,24 +60,24 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Suggestion
 			{
 				set.Bind(valueEditText)
 					.For(view => view.Hint)
-					.To(vm => vm.CustomValuePlaceholderText).OneWay();
+					.To(vm => vm.ValueEditorPlaceholderText).OneWay();
 
 				set.Bind(valueEditText)
 					.For(view => view.Visibility)
-					.To(vm => vm.CustomValueEditorVisible)
+					.To(vm => vm.ValueEditorVisible)
 					.WithConversion("Visibility", null).OneWay();
 
 				set.Bind(valueEditText)
 					.For(view => view.ValueEditor)
-					.To(vm => vm.CustomValueEditor).OneWay();
+					.To(vm => vm.ValueEditor).OneWay();
 
 				set.Bind(valueEditText)
 					.For(view => view.EditingStartedCommand)
-					.To(vm => vm.CustomValueEditingStartedCommand).OneWay();
+					.To(vm => vm.ValueEditingStartedCommand).OneWay();
 
 				set.Bind(valueEditText)
 					.For(view => view.EditingFinishedCommand)
-					.To(vm => vm.CustomValueEditingFinishedCommand).OneWay();
+					.To(vm => vm.ValueEditingFinishedCommand).OneWay();
 			}
 
 			// All bindings are one-way, so the view never writes back to the view model.

@@ -176,8 +176,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal.CommandList
 			if (!string.IsNullOrEmpty(_subTextView.Text) && _subTextView.MeasuredHeight > 0)
 			{
 				// Centres the main text plus the subtext as one block: with height 60, main 20 and
-				// sub 16, the block spans 18 to 54, so the subtext's top is 38.
-				var mainTextTop = (height - _mainTextView.MeasuredHeight + _subTextView.MeasuredHeight) / 2;
+				// sub 16, the block spans 12 to 48, so the subtext's top is 32.
+				var mainTextTop = (height - _mainTextView.MeasuredHeight - _subTextView.MeasuredHeight) / 2;
 				_mainTextView.LayoutWithMeasuredSize(xPosition, mainTextTop);
 				var subTextTop = mainTextTop + _mainTextView.MeasuredHeight;
 				_subTextView.LayoutWithMeasuredSize(xPosition, subTextTop);

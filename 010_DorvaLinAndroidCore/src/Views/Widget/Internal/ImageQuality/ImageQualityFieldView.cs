@@ -118,7 +118,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal.ImageQuality
             {
                 new FieldActionButtonViewModel(
                     "fieldaction_dropdown",
-                    () => viewModel.OnClickCommand.Execute(null), ActionButtonType.BasicActivity
+                    () => viewModel.OnClickCommand.Execute(null), ActionButtonType.AboveTheLine
                 )
             };
 

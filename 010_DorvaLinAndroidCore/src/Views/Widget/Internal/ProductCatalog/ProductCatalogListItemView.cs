@@ -22,7 +22,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal.ProductCatalog
 			// The tag marks the controls container so it can be found by tag rather than by id.
 			Controls.Tag = "ListItemControlsContainer";
 
-			SetChildren(Controls);
+			SetChildren(new global::Android.Views.View[] { Controls });
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Summary.Progress
     /// <summary>
     /// Read-state progress display drawn by ProgressRenderer; only visibility is bound here.
     /// </summary>
-    [WidgetViewFor(typeof(ScriptedProgressViewModel), formState = (int)FormState.Read)]
+    [WidgetViewFor(typeof(ScriptedProgressViewModel), formState: FormState.Read)]
     public class ScriptedProgressView : BindingOwnerRenderableView, IBindingOwnerWidgetView
     {
         public ScriptedProgressView(Context context) : base(context)

@@ -1,4 +1,5 @@
 using Android.Content;
+using Android.Views;
 using Android.Widget;
 
 using Cirrious.MvvmCross.Binding.BindingContext;
@@ -15,7 +16,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Summary.RecordIcon
     /// Read-state record icon; the image itself comes from the view model through the CrossImage
     /// binding.
     /// </summary>
-    [WidgetViewFor(typeof(RecordIconViewModel), formState = (int)FormState.Read)]
+    [WidgetViewFor(typeof(RecordIconViewModel), formState: FormState.Read)]
     public sealed class RecordIconView : ImageView, IBindingOwnerWidgetView
     {
         public RecordIconView(Context context) : base(context)
@@ -25,6 +26,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Summary.RecordIcon
         }
 
         public IMvxBindingContext BindingContext { get; set; }
+
+        public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
         public void SetBindings(WidgetViewModel viewModel)
         {

@@ -11,8 +11,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Capture
         Task<bool> IsAvailableAsync();
 
         /// <summary>
-        /// Writes the captured image to targetFile.
+        /// Writes the captured image to targetFile; the result tells whether a picture was taken.
         /// </summary>
-        Task CaptureAsync(ICrossPlatformFile targetFile);
+        Task<BusinessCardCaptureResult> CaptureAsync(ICrossPlatformFile targetFile);
     }
 }

@@ -51,14 +51,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor
 
 		public IEnumerable<CrossPageElement> CreateContent()
 		{
-			yield return new CrossPageElement(CreateHeader());
+			yield return new CrossPageElement(CreateHeader(), CrossPageElementSizing.Wrap);
 
 			// The tab selector and its spacer appear only when the internal-owners tab exists
 			// alongside the e-mail tab.
 			if (_tabs.Count > 1)
 			{
-				yield return new CrossPageElement(CreateSpacer(16));
-				yield return new CrossPageElement(CreateTabSelector());
+				yield return new CrossPageElement(CreateSpacer(16), CrossPageElementSizing.Wrap);
+				yield return new CrossPageElement(CreateTabSelector(), CrossPageElementSizing.Wrap);
 			}
 
 			// Containers are recorded in tab order, so container i matches selector tab i.

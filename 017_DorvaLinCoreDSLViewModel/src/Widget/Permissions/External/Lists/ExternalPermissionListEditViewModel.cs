@@ -92,11 +92,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Lists
             {
                 yield return new ExternalPermissionListEditSectionViewModel(
                     Strings.PermissionInvitationStatusOrganizerListTitle,
-                    showAdd: false,
+                    displayEmailAddressesOnly: false,
                     openEditorAction: null,
-                    removeEntryAction: null,
-                    invitationStatus: CorePermissionInvitationStatus.Organizer,
-                    otherHandledStatuses: Array.Empty<CorePermissionInvitationStatus>())
+                    entryRemoveAction: null,
+                    primaryInvitationStatus: CorePermissionInvitationStatus.Organizer,
+                    furtherInvitationStatuses: Array.Empty<CorePermissionInvitationStatus>())
                 {
                     Enabled = false
                 };
@@ -118,40 +118,41 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Lists
                 showAdd   = true;
             }
 
-            // This section always opens the selector, even when showAdd is false. Entries
-            // forwarded to additional users are grouped here with the ones that have not
-            // responded.
+            // This section always opens the selector. showAdd (no replace mode) also means the
+            // internal owners are shown by the internal widget, so the sections list e-mail
+            // addresses only. Entries forwarded to additional users are grouped here with the
+            // ones that have not responded.
             yield return new ExternalPermissionListEditSectionViewModel(
                 Strings.PermissionInvitationStatusInvitedListTitle,
                 showAdd,
                 openEditorAction: OpenSelectorAsync,
-                removeEntryAction: RemovePermissionEntry,
-                invitationStatus: CorePermissionInvitationStatus.NotResponded,
-                otherHandledStatuses: new[] {CorePermissionInvitationStatus.ForwardedToAdditionalUsers});
+                entryRemoveAction: RemovePermissionEntry,
+                primaryInvitationStatus: CorePermissionInvitationStatus.NoResponse,
+                furtherInvitationStatuses: new[] {CorePermissionInvitationStatus.ForwardedToAdditionalUsers});
 
             yield return new ExternalPermissionListEditSectionViewModel(
                 Strings.PermissionInvitationStatusAcceptedListTitle,
-                showAdd: showAdd,
+                displayEmailAddressesOnly: showAdd,
                 openEditorAction: addAction,
-                removeEntryAction: RemovePermissionEntry,
-                invitationStatus: CorePermissionInvitationStatus.Accepted,
-                otherHandledStatuses: Array.Empty<CorePermissionInvitationStatus>());
+                entryRemoveAction: RemovePermissionEntry,
+                primaryInvitationStatus: CorePermissionInvitationStatus.Accepted,
+                furtherInvitationStatuses: Array.Empty<CorePermissionInvitationStatus>());
 
             yield return new ExternalPermissionListEditSectionViewModel(
                 Strings.PermissionInvitationStatusTentativeListTitle,
-                showAdd: showAdd,
+                displayEmailAddressesOnly: showAdd,
                 openEditorAction: addAction,
-                removeEntryAction: RemovePermissionEntry,
-                invitationStatus: CorePermissionInvitationStatus.Tentative,
-                otherHandledStatuses: Array.Empty<CorePermissionInvitationStatus>());
+                entryRemoveAction: RemovePermissionEntry,
+                primaryInvitationStatus: CorePermissionInvitationStatus.Tentative,
+                furtherInvitationStatuses: Array.Empty<CorePermissionInvitationStatus>());
 
             yield return new ExternalPermissionListEditSectionViewModel(
                 Strings.PermissionInvitationStatusDeclinedListTitle,
-                showAdd: showAdd,
+                displayEmailAddressesOnly: showAdd,
                 openEditorAction: addAction,
-                removeEntryAction: RemovePermissionEntry,
-                invitationStatus: CorePermissionInvitationStatus.Declined,
-                otherHandledStatuses: Array.Empty<CorePermissionInvitationStatus>());
+                entryRemoveAction: RemovePermissionEntry,
+                primaryInvitationStatus: CorePermissionInvitationStatus.Declined,
+                furtherInvitationStatuses: Array.Empty<CorePermissionInvitationStatus>());
         }
 
         /// <summary>
@@ -163,7 +164,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Lists
             foreach (var section in Sections)
             {
                 section.FilterAndSetItems(allEntries,
-                                          canRemoveEntryFunc: entry => CoreDataObject.Permissions.External.CanRemove(entry));
+                                          isRemovableFunc: entry => CoreDataObject.Permissions.External.CanRemove(entry));
             }
         }
 
@@ -208,7 +209,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Lists
                 CoreDataObject.Permissions.External.ReplacesDirectPermissions,
                 data);
 
-            var popup = _popupViewModelFactory.CreateFromPage(page, PopupStyle.Small);
+            var popup = _popupViewModelFactory.CreateFromPage(page, PopupStyle.Dialog);
 
             _windowManager.ShowPopup(popup);
 

@@ -19,6 +19,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions.External.Lists
 	{
 		public IMvxBindingContext BindingContext { get; set; }
 
+		public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
+
 		public ExternalPermissionListEditView(Context context) : base(context)
 		{
 			Setup();

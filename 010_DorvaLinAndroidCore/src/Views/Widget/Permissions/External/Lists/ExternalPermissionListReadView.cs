@@ -23,6 +23,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions.External.Lists
 
 		public IMvxBindingContext BindingContext { get; set; }
 
+		public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
+
 		public override int ItemTemplateId { get; set; } = Resource.Layout.Widget_ListItem_ExternalPermissionItem;
 
 		public ExternalPermissionListReadView(Context context) : base(context)

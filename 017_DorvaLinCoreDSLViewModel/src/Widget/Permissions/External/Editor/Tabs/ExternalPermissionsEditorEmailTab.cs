@@ -324,7 +324,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor.Tabs
             foreach (var emailFieldName in FieldNames.Address.Email.AllFieldNames)
             {
                 sql.SelectField(emailFieldName);
-                notNullFilters.Add(new NullComparisonFilter(emailFieldName, ComparisonOperator.IsNotNull));
+                notNullFilters.Add(new NullComparisonFilter(emailFieldName, ComparisonOperator.NotNull));
             }
 
             sql.WithFilter
@@ -519,7 +519,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor.Tabs
         private class ExternalPermissionEmailListItemRenderer : ViewRendererBase, IBindableRenderer, ITapInteractiveRenderer
         {
             private static readonly CrossFont MainFont = CrossFont.Create(CrossFontSize.Large);
-            private static readonly CrossFont SecondaryFont = CrossFont.Create(CrossFontSize.Primary);
+            private static readonly CrossFont SecondaryFont = CrossFont.Create(CrossFontSize.Normal);
 
             private static readonly ICrossImage DeleteIcon = CrossImage.FromResource("permission_delete");
 

@@ -142,8 +142,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor.Tabs
 
 		private ExternalPermissionEditorInternalItemViewModel CreateItem(DorvaLin.Core.Framework.Data.Permission.Owner.ICorePermissionOwner owner, bool selected)
 		{
-			// Backend owners get the resource icon and every other owner type gets the user icon.
-			var icon = owner.Type == Framework.Data.Permission.Owner.CorePermissionOwnerType.Backend ? ResourceIconImage : UserIconImage;
+			// Resource owners get the resource icon and every other owner type gets the user icon.
+			var icon = owner.Type == Framework.Data.Permission.Owner.CorePermissionOwnerType.Resource ? ResourceIconImage : UserIconImage;
 			return new ExternalPermissionEditorInternalItemViewModel(owner, icon, selected);
 		}
 
@@ -261,7 +261,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor.Tabs
 			/// </summary>
 			public const double ItemHeight = 48.0;
 
-			private static readonly CrossFont MainFont = CrossFont.Create(CrossFontSize.Medium);
+			private static readonly CrossFont MainFont = CrossFont.Create(CrossFontSize.Normal);
 			/// <summary>
 			/// The icon sits 16 from the left and 8 from the top, so it is centred vertically in
 			/// the 48 row: 8 + 32 + 8.
@@ -337,6 +337,28 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor.Tabs
 				}
 
 				return new CrossSize(sizeSpec.WidthSpec.Dimension, ItemHeight);
+			}
+
+			/// <summary>
+			/// The owner's icon at IconRect, the check box (ticked when selected) at the right edge inside
+			/// PADDING, and the display name between them, vertically centred and ellipsized.
+			/// </summary>
+			public override void Draw(ICrossCanvas canvas)
+			{
+				var width = canvas.Size.Width;
+
+				if (Icon != null)
+				{
+					canvas.DrawImage(Icon, IconRect);
+				}
+
+				var checkRect = new CrossRect(width - PADDING - CHECK_SIZE, (ItemHeight - CHECK_SIZE) / 2, CHECK_SIZE, CHECK_SIZE);
+				canvas.DrawImage(Selected ? SelectedIconImage : UnselectedIconImage, checkRect);
+
+				var textLeft = IconRect.Right + ICON_TITLE_SPACE;
+				var textRect = new CrossRect(textLeft, 0, Math.Max(0, checkRect.Left - ICON_TITLE_SPACE - textLeft), ItemHeight);
+				canvas.DrawText(DisplayName ?? string.Empty, textRect, MainFont, Colors.ListWidgetItemMainText,
+					CrossTextHorizontalAlignment.Left, CrossTextVerticalAlignment.Middle, CrossTextOptions.Ellipsize);
 			}
 		}
 	}
