@@ -226,6 +226,11 @@ namespace Android.OS
 
         public ParcelFileMode Mode { get; }
 
+        // The host opens the file only when a reader asks for it, so there is no descriptor to release.
+        public void Close()
+        {
+        }
+
         internal FileMode FileMode => Mode.HasFlag(ParcelFileMode.Truncate) ? FileMode.Create
             : Mode.HasFlag(ParcelFileMode.Append) ? FileMode.Append
             : Mode.HasFlag(ParcelFileMode.Create) ? FileMode.OpenOrCreate : FileMode.Open;

@@ -9,7 +9,7 @@ using Android.Views;
 namespace AndroidX.ViewPager.Widget
 {
     [Register("androidx/viewpager/widget/PagerAdapter", DoNotGenerateAcw = true)]
-    public abstract class PagerAdapter : Java.Lang.Object
+    public abstract partial class PagerAdapter : Java.Lang.Object
     {
         public abstract int Count { get; }
 
@@ -21,7 +21,7 @@ namespace AndroidX.ViewPager.Widget
     }
 
     [Register("androidx/viewpager/widget/ViewPager", DoNotGenerateAcw = true)]
-    public class ViewPager : ViewGroup
+    public partial class ViewPager : ViewGroup
     {
         PagerAdapter _adapter;
         Java.Lang.Object _page;
@@ -46,7 +46,15 @@ namespace AndroidX.ViewPager.Widget
             set
             {
                 ShowPage(null, 0);
+                if (_adapter != null)
+                {
+                    _adapter.DataSetChanged -= OnAdapterDataSetChanged;
+                }
                 _adapter = value;
+                if (_adapter != null)
+                {
+                    _adapter.DataSetChanged += OnAdapterDataSetChanged;
+                }
                 ShowPage(_adapter, CurrentItem);
             }
         }
@@ -114,7 +122,7 @@ namespace AndroidX.CoordinatorLayout.Widget
     }
 
     [Register("androidx/coordinatorlayout/widget/CoordinatorLayout", DoNotGenerateAcw = true)]
-    public class CoordinatorLayout : CoordinatorLayoutBase
+    public partial class CoordinatorLayout : CoordinatorLayoutBase
     {
         public CoordinatorLayout(Context context)
             : base(context, null)

@@ -63,7 +63,7 @@ namespace Android.Graphics.Pdf
             {
                 throw new Java.Lang.IllegalArgumentException("Invalid page index");
             }
-            return _openPage = new Page(this, _pages[index]);
+            return _openPage = new Page(this, index, _pages[index]);
         }
 
         public void Close()
@@ -75,12 +75,15 @@ namespace Android.Graphics.Pdf
         {
             PdfRenderer _renderer;
 
-            internal Page(PdfRenderer renderer, (int Width, int Height) size)
+            internal Page(PdfRenderer renderer, int index, (int Width, int Height) size)
             {
                 _renderer = renderer;
+                Index = index;
                 Width = size.Width;
                 Height = size.Height;
             }
+
+            public int Index { get; }
 
             public int Width { get; }
 

@@ -40,7 +40,7 @@ namespace Android.Views
 
     // Tells flings (a down and an up, with the speed between them) and taps to its listener.
     [Register("android/view/GestureDetector", DoNotGenerateAcw = true)]
-    public class GestureDetector : Java.Lang.Object
+    public partial class GestureDetector : Java.Lang.Object
     {
         readonly IOnGestureListener _listener;
         MotionEvent _down;
@@ -61,6 +61,7 @@ namespace Android.Views
             {
                 case MotionEventActions.Down:
                     _down = e;
+                    DownForDoubleTap(e);
                     return _listener.OnDown(e);
                 case MotionEventActions.Up when _down != null:
                     var down = _down;
@@ -69,6 +70,10 @@ namespace Android.Views
                     float vx = (e.GetX() - down.GetX()) / seconds, vy = (e.GetY() - down.GetY()) / seconds;
                     if (Math.Abs(e.GetX() - down.GetX()) < 8 && Math.Abs(e.GetY() - down.GetY()) < 8)
                     {
+                        if (TapHandled(down, e))
+                        {
+                            return true;
+                        }
                         return _listener.OnSingleTapUp(e);
                     }
                     return _listener.OnFling(down, e, vx, vy);
@@ -85,10 +90,12 @@ namespace Android.Views
             bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY);
 
             bool OnSingleTapUp(MotionEvent e);
+
+            void OnLongPress(MotionEvent e);
         }
 
         [Register("android/view/GestureDetector$SimpleOnGestureListener", DoNotGenerateAcw = true)]
-        public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener
+        public partial class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener
         {
             public virtual bool OnDown(MotionEvent e) => false;
 

@@ -142,7 +142,7 @@ namespace AndroidX.AppCompat.Widget
 namespace AndroidX.Core.Widget
 {
     [Register("androidx/core/widget/NestedScrollView", DoNotGenerateAcw = true)]
-    public class NestedScrollView : Android.Widget.FrameLayout
+    public partial class NestedScrollView : Android.Widget.FrameLayout
     {
         public NestedScrollView(Context context)
             : base(context)

@@ -74,7 +74,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Calendar
         /// </summary>
         protected void Init()
         {
-            NGraphicsPlatform.Initialize();
+            NGraphics.NGraphicsPlatform.Initialize();
             DeviceDependentSizeCalculator = DorvaLin.Core.Base.IOC.Construct<IDeviceDependentSizeCalculator>();
             RowHeightProvider = DorvaLin.Core.Base.IOC.Construct<IRowHeightProvider>();
             // Must follow the two service lookups, because subclass renderers are built from

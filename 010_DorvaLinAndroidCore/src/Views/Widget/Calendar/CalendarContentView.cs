@@ -54,7 +54,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Calendar
 
             var deviceInfoProvider = IOC.Resolve<IDeviceInfoProvider>();
 
-            var drawableRecordConverter = new CalendarRecordRenderer( DeviceDependentSizeCalculator ,deviceInfoProvider.FormatCulture);
+            var drawableRecordConverter = new CalendarRecordRenderer( DeviceDependentSizeCalculator ,deviceInfoProvider.FormatCulture.ToCultureInfo());
             return new CalendarContentRenderer(drawableRecordConverter, DeviceDependentSizeCalculator,
                 RowHeightProvider);
         }

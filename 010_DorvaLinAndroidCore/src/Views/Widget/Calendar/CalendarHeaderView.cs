@@ -27,7 +27,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Calendar
         protected override ICalendarContentRenderer CreateRenderer()
         {
             var deviceInfoProvider = IOC.Resolve<IDeviceInfoProvider>();
-            return new CalendarHeaderRenderer(DeviceDependentSizeCalculator, deviceInfoProvider.FormatCulture);
+            return new CalendarHeaderRenderer(DeviceDependentSizeCalculator, deviceInfoProvider.FormatCulture.ToCultureInfo());
         }
 
         /// <summary>

@@ -66,8 +66,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Calendar
             bindingSet.Bind(headerView).For(v => v.ViewModel).To(d => d).OneWay();
             bindingSet.Bind(headerView).For(v => v.DrawableRecords).To(d => d.DrawableAllDayRecords).OneWay();
 
-            bindingSet.Bind(contentView).For(c => c.DoubleTappedCommand).To(vm => vm.CreateAppointmentOnDoubleTapCommand);
-            bindingSet.Bind(headerView).For(c => c.DoubleTappedCommand).To(vm => vm.CreateAllDayAppointmentOnDoubleTapCommand);
+            bindingSet.Bind(contentView).For(c => c.DoubleTappedCommand).To(vm => vm.DoubleTapCommand);
+            bindingSet.Bind(headerView).For(c => c.DoubleTappedCommand).To(vm => vm.WholeDaySectionDoubleTapCommand);
             bindingSet.Bind(contentView).For(canvas => canvas.OpenRadialMenuCommand).To(vm => vm.OpenRadialMenuCommand).OneWay();
 
             bindingSet.Bind(headerView).For(canvas => canvas.OpenRadialMenuCommand).To(vm => vm.OpenRadialMenuCommand).OneWay();

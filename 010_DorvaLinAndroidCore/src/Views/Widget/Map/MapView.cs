@@ -363,7 +363,14 @@ namespace DorvaLin.Android.Core.Views.Widget.Map
 
             if (model != null)
             {
-                model.Content = content;
+                if (content != null)
+                {
+                    model.AttachContentCommand.Execute(content);
+                }
+                else
+                {
+                    model.DetachContentCommand.Execute(_content);
+                }
             }
         }
 
@@ -392,7 +399,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Map
                 Notifiers?.ProgressFinishedCommand.Execute(null);
                 // Map setup is queued to run after page load, so the script functions it calls are
                 // defined by then.
-                _content.ExecuteJavaScript("inititalizeMap()", HtmlFrameContentExecutionTime.AfterPageFinishedLoading);
+                _content.ExecuteJavaScript("inititalizeMap()", HtmlFrameContentExecutionTime.AfterLoaded);
                 
             }
 

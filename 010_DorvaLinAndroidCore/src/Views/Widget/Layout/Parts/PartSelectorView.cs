@@ -75,7 +75,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout.Parts
             return new GradientDrawable(orientation, new[]
             {
                 Colors.PartSelectorBackgroundColor.ToAndroidColor().ToArgb(),
-                Color.Transparent.ToArgb()
+                global::Android.Graphics.Color.Transparent.ToArgb()
             });
         }
 

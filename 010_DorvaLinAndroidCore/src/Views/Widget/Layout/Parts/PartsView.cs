@@ -260,9 +260,9 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout.Parts
 
         private void UpdatePartSelectorVisibility()
         {
-            // Invisible reserves the selector's space while hiding it; Gone frees the space. The
+            // Hidden reserves the selector's space while hiding it; Collapsed frees the space. The
             // selector view is Gone in both cases, so the layouter alone keeps the gap.
-            PartsLayouter.ReservePartSelectorSpace = PartSelectorVisibility == CrossViewVisibility.Invisible;
+            PartsLayouter.ReservePartSelectorSpace = PartSelectorVisibility == CrossViewVisibility.Hidden;
             if (_partSelectorView != null)
             {
                 _partSelectorView.Visibility = PartSelectorVisibility == CrossViewVisibility.Visible ? ViewStates.Visible : ViewStates.Gone;

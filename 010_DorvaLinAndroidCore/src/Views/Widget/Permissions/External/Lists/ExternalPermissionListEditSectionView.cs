@@ -14,7 +14,6 @@ using DorvaLin.Android.Core.Views.Custom;
 using AndroidX.ConstraintLayout.Widget;
 using View = Android.Views.View;
 using Cirrious.MvvmCross.Binding.BindingContext;
-using FormRendererViewModel = DorvaLin.Core.DSL.ViewModel.Form.FormRendererViewModel;
 
 namespace DorvaLin.Android.Core.Views.Widget.Permissions.External.Lists
 {
