@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.FieldHandler;
@@ -26,5 +27,13 @@ namespace DorvaLin.Tests
     {
         public bool HasSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => false;
         public ISuggestionProvider GetSuggestionProvider(ObjectTypeName objectTypeName, IFieldDefinition fieldDefinition) => null;
+    }
+
+    internal static class TestRecords
+    {
+        // A record factory over the given object type definitions and the empty parts above.
+        public static CoreDataObjectFactory Factory(ObjectTypeDefinitionRepository definitions) =>
+            new CoreDataObjectFactory(null, new NoHandlers(), definitions, null, new NoListeners(), null, null,
+                new NoSuggestions(), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
     }
 }

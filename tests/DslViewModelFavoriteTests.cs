@@ -40,8 +40,7 @@ namespace DorvaLin.Tests
         {
             var definitions = new ObjectTypeDefinitionRepository();
             definitions.ConfigureStubObjectTypeDefinitions(new ObjectTypeName[] { "ADDRESS" });
-            var factory = new CoreDataObjectFactory(null, new NoHandlers(), definitions, null, new NoListeners(), null, null,
-                new NoSuggestions(), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+            var factory = TestRecords.Factory(definitions);
             var stored = new DataObject((ObjectTypeName) "ADDRESS");
             stored.SetField(FieldNames.Gguid, "0x0123456789ABCDEF0123456789ABCDEF");
             definitions.TryGetObjectType("ADDRESS", out ObjectType addressType);

@@ -39,8 +39,7 @@ namespace DorvaLin.Tests
             stored.SetField("CHARGETIME", chargeTime);
 
             // Services that creating a record and editing its fields do not reach are null.
-            var factory = new CoreDataObjectFactory(null, new NoHandlers(), definitions, null, new NoListeners(), null, null,
-                new NoSuggestions(), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+            var factory = TestRecords.Factory(definitions);
             return factory.CloneForEditing(factory.Create(stored, objectType));
         }
 

@@ -42,8 +42,7 @@ namespace DorvaLin.Tests
             definitions.ConfigureStubObjectTypeDefinitions(new ObjectTypeName[] { "ADDRESS" });
             definitions.ResolveByObjectTypeName("ADDRESS").AddField(
                 new FieldDefinition(FieldNames.Address.EbidNumber, FieldType.String) { Right = FieldRight.Full, IsDatabaseField = true });
-            var factory = new CoreDataObjectFactory(null, new NoHandlers(), definitions, null, new NoListeners(), null, null,
-                new NoSuggestions(), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+            var factory = TestRecords.Factory(definitions);
             var stored = new DataObject((ObjectTypeName) "ADDRESS");
             stored.SetField(FieldNames.Gguid, "0x0123456789ABCDEF0123456789ABCDEF");
             stored.SetField(FieldNames.Address.EbidNumber, "DE4711");

@@ -208,8 +208,7 @@ namespace DorvaLin.Tests
             {
                 stored.SetField(FieldNames.Appointment.SyncState, syncState.Value);
             }
-            var factory = new CoreDataObjectFactory(null, new NoHandlers(), definitions, null, new NoListeners(), null, null,
-                new NoSuggestions(), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+            var factory = TestRecords.Factory(definitions);
             var item = new DataObjectContextItem(null, factory);
             item.InitializeFromDataObject(factory.CloneForEditing(factory.Create(stored, objectType)));
             var context = Fake<IContext>.Create();

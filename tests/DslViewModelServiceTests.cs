@@ -74,8 +74,7 @@ namespace DorvaLin.Tests
             {
                 addressDefinition.AddField(new FieldDefinition(fieldName, FieldType.Integer) { Right = FieldRight.Full, IsDatabaseField = true });
             }
-            var factory = new CoreDataObjectFactory(null, new NoHandlers(), definitions, null, new NoListeners(), null, null,
-                new NoSuggestions(), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+            var factory = TestRecords.Factory(definitions);
 
             var backend = Fake<LorleRix.Backend.IBackend>.Create();
             _backend = backend.Fake;
