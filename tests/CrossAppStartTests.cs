@@ -37,43 +37,12 @@ using Xunit;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// The newer shell's start (CrossApplication with its app view model) on registrations of the
-    /// test's own in place of the product and platform registries; the services the start only
-    /// hands on (dialogs, dispatching, environment) answer as a device without them.
+    /// The newer shell's stored sessions (its start runs in AndroidGwStartTests), on registrations of the
+    /// test's own; the services the start only hands on answer as a device without them.
     /// </summary>
     [Collection("IOC")]
-    public class CrossAppStartTests : IClassFixture<CrmServerFixture>
+    public class CrossAppStartTests
     {
-        private readonly CrmServerFixture _crmServer;
-
-        public CrossAppStartTests(CrmServerFixture crmServer)
-        {
-            _crmServer = crmServer;
-        }
-
-        [Fact]
-        public async Task WithNoStoredSessionTheAppShowsTheLoginPageWithTheLoginChoices()
-        {
-            var app = CrossApplication.Construct(new StartRegistry());
-            app.Start();
-
-            var viewModel = app.ViewModel;
-            LoginPage loginPage = null;
-            for (var wait = 0; wait < 100 && loginPage == null; wait++)
-            {
-                await Task.Delay(50);
-                loginPage = viewModel.CurrentPage as LoginPage;
-            }
-
-            Assert.NotNull(loginPage);
-            Assert.False(viewModel.ProgressVisible);
-            var choices = Assert.IsType<LoginTypeSelectionFragmentViewModel>(loginPage.CurrentFragment);
-            // gW has no default server, so logon data leads to the custom server screen; its demo
-            // login is offered beside it.
-            Assert.Equal(new[] { Strings.LoginFragmentTypeSelectionLogonData }, choices.LoginCommands.Select(command => command.Label));
-            Assert.True(choices.DemoLoginVisible);
-        }
-
         [Fact]
         public async Task SessionRepositoryStoresASessionForTheNextStartButNotATemporaryOne()
         {
@@ -103,130 +72,6 @@ namespace DorvaLin.Tests
             Assert.Null(await parameterStorage.GetAuthenticationAsync(created.Id));
             await Assert.ThrowsAsync<NoAppSessionException>(() => repository.LoadSessionAsync());
         }
-
-        [Fact]
-        public async Task ASessionOfAUserWithoutTheMobileAppsLicenceStopsAtTheLicenceCheckAndDisablesTheOfflineData()
-        {
-            var server = _crmServer.ServerAddress;
-            ((IServiceRegistry)new StartRegistry()).Initialize();
-            ((IServiceRegistry)new SessionRegistry()).Initialize();
-            var offlineManager = IOC.Resolve<DorvaLin.Core.Storage.Common.Sync.IOfflineManager>();
-
-            // The CRM server replacement grants no user ALLOWMOBILEAPPS; anna signs in with her password.
-            var endpoint = new SessionEndpoint($"{server.Host}:{server.Port}", new Uri(server, "/genesisrest.svc/"), null);
-            var authentication = new DorvaLin.CrossApp.Core.Session.Authentication.Basic.BasicSessionAuthentication(new DorvaLin.CrossApp.Core.Session.Authentication.Basic.BasicSessionAuthenticationData("anna", "anna-secret"));
-            var session = (AppSession)await IOC.Resolve<IAppSessionRepository>().CreateSessionAsync(endpoint, authentication, new DorvaLin.CrossApp.Core.Session.Security.NoSessionSecurity());
-
-            var error = await Assert.ThrowsAsync<AppSessionInitializationException>(() => session.InitializeAsync());
-
-            // The user came from the server, and the session went no further than the licence check.
-            Assert.Equal(Strings.ErrorMessageLoginNoMobileAppsLicense, error.DisplayMessage);
-            Assert.Equal("7D2A61C08E3B4F5A9C1D2E3F40516273", session.Owner.Guid.ToString().Replace("-", string.Empty).ToUpperInvariant());
-            Assert.Contains(nameof(DorvaLin.Core.Storage.Common.Sync.IOfflineManager.DisableOfflineAsync), ((RecordingService)(object)offlineManager).Calls);
-        }
-
-        /// <summary>
-        /// A session's own services as ServiceRegistry and the gW registry join them: the backend session, the
-        /// session holder with its HTTP controller, the gW REST backend; the app's definitions are not loaded.
-        /// </summary>
-        private class SessionRegistry : IServiceRegistry
-        {
-            void IServiceRegistry.Initialize()
-            {
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Http.IHttpExecutorFactory, LorleRix.Backend.Http.ManagedHttpExecutorFactory>();
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Http.IHttpSessionFactory, LorleRix.Backend.Http.HttpSessionFactory>();
-                IOC.RegisterSingleton<LorleRix.Backend.Rest.IProductKeyProvider>(new LorleRix.Backend.Rest.StaticProductKeyProvider("GENERAL", "DEVICE", "2.1"));
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Rest.IRestSessionFactory, LorleRix.Backend.Rest.RestSessionFactory>();
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Session.IBackendSession, LorleRix.Backend.Session.BackendSession>();
-                IOC.RegisterSingletonLazy<ISessionHolder, SessionHolder>();
-                IOC.RegisterMapping<DorvaLin.Core.Base.Session.ISession, ISessionHolder>();
-                // TortaVel names no minimum server version; gW asks for 18.1.1, and the replacement reports 8.2.
-                IOC.RegisterSingletonLazy<IProductConfiguration, DorvaLin.CrossApp.TortaVel.Configuration.TortaVelProductConfiguration>();
-                IOC.RegisterSingletonLazy<IAppHttpSessionControllerFactory, AppHttpSessionControllerFactory>();
-                IOC.RegisterSingletonLazy<DorvaLin.Core.Base.Setting.IApplicationStates, DorvaLin.Core.Base.Setting.ApplicationStates>();
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Server.Configuration.IServerConfiguration, LorleRix.Backend.Server.Configuration.GwServerConfiguration>();
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Server.Feature.IServerFeatureSet, LorleRix.Backend.Server.Feature.ServerFeatureSet>();
-                IOC.RegisterSingletonLazy<DorvaLin.Core.Base.Feature.IFeatureSet, DorvaLin.Core.Base.Feature.FeatureSet>();
-                IOC.RegisterSingletonLazy<DorvaLin.Core.Base.Feature.DataProvider.Products.IProductProvider, DorvaLin.Core.Base.Feature.DataProvider.Products.GwProductProvider>();
-                IOC.RegisterSingletonLazy<DorvaLin.Core.Base.Feature.DataProvider.BuildTypes.IBuildTypeProvider, DorvaLin.Core.Base.Feature.DataProvider.BuildTypes.BuildTypeProvider>();
-                IOC.RegisterSingleton(Absent<DorvaLin.Core.Base.Feature.DataProvider.Platforms.IPlatformProvider>());
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Services.Querying.SqlBuilder.ISqlQueryBuilderFactory, LorleRix.Backend.Services.Querying.SqlBuilder.SqlQueryBuilderFactory>();
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Services.Querying.Serializers.IQueryFilterSerializer, LorleRix.Backend.Services.Querying.Serializers.QueryFilterSerializer>();
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Services.Querying.Serializers.ISmartTagFilterSerializer, LorleRix.Backend.Services.Querying.Serializers.SmartTagFilterSerializer>();
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Services.Querying.Serializers.ITeamFilterSerializer, LorleRix.Backend.Services.Querying.Serializers.GwTeamFilterSerializer>();
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Services.Querying.Modifiers.IQueryModifierService, LorleRix.Backend.Services.Querying.Modifiers.GwQueryModifierService>();
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Services.Dates.IBackendDateTimeHandler, LorleRix.Backend.Services.Dates.GwBackendDateTimeHandler>();
-                IOC.RegisterSingletonLazy<LorleRix.Backend.Services.Querying.IBackendQueryHandler, LorleRix.Backend.Services.Querying.GwBackendQueryHandler>();
-                IOC.RegisterSingletonLazy<LorleRix.Backend.IOnlineBackend, LorleRix.Backend.GwBackend>();
-                IOC.RegisterMapping<LorleRix.Backend.IBackend, LorleRix.Backend.IOnlineBackend>();
-                IOC.RegisterSingleton(Recording<DorvaLin.Core.Storage.Common.Sync.IOfflineManager>());
-                IOC.RegisterSingleton(Absent<DorvaLin.CrossApp.Core.Configuration.IOAuthConfiguration>());
-
-                // The framework's start without the app's definitions (their loading is the framework's own job).
-                IOC.RegisterSingleton<DorvaLin.Core.Framework.Initialization.CraftyDefinitionsInitializer>(new NoDefinitionsInitializer());
-                IOC.RegisterSingleton<DorvaLin.Core.Framework.Initialization.MetadataInitializer>(new NoMetadataInitializer());
-                IOC.RegisterSingleton(DispatchProxy.Create<DorvaLin.Core.Framework.Navigation.INavigationDecisionService, StartupNavigation>());
-                foreach (var declaration in DorvaLin.Core.DSL.Model.Properties.ModelAssemblyInfo.ServiceDeclarations)
-                    IOC.RegisterServiceDeclaration(declaration);
-                IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.Model.IObjectTypeDefinitionRepository, DorvaLin.Core.DSL.Model.ObjectTypeDefinitionRepository>();
-                IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.Model.ICommandDefinitionRepository, DorvaLin.Core.DSL.Model.CommandDefinitionRepository>();
-                IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.Model.Intent.IIntentDefinitionRepository, DorvaLin.Core.DSL.Model.Intent.IntentDefinitionRepository>();
-                IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.Model.Scripting.IScriptingDefinitionRepository, DorvaLin.Core.DSL.Model.Scripting.ScriptingDefinitionRepository>();
-                IOC.RegisterSingleton(Absent<DorvaLin.Core.Base.Setting.Server.Property.IServerSettingsPropertyLoader>());
-                IOC.RegisterSingleton(Absent<DorvaLin.Core.Framework.Scripting.Library.IGlobalScriptLibraryRepository>());
-                IOC.RegisterSingleton(Absent<DorvaLin.Core.Framework.Scripting.Modules.IScriptModuleRepository>());
-                IOC.RegisterSingleton(Absent<DorvaLin.Core.Framework.Data.FieldHandler.IVirtualFieldHandlerRepository>());
-                IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Data.Permission.Owner.ICorePermissionOwnerRepository, DorvaLin.Core.Framework.Data.Permission.Owner.CorePermissionOwnerRepository>();
-                IOC.RegisterSingleton(Absent<DorvaLin.Core.Framework.Metadata.PermissionOwner.IPermissionOwnerRepository>());
-                IOC.RegisterSingleton(Absent<LorleRix.Backend.Services.Permission.IBackendPermissionHandler>());
-                IOC.RegisterSingleton(Absent<DorvaLin.Core.Framework.Definition.IDefinitionModifierService>());
-                IOC.RegisterSingletonLazy<DorvaLin.Core.Base.Backend.Caching.ISessionAwareCacheManager, DorvaLin.Core.Base.Backend.Caching.SessionAwareCacheManager>();
-                IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.InApp.Settings.IInAppSettingsRepository, DorvaLin.Core.Framework.InApp.Settings.InAppSettingsRepository>();
-            }
-        }
-
-        private class NoDefinitionsInitializer : DorvaLin.Core.Framework.Initialization.CraftyDefinitionsInitializer
-        {
-            public NoDefinitionsInitializer() : base(null, null, null, null)
-            {
-            }
-
-            public override Task<DorvaLin.Core.DSL.Model.CraftyDefinitions> InitializeAsync() => Task.FromResult(new DorvaLin.Core.DSL.Model.CraftyDefinitions());
-        }
-
-        private class NoMetadataInitializer : DorvaLin.Core.Framework.Initialization.MetadataInitializer
-        {
-            public NoMetadataInitializer() : base(null, null, null, null, null)
-            {
-            }
-
-            public override Task InitializeAsync() => Task.CompletedTask;
-        }
-
-        /// <summary>
-        /// Navigation whose app definitions have a start page.
-        /// </summary>
-        public class StartupNavigation : AbsentService
-        {
-            protected override object Invoke(MethodInfo targetMethod, object[] args)
-                => targetMethod.Name == nameof(DorvaLin.Core.Framework.Navigation.INavigationDecisionService.StartupNavigationAvailable) ? true : base.Invoke(targetMethod, args);
-        }
-
-        /// <summary>
-        /// An absent service that notes the calls made to it.
-        /// </summary>
-        public class RecordingService : AbsentService
-        {
-            public System.Collections.Concurrent.ConcurrentQueue<string> Calls { get; } = new System.Collections.Concurrent.ConcurrentQueue<string>();
-
-            protected override object Invoke(MethodInfo targetMethod, object[] args)
-            {
-                Calls.Enqueue(targetMethod.Name);
-                return base.Invoke(targetMethod, args);
-            }
-        }
-
-        private static T Recording<T>() where T : class => DispatchProxy.Create<T, RecordingService>();
 
         private class StartRegistry : IServiceRegistry
         {

@@ -113,7 +113,7 @@ namespace DorvaLin.Tests
                 ["crm"] = new InAppDefinition("crm") { Name = "CRM" },
                 ["hidden"] = new InAppDefinition("hidden") { Name = "Hidden", Standalone = false }
             };
-            // This version's repository (its indexer throws KeyNotFoundException for an unknown id), filled
+            // This version's repository (its indexer throws DefinitionNotFoundException for an unknown id), filled
             // through its internal setter as IDefinitionRepository.Set does.
             var inApps = new InAppDefinitionRepository();
             typeof(IInAppDefinitionRepository).GetMethod("SetAppDefinitions", BindingFlags.Instance | BindingFlags.NonPublic)

@@ -18,7 +18,8 @@ namespace DorvaLin.Tests
 {
     /// <summary>
     /// The newer shell's registrations as the start joins them: ServiceRegistry's shared ones, a
-    /// platform part of the test's own (the Android parts don't build yet) and a product part.
+    /// platform part of the test's own (until 010's PlatformServiceRegistry builds) and the gW product's
+    /// GwServiceRegistry.
     /// </summary>
     [Collection("IOC")]
     public class ServiceRegistryTests
@@ -28,7 +29,7 @@ namespace DorvaLin.Tests
         {
             // CrossApplication.Construct runs ServiceRegistry.Initialize (shared, platform, product), then
             // builds the app view model and the application from the container.
-            var app = CrossApplication.Construct(new GwProduct.TestProductRegistry(new TestPlatformRegistry()));
+            var app = CrossApplication.Construct(new DorvaLin.CrossApp.gW.GwServiceRegistry(new TestPlatformRegistry()));
 
             Assert.NotNull(app.ViewModel);
             // What the start and a session's start resolve next: the stored session, the endpoint of a
@@ -44,6 +45,36 @@ namespace DorvaLin.Tests
             var authentication = new DorvaLin.CrossApp.Core.Session.Authentication.Basic.BasicSessionAuthentication(new DorvaLin.CrossApp.Core.Session.Authentication.Basic.BasicSessionAuthenticationData("anna", "secret"));
             Assert.IsType<AppSession>(IOC.Resolve<IAppSessionFactory>().Create("session", true, endpoint, authentication, new DorvaLin.CrossApp.Core.Session.Security.NoSessionSecurity(), null));
             Assert.NotNull(IOC.Construct<DorvaLin.Core.Framework.Initialization.FrameworkInitializer>());
+            // The product's widgets: gW's own view models before the shared ones, then the app's settings screen.
+            var typeResolver = IOC.Resolve<DorvaLin.Core.Framework.Widget.IWidgetViewModelTypeResolver>();
+            Assert.Equal(typeof(DorvaLin.Core.DSL.ViewModel.Widget.List.GwBirthdayListViewModel), typeResolver.Resolve(new DorvaLin.Core.DSL.Model.Widget.Definition.List.BirthdayListDefinition()));
+            Assert.Equal(typeof(DorvaLin.CrossApp.Core.Modules.Widgets.Settings.SettingsViewModel), typeResolver.Resolve(new DorvaLin.Core.DSL.Model.Widget.Definition.Settings.SettingsDefinition()));
+            Assert.IsType<DorvaLin.Core.DSL.ViewModel.Widget.Permissions.GwPermissionWidgetViewModelFactory>(IOC.Resolve<DorvaLin.Core.DSL.ViewModel.Widget.Permissions.IPermissionWidgetViewModelFactory>());
+        }
+
+        /// <summary>
+        /// What the running gW program builds through IOC beyond the start, with the shared and gW registries (the
+        /// platform part is the test's own: a GwApplication started in this process would hold the Android stand-in's
+        /// process-wide state for the host test): the activation of links, files and pushes, the lifecycle handlers,
+        /// the web app widgets, the offline mark commands and the field action buttons.
+        /// </summary>
+        [Fact]
+        public void TheGwRegistriesBuildWhatTheProgramConstructsBeyondTheStart()
+        {
+            CrossApplication.Construct(new DorvaLin.CrossApp.gW.GwServiceRegistry(new TestPlatformRegistry()));
+
+            // CrossApplication builds its activation service on the first intent; the protocol handler service takes the task executor.
+            Assert.NotNull(IOC.Construct<DorvaLin.CrossApp.Core.Services.Activation.IActivationService, DorvaLin.CrossApp.Core.Services.Activation.ActivationService>());
+            Assert.IsType<TaskExecutor>(IOC.Resolve<ITaskExecutor>());
+            // Every lifecycle handler is built: synchronization takes the resource synchronizer, the watch's the watch renderers.
+            var lifecycle = (DorvaLin.Core.Framework.Common.Pluggable.Registry.CollectionRegistryBase<DorvaLin.CrossApp.Core.Lifecycle.ILifecycleHandler>)IOC.Resolve<IApplicationLifecycleService>();
+            Assert.Contains(lifecycle.Items, handler => handler is DorvaLin.CrossApp.Core.Lifecycle.Handler.SynchronizationLifecycleHandler);
+            Assert.Contains(lifecycle.Items, handler => handler is DorvaLin.CrossApp.Core.Lifecycle.Handler.WatchSynchronizationLifecycleHandler);
+            // Web app widgets take the web app factory and its style provider; the offline commands the favorizing service;
+            // the field action buttons the registered storage item repository.
+            Assert.NotNull(IOC.Construct<DorvaLin.Core.DSL.ViewModel.Widget.Embedded.WebAppFrameViewModel>());
+            Assert.NotNull(IOC.Construct<DorvaLin.Core.DSL.ViewModel.Command.Handler.OfflineUnmarkCommandHandler>());
+            Assert.NotNull(IOC.Construct<DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton.Handler.DocumentBusinessCardPhotoActionButtonHandler>());
         }
 
         /// <summary>
@@ -117,151 +148,5 @@ namespace DorvaLin.Tests
         }
 
         private static T Absent<T>() where T : class => DispatchProxy.Create<T, CrossAppStartTests.AbsentService>();
-    }
-}
-
-namespace DorvaLin.Tests.GwProduct
-{
-    using DorvaLin.Core.Base;
-    using DorvaLin.Core.Base.Configuration;
-    using DorvaLin.Core.Base.Interface;
-    using DorvaLin.Core.Base.Resource.Strings;
-    using DorvaLin.Core.DSL.ViewModel.Data.DependentObjects;
-    using DorvaLin.Core.DSL.ViewModel.Data.Hierarchy;
-    using DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld;
-    using DorvaLin.Core.DSL.ViewModel.Data.Linking;
-    using DorvaLin.Core.DSL.ViewModel.Service.PhoneCall;
-    using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources;
-    using DorvaLin.Core.DSL.ViewModel.Widget.Cockpit;
-    using DorvaLin.Core.DSL.ViewModel.Widget.LinkListGroupedByRoles;
-    using DorvaLin.Core.DSL.ViewModel.Widget.Permissions;
-    using DorvaLin.Core.Framework.Data.Initializer;
-    using DorvaLin.Core.Framework.Widget;
-    using DorvaLin.Core.Base.Feature.DataProvider.Products;
-    using DorvaLin.Core.Base.Session;
-    using DorvaLin.Core.Base.Theming;
-    using DorvaLin.Core.Framework.Data.QueryFilter;
-    using DorvaLin.Core.Storage.LegacySync;
-    using DorvaLin.CrossApp.Core;
-    using DorvaLin.CrossApp.Core.Backend;
-    using DorvaLin.CrossApp.Core.Configuration;
-    using LorleRix.Backend;
-    using LorleRix.Backend.Server.Configuration;
-    using LorleRix.Backend.Services.DependentObjects;
-    using LorleRix.Backend.Services.Dates;
-    using LorleRix.Backend.Services.DistributionLists;
-    using LorleRix.Backend.Services.Linking;
-    using LorleRix.Backend.Services.Permission;
-    using LorleRix.Backend.Services.Querying;
-    using LorleRix.Backend.Services.Querying.Modifiers;
-    using LorleRix.Backend.Services.Querying.Serializers;
-    using LorleRix.Backend.Services.Recurrences;
-    using LorleRix.Backend.Services.Text;
-    using LorleRix.Backend.Services.Users;
-    using DorvaLin.CrossApp.gW;
-    using DorvaLin.CrossApp.gW.Strings;
-    using DorvaLin.CrossApp.gW.Configuration;
-    using LorleRix.DomainEntity;
-    using AppInfoProvider = DorvaLin.Core.DSL.ViewModel.Service.AppInfoProvider;
-
-    /// <summary>
-    /// The gW product's part as GwServiceRegistry makes it, until 022's registry builds: its registrations
-    /// less the permission widget factory and widget type resolver (017 not in yet) and the internal app
-    /// info provider (one of the test's own).
-    /// </summary>
-    internal class TestProductRegistry : DorvaLin.CrossApp.Core.ServiceRegistry
-    {
-        public TestProductRegistry(IPlatformServiceRegistry platformServiceRegistry) : base(platformServiceRegistry)
-        {
-        }
-
-        protected override void InitializeProductStaticComponents()
-        {
-            var productSpecificNamesRepository = new GwProductSpecificNamesRepository();
-            ObjectTypeNames.ProductSpecificNamesRepository = productSpecificNamesRepository;
-            FieldNames.ProductSpecificNamesRepository = productSpecificNamesRepository;
-        }
-
-        protected override void RegisterProductComponents()
-        {
-            // Every registration here is lazy, so a type is only built when first resolved and
-            // registration order does not force construction order.
-            IOC.RegisterSingletonLazy<IProductConfiguration, GwProductConfiguration>();
-            IOC.RegisterSingletonLazy<ILoginConfiguration, GwLoginConfiguration>();
-            IOC.RegisterSingletonLazy<IAppConfiguration, GwAppConfiguration>();
-            IOC.RegisterSingletonLazy<IObjectTypeNameConfiguration, GwObjectTypeNameConfiguration>();
-            IOC.RegisterSingletonLazy<DorvaLin.Core.Base.Configuration.IWebConfiguration, GwWebConfiguration>();
-
-            // The online backend is registered on its own interface so the decorator registered
-            // for IBackend below can be resolved separately from it.
-            IOC.RegisterSingletonLazy<IOnlineBackend, GwBackend>();
-            IOC.RegisterSingletonLazy<IBackend, CombinedBackendWithGwReportsDecorator>();
-
-            IOC.RegisterSingletonLazy<IServerConfiguration, GwServerConfiguration>();
-
-            // Data
-            IOC.RegisterSingletonLazy<IDataObjectInitializerFactory, GwDataObjectInitializerFactory>();
-
-            // Cockpit
-            IOC.RegisterSingletonLazy<ICockpitSectionProvider, GwCockpitSectionProvider>();
-
-            // Phone call
-            IOC.RegisterSingletonLazy<IDialedPhoneCallFactory, GwDialedPhoneCallFactory>();
-
-            // The cockpit section provider is registered a second time here, because the same type
-            // also supplies the time-frame sync information.
-            IOC.RegisterSingletonLazy<ITimeFrameSyncInfoProvider, GwCockpitSectionProvider>();
-
-            // Permission
-
-            // Widgets
-
-            // Calendar
-            IOC.RegisterSingletonLazy<ICalendarDataSourceFactory, GwCalendarDataSourceFactory>();
-
-            // Strings
-            IOC.RegisterSingletonLazy<IAppSpecificStrings, AppSpecificStringsGw>();
-
-            // AppInfo
-
-            IOC.RegisterSingletonLazy<IProductProvider, GwProductProvider>();
-
-            // Query filter
-            IOC.RegisterSingletonLazy<IQueryModifierService, GwQueryModifierService>();
-            IOC.RegisterSingletonLazy<ITeamFilterSerializer, GwTeamFilterSerializer>();
-
-            IOC.RegisterSingletonLazy<IOpportunityPositionHelper, OpportunityPositionHelperGw>();
-            // This is the only helper in this block without the product prefix, so the shared
-            // implementation is used as is.
-            IOC.RegisterSingletonLazy<IReceiptPositionHelper, ReceiptPositionHelper>();
-            IOC.RegisterSingletonLazy<ISpecialLinkDefinitionProvider, GwSpecialLinkDefinitionProvider>();
-
-            IOC.RegisterSingletonLazy<ISpecialHierarchyProvider, GwSpecialHierarchyProvider>();
-            IOC.RegisterSingletonLazy<ILinkListGroupedByRolesBlacklistRepository, GwLinkListGroupedByRolesBlacklistRepository>();
-
-            IOC.RegisterSingletonLazy<IQueryFilterFactory, GwQueryFilterFactory>();
-
-            IOC.RegisterSingletonLazy<IBackendLinkHandler, GwBackendLinkHandler>();
-            IOC.RegisterSingletonLazy<IBackendPermissionHandler, GwBackendPermissionHandler>();
-            IOC.RegisterSingletonLazy<IBackendDependentObjectHandler, GwBackendDependentObjectHandler>();
-            IOC.RegisterSingletonLazy<IBackendTextFieldHandler, GwBackendTextFieldHandler>();
-            IOC.RegisterSingletonLazy<IBackendDateTimeHandler, GwBackendDateTimeHandler>();
-            IOC.RegisterSingletonLazy<IBackendQueryHandler, GwBackendQueryHandler>();
-            IOC.RegisterSingletonLazy<IBackendDistributionListHandler, GwBackendDistributionListHandler>();
-            IOC.RegisterSingletonLazy<IBackendRecurrenceHandler, GwBackendRecurrenceHandler>();
-            IOC.RegisterSingletonLazy<IBackendUserFieldHandler, GwBackendUserFieldHandler>();
-            IOC.RegisterSingletonLazy<IAppInfoProvider, AppInfo>();
-            // GwWidgetViewModelTypeResolver's base (017's WidgetViewModelTypeResolver) is not in the build yet.
-            IOC.RegisterSingleton(System.Reflection.DispatchProxy.Create<IWidgetViewModelTypeResolver, CrossAppStartTests.AbsentService>());
-        }
-
-        private class AppInfo : AppInfoProvider
-        {
-            public override string Version => "1.0";
-
-            public override string ProductInvariantVersion => "1.0";
-
-            protected override string GitHash => "test";
-        }
     }
 }

@@ -179,6 +179,8 @@ namespace DorvaLin.Android.Core
 
 			IOC.RegisterSingletonLazy<IImageManipulationService, ImageManipulationService>();
 
+			IOC.RegisterSingletonLazy<IDisplayService, DisplayService>();
+
 			// Play Services availability is checked once, at registration, and the chosen location
 			// service is then fixed for the process. The fused provider needs Play Services, so
 			// any other result falls back to GeoLocationService.
@@ -230,6 +232,8 @@ namespace DorvaLin.Android.Core
 			IOC.RegisterSingletonLazy<ICrossAppControlFactory, CrossAppControlFactory>();
 
 			IOC.RegisterSingletonLazy<IBarcodeScanner, BarcodeScanner>();
+
+			IOC.RegisterSingletonLazy<IBarcodeGenerator, BarcodeGenerator>();
 
 			IOC.RegisterSingletonLazy<INfcReader, NfcReader>();
 

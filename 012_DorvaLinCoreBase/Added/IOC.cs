@@ -247,7 +247,7 @@ namespace DorvaLin.Core.Base
                 + string.Join("; ", constructors.Select(c => string.Join(", ", c.GetParameters().Where(p => !CanSupply(p, arguments)).Select(p => p.ParameterType.Name)))));
         }
 
-        private static bool CanSupply(ParameterInfo parameter, IDictionary<Type, object> arguments)
+        private static bool CanSupply(ParameterInfo parameter, IDictionary<Type, object> arguments, int depth = 0)
         {
             Type type = parameter.ParameterType;
             if (FindArgument(type, arguments, out _) || _registrations.ContainsKey(type) || parameter.HasDefaultValue)
@@ -256,7 +256,25 @@ namespace DorvaLin.Core.Base
             }
 
             TypeInfo typeInfo = type.GetTypeInfo();
-            return typeInfo.IsClass && !typeInfo.IsAbstract && type != typeof(string) && !typeof(Delegate).IsAssignableFrom(type) && !type.IsArray;
+            return typeInfo.IsClass && !typeInfo.IsAbstract && type != typeof(string) && !typeof(Delegate).IsAssignableFrom(type) && !type.IsArray
+                && CanBuild(type, depth);
+        }
+
+        /// <summary>
+        /// A class that is not registered is built on the spot, so it can be supplied only when one of
+        /// its constructors can be filled in turn; else the constructor that needs it is passed over
+        /// for the next one. Deep chains are taken as buildable.
+        /// </summary>
+        private static bool CanBuild(Type type, int depth)
+        {
+            if (depth >= 8)
+            {
+                return true;
+            }
+
+            return type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(c => !c.IsPrivate)
+                .Any(c => c.GetParameters().All(p => CanSupply(p, null, depth + 1)));
         }
 
         private static object Supply(ParameterInfo parameter, IDictionary<Type, object> arguments)

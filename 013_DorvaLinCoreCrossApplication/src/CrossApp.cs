@@ -326,7 +326,9 @@ namespace DorvaLin.Core.CrossApplication
             IOC.RegisterSingletonLazy<IContextMatcher, DSL.ViewModel.Context.ContextMatcher>();
 
             IOC.RegisterSingletonLazy<INavigationHelper, NavigationHelper>();
-            IOC.RegisterSingletonLazy<IApplicationLifecycleService, DSL.ViewModel.Lifecycle.ApplicationLifecycleService>();
+            // The older lifecycle service (017 Lifecycle/ApplicationLifecycleService) is left out of 017's build with the older start
+            // chain it belongs to (AppDefinitionLoader, ApplicationInitializer, LoginViewModel; see 017's csproj), and so is every
+            // user of the interface (LoginViewModel, 018 WindowManagerBase, 010 MainActivity): it is not registered.
             IOC.RegisterSingletonLazy<IRadialMenuItemViewModelCollectionFactory, DSL.ViewModel.RadialMenu.RadialMenuItemViewModelCollectionFactory>();
 
             IOC.RegisterSingletonLazy<IFavorizingService, FavorizingService>();
@@ -362,9 +364,11 @@ namespace DorvaLin.Core.CrossApplication
             IOC.RegisterSingletonLazy<IDataObjectSavingHandlerRepository, DSL.ViewModel.Data.Saver.Handler.DataObjectSavingHandlerRepository>();
             IOC.RegisterSingletonLazy<IDataObjectSavingProgressFactory, DSL.ViewModel.Data.Saver.Progress.DataObjectSavingProgressFactory>();
 
-            IOC.RegisterSingletonLazy<IMultipleFileUploadProcess, MultipleFileUploadProcess>();
+            // The multiple file upload process is another version's progress flow, left out of 017's build with the older upload
+            // handlers that alone use it (see 017's csproj): not registered.
 
-            IOC.RegisterSingletonLazy<ICreateAddressFromVCardHelper, CreateAddressFromVCardHelper>();
+            // The vCard address helper belongs to the older vCard/external card scanner flow, left out of 017's build with its users
+            // (see 017's csproj; this version's flow is Features/BusinessCard and Features/FileActivation): not registered.
 
             // The field action button repository is internal to 017 in this version; its field widget accessory repository
             // makes and hands out the one instance (ActionButtons), and nothing resolves it from the container.
@@ -389,11 +393,15 @@ namespace DorvaLin.Core.CrossApplication
 
             IOC.RegisterSingletonLazy<DSL.ViewModel.Features.ProtocolActivation.IProtocolHandlerService, DSL.ViewModel.Features.ProtocolActivation.ProtocolHandlerService>();
 
-            IOC.RegisterSingletonLazy<IMdmAppConfigService, MdmAppConfigService>();
+            // The MDM app config service is left out of 017's build with the older login it serves (OnLoginPageShown(LoginViewModel);
+            // see 017's csproj), and so is every user of it (EntryViewModel, MdmAppConfigLifecycleHandler, 010 XActivityBase): not registered.
 
             IOC.RegisterSingletonLazy<IAddressDuplicateCheckHandler, AddressDuplicateCheckHandler>();
-            IOC.RegisterSingletonLazy<IDataObjectSelector, DataObjectSelector>();
-            IOC.RegisterSingletonLazy<IAddressTermPossibleValuesProvider, AddressTermPossibleValuesProvider>();
+            // Service.Selector's DataObjectSelector is the older copy of Data.Selector's CoreDataObjectSelector (left out of 017's build);
+            // the built one is registered here, as 021's ServiceRegistry registers it.
+            IOC.RegisterSingletonLazy<DSL.ViewModel.Data.Selector.ICoreDataObjectSelector, DSL.ViewModel.Data.Selector.CoreDataObjectSelector>();
+            // AddressTermPossibleValuesProvider is the older copy of SalutationPossibleValuesProvider (left out of 017's build): the built one.
+            IOC.RegisterSingletonLazy<ISalutationPossibleValuesProvider, SalutationPossibleValuesProvider>();
 
             IOC.RegisterSingletonLazy<IPermissionConflictChecker, PermissionConflictChecker>();
         }
@@ -424,7 +432,8 @@ namespace DorvaLin.Core.CrossApplication
             // below that are registered alongside them.
             IOC.RegisterSingletonLazy<DSL.ViewModel.Features.FileActivation.IFileOpeningStrategyFactory, DSL.ViewModel.Features.FileActivation.FileOpeningStrategyFactory>();
             IOC.RegisterSingletonLazy<DSL.ViewModel.Features.FileActivation.IFileOpeningService, DSL.ViewModel.Features.FileActivation.FileOpeningService>();
-            IOC.RegisterSingletonLazy<ICardScannerOpeningService, CardScannerOpeningService>();
+            // The card scanner opening service (an external scanner app) belongs to the older vCard flow left out of 017's build with
+            // every user of it (see 017's csproj): not registered.
         }
     }
 }

@@ -327,7 +327,7 @@ namespace DorvaLin.Core.DSL.ViewModel
          // Both document action definition types share one model.
          if (widgetDefinition is DocumentActionGroupDefinition || widgetDefinition is DocumentActionsDefinition)
          {
-            return IOC.Construct<DocumentActionsViewModel>();
+            return IOC.Construct<DocumentActionGroupViewModel>();
          }
          if (widgetDefinition is SmartSearchWidgetDefinition)
          {

@@ -100,7 +100,7 @@ namespace DorvaLin.Core.DSL.ViewModel
             // MapViewsListDefinition derives from ViewsListDefinition, moving it below that test
             // would give it ViewsListViewModel. Keep this order in mind when inserting a new kind.
             // Both DocumentActionGroupDefinition and DocumentActionsDefinition map to
-            // DocumentActionsViewModel. ScriptedFieldWidgetDefinition is the only kind whose
+            // DocumentActionGroupViewModel. ScriptedFieldWidgetDefinition is the only kind whose
             // result depends on the definition's data rather than its type alone. A null
             // definition fails every `is` test and falls through to null. Any kind not listed also
             // returns null, so callers must handle a null type.
@@ -138,7 +138,7 @@ namespace DorvaLin.Core.DSL.ViewModel
                                                                                   is DocumentActionGroupDefinition
                                                                               || widgetDefinition
                                                                                   is DocumentActionsDefinition
-                                                            ? typeof(DocumentActionsViewModel)
+                                                            ? typeof(DocumentActionGroupViewModel)
                                                                     : widgetDefinition
                                                                           is SmartSearchWidgetDefinition
                                                                         ? typeof(SmartSearchViewModel)

@@ -199,6 +199,7 @@ namespace DorvaLin.CrossApp.Core
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Condition.IConditionHandlerRepository, DorvaLin.Core.Framework.Condition.ConditionHandlerRepository>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Data.IFieldResolverService, DorvaLin.Core.Framework.Data.FieldResolverService>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.RadialMenu.IRadialMenuViewModelFactory, DorvaLin.Core.Framework.RadialMenu.RadialMenuViewModelFactory>();
+            IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Common.Threading.ITaskExecutor, DorvaLin.Core.Framework.Common.Threading.TaskExecutor>();
             // A null NFC reader is the shared default. Devices with NFC are expected to replace it
             // in the platform or product registration, which runs later.
             IOC.RegisterSingletonLazy<DorvaLin.Core.Framework.Common.Devices.Nfc.INfcReader, DorvaLin.Core.Framework.Common.Devices.Nfc.NullNfcReader>();
@@ -225,6 +226,7 @@ namespace DorvaLin.CrossApp.Core
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker.IFavorizingHandler, DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker.FavorizingHandler>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker.IDataObjectFavorizer, DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker.DataObjectFavorizer>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker.IViewObjectFavorizer, DorvaLin.Core.DSL.ViewModel.Widget.Internal.FavoriteMarker.ViewObjectFavorizer>();
+            IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Service.IFavorizingService, DorvaLin.Core.DSL.ViewModel.Service.FavorizingService>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Service.IDocumentFileService, DorvaLin.Core.DSL.ViewModel.Service.DocumentFileService>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Service.Report.IReportService, DorvaLin.Core.DSL.ViewModel.Service.Report.ReportService>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.InApp.IAppNetworkItemRepository, DorvaLin.Core.DSL.ViewModel.InApp.AppNetworkItemRepository>();

@@ -101,11 +101,16 @@ namespace DorvaLin.AndroidHost
             return null;
         }
 
-        /// <summary>Taps the view with the id (its name in the app's resources) in the current activity.</summary>
+        /// <summary>Taps the view with the id (its name in the app's resources), or else with that text, in the current activity.</summary>
         public bool Tap(string id)
         {
             var view = Find(id);
-            return view != null && OnMain(() => view.PerformClick());
+            if (view == null)
+            {
+                return false;
+            }
+            OnMain(() => view.PerformClick());
+            return true;
         }
 
         /// <summary>Types the text into the field with the id, in place of what it holds.</summary>
@@ -157,21 +162,45 @@ namespace DorvaLin.AndroidHost
                 var current = Current;
                 var text = new StringBuilder();
                 text.AppendLine("== " + (current == null ? "(no activity)" : current.GetType().Name));
+                var seen = new Dictionary<string, int>();
                 if (current?.ContentView != null)
                 {
-                    Describe(current.ContentView, 0, text);
+                    Describe(current.ContentView, 0, text, seen);
+                }
+                // Dialogs show over the activity: title, message, their view, then their buttons.
+                foreach (var dialog in Dialog.Showing.OfType<AlertDialog>())
+                {
+                    text.AppendLine("-- dialog: " + dialog.Title);
+                    if (!string.IsNullOrEmpty(dialog.Message))
+                    {
+                        text.AppendLine("  " + dialog.Message);
+                    }
+                    if (dialog.View != null)
+                    {
+                        Describe(dialog.View, 1, text, seen);
+                    }
+                    foreach (var button in DialogButtons(dialog))
+                    {
+                        text.AppendLine("  [button] " + button.Text);
+                    }
                 }
                 return text.ToString();
             });
         }
 
-        void Describe(View view, int depth, StringBuilder text)
+        void Describe(View view, int depth, StringBuilder text, Dictionary<string, int> seen)
         {
             if (view.Visibility != ViewStates.Visible)
             {
                 return;
             }
             var id = _idNames.TryGetValue(view.Id, out var name) ? "#" + name : null;
+            // A second view with the same id is shown as #name.2, and so on (Find takes that form).
+            if (id != null)
+            {
+                seen[id] = seen.TryGetValue(id, out var count) ? count + 1 : 1;
+                id += seen[id] > 1 ? "." + seen[id] : "";
+            }
             string line = view switch
             {
                 EditText field => $"[field {id}] {field.Text}" + (string.IsNullOrEmpty(field.Text) && !string.IsNullOrEmpty(field.Hint) ? $"({field.Hint})" : ""),
@@ -189,16 +218,36 @@ namespace DorvaLin.AndroidHost
             {
                 for (int i = 0; i < group.ChildCount; i++)
                 {
-                    Describe(group.GetChildAt(i), line != null ? depth + 1 : depth, text);
+                    Describe(group.GetChildAt(i), line != null ? depth + 1 : depth, text, seen);
                 }
             }
         }
 
         View Find(string id)
         {
-            var number = _idNames.FirstOrDefault(p => p.Value == id.TrimStart('#')).Key;
-            return number == 0 ? null : OnMain(() => Current?.FindViewById<View>(number));
+            var parts = id.TrimStart('#').Split('.');
+            var number = _idNames.FirstOrDefault(p => p.Value == parts[0]).Key;
+            var nth = parts.Length > 1 && int.TryParse(parts[1], out var n) ? n : 1;
+            return number != 0
+                ? OnMain(() => Current?.ContentView is View root ? WithId(root, number).Skip(nth - 1).FirstOrDefault() : null)
+                : OnMain(() => Dialog.Showing.OfType<AlertDialog>().Reverse().SelectMany(DialogButtons).FirstOrDefault(button => button.Text == id)
+                    ?? (Current?.ContentView is View root ? FindByText(root, id) : null));
         }
+
+        static IEnumerable<Button> DialogButtons(AlertDialog dialog) =>
+            new[] { DialogButtonType.Positive, DialogButtonType.Negative, DialogButtonType.Neutral }.Select(type => dialog.GetButton((int)type)).Where(button => button != null);
+
+        static IEnumerable<View> WithId(View view, int id) =>
+            view.Visibility != ViewStates.Visible ? Enumerable.Empty<View>()
+            : (view.Id == id ? new[] { view } : Enumerable.Empty<View>())
+                .Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => WithId(group.GetChildAt(i), id)) : Enumerable.Empty<View>());
+
+        // A view without an id (such as a button the app builds in code) is found by the text it shows.
+        static View FindByText(View view, string text) =>
+            view.Visibility != ViewStates.Visible ? null
+            : view is TextView label && label.Text == text ? view
+            : view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).Select(i => FindByText(group.GetChildAt(i), text)).FirstOrDefault(v => v != null)
+            : null;
 
         // The app's view ids by name, from its generated resource class.
         void ReadIdNames(Assembly app)

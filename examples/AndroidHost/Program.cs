@@ -13,7 +13,7 @@ namespace DorvaLin.AndroidHost
     public static class Program
     {
         const string Help =
-@"tap ID             tap the view with that id (#name as shown)
+@"tap ID|TEXT        tap the view with that id (#name or #name.2 as shown), or else the one showing that text
 type ID TEXT       put TEXT into the field with that id
 back               press the back button
 open FILE          open a file with the app (VIEW; .vcf and .gbt are the app's types)
@@ -74,7 +74,7 @@ quit               end";
                     Console.WriteLine(Help);
                     break;
                 case "tap":
-                    Report(host.Tap(words[1]), "no view " + words[1]);
+                    Report(host.Tap(rest), "no view " + rest);
                     break;
                 case "type":
                     Report(host.Type(words[1], words.Length > 2 ? words[2] : ""), "no field " + words[1]);

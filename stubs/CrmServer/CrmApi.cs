@@ -407,6 +407,34 @@ namespace CrmServer
             await WriteJsonAsync(call, answer, eTag: Hash(answer.ToJsonString()));
         }
 
+        /// <summary>
+        /// The sync settings of a type (the seed's "syncInfo"), naming the type; a type without
+        /// them is not found.
+        /// </summary>
+        private async Task SyncInfoAsync(Call call, string objectType)
+        {
+            var syncInfo = (_store.Seed["syncInfo"] as JsonObject)?.FirstOrDefault(pair => string.Equals(pair.Key, objectType, StringComparison.OrdinalIgnoreCase)).Value as JsonObject;
+            if (syncInfo == null)
+            {
+                NotFound(call);
+                return;
+            }
+
+            var answer = (JsonObject)syncInfo.DeepClone();
+            answer["dataObjectType"] = objectType;
+            await WriteJsonAsync(call, answer, eTag: Hash(answer.ToJsonString()));
+        }
+
+        /// <summary>
+        /// Which address fields a contact person shares with its organisation and who may edit
+        /// them (the seed's "addressFieldRelations").
+        /// </summary>
+        private async Task AddressFieldRelationsAsync(Call call)
+        {
+            var answer = new JsonObject { ["addressFieldRelations"] = _store.Seed["addressFieldRelations"]?.DeepClone() ?? new JsonArray() };
+            await WriteJsonAsync(call, answer, eTag: Hash(answer.ToJsonString()));
+        }
+
         private async Task AppsAsync(Call call)
         {
             var apps = _store.Seed["apps"] as JsonObject ?? new JsonObject();
@@ -419,21 +447,13 @@ namespace CrmServer
 
             if (call.Is("apps", "full") && call.Method == "POST")
             {
-                // The posted whitelist, when given, keeps only the apps it names.
-                var whitelist = ((await ReadJsonAsync(call)) as JsonObject)?["whitelist"] as JsonArray;
-                var names = whitelist?.Select(name => name?.GetValue<string>()).ToList();
+                // The posted whitelist names the optional apps the client supports; the seed holds only
+                // standard apps, which every client gets, so the answer is the whole seed.
                 var answer = new JsonObject();
                 foreach (var pair in apps)
                 {
                     if (pair.Key == "version")
                     {
-                        continue;
-                    }
-                    if (pair.Key == "apps" && names != null && names.Count > 0)
-                    {
-                        answer["apps"] = new JsonArray((pair.Value as JsonArray ?? new JsonArray()).OfType<JsonObject>()
-                            .Where(app => names.Contains(app["id"]?.GetValue<string>(), StringComparer.OrdinalIgnoreCase))
-                            .Select(app => (JsonNode)app.DeepClone()).ToArray());
                         continue;
                     }
                     answer[pair.Key] = pair.Value?.DeepClone();
@@ -622,6 +642,12 @@ namespace CrmServer
                         return;
                     case "saveandreturnsyncrecord" when call.Method == "POST" || call.Method == "PUT":
                         await SaveAndReturnAsync(call, objectType);
+                        return;
+                    case "syncinfo" when call.Method == "GET":
+                        await SyncInfoAsync(call, objectType);
+                        return;
+                    case "addressfieldrelations" when call.Method == "GET" && objectType == "ADDRESS":
+                        await AddressFieldRelationsAsync(call);
                         return;
                 }
 

@@ -1,7 +1,6 @@
 using System;
 using Android.Views;
 using Microsoft.Maui.ApplicationModel;
-using Microsoft.Maui.Dispatching;
 using DorvaLin.Core.DSL.ViewModel.Service;
 
 namespace DorvaLin.Android.Core.Platform
@@ -31,7 +30,9 @@ namespace DorvaLin.Android.Core.Platform
             // Window attributes must be changed on the UI thread.
             MainThreadDispatcher.InvokeStatic(() =>
             {
-                var window = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity?.Window;
+                // The activity shown now, as the app tracks it (Maui's Platform.CurrentActivity is in its Android
+                // build only).
+                var window = Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity?.Window;
                 if (window?.Attributes == null)
                 {
                     return;

@@ -17,9 +17,9 @@ namespace DorvaLin.Android.Core.Platform
     {
         private Context ApplicationContext => Application.Context;
 
-        public IDocumentArchiveProvider DocumentArchiveProvider { get; set; }
+        public IStorageContentProvider DocumentArchiveProvider { get; set; }
 
-        public SystemServices(IDocumentArchiveProvider documentArchiveProvider)
+        public SystemServices(IStorageContentProvider documentArchiveProvider)
         {
             DocumentArchiveProvider = documentArchiveProvider;
         }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using DorvaLin.Core.DSL.Model.Common;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.Model.InApp
@@ -20,11 +21,17 @@ namespace DorvaLin.Core.DSL.Model.InApp
             _allAppDefinitions = appDefinitions ?? new Dictionary<string, InAppDefinition>();
         }
 
-        /// <exception cref="KeyNotFoundException">When this client has no app with the id.</exception>
+        /// <exception cref="DefinitionNotFoundException">When this client has no app with the id.</exception>
         public InAppDefinition this[string inAppId] =>
             TryGetInApp(inAppId, out var inAppDefinition)
                 ? inAppDefinition
-                : throw new KeyNotFoundException($"App definition with ID \"{inAppId}\" not found.");
+                : throw new DefinitionNotFoundException("App", inAppId);
+
+        /// <summary>The watch's view: the apps for the Watch client; null for an id it has no app for.</summary>
+        InAppDefinition IWatchInAppDefinitionRepository.this[string inAppId] =>
+            TryGetAppDefinitionForClient(inAppId, TargetClient.Watch, out var inAppDefinition) ? inAppDefinition : null;
+
+        IEnumerable<InAppDefinition> IWatchInAppDefinitionRepository.InAppDefinitions => GetAppDefinitionsForClient(TargetClient.Watch);
 
         public bool TryGetInApp(string inAppId, out InAppDefinition inAppDefinition)
         {

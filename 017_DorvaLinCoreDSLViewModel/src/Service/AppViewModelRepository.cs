@@ -85,7 +85,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
 		        {
 		            return _inAppDefinitionRepository[itemDefinition.Id].Standalone;                                                                        
 		        }
-		        catch (KeyNotFoundException)
+		        catch (DefinitionNotFoundException)
 		        {
 		            return false;
 		        }
@@ -198,7 +198,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
 			{
 				inAppDefinition = _inAppDefinitionRepository[appId];
 			}
-			catch (KeyNotFoundException)
+			catch (DefinitionNotFoundException)
 			{
 				// if we are not in the app network we need to produce an inapp definition!!
 				inAppDefinition = new InAppDefinition(appId) { Name = string.Empty, Color = ColorRepository.GetColorForApp(appId), Forms = new Dictionary<string, Model.Form.FormDefinition>(), Standalone = false };

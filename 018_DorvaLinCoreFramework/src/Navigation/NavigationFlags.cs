@@ -4,7 +4,7 @@ namespace DorvaLin.Core.Framework.Navigation
 {
     /// <summary>
     /// Members are powers of two, so they combine with the bitwise or operator and are tested with
-    /// HasFlag or a bitwise and; a new member needs the next unused bit, 512.
+    /// HasFlag or a bitwise and; a new member needs the next unused bit, 1024.
     /// </summary>
     [Flags]
     public enum NavigationFlags
@@ -68,7 +68,14 @@ namespace DorvaLin.Core.Framework.Navigation
         /// <summary>
         /// Label a navigation as "implicit sub group navigation", meaning that a navigation to a IAttributeViewForm will be overriden into a sub group navigation with initial property navigation.
         /// </summary>
-        ImplicitGroupNavigation = 256
+        ImplicitGroupNavigation = 256,
+
+
+        /// <summary>
+        /// Label a frame whose pages the user selected himself. Read by 017 AppSelectorStartingAppNavigationModifier (a name of
+        /// another version); no navigation of this version sets it, so that check stays false.
+        /// </summary>
+        PagesSelected = 512
 
     }
 }

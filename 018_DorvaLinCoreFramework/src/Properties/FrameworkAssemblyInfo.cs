@@ -62,6 +62,7 @@ namespace DorvaLin.Core.Framework.Properties
             new ServiceImplementation<DorvaLin.Core.Framework.InApp.Settings.IInAppSettingsRepository, DorvaLin.Core.Framework.InApp.Settings.InAppSettingsRepository>(),
             new ServiceImplementation<DorvaLin.Core.Framework.WebApp.IWebAppFactory, DorvaLin.Core.Framework.WebApp.WebAppFactory>(),
             new ServiceAlias<DorvaLin.Core.Framework.WebApp.Api.IWebAppApiFactory, DorvaLin.Core.Framework.WebApp.IWebAppFactory>(),
+            new ServiceImplementation<DorvaLin.Core.Framework.WebApp.Styling.IWebAppStyleProvider, DorvaLin.Core.Framework.WebApp.Styling.WebAppStyleProvider>(),
             new ServiceImplementation<DorvaLin.Core.Framework.WebApp.InputDevices.IWebAppInputDevicesFactory, DorvaLin.Core.Framework.WebApp.InputDevices.WebAppInputDevicesFactory>(),
             new ServiceImplementation<DorvaLin.Core.Framework.WebApp.Navigation.IWebAppNavigationFactory, DorvaLin.Core.Framework.WebApp.Navigation.WebAppNavigationFactory>(),
             new ServiceImplementation<DorvaLin.Core.Framework.WebApp.Content.IWebAppContentRepository, DorvaLin.Core.Framework.WebApp.Content.WebAppContentRepository>(),

@@ -28,6 +28,7 @@ namespace DorvaLin.Core.Storage.Properties
             new ServiceImplementation<IMetadataRepository, MetadataRepository>(),
             new ServiceImplementation<IMetadataSynchronizer, MetadataSynchronizer>(),
             new ServiceImplementation<IMetadataCachingController, MetadataCachingController>(),
+            new ServiceImplementation<IResourceSynchronizer, ResourceSynchronizer>(),
             new ServiceImplementation<IDocumentCheckoutStorageStrategy, InternalFolderDocumentCheckoutStorageStrategy>(),
             new ServiceImplementation<ReadOnlyDocumentFileCache, ReadOnlyDocumentFileCache>(),
             new ServiceImplementation<CheckedOutDocumentFileCache, CheckedOutDocumentFileCache>(),

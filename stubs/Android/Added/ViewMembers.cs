@@ -421,7 +421,7 @@ namespace Android.App
         public string Title { get; set; }
 
         // The app's one task: its activities in the order they were started, the first being its root.
-        static readonly List<Activity> _task = new List<Activity>();
+        internal static readonly List<Activity> _task = new List<Activity>();
 
         public bool IsTaskRoot
         {

@@ -8,7 +8,7 @@ using Android.Runtime;
 namespace Android.Webkit
 {
     [Register("android/webkit/CookieManager", DoNotGenerateAcw = true)]
-    public class CookieManager : Java.Lang.Object
+    public partial class CookieManager : Java.Lang.Object
     {
         static readonly CookieManager _instance = new CookieManager();
 

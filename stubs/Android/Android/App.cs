@@ -1,5 +1,6 @@
 // Stand-in for the Android host API: android.app (Application, Activity with the lifecycle methods, Instrumentation for the start to call them).
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using Android.Content;
 using Android.Content.PM;
@@ -165,10 +166,43 @@ namespace Android.App
             _resultData = data;
         }
 
+        // As on a device, once the caller's code has run the finishing activity pauses, the one below it in the
+        // task resumes, and the finishing one is stopped and destroyed.
         public virtual void Finish()
         {
+            if (IsFinishing)
+            {
+                return;
+            }
             IsFinishing = true;
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                if (IsDestroyed)
+                {
+                    return;
+                }
+                var instrumentation = new Instrumentation();
+                if (IsResumed)
+                {
+                    instrumentation.CallActivityOnPause(this);
+                    Activity below;
+                    lock (_task)
+                    {
+                        below = _task.LastOrDefault(a => a != this && !a.IsFinishing && !a.IsDestroyed);
+                    }
+                    if (below != null && !below.IsResumed)
+                    {
+                        instrumentation.CallActivityOnRestart(below);
+                        instrumentation.CallActivityOnStart(below);
+                        instrumentation.CallActivityOnResume(below);
+                    }
+                }
+                instrumentation.CallActivityOnStop(this);
+                instrumentation.CallActivityOnDestroy(this);
+            });
         }
+
+        internal bool IsResumed { get; private set; }
 
         public virtual void StartActivityForResult(Intent intent, int requestCode)
         {
@@ -215,11 +249,13 @@ namespace Android.App
 
         protected internal virtual void OnResume()
         {
+            IsResumed = true;
             Application?.Dispatch(c => c.OnActivityResumed(this));
         }
 
         protected internal virtual void OnPause()
         {
+            IsResumed = false;
             Application?.Dispatch(c => c.OnActivityPaused(this));
         }
 
@@ -311,14 +347,28 @@ namespace Android.App
         }
 
         // Makes the activity of the intent's component, attached to the application, and runs it up to resumed.
+        // The activity in front pauses first and stops once the new one has resumed.
         public Activity StartActivitySync(Application app, Intent intent)
         {
+            Activity front;
+            lock (Activity._task)
+            {
+                front = Activity._task.LastOrDefault(a => a.IsResumed);
+            }
+            if (front != null)
+            {
+                CallActivityOnPause(front);
+            }
             var activity = (Activity)System.Activator.CreateInstance(intent.Component);
             activity.Attach(app, intent);
             CallActivityOnCreate(activity, null);
             CallActivityOnStart(activity);
             CallActivityOnResume(activity);
             activity.OnEnterAnimationComplete();
+            if (front != null && !front.IsFinishing)
+            {
+                CallActivityOnStop(front);
+            }
             return activity;
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Android host API: android.app.Dialog and AlertDialog; a dialog keeps its title, message, view, items and buttons, and a pressed button calls its handler.
 using System;
+using System.Collections.Generic;
 using Android.Content;
 using Android.Runtime;
 using Android.Views;
@@ -42,6 +43,20 @@ namespace Android.App
         bool _showing;
         bool _cancelable = true;
 
+        static readonly List<Dialog> ShowingDialogs = new List<Dialog>();
+
+        /// <summary>The dialogs shown and not dismissed yet, oldest first: what a screen shows over the activity.</summary>
+        public static IReadOnlyList<Dialog> Showing
+        {
+            get
+            {
+                lock (ShowingDialogs)
+                {
+                    return ShowingDialogs.ToArray();
+                }
+            }
+        }
+
         public void SetCancelable(bool flag)
         {
             _cancelable = flag;
@@ -50,6 +65,10 @@ namespace Android.App
         public virtual void Show()
         {
             _showing = true;
+            lock (ShowingDialogs)
+            {
+                ShowingDialogs.Add(this);
+            }
         }
 
         public virtual void Dismiss()
@@ -59,6 +78,10 @@ namespace Android.App
                 return;
             }
             _showing = false;
+            lock (ShowingDialogs)
+            {
+                ShowingDialogs.Remove(this);
+            }
             DismissEvent?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -89,7 +112,7 @@ namespace Android.App
 
         EventHandler<DialogClickEventArgs> _itemsHandler;
 
-        void SetButton(DialogButtonType type, string text, EventHandler<DialogClickEventArgs> handler)
+        protected void SetButton(DialogButtonType type, string text, EventHandler<DialogClickEventArgs> handler)
         {
             var button = new Button(Context) { Text = text };
             button.Click += (sender, e) =>

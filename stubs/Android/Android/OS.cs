@@ -213,7 +213,7 @@ namespace Android.OS
     }
 
     [Register("android/os/Handler", DoNotGenerateAcw = true)]
-    public class Handler : Java.Lang.Object
+    public partial class Handler : Java.Lang.Object
     {
         public Handler(Looper looper)
         {

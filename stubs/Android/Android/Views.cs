@@ -896,7 +896,7 @@ namespace Android.Views
     }
 
     [Register("android/view/WindowManager$LayoutParams", DoNotGenerateAcw = true)]
-    public class WindowManagerLayoutParams : ViewGroup.LayoutParams
+    public partial class WindowManagerLayoutParams : ViewGroup.LayoutParams
     {
         public WindowManagerLayoutParams()
             : base(MatchParent, MatchParent)

@@ -276,7 +276,7 @@ namespace Android.Webkit
     }
 
     [Register("android/webkit/WebChromeClient", DoNotGenerateAcw = true)]
-    public class WebChromeClient : Java.Lang.Object
+    public partial class WebChromeClient : Java.Lang.Object
     {
         public virtual void OnShowCustomView(View view, ICustomViewCallback callback)
         {

@@ -645,6 +645,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
             }
         }
 
+        /// <summary>
+        /// Font sizes of the journal list: the grey group header (time, user) and the entry rows.
+        /// </summary>
+        private static class FontSizes
+        {
+            public const CrossFontSize Group = CrossFontSize.Small;
+
+            public const CrossFontSize Field = CrossFontSize.Normal;
+        }
+
         private class JournalListRenderer : IListRenderer
         {
             public Color BackgroundColor
@@ -675,7 +685,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
 
             private string _time;
 
-            private static readonly CrossFont Font = CrossFont.Create(FontSizes.Group, CrossFontStyle.Bold);
+            private static readonly CrossFont Font = CrossFont.Create(FontSizes.Group, CrossFontStyle.Regular);
 
             private static readonly CrossBrush BackgroundBrush = CrossBrush.CreateSolid(new DorvaLin.Core.Base.Resource.Color(217, 217, 217));
 
@@ -896,14 +906,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
                 // below the vertical centre of its rectangle.
                 if (displayMode == JournalDisplayMode.Row)
                 {
-                    var measuredOldValueRect = canvas.MeasureText(OldValue, Font, oldValueRect.Width, maxLines: 1, textWasLimited: out _);
+                    var measuredOldValueRect = canvas.MeasureText(OldValue, Font, oldValueRect.Width, maxNumLines: 1, textIsTruncated: out _);
                     var lineStart = oldValueRect.Left;
 
                     var lineCenter = oldValueRect.Center;
                     lineCenter = new CrossPoint(lineStart, lineCenter.Y);
 
-                    var lineStartPoint = lineCenter.Offset(dx: 0, dy: 1);
-                    canvas.DrawLine(lineStartPoint, lineStartPoint.Offset(dx: measuredOldValueRect.Width, dy: 0), GreyLinePen);
+                    var lineStartPoint = lineCenter.Offset(xOffset: 0, yOffset: 1);
+                    canvas.DrawLine(lineStartPoint, lineStartPoint.Offset(xOffset: measuredOldValueRect.Width, yOffset: 0), GreyLinePen);
                 }
 
                 // The last entry of a group draws no separator, so the next group header follows
@@ -1483,7 +1493,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
             var timestamp = string.Empty;
             if (timestampOrNull != null)
             {
-                timestamp = _dateFormatter.FormatDateTime(timestampOrNull, DateTimeFormatOption.ShowDateAndTime, DateTimeFormatLength.Short);
+                timestamp = _dateFormatter.FormatDateTime(timestampOrNull, DateTimeFormatOption.Complete, DateTimeFormatLength.Short);
             }
 
             return new JournalGroupViewModel(user, timestamp);
@@ -1497,13 +1507,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
         {
             switch (journalEntry.Type)
             {
-                case JournalEntryType.DataObjectDelete:
+                case JournalEntryType.Delete:
                     return new JournalEntryViewModel(Strings.DataObjectJournalActionDataObjectDeleted, string.Empty, string.Empty);
 
-                case JournalEntryType.DataObjectRestore:
+                case JournalEntryType.Restore:
                     return new JournalEntryViewModel(Strings.DataObjectJournalActionDataObjectRestored, string.Empty, string.Empty);
 
-                case JournalEntryType.SummaryChange when journalEntry.Details is JournalSummaryEntryDetails summaryEntryDetails:
+                case JournalEntryType.Summary when journalEntry.Details is JournalSummaryEntryDetails summaryEntryDetails:
                     return new JournalEntryViewModel(summaryEntryDetails.Title, summaryEntryDetails.OldValue, summaryEntryDetails.NewValue);
 
                 case JournalEntryType.FieldChange when journalEntry.Details is JournalFieldChangeEntryDetails fieldChangeEntryDetails:
@@ -1524,16 +1534,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
                     var formattedOldValue = _valueFormatterService.Format(
                         value: fieldChangeEntryDetails.OldValue,
                         fieldDefinition: fieldDefinition,
-                        declaringType: _objectTypeDefinition?.ObjectType);
+                        objectType: _objectTypeDefinition?.ObjectType);
 
                     var formattedNewValue = _valueFormatterService.Format(
                         value: fieldChangeEntryDetails.NewValue,
                         fieldDefinition: fieldDefinition,
-                        declaringType: _objectTypeDefinition?.ObjectType);
+                        objectType: _objectTypeDefinition?.ObjectType);
 
                     return new JournalEntryViewModel(fieldChangeEntryDetails.DisplayName, formattedOldValue, formattedNewValue);
 
-                case JournalEntryType.TaggingDeleted when journalEntry.Details is JournalTagEntryDetails tagDetails:
+                case JournalEntryType.TagUnassigned when journalEntry.Details is JournalTagEntryDetails tagDetails:
                 {
                     var tagValue = tagDetails.Tag?.Value;
                     if (string.IsNullOrEmpty(tagValue))
@@ -1544,7 +1554,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
                     return new JournalEntryViewModel("SmartTag", tagValue, string.Empty, false);
                 }
 
-                case JournalEntryType.TaggingCreated when journalEntry.Details is JournalTagEntryDetails tagDetails:
+                case JournalEntryType.TagAssigned when journalEntry.Details is JournalTagEntryDetails tagDetails:
                 {
                     var tagValue = tagDetails.Tag?.Value;
                     if (string.IsNullOrEmpty(tagValue))

@@ -18,18 +18,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
         protected string DefaultFallbackAppId => SpecialInAppReferenceProvider.DefaultRootInApp.InAppId;
 
         /// <summary>
-        /// Display classes not in either set get neither a one-column nor a two-column selector.
+        /// The compact display class (one allowed column) gets a one-column selector; the wider ones
+        /// (two or more allowed columns, see LayoutExtensions.GetAllowedColumnCount) a two-column selector.
         /// </summary>
         private readonly ISet<DisplayClass> _oneColumnClasses = new HashSet<DisplayClass>
         {
-            DisplayClass.COMPACT_LANDSCAPE,
-            DisplayClass.COMPACT_PORTRAIT
+            DisplayClass.Small
         };
 
         private readonly ISet<DisplayClass> _twoColumnClasses = new HashSet<DisplayClass>
         {
-            DisplayClass.WIDE_LANDSCAPE,
-            DisplayClass.WIDE_PORTRAIT
+            DisplayClass.Medium,
+            DisplayClass.Large,
+            DisplayClass.XLarge
         };
 
         public AppSelectorLayoutModifierBase(INavigationDecisionService navigationDecisionService, ISpecialInAppReferenceProvider specialInAppReferenceProvider)
@@ -120,11 +121,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
                 NavigationRequest navigationRequest = CreateNavigationRequest(sourceForm, defaultAppForGroup.InAppId,
                     navigationFlags |
                     (defaultAppForGroup.IsEmptyInApp ? NavigationFlags.ImplicitAppNavigation : NavigationFlags.None));
-                // The style is set only when a target form exists; an empty default app gets no
-                // toolbar menus.
+                // The style is set only when a target form exists; an empty default app keeps the
+                // default style (this version's FormStyle has no toolbar-menu variant).
                 if (defaultAppForGroup.IsEmptyInApp && navigationRequest.TargetForm != null)
                 {
-                    navigationRequest.TargetForm.Style = FormStyle.DS_NO_TOOLBAR_MENUS;
+                    navigationRequest.TargetForm.Style = FormStyle.Default;
                 }
 
                 return navigationRequest;
@@ -133,7 +134,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
             // Reached when the source form is null or its root widget is not an app selector with
             // a group. The request is always flagged implicit.
             NavigationRequest fallbackRequest = CreateNavigationRequest(sourceForm, "smartdesign.appselection.none", NavigationFlags.ImplicitAppNavigation);
-            fallbackRequest.TargetForm.Style = FormStyle.DS_NO_TOOLBAR_MENUS;
+            fallbackRequest.TargetForm.Style = FormStyle.Default;
             return fallbackRequest;
         }
 

@@ -51,9 +51,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
                 MergeAppSelector(historyManipulator);
             }
 
-            // Each tab is committed once, after all of its frames are rewritten, as an
-            // initializing navigation.
-            historyManipulator.Commit(NavigationDirection.Initialize, false, layoutInfo);
+            // Each tab is committed once, after all of its frames are rewritten, as a replacing
+            // navigation without animation.
+            historyManipulator.Commit(NavigationDirection.Replace, false, layoutInfo);
         }
 
         private void SeparateAppSelectors(IHistoryManipulator historyManipulator)

@@ -149,7 +149,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
             LayoutInfo layoutInfo,
             NavigationRequest startingAppNavigationRequest)
         {
-            var clearTarget = startingAppNavigationRequest.Intent.PagesToKeep == PagesToKeep.None;
+            var clearTarget = startingAppNavigationRequest.Intent.PagesToKeep == 0;
             var isRootGroupSelector = this.IsRootGroupSelectorNavigation(startingAppNavigationRequest);
             var hasSourcePagesSelected = tab.CurrentFrame.SourceNavigationFlags.HasFlag(NavigationFlags.PagesSelected);
 

@@ -81,14 +81,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Layout.Modifier
 			}
 
 			// With two or more columns, the App Selector counts as main only when the right column
-			// was opened as a frame, not drilled into from an app.
+			// was opened as an app (an in-app's initial navigation), not drilled into from an app.
 			IFormContainer rightColumnContainer = frame.GetFormContainer(1);
 			if (rightColumnContainer == null)
 			{
 				return false;
 			}
 
-			return rightColumnContainer.SourceNavigationFlags.HasFlag(NavigationFlags.OpenFrame);
+			return rightColumnContainer.SourceNavigationFlags.HasFlag(NavigationFlags.AppNavigation);
 		}
 
 		private TabCaption ResolveDisplayedTabCaption(IHistoryStack tabHistory)

@@ -4,10 +4,10 @@ using System.Threading.Tasks;
 using VelreRa.Extensions;
 using VelreRa.Logging;
 using LorleRix.DomainEntity;
-using LorleRix.Backend.Interface;
+using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Document;
 using DorvaLin.Core.DSL.ViewModel.Service;
-using DorvaLin.Core.DSL.ViewModel.Service.ImageLoading;
+using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Common.Threading;
@@ -22,7 +22,9 @@ using DorvaLin.Core.Base.Setting;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Feature;
-using DorvaLin.Core.Storage.LocalFileStorage;
+using DorvaLin.Core.Storage.Files.Document;
+using DorvaLin.Core.Base.Utils;
+using FileDownloadState = DorvaLin.Core.Storage.Files.Document.DocumentFileDownloadState;
 using DorvaLin.Core.Storage.Common;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
@@ -40,7 +42,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
       private readonly IDocumentFileEditStrategy _documentFileEditStrategy;
       private readonly IFeatureSet _featureSet;
       private readonly ITaskExecutor _taskExecutor;
-      private readonly IImageLoaderProvider _imageLoaderProvider;
+      private readonly IImageProviders _imageProviders;
+      private readonly IMainThreadDispatcher _mainThreadDispatcher;
       /// <summary>
       /// Guards open, edit and save so that only one of them runs at a time. Callers use
       /// WaitAsync(0), so a tap made while another action is running is dropped rather than queued.
@@ -87,17 +90,20 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
 
             // The lock is recorded only as the checkout user's description text. Ownership is
             // decided by comparing it with the current user's display name, ignoring case.
-            return CheckoutUser.Equals(_session.CurrentUser.DisplayName, StringComparison.OrdinalIgnoreCase)
+            return CheckoutUser.Equals(_session.Owner.DisplayName, StringComparison.OrdinalIgnoreCase)
                ? FileLockState.LockedByCurrentUser : FileLockState.LockedByOtherUser;
          }
       }
       private bool IsDownloading => (ReadOnlyFileDownloadState == FileDownloadState.Downloading)
          || (CheckedOutFileDownloadState == FileDownloadState.Downloading);
       private bool IsUploading => CheckedOutFileDownloadState == FileDownloadState.Uploading;
-      private ICoreDataObject CoreDataObject => (_context.Primary as IContextItemWithDataObject)?.DataObject;
-      private bool IsFavorite => ((IFavorizableObject)CoreDataObject).IsFavorite;
+      private ICoreDataObject CoreDataObject => _context.TryGetPrimary(out IContextItemWithDataObject item) ? item.DataObject : null;
+      // A record's favourite flag and GGUID are read from the record itself: no ICoreDataObject is an
+      // IFavorizableObject, so the former casts threw InvalidCastException here and below.
+      private bool IsFavorite => CoreDataObject.WrappedDataObject.IsFavorite;
 
-      public DocumentActions Actions { get; } = new DocumentActions();
+      public DocumentActions Actions { get; }
+      public bool IsGroup => BaseDefinition is IDocumentActionGroupDefinition;
       public string Title => _keywordField?.GetValue<string>() ?? string.Empty;
       public string Description
       {
@@ -142,7 +148,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
          IDocumentFileService documentFileService, IDataObjectRepository dataObjectRepository, ISession session,
          ICoreDataObjectFactory coreDataObjectFactory, IDeviceInfoProvider deviceInfoProvider, ISettings settings,
          IDocumentFileEditStrategy documentFileEditStrategy, IFeatureSet featureSet, ITaskExecutor taskExecutor,
-         IImageLoaderProvider imageLoaderProvider)
+         IImageProviders imageProviders, IMainThreadDispatcher mainThreadDispatcher)
       {
          _systemServices = systemServices;
          _windowManager = windowManager;
@@ -155,7 +161,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
          _documentFileEditStrategy = documentFileEditStrategy;
          _featureSet = featureSet;
          _taskExecutor = taskExecutor;
-         _imageLoaderProvider = imageLoaderProvider;
+         _imageProviders = imageProviders;
+         _mainThreadDispatcher = mainThreadDispatcher;
+         Actions = new DocumentActions(mainThreadDispatcher);
          _cancellationTokenSource = new CancellationTokenSource();
       }
 
@@ -199,7 +207,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
 
       private async Task HandleDocumentActionGroupParameters()
       {
-         var documentAction = OwnerForm?.Parameters.GetCustomParameter<DocumentActionGroupParameter>()?.DocumentAction;
+         var documentAction = OwnerForm?.Parameters.GetParameter<DocumentActionGroupParameter>()?.DocumentAction;
          if (!documentAction.HasValue)
             return;
 
@@ -209,18 +217,18 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
                // An already downloaded file is opened directly. Downloading is the fallback, and
                // if neither action is visible the user gets an error.
                if (_actionOpen.Visibility)
-                  await _actionOpen.TapCommand.ExecuteAsync();
+                  await _actionOpen.TapCommand.ExecuteAsync(null);
                else if (_actionDownloadAndOpen.Visibility)
-                  await _actionDownloadAndOpen.TapCommand.ExecuteAsync();
+                  await _actionDownloadAndOpen.TapCommand.ExecuteAsync(null);
                else
                   await _windowManager.ShowDialogAsync(Strings.ErrorTitle, Strings.ErrorMessageUnknownError);
                break;
 
             case DocumentAction.Edit:
                if (_actionEdit.Visibility)
-                  await _actionEdit.TapCommand.ExecuteAsync();
+                  await _actionEdit.TapCommand.ExecuteAsync(null);
                else if (_actionDownloadAndEdit.Visibility)
-                  await _actionDownloadAndEdit.TapCommand.ExecuteAsync();
+                  await _actionDownloadAndEdit.TapCommand.ExecuteAsync(null);
                else
                   await _windowManager.ShowDialogAsync(Strings.ErrorTitle, Strings.ErrorMessageUnknownError);
                break;
@@ -258,7 +266,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
       {
          try
          {
-            return await _dataObjectRepository.GetAsync(CoreDataObject.ObjectType, ((IFavorizableObject)CoreDataObject).GGUID, new DataLoadingOptions().WithCachedLoading(false));
+            return await _dataObjectRepository.GetAsync(CoreDataObject.ObjectType, CoreDataObject.GGUID, new DataLoadingOptions().WithCachedLoading(false));
          }
          catch (Exception)
          {
@@ -284,7 +292,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
          _keywordField = CoreDataObject[(FieldName)"KEYWORD"];
          _keywordField.ValueChanged += KeywordFieldChanged;
 
-         Icon = _imageLoaderProvider.ListIconLoader.GetDataObjectIcon(CoreDataObject);
+         Icon = _imageProviders.GetIconImage(CoreDataObject.GenerateSummary().Icon, IconImageOptions.Default);
 
          OnPropertyChanged(nameof(Title));
       }
@@ -317,7 +325,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
          if (documentFile == null || !documentFile.IsArchiveFile || !documentFile.FileSize.HasValue)
             return string.Empty;
 
-         return $"{documentFile.FileType}, {documentFile.FileSize.Value.FormatFileSizeAsHumanReadable()}";
+         return $"{documentFile.FileType}, {FileUtils.FormatFileSize(documentFile.FileSize.Value, _deviceInfoProvider.FormatCulture)}";
       }
 
       private async Task ReloadOwnerForm()
@@ -535,7 +543,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
 
       private async Task UpdateCommentField()
       {
-         var dataObject = _coreDataObjectFactory.CreateCoreDataObjectForEditing(CoreDataObject);
+         var dataObject = _coreDataObjectFactory.CloneForEditing(CoreDataObject);
          dataObject[FieldNames.Document.Comment].SetValue(Strings.DocumentActionAutomaticEditComment);
 
          await _dataObjectRepository.UpdateAsync(dataObject);
@@ -545,7 +553,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
       {
          // Discarding uses the record's GGUID together with the local copy. The form is then
          // reloaded so the lock field reflects the change.
-         await _documentFileService.DiscardEdit(((IFavorizableObject)CoreDataObject).GGUID, _checkedOutFile);
+         await _documentFileService.DiscardEdit(CoreDataObject.GGUID, _checkedOutFile);
 
          await ReloadOwnerForm();
          await UpdateActionStates();
@@ -583,7 +591,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
       {
          // Every action starts hidden, and UpdateActionStates alone decides what is shown. Actions
          // created without a function get a command around null.
-         var documentActionViewModel = new DocumentActionViewModel(title, new AsyncCommand(tapFunction), new AsyncCommand(longTapFunction)) { Visibility = false };
+         var documentActionViewModel = new DocumentActionViewModel(title, new AsyncCommand(tapFunction), _mainThreadDispatcher, new AsyncCommand(longTapFunction)) { Visibility = false };
          Actions.Add(documentActionViewModel);
          return documentActionViewModel;
       }

@@ -71,7 +71,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Document
             // before the Actions binding below is applied.
             _layoutableContainerView = FindViewById<LayoutableContainerView>(Resource.Id.DocumentActionViewContainer);
 
-            var bindingSet = this.CreateBindingSet<DocumentActionGroupView, DocumentActionsViewModel>();
+            var bindingSet = this.CreateBindingSet<DocumentActionGroupView, DocumentActionGroupViewModel>();
             bindingSet.Bind(titleTextView).For(t => t.Text).To(vm => vm.Title).OneWay();
             bindingSet.Bind(descriptionTextView).For(t => t.Text).To(vm => vm.Description).OneWay();
 

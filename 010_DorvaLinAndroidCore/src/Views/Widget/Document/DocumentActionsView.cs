@@ -61,7 +61,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Document
         {
             BindingContext = new MvxAndroidBindingContext(Context, this, viewModel);
 
-            var bindingSet = this.CreateBindingSet<DocumentActionsView, DocumentActionsViewModel>();
+            var bindingSet = this.CreateBindingSet<DocumentActionsView, DocumentActionGroupViewModel>();
             // Applying this binding calls the DocumentActions setter, which builds the child
             // buttons.
             bindingSet.Bind(this).For(v => v.DocumentActions).To(vm => vm.Actions);

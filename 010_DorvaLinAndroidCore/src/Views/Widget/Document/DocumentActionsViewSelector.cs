@@ -8,15 +8,15 @@ using DorvaLin.Core.Framework.Widget.View;
 namespace DorvaLin.Android.Core.Views.Widget.Document
 {
     /// <summary>
-    /// Picks the view for DocumentActionsViewModel at runtime, because one view model has two
+    /// Picks the view for DocumentActionGroupViewModel at runtime, because one view model has two
     /// layouts.
     /// </summary>
-    [WidgetViewTypeSelector(typeof(DocumentActionsViewModel), FormState.Read, FormStyle.Default)]
+    [WidgetViewTypeSelector(typeof(DocumentActionGroupViewModel), FormState.Read, FormStyle.Default)]
     public class DocumentActionsViewSelector : IWidgetViewTypeSelector
     {
         public Type SelectViewType(WidgetViewModel widgetViewModel)
         {
-            var viewModel = widgetViewModel as DocumentActionsViewModel;
+            var viewModel = widgetViewModel as DocumentActionGroupViewModel;
             if (viewModel == null)
             {
                 // Returns null for any other view model type and leaves no view type chosen.

@@ -157,7 +157,16 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
 			var vm = BindingContext?.DataContext as IHtmlFrameViewModel;
 			if (vm != null)
 			{
-				vm.Content = content;
+				// The view model holds the contents attached to it: this view's content is attached, and
+				// detached again (null) when the view goes.
+				if (content != null)
+				{
+					vm.AttachContentCommand.Execute(content);
+				}
+				else
+				{
+					vm.DetachContentCommand.Execute(Content);
+				}
 			}
 		}
 
@@ -170,8 +179,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
 		{
 			// After Unload the client is gone, so Notifiers returns null and a later SetBindings
 			// binds to a null client.
-			Content = null;
 			UpdateContentObject(null);
+			Content = null;
 			SetWebViewClient(null);
 			_webViewClient?.Dispose();
 			_webViewClient = null;

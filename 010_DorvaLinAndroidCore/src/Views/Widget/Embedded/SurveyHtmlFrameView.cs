@@ -62,7 +62,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
 			string jsVal = string.Format("{0:D4}-{1:D2}-{2:D2}", eventArgs.Year, eventArgs.Month + 1, eventArgs.DayOfMonth);
 			Content?.ExecuteJavaScript($@"
                 window.activeDatePicker.value = '{jsVal}';
-                window.activeDatePicker.dispatchEvent(new Event('change'));", HtmlFrameContentExecutionTime.AfterPageFinished);
+                window.activeDatePicker.dispatchEvent(new Event('change'));", HtmlFrameContentExecutionTime.AfterLoaded);
 		}
 
 		private void ShowSelector(int selectedIndex, JSONArray labelsArray)
@@ -90,7 +90,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
 
 			Content?.ExecuteJavaScript($@"
                 window.activeSelector.value = window.activeSelector.options[{eventArgs.Which}].value;
-                window.activeSelector.dispatchEvent(new Event('change'));", HtmlFrameContentExecutionTime.AfterPageFinished);
+                window.activeSelector.dispatchEvent(new Event('change'));", HtmlFrameContentExecutionTime.AfterLoaded);
 		}
 
 		private void OnSelectorNegativeButtonSelected(object sender, DialogClickEventArgs eventArgs)
@@ -205,14 +205,14 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
 			public override void OnPageFinished(WebView view, string url)
 			{
 				// Injected before the base notifies that the page finished, with the
-				// WhilePageIsLoading timing so it is not held back.
+				// Immediately timing so it is not held back.
 				InjectDialogReplacerScript();
 				base.OnPageFinished(view, url);
 			}
 
 			private void InjectDialogReplacerScript()
 			{
-				Content?.ExecuteJavaScript(JS_DIALOGREPLACER, HtmlFrameContentExecutionTime.WhilePageIsLoading);
+				Content?.ExecuteJavaScript(JS_DIALOGREPLACER, HtmlFrameContentExecutionTime.Immediately);
 			}
 		}
 	}

@@ -143,8 +143,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
             bindingSet.Bind(this).For(view => view.LazyApiInitializationAvailable).To(vm => vm.LazyApiInitializationAvailable).OneTime();
             bindingSet.Bind(this).For(view => view.LazyApiInitializerObjectName).To(vm => vm.LazyApiInitializerObjectName).OneTime();
             bindingSet.Bind(this).For(view => view.WebAppApi).To(vm => vm.WebAppApi).OneTime();
-            bindingSet.Bind(this).For(view => view.RequestHeaders).To(vm => vm.RequestHeaders).OneWay();
-            bindingSet.Bind(this).For(view => view.Cookies).To(vm => vm.Cookies).OneWay();
+            // RequestHeaders and Cookies stay unbound: this version's web app view models (IWebAppHostViewModel) hand
+            // none; the hosting session's proxy adds the backend's headers to the web app's requests.
             bindingSet.Bind(this).For(view => view.WebViewUrl).To(vm => vm.Url);
             bindingSet.Bind(this).For(view => view.Visibility).To(vm => vm.Visibility).WithConversion("Visibility", null).OneWay();
             bindingSet.Bind(this).For(view => view.ContentHidden).To(vm => vm.ContentHidden).OneWay();
@@ -256,7 +256,15 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
             var viewModel = BindingContext?.DataContext as IWebAppHostViewModel;
             if (viewModel != null)
             {
-                viewModel.Content = content;
+                // This view's content is attached to the view model, and detached again (null) when the view goes.
+                if (content != null)
+                {
+                    viewModel.AttachContentCommand.Execute(content);
+                }
+                else
+                {
+                    viewModel.DetachContentCommand.Execute(_content);
+                }
             }
         }
 
@@ -304,8 +312,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
         {
             UnregisterWebObjects();
 
-            _content = null;
             UpdateContentObject(null);
+            _content = null;
 
             SetWebViewClient(null);
             _webViewClient?.Dispose();

@@ -12,6 +12,7 @@ using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Core.DSL.ViewModel.Widget;
 using DorvaLin.Core.DSL.ViewModel.Widget.Layout;
 using DorvaLin.Core.DSL.ViewModel.Widget.Search.PicassoSearch;
+using DorvaLin.Core.DSL.ViewModel.Widget.Summary;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.Container;
 using DorvaLin.Core.Framework.Widget.View;
@@ -32,6 +33,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout
     [WidgetViewFor(typeof(SuggestedRecordsViewModel))]
     [WidgetViewFor(typeof(PicassoSearchLayoutViewModel))]
     [WidgetViewFor(typeof(SimpleLayoutableContainerViewModel))]
+    [WidgetViewFor(typeof(RecordSummaryViewModel))]
     public class LayoutableContainerWidgetView : LayoutableContainerView, IBindingOwnerWidgetView, IFullSizeRootWidgetView, IRootAwareWidgetView<Size>
     {
         /// <summary>

@@ -62,9 +62,9 @@ namespace DorvaLin.Android.Core.Views.Widget.Search
 
             // Two-way, so typing updates SearchTerm and clearing SearchTerm in the view model
             // clears the box.
-            bindingSet.Bind<EditText>(_searchBox.EditText).For(t => t.Text).To(vm => vm.SearchTerm).TwoWay();
-            bindingSet.Bind<EditText>(_searchBox.EditText).For(t => t.Hint).To(vm => vm.SearchPlaceHolderText).OneWay();
-            bindingSet.Bind<SearchEditText>(_searchBox).For("Search").To(vm => vm.ExecuteSearchCommand);
+            bindingSet.Bind<EditText>(_searchBox.EditText).For(t => t.Text).To(vm => vm.SearchField.SearchTerm).TwoWay();
+            bindingSet.Bind<EditText>(_searchBox.EditText).For(t => t.Hint).To(vm => vm.SearchField.Placeholder).OneWay();
+            bindingSet.Bind<SearchEditText>(_searchBox).For("Search").To(vm => vm.SearchField.ExecuteSearchCommand);
             bindingSet.Bind<ImageButton>(_searchBox.ClearSearchButton).For("Click").To(vm => vm.ClearSearchCommand);
 
             // The same AccessibilityId gets a different suffix per control, so the text field and
@@ -74,7 +74,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Search
 
             bindingSet.Bind<ListMessageView>(_messageView).For(view => view.Message).To(vm => vm.Message).OneWay();
 
-            bindingSet.Bind<View>(_spacer).For(v=>v.Visibility).To(vm=>vm.IsSearchResultVisible).WithConversion("Visibility");
+            bindingSet.Bind<View>(_spacer).For(v=>v.Visibility).To(vm=>vm.SearchField.HasActiveOrEmptySearch).WithConversion("Visibility");
 
             bindingSet.Bind<LinkButtonWithArrow>(_displayAllButton).For(t => t.Text).To(vm => vm.DisplayAllButtonLabel);
             bindingSet.Bind<LinkButtonWithArrow>(_displayAllButton).For(v => v.Visibility).To(vm => vm.DisplayAllCommandVisible).WithConversion("Visibility");

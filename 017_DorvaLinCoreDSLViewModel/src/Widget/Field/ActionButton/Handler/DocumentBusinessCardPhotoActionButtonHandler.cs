@@ -23,7 +23,7 @@ using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Initializer;
 using DorvaLin.Core.Framework.Data.ValueType;
 using DorvaLin.Core.Framework.Layout.Dialog;
-using DorvaLin.Core.Storage.LocalFileStorage;
+using DorvaLin.Core.Storage.Files;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton.Handler {
     /// <summary>
