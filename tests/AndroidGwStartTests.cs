@@ -24,7 +24,7 @@ namespace DorvaLin.Tests
 
         /// <summary>
         /// A fresh install opens the login; a user who logs in without the ALLOWMOBILEAPPS privilege is refused
-        /// with the licence message, and logging out from that message leads back to the login.
+        /// with the licence message and offline use is disabled; logging out from that message leads back to the login.
         /// </summary>
         [Fact]
         public void TheAppStartsAtTheLoginAndRefusesAUserWithoutTheMobileAppsLicence()
@@ -39,7 +39,7 @@ namespace DorvaLin.Tests
             };
             // A fresh install: the app keeps its data under the user's data folder.
             start.Environment["HOME"] = data;
-            start.Environment["XDG_DATA_HOME"] = Path.Combine(data, ".local", "share");
+            start.Environment["XDG_DATA_HOME"] = Directory.CreateDirectory(Path.Combine(data, ".local", "share")).FullName;
             var output = new StringBuilder();
             using var host = Process.Start(start);
             host.OutputDataReceived += (sender, line) =>
@@ -64,6 +64,8 @@ namespace DorvaLin.Tests
                 Shows(host, output, "type #inputField.3 anna-secret");
                 Shows(host, output, "tap #loginButton", "#noSecurityButton");
                 Shows(host, output, "tap #noSecurityButton", "== AppActivity", "-- dialog: ", Strings.ErrorMessageLoginNoMobileAppsLicense);
+                // The refused session leaves no offline data in use (the app's log, in its data folder, says so).
+                Assert.Contains("OfflineManager Offline has been disabled.", File.ReadAllText(Directory.GetFiles(data, "app.log", SearchOption.AllDirectories)[0]));
                 Shows(host, output, "tap " + Strings.LogoutButtonLabel, "-- dialog: " + Strings.LogoutButtonLabel, "Anna Berger");
                 Shows(host, output, "tap " + Strings.DialogYesButtonText, "== LoginActivity", Strings.LoginFragmentTypeSelectionLogonData);
             }
