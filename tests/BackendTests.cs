@@ -6,6 +6,9 @@ using System.Net.Http;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using DorvaLin.Core.DSL.Model;
+using DorvaLin.Core.Framework.Initialization;
+using DorvaLin.CrossApp.gW.Configuration;
 using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;
 using LorleRix.Backend.Http;
@@ -364,15 +367,21 @@ namespace DorvaLin.Tests
             public string GetPath(RestApi restApi) => restApi == RestApi.Default ? "/genesisrest.svc/" : null;
         }
 
-        [Fact]
-        public async Task Gw_backend_runs_the_first_calls_of_the_login_path_and_the_user_lacks_the_mobile_licence()
+        // GwBackend on a backend session signed in to the replacement as the user, as the app's login sets it up.
+        private (BackendSession Session, ServerFeatureSet Features, IOnlineBackend Backend) Connect(string user, string password)
         {
             var backendSession = new BackendSession(new HttpSessionFactory(new ManagedHttpExecutorFactory()),
                 new RestSessionFactory(new StaticProductKeyProvider("GENERAL", "DEVICE", "2.1")));
-            var controller = new ServerController(_server.ServerAddress, new BasicAuthentication("ben", "ben-secret"));
+            var controller = new ServerController(_server.ServerAddress, new BasicAuthentication(user, password));
             backendSession.Setup(controller, controller);
             var serverFeatureSet = new ServerFeatureSet(new GwServerConfiguration(), backendSession);
-            IOnlineBackend backend = new GwBackend(backendSession, null, null, null, null, serverFeatureSet, null, null);
+            return (backendSession, serverFeatureSet, new GwBackend(backendSession, null, null, null, null, serverFeatureSet, null, null));
+        }
+
+        [Fact]
+        public async Task Gw_backend_runs_the_first_calls_of_the_login_path_and_the_user_lacks_the_mobile_licence()
+        {
+            var (backendSession, _, backend) = Connect("ben", "ben-secret");
 
             await backend.CheckLogin();
             var version = await backend.GetServerVersionInformation();
@@ -385,6 +394,32 @@ namespace DorvaLin.Tests
             Assert.Equal("EUR", generalSettings.CurrencySetting.CurrencyCode);
             Assert.Contains("CHANGEPASSWORD", user.PrivilegedOperations);
             Assert.False(user.AllowMobileApps);
+        }
+
+        /// <summary>
+        /// The types get the server's metadata together with the appointments' sync info and the address fields
+        /// that contact persons share with their organisation (both only logged when they fail).
+        /// </summary>
+        [Fact]
+        public async Task Metadata_at_login_gives_appointments_their_sync_info_and_addresses_the_fields_contacts_share()
+        {
+            var (backendSession, serverFeatureSet, backend) = Connect("anna", "anna-secret");
+            await backend.CheckLogin();
+            backendSession.Metadata.ServerVersion = await backend.GetServerVersionInformation();
+
+            var repository = new ObjectTypeDefinitionRepository();
+            repository.ConfigureStubObjectTypeDefinitions(new[] { ObjectTypeNames.Address, ObjectTypeNames.Appointment });
+            await new MetadataInitializer(repository, backend, serverFeatureSet, backendSession, new GwObjectTypeNameConfiguration(null)).InitializeAsync();
+
+            var appointment = repository.ResolveByObjectTypeName(ObjectTypeNames.Appointment);
+            Assert.NotNull(appointment.SyncInfo);
+            Assert.Equal(ObjectTypeNames.Appointment, appointment.SyncInfo.DataObjectType);
+            Assert.False(string.IsNullOrEmpty(appointment.SyncInfo.ETag));
+            var address = repository.ResolveByObjectTypeName(ObjectTypeNames.Address);
+            Assert.NotNull(address.Fields[(FieldName)"TOWN"].AddressFieldRelation);
+            Assert.True(address.Fields[(FieldName)"TOWN"].AddressFieldRelation.Synchronized);
+            Assert.False(address.Fields[(FieldName)"TOWN"].AddressFieldRelation.EditableForContacts);
+            Assert.Null(address.Fields[(FieldName)"NAME"].AddressFieldRelation);
         }
     }
 }
