@@ -75,6 +75,14 @@ namespace DorvaLin.Tests
             Assert.NotNull(IOC.Construct<DorvaLin.Core.DSL.ViewModel.Widget.Embedded.WebAppFrameViewModel>());
             Assert.NotNull(IOC.Construct<DorvaLin.Core.DSL.ViewModel.Command.Handler.OfflineUnmarkCommandHandler>());
             Assert.NotNull(IOC.Construct<DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton.Handler.DocumentBusinessCardPhotoActionButtonHandler>());
+            // The contact persons and parents widgets as WidgetViewModelFactory builds them (record images through this version's
+            // IImageProviders); the user field's selector as UserFieldViewModel builds it, with the field's parameters.
+            Assert.NotNull(IOC.Construct<DorvaLin.Core.DSL.ViewModel.Widget.ContactPersonList.ContactPersonsListViewModel>());
+            Assert.NotNull(IOC.Construct<DorvaLin.Core.DSL.ViewModel.Widget.Parents.PrimaryLinkedParentsListViewModel>());
+            Assert.NotNull(IOC.Construct<DorvaLin.Core.DSL.ViewModel.Widget.Parents.LinkHierarchyViewModel>());
+            var selectorParameters = new DorvaLin.Core.DSL.ViewModel.Widget.Internal.UserSelector.UserSelectorViewModel.UserSelectorParameters(null, null, new[] { 1 }, null, userId => { });
+            Assert.NotNull(IOC.Resolve<DorvaLin.Core.Framework.Common.Pluggable.AppConstruct.IAppConstructFactory>().Create<DorvaLin.Core.Framework.Widget.WidgetViewModel,
+                DorvaLin.Core.DSL.ViewModel.Widget.Internal.UserSelector.UserSelectorViewModel, DorvaLin.Core.DSL.ViewModel.Widget.Internal.UserSelector.UserSelectorViewModel.UserSelectorParameters>(selectorParameters));
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using DorvaLin.Core.DSL.Model.Data;
-using DorvaLin.Core.DSL.ViewModel.Service.ImageLoading;
+using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Widget.List;
+using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Summaries;
 
@@ -10,12 +11,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.ContactPersonList
     {
         public override bool IsNavigatable => true;
 
-        public ContactPersonsListItemViewModel(ICoreDataObject dataObject, SummaryConfiguration summaryConfiguration, IImageLoaderProvider imageLoaderProvider)
+        public ContactPersonsListItemViewModel(ICoreDataObject dataObject, SummaryConfiguration summaryConfiguration, IImageProviders imageProviders)
             : base(dataObject, summaryConfiguration, null, true)
         {
-            // Every entry gets the same fixed user icon, loaded through the address image loader
-            // and keyed by the record's GGUID.
-            Icon = imageLoaderProvider.AddressImageLoader.CreateListImage(dataObject.GGUID, "permissionowner_user");
+            // Every entry gets the address photo keyed by the record's GGUID, with the same fixed
+            // user icon as fallback.
+            var imageBuilder = new CrossImageBuilder();
+            imageProviders.AddressImages.AddListImageToBuilder(imageBuilder, dataObject.GGUID);
+            Icon = imageBuilder.AddImageResource("permissionowner_user").Build();
         }
     }
 }

@@ -327,6 +327,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField
     {
       UpdateVisibilityOfTargetViewer();
       UpdateVisibilityOfWidgetsToHide();
+      OnPropertyChanged(nameof (HasActiveOrEmptySearch));
     }
 
     private void UpdateVisibilityOfTargetViewer()
