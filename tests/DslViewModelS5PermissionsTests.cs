@@ -170,7 +170,8 @@ namespace DorvaLin.Tests
 
     /// <summary>
     /// TortaVel's participant list (TortaVelPermissionWidgetViewModelFactory builds it for appointments): a chosen user becomes a
-    /// participant - the PARTICIPANT role, no access level of its own - which the participant list handles and the owner lists don't.
+    /// participant - the PARTICIPANT role - which the participant list handles and the owner lists don't (its access right:
+    /// DslViewModelS6GuessesTests).
     /// </summary>
     public class DslViewModelS5TortaVelParticipantsTests
     {
@@ -188,7 +189,6 @@ namespace DorvaLin.Tests
 
             Assert.Equal(user.GGUID, permission.RightOwnerGguid);
             Assert.True(permission.HasRole("PARTICIPANT"));
-            Assert.Equal(Permission.Right.Undefinded, permission.AccessRight);
             Assert.True(participants.IsHandledByMe(permission));
             Assert.False(decision.IsPermissionOwner(permission));
         }

@@ -107,16 +107,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         }
 
         /// <summary>
-        /// Participants added here always get the participant role and no access level of their own
-        /// (Undefinded: the role, not a right, makes them participants), whatever the access right
-        /// given to the base class.
+        /// Participants added here always get the participant role and full access (as every
+        /// participant this version creates: invitations, new calendar appointments, the creator),
+        /// whatever the access right given to the base class.
         /// </summary>
         public override Permission CreatePermissionFor(PermissionsItemViewModelBase permissionSelectorItemViewModel)
         {
             return new Permission()
             {
                 RightOwnerGguid = permissionSelectorItemViewModel.Object.GGUID,
-                AccessRight = Permission.Right.Undefinded,
+                AccessRight = Permission.Right.Full,
                 Role = TortaVelPermissionDecision.ParticipantRole.ToTag()
             };
         }
