@@ -98,8 +98,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
          || (CheckedOutFileDownloadState == FileDownloadState.Downloading);
       private bool IsUploading => CheckedOutFileDownloadState == FileDownloadState.Uploading;
       private ICoreDataObject CoreDataObject => _context.TryGetPrimary(out IContextItemWithDataObject item) ? item.DataObject : null;
-      // A record's favourite flag and GGUID are read from the record itself: no ICoreDataObject is an
-      // IFavorizableObject, so the former casts threw InvalidCastException here and below.
+      // The favourite flag is kept on the wrapped record (DataObjectFavorizer sets it there).
       private bool IsFavorite => CoreDataObject.WrappedDataObject.IsFavorite;
 
       public DocumentActions Actions { get; }
