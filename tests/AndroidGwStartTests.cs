@@ -35,11 +35,9 @@ namespace DorvaLin.Tests
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 UseShellExecute = false,
-                WorkingDirectory = data,
             };
             // A fresh install: the app keeps its data under the user's data folder.
-            start.Environment["HOME"] = data;
-            start.Environment["XDG_DATA_HOME"] = Directory.CreateDirectory(Path.Combine(data, ".local", "share")).FullName;
+            start.Environment["XDG_DATA_HOME"] = data;
             var output = new StringBuilder();
             using var host = Process.Start(start);
             host.OutputDataReceived += (sender, line) =>

@@ -170,8 +170,9 @@ namespace DorvaLin.Tests
 
     /// <summary>
     /// TortaVel's participant list (TortaVelPermissionWidgetViewModelFactory builds it for appointments): a chosen user becomes a
-    /// participant - the PARTICIPANT role - which the participant list handles and the owner lists don't (its access right:
-    /// DslViewModelS6GuessesTests).
+    /// participant - the PARTICIPANT role with full access (the right the selector offered the owners for, and what every other
+    /// participant of this version gets), as the row sent to the server says - which the participant list handles and the
+    /// owner lists don't.
     /// </summary>
     public class DslViewModelS5TortaVelParticipantsTests
     {
@@ -191,6 +192,11 @@ namespace DorvaLin.Tests
             Assert.True(permission.HasRole("PARTICIPANT"));
             Assert.True(participants.IsHandledByMe(permission));
             Assert.False(decision.IsPermissionOwner(permission));
+
+            var row = Newtonsoft.Json.Linq.JObject.FromObject(permission);
+            Assert.Equal("PARTICIPANT", (string) row["ROLE"]);
+            Assert.Equal((int) DataObjectTypePermission.FULL_ACCESS, (int) row["ACCESSRIGHT"]);
+            Assert.Equal((int) participants.AccessRight.PermissionRight, (int) row["ACCESSRIGHT"]);
         }
     }
 }
