@@ -31,9 +31,9 @@ namespace DorvaLin.Tests
 
     internal static class TestRecords
     {
-        // A record factory over the given object type definitions and the empty parts above.
-        public static CoreDataObjectFactory Factory(ObjectTypeDefinitionRepository definitions) =>
-            new CoreDataObjectFactory(null, new NoHandlers(), definitions, null, new NoListeners(), null, null,
+        // A record factory over the given object type definitions and the empty parts above (or the given listeners).
+        public static CoreDataObjectFactory Factory(ObjectTypeDefinitionRepository definitions, ICoreDataObjectListenerCollectionFactory listeners = null) =>
+            new CoreDataObjectFactory(null, new NoHandlers(), definitions, null, listeners ?? new NoListeners(), null, null,
                 new NoSuggestions(), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
     }
 }

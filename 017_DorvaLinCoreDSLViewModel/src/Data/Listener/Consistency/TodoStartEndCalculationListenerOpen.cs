@@ -23,8 +23,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency
 
 
         /// <summary>
-        /// A single rule keeps start, end and duration in step, with the allowed span capped at one
-        /// day.
+        /// A single rule keeps start, end and duration in step; a date that the other one passes is put
+        /// one day away from it.
         /// </summary>
         protected override IEnumerable<IConsistencyRule> CreateRules(
                 IObjectTypeDefinition objectTypeDefinition)
