@@ -70,7 +70,7 @@ namespace DorvaLin.Tests
 
     public class DslViewModelCommandHandlerTests
     {
-        private class ViewModelAssemblyRepository : IAssemblyRepository
+        internal class ViewModelAssemblyRepository : IAssemblyRepository
         {
             public Assembly CrossCoreAssembly => null;
             public Assembly CrossProductAssembly => null;

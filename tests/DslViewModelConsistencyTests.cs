@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
-using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Data.Listener.Consistency;
@@ -22,15 +20,6 @@ namespace DorvaLin.Tests
     /// </summary>
     public class DslViewModelConsistencyStartEndDurationTests
     {
-        private class ViewModelAssemblyRepository : IAssemblyRepository
-        {
-            public Assembly CrossCoreAssembly => null;
-            public Assembly CrossProductAssembly => null;
-            public Assembly PlatformCoreAssembly => null;
-            public Assembly PlatformProductAssembly => null;
-            public Assembly[] AppConstructAssemblies => new[] { typeof(ConsistencyRuleListener).Assembly };
-        }
-
         /// <summary>Builds a listener with the duration converter and its other services left null.</summary>
         private class DurationConverterAppConstructFactory : IAppConstructFactory
         {
@@ -51,7 +40,7 @@ namespace DorvaLin.Tests
         private class ConsistencyListeners : ICoreDataObjectListenerCollectionFactory
         {
             private readonly CoreDataObjectListenerCollectionFactory _listeners = new CoreDataObjectListenerCollectionFactory(
-                new AppConstructTypeResolver(new ViewModelAssemblyRepository(), new GwServerConfiguration()), new DurationConverterAppConstructFactory());
+                new AppConstructTypeResolver(new DslViewModelCommandHandlerTests.ViewModelAssemblyRepository(), new GwServerConfiguration()), new DurationConverterAppConstructFactory());
 
             public System.Collections.Generic.IReadOnlyCollection<ICoreDataObjectListener> Create(ObjectTypeName objectTypeName, bool editingObject)
                 => _listeners.Create(objectTypeName, editingObject).OfType<ConsistencyRuleListener>().ToArray();
