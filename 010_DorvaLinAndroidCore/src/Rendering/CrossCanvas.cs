@@ -91,7 +91,7 @@ namespace DorvaLin.Android.Core.Rendering
 				return;
 			}
 
-			// One pixel wide, without anti-aliasing (as a hairline pen in GetPenPaint).
+			// One pixel wide, as a hairline pen in GetPenPaint, but without anti-aliasing.
 			var paint = new Paint
 			{
 				Color = color.ToAndroidColor(),
