@@ -7,6 +7,7 @@ using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Imaging;
 using DorvaLin.Core.Framework.Common.Pages;
 using DorvaLin.Core.Framework.Layout;
+using DorvaLin.Core.Framework.Navigation;
 using DorvaLin.CrossApp.Core.Lifecycle;
 using DorvaLin.CrossApp.Core.Login;
 using DorvaLin.CrossApp.Core.Services;
@@ -25,6 +26,8 @@ namespace DorvaLin.CrossApp.Core
         private readonly IHostedWindowManager _hostedWindowManager;
         private readonly IApplicationLifecycleService _applicationLifecycleService;
         private readonly ICustomizationsService _customizationsService;
+        private readonly IWindowManager _windowManager;
+        private readonly INavigationDecisionService _navigationDecisionService;
 
         private IWindow _window;
         private bool _progressVisible;
@@ -71,8 +74,10 @@ namespace DorvaLin.CrossApp.Core
 
         public bool IsSessionShown { get; private set; }
 
-        public AppViewModel(IWindowManager windowManager, IApplicationLifecycleService applicationLifecycleService, ICustomizationsService customizationsService)
+        public AppViewModel(IWindowManager windowManager, IApplicationLifecycleService applicationLifecycleService, ICustomizationsService customizationsService, INavigationDecisionService navigationDecisionService)
         {
+            _windowManager = windowManager;
+            _navigationDecisionService = navigationDecisionService;
             _applicationLifecycleService = applicationLifecycleService;
             _customizationsService = customizationsService;
 
@@ -113,7 +118,7 @@ namespace DorvaLin.CrossApp.Core
             var window = _hostedWindowManager.Setup(new WindowParameters());
             if (window.IsInitialized)
             {
-                _applicationLifecycleService.OnAppMainStarted();
+                OnWindowInitialized();
             }
             else
             {
@@ -121,7 +126,7 @@ namespace DorvaLin.CrossApp.Core
                 onWindowInitialized = (sender, args) =>
                 {
                     window.Initialized -= onWindowInitialized;
-                    _applicationLifecycleService.OnAppMainStarted();
+                    OnWindowInitialized();
                 };
                 window.Initialized += onWindowInitialized;
             }
@@ -152,6 +157,19 @@ namespace DorvaLin.CrossApp.Core
             }
 
             return finishReason;
+        }
+
+        /// <summary>
+        /// The main window opens at the startup target (the app selection) once it has its size.
+        /// </summary>
+        private void OnWindowInitialized()
+        {
+            if (_navigationDecisionService.StartupNavigationAvailable())
+            {
+                _windowManager.Navigate(_navigationDecisionService.CreateStartupNavigationRequest());
+            }
+
+            _applicationLifecycleService.OnAppMainStarted();
         }
 
         public Task FinishSessionAsync(AppSessionFinishReason reason)
