@@ -97,7 +97,18 @@ namespace DorvaLin.Android.Core
             // Registered just before Start, so suspend and resume tracking begins here. The first
             // resume never raises Resumed because _suspended starts false.
             RegisterActivityLifecycleCallbacks(this);
+            HandleAppConfig();
             CrossApplication.Start();
+        }
+
+        /// <summary>
+        /// Hands the managed app configuration (the MDM's restrictions) to the app, which presets the login with it; read
+        /// at the start and on each resume, so a configuration changed in the background is applied on return.
+        /// </summary>
+        private void HandleAppConfig()
+        {
+            var restrictions = ((global::Android.Content.RestrictionsManager)GetSystemService(RestrictionsService))?.ApplicationRestrictions;
+            CrossApplication.HandleAppConfigData(AppConfigDataConverter.FromBundle(restrictions) ?? new DorvaLin.CrossApp.Core.Services.AppConfig.AppConfigData());
         }
 
         /// <summary>
@@ -175,6 +186,10 @@ namespace DorvaLin.Android.Core
 
             // Null-conditional because this can run before OnCreate assigns CrossApplication.
             CrossApplication?.NotifyResumed();
+            if (CrossApplication != null)
+            {
+                HandleAppConfig();
+            }
         }
 
         /// <summary>

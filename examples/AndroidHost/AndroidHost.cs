@@ -53,9 +53,18 @@ namespace DorvaLin.AndroidHost
             }
         }
 
-        /// <summary>Creates the manifest's application, calls its OnCreate and starts the MAIN/LAUNCHER activity.</summary>
+        /// <summary>
+        /// Creates the manifest's application, calls its OnCreate and starts the MAIN/LAUNCHER activity; from then on it
+        /// shows the intents that go to the device's other apps.
+        /// </summary>
         public void Start()
         {
+            // The device's other apps (a browser, a viewer, ...) are the person at the host: the intent is shown.
+            OtherApps.Started = intent =>
+            {
+                Console.WriteLine("-> another app: " + intent.Action + " " + intent.Data);
+                return true;
+            };
             OnMain(() =>
             {
                 var type = JavaType((string)_application.Attribute(AndroidNs + "name"));

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Android.App;
 using Android.Content;
 
 namespace DorvaLin.AndroidHost
@@ -21,6 +22,7 @@ share FILE         share a file to the app (SEND)
 link URL           open a link (VIEW), e.g. gw-mobile://... or https://application.example/smartdesign/...
 push KEY=VALUE...  tap a push notification carrying these extras
 shortcut KEY=VALUE...  send the desktop shortcut broadcast with these extras
+pick FILE          the file that the next camera shot, photo or file pick, or barcode scan returns (once)
 show               show the current activity again
 quit               end";
 
@@ -98,6 +100,10 @@ quit               end";
                     break;
                 case "shortcut":
                     Deliver(host, Extras(new Intent(host.Package + ".DESKTOP_SHORTCUT"), words.Skip(1)));
+                    break;
+                case "pick":
+                    Report(File.Exists(rest), "no file " + rest);
+                    OtherApps.Picked = File.Exists(rest) ? Path.GetFullPath(rest) : OtherApps.Picked;
                     break;
                 case "show":
                     break;

@@ -26,6 +26,9 @@ namespace CrmServer
             _store = store;
         }
 
+        /// <summary>The user of a bearer token that the sign-in service gave, where the server has one.</summary>
+        public Func<string, CrmUser> BearerUser { get; set; }
+
         private sealed class Call
         {
             public HttpContext Context;
@@ -100,12 +103,16 @@ namespace CrmServer
         }
 
         /// <summary>
-        /// HTTP Basic credentials checked against the seeded users; a wrong name or password gives
-        /// no user.
+        /// HTTP Basic credentials checked against the seeded users, or a bearer token of the sign-in
+        /// service; a wrong name, password or token gives no user.
         /// </summary>
         private CrmUser Authenticate(HttpRequest request)
         {
             var header = request.Headers["Authorization"].ToString();
+            if (header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
+            {
+                return BearerUser?.Invoke(header.Substring(7).Trim());
+            }
             if (!header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
             {
                 return null;

@@ -11,7 +11,7 @@ namespace CrmServer
     {
         /// <summary>
         /// The application, not yet started. The seed file is "--seed PATH" when given, else
-        /// crm-seed.json beside the program.
+        /// crm-seed.json beside the program; "--identity on" adds the sign-in service.
         /// </summary>
         public static WebApplication Create(string[] args)
         {
@@ -24,9 +24,23 @@ namespace CrmServer
             builder.Logging.AddFilter("Microsoft.Hosting.Lifetime", LogLevel.Information);
 
             var seedPath = builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "crm-seed.json");
-            var api = new CrmApi(CrmStore.Load(seedPath));
+            var store = CrmStore.Load(seedPath);
+            var api = new CrmApi(store);
 
             var app = builder.Build();
+            // The sign-in service beside the REST API, where the server offers it ("--identity on").
+            if (builder.Configuration["identity"] == "on")
+            {
+                var identity = new IdentityProvider(store);
+                api.BearerUser = identity.UserOf;
+                app.Use(async (context, next) =>
+                {
+                    if (!await identity.HandleAsync(context))
+                    {
+                        await next(context);
+                    }
+                });
+            }
             app.Run(api.HandleAsync);
             return app;
         }

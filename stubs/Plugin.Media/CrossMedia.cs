@@ -1,4 +1,5 @@
-// Stand-in for Plugin.Media: this host has no camera or photo gallery; picking or taking a photo comes back cancelled (null).
+// Stand-in for Plugin.Media: the camera and the photo gallery are the host's (Android.App.OtherApps); picking or taking a
+// photo returns the file the host picked, once, and comes back cancelled (null) without one.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -61,23 +62,28 @@ namespace Plugin.Media
 
         private sealed class MediaImplementation : IMedia
         {
-            public bool IsCameraAvailable => false;
+            public bool IsCameraAvailable => true;
 
-            public bool IsPickPhotoSupported => false;
+            public bool IsPickPhotoSupported => true;
 
             public Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null)
             {
-                return Task.FromResult<MediaFile>(null);
+                return Task.FromResult(Picked());
             }
 
             public Task<List<MediaFile>> PickPhotosAsync(PickMediaOptions options = null)
             {
-                return Task.FromResult<List<MediaFile>>(null);
+                return Task.FromResult(Picked() is MediaFile file ? new List<MediaFile> { file } : null);
             }
 
             public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
             {
-                return Task.FromResult<MediaFile>(null);
+                return Task.FromResult(Picked());
+            }
+
+            private static MediaFile Picked()
+            {
+                return global::Android.App.OtherApps.TakePicked() is string path ? new MediaFile(path, () => File.OpenRead(path)) : null;
             }
         }
     }

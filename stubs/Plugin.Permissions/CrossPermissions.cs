@@ -1,4 +1,5 @@
-// Stand-in for Plugin.Permissions: this host has no device permissions to grant, so every check and request answers Denied.
+// Stand-in for Plugin.Permissions: this host has no device permissions to grant, so every check and request answers Denied,
+// but for the camera and the files while the host has picked a file (Android.App.OtherApps): the user allows them for it.
 using System.Threading.Tasks;
 using Plugin.Permissions.Abstractions;
 
@@ -51,12 +52,13 @@ namespace Plugin.Permissions
 
         public Task<PermissionStatus> CheckPermissionStatusAsync<T>() where T : BasePermission, new()
         {
-            return Task.FromResult(PermissionStatus.Denied);
+            return Task.FromResult((typeof(T) == typeof(CameraPermission) || typeof(T) == typeof(StoragePermission)) && global::Android.App.OtherApps.Picked != null
+                ? PermissionStatus.Granted : PermissionStatus.Denied);
         }
 
         public Task<PermissionStatus> RequestPermissionAsync<T>() where T : BasePermission, new()
         {
-            return Task.FromResult(PermissionStatus.Denied);
+            return CheckPermissionStatusAsync<T>();
         }
 
         /// <summary>No request is ever sent to the system here, so no result is awaited.</summary>

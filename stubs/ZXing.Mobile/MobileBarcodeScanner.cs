@@ -1,6 +1,9 @@
-// Stand-in for ZXing.Net.Mobile's scanner screen: the host has no camera, so Scan ends at once with no result (null),
+// Stand-in for ZXing.Net.Mobile's scanner screen: the host's camera sees only the picture that the host picked
+// (Android.App.OtherApps), which Scan decodes with ZXing.Net, once; without one, Scan ends at once with no result (null),
 // as when the user leaves the screen; Cancel ends a running scan the same way.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace ZXing.Mobile
@@ -25,14 +28,33 @@ namespace ZXing.Mobile
         public Task<Result> Scan(MobileBarcodeScanningOptions options)
         {
             _scan = new TaskCompletionSource<Result>();
-            // No camera delivers a frame on the host, so the screen closes without a result.
-            _scan.TrySetResult(null);
+            _scan.TrySetResult(global::Android.App.OtherApps.TakePicked() is string picture ? Decode(picture, options) : null);
             return _scan.Task;
         }
 
         public void Cancel()
         {
             _scan?.TrySetResult(null);
+        }
+
+        // The picture's pixels (ARGB, so BGRA bytes) as the camera frame; a picture without a code gives no result.
+        static Result Decode(string picture, MobileBarcodeScanningOptions options)
+        {
+            var bitmap = global::Android.Graphics.BitmapFactory.DecodeFile(picture);
+            if (bitmap == null)
+            {
+                return null;
+            }
+            var pixels = new int[bitmap.Width * bitmap.Height];
+            bitmap.GetPixels(pixels, 0, bitmap.Width, 0, 0, bitmap.Width, bitmap.Height);
+            var bytes = new byte[pixels.Length * 4];
+            Buffer.BlockCopy(pixels, 0, bytes, 0, bytes.Length);
+            var reader = new BarcodeReaderGeneric { AutoRotate = options?.AutoRotate ?? false };
+            if (options?.PossibleFormats?.Any() == true)
+            {
+                reader.Options.PossibleFormats = options.PossibleFormats.ToList();
+            }
+            return reader.Decode(new RGBLuminanceSource(bytes, bitmap.Width, bitmap.Height, RGBLuminanceSource.BitmapFormat.BGRA32));
         }
     }
 }

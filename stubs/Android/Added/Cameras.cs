@@ -1,7 +1,7 @@
 // Stand-in for the Android host API: the camera APIs (android.hardware.Camera and android.hardware.camera2), texture
 // views and surface textures, the orientation event listener, image readers and java.nio buffers, as a plain surface:
-// the host has no camera, so there are no cameras to list or open (Camera.NumberOfCameras is 0, the camera manager's id
-// list is empty, opening one fails), and nothing is ever captured.
+// the host's camera is only the camera app it plays (OtherApps), so there are no cameras to list or open
+// (Camera.NumberOfCameras is 0, the camera manager's id list is empty, opening one fails), and nothing is ever captured.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -206,6 +206,12 @@ namespace Android.App
 
         public virtual void StartActivityForResult(Intent intent, int requestCode)
         {
+            // The camera app, the photo picker and the file chooser are the host's (OtherApps); their answer comes back.
+            if (intent.Component == null && OtherApps.Answers(intent, out var data))
+            {
+                new Handler(Looper.MainLooper).Post(() => OnActivityResult(requestCode, data != null ? Result.Ok : Result.Canceled, data));
+                return;
+            }
             StartActivity(intent);
         }
 

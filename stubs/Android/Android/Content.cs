@@ -78,6 +78,8 @@ namespace Android.Content
                     return _cameraManager;
                 case WindowService:
                     return new Android.Views.HostWindowManager(this);
+                case RestrictionsService:
+                    return new RestrictionsManager(System.IO.Path.Combine(AppDir("").AbsolutePath, "app_restrictions.xml"));
                 default:
                     return null;
             }
@@ -91,12 +93,16 @@ namespace Android.Content
 
         static readonly Android.Locations.LocationManager _locationManager = new Android.Locations.LocationManager();
 
-        // An intent that names an activity type starts that activity in this process; no other app runs on the host to take any other intent.
+        // An intent that names an activity type starts that activity in this process; any other intent goes to the other apps that the host plays.
         public virtual void StartActivity(Intent intent)
         {
             if (intent == null)
             {
                 throw new ArgumentNullException(nameof(intent));
+            }
+            if (intent.Component == null && Android.App.OtherApps.Started?.Invoke(intent) == true)
+            {
+                return;
             }
             if (intent.Component == null || !typeof(Android.App.Activity).IsAssignableFrom(intent.Component))
             {

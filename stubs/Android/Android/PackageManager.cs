@@ -1,4 +1,4 @@
-// Stand-in for the Android host API: android.content.pm (PackageManager, PackageInfo, ApplicationInfo) for the one app the host runs; a desktop process has no Android permission model and no device features.
+// Stand-in for the Android host API: android.content.pm (PackageManager, PackageInfo, ApplicationInfo) for the one app the host runs; a desktop process has no Android permission model and no device features but the camera that the host plays.
 using System;
 using Android.Runtime;
 
@@ -57,9 +57,10 @@ namespace Android.Content.PM
             return info.PackageName;
         }
 
+        // The device's one feature is a camera: its picture is the file the host picks (Android.App.OtherApps).
         public virtual bool HasSystemFeature(string name)
         {
-            return false;
+            return name == FeatureCamera || name == FeatureCameraAny;
         }
 
         // The program already holds whatever its user account allows.
