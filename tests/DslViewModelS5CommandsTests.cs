@@ -84,7 +84,7 @@ namespace DorvaLin.Tests
             lifecycleFake.Answers["OnLogoutAsync"] = args => Task.CompletedTask;
             var (customizations, customizationsFake) = Fake.Fake<ICustomizationsService>.Create();
             customizationsFake.Answers["add_LogoChanged"] = args => null;
-            var app = new AppViewModel(windowManager, lifecycle, customizations);
+            var app = new AppViewModel(windowManager, lifecycle, customizations, null);
 
             var (appSession, appSessionFake) = Fake.Fake<IAppSession>.Create();
             appSessionFake.Answers["add_LogoutRequested"] = args => null;
