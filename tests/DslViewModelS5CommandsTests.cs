@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
+using DorvaLin.Core.Framework.Navigation;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Command.Handler;
@@ -84,7 +85,9 @@ namespace DorvaLin.Tests
             lifecycleFake.Answers["OnLogoutAsync"] = args => Task.CompletedTask;
             var (customizations, customizationsFake) = Fake.Fake<ICustomizationsService>.Create();
             customizationsFake.Answers["add_LogoChanged"] = args => null;
-            var app = new AppViewModel(windowManager, lifecycle, customizations);
+            var (navigation, navigationFake) = Fake.Fake<INavigationDecisionService>.Create();
+            navigationFake.Answers["StartupNavigationAvailable"] = args => false;
+            var app = new AppViewModel(windowManager, lifecycle, customizations, navigation);
 
             var (appSession, appSessionFake) = Fake.Fake<IAppSession>.Create();
             appSessionFake.Answers["add_LogoutRequested"] = args => null;

@@ -109,8 +109,28 @@ namespace DorvaLin.AndroidHost
             {
                 return false;
             }
-            OnMain(() => view.PerformClick());
+            OnMain(() => Click(view));
             return true;
+        }
+
+        // As a touch on a device: the view or the nearest one around it that takes a tap, or else the list item it is in.
+        static void Click(View view)
+        {
+            for (var touched = view; touched != null; touched = touched.Parent as View)
+            {
+                if (touched.HasOnClickListeners)
+                {
+                    touched.PerformClick();
+                    return;
+                }
+                if (touched.Parent is AdapterView list)
+                {
+                    var position = list.IndexOfChild(touched);
+                    list.PerformItemClick(touched, position, position);
+                    return;
+                }
+            }
+            view.PerformClick();
         }
 
         /// <summary>Types the text into the field with the id, in place of what it holds.</summary>
@@ -208,6 +228,8 @@ namespace DorvaLin.AndroidHost
                 Button button => $"[button {id}] {button.Text}",
                 TextView label when !string.IsNullOrEmpty(label.Text) || id != null => $"{label.Text}" + (id != null ? $"  {id}" : "") + (label.HasOnClickListeners || label.Clickable ? "  (tap)" : ""),
                 _ when id != null && view is not ViewGroup => $"[{view.GetType().Name} {id}]" + (view.HasOnClickListeners ? "  (tap)" : ""),
+                // A view that shows only an icon goes by its description (tap takes it as text).
+                _ when !string.IsNullOrEmpty(view.ContentDescription) && view.HasOnClickListeners => $"[{view.ContentDescription}]  (tap)",
                 _ => null,
             };
             if (line != null)
@@ -245,7 +267,7 @@ namespace DorvaLin.AndroidHost
         // A view without an id (such as a button the app builds in code) is found by the text it shows.
         static View FindByText(View view, string text) =>
             view.Visibility != ViewStates.Visible ? null
-            : view is TextView label && label.Text == text ? view
+            : view is TextView label && label.Text == text || view.ContentDescription == text ? view
             : view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).Select(i => FindByText(group.GetChildAt(i), text)).FirstOrDefault(v => v != null)
             : null;
 

@@ -362,7 +362,13 @@ namespace CrmServer
 
             if (call.Is("user", "self", "logininformation"))
             {
-                await WriteJsonAsync(call, new JsonObject { ["userName"] = call.User.Name, ["displayName"] = call.User.Fields["DISPLAYNAME"]?.DeepClone() });
+                // The user's logins (the sessions it opened), the latest first.
+                var logins = new JsonArray();
+                foreach (var session in _store.GetSessions(call.User.Name).OrderByDescending(session => session.FirstAccess))
+                {
+                    logins.Add(new JsonObject { ["clientName"] = "Mobile", ["loginTimeStamp"] = session.FirstAccess });
+                }
+                await WriteJsonAsync(call, logins);
                 return;
             }
 

@@ -21,6 +21,7 @@ namespace DorvaLin.Android.Core.Util
 
         public static void SetAccessibilityId(this View view, string accessibilityId)
         {
+            view.ContentDescription = accessibilityId;
         }
     }
 }

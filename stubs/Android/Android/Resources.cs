@@ -30,8 +30,8 @@ namespace Android.Content.Res
 
         public virtual ColorStateList GetColorStateList(int id, Theme theme) => new ColorStateList(new[] { new int[0] }, new[] { GetColor(id, theme) });
 
-        // Drawables are blank placeholders: a named one is drawn as a transparent colour.
-        public virtual Android.Graphics.Drawables.Drawable GetDrawable(int id, Theme theme) => ResourceTable.NameOf(id)?.Kind == "drawable" ? new Android.Graphics.Drawables.ColorDrawable(Color.Transparent) : throw NotFound(id);
+        // Drawables are blank placeholders: a named one, and the framework's transparent colour, are drawn as a transparent colour.
+        public virtual Android.Graphics.Drawables.Drawable GetDrawable(int id, Theme theme) => ResourceTable.NameOf(id)?.Kind == "drawable" || id == Android.Resource.Color.Transparent ? new Android.Graphics.Drawables.ColorDrawable(Color.Transparent) : throw NotFound(id);
 
         public virtual int GetIdentifier(string name, string defType, string defPackage) => ResourceTable.IdOf(defType, name);
 
