@@ -28,7 +28,10 @@ namespace Android.Content.Res
 
         public virtual int GetColor(int id, Theme theme) => ParseColor(Value(id));
 
-        public virtual ColorStateList GetColorStateList(int id, Theme theme) => new ColorStateList(new[] { new int[0] }, new[] { GetColor(id, theme) });
+        // A colour file (res/color, a selector) gives its items' colours, the last the default (no states: nothing is drawn).
+        public virtual ColorStateList GetColorStateList(int id, Theme theme) => ResourceTable.FileOf(id)?.Root.Elements().ToArray() is { } items
+            ? new ColorStateList(items.Select(item => new int[0]).ToArray(), items.Select(item => ParseColor((string)item.Attribute(System.Xml.Linq.XName.Get("color", "http://schemas.android.com/apk/res/android")))).ToArray())
+            : new ColorStateList(new[] { new int[0] }, new[] { GetColor(id, theme) });
 
         // Drawables are blank placeholders: a named one is drawn as a transparent colour.
         public virtual Android.Graphics.Drawables.Drawable GetDrawable(int id, Theme theme) => ResourceTable.NameOf(id)?.Kind == "drawable" ? new Android.Graphics.Drawables.ColorDrawable(Color.Transparent) : throw NotFound(id);
