@@ -130,6 +130,25 @@ namespace DorvaLin.AndroidHost
             return true;
         }
 
+        /// <summary>Presses the digit keys of the text on the keyboard; they go to the view in focus. False without one.</summary>
+        public bool Keys(string digits)
+        {
+            var view = OnMain(() => Current?.Window.CurrentFocus);
+            if (view == null)
+            {
+                return false;
+            }
+            foreach (var key in digits.Where(char.IsAsciiDigit).Select(digit => Keycode.Num0 + (digit - '0')))
+            {
+                OnMain(() =>
+                {
+                    view.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, key));
+                    view.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, key));
+                });
+            }
+            return true;
+        }
+
         public void Back()
         {
             var current = Current;
@@ -207,6 +226,8 @@ namespace DorvaLin.AndroidHost
                 CompoundButton check => $"[{(check.Checked ? "x" : " ")}] {id} {check.Text}",
                 Button button => $"[button {id}] {button.Text}",
                 TextView label when !string.IsNullOrEmpty(label.Text) || id != null => $"{label.Text}" + (id != null ? $"  {id}" : "") + (label.HasOnClickListeners || label.Clickable ? "  (tap)" : ""),
+                // A view that takes the keyboard's keys itself (a PIN entry); "(keys)" when they go to it.
+                _ when view.OnCheckIsTextEditor() && view is not ViewGroup => $"[{view.GetType().Name} {id}".Trim() + "]" + (view.IsFocused ? "  (keys)" : ""),
                 _ when id != null && view is not ViewGroup => $"[{view.GetType().Name} {id}]" + (view.HasOnClickListeners ? "  (tap)" : ""),
                 _ => null,
             };

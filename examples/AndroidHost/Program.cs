@@ -15,6 +15,7 @@ namespace DorvaLin.AndroidHost
         const string Help =
 @"tap ID|TEXT        tap the view with that id (#name or #name.2 as shown), or else the one showing that text
 type ID TEXT       put TEXT into the field with that id
+keys DIGITS        press these digit keys; they go to the view in focus (a PIN entry)
 back               press the back button
 open FILE          open a file with the app (VIEW; .vcf and .gbt are the app's types)
 share FILE         share a file to the app (SEND)
@@ -78,6 +79,9 @@ quit               end";
                     break;
                 case "type":
                     Report(host.Type(words[1], words.Length > 2 ? words[2] : ""), "no field " + words[1]);
+                    break;
+                case "keys":
+                    Report(host.Keys(rest), "no view in focus");
                     break;
                 case "back":
                     host.Back();
