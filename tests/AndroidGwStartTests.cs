@@ -30,24 +30,8 @@ namespace DorvaLin.Tests
         public void TheAppStartsAtTheLoginAndRefusesAUserWithoutTheMobileAppsLicence()
         {
             var data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "gw-start-" + Guid.NewGuid().ToString("N"))).FullName;
-            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"))
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                UseShellExecute = false,
-            };
-            // A fresh install: the app keeps its data under the user's data folder.
-            start.Environment["XDG_DATA_HOME"] = data;
             var output = new StringBuilder();
-            using var host = Process.Start(start);
-            host.OutputDataReceived += (sender, line) =>
-            {
-                lock (output)
-                {
-                    output.AppendLine(line.Data);
-                }
-            };
-            host.BeginOutputReadLine();
+            using var host = StartHost(data, output);
             try
             {
                 var port = _server.ServerAddress.Port.ToString();
@@ -74,9 +58,32 @@ namespace DorvaLin.Tests
             }
         }
 
+        // Starts the README's host in a process of its own; the app keeps its data under the user's data folder, here
+        // the given one (a new folder is a fresh install). What the host prints is gathered in the output.
+        internal static Process StartHost(string data, StringBuilder output)
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            };
+            start.Environment["XDG_DATA_HOME"] = data;
+            var host = Process.Start(start);
+            host.OutputDataReceived += (sender, line) =>
+            {
+                lock (output)
+                {
+                    output.AppendLine(line.Data);
+                }
+            };
+            host.BeginOutputReadLine();
+            return host;
+        }
+
         // Types the command, then waits until the app shows all the texts (asking the host to show it again
         // while it does not); a command the host could not carry out fails at once.
-        private static void Shows(Process host, StringBuilder output, string command, params string[] texts)
+        internal static void Shows(Process host, StringBuilder output, string command, params string[] texts)
         {
             int from;
             lock (output)
