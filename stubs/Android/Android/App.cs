@@ -346,10 +346,18 @@ namespace Android.App
             app.OnCreate();
         }
 
+        // The activity being started; one it starts meanwhile (from its OnCreate) starts after it, as on a device.
+        static Activity _starting;
+
         // Makes the activity of the intent's component, attached to the application, and runs it up to resumed.
         // The activity in front pauses first and stops once the new one has resumed.
         public Activity StartActivitySync(Application app, Intent intent)
         {
+            if (_starting != null)
+            {
+                new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() => StartActivitySync(app, intent));
+                return null;
+            }
             Activity front;
             lock (Activity._task)
             {
@@ -361,9 +369,17 @@ namespace Android.App
             }
             var activity = (Activity)System.Activator.CreateInstance(intent.Component);
             activity.Attach(app, intent);
-            CallActivityOnCreate(activity, null);
-            CallActivityOnStart(activity);
-            CallActivityOnResume(activity);
+            _starting = activity;
+            try
+            {
+                CallActivityOnCreate(activity, null);
+                CallActivityOnStart(activity);
+                CallActivityOnResume(activity);
+            }
+            finally
+            {
+                _starting = null;
+            }
             activity.OnEnterAnimationComplete();
             if (front != null && !front.IsFinishing)
             {
