@@ -74,6 +74,7 @@ namespace DorvaLin.Tests
                 {
                     try
                     {
+                        Shows(host, output, null, "== LoginActivity", Strings.LoginFragmentTypeSelectionLogonData);
                         Shows(host, output, "tap " + Strings.LoginFragmentTypeSelectionLogonData, "#continueButton");
                         Shows(host, output, "type #inputField " + _server.ServerAddress.Host);
                         Shows(host, output, "type #inputField.2 " + _server.ServerAddress.Port);
