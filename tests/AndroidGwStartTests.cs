@@ -58,7 +58,8 @@ namespace DorvaLin.Tests
             }
         }
 
-        // The README's host in a process of its own, as a fresh install whose data folder is the given one.
+        // Starts the README's host in a process of its own; the app keeps its data under the user's data folder, here
+        // the given one (a new folder is a fresh install). What the host prints is gathered in the output.
         internal static Process StartHost(string data, StringBuilder output)
         {
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"))
@@ -67,7 +68,6 @@ namespace DorvaLin.Tests
                 RedirectStandardOutput = true,
                 UseShellExecute = false,
             };
-            // A fresh install: the app keeps its data under the user's data folder.
             start.Environment["XDG_DATA_HOME"] = data;
             var host = Process.Start(start);
             host.OutputDataReceived += (sender, line) =>
