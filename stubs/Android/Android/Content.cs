@@ -111,9 +111,10 @@ namespace Android.Content
             new Android.App.Instrumentation().StartActivitySync(ApplicationContext as Android.App.Application ?? Android.App.Application.Context as Android.App.Application, intent);
         }
 
+        // Under the user's data folder, made where it does not exist yet.
         internal Java.IO.File AppDir(string name)
         {
-            var dir = new Java.IO.File(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), PackageName, name));
+            var dir = new Java.IO.File(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), PackageName, name));
             dir.Mkdirs();
             return dir;
         }

@@ -22,7 +22,7 @@ namespace DorvaLin.Android.Core.Platform
 
         public PlatformLogManager()
         {
-            _logFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "logs", LogFileName);
+            _logFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "logs", LogFileName);
 
             var configuration = new LoggingConfiguration();
             var fileTarget = new FileTarget("file")
