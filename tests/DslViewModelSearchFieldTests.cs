@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using DorvaLin.Core.DSL.Model.Widget.Definition.SearchField;
+using DorvaLin.Core.DSL.ViewModel.Context.Item;
+using DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField;
+using DorvaLin.Core.Framework.Common.Progress;
+using DorvaLin.Core.Framework.Context;
+using DorvaLin.Core.Framework.Form;
+using Xunit;
+using Fake = DorvaLin.Tests.DslViewModelAddressDuplicateCheckTests;
+
+namespace DorvaLin.Tests
+{
+    /// <summary>
+    /// 010's SearchListView binds the search field's HasActiveOrEmptySearch (the spacer under the search box): a search
+    /// started on the list's context item must reach that binding.
+    /// </summary>
+    public class DslViewModelSearchFieldTests
+    {
+        /// <summary>
+        /// The records' mass data item with its search criteria set as its searches set them, without the load.
+        /// </summary>
+        private sealed class SearchedItem : DataObjectMassDataContextItem
+        {
+            public SearchedItem() : base(null, null, null, null, null, null, null)
+            {
+            }
+
+            public void SearchFor(string searchTerm) => SetSearchCriteria(searchTerm, null);
+        }
+
+        [Fact]
+        public async Task ASearchOnTheContextItemTellsTheBindingOfHasActiveOrEmptySearch()
+        {
+            var item = new SearchedItem();
+            var context = Fake.Fake<IContext>.Create();
+            context.Fake.Answers["TryGetPrimary"] = args => { args[0] = item; return true; };
+            var form = new FormViewModel(null, null, null, new ImmediateDispatcher(), null, new ProgressTracker());
+            ((IFormViewModel) form).Initialize(null, new FormNavigationSource(null, null, new FormParameters()));
+
+            // Set up as SearchListViewModel sets it up for a list that shows nothing on an empty search.
+            var field = new SearchFieldViewModel(null, null, null) { EmptySearchDisabled = true };
+            field.Initialize(new SearchFieldWidgetDefinition(), form);
+            await field.LoadInitialAsync(context.Instance);
+            await field.ApplyContext(context.Instance);
+            var changed = new List<string>();
+            field.PropertyChanged += (sender, args) => changed.Add(args.PropertyName);
+            Assert.False(field.HasActiveOrEmptySearch);
+
+            item.SearchFor("anna");
+
+            Assert.True(field.HasActiveOrEmptySearch);
+            Assert.Contains(nameof(SearchFieldViewModel.HasActiveOrEmptySearch), changed);
+        }
+    }
+}
