@@ -15,7 +15,7 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Header
     /// <summary>
     /// A toolbar button running a command.
     /// </summary>
-    public interface IToolbarCommandButtonDefinition : IAbstractButtonDefinition, ICommandItemDefinition
+    public interface IToolbarCommandButtonDefinition : IAbstractButtonDefinition, IToolbarCommandItemDefinition
     {
     }
 
