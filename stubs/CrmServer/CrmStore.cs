@@ -183,7 +183,14 @@ namespace CrmServer
             foreach (var recordJson in (seed["records"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
             {
                 var fields = (JsonObject)(recordJson["fields"]?.DeepClone() ?? new JsonObject());
-                Create(recordJson["objectType"]?.GetValue<string>(), fields);
+                var record = Create(recordJson["objectType"]?.GetValue<string>(), fields);
+                // A document's file is given as its text.
+                if (recordJson["file"] != null)
+                {
+                    record.File = Encoding.UTF8.GetBytes(recordJson["file"].GetValue<string>());
+                    record.FileContentType = recordJson["fileContentType"]?.GetValue<string>();
+                    record.Fields["FILESIZE"] = record.File.Length;
+                }
             }
 
             foreach (var linkJson in (seed["links"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())

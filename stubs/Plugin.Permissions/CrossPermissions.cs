@@ -1,5 +1,6 @@
 // Stand-in for Plugin.Permissions: this host has no device permissions to grant, so every check and request answers Denied,
-// but for the camera and the files while the host has picked a file (Android.App.OtherApps): the user allows them for it.
+// but for the camera and the files while the host has picked a file (Android.App.OtherApps): the user allows them for it,
+// and for those that a caller (a test) puts in Granted.
 using System.Threading.Tasks;
 using Plugin.Permissions.Abstractions;
 
@@ -50,9 +51,11 @@ namespace Plugin.Permissions
     {
         public static PermissionsImplementation Current { get; } = new PermissionsImplementation();
 
+        public static readonly System.Collections.Generic.HashSet<System.Type> Granted = new System.Collections.Generic.HashSet<System.Type>();
+
         public Task<PermissionStatus> CheckPermissionStatusAsync<T>() where T : BasePermission, new()
         {
-            return Task.FromResult((typeof(T) == typeof(CameraPermission) || typeof(T) == typeof(StoragePermission)) && global::Android.App.OtherApps.Picked != null
+            return Task.FromResult(Granted.Contains(typeof(T)) || (typeof(T) == typeof(CameraPermission) || typeof(T) == typeof(StoragePermission)) && global::Android.App.OtherApps.Picked != null
                 ? PermissionStatus.Granted : PermissionStatus.Denied);
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Android host API: android.provider.ContactsContract (the contacts provider's URIs, column names and
 // MIME types, the data kinds' type values and their labels) and the URI builders the provider's users call. The host's
-// contacts provider holds an empty address book (ContentResolver.Query answers its URIs with an empty cursor).
+// contacts provider answers from the host's address book (AddressBook.cs).
 using System;
 using Android.Content.Res;
 

@@ -177,7 +177,7 @@ namespace Android.Database
 
             public RowBuilder Add(long columnValue) => AddValue(columnValue);
 
-            RowBuilder AddValue(object value)
+            internal RowBuilder AddValue(object value)
             {
                 if (_next >= _row.Length)
                 {

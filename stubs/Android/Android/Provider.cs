@@ -39,10 +39,10 @@ namespace Android.Content
         // No provider answers on the host: a query finds no provider and gives no cursor, as Android does for an unknown authority.
         public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
         {
-            // The device's contacts provider answers, with an address book that holds no contacts and no groups.
+            // The device's contacts provider answers, from the host's address book (Added/AddressBook.cs).
             if (uri?.Host == Android.Provider.ContactsContract.Authority)
             {
-                return new Android.Database.MatrixCursor(projection ?? new string[0], 0);
+                return Android.Provider.AddressBook.Query(uri, projection ?? new string[0], selection, selectionArgs);
             }
             return null;
         }
