@@ -169,7 +169,7 @@ namespace CrmServer
                     tokens.Add(sql.Substring(i, 2));
                     i += 2;
                 }
-                else if ("=<>(),*".IndexOf(c) >= 0)
+                else if ("=<>(),*;".IndexOf(c) >= 0)
                 {
                     tokens.Add(c.ToString());
                     i++;
@@ -276,6 +276,14 @@ namespace CrmServer
 
             Expect("FROM");
             ObjectType = StripPrefix(Next()).ToUpperInvariant();
+            if (Accept("TeamFilter"))
+            {
+                // TeamFilter(TYPE;LoggedInUser,PublicRecords,...): the replacement keeps no owners, so every record passes.
+                while (Next() != ")")
+                {
+                }
+            }
+
             if (Accept("AS") || (Peek != null && !Keywords.Contains(Peek) && IsName(Peek)))
             {
                 // A table alias such as "FROM ADDRESS A" or "FROM ADDRESS AS A" names the same
