@@ -272,10 +272,14 @@ namespace DorvaLin.AndroidHost
             var number = _idNames.FirstOrDefault(p => p.Value == parts[0]).Key;
             var nth = parts.Length > 1 && int.TryParse(parts[1], out var n) ? n : 1;
             return number != 0
-                ? OnMain(() => Current?.ContentView is View root ? WithId(root, number).Skip(nth - 1).FirstOrDefault() : null)
+                ? OnMain(() => Roots().SelectMany(root => WithId(root, number)).Skip(nth - 1).FirstOrDefault())
                 : OnMain(() => Dialog.Showing.OfType<AlertDialog>().Reverse().SelectMany(DialogButtons).FirstOrDefault(button => button.Text == id)
-                    ?? (Current?.ContentView is View root ? FindByText(root, id) : null));
+                    ?? Roots().Reverse().Select(root => FindByText(root, id)).FirstOrDefault(view => view != null));
         }
+
+        // The activity's views, then the views of the dialogs over it (as Show numbers them).
+        IEnumerable<View> Roots() =>
+            new[] { Current?.ContentView }.Concat(Dialog.Showing.OfType<AlertDialog>().Select(dialog => dialog.View)).Where(view => view != null);
 
         static IEnumerable<Button> DialogButtons(AlertDialog dialog) =>
             new[] { DialogButtonType.Positive, DialogButtonType.Negative, DialogButtonType.Neutral }.Select(type => dialog.GetButton((int)type)).Where(button => button != null);
