@@ -788,7 +788,12 @@ namespace CrmServer
                         _store.MarkRecentlyUsed(call.User.Name, record);
                     }
                     var fields = call.Query("fields")?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-                    await WriteJsonAsync(call, record.ToJson(fields), eTag: record.ETag);
+                    var json = record.ToJson(fields);
+                    if (call.Context.Request.Query.ContainsKey("isfavorite"))
+                    {
+                        json["isFavorite"] = _store.IsFavorite(call.User.Name, objectType, guid);
+                    }
+                    await WriteJsonAsync(call, json, eTag: record.ETag);
                     return;
 
                 case "PUT":
@@ -1016,7 +1021,7 @@ namespace CrmServer
             {
                 var syncId = await ReadJsonAsync(call) as JsonObject;
                 var id = Text(syncId, "Id") ?? CrmStore.NewGuid();
-                var session = _store.StartSync(id, Text(syncId, "DeviceId"), full);
+                var session = _store.StartSync(id, Text(syncId, "DeviceId"), full, call.User.Name);
                 await WriteJsonAsync(call, SyncConfiguration(session.ToJournalId));
                 return;
             }
@@ -1025,7 +1030,7 @@ namespace CrmServer
             if (call.Is("sync", "start", "*") && call.Method == "GET")
             {
                 var known = _store.GetSync(call.Rest[2]);
-                var session = _store.StartSync(call.Rest[2], known?.DeviceId, full);
+                var session = _store.StartSync(call.Rest[2], known?.DeviceId, full, call.User.Name);
                 await WriteJsonAsync(call, SyncConfiguration(session.ToJournalId));
                 return;
             }

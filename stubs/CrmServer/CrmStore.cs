@@ -123,6 +123,7 @@ namespace CrmServer
     {
         public string Id { get; set; }
         public string DeviceId { get; set; }
+        public string UserName { get; set; }
         public int FromJournalId { get; set; }
         public int ToJournalId { get; set; }
         public List<JsonObject> Operations { get; set; } = new List<JsonObject>();
@@ -151,6 +152,8 @@ namespace CrmServer
         private readonly List<CrmJournalEntry> _journal = new List<CrmJournalEntry>();
         private readonly Dictionary<string, CrmSyncSession> _syncSessions = new Dictionary<string, CrmSyncSession>();
         private readonly Dictionary<string, int> _deviceJournalIds = new Dictionary<string, int>();
+        // The records a user marked as favourites (kept offline), as "user|TYPE/GUID".
+        private readonly HashSet<string> _favorites = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, CrmSession> _sessions = new Dictionary<string, CrmSession>();
         private readonly Dictionary<string, List<string>> _recentlyUsed = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
         private int _journalId;
@@ -469,7 +472,7 @@ namespace CrmServer
         /// Opens a sync run for a device. A full ("init") run sends every record; any other run
         /// sends the records changed since the journal position the device last acknowledged.
         /// </summary>
-        public CrmSyncSession StartSync(string syncId, string deviceId, bool full)
+        public CrmSyncSession StartSync(string syncId, string deviceId, bool full, string userName)
         {
             lock (_lock)
             {
@@ -480,7 +483,7 @@ namespace CrmServer
                     fromJournalId = 0;
                 }
 
-                var session = new CrmSyncSession { Id = syncId, DeviceId = deviceId, FromJournalId = fromJournalId, ToJournalId = _journalId };
+                var session = new CrmSyncSession { Id = syncId, DeviceId = deviceId, UserName = userName, FromJournalId = fromJournalId, ToJournalId = _journalId };
                 var lastEntries = _journal.Where(entry => entry.Id > fromJournalId)
                     .GroupBy(entry => Key(entry.ObjectType, entry.Guid))
                     .Select(group => group.Last())
@@ -497,7 +500,7 @@ namespace CrmServer
                     }
 
                     var operation = record == null ? "Delete" : (known ? "Update" : "Create");
-                    session.Operations.Add(CreateOperation(operation, entry.ObjectType, entry.Guid, record));
+                    session.Operations.Add(CreateOperation(operation, entry.ObjectType, entry.Guid, record, IsFavorite(userName, entry.ObjectType, entry.Guid)));
                 }
 
                 _syncSessions[syncId] = session;
@@ -505,7 +508,7 @@ namespace CrmServer
             }
         }
 
-        private static JsonObject CreateOperation(string operation, string objectType, string guid, CrmRecord record)
+        private static JsonObject CreateOperation(string operation, string objectType, string guid, CrmRecord record, bool favorite = false)
         {
             var json = new JsonObject
             {
@@ -519,8 +522,17 @@ namespace CrmServer
             if (record != null)
             {
                 json["DataObject"] = record.ToJson();
+                json["DataObject"]["isFavorite"] = favorite;
             }
             return json;
+        }
+
+        public bool IsFavorite(string userName, string objectType, string guid)
+        {
+            lock (_lock)
+            {
+                return _favorites.Contains(userName + "|" + Key(objectType, guid));
+            }
         }
 
         public CrmSyncSession GetSync(string syncId)
@@ -551,8 +563,9 @@ namespace CrmServer
 
         /// <summary>
         /// Applies the changes a device uploaded: a data object with a known GGUID updates it, one
-        /// without creates it, a change marked deleted removes it. Each applied change comes back
-        /// as a counter operation with the stored record.
+        /// without creates it, a change marked deleted removes it; "IsFavorite" marks or unmarks the
+        /// record for the device. Each applied change comes back as a counter operation with the
+        /// stored record.
         /// </summary>
         public void ApplySyncChanges(CrmSyncSession session, JsonArray changes)
         {
@@ -578,16 +591,34 @@ namespace CrmServer
                     }
 
                     var objectType = dataObject["objectType"]?.GetValue<string>();
-                    var fields = (dataObject["fields"] as JsonObject)?.DeepClone() as JsonObject ?? new JsonObject();
-                    var guid = fields["GGUID"]?.GetValue<string>() ?? (dataObject["GGUID"] ?? dataObject["gguid"])?.GetValue<string>();
+                    // The client sends the changed fields as "Fields" and the record's id as "Guid".
+                    var fields = (dataObject["fields"] ?? dataObject["Fields"])?.DeepClone() as JsonObject ?? new JsonObject();
+                    var guid = fields["GGUID"]?.GetValue<string>() ?? (dataObject["GGUID"] ?? dataObject["gguid"] ?? dataObject["Guid"])?.GetValue<string>();
                     if (objectType == null)
                     {
                         continue;
                     }
 
                     var existing = guid == null ? null : Get(objectType, guid);
+                    if (existing == null && guid != null)
+                    {
+                        // A record created on the device keeps the id the device gave it.
+                        fields["GGUID"] = guid;
+                    }
                     var stored = existing != null ? Update(existing, fields) : Create(objectType, fields);
-                    session.CounterOperations.Add(CreateOperation(existing != null ? "Update" : "Create", stored.ObjectType, stored.Guid, stored));
+                    var favoriteKey = session.UserName + "|" + Key(stored.ObjectType, stored.Guid);
+                    if (dataObject["IsFavorite"] is JsonValue favorite)
+                    {
+                        if (favorite.GetValue<bool>())
+                        {
+                            _favorites.Add(favoriteKey);
+                        }
+                        else
+                        {
+                            _favorites.Remove(favoriteKey);
+                        }
+                    }
+                    session.CounterOperations.Add(CreateOperation(existing != null ? "Update" : "Create", stored.ObjectType, stored.Guid, stored, _favorites.Contains(favoriteKey)));
                 }
             }
         }
