@@ -90,7 +90,7 @@ namespace DorvaLin.Android.Core.Views.Layout
 
         public IPopupContent PopupContent { get; set; }
 
-        public System.Collections.Generic.IList<PopupButtonViewModel> Buttons { get; set; }
+        public System.Collections.Generic.IList<DialogPopupButton> Buttons { get; set; }
 
         public bool DismissByTappingOutside { get; set; }
 
@@ -283,13 +283,13 @@ namespace DorvaLin.Android.Core.Views.Layout
             {
                 switch (button.ButtonType)
                 {
-                    case PopupButtonType.Positive:
+                    case DialogPopupButtonType.Positive:
                         SetActionForButtonType(DialogButtonType.Positive, button);
                         break;
-                    case PopupButtonType.Neutral:
+                    case DialogPopupButtonType.Neutral:
                         SetActionForButtonType(DialogButtonType.Neutral, button);
                         break;
-                    case PopupButtonType.Negative:
+                    case DialogPopupButtonType.Negative:
                         SetActionForButtonType(DialogButtonType.Negative, button);
                         break;
                     default:
@@ -298,7 +298,7 @@ namespace DorvaLin.Android.Core.Views.Layout
             }
         }
 
-        private void SetActionForButtonType(DialogButtonType dialogButtonType, PopupButtonViewModel button)
+        private void SetActionForButtonType(DialogButtonType dialogButtonType, DialogPopupButton button)
         {
             if (Dialog is AlertDialog alertDialog)
                 alertDialog.GetButton((int)dialogButtonType)?.SetOnClickListener(new PopupButtonOnClickListener(() => OnButtonClick(button)));
@@ -455,7 +455,7 @@ namespace DorvaLin.Android.Core.Views.Layout
             return Resources.Configuration.Orientation == global::Android.Content.Res.Orientation.Portrait;
         }
 
-        private Button GetButton(PopupButtonType buttonType)
+        private Button GetButton(DialogPopupButtonType buttonType)
         {
             if (Dialog == null)
             {
@@ -464,11 +464,11 @@ namespace DorvaLin.Android.Core.Views.Layout
 
             switch (buttonType)
             {
-                case PopupButtonType.Positive:
+                case DialogPopupButtonType.Positive:
                     return (this.Dialog as AlertDialog).GetButton((int)DialogButtonType.Positive);
-                case PopupButtonType.Neutral:
+                case DialogPopupButtonType.Neutral:
                     return (this.Dialog as AlertDialog).GetButton((int)DialogButtonType.Neutral);
-                case PopupButtonType.Negative:
+                case DialogPopupButtonType.Negative:
                     return (this.Dialog as AlertDialog).GetButton((int)DialogButtonType.Negative);
                 default:
                     return null;
@@ -484,13 +484,13 @@ namespace DorvaLin.Android.Core.Views.Layout
                 EventHandler<DialogClickEventArgs> DefaultClickHandler = delegate { };
                 switch (button.ButtonType)
                 {
-                    case PopupButtonType.Positive:
+                    case DialogPopupButtonType.Positive:
                         dialogBuilder.SetPositiveButton(button.Caption, DefaultClickHandler);
                         break;
-                    case PopupButtonType.Neutral:
+                    case DialogPopupButtonType.Neutral:
                         dialogBuilder.SetNeutralButton(button.Caption, DefaultClickHandler);
                         break;
-                    case PopupButtonType.Negative:
+                    case DialogPopupButtonType.Negative:
                         dialogBuilder.SetNegativeButton(button.Caption, DefaultClickHandler);
                         break;
                     default:
@@ -499,7 +499,7 @@ namespace DorvaLin.Android.Core.Views.Layout
             }
         }
 
-        private void OnButtonClick(PopupButtonViewModel buttonViewModel)
+        private void OnButtonClick(DialogPopupButton buttonViewModel)
         {
             buttonViewModel.ExecuteCommand.Execute(null);
         }
