@@ -160,9 +160,9 @@ namespace DorvaLin.Core.Framework.Layout.Popup
                 bool isKeptForm = false)
             {
                 _formContainer = new FormContainer(mainThreadDispatcher, popupViewModel);
-                // isFormPreloaded is true because callers hand over forms that are already
-                // initialized.
-                _formContainer.SetForm(formViewModel, isFormPreloaded: true, isKeptForm: isKeptForm);
+                // Callers hand over forms that are initialized; only a kept form is loaded already,
+                // any other is loaded when the popup is shown.
+                _formContainer.SetForm(formViewModel, isFormPreloaded: isKeptForm, isKeptForm: isKeptForm);
                 if (headerVisibilityOverride != null)
                 {
                     _formContainer.SetHeaderVisibilityFromLayout(headerVisibilityOverride.Value);
