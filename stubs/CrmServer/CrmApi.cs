@@ -352,11 +352,29 @@ namespace CrmServer
             if (call.Is("user", "full"))
             {
                 var users = new JsonArray();
+                // Asked for the users' rights on some types, every user holds them (the seed's types are fully accessible).
+                var types = call.Query("object-types")?.Split(',', StringSplitOptions.RemoveEmptyEntries);
                 foreach (var user in _store.Users)
                 {
-                    users.Add(new JsonObject { ["objectType"] = "USER", ["fields"] = user.Fields.DeepClone() });
+                    var json = new JsonObject { ["objectType"] = "USER", ["fields"] = user.Fields.DeepClone() };
+                    if (types != null)
+                    {
+                        json["GRANTEDFOREIGNEDITPERMISSIONTYPES"] = new JsonArray(types.Select(type => (JsonNode)type).ToArray());
+                    }
+                    users.Add(json);
                 }
                 await WriteJsonAsync(call, users);
+                return;
+            }
+
+            // The public holidays (the seed's "holidays") within interval-start..interval-end.
+            if (call.Is("user", "self", "holidaysettings"))
+            {
+                var from = ParseDate(call.Query("interval-start"));
+                var to = ParseDate(call.Query("interval-end"));
+                var holidays = (_store.Seed["holidays"] as JsonArray ?? new JsonArray()).Where(holiday =>
+                    ParseDate(holiday?["Date"]?.GetValue<string>()) is DateTimeOffset date && (from == null || date >= from) && (to == null || date < to));
+                await WriteJsonAsync(call, new JsonArray(holidays.Select(holiday => holiday.DeepClone()).ToArray()));
                 return;
             }
 
@@ -401,10 +419,23 @@ namespace CrmServer
                 if (wanted == null || wanted.Contains(pair.Key, StringComparer.OrdinalIgnoreCase))
                 {
                     answer[pair.Key] = pair.Value?.DeepClone();
+                    Writable(answer[pair.Key]?["fields"] as JsonObject);
                 }
             }
 
             await WriteJsonAsync(call, answer, eTag: Hash(answer.ToJsonString()));
+        }
+
+        /// <summary>
+        /// Every field of the seed's fully accessible types may be written, unless it says otherwise.
+        /// </summary>
+        private static JsonObject Writable(JsonObject fields)
+        {
+            foreach (var field in fields?.Select(pair => pair.Value).OfType<JsonObject>().Where(field => field["accessPermission"] == null) ?? Enumerable.Empty<JsonObject>())
+            {
+                field["accessPermission"] = "Full";
+            }
+            return fields;
         }
 
         /// <summary>
@@ -744,6 +775,11 @@ namespace CrmServer
         {
             var fields = FieldsOf(await ReadJsonAsync(call));
             fields.Remove("GGUID");
+            // A new record is its creator's (OWNERNAME, the owner a team calendar shows).
+            if (string.IsNullOrEmpty(fields["OWNERNAME"]?.ToString()))
+            {
+                fields["OWNERNAME"] = call.User.Fields["DISPLAYNAME"]?.DeepClone();
+            }
             var record = _store.Create(objectType, fields);
             if (call.Query("tag-as-recently-used") != null || call.Context.Request.Query.ContainsKey("tag-as-recently-used"))
             {
@@ -832,7 +868,7 @@ namespace CrmServer
             await WriteJsonAsync(call, new JsonObject
             {
                 ["name"] = objectType,
-                ["properties"] = new JsonObject { ["fields"] = metadata["fields"]?.DeepClone() ?? new JsonObject() }
+                ["properties"] = new JsonObject { ["fields"] = Writable(metadata["fields"]?.DeepClone() as JsonObject ?? new JsonObject()) }
             });
         }
 
@@ -854,6 +890,17 @@ namespace CrmServer
                     var recordEnd = ParseDate((record.Fields[intervalFields[1]] as JsonValue)?.ToString()) ?? recordStart;
                     return recordStart != null && (end == null || recordStart <= end) && (start == null || recordEnd >= start);
                 });
+            }
+
+            // A team filter keeps the records whose OWNERNAME is one of the named users (the logged-in
+            // user by its marker, others by OID); records of no owner are the public ones.
+            var team = call.Query("team-filter")?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            if (team != null)
+            {
+                var owners = _store.Users.Where(user => team.Contains(user.Fields["OID"]?.ToString()) || (user == call.User && team.Any(entry => entry.EndsWith("LoggedInUser"))))
+                    .Select(user => user.Fields["DISPLAYNAME"]?.ToString()).ToList();
+                var publicRecords = team.Any(entry => entry.EndsWith("PublicRecords"));
+                records = records.Where(record => record.Fields["OWNERNAME"] is JsonValue owner ? owners.Contains(owner.ToString()) : publicRecords);
             }
 
             var fields = call.Query("fields")?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
@@ -1056,7 +1103,8 @@ namespace CrmServer
                 {
                     ["TotalPages"] = (operations.Count + pageSize - 1) / pageSize,
                     ["Operations"] = new JsonArray(page.Select(operation => (JsonNode)operation).ToArray()),
-                    ["Summary"] = new JsonObject { ["GlobalLimit"] = 0, ["Sources"] = new JsonObject() }
+                    // This server keeps every record offline, as one data set (the records), within its limit.
+                    ["Summary"] = new JsonObject { ["GlobalLimit"] = 5000, ["Sources"] = new JsonObject { ["favorites"] = new JsonObject { ["Count"] = _store.All(null).Count, ["Complete"] = true } } }
                 });
                 return;
             }
