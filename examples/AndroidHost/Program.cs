@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Android.App;
 using Android.Content;
 
 namespace DorvaLin.AndroidHost
@@ -15,12 +16,14 @@ namespace DorvaLin.AndroidHost
         const string Help =
 @"tap ID|TEXT        tap the view with that id (#name or #name.2 as shown), or else the one showing that text
 type ID TEXT       put TEXT into the field with that id
+keys DIGITS        press these digit keys; they go to the view in focus (a PIN entry)
 back               press the back button
 open FILE          open a file with the app (VIEW; .vcf and .gbt are the app's types)
 share FILE         share a file to the app (SEND)
 link URL           open a link (VIEW), e.g. gw-mobile://... or https://application.example/smartdesign/...
 push KEY=VALUE...  tap a push notification carrying these extras
 shortcut KEY=VALUE...  send the desktop shortcut broadcast with these extras
+pick FILE          the file that the next camera shot, photo or file pick, or barcode scan returns (once)
 show               show the current activity again
 quit               end";
 
@@ -79,6 +82,9 @@ quit               end";
                 case "type":
                     Report(host.Type(words[1], words.Length > 2 ? words[2] : ""), "no field " + words[1]);
                     break;
+                case "keys":
+                    Report(host.Keys(rest), "no view in focus");
+                    break;
                 case "back":
                     host.Back();
                     break;
@@ -98,6 +104,10 @@ quit               end";
                     break;
                 case "shortcut":
                     Deliver(host, Extras(new Intent(host.Package + ".DESKTOP_SHORTCUT"), words.Skip(1)));
+                    break;
+                case "pick":
+                    Report(File.Exists(rest), "no file " + rest);
+                    OtherApps.Picked = File.Exists(rest) ? Path.GetFullPath(rest) : OtherApps.Picked;
                     break;
                 case "show":
                     break;

@@ -26,6 +26,9 @@ namespace CrmServer
             _store = store;
         }
 
+        /// <summary>The user of a bearer token that the sign-in service gave, where the server has one.</summary>
+        public Func<string, CrmUser> BearerUser { get; set; }
+
         private sealed class Call
         {
             public HttpContext Context;
@@ -100,12 +103,16 @@ namespace CrmServer
         }
 
         /// <summary>
-        /// HTTP Basic credentials checked against the seeded users; a wrong name or password gives
-        /// no user.
+        /// HTTP Basic credentials checked against the seeded users, or a bearer token of the sign-in
+        /// service; a wrong name, password or token gives no user.
         /// </summary>
         private CrmUser Authenticate(HttpRequest request)
         {
             var header = request.Headers["Authorization"].ToString();
+            if (header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
+            {
+                return BearerUser?.Invoke(header.Substring(7).Trim());
+            }
             if (!header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
             {
                 return null;
@@ -380,7 +387,13 @@ namespace CrmServer
 
             if (call.Is("user", "self", "logininformation"))
             {
-                await WriteJsonAsync(call, new JsonObject { ["userName"] = call.User.Name, ["displayName"] = call.User.Fields["DISPLAYNAME"]?.DeepClone() });
+                // The user's logins (the sessions it opened), the latest first.
+                var logins = new JsonArray();
+                foreach (var session in _store.GetSessions(call.User.Name).OrderByDescending(session => session.FirstAccess))
+                {
+                    logins.Add(new JsonObject { ["clientName"] = "Mobile", ["loginTimeStamp"] = session.FirstAccess });
+                }
+                await WriteJsonAsync(call, logins);
                 return;
             }
 
