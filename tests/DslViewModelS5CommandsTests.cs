@@ -84,7 +84,9 @@ namespace DorvaLin.Tests
             lifecycleFake.Answers["OnLogoutAsync"] = args => Task.CompletedTask;
             var (customizations, customizationsFake) = Fake.Fake<ICustomizationsService>.Create();
             customizationsFake.Answers["add_LogoChanged"] = args => null;
-            var app = new AppViewModel(windowManager, lifecycle, customizations);
+            var (navigationDecisions, navigationDecisionsFake) = Fake.Fake<DorvaLin.Core.Framework.Navigation.INavigationDecisionService>.Create();
+            navigationDecisionsFake.Answers["StartupNavigationAvailable"] = args => false;
+            var app = new AppViewModel(windowManager, lifecycle, customizations, navigationDecisions);
 
             var (appSession, appSessionFake) = Fake.Fake<IAppSession>.Create();
             appSessionFake.Answers["add_LogoutRequested"] = args => null;

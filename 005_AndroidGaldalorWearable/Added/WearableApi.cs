@@ -47,7 +47,7 @@ namespace Android.Galdalor.Wearable
 
     // Binding of com.google.android.galdalor.wearable.DataItemBuffer: the data items a query returns.
     [Register("com/google/android/galdalor/wearable/DataItemBuffer", DoNotGenerateAcw = true)]
-    public class DataItemBuffer : global::Java.Lang.Object
+    public class DataItemBuffer : global::Java.Lang.Object, IEnumerable<IDataItem>
     {
         static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/DataItemBuffer", typeof(DataItemBuffer));
 
@@ -60,6 +60,31 @@ namespace Android.Galdalor.Wearable
         {
             get { return _members; }
         }
+
+        public unsafe int Count
+        {
+            [Register("getCount", "()I", "")]
+            get { return _members.InstanceMethods.InvokeVirtualInt32Method("getCount.()I", this, null); }
+        }
+
+        [Register("get", "(I)Lcom/google/android/galdalor/wearable/DataItem;", "")]
+        public unsafe IDataItem Get(int index)
+        {
+            JniArgumentValue* __args = stackalloc JniArgumentValue[1];
+            __args[0] = new JniArgumentValue(index);
+            var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod("get.(I)Lcom/google/android/galdalor/wearable/DataItem;", this, __args);
+            return global::Java.Lang.Object.GetObject<IDataItem>(__rm.Handle, JniHandleOwnership.TransferLocalRef);
+        }
+
+        public IEnumerator<IDataItem> GetEnumerator()
+        {
+            for (int i = 0; i < Count; i++)
+            {
+                yield return Get(i);
+            }
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     // The async forms of the data and capability calls: each waits for its pending result.
@@ -67,69 +92,123 @@ namespace Android.Galdalor.Wearable
     {
         public static Task<DataItemBuffer> GetDataItemsAsync(this IDataApi api, GoogleApiClient client)
         {
-            return Task.Run(() => (DataItemBuffer)api.GetDataItems(client).Await());
+            return Task.Run(() => api.GetDataItems(client).Await().JavaCast<DataItemBuffer>());
         }
 
         public static Task<IDataApiDataItemResult> PutDataItemAsync(this IDataApi api, GoogleApiClient client, PutDataRequest request)
         {
-            return Task.Run(() => (IDataApiDataItemResult)api.PutDataItem(client, request).Await());
+            return Task.Run(() => api.PutDataItem(client, request).Await().JavaCast<IDataApiDataItemResult>());
         }
 
         public static Task<Status> AddCapabilityListenerAsync(this ICapabilityApi api, GoogleApiClient client, ICapabilityApiCapabilityListener listener, string capability)
         {
-            return Task.Run(() => (Status)api.AddCapabilityListener(client, listener, capability).Await());
+            return Task.Run(() => api.AddCapabilityListener(client, listener, capability).Await().JavaCast<Status>());
         }
 
         public static Task<ICapabilityApiGetCapabilityResult> GetCapabilityAsync(this ICapabilityApi api, GoogleApiClient client, string capability, int nodeFilter)
         {
-            return Task.Run(() => (ICapabilityApiGetCapabilityResult)api.GetCapability(client, capability, nodeFilter).Await());
+            return Task.Run(() => api.GetCapability(client, capability, nodeFilter).Await().JavaCast<ICapabilityApiGetCapabilityResult>());
         }
     }
 
-    // com.google.android.galdalor.wearable.Wearable: the entry to the wearable APIs. Each call needs a connected client,
-    // and a client of the host never connects (no Google Play services), so each call refuses as the library does.
+    // com.google.android.galdalor.wearable.Wearable: the entry to the wearable APIs (its static fields). Each call needs a
+    // connected client.
     [Register("com/google/android/galdalor/wearable/Wearable", DoNotGenerateAcw = true)]
     public static class WearableClass
     {
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/Wearable", typeof(WearableClass));
+
         public static Api API { get; } = new Api("Wearable.API");
 
-        public static IDataApi DataApi { get; } = new HostDataApi();
+        public static IDataApi DataApi => global::Java.Lang.Object.GetObject<IDataApi>(_members.StaticFields.GetObjectValue("DataApi.Lcom/google/android/galdalor/wearable/DataApi;").Handle, JniHandleOwnership.DoNotTransfer);
 
-        public static ICapabilityApi CapabilityApi { get; } = new HostCapabilityApi();
+        public static ICapabilityApi CapabilityApi => global::Java.Lang.Object.GetObject<ICapabilityApi>(_members.StaticFields.GetObjectValue("CapabilityApi.Lcom/google/android/galdalor/wearable/CapabilityApi;").Handle, JniHandleOwnership.DoNotTransfer);
+    }
 
-        static PendingResult Refuse(GoogleApiClient client)
+    // The invokers of the interfaces above: a Java object seen through one of them.
+    [Register("com/google/android/galdalor/wearable/DataApi", DoNotGenerateAcw = true)]
+    internal sealed class IDataApiInvoker : global::Java.Lang.Object, IDataApi
+    {
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/DataApi", typeof(IDataApiInvoker));
+
+        public IDataApiInvoker(IntPtr handle, JniHandleOwnership transfer)
+            : base(handle, transfer)
         {
-            if (client == null)
-            {
-                throw new Java.Lang.NullPointerException("GoogleApiClient must not be null");
-            }
-            throw new Java.Lang.IllegalStateException("GoogleApiClient is not connected yet.");
         }
 
-        sealed class HostDataApi : global::Java.Lang.Object, IDataApi
-        {
-            public PendingResult GetDataItems(GoogleApiClient client) => Refuse(client);
+        public override JniPeerMembers JniPeerMembers => _members;
 
-            public PendingResult PutDataItem(GoogleApiClient client, PutDataRequest request) => Refuse(client);
+        public unsafe PendingResult GetDataItems(GoogleApiClient client)
+        {
+            JniArgumentValue* __args = stackalloc JniArgumentValue[1];
+            __args[0] = new JniArgumentValue(client == null ? IntPtr.Zero : client.Handle);
+            var __rm = _members.InstanceMethods.InvokeAbstractObjectMethod("getDataItems.(Lcom/google/android/galdalor/common/api/GoogleApiClient;)Lcom/google/android/galdalor/common/api/PendingResult;", this, __args);
+            return GetObject<PendingResult>(__rm.Handle, JniHandleOwnership.TransferLocalRef);
         }
 
-        sealed class HostCapabilityApi : global::Java.Lang.Object, ICapabilityApi
+        public unsafe PendingResult PutDataItem(GoogleApiClient client, PutDataRequest request)
         {
-            public PendingResult AddCapabilityListener(GoogleApiClient client, ICapabilityApiCapabilityListener listener, string capability) => Refuse(client);
-
-            public PendingResult AddListener(GoogleApiClient client, ICapabilityApiCapabilityListener listener, global::Android.Net.Uri uri, int filterType) => Refuse(client);
-
-            public PendingResult AddLocalCapability(GoogleApiClient client, string capability) => Refuse(client);
-
-            public PendingResult GetAllCapabilities(GoogleApiClient client, int nodeFilter) => Refuse(client);
-
-            public PendingResult GetCapability(GoogleApiClient client, string capability, int nodeFilter) => Refuse(client);
-
-            public PendingResult RemoveCapabilityListener(GoogleApiClient client, ICapabilityApiCapabilityListener listener, string capability) => Refuse(client);
-
-            public PendingResult RemoveListener(GoogleApiClient client, ICapabilityApiCapabilityListener listener) => Refuse(client);
-
-            public PendingResult RemoveLocalCapability(GoogleApiClient client, string capability) => Refuse(client);
+            JniArgumentValue* __args = stackalloc JniArgumentValue[2];
+            __args[0] = new JniArgumentValue(client == null ? IntPtr.Zero : client.Handle);
+            __args[1] = new JniArgumentValue(request == null ? IntPtr.Zero : request.Handle);
+            var __rm = _members.InstanceMethods.InvokeAbstractObjectMethod("putDataItem.(Lcom/google/android/galdalor/common/api/GoogleApiClient;Lcom/google/android/galdalor/wearable/PutDataRequest;)Lcom/google/android/galdalor/common/api/PendingResult;", this, __args);
+            return GetObject<PendingResult>(__rm.Handle, JniHandleOwnership.TransferLocalRef);
         }
+    }
+
+    [Register("com/google/android/galdalor/wearable/DataItem", DoNotGenerateAcw = true)]
+    internal sealed class IDataItemInvoker : global::Java.Lang.Object, IDataItem
+    {
+        public IDataItemInvoker(IntPtr handle, JniHandleOwnership transfer)
+            : base(handle, transfer)
+        {
+        }
+    }
+
+    [Register("com/google/android/galdalor/wearable/CapabilityInfo", DoNotGenerateAcw = true)]
+    internal sealed class ICapabilityInfoInvoker : global::Java.Lang.Object, ICapabilityInfo
+    {
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/CapabilityInfo", typeof(ICapabilityInfoInvoker));
+
+        public ICapabilityInfoInvoker(IntPtr handle, JniHandleOwnership transfer)
+            : base(handle, transfer)
+        {
+        }
+
+        public override JniPeerMembers JniPeerMembers => _members;
+
+        public unsafe ICollection<INode> Nodes => JavaCollection<INode>.FromJniHandle(_members.InstanceMethods.InvokeAbstractObjectMethod("getNodes.()Ljava/util/Set;", this, null).Handle, JniHandleOwnership.TransferLocalRef);
+    }
+
+    [Register("com/google/android/galdalor/wearable/DataApi$DataItemResult", DoNotGenerateAcw = true)]
+    internal sealed class IDataApiDataItemResultInvoker : global::Java.Lang.Object, IDataApiDataItemResult
+    {
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/DataApi$DataItemResult", typeof(IDataApiDataItemResultInvoker));
+
+        public IDataApiDataItemResultInvoker(IntPtr handle, JniHandleOwnership transfer)
+            : base(handle, transfer)
+        {
+        }
+
+        public override JniPeerMembers JniPeerMembers => _members;
+
+        public unsafe Status Status => GetObject<Status>(_members.InstanceMethods.InvokeAbstractObjectMethod("getStatus.()Lcom/google/android/galdalor/common/api/Status;", this, null).Handle, JniHandleOwnership.TransferLocalRef);
+    }
+
+    [Register("com/google/android/galdalor/wearable/CapabilityApi$GetCapabilityResult", DoNotGenerateAcw = true)]
+    internal sealed class ICapabilityApiGetCapabilityResultInvoker : global::Java.Lang.Object, ICapabilityApiGetCapabilityResult
+    {
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/CapabilityApi$GetCapabilityResult", typeof(ICapabilityApiGetCapabilityResultInvoker));
+
+        public ICapabilityApiGetCapabilityResultInvoker(IntPtr handle, JniHandleOwnership transfer)
+            : base(handle, transfer)
+        {
+        }
+
+        public override JniPeerMembers JniPeerMembers => _members;
+
+        public unsafe Status Status => GetObject<Status>(_members.InstanceMethods.InvokeAbstractObjectMethod("getStatus.()Lcom/google/android/galdalor/common/api/Status;", this, null).Handle, JniHandleOwnership.TransferLocalRef);
+
+        public unsafe ICapabilityInfo Capability => GetObject<ICapabilityInfo>(_members.InstanceMethods.InvokeAbstractObjectMethod("getCapability.()Lcom/google/android/galdalor/wearable/CapabilityInfo;", this, null).Handle, JniHandleOwnership.TransferLocalRef);
     }
 }

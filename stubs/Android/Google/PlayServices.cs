@@ -1,4 +1,4 @@
-// Stand-in for the Android host API: Google Play services (availability, GoogleApiClient, ConnectionResult, Status, PendingResult); Google Play services are not installed on this host.
+// Stand-in for the Android host API: Google Play services (availability, GoogleApiClient, ConnectionResult, Status, PendingResult); Google Play services are not installed on this host, but for the wearable API while a watch is paired (JavaSide/Wearable.cs).
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -153,24 +153,45 @@ namespace Android.Galdalor.Common.Apis
                 {
                     throw new Java.Lang.IllegalStateException("must call addApi() to add at least one API");
                 }
-                return new HostClient(_failedListeners.ToArray());
+                return new HostClient(_context, _apis.ToArray(), _callbacks.ToArray(), _failedListeners.ToArray());
             }
         }
 
-        sealed class HostClient : GoogleApiClient
+        internal sealed class HostClient : GoogleApiClient
         {
+            readonly Context _context;
+            readonly Api[] _apis;
+            readonly IConnectionCallbacks[] _callbacks;
             readonly IOnConnectionFailedListener[] _failedListeners;
 
-            internal HostClient(IOnConnectionFailedListener[] failedListeners)
+            internal HostClient(Context context, Api[] apis, IConnectionCallbacks[] callbacks, IOnConnectionFailedListener[] failedListeners)
             {
+                _context = context;
+                _apis = apis;
+                _callbacks = callbacks;
                 _failedListeners = failedListeners;
+                // The bindings hand the client to the Java side by its handle.
+                SetHandle(Android.Runtime.JavaSide.ToHandle(this), JniHandleOwnership.DoNotTransfer);
             }
 
-            public override bool IsConnected => false;
+            // The paired watch's folder while connected.
+            internal string WatchFolder { get; private set; }
 
-            // The requested APIs are not available without Google Play services.
+            public override bool IsConnected => WatchFolder != null;
+
+            // The wearable API connects while a watch is paired; the other APIs are not available without Google Play services.
             public override void Connect()
             {
+                var watch = Android.JavaSide.Wearable.Wearable.PairedWatch(_context);
+                if (watch != null && Array.TrueForAll(_apis, api => api.Name == "Wearable.API"))
+                {
+                    WatchFolder = watch;
+                    foreach (var callback in _callbacks)
+                    {
+                        callback.OnConnected(null);
+                    }
+                    return;
+                }
                 var result = new Android.Galdalor.Common.ConnectionResult(Android.Galdalor.Common.ConnectionResult.ApiUnavailable);
                 foreach (var listener in _failedListeners)
                 {
@@ -180,6 +201,7 @@ namespace Android.Galdalor.Common.Apis
 
             public override void Disconnect()
             {
+                WatchFolder = null;
             }
         }
     }

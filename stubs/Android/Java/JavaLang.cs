@@ -1,5 +1,6 @@
 // Stand-in for the Android host API: java.lang (Object, Throwable and the exceptions thrown here, Enum, Class, String, Float, ICharSequence, IComparable); a peer made here has a Java object behind it only where the stand-in's Java side (Runtime/JavaSide.cs) writes that class.
 using System;
+using System.Reflection;
 using Android.Runtime;
 using Java.Interop;
 
@@ -52,6 +53,11 @@ namespace Java.Lang
                 return javaObject;
             }
             var type = typeof(T);
+            if (type.IsInterface && JavaSide.FromHandle(handle) is object javaSideObject && !(javaSideObject is IJavaObject))
+            {
+                // A Java object seen through an interface: the binding's invoker that the interface's [Register] names.
+                type = type.Assembly.GetType(type.GetCustomAttribute<RegisterAttribute>()?.Connector ?? "") ?? type;
+            }
             if (type.IsInterface || type.IsAbstract)
             {
                 return null;

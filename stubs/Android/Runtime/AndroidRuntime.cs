@@ -1,6 +1,7 @@
 // Stand-in for the Android host API: Android.Runtime (Register attribute, handle ownership, JNIEnv); no Java VM runs here, so JNI calls do nothing.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Java.Interop;
 
 namespace Android.Runtime
@@ -76,13 +77,14 @@ namespace Android.Runtime
         public JValue(IJavaObject value) { _value = value == null ? 0 : (long)value.Handle; }
     }
 
-    // No Java VM: strings live on the stand-in's Java side (JavaSide.cs); lookups find nothing and raw calls return the default value.
+    // No Java VM: strings live on the stand-in's Java side (JavaSide.cs); a method id names the member, object calls go to
+    // the Java side's objects, and the other raw calls return the default value.
     public static unsafe class JNIEnv
     {
-        public static IntPtr GetMethodID(IntPtr kls, string name, string signature) => IntPtr.Zero;
-        public static IntPtr GetObjectClass(IntPtr jobject) => IntPtr.Zero;
+        public static IntPtr GetMethodID(IntPtr kls, string name, string signature) => JavaSide.ToHandle(string.Intern(name + "." + signature));
+        public static IntPtr GetObjectClass(IntPtr jobject) => JavaSide.ToHandle(JavaSide.FromHandle(jobject)?.GetType());
         public static string GetClassNameFromInstance(IntPtr jobject) => null;
-        public static bool IsInstanceOf(IntPtr jobject, IntPtr jclass) => false;
+        public static bool IsInstanceOf(IntPtr jobject, IntPtr jclass) => JavaSide.IsInstanceOf(jobject, jclass);
         public static IntPtr NewGlobalRef(IntPtr jobject) => jobject;
         public static void DeleteGlobalRef(IntPtr jobject) { }
         public static void DeleteLocalRef(IntPtr jobject) { }
@@ -98,14 +100,22 @@ namespace Android.Runtime
         public static void FinishCreateInstance(IntPtr instance, string signature, params JValue[] parms) { }
         public static void CallVoidMethod(IntPtr jobject, IntPtr jmethod) { }
         public static void CallVoidMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) { }
-        public static IntPtr CallObjectMethod(IntPtr jobject, IntPtr jmethod) => IntPtr.Zero;
-        public static IntPtr CallObjectMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) => IntPtr.Zero;
+        public static IntPtr CallObjectMethod(IntPtr jobject, IntPtr jmethod) => CallObjectMethod(jobject, jmethod, null);
+        public static IntPtr CallObjectMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) => JavaSide.ToHandle(JavaSide.Invoke(jobject, JavaSide.FromHandle(jmethod) as string, (JniArgumentValue*)parms, out _));
         public static int CallIntMethod(IntPtr jobject, IntPtr jmethod) => 0;
         public static int CallIntMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) => 0;
         public static float CallFloatMethod(IntPtr jobject, IntPtr jmethod) => 0f;
         public static float CallFloatMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) => 0f;
         public static bool CallBooleanMethod(IntPtr jobject, IntPtr jmethod) => false;
         public static bool CallBooleanMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) => false;
+    }
+
+    // A java.util.Collection seen from C#: the Java side's collection behind the handle, each element as a T.
+    public static class JavaCollection<T>
+        where T : class, IJavaObject
+    {
+        public static ICollection<T> FromJniHandle(IntPtr handle, JniHandleOwnership transfer) =>
+            JavaSide.FromHandle(handle) is System.Collections.IEnumerable items ? items.Cast<object>().Select(item => Java.Lang.Object.GetObject<T>(JavaSide.ToHandle(item), transfer)).ToList() : null;
     }
 
     // A java.util.List seen from C#; with no Java VM a handle never names a list.
@@ -120,7 +130,8 @@ namespace Android.Runtime
 {
     public static class Extensions
     {
-        // Without a Java VM a peer's Java type is its C# type, so the cast is a checked C# cast.
+        // Without a Java VM a peer's Java type is its C# type, so the cast is a checked C# cast, or the binding's invoker over
+        // an object of the stand-in's Java side.
         public static TResult JavaCast<TResult>(this IJavaObject instance)
             where TResult : class, IJavaObject
         {
@@ -128,7 +139,7 @@ namespace Android.Runtime
             {
                 return null;
             }
-            return instance as TResult ?? throw new InvalidCastException($"Unable to convert instance of type '{instance.GetType().FullName}' to type '{typeof(TResult).FullName}'.");
+            return instance as TResult ?? Java.Lang.Object.GetObject<TResult>(instance.Handle, JniHandleOwnership.DoNotTransfer) ?? throw new InvalidCastException($"Unable to convert instance of type '{instance.GetType().FullName}' to type '{typeof(TResult).FullName}'.");
         }
     }
 }

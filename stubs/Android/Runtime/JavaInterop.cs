@@ -43,8 +43,8 @@ namespace Java.Interop
 
         public string Name { get; }
 
-        // No Java VM: the class is never loaded, so its reference stays null.
-        public JniObjectReference PeerReference => default(JniObjectReference);
+        // No Java VM: a class that the stand-in's Java side plays has a handle there; the others stay null.
+        public JniObjectReference PeerReference => new JniObjectReference(Android.Runtime.JavaSide.ClassHandle(Name));
     }
 
     public class JniPeerMembers
@@ -101,7 +101,7 @@ namespace Java.Interop
                 _members = members;
             }
 
-            public JniObjectReference InvokeObjectMethod(string encodedMember, JniArgumentValue* parameters) => default(JniObjectReference);
+            public JniObjectReference InvokeObjectMethod(string encodedMember, JniArgumentValue* parameters) => new JniObjectReference(Android.Runtime.JavaSide.ToHandle(Android.Runtime.JavaSide.InvokeStatic(_members.JniPeerType.Name, encodedMember, parameters)));
         }
 
         public sealed class JniStaticFields
@@ -113,7 +113,7 @@ namespace Java.Interop
                 _members = members;
             }
 
-            public JniObjectReference GetObjectValue(string encodedMember) => default(JniObjectReference);
+            public unsafe JniObjectReference GetObjectValue(string encodedMember) => new JniObjectReference(Android.Runtime.JavaSide.ToHandle(Android.Runtime.JavaSide.InvokeStatic(_members.JniPeerType.Name, encodedMember, null)));
         }
     }
 

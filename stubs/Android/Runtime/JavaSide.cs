@@ -23,7 +23,8 @@ namespace Android.Runtime
     }
 
     // Names the Java member a method or constructor plays: "name.(signature)return", or "(signature)V" for a constructor.
-    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor, AllowMultiple = false)]
+    // A static property plays a static field: "name.type".
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property, AllowMultiple = false)]
     internal sealed class JavaMemberAttribute : Attribute
     {
         public JavaMemberAttribute(string encodedMember)
@@ -140,6 +141,30 @@ namespace Android.Runtime
                 }
             }
             return IntPtr.Zero;
+        }
+
+        // The handle of a Java class that the Java side plays, for IsInstanceOf; none for the others.
+        public static IntPtr ClassHandle(string jniName) => Classes.TryGetValue(jniName, out var javaClass) ? ToHandle(javaClass) : IntPtr.Zero;
+
+        public static bool IsInstanceOf(IntPtr self, IntPtr javaClass) => FromHandle(javaClass) is Type type && type.IsInstanceOfType(FromHandle(self));
+
+        // A static member (method or field) of a Java class that the Java side plays; null for the others.
+        public static object InvokeStatic(string jniName, string encodedMember, JniArgumentValue* parameters)
+        {
+            if (!Classes.TryGetValue(jniName, out var javaClass))
+            {
+                return null;
+            }
+            var member = javaClass.GetMembers(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                .FirstOrDefault(m => m.GetCustomAttribute<JavaMemberAttribute>()?.EncodedMember == encodedMember) ?? throw new MissingMethodException(jniName, encodedMember);
+            try
+            {
+                return member is PropertyInfo field ? field.GetValue(null) : ((MethodInfo)member).Invoke(null, Arguments(encodedMember, parameters));
+            }
+            catch (TargetInvocationException e) when (e.InnerException != null)
+            {
+                throw e.InnerException;
+            }
         }
 
         // Calls a member of the Java object behind the handle; null when the Java side has no such object.

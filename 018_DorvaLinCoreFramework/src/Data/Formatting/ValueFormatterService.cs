@@ -93,6 +93,7 @@ namespace DorvaLin.Core.Framework.Data.Formatting
                 case FieldType.Long:
                     return FormatLong(field.GetValue<long?>(), fieldDefinition, options);
 
+                case FieldType.String:
                 case FieldType.Text:
                     return FormatString(field.GetValue<string>(), fieldDefinition, options);
 
@@ -108,7 +109,7 @@ namespace DorvaLin.Core.Framework.Data.Formatting
         {
             // A text display value on a non-text field is already readable, so it is returned as
             // is; text fields still go through the suggestion lookup and suffix.
-            if (fieldDefinition.FieldType != FieldType.Text && fieldDefinition.FieldType != FieldType.Text && possibleValue.DisplayValueOfType<string>())
+            if (fieldDefinition.FieldType != FieldType.String && fieldDefinition.FieldType != FieldType.Text && possibleValue.DisplayValueOfType<string>())
             {
                 return possibleValue.GetDisplayValue<string>();
             }
@@ -125,6 +126,7 @@ namespace DorvaLin.Core.Framework.Data.Formatting
                 case FieldType.Long:
                     return FormatLong(possibleValue.GetDisplayValue<long?>(), fieldDefinition, options);
 
+                case FieldType.String:
                 case FieldType.Text:
                     return FormatString(possibleValue.GetDisplayValue<string>(), fieldDefinition, options);
 
@@ -239,6 +241,7 @@ namespace DorvaLin.Core.Framework.Data.Formatting
                 case FieldType.Long:
                     return FormatLong(value as long?, fieldDefinition, options);
 
+                case FieldType.String:
                 case FieldType.Text:
                     return FormatString(value as string, fieldDefinition, options);
 
