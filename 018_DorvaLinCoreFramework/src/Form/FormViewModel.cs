@@ -339,7 +339,8 @@ namespace DorvaLin.Core.Framework.Form
 
         #region Scripting and events
 
-        public IScriptContext ScriptContext => _scriptContext ?? (_scriptContext = _scriptContextRepository.GetContext(InAppId));
+        // The form's scripts see its context items (as $name); a form without a context gets the app's context.
+        public IScriptContext ScriptContext => _scriptContext ?? (_scriptContext = Context == null ? _scriptContextRepository.GetContext(InAppId) : _scriptContextRepository.GetContext(this));
 
         public Task FinishEventsAsync()
         {
