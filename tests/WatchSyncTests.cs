@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using DorvaLin.Core.Watch.Content.PageItem;
 using DorvaLin.Core.Watch.Content.PageValue;
@@ -11,16 +12,15 @@ namespace DorvaLin.Tests
 {
     /// <summary>
     /// Watch content sync (WatchSynchronizationLifecycleHandler, 020's WatchContentSynchronizer, 010's WatchConnection) behind the
-    /// licence check, with the Wearable stand-in's paired watch.
+    /// licence check, with the Wearable stand-in's paired watch (a folder "watch" in the app's data folder).
     /// </summary>
-    [Collection("Behind the licence check")]
-    public class WatchSyncTests
+    public class WatchSyncTests : IClassFixture<CrmServerFixture>
     {
-        private readonly BehindLicenceSession _session;
+        private readonly CrmServerFixture _server;
 
-        public WatchSyncTests(BehindLicenceSession session)
+        public WatchSyncTests(CrmServerFixture server)
         {
-            _session = session;
+            _server = server;
         }
 
         /// <summary>
@@ -30,19 +30,32 @@ namespace DorvaLin.Tests
         [Fact]
         public void AfterLoginThePairedWatchGetsTheAppsCalendarAndListContent()
         {
-            // The data item's file is written after its asset's.
-            var item = Path.Combine(_session.AppData, "watch", "content.json");
-            Assert.True(SpinWait.SpinUntil(() => File.Exists(item), TimeSpan.FromSeconds(60)), "the watch got nothing");
-            Assert.Contains("\"SYNCED_TIMESTAMP\"", File.ReadAllText(item));
-            var content = new WatchContentSerializer().DeserializeWatchContent(File.ReadAllText(Path.Combine(_session.AppData, "watch", "content.WATCH_CONTENT")));
+            var data = Directory.CreateTempSubdirectory("gw-watch-").FullName;
+            var watch = Directory.CreateDirectory(Path.Combine(data, "example.genesisworld.dorvalin.x8", "watch")).FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                // The data item's file is written after its asset's.
+                var item = Path.Combine(watch, "content.json");
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(item), TimeSpan.FromSeconds(60)), "the watch got nothing");
+                Assert.Contains("\"SYNCED_TIMESTAMP\"", File.ReadAllText(item));
+                var content = new WatchContentSerializer().DeserializeWatchContent(File.ReadAllText(Path.Combine(watch, "content.WATCH_CONTENT")));
 
-            var pages = content.Pages.ToDictionary(page => page.Id);
-            Assert.Contains(pages[content.StartPageId].PageItems.OfType<AppWatchPageItem>(), app => app.TargetPageId == "cockpit");
-            var calendar = pages["watch.calendar"].PageItems.OfType<CalendarEntryWatchPageItem>().ToArray();
-            Assert.Equal(new[] { "Offer meeting Hoffmann", "Service visit Schulz" }, calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));
-            Assert.All(calendar, entry => Assert.Contains(entry.TargetPageId, pages.Keys));
-            var contacts = pages["watch.addresses"].PageItems.OfType<RecordListWatchPageItem>().ToArray();
-            Assert.Equal(new[] { "Hoffmann", "Schulz", "Wagner" }, contacts.Select(entry => ((FormattedWatchPageValue)entry.Caption).DisplayValue));
+                var pages = content.Pages.ToDictionary(page => page.Id);
+                Assert.Contains(pages[content.StartPageId].PageItems.OfType<AppWatchPageItem>(), app => app.TargetPageId == "cockpit");
+                var calendar = pages["watch.calendar"].PageItems.OfType<CalendarEntryWatchPageItem>().ToArray();
+                Assert.Contains("Offer meeting Hoffmann", calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));
+                Assert.Contains("Service visit Schulz", calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));
+                Assert.All(calendar, entry => Assert.Contains(entry.TargetPageId, pages.Keys));
+                var contacts = pages["watch.addresses"].PageItems.OfType<RecordListWatchPageItem>().ToArray();
+                Assert.Equal(new[] { "Hoffmann", "Schulz", "Wagner" }, contacts.Select(entry => ((FormattedWatchPageValue)entry.Caption).DisplayValue));
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
         }
     }
 }
