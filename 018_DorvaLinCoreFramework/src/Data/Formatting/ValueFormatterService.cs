@@ -93,6 +93,7 @@ namespace DorvaLin.Core.Framework.Data.Formatting
                 case FieldType.Long:
                     return FormatLong(field.GetValue<long?>(), fieldDefinition, options);
 
+                case FieldType.String:
                 case FieldType.Text:
                     return FormatString(field.GetValue<string>(), fieldDefinition, options);
 
