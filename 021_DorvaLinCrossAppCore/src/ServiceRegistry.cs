@@ -241,6 +241,7 @@ namespace DorvaLin.CrossApp.Core
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.IBusinessCardFactory, DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.BusinessCardFactory>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.IFieldWidgetExtensionFactory, DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.FieldWidgetExtensionFactory>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Widget.Calendar.ICalendarRowHeightProvider, DorvaLin.Core.DSL.ViewModel.Widget.Calendar.CalendarRowHeightProvider>();
+            IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Service.RowHeight.Interface.IRowHeightProvider, DorvaLin.Core.DSL.ViewModel.Service.RowHeight.RowHeightProvider>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Data.Permissions.IAccessRightRepository, DorvaLin.Core.DSL.ViewModel.Data.Permissions.AccessRightRepository>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.Service.ErrorHandling.IGeneralExceptionHandler, DorvaLin.Core.DSL.ViewModel.GeneralExceptionHandling.GeneralExceptionHandler>();
             IOC.RegisterSingletonLazy<DorvaLin.Core.DSL.ViewModel.GeneralExceptionHandling.IGeneralExceptionHandler, DorvaLin.Core.DSL.ViewModel.GeneralExceptionHandling.GeneralExceptionHandler>();

@@ -30,6 +30,9 @@ namespace NGraphics
         {
             public IImage LoadImage(Stream stream)
             {
+                // As Android's BitmapFactory.DecodeStream: no stream (a resource the app lacks) gives an empty image.
+                if (stream == null)
+                    return new StreamImage(null);
                 using (var buffer = new MemoryStream())
                 {
                     stream.CopyTo(buffer);

@@ -78,7 +78,7 @@ namespace AndroidX.ViewPager.Widget
         // The shown page is made anew when the adapter says its item is gone (or none was shown yet).
         void OnAdapterDataSetChanged()
         {
-            if (_page == null || _adapter.GetItemPosition(_page) == PagerAdapter.PositionNone)
+            if (IsAttachedToWindow && _page == null || _page != null && _adapter.GetItemPosition(_page) == PagerAdapter.PositionNone)
             {
                 ShowPage(_adapter, CurrentItem);
             }

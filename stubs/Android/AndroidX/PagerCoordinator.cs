@@ -55,13 +55,32 @@ namespace AndroidX.ViewPager.Widget
                 {
                     _adapter.DataSetChanged += OnAdapterDataSetChanged;
                 }
-                ShowPage(_adapter, CurrentItem);
+                Populate(CurrentItem);
             }
         }
 
         public void SetCurrentItem(int item, bool smoothScroll)
         {
-            ShowPage(_adapter, item);
+            Populate(item);
+        }
+
+        // As on a device, a pager makes its pages at its first layout (here: when it is attached), not before.
+        void Populate(int item)
+        {
+            CurrentItem = item;
+            if (IsAttachedToWindow)
+            {
+                ShowPage(_adapter, item);
+            }
+        }
+
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            if (_page == null)
+            {
+                ShowPage(_adapter, CurrentItem);
+            }
         }
 
         // The user swipes to the item: the drag, the settling and the new page, as the pager tells it.
