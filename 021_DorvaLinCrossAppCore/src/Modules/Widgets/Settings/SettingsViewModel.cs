@@ -762,7 +762,8 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings
 
         private void OnSyncStateChanged(object sender, SyncExecutionStateChangedEventArgs eventArgs)
         {
-            _mainThreadDispatcher.Post(() => SyncIsRunning = _synchronizationManager.IsRunning);
+            // The run's own state: when it reports its end, the manager still holds its lock.
+            _mainThreadDispatcher.Post(() => SyncIsRunning = eventArgs.NewState == SyncExecutionState.Running);
         }
 
         /// <summary>
