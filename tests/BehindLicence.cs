@@ -41,7 +41,10 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>Starts the app behind the licence check with its data in the folder; the host's commands then go on.</summary>
-        internal static Process Start(CrmServerFixture server, string data, StringBuilder output)
+        internal static Process Start(CrmServerFixture server, string data, StringBuilder output) => Start(server.ServerAddress, data, output);
+
+        /// <summary>The same against a server at that address (a test that stops its own server).</summary>
+        internal static Process Start(Uri server, string data, StringBuilder output)
         {
             var start = new ProcessStartInfo("dotnet", Tool.Value)
             {
@@ -62,8 +65,8 @@ namespace DorvaLin.Tests
             host.BeginOutputReadLine();
             Shows(host, output, null, "== LoginActivity", Strings.LoginFragmentTypeSelectionLogonData);
             Shows(host, output, "tap " + Strings.LoginFragmentTypeSelectionLogonData, "#continueButton");
-            Shows(host, output, "type #inputField " + server.ServerAddress.Host);
-            Shows(host, output, "type #inputField.2 " + server.ServerAddress.Port);
+            Shows(host, output, "type #inputField " + server.Host);
+            Shows(host, output, "type #inputField.2 " + server.Port);
             Shows(host, output, "tap #sslInput", "[ ] #sslInput");
             Shows(host, output, "tap #continueButton", "[field #inputField.2] (" + Strings.LoginScreenUserNameLabel);
             Shows(host, output, "type #inputField.2 anna");

@@ -1,0 +1,47 @@
+using System.IO;
+using System.Text;
+using Xunit;
+using static DorvaLin.Tests.AndroidGwStartTests;
+
+namespace DorvaLin.Tests
+{
+    /// <summary>
+    /// The offline settings behind the licence check (021 Modules/Widgets/Settings/Offline).
+    /// </summary>
+    public class CrossAppOfflineSettingsTests : IClassFixture<CrmServerFixture>
+    {
+        private readonly CrmServerFixture _server;
+
+        public CrossAppOfflineSettingsTests(CrmServerFixture server)
+        {
+            _server = server;
+        }
+
+        /// <summary>
+        /// With offline and the dossier sync on, the dossier types dialog lists the server's types; the type chosen
+        /// there is kept (the dialog shows it chosen, first, when it opens again).
+        /// </summary>
+        [Fact]
+        public void TheDossierTypesChosenInTheDialogAreKept()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-offline-settings-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Settings", "[ ] #settingsOfflineSwitch");
+                Shows(host, output, "tap #settingsOfflineSwitch", "[ ] #settingsDossierSyncSwitch");
+                Shows(host, output, "tap #settingsDossierSyncSwitch", "#settingsDossierSyncTypesButton");
+                Shows(host, output, "tap #settingsDossierSyncTypesButton", "Addresses  #multipleChoiceSelectorItemLabel\n", "Appointments  #multipleChoiceSelectorItemLabel.2");
+                Shows(host, output, "tap Appointments", "Appointments  #multipleChoiceSelectorItemLabel.2\n  [x] #multipleChoiceSelectorItemCheckBox.2");
+                Shows(host, output, "tap Dialog OK button");
+                Shows(host, output, "tap #settingsDossierSyncTypesButton", "Appointments  #multipleChoiceSelectorItemLabel\n  [x] #multipleChoiceSelectorItemCheckBox\n");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+    }
+}
