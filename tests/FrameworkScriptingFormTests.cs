@@ -41,7 +41,8 @@ namespace DorvaLin.Tests
             ScriptedStringFieldViewModel summary = null;
             Assert.True(SpinWait.SpinUntil(() => (summary = Forms().SelectMany(form => Widgets(form.RootWidget)).OfType<ScriptedStringFieldViewModel>().FirstOrDefault()) != null
                 && summary.Value == "New task (open)", TimeSpan.FromSeconds(60)), "shown: " + summary?.Value);
-            Assert.Contains("ERROR FormEventExecutor Failed executing form event.", File.ReadAllText(Path.Combine(_session.AppData, "..", "logs", "app.log")));
+            var log = Path.Combine(_session.AppData, "..", "logs", "app.log");
+            Assert.True(SpinWait.SpinUntil(() => File.ReadAllText(log).Contains("ERROR FormEventExecutor Failed executing form event."), TimeSpan.FromSeconds(10)));
         }
 
         private static IEnumerable<IFormViewModel> Forms()

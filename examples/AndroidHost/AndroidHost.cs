@@ -169,6 +169,32 @@ namespace DorvaLin.AndroidHost
             return true;
         }
 
+        /// <summary>
+        /// Calls a method of an object the app hands to the page of the web view in front, as the page's script would
+        /// ("NAME.method", the arguments as a JSON array; an object or array goes to a string parameter as its JSON text).
+        /// </summary>
+        public string CallPage(string target, string argumentsJson)
+        {
+            var parts = target.Split('.', 2);
+            var web = OnMain(() => Current?.ContentView is View root ? WebViews(root).FirstOrDefault(w => w.JavascriptInterfaces.ContainsKey(parts[0])) : null);
+            if (web == null || parts.Length < 2)
+            {
+                return null;
+            }
+            var pageObject = web.JavascriptInterfaces[parts[0]];
+            var method = pageObject.GetType().GetMethods().First(m => m.Name == parts[1] && m.GetCustomAttribute<global::Android.Webkit.JavascriptInterfaceAttribute>() != null);
+            var values = System.Text.Json.JsonDocument.Parse(argumentsJson).RootElement.EnumerateArray().ToArray();
+            var arguments = method.GetParameters().Select((parameter, i) => parameter.ParameterType == typeof(string)
+                ? (values[i].ValueKind == System.Text.Json.JsonValueKind.String ? values[i].GetString() : values[i].GetRawText())
+                : System.Text.Json.JsonSerializer.Deserialize(values[i].GetRawText(), parameter.ParameterType)).ToArray();
+            return OnMain(() => method.Invoke(pageObject, arguments))?.ToString();
+        }
+
+        static IEnumerable<global::Android.Webkit.WebView> WebViews(View view) =>
+            view is global::Android.Webkit.WebView web ? new[] { web }
+            : view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => WebViews(group.GetChildAt(i)))
+            : Enumerable.Empty<global::Android.Webkit.WebView>();
+
         public void Back()
         {
             var current = Current;
@@ -242,6 +268,9 @@ namespace DorvaLin.AndroidHost
             }
             string line = view switch
             {
+                // A web view runs no script: its page's URL and load, then the scripts the app gave it, a line each.
+                global::Android.Webkit.WebView web => $"[web {id}] {web.Url}" + (web.LoadedPage != null ? $"  (loaded: {web.LoadedPage})" : "")
+                    + string.Concat(web.EvaluatedScripts.Select(script => "\n" + new string(' ', depth * 2 + 2) + "script: " + string.Concat(script.Split('\n')[0].Take(160)))),
                 EditText field => $"[field {id}] {field.Text}" + (string.IsNullOrEmpty(field.Text) && !string.IsNullOrEmpty(field.Hint) ? $"({field.Hint})" : ""),
                 CompoundButton check => $"[{(check.Checked ? "x" : " ")}] {id} {check.Text}",
                 Button button => $"[button {id}] {button.Text}",
@@ -274,6 +303,7 @@ namespace DorvaLin.AndroidHost
             return number != 0
                 ? OnMain(() => Current?.ContentView is View root ? WithId(root, number).Skip(nth - 1).FirstOrDefault() : null)
                 : OnMain(() => Dialog.Showing.OfType<AlertDialog>().Reverse().SelectMany(DialogButtons).FirstOrDefault(button => button.Text == id)
+                    ?? Dialog.Showing.OfType<AlertDialog>().Reverse().Where(dialog => dialog.View != null).Select(dialog => FindByText(dialog.View, id)).FirstOrDefault(view => view != null)
                     ?? (Current?.ContentView is View root ? FindByText(root, id) : null));
         }
 

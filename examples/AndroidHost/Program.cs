@@ -20,6 +20,7 @@ back               press the back button
 open FILE          open a file with the app (VIEW; .vcf and .gbt are the app's types)
 share FILE         share a file to the app (SEND)
 link URL           open a link (VIEW), e.g. gw-mobile://... or https://application.example/smartdesign/...
+js NAME.METHOD [ARGS]  call, as the page's script would, a method of the object NAME the app hands to the web view's page
 push KEY=VALUE...  tap a push notification carrying these extras
 shortcut KEY=VALUE...  send the desktop shortcut broadcast with these extras
 show               show the current activity again
@@ -102,6 +103,9 @@ quit               end";
                     break;
                 case "shortcut":
                     Deliver(host, Extras(new Intent(host.Package + ".DESKTOP_SHORTCUT"), words.Skip(1)));
+                    break;
+                case "js":
+                    Console.WriteLine("= " + (host.CallPage(words[1], words.Length > 2 ? words[2] : "[]") ?? "(nothing)"));
                     break;
                 case "show":
                     break;

@@ -443,6 +443,20 @@ namespace CrmServer
 
         private async Task AppsAsync(Call call)
         {
+            // An in-app web app's files, as the server hosts the app's package: the seed's "webAppContent" by app id and path.
+            if (call.Rest.Length >= 4 && string.Equals(call.Rest[1], "content", StringComparison.OrdinalIgnoreCase))
+            {
+                var file = _store.Seed["webAppContent"]?[call.Rest[2]]?[string.Join("/", call.Rest.Skip(3))]?.GetValue<string>();
+                if (file == null)
+                {
+                    NotFound(call);
+                    return;
+                }
+                call.Context.Response.ContentType = call.Rest[^1].EndsWith(".js", StringComparison.OrdinalIgnoreCase) ? "application/javascript" : "text/html; charset=utf-8";
+                await call.Context.Response.WriteAsync(file);
+                return;
+            }
+
             var apps = _store.Seed["apps"] as JsonObject ?? new JsonObject();
             var version = apps["version"]?.ToJsonString() ?? "1";
             if (call.Is("apps", "version"))

@@ -1,6 +1,7 @@
-// Stand-in for the Android host API: android.webkit (WebView, WebSettings, WebViewClient, WebChromeClient and the requests they handle); no web engine runs here, so a web view keeps what it is given and loads nothing.
+// Stand-in for the Android host API: android.webkit (WebView, WebSettings, WebViewClient, WebChromeClient and the requests they handle); no web engine runs here: a web view loads a page's http(s) URL through HTTP and reports it loaded to its client, keeps the scripts it is given and the objects it hands to the page, and runs no script.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Net.Http;
@@ -66,14 +67,87 @@ namespace Android.Webkit
 
         public WebChromeClient WebChromeClient { get; private set; }
 
+        static readonly System.Net.Http.HttpClient Http = new System.Net.Http.HttpClient();
+
+        // The last page loaded: its HTTP status and length, for the host.
+        public string LoadedPage { get; private set; }
+
+        // The scripts evaluated in the page, in order, and the objects handed to it by name: no script runs here.
+        public List<string> EvaluatedScripts { get; } = new List<string>();
+
+        public IReadOnlyDictionary<string, Java.Lang.Object> JavascriptInterfaces => _javascriptInterfaces;
+
         public virtual void LoadUrl(string url)
         {
-            Url = url;
+            LoadUrl(url, null);
         }
 
         public virtual void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders)
         {
             Url = url;
+            LoadedPage = null;
+            if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            {
+                new Handler(Android.OS.Looper.MainLooper).Post(() => WebViewClient?.OnPageStarted(this, url, null));
+                Load(url, additionalHttpHeaders, null);
+            }
+        }
+
+        // A page that asks for HTTP authentication is asked again with the credentials the client gives.
+        void Load(string url, IDictionary<string, string> headers, string authorization)
+        {
+            var main = new Handler(Android.OS.Looper.MainLooper);
+            var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);
+            foreach (var header in headers ?? new Dictionary<string, string>())
+            {
+                request.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            }
+            if (authorization != null)
+            {
+                request.Headers.TryAddWithoutValidation("Authorization", authorization);
+            }
+            Http.SendAsync(request).ContinueWith(async sent =>
+            {
+                var response = sent.IsFaulted ? null : sent.Result;
+                var body = response == null ? null : await response.Content.ReadAsStringAsync();
+                main.Post(() =>
+                {
+                    if (Url != url)
+                    {
+                        return;
+                    }
+                    var challenge = response?.Headers.WwwAuthenticate.FirstOrDefault(header => header.Scheme == "Basic");
+                    if (response?.StatusCode == System.Net.HttpStatusCode.Unauthorized && challenge != null && authorization == null && WebViewClient != null)
+                    {
+                        var realm = challenge.Parameter?.Split('"').ElementAtOrDefault(1);
+                        WebViewClient.OnReceivedHttpAuthRequest(this, new AuthRequest(credentials => Load(url, headers, credentials), () => Finish(url, response, body)), request.RequestUri.Host, realm);
+                        return;
+                    }
+                    Finish(url, response, body ?? sent.Exception?.InnerException?.Message);
+                });
+            });
+        }
+
+        void Finish(string url, System.Net.Http.HttpResponseMessage response, string body)
+        {
+            LoadedPage = response == null ? "failed: " + body : (int)response.StatusCode + ", " + body.Length + " characters";
+            WebViewClient?.OnPageFinished(this, url);
+        }
+
+        sealed class AuthRequest : HttpAuthHandler
+        {
+            readonly Action<string> _proceed;
+            readonly Action _cancel;
+
+            public AuthRequest(Action<string> proceed, Action cancel)
+            {
+                _proceed = proceed;
+                _cancel = cancel;
+            }
+
+            public override void Proceed(string username, string password) => _proceed("Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(username + ":" + password)));
+
+            public override void Cancel() => _cancel();
         }
 
         public virtual void LoadData(string data, string mimeType, string encoding)
@@ -93,6 +167,7 @@ namespace Android.Webkit
         // No script engine: the callback gets JavaScript's "null", as Android reports for a script with no value.
         public virtual void EvaluateJavascript(string script, IValueCallback resultCallback)
         {
+            EvaluatedScripts.Add(script);
             resultCallback?.OnReceiveValue(new Java.Lang.String("null"));
         }
 
@@ -196,7 +271,7 @@ namespace Android.Webkit
         {
         }
 
-        // No web engine waits on the answer.
+        // A web view of the stand-in asks again with the credentials, or finishes with the refusal.
         public virtual void Proceed(string username, string password)
         {
         }
