@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Android.App;
 using Android.Content;
 
 namespace DorvaLin.AndroidHost
@@ -23,6 +24,7 @@ link URL           open a link (VIEW), e.g. gw-mobile://... or https://applicati
 js NAME.METHOD [ARGS]  call, as the page's script would, a method of the object NAME the app hands to the web view's page
 push KEY=VALUE...  tap a push notification carrying these extras
 shortcut KEY=VALUE...  send the desktop shortcut broadcast with these extras
+pick FILE          the file that the next camera shot, photo or file pick, or barcode scan returns (once)
 show               show the current activity again
 quit               end";
 
@@ -106,6 +108,10 @@ quit               end";
                     break;
                 case "js":
                     Console.WriteLine("= " + (host.CallPage(words[1], words.Length > 2 ? words[2] : "[]") ?? "(nothing)"));
+                    break;
+                case "pick":
+                    Report(File.Exists(rest), "no file " + rest);
+                    OtherApps.Picked = File.Exists(rest) ? Path.GetFullPath(rest) : OtherApps.Picked;
                     break;
                 case "show":
                     break;
