@@ -1,27 +1,20 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading;
-using Android.Content;
-using DorvaLin.Core.Base;
-using DorvaLin.Core.DSL.ViewModel.Widget.Embedded;
-using DorvaLin.Core.Framework.Layout;
-using DorvaLin.Core.Framework.Widget;
+using System.IO;
+using System.Text;
 using Xunit;
+using static DorvaLin.Tests.AndroidGwStartTests;
 
 namespace DorvaLin.Tests
 {
     /// <summary>
     /// InApp web apps behind the licence check: the seed's web app in WebAppHostView over its WebAppFrameViewModel.
     /// </summary>
-    [Collection("Behind the licence check")]
-    public class FrameworkWebAppTests
+    public class FrameworkWebAppTests : IClassFixture<CrmServerFixture>
     {
-        private readonly BehindLicenceSession _session;
+        private readonly CrmServerFixture _server;
 
-        public FrameworkWebAppTests(BehindLicenceSession session)
+        public FrameworkWebAppTests(CrmServerFixture server)
         {
-            _session = session;
+            _server = server;
         }
 
         /// <summary>
@@ -32,31 +25,23 @@ namespace DorvaLin.Tests
         [Fact]
         public void TheWebAppsPageIsServedLocallyAndItsBridgeCallsAnswer()
         {
-            _session.Host.Deliver(new Intent(Intent.ActionView, global::Android.Net.Uri.Parse("gw-mobile://app/smartdesign.webapp.addresses")).AddCategory(Intent.CategoryBrowsable));
-
-            WebAppFrameViewModel frame = null;
-            Assert.True(SpinWait.SpinUntil(() => (frame = Widgets().OfType<WebAppFrameViewModel>().FirstOrDefault())?.Url != null, TimeSpan.FromSeconds(60)));
-            Assert.StartsWith("http://127.0.0.1:", frame.Url);
-            Assert.EndsWith("/apps/content/smartdesign.webapp.addresses/index.html", frame.Url);
-            Shows("[web ] " + frame.Url + "  (loaded: 200", "script: // Page side of the web app API");
-
-            _session.Host.CallPage("DORVALIN_DIRECT_API.fetch", "[\"p1\", {\"method\": \"GET\", \"path\": \"v6.0/type/ADDRESS/list\"}]");
-            Shows("script: SD_DIRECT_API._resolvePromise(\"p1\", \"{\\n  \\\"status\\\": 200");
-            _session.Host.CallPage("DORVALIN_DIRECT_API.showDialog", "[\"Address count\", \"3 addresses\", \"info\", \"ok\", true, \"p2\"]");
-            Shows("-- dialog: Address count", "3 addresses");
-            Assert.True(_session.Host.Tap("Dialog OK button"));
-            Shows("script: SD_DIRECT_API._resolvePromise(\"p2\"");
-        }
-
-        private void Shows(params string[] texts)
-        {
-            Assert.True(_session.Host.WaitFor(() => texts.All(_session.Host.Show().Contains), TimeSpan.FromSeconds(30)), string.Join(" | ", texts) + "\n" + _session.Host.Show());
-        }
-
-        private static IEnumerable<WidgetViewModel> Widgets()
-        {
-            var frame = IOC.Resolve<IWindowManager>().Window?.CurrentTab?.CurrentFrame;
-            return Enumerable.Range(0, frame?.ColumnCount ?? 0).Select(column => frame.GetFormContainer(column)?.Form?.RootWidget).Where(widget => widget != null);
+            var data = Directory.CreateTempSubdirectory("gw-webapp-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "link gw-mobile://app/smartdesign.webapp.addresses", "[web ] http://127.0.0.1:", "/apps/content/smartdesign.webapp.addresses/index.html  (loaded: 200",
+                    "script: // Page side of the web app API");
+                Shows(host, output, "js DORVALIN_DIRECT_API.fetch [\"p1\", {\"method\": \"GET\", \"path\": \"v6.0/type/ADDRESS/list\"}]",
+                    "script: SD_DIRECT_API._resolvePromise(\"p1\", \"{\\n  \\\"status\\\": 200");
+                Shows(host, output, "js DORVALIN_DIRECT_API.showDialog [\"Address count\", \"3 addresses\", \"info\", \"ok\", true, \"p2\"]", "-- dialog: Address count", "3 addresses");
+                Shows(host, output, "tap Dialog OK button", "script: SD_DIRECT_API._resolvePromise(\"p2\"");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
         }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using DorvaLin.Core.Watch.Content.PageItem;
 using DorvaLin.Core.Watch.Content.PageValue;
 using DorvaLin.Core.Watch.Storage;
@@ -13,14 +15,13 @@ namespace DorvaLin.Tests
     /// Watch content sync (WatchSynchronizationLifecycleHandler, 020's WatchContentSynchronizer, 010's WatchConnection) behind the
     /// licence check, with the Wearable stand-in's paired watch.
     /// </summary>
-    [Collection("Behind the licence check")]
-    public class WatchSyncTests
+    public class WatchSyncTests : IClassFixture<CrmServerFixture>
     {
-        private readonly BehindLicenceSession _session;
+        private readonly CrmServerFixture _server;
 
-        public WatchSyncTests(BehindLicenceSession session)
+        public WatchSyncTests(CrmServerFixture server)
         {
-            _session = session;
+            _server = server;
         }
 
         /// <summary>
@@ -30,19 +31,32 @@ namespace DorvaLin.Tests
         [Fact]
         public void AfterLoginThePairedWatchGetsTheAppsCalendarAndListContent()
         {
-            // The data item's file is written after its asset's.
-            var item = Path.Combine(_session.AppData, "watch", "content.json");
-            Assert.True(SpinWait.SpinUntil(() => File.Exists(item), TimeSpan.FromSeconds(60)), "the watch got nothing");
-            Assert.Contains("\"SYNCED_TIMESTAMP\"", File.ReadAllText(item));
-            var content = new WatchContentSerializer().DeserializeWatchContent(File.ReadAllText(Path.Combine(_session.AppData, "watch", "content.WATCH_CONTENT")));
+            var data = Directory.CreateTempSubdirectory("gw-watch-").FullName;
+            // The paired watch: a folder "watch" in the app's data folder (stubs/Android/JavaSide/Wearable.cs).
+            var package = (string)XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")).Root.Attribute("package");
+            var watch = Directory.CreateDirectory(Path.Combine(data, package, "watch")).FullName;
+            using var host = BehindLicence.Start(_server, data, new StringBuilder());
+            try
+            {
+                // The data item's file is written after its asset's.
+                var item = Path.Combine(watch, "content.json");
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(item), TimeSpan.FromSeconds(60)), "the watch got nothing");
+                Assert.Contains("\"SYNCED_TIMESTAMP\"", File.ReadAllText(item));
+                var content = new WatchContentSerializer().DeserializeWatchContent(File.ReadAllText(Path.Combine(watch, "content.WATCH_CONTENT")));
 
-            var pages = content.Pages.ToDictionary(page => page.Id);
-            Assert.Contains(pages[content.StartPageId].PageItems.OfType<AppWatchPageItem>(), app => app.TargetPageId == "cockpit");
-            var calendar = pages["watch.calendar"].PageItems.OfType<CalendarEntryWatchPageItem>().ToArray();
-            Assert.Equal(new[] { "Offer meeting Hoffmann", "Service visit Schulz" }, calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));
-            Assert.All(calendar, entry => Assert.Contains(entry.TargetPageId, pages.Keys));
-            var contacts = pages["watch.addresses"].PageItems.OfType<RecordListWatchPageItem>().ToArray();
-            Assert.Equal(new[] { "Hoffmann", "Schulz", "Wagner" }, contacts.Select(entry => ((FormattedWatchPageValue)entry.Caption).DisplayValue));
+                var pages = content.Pages.ToDictionary(page => page.Id);
+                Assert.Contains(pages[content.StartPageId].PageItems.OfType<AppWatchPageItem>(), app => app.TargetPageId == "cockpit");
+                var calendar = pages["watch.calendar"].PageItems.OfType<CalendarEntryWatchPageItem>().ToArray();
+                Assert.Equal(new[] { "Offer meeting Hoffmann", "Service visit Schulz" }, calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));
+                Assert.All(calendar, entry => Assert.Contains(entry.TargetPageId, pages.Keys));
+                var contacts = pages["watch.addresses"].PageItems.OfType<RecordListWatchPageItem>().ToArray();
+                Assert.Equal(new[] { "Hoffmann", "Schulz", "Wagner" }, contacts.Select(entry => ((FormattedWatchPageValue)entry.Caption).DisplayValue));
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
         }
     }
 }
