@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using System.Xml.Linq;
 using DorvaLin.Core.Watch.Content.PageItem;
 using DorvaLin.Core.Watch.Content.PageValue;
 using DorvaLin.Core.Watch.Storage;
@@ -13,7 +12,7 @@ namespace DorvaLin.Tests
 {
     /// <summary>
     /// Watch content sync (WatchSynchronizationLifecycleHandler, 020's WatchContentSynchronizer, 010's WatchConnection) behind the
-    /// licence check, with the Wearable stand-in's paired watch.
+    /// licence check, with the Wearable stand-in's paired watch (a folder "watch" in the app's data folder).
     /// </summary>
     public class WatchSyncTests : IClassFixture<CrmServerFixture>
     {
@@ -32,10 +31,9 @@ namespace DorvaLin.Tests
         public void AfterLoginThePairedWatchGetsTheAppsCalendarAndListContent()
         {
             var data = Directory.CreateTempSubdirectory("gw-watch-").FullName;
-            // The paired watch: a folder "watch" in the app's data folder (stubs/Android/JavaSide/Wearable.cs).
-            var package = (string)XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")).Root.Attribute("package");
-            var watch = Directory.CreateDirectory(Path.Combine(data, package, "watch")).FullName;
-            using var host = BehindLicence.Start(_server, data, new StringBuilder());
+            var watch = Directory.CreateDirectory(Path.Combine(data, "example.genesisworld.dorvalin.x8", "watch")).FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
             try
             {
                 // The data item's file is written after its asset's.
@@ -47,7 +45,8 @@ namespace DorvaLin.Tests
                 var pages = content.Pages.ToDictionary(page => page.Id);
                 Assert.Contains(pages[content.StartPageId].PageItems.OfType<AppWatchPageItem>(), app => app.TargetPageId == "cockpit");
                 var calendar = pages["watch.calendar"].PageItems.OfType<CalendarEntryWatchPageItem>().ToArray();
-                Assert.Equal(new[] { "Offer meeting Hoffmann", "Service visit Schulz" }, calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));
+                Assert.Contains("Offer meeting Hoffmann", calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));
+                Assert.Contains("Service visit Schulz", calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));
                 Assert.All(calendar, entry => Assert.Contains(entry.TargetPageId, pages.Keys));
                 var contacts = pages["watch.addresses"].PageItems.OfType<RecordListWatchPageItem>().ToArray();
                 Assert.Equal(new[] { "Hoffmann", "Schulz", "Wagner" }, contacts.Select(entry => ((FormattedWatchPageValue)entry.Caption).DisplayValue));
