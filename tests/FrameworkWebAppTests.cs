@@ -30,8 +30,9 @@ namespace DorvaLin.Tests
             using var host = BehindLicence.Start(_server, data, output);
             try
             {
-                Shows(host, output, "link gw-mobile://app/smartdesign.webapp.addresses", "[web ] http://127.0.0.1:", "/apps/content/smartdesign.webapp.addresses/index.html  (loaded: 200",
-                    "script: // Page side of the web app API");
+                Shows(host, output, "link gw-mobile://app/smartdesign.webapp.addresses", "[web ] http://127.0.0.1:", "/apps/content/smartdesign.webapp.addresses/index.html  (loaded: 200");
+                // The page asks for the bridge first (the server's web apps get it when they ask).
+                Shows(host, output, "js SD_DIRECT.initApp", "script: // Page side of the web app API");
                 Shows(host, output, "js DORVALIN_DIRECT_API.fetch [\"p1\", {\"method\": \"GET\", \"path\": \"v6.0/type/ADDRESS/list\"}]",
                     "script: SD_DIRECT_API._resolvePromise(\"p1\", \"{\\n  \\\"status\\\": 200");
                 Shows(host, output, "js DORVALIN_DIRECT_API.showDialog [\"Address count\", \"3 addresses\", \"info\", \"ok\", true, \"p2\"]", "-- dialog: Address count", "3 addresses");
