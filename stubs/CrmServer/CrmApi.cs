@@ -693,6 +693,9 @@ namespace CrmServer
                     case "addressfieldrelations" when call.Method == "GET" && objectType == "ADDRESS":
                         await AddressFieldRelationsAsync(call);
                         return;
+                    case "duplicates" when call.Method == "POST" && objectType == "ADDRESS":
+                        await DuplicatesAsync(call);
+                        return;
                 }
 
                 await RecordAsync(call, objectType, third);
@@ -802,6 +805,22 @@ namespace CrmServer
             call.Context.Response.StatusCode = (int)HttpStatusCode.Created;
             call.Context.Response.Headers["Location"] = call.BaseUrl + "type/" + record.ObjectType + "/" + record.Guid;
             call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+        }
+
+        /// <summary>
+        /// The addresses like the posted one: the same name, or the same company, where it has one.
+        /// </summary>
+        private async Task DuplicatesAsync(Call call)
+        {
+            var fields = FieldsOf(await ReadJsonAsync(call));
+            bool Same(CrmRecord record, string field) => fields[field]?.ToString() is string value && value.Trim().Length > 0
+                && string.Equals(value.Trim(), record.Fields[field]?.ToString()?.Trim(), StringComparison.OrdinalIgnoreCase);
+            JsonArray list;
+            lock (_store.Lock)
+            {
+                list = new JsonArray(_store.All("ADDRESS").Where(record => Same(record, "NAME") || Same(record, "COMPNAME")).Select(record => (JsonNode)record.ToJson()).ToArray());
+            }
+            await WriteJsonAsync(call, list);
         }
 
         private async Task SaveAndReturnAsync(Call call, string objectType)
