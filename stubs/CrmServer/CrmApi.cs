@@ -20,6 +20,7 @@ namespace CrmServer
         private static readonly Regex VersionSegment = new Regex(@"^v\d+(\.\d+)?$", RegexOptions.IgnoreCase);
 
         private readonly CrmStore _store;
+        private readonly Dictionary<string, (CrmRecord Source, bool Links)> _duplicates = new Dictionary<string, (CrmRecord Source, bool Links)>();
 
         public CrmApi(CrmStore store)
         {
@@ -693,6 +694,9 @@ namespace CrmServer
                     case "addressfieldrelations" when call.Method == "GET" && objectType == "ADDRESS":
                         await AddressFieldRelationsAsync(call);
                         return;
+                    case "duplicate" when call.Method == "POST":
+                        await DuplicateAsync(call, objectType);
+                        return;
                     case "duplicates" when call.Method == "POST" && objectType == "ADDRESS":
                         await DuplicatesAsync(call);
                         return;
@@ -716,6 +720,12 @@ namespace CrmServer
             {
                 // No saved views are kept here.
                 await WriteJsonAsync(call, new JsonArray());
+                return;
+            }
+
+            if (call.Is("type", "*", "duplicate", "*") && call.Method == "POST")
+            {
+                await CommitDuplicateAsync(call, objectType, call.Rest[3]);
                 return;
             }
 
@@ -805,6 +815,50 @@ namespace CrmServer
             call.Context.Response.StatusCode = (int)HttpStatusCode.Created;
             call.Context.Response.Headers["Location"] = call.BaseUrl + "type/" + record.ObjectType + "/" + record.Guid;
             call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+        }
+
+        /// <summary>
+        /// A copy of a record under a new GGUID, kept until it is committed (with the original's links, if asked).
+        /// </summary>
+        private async Task DuplicateAsync(Call call, string objectType)
+        {
+            var source = _store.Get(objectType, call.Query("gguid") ?? string.Empty);
+            if (source == null)
+            {
+                NotFound(call);
+                return;
+            }
+            var copy = source.ToJson();
+            var guid = CrmStore.NewGuid();
+            copy["fields"]["GGUID"] = guid;
+            lock (_duplicates)
+            {
+                _duplicates[guid] = (source, call.Query("copy-links") == "true");
+            }
+            await WriteJsonAsync(call, copy, HttpStatusCode.Created);
+        }
+
+        private async Task CommitDuplicateAsync(Call call, string objectType, string guid)
+        {
+            (CrmRecord Source, bool Links) duplicate;
+            lock (_duplicates)
+            {
+                if (!_duplicates.Remove(guid, out duplicate))
+                {
+                    NotFound(call);
+                    return;
+                }
+            }
+            var fields = FieldsOf(await ReadJsonAsync(call));
+            fields["GGUID"] = guid;
+            var record = _store.Create(objectType, fields);
+            foreach (var link in duplicate.Links ? _store.Links(duplicate.Source.ObjectType, duplicate.Source.Guid) : new List<CrmLink>())
+            {
+                var first = link.Guid1 == duplicate.Source.Guid;
+                _store.AddLink(record.ObjectType, record.Guid, first ? link.ObjectType2 : link.ObjectType1, first ? link.Guid2 : link.Guid1, link.Attribute, first ? link.Role1 : link.Role2, first ? link.Role2 : link.Role1);
+            }
+            call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+            call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
         }
 
         /// <summary>
