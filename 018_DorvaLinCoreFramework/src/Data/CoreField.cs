@@ -239,9 +239,9 @@ namespace DorvaLin.Core.Framework.Data
 
         public T GetValue<T>()
         {
-            // The complex-value path applies only when T is exactly IComplexValue, not a subtype.
+            // The complex-value path applies when T is a complex value type (ITextValue, ...).
             // If creation fails, the handler is asked instead.
-            if (TypeAssignabilityChecker.GetTypeAssignability(typeof(IComplexValue), typeof(T)) == TypeAssignability.Equal
+            if (TypeAssignabilityChecker.GetTypeAssignability(typeof(IComplexValue), typeof(T)) == TypeAssignability.Assignable
                 && _coreDataObject.ComplexValues.TryCreateComplexValue<T>(this, out IComplexValue complexValueInstance))
             {
                 return (T) complexValueInstance;

@@ -190,7 +190,7 @@ namespace DorvaLin.Core.Framework.Form
 
             if (loadContentsDeferred)
             {
-                _crossDispatcher.ExecuteAndForget(LoadContentsAsync);
+                await _crossDispatcher.ExecuteInNewTaskAsync(LoadContentsAsync);
             }
             else
             {

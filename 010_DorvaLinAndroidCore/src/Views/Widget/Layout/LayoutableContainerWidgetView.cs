@@ -34,7 +34,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout
     [WidgetViewFor(typeof(PicassoSearchLayoutViewModel))]
     [WidgetViewFor(typeof(SimpleLayoutableContainerViewModel))]
     [WidgetViewFor(typeof(RecordSummaryViewModel))]
-    public class LayoutableContainerWidgetView : LayoutableContainerView, IBindingOwnerWidgetView, IFullSizeRootWidgetView, IRootAwareWidgetView<Size>
+    public class LayoutableContainerWidgetView : LayoutableContainerView, IBindingOwnerWidgetView, IChildOwnerWidgetView, IFullSizeRootWidgetView, IRootAwareWidgetView<Size>
     {
         /// <summary>
         /// Assumes the view was created with an Activity context; any other Context makes this cast

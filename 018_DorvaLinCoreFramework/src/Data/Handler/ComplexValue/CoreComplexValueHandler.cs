@@ -111,7 +111,7 @@ namespace DorvaLin.Core.Framework.Data.Handler.ComplexValue
         {
             // Only plain and long text fields get a text view; a field with no definition also
             // returns null here.
-            if (coreField.Definition?.FieldType != FieldType.Text &&
+            if (coreField.Definition?.FieldType != FieldType.String &&
                 coreField.Definition?.FieldType != FieldType.Text)
             {
                 return null;
