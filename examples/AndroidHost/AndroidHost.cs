@@ -142,6 +142,29 @@ namespace DorvaLin.AndroidHost
             view.PerformClick();
         }
 
+        /// <summary>A long tap on the view with the id or text: the nearest view around it that takes one, or else the list item it is in.</summary>
+        public bool LongTap(string id)
+        {
+            var view = Find(id);
+            if (view == null)
+            {
+                return false;
+            }
+            OnMain(() =>
+            {
+                for (var touched = view; touched != null && !touched.PerformLongClick(); touched = touched.Parent as View)
+                {
+                    if (touched.Parent is AbsListView list)
+                    {
+                        var position = list.IndexOfChild(touched);
+                        list.PerformItemLongClick(touched, position, position);
+                        return;
+                    }
+                }
+            });
+            return true;
+        }
+
         /// <summary>Types the text into the field with the id, in place of what it holds.</summary>
         public bool Type(string id, string text)
         {

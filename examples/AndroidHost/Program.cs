@@ -15,6 +15,7 @@ namespace DorvaLin.AndroidHost
     {
         const string Help =
 @"tap ID|TEXT        tap the view with that id (#name or #name.2 as shown), or else the one showing that text
+longtap ID|TEXT    a long tap on that view (a list item: its radial menu)
 type ID TEXT       put TEXT into the field with that id
 keys DIGITS        press these digit keys; they go to the view in focus (a PIN entry)
 back               press the back button
@@ -78,6 +79,9 @@ quit               end";
                     break;
                 case "tap":
                     Report(host.Tap(rest), "no view " + rest);
+                    break;
+                case "longtap":
+                    Report(host.LongTap(rest), "no view " + rest);
                     break;
                 case "type":
                     Report(host.Type(words[1], words.Length > 2 ? words[2] : ""), "no field " + words[1]);

@@ -213,7 +213,9 @@ namespace Android.Animation
             var property = Target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
             if (property == null || !property.CanWrite)
             {
-                throw new Java.Lang.RuntimeException($"Method set{name}() with type float not found on target class {Target.GetType().Name}");
+                // As on a device: a target without the setter is logged and left as it is.
+                System.Diagnostics.Debug.WriteLine($"ObjectAnimator: Method set{name}() with type float not found on target class {Target.GetType().Name}");
+                return;
             }
             property.SetValue(Target, Convert.ChangeType(Values[Values.Length - 1], property.PropertyType));
         }
