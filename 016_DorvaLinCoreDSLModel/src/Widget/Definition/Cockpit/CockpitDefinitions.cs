@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DorvaLin.Core.DSL.Model.Widget.Attribute;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Abstract;
+using DorvaLin.Core.DSL.Model.Widget.Property;
 
 namespace DorvaLin.Core.DSL.Model.Widget.Definition.Cockpit
 {
@@ -15,8 +16,11 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Cockpit
     }
 
     [WidgetDefinitionFullName("dorvalin.cockpit.CockpitGroup")]
-    public class CockpitGroupDefinition : WidgetDefinition, ICockpitGroupDefinition
+    public class CockpitGroupDefinition : WidgetDefinition, ICockpitGroupDefinition, ICaptionedItemDefinition
     {
+        [WidgetDefinitionProperty(DefinitionName = "caption")]
+        public TranslationProperty Caption { get; set; }
+
         [WidgetDefinitionProperty(DefinitionName = "children")]
         public IList<IBaseWidgetDefinition> Children { get; set; }
     }
