@@ -129,6 +129,11 @@ namespace DorvaLin.AndroidHost
             {
                 if (touched.HasOnClickListeners)
                 {
+                    // A view that takes focus in touch mode takes it at the touch, in place of the click.
+                    if (touched.Focusable && touched.FocusableInTouchMode && !touched.IsFocused && touched.RequestFocus())
+                    {
+                        return;
+                    }
                     touched.PerformClick();
                     return;
                 }

@@ -108,6 +108,13 @@ namespace Android.Views
 
         public DescendantFocusability DescendantFocusability { get; set; } = DescendantFocusability.BeforeDescendants;
 
+        // As on Android, a group whose children come first offers the focus to them before it takes it itself.
+        public override bool RequestFocus(FocusSearchDirection direction, Android.Graphics.Rect previouslyFocusedRect)
+        {
+            return DescendantFocusability == DescendantFocusability.AfterDescendants && Visibility == ViewStates.Visible && OnRequestFocusInDescendants((int)direction, previouslyFocusedRect)
+                || base.RequestFocus(direction, previouslyFocusedRect);
+        }
+
         public bool DisallowInterceptTouchEvent { get; private set; }
 
         public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept)

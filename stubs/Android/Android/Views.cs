@@ -220,6 +220,16 @@ namespace Android.Views
             {
                 return false;
             }
+            // One view of a window has the focus: the one that had it loses it.
+            var focused = RootView;
+            while (focused != null && !focused.HasFocus)
+            {
+                focused = (focused as ViewGroup)?.FocusedChild;
+            }
+            if (focused != this)
+            {
+                focused?.ClearFocus();
+            }
             SetFocus(true);
             return true;
         }
