@@ -257,6 +257,7 @@ namespace DorvaLin.AndroidHost
                 TextView label when !string.IsNullOrEmpty(label.Text) || id != null => $"{label.Text}" + (id != null ? $"  {id}" : "") + (label.HasOnClickListeners || label.Clickable ? "  (tap)" : ""),
                 // A view that takes the keyboard's keys itself (a PIN entry); "(keys)" when they go to it.
                 _ when view.OnCheckIsTextEditor() && view is not ViewGroup => $"[{view.GetType().Name} {id}".Trim() + "]" + (view.IsFocused ? "  (keys)" : ""),
+                _ when Drawn(view) is string drawn => $"[{view.GetType().Name} {id}".Trim() + "] " + drawn,
                 _ when id != null && view is not ViewGroup => $"[{view.GetType().Name} {id}]" + (view.HasOnClickListeners ? "  (tap)" : ""),
                 // A view that shows only an icon goes by its description (tap takes it as text).
                 _ when !string.IsNullOrEmpty(view.ContentDescription) && view.HasOnClickListeners => $"[{view.ContentDescription}]  (tap)",
@@ -273,6 +274,32 @@ namespace DorvaLin.AndroidHost
                     Describe(group.GetChildAt(i), line != null ? depth + 1 : depth, text, seen);
                 }
             }
+        }
+
+        // A view of the app that draws itself shows the texts it draws, " | " between them; one not laid out yet is laid out
+        // first at the width of the host's screen (1080 px).
+        static string Drawn(View view)
+        {
+            if (view.GetType().GetMethod("OnDraw", BindingFlags.Instance | BindingFlags.NonPublic).DeclaringType.Assembly == typeof(View).Assembly)
+            {
+                return null;
+            }
+            var canvas = new global::Android.Graphics.Canvas();
+            try
+            {
+                if (view.Width == 0)
+                {
+                    view.Measure(View.MeasureSpec.MakeMeasureSpec(1080, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+                    view.Layout(0, 0, 1080, Math.Max(view.MeasuredHeight, 1));
+                }
+                view.Draw(canvas);
+            }
+            catch (Exception)
+            {
+                // A view that cannot draw yet (its data not bound) shows nothing drawn.
+                return null;
+            }
+            return canvas.Texts.Count == 0 ? null : string.Join(" | ", canvas.Texts);
         }
 
         View Find(string id)

@@ -185,7 +185,8 @@ namespace Android.Graphics.Drawables
 
 namespace Android.Graphics
 {
-    // A drawing surface of a given size with its save stack of translations; with no screen behind it, what is drawn is not kept.
+    // A drawing surface of a given size with its save stack of translations; with no screen behind it, what is drawn is not kept
+    // but the texts (the host shows them).
     [Register("android/graphics/Canvas", DoNotGenerateAcw = true)]
     public partial class Canvas : Java.Lang.Object
     {
@@ -263,8 +264,11 @@ namespace Android.Graphics
         {
         }
 
+        public System.Collections.Generic.List<string> Texts { get; } = new System.Collections.Generic.List<string>();
+
         public void DrawText(string text, float x, float y, Paint paint)
         {
+            Texts.Add(text);
         }
     }
 

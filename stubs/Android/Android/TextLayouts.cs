@@ -203,9 +203,10 @@ namespace Android.Graphics
 
     public partial class Canvas
     {
-        // Draws the characters start to end of the text with their baseline at y; the host draws nothing.
+        // Draws the characters start to end of the text with their baseline at y; the host keeps only the text.
         public void DrawText(Java.Lang.ICharSequence text, int start, int end, float x, float y, Paint paint)
         {
+            Texts.Add(text.ToString().Substring(start, end - start));
         }
 
         // Limits later drawing to the rectangle (until Restore); true while the clip is not empty.
