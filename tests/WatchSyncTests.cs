@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using DorvaLin.Core.Watch.Content.PageItem;
+using DorvaLin.Core.Watch.Content.PageValue;
+using DorvaLin.Core.Watch.Storage;
+using Xunit;
+
+namespace DorvaLin.Tests
+{
+    /// <summary>
+    /// Watch content sync (WatchSynchronizationLifecycleHandler, 020's WatchContentSynchronizer, 010's WatchConnection) behind the
+    /// licence check, with the Wearable stand-in's paired watch (a folder "watch" in the app's data folder).
+    /// </summary>
+    public class WatchSyncTests : IClassFixture<CrmServerFixture>
+    {
+        private readonly CrmServerFixture _server;
+
+        public WatchSyncTests(CrmServerFixture server)
+        {
+            _server = server;
+        }
+
+        /// <summary>
+        /// After login the paired watch gets the content as its data item /content: the start page with the apps, the seed's
+        /// watch calendar with its appointments and the watch contacts list, each entry leading to the record's page.
+        /// </summary>
+        [Fact]
+        public void AfterLoginThePairedWatchGetsTheAppsCalendarAndListContent()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-watch-").FullName;
+            var watch = Directory.CreateDirectory(Path.Combine(data, "example.genesisworld.dorvalin.x8", "watch")).FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                // The data item's file is written after its asset's.
+                var item = Path.Combine(watch, "content.json");
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(item), TimeSpan.FromSeconds(60)), "the watch got nothing; the app's log says:\n"
+                    + string.Join("\n", File.ReadLines(Directory.GetFiles(data, "app.log", SearchOption.AllDirectories).Single()).Where(line => line.Contains("Watch"))));
+                Assert.Contains("\"SYNCED_TIMESTAMP\"", File.ReadAllText(item));
+                var content = new WatchContentSerializer().DeserializeWatchContent(File.ReadAllText(Path.Combine(watch, "content.WATCH_CONTENT")));
+
+                var pages = content.Pages.ToDictionary(page => page.Id);
+                Assert.Contains(pages[content.StartPageId].PageItems.OfType<AppWatchPageItem>(), app => app.TargetPageId == "cockpit");
+                var calendar = pages["watch.calendar"].PageItems.OfType<CalendarEntryWatchPageItem>().ToArray();
+                Assert.Contains("Offer meeting Hoffmann", calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));
+                Assert.Contains("Service visit Schulz", calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));
+                Assert.All(calendar, entry => Assert.Contains(entry.TargetPageId, pages.Keys));
+                var contacts = pages["watch.addresses"].PageItems.OfType<RecordListWatchPageItem>().ToArray();
+                // Other tests on the same server may add addresses.
+                Assert.Subset(contacts.Select(entry => ((FormattedWatchPageValue)entry.Caption).DisplayValue).ToHashSet(), new HashSet<string> { "Hoffmann", "Schulz", "Wagner" });
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+    }
+}
