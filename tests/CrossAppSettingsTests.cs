@@ -34,6 +34,22 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
+        /// The settings' privacy policy shows the app's page in a dialog; the session list shows its page from the app's own
+        /// web server.
+        /// </summary>
+        [Fact]
+        public void ThePrivacyPolicyAndTheSessionListShowTheirPages()
+        {
+            Behind((host, output) =>
+            {
+                Shows(host, output, "tap Settings", "#settingsPrivacyPolicyButton");
+                Shows(host, output, "tap #settingsPrivacyPolicyButton", "[web ] data:text/html  (loaded: ", "Privacy policy");
+                Shows(host, output, "back");
+                Shows(host, output, "tap #settingsShowSessionListButton", "/index.html  (loaded: 200, ");
+            });
+        }
+
+        /// <summary>
         /// The settings' logout asks first; yes ends the shown session as a logout.
         /// </summary>
         [Fact]

@@ -278,7 +278,7 @@ namespace DorvaLin.AndroidHost
             string line = view switch
             {
                 // A web view runs no script: its page's URL and load, then the scripts the app gave it, a line each.
-                global::Android.Webkit.WebView web => $"[web {id}] {web.Url}" + (web.LoadedPage != null ? $"  (loaded: {web.LoadedPage})" : "")
+                global::Android.Webkit.WebView web => $"[web {id}] {(web.Url?.StartsWith("data:") == true ? web.Url.Split(';', ',')[0] : web.Url)}" + (web.LoadedPage != null ? $"  (loaded: {web.LoadedPage})" : "") + (web.Title != null ? $" {web.Title}" : "")
                     + string.Concat(web.EvaluatedScripts.Select(script => "\n" + new string(' ', depth * 2 + 2) + "script: " + string.Concat(script.Split('\n')[0].Take(160)))),
                 EditText field => $"[field {id}] {field.Text}" + (string.IsNullOrEmpty(field.Text) && !string.IsNullOrEmpty(field.Hint) ? $"({field.Hint})" : ""),
                 CompoundButton check => $"[{(check.Checked ? "x" : " ")}] {id} {check.Text}",

@@ -86,6 +86,7 @@ namespace Android.Webkit
         {
             Url = url;
             LoadedPage = null;
+            Title = null;
             if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
             {
                 new Handler(Android.OS.Looper.MainLooper).Post(() => WebViewClient?.OnPageStarted(this, url, null));
@@ -131,6 +132,7 @@ namespace Android.Webkit
         void Finish(string url, System.Net.Http.HttpResponseMessage response, string body)
         {
             LoadedPage = response == null ? "failed: " + body : (int)response.StatusCode + ", " + body.Length + " characters";
+            Title = TitleOf(body);
             WebViewClient?.OnPageFinished(this, url);
         }
 
@@ -153,7 +155,15 @@ namespace Android.Webkit
         public virtual void LoadData(string data, string mimeType, string encoding)
         {
             Url = "data:" + mimeType + "," + data;
+            var page = encoding == "base64" ? System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(data)) : data;
+            LoadedPage = page.Length + " characters";
+            Title = TitleOf(page);
         }
+
+        // The page's title, as the page gives it.
+        public string Title { get; private set; }
+
+        static string TitleOf(string page) => page?.Split("<title>").ElementAtOrDefault(1)?.Split("</title>")[0];
 
         public virtual void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
         {

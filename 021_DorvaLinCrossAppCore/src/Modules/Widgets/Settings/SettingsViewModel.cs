@@ -160,7 +160,7 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings
             AddressBookImportDismissInfoMessageButtonCommand = new SimpleCommand(DismissAddressImportInfoMessage);
             SendAppProtocolCommand = new AsyncCommand(SendAppProtocolAsync);
             OnlineHelpButtonCommand = new SimpleCommand(() => _systemServices.OpenUrl(_appSpecificStrings.OnlineHelpUrl));
-            ShowPrivacyPolicyHtmlViewCommand = new AsyncCommand(() => ShowHtmlViewAsync(new ResourceHtmlViewerDefinition(), Strings.PrivacyPolicyButtonCaption));
+            ShowPrivacyPolicyHtmlViewCommand = new AsyncCommand(() => ShowHtmlViewAsync(new ResourceHtmlViewerDefinition { ResourceName = "PrivacyPolicy.html" }, Strings.PrivacyPolicyButtonCaption));
             ShowThirdPartyLibraryHtmlViewCommand = new AsyncCommand(() => ShowHtmlViewAsync(new LicencesHtmlFrameDefinition(), Strings.ShowLicensesButton));
             ShowSessionListCommand = new SimpleCommand(() => _windowManager.ShowPage(DorvaLin.Core.Base.IOC.Construct<SessionListPage>()));
             LogoutCommand = new AsyncCommand(LogoutAsync);
