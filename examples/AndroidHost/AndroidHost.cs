@@ -20,6 +20,8 @@ namespace DorvaLin.AndroidHost
     /// creates its application and calls OnCreate, starts the launcher activity, follows the activities the app
     /// starts (through the application's lifecycle callbacks), delivers intents that the manifest's filters take,
     /// and shows what the current activity shows. Everything the app does runs on the main looper, as on a device.
+    /// It plays the device's other apps that take what the app hands out (browser, viewer, dialer, mail, share sheet): such an
+    /// app comes to the front, shown by its intent, until "back" returns to the app.
     /// </summary>
     public sealed class AndroidHost : Java.Lang.Object, Application.IActivityLifecycleCallbacks
     {
@@ -29,6 +31,9 @@ namespace DorvaLin.AndroidHost
         readonly Dictionary<int, string> _idNames = new Dictionary<int, string>();
         readonly List<Activity> _activities = new List<Activity>();
         readonly Handler _main = new Handler(Looper.MainLooper);
+
+        // The actions of the device's other apps that the host plays.
+        static readonly string[] OtherApps = { Intent.ActionView, Intent.ActionEdit, Intent.ActionDial, "android.intent.action.CALL", Intent.ActionSendto, Intent.ActionSend, Intent.ActionChooser };
 
         public AndroidHost(string manifestPath)
         {
@@ -40,6 +45,9 @@ namespace DorvaLin.AndroidHost
         public string Package { get; }
 
         public Application Application { get; private set; }
+
+        /// <summary>The intent of the device's other app in front of the app, or null.</summary>
+        public Intent OtherApp { get; private set; }
 
         /// <summary>The activity in front: the last one resumed that is not finishing.</summary>
         public Activity Current
@@ -56,6 +64,9 @@ namespace DorvaLin.AndroidHost
         /// <summary>Creates the manifest's application, calls its OnCreate and starts the MAIN/LAUNCHER activity.</summary>
         public void Start()
         {
+            Context.Device = StartImplicit;
+            // The host plays a dialer.
+            global::Android.Content.PM.PackageManager.Features.Add(global::Android.Content.PM.PackageManager.FeatureTelephony);
             OnMain(() =>
             {
                 var type = JavaType((string)_application.Attribute(AndroidNs + "name"));
@@ -77,9 +88,11 @@ namespace DorvaLin.AndroidHost
         /// Hands an intent to the component whose manifest filter takes it (action, category, scheme, host, path,
         /// MIME type): an activity is started, a receiver gets OnReceive. Returns the component's name, or null.
         /// </summary>
-        public string Deliver(Intent intent)
+        public string Deliver(Intent intent) => Deliver(intent, "activity", "receiver");
+
+        string Deliver(Intent intent, params string[] kinds)
         {
-            foreach (var kind in new[] { "activity", "receiver" })
+            foreach (var kind in kinds)
             {
                 var component = Components(kind).FirstOrDefault(c => Filters(c).Any(f => Takes(f, intent)));
                 if (component == null)
@@ -99,6 +112,32 @@ namespace DorvaLin.AndroidHost
                 return type.FullName;
             }
             return null;
+        }
+
+        // An intent that the app starts without naming a component: the app's activity whose filter takes it, else the device's
+        // other app, which comes to the front (the app's activity pauses and stops).
+        string StartImplicit(Intent intent, bool start)
+        {
+            if (!start)
+            {
+                return Components("activity").Any(c => Filters(c).Any(f => Takes(f, intent))) || OtherApps.Contains(intent.Action) ? intent.Action : null;
+            }
+            var component = Deliver(intent, "activity");
+            if (component != null || !OtherApps.Contains(intent.Action))
+            {
+                return component;
+            }
+            OnMain(() =>
+            {
+                var front = Current;
+                OtherApp = intent;
+                if (front != null)
+                {
+                    new Instrumentation().CallActivityOnPause(front);
+                    new Instrumentation().CallActivityOnStop(front);
+                }
+            });
+            return intent.Action;
         }
 
         /// <summary>Taps the view with the id (its name in the app's resources), or else with that text, in the current activity.</summary>
@@ -132,6 +171,22 @@ namespace DorvaLin.AndroidHost
 
         public void Back()
         {
+            if (OtherApp != null)
+            {
+                // The other app ends and the app's activity comes back.
+                OnMain(() =>
+                {
+                    OtherApp = null;
+                    if (Current is Activity front)
+                    {
+                        var instrumentation = new Instrumentation();
+                        instrumentation.CallActivityOnRestart(front);
+                        instrumentation.CallActivityOnStart(front);
+                        instrumentation.CallActivityOnResume(front);
+                    }
+                });
+                return;
+            }
             var current = Current;
             if (current != null)
             {
@@ -161,6 +216,12 @@ namespace DorvaLin.AndroidHost
             {
                 var current = Current;
                 var text = new StringBuilder();
+                if (OtherApp != null)
+                {
+                    text.AppendLine("== another app");
+                    Describe(OtherApp, 1, text);
+                    return text.ToString();
+                }
                 text.AppendLine("== " + (current == null ? "(no activity)" : current.GetType().Name));
                 var seen = new Dictionary<string, int>();
                 if (current?.ContentView != null)
@@ -186,6 +247,21 @@ namespace DorvaLin.AndroidHost
                 }
                 return text.ToString();
             });
+        }
+
+        // An intent: its action, data and type, then its extras, one a line (an intent in an extra below it).
+        static void Describe(Intent intent, int depth, StringBuilder text)
+        {
+            text.Append(' ', depth * 2).AppendLine(string.Join(" ", new[] { intent.Action, intent.Data?.ToString(), intent.Type }.Where(p => p != null)));
+            foreach (var key in intent.Extras?.KeySet().ToList() ?? new List<string>())
+            {
+                var value = intent.Extras.Get(key);
+                text.Append(' ', depth * 2 + 2).AppendLine(key + " = " + (value is string[] values ? string.Join(", ", values) : value is Intent ? "" : value));
+                if (value is Intent inner)
+                {
+                    Describe(inner, depth + 2, text);
+                }
+            }
         }
 
         void Describe(View view, int depth, StringBuilder text, Dictionary<string, int> seen)

@@ -91,12 +91,21 @@ namespace Android.Content
 
         static readonly Android.Locations.LocationManager _locationManager = new Android.Locations.LocationManager();
 
-        // An intent that names an activity type starts that activity in this process; no other app runs on the host to take any other intent.
+        // The device's part for an intent that names no component, played by a host that sets it: the intent goes to the app's
+        // activity whose manifest filter takes it, or to another app of the device. It returns the name of what takes the intent,
+        // or null; the flag says whether to start it or only to ask. Unset, nothing takes such an intent.
+        public static Func<Intent, bool, string> Device { get; set; }
+
+        // An intent that names an activity type starts that activity in this process; any other goes to the Device.
         public virtual void StartActivity(Intent intent)
         {
             if (intent == null)
             {
                 throw new ArgumentNullException(nameof(intent));
+            }
+            if (intent.Component == null && Device?.Invoke(intent, true) != null)
+            {
+                return;
             }
             if (intent.Component == null || !typeof(Android.App.Activity).IsAssignableFrom(intent.Component))
             {
@@ -296,11 +305,12 @@ namespace Android.Content
 
         public Intent PutExtra(string name, string[] value) => Put(b => b.PutStringArray(name, value));
 
-        // The activity that would take the intent: on the host, only an activity of this app named by the intent.
+        // The activity that would take the intent: an activity of this app named by the intent, else what the Device names.
         public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm)
         {
             return Component != null && typeof(Android.App.Activity).IsAssignableFrom(Component)
                 ? new ComponentName(Android.App.Application.Context?.PackageName, Component.FullName)
+                : Component == null && Context.Device?.Invoke(this, false) is string name ? new ComponentName(Android.App.Application.Context?.PackageName, name)
                 : null;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Android host API: android.content.pm (PackageManager, PackageInfo, ApplicationInfo) for the one app the host runs; a desktop process has no Android permission model and no device features.
+// Stand-in for the Android host API: android.content.pm (PackageManager, PackageInfo, ApplicationInfo) for the one app the host runs; a desktop process has no Android permission model and no device features but those a host plays.
 using System;
 using Android.Runtime;
 
@@ -57,9 +57,12 @@ namespace Android.Content.PM
             return info.PackageName;
         }
 
+        // The features of the device that a host plays (such as a dialer's telephony); none by default.
+        public static System.Collections.Generic.HashSet<string> Features { get; } = new System.Collections.Generic.HashSet<string>();
+
         public virtual bool HasSystemFeature(string name)
         {
-            return false;
+            return Features.Contains(name);
         }
 
         // The program already holds whatever its user account allows.
