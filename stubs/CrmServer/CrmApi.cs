@@ -824,10 +824,16 @@ namespace CrmServer
                 return;
             }
 
+            // Every user may write every field here (as the types give full access), unless the seed names a field's right.
+            var fields = metadata["fields"]?.DeepClone() as JsonObject ?? new JsonObject();
+            foreach (var field in fields.Select(pair => pair.Value).OfType<JsonObject>().Where(field => !field.ContainsKey("accessPermission")))
+            {
+                field["accessPermission"] = "Full";
+            }
             await WriteJsonAsync(call, new JsonObject
             {
                 ["name"] = objectType,
-                ["properties"] = new JsonObject { ["fields"] = metadata["fields"]?.DeepClone() ?? new JsonObject() }
+                ["properties"] = new JsonObject { ["fields"] = fields }
             });
         }
 

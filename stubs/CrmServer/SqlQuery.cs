@@ -169,7 +169,7 @@ namespace CrmServer
                     tokens.Add(sql.Substring(i, 2));
                     i += 2;
                 }
-                else if ("=<>(),*".IndexOf(c) >= 0)
+                else if ("=<>(),*;".IndexOf(c) >= 0)
                 {
                     tokens.Add(c.ToString());
                     i++;
@@ -225,7 +225,7 @@ namespace CrmServer
 
         private static readonly HashSet<string> Keywords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "SELECT", "FROM", "WHERE", "ORDER", "BY", "AND", "OR", "NOT", "LIKE", "IS", "NULL", "IN", "AS", "ASC", "DESC", "DISTINCT", "TOP"
+            "SELECT", "FROM", "WHERE", "ORDER", "BY", "AND", "OR", "NOT", "LIKE", "IS", "NULL", "IN", "AS", "ASC", "DESC", "DISTINCT", "TOP", "TEAMFILTER"
         };
 
         private void ParseSelect()
@@ -286,6 +286,16 @@ namespace CrmServer
             if (Accept("WHERE"))
             {
                 _where = ParseOr();
+            }
+
+            // The team filter, as in "TeamFilter(ADDRESS;ZALDETORLoggedInUser,ZALDETORPublicRecords)", names whose records
+            // the user sees; this server has no teams and shows every record to every user, so it filters nothing.
+            if (Accept("TeamFilter"))
+            {
+                Expect("(");
+                while (Next() != ")")
+                {
+                }
             }
 
             if (Accept("ORDER"))

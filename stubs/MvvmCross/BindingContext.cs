@@ -480,27 +480,31 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
             Resubscribe();
         }
 
+        // A view model may change on another thread than the one that binds it, so the subscriptions change under a lock.
         private void Resubscribe()
         {
-            Unsubscribe();
-            LeafType = null;
-            var current = _root;
-            for (var i = 0; i < _path.Length && current != null; i++)
+            lock (_subscribed)
             {
-                if (current is INotifyPropertyChanged notifying)
+                Unsubscribe();
+                LeafType = null;
+                var current = _root;
+                for (var i = 0; i < _path.Length && current != null; i++)
                 {
-                    notifying.PropertyChanged += OnPropertyChanged;
-                    _subscribed.Add(notifying);
+                    if (current is INotifyPropertyChanged notifying)
+                    {
+                        notifying.PropertyChanged += OnPropertyChanged;
+                        _subscribed.Add(notifying);
+                    }
+                    var property = MvxReflection.FindProperty(current.GetType(), _path[i]);
+                    if (property == null)
+                        break;
+                    if (i == _path.Length - 1)
+                    {
+                        LeafType = property.PropertyType;
+                        break;
+                    }
+                    current = property.GetValue(current);
                 }
-                var property = MvxReflection.FindProperty(current.GetType(), _path[i]);
-                if (property == null)
-                    break;
-                if (i == _path.Length - 1)
-                {
-                    LeafType = property.PropertyType;
-                    break;
-                }
-                current = property.GetValue(current);
             }
         }
 
@@ -552,9 +556,12 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 
         private void Unsubscribe()
         {
-            foreach (var notifying in _subscribed)
-                notifying.PropertyChanged -= OnPropertyChanged;
-            _subscribed.Clear();
+            lock (_subscribed)
+            {
+                foreach (var notifying in _subscribed)
+                    notifying.PropertyChanged -= OnPropertyChanged;
+                _subscribed.Clear();
+            }
         }
 
         public void Dispose()

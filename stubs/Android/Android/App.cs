@@ -348,20 +348,40 @@ namespace Android.App
 
         // Makes the activity of the intent's component, attached to the application, and runs it up to resumed.
         // The activity in front pauses first and stops once the new one has resumed.
+        // A NewTask start of the launcher activity while it runs brings its task to the front, as a launcher does: that
+        // activity restarts and resumes, and no new one is made.
         public Activity StartActivitySync(Application app, Intent intent)
         {
-            Activity front;
+            Activity front, running;
             lock (Activity._task)
             {
                 front = Activity._task.LastOrDefault(a => a.IsResumed);
+                running = (intent.Flags & Android.Content.ActivityFlags.NewTask) != 0 && intent.Categories?.Contains(Android.Content.Intent.CategoryLauncher) == true
+                    ? Activity._task.FirstOrDefault(a => a.GetType() == intent.Component && !a.IsFinishing && !a.IsDestroyed) : null;
+                if (running != null)
+                {
+                    Activity._task.Remove(running);
+                    Activity._task.Add(running);
+                }
+            }
+            if (running != null && running == front)
+            {
+                return running;
             }
             if (front != null)
             {
                 CallActivityOnPause(front);
             }
-            var activity = (Activity)System.Activator.CreateInstance(intent.Component);
-            activity.Attach(app, intent);
-            CallActivityOnCreate(activity, null);
+            var activity = running ?? (Activity)System.Activator.CreateInstance(intent.Component);
+            if (running != null)
+            {
+                CallActivityOnRestart(activity);
+            }
+            else
+            {
+                activity.Attach(app, intent);
+                CallActivityOnCreate(activity, null);
+            }
             CallActivityOnStart(activity);
             CallActivityOnResume(activity);
             activity.OnEnterAnimationComplete();

@@ -13,9 +13,9 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Header
     }
 
     /// <summary>
-    /// A toolbar button running a command.
+    /// A toolbar button running a command: a command item shown as a button.
     /// </summary>
-    public interface IToolbarCommandButtonDefinition : IAbstractButtonDefinition, ICommandItemDefinition
+    public interface IToolbarCommandButtonDefinition : IAbstractButtonDefinition, IToolbarCommandItemDefinition
     {
     }
 
