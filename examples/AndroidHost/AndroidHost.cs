@@ -32,9 +32,6 @@ namespace DorvaLin.AndroidHost
         readonly List<Activity> _activities = new List<Activity>();
         readonly Handler _main = new Handler(Looper.MainLooper);
 
-        // The actions of the device's other apps that the host plays.
-        static readonly string[] OtherApps = { Intent.ActionView, Intent.ActionEdit, Intent.ActionDial, "android.intent.action.CALL", Intent.ActionSendto, Intent.ActionSend, Intent.ActionChooser };
-
         public AndroidHost(string manifestPath)
         {
             var manifest = XDocument.Load(manifestPath).Root;
@@ -61,12 +58,34 @@ namespace DorvaLin.AndroidHost
             }
         }
 
-        /// <summary>Creates the manifest's application, calls its OnCreate and starts the MAIN/LAUNCHER activity.</summary>
+        /// <summary>
+        /// Creates the manifest's application, calls its OnCreate and starts the MAIN/LAUNCHER activity; from then on it
+        /// shows the intents that go to the device's other apps.
+        /// </summary>
         public void Start()
         {
-            Context.Device = StartImplicit;
-            // The host plays a dialer.
-            global::Android.Content.PM.PackageManager.Features.Add(global::Android.Content.PM.PackageManager.FeatureTelephony);
+            // An intent that names no component goes to the app's activity whose manifest filter takes it, as on a device; the
+            // device's other apps (a browser, a viewer, a dialer, ...) are the person at the host: the intent is shown, and
+            // that app is in front (the app's activity pauses and stops) until "back" or until an activity of the app resumes.
+            OtherApps.Started = intent =>
+            {
+                if (Deliver(intent, "activity") != null)
+                {
+                    return true;
+                }
+                Console.WriteLine("-> another app: " + intent.Action + " " + intent.Data);
+                OnMain(() =>
+                {
+                    var front = Current;
+                    OtherApp = intent;
+                    if (front != null)
+                    {
+                        new Instrumentation().CallActivityOnPause(front);
+                        new Instrumentation().CallActivityOnStop(front);
+                    }
+                });
+                return true;
+            };
             OnMain(() =>
             {
                 var type = JavaType((string)_application.Attribute(AndroidNs + "name"));
@@ -114,32 +133,6 @@ namespace DorvaLin.AndroidHost
             return null;
         }
 
-        // An intent that the app starts without naming a component: the app's activity whose filter takes it, else the device's
-        // other app, which comes to the front (the app's activity pauses and stops).
-        string StartImplicit(Intent intent, bool start)
-        {
-            if (!start)
-            {
-                return Components("activity").Any(c => Filters(c).Any(f => Takes(f, intent))) || OtherApps.Contains(intent.Action) ? intent.Action : null;
-            }
-            var component = Deliver(intent, "activity");
-            if (component != null || !OtherApps.Contains(intent.Action))
-            {
-                return component;
-            }
-            OnMain(() =>
-            {
-                var front = Current;
-                OtherApp = intent;
-                if (front != null)
-                {
-                    new Instrumentation().CallActivityOnPause(front);
-                    new Instrumentation().CallActivityOnStop(front);
-                }
-            });
-            return intent.Action;
-        }
-
         /// <summary>Taps the view with the id (its name in the app's resources), or else with that text, in the current activity.</summary>
         public bool Tap(string id)
         {
@@ -148,8 +141,28 @@ namespace DorvaLin.AndroidHost
             {
                 return false;
             }
-            OnMain(() => view.PerformClick());
+            OnMain(() => Click(view));
             return true;
+        }
+
+        // As a touch on a device: the view or the nearest one around it that takes a tap, or else the list item it is in.
+        static void Click(View view)
+        {
+            for (var touched = view; touched != null; touched = touched.Parent as View)
+            {
+                if (touched.HasOnClickListeners)
+                {
+                    touched.PerformClick();
+                    return;
+                }
+                if (touched.Parent is AdapterView list)
+                {
+                    var position = list.IndexOfChild(touched);
+                    list.PerformItemClick(touched, position, position);
+                    return;
+                }
+            }
+            view.PerformClick();
         }
 
         /// <summary>Types the text into the field with the id, in place of what it holds.</summary>
@@ -166,6 +179,25 @@ namespace DorvaLin.AndroidHost
                 return false;
             }
             OnMain(() => field.TypeText(text));
+            return true;
+        }
+
+        /// <summary>Presses the digit keys of the text on the keyboard; they go to the view in focus. False without one.</summary>
+        public bool Keys(string digits)
+        {
+            var view = OnMain(() => Current?.Window.CurrentFocus);
+            if (view == null)
+            {
+                return false;
+            }
+            foreach (var key in digits.Where(char.IsAsciiDigit).Select(digit => Keycode.Num0 + (digit - '0')))
+            {
+                OnMain(() =>
+                {
+                    view.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, key));
+                    view.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, key));
+                });
+            }
             return true;
         }
 
@@ -283,7 +315,11 @@ namespace DorvaLin.AndroidHost
                 CompoundButton check => $"[{(check.Checked ? "x" : " ")}] {id} {check.Text}",
                 Button button => $"[button {id}] {button.Text}",
                 TextView label when !string.IsNullOrEmpty(label.Text) || id != null => $"{label.Text}" + (id != null ? $"  {id}" : "") + (label.HasOnClickListeners || label.Clickable ? "  (tap)" : ""),
+                // A view that takes the keyboard's keys itself (a PIN entry); "(keys)" when they go to it.
+                _ when view.OnCheckIsTextEditor() && view is not ViewGroup => $"[{view.GetType().Name} {id}".Trim() + "]" + (view.IsFocused ? "  (keys)" : ""),
                 _ when id != null && view is not ViewGroup => $"[{view.GetType().Name} {id}]" + (view.HasOnClickListeners ? "  (tap)" : ""),
+                // A view that shows only an icon goes by its description (tap takes it as text).
+                _ when !string.IsNullOrEmpty(view.ContentDescription) && view.HasOnClickListeners => $"[{view.ContentDescription}]  (tap)",
                 _ => null,
             };
             if (line != null)
@@ -305,10 +341,14 @@ namespace DorvaLin.AndroidHost
             var number = _idNames.FirstOrDefault(p => p.Value == parts[0]).Key;
             var nth = parts.Length > 1 && int.TryParse(parts[1], out var n) ? n : 1;
             return number != 0
-                ? OnMain(() => Current?.ContentView is View root ? WithId(root, number).Skip(nth - 1).FirstOrDefault() : null)
+                ? OnMain(() => Roots().SelectMany(root => WithId(root, number)).Skip(nth - 1).FirstOrDefault())
                 : OnMain(() => Dialog.Showing.OfType<AlertDialog>().Reverse().SelectMany(DialogButtons).FirstOrDefault(button => button.Text == id)
-                    ?? (Current?.ContentView is View root ? FindByText(root, id) : null));
+                    ?? Roots().Reverse().Select(root => FindByText(root, id)).FirstOrDefault(view => view != null));
         }
+
+        // The activity's views, then the views of the dialogs over it (as Show numbers them).
+        IEnumerable<View> Roots() =>
+            new[] { Current?.ContentView }.Concat(Dialog.Showing.OfType<AlertDialog>().Select(dialog => dialog.View)).Where(view => view != null);
 
         static IEnumerable<Button> DialogButtons(AlertDialog dialog) =>
             new[] { DialogButtonType.Positive, DialogButtonType.Negative, DialogButtonType.Neutral }.Select(type => dialog.GetButton((int)type)).Where(button => button != null);
@@ -321,7 +361,7 @@ namespace DorvaLin.AndroidHost
         // A view without an id (such as a button the app builds in code) is found by the text it shows.
         static View FindByText(View view, string text) =>
             view.Visibility != ViewStates.Visible ? null
-            : view is TextView label && label.Text == text ? view
+            : view is TextView label && label.Text == text || view.ContentDescription == text ? view
             : view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).Select(i => FindByText(group.GetChildAt(i), text)).FirstOrDefault(v => v != null)
             : null;
 
@@ -429,7 +469,11 @@ namespace DorvaLin.AndroidHost
             }
         }
 
-        public void OnActivityResumed(Activity activity) => OnActivityCreated(activity, null);
+        public void OnActivityResumed(Activity activity)
+        {
+            OtherApp = null;
+            OnActivityCreated(activity, null);
+        }
 
         public void OnActivityDestroyed(Activity activity)
         {

@@ -225,7 +225,7 @@ namespace CrmServer
 
         private static readonly HashSet<string> Keywords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "SELECT", "FROM", "WHERE", "ORDER", "BY", "AND", "OR", "NOT", "LIKE", "IS", "NULL", "IN", "AS", "ASC", "DESC", "DISTINCT", "TOP", "TEAMFILTER"
+            "SELECT", "FROM", "WHERE", "ORDER", "BY", "AND", "OR", "NOT", "LIKE", "IS", "NULL", "IN", "AS", "ASC", "DESC", "DISTINCT", "TOP"
         };
 
         private void ParseSelect()
@@ -276,6 +276,14 @@ namespace CrmServer
 
             Expect("FROM");
             ObjectType = StripPrefix(Next()).ToUpperInvariant();
+            if (Accept("TeamFilter"))
+            {
+                // TeamFilter(TYPE;LoggedInUser,PublicRecords,...): the replacement keeps no owners, so every record passes.
+                while (Next() != ")")
+                {
+                }
+            }
+
             if (Accept("AS") || (Peek != null && !Keywords.Contains(Peek) && IsName(Peek)))
             {
                 // A table alias such as "FROM ADDRESS A" or "FROM ADDRESS AS A" names the same
@@ -288,11 +296,9 @@ namespace CrmServer
                 _where = ParseOr();
             }
 
-            // The team filter, as in "TeamFilter(ADDRESS;ZALDETORLoggedInUser,ZALDETORPublicRecords)", names whose records
-            // the user sees; this server has no teams and shows every record to every user, so it filters nothing.
+            // The team filter may also follow the WHERE clause (as in a query for records by their ids).
             if (Accept("TeamFilter"))
             {
-                Expect("(");
                 while (Next() != ")")
                 {
                 }

@@ -206,6 +206,12 @@ namespace Android.App
 
         public virtual void StartActivityForResult(Intent intent, int requestCode)
         {
+            // The camera app, the photo picker and the file chooser are the host's (OtherApps); their answer comes back.
+            if (intent.Component == null && OtherApps.Answers(intent, out var data))
+            {
+                new Handler(Looper.MainLooper).Post(() => OnActivityResult(requestCode, data != null ? Result.Ok : Result.Canceled, data));
+                return;
+            }
             StartActivity(intent);
         }
 
@@ -346,23 +352,27 @@ namespace Android.App
             app.OnCreate();
         }
 
+        // The activity being started; one it starts meanwhile (from its OnCreate) starts after it, as on a device.
+        static Activity _starting;
+
         // Makes the activity of the intent's component, attached to the application, and runs it up to resumed.
         // The activity in front pauses first and stops once the new one has resumed.
-        // A NewTask start of the launcher activity while it runs brings its task to the front, as a launcher does: that
-        // activity restarts and resumes, and no new one is made.
+        // A NewTask start of the launcher activity while it runs brings its task to the front, as a launcher does: the task's
+        // top activity restarts and resumes, and no new one is made.
         public Activity StartActivitySync(Application app, Intent intent)
         {
+            if (_starting != null)
+            {
+                new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() => StartActivitySync(app, intent));
+                return null;
+            }
             Activity front, running;
             lock (Activity._task)
             {
                 front = Activity._task.LastOrDefault(a => a.IsResumed);
                 running = (intent.Flags & Android.Content.ActivityFlags.NewTask) != 0 && intent.Categories?.Contains(Android.Content.Intent.CategoryLauncher) == true
-                    ? Activity._task.FirstOrDefault(a => a.GetType() == intent.Component && !a.IsFinishing && !a.IsDestroyed) : null;
-                if (running != null)
-                {
-                    Activity._task.Remove(running);
-                    Activity._task.Add(running);
-                }
+                    && Activity._task.Any(a => a.GetType() == intent.Component && !a.IsFinishing && !a.IsDestroyed)
+                    ? Activity._task.LastOrDefault(a => a != front && !a.IsFinishing && !a.IsDestroyed) : null;
             }
             if (running != null && running == front)
             {
@@ -373,17 +383,28 @@ namespace Android.App
                 CallActivityOnPause(front);
             }
             var activity = running ?? (Activity)System.Activator.CreateInstance(intent.Component);
-            if (running != null)
-            {
-                CallActivityOnRestart(activity);
-            }
-            else
+            if (running == null)
             {
                 activity.Attach(app, intent);
-                CallActivityOnCreate(activity, null);
             }
-            CallActivityOnStart(activity);
-            CallActivityOnResume(activity);
+            _starting = activity;
+            try
+            {
+                if (running != null)
+                {
+                    CallActivityOnRestart(activity);
+                }
+                else
+                {
+                    CallActivityOnCreate(activity, null);
+                }
+                CallActivityOnStart(activity);
+                CallActivityOnResume(activity);
+            }
+            finally
+            {
+                _starting = null;
+            }
             activity.OnEnterAnimationComplete();
             if (front != null && !front.IsFinishing)
             {

@@ -78,6 +78,8 @@ namespace Android.Content
                     return _cameraManager;
                 case WindowService:
                     return new Android.Views.HostWindowManager(this);
+                case RestrictionsService:
+                    return new RestrictionsManager(System.IO.Path.Combine(AppDir("").AbsolutePath, "app_restrictions.xml"));
                 default:
                     return null;
             }
@@ -91,19 +93,14 @@ namespace Android.Content
 
         static readonly Android.Locations.LocationManager _locationManager = new Android.Locations.LocationManager();
 
-        // The device's part for an intent that names no component, played by a host that sets it: the intent goes to the app's
-        // activity whose manifest filter takes it, or to another app of the device. It returns the name of what takes the intent,
-        // or null; the flag says whether to start it or only to ask. Unset, nothing takes such an intent.
-        public static Func<Intent, bool, string> Device { get; set; }
-
-        // An intent that names an activity type starts that activity in this process; any other goes to the Device.
+        // An intent that names an activity type starts that activity in this process; any other intent goes to the other apps that the host plays.
         public virtual void StartActivity(Intent intent)
         {
             if (intent == null)
             {
                 throw new ArgumentNullException(nameof(intent));
             }
-            if (intent.Component == null && Device?.Invoke(intent, true) != null)
+            if (intent.Component == null && Android.App.OtherApps.Started?.Invoke(intent) == true)
             {
                 return;
             }
@@ -114,9 +111,10 @@ namespace Android.Content
             new Android.App.Instrumentation().StartActivitySync(ApplicationContext as Android.App.Application ?? Android.App.Application.Context as Android.App.Application, intent);
         }
 
+        // Under the user's data folder, made where it does not exist yet.
         internal Java.IO.File AppDir(string name)
         {
-            var dir = new Java.IO.File(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), PackageName, name));
+            var dir = new Java.IO.File(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), PackageName, name));
             dir.Mkdirs();
             return dir;
         }
@@ -305,12 +303,13 @@ namespace Android.Content
 
         public Intent PutExtra(string name, string[] value) => Put(b => b.PutStringArray(name, value));
 
-        // The activity that would take the intent: an activity of this app named by the intent, else what the Device names.
+        // The activity that would take the intent: an activity of this app named by the intent, else one of the device's
+        // other apps where the host plays them.
         public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm)
         {
             return Component != null && typeof(Android.App.Activity).IsAssignableFrom(Component)
                 ? new ComponentName(Android.App.Application.Context?.PackageName, Component.FullName)
-                : Component == null && Context.Device?.Invoke(this, false) is string name ? new ComponentName(Android.App.Application.Context?.PackageName, name)
+                : Component == null && Android.App.OtherApps.Started != null ? new ComponentName("android", Action)
                 : null;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Android host API: android.content.pm (PackageManager, PackageInfo, ApplicationInfo) for the one app the host runs; a desktop process has no Android permission model and no device features but those a host plays.
+// Stand-in for the Android host API: android.content.pm (PackageManager, PackageInfo, ApplicationInfo) for the one app the host runs; a desktop process has no Android permission model and no device features but the camera and the phone that the host plays.
 using System;
 using Android.Runtime;
 
@@ -57,12 +57,11 @@ namespace Android.Content.PM
             return info.PackageName;
         }
 
-        // The features of the device that a host plays (such as a dialer's telephony); none by default.
-        public static System.Collections.Generic.HashSet<string> Features { get; } = new System.Collections.Generic.HashSet<string>();
-
+        // The device's features are a camera, whose picture is the file the host picks, and a phone, whose dialer is one of the
+        // other apps the host plays (Android.App.OtherApps).
         public virtual bool HasSystemFeature(string name)
         {
-            return Features.Contains(name);
+            return name == FeatureCamera || name == FeatureCameraAny || name == FeatureTelephony;
         }
 
         // The program already holds whatever its user account allows.

@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Header
     }
 
     /// <summary>
-    /// A toolbar button running a command: a command item shown as a button.
+    /// A toolbar button running a command.
     /// </summary>
     public interface IToolbarCommandButtonDefinition : IAbstractButtonDefinition, IToolbarCommandItemDefinition
     {
