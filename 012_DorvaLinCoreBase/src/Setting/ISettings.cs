@@ -92,5 +92,10 @@ namespace DorvaLin.Core.Base.Setting
         ISetting<bool> AutologinEnabled { get; }
 
         ISetting<bool> FingerprintLoginEnabled { get; }
+
+        /// <summary>
+        /// The address of the business card recognition (OCR) service; empty for its usual one.
+        /// </summary>
+        ISetting<string> OcrServiceUrl { get; }
     }
 }

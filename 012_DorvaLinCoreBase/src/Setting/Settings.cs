@@ -84,6 +84,8 @@ namespace DorvaLin.Core.Base.Setting
 
         public ISetting<bool> FingerprintLoginEnabled { get; } = ASessionSetting<bool>("FingerprintLoginEnabled").WithDefault(false);
 
+        public ISetting<string> OcrServiceUrl { get; } = AGlobalSetting<string>("OcrServiceUrl").WithDefault(string.Empty);
+
         public Settings(ISettingStorageProvider settingStorageProvider, Session.ISession session)
             : base(settingStorageProvider, session)
         {

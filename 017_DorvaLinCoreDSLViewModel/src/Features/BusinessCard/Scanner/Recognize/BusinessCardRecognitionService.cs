@@ -15,6 +15,7 @@ using DorvaLin.Core.Base.Backend.Http;
 using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Base.Session;
+using DorvaLin.Core.Base.Setting;
 using DorvaLin.Core.DSL.ViewModel.Layout.Popup;
 using DorvaLin.Core.DSL.ViewModel.Service.ImageScaling;
 using DorvaLin.Core.Framework.Layout;
@@ -38,6 +39,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Recognize
 		private readonly IImageManipulationService _imageManipulationService;
 		private readonly IServerFeatureSet _serverFeatureSet;
 		private readonly ISession _session;
+		private readonly ISettings _settings;
 
 		public BusinessCardRecognitionService(
 			IDeviceInfoProvider deviceInfoProvider,
@@ -46,7 +48,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Recognize
 			IWindowManager windowManager,
 			IImageManipulationService imageManipulationService,
 			IServerFeatureSet serverFeatureSet,
-			ISession session)
+			ISession session,
+			ISettings settings)
 		{
 			_deviceInfoProvider = deviceInfoProvider;
 			_httpClientFactory = httpClientFactory;
@@ -55,6 +58,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Recognize
 			_imageManipulationService = imageManipulationService;
 			_serverFeatureSet = serverFeatureSet;
 			_session = session;
+			_settings = settings;
 		}
 
 		public bool IsAvailable
@@ -142,7 +146,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Recognize
 
 		private async Task<HttpRequestMessage> CreateRequestAsync(ICrossPlatformFile imageFile)
 		{
-			var request = new HttpRequestMessage(HttpMethod.Post, WECAPTURE_URL);
+			var request = new HttpRequestMessage(HttpMethod.Post, string.IsNullOrEmpty(_settings.OcrServiceUrl.Value) ? WECAPTURE_URL : _settings.OcrServiceUrl.Value);
 
 			request.Content = await CreateRequestContentAsync(imageFile);
 
