@@ -19,7 +19,7 @@ namespace DorvaLin.Tests
             _server = server;
         }
 
-        private void Behind(params string[] commandsAndTexts)
+        private string Behind(params string[] commandsAndTexts)
         {
             var data = Directory.CreateTempSubdirectory("gw-activation-").FullName;
             var output = new StringBuilder();
@@ -30,6 +30,9 @@ namespace DorvaLin.Tests
                 {
                     Shows(host, output, commandsAndTexts[i], commandsAndTexts[i + 1]);
                 }
+                // The desktop shortcuts' configuration that the session wrote.
+                var shortcuts = Path.Combine(data, "example.genesisworld.dorvalin.x8", "files", "DesktopShortcut", "config.json");
+                return File.Exists(shortcuts) ? File.ReadAllText(shortcuts) : null;
             }
             finally
             {
@@ -56,6 +59,32 @@ namespace DorvaLin.Tests
             Behind("open " + Path.Combine(cards, "broken.vcf"), Strings.VCardImportCouldNotReadFileErrorText,
                 "open " + Path.Combine(cards, "contact.vcf"), "Firma zuordnen  #navigationBarTitle");
             Directory.Delete(cards, true);
+        }
+
+        /// <summary>Job 8: a tapped push notification with a record's type and id opens the record's app.</summary>
+        [Fact]
+        public void APushNotificationOpensItsRecord()
+        {
+            Behind("push objectType=ADDRESS recordGuid=A1000000000000000000000000000001", "Addresses  #navigationBarTitle");
+        }
+
+        /// <summary>Job 6: a .gbt file naming a record opens the record's app.</summary>
+        [Fact]
+        public void AGbtFileOpensTheRecordItNames()
+        {
+            var file = Path.Combine(Directory.CreateTempSubdirectory("gw-gbt-").FullName, "record.gbt");
+            File.WriteAllText(file, "ADDRESS\n0xA1000000000000000000000000000002\n");
+            Behind("open " + file, "Addresses  #navigationBarTitle");
+            Directory.Delete(Path.GetDirectoryName(file), true);
+        }
+
+        /// <summary>Job 9: the session writes the shortcut configuration with the apps' links, and a shortcut's broadcast opens its app.</summary>
+        [Fact]
+        public void TheDesktopShortcutsAreWrittenAndOneOpensItsApp()
+        {
+            var shortcuts = Behind("shortcut command=gw-mobile://app/smartdesign.appointment", "Calendar  #navigationBarTitle");
+            Assert.Contains("\"command\":\"gw-mobile://app/smartdesign.address\"", shortcuts);
+            Assert.Contains("\"command\":\"gw-mobile://type/address/new?subtype=single\"", shortcuts);
         }
     }
 }
