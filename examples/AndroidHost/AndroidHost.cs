@@ -20,6 +20,8 @@ namespace DorvaLin.AndroidHost
     /// creates its application and calls OnCreate, starts the launcher activity, follows the activities the app
     /// starts (through the application's lifecycle callbacks), delivers intents that the manifest's filters take,
     /// and shows what the current activity shows. Everything the app does runs on the main looper, as on a device.
+    /// It plays the device's other apps that take what the app hands out (browser, viewer, dialer, mail, share sheet): such an
+    /// app comes to the front, shown by its intent, until "back" returns to the app.
     /// </summary>
     public sealed class AndroidHost : Java.Lang.Object, Application.IActivityLifecycleCallbacks
     {
@@ -41,6 +43,9 @@ namespace DorvaLin.AndroidHost
 
         public Application Application { get; private set; }
 
+        /// <summary>The intent of the device's other app in front of the app, or null.</summary>
+        public Intent OtherApp { get; private set; }
+
         /// <summary>The activity in front: the last one resumed that is not finishing.</summary>
         public Activity Current
         {
@@ -59,10 +64,26 @@ namespace DorvaLin.AndroidHost
         /// </summary>
         public void Start()
         {
-            // The device's other apps (a browser, a viewer, ...) are the person at the host: the intent is shown.
+            // An intent that names no component goes to the app's activity whose manifest filter takes it, as on a device; the
+            // device's other apps (a browser, a viewer, a dialer, ...) are the person at the host: the intent is shown, and
+            // that app is in front (the app's activity pauses and stops) until "back" or until an activity of the app resumes.
             OtherApps.Started = intent =>
             {
+                if (Deliver(intent, "activity") != null)
+                {
+                    return true;
+                }
                 Console.WriteLine("-> another app: " + intent.Action + " " + intent.Data);
+                OnMain(() =>
+                {
+                    var front = Current;
+                    OtherApp = intent;
+                    if (front != null)
+                    {
+                        new Instrumentation().CallActivityOnPause(front);
+                        new Instrumentation().CallActivityOnStop(front);
+                    }
+                });
                 return true;
             };
             OnMain(() =>
@@ -86,9 +107,11 @@ namespace DorvaLin.AndroidHost
         /// Hands an intent to the component whose manifest filter takes it (action, category, scheme, host, path,
         /// MIME type): an activity is started, a receiver gets OnReceive. Returns the component's name, or null.
         /// </summary>
-        public string Deliver(Intent intent)
+        public string Deliver(Intent intent) => Deliver(intent, "activity", "receiver");
+
+        string Deliver(Intent intent, params string[] kinds)
         {
-            foreach (var kind in new[] { "activity", "receiver" })
+            foreach (var kind in kinds)
             {
                 var component = Components(kind).FirstOrDefault(c => Filters(c).Any(f => Takes(f, intent)));
                 if (component == null)
@@ -234,6 +257,22 @@ namespace DorvaLin.AndroidHost
 
         public void Back()
         {
+            if (OtherApp != null)
+            {
+                // The other app ends and the app's activity comes back.
+                OnMain(() =>
+                {
+                    OtherApp = null;
+                    if (Current is Activity front)
+                    {
+                        var instrumentation = new Instrumentation();
+                        instrumentation.CallActivityOnRestart(front);
+                        instrumentation.CallActivityOnStart(front);
+                        instrumentation.CallActivityOnResume(front);
+                    }
+                });
+                return;
+            }
             var current = Current;
             if (current != null)
             {
@@ -263,6 +302,12 @@ namespace DorvaLin.AndroidHost
             {
                 var current = Current;
                 var text = new StringBuilder();
+                if (OtherApp != null)
+                {
+                    text.AppendLine("== another app");
+                    Describe(OtherApp, 1, text);
+                    return text.ToString();
+                }
                 text.AppendLine("== " + (current == null ? "(no activity)" : current.GetType().Name));
                 var seen = new Dictionary<string, int>();
                 if (current?.ContentView != null)
@@ -288,6 +333,21 @@ namespace DorvaLin.AndroidHost
                 }
                 return text.ToString();
             });
+        }
+
+        // An intent: its action, data and type, then its extras, one a line (an intent in an extra below it).
+        static void Describe(Intent intent, int depth, StringBuilder text)
+        {
+            text.Append(' ', depth * 2).AppendLine(string.Join(" ", new[] { intent.Action, intent.Data?.ToString(), intent.Type }.Where(p => p != null)));
+            foreach (var key in intent.Extras?.KeySet().ToList() ?? new List<string>())
+            {
+                var value = intent.Extras.Get(key);
+                text.Append(' ', depth * 2 + 2).AppendLine(key + " = " + (value is string[] values ? string.Join(", ", values) : value is Intent ? "" : value));
+                if (value is Intent inner)
+                {
+                    Describe(inner, depth + 2, text);
+                }
+            }
         }
 
         void Describe(View view, int depth, StringBuilder text, Dictionary<string, int> seen)
@@ -493,7 +553,11 @@ namespace DorvaLin.AndroidHost
             }
         }
 
-        public void OnActivityResumed(Activity activity) => OnActivityCreated(activity, null);
+        public void OnActivityResumed(Activity activity)
+        {
+            OtherApp = null;
+            OnActivityCreated(activity, null);
+        }
 
         public void OnActivityDestroyed(Activity activity)
         {

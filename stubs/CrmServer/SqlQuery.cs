@@ -296,6 +296,14 @@ namespace CrmServer
                 _where = ParseOr();
             }
 
+            // The team filter may also follow the WHERE clause (as in a query for records by their ids).
+            if (Accept("TeamFilter"))
+            {
+                while (Next() != ")")
+                {
+                }
+            }
+
             if (Accept("ORDER"))
             {
                 Expect("BY");

@@ -357,6 +357,8 @@ namespace Android.App
 
         // Makes the activity of the intent's component, attached to the application, and runs it up to resumed.
         // The activity in front pauses first and stops once the new one has resumed.
+        // A NewTask start of the launcher activity while it runs brings its task to the front, as a launcher does: the task's
+        // top activity restarts and resumes, and no new one is made.
         public Activity StartActivitySync(Application app, Intent intent)
         {
             if (_starting != null)
@@ -364,21 +366,38 @@ namespace Android.App
                 new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() => StartActivitySync(app, intent));
                 return null;
             }
-            Activity front;
+            Activity front, running;
             lock (Activity._task)
             {
                 front = Activity._task.LastOrDefault(a => a.IsResumed);
+                running = (intent.Flags & Android.Content.ActivityFlags.NewTask) != 0 && intent.Categories?.Contains(Android.Content.Intent.CategoryLauncher) == true
+                    && Activity._task.Any(a => a.GetType() == intent.Component && !a.IsFinishing && !a.IsDestroyed)
+                    ? Activity._task.LastOrDefault(a => a != front && !a.IsFinishing && !a.IsDestroyed) : null;
+            }
+            if (running != null && running == front)
+            {
+                return running;
             }
             if (front != null)
             {
                 CallActivityOnPause(front);
             }
-            var activity = (Activity)System.Activator.CreateInstance(intent.Component);
-            activity.Attach(app, intent);
+            var activity = running ?? (Activity)System.Activator.CreateInstance(intent.Component);
+            if (running == null)
+            {
+                activity.Attach(app, intent);
+            }
             _starting = activity;
             try
             {
-                CallActivityOnCreate(activity, null);
+                if (running != null)
+                {
+                    CallActivityOnRestart(activity);
+                }
+                else
+                {
+                    CallActivityOnCreate(activity, null);
+                }
                 CallActivityOnStart(activity);
                 CallActivityOnResume(activity);
             }

@@ -303,11 +303,13 @@ namespace Android.Content
 
         public Intent PutExtra(string name, string[] value) => Put(b => b.PutStringArray(name, value));
 
-        // The activity that would take the intent: on the host, only an activity of this app named by the intent.
+        // The activity that would take the intent: an activity of this app named by the intent, else one of the device's
+        // other apps where the host plays them.
         public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm)
         {
             return Component != null && typeof(Android.App.Activity).IsAssignableFrom(Component)
                 ? new ComponentName(Android.App.Application.Context?.PackageName, Component.FullName)
+                : Component == null && Android.App.OtherApps.Started != null ? new ComponentName("android", Action)
                 : null;
         }
 

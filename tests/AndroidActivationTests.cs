@@ -1,0 +1,90 @@
+using System.IO;
+using System.Text;
+using DorvaLin.Core.Base.Resource.Strings;
+using Xunit;
+using static DorvaLin.Tests.AndroidGwStartTests;
+
+namespace DorvaLin.Tests
+{
+    /// <summary>
+    /// What the platform hands to the app from outside, behind the licence check (issue 30): the manifest's activation
+    /// activities take the host's intents and the activation service carries them out in the shown session.
+    /// </summary>
+    public class AndroidActivationTests : IClassFixture<CrmServerFixture>
+    {
+        private readonly CrmServerFixture _server;
+
+        public AndroidActivationTests(CrmServerFixture server)
+        {
+            _server = server;
+        }
+
+        private string Behind(params string[] commandsAndTexts)
+        {
+            var data = Directory.CreateTempSubdirectory("gw-activation-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                for (var i = 0; i < commandsAndTexts.Length; i += 2)
+                {
+                    Shows(host, output, commandsAndTexts[i], commandsAndTexts[i + 1]);
+                }
+                // The desktop shortcuts' configuration that the session wrote.
+                var shortcuts = Path.Combine(data, "example.genesisworld.dorvalin.x8", "files", "DesktopShortcut", "config.json");
+                return File.Exists(shortcuts) ? File.ReadAllText(shortcuts) : null;
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>Job 7: an app link opens the app; a link to a record the server does not have says so.</summary>
+        [Fact]
+        public void DeepLinksOpenTheAppOrSayTheRecordIsUnknown()
+        {
+            Behind("link gw-mobile://app/smartdesign.appointment", "Calendar  #navigationBarTitle",
+                "link gw-mobile://type/ADDRESS/A1000000000000000000000000000009", Strings.ErrorMessageNavigateToLink);
+        }
+
+        /// <summary>Job 5: a vCard opens the new address's company assignment; a broken card is refused.</summary>
+        [Fact]
+        public void AVCardStartsANewAddressAndABrokenOneIsRefused()
+        {
+            var cards = Directory.CreateTempSubdirectory("gw-vcf-").FullName;
+            File.WriteAllText(Path.Combine(cards, "contact.vcf"), "BEGIN:VCARD\r\nVERSION:3.0\r\nN:Neumann;Petra;;;\r\nORG:Neumann Kfz\r\nEND:VCARD\r\n");
+            File.WriteAllText(Path.Combine(cards, "broken.vcf"), "BEGIN:VCARD\r\nno card\r\n");
+            Behind("open " + Path.Combine(cards, "broken.vcf"), Strings.VCardImportCouldNotReadFileErrorText,
+                "open " + Path.Combine(cards, "contact.vcf"), "Firma zuordnen  #navigationBarTitle");
+            Directory.Delete(cards, true);
+        }
+
+        /// <summary>Job 8: a tapped push notification with a record's type and id opens the record's app.</summary>
+        [Fact]
+        public void APushNotificationOpensItsRecord()
+        {
+            Behind("push objectType=ADDRESS recordGuid=A1000000000000000000000000000001", "Addresses  #navigationBarTitle");
+        }
+
+        /// <summary>Job 6: a .gbt file naming a record opens the record's app.</summary>
+        [Fact]
+        public void AGbtFileOpensTheRecordItNames()
+        {
+            var file = Path.Combine(Directory.CreateTempSubdirectory("gw-gbt-").FullName, "record.gbt");
+            File.WriteAllText(file, "ADDRESS\n0xA1000000000000000000000000000002\n");
+            Behind("open " + file, "Addresses  #navigationBarTitle");
+            Directory.Delete(Path.GetDirectoryName(file), true);
+        }
+
+        /// <summary>Job 9: the session writes the shortcut configuration with the apps' links, and a shortcut's broadcast opens its app.</summary>
+        [Fact]
+        public void TheDesktopShortcutsAreWrittenAndOneOpensItsApp()
+        {
+            var shortcuts = Behind("shortcut command=gw-mobile://app/smartdesign.appointment", "Calendar  #navigationBarTitle");
+            Assert.Contains("\"command\":\"gw-mobile://app/smartdesign.address\"", shortcuts);
+            Assert.Contains("\"command\":\"gw-mobile://type/address/new?subtype=single\"", shortcuts);
+        }
+    }
+}
