@@ -35,5 +35,24 @@ namespace DorvaLin.Tests
                 Directory.Delete(data, true);
             }
         }
+
+        /// <summary>A long tap on an address in the list opens its radial menu with the address app's commands.</summary>
+        [Fact]
+        public void ALongTapOnAnAddressOpensItsRadialMenu()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-records-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
+                Shows(host, output, "longtap Hoffmann", "Call  #radialmenu_text", "Send e-mail  #radialmenu_text.2");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
     }
 }
