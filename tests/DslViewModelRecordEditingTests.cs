@@ -1,0 +1,54 @@
+using System.IO;
+using System.Text;
+using DorvaLin.Core.Base.Resource.Strings;
+using Xunit;
+using static DorvaLin.Tests.AndroidGwStartTests;
+
+namespace DorvaLin.Tests
+{
+    /// <summary>
+    /// Creating and editing records behind the licence check (issue 28, jobs 5 to 9).
+    /// </summary>
+    public class DslViewModelRecordEditingTests : IClassFixture<CrmServerFixture>
+    {
+        private readonly CrmServerFixture _server;
+
+        public DslViewModelRecordEditingTests(CrmServerFixture server)
+        {
+            _server = server;
+        }
+
+        /// <summary>
+        /// The task list's new command opens a new task's form; its save refuses the empty mandatory subject and, with
+        /// one, creates the task on the server, which the list shows when it is opened again.
+        /// </summary>
+        [Fact]
+        public void ANewTaskNeedsItsSubjectAndIsCreatedOnTheServer()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Tasks", "Call back Mira Wagner");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New task");
+                Shows(host, output, "tap New task", "Subject  #CaptionWatermark");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", "-- dialog: " + Strings.ErrorTitle, Strings.ErrorMessageHasValidationIssues);
+                Shows(host, output, "tap " + Strings.DialogOkButtonText);
+                Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
+                Shows(host, output, "type #Value Prepare fair");
+                Shows(host, output, "tap #ValueLabelContainer.2", "Prepare fair  #ValueLabel");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", Strings.NotificationSucessfulObjectCreation);
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Tasks  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Tasks", "Prepare fair  #itemMainText");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+    }
+}
