@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 namespace CrmServer
 {
@@ -165,6 +166,10 @@ namespace CrmServer
         public CrmStore(JsonObject seed)
         {
             Seed = seed;
+            foreach (var holiday in (seed["holidays"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+            {
+                FromToday(holiday);
+            }
             foreach (var userJson in (seed["users"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
             {
                 var user = new CrmUser
@@ -185,7 +190,7 @@ namespace CrmServer
 
             foreach (var recordJson in (seed["records"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
             {
-                var fields = (JsonObject)(recordJson["fields"]?.DeepClone() ?? new JsonObject());
+                var fields = FromToday((JsonObject)(recordJson["fields"]?.DeepClone() ?? new JsonObject()));
                 var record = Create(recordJson["objectType"]?.GetValue<string>(), fields);
                 // A document's file is given as its text.
                 if (recordJson["file"] != null)
@@ -202,6 +207,19 @@ namespace CrmServer
                     linkJson["objectType2"]?.GetValue<string>(), linkJson["gguid2"]?.GetValue<string>(),
                     linkJson["attribute"]?.GetValue<string>(), null, null);
             }
+        }
+
+        // A seed date may count from the day the replacement starts: "today+1T09:00:00Z" is tomorrow at 09:00 UTC.
+        private static JsonObject FromToday(JsonObject fields)
+        {
+            foreach (var field in fields.ToList())
+            {
+                if (field.Value is JsonValue value && value.TryGetValue<string>(out var text) && Regex.Match(text, @"^today([+-]\d+)?(T.*)$") is { Success: true } match)
+                {
+                    fields[field.Key] = DateTime.UtcNow.Date.AddDays(match.Groups[1].Success ? int.Parse(match.Groups[1].Value) : 0).ToString("yyyy-MM-dd") + match.Groups[2].Value;
+                }
+            }
+            return fields;
         }
 
         public static CrmStore Load(string seedPath)
