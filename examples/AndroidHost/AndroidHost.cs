@@ -193,6 +193,26 @@ namespace DorvaLin.AndroidHost
             return true;
         }
 
+        /// <summary>Quick taps, one or more in a row, on the view with the id or text at X, Y of its own (a double tap: two).</summary>
+        public bool Touch(string id, float x, float y, int times)
+        {
+            var view = Find(id);
+            if (view == null)
+            {
+                return false;
+            }
+            OnMain(() =>
+            {
+                for (var i = 0; i < times; i++)
+                {
+                    var down = SystemClock.UptimeMillis();
+                    view.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, x, y, MetaKeyStates.None));
+                    view.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Up, x, y, MetaKeyStates.None));
+                }
+            });
+            return true;
+        }
+
         /// <summary>Types the text into the field with the id, in place of what it holds.</summary>
         public bool Type(string id, string text)
         {

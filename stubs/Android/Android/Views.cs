@@ -1012,6 +1012,10 @@ namespace Android.Views
                     text.Hint = Text(attrs.Value("hint"));
                 }
             }
+            if (view is Android.Widget.AbsListView list && attrs.Value("choiceMode") == "multipleChoice")
+            {
+                list.ChoiceMode = Android.Widget.ChoiceMode.Multiple;
+            }
             if (view is ViewGroup group)
             {
                 InflateChildren(element, group);
