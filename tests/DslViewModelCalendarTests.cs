@@ -19,18 +19,24 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// The calendar opens on today with its date header and hour grid; its toolbar's filter lists the record types
-        /// it shows, public holidays among them.
+        /// The calendar opens on today with its date header and hour grid, today's appointment and public holiday; a
+        /// colleague chosen in the team selection adds theirs; a double tap on a free slot opens a new appointment
+        /// there; its toolbar's filter lists the record types it shows, public holidays among them.
         /// </summary>
         [Fact]
-        public void TheCalendarOpensOnTodayAndItsFilterListsAppointmentsAndPublicHolidays()
+        public void TheCalendarShowsTodayTeamAndHolidaysAndADoubleTapOpensANewAppointment()
         {
             var data = Directory.CreateTempSubdirectory("gw-calendar-").FullName;
             var output = new StringBuilder();
             using var host = BehindLicence.Start(_server, data, output);
             try
             {
-                Shows(host, output, "tap Calendar", Strings.Today + "\n", "[CalendarContentView #CalendarScrollableArea] 00:00 | 01:00");
+                Shows(host, output, "tap Calendar", "Founders' Day | Current week", Strings.Today + "\n", "[CalendarContentView #CalendarScrollableArea] 00:00 | 01:00", "09:00 – 10:00 | Team meeting");
+                Shows(host, output, "tap #CommandButtonIcon.3", "Ben Keller  #itemMainText.2");
+                Shows(host, output, "tap Ben Keller");
+                Shows(host, output, "tap Dialog OK button", "Team meeting | 11:00 – 12:00 | Service visit Wagner");
+                Shows(host, output, "touch #CalendarScrollableArea 540 660 2", "14:00:00  #ValueLabel.3", "14:30:00  #ValueLabel.5");
+                Shows(host, output, "back", "#CalendarScrollableArea");
                 Shows(host, output, "tap #CommandButtonIcon", "Appointments  #multipleChoiceSelectorItemLabel\n",
                     Strings.CalendarTypePublicHolidays + "  #multipleChoiceSelectorItemLabel.2");
             }
