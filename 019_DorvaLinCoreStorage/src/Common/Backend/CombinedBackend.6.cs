@@ -60,6 +60,24 @@ namespace DorvaLin.Core.Storage.Common.Backend
 			return dataObject;
 		}
 
+        /// <summary>
+        /// In offline mode a record the server cannot be reached for is read from the local store, as the lists are
+        /// (a record saved offline is read back so).
+        /// </summary>
+        public override async Task<IDataObject> GetDataObject(ObjectTypeName objectTypeName, GUID gguid, bool tagAsRecentlyUsed = false,
+            bool includeMaxJournalId = false, bool includeIsFavorite = false, IReadOnlyCollection<FieldName> fields = null,
+            string cachedEtag = null, CancellationToken? cancellationToken = null)
+        {
+            try
+            {
+                return await base.GetDataObject(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, fields, cachedEtag, cancellationToken);
+            }
+            catch (NoConnectionException) when (OfflineModeEnabled)
+            {
+                return await GetDataObjectOnlyFromOffline(objectTypeName, gguid, tagAsRecentlyUsed, includeMaxJournalId, includeIsFavorite, fields, cancellationToken);
+            }
+        }
+
         public async Task<IDataObject> GetDataObjectWithFallback(
 			ObjectTypeName objectTypeName,
 			GUID gguid,
