@@ -62,7 +62,9 @@ namespace DorvaLin.Core.Storage.OpenSync
             // exist. With TotalPages 5, pages 2..5 are loaded afterwards. LoadOperationPage takes
             // the zero-based index, so index 0 asks for page 1.
             var initialSyncOperationPage = await LoadOperationPage(caller, 0, cancellationToken);
-            if (syncType == SyncType.Initial)
+            // The counts of a full sync are the offline data's totals, which the sync details show (no run is of
+            // the type Initial).
+            if (syncType == SyncType.Full)
             {
                 StoreSyncSummary(initialSyncOperationPage);
             }

@@ -105,6 +105,23 @@ namespace DorvaLin.Android.Core.Rendering.View
 
         #region View Lifecycle
 
+        private CrossCanvas Canvas => _canvas ?? (_canvas = new CrossCanvas(Context, InvalidateDrawing));
+
+        // The renderer measures and draws the view.
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var size = Renderer?.Measure(Canvas, new CrossSizeSpec(
+                GraphicsPrimitiveExtensions.ToCrossDimensionSpec(widthMeasureSpec, Context, AutoWidth),
+                GraphicsPrimitiveExtensions.ToCrossDimensionSpec(heightMeasureSpec, Context))) ?? CrossSize.Empty;
+            SetMeasuredDimension(Context.ConvertPointsToPixels(size.Width), Context.ConvertPointsToPixels(size.Height));
+        }
+
+        protected override void OnDraw(Canvas canvas)
+        {
+            Canvas.SetNativeCanvas(canvas);
+            Renderer?.Draw(Canvas);
+        }
+
         /// <summary>
         /// Children are laid out only by an IChildOwnerRenderer, using the view bounds converted to
         /// cross-platform coordinates. Other renderers leave children unplaced.
