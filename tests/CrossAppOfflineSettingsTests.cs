@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text;
+using DorvaLin.Core.Base.Resource.Strings;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
 
@@ -18,11 +19,12 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// With offline and the dossier sync on, the dossier types dialog lists the server's types; the type chosen
-        /// there is kept (the dialog shows it chosen, first, when it opens again).
+        /// With offline on, the sync details page shows the synced records; with the dossier sync on, the dossier
+        /// types dialog lists the server's types; the type chosen there is kept (the dialog shows it chosen, first,
+        /// when it opens again).
         /// </summary>
         [Fact]
-        public void TheDossierTypesChosenInTheDialogAreKept()
+        public void TheSyncDetailsShowTheSyncedRecordsAndTheDossierTypesChosenAreKept()
         {
             var data = Directory.CreateTempSubdirectory("gw-offline-settings-").FullName;
             var output = new StringBuilder();
@@ -30,7 +32,9 @@ namespace DorvaLin.Tests
             try
             {
                 Shows(host, output, "tap Settings", "[ ] #settingsOfflineSwitch");
-                Shows(host, output, "tap #settingsOfflineSwitch", "[ ] #settingsDossierSyncSwitch");
+                Shows(host, output, "tap #settingsOfflineSwitch", "[ ] #settingsDossierSyncSwitch", $"{Strings.SettingsLastSyncText}: {Strings.Today}");
+                Shows(host, output, "tap #settingsSyncDetailsButton", $"[SimpleRenderableView] {Strings.SettingsSyncStatusDatasetRecords} | ");
+                Shows(host, output, "tap Dialog cancel");
                 Shows(host, output, "tap #settingsDossierSyncSwitch", "#settingsDossierSyncTypesButton");
                 Shows(host, output, "tap #settingsDossierSyncTypesButton", "Addresses  #multipleChoiceSelectorItemLabel\n", "Appointments  #multipleChoiceSelectorItemLabel.2");
                 Shows(host, output, "tap Appointments", "Appointments  #multipleChoiceSelectorItemLabel.2\n  [x] #multipleChoiceSelectorItemCheckBox.2");
