@@ -53,7 +53,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Search.SmartSearch
 
             // The list is shown only when no message is shown, for example the empty-result
             // message.
-            bindingSet.Bind<ScrollableListView>(ListView).For(l => l.Visibility).To(vm => vm.MessageVisible).WithConversion("Visibility").WithConversion("BooleanNegation");
+            bindingSet.Bind<ScrollableListView>(ListView).For(l => l.Visibility).To(vm => vm.MessageVisible).WithConversion("InvertedVisibility");
 
             bindingSet.Apply();
         }
