@@ -185,7 +185,8 @@ namespace CrmServer
 
             foreach (var recordJson in (seed["records"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
             {
-                var fields = (JsonObject)(recordJson["fields"]?.DeepClone() ?? new JsonObject());
+                // A date "{today}T..." in the seed is on the day the replacement starts.
+                var fields = (JsonObject)JsonNode.Parse((recordJson["fields"]?.ToJsonString() ?? "{}").Replace("{today}", DateTime.UtcNow.ToString("yyyy-MM-dd")));
                 var record = Create(recordJson["objectType"]?.GetValue<string>(), fields);
                 // A document's file is given as its text.
                 if (recordJson["file"] != null)

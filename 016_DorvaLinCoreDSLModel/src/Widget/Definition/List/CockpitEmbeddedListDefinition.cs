@@ -8,5 +8,12 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.List
     [WidgetDefinitionFullName("dorvalin.cockpit.CockpitEmbeddedList")]
     public class CockpitEmbeddedListDefinition : EmbeddedListDefinition
     {
+        /// <summary>
+        /// A section lists up to ten of the day's records, then its entry for the rest.
+        /// </summary>
+        public CockpitEmbeddedListDefinition()
+        {
+            MaxItemsShown = 10;
+        }
     }
 }
