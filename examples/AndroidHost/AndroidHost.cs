@@ -166,6 +166,22 @@ namespace DorvaLin.AndroidHost
                     list.PerformItemClick(touched, position, position);
                     return;
                 }
+                // A view that takes its touches itself (the radial menu): a finger down and up on the middle of the
+                // item the tapped view is in.
+                if (touched != view && touched.GetType().GetMethod("OnTouchEvent").DeclaringType.Assembly != typeof(View).Assembly)
+                {
+                    var item = view.Parent as View;
+                    item.Measure(0, 0);
+                    var at = new int[2];
+                    var from = new int[2];
+                    item.GetLocationInWindow(at);
+                    touched.GetLocationInWindow(from);
+                    foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Up })
+                    {
+                        touched.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, at[0] - from[0] + item.MeasuredWidth / 2f, at[1] - from[1] + item.MeasuredHeight / 2f, MetaKeyStates.None));
+                    }
+                    return;
+                }
             }
             view.PerformClick();
         }
