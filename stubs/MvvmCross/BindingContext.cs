@@ -247,6 +247,13 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
                     current = member.Expression;
                     continue;
                 }
+                if (current is MethodCallExpression call && call.Method.Name == "get_Item" && call.Arguments.Count == 1 && call.Object != null)
+                {
+                    // An indexer with its argument, as in SubOptions[0].IsActive.
+                    parts.Insert(0, "[" + Convert.ToString(Expression.Lambda(call.Arguments[0]).Compile().DynamicInvoke(), CultureInfo.InvariantCulture) + "]");
+                    current = call.Object;
+                    continue;
+                }
                 if (current is ParameterExpression)
                     return parts.ToArray();
                 throw new ArgumentException("Only property paths can be bound: " + expression);
@@ -495,7 +502,7 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
                         notifying.PropertyChanged += OnPropertyChanged;
                         _subscribed.Add(notifying);
                     }
-                    var property = MvxReflection.FindProperty(current.GetType(), _path[i]);
+                    var property = Find(current, _path[i], out var index);
                     if (property == null)
                         break;
                     if (i == _path.Length - 1)
@@ -503,7 +510,7 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
                         LeafType = property.PropertyType;
                         break;
                     }
-                    current = property.GetValue(current);
+                    current = property.GetValue(current, index);
                 }
             }
         }
@@ -529,10 +536,10 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
             {
                 if (current == null)
                     return false;
-                var property = MvxReflection.FindProperty(current.GetType(), part);
+                var property = Find(current, part, out var index);
                 if (property == null || !property.CanRead)
                     return false;
-                current = property.GetValue(current);
+                current = property.GetValue(current, index);
             }
             value = current;
             return true;
@@ -543,15 +550,28 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
             if (_path.Length == 0)
                 return false;
             var owner = _root;
+            object[] index = null;
             for (var i = 0; i < _path.Length - 1 && owner != null; i++)
-                owner = MvxReflection.FindProperty(owner.GetType(), _path[i])?.GetValue(owner);
+                owner = Find(owner, _path[i], out index)?.GetValue(owner, index);
             if (owner == null)
                 return false;
-            var property = MvxReflection.FindProperty(owner.GetType(), _path[_path.Length - 1]);
+            var property = Find(owner, _path[_path.Length - 1], out index);
             if (property == null || !property.CanWrite)
                 return false;
-            property.SetValue(owner, MvxReflection.MakeSafeValue(property.PropertyType, value));
+            property.SetValue(owner, MvxReflection.MakeSafeValue(property.PropertyType, value), index);
             return true;
+        }
+
+        // A part "[i]" is the owner's indexer with that argument; any other part is a property.
+        private static System.Reflection.PropertyInfo Find(object owner, string part, out object[] index)
+        {
+            index = null;
+            if (!part.StartsWith("["))
+                return MvxReflection.FindProperty(owner.GetType(), part);
+            var indexer = owner.GetType().GetProperties().FirstOrDefault(property => property.GetIndexParameters().Length == 1);
+            if (indexer != null)
+                index = new[] { Convert.ChangeType(part.Substring(1, part.Length - 2), indexer.GetIndexParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
+            return indexer;
         }
 
         private void Unsubscribe()
