@@ -34,16 +34,18 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// The settings' privacy policy shows the app's page in a dialog; the session list shows its page from the app's own
-        /// web server.
+        /// The settings' privacy policy and licences show the app's pages in a dialog; the session list shows its page from
+        /// the app's own web server.
         /// </summary>
         [Fact]
-        public void ThePrivacyPolicyAndTheSessionListShowTheirPages()
+        public void ThePrivacyPolicyLicencesAndTheSessionListShowTheirPages()
         {
             Behind((host, output) =>
             {
                 Shows(host, output, "tap Settings", "#settingsPrivacyPolicyButton");
                 Shows(host, output, "tap #settingsPrivacyPolicyButton", "[web ] data:text/html  (loaded: ", "Privacy policy");
+                Shows(host, output, "back");
+                Shows(host, output, "tap #settingsAboutButton", "[web ] data:text/html  (loaded: ", "Licences");
                 Shows(host, output, "back");
                 Shows(host, output, "tap #settingsShowSessionListButton", "/index.html  (loaded: 200, ");
             });

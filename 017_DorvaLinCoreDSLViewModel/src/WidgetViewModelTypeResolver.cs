@@ -105,7 +105,9 @@ namespace DorvaLin.Core.DSL.ViewModel
             // definition fails every `is` test and falls through to null. Any kind not listed also
             // returns null, so callers must handle a null type.
             return
-                widgetDefinition is GroupedValuesListDefinition
+                widgetDefinition is LicencesHtmlFrameDefinition
+                ? typeof(LicenseHtmlViewModel)
+                : widgetDefinition is GroupedValuesListDefinition
                     ? typeof(GroupedValuesListViewModel)
                     : widgetDefinition is AssistantDefinition
                         ? typeof(AssistantViewModel)

@@ -1,13 +1,14 @@
 using System.Threading.Tasks;
-using DorvaLin.Core.DSL.ViewModel.Service;
+using DorvaLin.Core.DSL.Model.Widget.Definition.Embedded;
 using DorvaLin.Core.Framework.Common.Threading;
+using DorvaLin.Core.Framework.Common.Web.Security;
 using DorvaLin.Core.Base.Interface;
 using VelreRa.Extensions;
 using DorvaLin.Core.Framework.Context;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Embedded
 {
-  public sealed class LicenseHtmlViewModel : HtmlFrameViewModel
+  public sealed class LicenseHtmlViewModel : WebViewModelBase<IUrlTemplateComponentDefinition>, IHtmlFrameViewModel
   {
     private const string LICENSE_RESOURCE_NAME = "LicenseInformationWebsite.html";
     private readonly IAssemblyRepository       _assemblyRepository;
@@ -23,9 +24,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Embedded
       }
     }
 
-    public override bool JavaScriptEnabled { get; } = true;
+    public bool JavaScriptEnabled { get; } = true;
 
-    public LicenseHtmlViewModel(IWebViewCertificateManager webViewCertificateManager, IMainThreadDispatcher mainThreadDispatcher, IAssemblyRepository assemblyRepository) : base(webViewCertificateManager, mainThreadDispatcher)
+    public WebViewUrlInterceptor UrlInterceptor => null;
+
+    public LicenseHtmlViewModel(IWebViewSecurityProvider webViewSecurityProvider, IMainThreadDispatcher mainThreadDispatcher, IAssemblyRepository assemblyRepository) : base(webViewSecurityProvider, mainThreadDispatcher)
     {
       _assemblyRepository = assemblyRepository;
     }
@@ -33,7 +36,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Embedded
     /// <summary>
     /// The page comes from a bundled resource rather than a URL, so no startup URL is set.
     /// </summary>
-    protected override Task InitializeStartupUrl(IContext context)
+    protected override Task InitializeContentAsync(IContext context)
     {
       SetHtmlTextFromResource();
       return Task.FromResult(true);

@@ -19,27 +19,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
     [WidgetViewFor(typeof(LicenseHtmlViewModel), FormState.Read, FormStyle.Default)]
     public class LicenseHtmlFrameView : HtmlFrameView
     {
-        public LicenseHtmlFrameView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
-        }
-
         public LicenseHtmlFrameView(Context context) : base(context)
-        {
-        }
-
-        public LicenseHtmlFrameView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public LicenseHtmlFrameView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public LicenseHtmlFrameView(Context context, IAttributeSet attrs, int defStyleAttr, bool privateBrowsing) : base(context, attrs, defStyleAttr, privateBrowsing)
-        {
-        }
-
-        public LicenseHtmlFrameView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
         {
         }
 
