@@ -720,6 +720,12 @@ namespace CrmServer
                 return;
             }
 
+            if (objectType == "REPORT" && string.Equals(third, "template", StringComparison.OrdinalIgnoreCase))
+            {
+                await ReportAsync(call);
+                return;
+            }
+
             var record = _store.Get(objectType, third);
             var fourth = call.Segment(3)?.ToLowerInvariant();
 
@@ -1103,6 +1109,48 @@ namespace CrmServer
             call.Context.Response.StatusCode = (int)HttpStatusCode.Created;
             call.Context.Response.Headers["Location"] = call.BaseUrl + "type/" + record.ObjectType + "/" + record.Guid + "/file";
             call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+        }
+
+        /// <summary>
+        /// The seed's report templates of a type (type/report/template/TYPE), or the report of a record made from one
+        /// (type/report/template/RECORD/TEMPLATE, GET, or POST with export options): its metadata (FileType) alone, or
+        /// its content from the record's fields, as JSON or as a text file, as the template's fileType says.
+        /// </summary>
+        private async Task ReportAsync(Call call)
+        {
+            var templates = _store.Seed["reportTemplates"]?.AsArray().ToArray() ?? new JsonNode[0];
+            if (call.Rest.Length == 4 && call.Method == "GET")
+            {
+                await WriteJsonAsync(call, new JsonArray(templates.Where(template => string.Equals((string)template["objectType"], call.Rest[3], StringComparison.OrdinalIgnoreCase))
+                    .Select(template => (JsonNode)new JsonObject { ["objectType"] = (string)template["objectType"], ["fields"] = new JsonObject { ["KEYWORD"] = (string)template["keyword"], ["GGUID"] = (string)template["gguid"] } }).ToArray()));
+                return;
+            }
+
+            var found = templates.FirstOrDefault(template => call.Rest.Length == 5 && string.Equals((string)template["gguid"], call.Rest[4], StringComparison.OrdinalIgnoreCase));
+            var record = found == null ? null : _store.Get((string)found["objectType"], call.Rest[3]);
+            if (record == null)
+            {
+                NotFound(call);
+                return;
+            }
+
+            var options = call.Method == "POST" ? JsonNode.Parse((string)(await ReadJsonAsync(call))["exportOptions"]) : null;
+            var fileType = (string)found["fileType"];
+            if (options?["requestContent"]?.GetValue<bool>() == false)
+            {
+                await WriteJsonAsync(call, new JsonObject { ["FileType"] = fileType });
+                return;
+            }
+
+            var fields = (JsonObject)record.ToJson()["fields"];
+            if (fileType == "json")
+            {
+                await WriteJsonAsync(call, fields.DeepClone());
+                return;
+            }
+
+            call.Context.Response.ContentType = "text/plain; charset=utf-8";
+            await call.Context.Response.WriteAsync((string)found["keyword"] + "\n" + string.Concat(fields.Select(field => field.Key + ": " + field.Value + "\n")));
         }
 
         private async Task FileAsync(Call call, CrmRecord record)
