@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text;
+using DorvaLin.Core.Base.Resource.Strings;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
 
@@ -36,9 +37,9 @@ namespace DorvaLin.Tests
             }
         }
 
-        /// <summary>A long tap on an address in the list opens its radial menu with the address app's commands.</summary>
+        /// <summary>A long tap on an address in the list opens its radial menu with the address app's commands; Call dials.</summary>
         [Fact]
-        public void ALongTapOnAnAddressOpensItsRadialMenu()
+        public void ALongTapOnAnAddressOpensItsRadialMenuAndCallDials()
         {
             var data = Directory.CreateTempSubdirectory("gw-records-").FullName;
             var output = new StringBuilder();
@@ -47,6 +48,44 @@ namespace DorvaLin.Tests
             {
                 Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
                 Shows(host, output, "longtap Hoffmann", "Call  #radialmenu_text", "Send e-mail  #radialmenu_text.2");
+                Shows(host, output, "tap Call", "-> another app: android.intent.action.DIAL tel:%2B49301234567");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>The cockpit lists today's appointment (the seed's, dated today by the replacement).</summary>
+        [Fact]
+        public void TheCockpitShowsTodaysAppointments()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-records-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap " + Strings.InAppCockpitName, Strings.CockpitAppointmentSectionCaption, "Team meeting  #itemMainText");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>A term typed into the smart search lists the records the replacement's search finds.</summary>
+        [Fact]
+        public void TheSmartSearchListsTheRecordsATermFinds()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-records-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Search", "[field #searchText]");
+                Shows(host, output, "type #searchText Hoff", "Lena Hoffmann Hoffmann Bau GmbH Berlin  #itemMainText", "Send offer to Hoffmann Bau");
             }
             finally
             {
