@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using VelreRa.Extensions;
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.DSL.Model.Form;
@@ -405,6 +406,8 @@ namespace DorvaLin.Core.Framework.Form
 
         public void OnShownAgain()
         {
+            // What changed while the form was hidden (a record saved by its edit form) is loaded again.
+            Context?.CheckForChangesAsync().Forget();
             foreach (var widget in TopWidgets)
             {
                 widget.OnShownAgain();

@@ -17,7 +17,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
     /// Holds one business record for a screen, either as a ready instance or as a loader run on
     /// first load, and tracks loading and cache refresh so callers can wait on both.
     /// </summary>
-    public class DataObjectContextItem : ContextItem, IDataObjectContextItem, IDataLoadingStateChangeListener, IDataLoadingRefreshListener
+    public class DataObjectContextItem : ContextItem, IDataObjectContextItem, IDataLoadingStateChangeListener, IDataLoadingRefreshListener, IContextItemWithManualChangeDetection
     {
         private readonly IDataObjectRepository _dataObjectRepository;
         private readonly ICoreDataObjectFactory _coreDataObjectFactory;
@@ -42,6 +42,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
         /// </summary>
         private bool _loaded;
         private bool _isDependent;
+        private VelreRa.Util.IVersionTrackerToken _changeTrackerToken;
 
         #region IDataObjectContextItem
 
@@ -212,6 +213,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
             {
                 try
                 {
+                    _changeTrackerToken = _dataObjectRepository.ObjectTypeTracker.GetUpdateTrackerToken(ObjectType.Name);
                     DataObject = await CoreDataObjectReference.GetAsync();
                     _loaded = DataObject != null;
                 }
@@ -234,6 +236,20 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
             {
                 await _dataObjectRepository.ReloadAsync(DataObject);
             });
+        }
+
+        public event ContextItemChangeDetectedEventHandler ChangeDetected;
+
+        /// <summary>
+        /// A record of this type saved since the load (as by an edit form) is reloaded in place.
+        /// </summary>
+        public async Task CheckForChangesAsync()
+        {
+            if (_changeTrackerToken != null && _changeTrackerToken.HasChanges(true))
+            {
+                ChangeDetected?.Invoke(this);
+                await ReloadAsync();
+            }
         }
 
         public Task WaitLoadingAsync(bool waitForCacheRefresh)
