@@ -250,6 +250,21 @@ namespace DorvaLin.AndroidHost
             return OnMain(() => method.Invoke(pageObject, arguments))?.ToString();
         }
 
+        /// <summary>
+        /// Gets a path relative to the http(s) page of the web view in front, as the page's script fetches it (no script
+        /// runs in the stand-in's web views): the answer's status and body.
+        /// </summary>
+        public string FetchPage(string path)
+        {
+            var web = OnMain(() => Current?.ContentView is View root ? WebViews(root).FirstOrDefault(w => w.Url?.StartsWith("http") == true) : null);
+            if (web == null)
+            {
+                return null;
+            }
+            var response = web.Fetch(path);
+            return (int)response.StatusCode + " " + response.Content.ReadAsStringAsync().Result;
+        }
+
         static IEnumerable<global::Android.Webkit.WebView> WebViews(View view) =>
             view is global::Android.Webkit.WebView web ? new[] { web }
             : view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => WebViews(group.GetChildAt(i)))

@@ -124,9 +124,24 @@ namespace Android.Webkit
                         WebViewClient.OnReceivedHttpAuthRequest(this, new AuthRequest(credentials => Load(url, headers, credentials), () => Finish(url, response, body)), request.RequestUri.Host, realm);
                         return;
                     }
+                    _authorization = authorization ?? _authorization;
                     Finish(url, response, body ?? sent.Exception?.InnerException?.Message);
                 });
             });
+        }
+
+        // The credentials the page was loaded with, which a browser sends again with the page's own requests.
+        string _authorization;
+
+        // What the page's script gets when it fetches a path relative to the page (for the host: no script runs here).
+        public System.Net.Http.HttpResponseMessage Fetch(string path)
+        {
+            var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, new Uri(new Uri(Url), path));
+            if (_authorization != null)
+            {
+                request.Headers.TryAddWithoutValidation("Authorization", _authorization);
+            }
+            return Http.Send(request);
         }
 
         void Finish(string url, System.Net.Http.HttpResponseMessage response, string body)
