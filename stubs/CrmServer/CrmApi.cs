@@ -941,7 +941,10 @@ namespace CrmServer
                         call.Context.Response.StatusCode = (int)HttpStatusCode.PreconditionFailed;
                         return;
                     }
-                    _store.Update(record, FieldsOf(await ReadJsonAsync(call)));
+                    var body = await ReadJsonAsync(call);
+                    // The permissions the client sends replace the stored ones (before the update counts its version).
+                    record.Permissions = body?["permissions"]?.DeepClone() as JsonArray ?? record.Permissions;
+                    _store.Update(record, FieldsOf(body));
                     call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
                     call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
                     return;

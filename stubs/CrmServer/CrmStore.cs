@@ -18,6 +18,11 @@ namespace CrmServer
         public byte[] File { get; set; }
         public string FileContentType { get; set; }
 
+        /// <summary>
+        /// The record's permissions (RIGHTOWNERGGUID, ACCESSRIGHT, ROLE), as the seed or the last save gave them; none when null.
+        /// </summary>
+        public JsonArray Permissions { get; set; }
+
         public string ETag => Version.ToString();
 
         /// <summary>
@@ -49,7 +54,7 @@ namespace CrmServer
                 }
             }
 
-            return new JsonObject
+            var json = new JsonObject
             {
                 ["objectType"] = ObjectType,
                 ["fields"] = fields,
@@ -57,6 +62,11 @@ namespace CrmServer
                 ["writable"] = true,
                 ["maxJournalId"] = JournalId
             };
+            if (Permissions != null)
+            {
+                json["permissions"] = Permissions.DeepClone();
+            }
+            return json;
         }
     }
 
@@ -187,6 +197,7 @@ namespace CrmServer
             {
                 var fields = (JsonObject)(recordJson["fields"]?.DeepClone() ?? new JsonObject());
                 var record = Create(recordJson["objectType"]?.GetValue<string>(), fields);
+                record.Permissions = recordJson["permissions"]?.DeepClone() as JsonArray;
                 // A document's file is given as its text.
                 if (recordJson["file"] != null)
                 {

@@ -30,6 +30,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout
     [WidgetViewFor(typeof(AssistantPageViewModel))]
     [WidgetViewFor(typeof(ZLayoutViewModel))]
     [WidgetViewFor(typeof(CompositeWidgetViewModel))]
+    [WidgetViewFor(typeof(DorvaLin.Core.DSL.ViewModel.Widget.Permissions.PermissionsViewModel))]
     [WidgetViewFor(typeof(SuggestedRecordsViewModel))]
     [WidgetViewFor(typeof(PicassoSearchLayoutViewModel))]
     [WidgetViewFor(typeof(SimpleLayoutableContainerViewModel))]
