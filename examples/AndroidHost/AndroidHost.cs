@@ -250,6 +250,17 @@ namespace DorvaLin.AndroidHost
             return OnMain(() => method.Invoke(pageObject, arguments))?.ToString();
         }
 
+        // A tap on a link of the page in front: the web view's client may take it, else the page goes there.
+        public bool FollowLink(string url) => OnMain(() =>
+        {
+            var web = Current?.ContentView is View root ? WebViews(root).FirstOrDefault() : null;
+            if (web != null && !(web.WebViewClient?.ShouldOverrideUrlLoading(web, url) ?? false))
+            {
+                web.LoadUrl(url);
+            }
+            return web != null;
+        });
+
         static IEnumerable<global::Android.Webkit.WebView> WebViews(View view) =>
             view is global::Android.Webkit.WebView web ? new[] { web }
             : view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => WebViews(group.GetChildAt(i)))

@@ -23,6 +23,7 @@ open FILE          open a file with the app (VIEW; .vcf and .gbt are the app's t
 share FILE         share a file to the app (SEND)
 link URL           open a link (VIEW), e.g. gw-mobile://... or https://application.example/smartdesign/...
 js NAME.METHOD [ARGS]  call, as the page's script would, a method of the object NAME the app hands to the web view's page
+weblink URL        tap a link to URL on the page of the web view in front
 push KEY=VALUE...  tap a push notification carrying these extras
 shortcut KEY=VALUE...  send the desktop shortcut broadcast with these extras
 pick FILE          the file that the next camera shot, photo or file pick, or barcode scan returns (once)
@@ -112,6 +113,9 @@ quit               end";
                     break;
                 case "js":
                     Console.WriteLine("= " + (host.CallPage(words[1], words.Length > 2 ? words[2] : "[]") ?? "(nothing)"));
+                    break;
+                case "weblink":
+                    Report(host.FollowLink(rest), "no web view");
                     break;
                 case "pick":
                     Report(File.Exists(rest), "no file " + rest);

@@ -21,6 +21,7 @@ namespace CrmServer
 
         private readonly CrmStore _store;
         private readonly Dictionary<string, (CrmRecord Source, bool Links)> _duplicates = new Dictionary<string, (CrmRecord Source, bool Links)>();
+        private readonly Dictionary<string, string> _mapCenters = new Dictionary<string, string>();
 
         public CrmApi(CrmStore store)
         {
@@ -74,8 +75,9 @@ namespace CrmServer
                 BaseUrl = context.Request.Scheme + "://" + context.Request.Host + "/" + string.Join("/", segments.Take(versionIndex + 1).Select(Uri.EscapeDataString)) + "/"
             };
 
-            // The database list is asked for before login, without credentials.
-            if (!call.Is("databases"))
+            // The database list is asked for before login, without credentials; a map session's page is opened by
+            // its session id (the web view holds no credentials).
+            if (!call.Is("databases") && !(call.Is("geodata", "session", "*", "map") && call.Method == "GET"))
             {
                 call.User = Authenticate(context.Request);
                 if (call.User == null)
@@ -192,6 +194,9 @@ namespace CrmServer
                     return;
                 case "type" when call.Rest.Length >= 2:
                     await TypeAsync(call);
+                    return;
+                case "geodata" when call.Rest.Length >= 2 && string.Equals(call.Rest[1], "session", StringComparison.OrdinalIgnoreCase):
+                    await MapSessionAsync(call);
                     return;
             }
 
@@ -1109,6 +1114,40 @@ namespace CrmServer
             call.Context.Response.StatusCode = (int)HttpStatusCode.Created;
             call.Context.Response.Headers["Location"] = call.BaseUrl + "type/" + record.ObjectType + "/" + record.Guid + "/file";
             call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+        }
+
+        /// <summary>
+        /// A map session (geodata/session: open with POST, close with DELETE) and its map page: the addresses with a town,
+        /// named in its title with the session's starting point, each a marker linking to the record (FormOpen) and to the
+        /// route to it (FormMap).
+        /// </summary>
+        private async Task MapSessionAsync(Call call)
+        {
+            if (call.Rest.Length == 2 && call.Method == "POST")
+            {
+                var id = CrmStore.NewGuid();
+                var center = (await ReadJsonAsync(call))["GeoDataSearchCenter"];
+                _mapCenters[id] = center == null ? "none" : center["Latitude"] + ", " + center["Longitude"];
+                await WriteJsonAsync(call, new JsonObject { ["SessionId"] = id, ["Url"] = "geodata/session/" + id + "/map" });
+                return;
+            }
+            if (call.Rest.Length == 3 && call.Method == "DELETE")
+            {
+                await WriteJsonAsync(call, new JsonObject { ["SessionId"] = call.Rest[2] });
+                return;
+            }
+            if (!call.Is("geodata", "session", "*", "map") || call.Method != "GET")
+            {
+                NotFound(call);
+                return;
+            }
+
+            var markers = _store.All("ADDRESS").Select(record => record.ToJson()["fields"]).Where(fields => !string.IsNullOrEmpty((string)fields["TOWN"])).ToList();
+            call.Context.Response.ContentType = "text/html; charset=utf-8";
+            await call.Context.Response.WriteAsync("<html><head><title>Map: " + string.Join(", ", markers.Select(fields => fields["NAME"] + " (" + fields["TOWN"] + ")"))
+                + "; starting point: " + _mapCenters.GetValueOrDefault(call.Rest[2], "none") + "</title></head><body>"
+                + string.Concat(markers.Select(fields => "<p><a href=\"GW:///Command=FormOpen;Tableguid=0x" + fields["GGUID"] + "\">" + fields["NAME"] + "</a> <a href=\"GW:///Command=FormMap;Tableguid=0x" + fields["GGUID"] + "\">Route</a></p>"))
+                + "</body></html>");
         }
 
         /// <summary>

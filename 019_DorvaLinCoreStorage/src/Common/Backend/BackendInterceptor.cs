@@ -79,7 +79,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 
 		public async Task<IViewObjectList> GetMapViewList()
 		{
-			// Like the other map-view members below, this always fails. The exception travels
+			// This always fails. The exception travels
 			// inside the returned Task, so callers have to await it to observe the online-only
 			// error. The method is not virtual, so a subclass cannot route it elsewhere through an
 			// override.
@@ -88,12 +88,14 @@ namespace DorvaLin.Core.Storage.Common.Backend
 
 		public async Task<MapViewSession> InitializeMapViewSession(MapViewSessionParameters mapViewSessionParameters)
 		{
-			throw new ApplicationException(ErDorvaLinCore.ex_storageBackend_supportsOnlineOnly);
+			CheckOnlineStatus();
+			return await _onlineBackend.InitializeMapViewSession(mapViewSessionParameters);
 		}
 
 		public async Task<MapViewSession> CloseMapViewSession(MapViewSession mapViewSession)
 		{
-			throw new ApplicationException(ErDorvaLinCore.ex_storageBackend_supportsOnlineOnly);
+			CheckOnlineStatus();
+			return await _onlineBackend.CloseMapViewSession(mapViewSession);
 		}
 
 		public virtual async Task<DataObjectList> GetViewContent(ObjectTypeName objectTypeName, GUID gguid,
