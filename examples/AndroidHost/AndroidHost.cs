@@ -300,6 +300,16 @@ namespace DorvaLin.AndroidHost
             var response = web.Fetch(path);
             return (int)response.StatusCode + " " + response.Content.ReadAsStringAsync().Result;
         }
+        // A tap on a link of the page in front: the web view's client may take it, else the page goes there.
+        public bool FollowLink(string url) => OnMain(() =>
+        {
+            var web = Current?.ContentView is View root ? WebViews(root).FirstOrDefault() : null;
+            if (web != null && !(web.WebViewClient?.ShouldOverrideUrlLoading(web, url) ?? false))
+            {
+                web.LoadUrl(url);
+            }
+            return web != null;
+        });
 
         static IEnumerable<global::Android.Webkit.WebView> WebViews(View view) =>
             view is global::Android.Webkit.WebView web ? new[] { web }
