@@ -41,6 +41,9 @@ namespace DorvaLin.Core.Framework.Data.Saver
 
             await coreDataObject.OnBeforeSaveAsync().ConfigureAwait(false);
 
+            // A cancelable handler's progress (the file upload's) cancels through this source.
+            cancellationTokenSource = cancellationTokenSource ?? new CancellationTokenSource();
+
             var primaryHandler = await FindPrimaryHandlerAsync(coreDataObject, savingDataObject).ConfigureAwait(false);
             if (primaryHandler == null)
             {
