@@ -199,4 +199,41 @@ namespace DorvaLin.Tests
             Assert.Equal((int) participants.AccessRight.PermissionRight, (int) row["ACCESSRIGHT"]);
         }
     }
+
+    /// <summary>
+    /// Behind the licence check: an appointment that invites anna shows its permissions widget with the invitation's
+    /// answers; accepting saves it, so the record opened again asks no more.
+    /// </summary>
+    public class DslViewModelPermissionInvitationTests : IClassFixture<CrmServerFixture>
+    {
+        private readonly CrmServerFixture _server;
+
+        public DslViewModelPermissionInvitationTests(CrmServerFixture server)
+        {
+            _server = server;
+        }
+
+        [Fact]
+        public void AnInvitationIsAnsweredAndSaved()
+        {
+            const string Workshop = "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000003";
+            var accept = DorvaLin.Core.Base.Resource.Strings.Strings.PermissionInvitationStatusAcceptedListTitle;
+            var data = System.IO.Directory.CreateTempSubdirectory("gw-permissions-").FullName;
+            var output = new System.Text.StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                AndroidGwStartTests.Shows(host, output, Workshop, "Workshop planning", "#permissionsCaption", "[button ] " + accept);
+                AndroidGwStartTests.Shows(host, output, "tap " + accept);
+                AndroidGwStartTests.Shows(host, output, "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000001", "Offer meeting Hoffmann");
+                AndroidGwStartTests.Shows(host, output, Workshop, "Workshop planning", "#permissionsCaption");
+                Assert.DoesNotContain(accept, output.ToString().Substring(output.ToString().LastIndexOf("Workshop planning")));
+            }
+            finally
+            {
+                host.Kill();
+                System.IO.Directory.Delete(data, true);
+            }
+        }
+    }
 }
