@@ -57,6 +57,32 @@ namespace DorvaLin.Tests
             }
         }
 
+        /// <summary>A field changed in an address's edit form and saved shows in its form at once.</summary>
+        [Fact]
+        public void AnAddressSavedInItsEditFormShowsTheNewValue()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-records-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Schulz  #itemMainText.2");
+                Shows(host, output, "tap Schulz", "20457  #fieldWidgetValue");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit  #itemMainText");
+                Shows(host, output, "tap Edit", "20457  #ValueLabel");
+                Shows(host, output, "tap #ValueLabelContainer.5", "[field #Value] 20457");
+                Shows(host, output, "type #Value 20459");
+                Shows(host, output, "tap #ValueLabelContainer.6", "20459  #ValueLabel");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", "20459  #fieldWidgetValue");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
         /// <summary>The cockpit lists today's appointment (the seed's, dated today by the replacement).</summary>
         [Fact]
         public void TheCockpitShowsTodaysAppointments()
