@@ -286,6 +286,31 @@ namespace DorvaLin.AndroidHost
             return OnMain(() => method.Invoke(pageObject, arguments))?.ToString();
         }
 
+        /// <summary>
+        /// Gets a path relative to the http(s) page of the web view in front, as the page's script fetches it (no script
+        /// runs in the stand-in's web views): the answer's status and body.
+        /// </summary>
+        public string FetchPage(string path)
+        {
+            var web = OnMain(() => Current?.ContentView is View root ? WebViews(root).FirstOrDefault(w => w.Url?.StartsWith("http") == true) : null);
+            if (web == null)
+            {
+                return null;
+            }
+            var response = web.Fetch(path);
+            return (int)response.StatusCode + " " + response.Content.ReadAsStringAsync().Result;
+        }
+        // A tap on a link of the page in front: the web view's client may take it, else the page goes there.
+        public bool FollowLink(string url) => OnMain(() =>
+        {
+            var web = Current?.ContentView is View root ? WebViews(root).FirstOrDefault() : null;
+            if (web != null && !(web.WebViewClient?.ShouldOverrideUrlLoading(web, url) ?? false))
+            {
+                web.LoadUrl(url);
+            }
+            return web != null;
+        });
+
         static IEnumerable<global::Android.Webkit.WebView> WebViews(View view) =>
             view is global::Android.Webkit.WebView web ? new[] { web }
             : view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => WebViews(group.GetChildAt(i)))

@@ -19,6 +19,11 @@ namespace CrmServer
         public byte[] File { get; set; }
         public string FileContentType { get; set; }
 
+        /// <summary>
+        /// The record's permissions (RIGHTOWNERGGUID, ACCESSRIGHT, ROLE), as the seed or the last save gave them; none when null.
+        /// </summary>
+        public JsonArray Permissions { get; set; }
+
         public string ETag => Version.ToString();
 
         /// <summary>
@@ -50,7 +55,7 @@ namespace CrmServer
                 }
             }
 
-            return new JsonObject
+            var json = new JsonObject
             {
                 ["objectType"] = ObjectType,
                 ["fields"] = fields,
@@ -58,6 +63,11 @@ namespace CrmServer
                 ["writable"] = true,
                 ["maxJournalId"] = JournalId
             };
+            if (Permissions != null)
+            {
+                json["permissions"] = Permissions.DeepClone();
+            }
+            return json;
         }
     }
 
@@ -192,6 +202,7 @@ namespace CrmServer
             {
                 var fields = FromToday((JsonObject)(recordJson["fields"]?.DeepClone() ?? new JsonObject()));
                 var record = Create(recordJson["objectType"]?.GetValue<string>(), fields);
+                record.Permissions = recordJson["permissions"]?.DeepClone() as JsonArray;
                 // A document's file is given as its text.
                 if (recordJson["file"] != null)
                 {
