@@ -195,6 +195,9 @@ namespace CrmServer
                 case "type" when call.Rest.Length >= 2:
                     await TypeAsync(call);
                     return;
+                case "survey" when call.Is("survey", "allowedSurveyTemplate", "list"):
+                    await SurveyTemplatesAsync(call);
+                    return;
                 case "geodata" when call.Rest.Length >= 2 && string.Equals(call.Rest[1], "session", StringComparison.OrdinalIgnoreCase):
                     await MapSessionAsync(call);
                     return;
@@ -785,6 +788,21 @@ namespace CrmServer
                     return;
                 }
 
+                if (fourth == "address" && objectType == "GWDISTRIBUTION" && string.Equals(call.Rest[4], "list", StringComparison.OrdinalIgnoreCase) && call.Method == "GET")
+                {
+                    // A distribution list's contacts: the addresses linked to it.
+                    var fields = call.Query("fields")?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                    var members = _store.Links(objectType, record.Guid).Select(link => link.Guid1 == record.Guid ? _store.Get(link.ObjectType2, link.Guid2) : _store.Get(link.ObjectType1, link.Guid1))
+                        .Where(member => member?.ObjectType == "ADDRESS").ToList();
+                    JsonArray list;
+                    lock (_store.Lock)
+                    {
+                        list = new JsonArray(members.Select(member => (JsonNode)member.ToJson(fields)).ToArray());
+                    }
+                    await WriteJsonAsync(call, list);
+                    return;
+                }
+
                 if (fourth == "dossier" && string.Equals(call.Rest[4], "full", StringComparison.OrdinalIgnoreCase) && call.Method == "GET")
                 {
                     await DossierAsync(call, record);
@@ -1114,6 +1132,20 @@ namespace CrmServer
             call.Context.Response.StatusCode = (int)HttpStatusCode.Created;
             call.Context.Response.Headers["Location"] = call.BaseUrl + "type/" + record.ObjectType + "/" + record.Guid + "/file";
             call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+        }
+
+        /// <summary>
+        /// The seed's survey templates (questionnaire master copies) for a record's type; COMPANY and CONTACT templates are
+        /// the addresses'.
+        /// </summary>
+        private async Task SurveyTemplatesAsync(Call call)
+        {
+            var templates = (_store.Seed["surveyTemplates"]?.AsArray().ToArray() ?? new JsonNode[0]).Where(template =>
+            {
+                var type = (string)template["fields"]["GWDATAOBJECT"];
+                return string.Equals(type == "COMPANY" || type == "CONTACT" ? "ADDRESS" : type, call.Query("object-type"), StringComparison.OrdinalIgnoreCase);
+            });
+            await WriteJsonAsync(call, new JsonArray(templates.Select(template => template.DeepClone()).ToArray()));
         }
 
         /// <summary>
