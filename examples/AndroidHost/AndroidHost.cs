@@ -166,6 +166,22 @@ namespace DorvaLin.AndroidHost
                     list.PerformItemClick(touched, position, position);
                     return;
                 }
+                // A view that takes its touches itself (the radial menu): a finger down and up on the middle of the
+                // item the tapped view is in.
+                if (touched != view && touched.GetType().GetMethod("OnTouchEvent").DeclaringType.Assembly != typeof(View).Assembly)
+                {
+                    var item = view.Parent as View;
+                    item.Measure(0, 0);
+                    var at = new int[2];
+                    var from = new int[2];
+                    item.GetLocationInWindow(at);
+                    touched.GetLocationInWindow(from);
+                    foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Up })
+                    {
+                        touched.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, at[0] - from[0] + item.MeasuredWidth / 2f, at[1] - from[1] + item.MeasuredHeight / 2f, MetaKeyStates.None));
+                    }
+                    return;
+                }
             }
             view.PerformClick();
         }
@@ -188,6 +204,26 @@ namespace DorvaLin.AndroidHost
                         list.PerformItemLongClick(touched, position, position);
                         return;
                     }
+                }
+            });
+            return true;
+        }
+
+        /// <summary>Quick taps, one or more in a row, on the view with the id or text at X, Y of its own (a double tap: two).</summary>
+        public bool Touch(string id, float x, float y, int times)
+        {
+            var view = Find(id);
+            if (view == null)
+            {
+                return false;
+            }
+            OnMain(() =>
+            {
+                for (var i = 0; i < times; i++)
+                {
+                    var down = SystemClock.UptimeMillis();
+                    view.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, x, y, MetaKeyStates.None));
+                    view.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Up, x, y, MetaKeyStates.None));
                 }
             });
             return true;
@@ -250,6 +286,20 @@ namespace DorvaLin.AndroidHost
             return OnMain(() => method.Invoke(pageObject, arguments))?.ToString();
         }
 
+        /// <summary>
+        /// Gets a path relative to the http(s) page of the web view in front, as the page's script fetches it (no script
+        /// runs in the stand-in's web views): the answer's status and body.
+        /// </summary>
+        public string FetchPage(string path)
+        {
+            var web = OnMain(() => Current?.ContentView is View root ? WebViews(root).FirstOrDefault(w => w.Url?.StartsWith("http") == true) : null);
+            if (web == null)
+            {
+                return null;
+            }
+            var response = web.Fetch(path);
+            return (int)response.StatusCode + " " + response.Content.ReadAsStringAsync().Result;
+        }
         // A tap on a link of the page in front: the web view's client may take it, else the page goes there.
         public bool FollowLink(string url) => OnMain(() =>
         {

@@ -16,6 +16,7 @@ namespace DorvaLin.AndroidHost
         const string Help =
 @"tap ID|TEXT        tap the view with that id (#name or #name.2 as shown), or else the one showing that text
 longtap ID|TEXT    a long tap on that view (a list item: its radial menu)
+touch ID X Y [N]   N quick taps (2: a double tap) on that view at X, Y of its own
 type ID TEXT       put TEXT into the field with that id
 keys DIGITS        press these digit keys; they go to the view in focus (a PIN entry)
 back               press the back button
@@ -23,6 +24,7 @@ open FILE          open a file with the app (VIEW; .vcf and .gbt are the app's t
 share FILE         share a file to the app (SEND)
 link URL           open a link (VIEW), e.g. gw-mobile://... or https://application.example/smartdesign/...
 js NAME.METHOD [ARGS]  call, as the page's script would, a method of the object NAME the app hands to the web view's page
+fetch PATH         get PATH relative to the web view's page, as the page's script would (its status and body)
 weblink URL        tap a link to URL on the page of the web view in front
 push KEY=VALUE...  tap a push notification carrying these extras
 shortcut KEY=VALUE...  send the desktop shortcut broadcast with these extras
@@ -85,6 +87,10 @@ quit               end";
                 case "longtap":
                     Report(host.LongTap(rest), "no view " + rest);
                     break;
+                case "touch":
+                    var at = words[2].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Report(host.Touch(words[1], float.Parse(at[0]), float.Parse(at[1]), at.Length > 2 ? int.Parse(at[2]) : 1), "no view " + words[1]);
+                    break;
                 case "type":
                     Report(host.Type(words[1], words.Length > 2 ? words[2] : ""), "no field " + words[1]);
                     break;
@@ -113,6 +119,9 @@ quit               end";
                     break;
                 case "js":
                     Console.WriteLine("= " + (host.CallPage(words[1], words.Length > 2 ? words[2] : "[]") ?? "(nothing)"));
+                    break;
+                case "fetch":
+                    Console.WriteLine("= " + (host.FetchPage(rest) ?? "(nothing)"));
                     break;
                 case "weblink":
                     Report(host.FollowLink(rest), "no web view");
