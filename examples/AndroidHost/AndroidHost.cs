@@ -166,6 +166,22 @@ namespace DorvaLin.AndroidHost
                     list.PerformItemClick(touched, position, position);
                     return;
                 }
+                // A view that takes its touches itself (the radial menu): a finger down and up on the middle of the
+                // item the tapped view is in.
+                if (touched != view && touched.GetType().GetMethod("OnTouchEvent").DeclaringType.Assembly != typeof(View).Assembly)
+                {
+                    var item = view.Parent as View;
+                    item.Measure(0, 0);
+                    var at = new int[2];
+                    var from = new int[2];
+                    item.GetLocationInWindow(at);
+                    touched.GetLocationInWindow(from);
+                    foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Up })
+                    {
+                        touched.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, at[0] - from[0] + item.MeasuredWidth / 2f, at[1] - from[1] + item.MeasuredHeight / 2f, MetaKeyStates.None));
+                    }
+                    return;
+                }
             }
             view.PerformClick();
         }
@@ -269,6 +285,31 @@ namespace DorvaLin.AndroidHost
                 : System.Text.Json.JsonSerializer.Deserialize(values[i].GetRawText(), parameter.ParameterType)).ToArray();
             return OnMain(() => method.Invoke(pageObject, arguments))?.ToString();
         }
+
+        /// <summary>
+        /// Gets a path relative to the http(s) page of the web view in front, as the page's script fetches it (no script
+        /// runs in the stand-in's web views): the answer's status and body.
+        /// </summary>
+        public string FetchPage(string path)
+        {
+            var web = OnMain(() => Current?.ContentView is View root ? WebViews(root).FirstOrDefault(w => w.Url?.StartsWith("http") == true) : null);
+            if (web == null)
+            {
+                return null;
+            }
+            var response = web.Fetch(path);
+            return (int)response.StatusCode + " " + response.Content.ReadAsStringAsync().Result;
+        }
+        // A tap on a link of the page in front: the web view's client may take it, else the page goes there.
+        public bool FollowLink(string url) => OnMain(() =>
+        {
+            var web = Current?.ContentView is View root ? WebViews(root).FirstOrDefault() : null;
+            if (web != null && !(web.WebViewClient?.ShouldOverrideUrlLoading(web, url) ?? false))
+            {
+                web.LoadUrl(url);
+            }
+            return web != null;
+        });
 
         static IEnumerable<global::Android.Webkit.WebView> WebViews(View view) =>
             view is global::Android.Webkit.WebView web ? new[] { web }

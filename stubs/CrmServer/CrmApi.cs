@@ -21,6 +21,7 @@ namespace CrmServer
 
         private readonly CrmStore _store;
         private readonly Dictionary<string, (CrmRecord Source, bool Links)> _duplicates = new Dictionary<string, (CrmRecord Source, bool Links)>();
+        private readonly Dictionary<string, string> _mapCenters = new Dictionary<string, string>();
 
         public CrmApi(CrmStore store)
         {
@@ -74,8 +75,9 @@ namespace CrmServer
                 BaseUrl = context.Request.Scheme + "://" + context.Request.Host + "/" + string.Join("/", segments.Take(versionIndex + 1).Select(Uri.EscapeDataString)) + "/"
             };
 
-            // The database list is asked for before login, without credentials.
-            if (!call.Is("databases"))
+            // The database list is asked for before login, without credentials; a map session's page is opened by
+            // its session id (the web view holds no credentials).
+            if (!call.Is("databases") && !(call.Is("geodata", "session", "*", "map") && call.Method == "GET"))
             {
                 call.User = Authenticate(context.Request);
                 if (call.User == null)
@@ -192,6 +194,12 @@ namespace CrmServer
                     return;
                 case "type" when call.Rest.Length >= 2:
                     await TypeAsync(call);
+                    return;
+                case "survey" when call.Is("survey", "allowedSurveyTemplate", "list"):
+                    await SurveyTemplatesAsync(call);
+                    return;
+                case "geodata" when call.Rest.Length >= 2 && string.Equals(call.Rest[1], "session", StringComparison.OrdinalIgnoreCase):
+                    await MapSessionAsync(call);
                     return;
             }
 
@@ -720,6 +728,12 @@ namespace CrmServer
                 return;
             }
 
+            if (objectType == "REPORT" && string.Equals(third, "template", StringComparison.OrdinalIgnoreCase))
+            {
+                await ReportAsync(call);
+                return;
+            }
+
             var record = _store.Get(objectType, third);
             var fourth = call.Segment(3)?.ToLowerInvariant();
 
@@ -771,6 +785,21 @@ namespace CrmServer
                 if (fourth == "link" && string.Equals(call.Rest[4], "list", StringComparison.OrdinalIgnoreCase) && call.Method == "GET")
                 {
                     await LinksAsync(call, record);
+                    return;
+                }
+
+                if (fourth == "address" && objectType == "GWDISTRIBUTION" && string.Equals(call.Rest[4], "list", StringComparison.OrdinalIgnoreCase) && call.Method == "GET")
+                {
+                    // A distribution list's contacts: the addresses linked to it.
+                    var fields = call.Query("fields")?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                    var members = _store.Links(objectType, record.Guid).Select(link => link.Guid1 == record.Guid ? _store.Get(link.ObjectType2, link.Guid2) : _store.Get(link.ObjectType1, link.Guid1))
+                        .Where(member => member?.ObjectType == "ADDRESS").ToList();
+                    JsonArray list;
+                    lock (_store.Lock)
+                    {
+                        list = new JsonArray(members.Select(member => (JsonNode)member.ToJson(fields)).ToArray());
+                    }
+                    await WriteJsonAsync(call, list);
                     return;
                 }
 
@@ -941,7 +970,10 @@ namespace CrmServer
                         call.Context.Response.StatusCode = (int)HttpStatusCode.PreconditionFailed;
                         return;
                     }
-                    _store.Update(record, FieldsOf(await ReadJsonAsync(call)));
+                    var body = await ReadJsonAsync(call);
+                    // The permissions the client sends replace the stored ones (before the update counts its version).
+                    record.Permissions = body?["permissions"]?.DeepClone() as JsonArray ?? record.Permissions;
+                    _store.Update(record, FieldsOf(body));
                     call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
                     call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
                     return;
@@ -1103,6 +1135,96 @@ namespace CrmServer
             call.Context.Response.StatusCode = (int)HttpStatusCode.Created;
             call.Context.Response.Headers["Location"] = call.BaseUrl + "type/" + record.ObjectType + "/" + record.Guid + "/file";
             call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
+        }
+
+        /// <summary>
+        /// The seed's survey templates (questionnaire master copies) for a record's type; COMPANY and CONTACT templates are
+        /// the addresses'.
+        /// </summary>
+        private async Task SurveyTemplatesAsync(Call call)
+        {
+            var templates = (_store.Seed["surveyTemplates"]?.AsArray().ToArray() ?? new JsonNode[0]).Where(template =>
+            {
+                var type = (string)template["fields"]["GWDATAOBJECT"];
+                return string.Equals(type == "COMPANY" || type == "CONTACT" ? "ADDRESS" : type, call.Query("object-type"), StringComparison.OrdinalIgnoreCase);
+            });
+            await WriteJsonAsync(call, new JsonArray(templates.Select(template => template.DeepClone()).ToArray()));
+        }
+
+        /// <summary>
+        /// A map session (geodata/session: open with POST, close with DELETE) and its map page: the addresses with a town,
+        /// named in its title with the session's starting point, each a marker linking to the record (FormOpen) and to the
+        /// route to it (FormMap).
+        /// </summary>
+        private async Task MapSessionAsync(Call call)
+        {
+            if (call.Rest.Length == 2 && call.Method == "POST")
+            {
+                var id = CrmStore.NewGuid();
+                var center = (await ReadJsonAsync(call))["GeoDataSearchCenter"];
+                _mapCenters[id] = center == null ? "none" : center["Latitude"] + ", " + center["Longitude"];
+                await WriteJsonAsync(call, new JsonObject { ["SessionId"] = id, ["Url"] = "geodata/session/" + id + "/map" });
+                return;
+            }
+            if (call.Rest.Length == 3 && call.Method == "DELETE")
+            {
+                await WriteJsonAsync(call, new JsonObject { ["SessionId"] = call.Rest[2] });
+                return;
+            }
+            if (!call.Is("geodata", "session", "*", "map") || call.Method != "GET")
+            {
+                NotFound(call);
+                return;
+            }
+
+            var markers = _store.All("ADDRESS").Select(record => record.ToJson()["fields"]).Where(fields => !string.IsNullOrEmpty((string)fields["TOWN"])).ToList();
+            call.Context.Response.ContentType = "text/html; charset=utf-8";
+            await call.Context.Response.WriteAsync("<html><head><title>Map: " + string.Join(", ", markers.Select(fields => fields["NAME"] + " (" + fields["TOWN"] + ")"))
+                + "; starting point: " + _mapCenters.GetValueOrDefault(call.Rest[2], "none") + "</title></head><body>"
+                + string.Concat(markers.Select(fields => "<p><a href=\"GW:///Command=FormOpen;Tableguid=0x" + fields["GGUID"] + "\">" + fields["NAME"] + "</a> <a href=\"GW:///Command=FormMap;Tableguid=0x" + fields["GGUID"] + "\">Route</a></p>"))
+                + "</body></html>");
+        }
+
+        /// <summary>
+        /// The seed's report templates of a type (type/report/template/TYPE), or the report of a record made from one
+        /// (type/report/template/RECORD/TEMPLATE, GET, or POST with export options): its metadata (FileType) alone, or
+        /// its content from the record's fields, as JSON or as a text file, as the template's fileType says.
+        /// </summary>
+        private async Task ReportAsync(Call call)
+        {
+            var templates = _store.Seed["reportTemplates"]?.AsArray().ToArray() ?? new JsonNode[0];
+            if (call.Rest.Length == 4 && call.Method == "GET")
+            {
+                await WriteJsonAsync(call, new JsonArray(templates.Where(template => string.Equals((string)template["objectType"], call.Rest[3], StringComparison.OrdinalIgnoreCase))
+                    .Select(template => (JsonNode)new JsonObject { ["objectType"] = (string)template["objectType"], ["fields"] = new JsonObject { ["KEYWORD"] = (string)template["keyword"], ["GGUID"] = (string)template["gguid"] } }).ToArray()));
+                return;
+            }
+
+            var found = templates.FirstOrDefault(template => call.Rest.Length == 5 && string.Equals((string)template["gguid"], call.Rest[4], StringComparison.OrdinalIgnoreCase));
+            var record = found == null ? null : _store.Get((string)found["objectType"], call.Rest[3]);
+            if (record == null)
+            {
+                NotFound(call);
+                return;
+            }
+
+            var options = call.Method == "POST" ? JsonNode.Parse((string)(await ReadJsonAsync(call))["exportOptions"]) : null;
+            var fileType = (string)found["fileType"];
+            if (options?["requestContent"]?.GetValue<bool>() == false)
+            {
+                await WriteJsonAsync(call, new JsonObject { ["FileType"] = fileType });
+                return;
+            }
+
+            var fields = (JsonObject)record.ToJson()["fields"];
+            if (fileType == "json")
+            {
+                await WriteJsonAsync(call, fields.DeepClone());
+                return;
+            }
+
+            call.Context.Response.ContentType = "text/plain; charset=utf-8";
+            await call.Context.Response.WriteAsync((string)found["keyword"] + "\n" + string.Concat(fields.Select(field => field.Key + ": " + field.Value + "\n")));
         }
 
         private async Task FileAsync(Call call, CrmRecord record)
