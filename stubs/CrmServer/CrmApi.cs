@@ -599,7 +599,7 @@ namespace CrmServer
             List<JsonObject> rows;
             lock (_store.Lock)
             {
-                rows = query.Run(_store.All(query.ObjectType));
+                rows = query.Run(_store.All(query.ObjectType), guid => _store.Links(query.ObjectType, guid).Select(link => string.Equals(link.Guid1, guid, StringComparison.OrdinalIgnoreCase) ? _store.Get(link.ObjectType2, link.Guid2) : _store.Get(link.ObjectType1, link.Guid1)).Where(other => other != null));
             }
             var page = Page(rows, IntQuery(call, "page", 1), IntQuery(call, "entries-per-page", 100));
             await WriteJsonAsync(call, new JsonArray(page.Select(row => (JsonNode)row).ToArray()));

@@ -55,6 +55,7 @@ namespace CrmServer
         private readonly List<SelectItem> _select = new List<SelectItem>();
         private bool _selectAll;
         private Expr _where;
+        private string _joinSource;
         private readonly List<(string Column, bool Descending)> _orderBy = new List<(string, bool)>();
 
         private SqlQuery(string sql)
@@ -69,9 +70,13 @@ namespace CrmServer
             return query;
         }
 
-        public List<JsonObject> Run(IEnumerable<CrmRecord> records)
+        public List<JsonObject> Run(IEnumerable<CrmRecord> records, Func<string, IEnumerable<CrmRecord>> linked = null)
         {
-            IEnumerable<CrmRecord> rows = records.Where(record => _where == null || IsTrue(_where.Evaluate(record.Fields)));
+            // FROM SOURCE LINK_JOIN() TARGET WHERE ...: the target records linked to a source record that meets the condition.
+            IEnumerable<CrmRecord> rows = _joinSource == null
+                ? records.Where(record => _where == null || IsTrue(_where.Evaluate(record.Fields)))
+                : records.Where(record => linked(record.Guid).Any(other => string.Equals(other.ObjectType, _joinSource, StringComparison.OrdinalIgnoreCase)
+                    && (_where == null || IsTrue(_where.Evaluate(Joined(record, other))))));
             IOrderedEnumerable<CrmRecord> ordered = null;
             foreach (var (column, descending) in _orderBy)
             {
@@ -87,6 +92,19 @@ namespace CrmServer
             }
 
             return (ordered ?? rows).Select(Project).ToList();
+        }
+
+        private static JsonObject Joined(params CrmRecord[] records)
+        {
+            var fields = new JsonObject();
+            foreach (var record in records)
+            {
+                foreach (var pair in record.Fields)
+                {
+                    fields[record.ObjectType + "." + pair.Key] = pair.Value?.DeepClone();
+                }
+            }
+            return fields;
         }
 
         private JsonObject Project(CrmRecord record)
@@ -276,6 +294,14 @@ namespace CrmServer
 
             Expect("FROM");
             ObjectType = StripPrefix(Next()).ToUpperInvariant();
+            if (Accept("LINK_JOIN"))
+            {
+                while (Next() != ")")
+                {
+                }
+                _joinSource = ObjectType;
+                ObjectType = StripPrefix(Next()).ToUpperInvariant();
+            }
             if (Accept("TeamFilter"))
             {
                 // TeamFilter(TYPE;LoggedInUser,PublicRecords,...): the replacement keeps no owners, so every record passes.
