@@ -61,6 +61,17 @@ namespace DorvaLin.Tests
             Directory.Delete(cards, true);
         }
 
+        /// <summary>Job 4: a shared file opens a new archive document named after it, which is saved.</summary>
+        [Fact]
+        public void ASharedFileBecomesAnArchiveDocument()
+        {
+            var file = Path.Combine(Directory.CreateTempSubdirectory("gw-share-").FullName, "report.txt");
+            File.WriteAllText(file, "Report\n");
+            Behind("share " + file, "report  #ValueLabel", "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText",
+                "tap Save", Strings.NotificationSucessfulObjectCreation);
+            Directory.Delete(Path.GetDirectoryName(file), true);
+        }
+
         /// <summary>Job 8: a tapped push notification with a record's type and id opens the record's app.</summary>
         [Fact]
         public void APushNotificationOpensItsRecord()
