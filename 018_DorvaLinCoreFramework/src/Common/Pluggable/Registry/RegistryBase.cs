@@ -10,6 +10,7 @@ namespace DorvaLin.Core.Framework.Common.Pluggable.Registry
     {
         private readonly object _dataLock = new object();
         private volatile TRegistryData _data;
+        private TRegistryData _initializingData;
 
         protected abstract void InitializeData();
 
@@ -26,14 +27,21 @@ namespace DorvaLin.Core.Framework.Common.Pluggable.Registry
 
                 lock (_dataLock)
                 {
-                    if (_data != null)
+                    if (_data != null || _initializingData != null)
                     {
-                        return _data;
+                        return _data ?? _initializingData;
                     }
-                    // _data is published before InitializeData finishes, so another thread can see
-                    // a partially filled instance without locking.
-                    _data = CreateData();
-                    InitializeData();
+                    // Only the initializing thread (inside the lock) sees the data before InitializeData finishes.
+                    try
+                    {
+                        _initializingData = CreateData();
+                        InitializeData();
+                        _data = _initializingData;
+                    }
+                    finally
+                    {
+                        _initializingData = null;
+                    }
                 }
 
                 return _data;
