@@ -50,5 +50,35 @@ namespace DorvaLin.Tests
                 Directory.Delete(data, true);
             }
         }
+
+        /// <summary>
+        /// The address list's new company command opens a company's form; its save creates the company on the server,
+        /// which the list shows when it is opened again.
+        /// </summary>
+        [Fact]
+        public void ANewCompanyIsCreatedOnTheServer()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New company");
+                Shows(host, output, "tap New company", "Company  #CaptionWatermark.3");
+                Shows(host, output, "tap #ValueLabelContainer.3", "[field #Value]");
+                Shows(host, output, "type #Value Becker Werkzeuge");
+                Shows(host, output, "tap #ValueLabelContainer", "Becker Werkzeuge  #ValueLabel");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", Strings.NotificationSucessfulObjectCreation);
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Addresses", "Becker Werkzeuge  #itemSecondaryText");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
     }
 }
