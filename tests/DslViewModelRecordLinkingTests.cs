@@ -1,0 +1,44 @@
+using System.IO;
+using System.Text;
+using DorvaLin.Core.Base.Resource.Strings;
+using Xunit;
+using static DorvaLin.Tests.AndroidGwStartTests;
+
+namespace DorvaLin.Tests
+{
+    /// <summary>
+    /// Linking records behind the licence check (issue 28, job 7).
+    /// </summary>
+    public class DslViewModelRecordLinkingTests : IClassFixture<CrmServerFixture>
+    {
+        private readonly CrmServerFixture _server;
+
+        public DslViewModelRecordLinkingTests(CrmServerFixture server)
+        {
+            _server = server;
+        }
+
+        /// <summary>
+        /// An appointment's link address opens the address link search; the tapped address is linked on the server.
+        /// </summary>
+        [Fact]
+        public void AnAppointmentLinksTheChosenAddress()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-linking-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000001", "Offer meeting Hoffmann  #fieldWidgetValue");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Link address  #itemMainText");
+                Shows(host, output, "tap Link address", "Schulz  #itemMainText");
+                Shows(host, output, "tap Schulz", Strings.NotificationLinkingExistingDataObjectSucceeded);
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+    }
+}
