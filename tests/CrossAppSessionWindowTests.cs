@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using Xunit;
+using DorvaLin.Core.Base.Resource.Strings;
 using static DorvaLin.Tests.AndroidGwStartTests;
 
 namespace DorvaLin.Tests
@@ -30,7 +31,7 @@ namespace DorvaLin.Tests
             using var host = BehindLicence.Start(_server, data, output);
             try
             {
-                Shows(host, output, "show", "Cockpit  #AppSelectorItemLabelId", "Addresses  #AppSelectorItemLabelId.2", "Calendar", "Tasks", "Search",
+                Shows(host, output, "show", Strings.InAppCockpitName + "  #AppSelectorItemLabelId", "Addresses  #AppSelectorItemLabelId.2", "Calendar", "Tasks", "Search",
                     "[NavigationBarButton_ShowOverflowMenu]");
                 Shows(host, output, "tap Addresses", "[NavigationBarButton_NavigateBack]", "[NavigationBarButton_NavigateToHome]");
                 Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId.2");

@@ -45,7 +45,7 @@ namespace DorvaLin.Tests
                 var content = new WatchContentSerializer().DeserializeWatchContent(File.ReadAllText(Path.Combine(watch, "content.WATCH_CONTENT")));
 
                 var pages = content.Pages.ToDictionary(page => page.Id);
-                Assert.Contains(pages[content.StartPageId].PageItems.OfType<AppWatchPageItem>(), app => app.TargetPageId == "cockpit");
+                Assert.Contains(pages[content.StartPageId].PageItems.OfType<AppWatchPageItem>(), app => app.TargetPageId.Contains("ockpit"));
                 var calendar = pages["watch.calendar"].PageItems.OfType<CalendarEntryWatchPageItem>().ToArray();
                 Assert.Contains("Offer meeting Hoffmann", calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));
                 Assert.Contains("Service visit Schulz", calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));

@@ -168,7 +168,7 @@ namespace DorvaLin.AndroidHost
                 }
                 // A view that takes its touches itself (the radial menu): a finger down and up on the middle of the
                 // item the tapped view is in.
-                if (touched != view && touched.GetType().GetMethod("OnTouchEvent").DeclaringType.Assembly != typeof(View).Assembly)
+                if (touched != view && !(view is CompoundButton) && touched.GetType().GetMethod("OnTouchEvent").DeclaringType.Assembly != typeof(View).Assembly)
                 {
                     var item = view.Parent as View;
                     item.Measure(0, 0);
