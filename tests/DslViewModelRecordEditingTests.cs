@@ -80,5 +80,39 @@ namespace DorvaLin.Tests
                 Directory.Delete(data, true);
             }
         }
+
+        /// <summary>
+        /// The address form's delete (edit mode) asks its question and, confirmed, deletes the address on the server: the
+        /// list, opened again, no longer shows it.
+        /// </summary>
+        [Fact]
+        public void DeletingAnAddressAsksAndRemovesItFromTheServer()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Wagner  #itemMainText");
+                Shows(host, output, "tap Wagner", "Mira  #fieldWidgetValue.2");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
+                Shows(host, output, "tap Edit", "Mira  #ValueLabel.2");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Delete  #itemMainText");
+                Shows(host, output, "tap Delete", "-- dialog: " + Strings.DeleteDataObjectConfirmationDialogTitle);
+                Shows(host, output, "tap " + Strings.DeleteDataObjectRequestSuccessLabel, "Schulz  #itemMainText.2");
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId");
+                var from = output.Length;
+                Shows(host, output, "tap Addresses", "Schulz  #itemMainText.2");
+                lock (output)
+                {
+                    Assert.DoesNotContain("Wagner  #itemMainText", output.ToString(from, output.Length - from));
+                }
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
     }
 }
