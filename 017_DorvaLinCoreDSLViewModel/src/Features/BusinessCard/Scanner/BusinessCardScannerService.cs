@@ -121,9 +121,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner
             {
                 try
                 {
-                    await _businessCardCaptureService.CaptureAsync(backFile);
-
-                    return backFile;
+                    return (await _businessCardCaptureService.CaptureAsync(backFile)).Success ? backFile : null;
                 }
                 catch (BusinessCardCaptureCancelledException)
                 {
@@ -204,7 +202,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner
         {
             try
             {
-                await _businessCardCaptureService.CaptureAsync(session.FrontImageFile);
+                if (!(await _businessCardCaptureService.CaptureAsync(session.FrontImageFile)).Success)
+                {
+                    return;
+                }
             }
             catch (BusinessCardCaptureCancelledException)
             {
