@@ -155,7 +155,8 @@ namespace CrmServer
                     await SessionsAsync(call);
                     return;
                 case "version" when call.Is("version", "server"):
-                    await WriteSeedAsync(call, "version");
+                    // With the sign-in service the server is of a version that has it and its session endpoints.
+                    await WriteSeedAsync(call, BearerUser != null ? "identityVersion" : "version");
                     return;
                 case "languages":
                     await WriteSeedAsync(call, "languages");
