@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using DorvaLin.Core.Base.Resource.Strings;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
@@ -43,8 +44,9 @@ namespace DorvaLin.Tests
         /// <summary>Starts the app behind the licence check with its data in the folder; the host's commands then go on.</summary>
         internal static Process Start(CrmServerFixture server, string data, StringBuilder output) => Start(server.ServerAddress, data, output);
 
-        /// <summary>The same against a server at that address (a test that stops its own server).</summary>
-        internal static Process Start(Uri server, string data, StringBuilder output)
+        /// <summary>The same against a server at that address (a test that stops its own server); with signIn, anna signs in
+        /// on the page of the server's sign-in service (a server started with "--identity on").</summary>
+        internal static Process Start(Uri server, string data, StringBuilder output, bool signIn = false)
         {
             var start = new ProcessStartInfo("dotnet", Tool.Value)
             {
@@ -68,10 +70,23 @@ namespace DorvaLin.Tests
             Shows(host, output, "type #inputField " + server.Host);
             Shows(host, output, "type #inputField.2 " + server.Port);
             Shows(host, output, "tap #sslInput", "[ ] #sslInput");
-            Shows(host, output, "tap #continueButton", "[field #inputField.2] (" + Strings.LoginScreenUserNameLabel);
-            Shows(host, output, "type #inputField.2 anna");
-            Shows(host, output, "type #inputField.3 anna-secret");
-            Shows(host, output, "tap #loginButton", "#noSecurityButton");
+            if (signIn)
+            {
+                Shows(host, output, "tap #continueButton", "identity/authorize?");
+                string page;
+                lock (output)
+                {
+                    page = Regex.Match(output.ToString(), @"android\.intent\.action\.VIEW (\S+)").Groups[1].Value;
+                }
+                Shows(host, output, "link " + CrossAppLoginWaysTests.SignIn(page, "anna", "anna-secret"), "#noSecurityButton");
+            }
+            else
+            {
+                Shows(host, output, "tap #continueButton", "[field #inputField.2] (" + Strings.LoginScreenUserNameLabel);
+                Shows(host, output, "type #inputField.2 anna");
+                Shows(host, output, "type #inputField.3 anna-secret");
+                Shows(host, output, "tap #loginButton", "#noSecurityButton");
+            }
             Shows(host, output, "tap #noSecurityButton", Strings.ErrorMessageLoginNoMobileAppsLicense);
             Shows(host, output, "behind", "(behind the licence check: session initialized)");
             return host;

@@ -60,16 +60,22 @@ namespace DorvaLin.Tests
                 {
                     page = Regex.Match(output.ToString(), @"android\.intent\.action\.VIEW (\S+)").Groups[1].Value;
                 }
-                using var browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-                var signIn = await browser.PostAsync(page, new FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = "anna", ["password"] = "anna-secret" }));
-                Assert.Equal(HttpStatusCode.Redirect, signIn.StatusCode);
-                Shows(host, output, "link " + signIn.Headers.Location, "#noSecurityButton");
+                Shows(host, output, "link " + SignIn(page, "anna", "anna-secret"), "#noSecurityButton");
                 Shows(host, output, "tap #noSecurityButton", "== AppActivity", Strings.ErrorMessageLoginNoMobileAppsLicense);
             }
             finally
             {
                 host.Kill();
             }
+        }
+
+        /// <summary>The user signs in on the sign-in service's page, as in a browser: the callback its answer leads to.</summary>
+        internal static Uri SignIn(string page, string user, string password)
+        {
+            using var browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+            var signIn = browser.PostAsync(page, new FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = user, ["password"] = password })).Result;
+            Assert.Equal(HttpStatusCode.Redirect, signIn.StatusCode);
+            return signIn.Headers.Location;
         }
 
         /// <summary>
