@@ -6,8 +6,8 @@ using static DorvaLin.Tests.AndroidGwStartTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// An address's call, mail and vCard share behind the licence check (issue 30, job 3): the record's menu hands the
-    /// device's other apps the intents (the share sheet gets the vCard file, the dialer the number).
+    /// An address's call, mail and shares behind the licence check (issue 30, job 3): the record's menu hands the
+    /// device's other apps the intents (the share sheet gets the vCard file or the record's link, the dialer the number).
     /// </summary>
     public class AndroidAddressCallShareTests : IClassFixture<CrmServerFixture>
     {
@@ -18,27 +18,71 @@ namespace DorvaLin.Tests
             _server = server;
         }
 
-        [Fact]
-        public void AnAddressIsSharedAsVCardAndCalled()
+        // Starts behind the check and runs the steps (a command, then a text it shows); returns the vCard the app wrote, or null.
+        private string Behind(params string[] commandsAndTexts)
         {
             var data = Directory.CreateTempSubdirectory("gw-call-").FullName;
             var output = new StringBuilder();
             using var host = BehindLicence.Start(_server, data, output);
             try
             {
-                Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
-                Shows(host, output, "tap Hoffmann");
-                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Share as vCard");
-                Shows(host, output, "tap Share as vCard", "android.intent.action.SEND text/vcard", "Lena Hoffmann.vcf");
-                Shows(host, output, "back");
-                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Call");
-                Shows(host, output, "tap Call", "android.intent.action.DIAL tel:%2B49301234567");
+                for (var i = 0; i < commandsAndTexts.Length; i += 2)
+                {
+                    Shows(host, output, commandsAndTexts[i], commandsAndTexts[i + 1]);
+                }
+                var cards = Directory.GetFiles(data, "*.vcf", SearchOption.AllDirectories);
+                return cards.Length == 0 ? null : File.ReadAllText(cards[0]);
             }
             finally
             {
                 host.Kill();
                 Directory.Delete(data, true);
             }
+        }
+
+        private static readonly string[] Hoffmann = { "tap Addresses", "Hoffmann  #itemMainText", "tap Hoffmann", "Lindenweg 4  #fieldWidgetValue.4" };
+
+        [Fact]
+        public void AnAddressIsSharedAsVCardAndCalled()
+        {
+            var card = Behind([.. Hoffmann,
+                "tap NavigationBarButton_ShowOverflowMenu", "Share as vCard",
+                "tap Share as vCard", "android.intent.action.SEND text/vcard",
+                "back", "",
+                "tap NavigationBarButton_ShowOverflowMenu", "Call",
+                "tap Call", "android.intent.action.DIAL tel:%2B49301234567"]);
+            Assert.Contains("N;CHARSET=utf-8:Hoffmann;Lena;;", card);
+            Assert.Contains("ADR;WORK;CHARSET=utf-8:;;Lindenweg 4;Berlin;;10115;", card);
+            Assert.Contains("EMAIL;INTERNET;PREF:lena@hoffmann-bau.example", card);
+        }
+
+        /// <summary>Share hands on the record's web link, under the server's web client address (its SmartDesignURL property).</summary>
+        [Fact]
+        public void ARecordIsSharedAsItsWebLink()
+        {
+            Behind([.. Hoffmann, "tap NavigationBarButton_ShowOverflowMenu", "Share  #itemMainText",
+                "tap Share", "android.intent.extra.TEXT = https://application.example/smartdesign/#!type/ADDRESS/0xA1000000000000000000000000000001"]);
+        }
+
+        [Fact]
+        public void AnAddressIsMailed()
+        {
+            Behind([.. Hoffmann, "tap NavigationBarButton_ShowOverflowMenu", "Send e-mail",
+                "tap Send e-mail", "android.intent.extra.EMAIL = lena@hoffmann-bau.example"]);
+        }
+
+        /// <summary>With the setting on, a call creates a call record, which opens when the app comes back from the dialer.</summary>
+        [Fact]
+        public void ACallOpensItsCallRecordAfterwards()
+        {
+            Behind(["tap Settings", "[ ] #settingsAutoCreatePhoneCallSwitch",
+                "tap #settingsAutoCreatePhoneCallSwitch", "[x] #settingsAutoCreatePhoneCallSwitch",
+                "tap NavigationBarButton_NavigateToHome", "Addresses", .. Hoffmann,
+                "tap NavigationBarButton_ShowOverflowMenu", "Call",
+                "tap Call", "android.intent.action.DIAL tel:%2B49301234567",
+                "back", "Dialed  #ValueLabel.2",
+                "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText",
+                "tap Save", "Lindenweg 4  #fieldWidgetValue.4"]);
         }
     }
 }
