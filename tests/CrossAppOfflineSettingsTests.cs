@@ -47,5 +47,34 @@ namespace DorvaLin.Tests
                 Directory.Delete(data, true);
             }
         }
+
+        /// <summary>
+        /// With offline on, a long-tapped address's radial menu toggles its offline mark: marked (a favourite), then
+        /// unmarked again.
+        /// </summary>
+        [Fact]
+        public void TheRadialMenuMarksAndUnmarksARecordOffline()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-offline-settings-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Settings", "[ ] #settingsOfflineSwitch");
+                Shows(host, output, "tap #settingsOfflineSwitch", "[ ] #settingsDossierSyncSwitch");
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
+                foreach (var notification in new[] { Strings.NotificationMarkAsFavourite, Strings.NotificationUnmarkAsFavourite })
+                {
+                    Shows(host, output, "longtap Hoffmann", Strings.RadialMenuToggleOffline + "  #radialmenu_text");
+                    Shows(host, output, "tap " + Strings.RadialMenuToggleOffline, notification);
+                }
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
     }
 }
