@@ -432,7 +432,8 @@ namespace DorvaLin.AndroidHost
                 EditText field => $"[field {id}] {field.Text}" + (string.IsNullOrEmpty(field.Text) && !string.IsNullOrEmpty(field.Hint) ? $"({field.Hint})" : ""),
                 CompoundButton check => $"[{(check.Checked ? "x" : " ")}] {id} {check.Text}",
                 Button button => $"[button {id}] {button.Text}",
-                TextView label when !string.IsNullOrEmpty(label.Text) || id != null => $"{label.Text}" + (id != null ? $"  {id}" : "") + (label.HasOnClickListeners || label.Clickable ? "  (tap)" : ""),
+                TextView label when !string.IsNullOrEmpty(label.Text) || id != null => $"{label.Text}" + (id != null ? $"  {id}" : "") + (label.HasOnClickListeners || label.Clickable ? "  (tap)" : "")
+                    + ((label.PaintFlags & global::Android.Graphics.PaintFlags.StrikeThruText) != 0 ? "  (struck through)" : ""),
                 // A view that takes the keyboard's keys itself (a PIN entry); "(keys)" when they go to it.
                 _ when view.OnCheckIsTextEditor() && view is not ViewGroup => $"[{view.GetType().Name} {id}".Trim() + "]" + (view.IsFocused ? "  (keys)" : ""),
                 _ when Drawn(view) is string drawn => $"[{view.GetType().Name} {id}".Trim() + "] " + drawn,
