@@ -722,6 +722,12 @@ namespace CrmServer
                     case "duplicates" when call.Method == "POST" && objectType == "ADDRESS":
                         await DuplicatesAsync(call);
                         return;
+                    case "availableproducts" when call.Method == "GET" && objectType == "GWOPPORTUNITY":
+                        await ListAsync(call, "BSPRODUCT");
+                        return;
+                    case "recalculatevalues" when call.Method == "PUT" && objectType == "GWOPPORTUNITYPOS":
+                        await RecalculateAsync(call);
+                        return;
                 }
 
                 await RecordAsync(call, objectType, third);
@@ -760,6 +766,12 @@ namespace CrmServer
             if (record == null)
             {
                 NotFound(call);
+                return;
+            }
+
+            if (fourth == "dependenttype" && call.Rest.Length >= 5)
+            {
+                await DependentsAsync(call, record, call.Rest[4].ToUpperInvariant());
                 return;
             }
 
@@ -825,6 +837,67 @@ namespace CrmServer
             }
 
             NotFound(call);
+        }
+
+        /// <summary>
+        /// A record's dependent records (an opportunity's positions, by their OPPORTUNITYGUID): read them all, or
+        /// save the list, which replaces them.
+        /// </summary>
+        private async Task DependentsAsync(Call call, CrmRecord parent, string objectType)
+        {
+            const string parentField = "OPPORTUNITYGUID";
+            List<CrmRecord> Dependents() => _store.All(objectType).Where(dependent => string.Equals(dependent.Fields[parentField]?.ToString(), parent.Guid, StringComparison.OrdinalIgnoreCase)).ToList();
+            if (call.Method == "PUT" && call.Rest.Length == 5)
+            {
+                var saved = ((await ReadJsonAsync(call)) as JsonArray ?? new JsonArray()).Select(FieldsOf).ToList();
+                foreach (var old in Dependents().Where(old => saved.All(fields => fields["GGUID"]?.ToString() != old.Guid)))
+                {
+                    _store.Delete(objectType, old.Guid);
+                }
+                foreach (var fields in saved)
+                {
+                    fields[parentField] = parent.Guid;
+                    var old = _store.Get(objectType, fields["GGUID"]?.ToString() ?? string.Empty);
+                    if (old == null) _store.Create(objectType, fields); else _store.Update(old, fields);
+                }
+            }
+            else if (call.Method != "GET" || call.Rest.Length != 6)
+            {
+                NotFound(call);
+                return;
+            }
+            JsonArray list;
+            lock (_store.Lock)
+            {
+                list = new JsonArray(Dependents().Select(dependent => (JsonNode)dependent.ToJson()).ToArray());
+            }
+            await WriteJsonAsync(call, list);
+        }
+
+        /// <summary>
+        /// Positions with the changed field set and their prices worked out again: the adjusted price from the
+        /// product price less the discounts (unless that price or the total was the change), the total from it.
+        /// </summary>
+        private async Task RecalculateAsync(Call call)
+        {
+            var body = await ReadJsonAsync(call) as JsonObject ?? new JsonObject();
+            var changed = body["changedFieldName"]?.ToString();
+            var positions = new JsonArray();
+            foreach (var position in (body["positions"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+            {
+                var fields = FieldsOf(position);
+                if (changed != null)
+                {
+                    fields[changed] = body["newfieldValue"]?.DeepClone();
+                }
+                decimal Get(string name) => decimal.TryParse(fields[name]?.ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out var number) ? number : 0m;
+                var quantity = Get("QUANTITY");
+                var price = changed == "ADJUSTEDPRICE" ? Get(changed) : changed == "TOTALPRICE" && quantity != 0 ? Get(changed) / quantity : Get("PRODUCTPRICE") * (1 - Get("DISCOUNT") / 100) - Get("DISCOUNTABSOLUT");
+                fields["ADJUSTEDPRICE"] = price;
+                fields["TOTALPRICE"] = price * quantity;
+                positions.Add(new JsonObject { ["objectType"] = position["objectType"]?.DeepClone(), ["fields"] = fields });
+            }
+            await WriteJsonAsync(call, positions);
         }
 
         private static JsonObject FieldsOf(JsonNode body)

@@ -93,12 +93,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
 
         #region methods
 
-        protected override void InitializeList()
-        {
-            base.InitializeList();
-            SetupList();
-        }
-
         protected abstract void SetupList();
 
         protected override bool GetVisibleState()
@@ -165,6 +159,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
                 CoreDataObject = contextItemWithDataObject.DataObject;
             }
 
+            // The list is set up once its record is known: whether it is editable depends on it.
+            SetupList();
             await base.ApplyContext(context);
 
             // Both handlers are subscribed on every call, and OnUnload is the only place they are

@@ -8,7 +8,7 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.List
 	/// server sends that name.
 	/// </summary>
 	[WidgetDefinitionFullName("smartdesign.opportunity.OpportunityPositionsList")]
-	public class OpportunityPositionsListDefinition : ListBaseDefinition, IOpportunityPositionsListDefinition
+	public class OpportunityPositionsListDefinition : ListBaseDefinition, IOpportunityPositionsListDefinition, Opportunity.IOpportunityPositionsListDefinition
 	{
 		[WidgetDefinitionProperty(DefinitionName = "caption")]
 		public TranslationProperty Caption { get; set; }
