@@ -15,6 +15,6 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Header
     public class ConfigurableFormHeaderDefinition : WidgetDefinition, IConfigurableFormHeaderDefinition
     {
         [WidgetDefinitionProperty(DefinitionName = "children")]
-        public IList<IBaseWidgetDefinition> Children { get; set; }
+        public IList<IBaseWidgetDefinition> Children { get; set; } = new List<IBaseWidgetDefinition>();
     }
 }

@@ -30,7 +30,7 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Header
     public class ToolbarDefinition : WidgetDefinition, IToolbarDefinition
     {
         [WidgetDefinitionProperty(DefinitionName = "children")]
-        public IList<IBaseWidgetDefinition> Children { get; set; }
+        public IList<IBaseWidgetDefinition> Children { get; set; } = new List<IBaseWidgetDefinition>();
 
         [WidgetDefinitionProperty(DefinitionName = "alignment")]
         public Alignment Alignment { get; set; }

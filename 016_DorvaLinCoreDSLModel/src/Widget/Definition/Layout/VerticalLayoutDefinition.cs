@@ -14,6 +14,6 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Layout
         public IList<int> Ratio { get; set; }
 
         [WidgetDefinitionProperty(DefinitionName = "children")]
-        public IList<IBaseWidgetDefinition> Children { get; set; }
+        public IList<IBaseWidgetDefinition> Children { get; set; } = new List<IBaseWidgetDefinition>();
     }
 }
