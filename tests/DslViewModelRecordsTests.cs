@@ -101,6 +101,25 @@ namespace DorvaLin.Tests
             }
         }
 
+        /// <summary>The cockpit header's previous-day command shows yesterday, when the seed has no appointment.</summary>
+        [Fact]
+        public void TheCockpitsDaySwitchShowsThePreviousDay()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-records-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap " + Strings.InAppCockpitName, Strings.Today + "  (tap)", "Team meeting  #itemMainText");
+                Shows(host, output, "tap #CommandButtonIcon", Strings.Yesterday + "  (tap)", Strings.CockpitTheSectionIsEmpty);
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
         /// <summary>A term typed into the smart search lists the records the replacement's search finds.</summary>
         [Fact]
         public void TheSmartSearchListsTheRecordsATermFinds()
