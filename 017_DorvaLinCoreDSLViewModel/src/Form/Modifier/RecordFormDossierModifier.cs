@@ -69,6 +69,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
         {
             var dossierDefinition = new DossierButtonDefinition();
             var widgetViewModel = _widgetViewModelFactory.CreateWidgetViewModel(dossierDefinition, formViewModel);
+            // A null view model from the factory (the dossier button is not built here) means nothing is added.
+            if (widgetViewModel == null)
+            {
+                return;
+            }
 
             IContainerViewModel rootContainer = (IContainerViewModel) formViewModel.RootWidget;
             // Index -1 appends the button after all other content.
