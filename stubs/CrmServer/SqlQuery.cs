@@ -173,6 +173,12 @@ namespace CrmServer
                     tokens.Add(sql.Substring(i + 1, end - i - 1));
                     i = end + 1;
                 }
+                else if (char.IsDigit(c) && DateTimeLiteral.Match(sql, i) is { Success: true } date)
+                {
+                    // An unquoted date-time value, as in START_DT <= 2026-12-16T00:00:00Z, compares as its ISO text.
+                    tokens.Add("'" + date.Value);
+                    i += date.Length;
+                }
                 else if (char.IsLetterOrDigit(c) || c == '_' || c == '.' || c == '@' || c == '-' && i + 1 < sql.Length && char.IsDigit(sql[i + 1]) && IsValueStart(tokens))
                 {
                     int start = i++;
@@ -199,6 +205,8 @@ namespace CrmServer
             }
             return tokens;
         }
+
+        private static readonly Regex DateTimeLiteral = new Regex(@"\G\d{4}-\d{2}-\d{2}T[0-9:.]+Z?");
 
         private static bool IsValueStart(List<string> tokens)
         {

@@ -37,10 +37,12 @@ using DorvaLin.Core.Framework.Scripting.Evaluators;
 using DorvaLin.Core.Framework.Widget;
 using DorvaLin.Core.Framework.Widget.Container;
 using DorvaLin.Core.Framework.Widget.Header;
+using DorvaLin.Core.Framework.Widget.View;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
 {
+    [UseAssociatedViewForAllSubclassesOf(typeof(CalendarViewModelBase))]
     public abstract class CalendarViewModelBase : ContainerViewModel<AbstractCalendarDefinition>, IHeaderProviderWidgetViewModel, IMainObjectTypeDefiningWidgetViewModel
     {
         private readonly List<ICalendarDataSource> _dataSources = new List<ICalendarDataSource>();

@@ -31,7 +31,7 @@ using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 
 namespace DorvaLin.Android.Core.Views.Widget.Calendar
 {
-    [WidgetViewFor(typeof(CalendarViewModel), FormState.Read, FormStyle.Default)]
+    [WidgetViewFor(typeof(CalendarViewModelBase), FormState.Read, FormStyle.Default)]
     public class CalendarView : BindingOwnerCoordinatorLayout, IBindingOwnerWidgetView, IScrollableWidgetView,
         IScrollableView, IFillerView, IChildOwnerWidgetView
     {
@@ -68,7 +68,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Calendar
         public void SetBindings(WidgetViewModel viewModel)
         {
             BindingContext = new MvxAndroidBindingContext(Context, this, viewModel);
-            var bindingSet = this.CreateBindingSet<CalendarView, CalendarViewModel>();
+            var bindingSet = this.CreateBindingSet<CalendarView, CalendarViewModelBase>();
 
             bindingSet.Bind(_adapter).For(pageAdapter => pageAdapter.PreviousPage)
                 .To(vm => vm.PreviousCalendarPage);
