@@ -849,6 +849,11 @@ namespace CrmServer
             {
                 fields["OWNERNAME"] = call.User.Fields["DISPLAYNAME"]?.DeepClone();
             }
+            // A new time record is its creator's too (USERGUID, whose records the time recording calendar shows).
+            if (objectType == "ITDTIME" && string.IsNullOrEmpty(fields["USERGUID"]?.ToString()))
+            {
+                fields["USERGUID"] = call.User.Fields["GGUID"]?.DeepClone();
+            }
             var record = _store.Create(objectType, fields);
             if (call.Query("tag-as-recently-used") != null || call.Context.Request.Query.ContainsKey("tag-as-recently-used"))
             {
