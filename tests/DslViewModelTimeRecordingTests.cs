@@ -1,0 +1,57 @@
+using System.IO;
+using System.Text;
+using DorvaLin.Core.Base.Resource.Strings;
+using Xunit;
+using static DorvaLin.Tests.AndroidGwStartTests;
+
+namespace DorvaLin.Tests
+{
+    /// <summary>
+    /// Time recording and expenses behind the licence check (issue 29, job 3).
+    /// </summary>
+    public class DslViewModelTimeRecordingTests : IClassFixture<CrmServerFixture>
+    {
+        private readonly CrmServerFixture _server;
+
+        public DslViewModelTimeRecordingTests(CrmServerFixture server)
+        {
+            _server = server;
+        }
+
+        /// <summary>
+        /// The time recording calendar shows today's time record and appointment; a tap on the appointment opens a new
+        /// time record linked to it, with its times and duration, which the calendar shows once saved; a new expense is
+        /// listed once saved.
+        /// </summary>
+        [Fact]
+        public void ATappedAppointmentBecomesATimeRecordAndANewExpenseIsSaved()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-time-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Time recording", "07:00 – 08:30 | Offer preparation Hoffmann | 09:00 – 10:00 | Team meeting\n");
+                Shows(host, output, "touch #CalendarScrollableArea 540 360", "Time record  #navigationBarTitle", "Team meeting  #ValueLabel", "10:00  #ValueLabel.5", "1 hour  #ValueLabel.6");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", Strings.NotificationSucessfulObjectCreation, "09:00 – 10:00 | Team meeting | 09:00 – 10:00 | Team meeting");
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome");
+                Shows(host, output, "tap Expenses", "Train ticket Berlin  #itemMainText");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New expense");
+                Shows(host, output, "tap New expense", "Amount  #CaptionWatermark");
+                Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
+                Shows(host, output, "type #Value Hotel Hamburg");
+                Shows(host, output, "tap #ValueLabelContainer.2", "Hotel Hamburg  #ValueLabel");
+                Shows(host, output, "type #Value 120.50");
+                Shows(host, output, "tap #ValueLabelContainer", "120.5  #ValueLabel");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", "Hotel Hamburg  #itemMainText.2", "120.5  #itemSecondaryText.2");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+    }
+}
