@@ -49,6 +49,13 @@ namespace DorvaLin.Tests
                 "link gw-mobile://type/ADDRESS/A1000000000000000000000000000009", Strings.ErrorMessageNavigateToLink);
         }
 
+        /// <summary>Job 7: the https app link that a record's Share builds opens the record.</summary>
+        [Fact]
+        public void AnHttpsAppLinkOpensItsRecord()
+        {
+            Behind("link https://application.example/smartdesign/#!type/ADDRESS/0xA1000000000000000000000000000001", "Hoffmann  #fieldWidgetValue");
+        }
+
         /// <summary>Job 5: a vCard opens the new address's company assignment; a broken card is refused.</summary>
         [Fact]
         public void AVCardStartsANewAddressAndABrokenOneIsRefused()
