@@ -58,6 +58,7 @@ namespace AndroidX.RecyclerView.Widget
         // With no scrolling screen, every item has its view: one holder per item, made and bound by the adapter.
         void ShowItems()
         {
+            _holders.ForEach(holder => _adapter?.OnViewDetachedFromWindow(holder));
             RemoveAllViews();
             _holders.Clear();
             int count = _adapter?.ItemCount ?? 0;
@@ -70,6 +71,7 @@ namespace AndroidX.RecyclerView.Widget
                 _adapter.OnBindViewHolder(holder, position);
                 _holders.Add(holder);
                 AddView(holder.ItemView);
+                _adapter.OnViewAttachedToWindow(holder);
             }
             _layoutManager?.OnLayoutChildren(new Recycler(), new State { ItemCount = count });
         }
