@@ -51,8 +51,8 @@ namespace DorvaLin.Tests
                 Assert.Contains("Service visit Schulz", calendar.Select(entry => ((FormattedWatchPageValue)entry.Title).DisplayValue));
                 Assert.All(calendar, entry => Assert.Contains(entry.TargetPageId, pages.Keys));
                 var contacts = pages["watch.addresses"].PageItems.OfType<RecordListWatchPageItem>().ToArray();
-                // Other tests on the same server may add addresses.
-                Assert.Subset(contacts.Select(entry => ((FormattedWatchPageValue)entry.Caption).DisplayValue).ToHashSet(), new HashSet<string> { "Hoffmann", "Schulz", "Wagner" });
+                // Other tests on the same server may add addresses or delete Wagner.
+                Assert.Subset(contacts.Select(entry => ((FormattedWatchPageValue)entry.Caption).DisplayValue).ToHashSet(), new HashSet<string> { "Hoffmann", "Schulz" });
             }
             finally
             {
