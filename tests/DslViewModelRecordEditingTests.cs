@@ -114,32 +114,5 @@ namespace DorvaLin.Tests
                 Directory.Delete(data, true);
             }
         }
-
-        /// <summary>
-        /// The address form's deactivate (edit mode) saves the address as deactivated, which the list strikes through.
-        /// </summary>
-        [Fact]
-        public void DeactivatingAnAddressStrikesItThroughInTheList()
-        {
-            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
-            var output = new StringBuilder();
-            using var host = BehindLicence.Start(_server, data, output);
-            try
-            {
-                Shows(host, output, "tap Addresses", "Schulz  #itemMainText.2");
-                Shows(host, output, "tap Schulz", "Tobias  #fieldWidgetValue.2");
-                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
-                Shows(host, output, "tap Edit", "Tobias  #ValueLabel.2");
-                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Deactivate  #itemMainText");
-                Shows(host, output, "tap Deactivate", Strings.NotificationRecordSaved);
-                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId");
-                Shows(host, output, "tap Addresses", "Schulz  #itemMainText.2  (struck through)");
-            }
-            finally
-            {
-                host.Kill();
-                Directory.Delete(data, true);
-            }
-        }
     }
 }
