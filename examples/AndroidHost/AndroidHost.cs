@@ -463,7 +463,7 @@ namespace DorvaLin.AndroidHost
             {
                 return null;
             }
-            var canvas = new global::Android.Graphics.Canvas();
+            global::Android.Graphics.Canvas canvas;
             try
             {
                 if (view.Width == 0)
@@ -471,6 +471,8 @@ namespace DorvaLin.AndroidHost
                     view.Measure(View.MeasureSpec.MakeMeasureSpec(1080, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
                     view.Layout(0, 0, 1080, Math.Max(view.MeasuredHeight, 1));
                 }
+                // The canvas is of the view's size, as a device's is.
+                canvas = new global::Android.Graphics.Canvas(global::Android.Graphics.Bitmap.CreateBitmap(view.Width, view.Height, global::Android.Graphics.Bitmap.Config.Argb8888));
                 view.Draw(canvas);
             }
             catch (Exception)

@@ -169,7 +169,7 @@ namespace CrmServer
                     return;
                 case "group" when call.Is("group", "full"):
                 case "resource" when call.Is("resource", "full"):
-                case "tags" when call.Is("tags", "list"):
+                case "tags" when call.Is("tags", "list") || call.Is("tags"):
                     await WriteJsonAsync(call, new JsonArray());
                     return;
                 case "metadata":
@@ -425,7 +425,13 @@ namespace CrmServer
         {
             if (call.Is("metadata", "country"))
             {
-                await WriteSeedAsync(call, "settings", "country");
+                // The country names by their codes.
+                var countries = new JsonObject();
+                foreach (var country in (_store.Seed["settings"]?["country"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+                {
+                    countries[country["key"].GetValue<string>()] = country["displayValue"]?.DeepClone();
+                }
+                await WriteJsonAsync(call, countries);
                 return;
             }
 
@@ -790,6 +796,16 @@ namespace CrmServer
                     case "dossier" when call.Method == "POST":
                         await CreateLinkAsync(call, record);
                         return;
+                    case "journal" when call.Method == "GET":
+                        var size = int.TryParse(call.Query("page-size"), out var pageSize) ? pageSize : 100;
+                        var skip = ((int.TryParse(call.Query("page"), out var page) ? page : 1) - 1) * size;
+                        List<JsonObject> entries;
+                        lock (_store.Lock)
+                        {
+                            entries = record.History.Skip(skip).Take(size).ToList();
+                        }
+                        await WriteJsonAsync(call, new JsonObject { ["entries"] = new JsonArray(entries.Select(entry => entry.DeepClone()).ToArray()) });
+                        return;
                 }
             }
 
@@ -1010,7 +1026,7 @@ namespace CrmServer
                 return;
             }
 
-            var record = existing != null ? _store.Update(existing, fields) : _store.Create(objectType, fields);
+            var record = existing != null ? _store.Update(existing, fields, call.User) : _store.Create(objectType, fields);
             call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
             await WriteJsonAsync(call, record.ToJson(), existing != null ? HttpStatusCode.OK : HttpStatusCode.Created);
         }
@@ -1052,7 +1068,7 @@ namespace CrmServer
                     var body = await ReadJsonAsync(call);
                     // The permissions the client sends replace the stored ones (before the update counts its version).
                     record.Permissions = body?["permissions"]?.DeepClone() as JsonArray ?? record.Permissions;
-                    _store.Update(record, FieldsOf(body));
+                    _store.Update(record, FieldsOf(body), call.User);
                     call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
                     call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
                     return;

@@ -27,6 +27,11 @@ namespace CrmServer
         public string ETag => Version.ToString();
 
         /// <summary>
+        /// The record's change journal as the journal endpoint gives it, newest first: one FIELD_CHANGE entry per changed field.
+        /// </summary>
+        public List<JsonObject> History { get; } = new List<JsonObject>();
+
+        /// <summary>
         /// The store's lock, taken while the record is written out, so that a concurrent update
         /// does not change the fields under the reader.
         /// </summary>
@@ -338,7 +343,7 @@ namespace CrmServer
         /// Merges the given fields into the stored record and gives it a new version; the GGUID
         /// stays the stored one.
         /// </summary>
-        public CrmRecord Update(CrmRecord record, JsonObject fields)
+        public CrmRecord Update(CrmRecord record, JsonObject fields, CrmUser user = null)
         {
             lock (_lock)
             {
@@ -346,6 +351,23 @@ namespace CrmServer
                 {
                     if (!string.Equals(pair.Key, "GGUID", StringComparison.OrdinalIgnoreCase))
                     {
+                        var oldValue = record.Fields[pair.Key];
+                        if (user != null && !JsonNode.DeepEquals(oldValue, pair.Value))
+                        {
+                            var field = Seed["metadata"]?[record.ObjectType]?["fields"]?[pair.Key];
+                            var type = field?["type"]?.GetValue<string>() ?? "STRING";
+                            record.History.Insert(0, new JsonObject
+                            {
+                                ["type"] = "FIELD_CHANGE", ["id"] = _journalId + 1, ["updateUser"] = user.Name, ["updateUserGuid"] = user.Guid,
+                                ["updateTimestamp"] = DateTime.UtcNow.ToString("o"),
+                                ["details"] = new JsonObject
+                                {
+                                    ["name"] = pair.Key, ["displayName"] = field?["displayname"]?.GetValue<string>() ?? pair.Key,
+                                    ["oldValue"] = new JsonObject { ["type"] = type, ["value"] = oldValue?.DeepClone() },
+                                    ["newValue"] = new JsonObject { ["type"] = type, ["value"] = pair.Value?.DeepClone() }
+                                }
+                            });
+                        }
                         record.Fields[pair.Key] = pair.Value?.DeepClone();
                     }
                 }

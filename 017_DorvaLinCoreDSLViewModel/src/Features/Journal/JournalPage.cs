@@ -1532,12 +1532,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
                     }
 
                     var formattedOldValue = _valueFormatterService.Format(
-                        value: fieldChangeEntryDetails.OldValue,
+                        journalFieldValue: fieldChangeEntryDetails.OldValue,
                         fieldDefinition: fieldDefinition,
                         objectType: _objectTypeDefinition?.ObjectType);
 
                     var formattedNewValue = _valueFormatterService.Format(
-                        value: fieldChangeEntryDetails.NewValue,
+                        journalFieldValue: fieldChangeEntryDetails.NewValue,
                         fieldDefinition: fieldDefinition,
                         objectType: _objectTypeDefinition?.ObjectType);
 

@@ -25,12 +25,9 @@ namespace DorvaLin.Android.Core.Views.Controls.List
 
         public new IEnumerable<TItem> Items
         {
-            // Returns null unless the adapter source is a List of TItem, which is what the setter
-            // always stores.
-            get { return Adapter.ItemsSource as List<TItem>; }
-            // The incoming items are copied, so later changes to the caller's collection are not
-            // seen by the list.
-            set { Adapter.ItemsSource = new List<TItem>(value); }
+            get { return Adapter.ItemsSource as IEnumerable<TItem>; }
+            // A list (an observable collection too) is kept, so the list follows its changes; other items are copied.
+            set { Adapter.ItemsSource = value as System.Collections.IList ?? new List<TItem>(value); }
         }
 
         public new ICommand<TItem> ItemSelectedCommand
