@@ -32,12 +32,12 @@ namespace DorvaLin.Tests
             try
             {
                 Shows(host, output, "tap Calendar", "Founders' Day | Current week", Strings.Today + "\n", "[CalendarContentView #CalendarScrollableArea] 00:00 | 01:00", "09:00 – 10:00 | Team meeting");
-                Shows(host, output, "tap #CommandButtonIcon.3", "Ben Keller  #itemMainText.2");
+                Shows(host, output, "tap #CommandButtonIcon.4", "Ben Keller  #itemMainText.2");
                 Shows(host, output, "tap Ben Keller");
                 Shows(host, output, "tap Dialog OK button", "Team meeting | 11:00 – 12:00 | Service visit Wagner");
                 Shows(host, output, "touch #CalendarScrollableArea 540 660 2", "14:00:00  #ValueLabel.3", "14:30:00  #ValueLabel.5");
                 Shows(host, output, "back", "#CalendarScrollableArea");
-                Shows(host, output, "tap #CommandButtonIcon", "Appointments  #multipleChoiceSelectorItemLabel\n",
+                Shows(host, output, "tap #CommandButtonIcon.2", "Appointments  #multipleChoiceSelectorItemLabel\n",
                     Strings.CalendarTypePublicHolidays + "  #multipleChoiceSelectorItemLabel.2");
             }
             finally

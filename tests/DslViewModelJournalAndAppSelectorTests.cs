@@ -1,4 +1,13 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using DorvaLin.Core.Base.Resource.Strings;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
+using static DorvaLin.Tests.AndroidGwStartTests;
 using System.Reflection;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Session;
@@ -88,6 +97,43 @@ namespace DorvaLin.Tests
             Assert.Equal("JournalPage", Assert.Single(_pagesShown).GetType().Name);
             Assert.Equal(PopupStyle.Overlay, Assert.Single(_styles));
             Assert.Contains("ShowPopup", _windowManager.Calls);
+        }
+    }
+
+    /// <summary>
+    /// The record's journal behind the licence check (issue 28, job 2), on a replacement of its own (the test changes a
+    /// record): a town changed and saved shows in the address's journal with its user and its old and new value.
+    /// </summary>
+    public class DslViewModelJournalPageTests
+    {
+        [Fact]
+        public async Task AChangedFieldShowsInTheRecordsJournal()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-journal-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
+                Shows(host, output, "tap Hoffmann", "Berlin  #fieldWidgetValue.6");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
+                Shows(host, output, "tap Edit", "Berlin  #ValueLabel.6");
+                Shows(host, output, "tap #ValueLabelContainer.6", "[field #Value]");
+                Shows(host, output, "type #Value Potsdam");
+                Shows(host, output, "tap #ValueLabelContainer", "Potsdam  #ValueLabel.5");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", "Potsdam  #fieldWidgetValue.6");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Journal");
+                Shows(host, output, "tap Journal", Strings.DataObjectJournalPageCaption, ", anna", "Town | Berlin | Potsdam");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
         }
     }
 
