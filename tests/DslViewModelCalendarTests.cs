@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using DorvaLin.Core.Base.Resource.Strings;
@@ -39,6 +41,28 @@ namespace DorvaLin.Tests
                 Shows(host, output, "back", "#CalendarScrollableArea");
                 Shows(host, output, "tap #CommandButtonIcon", "Appointments  #multipleChoiceSelectorItemLabel\n",
                     Strings.CalendarTypePublicHolidays + "  #multipleChoiceSelectorItemLabel.2");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
+        /// A swipe to the left moves the calendar on to the next day, one to the right back to today (issue 29, job 4).
+        /// </summary>
+        [Fact]
+        public void ASwipeMovesTheCalendarToTheNextOrPreviousDay()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-calendar-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Calendar", Strings.Today + "\n");
+                Shows(host, output, "swipe #CalendarScrollableArea 900 400 100 400", DateTime.Today.AddDays(1).ToString("ddd dd. MMM", CultureInfo.InvariantCulture) + "\n");
+                Shows(host, output, "swipe #CalendarScrollableArea 100 400 900 400", Strings.Today + "\n");
             }
             finally
             {

@@ -229,6 +229,40 @@ namespace DorvaLin.AndroidHost
             return true;
         }
 
+        /// <summary>A finger down on the view with the id or text at X, Y of its own, moved to X2, Y2 and lifted: each touch goes
+        /// down the views around it, as a window hands it on, and a view group that takes it from its children (a pager) ends it.</summary>
+        public bool Swipe(string id, float x, float y, float x2, float y2)
+        {
+            var view = Find(id);
+            if (view == null)
+            {
+                return false;
+            }
+            OnMain(() =>
+            {
+                var around = new List<ViewGroup>();
+                for (var group = view.Parent as ViewGroup; group != null; group = group.Parent as ViewGroup)
+                {
+                    around.Insert(0, group);
+                }
+                var down = SystemClock.UptimeMillis();
+                foreach (var (action, ax, ay) in new[] { (MotionEventActions.Down, x, y), (MotionEventActions.Move, x2, y2), (MotionEventActions.Up, x2, y2) })
+                {
+                    var touch = MotionEvent.Obtain(down, down + 100, action, ax, ay, MetaKeyStates.None);
+                    var taker = around.FirstOrDefault(group => group.OnInterceptTouchEvent(touch));
+                    if (taker == null)
+                    {
+                        view.DispatchTouchEvent(touch);
+                    }
+                    else
+                    {
+                        taker.OnTouchEvent(touch);
+                    }
+                }
+            });
+            return true;
+        }
+
         /// <summary>Types the text into the field with the id, in place of what it holds.</summary>
         public bool Type(string id, string text)
         {

@@ -17,6 +17,7 @@ namespace DorvaLin.AndroidHost
 @"tap ID|TEXT        tap the view with that id (#name or #name.2 as shown), or else the one showing that text
 longtap ID|TEXT    a long tap on that view (a list item: its radial menu)
 touch ID X Y [N]   N quick taps (2: a double tap) on that view at X, Y of its own
+swipe ID X Y X2 Y2 a finger down on that view at X, Y of its own, moved to X2, Y2 and lifted
 type ID TEXT       put TEXT into the field with that id
 keys DIGITS        press these digit keys; they go to the view in focus (a PIN entry)
 back               press the back button
@@ -90,6 +91,10 @@ quit               end";
                 case "touch":
                     var at = words[2].Split(' ', StringSplitOptions.RemoveEmptyEntries);
                     Report(host.Touch(words[1], float.Parse(at[0]), float.Parse(at[1]), at.Length > 2 ? int.Parse(at[2]) : 1), "no view " + words[1]);
+                    break;
+                case "swipe":
+                    var to = words[2].Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
+                    Report(host.Swipe(words[1], to[0], to[1], to[2], to[3]), "no view " + words[1]);
                     break;
                 case "type":
                     Report(host.Type(words[1], words.Length > 2 ? words[2] : ""), "no field " + words[1]);

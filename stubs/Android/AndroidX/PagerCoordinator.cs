@@ -83,6 +83,23 @@ namespace AndroidX.ViewPager.Widget
             }
         }
 
+        // A finger moved sideways further than the touch slop and lifted swipes to the next item (to the left) or the previous.
+        float _downX;
+
+        public override bool OnInterceptTouchEvent(MotionEvent ev)
+        {
+            if (ev.ActionMasked == MotionEventActions.Down)
+            {
+                _downX = ev.GetX();
+            }
+            else if (ev.ActionMasked == MotionEventActions.Up && Math.Abs(ev.GetX() - _downX) > 24)
+            {
+                Swipe(CurrentItem + (ev.GetX() < _downX ? 1 : -1));
+                return true;
+            }
+            return false;
+        }
+
         // The user swipes to the item: the drag, the settling and the new page, as the pager tells it.
         public void Swipe(int item)
         {
