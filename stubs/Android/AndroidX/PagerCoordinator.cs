@@ -1,5 +1,5 @@
 // Stand-in for the Android host API: androidx.viewpager (ViewPager shows the page of its current item, made by its
-// adapter) and androidx.coordinatorlayout (CoordinatorLayout, a frame of its children).
+// adapter; a sideways drag turns it) and androidx.coordinatorlayout (CoordinatorLayout, a frame of its children).
 using System;
 using Android.Content;
 using Android.Runtime;
