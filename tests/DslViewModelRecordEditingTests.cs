@@ -1,6 +1,12 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using DorvaLin.Core.Base.Resource.Strings;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
 
@@ -107,6 +113,37 @@ namespace DorvaLin.Tests
                 {
                     Assert.DoesNotContain("Wagner  #itemMainText", output.ToString(from, output.Length - from));
                 }
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
+        /// The address form's deactivate (edit mode) saves the address as deactivated, which the list strikes through. It
+        /// changes Schulz, so it runs on its own CRM server replacement.
+        /// </summary>
+        [Fact]
+        public async Task DeactivatingAnAddressStrikesItThroughInTheList()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Schulz  #itemMainText.2");
+                Shows(host, output, "tap Schulz", "Tobias  #fieldWidgetValue.2");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
+                Shows(host, output, "tap Edit", "Tobias  #ValueLabel.2");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Deactivate  #itemMainText");
+                Shows(host, output, "tap Deactivate", Strings.NotificationRecordSaved);
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Addresses", "Schulz  #itemMainText.2  (struck through)");
             }
             finally
             {
