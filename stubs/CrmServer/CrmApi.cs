@@ -825,6 +825,7 @@ namespace CrmServer
                 if (fourth == "file" && string.Equals(call.Rest[4], "lock", StringComparison.OrdinalIgnoreCase) && call.Method == "DELETE")
                 {
                     // The edit is discarded: the stored file stays as it was.
+                    Unlock(record);
                     call.Context.Response.StatusCode = (int)HttpStatusCode.NoContent;
                     return;
                 }
@@ -1207,7 +1208,10 @@ namespace CrmServer
             if (!string.IsNullOrEmpty(extension))
             {
                 fields["FILEEXTENSION"] = extension;
+                fields["GWFILETYPE"] = extension;
             }
+            // An uploaded file makes an archive document.
+            fields["TYPE"] = "ARCHIVE";
             var record = _store.Create(objectType, fields);
             _store.SetFile(record, content, call.Context.Request.ContentType ?? "application/octet-stream");
 
@@ -1306,6 +1310,11 @@ namespace CrmServer
             await call.Context.Response.WriteAsync((string)found["keyword"] + "\n" + string.Concat(fields.Select(field => field.Key + ": " + field.Value + "\n")));
         }
 
+        private void Unlock(CrmRecord record)
+        {
+            _store.Update(record, new JsonObject { ["CHECKOUTUSERGUID"] = null, ["CHECKOUTUSERDESCRIPTION"] = null });
+        }
+
         private async Task FileAsync(Call call, CrmRecord record)
         {
             if (call.Method == "GET")
@@ -1314,6 +1323,11 @@ namespace CrmServer
                 {
                     NotFound(call);
                     return;
+                }
+                if (call.Query("read-only") == "false")
+                {
+                    // A checkout for editing locks the document for the caller.
+                    _store.Update(record, new JsonObject { ["CHECKOUTUSERGUID"] = call.User.Guid, ["CHECKOUTUSERDESCRIPTION"] = call.User.Fields["DISPLAYNAME"]?.DeepClone() });
                 }
                 call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
                 call.Context.Response.ContentType = record.FileContentType ?? "application/octet-stream";
@@ -1326,6 +1340,7 @@ namespace CrmServer
             if (call.Method == "PUT" || call.Method == "POST")
             {
                 _store.SetFile(record, await ReadBytesAsync(call), call.Context.Request.ContentType ?? "application/octet-stream");
+                Unlock(record);
                 call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
                 call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
                 return;

@@ -27,12 +27,12 @@ namespace Android.App
         public static string TakePicked() => Interlocked.Exchange(ref _picked, null);
 
         // The answer of the camera app (it writes the picture into the app's output URI), the photo picker or the file
-        // chooser (the file's URI): true for those intents, with no data where nothing was picked.
+        // chooser or the document picker's save place (the file's URI): true for those intents, with no data where nothing was picked.
         internal static bool Answers(Intent intent, out Intent data)
         {
             data = null;
             var action = intent.Action == Intent.ActionChooser ? (intent.GetParcelableExtra(Intent.ExtraIntent) as Intent)?.Action : intent.Action;
-            if (action != Android.Provider.MediaStore.ActionImageCapture && action != Intent.ActionGetContent && action != Intent.ActionOpenDocument)
+            if (action != Android.Provider.MediaStore.ActionImageCapture && action != Intent.ActionGetContent && action != Intent.ActionOpenDocument && action != Intent.ActionCreateDocument)
             {
                 return false;
             }
