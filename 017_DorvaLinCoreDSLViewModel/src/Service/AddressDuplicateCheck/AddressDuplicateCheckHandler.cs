@@ -176,7 +176,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.AddressDuplicateCheck
             ContextDefinition contextDefinition = new ContextDefinition();
 
             MassDataContextItemDefinition massDataContextItemDefinition = new MassDataContextItemDefinition();
-            contextDefinition.Add(CONTEXTITEM_LIST, massDataContextItemDefinition);
+            contextDefinition.Add(CONTEXTITEM_LIST, massDataContextItemDefinition, imported: true);
 
             List<ActionProperty> defaultViewActions = new List<ActionProperty>();
             List<ActionProperty> defaultCommands = new List<ActionProperty>();
