@@ -130,6 +130,10 @@ namespace Android.App
         Result _resultCode = Result.Canceled;
         Intent _resultData;
 
+        // The activity and request code that an app activity started for a result answers, by the intent that started it.
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Intent, Tuple<Activity, int>> _resultTo
+            = new System.Runtime.CompilerServices.ConditionalWeakTable<Intent, Tuple<Activity, int>>();
+
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
 
         // The views of the layout resource, inflated into the window's content.
@@ -166,8 +170,8 @@ namespace Android.App
             _resultData = data;
         }
 
-        // As on a device, once the caller's code has run the finishing activity pauses, the one below it in the
-        // task resumes, and the finishing one is stopped and destroyed.
+        // As on a device, once the caller's code has run the activity that started this one for a result gets it, the
+        // finishing activity pauses, the one below it in the task resumes, and the finishing one is stopped and destroyed.
         public virtual void Finish()
         {
             if (IsFinishing)
@@ -180,6 +184,10 @@ namespace Android.App
                 if (IsDestroyed)
                 {
                     return;
+                }
+                if (Intent != null && _resultTo.TryGetValue(Intent, out var resultTo))
+                {
+                    resultTo.Item1.OnActivityResult(resultTo.Item2, _resultCode, _resultData);
                 }
                 var instrumentation = new Instrumentation();
                 if (IsResumed)
@@ -212,6 +220,7 @@ namespace Android.App
                 new Handler(Looper.MainLooper).Post(() => OnActivityResult(requestCode, data != null ? Result.Ok : Result.Canceled, data));
                 return;
             }
+            _resultTo.AddOrUpdate(intent, Tuple.Create(this, requestCode));
             StartActivity(intent);
         }
 

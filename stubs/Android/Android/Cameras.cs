@@ -1,7 +1,8 @@
 // Stand-in for the Android host API: the camera APIs (android.hardware.Camera and android.hardware.camera2), texture
 // views and surface textures, the orientation event listener, image readers and java.nio buffers, as a plain surface:
-// the host's camera is only the camera app it plays (OtherApps), so there are no cameras to list or open
-// (Camera.NumberOfCameras is 0, the camera manager's id list is empty, opening one fails), and nothing is ever captured.
+// the old camera API has no cameras (Camera.NumberOfCameras is 0); camera2 lists one back camera ("0") whose still
+// capture into an image reader is the file the host picked (OtherApps, used up), or an image without planes when none
+// is. It gives no focus or exposure states, and a texture view's surface is there once the view has a size.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -147,7 +148,7 @@ namespace Android.Hardware.Camera2
         }
     }
 
-    // The host's camera manager: no cameras.
+    // The host's camera manager: one back camera, "0".
     [Register("android/hardware/camera2/CameraManager", DoNotGenerateAcw = true)]
     public sealed class CameraManager : Java.Lang.Object
     {
@@ -155,23 +156,77 @@ namespace Android.Hardware.Camera2
         {
         }
 
-        public string[] GetCameraIdList() => new string[0];
+        public string[] GetCameraIdList() => new[] { "0" };
 
         public CameraCharacteristics GetCameraCharacteristics(string cameraId)
         {
-            throw new Java.Lang.IllegalArgumentException("getCameraCharacteristics:" + cameraId + ": unknown camera");
+            if (cameraId != "0")
+            {
+                throw new Java.Lang.IllegalArgumentException("getCameraCharacteristics:" + cameraId + ": unknown camera");
+            }
+            return new CameraCharacteristics();
         }
 
         public void OpenCamera(string cameraId, CameraDevice.StateCallback callback, Handler handler)
         {
-            throw new Java.Lang.IllegalArgumentException("openCamera: unknown camera " + cameraId);
+            GetCameraCharacteristics(cameraId);
+            var device = new HostCameraDevice();
+            (handler ?? new Handler(Looper.MainLooper)).Post(() => callback.OnOpened(device));
+        }
+    }
+
+    sealed class HostCameraDevice : CameraDevice
+    {
+        public override void Close() { }
+
+        public override CaptureRequest.Builder CreateCaptureRequest(CameraTemplate templateType) => new CaptureRequest.Builder();
+
+        public override void CreateCaptureSession(IList<Surface> outputs, CameraCaptureSession.StateCallback callback, Handler handler)
+        {
+            callback.OnConfigured(new HostCaptureSession());
+        }
+    }
+
+    // A session: a request into an image reader's surface captures the picked file into that reader; each request
+    // completes with a result that has no values.
+    sealed class HostCaptureSession : CameraCaptureSession
+    {
+        public override void Close() { }
+
+        public override int SetRepeatingRequest(CaptureRequest request, CaptureCallback listener, Handler handler) => 0;
+
+        public override void StopRepeating() { }
+
+        public override int Capture(CaptureRequest request, CaptureCallback listener, Handler handler)
+        {
+            foreach (var reader in request.Targets.Select(target => target.Reader).Where(reader => reader != null))
+            {
+                var picked = Android.App.OtherApps.TakePicked();
+                reader.Deliver(picked == null ? null : System.IO.File.ReadAllBytes(picked));
+            }
+            Action completed = () => listener?.OnCaptureCompleted(this, request, new TotalCaptureResult());
+            if (handler == null)
+            {
+                completed();
+            }
+            else
+            {
+                handler.Post(completed);
+            }
+            return 0;
         }
     }
 
     public sealed class CameraCharacteristics : Java.Lang.Object
     {
-        CameraCharacteristics()
+        readonly Dictionary<string, Java.Lang.Object> _values = new Dictionary<string, Java.Lang.Object>();
+
+        internal CameraCharacteristics()
         {
+            _values[LensFacing.Name] = new Java.Lang.Integer((int)Camera2.LensFacing.Back);
+            _values[InfoSupportedHardwareLevel.Name] = new Java.Lang.Integer((int)Camera2.InfoSupportedHardwareLevel.Full);
+            _values[SensorOrientation.Name] = new Java.Lang.Integer(0);
+            _values[ScalerStreamConfigurationMap.Name] = new Params.StreamConfigurationMap();
         }
 
         public static Key ScalerStreamConfigurationMap { get; } = new Key("android.scaler.streamConfigurationMap");
@@ -180,7 +235,7 @@ namespace Android.Hardware.Camera2
         public static Key LensFacing { get; } = new Key("android.lens.facing");
         public static Key InfoSupportedHardwareLevel { get; } = new Key("android.info.supportedHardwareLevel");
 
-        public Java.Lang.Object Get(Key key) => null;
+        public Java.Lang.Object Get(Key key) => _values.TryGetValue(key.Name, out var value) ? value : null;
 
         public sealed class Key : Java.Lang.Object
         {
@@ -250,9 +305,12 @@ namespace Android.Hardware.Camera2
 
     public sealed class CaptureRequest : Java.Lang.Object
     {
-        CaptureRequest()
+        CaptureRequest(List<Surface> targets)
         {
+            Targets = targets;
         }
+
+        internal List<Surface> Targets { get; }
 
         public static Key ControlAfTrigger { get; } = new Key("android.control.afTrigger");
         public static Key ControlAfMode { get; } = new Key("android.control.afMode");
@@ -283,7 +341,7 @@ namespace Android.Hardware.Camera2
 
             public void Set(Key key, Java.Lang.Object value) => _values[key.Name] = value;
 
-            public CaptureRequest Build() => new CaptureRequest();
+            public CaptureRequest Build() => new CaptureRequest(new List<Surface>(_targets));
         }
     }
 
@@ -311,7 +369,7 @@ namespace Android.Hardware.Camera2
 
     public sealed class TotalCaptureResult : CaptureResult
     {
-        TotalCaptureResult()
+        internal TotalCaptureResult()
         {
         }
     }
@@ -330,13 +388,13 @@ namespace Android.Hardware.Camera2.Params
 {
     public sealed class StreamConfigurationMap : Java.Lang.Object
     {
-        StreamConfigurationMap()
+        internal StreamConfigurationMap()
         {
         }
 
-        public Android.Util.Size[] GetOutputSizes(int format) => new Android.Util.Size[0];
+        public Android.Util.Size[] GetOutputSizes(int format) => new[] { new Android.Util.Size(1600, 1200) };
 
-        public Android.Util.Size[] GetOutputSizes(Java.Lang.Class klass) => new Android.Util.Size[0];
+        public Android.Util.Size[] GetOutputSizes(Java.Lang.Class klass) => new[] { new Android.Util.Size(1600, 1200) };
     }
 }
 
@@ -483,20 +541,59 @@ namespace Android.Media
         {
             Width = width;
             Height = height;
+            Surface = new Surface { Reader = this };
         }
 
         public int Width { get; }
 
         public int Height { get; }
 
-        public Surface Surface { get; } = new Surface();
+        readonly System.Collections.Concurrent.ConcurrentQueue<Image> _images = new System.Collections.Concurrent.ConcurrentQueue<Image>();
+        IOnImageAvailableListener _listener;
+        Android.OS.Handler _handler;
+
+        public Surface Surface { get; }
 
         public static ImageReader NewInstance(int width, int height, ImageFormatType format, int maxImages) => new ImageReader(width, height, format, maxImages);
 
-        public void SetOnImageAvailableListener(IOnImageAvailableListener listener, Android.OS.Handler handler) { }
+        public void SetOnImageAvailableListener(IOnImageAvailableListener listener, Android.OS.Handler handler)
+        {
+            _listener = listener;
+            _handler = handler;
+        }
 
-        // No camera writes to the reader on the host.
-        public Image AcquireNextImage() => null;
+        public Image AcquireNextImage() => _images.TryDequeue(out var image) ? image : null;
+
+        // The camera's image: the encoded picture in one plane, or no planes.
+        internal void Deliver(byte[] encoded)
+        {
+            _images.Enqueue(new HostImage(encoded));
+            (_handler ?? new Android.OS.Handler(Android.OS.Looper.MainLooper)).Post(() => _listener?.OnImageAvailable(this));
+        }
+
+        sealed class HostImage : Image
+        {
+            readonly Plane[] _planes;
+
+            public HostImage(byte[] encoded)
+            {
+                _planes = encoded == null ? new Plane[0] : new Plane[] { new HostPlane(new Java.Nio.ByteBuffer(encoded)) };
+            }
+
+            public override Plane[] GetPlanes() => _planes;
+
+            public override void Close() { }
+        }
+
+        sealed class HostPlane : Image.Plane
+        {
+            public HostPlane(Java.Nio.ByteBuffer buffer)
+            {
+                Buffer = buffer;
+            }
+
+            public override Java.Nio.ByteBuffer Buffer { get; }
+        }
 
         public void Close() { }
 
@@ -612,7 +709,7 @@ namespace Android.Views
         Rotation270 = 3,
     }
 
-    // A view showing a surface texture: the host renders none, so it never becomes available.
+    // A view showing a surface texture: its surface is there once the view has a size (no frame is drawn into it).
     [Register("android/view/TextureView", DoNotGenerateAcw = true)]
     public class TextureView : View
     {
@@ -634,6 +731,24 @@ namespace Android.Views
         }
 
         public bool IsAvailable => SurfaceTexture != null;
+
+        protected override void OnSizeChanged(int w, int h, int oldw, int oldh)
+        {
+            base.OnSizeChanged(w, h, oldw, oldh);
+            if (w <= 0 || h <= 0)
+            {
+                return;
+            }
+            if (SurfaceTexture == null)
+            {
+                SurfaceTexture = new SurfaceTexture(0);
+                SurfaceTextureListener?.OnSurfaceTextureAvailable(SurfaceTexture, w, h);
+            }
+            else
+            {
+                SurfaceTextureListener?.OnSurfaceTextureSizeChanged(SurfaceTexture, w, h);
+            }
+        }
 
         public SurfaceTexture SurfaceTexture { get; private set; }
 
@@ -793,6 +908,9 @@ namespace Android.Views
         public Surface()
         {
         }
+
+        // The image reader whose surface this is.
+        internal Android.Media.ImageReader Reader { get; set; }
 
         public Surface(SurfaceTexture surfaceTexture)
         {

@@ -809,6 +809,35 @@ namespace Android.Views
         DrawsSystemBarBackgrounds = -2147483648,
     }
 
+    // A window's decor view. The host lays out no window (it has no screen to fit) but a full-screen one, which fills the
+    // host's screen (1080 x 1920 px) and is laid out again after each layout request.
+    sealed class HostDecorView : Android.Widget.FrameLayout
+    {
+        readonly Window _window;
+        bool _posted;
+
+        public HostDecorView(Context context, Window window)
+            : base(context)
+        {
+            _window = window;
+        }
+
+        public override void RequestLayout()
+        {
+            base.RequestLayout();
+            if (!_posted && (_window.Attributes.Flags & WindowManagerFlags.Fullscreen) != 0)
+            {
+                _posted = true;
+                new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
+                {
+                    _posted = false;
+                    Measure(MeasureSpec.MakeMeasureSpec(1080, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(1920, MeasureSpecMode.Exactly));
+                    Layout(0, 0, 1080, 1920);
+                });
+            }
+        }
+    }
+
     // An activity's window: its decor view holds the content view, and it keeps its flags and layout.
     [Register("android/view/Window", DoNotGenerateAcw = true)]
     public class Window : Java.Lang.Object
@@ -818,7 +847,7 @@ namespace Android.Views
         public Window(Context context)
         {
             Context = context;
-            _decor = new Android.Widget.FrameLayout(context);
+            _decor = new HostDecorView(context, this);
             Attributes = new WindowManagerLayoutParams();
         }
 

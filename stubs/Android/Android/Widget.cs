@@ -63,6 +63,27 @@ namespace Android.Widget
         {
         }
 
+        // Each child is measured against this frame: match_parent takes its size, wrap_content at most that, a fixed size its own.
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var child = GetChildAt(i);
+                child.Measure(ChildSpec(widthMeasureSpec, MeasuredWidth, child.LayoutParameters?.Width ?? ViewGroup.LayoutParams.WrapContent),
+                    ChildSpec(heightMeasureSpec, MeasuredHeight, child.LayoutParameters?.Height ?? ViewGroup.LayoutParams.WrapContent));
+            }
+        }
+
+        static int ChildSpec(int spec, int size, int childSize)
+        {
+            if (childSize >= 0 || MeasureSpec.GetMode(spec) == MeasureSpecMode.Unspecified)
+            {
+                return MeasureSpec.MakeMeasureSpec(Math.Max(childSize, 0), childSize >= 0 ? MeasureSpecMode.Exactly : MeasureSpecMode.Unspecified);
+            }
+            return MeasureSpec.MakeMeasureSpec(size, childSize == ViewGroup.LayoutParams.MatchParent ? MeasureSpecMode.Exactly : MeasureSpecMode.AtMost);
+        }
+
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
             for (int i = 0; i < ChildCount; i++)
