@@ -1,6 +1,12 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using DorvaLin.Core.Base.Resource.Strings;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
 
@@ -107,6 +113,39 @@ namespace DorvaLin.Tests
                 {
                     Assert.DoesNotContain("Wagner  #itemMainText", output.ToString(from, output.Length - from));
                 }
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
+        /// Saving a new company named like an existing address opens the duplicate check, which lists that address;
+        /// its cancel leads back to the unsaved form (the test's own server: it counts on Schulz as the seed has it).
+        /// </summary>
+        [Fact]
+        public async Task SavingANewAddressLikeAnExistingOneShowsTheDuplicate()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New company");
+                Shows(host, output, "tap New company", "Company  #CaptionWatermark.3");
+                Shows(host, output, "tap #ValueLabelContainer.3", "[field #Value]");
+                Shows(host, output, "type #Value Schulz Logistik");
+                Shows(host, output, "tap #ValueLabelContainer", "Schulz Logistik  #ValueLabel");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", Strings.AddressDuplicateCheckDialogTitle, "Tobias Schulz, Schulz Logistik  #itemMainText");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Cancel  #itemMainText");
+                Shows(host, output, "tap Cancel", "Schulz Logistik  #ValueLabel");
             }
             finally
             {
