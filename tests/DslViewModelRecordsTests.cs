@@ -1,6 +1,14 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
+using System.Threading.Tasks;
 using DorvaLin.Core.Base.Resource.Strings;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
 
@@ -131,6 +139,41 @@ namespace DorvaLin.Tests
             {
                 Shows(host, output, "tap Search", "[field #searchText]");
                 Shows(host, output, "type #searchText Hoff", "Lena Hoffmann Hoffmann Bau GmbH Berlin  #itemMainText", "Send offer to Hoffmann Bau");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
+        /// The radial menu of an appointment in the search's list offers a new linked memo; it opens a new document's form,
+        /// whose save creates the memo on the server, linked to the appointment (the test's own server: it adds records).
+        /// </summary>
+        [Fact]
+        public async Task TheRadialMenusNewLinkedMemoIsCreatedLinkedToTheRecord()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-records-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Search", "[field #searchText]");
+                Shows(host, output, "type #searchText Workshop", "Workshop planning Leipzig  #itemMainText");
+                Shows(host, output, "longtap Workshop planning Leipzig", Strings.RadialMenuMemo + "  #radialmenu_text");
+                Shows(host, output, "tap " + Strings.RadialMenuMemo, "Document  #navigationBarTitle", "Subject  #CaptionWatermark");
+                Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
+                Shows(host, output, "type #Value Agenda notes");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", Strings.NotificationSucessfulObjectCreation);
+                using var client = new HttpClient();
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes("anna:anna-secret")));
+                var links = await client.GetStringAsync(address + "genesisrest.svc/v6.0/type/APPOINTMENT/B2000000000000000000000000000003/link/list?object-type=DOCUMENT");
+                Assert.Contains("DOCUMENT", links);
             }
             finally
             {
