@@ -1,13 +1,20 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
 
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// Distribution lists and surveys behind the licence check (issue 29, job 2): a list's form shows its contacts, the
-    /// addresses the server links to it; an address's Survey lists the server's templates, and one creates a questionnaire.
+    /// Events, distribution lists and surveys behind the licence check (issue 29, job 2): a list's form shows its contacts,
+    /// the addresses the server links to it; an address's Survey lists the server's templates, and one creates a questionnaire;
+    /// an event shows its registrations, a registration the event's appointments; a questionnaire opens its survey form.
     /// </summary>
     public class DslViewModelDistributionSurveyTests : IClassFixture<CrmServerFixture>
     {
@@ -34,6 +41,57 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Survey");
                 Shows(host, output, "tap Survey", "Customer satisfaction  #itemMainText");
                 Shows(host, output, "tap Customer satisfaction", "Template", "Customer satisfaction  #fieldWidgetValue");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        [Fact]
+        public void AnEventShowsItsRegistrationsAndARegistrationTheEventsAppointments()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-event-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Events", "Customer day  #itemMainText");
+                Shows(host, output, "tap Customer day", "Registrations", "Hoffmann  #itemMainText", "Confirmed  #itemSecondaryText");
+                Shows(host, output, "tap Hoffmann", "[BindingOwnerRenderableView] Customer day keynote, (", "| Customer day workshop, (");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
+        /// A new questionnaire's edit form offers its survey: the survey form shows the template's page (the link the
+        /// server gave the questionnaire), and its Save hands the page the save script. Its own server: it adds a record.
+        /// </summary>
+        [Fact]
+        public async Task AQuestionnaireOpensItsSurveyForm()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-survey-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
+                Shows(host, output, "tap Hoffmann");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Survey");
+                Shows(host, output, "tap Survey", "Customer satisfaction  #itemMainText");
+                Shows(host, output, "tap Customer satisfaction", "Customer satisfaction  #fieldWidgetValue");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit  #itemMainText");
+                Shows(host, output, "tap Edit", "Fill in the survey  #SurveyActionGroupTitle");
+                Shows(host, output, "tap Fill in the survey", "/survey/B7000000000000000000000000000001  (loaded: 200", "Survey: Customer satisfaction", "Save survey");
+                Shows(host, output, "tap Save survey", "script: if (document.activeElement) document.activeElement.blur();");
             }
             finally
             {

@@ -76,8 +76,8 @@ namespace CrmServer
             };
 
             // The database list is asked for before login, without credentials; a map session's page is opened by
-            // its session id (the web view holds no credentials).
-            if (!call.Is("databases") && !(call.Is("geodata", "session", "*", "map") && call.Method == "GET"))
+            // its session id, a survey's page by its template's (the web view holds no credentials).
+            if (!call.Is("databases") && !(call.Is("geodata", "session", "*", "map") && call.Method == "GET") && !(call.Is("survey", "*") && call.Method == "GET"))
             {
                 call.User = Authenticate(context.Request);
                 if (call.User == null)
@@ -198,6 +198,9 @@ namespace CrmServer
                     return;
                 case "survey" when call.Is("survey", "allowedSurveyTemplate", "list"):
                     await SurveyTemplatesAsync(call);
+                    return;
+                case "survey" when call.Is("survey", "*"):
+                    await SurveyPageAsync(call);
                     return;
                 case "geodata" when call.Rest.Length >= 2 && string.Equals(call.Rest[1], "session", StringComparison.OrdinalIgnoreCase):
                     await MapSessionAsync(call);
@@ -928,6 +931,7 @@ namespace CrmServer
             {
                 fields["USERGUID"] = call.User.Fields["GGUID"]?.DeepClone();
             }
+            SurveyLink(call, objectType, fields);
             var record = _store.Create(objectType, fields);
             if (call.Query("tag-as-recently-used") != null || call.Context.Request.Query.ContainsKey("tag-as-recently-used"))
             {
@@ -1010,6 +1014,10 @@ namespace CrmServer
                 return;
             }
 
+            if (existing == null)
+            {
+                SurveyLink(call, objectType, fields);
+            }
             var record = existing != null ? _store.Update(existing, fields) : _store.Create(objectType, fields);
             call.Context.Response.Headers["ETag"] = "\"" + record.ETag + "\"";
             await WriteJsonAsync(call, record.ToJson(), existing != null ? HttpStatusCode.OK : HttpStatusCode.Created);
@@ -1228,6 +1236,33 @@ namespace CrmServer
                 return string.Equals(type == "COMPANY" || type == "CONTACT" ? "ADDRESS" : type, call.Query("object-type"), StringComparison.OrdinalIgnoreCase);
             });
             await WriteJsonAsync(call, new JsonArray(templates.Select(template => template.DeepClone()).ToArray()));
+        }
+
+        /// <summary>
+        /// A new questionnaire's online link: the page of its template's survey form.
+        /// </summary>
+        private static void SurveyLink(Call call, string objectType, JsonObject fields)
+        {
+            if (objectType == "GWQUESTIONAIRE" && fields["MASTERCOPYGUID"] != null)
+            {
+                fields["GWONLINELINKWEB"] = call.BaseUrl + "survey/" + fields["MASTERCOPYGUID"];
+            }
+        }
+
+        /// <summary>
+        /// A survey template's form page (survey/TEMPLATE): its name, a question and the save button (qBtnSave) the app presses.
+        /// </summary>
+        private async Task SurveyPageAsync(Call call)
+        {
+            var template = (_store.Seed["surveyTemplates"]?.AsArray().ToArray() ?? new JsonNode[0]).FirstOrDefault(item => (string)item["fields"]["GGUID"] == call.Rest[1]);
+            if (template == null || call.Method != "GET")
+            {
+                NotFound(call);
+                return;
+            }
+            call.Context.Response.ContentType = "text/html; charset=utf-8";
+            await call.Context.Response.WriteAsync("<html><head><title>Survey: " + WebUtility.HtmlEncode((string)template["fields"]["KEYWORD"]) + "</title></head><body>"
+                + "<form><p>" + WebUtility.HtmlEncode((string)template["question"]) + " <input name=\"answer\"></p><button class=\"qBtnSave\">Save</button></form></body></html>");
         }
 
         /// <summary>

@@ -56,6 +56,8 @@ namespace CrmServer
         private bool _selectAll;
         private Expr _where;
         private string _joinSource;
+        private string _joinAlias;
+        private Func<string, IEnumerable<CrmRecord>> _linked;
         private readonly List<(string Column, bool Descending)> _orderBy = new List<(string, bool)>();
 
         private SqlQuery(string sql)
@@ -72,11 +74,12 @@ namespace CrmServer
 
         public List<JsonObject> Run(IEnumerable<CrmRecord> records, Func<string, IEnumerable<CrmRecord>> linked = null)
         {
-            // FROM SOURCE LINK_JOIN() TARGET WHERE ...: the target records linked to a source record that meets the condition.
+            // FROM SOURCE [AS ALIAS] LINK_JOIN() TARGET WHERE ...: the target records linked to a source record that meets the condition.
+            _linked = linked;
             IEnumerable<CrmRecord> rows = _joinSource == null
                 ? records.Where(record => _where == null || IsTrue(_where.Evaluate(record.Fields)))
                 : records.Where(record => linked(record.Guid).Any(other => string.Equals(other.ObjectType, _joinSource, StringComparison.OrdinalIgnoreCase)
-                    && (_where == null || IsTrue(_where.Evaluate(Joined(record, other))))));
+                    && (_where == null || IsTrue(_where.Evaluate(Joined(record, other, _joinAlias))))));
             IOrderedEnumerable<CrmRecord> ordered = null;
             foreach (var (column, descending) in _orderBy)
             {
@@ -94,14 +97,14 @@ namespace CrmServer
             return (ordered ?? rows).Select(Project).ToList();
         }
 
-        private static JsonObject Joined(params CrmRecord[] records)
+        private static JsonObject Joined(CrmRecord target, CrmRecord source, string sourceAlias = null)
         {
             var fields = new JsonObject();
-            foreach (var record in records)
+            foreach (var (record, name) in new[] { (target, target?.ObjectType), (source, sourceAlias ?? source.ObjectType) })
             {
-                foreach (var pair in record.Fields)
+                foreach (var pair in record?.Fields ?? new JsonObject())
                 {
-                    fields[record.ObjectType + "." + pair.Key] = pair.Value?.DeepClone();
+                    fields[name + "." + pair.Key] = pair.Value?.DeepClone();
                 }
             }
             return fields;
@@ -136,6 +139,12 @@ namespace CrmServer
                 if (char.IsWhiteSpace(c))
                 {
                     i++;
+                }
+                else if (c == '/' && i + 1 < sql.Length && sql[i + 1] == '*')
+                {
+                    // A comment (a hint such as /* NOADDITIONALQUERYFIELDS */) is skipped.
+                    int end = sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
+                    i = end < 0 ? sql.Length : end + 2;
                 }
                 else if (c == '\'')
                 {
@@ -193,7 +202,7 @@ namespace CrmServer
                     tokens.Add(sql.Substring(i, 2));
                     i += 2;
                 }
-                else if ("=<>(),*;".IndexOf(c) >= 0)
+                else if ("=<>(),*;:".IndexOf(c) >= 0)
                 {
                     tokens.Add(c.ToString());
                     i++;
@@ -281,7 +290,7 @@ namespace CrmServer
                 {
                     item.Literal = decimal.Parse(token, CultureInfo.InvariantCulture);
                 }
-                else if (token.EndsWith(".*"))
+                else if (token.EndsWith(".") && Accept("*"))
                 {
                     _selectAll = true;
                     continue;
@@ -302,12 +311,14 @@ namespace CrmServer
 
             Expect("FROM");
             ObjectType = StripPrefix(Next()).ToUpperInvariant();
+            var alias = PeekIs("AS") && string.Equals(_tokens.ElementAtOrDefault(_position + 2), "LINK_JOIN", StringComparison.OrdinalIgnoreCase) ? _tokens[(_position += 2) - 1] : null;
             if (Accept("LINK_JOIN"))
             {
                 while (Next() != ")")
                 {
                 }
                 _joinSource = ObjectType;
+                _joinAlias = alias;
                 ObjectType = StripPrefix(Next()).ToUpperInvariant();
             }
             if (Accept("TeamFilter"))
@@ -401,6 +412,22 @@ namespace CrmServer
                 var inner = ParseOr();
                 Expect(")");
                 return inner;
+            }
+
+            if (Peek != null && Peek.EndsWith(".IsLinkedToWhere", StringComparison.OrdinalIgnoreCase))
+            {
+                // TARGET.IsLinkedToWhere(SOURCE:WHERE condition;link constraints): linked to a SOURCE record that meets the condition.
+                Next();
+                Expect("(");
+                var source = StripPrefix(Next());
+                Expect(":");
+                Expect("WHERE");
+                var condition = ParseOr();
+                while (Next() != ")")
+                {
+                }
+                return new FuncExpr { Body = fields => _linked(FindField(fields, "GGUID")?.ToString() ?? string.Empty).Any(other => string.Equals(other.ObjectType, source, StringComparison.OrdinalIgnoreCase)
+                    && IsTrue(condition.Evaluate(Joined(null, other)))) };
             }
 
             var left = ParseOperand();

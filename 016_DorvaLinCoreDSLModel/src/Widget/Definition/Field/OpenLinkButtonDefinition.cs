@@ -6,7 +6,7 @@ using DorvaLin.Core.DSL.Model.Widget.Property;
 namespace DorvaLin.Core.DSL.Model.Widget.Definition.Field
 {
     [WidgetDefinitionFullName("smartdesign.base.OpenLinkButton")]
-    public class OpenLinkButtonDefinition : WidgetDefinition, IOpenLinkButtonDefinition
+    public class OpenLinkButtonDefinition : WidgetDefinition, IOpenLinkButtonDefinition, IFieldWidgetDefinition
     {
         [WidgetDefinitionProperty(DefinitionName = "ref")]
         public FieldProperty Ref { get; set; }
@@ -19,5 +19,18 @@ namespace DorvaLin.Core.DSL.Model.Widget.Definition.Field
 
         [WidgetDefinitionProperty(DefinitionName = "caption")]
         public TranslationProperty Caption { get; set; }
+
+        // A field widget too (the field factory makes its view model from the referenced field), with no field styling of its own.
+        ScriptableProperty<ColorProperty> IFieldWidgetDefinition.Color { get; set; }
+
+        ScriptProperty IFieldWidgetDefinition.Suggestions { get; set; }
+
+        AutoHideMode IAutoHidingDefinition.AutoHide { get; set; }
+
+        bool IAbstractFieldDefinition.ShowCaption { get; set; }
+
+        FieldIconProperty IAbstractFieldDefinition.Icon { get; set; }
+
+        string IAbstractFieldDefinition.IconName { get; set; }
     }
 }
