@@ -151,5 +151,38 @@ namespace DorvaLin.Tests
                 Directory.Delete(data, true);
             }
         }
+
+        /// <summary>
+        /// The opportunity list's new command opens a new opportunity's form; the subject typed, left for another field
+        /// (which ends its editing), is saved with it: the opportunity is created on the server and listed again.
+        /// </summary>
+        [Fact]
+        public async Task ANewOpportunityIsCreatedWithItsSubject()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Opportunities", "Site crane rental  #itemMainText");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New opportunity");
+                Shows(host, output, "tap New opportunity", "Subject  #CaptionWatermark");
+                Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
+                Shows(host, output, "type #Value Fair stand");
+                Shows(host, output, "tap #opportunityPositionProductSearchEditText");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", Strings.NotificationSucessfulObjectCreation);
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Opportunities  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Opportunities", "Fair stand  #itemMainText.2");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
     }
 }

@@ -150,6 +150,11 @@ namespace DorvaLin.AndroidHost
         {
             for (var touched = view; touched != null; touched = touched.Parent as View)
             {
+                // A text field takes the focus at the touch (the field that had it loses it).
+                if (touched is EditText && !touched.HasOnClickListeners && !touched.IsFocused && touched.RequestFocus())
+                {
+                    return;
+                }
                 if (touched.HasOnClickListeners)
                 {
                     // A view that takes focus in touch mode takes it at the touch, in place of the click.
