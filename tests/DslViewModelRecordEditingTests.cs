@@ -184,5 +184,41 @@ namespace DorvaLin.Tests
                 Directory.Delete(data, true);
             }
         }
+
+        /// <summary>
+        /// An address form's new contact person opens a contact person's form with the company's data; its save, past
+        /// the duplicate check that finds the company's address, creates the contact person on the server.
+        /// </summary>
+        [Fact]
+        public async Task ANewContactPersonIsSavedPastTheDuplicateCheck()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Schulz  #itemMainText.2");
+                Shows(host, output, "tap Schulz", "Tobias  #fieldWidgetValue.2");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New contact person");
+                Shows(host, output, "tap New contact person", "Schulz Logistik  #ValueLabel.3");
+                Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
+                Shows(host, output, "type #Value Krause");
+                Shows(host, output, "tap #ValueLabelContainer.4");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", Strings.AddressDuplicateCheckDialogTitle);
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", Strings.DialogSave);
+                Shows(host, output, "tap " + Strings.DialogSave, Strings.NotificationSucessfulObjectCreation);
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Addresses", "Krause  #itemMainText.4");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
     }
 }
