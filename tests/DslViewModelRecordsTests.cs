@@ -1,5 +1,11 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
 using DorvaLin.Core.Base.Resource.Strings;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
@@ -112,6 +118,33 @@ namespace DorvaLin.Tests
             {
                 Shows(host, output, "tap " + Strings.InAppCockpitName, Strings.Today + "  (tap)", "Team meeting  #itemMainText");
                 Shows(host, output, "tap #CommandButtonIcon", Strings.Yesterday + "  (tap)", Strings.CockpitTheSectionIsEmpty);
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>The settings switch on the cockpit's phone call section (only the open ones) and job section; the cockpit then
+        /// lists today's open phone call and tasks (on its own replacement, whose seed records no other test changes).</summary>
+        [Fact]
+        public async Task TheCockpitShowsTheSectionsSwitchedOnInTheSettings()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-records-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Settings", Strings.CockpitPhoneCallSectionCaption + "  #theText.2", "[ ] #theSwitch.2", Strings.CockpitJobSectionCaption + "  #theText.3");
+                Shows(host, output, "tap #theSwitch.2", "[x] #theSwitch.2");
+                Shows(host, output, "tap #theSwitch.3", "[x] #theSwitch.3");
+                Shows(host, output, "tap #theSwitch.4", "[x] #theSwitch.4");
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", Strings.InAppCockpitName);
+                Shows(host, output, "tap " + Strings.InAppCockpitName, "Team meeting", "Call Tobias Schulz", "Check crane offer");
             }
             finally
             {

@@ -150,7 +150,7 @@ namespace DorvaLin.AndroidHost
         {
             for (var touched = view; touched != null; touched = touched.Parent as View)
             {
-                if (touched.HasOnClickListeners)
+                if (touched.HasOnClickListeners || touched is CompoundButton)
                 {
                     // A view that takes focus in touch mode takes it at the touch, in place of the click.
                     if (touched.Focusable && touched.FocusableInTouchMode && !touched.IsFocused && touched.RequestFocus())
@@ -168,7 +168,7 @@ namespace DorvaLin.AndroidHost
                 }
                 // A view that takes its touches itself (the radial menu): a finger down and up on the middle of the
                 // item the tapped view is in.
-                if (touched != view && !(view is CompoundButton) && touched.GetType().GetMethod("OnTouchEvent").DeclaringType.Assembly != typeof(View).Assembly)
+                if (touched != view && touched.GetType().GetMethod("OnTouchEvent").DeclaringType.Assembly != typeof(View).Assembly)
                 {
                     var item = view.Parent as View;
                     item.Measure(0, 0);

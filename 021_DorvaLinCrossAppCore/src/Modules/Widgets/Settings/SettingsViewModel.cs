@@ -267,10 +267,10 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings
         public string CockpitSectionsAvailabilityCaption => Strings.SettingsCockpitAvailabilitySectionCaption;
 
         /// <summary>
-        /// The cockpit's sections are switched here only where the server does not build the
-        /// mobile cockpit itself.
+        /// The cockpit's sections are switched here, also where the server holds the cockpit app (the client's
+        /// cockpit form with these sections extends it).
         /// </summary>
-        public bool CockpitSectionsVisible => !_featureSet.ServerSideMobileCockpit.IsAvailable && CockpitSections.Count > 0;
+        public bool CockpitSectionsVisible => CockpitSections.Count > 0;
 
         public IReadOnlyList<CockpitSectionViewModel> CockpitSections { get; }
         #endregion
