@@ -236,4 +236,45 @@ namespace DorvaLin.Tests
             }
         }
     }
+
+    /// <summary>
+    /// Behind the licence check, on its own replacement: the edit form lists the appointment's owners under their rights; Ben,
+    /// chosen under full access in the selector, moves there, and the record saved and opened again shows him there.
+    /// </summary>
+    public class DslViewModelPermissionRightsTests
+    {
+        [Fact]
+        public async Task ARightChangedInTheEditFormIsSaved()
+        {
+            const string Offer = "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000001";
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new System.Uri(Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<Microsoft.AspNetCore.Hosting.Server.IServer>(server.Services)
+                .Features.Get<Microsoft.AspNetCore.Hosting.Server.Features.IServerAddressesFeature>().Addresses.First());
+            var data = System.IO.Directory.CreateTempSubdirectory("gw-permissions-").FullName;
+            var output = new System.Text.StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                AndroidGwStartTests.Shows(host, output, Offer, "Offer meeting Hoffmann");
+                AndroidGwStartTests.Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit  #itemMainText");
+                AndroidGwStartTests.Shows(host, output, "tap Edit", "Anna Berger  #itemMainText", "by read  #permissionsCaption.3", "Ben Keller  #itemMainText.3");
+                AndroidGwStartTests.Shows(host, output, "tap form_edit_PermissionOwnersListByRight_add", "Ben Keller  #itemMainText.7", "[ ] #selected.3");
+                AndroidGwStartTests.Shows(host, output, "tap #selected.3", "[x] #selected.3");
+                AndroidGwStartTests.Shows(host, output, "tap Dialog OK button", "Ben Keller  #itemMainText.2");
+                AndroidGwStartTests.Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                AndroidGwStartTests.Shows(host, output, "tap Save", "Offer meeting Hoffmann  #fieldWidgetValue");
+                AndroidGwStartTests.Shows(host, output, "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000003", "Workshop planning  #fieldWidgetValue");
+                AndroidGwStartTests.Shows(host, output, Offer, "Offer meeting Hoffmann  #fieldWidgetValue");
+                AndroidGwStartTests.Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit  #itemMainText");
+                AndroidGwStartTests.Shows(host, output, "tap Edit", "Anna Berger  #itemMainText", "Ben Keller  #itemMainText.2");
+                Assert.DoesNotContain("by read", output.ToString().Substring(output.ToString().LastIndexOf("> tap Edit")));
+            }
+            finally
+            {
+                host.Kill();
+                System.IO.Directory.Delete(data, true);
+            }
+        }
+    }
 }
