@@ -128,6 +128,33 @@ namespace DorvaLin.Tests
             }
         }
 
+        /// <summary>The settings switch on the cockpit's phone call section (only the open ones) and job section; the cockpit then
+        /// lists today's open phone call and tasks (on its own replacement, whose seed records no other test changes).</summary>
+        [Fact]
+        public async Task TheCockpitShowsTheSectionsSwitchedOnInTheSettings()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-records-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Settings", Strings.CockpitPhoneCallSectionCaption + "  #theText.2", "[ ] #theSwitch.2", Strings.CockpitJobSectionCaption + "  #theText.3");
+                Shows(host, output, "tap #theSwitch.2", "[x] #theSwitch.2");
+                Shows(host, output, "tap #theSwitch.3", "[x] #theSwitch.3");
+                Shows(host, output, "tap #theSwitch.4", "[x] #theSwitch.4");
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", Strings.InAppCockpitName);
+                Shows(host, output, "tap " + Strings.InAppCockpitName, "Team meeting", "Call Tobias Schulz", "Check crane offer");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
         /// <summary>A term typed into the smart search lists the records the replacement's search finds.</summary>
         [Fact]
         public void TheSmartSearchListsTheRecordsATermFinds()
