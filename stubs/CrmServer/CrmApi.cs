@@ -799,6 +799,11 @@ namespace CrmServer
                     case "dossier" when call.Method == "POST":
                         await CreateLinkAsync(call, record);
                         return;
+                    case "convert" when call.Method == "POST" && objectType == "GWSLLEAD":
+                        // A lead becomes an opportunity of its subject (the client then marks the lead converted); the answer names the new record.
+                        var opportunity = _store.Create("GWOPPORTUNITY", new JsonObject { ["KEYWORD"] = record.Fields["KEYWORD"]?.DeepClone(), ["OWNERNAME"] = call.User.Fields["DISPLAYNAME"]?.DeepClone() });
+                        await WriteJsonAsync(call, new JsonObject { ["gguid"] = opportunity.Guid, ["type"] = opportunity.ObjectType });
+                        return;
                     case "journal" when call.Method == "GET":
                         var size = int.TryParse(call.Query("page-size"), out var pageSize) ? pageSize : 100;
                         var skip = ((int.TryParse(call.Query("page"), out var page) ? page : 1) - 1) * size;
