@@ -1,5 +1,12 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
+using DorvaLin.Core.Base.Resource.Strings;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
 
@@ -34,6 +41,34 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap Opportunity position edit apply", "Safety harness  #opportunityPositionCaption.2", "1,540.00 EUR  #opportunityPositionsListSumAmount");
                 Shows(host, output, "tap NavigationBarButton_NavigateBack", "Site crane rental  #itemMainText");
                 Shows(host, output, "tap Site crane rental", "Safety harness  #opportunityPositionCaption.2", "1,540.00 EUR  #opportunityPositionsListSumAmount");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
+        /// A lead's "Convert into opportunity" (issue 29, job 1) opens the new opportunity, made on the server from the lead,
+        /// in its edit form, and the lead is marked converted. It changes records, so it runs on its own server.
+        /// </summary>
+        [Fact]
+        public async Task ALeadIsConvertedIntoAnOpportunity()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-lead-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Leads", "Solar roof for depot  #itemMainText");
+                Shows(host, output, "tap Solar roof for depot", Strings.LeadStatusSuggestionValueNew + "  #fieldWidgetValue.2");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Convert into opportunity");
+                Shows(host, output, "tap Convert into opportunity", "Opportunities  #navigationBarTitle", "Solar roof for depot  #ValueLabel");
+                Shows(host, output, "tap NavigationBarButton_NavigateBack", Strings.LeadStatusSuggestionValueConverted + "  #fieldWidgetValue.2");
             }
             finally
             {
