@@ -992,7 +992,12 @@ namespace CrmServer
                     return;
                 }
             }
-            var fields = FieldsOf(await ReadJsonAsync(call));
+            // The client sends the fields it changed; the others are the original's.
+            var fields = (JsonObject)duplicate.Source.Fields.DeepClone();
+            foreach (var pair in FieldsOf(await ReadJsonAsync(call)).ToList())
+            {
+                fields[pair.Key] = pair.Value?.DeepClone();
+            }
             fields["GGUID"] = guid;
             var record = _store.Create(objectType, fields);
             foreach (var link in duplicate.Links ? _store.Links(duplicate.Source.ObjectType, duplicate.Source.Guid) : new List<CrmLink>())
