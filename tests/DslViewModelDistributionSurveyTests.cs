@@ -69,6 +69,39 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
+        /// The event form's new registration opens the registration form linked to the event; its Save stores the
+        /// registration on the server, and the event lists it. Its own server: it adds a record.
+        /// </summary>
+        [Fact]
+        public async Task AnEventRegistersAnAddress()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-register-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Events", "Customer day  #itemMainText");
+                Shows(host, output, "tap Customer day");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New registration");
+                Shows(host, output, "tap New registration", "Customer day  #ValueLabel");
+                Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
+                Shows(host, output, "type #Value Schulz");
+                Shows(host, output, "tap #ValueLabelContainer.2", "Schulz  #ValueLabel");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", "Schulz  #fieldWidgetValue");
+                Shows(host, output, "back", "Hoffmann  #itemMainText", "Schulz  #itemMainText.2");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
         /// A new questionnaire's edit form offers its survey: the survey form shows the template's page (the link the
         /// server gave the questionnaire), and its Save hands the page the save script. Its own server: it adds a record.
         /// </summary>
