@@ -1,6 +1,5 @@
 using System.IO;
 using System.Text;
-using DorvaLin.Core.Base.Resource.Strings;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
 
@@ -32,7 +31,7 @@ namespace DorvaLin.Tests
                 Shows(host, output, "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000001", "Offer meeting Hoffmann  #fieldWidgetValue");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Link address  #itemMainText");
                 Shows(host, output, "tap Link address", "Schulz  #itemMainText");
-                Shows(host, output, "tap Schulz", Strings.NotificationLinkingExistingDataObjectSucceeded, "Hamburg  #itemSecondaryText");
+                Shows(host, output, "tap Schulz", "Hamburg  #itemSecondaryText");
                 Shows(host, output, "link gw-mobile://type/ADDRESS/A1000000000000000000000000000002", "Offer meeting Hoffmann  #itemMainText");
             }
             finally

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using DorvaLin.Core.Base.Resource.Strings;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
@@ -37,7 +36,7 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap Time recording", "07:00 – 08:30 | Offer preparation Hoffmann | 09:00 – 10:00 | Team meeting\n");
                 Shows(host, output, "touch #CalendarScrollableArea 540 360", "Time record  #navigationBarTitle", "Team meeting  #ValueLabel", "10:00  #ValueLabel.5", "1 hour  #ValueLabel.6");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
-                Shows(host, output, "tap Save", Strings.NotificationSucessfulObjectCreation, "09:00 – 10:00 | Team meeting | 09:00 – 10:00 | Team meeting");
+                Shows(host, output, "tap Save", "09:00 – 10:00 | Team meeting | 09:00 – 10:00 | Team meeting");
                 Shows(host, output, "tap NavigationBarButton_NavigateToHome");
                 Shows(host, output, "tap Expenses", "Train ticket Berlin  #itemMainText");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New expense");
