@@ -284,5 +284,47 @@ namespace DorvaLin.Tests
                 Directory.Delete(data, true);
             }
         }
+
+        /// <summary>
+        /// The task list's menu offers a new ticket: its form refuses the empty mandatory subject and, with one, saves
+        /// a task of the server's ticket type (the Troubleticket setting), which the list shows when it opens again.
+        /// </summary>
+        [Fact]
+        public async Task ANewTicketNeedsItsSubjectAndIsCreatedOnTheServer()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Tasks", "Check crane offer  #itemMainText");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New ticket");
+                Shows(host, output, "tap New ticket", "Subject  #CaptionWatermark");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", "-- dialog: " + Strings.ErrorTitle, Strings.ErrorMessageHasValidationIssues);
+                Shows(host, output, "tap " + Strings.DialogOkButtonText);
+                Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
+                Shows(host, output, "type #Value Printer jams");
+                Shows(host, output, "tap #ValueLabelContainer.2", "Printer jams  #ValueLabel");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", Strings.NotificationSucessfulObjectCreation);
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Tasks  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Tasks", "Printer jams  #itemMainText");
+
+                using var client = new System.Net.Http.HttpClient { BaseAddress = address };
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("anna:anna-secret")));
+                var tasks = System.Text.Json.Nodes.JsonNode.Parse(await client.GetStringAsync("genesisrest.svc/v6.0/type/TASK/list")).AsArray();
+                var ticket = tasks.Single(task => (string)task["fields"]["KEYWORD"] == "Printer jams");
+                Assert.Equal("Ticket", (string)ticket["fields"]["GWSTYPE"]);
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
     }
 }
