@@ -103,10 +103,12 @@ namespace DorvaLin.Tests
 
         /// <summary>
         /// A new questionnaire's edit form offers its survey: the survey form shows the template's page (the link the
-        /// server gave the questionnaire), and its Save hands the page the save script. Its own server: it adds a record.
+        /// server gave the questionnaire), and its Save hands the page the save script, whose click sends the page's form
+        /// (played with fetch: no script runs in the stand-in's web views); the survey opened again shows the saved answer.
+        /// Its own server: it adds a record.
         /// </summary>
         [Fact]
-        public async Task AQuestionnaireOpensItsSurveyForm()
+        public async Task AQuestionnairesSurveyIsFilledInAndSaved()
         {
             await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
             await server.StartAsync();
@@ -123,8 +125,12 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap Customer satisfaction", "Customer satisfaction  #fieldWidgetValue");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit  #itemMainText");
                 Shows(host, output, "tap Edit", "Fill in the survey  #SurveyActionGroupTitle");
-                Shows(host, output, "tap Fill in the survey", "/survey/B7000000000000000000000000000001  (loaded: 200", "Survey: Customer satisfaction", "Save survey");
+                Shows(host, output, "tap Fill in the survey", "/survey/B7000000000000000000000000000001/", "(loaded: 200", "Survey: Customer satisfaction", "Save survey");
                 Shows(host, output, "tap Save survey", "script: if (document.activeElement) document.activeElement.blur();");
+                Shows(host, output, "fetch ?answer=Very satisfied", "= 200 ", "class=\"qProgressDlg\"><div class=\"gwt-Label\">Saved");
+                Shows(host, output, "back", "Fill in the survey  #SurveyActionGroupTitle");
+                Shows(host, output, "tap Fill in the survey", "Survey: Customer satisfaction");
+                Shows(host, output, "fetch ?", "<input name=\"answer\" value=\"Very satisfied\">");
             }
             finally
             {

@@ -311,7 +311,7 @@ namespace DorvaLin.AndroidHost
         public string CallPage(string target, string argumentsJson)
         {
             var parts = target.Split('.', 2);
-            var web = OnMain(() => Current?.ContentView is View root ? WebViews(root).FirstOrDefault(w => w.JavascriptInterfaces.ContainsKey(parts[0])) : null);
+            var web = OnMain(() => Roots().Reverse().SelectMany(WebViews).FirstOrDefault(w => w.JavascriptInterfaces.ContainsKey(parts[0])));
             if (web == null || parts.Length < 2)
             {
                 return null;
@@ -331,7 +331,7 @@ namespace DorvaLin.AndroidHost
         /// </summary>
         public string FetchPage(string path)
         {
-            var web = OnMain(() => Current?.ContentView is View root ? WebViews(root).FirstOrDefault(w => w.Url?.StartsWith("http") == true) : null);
+            var web = OnMain(() => Roots().Reverse().SelectMany(WebViews).FirstOrDefault(w => w.Url?.StartsWith("http") == true));
             if (web == null)
             {
                 return null;

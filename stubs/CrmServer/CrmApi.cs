@@ -22,6 +22,7 @@ namespace CrmServer
         private readonly CrmStore _store;
         private readonly Dictionary<string, (CrmRecord Source, bool Links)> _duplicates = new Dictionary<string, (CrmRecord Source, bool Links)>();
         private readonly Dictionary<string, string> _mapCenters = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> _surveyAnswers = new Dictionary<string, string>();
 
         public CrmApi(CrmStore store)
         {
@@ -76,8 +77,9 @@ namespace CrmServer
             };
 
             // The database list is asked for before login, without credentials; a map session's page is opened by
-            // its session id, a survey's page by its template's (the web view holds no credentials).
-            if (!call.Is("databases") && !(call.Is("geodata", "session", "*", "map") && call.Method == "GET") && !(call.Is("survey", "*") && call.Method == "GET"))
+            // its session id, a survey's page by its template's and questionnaire's (the web view holds no credentials).
+            if (!call.Is("databases") && !(call.Is("geodata", "session", "*", "map") && call.Method == "GET")
+                && !((call.Is("survey", "*") || call.Is("survey", "*", "*") && !call.Is("survey", "allowedSurveyTemplate", "list")) && call.Method == "GET"))
             {
                 call.User = Authenticate(context.Request);
                 if (call.User == null)
@@ -199,7 +201,7 @@ namespace CrmServer
                 case "survey" when call.Is("survey", "allowedSurveyTemplate", "list"):
                     await SurveyTemplatesAsync(call);
                     return;
-                case "survey" when call.Is("survey", "*"):
+                case "survey" when call.Is("survey", "*") || call.Is("survey", "*", "*"):
                     await SurveyPageAsync(call);
                     return;
                 case "geodata" when call.Rest.Length >= 2 && string.Equals(call.Rest[1], "session", StringComparison.OrdinalIgnoreCase):
@@ -1269,30 +1271,48 @@ namespace CrmServer
         }
 
         /// <summary>
-        /// A new questionnaire's online link: the page of its template's survey form.
+        /// A new questionnaire's online link: the page of its template's survey form for this questionnaire (its GGUID is
+        /// given here, which the store keeps).
         /// </summary>
         private static void SurveyLink(Call call, string objectType, JsonObject fields)
         {
             if (objectType == "GWQUESTIONAIRE" && fields["MASTERCOPYGUID"] != null)
             {
-                fields["GWONLINELINKWEB"] = call.BaseUrl + "survey/" + fields["MASTERCOPYGUID"];
+                if (string.IsNullOrEmpty(fields["GGUID"]?.ToString()))
+                {
+                    fields["GGUID"] = CrmStore.NewGuid();
+                }
+                fields["GWONLINELINKWEB"] = call.BaseUrl + "survey/" + fields["MASTERCOPYGUID"] + "/" + fields["GGUID"];
             }
         }
 
         /// <summary>
-        /// A survey template's form page (survey/TEMPLATE): its name, a question and the save button (qBtnSave) the app presses.
+        /// A survey template's form page (survey/TEMPLATE[/QUESTIONNAIRE]): its name, a question and the save button (qBtnSave)
+        /// the app presses. The form is sent to the questionnaire's page (?answer=...), which keeps the answer, shows it from
+        /// then on and reports the save in its progress dialog (qProgressDlg), as the app reads it.
         /// </summary>
         private async Task SurveyPageAsync(Call call)
         {
             var template = (_store.Seed["surveyTemplates"]?.AsArray().ToArray() ?? new JsonNode[0]).FirstOrDefault(item => (string)item["fields"]["GGUID"] == call.Rest[1]);
-            if (template == null || call.Method != "GET")
+            var questionnaire = call.Rest.Length > 2 ? _store.Get("GWQUESTIONAIRE", call.Rest[2]) : null;
+            if (template == null || call.Method != "GET" || call.Rest.Length > 2 && questionnaire == null)
             {
                 NotFound(call);
                 return;
             }
+            var answer = call.Context.Request.Query["answer"].ToString();
+            var saved = questionnaire != null && call.Context.Request.Query.ContainsKey("answer");
+            if (saved)
+            {
+                _surveyAnswers[questionnaire.Guid] = answer;
+            }
+            answer = questionnaire == null ? string.Empty : _surveyAnswers.GetValueOrDefault(questionnaire.Guid, string.Empty);
             call.Context.Response.ContentType = "text/html; charset=utf-8";
             await call.Context.Response.WriteAsync("<html><head><title>Survey: " + WebUtility.HtmlEncode((string)template["fields"]["KEYWORD"]) + "</title></head><body>"
-                + "<form><p>" + WebUtility.HtmlEncode((string)template["question"]) + " <input name=\"answer\"></p><button class=\"qBtnSave\">Save</button></form></body></html>");
+                + "<form><p>" + WebUtility.HtmlEncode((string)template["question"]) + " <input name=\"answer\" value=\"" + WebUtility.HtmlEncode(answer) + "\"></p>"
+                + "<button class=\"qBtnSave\">Save</button></form>"
+                + (saved ? "<div class=\"qProgressDlg\"><div class=\"gwt-Label\">Saved</div><button class=\"gwt-Button\">Close</button></div>" : string.Empty)
+                + "</body></html>");
         }
 
         /// <summary>
