@@ -238,7 +238,8 @@ namespace DorvaLin.Tests
     }
 
     /// <summary>
-    /// Behind the licence check, on its own replacement: the edit form lists the appointment's owners under their rights; Ben,
+    /// Behind the licence check, on its own replacement: the record opened from its link lists the appointment's owners (as a
+    /// record form, in the content style that the owners list's read view is for); the edit form lists them under their rights; Ben,
     /// chosen under full access in the selector, moves there, and the record saved and opened again shows him there.
     /// </summary>
     public class DslViewModelPermissionRightsTests
@@ -256,7 +257,7 @@ namespace DorvaLin.Tests
             using var host = BehindLicence.Start(address, data, output);
             try
             {
-                AndroidGwStartTests.Shows(host, output, Offer, "Offer meeting Hoffmann");
+                AndroidGwStartTests.Shows(host, output, Offer, "Offer meeting Hoffmann", "Anna Berger  #itemMainText.3", "Ben Keller  #itemMainText.4");
                 AndroidGwStartTests.Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit  #itemMainText");
                 AndroidGwStartTests.Shows(host, output, "tap Edit", "Anna Berger  #itemMainText", "by read  #permissionsCaption.3", "Ben Keller  #itemMainText.3");
                 AndroidGwStartTests.Shows(host, output, "tap form_edit_PermissionOwnersListByRight_add", "Ben Keller  #itemMainText.7", "[ ] #selected.3");

@@ -24,7 +24,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
 			{
 				formViewModel.Style = formViewModel.Parameters.Style.Value;
 			}
-			else if (formViewModel.IsRecordForm() || IsContentFormId(formViewModel.Definition?.Id) || IsContentRootWidget(formViewModel.RootWidget))
+			// A record opened with its list (OpenRecordWithList, as links, searches and dossiers open one) is a record form too.
+			else if (formViewModel.IsRecordForm() || formViewModel.SourceIntent?.Id == "smartdesign.base.OpenRecordWithList" || IsContentFormId(formViewModel.Definition?.Id) || IsContentRootWidget(formViewModel.RootWidget))
 			{
 				// Forms matching none of the conditions keep whatever style they already had.
 				formViewModel.Style = FormStyle.Content;
