@@ -202,25 +202,23 @@ namespace DorvaLin.Tests
 
     /// <summary>
     /// Behind the licence check: an appointment that invites anna shows its permissions widget with the invitation's
-    /// answers; accepting saves it, so the record opened again asks no more.
+    /// answers; accepting saves it, so the record opened again asks no more. It changes the appointment, so it runs on its own
+    /// CRM server replacement.
     /// </summary>
-    public class DslViewModelPermissionInvitationTests : IClassFixture<CrmServerFixture>
+    public class DslViewModelPermissionInvitationTests
     {
-        private readonly CrmServerFixture _server;
-
-        public DslViewModelPermissionInvitationTests(CrmServerFixture server)
-        {
-            _server = server;
-        }
-
         [Fact]
-        public void AnInvitationIsAnsweredAndSaved()
+        public async Task AnInvitationIsAnsweredAndSaved()
         {
             const string Workshop = "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000003";
             var accept = DorvaLin.Core.Base.Resource.Strings.Strings.PermissionInvitationStatusAcceptedListTitle;
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new System.Uri(Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<Microsoft.AspNetCore.Hosting.Server.IServer>(server.Services)
+                .Features.Get<Microsoft.AspNetCore.Hosting.Server.Features.IServerAddressesFeature>().Addresses.First());
             var data = System.IO.Directory.CreateTempSubdirectory("gw-permissions-").FullName;
             var output = new System.Text.StringBuilder();
-            using var host = BehindLicence.Start(_server, data, output);
+            using var host = BehindLicence.Start(address, data, output);
             try
             {
                 AndroidGwStartTests.Shows(host, output, Workshop, "Workshop planning", "#permissionsCaption", "[button ] " + accept);

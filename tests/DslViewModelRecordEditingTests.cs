@@ -15,25 +15,22 @@ namespace DorvaLin.Tests
     /// <summary>
     /// Creating and editing records behind the licence check (issue 28, jobs 5 to 9).
     /// </summary>
-    public class DslViewModelRecordEditingTests : IClassFixture<CrmServerFixture>
+    public class DslViewModelRecordEditingTests
     {
-        private readonly CrmServerFixture _server;
-
-        public DslViewModelRecordEditingTests(CrmServerFixture server)
-        {
-            _server = server;
-        }
-
         /// <summary>
         /// The task list's new command opens a new task's form; its save refuses the empty mandatory subject and, with
-        /// one, creates the task on the server, which the list shows when it is opened again.
+        /// one, creates the task on the server, which the list shows when it is opened again. It creates a task, so it runs on
+        /// its own CRM server replacement.
         /// </summary>
         [Fact]
-        public void ANewTaskNeedsItsSubjectAndIsCreatedOnTheServer()
+        public async Task ANewTaskNeedsItsSubjectAndIsCreatedOnTheServer()
         {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
             var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
             var output = new StringBuilder();
-            using var host = BehindLicence.Start(_server, data, output);
+            using var host = BehindLicence.Start(address, data, output);
             try
             {
                 Shows(host, output, "tap Tasks", "Call back Mira Wagner");
@@ -59,14 +56,17 @@ namespace DorvaLin.Tests
 
         /// <summary>
         /// The address list's new company command opens a company's form; its save creates the company on the server,
-        /// which the list shows when it is opened again.
+        /// which the list shows when it is opened again. It creates a company, so it runs on its own CRM server replacement.
         /// </summary>
         [Fact]
-        public void ANewCompanyIsCreatedOnTheServer()
+        public async Task ANewCompanyIsCreatedOnTheServer()
         {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
             var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
             var output = new StringBuilder();
-            using var host = BehindLicence.Start(_server, data, output);
+            using var host = BehindLicence.Start(address, data, output);
             try
             {
                 Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
@@ -89,14 +89,17 @@ namespace DorvaLin.Tests
 
         /// <summary>
         /// The address form's delete (edit mode) asks its question and, confirmed, deletes the address on the server: the
-        /// list, opened again, no longer shows it.
+        /// list, opened again, no longer shows it. It deletes Wagner, so it runs on its own CRM server replacement.
         /// </summary>
         [Fact]
-        public void DeletingAnAddressAsksAndRemovesItFromTheServer()
+        public async Task DeletingAnAddressAsksAndRemovesItFromTheServer()
         {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
             var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
             var output = new StringBuilder();
-            using var host = BehindLicence.Start(_server, data, output);
+            using var host = BehindLicence.Start(address, data, output);
             try
             {
                 Shows(host, output, "tap Addresses", "Wagner  #itemMainText");
