@@ -5,8 +5,10 @@ namespace DorvaLin.Core.Storage.OpenSync
 {
     /// <summary>
     /// The object types the OpenSync database handles: records of the editable types are stored
-    /// and changed offline, the read-only types are stored with their files (documents, e-mails)
-    /// or for the sales lists (products, articles), and views are stored for addresses.
+    /// and changed offline (a document too: one created offline waits with its file in the pending
+    /// uploads, see AvailabilitySet.ArchiveDocumentCreationAvailable), the read-only types are stored
+    /// with their files (e-mails) or for the sales lists (products, articles), and views are stored
+    /// for addresses.
     /// </summary>
     public class OpenSyncConfiguration : IOpenSyncConfiguration
     {
@@ -15,12 +17,12 @@ namespace DorvaLin.Core.Storage.OpenSync
             ObjectTypeNames.Address,
             ObjectTypeNames.Appointment,
             ObjectTypeNames.Opportunity,
-            ObjectTypeNames.OpportunityPosition
+            ObjectTypeNames.OpportunityPosition,
+            ObjectTypeNames.Document
         };
 
         private static readonly HashSet<ObjectTypeName> ReadOnlyObjectTypeNames = new HashSet<ObjectTypeName>
         {
-            ObjectTypeNames.Document,
             ObjectTypeNames.EMail,
             ObjectTypeNames.Product,
             ObjectTypeNames.Article

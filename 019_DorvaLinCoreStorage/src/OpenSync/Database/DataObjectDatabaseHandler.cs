@@ -108,6 +108,8 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
         {
             // adopt new global unique id for data creation
             dataObject.SetField(FieldNames.Gguid, gguid.ToString());
+            // a record being saved reads its GGUID from its original, which takes the id only through SetGuid
+            (dataObject as SavingDataObject)?.SetGuid(gguid);
             var openSyncDataObject = _dataObjectUtil.CreateOpenSyncDataObject(dataObject);
             openSyncDataObject.ChangeType = SyncOperationType.Create;
             openSyncDataObject.ChangeDelta = EntityJsonConverter.Serialize<IDataObject>(dataObject, contractResolver);

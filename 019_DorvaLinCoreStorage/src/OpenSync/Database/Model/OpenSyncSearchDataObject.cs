@@ -18,9 +18,9 @@ namespace DorvaLin.Core.Storage.OpenSync.Database.Model
 
         public OpenSyncSearchDataObject(IDataObject dataObject, IEnumerable<FieldName> searchFields)
         {
-            // Values are joined with spaces in the given field order; Fields indexing decides what
-            // happens when a field is absent.
-            string fields = string.Join(" ", searchFields.Select(searchField => dataObject.Fields[searchField]));
+            // Values are joined with spaces in the given field order; an absent field (a record made
+            // on the device has only the fields set on it) counts as empty.
+            string fields = string.Join(" ", searchFields.Select(searchField => dataObject.GetField(searchField)));
             // The Id is GGUID, then an underscore, then the type name. Guid and ObjectTypeName
             // split it on '_', so they assume neither part holds an underscore.
             Id = $"{dataObject.GGUID}_{dataObject.ObjectTypeName}";
