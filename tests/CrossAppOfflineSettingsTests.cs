@@ -76,5 +76,43 @@ namespace DorvaLin.Tests
                 Directory.Delete(data, true);
             }
         }
+
+        /// <summary>
+        /// The address views list (the seed's "Address views" app) ends with the favourites entry while offline is on;
+        /// it lists the records marked offline, here Hoffmann and not Schulz.
+        /// </summary>
+        [Fact]
+        public void TheFavouritesViewListsTheRecordsMarkedOffline()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-offline-settings-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Settings", "[ ] #settingsOfflineSwitch");
+                Shows(host, output, "tap #settingsOfflineSwitch", "[ ] #settingsDossierSyncSwitch");
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
+                Shows(host, output, "longtap Hoffmann", Strings.RadialMenuToggleOffline + "  #radialmenu_text");
+                Shows(host, output, "tap " + Strings.RadialMenuToggleOffline, Strings.NotificationMarkAsFavourite);
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Address views  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Address views", Strings.FavoritesViewText + "  #itemMainText");
+                int from;
+                lock (output)
+                {
+                    from = output.Length;
+                }
+                Shows(host, output, "tap " + Strings.FavoritesViewText, "Hoffmann  #itemMainText");
+                lock (output)
+                {
+                    Assert.DoesNotContain("Schulz", output.ToString(from, output.Length - from));
+                }
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
     }
 }
