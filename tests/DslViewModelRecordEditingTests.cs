@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Resource.Strings;
@@ -144,6 +146,40 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap Deactivate", Strings.NotificationRecordSaved);
                 Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId");
                 Shows(host, output, "tap Addresses", "Schulz  #itemMainText.2  (struck through)");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
+        /// The address form's Assign company (edit mode) opens the company search; the company chosen there is saved as
+        /// the contact's primary organisation (on the test's own server: it changes Wagner).
+        /// </summary>
+        [Fact]
+        public async Task AssigningACompanySavesItAsTheContactsPrimaryOrganisation()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Wagner  #itemMainText.3");
+                Shows(host, output, "tap Wagner", "Mira  #fieldWidgetValue.2");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
+                Shows(host, output, "tap Edit", "Mira  #ValueLabel.2");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Assign company  #itemMainText");
+                Shows(host, output, "tap Assign company", "Assign company  #navigationBarTitle", "Schulz  #itemMainText.2");
+                Shows(host, output, "tap Schulz", "Mira  #ValueLabel.2");
+                using var client = new HttpClient();
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("anna:anna-secret")));
+                var wagner = await client.GetStringAsync(new Uri(address, "genesisrest.svc/v6.0/type/ADDRESS/A1000000000000000000000000000003"));
+                Assert.Contains("\"PRIMARYORGANISATION\":\"A1000000000000000000000000000002\"", wagner);
             }
             finally
             {
