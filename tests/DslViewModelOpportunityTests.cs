@@ -50,6 +50,40 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
+        /// With offline on and the server stopped, a product from the catalogue is added as a position of the synced
+        /// opportunity: the price recalculation falls back to the local calculators and the position is stored locally.
+        /// </summary>
+        [Fact]
+        public async Task OfflineAProductFromTheCatalogIsAddedAndTheTotalComputedLocally()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-opportunity-offline-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Settings", "[ ] #settingsOfflineSwitch");
+                Shows(host, output, "tap #settingsOfflineSwitch", $"{Strings.SettingsLastSyncText}: {Strings.Today}");
+                await server.StopAsync();
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Opportunities  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Opportunities", "Site crane rental  #itemMainText");
+                Shows(host, output, "tap Site crane rental", "1,500.00 EUR  #opportunityPositionsListSumAmount");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Product catalog");
+                Shows(host, output, "tap Product catalog", "#productCatalogAddButton.3");
+                Shows(host, output, "tap #productCatalogAddButton.2");
+                Shows(host, output, "tap Opportunity position edit apply", "Safety harness  #opportunityPositionCaption.2", "1,540.00 EUR  #opportunityPositionsListSumAmount");
+                Assert.DoesNotContain(Strings.ErrorMessageSaveFailed, output.ToString());
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
         /// A lead's "Convert into opportunity" (issue 29, job 1) opens the new opportunity, made on the server from the lead,
         /// in its edit form, and the lead is marked converted. It changes records, so it runs on its own server.
         /// </summary>

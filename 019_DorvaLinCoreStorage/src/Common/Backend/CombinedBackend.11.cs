@@ -119,6 +119,11 @@ namespace DorvaLin.Core.Storage.Common.Backend
         }
 
         #region Dependent objects
+        public override Task SaveDependentDataObjects(ObjectTypeName parentObjectTypeName, GUID parentGuid, string parentETag, ObjectTypeName dependentDataObjectTypeName, IDataObjectList dependentObjects, CancellationToken? cancellationToken = null)
+        {
+            return SaveDependentDataObjectsWithAnyParentCheckAsync(parentObjectTypeName, parentGuid, parentETag, dependentDataObjectTypeName, dependentObjects, cancellationToken);
+        }
+
         /// <summary>
         /// Saves a list of dependent data objects with implicit preceding check whether the parent object has been changed remotely since last sync. If this is the case a conflict resolution will be performed. 
         /// </summary>
