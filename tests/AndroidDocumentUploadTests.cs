@@ -104,6 +104,7 @@ namespace DorvaLin.Tests
                 }
                 while (document == null && DateTime.UtcNow < end);
                 Assert.NotNull(document);
+                Assert.Equal("ARCHIVE", (string)document["fields"]["TYPE"]);
                 var guid = (string)document["fields"]["GGUID"];
                 Assert.Equal(File.ReadAllBytes(photo), await client.GetByteArrayAsync($"genesisrest.svc/v6.0/type/DOCUMENT/{guid}/file"));
                 Assert.Contains(guid, await client.GetStringAsync("genesisrest.svc/v6.0/type/ADDRESS/A1000000000000000000000000000001/link/list"));

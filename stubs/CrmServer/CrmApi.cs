@@ -1246,8 +1246,6 @@ namespace CrmServer
                 fields["FILEEXTENSION"] = extension;
                 fields["GWFILETYPE"] = extension;
             }
-            // An uploaded file makes an archive document.
-            fields["TYPE"] = "ARCHIVE";
             var record = _store.Create(objectType, fields);
             _store.SetFile(record, content, call.Context.Request.ContentType ?? "application/octet-stream");
 

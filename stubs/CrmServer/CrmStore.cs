@@ -384,6 +384,8 @@ namespace CrmServer
                 record.File = content;
                 record.FileContentType = contentType;
                 record.Fields["FILESIZE"] = content.Length;
+                // A stored file makes an archive document (the client keeps TYPE read-only when it uploads the file after the record).
+                record.Fields["TYPE"] = "ARCHIVE";
                 record.Version++;
                 Journal(record, "Update");
             }
