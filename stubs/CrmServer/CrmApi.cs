@@ -204,6 +204,10 @@ namespace CrmServer
                 case "survey" when call.Is("survey", "*") || call.Is("survey", "*", "*"):
                     await SurveyPageAsync(call);
                     return;
+                case "view" when call.Is("view", "calendar", "list") && call.Method == "GET":
+                    // The user's saved calendar views (the seed's "calendarViews" under the user's name).
+                    await WriteJsonAsync(call, _store.Seed["calendarViews"]?[call.User.Name]?.DeepClone() ?? new JsonArray());
+                    return;
                 case "geodata" when call.Rest.Length >= 2 && string.Equals(call.Rest[1], "session", StringComparison.OrdinalIgnoreCase):
                     await MapSessionAsync(call);
                     return;
