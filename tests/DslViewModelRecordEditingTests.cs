@@ -158,6 +158,45 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
+        /// The address form's tag block (edit mode) opens the tag picker; the tag chosen there is saved on the server
+        /// and shown on the address when it is opened again (on the test's own server: it tags Wagner).
+        /// </summary>
+        [Fact]
+        public async Task ATagChosenOnTheAddressFormIsSavedAndShown()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Wagner  #itemMainText.3");
+                Shows(host, output, "tap Wagner", "Mira  #fieldWidgetValue.2");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
+                Shows(host, output, "tap Edit", "Mira  #ValueLabel.2");
+                Shows(host, output, "tap [TagsEditView]", "Customer  #itemMainText", "Partner  #itemMainText.2");
+                Shows(host, output, "tap Customer", "Customer  #itemMainText");
+                Shows(host, output, "tap Dialog OK button", "Mira  #ValueLabel.2");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", "Mira  #fieldWidgetValue.2");
+                using var client = new HttpClient();
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("anna:anna-secret")));
+                var tags = await client.GetStringAsync(new Uri(address, "genesisrest.svc/v7.0/type/ADDRESS/A1000000000000000000000000000003/tags"));
+                Assert.Contains("\"value\":\"Customer\"", tags);
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Addresses", "Wagner  #itemMainText.3");
+                Shows(host, output, "tap Wagner", "[BindableRenderableView] Customer");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
         /// The address form's Assign company (edit mode) opens the company search; the company chosen there is saved as
         /// the contact's primary organisation (on the test's own server: it changes Wagner).
         /// </summary>

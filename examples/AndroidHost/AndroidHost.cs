@@ -527,6 +527,11 @@ namespace DorvaLin.AndroidHost
             var parts = id.TrimStart('#').Split('.');
             var number = _idNames.FirstOrDefault(p => p.Value == parts[0]).Key;
             var nth = parts.Length > 1 && int.TryParse(parts[1], out var n) ? n : 1;
+            // A view shown as [Class] (without id or text) is found by its class.
+            if (parts[0].StartsWith("[") && parts[0].EndsWith("]"))
+            {
+                return OnMain(() => Roots().SelectMany(root => OfClass(root, parts[0].Trim('[', ']'))).Skip(nth - 1).FirstOrDefault());
+            }
             return number != 0
                 ? OnMain(() => Roots().SelectMany(root => WithId(root, number)).Skip(nth - 1).FirstOrDefault())
                 : OnMain(() => Dialog.Showing.OfType<AlertDialog>().Reverse().SelectMany(DialogButtons).FirstOrDefault(button => button.Text == id)
@@ -544,6 +549,11 @@ namespace DorvaLin.AndroidHost
             view.Visibility != ViewStates.Visible ? Enumerable.Empty<View>()
             : (view.Id == id ? new[] { view } : Enumerable.Empty<View>())
                 .Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => WithId(group.GetChildAt(i), id)) : Enumerable.Empty<View>());
+
+        static IEnumerable<View> OfClass(View view, string name) =>
+            view.Visibility != ViewStates.Visible ? Enumerable.Empty<View>()
+            : (view.GetType().Name == name ? new[] { view } : Enumerable.Empty<View>())
+                .Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => OfClass(group.GetChildAt(i), name)) : Enumerable.Empty<View>());
 
         // A view without an id (such as a button the app builds in code) is found by the text it shows.
         static View FindByText(View view, string text) =>

@@ -171,8 +171,10 @@ namespace CrmServer
                     return;
                 case "group" when call.Is("group", "full"):
                 case "resource" when call.Is("resource", "full"):
-                case "tags" when call.Is("tags", "list") || call.Is("tags"):
                     await WriteJsonAsync(call, new JsonArray());
+                    return;
+                case "tags" when call.Is("tags", "list") || call.Is("tags"):
+                    await TagsAsync(call);
                     return;
                 case "metadata":
                     await MetadataAsync(call);
@@ -686,6 +688,38 @@ namespace CrmServer
 
         #region Records, links and documents
 
+        // tags/list: the user tags there are (the seed's and those assigned to records); tags: the user tags as smart tags,
+        // those containing the value searched for.
+        private async Task TagsAsync(Call call)
+        {
+            List<string> tags;
+            lock (_store.Lock)
+            {
+                tags = ((_store.Seed["userTags"] as JsonArray) ?? new JsonArray()).Select(tag => (string)tag)
+                    .Concat(_store.All(null).SelectMany(record => record.UserTags)).Distinct().ToList();
+            }
+            if (call.Is("tags", "list"))
+            {
+                await WriteJsonAsync(call, new JsonArray(tags.Select(tag => (JsonNode)tag).ToArray()));
+                return;
+            }
+            var value = call.Query("value") ?? call.Query("any") ?? "";
+            var type = call.Query("type");
+            await WriteJsonAsync(call, SmartTags(type == null || type == "user"
+                ? tags.Where(tag => tag.Contains(value, StringComparison.OrdinalIgnoreCase)).ToList() : new List<string>()));
+        }
+
+        private List<string> UserTagsOf(CrmRecord record)
+        {
+            lock (_store.Lock)
+            {
+                return record.UserTags.ToList();
+            }
+        }
+
+        private static JsonArray SmartTags(IEnumerable<string> userTags) =>
+            new JsonArray(userTags.Select(tag => (JsonNode)new JsonObject { ["type"] = "user", ["value"] = tag }).ToArray());
+
         private async Task TypeAsync(Call call)
         {
             var objectType = call.Rest[1].ToUpperInvariant();
@@ -806,6 +840,9 @@ namespace CrmServer
                         var opportunity = _store.Create("GWOPPORTUNITY", new JsonObject { ["KEYWORD"] = record.Fields["KEYWORD"]?.DeepClone(), ["OWNERNAME"] = call.User.Fields["DISPLAYNAME"]?.DeepClone() });
                         await WriteJsonAsync(call, new JsonObject { ["gguid"] = opportunity.Guid, ["type"] = opportunity.ObjectType });
                         return;
+                    case "tags" when call.Method == "GET":
+                        await WriteJsonAsync(call, SmartTags(UserTagsOf(record)));
+                        return;
                     case "journal" when call.Method == "GET":
                         var size = int.TryParse(call.Query("page-size"), out var pageSize) ? pageSize : 100;
                         var skip = ((int.TryParse(call.Query("page"), out var page) ? page : 1) - 1) * size;
@@ -821,6 +858,18 @@ namespace CrmServer
 
             if (call.Rest.Length == 5)
             {
+                if (fourth == "tags" && string.Equals(call.Rest[4], "user", StringComparison.OrdinalIgnoreCase) && call.Method == "POST")
+                {
+                    var body = await ReadJsonAsync(call) as JsonObject ?? new JsonObject();
+                    lock (_store.Lock)
+                    {
+                        record.UserTags.RemoveAll(tag => (body["unassign"] as JsonArray)?.Any(removed => (string)removed == tag) == true);
+                        record.UserTags.AddRange((body["assign"] as JsonArray ?? new JsonArray()).Select(added => (string)added).Where(added => added != null && !record.UserTags.Contains(added)));
+                    }
+                    call.Context.Response.StatusCode = (int)HttpStatusCode.OK;
+                    return;
+                }
+
                 if (fourth == "link" && string.Equals(call.Rest[4], "list", StringComparison.OrdinalIgnoreCase) && call.Method == "GET")
                 {
                     await LinksAsync(call, record);

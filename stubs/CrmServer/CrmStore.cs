@@ -32,6 +32,11 @@ namespace CrmServer
         public List<JsonObject> History { get; } = new List<JsonObject>();
 
         /// <summary>
+        /// The user tags assigned to the record (type/{T}/{guid}/tags/user).
+        /// </summary>
+        public List<string> UserTags { get; } = new List<string>();
+
+        /// <summary>
         /// The store's lock, taken while the record is written out, so that a concurrent update
         /// does not change the fields under the reader.
         /// </summary>
