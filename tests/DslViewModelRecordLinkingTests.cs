@@ -40,5 +40,27 @@ namespace DorvaLin.Tests
                 Directory.Delete(data, true);
             }
         }
+
+        /// <summary>
+        /// A task opens from its list and by its link (issue 28, job 2).
+        /// </summary>
+        [Fact]
+        public void ATaskOpensFromItsListAndItsLink()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-linking-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Tasks", "Send offer to Hoffmann Bau  #itemMainText");
+                Shows(host, output, "tap Send offer to Hoffmann Bau", "open  #fieldWidgetValue.2");
+                Shows(host, output, "link gw-mobile://type/TASK/C3000000000000000000000000000002", "Call back Mira Wagner  #fieldWidgetValue");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
     }
 }
