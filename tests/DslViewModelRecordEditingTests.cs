@@ -197,6 +197,41 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
+        /// In the appointment's edit form the start date is picked anew in its date picker; after OK and Save the
+        /// appointment reopens with the new date (on the test's own server: it changes the appointment).
+        /// </summary>
+        [Fact]
+        public async Task PickingAnotherStartDateSavesIt()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            var link = "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000001";
+            try
+            {
+                Shows(host, output, link, "Offer meeting Hoffmann  #fieldWidgetValue");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
+                Shows(host, output, "tap Edit", "Tuesday, 15 December 2026  #ValueLabel.2");
+                Shows(host, output, "tap #ValueLabel.2", "[DatePicker #datePicker] 2026-12-15");
+                Shows(host, output, "type #datePicker 2027-01-20", "[DatePicker #datePicker] 2027-01-20");
+                Shows(host, output, "tap " + Strings.DialogOkButtonText, "Wednesday, 20 January 2027  #ValueLabel.2");
+                Shows(host, output, "tap Save", Strings.NotificationRecordSaved);
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Calendar");
+                Shows(host, output, link, "Offer meeting Hoffmann  #fieldWidgetValue");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
+                Shows(host, output, "tap Edit", "Wednesday, 20 January 2027  #ValueLabel.2");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
         /// The address form's Assign company (edit mode) opens the company search; the company chosen there is saved as
         /// the contact's primary organisation (on the test's own server: it changes Wagner).
         /// </summary>

@@ -277,6 +277,11 @@ namespace DorvaLin.AndroidHost
                 OnMain(() => picker.Pick(number));
                 return true;
             }
+            if (view is DatePicker date && DateTime.TryParseExact(text, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var day))
+            {
+                OnMain(() => date.UpdateDate(day.Year, day.Month - 1, day.Day));
+                return true;
+            }
             if (view is not TextView field)
             {
                 return false;
@@ -468,6 +473,7 @@ namespace DorvaLin.AndroidHost
                 // A web view runs no script: its page's URL and load, then the scripts the app gave it, a line each.
                 global::Android.Webkit.WebView web => $"[web {id}] {(web.Url?.StartsWith("data:") == true ? web.Url.Split(';', ',')[0] : web.Url)}" + (web.LoadedPage != null ? $"  (loaded: {web.LoadedPage})" : "") + (web.Title != null ? $" {web.Title}" : "")
                     + string.Concat(web.EvaluatedScripts.Select(script => "\n" + new string(' ', depth * 2 + 2) + "script: " + string.Concat(script.Split('\n')[0].Take(160)))),
+                DatePicker date => $"[DatePicker {id}] {date.Year:D4}-{date.Month + 1:D2}-{date.DayOfMonth:D2}",
                 EditText field => $"[field {id}] {field.Text}" + (string.IsNullOrEmpty(field.Text) && !string.IsNullOrEmpty(field.Hint) ? $"({field.Hint})" : ""),
                 CompoundButton check => $"[{(check.Checked ? "x" : " ")}] {id} {check.Text}",
                 Button button => $"[button {id}] {button.Text}",
