@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -210,19 +211,24 @@ namespace DorvaLin.Tests
             var output = new StringBuilder();
             using var host = BehindLicence.Start(address, data, output);
             var link = "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000001";
+            // The seed's start is tomorrow 09:00; the date label shows the long date, the read form the short one.
+            var start = DateTime.UtcNow.Date.AddDays(1);
+            var picked = start.AddDays(36);
+            string Long(DateTime day) => day.ToString("dddd, d MMMM yyyy", CultureInfo.InvariantCulture) + "  #ValueLabel.2";
             try
             {
                 Shows(host, output, link, "Offer meeting Hoffmann  #fieldWidgetValue");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
-                Shows(host, output, "tap Edit", "Tuesday, 15 December 2026  #ValueLabel.2");
-                Shows(host, output, "tap #ValueLabel.2", "[DatePicker #datePicker] 2026-12-15");
-                Shows(host, output, "type #datePicker 2027-01-20", "[DatePicker #datePicker] 2027-01-20");
-                Shows(host, output, "tap " + Strings.DialogOkButtonText, "Wednesday, 20 January 2027  #ValueLabel.2");
-                Shows(host, output, "tap Save", Strings.NotificationRecordSaved);
+                Shows(host, output, "tap Edit", Long(start));
+                Shows(host, output, "tap #ValueLabel.2", "[DatePicker #datePicker] " + start.ToString("yyyy-MM-dd"));
+                Shows(host, output, "type #datePicker " + picked.ToString("yyyy-MM-dd"), "[DatePicker #datePicker] " + picked.ToString("yyyy-MM-dd"));
+                Shows(host, output, "tap " + Strings.DialogOkButtonText, Long(picked));
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", picked.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + ", 09:00:00  #fieldWidgetValue.2");
                 Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Calendar");
                 Shows(host, output, link, "Offer meeting Hoffmann  #fieldWidgetValue");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
-                Shows(host, output, "tap Edit", "Wednesday, 20 January 2027  #ValueLabel.2");
+                Shows(host, output, "tap Edit", Long(picked));
             }
             finally
             {

@@ -18,7 +18,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.DateTimes
     /// Registered for view-state forms, though the picker itself is editable.
     /// </summary>
     [WidgetViewFor(typeof(DatePickerViewModel), FormState.View, FormStyle.Default)]
-    public class DatePickerView : BindingOwnerFrameLayout, DatePicker.IOnDateChangedListener
+    public class DatePickerView : BindingOwnerFrameLayout, DatePicker.IOnDateChangedListener, IBindingOwnerWidgetView
     {
         /// <summary>
         /// Milliseconds since the Unix epoch for 1900-01-01 UTC; used as the picker's lower bound.

@@ -13,7 +13,7 @@ using DorvaLin.Core.Framework.Form;
 namespace DorvaLin.Android.Core.Views.Widget.Field.DateTimes
 {
     [WidgetViewFor(typeof(TimePickerViewModel), FormState.Read, FormStyle.Default)]
-    public class TimePickerView : BindingOwnerFrameLayout, TimePicker.IOnTimeChangedListener
+    public class TimePickerView : BindingOwnerFrameLayout, TimePicker.IOnTimeChangedListener, IBindingOwnerWidgetView
     {
         public delegate void OnSelectedTimeChanged(System.TimeSpan newValue);
 
