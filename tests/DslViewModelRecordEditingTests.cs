@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -188,6 +189,46 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId");
                 Shows(host, output, "tap Addresses", "Wagner  #itemMainText.3");
                 Shows(host, output, "tap Wagner", "[BindableRenderableView] Customer");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
+        /// In the appointment's edit form the start date is picked anew in its date picker; after OK and Save the
+        /// appointment reopens with the new date (on the test's own server: it changes the appointment).
+        /// </summary>
+        [Fact]
+        public async Task PickingAnotherStartDateSavesIt()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            var link = "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000001";
+            // The seed's start is tomorrow 09:00; the date label shows the long date, the read form the short one.
+            var start = DateTime.UtcNow.Date.AddDays(1);
+            var picked = start.AddDays(36);
+            string Long(DateTime day) => day.ToString("dddd, d MMMM yyyy", CultureInfo.InvariantCulture) + "  #ValueLabel.2";
+            try
+            {
+                Shows(host, output, link, "Offer meeting Hoffmann  #fieldWidgetValue");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
+                Shows(host, output, "tap Edit", Long(start));
+                Shows(host, output, "tap #ValueLabel.2", "[DatePicker #datePicker] " + start.ToString("yyyy-MM-dd"));
+                Shows(host, output, "type #datePicker " + picked.ToString("yyyy-MM-dd"), "[DatePicker #datePicker] " + picked.ToString("yyyy-MM-dd"));
+                Shows(host, output, "tap " + Strings.DialogOkButtonText, Long(picked));
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", picked.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + ", 09:00:00  #fieldWidgetValue.2");
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Calendar");
+                Shows(host, output, link, "Offer meeting Hoffmann  #fieldWidgetValue");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
+                Shows(host, output, "tap Edit", Long(picked));
             }
             finally
             {
