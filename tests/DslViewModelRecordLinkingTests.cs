@@ -1,5 +1,11 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
 
@@ -33,6 +39,41 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap Link address", "Schulz  #itemMainText");
                 Shows(host, output, "tap Schulz", "Hamburg  #itemSecondaryText");
                 Shows(host, output, "link gw-mobile://type/ADDRESS/A1000000000000000000000000000002", "Offer meeting Hoffmann  #itemMainText");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
+        /// An appointment's new linked contact opens an address form; its save creates the contact linked to the appointment,
+        /// which lists it, and the new contact's form lists the appointment. It creates an address, so it runs on its own
+        /// CRM server replacement.
+        /// </summary>
+        [Fact]
+        public async Task AnAppointmentsNewLinkedContactIsSavedAndLinkedBothWays()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-linking-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000001", "Offer meeting Hoffmann  #fieldWidgetValue");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New linked contact  #itemMainText");
+                Shows(host, output, "tap New linked contact", "Address unknown contact  #businessCardTitle");
+                Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
+                Shows(host, output, "type #Value Krause");
+                Shows(host, output, "tap #ValueLabelContainer.4");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", "Krause  #itemMainText.2");
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Addresses", "Krause  #itemMainText.4");
+                Shows(host, output, "tap Krause", "Offer meeting Hoffmann  #itemMainText");
             }
             finally
             {
