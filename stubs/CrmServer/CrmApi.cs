@@ -625,10 +625,22 @@ namespace CrmServer
             List<JsonObject> rows;
             lock (_store.Lock)
             {
-                rows = query.Run(_store.All(query.ObjectType), guid => _store.Links(query.ObjectType, guid).Select(link => string.Equals(link.Guid1, guid, StringComparison.OrdinalIgnoreCase) ? _store.Get(link.ObjectType2, link.Guid2) : _store.Get(link.ObjectType1, link.Guid1)).Where(other => other != null));
+                rows = query.Run(_store.All(query.ObjectType), guid => _store.Links(query.ObjectType, guid).Select(link => string.Equals(link.Guid1, guid, StringComparison.OrdinalIgnoreCase) ? _store.Get(link.ObjectType2, link.Guid2) : _store.Get(link.ObjectType1, link.Guid1)).Where(other => other != null),
+                    (target, source) => LinkAttribute(source, target));
             }
             var page = Page(rows, IntQuery(call, "page", 1), IntQuery(call, "entries-per-page", 100));
             await WriteJsonAsync(call, new JsonArray(page.Select(row => (JsonNode)row).ToArray()));
+        }
+
+        /// <summary>
+        /// The attribute of the link between a source and a target record, as a link query reports it, where the source type's
+        /// metadata describes that attribute for the target type ("linkAttributes"); other links go as general ones.
+        /// </summary>
+        private string LinkAttribute(CrmRecord source, CrmRecord target)
+        {
+            var link = _store.Links(source.ObjectType, source.Guid).FirstOrDefault(candidate => candidate.Touches(target.ObjectType, target.Guid));
+            var described = (TypeMetadata(source.ObjectType)?["linkAttributes"]?[target.ObjectType] as JsonObject)?.Select(pair => pair.Key);
+            return link?.Attribute != null && described?.Contains(link.Attribute, StringComparer.OrdinalIgnoreCase) == true ? link.Attribute : null;
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-// Replacement of the CRM server for tests and local runs: reads and runs the plain SELECT queries the client posts to "query" (columns, FROM one object type, WHERE, ORDER BY) over the stored records.
+// Replacement of the CRM server for tests and local runs: reads and runs the plain SELECT queries the client posts to "query" (columns, FROM one object type or a subquery, WHERE, GROUP BY with COUNT/SUM/MIN/MAX/AVG, ORDER BY) over the stored records.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,6 +23,8 @@ namespace CrmServer
             public string Column;
             public object Literal;
             public string Alias;
+            public string Function;
+            public bool Distinct;
         }
 
         private abstract class Expr
@@ -59,11 +61,20 @@ namespace CrmServer
         private string _joinAlias;
         private Func<string, IEnumerable<CrmRecord>> _linked;
         private readonly List<(string Column, bool Descending)> _orderBy = new List<(string, bool)>();
+        private SqlQuery _inner;
+        private string _groupBy;
 
         private SqlQuery(string sql)
         {
             _tokens = Tokenize(sql);
         }
+
+        private SqlQuery(List<string> tokens)
+        {
+            _tokens = tokens;
+        }
+
+        private static readonly string[] Aggregates = { "COUNT", "SUM", "MIN", "MAX", "AVG" };
 
         public static SqlQuery Parse(string sql)
         {
@@ -72,14 +83,20 @@ namespace CrmServer
             return query;
         }
 
-        public List<JsonObject> Run(IEnumerable<CrmRecord> records, Func<string, IEnumerable<CrmRecord>> linked = null)
+        public List<JsonObject> Run(IEnumerable<CrmRecord> records, Func<string, IEnumerable<CrmRecord>> linked = null, Func<CrmRecord, CrmRecord, string> linkAttribute = null)
         {
-            // FROM SOURCE [AS ALIAS] LINK_JOIN() TARGET WHERE ...: the target records linked to a source record that meets the condition.
+            // FROM SOURCE [AS ALIAS] LINK_JOIN() TARGET WHERE ...: the target records linked to a source record that meets the condition;
+            // each row carries the link's attribute (RELATIONNAME) as the linkAttribute function gives it.
             _linked = linked;
+            if (_inner != null)
+            {
+                return Aggregate(_inner.Run(records, linked, linkAttribute));
+            }
+            var sources = new Dictionary<CrmRecord, CrmRecord>();
             IEnumerable<CrmRecord> rows = _joinSource == null
                 ? records.Where(record => _where == null || IsTrue(_where.Evaluate(record.Fields)))
-                : records.Where(record => linked(record.Guid).Any(other => string.Equals(other.ObjectType, _joinSource, StringComparison.OrdinalIgnoreCase)
-                    && (_where == null || IsTrue(_where.Evaluate(Joined(record, other, _joinAlias))))));
+                : records.Where(record => (sources[record] = linked(record.Guid).FirstOrDefault(other => string.Equals(other.ObjectType, _joinSource, StringComparison.OrdinalIgnoreCase)
+                    && (_where == null || IsTrue(_where.Evaluate(Joined(record, other, _joinAlias)))))) != null).ToList();
             IOrderedEnumerable<CrmRecord> ordered = null;
             foreach (var (column, descending) in _orderBy)
             {
@@ -94,7 +111,50 @@ namespace CrmServer
                 }
             }
 
-            return (ordered ?? rows).Select(Project).ToList();
+            return (ordered ?? rows).Select(record =>
+            {
+                var row = Project(record);
+                var attribute = linkAttribute != null && sources.TryGetValue(record, out var source) ? linkAttribute(record, source) : null;
+                if (!string.IsNullOrEmpty(attribute))
+                {
+                    row["fields"]["RELATIONNAME"] = attribute;
+                }
+                return row;
+            }).ToList();
+        }
+
+        // SELECT [GROUPFIELD,] 'TEXT' AS ALIAS, COUNT(FIELD) AS ALIAS ... FROM (subquery) [GROUP BY FIELD]: one row per group of the
+        // subquery's rows (or one row for all), with the functions worked out over the group.
+        private List<JsonObject> Aggregate(List<JsonObject> rows)
+        {
+            var groups = _groupBy == null
+                ? new[] { rows.AsEnumerable() }
+                : rows.GroupBy(row => ValueOf(FindField((JsonObject)row["fields"], _groupBy))?.ToString()).Select(group => group.AsEnumerable());
+            return groups.Select(group =>
+            {
+                var fields = new JsonObject();
+                foreach (var item in _select)
+                {
+                    var name = item.Alias ?? StripPrefix(item.Column);
+                    var values = group.Select(row => ValueOf(FindField((JsonObject)row["fields"], item.Column))).Where(value => value != null).ToList();
+                    if (item.Distinct)
+                    {
+                        values = values.Distinct().ToList();
+                    }
+                    var numbers = values.OfType<decimal>().ToList();
+                    fields[name] = item.Function switch
+                    {
+                        null when item.Column == null => JsonValue.Create(item.Literal),
+                        null => group.Select(row => FindField((JsonObject)row["fields"], item.Column)).FirstOrDefault()?.DeepClone(),
+                        "COUNT" => values.Count,
+                        "SUM" => numbers.Sum(),
+                        "AVG" => numbers.Count == 0 ? null : numbers.Average(),
+                        "MIN" => numbers.Count == 0 ? null : numbers.Min(),
+                        _ => numbers.Count == 0 ? null : numbers.Max(),
+                    };
+                }
+                return new JsonObject { ["objectType"] = ObjectType, ["fields"] = fields };
+            }).ToList();
         }
 
         private static JsonObject Joined(CrmRecord target, CrmRecord source, string sourceAlias = null)
@@ -260,7 +320,7 @@ namespace CrmServer
 
         private static readonly HashSet<string> Keywords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "SELECT", "FROM", "WHERE", "ORDER", "BY", "AND", "OR", "NOT", "LIKE", "IS", "NULL", "IN", "AS", "ASC", "DESC", "DISTINCT", "TOP"
+            "SELECT", "FROM", "WHERE", "GROUP", "ORDER", "BY", "AND", "OR", "NOT", "LIKE", "IS", "NULL", "IN", "AS", "ASC", "DESC", "DISTINCT", "TOP"
         };
 
         private void ParseSelect()
@@ -282,7 +342,14 @@ namespace CrmServer
 
                 var token = Next();
                 var item = new SelectItem();
-                if (token.StartsWith("'"))
+                if (Aggregates.Contains(token.ToUpperInvariant()) && Accept("("))
+                {
+                    item.Function = token.ToUpperInvariant();
+                    item.Distinct = Accept("DISTINCT");
+                    item.Column = Next();
+                    Expect(")");
+                }
+                else if (token.StartsWith("'"))
                 {
                     item.Literal = token.Substring(1);
                 }
@@ -310,7 +377,23 @@ namespace CrmServer
             while (Accept(","));
 
             Expect("FROM");
-            ObjectType = StripPrefix(Next()).ToUpperInvariant();
+            if (Accept("("))
+            {
+                // A subquery: its tokens up to the matching parenthesis.
+                int start = _position, depth = 1;
+                while (depth > 0)
+                {
+                    var token = Next();
+                    depth += token == "(" ? 1 : token == ")" ? -1 : 0;
+                }
+                _inner = new SqlQuery(_tokens.GetRange(start, _position - start - 1));
+                _inner.ParseSelect();
+                ObjectType = _inner.ObjectType;
+            }
+            else
+            {
+                ObjectType = StripPrefix(Next()).ToUpperInvariant();
+            }
             var alias = PeekIs("AS") && string.Equals(_tokens.ElementAtOrDefault(_position + 2), "LINK_JOIN", StringComparison.OrdinalIgnoreCase) ? _tokens[(_position += 2) - 1] : null;
             if (Accept("LINK_JOIN"))
             {
@@ -347,6 +430,12 @@ namespace CrmServer
                 while (Next() != ")")
                 {
                 }
+            }
+
+            if (Accept("GROUP"))
+            {
+                Expect("BY");
+                _groupBy = Next();
             }
 
             if (Accept("ORDER"))

@@ -8,7 +8,7 @@ namespace LorleRix.DomainEntity.EntityConverter
 {
     /// <summary>
     /// Reads a data-object list and turns each object into a pair of group value and
-    /// AGGREGATEDVALUE. Writing does nothing.
+    /// aggregated value (the aggregation query's ALIAS_AGGREGATED_VALUE). Writing does nothing.
     /// </summary>
     public class GroupedValueListConverter : JsonConverter
     {
@@ -24,12 +24,9 @@ namespace LorleRix.DomainEntity.EntityConverter
             var groupedValueList = new GroupedValueList();
 
             // The group field is the first key that is neither the aggregate nor
-            // OBJECT_TYPE_FOR_CUSTOM_QUERY. With no such key, or no objects, the result is empty.
+            // OBJECT_TYPE_FOR_CUSTOM_QUERY. With no such key (an ungrouped aggregation) each object's
+            // value comes with a null group; with no objects the result is empty.
             FieldName groupFieldName = DetermineGroupFieldName(dataObjectList.Objects);
-            if (groupFieldName == null)
-            {
-                return groupedValueList;
-            }
             foreach (var xrmObject in dataObjectList.Objects)
             {
                 // Objects that lack the group field get a null group value.
@@ -41,7 +38,7 @@ namespace LorleRix.DomainEntity.EntityConverter
 
         private static object GetGroupFieldValueIfExist(IDataObject dataObject, FieldName groupFieldName)
         {
-            if (dataObject.Fields.ContainsKey(groupFieldName))
+            if (groupFieldName != null && dataObject.Fields.ContainsKey(groupFieldName))
             {
                 return dataObject.GetField(groupFieldName);
             }
@@ -68,6 +65,6 @@ namespace LorleRix.DomainEntity.EntityConverter
         }
 
         private readonly Converters.DataObjectListConverter _dataObjectListConverter = new Converters.DataObjectListConverter();
-        private static readonly FieldName _aggregatedValueFieldName = (FieldName)"AGGREGATEDVALUE";
+        private static readonly FieldName _aggregatedValueFieldName = (FieldName)CustomQueryAliases.AggregatedValue;
     }
 }

@@ -16,7 +16,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
     /// Base for context items that delegate aggregation to a mass-data source item and hold no data
     /// of their own, so loading does nothing.
     /// </summary>
-    public abstract class AggregationContextItem : ContextItem, IContextItemWithAggregation
+    public abstract class AggregationContextItem : ContextItem, IContextItemWithAggregation, IContextItemWithDependency
     {
         private readonly IDataObjectRepository _dataObjectRepository;
         /// <summary>
