@@ -45,6 +45,27 @@ namespace DorvaLin.Tests
             }
         }
 
+        /// <summary>An address's form shows its linked records under their role, the count of its appointments and a chart of them
+        /// by location.</summary>
+        [Fact]
+        public void AnAddressFormShowsLinkedRecordsByRoleAMetricAndAChart()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-records-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
+                Shows(host, output, "tap Hoffmann", "Customer  #roleCaption", "Site crane rental", "[MetricView] Appointment count | 1",
+                    "Appointments by location", "[BindingOwnerRenderableView] Berlin");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
         /// <summary>A long tap on an address in the list opens its radial menu with the address app's commands; Call dials.</summary>
         [Fact]
         public void ALongTapOnAnAddressOpensItsRadialMenuAndCallDials()
