@@ -23,8 +23,8 @@ namespace DorvaLin.Tests
         /// <summary>
         /// The calendar opens on today with its date header and hour grid, today's appointment and public holiday; a
         /// colleague chosen in the team selection adds theirs; a double tap on a free slot opens a new appointment
-        /// there; the view selector lists the user's calendar views and one without public holidays leaves them out
-        /// (issue 29, job 4); its toolbar's filter lists the record types it shows, public holidays among them.
+        /// there; the view selector lists the user's calendar views and one without public holidays leaves them out,
+        /// its name the title (issue 29, job 4); its toolbar's filter lists the record types it shows, public holidays among them.
         /// </summary>
         [Fact]
         public void TheCalendarShowsTodayTeamAndHolidaysAndADoubleTapOpensANewAppointment()
@@ -41,7 +41,7 @@ namespace DorvaLin.Tests
                 Shows(host, output, "touch #CalendarScrollableArea 540 660 2", "14:00:00  #ValueLabel.3", "14:30:00  #ValueLabel.5");
                 Shows(host, output, "back", "#CalendarScrollableArea");
                 Shows(host, output, "tap #CommandButtonIcon", "Appointments and holidays  #itemMainText\n", "Appointments only  #itemMainText.2");
-                Shows(host, output, "tap Appointments only", "[CalendarHeaderView #CalendarHeaderView] Current week", "09:00 – 10:00 | Team meeting");
+                Shows(host, output, "tap Appointments only", "Appointments only  #navigationBarTitle", "[CalendarHeaderView #CalendarHeaderView] Current week", "09:00 – 10:00 | Team meeting");
                 Shows(host, output, "tap #CommandButtonIcon.2", "Appointments  #multipleChoiceSelectorItemLabel\n",
                     Strings.CalendarTypePublicHolidays + "  #multipleChoiceSelectorItemLabel.2");
             }

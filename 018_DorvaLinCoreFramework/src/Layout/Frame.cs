@@ -44,12 +44,27 @@ namespace DorvaLin.Core.Framework.Layout
             get { return _mainFormHeaderContent; }
             set
             {
-                _mainFormHeaderContent = value;
-                _mainThreadDispatcher.Invoke(() =>
+                // The header tells of a new title (a calendar view chosen) through ContentChanged;
+                // it is passed up as a change of the header, which the window's title reads.
+                if (_mainFormHeaderContent != null)
                 {
-                    OnPropertyChanged(nameof(MainFormHeaderContent));
-                });
+                    _mainFormHeaderContent.ContentChanged -= OnMainFormHeaderContentChanged;
+                }
+                _mainFormHeaderContent = value;
+                if (value != null)
+                {
+                    value.ContentChanged += OnMainFormHeaderContentChanged;
+                }
+                OnMainFormHeaderContentChanged(this, null);
             }
+        }
+
+        private void OnMainFormHeaderContentChanged(object sender, ContentChangedEventArgs eventArgs)
+        {
+            _mainThreadDispatcher.Invoke(() =>
+            {
+                OnPropertyChanged(nameof(MainFormHeaderContent));
+            });
         }
 
         public NavigationDirection DirectionHint { get; set; }
