@@ -197,6 +197,42 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
+        /// The address form's Salutation (edit mode) opens the selector (its provider allows several values, so a tap
+        /// toggles and OK accepts); Dr in place of Ms is saved and shown when Wagner is opened again (own server).
+        /// </summary>
+        [Fact]
+        public async Task ASalutationChosenInEditModeIsSavedAndShown()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Wagner  #itemMainText.3");
+                Shows(host, output, "tap Wagner", "Mira  #fieldWidgetValue.2");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
+                Shows(host, output, "tap Edit", "Ms  #ValueLabel.9");
+                Shows(host, output, "tap #ValueLabelContainer.9", "Dr  #itemMainText.3");
+                Shows(host, output, "tap Dr", "Dr  #itemMainText.3");
+                Shows(host, output, "tap Ms", "Dr  #itemMainText.3");
+                Shows(host, output, "tap Dialog OK button", "Dr  #ValueLabel.9");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", "Mira  #fieldWidgetValue.2");
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Addresses  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Addresses", "Wagner  #itemMainText.3");
+                Shows(host, output, "tap Wagner", "Dr  #fieldWidgetValue");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
         /// The address form's Assign company (edit mode) opens the company search; the company chosen there is saved as
         /// the contact's primary organisation (on the test's own server: it changes Wagner).
         /// </summary>
