@@ -163,7 +163,7 @@ namespace DorvaLin.Tests
             try
             {
                 Shows(host, output, "tap Settings", Strings.CockpitPhoneCallSectionCaption + "  #theText.2", "[ ] #theSwitch.2", Strings.CockpitJobSectionCaption + "  #theText.3");
-                Shows(host, output, "tap #theSwitch.2", "[x] #theSwitch.2");
+                Shows(host, output, "tap #theSwitch.2", "[x] #theSwitch.2", Strings.SettingsCockiptAvailabilityOnlyOpen + "  #theText.3", Strings.CockpitJobSectionCaption + "  #theText.4");
                 Shows(host, output, "tap #theSwitch.3", "[x] #theSwitch.3");
                 Shows(host, output, "tap #theSwitch.4", "[x] #theSwitch.4");
                 Shows(host, output, "tap NavigationBarButton_NavigateToHome", Strings.InAppCockpitName);
