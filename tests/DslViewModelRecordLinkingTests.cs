@@ -83,6 +83,28 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
+        /// A tapped linked address in an appointment's form opens the address's form, whose linked opportunity opens too (issue 28, job 2).
+        /// </summary>
+        [Fact]
+        public void ATappedLinkedRecordOpensItsForm()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-linking-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000001", "Hoffmann  #itemMainText");
+                Shows(host, output, "tap Hoffmann", "Lena  #fieldWidgetValue.2");
+                Shows(host, output, "tap Site crane rental", "Site crane rental  #fieldWidgetValue");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
         /// A task opens from its list and by its link (issue 28, job 2).
         /// </summary>
         [Fact]
