@@ -66,6 +66,26 @@ namespace DorvaLin.Tests
             }
         }
 
+        /// <summary>An address's form shows a table of its appointments: the column headers and a row with the appointment's values.</summary>
+        [Fact]
+        public void AnAddressFormShowsATableWithItsColumnsAndRows()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-records-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
+                Shows(host, output, "tap Hoffmann", "[RenderableTableHeaderView #tableHeader] " + Strings.FieldTitleCaption + " | " + Strings.FieldTitleDescription,
+                    "[RenderableListItemView] Offer meeting Hoffmann | Berlin");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
         /// <summary>A long tap on an address in the list opens its radial menu with the address app's commands; Call dials.</summary>
         [Fact]
         public void ALongTapOnAnAddressOpensItsRadialMenuAndCallDials()
