@@ -274,6 +274,49 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
+        /// In the appointment's edit form a start picked 36 days later moves the end by the appointment's duration (its
+        /// time listener), and a note typed in the notes field (a plain text of limited length, edited in place) is saved
+        /// with it: the server keeps both and the read form shows them (own server: it changes the appointment).
+        /// </summary>
+        [Fact]
+        public async Task TheEndFollowsAChangedStartAndANoteIsSaved()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            var picked = DateTime.UtcNow.Date.AddDays(37);
+            var longPicked = picked.ToString("dddd, d MMMM yyyy", CultureInfo.InvariantCulture);
+            try
+            {
+                Shows(host, output, "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000001", "Offer meeting Hoffmann  #fieldWidgetValue");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
+                Shows(host, output, "tap Edit", "10:00:00  #ValueLabel.5");
+                Shows(host, output, "tap #ValueLabel.2", "[DatePicker #datePicker]");
+                Shows(host, output, "type #datePicker " + picked.ToString("yyyy-MM-dd"));
+                Shows(host, output, "tap " + Strings.DialogOkButtonText, longPicked + "  #ValueLabel.2", longPicked + "  #ValueLabel.4");
+                Shows(host, output, "tap #ValueLabelContainer.3", "[field #Value]");
+                Shows(host, output, "type #Value Bring the signed offer");
+                Shows(host, output, "tap #ValueLabelContainer.2", "Bring the signed offer  #ValueLabel.6");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", picked.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + ", 10:00:00  #fieldWidgetValue.3",
+                    "Bring the signed offer  #fieldWidgetValue.5");
+                using var client = new HttpClient();
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("anna:anna-secret")));
+                var fields = System.Text.Json.Nodes.JsonNode.Parse(await client.GetStringAsync(new Uri(address, "genesisrest.svc/v6.0/type/APPOINTMENT/B2000000000000000000000000000001")))["fields"];
+                Assert.Equal("Bring the signed offer", (string)fields["NOTES"]);
+                Assert.Equal(picked.AddHours(10), DateTime.Parse((string)fields["END_DT"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal));
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
         /// The address form's Assign company (edit mode) opens the company search; the company chosen there is saved as
         /// the contact's primary organisation (on the test's own server: it changes Wagner).
         /// </summary>
