@@ -83,6 +83,42 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
+        /// A task's form shows its parent, the address its primary link names (issue 28, job 2); in edit mode a tap on the parent
+        /// opens the parent search, whose last used address is chosen and applied; saved, the task shows that parent when opened
+        /// again. It changes the task's links, so it runs on its own CRM server replacement.
+        /// </summary>
+        [Fact]
+        public async Task ATasksParentIsShownAndAnotherChosenAndSaved()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-linking-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Addresses", "Schulz  #itemMainText.2");
+                Shows(host, output, "tap Schulz", "Tobias  #fieldWidgetValue.2");
+                Shows(host, output, "link gw-mobile://type/TASK/C3000000000000000000000000000002", "Mira Wagner München  #itemMainText");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit  #itemMainText.2");
+                Shows(host, output, "tap Edit", "[ImageView #removeIcon]");
+                Shows(host, output, "tap Mira Wagner München", "Last used  #caption", "Schulz Logistik  #itemSecondaryText");
+                Shows(host, output, "tap Schulz");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Apply  #itemMainText.2");
+                Shows(host, output, "tap Apply", "Schulz Logistik, Tobias Schulz  #itemMainText");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText.2");
+                Shows(host, output, "tap Save", "[ImageView #navigateIcon]");
+                Shows(host, output, "link gw-mobile://type/TASK/C3000000000000000000000000000002", "Tobias Schulz Schulz Logistik Hamburg  #itemMainText");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
         /// A task opens from its list and by its link (issue 28, job 2).
         /// </summary>
         [Fact]

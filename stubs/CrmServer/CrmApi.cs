@@ -907,6 +907,17 @@ namespace CrmServer
                     return;
                 }
 
+                if (fourth == "hierarchicallinks" && call.Method == "GET")
+                {
+                    JsonArray parents;
+                    lock (_store.Lock)
+                    {
+                        parents = string.Equals(call.Rest[4], "PRIMARYLINK", StringComparison.OrdinalIgnoreCase) ? PrimaryLinkParents(record) : new JsonArray();
+                    }
+                    await WriteJsonAsync(call, parents);
+                    return;
+                }
+
                 if (fourth == "dossier" && string.Equals(call.Rest[4], "full", StringComparison.OrdinalIgnoreCase) && call.Method == "GET")
                 {
                     await DossierAsync(call, record);
@@ -923,13 +934,46 @@ namespace CrmServer
 
                 if (fourth == "dossier" && call.Method == "DELETE")
                 {
-                    var removed = _store.RemoveLink(call.Rest[4]);
+                    // The client names the link by its sides, "leftGuid@leftType@rightGuid@rightType", and its attribute after them if it has one.
+                    var sides = call.Rest[4].Split('@');
+                    var removed = sides.Length >= 4 && _store.RemoveLink(sides[1], sides[0], sides[3], sides[2], sides.Length > 4 ? sides[4] : string.Empty);
                     call.Context.Response.StatusCode = (int)(removed ? HttpStatusCode.NoContent : HttpStatusCode.NotFound);
                     return;
                 }
             }
 
             NotFound(call);
+        }
+
+        /// <summary>
+        /// A record's primary link parents, root first: its nearest parent is the record of the last possible type of the type's
+        /// "primaryLinkParents" that it is linked to by an attribute its metadata describes for that type ("linkAttributes"); the
+        /// parents above are that parent's own, as far as they are of the record's parent types.
+        /// </summary>
+        private JsonArray PrimaryLinkParents(CrmRecord record)
+        {
+            var metadata = TypeMetadata(record.ObjectType);
+            var parentTypes = (metadata?["primaryLinkParents"]?["parentObjectTypes"] as JsonArray)?.Select(type => (string)type).ToList() ?? new List<string>();
+            foreach (var parentType in Enumerable.Reverse(parentTypes))
+            {
+                var attributes = (metadata["linkAttributes"]?[parentType] as JsonObject)?.Select(pair => pair.Key).ToList() ?? new List<string>();
+                var parent = _store.Links(record.ObjectType, record.Guid)
+                    .Where(link => attributes.Contains(link.Attribute, StringComparer.OrdinalIgnoreCase))
+                    .Select(link => link.Guid1 == record.Guid ? _store.Get(link.ObjectType2, link.Guid2) : _store.Get(link.ObjectType1, link.Guid1))
+                    .FirstOrDefault(candidate => candidate?.ObjectType == parentType);
+                if (parent == null)
+                {
+                    continue;
+                }
+
+                var columns = (TypeMetadata(parent.ObjectType)?["searchColumnNames"] as JsonArray)?.Select(column => (string)column) ?? Enumerable.Empty<string>();
+                var caption = string.Join(" ", columns.Select(column => parent.Fields[column]?.ToString()).Where(value => !string.IsNullOrEmpty(value)));
+                var chain = new JsonArray(PrimaryLinkParents(parent).Where(above => parentTypes.Contains((string)above["objectType"])).Select(above => above.DeepClone()).ToArray());
+                chain.Add(new JsonObject { ["objectType"] = parent.ObjectType, ["gguid"] = parent.Guid, ["caption"] = caption, ["description"] = string.Empty });
+                return chain;
+            }
+
+            return new JsonArray();
         }
 
         /// <summary>

@@ -477,11 +477,12 @@ namespace CrmServer
             }
         }
 
-        public bool RemoveLink(string linkGuid)
+        public bool RemoveLink(string objectType1, string guid1, string objectType2, string guid2, string attribute)
         {
             lock (_lock)
             {
-                return _links.RemoveAll(link => string.Equals(link.Guid, linkGuid, StringComparison.OrdinalIgnoreCase)) > 0;
+                return _links.RemoveAll(link => link.Touches(objectType1, guid1) && link.Touches(objectType2, guid2)
+                                                && string.Equals(link.Attribute ?? string.Empty, attribute, StringComparison.OrdinalIgnoreCase)) > 0;
             }
         }
 

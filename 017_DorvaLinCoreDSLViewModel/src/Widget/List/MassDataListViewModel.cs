@@ -256,6 +256,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
 
         private void ExecuteIntent(IntentProperty intentProperty)
         {
+            // The "None" intent (a record selection's lists) only selects the record, as GetKeepSelectionHighlighted
+            // expects; it has no navigation target.
+            if (intentProperty.Id == DefaultDefinitionIds.Intents.None)
+                return;
+
             OwnerForm.Navigate(intentProperty, ContextItem);
         }
 
