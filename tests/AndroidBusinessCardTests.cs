@@ -1,10 +1,15 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using Android.Graphics;
 using System.Threading;
 using DorvaLin.Core.Base.Resource.Strings;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using Path = System.IO.Path;
 using static DorvaLin.Tests.AndroidGwStartTests;
@@ -93,6 +98,44 @@ namespace DorvaLin.Tests
             finally
             {
                 ocr.Kill(true);
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>
+        /// A new lead from a business card: the lead form's business-card field takes a picture with the capture screen
+        /// (the picked file); the picture becomes a document linked to the lead, which is saved and shows in the leads
+        /// list. It creates records, so it runs on its own server.
+        /// </summary>
+        [Fact]
+        public async Task ACardTakenOnANewLeadIsSavedWithTheLead()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-card-").FullName;
+            var output = new StringBuilder();
+            using (var card = File.Create(Path.Combine(data, "card.png")))
+            {
+                Bitmap.CreateBitmap(new int[1600 * 1000], 1600, 1000, Bitmap.Config.Argb8888).Compress(Bitmap.CompressFormat.Png, 100, card);
+            }
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "pick " + Path.Combine(data, "card.png"));
+                Shows(host, output, "tap Leads", "Solar roof for depot");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New lead");
+                Shows(host, output, "tap New lead", "Business card front");
+                Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
+                Shows(host, output, "type #Value Trade fair card");
+                Shows(host, output, "tap [FieldValueAndLabelContainerActionButton]", "== BusinessCardCaptureActivity");
+                Shows(host, output, "tap #btnTakePicture", "== AppActivity", "Business card front");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", "Trade fair card  #itemMainText.2");
+            }
+            finally
+            {
+                host.Kill();
                 Directory.Delete(data, true);
             }
         }

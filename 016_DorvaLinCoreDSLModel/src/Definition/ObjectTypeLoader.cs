@@ -13,7 +13,9 @@ namespace DorvaLin.Core.DSL.Model.Definition
     /// "recordIconHash": "...", "viewIconHash": "...", "linkWithIconHash": "...",
     /// "contextMenu": [ { "command": "app.call", "position": 10 } ],
     /// "fields": [ { "name": "FULLNAME", "type": "String", "caption": "$Name", "mandatory": true,
-    /// "hidden": false, "script": { ... }, "validations": [ { ... } ] } ] }</code>
+    /// "hidden": false, "script": { ... }, "validations": [ { ... } ] },
+    /// { "name": "BCARDFRONT_LINK", "type": "Link", "targetObjectType": "smartdesign.document.DOCUMENT",
+    /// "linkAttribute": "BCARDFRONT" } ] }</code>
     /// Entries without an object type, and fields without a name or with an unknown type, are
     /// skipped.
     /// </summary>
@@ -87,6 +89,13 @@ namespace DorvaLin.Core.DSL.Model.Definition
                     Mandatory = fieldJson.Value<bool?>("mandatory") ?? false,
                     Hidden = fieldJson.Value<bool?>("hidden") ?? false
                 };
+                var targetObjectType = fieldJson.Value<string>("targetObjectType");
+                if (!string.IsNullOrEmpty(targetObjectType))
+                {
+                    fieldDefinition.TargetObjectType = ObjectType.CreateWithFullyQualifiedTypeId(targetObjectType);
+                    fieldDefinition.LinkAttribute = fieldJson.Value<string>("linkAttribute");
+                }
+
                 var caption = fieldJson.Value<string>("caption");
                 if (caption != null)
                 {

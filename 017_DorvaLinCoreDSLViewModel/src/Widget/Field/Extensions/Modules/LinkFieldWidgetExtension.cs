@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using DorvaLin.Core.Base;
 using DorvaLin.Core.Base.Feature;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
@@ -9,7 +10,9 @@ using DorvaLin.Core.DSL.ViewModel.Command.Parameter;
 using DorvaLin.Core.DSL.ViewModel.Command.Result;
 using DorvaLin.Core.DSL.ViewModel.Command.Util;
 using DorvaLin.Core.DSL.ViewModel.Data.Hierarchy;
+using DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Capture;
 using DorvaLin.Core.DSL.ViewModel.Service.FilePicking;
+using DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field.ActionButton.Handler;
 using DorvaLin.Core.Framework.Command;
 using DorvaLin.Core.Framework.Command.Parameter;
@@ -19,6 +22,8 @@ using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Hierarchy;
 using DorvaLin.Core.Framework.Data.Initializer;
 using DorvaLin.Core.Framework.Data.Linking;
+using DorvaLin.Core.Framework.Layout.Dialog;
+using DorvaLin.Core.Storage.Files;
 using LorleRix.DomainEntity;
 
 namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.Modules
@@ -27,7 +32,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.Modules
     /// Adds the document buttons to a link field that points to a document: upload a file and take
     /// a photo, each creating a new document that the field is then linked to (the extension form
     /// of DocumentUploadFileActionButtonHandler and DocumentTakePhotoActionButtonHandler). The record
-    /// the field is attached to is the new document's ancestor.
+    /// the field is attached to is the new document's ancestor. A lead's business-card field gets the
+    /// business-card photo button of DocumentBusinessCardPhotoActionButtonHandler instead.
     /// </summary>
     public class LinkFieldWidgetExtension : IFieldWidgetExtension
     {
@@ -40,18 +46,34 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.Modules
         private readonly IDataObjectRepository _dataObjectRepository;
 
         private ICoreDataObject _ancestorCoreDataObject;
+        private IExtensibleFieldViewModel _fieldViewModel;
+        private Func<ICoreDataObject, FieldActionButtonViewModel> _createBusinessCardPhotoButton;
 
         public static bool SupportsField(IObjectTypeDefinition objectTypeDefinition, IFieldDefinition fieldDefinition) =>
             fieldDefinition.FieldType == FieldType.Link &&
             fieldDefinition.TargetObjectType.Name == ObjectTypeNames.Document;
 
         public LinkFieldWidgetExtension(IFeatureSet featureSet, ICommandDefinitionRepository commandDefinitionRepository, ICommandHandlerFactory commandHandlerFactory,
-                                        ISpecialHierarchyProvider specialHierarchyProvider, IDataObjectRepository dataObjectRepository, FieldWidgetExtensionParameters parameters)
+                                        ISpecialHierarchyProvider specialHierarchyProvider, IDataObjectRepository dataObjectRepository, IStorageItemRepository storageItemRepository,
+                                        IBusinessCardCaptureService businessCardCaptureService, IDialogManager dialogManager, FieldWidgetExtensionParameters parameters)
         {
             _featureSet = featureSet;
             _commandHandlerFactory = commandHandlerFactory;
             _specialHierarchyProvider = specialHierarchyProvider;
             _dataObjectRepository = dataObjectRepository;
+
+            // A business-card field is left to the business-card handler (as DocumentActionButtonHandlerBase does); its
+            // button needs the record, so it is added when the field is attached.
+            if (DocumentBusinessCardPhotoActionButtonHandler.IsBusinessCardField(parameters.DefaultObjectTypeDefinition.ObjectType, parameters.DefaultFieldDefinition))
+            {
+                if (IOC.Construct<DocumentBusinessCardPhotoActionButtonHandler>().CanHandleField(parameters.DefaultObjectTypeDefinition, parameters.DefaultFieldDefinition))
+                {
+                    _fieldViewModel = parameters.FieldViewModel;
+                    _createBusinessCardPhotoButton = coreDataObject => new DocumentBusinessCardPhotoActionButtonHandler.DocumentBusinessCardPhotoActionButton(storageItemRepository,
+                        businessCardCaptureService, dialogManager, commandHandlerFactory, dataObjectRepository, featureSet, coreDataObject);
+                }
+                return;
+            }
 
             // As with the document action buttons, a button needs document upload and its command.
             if (!featureSet.DocumentUpload.IsAvailable)
@@ -73,6 +95,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.Modules
         public void OnFieldAttached(ICoreDataObject coreDataObject)
         {
             _ancestorCoreDataObject = coreDataObject;
+            if (_createBusinessCardPhotoButton != null)
+            {
+                _fieldViewModel.AddActionButton(_createBusinessCardPhotoButton(coreDataObject));
+                _createBusinessCardPhotoButton = null;
+            }
         }
 
         public void OnFieldDetached()
