@@ -2,7 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Android.Graphics;
 using System.Threading;
@@ -103,9 +106,10 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// A new lead from a business card: the lead form's business-card field takes a picture with the capture screen
-        /// (the picked file); the picture becomes a document linked to the lead, which is saved and shows in the leads
-        /// list. It creates records, so it runs on its own server.
+        /// A new lead from a business card: the subject typed (a tap on the form's empty place ends its editing), the lead
+        /// form's business-card field takes a picture with the capture screen (the picked file); the picture becomes a
+        /// document linked to the lead, which is saved with the link on the server and shows in the leads list. It creates
+        /// records, so it runs on its own server.
         /// </summary>
         [Fact]
         public async Task ACardTakenOnANewLeadIsSavedWithTheLead()
@@ -128,10 +132,17 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap New lead", "Business card front");
                 Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
                 Shows(host, output, "type #Value Trade fair card");
+                Shows(host, output, "touch [FormScrollView] 540 1800", "Trade fair card  #ValueLabel");
                 Shows(host, output, "tap [FieldValueAndLabelContainerActionButton]", "== BusinessCardCaptureActivity");
-                Shows(host, output, "tap #btnTakePicture", "== AppActivity", "Business card front");
+                Shows(host, output, "tap #btnTakePicture", "== AppActivity", "Business card front  #Caption.2");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
                 Shows(host, output, "tap Save", "Trade fair card  #itemMainText.2");
+                Shows(host, output, "tap Trade fair card", "Trade fair card - Business card front  #linkFieldWidgetCaption");
+                using var client = new HttpClient();
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes("anna:anna-secret")));
+                var leads = JsonNode.Parse(await client.GetStringAsync(address + "genesisrest.svc/v6.0/type/GWSLLEAD/list")).AsArray();
+                var lead = leads.Single(record => (string)record["fields"]["KEYWORD"] == "Trade fair card")["fields"];
+                Assert.Contains("DOCUMENT", await client.GetStringAsync(address + $"genesisrest.svc/v6.0/type/GWSLLEAD/{lead["GGUID"]}/link/list?attribute=BCARDFRONT"));
             }
             finally
             {

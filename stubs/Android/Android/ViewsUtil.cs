@@ -353,6 +353,18 @@ namespace Android.Views
             }
         }
 
+        // A group that holds the focus in a descendant clears it there (as on Android).
+        public override void ClearFocus()
+        {
+            var focused = FocusedChild;
+            if (focused == null)
+            {
+                base.ClearFocus();
+                return;
+            }
+            focused.ClearFocus();
+        }
+
         // Moves the rectangle from the descendant's coordinates into this group's.
         public void OffsetDescendantRectToMyCoords(View descendant, Android.Graphics.Rect rect)
         {
