@@ -481,5 +481,47 @@ namespace DorvaLin.Tests
                 Directory.Delete(data, true);
             }
         }
+
+        /// <summary>
+        /// A new ticket starts at the standard priority (Medium); choosing High has the server's hotline times
+        /// calculation set its response and escalation deadlines (2 and 4 hours from its start), which are saved.
+        /// </summary>
+        [Fact]
+        public async Task ChoosingAPriorityOnANewTicketSetsItsResponseTimes()
+        {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            var data = Directory.CreateTempSubdirectory("gw-editing-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(address, data, output);
+            try
+            {
+                Shows(host, output, "tap Tasks", "Check crane offer  #itemMainText");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New ticket");
+                Shows(host, output, "tap New ticket", "Medium  #ValueLabel.5");
+                Shows(host, output, "tap #ValueLabelContainer.3", "High  #itemMainText");
+                Shows(host, output, "tap High", "High  #ValueLabel.5");
+                Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
+                Shows(host, output, "type #Value Server down");
+                Shows(host, output, "tap #ValueLabelContainer.2", "Server down  #ValueLabel");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", Strings.NotificationSucessfulObjectCreation);
+
+                using var client = new HttpClient { BaseAddress = address };
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("anna:anna-secret")));
+                var tasks = System.Text.Json.Nodes.JsonNode.Parse(await client.GetStringAsync("genesisrest.svc/v6.0/type/TASK/list")).AsArray();
+                var fields = tasks.Single(task => (string)task["fields"]["KEYWORD"] == "Server down")["fields"];
+                var start = DateTimeOffset.Parse((string)fields["START_DT"], CultureInfo.InvariantCulture);
+                Assert.Equal("Hoch", (string)fields["GWSPRIORITY"]);
+                Assert.Equal(start.AddHours(2), DateTimeOffset.Parse((string)fields["TORESPONSETIME"], CultureInfo.InvariantCulture));
+                Assert.Equal(start.AddHours(4), DateTimeOffset.Parse((string)fields["TICKETESCALATIONTIME1"], CultureInfo.InvariantCulture));
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
     }
 }

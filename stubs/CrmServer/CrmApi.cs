@@ -825,6 +825,12 @@ namespace CrmServer
                 return;
             }
 
+            if (call.Is("type", "task", "ticket", "hotlinetimes") && call.Method == "POST")
+            {
+                await HotlineTimesAsync(call);
+                return;
+            }
+
             if (record == null)
             {
                 NotFound(call);
@@ -991,6 +997,34 @@ namespace CrmServer
                 positions.Add(new JsonObject { ["objectType"] = position["objectType"]?.DeepClone(), ["fields"] = fields });
             }
             await WriteJsonAsync(call, positions);
+        }
+
+        /// <summary>
+        /// A ticket's hotline times: from its start, the response and escalation deadlines that the seed's
+        /// "hotlineTimes" give for its priority (hours); the answer is the ticket's fields.
+        /// </summary>
+        private async Task HotlineTimesAsync(Call call)
+        {
+            var body = await ReadJsonAsync(call) as JsonObject ?? new JsonObject();
+            var start = ParseDate(body["START_DT"]?.ToString());
+            var priority = body["GWSPRIORITY"]?.ToString();
+            if (start == null || priority == null)
+            {
+                call.Context.Response.StatusCode = (int)HttpStatusCode.BadRequest;
+                return;
+            }
+            var times = (_store.Seed["hotlineTimes"] as JsonObject)?.FirstOrDefault(pair => string.Equals(pair.Key, priority, StringComparison.OrdinalIgnoreCase)).Value;
+            string At(double hours) => start.Value.UtcDateTime.AddHours(hours).ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
+            var fields = new JsonObject { ["START_DT"] = At(0) };
+            if (times?["response"] != null)
+            {
+                fields["TORESPONSETIME"] = At(times["response"].GetValue<double>());
+            }
+            if (times?["escalation"] != null)
+            {
+                fields["TICKETESCALATIONTIME1"] = At(times["escalation"].GetValue<double>());
+            }
+            await WriteJsonAsync(call, fields);
         }
 
         private static JsonObject FieldsOf(JsonNode body)
