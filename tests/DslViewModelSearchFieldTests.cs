@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using System.Threading.Tasks;
 using DorvaLin.Core.DSL.Model.Widget.Definition.SearchField;
 using DorvaLin.Core.DSL.ViewModel.Context.Item;
@@ -51,6 +53,42 @@ namespace DorvaLin.Tests
 
             Assert.True(field.HasActiveOrEmptySearch);
             Assert.Contains(nameof(SearchFieldViewModel.HasActiveOrEmptySearch), changed);
+        }
+    }
+
+    /// <summary>
+    /// Issue 28 job 7: the parent search of a task's Parents list: 010's SearchFieldView binds its search box to the
+    /// search field view model through "SearchBoxControlWidget", behind the licence check.
+    /// </summary>
+    public class AndroidSearchFieldTests : IClassFixture<CrmServerFixture>
+    {
+        private readonly CrmServerFixture _server;
+
+        public AndroidSearchFieldTests(CrmServerFixture server)
+        {
+            _server = server;
+        }
+
+        [Fact]
+        public void TheParentSearchBoxIsBoundToItsSearchFieldViewModel()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-search28-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                AndroidGwStartTests.Shows(host, output, "link gw-mobile://type/TASK/C3000000000000000000000000000002", "Mira Wagner München  #itemMainText");
+                AndroidGwStartTests.Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
+                AndroidGwStartTests.Shows(host, output, "tap Edit", "Mira Wagner München");
+                // The placeholder is the search field view model's: only the binding gives it to the box.
+                AndroidGwStartTests.Shows(host, output, "tap Mira Wagner München", "[field #searchEditText] (Search placeholder)");
+                AndroidGwStartTests.Shows(host, output, "type #searchEditText Hoff", "[field #searchEditText] Hoff");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
         }
     }
 }

@@ -352,6 +352,7 @@ namespace DorvaLin.Android.Core
 				registry.RegisterCustomBindingFactory("SelectedItem", (MvxRadioGroup radioGroup) => new MvxRadioGroupSelectedItemBinding(radioGroup));
 
 				registry.RegisterCustomBindingFactory("Search", (SearchEditText e) => new BindingSearchEditTextSearchTargetBinding(e));
+				registry.RegisterCustomBindingFactory("SearchBoxControlWidget", (Views.Controls.Text.SearchBoxControl e) => new SearchBoxControlWidgetTargetBinding(e));
 				registry.RegisterCustomBindingFactory("BackgroundColor", (global::Android.Views.View e) => new ViewBackgroundColorTargetBinding(e));
 				registry.RegisterCustomBindingFactory("TextColor", (global::Android.Widget.TextView e) => new TextViewColorTargetBinding(e));
 				registry.RegisterCustomBindingFactory("TextUnderline", (global::Android.Widget.TextView e) => new TextViewUnderlineTargetBinding(e));
