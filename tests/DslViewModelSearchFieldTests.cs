@@ -57,8 +57,8 @@ namespace DorvaLin.Tests
     }
 
     /// <summary>
-    /// Issue 28 job 7: the parent search of a task's Parents list: 010's SearchFieldView binds its search box to the
-    /// search field view model through "SearchBoxControlWidget", behind the licence check.
+    /// Issue 28 job 7: the parent search of a task's Parents list finds the active addresses that hold the term: 010's
+    /// SearchFieldView binds its search box to the search field view model through "SearchBoxControlWidget", behind the licence check.
     /// </summary>
     public class AndroidSearchFieldTests : IClassFixture<CrmServerFixture>
     {
@@ -70,7 +70,7 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
-        public void TheParentSearchBoxIsBoundToItsSearchFieldViewModel()
+        public void TheParentSearchFindsTheAddressesHoldingTheTerm()
         {
             var data = Directory.CreateTempSubdirectory("gw-search28-").FullName;
             var output = new StringBuilder();
@@ -83,6 +83,7 @@ namespace DorvaLin.Tests
                 // The placeholder is the search field view model's: only the binding gives it to the box.
                 AndroidGwStartTests.Shows(host, output, "tap Mira Wagner München", "[field #searchEditText] (Search placeholder)");
                 AndroidGwStartTests.Shows(host, output, "type #searchEditText Hoff", "[field #searchEditText] Hoff");
+                AndroidGwStartTests.Shows(host, output, "search #searchEditText", "Hoffmann  #itemMainText", "Hoffmann Bau GmbH  #itemSecondaryText");
             }
             finally
             {

@@ -290,6 +290,17 @@ namespace DorvaLin.AndroidHost
             return true;
         }
 
+        /// <summary>Presses the keyboard's search key in the field with that id. False without one.</summary>
+        public bool Search(string id)
+        {
+            if (Find(id) is not TextView field)
+            {
+                return false;
+            }
+            OnMain(() => field.OnEditorAction(global::Android.Views.InputMethods.ImeAction.Search));
+            return true;
+        }
+
         /// <summary>Presses the digit keys of the text on the keyboard; they go to the view in focus. False without one.</summary>
         public bool Keys(string digits)
         {

@@ -19,6 +19,7 @@ longtap ID|TEXT    a long tap on that view (a list item: its radial menu)
 touch ID X Y [N]   N quick taps (2: a double tap) on that view at X, Y of its own
 swipe ID X Y X2 Y2 a finger down on that view at X, Y of its own, moved to X2, Y2 and lifted
 type ID TEXT       put TEXT into the field with that id
+search ID          press the keyboard's search key in the field with that id
 keys DIGITS        press these digit keys; they go to the view in focus (a PIN entry)
 back               press the back button
 open FILE          open a file with the app (VIEW; .vcf and .gbt are the app's types)
@@ -98,6 +99,9 @@ quit               end";
                     break;
                 case "type":
                     Report(host.Type(words[1], words.Length > 2 ? words[2] : ""), "no field " + words[1]);
+                    break;
+                case "search":
+                    Report(host.Search(rest), "no field " + rest);
                     break;
                 case "keys":
                     Report(host.Keys(rest), "no view in focus");

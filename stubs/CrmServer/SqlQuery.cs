@@ -519,6 +519,17 @@ namespace CrmServer
                     && IsTrue(condition.Evaluate(Joined(null, other)))) };
             }
 
+            if (Peek != null && Peek.EndsWith(".matchesRelevantField", StringComparison.OrdinalIgnoreCase))
+            {
+                // TYPE.matchesRelevantField('term'): a text field of the record holds the term.
+                Next();
+                Expect("(");
+                var term = ParseOperand();
+                Expect(")");
+                return new FuncExpr { Body = fields => fields.Any(field => field.Value is JsonValue value && value.TryGetValue<string>(out var text)
+                    && text.Contains(ToText(term.Evaluate(fields)), StringComparison.OrdinalIgnoreCase)) };
+            }
+
             var left = ParseOperand();
             var op = Peek?.ToUpperInvariant();
             switch (op)

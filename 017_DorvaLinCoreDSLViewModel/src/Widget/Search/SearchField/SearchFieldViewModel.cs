@@ -300,7 +300,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SearchField
         return;
       // The query filter is overridden at most once, on the first search, and only for items whose
       // object type is Address.
-      withQuery.Query = QueryUtils.OverrideFilter(withQuery.Query, new LorleRix.DomainEntity.Query.ComparisonFilter.BooleanComparisonFilter(LorleRix.DomainEntity.FieldNames.Address.Deactivated, LorleRix.DomainEntity.Query.ComparisonOperator.Equal, new bool?(true)), true, LorleRix.DomainEntity.Query.LogicFilterType.And);
+      withQuery.Query = QueryUtils.OverrideFilter(withQuery.Query, new LorleRix.DomainEntity.Query.ComparisonFilter.BooleanComparisonFilter(LorleRix.DomainEntity.FieldNames.Address.Deactivated, LorleRix.DomainEntity.Query.ComparisonOperator.NotEqual, new bool?(true)), true, LorleRix.DomainEntity.Query.LogicFilterType.And);
     }
 
     private void OnSearchCriteriaChanged(object sender, EventArgs eventArgs)
