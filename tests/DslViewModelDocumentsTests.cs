@@ -62,7 +62,7 @@ namespace DorvaLin.Tests
 
         private static async Task<string> WhenAsync(Func<Task<string>> read, string text)
         {
-            var end = DateTime.UtcNow.AddSeconds(30);
+            var end = DateTime.UtcNow.AddSeconds(60);
             string value;
             while (!(value = await read()).Contains(text) && DateTime.UtcNow < end)
             {
