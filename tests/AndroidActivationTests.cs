@@ -1,5 +1,9 @@
+using System;
 using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
+using System.Threading.Tasks;
 using DorvaLin.Core.Base.Resource.Strings;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
@@ -68,15 +72,18 @@ namespace DorvaLin.Tests
             Directory.Delete(cards, true);
         }
 
-        /// <summary>Job 4: a shared file opens a new archive document named after it, which is saved.</summary>
+        /// <summary>Job 4: a shared file opens a new archive document named after it, which is saved on the server.</summary>
         [Fact]
-        public void ASharedFileBecomesAnArchiveDocument()
+        public async Task ASharedFileBecomesAnArchiveDocument()
         {
             var file = Path.Combine(Directory.CreateTempSubdirectory("gw-share-").FullName, "report.txt");
             File.WriteAllText(file, "Report\n");
             Behind("share " + file, "report  #ValueLabel", "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText",
-                "tap Save", Strings.NotificationSucessfulObjectCreation);
+                "tap Save", "Settings  #AppSelectorItemLabelId");
             Directory.Delete(Path.GetDirectoryName(file), true);
+            using var client = new HttpClient { BaseAddress = _server.ServerAddress };
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes("anna:anna-secret")));
+            Assert.Contains("\"KEYWORD\":\"report\"", await client.GetStringAsync("genesisrest.svc/v6.0/type/DOCUMENT/list"));
         }
 
         /// <summary>Job 8: a tapped push notification with a record's type and id opens the record's app.</summary>

@@ -644,6 +644,15 @@ namespace CrmServer
         }
 
         /// <summary>
+        /// A record's search columns' values (the type's searchColumnNames in the metadata), joined by spaces.
+        /// </summary>
+        private string SearchCaption(CrmRecord record)
+        {
+            var columns = (TypeMetadata(record.ObjectType)?["searchColumnNames"] as JsonArray)?.Select(column => (string)column) ?? Enumerable.Empty<string>();
+            return string.Join(" ", columns.Select(column => record.Fields[column] is JsonValue value ? value.ToString() : null).Where(value => !string.IsNullOrEmpty(value)));
+        }
+
+        /// <summary>
         /// Finds the records whose search columns (the type's searchColumnNames in the metadata)
         /// contain every word of the search term.
         /// </summary>
@@ -661,14 +670,7 @@ namespace CrmServer
                         continue;
                     }
 
-                    var columns = (TypeMetadata(record.ObjectType)?["searchColumnNames"] as JsonArray)?.Select(column => column?.GetValue<string>()).Where(column => column != null).ToList();
-                    if (columns == null || columns.Count == 0)
-                    {
-                        continue;
-                    }
-
-                    var values = columns.Select(column => record.Fields[column] is JsonValue value ? value.ToString() : null).Where(value => !string.IsNullOrEmpty(value)).ToList();
-                    var text = string.Join(" ", values);
+                    var text = SearchCaption(record);
                     if (words.Length > 0 && words.All(word => text.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0))
                     {
                         hits.Add((record, text));
@@ -972,8 +974,7 @@ namespace CrmServer
                     continue;
                 }
 
-                var columns = (TypeMetadata(parent.ObjectType)?["searchColumnNames"] as JsonArray)?.Select(column => (string)column) ?? Enumerable.Empty<string>();
-                var caption = string.Join(" ", columns.Select(column => parent.Fields[column]?.ToString()).Where(value => !string.IsNullOrEmpty(value)));
+                var caption = SearchCaption(parent);
                 var chain = new JsonArray(PrimaryLinkParents(parent).Where(above => parentTypes.Contains((string)above["objectType"])).Select(above => above.DeepClone()).ToArray());
                 chain.Add(new JsonObject { ["objectType"] = parent.ObjectType, ["gguid"] = parent.Guid, ["caption"] = caption, ["description"] = string.Empty });
                 return chain;
