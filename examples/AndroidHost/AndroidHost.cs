@@ -562,15 +562,15 @@ namespace DorvaLin.AndroidHost
         static IEnumerable<Button> DialogButtons(AlertDialog dialog) =>
             new[] { DialogButtonType.Positive, DialogButtonType.Negative, DialogButtonType.Neutral }.Select(type => dialog.GetButton((int)type)).Where(button => button != null);
 
-        static IEnumerable<View> WithId(View view, int id) =>
-            view.Visibility != ViewStates.Visible ? Enumerable.Empty<View>()
-            : (view.Id == id ? new[] { view } : Enumerable.Empty<View>())
-                .Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => WithId(group.GetChildAt(i), id)) : Enumerable.Empty<View>());
+        static IEnumerable<View> WithId(View view, int id) => Visible(view, candidate => candidate.Id == id);
 
-        static IEnumerable<View> OfClass(View view, string name) =>
+        static IEnumerable<View> OfClass(View view, string name) => Visible(view, candidate => candidate.GetType().Name == name);
+
+        // The visible views under view (itself first) that match, in the order Show lists them.
+        static IEnumerable<View> Visible(View view, Func<View, bool> match) =>
             view.Visibility != ViewStates.Visible ? Enumerable.Empty<View>()
-            : (view.GetType().Name == name ? new[] { view } : Enumerable.Empty<View>())
-                .Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => OfClass(group.GetChildAt(i), name)) : Enumerable.Empty<View>());
+            : (match(view) ? new[] { view } : Enumerable.Empty<View>())
+                .Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Visible(group.GetChildAt(i), match)) : Enumerable.Empty<View>());
 
         // A view without an id (such as a button the app builds in code) is found by the text it shows.
         static View FindByText(View view, string text) =>
