@@ -73,5 +73,34 @@ namespace DorvaLin.Tests
                 Directory.Delete(data, true);
             }
         }
+
+        /// <summary>
+        /// Turned to landscape (host command rotate: the window is laid out at 1920 x 1080, past the phone portrait's
+        /// Small display class), the calendar view selector's week view shows the current week, Monday to Sunday, with
+        /// the seed's appointments in it (issue 29, job 4).
+        /// </summary>
+        [Fact]
+        public void TurnedToLandscapeTheCalendarsWeekViewShowsTheWeeksAppointments()
+        {
+            var data = Directory.CreateTempSubdirectory("gw-calendar-").FullName;
+            var output = new StringBuilder();
+            using var host = BehindLicence.Start(_server, data, output);
+            try
+            {
+                var monday = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
+                string Label(DateTime day) => day == DateTime.Today ? Strings.Today : day.ToString("ddd dd. MMM", CultureInfo.InvariantCulture);
+                Shows(host, output, "tap Calendar", Strings.Today + "\n");
+                Shows(host, output, "rotate");
+                Shows(host, output, "tap #CommandButtonIcon", "Appointments only  #itemMainText.2");
+                // The seed's appointments of today and tomorrow (when tomorrow is in this week).
+                Shows(host, output, "tap Appointments only", "[CalendarHeaderView #CalendarHeaderView] Current week", Label(monday), Label(monday.AddDays(6)),
+                    "09:00 – 10:00 | Team meeting", monday.AddDays(6) == DateTime.Today ? "Team meeting" : "09:00 – 10:00 | Offer meeting Hoffmann");
+            }
+            finally
+            {
+                host.Kill();
+                Directory.Delete(data, true);
+            }
+        }
     }
 }

@@ -396,6 +396,23 @@ namespace DorvaLin.AndroidHost
             }
         }
 
+        /// <summary>
+        /// Turns the device to landscape, as a person turns the phone: the screen becomes 1920 x 1080 px, the configuration
+        /// and display metrics say so, the activity in front gets the configuration change (it handles orientation and
+        /// screen size changes itself) and its window is laid out at the new size.
+        /// </summary>
+        public void Rotate() => OnMain(() =>
+        {
+            var activity = Current;
+            var configuration = activity.Resources.Configuration;
+            configuration.Orientation = global::Android.Content.Res.Orientation.Landscape;
+            activity.Resources.DisplayMetrics.WidthPixels = 1920;
+            activity.Resources.DisplayMetrics.HeightPixels = 1080;
+            activity.OnConfigurationChanged(configuration);
+            activity.Window.DecorView.Measure(View.MeasureSpec.MakeMeasureSpec(1920, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(1080, MeasureSpecMode.Exactly));
+            activity.Window.DecorView.Layout(0, 0, 1920, 1080);
+        });
+
         /// <summary>Waits until the condition holds and the main looper has run what was posted before; false after the timeout.</summary>
         public bool WaitFor(Func<bool> condition, TimeSpan timeout)
         {

@@ -31,6 +31,7 @@ weblink URL        tap a link to URL on the page of the web view in front
 push KEY=VALUE...  tap a push notification carrying these extras
 shortcut KEY=VALUE...  send the desktop shortcut broadcast with these extras
 pick FILE          the file that the next camera shot, photo or file pick, or barcode scan returns (once)
+rotate             turn the device to landscape (1920 x 1080 px)
 show               show the current activity again
 quit               end";
 
@@ -138,6 +139,9 @@ quit               end";
                 case "pick":
                     Report(File.Exists(rest), "no file " + rest);
                     OtherApps.Picked = File.Exists(rest) ? Path.GetFullPath(rest) : OtherApps.Picked;
+                    break;
+                case "rotate":
+                    host.Rotate();
                     break;
                 case "show":
                     break;

@@ -75,7 +75,7 @@ namespace Android.Widget
             }
         }
 
-        static int ChildSpec(int spec, int size, int childSize)
+        internal static int ChildSpec(int spec, int size, int childSize)
         {
             if (childSize >= 0 || MeasureSpec.GetMode(spec) == MeasureSpecMode.Unspecified)
             {
@@ -217,6 +217,18 @@ namespace Android.Widget
         protected RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
+        }
+
+        // The children are measured as a frame's (the rules are not followed): match_parent takes this layout's size.
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var child = GetChildAt(i);
+                child.Measure(FrameLayout.ChildSpec(widthMeasureSpec, MeasuredWidth, child.LayoutParameters?.Width ?? ViewGroup.LayoutParams.WrapContent),
+                    FrameLayout.ChildSpec(heightMeasureSpec, MeasuredHeight, child.LayoutParameters?.Height ?? ViewGroup.LayoutParams.WrapContent));
+            }
         }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
