@@ -317,8 +317,8 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// The address form's Assign company (edit mode) opens the company search; the company chosen there is saved as
-        /// the contact's primary organisation (on the test's own server: it changes Wagner).
+        /// The address form's Assign company (edit mode) opens the company search; the company found there by a typed term and chosen is
+        /// saved as the contact's primary organisation and stays so after the form's save (on the test's own server: it changes Wagner).
         /// </summary>
         [Fact]
         public async Task AssigningACompanySavesItAsTheContactsPrimaryOrganisation()
@@ -337,7 +337,11 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap Edit", "Mira  #ValueLabel.2");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Assign company  #itemMainText");
                 Shows(host, output, "tap Assign company", "Assign company  #navigationBarTitle", "Schulz  #itemMainText.2");
+                Shows(host, output, "type #searchEditText Schu", "[field #searchEditText] Schu");
+                Shows(host, output, "search #searchEditText", "Schulz  #itemMainText\n");
                 Shows(host, output, "tap Schulz", "Mira  #ValueLabel.2");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
+                Shows(host, output, "tap Save", "Mira  #fieldWidgetValue.2");
                 using var client = new HttpClient();
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("anna:anna-secret")));
                 var wagner = await client.GetStringAsync(new Uri(address, "genesisrest.svc/v6.0/type/ADDRESS/A1000000000000000000000000000003"));

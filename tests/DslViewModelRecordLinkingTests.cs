@@ -24,7 +24,7 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// An appointment's link address opens the address link search; the tapped address is linked on the server and shows in both forms.
+        /// An appointment's link address opens the address link search; the address found there by a typed term and tapped is linked on the server and shows in both forms.
         /// </summary>
         [Fact]
         public void AnAppointmentLinksTheChosenAddress()
@@ -36,7 +36,10 @@ namespace DorvaLin.Tests
             {
                 Shows(host, output, "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000001", "Offer meeting Hoffmann  #fieldWidgetValue");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Link address  #itemMainText");
-                Shows(host, output, "tap Link address", "Schulz  #itemMainText");
+                Shows(host, output, "tap Link address", "Schulz  #itemMainText", "[field #searchEditText]");
+                Shows(host, output, "type #searchEditText Schu", "[field #searchEditText] Schu");
+                // Only the address holding the term is left: it is the list's first item.
+                Shows(host, output, "search #searchEditText", "Schulz  #itemMainText\n");
                 Shows(host, output, "tap Schulz", "Hamburg  #itemSecondaryText");
                 Shows(host, output, "link gw-mobile://type/ADDRESS/A1000000000000000000000000000002", "Offer meeting Hoffmann  #itemMainText");
             }
