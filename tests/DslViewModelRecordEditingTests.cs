@@ -318,7 +318,7 @@ namespace DorvaLin.Tests
 
         /// <summary>
         /// The address form's Assign company (edit mode) opens the company search; the company found there by a typed term and chosen is
-        /// saved as the contact's primary organisation and stays so after the form's save (on the test's own server: it changes Wagner).
+        /// saved as the contact's primary organisation and stays so after the form's save; the saved form shows the company's name, which the server keeps synchronized (on the test's own server: it changes Wagner).
         /// </summary>
         [Fact]
         public async Task AssigningACompanySavesItAsTheContactsPrimaryOrganisation()
@@ -341,7 +341,7 @@ namespace DorvaLin.Tests
                 Shows(host, output, "search #searchEditText", "Schulz  #itemMainText\n");
                 Shows(host, output, "tap Schulz", "Mira  #ValueLabel.2");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
-                Shows(host, output, "tap Save", "Mira  #fieldWidgetValue.2");
+                Shows(host, output, "tap Save", "Mira  #fieldWidgetValue.2", "Schulz Logistik  #fieldWidgetValue");
                 using var client = new HttpClient();
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("anna:anna-secret")));
                 var wagner = await client.GetStringAsync(new Uri(address, "genesisrest.svc/v6.0/type/ADDRESS/A1000000000000000000000000000003"));

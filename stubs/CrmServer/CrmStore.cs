@@ -376,6 +376,16 @@ namespace CrmServer
                         record.Fields[pair.Key] = pair.Value?.DeepClone();
                     }
                 }
+                // A contact person kept synchronized with its company (the primary organisation) takes the company's
+                // synchronized fields (the seed's "addressFieldRelations").
+                if (record.ObjectType == "ADDRESS" && record.Fields["GWKEEPCONTACTSYNCHRON"]?.ToString() is "true" or "1"
+                    && Get("ADDRESS", record.Fields["PRIMARYORGANISATION"]?.ToString() ?? string.Empty) is CrmRecord company)
+                {
+                    foreach (var relation in (Seed["addressFieldRelations"] as JsonArray ?? new JsonArray()).Where(relation => (bool?)relation["synchronized"] == true))
+                    {
+                        record.Fields[(string)relation["fieldName"]] = company.Fields[(string)relation["fieldName"]]?.DeepClone();
+                    }
+                }
                 record.Version++;
                 Journal(record, "Update");
                 return record;
