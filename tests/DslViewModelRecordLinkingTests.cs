@@ -106,8 +106,8 @@ namespace DorvaLin.Tests
 
         /// <summary>
         /// A task's form shows its parent, the address its primary link names (issue 28, job 2); in edit mode a tap on the parent
-        /// opens the parent search, whose last used address is chosen and applied; saved, the task shows that parent when opened
-        /// again. It changes the task's links, so it runs on its own CRM server replacement.
+        /// opens the parent search, whose last used address is chosen and applied; saved, the read form shows that parent at once
+        /// and when the task is opened again. It changes the task's links, so it runs on its own CRM server replacement.
         /// </summary>
         [Fact]
         public async Task ATasksParentIsShownAndAnotherChosenAndSaved()
@@ -130,7 +130,7 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Apply  #itemMainText.2");
                 Shows(host, output, "tap Apply", "Schulz Logistik, Tobias Schulz  #itemMainText");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText.2");
-                Shows(host, output, "tap Save", "[ImageView #navigateIcon]");
+                Shows(host, output, "tap Save", "[ImageView #navigateIcon]", "Schulz Logistik, Tobias Schulz  #itemMainText");
                 Shows(host, output, "link gw-mobile://type/TASK/C3000000000000000000000000000002", "Tobias Schulz Schulz Logistik Hamburg  #itemMainText");
             }
             finally

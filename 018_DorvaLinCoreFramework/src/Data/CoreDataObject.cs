@@ -91,6 +91,10 @@ namespace DorvaLin.Core.Framework.Data
         /// </summary>
         public virtual bool IsNew => GGUID == null;
         public bool IsEditingObject { get; }
+        /// <summary>
+        /// The record an editable copy was cloned from (set by the factory); the saver tells it of the copy's save.
+        /// </summary>
+        internal ICoreDataObject EditableCopyOriginal { get; set; }
         public bool IsPartial { get; }
         public bool IsUncommitted => WrappedDataObject.GetField<bool>(FieldNames.IsSystemUncommitted);
 
@@ -707,7 +711,9 @@ namespace DorvaLin.Core.Framework.Data
 
         public async Task OnBeforeSaveEditableCopyAsync(ICoreDataObject editingCoreDataObject)
         {
-            if (IsEditingObject)
+            // Told to the read record an editable copy was cloned from: its handlers take the copy's
+            // saved changes over (links replayed, formatted text, tags). An editing record keeps its own.
+            if (!IsEditingObject)
             {
                 var handlers = _dataHandlersLazy.Value;
 
@@ -720,7 +726,7 @@ namespace DorvaLin.Core.Framework.Data
 
         public async Task OnAfterSaveEditableCopyAsync(ICoreDataObject editingCoreDataObject)
         {
-            if (IsEditingObject)
+            if (!IsEditingObject)
             {
                 var handlers = _dataHandlersLazy.Value;
 

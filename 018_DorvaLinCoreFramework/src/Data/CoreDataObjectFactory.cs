@@ -194,7 +194,9 @@ namespace DorvaLin.Core.Framework.Data {
 			// Automatically marks the SavingDataObject as modifiable if the base is an object from the server. We need to copy the field values directly from the original IDataObject to avoid
 			// marking all fields as modified that have a value before cloning an object.
 			var clonedDataObject = new SavingDataObject(originalCoreDataObject.WrappedDataObject);
-			return ConstructCoreDataObject(clonedDataObject, originalCoreDataObject.ObjectType, false);
+			var clonedCoreDataObject = (CoreDataObject) ConstructCoreDataObject(clonedDataObject, originalCoreDataObject.ObjectType, false);
+			clonedCoreDataObject.EditableCopyOriginal = originalCoreDataObject;
+			return clonedCoreDataObject;
 		}
 
 		public IDependentCoreDataObject CreateDependent(ICoreDataObject parentCoreDataObject, IDataObject dependentDataObjectToWrap, bool isNew, ObjectType objectType = null) {

@@ -39,6 +39,13 @@ namespace DorvaLin.Core.Framework.Data.Saver
                 throw new InvalidOperationException("Only a record opened for editing can be saved.");
             }
 
+            // The record the copy was cloned from (a read form's) records the copy's link changes and takes them over after the save.
+            var original = (coreDataObject as CoreDataObject)?.EditableCopyOriginal;
+            if (original != null)
+            {
+                await original.OnBeforeSaveEditableCopyAsync(coreDataObject).ConfigureAwait(false);
+            }
+
             await coreDataObject.OnBeforeSaveAsync().ConfigureAwait(false);
 
             // A cancelable handler's progress (the file upload's) cancels through this source.
@@ -95,6 +102,10 @@ namespace DorvaLin.Core.Framework.Data.Saver
             var savedDataObject = await LoadStoredAsync(coreDataObject, savingDataObject, cancellationTokenSource).ConfigureAwait(false);
 
             await coreDataObject.OnAfterSaveAsync().ConfigureAwait(false);
+            if (original != null)
+            {
+                await original.OnAfterSaveEditableCopyAsync(coreDataObject).ConfigureAwait(false);
+            }
 
             return savedDataObject;
         }
