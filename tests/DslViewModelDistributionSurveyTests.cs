@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Hosting.Server;
@@ -25,16 +27,41 @@ namespace DorvaLin.Tests
             _server = server;
         }
 
+        /// <summary>
+        /// The list's action adds an address chosen in the selection that opens (the server links it to the list) and removes it
+        /// again, chosen among the list's contacts (issue 41, job 5). Its own server: it changes the list.
+        /// </summary>
         [Fact]
-        public void ADistributionListShowsItsContactsAndASurveyIsCreatedFromATemplate()
+        public async Task ADistributionListShowsItsContactsAndASurveyIsCreatedFromATemplate()
         {
+            await using var server = CrmServer.CrmServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await server.StartAsync();
+            var address = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
             var data = Directory.CreateTempSubdirectory("gw-distribution-").FullName;
             var output = new StringBuilder();
-            using var host = BehindLicence.Start(_server, data, output);
+            using var host = BehindLicence.Start(address, data, output);
+            using var client = new HttpClient();
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("anna:anna-secret")));
+            var members = new Uri(address, "genesisrest.svc/v6.0/type/GWDISTRIBUTION/F6000000000000000000000000000001/address/list");
             try
             {
                 Shows(host, output, "tap Distribution lists", "Newsletter customers  #itemMainText");
-                Shows(host, output, "tap Newsletter customers", "Contacts  #listCaption", "Hoffmann  #itemMainText", "Schulz  #itemMainText.2");
+                Shows(host, output, "tap Newsletter customers", "Contacts  #listCaption", "Hoffmann  #itemMainText", "Schulz  #itemMainText.2", "[ImageView #actionIcon]  (tap)");
+                Shows(host, output, "tap #actionIcon", "Add contact  #itemMainText", "Remove contact  #itemMainText");
+                Shows(host, output, "tap Add contact", "Add contact  #navigationBarTitle");
+                Shows(host, output, "type #searchEditText Wagner");
+                Shows(host, output, "search #searchEditText", "Wagner  #itemMainText\n");
+                Shows(host, output, "tap #itemMainText");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Apply  #itemMainText");
+                Shows(host, output, "tap Apply", "Wagner  #itemMainText.3", "List extended item caption details  #itemMainText.4", "Notification contact added to distribution list");
+                Assert.Contains("A1000000000000000000000000000003", await client.GetStringAsync(members));
+                Shows(host, output, "tap #actionIcon", "Remove contact  #itemMainText");
+                Shows(host, output, "tap Remove contact", "Remove contact  #navigationBarTitle", "Wagner  #itemMainText.3");
+                Shows(host, output, "tap Wagner");
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Apply  #itemMainText");
+                Shows(host, output, "tap Apply", "Schulz  #itemMainText.2", "List extended item caption details  #itemMainText.3");
+                Assert.DoesNotContain("A1000000000000000000000000000003", await client.GetStringAsync(members));
+                Assert.Contains("A1000000000000000000000000000002", await client.GetStringAsync(members));
                 Shows(host, output, "tap NavigationBarButton_NavigateToHome");
                 Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
                 Shows(host, output, "tap Hoffmann");

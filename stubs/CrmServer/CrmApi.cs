@@ -867,6 +867,18 @@ namespace CrmServer
                     case "tags" when call.Method == "GET":
                         await WriteJsonAsync(call, SmartTags(UserTagsOf(record)));
                         return;
+                    case "address" when call.Method == "POST" && objectType == "GWDISTRIBUTION":
+                        // Addresses join a distribution list: each one not yet in it is linked to it.
+                        foreach (var guid in ((await ReadJsonAsync(call)) as JsonArray ?? new JsonArray()).Select(node => (string)node).Where(guid => _store.Get("ADDRESS", guid) != null))
+                        {
+                            if (!_store.Links(objectType, record.Guid).Any(link => link.Touches("ADDRESS", guid)))
+                            {
+                                _store.AddLink(objectType, record.Guid, "ADDRESS", guid, string.Empty, null, null);
+                            }
+                        }
+
+                        call.Context.Response.StatusCode = (int)HttpStatusCode.NoContent;
+                        return;
                     case "journal" when call.Method == "GET":
                         var size = int.TryParse(call.Query("page-size"), out var pageSize) ? pageSize : 100;
                         var skip = ((int.TryParse(call.Query("page"), out var page) ? page : 1) - 1) * size;
@@ -912,6 +924,14 @@ namespace CrmServer
                         list = new JsonArray(members.Select(member => (JsonNode)member.ToJson(fields)).ToArray());
                     }
                     await WriteJsonAsync(call, list);
+                    return;
+                }
+
+                if (fourth == "address" && objectType == "GWDISTRIBUTION" && call.Method == "DELETE")
+                {
+                    // An address leaves the distribution list: its link to the list goes.
+                    var removed = _store.RemoveLink(objectType, record.Guid, "ADDRESS", call.Rest[4], string.Empty);
+                    call.Context.Response.StatusCode = (int)(removed ? HttpStatusCode.NoContent : HttpStatusCode.NotFound);
                     return;
                 }
 
