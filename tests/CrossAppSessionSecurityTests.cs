@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading;
 using DorvaLin.Core.Base.Resource.Strings;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
@@ -22,7 +23,7 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// The PIN is entered twice (a mismatching repeat starts over); at the next start a wrong PIN is refused.
+        /// The PIN is entered twice (a mismatching repeat starts over); at the next start a wrong PIN is refused, a second locks the input.
         /// </summary>
         [Fact]
         public void APinSetAtLoginIsAskedForAtTheNextStart()
@@ -37,6 +38,9 @@ namespace DorvaLin.Tests
             {
                 Shows(host, output, null, Strings.SecurityVerificationPinTitle, "(keys)");
                 Shows(host, output, "keys 1111", Strings.SecurityVerificationPinWrongError);
+                // The second wrong PIN locks the input for a second (the failures are counted in the session's settings).
+                Shows(host, output, "keys 1111", Strings.SecurityVerificationPinBlocked1Second);
+                Thread.Sleep(2500);
                 Shows(host, output, "keys 1234", Strings.ErrorMessageLoginNoMobileAppsLicense);
             });
         }

@@ -51,21 +51,21 @@ namespace DorvaLin.Tests
             var endpoint = new SessionEndpoint("crm.example", new Uri("https://crm.example/genesisrest.svc/"), null);
             var authentication = new DorvaLin.CrossApp.Core.Session.Authentication.Basic.BasicSessionAuthentication(new DorvaLin.CrossApp.Core.Session.Authentication.Basic.BasicSessionAuthenticationData("anna", "secret"));
 
-            var created = (AppSession)await new AppSessionRepository(parameterStorage, new AppSessionFactory()).CreateSessionAsync(endpoint, authentication, new DorvaLin.CrossApp.Core.Session.Security.NoSessionSecurity());
+            var created = (AppSession)await new AppSessionRepository(parameterStorage, new AppSessionFactory(), IOC.Resolve<ISessionHolder>()).CreateSessionAsync(endpoint, authentication, new DorvaLin.CrossApp.Core.Session.Security.NoSessionSecurity());
 
             // The next start finds it.
-            var loaded = (AppSession)await new AppSessionRepository(parameterStorage, new AppSessionFactory()).LoadSessionAsync();
+            var loaded = (AppSession)await new AppSessionRepository(parameterStorage, new AppSessionFactory(), IOC.Resolve<ISessionHolder>()).LoadSessionAsync();
             Assert.Equal(created.Id, loaded.Id);
             Assert.False(loaded.Temporary);
 
             // A temporary session does not outlive the app: the next start removes it and logs in.
-            var temporary = (AppSession)await new AppSessionRepository(parameterStorage, new AppSessionFactory()).CreateSessionAsync(endpoint, authentication, new DorvaLin.CrossApp.Core.Session.Security.NoSessionSecurity(), true);
-            await Assert.ThrowsAsync<NoAppSessionException>(() => new AppSessionRepository(parameterStorage, new AppSessionFactory()).LoadSessionAsync());
+            var temporary = (AppSession)await new AppSessionRepository(parameterStorage, new AppSessionFactory(), IOC.Resolve<ISessionHolder>()).CreateSessionAsync(endpoint, authentication, new DorvaLin.CrossApp.Core.Session.Security.NoSessionSecurity(), true);
+            await Assert.ThrowsAsync<NoAppSessionException>(() => new AppSessionRepository(parameterStorage, new AppSessionFactory(), IOC.Resolve<ISessionHolder>()).LoadSessionAsync());
             Assert.Equal(new[] { created.Id }, parameterStorage.AvailableSessionIds);
             Assert.Null(parameterStorage.GetEndpoint(temporary.Id));
 
             // Logging out removes the session and its parameters.
-            var repository = new AppSessionRepository(parameterStorage, new AppSessionFactory());
+            var repository = new AppSessionRepository(parameterStorage, new AppSessionFactory(), IOC.Resolve<ISessionHolder>());
             await repository.LoadSessionAsync();
             await repository.RemoveSessionAsync();
             Assert.Empty(parameterStorage.AvailableSessionIds);

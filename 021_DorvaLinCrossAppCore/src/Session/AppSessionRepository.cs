@@ -20,13 +20,15 @@ namespace DorvaLin.CrossApp.Core.Session
 
         private readonly IAppSessionParameterStorage _appSessionParameterStorage;
         private readonly IAppSessionFactory _appSessionFactory;
+        private readonly ISessionHolder _sessionHolder;
 
         private string _currentSessionId;
 
-        public AppSessionRepository(IAppSessionParameterStorage appSessionParameterStorage, IAppSessionFactory appSessionFactory)
+        public AppSessionRepository(IAppSessionParameterStorage appSessionParameterStorage, IAppSessionFactory appSessionFactory, ISessionHolder sessionHolder)
         {
             _appSessionParameterStorage = appSessionParameterStorage;
             _appSessionFactory = appSessionFactory;
+            _sessionHolder = sessionHolder;
         }
 
         public async Task<IAppSession> CreateSessionAsync(ISessionEndpoint sessionEndpoint, ISessionAuthentication sessionAuthentication, ISessionSecurity sessionSecurity, bool temporary = false)
@@ -79,7 +81,11 @@ namespace DorvaLin.CrossApp.Core.Session
                 throw new InvalidOperationException($"Stored app session is incomplete (endpoint: {sessionEndpoint != null}, authentication: {sessionAuthentication != null}, security: {sessionSecurity != null}).");
             }
 
-            return _appSessionFactory.Create(sessionId, temporary, sessionEndpoint, sessionAuthentication, sessionSecurity, _appSessionParameterStorage.GetStorage(sessionId));
+            // The session's verification (its failed PIN attempts and lockout, session settings) runs
+            // before the session is attached, so the holder gets its storage now.
+            var sessionStorage = _appSessionParameterStorage.GetStorage(sessionId);
+            _sessionHolder.SetStorage(sessionStorage);
+            return _appSessionFactory.Create(sessionId, temporary, sessionEndpoint, sessionAuthentication, sessionSecurity, sessionStorage);
         }
 
         public async Task RemoveSessionAsync()

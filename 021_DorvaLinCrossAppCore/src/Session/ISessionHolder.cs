@@ -16,6 +16,11 @@ namespace DorvaLin.CrossApp.Core.Session
         /// </summary>
         void SetOwner(ISessionOwner sessionOwner);
 
+        /// <summary>
+        /// Sets a loaded session's storage, whose settings its verification reads before Setup.
+        /// </summary>
+        void SetStorage(ISessionStorage sessionStorage);
+
         void Reset();
     }
 }

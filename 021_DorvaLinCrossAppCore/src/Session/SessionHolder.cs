@@ -69,6 +69,11 @@ namespace DorvaLin.CrossApp.Core.Session
             Owner = sessionOwner;
         }
 
+        public void SetStorage(ISessionStorage sessionStorage)
+        {
+            _sessionStorage = sessionStorage;
+        }
+
         public void Reset()
         {
             var token = _token;
