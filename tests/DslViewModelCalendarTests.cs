@@ -76,7 +76,7 @@ namespace DorvaLin.Tests
 
         /// <summary>
         /// Turned to landscape (host command rotate: the window is laid out at 1920 x 1080, past the phone portrait's
-        /// Small display class), the calendar view selector's week view shows the current week, Monday to Sunday, with
+        /// Small display class), the calendar view selector's view chosen before (in portrait a day view) shows the current week, Monday to Sunday, with
         /// the seed's appointments in it (issue 29, job 4).
         /// </summary>
         [Fact]
@@ -90,10 +90,11 @@ namespace DorvaLin.Tests
                 var monday = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
                 string Label(DateTime day) => day == DateTime.Today ? Strings.Today : day.ToString("ddd dd. MMM", CultureInfo.InvariantCulture);
                 Shows(host, output, "tap Calendar", Strings.Today + "\n");
-                Shows(host, output, "rotate");
                 Shows(host, output, "tap #CommandButtonIcon", "Appointments only  #itemMainText.2");
+                // In portrait the chosen view is a day view; turned, it becomes the week view without being chosen again.
+                Shows(host, output, "tap Appointments only", "Appointments only  #navigationBarTitle", " | " + Strings.Today + "\n");
                 // The seed's appointments of today and tomorrow (when tomorrow is in this week).
-                Shows(host, output, "tap Appointments only", "[CalendarHeaderView #CalendarHeaderView] Current week", Label(monday), Label(monday.AddDays(6)),
+                Shows(host, output, "rotate", "[CalendarHeaderView #CalendarHeaderView] Current week", Label(monday), Label(monday.AddDays(6)),
                     "09:00 – 10:00 | Team meeting", monday.AddDays(6) == DateTime.Today ? "Team meeting" : "09:00 – 10:00 | Offer meeting Hoffmann");
             }
             finally

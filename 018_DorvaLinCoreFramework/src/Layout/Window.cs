@@ -109,6 +109,10 @@ namespace DorvaLin.Core.Framework.Layout
 			if (previousDisplayClass != _layoutInfo.DisplayClass)
 			{
 				_layoutModifierService.OnDisplayClassChange(this, _layoutInfo, previousDisplayClass);
+				foreach (var tab in ManipulableTabs)
+				{
+					tab.History.ApplyOnFrames(frame => frame.DisplayClassChanged(previousDisplayClass, _layoutInfo.DisplayClass));
+				}
 				OnPropertyChanged(nameof(DisplayClass));
 			}
 
