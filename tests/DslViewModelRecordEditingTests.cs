@@ -291,9 +291,9 @@ namespace DorvaLin.Tests
             var longPicked = picked.ToString("dddd, d MMMM yyyy", CultureInfo.InvariantCulture);
             try
             {
-                Shows(host, output, "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000001", "Offer meeting Hoffmann  #fieldWidgetValue");
+                Shows(host, output, "link gw-mobile://type/APPOINTMENT/B2000000000000000000000000000002", "Service visit Schulz  #fieldWidgetValue");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit");
-                Shows(host, output, "tap Edit", "10:00:00  #ValueLabel.5");
+                Shows(host, output, "tap Edit", "15:00:00  #ValueLabel.5");
                 Shows(host, output, "tap #ValueLabel.2", "[DatePicker #datePicker]");
                 Shows(host, output, "type #datePicker " + picked.ToString("yyyy-MM-dd"));
                 Shows(host, output, "tap " + Strings.DialogOkButtonText, longPicked + "  #ValueLabel.2", longPicked + "  #ValueLabel.4");
@@ -301,13 +301,13 @@ namespace DorvaLin.Tests
                 Shows(host, output, "type #Value Bring the signed offer");
                 Shows(host, output, "tap #ValueLabelContainer.2", "Bring the signed offer  #ValueLabel.6");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
-                Shows(host, output, "tap Save", picked.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + ", 10:00:00  #fieldWidgetValue.3",
+                Shows(host, output, "tap Save", picked.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + ", 15:00:00  #fieldWidgetValue.3",
                     "Bring the signed offer  #fieldWidgetValue.5");
                 using var client = new HttpClient();
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("anna:anna-secret")));
-                var fields = System.Text.Json.Nodes.JsonNode.Parse(await client.GetStringAsync(new Uri(address, "genesisrest.svc/v6.0/type/APPOINTMENT/B2000000000000000000000000000001")))["fields"];
+                var fields = System.Text.Json.Nodes.JsonNode.Parse(await client.GetStringAsync(new Uri(address, "genesisrest.svc/v6.0/type/APPOINTMENT/B2000000000000000000000000000002")))["fields"];
                 Assert.Equal("Bring the signed offer", (string)fields["NOTES"]);
-                Assert.Equal(picked.AddHours(10), DateTime.Parse((string)fields["END_DT"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal));
+                Assert.Equal(picked.AddHours(15), DateTime.Parse((string)fields["END_DT"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal));
             }
             finally
             {

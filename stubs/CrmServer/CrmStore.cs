@@ -1,6 +1,7 @@
 // Replacement of the CRM server for tests and local runs: the in-memory data of the server (users, records, links, files, journal, sync sessions), seeded from crm-seed.json.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -330,9 +331,21 @@ namespace CrmServer
                 }
                 fields["GGUID"] = guid;
                 var record = new CrmRecord { ObjectType = objectType, Guid = guid, Fields = fields, Version = 1, SyncRoot = _lock };
+                KeepDuration(record);
                 _records[Key(objectType, guid)] = record;
                 Journal(record, "Create");
                 return record;
+            }
+        }
+
+        // An appointment keeps its DURATION, END_DT - START_DT in days as the client reads it, whenever it is saved.
+        private static void KeepDuration(CrmRecord record)
+        {
+            if (record.ObjectType == "APPOINTMENT"
+                && DateTimeOffset.TryParse(record.Fields["START_DT"]?.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var start)
+                && DateTimeOffset.TryParse(record.Fields["END_DT"]?.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var end))
+            {
+                record.Fields["DURATION"] = (end - start).TotalDays;
             }
         }
 
@@ -386,6 +399,7 @@ namespace CrmServer
                         record.Fields[(string)relation["fieldName"]] = company.Fields[(string)relation["fieldName"]]?.DeepClone();
                     }
                 }
+                KeepDuration(record);
                 record.Version++;
                 Journal(record, "Update");
                 return record;
