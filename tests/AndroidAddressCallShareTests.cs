@@ -45,15 +45,15 @@ namespace DorvaLin.Tests
         [Fact]
         public void AnAddressIsSharedAsVCardAndCalled()
         {
-            var card = Behind([.. Hoffmann,
+            var card = Behind(["tap Addresses", "Wagner  #itemMainText.3", "tap Wagner", "Marktplatz 1  #fieldWidgetValue.3",
                 "tap NavigationBarButton_ShowOverflowMenu", "Share as vCard",
                 "tap Share as vCard", "android.intent.action.SEND text/vcard",
                 "back", "",
                 "tap NavigationBarButton_ShowOverflowMenu", "Call",
-                "tap Call", "android.intent.action.DIAL tel:%2B49301234567"]);
-            Assert.Contains("N;CHARSET=utf-8:Hoffmann;Lena;;", card);
-            Assert.Contains("ADR;WORK;CHARSET=utf-8:;;Lindenweg 4;Berlin;;10115;", card);
-            Assert.Contains("EMAIL;INTERNET;PREF:lena@hoffmann-bau.example", card);
+                "tap Call", "android.intent.action.DIAL tel:%2B4989555010"]);
+            Assert.Contains("N;CHARSET=utf-8:Wagner;Mira;;", card);
+            Assert.Contains("ADR;WORK;CHARSET=utf-8:;;Marktplatz 1;München;;80331;", card);
+            Assert.Contains("EMAIL;INTERNET;PREF:mira.wagner@example.test", card);
         }
 
         /// <summary>Share hands on the record's web link, under the server's web client address (its SmartDesignURL property).</summary>

@@ -416,9 +416,9 @@ namespace DorvaLin.Tests
             Assert.Equal(ObjectTypeNames.Appointment, appointment.SyncInfo.DataObjectType);
             Assert.False(string.IsNullOrEmpty(appointment.SyncInfo.ETag));
             var address = repository.ResolveByObjectTypeName(ObjectTypeNames.Address);
-            Assert.NotNull(address.Fields[(FieldName)"TOWN"].AddressFieldRelation);
-            Assert.True(address.Fields[(FieldName)"TOWN"].AddressFieldRelation.Synchronized);
-            Assert.False(address.Fields[(FieldName)"TOWN"].AddressFieldRelation.EditableForContacts);
+            Assert.NotNull(address.Fields[(FieldName)"TOWN1"].AddressFieldRelation);
+            Assert.True(address.Fields[(FieldName)"TOWN1"].AddressFieldRelation.Synchronized);
+            Assert.False(address.Fields[(FieldName)"TOWN1"].AddressFieldRelation.EditableForContacts);
             Assert.Null(address.Fields[(FieldName)"NAME"].AddressFieldRelation);
         }
     }

@@ -27,8 +27,8 @@ namespace DorvaLin.Tests
             try
             {
                 Shows(host, output, "tap Map", "/map  (loaded: 200", "Map: Hoffmann (Berlin), Schulz (Hamburg)", "starting point: none");
-                Shows(host, output, "weblink GW:///Command=FormMap;Tableguid=0xA1000000000000000000000000000001",
-                    "-> another app: android.intent.action.VIEW google.navigation:q=Lindenweg%204,10115,Berlin,DE");
+                Shows(host, output, "weblink GW:///Command=FormMap;Tableguid=0xA1000000000000000000000000000002",
+                    "-> another app: android.intent.action.VIEW google.navigation:q=Hafenstra%C3%9Fe%2012,20457,Hamburg,DE");
             }
             finally
             {

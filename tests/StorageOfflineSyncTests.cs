@@ -62,7 +62,7 @@ namespace DorvaLin.Tests
                     hoffmann = await client.GetStringAsync("genesisrest.svc/v6.0/type/ADDRESS/A1000000000000000000000000000001");
                 }
                 while (!hoffmann.Contains("Potsdam") && System.DateTime.UtcNow < end);
-                Assert.Contains("\"TOWN\":\"Potsdam\"", hoffmann);
+                Assert.Contains("\"TOWN1\":\"Potsdam\"", hoffmann);
                 Assert.DoesNotContain(Strings.ErrorMessageSaveFailed, output.ToString());
             }
             finally

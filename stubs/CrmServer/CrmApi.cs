@@ -1483,9 +1483,9 @@ namespace CrmServer
                 return;
             }
 
-            var markers = _store.All("ADDRESS").Select(record => record.ToJson()["fields"]).Where(fields => !string.IsNullOrEmpty((string)fields["TOWN"])).ToList();
+            var markers = _store.All("ADDRESS").Select(record => record.ToJson()["fields"]).Where(fields => !string.IsNullOrEmpty((string)fields["TOWN1"])).ToList();
             call.Context.Response.ContentType = "text/html; charset=utf-8";
-            await call.Context.Response.WriteAsync("<html><head><title>Map: " + string.Join(", ", markers.Select(fields => fields["NAME"] + " (" + fields["TOWN"] + ")"))
+            await call.Context.Response.WriteAsync("<html><head><title>Map: " + string.Join(", ", markers.Select(fields => fields["NAME"] + " (" + fields["TOWN1"] + ")"))
                 + "; starting point: " + _mapCenters.GetValueOrDefault(call.Rest[2], "none") + "</title></head><body>"
                 + string.Concat(markers.Select(fields => "<p><a href=\"GW:///Command=FormOpen;Tableguid=0x" + fields["GGUID"] + "\">" + fields["NAME"] + "</a> <a href=\"GW:///Command=FormMap;Tableguid=0x" + fields["GGUID"] + "\">Route</a></p>"))
                 + "</body></html>");
