@@ -91,7 +91,8 @@ namespace DorvaLin.Tests
             }
         }
 
-        /// <summary>Export downloads the file and writes it where the document picker's save place says.</summary>
+        /// <summary>The form's menu holds no entry without a caption; its Export downloads the file and writes it where the
+        /// document picker's save place says.</summary>
         [Fact]
         public async Task ExportWritesTheFileToThePickedPlace()
         {
@@ -104,7 +105,17 @@ namespace DorvaLin.Tests
             {
                 Open(host, output);
                 Shows(host, output, "pick " + target);
-                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Export  #itemMainText");
+                int from;
+                lock (output)
+                {
+                    from = output.Length;
+                }
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit  #itemMainText", "Export  #itemMainText");
+                lock (output)
+                {
+                    // The record form's offline entries (017 Form/Modifier) show their captions, or not at all.
+                    Assert.DoesNotMatch(@"\n +#itemMainText", output.ToString(from, output.Length - from));
+                }
                 Shows(host, output, "tap Export");
                 Assert.Equal("Offer for Hoffmann Bau GmbH: site crane, 12 weeks.\n", await WhenAsync(() => File.ReadAllTextAsync(target), "weeks"));
             }
