@@ -93,13 +93,13 @@ namespace DorvaLin.Tests
             Behind("push objectType=ADDRESS recordGuid=A1000000000000000000000000000001", "Addresses  #navigationBarTitle");
         }
 
-        /// <summary>Job 6: a .gbt file naming a record opens the record's app.</summary>
+        /// <summary>Job 6: a .gbt file naming two records opens them in a table (the base app's ShowTable, issue 41).</summary>
         [Fact]
-        public void AGbtFileOpensTheRecordItNames()
+        public void AGbtFileOpensTheRecordsItNames()
         {
-            var file = Path.Combine(Directory.CreateTempSubdirectory("gw-gbt-").FullName, "record.gbt");
-            File.WriteAllText(file, "ADDRESS\n0xA1000000000000000000000000000002\n");
-            Behind("open " + file, "Addresses  #navigationBarTitle");
+            var file = Path.Combine(Directory.CreateTempSubdirectory("gw-gbt-").FullName, "records.gbt");
+            File.WriteAllText(file, "ADDRESS\n0xA1000000000000000000000000000001\n0xA1000000000000000000000000000002\n");
+            Behind("open " + file, "[RenderableListItemView] Hoffmann | Hoffmann Bau GmbH\n[RenderableListItemView] Schulz | Schulz Logistik");
             Directory.Delete(Path.GetDirectoryName(file), true);
         }
 

@@ -86,9 +86,13 @@ namespace DorvaLin.Tests
             }
         }
 
-        /// <summary>A long tap on an address in the list opens its radial menu with the address app's commands; Call dials.</summary>
+        /// <summary>
+        /// A long tap on an address in the list opens its radial menu with the address app's commands; Call dials. A task's
+        /// menu has the base app's items (issue 41): its Dossier closes the menu and shows the task's linked records in a table,
+        /// and the next long tap opens a menu again.
+        /// </summary>
         [Fact]
-        public void ALongTapOnAnAddressOpensItsRadialMenuAndCallDials()
+        public void ALongTapOnAnAddressOrATaskOpensItsRadialMenu()
         {
             var data = Directory.CreateTempSubdirectory("gw-records-").FullName;
             var output = new StringBuilder();
@@ -96,8 +100,24 @@ namespace DorvaLin.Tests
             try
             {
                 Shows(host, output, "tap Addresses", "Hoffmann  #itemMainText");
-                Shows(host, output, "longtap Hoffmann", "Call  #radialmenu_text", "Send e-mail  #radialmenu_text.2");
+                Shows(host, output, "longtap Hoffmann", "Dossier  #radialmenu_text\n", "Call  #radialmenu_text.3", "Send e-mail  #radialmenu_text.4");
                 Shows(host, output, "tap Call", "-> another app: android.intent.action.DIAL tel:%2B49301234567");
+                Shows(host, output, "back", "Hoffmann  #itemMainText");
+                Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Tasks  #AppSelectorItemLabelId");
+                Shows(host, output, "tap Tasks", "Check crane offer  #itemMainText.3");
+                Shows(host, output, "longtap Send offer to Hoffmann Bau", "Dossier  #radialmenu_text\n", "Edit record  #radialmenu_text.2");
+                int from;
+                lock (output)
+                {
+                    from = output.Length;
+                }
+                Shows(host, output, "tap Dossier", "[RenderableListItemView] Hoffmann\n");
+                lock (output)
+                {
+                    Assert.DoesNotContain("#radialmenu", output.ToString(from, output.Length - from));
+                }
+                Shows(host, output, "back", "Check crane offer  #itemMainText.3");
+                Shows(host, output, "longtap Check crane offer", "Edit record  #radialmenu_text.2");
             }
             finally
             {

@@ -1,4 +1,4 @@
-// Replacement of the CRM server for tests and local runs: reads and runs the plain SELECT queries the client posts to "query" (columns, FROM one object type or a subquery, WHERE, GROUP BY with COUNT/SUM/MIN/MAX/AVG, ORDER BY) over the stored records.
+// Replacement of the CRM server for tests and local runs: reads and runs the plain SELECT queries the client posts to "query" (columns, FROM one object type, a subquery or a record's DOSSIER, WHERE, GROUP BY with COUNT/SUM/MIN/MAX/AVG, ORDER BY) over the stored records.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -63,6 +63,8 @@ namespace CrmServer
         private readonly List<(string Column, bool Descending)> _orderBy = new List<(string, bool)>();
         private SqlQuery _inner;
         private string _groupBy;
+        private string _dossierGuid;
+        private readonly List<string> _dossierTypes = new List<string>();
 
         private SqlQuery(string sql)
         {
@@ -91,6 +93,19 @@ namespace CrmServer
             if (_inner != null)
             {
                 return Aggregate(_inner.Run(records, linked, linkAttribute));
+            }
+            if (_dossierGuid != null)
+            {
+                // FROM DOSSIER(TYPES;SOURCE:0xGUID): the records linked to the source (of those types), as dossier items.
+                var items = linked(_dossierGuid).Distinct().Where(other => _dossierTypes.Count == 0 || _dossierTypes.Contains(other.ObjectType, StringComparer.OrdinalIgnoreCase))
+                    .Select(other => new JsonObject { ["objectType"] = "DOSSIERITEM", ["fields"] = new JsonObject { ["GGUID"] = other.Guid, ["OBJECTTYPE"] = other.ObjectType,
+                        ["KEYWORD"] = (FindField(other.Fields, "KEYWORD") ?? FindField(other.Fields, "NAME"))?.DeepClone(), ["SORTDATE"] = FindField(other.Fields, "START_DT")?.DeepClone() } });
+                foreach (var (column, descending) in Enumerable.Reverse(_orderBy))
+                {
+                    Func<JsonObject, object> key = row => ValueOf(FindField((JsonObject)row["fields"], column));
+                    items = descending ? items.OrderByDescending(key, ValueComparer.Instance) : items.OrderBy(key, ValueComparer.Instance);
+                }
+                return items.ToList();
             }
             var sources = new Dictionary<CrmRecord, CrmRecord>();
             IEnumerable<CrmRecord> rows = _joinSource == null
@@ -389,6 +404,24 @@ namespace CrmServer
                 _inner = new SqlQuery(_tokens.GetRange(start, _position - start - 1));
                 _inner.ParseSelect();
                 ObjectType = _inner.ObjectType;
+            }
+            else if (Accept("DOSSIER"))
+            {
+                // DOSSIER(TYPES;SOURCETYPE:0xGUID[;FLAGS]), TYPES a list or *.
+                Expect("(");
+                for (var token = Next(); token != ";"; token = Next())
+                {
+                    if (token != "," && token != "*")
+                    {
+                        _dossierTypes.Add(token);
+                    }
+                }
+                ObjectType = Next().ToUpperInvariant();
+                Expect(":");
+                _dossierGuid = Next().Substring(2);
+                while (Next() != ")")
+                {
+                }
             }
             else
             {
