@@ -36,7 +36,7 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap Opportunities", "Site crane rental  #itemMainText");
                 Shows(host, output, "tap Site crane rental", "Mobile crane  #opportunityPositionCaption", "1,500.00 EUR  #opportunityPositionsListSumAmount");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Product catalog");
-                Shows(host, output, "tap Product catalog", "#productCatalogAddButton.3");
+                Shows(host, output, "tap Product catalog", "[ProductCatalogListItemView] Safety harness", "#productCatalogAddButton.3");
                 Shows(host, output, "tap #productCatalogAddButton.2");
                 Shows(host, output, "tap Opportunity position edit apply", "Safety harness  #opportunityPositionCaption.2", "1,540.00 EUR  #opportunityPositionsListSumAmount");
                 Shows(host, output, "tap NavigationBarButton_NavigateBack", "Site crane rental  #itemMainText");

@@ -110,9 +110,12 @@ namespace DorvaLin.Android.Core.Rendering.View
         // The renderer measures and draws the view.
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            var size = Renderer?.Measure(Canvas, new CrossSizeSpec(
+            var sizeSpec = new CrossSizeSpec(
                 GraphicsPrimitiveExtensions.ToCrossDimensionSpec(widthMeasureSpec, Context, AutoWidth),
-                GraphicsPrimitiveExtensions.ToCrossDimensionSpec(heightMeasureSpec, Context))) ?? CrossSize.Empty;
+                GraphicsPrimitiveExtensions.ToCrossDimensionSpec(heightMeasureSpec, Context));
+            // A renderer that owns children measures them too, through its overload that receives them.
+            var size = (Renderer is IChildOwnerRenderer childOwnerRenderer
+                ? childOwnerRenderer.Measure(Canvas, _childViewCollection, sizeSpec) : Renderer?.Measure(Canvas, sizeSpec)) ?? CrossSize.Empty;
             SetMeasuredDimension(Context.ConvertPointsToPixels(size.Width), Context.ConvertPointsToPixels(size.Height));
         }
 
