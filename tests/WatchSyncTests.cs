@@ -53,6 +53,9 @@ namespace DorvaLin.Tests
                 var contacts = pages["watch.addresses"].PageItems.OfType<RecordListWatchPageItem>().ToArray();
                 // Other tests on the same server may add addresses or delete Wagner.
                 Assert.Subset(contacts.Select(entry => ((FormattedWatchPageValue)entry.Caption).DisplayValue).ToHashSet(), new HashSet<string> { "Hoffmann", "Schulz" });
+                // The contact's page shows its fields, the name first.
+                var hoffmann = pages[contacts.First(entry => ((FormattedWatchPageValue)entry.Caption).DisplayValue == "Hoffmann").TargetPageId];
+                Assert.Equal("Hoffmann", ((FormattedWatchPageValue)hoffmann.PageItems.OfType<FieldWatchPageItem>().First().Value).DisplayValue);
             }
             finally
             {
