@@ -22,7 +22,7 @@ namespace DorvaLin.Tests
     {
         /// <summary>
         /// The task list's new command opens a new task's form; its save refuses the empty mandatory subject and, with
-        /// one, creates the task on the server, which the list shows when it is opened again. It creates a task, so it runs on
+        /// one (Save chosen from the overflow menu while the subject is still in edit), creates the task on the server, which the list shows when it is opened again. It creates a task, so it runs on
         /// its own CRM server replacement.
         /// </summary>
         [Fact]
@@ -44,7 +44,6 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap " + Strings.DialogOkButtonText);
                 Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
                 Shows(host, output, "type #Value Prepare fair");
-                Shows(host, output, "tap #ValueLabelContainer.2", "Prepare fair  #ValueLabel");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
                 Shows(host, output, "tap Save", Strings.NotificationSucessfulObjectCreation);
                 Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Tasks  #AppSelectorItemLabelId");

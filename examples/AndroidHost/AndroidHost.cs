@@ -162,7 +162,10 @@ namespace DorvaLin.AndroidHost
                     {
                         return;
                     }
-                    touched.PerformClick();
+                    // A finger down and up on its middle, through the views around it and its own touch code: the click
+                    // follows from the touch, as on a device (a disabled view takes none).
+                    var (x, y) = (touched.Width / 2f, touched.Height / 2f);
+                    Fingers(touched, (MotionEventActions.Down, x, y), (MotionEventActions.Up, x, y));
                     return;
                 }
                 if (touched.Parent is AdapterView list)
@@ -243,29 +246,33 @@ namespace DorvaLin.AndroidHost
             {
                 return false;
             }
-            OnMain(() =>
-            {
-                var around = new List<ViewGroup>();
-                for (var group = view.Parent as ViewGroup; group != null; group = group.Parent as ViewGroup)
-                {
-                    around.Insert(0, group);
-                }
-                var down = SystemClock.UptimeMillis();
-                foreach (var (action, ax, ay) in new[] { (MotionEventActions.Down, x, y), (MotionEventActions.Move, x2, y2), (MotionEventActions.Up, x2, y2) })
-                {
-                    var touch = MotionEvent.Obtain(down, down + 100, action, ax, ay, MetaKeyStates.None);
-                    var taker = around.FirstOrDefault(group => group.OnInterceptTouchEvent(touch));
-                    if (taker == null)
-                    {
-                        view.DispatchTouchEvent(touch);
-                    }
-                    else
-                    {
-                        taker.OnTouchEvent(touch);
-                    }
-                }
-            });
+            OnMain(() => Fingers(view, (MotionEventActions.Down, x, y), (MotionEventActions.Move, x2, y2), (MotionEventActions.Up, x2, y2)));
             return true;
+        }
+
+        // Each touch goes down the views around the view, as a window hands it on, and a view group that takes it from its
+        // children (a pager) ends it; else the view's own touch code gets it.
+        static void Fingers(View view, params (MotionEventActions, float, float)[] touches)
+        {
+            var around = new List<ViewGroup>();
+            for (var group = view.Parent as ViewGroup; group != null; group = group.Parent as ViewGroup)
+            {
+                around.Insert(0, group);
+            }
+            var down = SystemClock.UptimeMillis();
+            foreach (var (action, ax, ay) in touches)
+            {
+                var touch = MotionEvent.Obtain(down, down + 100, action, ax, ay, MetaKeyStates.None);
+                var taker = around.FirstOrDefault(group => group.OnInterceptTouchEvent(touch));
+                if (taker == null)
+                {
+                    view.DispatchTouchEvent(touch);
+                }
+                else
+                {
+                    taker.OnTouchEvent(touch);
+                }
+            }
         }
 
         /// <summary>Types the text into the field with the id, in place of what it holds.</summary>

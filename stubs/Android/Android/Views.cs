@@ -73,7 +73,14 @@ namespace Android.Views
         {
         }
 
-        public event EventHandler Click;
+        EventHandler _click;
+
+        // A click handler makes the view clickable, as SetOnClickListener does.
+        public event EventHandler Click
+        {
+            add { _click += value; Clickable = true; }
+            remove { _click -= value; }
+        }
 
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 
@@ -170,16 +177,16 @@ namespace Android.Views
         {
         }
 
-        public bool HasOnClickListeners => _onClickListener != null || Click != null;
+        public bool HasOnClickListeners => _onClickListener != null || _click != null;
 
         public virtual bool PerformClick()
         {
-            if (_onClickListener == null && Click == null)
+            if (_onClickListener == null && _click == null)
             {
                 return false;
             }
             _onClickListener?.OnClick(this);
-            Click?.Invoke(this, EventArgs.Empty);
+            _click?.Invoke(this, EventArgs.Empty);
             return true;
         }
 

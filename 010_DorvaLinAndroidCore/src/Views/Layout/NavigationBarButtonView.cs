@@ -284,6 +284,9 @@ public sealed class NavigationBarButtonView : TextView, IBindingOwnerView
         {
             case MotionEventActions.Down:
                 Pressed = true;
+                // As the toolbar's buttons: the field in edit ends its editing, so a command (the
+                // overflow menu's Save) gets its value.
+                this.ClearKeyboardFocusOnWindowFromView();
 
                 // Without bindings the down event is consumed here and never reaches the base
                 // class, so no click fires.
