@@ -22,7 +22,7 @@ namespace DorvaLin.Tests
     {
         /// <summary>
         /// The task list's new command opens a new task's form; its save refuses the empty mandatory subject and, with
-        /// one, creates the task on the server, which the list shows when it is opened again. It creates a task, so it runs on
+        /// one (Save chosen from the overflow menu while the subject is still in edit), creates the task on the server, which the list shows when it is opened again. It creates a task, so it runs on
         /// its own CRM server replacement.
         /// </summary>
         [Fact]
@@ -44,7 +44,6 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap " + Strings.DialogOkButtonText);
                 Shows(host, output, "tap #ValueLabelContainer", "[field #Value]");
                 Shows(host, output, "type #Value Prepare fair");
-                Shows(host, output, "tap #ValueLabelContainer.2", "Prepare fair  #ValueLabel");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
                 Shows(host, output, "tap Save", Strings.NotificationSucessfulObjectCreation);
                 Shows(host, output, "tap NavigationBarButton_NavigateToHome", "Tasks  #AppSelectorItemLabelId");
@@ -421,8 +420,9 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// An address form's new contact person opens a contact person's form with the company's data; its save, past
-        /// the duplicate check that finds the company's address, creates the contact person on the server.
+        /// The address list's menu leaves out the new contact person, which needs a company; an address form's opens a
+        /// contact person's form with the company's data; its save, past the duplicate check that finds the company's
+        /// address, creates the contact person on the server.
         /// </summary>
         [Fact]
         public async Task ANewContactPersonIsSavedPastTheDuplicateCheck()
@@ -436,6 +436,13 @@ namespace DorvaLin.Tests
             try
             {
                 Shows(host, output, "tap Addresses", "Schulz  #itemMainText.2");
+                var from = output.Length;
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New company");
+                lock (output)
+                {
+                    Assert.DoesNotContain("New contact person", output.ToString(from, output.Length - from));
+                }
+                Shows(host, output, "tap Dialog cancel");
                 Shows(host, output, "tap Schulz", "Tobias  #fieldWidgetValue.2");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New contact person");
                 Shows(host, output, "tap New contact person", "Schulz Logistik  #ValueLabel.3");
