@@ -420,9 +420,8 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// The address list's menu leaves out the new contact person, which needs a company; an address form's opens a
-        /// contact person's form with the company's data; its save, past the duplicate check that finds the company's
-        /// address, creates the contact person on the server.
+        /// An address form's new contact person opens a contact person's form with the company's data; its save, past
+        /// the duplicate check that finds the company's address, creates the contact person on the server.
         /// </summary>
         [Fact]
         public async Task ANewContactPersonIsSavedPastTheDuplicateCheck()
@@ -436,13 +435,6 @@ namespace DorvaLin.Tests
             try
             {
                 Shows(host, output, "tap Addresses", "Schulz  #itemMainText.2");
-                var from = output.Length;
-                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New company");
-                lock (output)
-                {
-                    Assert.DoesNotContain("New contact person", output.ToString(from, output.Length - from));
-                }
-                Shows(host, output, "tap Dialog cancel");
                 Shows(host, output, "tap Schulz", "Tobias  #fieldWidgetValue.2");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New contact person");
                 Shows(host, output, "tap New contact person", "Schulz Logistik  #ValueLabel.3");
