@@ -105,17 +105,8 @@ namespace DorvaLin.Tests
             {
                 Open(host, output);
                 Shows(host, output, "pick " + target);
-                int from;
-                lock (output)
-                {
-                    from = output.Length;
-                }
-                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit  #itemMainText", "Export  #itemMainText");
-                lock (output)
-                {
-                    // The record form's offline entries (017 Form/Modifier) show their captions, or not at all.
-                    Assert.DoesNotMatch(@"\n +#itemMainText", output.ToString(from, output.Length - from));
-                }
+                // The record form's offline entries (017 Form/Modifier) show their captions.
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit  #itemMainText", Strings.OfflineAvailableMarkItemLabel + "  #itemMainText", "Export  #itemMainText");
                 Shows(host, output, "tap Export");
                 Assert.Equal("Offer for Hoffmann Bau GmbH: site crane, 12 weeks.\n", await WhenAsync(() => File.ReadAllTextAsync(target), "weeks"));
             }

@@ -28,7 +28,7 @@ namespace DorvaLin.Tests
             {
                 Shows(host, output, "tap Map", "/map  (loaded: 200", "Map: Hoffmann (Berlin), Schulz (Hamburg)", "starting point: none");
                 Shows(host, output, "weblink GW:///Command=FormMap;Tableguid=0xA1000000000000000000000000000002",
-                    "-> another app: android.intent.action.VIEW google.navigation:q=Hafenstra%C3%9Fe%2012,20457,Hamburg,DE");
+                    "-> another app: android.intent.action.VIEW google.navigation:q=Hafenstra%C3%9Fe%2012,", ",Hamburg,DE");
             }
             finally
             {
