@@ -355,7 +355,7 @@ namespace DorvaLin.Tests
 
         /// <summary>
         /// Saving a new company named like an existing address opens the duplicate check, which lists that address;
-        /// its cancel leads back to the unsaved form (the test's own server: it counts on Schulz as the seed has it).
+        /// back leads to the unsaved form (the test's own server: it counts on Schulz as the seed has it).
         /// </summary>
         [Fact]
         public async Task SavingANewAddressLikeAnExistingOneShowsTheDuplicate()
@@ -376,8 +376,7 @@ namespace DorvaLin.Tests
                 Shows(host, output, "tap #ValueLabelContainer", "Schulz Logistik  #ValueLabel");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Save  #itemMainText");
                 Shows(host, output, "tap Save", Strings.AddressDuplicateCheckDialogTitle, "Tobias Schulz, Schulz Logistik  #itemMainText");
-                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Cancel  #itemMainText");
-                Shows(host, output, "tap Cancel", "Schulz Logistik  #ValueLabel");
+                Shows(host, output, "tap NavigationBarButton_NavigateBack", "Schulz Logistik  #ValueLabel");
             }
             finally
             {
@@ -420,8 +419,9 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// An address form's new contact person opens a contact person's form with the company's data; its save, past
-        /// the duplicate check that finds the company's address, creates the contact person on the server.
+        /// The address list's menu leaves out the new contact person, which needs a company; an address form's opens a
+        /// contact person's form with the company's data; its save, past the duplicate check that finds the company's
+        /// address, creates the contact person on the server.
         /// </summary>
         [Fact]
         public async Task ANewContactPersonIsSavedPastTheDuplicateCheck()
@@ -435,6 +435,13 @@ namespace DorvaLin.Tests
             try
             {
                 Shows(host, output, "tap Addresses", "Schulz  #itemMainText.2");
+                var from = output.Length;
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New company");
+                lock (output)
+                {
+                    Assert.DoesNotContain("New contact person", output.ToString(from, output.Length - from));
+                }
+                Shows(host, output, "tap Dialog cancel");
                 Shows(host, output, "tap Schulz", "Tobias  #fieldWidgetValue.2");
                 Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "New contact person");
                 Shows(host, output, "tap New contact person", "Schulz Logistik  #ValueLabel.3");

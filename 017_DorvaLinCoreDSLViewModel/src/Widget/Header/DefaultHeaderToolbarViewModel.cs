@@ -417,7 +417,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 			// twice.
 			commandItems.AddRange(MenuItems.Where(item => !IsFavoriteItem(item)).SelectMany(item => item.ResolveCommandItems()));
 
-			return commandItems.Distinct(ToolbarCommandItemComparer.Default);
+			// A hidden item (its command cannot execute here) is left out, as in a group's menu.
+			return commandItems.Where(item => item.Visibility).Distinct(ToolbarCommandItemComparer.Default);
 		}
 
 		private bool IsSpecialToolbarItem(string id)
