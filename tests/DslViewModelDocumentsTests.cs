@@ -92,30 +92,30 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>The form's menu holds no entry without a caption; its Export downloads the file and writes it where the
-        /// document picker's save place says.</summary>
+        /// document picker's save place says (on a server of its own, whose document no other test can have changed).</summary>
         [Fact]
-        public async Task ExportWritesTheFileToThePickedPlace()
+        public Task ExportWritesTheFileToThePickedPlace() => OnOwnServerAsync(async (host, output, client) =>
         {
-            var data = Directory.CreateTempSubdirectory("gw-documents-").FullName;
-            var target = Path.Combine(data, "export.txt");
+            var target = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".txt");
             File.WriteAllText(target, "");
-            var output = new StringBuilder();
-            using var host = BehindLicence.Start(_server, data, output);
             try
             {
-                Open(host, output);
                 Shows(host, output, "pick " + target);
-                // The record form's offline entries (017 Form/Modifier) show their captions.
-                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit  #itemMainText", Strings.OfflineAvailableMarkItemLabel + "  #itemMainText", "Export  #itemMainText");
+                var from = output.Length;
+                Shows(host, output, "tap NavigationBarButton_ShowOverflowMenu", "Edit  #itemMainText", "Export  #itemMainText");
+                lock (output)
+                {
+                    // The offline entries that 017 Form/Modifier adds to every record cannot run on a document: not listed, nor blank.
+                    Assert.DoesNotContain("\n  #itemMainText", output.ToString(from, output.Length - from));
+                }
                 Shows(host, output, "tap Export");
                 Assert.Equal("Offer for Hoffmann Bau GmbH: site crane, 12 weeks.\n", await WhenAsync(() => File.ReadAllTextAsync(target), "weeks"));
             }
             finally
             {
-                host.Kill();
-                Directory.Delete(data, true);
+                File.Delete(target);
             }
-        }
+        });
 
         /// <summary>Download and edit checks the document out: the server locks it for anna and the file goes to an editor;
         /// Save changes uploads the file back and the lock is released.</summary>
