@@ -100,33 +100,15 @@ namespace CrmServer
                 var items = linked(_dossierGuid).Distinct().Where(other => _dossierTypes.Count == 0 || _dossierTypes.Contains(other.ObjectType, StringComparer.OrdinalIgnoreCase))
                     .Select(other => new JsonObject { ["objectType"] = "DOSSIERITEM", ["fields"] = new JsonObject { ["GGUID"] = other.Guid, ["OBJECTTYPE"] = other.ObjectType,
                         ["KEYWORD"] = (FindField(other.Fields, "KEYWORD") ?? FindField(other.Fields, "NAME"))?.DeepClone(), ["SORTDATE"] = FindField(other.Fields, "START_DT")?.DeepClone() } });
-                foreach (var (column, descending) in Enumerable.Reverse(_orderBy))
-                {
-                    Func<JsonObject, object> key = row => ValueOf(FindField((JsonObject)row["fields"], column));
-                    items = descending ? items.OrderByDescending(key, ValueComparer.Instance) : items.OrderBy(key, ValueComparer.Instance);
-                }
-                return items.ToList();
+                return Ordered(items, item => (JsonObject)item["fields"]).ToList();
             }
             var sources = new Dictionary<CrmRecord, CrmRecord>();
             IEnumerable<CrmRecord> rows = _joinSource == null
                 ? records.Where(record => _where == null || IsTrue(_where.Evaluate(record.Fields)))
                 : records.Where(record => (sources[record] = linked(record.Guid).FirstOrDefault(other => string.Equals(other.ObjectType, _joinSource, StringComparison.OrdinalIgnoreCase)
                     && (_where == null || IsTrue(_where.Evaluate(Joined(record, other, _joinAlias)))))) != null).ToList();
-            IOrderedEnumerable<CrmRecord> ordered = null;
-            foreach (var (column, descending) in _orderBy)
-            {
-                Func<CrmRecord, object> key = record => ValueOf(FindField(record.Fields, column));
-                if (ordered == null)
-                {
-                    ordered = descending ? rows.OrderByDescending(key, ValueComparer.Instance) : rows.OrderBy(key, ValueComparer.Instance);
-                }
-                else
-                {
-                    ordered = descending ? ordered.ThenByDescending(key, ValueComparer.Instance) : ordered.ThenBy(key, ValueComparer.Instance);
-                }
-            }
 
-            return (ordered ?? rows).Select(record =>
+            return Ordered(rows, record => record.Fields).Select(record =>
             {
                 var row = Project(record);
                 var attribute = linkAttribute != null && sources.TryGetValue(record, out var source) ? linkAttribute(record, source) : null;
@@ -136,6 +118,25 @@ namespace CrmServer
                 }
                 return row;
             }).ToList();
+        }
+
+        // The rows in the ORDER BY's order (as they are without one); fields gives a row's fields.
+        private IEnumerable<T> Ordered<T>(IEnumerable<T> rows, Func<T, JsonObject> fields)
+        {
+            IOrderedEnumerable<T> ordered = null;
+            foreach (var (column, descending) in _orderBy)
+            {
+                Func<T, object> key = row => ValueOf(FindField(fields(row), column));
+                if (ordered == null)
+                {
+                    ordered = descending ? rows.OrderByDescending(key, ValueComparer.Instance) : rows.OrderBy(key, ValueComparer.Instance);
+                }
+                else
+                {
+                    ordered = descending ? ordered.ThenByDescending(key, ValueComparer.Instance) : ordered.ThenBy(key, ValueComparer.Instance);
+                }
+            }
+            return ordered ?? rows;
         }
 
         // SELECT [GROUPFIELD,] 'TEXT' AS ALIAS, COUNT(FIELD) AS ALIAS ... FROM (subquery) [GROUP BY FIELD]: one row per group of the
