@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using DorvaLin.Core.Base.Resource.Strings;
@@ -115,7 +116,13 @@ namespace DorvaLin.Tests
                     again = DateTime.UtcNow.AddSeconds(3);
                 }
             }
-            Assert.True(Array.TrueForAll(texts, shown.Contains), "After \"" + command + "\" not shown: " + string.Join(" | ", texts) + "\n" + shown);
+            if (!Array.TrueForAll(texts, shown.Contains))
+            {
+                // The app's own log (its last lines, without stack frames) comes first: a CI prints only the message's first lines.
+                var log = host.StartInfo.Environment.TryGetValue("XDG_DATA_HOME", out var data) ? Path.Combine(data, "logs", "app.log") : "";
+                var tail = File.Exists(log) ? File.ReadLines(log).Where(line => !line.StartsWith("   at ")).TakeLast(12).Select(line => line.Length > 160 ? line.Substring(0, 160) : line) : Array.Empty<string>();
+                Assert.Fail("After \"" + command + "\" not shown: " + string.Join(" | ", texts) + "\napp.log: " + string.Join("\n  ", tail) + "\n" + shown);
+            }
         }
     }
 }

@@ -188,6 +188,10 @@ namespace DorvaLin.Tests
             Assert.Equal(TypeAssignability.AssignableViaNullDefaulting, TypeAssignabilityChecker.GetTypeAssignability(typeof(int), typeof(int?)));
             Assert.False(TypeAssignabilityChecker.IsTypeAssignable(typeof(int), typeof(int?)));
             Assert.Equal(TypeAssignability.NotAssignable, TypeAssignabilityChecker.GetTypeAssignability(typeof(string), typeof(int?)));
+
+            // The cache is the process's: a form's lists read their fields on several threads at once (a cockpit's sections).
+            Parallel.ForEach(typeof(string).Assembly.GetTypes(), type =>
+                Assert.Equal(TypeAssignability.Assignable, TypeAssignabilityChecker.GetTypeAssignability(typeof(object), type)));
         }
 
         [Fact]

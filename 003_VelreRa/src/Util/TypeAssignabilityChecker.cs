@@ -25,10 +25,13 @@ namespace VelreRa.Util
                 return TypeAssignability.Assignable;
             }
 
-            // use cache
-            if (AssignableTypesCache.TryGetValue(targetType, sourceType, out var cachedTypeAssignability))
+            // use cache (one for the process: fields are read on several threads at once)
+            lock (AssignableTypesCache)
             {
-                return cachedTypeAssignability;
+                if (AssignableTypesCache.TryGetValue(targetType, sourceType, out var cachedTypeAssignability))
+                {
+                    return cachedTypeAssignability;
+                }
             }
 
             // check hierarchy where targetType is base type
@@ -51,7 +54,10 @@ namespace VelreRa.Util
             }
 
             // update cache
-            AssignableTypesCache.Set(targetType, sourceType, typeAssignability);
+            lock (AssignableTypesCache)
+            {
+                AssignableTypesCache.Set(targetType, sourceType, typeAssignability);
+            }
 
             return typeAssignability;
         }
