@@ -93,13 +93,16 @@ namespace DorvaLin.Tests
             Behind("push objectType=ADDRESS recordGuid=A1000000000000000000000000000001", "Addresses  #navigationBarTitle");
         }
 
-        /// <summary>Job 6: a .gbt file naming two records opens them in a table (the base app's ShowTable, issue 41).</summary>
+        /// <summary>Job 6: a .gbt file naming two records opens them in a table (the base app's ShowTable, issue 41); a tap on a row
+        /// opens that row's record, not another's (issue 44).</summary>
         [Fact]
         public void AGbtFileOpensTheRecordsItNames()
         {
             var file = Path.Combine(Directory.CreateTempSubdirectory("gw-gbt-").FullName, "records.gbt");
-            File.WriteAllText(file, "ADDRESS\n0xA1000000000000000000000000000001\n0xA1000000000000000000000000000002\n");
-            Behind("open " + file, "[RenderableListItemView] Hoffmann | Hoffmann Bau GmbH\n[RenderableListItemView] Schulz | Schulz Logistik");
+            File.WriteAllText(file, "ADDRESS\n0xA1000000000000000000000000000002\n0xA1000000000000000000000000000003\n");
+            Behind("open " + file, "[RenderableListItemView] Schulz | Schulz Logistik\n[RenderableListItemView] Wagner",
+                "tap [RenderableListItemView].2", "Wagner  #fieldWidgetValue", "back", "[RenderableListItemView] Wagner",
+                "tap [RenderableListItemView]", "Schulz  #fieldWidgetValue");
             Directory.Delete(Path.GetDirectoryName(file), true);
         }
 

@@ -165,7 +165,7 @@ namespace DorvaLin.AndroidHost
                     // A finger down and up on its middle, through the views around it and its own touch code: the click
                     // follows from the touch, as on a device (a disabled view takes none).
                     var (x, y) = (touched.Width / 2f, touched.Height / 2f);
-                    Fingers(touched, (MotionEventActions.Down, x, y), (MotionEventActions.Up, x, y));
+                    Fingers(touched, 100, (MotionEventActions.Down, x, y), (MotionEventActions.Up, x, y));
                     return;
                 }
                 if (touched.Parent is AdapterView list)
@@ -204,7 +204,8 @@ namespace DorvaLin.AndroidHost
             }
             OnMain(() =>
             {
-                for (var touched = view; touched != null && !touched.PerformLongClick(); touched = touched.Parent as View)
+                var touched = view;
+                for (; touched != null && !touched.PerformLongClick(); touched = touched.Parent as View)
                 {
                     if (touched.Parent is AbsListView list)
                     {
@@ -212,6 +213,11 @@ namespace DorvaLin.AndroidHost
                         list.PerformItemLongClick(touched, position, position);
                         return;
                     }
+                }
+                // An item of a list that tells its gestures itself (a table's rows): a finger held on its middle.
+                if (touched == null && view.Parent is AndroidX.RecyclerView.Widget.RecyclerView)
+                {
+                    Fingers(view, 600, (MotionEventActions.Down, view.Width / 2f, view.Height / 2f), (MotionEventActions.Up, view.Width / 2f, view.Height / 2f));
                 }
             });
             return true;
@@ -246,13 +252,13 @@ namespace DorvaLin.AndroidHost
             {
                 return false;
             }
-            OnMain(() => Fingers(view, (MotionEventActions.Down, x, y), (MotionEventActions.Move, x2, y2), (MotionEventActions.Up, x2, y2)));
+            OnMain(() => Fingers(view, 100, (MotionEventActions.Down, x, y), (MotionEventActions.Move, x2, y2), (MotionEventActions.Up, x2, y2)));
             return true;
         }
 
         // Each touch goes down the views around the view, as a window hands it on, and a view group that takes it from its
         // children (a pager) ends it; else the view's own touch code gets it.
-        static void Fingers(View view, params (MotionEventActions, float, float)[] touches)
+        static void Fingers(View view, long held, params (MotionEventActions, float, float)[] touches)
         {
             var around = new List<ViewGroup>();
             for (var group = view.Parent as ViewGroup; group != null; group = group.Parent as ViewGroup)
@@ -262,15 +268,22 @@ namespace DorvaLin.AndroidHost
             var down = SystemClock.UptimeMillis();
             foreach (var (action, ax, ay) in touches)
             {
-                var touch = MotionEvent.Obtain(down, down + 100, action, ax, ay, MetaKeyStates.None);
-                var taker = around.FirstOrDefault(group => group.OnInterceptTouchEvent(touch));
+                // Each view gets the touch at its own pixels (a list finds the item under it).
+                MotionEvent TouchOn(View on)
+                {
+                    var (at, from) = (new int[2], new int[2]);
+                    view.GetLocationInWindow(at);
+                    on.GetLocationInWindow(from);
+                    return MotionEvent.Obtain(down, down + held, action, ax + at[0] - from[0], ay + at[1] - from[1], MetaKeyStates.None);
+                }
+                var taker = around.FirstOrDefault(group => group.OnInterceptTouchEvent(TouchOn(group)));
                 if (taker == null)
                 {
-                    view.DispatchTouchEvent(touch);
+                    view.DispatchTouchEvent(TouchOn(view));
                 }
                 else
                 {
-                    taker.OnTouchEvent(touch);
+                    taker.OnTouchEvent(TouchOn(taker));
                 }
             }
         }
@@ -549,7 +562,9 @@ namespace DorvaLin.AndroidHost
                 if (view.Width == 0)
                 {
                     view.Measure(View.MeasureSpec.MakeMeasureSpec(1080, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
-                    view.Layout(0, 0, 1080, Math.Max(view.MeasuredHeight, 1));
+                    // An item of a list goes under the item before it, as the list's layout puts it.
+                    var top = view.Parent is AndroidX.RecyclerView.Widget.RecyclerView list && list.IndexOfChild(view) > 0 ? list.GetChildAt(list.IndexOfChild(view) - 1).Bottom : 0;
+                    view.Layout(0, top, 1080, top + Math.Max(view.MeasuredHeight, 1));
                 }
                 // The canvas is of the view's size, as a device's is.
                 canvas = new global::Android.Graphics.Canvas(global::Android.Graphics.Bitmap.CreateBitmap(view.Width, view.Height, global::Android.Graphics.Bitmap.Config.Argb8888));
