@@ -109,7 +109,13 @@ namespace DorvaLin.Tests
                     Assert.DoesNotContain("\n  #itemMainText", output.ToString(from, output.Length - from));
                 }
                 Shows(host, output, "tap Export");
-                Assert.Equal("Offer for Hoffmann Bau GmbH: site crane, 12 weeks.\n", await WhenAsync(() => File.ReadAllTextAsync(target), "weeks"));
+                var exported = await WhenAsync(() => File.ReadAllTextAsync(target), "weeks");
+                if (exported == "")
+                {
+                    // Nothing written: the screen and the app's log say where the export stopped.
+                    Shows(host, output, "show", "(the exported file)");
+                }
+                Assert.Equal("Offer for Hoffmann Bau GmbH: site crane, 12 weeks.\n", exported);
             }
             finally
             {
