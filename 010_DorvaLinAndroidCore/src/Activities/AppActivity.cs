@@ -426,15 +426,15 @@ namespace DorvaLin.Android.Core.Activities
         public async Task<Intent> StartActivityForResultAsync(Intent intent)
         {
             // The code is reserved and its task is registered before the activity starts, so a
-            // fast result still finds an entry.
+            // fast result still finds an entry; the task is kept here, since that result removes it.
             var requestCode = _pendingActivityRequestCode++;
-            PendingActivityResults[requestCode] = new TaskCompletionSource<Intent>();
+            var pending = PendingActivityResults[requestCode] = new TaskCompletionSource<Intent>();
 
             StartActivityForResult(intent, requestCode);
 
             // The task completes only through OnActivityResult. If no result arrives, the caller
             // waits forever.
-            var result = await PendingActivityResults[requestCode].Task;
+            var result = await pending.Task;
             return result;
         }
 
