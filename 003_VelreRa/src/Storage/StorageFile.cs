@@ -36,11 +36,10 @@ namespace VelreRa.Storage
             var oldPath = Path;
             newName = SanitizeFilename(newName);
             string newPath = System.IO.Path.Combine(Folder.Path, newName);
-            // Renaming onto an existing name overwrites that file, because File.Move fails when
-            // the target exists.
-            if (File.Exists(newPath))
-                File.Delete(newPath);
-            File.Move(oldPath, newPath);
+            // Renaming onto an existing name overwrites that file; a case-only rename on a
+            // case-insensitive file system moves the file onto itself.
+            if (!string.Equals(oldPath, newPath, StringComparison.Ordinal))
+                File.Move(oldPath, newPath, true);
             // Name is updated only after the move succeeds, so Path still points at the real file
             // on failure.
             Name = newName;
