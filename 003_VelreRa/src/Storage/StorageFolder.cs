@@ -155,10 +155,16 @@ namespace VelreRa.Storage
         return Path;
       }
 
-      public override Task<bool> ExistsAsync()
+      public override async Task<bool> ExistsAsync()
       {
-        // A root is reported as existing without checking the disk.
-        return Task.FromResult(true);
+        // A non-external root is reported as existing without checking the disk.
+        if (Location != StorageFolderLocation.External)
+        {
+          return true;
+        }
+
+        await AwaitExtensions.SwitchOffMainThreadAsync(default(CancellationToken));
+        return Directory.Exists(Path);
       }
     }
 
