@@ -174,6 +174,26 @@ namespace DorvaLin.Tests
             });
             await queue.ProcessAllAsync().WaitAsync(TimeSpan.FromSeconds(5));
             Assert.Equal(new[] { "running", "later" }, ran);
+
+            // An entry enqueued after RemoveAll, while another still runs, is run too.
+            var startedAgain = new TaskCompletionSource<bool>();
+            var releaseAgain = new TaskCompletionSource<bool>();
+            queue.Enqueue(async () =>
+            {
+                startedAgain.SetResult(true);
+                await releaseAgain.Task;
+            });
+            await startedAgain.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            queue.RemoveAll();
+            queue.Enqueue(() =>
+            {
+                lock (ran)
+                    ran.Add("after");
+                return Task.CompletedTask;
+            });
+            releaseAgain.SetResult(true);
+            await queue.ProcessAllAsync().WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.Equal(new[] { "running", "later", "after" }, ran);
         }
 
         [Fact]

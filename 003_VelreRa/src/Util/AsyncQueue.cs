@@ -16,7 +16,6 @@ namespace VelreRa.Util
 
         private bool _queueRunning;
         private bool _paused;
-        private bool _flushQueue;
 
         /// <summary>
         /// Enqueues a new action for asynchronous processing.
@@ -97,7 +96,7 @@ namespace VelreRa.Util
                 // processing starts.
                 if (_queueRunning)
                 {
-                    _flushQueue = true;
+                    _queue.Clear();
                 }
             }
         }
@@ -125,11 +124,6 @@ namespace VelreRa.Util
                     // cannot race with Enqueue.
                     if (!_queue.TryDequeue(out entry))
                         break;
-
-                    // While flushing, entries are dequeued and dropped without being run until the
-                    // queue is empty.
-                    if (_flushQueue)
-                        continue;
                 }
 
                 try
@@ -145,7 +139,6 @@ namespace VelreRa.Util
 
             lock (_queueLock)
             {
-                _flushQueue = false;
                 _queueRunning = false;
                 // The source is completed under the lock, before a new run can replace it.
                 _queueCompletionSource?.SetResult(true);
