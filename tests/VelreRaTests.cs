@@ -197,6 +197,34 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public async Task AsyncTimerStartedRightAfterStopTicksAgain()
+        {
+            var timer = new AsyncTimer { TimerInterval = 10, Repeated = true };
+            var inAction = new TaskCompletionSource<bool>();
+            var release = new TaskCompletionSource<bool>();
+            var ticks = 0;
+            timer.TimerAction += async () =>
+            {
+                if (Interlocked.Increment(ref ticks) == 1)
+                {
+                    inAction.SetResult(true);
+                    await release.Task;
+                }
+            };
+
+            timer.Start();
+            await inAction.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            timer.Stop();
+            timer.Start();
+            release.SetResult(true);
+            for (var waited = 0; Volatile.Read(ref ticks) < 2 && waited < 5000; waited += 10)
+                await Task.Delay(10);
+            timer.Stop();
+
+            Assert.True(ticks >= 2);
+        }
+
+        [Fact]
         public void TypeAssignabilityFollowsTheDirectionOfAssignment()
         {
             Assert.Equal(TypeAssignability.Assignable, TypeAssignabilityChecker.GetTypeAssignability(typeof(object), typeof(string)));

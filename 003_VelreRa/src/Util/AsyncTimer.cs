@@ -37,9 +37,9 @@ namespace VelreRa.Util
         /// </summary>
         public void Start()
         {
-            // A count of 0 means RunTimer holds the lock, so a second Start while running is
+            // A count of 0 with a live source means a loop is running, so a second Start is
             // ignored.
-            if (_timerLock.CurrentCount <= 0)
+            if (_timerLock.CurrentCount <= 0 && _cancellationTokenSource != null)
             {
                 return;
             }
@@ -77,13 +77,14 @@ namespace VelreRa.Util
 
         private async Task TimerLoop()
         {
-            // The loop ends when the handler is removed, the interval is not positive, or Stop has
-            // cleared the source.
-            while (TimerAction != null && TimerInterval > 0 && _cancellationTokenSource != null)
+            // The loop ends when the handler is removed, the interval is not positive, or the
+            // source it started with has been cleared or replaced.
+            var source = _cancellationTokenSource;
+            while (TimerAction != null && TimerInterval > 0 && source != null && _cancellationTokenSource == source)
             {
                 try
                 {
-                    await Task.Delay(TimerInterval, _cancellationTokenSource.Token);
+                    await Task.Delay(TimerInterval, source.Token);
                 }
                 catch (Exception e) when (e is TaskCanceledException || e is OperationCanceledException)
                 {
