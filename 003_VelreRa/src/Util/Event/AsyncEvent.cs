@@ -41,7 +41,7 @@ namespace VelreRa.Util.Event
         {
             if (_eventHandlerList != null)
             {
-                foreach (var eventHandler in _eventHandlerList)
+                foreach (var eventHandler in _eventHandlerList.ToArray())
                 {
                     await eventHandler.Invoke(eventArgs);
                 }
