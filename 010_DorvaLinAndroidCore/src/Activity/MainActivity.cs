@@ -155,6 +155,8 @@ namespace DorvaLin.Android.Core.Activity
         protected override void OnDestroy()
         {
             TopActivity = null;
+            BindingContext?.ClearAllBindings();
+            Tabs = null;
             base.OnDestroy();
         }
 
