@@ -83,9 +83,9 @@ namespace DorvaLin.Android.Core.Features.AddressBookImport
                                             };
 
             // Data rows are filtered to group-membership rows so that each contact shows up only
-            // through its membership rows. For the all-contacts group this still leaves out
-            // contacts that belong to no group at all.
-            string whereClauseContact = "mimetype='" + ContactsContract.CommonDataKinds.GroupMembership.ContentItemType + "'";
+            // through its membership rows. For the all-contacts group no filter is applied, so
+            // contacts that belong to no group are included as well.
+            string whereClauseContact = group is AddressBookGroupAll ? null : "mimetype='" + ContactsContract.CommonDataKinds.GroupMembership.ContentItemType + "'";
             string[] selectionArgs = null;
 
 
