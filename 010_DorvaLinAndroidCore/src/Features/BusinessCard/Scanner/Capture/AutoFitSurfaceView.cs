@@ -52,10 +52,10 @@ namespace DorvaLin.Android.Core.Features.BusinessCard.Scanner.Capture
             }
             else
             {
-                // Keeps the full width when the width is at least what the height would allow;
+                // Keeps the full width when the width is below what the height would allow;
                 // otherwise keeps the full height. Example: 1080x1920 with ratio 3:4 gives
                 // 1080x1440. Integer division truncates.
-                if (width >= height * _ratioWidth / _ratioHeight)
+                if (width < height * _ratioWidth / _ratioHeight)
                 {
                     SetMeasuredDimension(width, width * _ratioHeight / _ratioWidth);
                 }
