@@ -70,7 +70,7 @@ namespace DorvaLin.Android.Core.Features.BusinessCard.Scanner.Capture
             }
             else
             {
-                if (width >= height*_ratioWidth/_ratioHeight)
+                if (width < height*_ratioWidth/_ratioHeight)
                 {
                     SetMeasuredDimension(width, width*_ratioHeight/_ratioWidth);
                 }
