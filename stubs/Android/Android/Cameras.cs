@@ -119,6 +119,7 @@ namespace Android.Hardware
             public string FocusMode { get; set; }
             public string FlashMode { get; set; }
             public IList<Area> FocusAreas { get; set; }
+            public int MaxNumFocusAreas { get; set; }
             public void SetPictureSize(int width, int height) { }
             public void SetPreviewSize(int width, int height) { }
         }

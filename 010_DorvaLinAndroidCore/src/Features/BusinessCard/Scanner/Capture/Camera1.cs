@@ -223,8 +223,15 @@ namespace DorvaLin.Android.Core.Features.BusinessCard.Scanner.Capture
             areas.Add(area);
             
             var param = _camera.GetParameters();
-            param.FocusMode = Camera.Parameters.FocusModeAuto;
-            param.FocusAreas = areas;
+            if (param.SupportedFocusModes.Contains(Camera.Parameters.FocusModeAuto))
+            {
+                param.FocusMode = Camera.Parameters.FocusModeAuto;
+            }
+            if (param.MaxNumFocusAreas > 0)
+            {
+                param.FocusAreas = areas;
+            }
+            _camera.SetParameters(param);
             
             TryAutoFocus();
         }
