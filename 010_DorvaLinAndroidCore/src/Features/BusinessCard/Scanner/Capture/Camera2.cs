@@ -331,7 +331,8 @@ namespace DorvaLin.Android.Core.Features.BusinessCard.Scanner.Capture
             }
             catch (CameraAccessException e)
             {
-                //ignored
+                _cameraOpenCloseLock.Release();
+                OnCameraStateListener.OnError(ErrorType.Unknown);
             }
             catch (InterruptedException e)
             {
