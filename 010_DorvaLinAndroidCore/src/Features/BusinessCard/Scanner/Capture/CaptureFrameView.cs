@@ -31,8 +31,6 @@ namespace DorvaLin.Android.Core.Features.BusinessCard.Scanner.Capture
         private int _targetWidth;
         private int _targetHeight;
 
-        private int _widthDiff;
-        private int _heightDiff;
         private readonly int _frameMargin;
 
         public CaptureFrameView(Context context) : this(context, null)
@@ -162,13 +160,13 @@ namespace DorvaLin.Android.Core.Features.BusinessCard.Scanner.Capture
         }
 
         /// <summary>
-        /// The margin and the size change since the last update are taken off the target size; if
-        /// nothing positive remains, the frame is cleared.
+        /// The margin is taken off the target size; if nothing positive remains, the frame is
+        /// cleared.
         /// </summary>
         private void CalculateRect()
         {
-            var maxWidth = _targetWidth - _widthDiff - _frameMargin;
-            var maxHeight = _targetHeight - _heightDiff - _frameMargin;
+            var maxWidth = _targetWidth - _frameMargin;
+            var maxHeight = _targetHeight - _frameMargin;
 
             if (maxWidth <= 0 || maxHeight <= 0)
             {
@@ -236,15 +234,12 @@ namespace DorvaLin.Android.Core.Features.BusinessCard.Scanner.Capture
         }
 
         /// <summary>
-        /// Receives the new target size from the layout host. The differences are stored so
-        /// CalculateRect can shrink the frame while the view is resizing.
+        /// Receives the new target size from the layout host.
         /// </summary>
         public void OnUpdate(int width, int height, int oldWidth, int oldHeight)
         {
             _targetWidth = width;
             _targetHeight = height;
-            _widthDiff = width - oldWidth;
-            _heightDiff = height - oldHeight;
 
             ViewGroup.LayoutParams parameters = LayoutParameters;
             parameters.Width = width;
