@@ -254,6 +254,14 @@ namespace Android.Content
             return this;
         }
 
+        public string Package { get; set; }
+
+        public Intent SetPackage(string package)
+        {
+            Package = package;
+            return this;
+        }
+
         public Intent SetData(Android.Net.Uri data)
         {
             Data = data;

@@ -46,6 +46,7 @@ namespace DorvaLin.Android.Core.Features.DesktopShortcut
 
             var intent = new Intent();
             intent.SetAction(AppWidgetManager.ActionAppwidgetUpdate);
+            intent.SetPackage(_application.PackageName);
             intent.PutExtra(AppWidgetManager.ExtraAppwidgetIds, allWidgetIds);
         
             _application.SendBroadcast(intent);
