@@ -73,12 +73,12 @@ namespace DorvaLin.Android.Core.Login.Views
         public bool IsPassword
         {
             // Reports a password field only when the input type equals exactly
-            // TextVariationPassword; any combined flags read as false.
-            get => _inputFieldView.InputType == InputTypes.TextVariationPassword;
+            // ClassText | TextVariationPassword; any other flags read as false.
+            get => _inputFieldView.InputType == (InputTypes.ClassText | InputTypes.TextVariationPassword);
             set
             {
                 // Setting the flag always resets the password to hidden.
-                _inputFieldView.InputType = value ? InputTypes.TextVariationPassword : InputTypes.Null;
+                _inputFieldView.InputType = value ? InputTypes.ClassText | InputTypes.TextVariationPassword : InputTypes.ClassText;
                 PasswordVisible = false;
             }
         }
