@@ -62,7 +62,7 @@ namespace DorvaLin.Android.Core.Platform
 				// callback fires.
 				return await authenticationTaskCompletionSource.Task;
 			}
-			catch (Exception e)
+			catch (System.Exception e)
 			{
 				Logger.Error("Biometric verification failed", e);
 				return false;
@@ -82,15 +82,6 @@ namespace DorvaLin.Android.Core.Platform
 			/// Errors, including pressing the negative button, end the wait with false.
 			/// </summary>
 			public override void OnAuthenticationError(int errorCode, Java.Lang.ICharSequence errString)
-			{
-				_authenticationTaskCompletionSource.TrySetResult(false);
-			}
-
-			/// <summary>
-			/// TrySetResult keeps the first outcome; one rejected attempt resolves the task to
-			/// false even if the prompt stays open for a retry.
-			/// </summary>
-			public override void OnAuthenticationFailed()
 			{
 				_authenticationTaskCompletionSource.TrySetResult(false);
 			}
