@@ -208,7 +208,7 @@ namespace DorvaLin.Android.Core.Platform
         {
             var cert = certificate as Java.Security.Cert.X509Certificate;
             if (!(certificate is Java.Security.Cert.X509Certificate)) return null;
-            return cert.SubjectAlternativeNames.Select(a => "");
+            return cert.SubjectAlternativeNames?.Select(a => a[1]?.ToString()).Where(n => n != null) ?? Enumerable.Empty<string>();
         }
 
         private static readonly VelreRa.Logging.ILogger Logger = VelreRa.Logging.LogManager.Get<CertificateManager>();
