@@ -96,7 +96,7 @@ namespace DorvaLin.Android.Core.Platform
 			var dialogBuilder = new CancelOnDismissDialogBuilder(activityContext);
 			dialogBuilder.SetTitle(dialogViewModel.Title);
 			// Turns literal backslash-n sequences in the text into real line breaks.
-			dialogBuilder.SetMessage(dialogViewModel.Text.Replace("\\n", System.Environment.NewLine));
+			dialogBuilder.SetMessage((dialogViewModel.Text ?? string.Empty).Replace("\\n", System.Environment.NewLine));
 
 			SetDialogAction(dialogBuilder, dialogViewModel.PositiveAction);
 			SetDialogAction(dialogBuilder, dialogViewModel.NeutralAction);
