@@ -82,10 +82,12 @@ namespace DorvaLin.Android.Core.Platform
             _geoLocationTaskCompletionSource = new TaskCompletionSource<GeoLocation>();
 
             // Waits at most two minutes; on timeout the result is null and the pending source is
-            // cleared so the next call starts fresh.
+            // completed with that result and cleared so the next call starts fresh.
             await Task.WhenAny(_geoLocationTaskCompletionSource.Task, Task.Delay(TimeSpan.FromMinutes(2)));
 
             var result = _geoLocationTaskCompletionSource.Task.IsCompleted ? _geoLocationTaskCompletionSource.Task.Result : null;
+
+            _geoLocationTaskCompletionSource.TrySetResult(result);
 
             _geoLocationTaskCompletionSource = null;
 
