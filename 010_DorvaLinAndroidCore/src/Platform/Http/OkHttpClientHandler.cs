@@ -379,8 +379,11 @@ namespace DorvaLin.Android.Core.Platform.Http
 
             public override long ContentLength()
             {
-                // Reports 0 once the body has been closed.
-                return _stream?.Length ?? 0;
+                // Reports 0 once the body has been closed, and -1 (unknown) when the stream cannot seek.
+                if (_stream == null)
+                    return 0;
+
+                return _stream.CanSeek ? _stream.Length : -1;
             }
 
             public override MediaType ContentType()
@@ -531,10 +534,10 @@ namespace DorvaLin.Android.Core.Platform.Http
                     // If the checkIssueHandleable returns {true} it means the issue is handled.
                     bool IsIssueHandleable(ServerCertificateTrustIssue issue, Func<X509Certificate, bool> checkIssueHandleable)
                     {
-                        // Without a path-validation cause there is no root issue to handle, so
-                        // this check passes and only the validity dates decide.
+                        // Without a path-validation cause, the check passes only when the issue is
+                        // ignored and the certificate is trusted.
                         if (!(ceException.Cause is CertPathValidatorException validatorException))
-                            return true;
+                            return IsIssueIgnored(issue) && checkIssueHandleable(certificate);
 
                         if (validatorException.Cause is CertificateExpiredException)
                             return IsIssueIgnored(ServerCertificateTrustIssue.Expired);
