@@ -324,7 +324,7 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
             _inAnimation = true;
 
             AnimatorSet set = new AnimatorSet();
-            for (int i = 0; i < _items.Count; i++)
+            for (int i = 0; i < _sectionIcons.Count; i++)
             {
                 set.Play(ObjectAnimator.OfFloat(_sectionIcons[i].TextView, "alpha", INVISIBLE_ALPHA)?.SetDuration(RadialMenuParameters.TextFadeInAnimationDuration / 2));
                 set.Play(ObjectAnimator.OfFloat(_sectionIcons[i].ImageView, "alpha", INVISIBLE_ALPHA)?.SetDuration(RadialMenuParameters.TextFadeInAnimationDuration));
@@ -682,15 +682,15 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
                                                                                // The icons' own show animations start only after
                                                                                // the fade and rotation. The last one's callback
                                                                                // ends the opening animation.
-                                                                               for (int i = 0; i < _items.Count; i++)
+                                                                               for (int i = 0; i < _sectionIcons.Count; i++)
                                                                                {
-                                                                                   if (i == _items.Count - 1)
+                                                                                   if (i == _sectionIcons.Count - 1)
                                                                                    {
                                                                                        _sectionIcons[i].StartShowAnimation(() =>
                                                                                                                            {
                                                                                                                                _inAnimation = false;
                                                                                                                                DidAppear?.Invoke(this, EventArgs.Empty);
-                                                                                                                               for (int l = 0; l < _items.Count; l++)
+                                                                                                                               for (int l = 0; l < _sectionIcons.Count; l++)
                                                                                                                                {
                                                                                                                                    // Alphas are reapplied at the end so that disabled
                                                                                                                                    // items show DisabledMenuItemAlpha even if the show
@@ -705,7 +705,7 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
                                                                                    }
                                                                                }
                                                                            }));
-            for (int i = 0; i < _items.Count; i++)
+            for (int i = 0; i < _sectionIcons.Count; i++)
             {
                 // Keyframes of 0, then 0.1, then the final alpha give a quick start followed by a
                 // fade to the enabled or disabled level.
@@ -844,19 +844,20 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
 	        _outerRingView.Invalidate();
 	        _selectionArcView.Invalidate();
 
-	        // If there are more items than sections, the ring views are still set up, but the
-	        // section icons from the last Show are neither cleared nor rebuilt. In that case
-	        // _sectionIcons may not hold an entry for every item in _items.
+	        // If there are more items than sections, the ring views are still set up for every
+	        // item, but section icons are built only for the first NumberOfSections items.
+	        int sectionCount = menuItemsList.Count;
 	        if (menuItemsList.Count > RadialMenuParameters.NumberOfSections)
 	        {
-	            return;
+	            sectionCount = RadialMenuParameters.NumberOfSections;
 	        }
 
 	        // The old section views are removed before the new ones are added. Otherwise the
 	        // layouts from the previous Show would stack up in the container.
 	        _sectionLayoutView.RemoveAllViews();
+	        _sectionIcons.Clear();
 
-	        for (int i = 0; i < menuItemsList.Count; i++)
+	        for (int i = 0; i < sectionCount; i++)
 	        {
 	            RadialMenuSectionLayout sectionLayout = new RadialMenuSectionLayout(Context);
 	            LayoutParams layoutParams = new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
@@ -870,7 +871,7 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
 	            _sectionIcons[i] = sectionLayout;
 	        }
 
-	        for (int i = 0; i < menuItemsList.Count; i++)
+	        for (int i = 0; i < sectionCount; i++)
 	        {
 	            _sectionLayoutView.AddView(_sectionIcons[i]);
 	        }
