@@ -152,10 +152,15 @@ namespace DorvaLin.Android.Core.Rendering
 		}
 
 		/// <summary>
-		/// Unlike the other drawing methods this does not check for a native canvas before drawing.
+		/// Like the other drawing methods this draws nothing without a native canvas.
 		/// </summary>
 		public void DrawPath(CrossPath path, CrossPen pen, CrossBrush brush)
 		{
+			if (!CanDraw)
+			{
+				return;
+			}
+
             var drawingPath = new Path();
 
             var pathStart = path.Start.ToNativePoint(_context);
