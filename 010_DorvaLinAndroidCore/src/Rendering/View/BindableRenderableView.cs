@@ -20,7 +20,7 @@ namespace DorvaLin.Android.Core.Rendering.View
         /// </summary>
         public new BaseViewModel DataContext
         {
-            get => _itemSource.ItemViewModel;
+            get => _itemSource?.ItemViewModel;
             set => SetDataContext(value);
         }
 
