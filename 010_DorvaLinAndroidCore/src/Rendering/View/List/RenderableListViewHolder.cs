@@ -18,6 +18,7 @@ namespace DorvaLin.Android.Core.Rendering.View.List
 
         private object _cachedDataContext;
         private Action<object> _itemSelectedAction;
+        private Action<object> _cachedItemSelectedAction;
 
         #endregion
 
@@ -84,6 +85,10 @@ namespace DorvaLin.Android.Core.Rendering.View.List
             {
                 DataContext = _cachedDataContext;
             }
+            if (_itemSelectedAction == null)
+            {
+                _itemSelectedAction = _cachedItemSelectedAction;
+            }
 
             if (ItemView != null)
             {
@@ -95,8 +100,9 @@ namespace DorvaLin.Android.Core.Rendering.View.List
 
         public void OnDetachedFromWindow()
         {
-            // The selection action is cleared on detach and set again only by SetItemSource. A
-            // view reattached without a rebind does not report taps.
+            // The selection action is cleared on detach and restored on reattach unless
+            // SetItemSource has set a new one.
+            _cachedItemSelectedAction = _itemSelectedAction;
             _itemSelectedAction = null;
             _cachedDataContext = DataContext;
             DataContext = null;
@@ -109,6 +115,7 @@ namespace DorvaLin.Android.Core.Rendering.View.List
         public void OnViewRecycled()
         {
             _itemSelectedAction = null;
+            _cachedItemSelectedAction = null;
             _cachedDataContext = null;
             DataContext = null;
         }
