@@ -60,9 +60,10 @@ namespace DorvaLin.Android.Core.Rendering.View
             set
             {
                 _rendererFactory = value;
-                // A new renderer is made on every factory assignment. The item source is not
-                // rebuilt here, so it still uses the renderer it was built with.
+                // A new renderer is made on every factory assignment, and the item source is
+                // rebuilt so it uses the new renderer.
                 Renderer = _rendererFactory?.Invoke();
+                UpdateItemSource();
             }
         }
 
@@ -72,8 +73,8 @@ namespace DorvaLin.Android.Core.Rendering.View
             set
             {
                 _rendererDataContext = value;
-                // This builds the item source only if a renderer already exists, so the factory
-                // binding should arrive before the data context binding.
+                // This builds the item source only if a renderer already exists; otherwise the
+                // factory setter builds it when the renderer arrives.
                 UpdateItemSource();
             }
         }
