@@ -1,5 +1,6 @@
 using Android.Graphics;
 using Android.Graphics.Drawables;
+using Android.OS;
 using Java.Lang;
 using System.IO;
 using Thread = Java.Lang.Thread;
@@ -80,11 +81,20 @@ namespace DorvaLin.Android.Core.Util
             {
                 _tempBitmap = _gifDecoder.GetFrame(i);
                 var delay = _gifDecoder.GetDelay(i);
-                AddFrame(new BitmapDrawable(_tempBitmap), delay);
+                var frame = new BitmapDrawable(_tempBitmap);
+                RunOnMainThread(() => AddFrame(frame, delay));
             }
 
-            Decoded = true;
+            RunOnMainThread(() => Decoded = true);
             _gifDecoder = null;
+        }
+
+        private static void RunOnMainThread(System.Action action)
+        {
+            if (Looper.MainLooper.Equals(Looper.MyLooper()))
+                action();
+            else
+                new Handler(Looper.MainLooper).Post(action);
         }
     }
 }
