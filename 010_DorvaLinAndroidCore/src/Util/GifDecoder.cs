@@ -463,7 +463,15 @@ namespace DorvaLin.Android.Core.Util
             var n = 0;
             try
             {
-                n = _inputStream.Read(c, 0, c.Length);
+                while (n < nbytes)
+                {
+                    var count = _inputStream.Read(c, n, nbytes - n);
+                    if (count <= 0)
+                    {
+                        break;
+                    }
+                    n += count;
+                }
             }
             catch (Exception)
             {
@@ -590,7 +598,10 @@ namespace DorvaLin.Android.Core.Util
             if (_gctFlag && !Err())
             {
                 _gct = ReadColorTable(_gctSize);
-                _bgColor = _gct[_bgIndex];
+                if (_gct != null)
+                {
+                    _bgColor = _gct[_bgIndex];
+                }
             }
         }
 
@@ -626,7 +637,7 @@ namespace DorvaLin.Android.Core.Util
             }
 
             var save = 0;
-            if (_transparency)
+            if (_transparency && _act != null)
             {
                 save = _act[_transIndex];
                 _act[_transIndex] = 0; // set transparent color if specified
