@@ -18,7 +18,7 @@ namespace DorvaLin.Android.Core.Util
 		{
 			// Read-modify-write keeps the other flags unchanged; only the given bits are set or
 			// cleared.
-			var visibility = window.DecorView.SystemUiVisibility;
+			var visibility = (SystemUiFlags)window.DecorView.SystemUiVisibility;
 
 			if (set)
 			{
@@ -29,7 +29,7 @@ namespace DorvaLin.Android.Core.Util
 				visibility &= ~flag;
 			}
 
-			window.DecorView.SystemUiVisibility = visibility;
+			window.DecorView.SystemUiVisibility = (StatusBarVisibility)visibility;
 		}
 	}
 }
