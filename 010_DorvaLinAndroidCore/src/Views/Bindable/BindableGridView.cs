@@ -86,9 +86,17 @@ namespace DorvaLin.Android.Core.Views.Bindable
             ExecuteCommandOnItem(ItemLongClick, args.Position);
         }
 
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            base.ItemClick -= OnItemClick;
+            base.ItemLongClick -= OnItemLongClick;
+            SetupItemClickListeners();
+        }
+
         /// <summary>
-        /// Handlers are removed on detach but added only in the constructor, so a grid reattached
-        /// after detach no longer runs its commands.
+        /// Handlers are removed on detach and added again on attach, so a grid reattached
+        /// after detach still runs its commands.
         /// </summary>
         protected override void OnDetachedFromWindow()
         {
