@@ -3,11 +3,13 @@ using Android.Widget;
 using System.Collections.Generic;
 using DorvaLin.Android.Core.Rendering;
 using DorvaLin.Android.Core.Rendering.View.List;
+using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Android.Core.Views.Widget.Field.DateTimes;
 using DorvaLin.Core.Base.Resource;
 using DorvaLin.Core.Framework.Common.Binding;
 using DorvaLin.Core.Framework.Common.Drawing;
+using DorvaLin.Core.Framework.Common.Executable;
 using DorvaLin.Core.Framework.Common.Geometry;
 using DorvaLin.Core.Framework.Rendering.Canvas;
 using DorvaLin.Core.Framework.Rendering.Renderer;
@@ -88,6 +90,42 @@ namespace DorvaLin.Tests
                 var itemView = (RenderableListItemView)view.GetChildAt(i);
                 Assert.Same(items[i], itemView.DataContext);
                 Assert.Same(listRenderer.Made[items[i]], itemView.Renderer);
+            }
+        }
+
+        /// <summary>
+        /// A bindable list taken off the window and put back (as on switching tabs) still runs its item command for a
+        /// tapped row.
+        /// </summary>
+        [Fact]
+        public void BindableListRunsItsItemCommandAfterItIsAttachedAgain()
+        {
+            var activity = new global::Android.App.Activity();
+            var container = new FrameLayout(activity);
+            activity.SetContentView(container);
+            new global::Android.App.Instrumentation().CallActivityOnResume(activity);
+            var tapped = new List<object>();
+            var list = new BindableListView(activity) { Adapter = new RowAdapter(activity), ItemClickCommand = new SimpleCommand<object>(tapped.Add) };
+            list.Adapter.ItemsSource = new[] { "a", "b" };
+
+            container.AddView(list);
+            container.RemoveView(list);
+            container.AddView(list);
+            list.PerformItemClick(null, 1, 1);
+
+            Assert.Equal(new object[] { "b" }, tapped);
+        }
+
+        private sealed class RowAdapter : BindableAdapter
+        {
+            public RowAdapter(global::Android.Content.Context context) : base(context, null)
+            {
+            }
+
+            public override View GetView(int position, View convertView, ViewGroup parent) => convertView ?? new View(Context);
+
+            protected override void SetBindingsForItem(int position, View view, object itemDataContext)
+            {
             }
         }
 

@@ -106,8 +106,8 @@ namespace DorvaLin.Android.Core.Views.Bindable
 
         protected void SetupItemClickListeners()
         {
-            // Subscribed once per instance in the constructor and removed on detach; a view
-            // attached again after detaching gets no tap events.
+            // Subscribed in the constructor, removed on detach and subscribed again when the
+            // view is attached to a window.
             this.ItemClick += new EventHandler<ItemClickEventArgs>(this.OnItemClick);
             this.ItemLongClick += new EventHandler<ItemLongClickEventArgs>(this.OnItemLongClick);
         }
@@ -139,6 +139,19 @@ namespace DorvaLin.Android.Core.Views.Bindable
         {
             if (sender is BindingOwnerListViewItem view)
                 this.OnListItemIconClick((IListViewBase)this, view);
+        }
+
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            this.ItemClick -= new EventHandler<ItemClickEventArgs>(this.OnItemClick);
+            this.ItemLongClick -= new EventHandler<ItemLongClickEventArgs>(this.OnItemLongClick);
+            this.SetupItemClickListeners();
+            if (null != this.Adapter)
+            {
+                this.Adapter.ItemViewCreated -= new BindableAdapterItemEventHandler(this.OnItemViewCreated);
+                this.Adapter.ItemViewCreated += new BindableAdapterItemEventHandler(this.OnItemViewCreated);
+            }
         }
 
         protected override void OnDetachedFromWindow()
