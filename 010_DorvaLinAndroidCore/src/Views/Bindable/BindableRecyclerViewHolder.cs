@@ -14,6 +14,7 @@ namespace DorvaLin.Android.Core.Views.Bindable
     {
         private object _cachedDataContext;
         private Action<object> _itemSelectedAction;
+        private Action<object> _cachedItemSelectedAction;
 
         private IMvxBindingContext BindingContext
         {
@@ -71,7 +72,10 @@ namespace DorvaLin.Android.Core.Views.Bindable
         {
             // The cached item is restored only when nothing new was bound while detached.
             if (this._cachedDataContext != null && this.DataContext == null)
+            {
                 this.DataContext = this._cachedDataContext;
+                this._itemSelectedAction = this._cachedItemSelectedAction;
+            }
             if (null == this.ItemView)
                 return;
             // The tap handler is added on every attach and removed on every detach, so it is
@@ -81,6 +85,7 @@ namespace DorvaLin.Android.Core.Views.Bindable
 
         public void OnDetachedFromWindow()
         {
+            this._cachedItemSelectedAction = this._itemSelectedAction;
             this._itemSelectedAction = (Action<object>)null;
             // The item is cached before the context is cleared, otherwise there would be nothing
             // to restore.
