@@ -26,7 +26,7 @@ namespace DorvaLin.Android.Core.Views.Bindable
 
         protected override void SetValueImpl(object target, object value)
 		{
-			((TextView)target).SetText(FormatString((string)value), TextView.BufferType.Spannable);
+			((TextView)target).SetText(FormatString((string)value ?? string.Empty), TextView.BufferType.Spannable);
 		}
 
         private SpannableString FormatString(string originalString)
