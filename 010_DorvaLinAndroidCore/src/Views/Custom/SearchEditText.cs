@@ -97,6 +97,8 @@ namespace DorvaLin.Android.Core.Views.Custom
         /// </summary>
         protected override void OnAttachedToWindow()
         {
+            base.OnAttachedToWindow();
+
             if (EditText != null)
             {
                 EditText.EditorAction += EditTextOnEditorAction;
@@ -136,6 +138,8 @@ namespace DorvaLin.Android.Core.Views.Custom
             {
                 StartSearchButton.Click -= StartSearchButtonClick;
             }
+
+            base.OnDetachedFromWindow();
         }
 
         private void EditTextOnEditorAction(object sender, TextView.EditorActionEventArgs eventArgs)
