@@ -47,6 +47,7 @@ namespace DorvaLin.Android.Core.Views.Controls.App
 
         protected override void OnAttachedToWindow()
         {
+            base.OnAttachedToWindow();
             Click += OnButtonClick;
         }
 
@@ -58,6 +59,7 @@ namespace DorvaLin.Android.Core.Views.Controls.App
         protected override void OnDetachedFromWindow()
         {
             Click -= OnButtonClick;
+            base.OnDetachedFromWindow();
         }
     }
 }
