@@ -57,6 +57,8 @@ namespace DorvaLin.Android.Core.Views.Controls.App
 
         protected override void OnAttachedToWindow()
         {
+            base.OnAttachedToWindow();
+
             // Lookup and styling run only once. The AppControlLink child must exist by the time of
             // attach, or the text assignment throws.
             if (_textView == null)
@@ -83,6 +85,8 @@ namespace DorvaLin.Android.Core.Views.Controls.App
         {
             if (_textView != null)
                 _textView.Click -= OnTextViewClick;
+
+            base.OnDetachedFromWindow();
         }
     }
 }
