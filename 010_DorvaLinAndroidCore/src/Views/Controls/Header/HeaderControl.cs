@@ -213,12 +213,11 @@ namespace DorvaLin.Android.Core.Views.Controls.Header
             int verticalPaddingInPixels = (MeasuredHeight - sectionHeight) / 2;
             int horizontalPaddingInPixels = Context.ConvertPointsToPixels(Dimensions.HeaderControlHorizontalPadding);
 
-            // Operator precedence makes ?? apply to the whole sum, so a missing left panel gives
-            // 0, not the padding. The right edge below works the same way.
-            int leftSectionRight = horizontalPaddingInPixels + _leftItemsStackPanel?.MeasuredWidth ?? 0;
+            // Each ?? is grouped with its panel's width, so a missing panel keeps the padding.
+            int leftSectionRight = horizontalPaddingInPixels + (_leftItemsStackPanel?.MeasuredWidth ?? 0);
             _leftItemsStackPanel?.Layout(horizontalPaddingInPixels, verticalPaddingInPixels, leftSectionRight, verticalPaddingInPixels + _leftItemsStackPanel.MeasuredHeight);
 
-            int rightSectionLeft = MeasuredWidth - horizontalPaddingInPixels - _rightItemsStackPanel?.MeasuredWidth ?? 0;
+            int rightSectionLeft = MeasuredWidth - horizontalPaddingInPixels - (_rightItemsStackPanel?.MeasuredWidth ?? 0);
             _rightItemsStackPanel?.Layout(rightSectionLeft, verticalPaddingInPixels, MeasuredWidth - horizontalPaddingInPixels, verticalPaddingInPixels + _rightItemsStackPanel.MeasuredHeight);
 
             // The caption fills the gap between the panels; ParentCenteredTextView centers text
