@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using DorvaLin.Android.Core.Rendering;
 using DorvaLin.Android.Core.Rendering.View.List;
 using DorvaLin.Android.Core.Views.Bindable;
+using DorvaLin.Android.Core.Views.Controls.Panel;
 using DorvaLin.Android.Core.Views.Custom;
 using DorvaLin.Android.Core.Views.Widget.Field.DateTimes;
 using DorvaLin.Core.Base.Resource;
@@ -94,6 +95,24 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
+        /// A horizontal stack panel in a vertically scrolling parent (height unspecified) gives its children their own
+        /// height and is as tall as the tallest one.
+        /// </summary>
+        [Fact]
+        public void HorizontalStackPanelInAScrollingParentIsAsTallAsItsTallestChild()
+        {
+            var activity = new global::Android.App.Activity();
+            var panel = new StackPanelControl(activity) { Orientation = StackPanelControl.LayoutOrientation.Horizontal };
+            panel.AddView(new SizedView(activity, 30));
+            panel.AddView(new SizedView(activity, 50));
+
+            panel.Measure(View.MeasureSpec.MakeMeasureSpec(400, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+
+            Assert.Equal(30, panel.GetChildAt(0).MeasuredHeight);
+            Assert.Equal(50, panel.MeasuredHeight);
+        }
+
+        /// <summary>
         /// A bindable list taken off the window and put back (as on switching tabs) still runs its item command for a
         /// tapped row.
         /// </summary>
@@ -114,6 +133,21 @@ namespace DorvaLin.Tests
             list.PerformItemClick(null, 1, 1);
 
             Assert.Equal(new object[] { "b" }, tapped);
+        }
+
+        private sealed class SizedView : View
+        {
+            private readonly int _height;
+
+            public SizedView(global::Android.Content.Context context, int height) : base(context)
+            {
+                _height = height;
+            }
+
+            protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+            {
+                SetMeasuredDimension(40, GetDefaultSize(_height, heightMeasureSpec));
+            }
         }
 
         private sealed class RowAdapter : BindableAdapter

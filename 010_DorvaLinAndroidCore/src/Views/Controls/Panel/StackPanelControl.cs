@@ -167,9 +167,9 @@ namespace DorvaLin.Android.Core.Views.Controls.Panel
                 ? 0
                 : MeasureSpec.GetSize(heightMeasureSpec);
 
-            // As in the vertical case, an unbounded parent height starts the available height at
-            // zero.
-            int maximumHeight = parentMeasuredHeight - PaddingTop - PaddingBottom;
+            // An unbounded parent height leaves the available height open unless a maximum applies.
+            bool heightUnbounded = MeasureSpec.GetMode(heightMeasureSpec) == MeasureSpecMode.Unspecified;
+            int maximumHeight = heightUnbounded ? int.MaxValue : parentMeasuredHeight - PaddingTop - PaddingBottom;
 
             if (FixedItemDimension != null)
             {
@@ -181,9 +181,11 @@ namespace DorvaLin.Android.Core.Views.Controls.Panel
                 maximumHeight = Math.Min(maximumHeight, _maxDimension.Value);
             }
 
-            // forcing all children to measure with the same fixed height
+            // forcing all children to measure with the same fixed height when one is known
             int childWidthMeasureSpec = MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-            int childHeightMeasureSpec = MeasureSpec.MakeMeasureSpec(maximumHeight, MeasureSpecMode.Exactly);
+            int childHeightMeasureSpec = maximumHeight == int.MaxValue
+                ? MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified)
+                : MeasureSpec.MakeMeasureSpec(maximumHeight, MeasureSpecMode.Exactly);
             // retrieving the maximum sum of the children width including spacing 
             int childrenWidth = MeasureControls(
                 childWidthMeasureSpec, childHeightMeasureSpec, view => view.MeasuredWidth);
@@ -195,6 +197,20 @@ namespace DorvaLin.Android.Core.Views.Controls.Panel
             if (MeasureSpec.GetMode(heightMeasureSpec) == MeasureSpecMode.AtMost)
             {
                 parentMeasuredHeight = maximumHeight + PaddingTop + PaddingBottom;
+            }
+
+            if (heightUnbounded)
+            {
+                int tallestChild = 0;
+                for (int i = 0; i < ChildCount; i++)
+                {
+                    View view = GetChildAt(i);
+                    if (view.Visibility != ViewStates.Gone)
+                    {
+                        tallestChild = Math.Max(tallestChild, view.MeasuredHeight);
+                    }
+                }
+                parentMeasuredHeight = tallestChild + PaddingTop + PaddingBottom;
             }
 
             SetMeasuredDimension(measuredWidth, parentMeasuredHeight);
