@@ -209,6 +209,13 @@ namespace DorvaLin.Android.Core.Views.Controls.Text
             Visible = false;
         }
 
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            _dismissIconView.Click -= OnDismiss;
+            _dismissIconView.Click += OnDismiss;
+        }
+
         protected override void OnDetachedFromWindow()
         {
             _dismissIconView.Click -= OnDismiss;
