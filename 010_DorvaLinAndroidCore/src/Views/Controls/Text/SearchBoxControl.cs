@@ -123,6 +123,8 @@ public sealed class SearchBoxControl : RelativeLayout, ICrossSearchBoxControl, I
 			_clearSearchButton.Click += OnClearSearchButtonClick;
 		}
 
+		UpdateRangeEditing();
+		UpdateSuggestions(Suggestions);
 		UpdateClearSearchButtonVisibility();
 	}
 
