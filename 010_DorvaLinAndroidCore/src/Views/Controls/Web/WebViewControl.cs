@@ -337,7 +337,7 @@ namespace DorvaLin.Android.Core.Views.Controls.Web
         {
             // A link counts as foreign when its scheme, host or port differs from the current Uri;
             // when no Uri is set, every non-null link is foreign while OpenLinksExternally is on.
-            return OpenLinksExternally && uri != null && (uri.Scheme != Uri?.Scheme || uri.Host != Uri?.Host || uri.Port != Uri?.Port);
+            return OpenLinksExternally && uri != null && (uri.Scheme != Uri?.Scheme || uri.Host != Uri?.Host || !(uri.Port == Uri?.Port || (uri.Port == -1 && Uri?.IsDefaultPort == true)));
         }
 
         protected override void OnDetachedFromWindow()
