@@ -145,7 +145,7 @@ namespace DorvaLin.Android.Core.Views
 
                 // A filler view given more height than it measured is measured again at the exact
                 // size so it fills the rect.
-                if (nativeRect.Height() > PlatformView.MeasuredHeight && PlatformView is IFillerView)
+                if (nativeRect.Height() > PlatformView.MeasuredHeight && (IsFiller || PlatformView is IFillerView))
                     PlatformView.Measure(View.MeasureSpec.MakeMeasureSpec(nativeRect.Width(), MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(nativeRect.Height(), MeasureSpecMode.Exactly));
 
                 PlatformView.Layout(nativeRect.Left, nativeRect.Top, nativeRect.Right, nativeRect.Bottom);
