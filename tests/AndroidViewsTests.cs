@@ -39,5 +39,54 @@ namespace DorvaLin.Tests
             viewModel.SelectedDate = new DateTime(2023, 12, 24);
             Assert.Equal((2023, 11, 24), (picker.Year, picker.Month, picker.DayOfMonth));
         }
+
+        /// <summary>
+        /// A single-choice list still answers a tap on its row after it has left its window and come back to it.
+        /// </summary>
+        [Fact]
+        public void AdaptiveListRowAnswersATapAfterTheListIsAttachedAgain()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DorvaLin.Android.Core.Resource).TypeHandle);
+            var activity = new global::Android.App.Activity();
+            var frame = new FrameLayout(activity);
+            var list = new TitleListView(activity) { ChoiceMode = ChoiceMode.Single, ItemsSource = new[] { "a" } };
+            var taps = 0;
+            list.ItemClick = new Command(() => taps++);
+            frame.AddView(list);
+            activity.SetContentView(frame);
+            new global::Android.App.Instrumentation().CallActivityOnResume(activity);
+
+            frame.RemoveView(list);
+            frame.AddView(list);
+            list.GetChildAt(0).PerformClick();
+
+            Assert.Equal(1, taps);
+        }
+
+        /// <summary>A list whose rows are plain title text views.</summary>
+        private sealed class TitleListView : DorvaLin.Android.Core.Views.Custom.AdaptiveListView<string>
+        {
+            public TitleListView(global::Android.Content.Context context) : base(context)
+            {
+                ItemTemplateId = DorvaLin.Android.Core.Resource.Layout.Widget_Field_Title;
+            }
+
+            protected override void CreateBindingsForItem(BindingOwnerListViewItem view, string viewModel)
+            {
+            }
+        }
+
+        private sealed class Command : System.Windows.Input.ICommand
+        {
+            private readonly Action _execute;
+
+            public Command(Action execute) => _execute = execute;
+
+            public event EventHandler CanExecuteChanged { add { } remove { } }
+
+            public bool CanExecute(object parameter) => true;
+
+            public void Execute(object parameter) => _execute();
+        }
     }
 }

@@ -195,9 +195,8 @@ namespace DorvaLin.Android.Core.Views.Custom
 		{
 			var listItem = sender as TItemView;
 
-			// SelectItem runs before the null check, so in single-choice mode a sender that is not
-			// a TItemView makes SelectItem dereference null.
-			if (ChoiceMode == ChoiceMode.Single)
+			// In single-choice mode only a sender that is a TItemView is selected.
+			if (ChoiceMode == ChoiceMode.Single && listItem != null)
 				SelectItem (listItem);
 
 			if (listItem != null)
@@ -271,6 +270,35 @@ namespace DorvaLin.Android.Core.Views.Custom
 		{
 			base.OnDetachedFromWindow();
 			UnregisterAllListItems();
+		}
+
+		protected override void OnAttachedToWindow()
+		{
+			base.OnAttachedToWindow();
+			RegisterAllListItems();
+		}
+
+		private void RegisterAllListItems()
+		{
+			for (var i = 0; i < ChildCount; i++)
+			{
+				var view = GetChildAt(i);
+				if (view == null)
+					continue;
+
+				// Removing first keeps each handler attached only once.
+				view.Click -= OnItemClick;
+				view.Click += OnItemClick;
+				view.LongClick -= OnItemLongClick;
+				view.LongClick += OnItemLongClick;
+
+				var listItem = view as IListViewItemWithInteractiveIcon;
+				if (listItem != null)
+				{
+					listItem.IconClick -= OnItemIconClick;
+					listItem.IconClick += OnItemIconClick;
+				}
+			}
 		}
 		
 		protected virtual void OnListItemClick(IListViewBase listView, TItemView listViewItem)
