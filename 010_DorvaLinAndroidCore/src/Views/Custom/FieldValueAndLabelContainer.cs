@@ -133,7 +133,7 @@ namespace DorvaLin.Android.Core.Views.Custom
 
         public void SwitchToMultilineTextInputType()
         {
-            ValueView.InputType = InputTypes.TextFlagMultiLine;
+            ValueView.InputType = InputTypes.ClassText | InputTypes.TextFlagMultiLine;
             ValueView.SetSingleLine(false);
             ValueView.Gravity = GravityFlags.Top;
             
