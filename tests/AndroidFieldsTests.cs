@@ -72,6 +72,20 @@ namespace DorvaLin.Tests
                 new[] { stack.IndexOfChild(time), stack.IndexOfChild(view.DateTimeFieldContainer) });
         }
         /// <summary>
+        /// A whole-number field drops the letters the user types into it and keeps the digits.
+        /// </summary>
+        [Fact]
+        public void FieldValueEditTextDropsLettersTypedIntoAWholeNumberField()
+        {
+            var view = new FieldValueEditText(new global::Android.App.Activity());
+            view.ValueEditor = new DorvaLin.Core.DSL.ViewModel.Widget.Field.ValueEditors.IntegerFieldValueEditor(null, () => null, () => null);
+
+            view.TypeText("12a3");
+
+            Assert.Equal("123", view.Text);
+        }
+
+        /// <summary>
         /// A renderable list (SimpleRenderableListView bound to its view model) shows one item view per item, each
         /// drawn by the renderer the list renderer made for that item and bound to the item.
         /// </summary>

@@ -186,9 +186,9 @@ namespace DorvaLin.Android.Core.Views.Custom
 
                 if (inputValue.Length > 0)
                 {
-                    // The caret is clamped to length - 1, not length. For example, caret 5 with
-                    // new text "123" lands at 2, before the last character.
-                    SetSelection(Math.Min(selectionStart, inputValue.Length - 1));
+                    // The caret is clamped to the text length. For example, caret 5 with new text
+                    // "123" lands at 3, after the last character.
+                    SetSelection(Math.Min(selectionStart, inputValue.Length));
                 }
             }
             finally
@@ -307,6 +307,8 @@ namespace DorvaLin.Android.Core.Views.Custom
                 // The manager is both the key listener and the input filter. Setting KeyListener
                 // also applies its InputType to the keyboard.
                 KeyListener = _inputTypeManager;
+                SetFilters(GetFilters().Where(f => !(f is FieldValueEditorInputTypeManager))
+                    .Concat(new IInputFilter[] { _inputTypeManager }).ToArray());
             }
             finally
             {
