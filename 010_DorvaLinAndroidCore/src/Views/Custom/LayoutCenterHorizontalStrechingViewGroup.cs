@@ -62,9 +62,9 @@ namespace DorvaLin.Android.Core.Views.Custom
             for (var i = 0; i < ChildCount; i++)
             {
                 var child = GetChildAt(i);
-                // Invisible children were measured and take no vertical space here, because
-                // measure skips only Gone while layout skips anything not Visible.
-                if (child == null || child.Visibility != ViewStates.Visible)
+                // Invisible children were measured and keep their vertical space here, because
+                // both measure and layout skip only Gone.
+                if (child == null || child.Visibility == ViewStates.Gone)
                     continue;
 
                 // Centres each child in the padded width; with 368px available and a 300px child,
