@@ -132,7 +132,7 @@ namespace DorvaLin.Android.Core.Views.Custom
                 }
                 else if (Alignment == Alignment.RIGHT)
                 {
-                    position.X = maxTextWidth - contentWidth;
+                    position.X = MeasuredWidth - contentWidth;
                 }
                 else
                 {
