@@ -1,6 +1,8 @@
 using Android.Animation;
 using Android.Content;
 using Android.Graphics;
+using Android.Runtime;
+using Android.Util;
 using Android.Views;
 using Android.Views.Animations;
 using DorvaLin.Android.Core.Util;
@@ -22,6 +24,7 @@ namespace DorvaLin.Android.Core.Views.Custom
     /// ]]>
     /// For correct work you need to call Start() method at first and then Stop() when you need.
     /// </summary>
+    [Register("dorvaLin.android.core.views.custom.ProgressAnimationView")]
     public class ProgressAnimationView : View
     {
         private readonly ValueAnimator _valueAnimator;
@@ -39,7 +42,11 @@ namespace DorvaLin.Android.Core.Views.Custom
         private readonly int _inAlpha;
         private readonly int _outAlpha;
 
-        public ProgressAnimationView(Context context) : base(context)
+        public ProgressAnimationView(Context context) : this(context, null)
+        {
+        }
+
+        public ProgressAnimationView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             _valueAnimator = new ValueAnimator();
             // Animates from 0 to 4 in a loop, with one unit for each handover between squares,
@@ -72,6 +79,7 @@ namespace DorvaLin.Android.Core.Views.Custom
         public void Start()
         {
             _valueAnimator.Start();
+            Invalidate();
         }
 
         public void Stop()
