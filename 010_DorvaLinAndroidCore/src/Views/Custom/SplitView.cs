@@ -192,7 +192,7 @@ namespace DorvaLin.Android.Core.Views.Custom {
 			var primaryContentWidth = width;
 			// Only a docked, shown panel shrinks the primary content; in overlay mode the primary
 			// content keeps the full width beneath the panel.
-			if (!_showSecondaryContentAsOverlay && _secondaryContentShown)
+			if (SecondaryContentEnabled && !_showSecondaryContentAsOverlay && _secondaryContentShown)
 				primaryContentWidth -= _secondaryContentContainerView.MeasuredWidth;
 
 			_primaryContentContainerView.Measure(MeasureSpec.MakeMeasureSpec(primaryContentWidth, MeasureSpecMode.Exactly), heightMeasureSpec);
