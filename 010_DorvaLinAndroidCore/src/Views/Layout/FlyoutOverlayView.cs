@@ -167,7 +167,10 @@ namespace DorvaLin.Android.Core.Views.Layout
 
             _flyoutElement = null;
             _attachedElement = null;
-            _instance = null;
+            if (_instance == this)
+                _instance = null;
+
+            base.OnDetachedFromWindow();
         }
 
         #endregion
