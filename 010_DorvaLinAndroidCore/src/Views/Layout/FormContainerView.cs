@@ -182,6 +182,8 @@ namespace DorvaLin.Android.Core.Views.Layout
             // The views are only replaced once view changes are allowed, so the await can resume
             // after Ready or Form has changed again.
             await ViewChangeSynchronizer.WaitUntilViewChangesAllowed();
+            if (!Ready || formViewModel != Form)
+                return;
             if (HasHeaderView())
             {
                 this.ClearBindings(_headerView);
@@ -227,6 +229,7 @@ namespace DorvaLin.Android.Core.Views.Layout
         {
             var layoutParams = new RelativeLayout.LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
             layoutParams.AddRule(LayoutRules.AlignParentTop);
+            _headerView.Id = Resource.Id.formHeader;
             _headerView.LayoutParameters = layoutParams;
         }
 
