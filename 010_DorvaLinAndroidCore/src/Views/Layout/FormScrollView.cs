@@ -61,7 +61,7 @@ namespace DorvaLin.Android.Core.Views.Layout
                widthMeasureSpecMode != MeasureSpecMode.Unspecified &&
                heightMeasureSpecMode != MeasureSpecMode.Unspecified)
             {
-                GetChildAt(0).Measure(widthMeasureSpec, heightMeasureSpec);
+                GetChildAt(0)?.Measure(widthMeasureSpec, heightMeasureSpec);
                 SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
             }
             else
