@@ -174,18 +174,18 @@ namespace DorvaLin.Android.Core.Views.Layout
 
         protected override void OnLayout(bool changed, int left, int top, int right, int bottom)
         {
-            // Starts at the parent-relative left edge passed in, with each child placed right
+            // Starts at this view's own left edge, with each child placed right
             // after the previous one's measured width.
-            var currentLeft = left;
+            var currentLeft = 0;
             for(int i = 0; i < _columnCount; i++)
             {
                 FormContainerView formContainerView = _formContainerViews[i];
-                LayoutView(formContainerView, currentLeft, top);
+                LayoutView(formContainerView, currentLeft, 0);
                 currentLeft += formContainerView.MeasuredWidth;
                 if(i < _columnCount - 1)
                 {
                     var separatorView = _separatorViews[i];
-                    LayoutView(separatorView, currentLeft, top);
+                    LayoutView(separatorView, currentLeft, 0);
                     currentLeft += separatorView.MeasuredWidth;
                 }
             }
