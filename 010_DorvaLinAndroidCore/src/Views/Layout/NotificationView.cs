@@ -305,9 +305,17 @@ namespace DorvaLin.Android.Core.Views.Layout
             set.Apply();
         }
 
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            this.Click -= OnClick;
+            this.Click += OnClick;
+        }
+
         protected override void OnDetachedFromWindow()
         {
             this.Click -= OnClick;
+            base.OnDetachedFromWindow();
         }
     }
 }
