@@ -15,6 +15,10 @@ namespace DorvaLin.Android.Core.Views.Layout
 
         public const string FragmentTag = "POPUPBACKGROUNDVIEW";
 
+        public PopupBackgroundView()
+        {
+        }
+
         public PopupBackgroundView(Context context, PopupView popupContentView)
         {
             _context = context;
@@ -32,7 +36,7 @@ namespace DorvaLin.Android.Core.Views.Layout
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
-            var builder = new AlertDialog.Builder(_context);
+            var builder = new AlertDialog.Builder(_context ?? Activity);
             builder.SetCancelable(false);
 
             var dlg = builder.Create();
