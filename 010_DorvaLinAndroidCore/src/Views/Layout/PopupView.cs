@@ -67,7 +67,7 @@ namespace DorvaLin.Android.Core.Views.Layout
             // The window token is read before Dismiss, while the content view is still attached.
             // OnDismiss clears the container reference.
             _context.HideKeyboardOnWindow(_contentContainerView?.WindowToken);
-            Dismiss();
+            DismissAllowingStateLoss();
         }
 
         public bool AutoWidth { get; set; }
