@@ -36,6 +36,7 @@ namespace DorvaLin.Android.Core.Views.Layout
 			// inflate add tab button
 			_addTabButton = (NavigationBarButtonView) LayoutInflater.From(context).Inflate(Resource.Layout.AppComponent_NavigationBarButton, this, false);
 			AddView(_addTabButton);
+			UpdateAddTabButtonVisibility();
 		}
 
 		public ObservableCollection<ITab> Tabs
