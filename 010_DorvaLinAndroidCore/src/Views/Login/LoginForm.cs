@@ -381,7 +381,10 @@ namespace DorvaLin.Android.Core.Views.Login
             // the field.
             if (keyEventArgs.KeyCode == Keycode.Enter)
             {
-                LoginButton.PerformClick();
+                if (keyEventArgs.Event.Action == KeyEventActions.Down)
+                {
+                    LoginButton.PerformClick();
+                }
                 keyEventArgs.Handled = true;
             }
             else
@@ -407,7 +410,10 @@ namespace DorvaLin.Android.Core.Views.Login
         {
             if (keyEventArgs.KeyCode == Keycode.Enter)
             {
-                ShowCredentialsButton.PerformClick();
+                if (keyEventArgs.Event.Action == KeyEventActions.Down)
+                {
+                    ShowCredentialsButton.PerformClick();
+                }
                 keyEventArgs.Handled = true;
             }
             else
