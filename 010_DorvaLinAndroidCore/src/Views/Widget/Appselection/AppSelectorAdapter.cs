@@ -27,9 +27,9 @@ namespace DorvaLin.Android.Core.Views.Widget.Appselection
         protected override void SetBindingsForItem(int position, global::Android.Views.View view, object itemDataContext)
         {
             var itemView = (AppSelectorItemView)view;
-            // Only the top padding is taken from the provider; the other sides are filled with the
-            // view's Left, Right and Bottom positions, not its padding.
-            itemView.SetPadding(view.Left, GetIconTopMargin(), view.Right, view.Bottom);
+            // Only the top padding is taken from the provider; the other sides keep the
+            // view's existing padding.
+            itemView.SetPadding(view.PaddingLeft, GetIconTopMargin(), view.PaddingRight, view.PaddingBottom);
 
             var labelView = itemView.FindViewById<TextView>(Resource.Id.AppSelectorItemLabelId);
             var iconView = itemView.FindViewById<ImageView>(Resource.Id.AppSelectorItemIconId);
