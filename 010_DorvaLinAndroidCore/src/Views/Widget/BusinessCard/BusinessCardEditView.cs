@@ -25,12 +25,11 @@ namespace DorvaLin.Android.Core.Views.Widget.BusinessCard
 			_transparentBarTextView = FindViewById<TextView>(Resource.Id.transparentBar);
 		}
 
-		protected override void OnDetachedFromWindow()
+		protected override void Dispose(bool disposing)
 		{
-			// The picture view is released when the card leaves the window, so a detached card
-			// must not be reattached and reused.
-			_pictureView?.Dispose();
-			base.OnDetachedFromWindow();
+			if (disposing)
+				_pictureView?.Dispose();
+			base.Dispose(disposing);
 		}
 
 		public void SetBindings(WidgetViewModel viewModel)
