@@ -79,18 +79,21 @@ namespace DorvaLin.Android.Core.Views.Widget.BusinessCard
             _pictureView = FindViewById<global::Android.Views.View>(Resource.Id.businessCardPicture);
         }
         
-        protected override void OnDetachedFromWindow()
+        protected override void Dispose(bool disposing)
         {
-            base.OnDetachedFromWindow();
-
-            // Disposes the picture and every action child on each detach, so a card that is later
-            // attached again holds disposed managed peers.
-            _pictureView?.Dispose();
-
-            for (var i = 0; i < _actionContainer.ChildCount; i++)
+            if (disposing)
             {
-                _actionContainer.GetChildAt(i).Dispose();
+                // Disposes the picture and every action child when the card itself is disposed,
+                // so a card that is detached and attached again keeps live managed peers.
+                _pictureView?.Dispose();
+
+                for (var i = 0; i < _actionContainer.ChildCount; i++)
+                {
+                    _actionContainer.GetChildAt(i).Dispose();
+                }
             }
+
+            base.Dispose(disposing);
         }
 
         public void SetBindings(DorvaLin.Core.Framework.Widget.WidgetViewModel viewModel)
