@@ -47,6 +47,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
             // The callback turns the WebView's asynchronous result into a task that can be
             // awaited.
             var callback = new JavaScriptCallback();
+            Exception failure = null;
 
             new Handler(Looper.MainLooper).Post(() =>
             {
@@ -57,15 +58,20 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
                 }
                 catch (Exception e)
                 {
-                    // If EvaluateJavascript throws here, the callback is never invoked and the
-                    // returned task never completes.
+                    // If EvaluateJavascript throws here, the callback is completed directly and the
+                    // error is rethrown to the caller.
                     Logger.Error("Failed to execute script", e);
+                    failure = e;
+                    callback.OnReceiveValue(null);
                 }
             });
 
             // The WebView result is text, which is converted to T; an unconvertible result throws
             // at this point.
-            return (T)Convert.ChangeType(await callback.GetJavaScriptResult(), typeof(T));
+            var result = await callback.GetJavaScriptResult();
+            if (failure != null)
+                throw new InvalidOperationException("Failed to execute script", failure);
+            return (T)Convert.ChangeType(result, typeof(T));
         }
 
         public override void Reload()
