@@ -163,6 +163,10 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
 
         public void OnLoadingFinished()
         {
+            if (WebAppApi != null && !LazyApiInitializationAvailable)
+            {
+                InjectApiScript();
+            }
             OnLoadingFinishedCommand?.Execute(null);
         }
 
