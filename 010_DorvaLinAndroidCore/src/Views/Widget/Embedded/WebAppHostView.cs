@@ -585,6 +585,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Embedded
 
                 if (!await RequestCameraPermissionsAsync())
                 {
+                    request.Deny();
                     return;
                 }
 
