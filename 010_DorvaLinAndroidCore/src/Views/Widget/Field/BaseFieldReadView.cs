@@ -99,8 +99,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Field
         /// </summary>
         protected virtual void OnFocusChangeCommandBinding(MvxFluentBindingDescriptionSet<BaseFieldView, TViewModelType> set)
         {
-            set.Bind(this).For("FocusLost").To(vm => vm.EditingStartedCommand).OneWay();
-            set.Bind(this).For("FocusGained").To(vm => vm.EditingFinishedCommand).OneWay();
+            set.Bind(this).For("FocusLost").To(vm => vm.EditingFinishedCommand).OneWay();
+            set.Bind(this).For("FocusGained").To(vm => vm.EditingStartedCommand).OneWay();
         }
 
         protected virtual void AdditionalBindings(MvxFluentBindingDescriptionSet<BaseFieldView, TViewModelType> set)
