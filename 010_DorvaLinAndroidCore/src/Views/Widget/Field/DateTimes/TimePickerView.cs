@@ -72,8 +72,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.DateTimes
         {
             // Setting Hour and Minute fires OnTimeChanged; the equality check in the setter ends
             // that round trip.
-            TimePicker.Hour = SelectedTime.Hours;
-            TimePicker.Minute = SelectedTime.Minutes;
+            TimePicker.Hour = value.Hours;
+            TimePicker.Minute = value.Minutes;
             TimeChanged?.Invoke(value);
         }
 
