@@ -60,7 +60,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Field
                .For(t => t.Text)
                .To(vm => vm.Value)
                .WithConversion(converter)
-               .TwoWay();
+               .OneWayToSource();
         }
 
         void SetUpValueInput()
