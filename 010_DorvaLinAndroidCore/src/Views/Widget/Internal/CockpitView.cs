@@ -62,7 +62,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal
     public void SetBindings(WidgetViewModel viewModel)
     {
       BindingContext = new MvxAndroidBindingContext(Context, this, viewModel);
-      var bindingSet = BindingContext.CreateBindingSet<CockpitView, CockpitViewModel>();
+      var bindingSet = this.CreateBindingSet<CockpitView, CockpitViewModel>();
       bindingSet.Bind(this)
         .For(view => view.RefreshCommand)
         .To(vm => vm.RefreshCommand)

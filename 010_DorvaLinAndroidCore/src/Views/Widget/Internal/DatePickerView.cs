@@ -56,7 +56,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal
     {
       BindingContext = new MvxBindingContext(viewModel);
 
-      var bindingSet = BindingContext.CreateBindingSet<DatePickerView, DatePickerViewModel>();
+      var bindingSet = this.CreateBindingSet<DatePickerView, DatePickerViewModel>();
       bindingSet.Bind(this).For(nameof(SelectedDate)).To(vm => vm.SelectedDate);
 
       bindingSet.Apply();

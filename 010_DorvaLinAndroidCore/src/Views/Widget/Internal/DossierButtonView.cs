@@ -38,7 +38,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal
 
       BindingContext = new MvxAndroidBindingContext(Context, this, viewModel);
 
-      var bindingSet = BindingContext.CreateBindingSet<DossierButtonView, DossierButtonViewModel>();
+      var bindingSet = this.CreateBindingSet<DossierButtonView, DossierButtonViewModel>();
       bindingSet.Bind(dossierButton).For(view => view.Text).To(vm => vm.Caption).OneWay();
       // The whole widget is hidden or shown, not only the button.
       bindingSet.Bind(this).For(view => view.Visibility).To(vm => vm.Visibility).WithConversion("Visibility").OneWay();

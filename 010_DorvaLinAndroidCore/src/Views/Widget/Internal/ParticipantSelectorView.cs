@@ -18,7 +18,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal
     {
       BindingContext = new MvxAndroidBindingContext(Context, this, viewModel); 
       
-      var bindingSet = BindingContext.CreateBindingSet<ParticipantSelectorView, ParticipantSelectorViewModel>();
+      var bindingSet = this.CreateBindingSet<ParticipantSelectorView, ParticipantSelectorViewModel>();
       // Tabs are still built by the base SetChildren.
       bindingSet.Bind(this).For(view => view.Visibility).To(vm => vm.Visibility).WithConversion("Visibility").OneWay();
 

@@ -36,7 +36,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal
       // The adapter must use this binding context before ItemsSource is bound.
       _listView.Adapter = new UserSelectorListViewAdapter(Context, BindingContext);
 
-      var bindingSet = BindingContext.CreateBindingSet<PermissionOwnerListSelectorView, PermissionOwnerListSelectorViewModelBase>();
+      var bindingSet = this.CreateBindingSet<PermissionOwnerListSelectorView, PermissionOwnerListSelectorViewModelBase>();
       bindingSet.Bind(this).For(view => view.Visibility).To(vm => vm.Visibility).WithConversion("Visibility").OneWay();
 
       bindingSet.Bind(_listView).For(l => l.ItemsSource).To(vm => vm.Items);

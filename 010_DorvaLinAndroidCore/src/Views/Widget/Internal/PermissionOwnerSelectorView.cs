@@ -26,7 +26,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal
     public virtual void SetBindings(WidgetViewModel viewModel)
     {
       BindingContext = new MvxAndroidBindingContext(Context, this, viewModel);
-      var bindingSet = BindingContext.CreateBindingSet<PermissionOwnerSelectorView, PermissionOwnerSelectorViewModel>();
+      var bindingSet = this.CreateBindingSet<PermissionOwnerSelectorView, PermissionOwnerSelectorViewModel>();
 
       bindingSet.Bind(this).For(view => view.Visibility).To(vm => vm.Visibility).WithConversion("Visibility").OneWay();
 
