@@ -74,6 +74,16 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal
       _tabs.Add(tabDescriptor);
     }
 
+    protected override void OnAttachedToWindow()
+    {
+      base.OnAttachedToWindow();
+      foreach (var tab in _tabs)
+      {
+        tab.Button.Click -= TabButtonClick;
+        tab.Button.Click += TabButtonClick;
+      }
+    }
+
     /// <summary>
     /// Handlers are removed so the buttons do not keep this view alive after detach.
     /// </summary>
