@@ -82,16 +82,20 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal.ProductCatalog
             int measuredWidth = MeasureSpec.GetSize(widthMeasureSpec);
             MeasureSpecMode widthMode = MeasureSpec.GetMode(widthMeasureSpec);
 
-            // The unit label only gets the space left after the fixed-size children, floored at 0.
+            // With a bounded spec the unit label only gets the space left after the fixed-size children, floored at 0.
             // For example, a 300px spec with 250px already used leaves it at most 50px.
-            var widthLimit = MeasureSpec.MakeMeasureSpec(System.Math.Max(0, measuredWidth - newWidth), MeasureSpecMode.AtMost);
+            var widthLimit = widthMode == MeasureSpecMode.Unspecified
+                ? wrapSpec
+                : MeasureSpec.MakeMeasureSpec(System.Math.Max(0, measuredWidth - newWidth), MeasureSpecMode.AtMost);
 
             newWidth += MeasureChildView(UnitLabelView, widthLimit);
 
             // With an Exactly spec the view takes the full given width, otherwise it uses the
-            // content width capped at the spec size. The cap also applies in Unspecified mode,
-            // where the spec size may be 0.
-            var horizontalContentBoundary = widthMode == MeasureSpecMode.Exactly ? measuredWidth : System.Math.Min(measuredWidth, newWidth);
+            // content width, capped at the spec size unless the mode is Unspecified, where the
+            // spec size may be 0.
+            var horizontalContentBoundary = widthMode == MeasureSpecMode.Exactly
+                ? measuredWidth
+                : widthMode == MeasureSpecMode.Unspecified ? newWidth : System.Math.Min(measuredWidth, newWidth);
             SetMeasuredDimension(horizontalContentBoundary, height);
         }
 
