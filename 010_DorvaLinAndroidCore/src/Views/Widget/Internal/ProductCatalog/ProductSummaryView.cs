@@ -27,14 +27,17 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal.ProductCatalog
 		}
 
 		/// <summary>
-		/// The image view is disposed when this view is detached, so the view must not be attached
-		/// again and reused afterwards.
+		/// The image view is disposed when this view is disposed, so the view may be detached,
+		/// attached again and reused in between.
 		/// </summary>
-		protected override void OnDetachedFromWindow()
+		protected override void Dispose(bool disposing)
 		{
-			base.OnDetachedFromWindow();
+			if (disposing)
+			{
+				_productImageView?.Dispose();
+			}
 
-			_productImageView?.Dispose();
+			base.Dispose(disposing);
 		}
 
 		public void SetBindings(WidgetViewModel viewModel)
