@@ -29,13 +29,17 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal
             View spacer = view.FindViewById<View>(Resource.Id.SpaceBetweenIconAndName);
 
             var itemToCheck = item as ISelectorItem;
-            // Rows are recycled, and this only ever sets Gone, so a row that once lacked an icon
-            // stays hidden when reused for an item that has one. A non-ISelectorItem item also
-            // takes this branch.
+            // Rows are recycled, so visibility is set either way for every item. A non-ISelectorItem
+            // item also takes the Gone branch.
             if (itemToCheck?.Icon == null)
             {
                 spacer.Visibility = ViewStates.Gone;
                 iconBackground.Visibility = ViewStates.Gone;
+            }
+            else
+            {
+                spacer.Visibility = ViewStates.Visible;
+                iconBackground.Visibility = ViewStates.Visible;
             }
 
             var set = newView.CreateBindingSet<BindingOwnerListViewItem, ISelectorItem>();
