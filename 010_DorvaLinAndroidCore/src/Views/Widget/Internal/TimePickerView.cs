@@ -98,8 +98,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal
         private void SelectedTimeChanged(TimeSpan value)
         {
             // Seconds in the set value are not shown by the picker; 09:30:45 shows as 09:30.
-            TimePicker.Hour = SelectedTime.Hours;
-            TimePicker.Minute = SelectedTime.Minutes;
+            TimePicker.Hour = value.Hours;
+            TimePicker.Minute = value.Minutes;
             TimeChanged?.Invoke(value);
         }
 
