@@ -53,6 +53,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout
         {
             // Replaces any earlier context, so calling SetBindings again rebinds to the new view
             // model rather than adding bindings.
+            BindingContext?.ClearAllBindings();
             BindingContext = new MvxAndroidBindingContext(Context, this, viewModel);
 
             var bindings = this.CreateBindingSet<LayoutableContainerWidgetView, ILayoutableContainerViewModel>();
