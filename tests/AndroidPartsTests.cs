@@ -46,6 +46,11 @@ namespace DorvaLin.Tests
             Assert.Equal(2, tabs.SelectedTabPosition);
             view.CurrentPart = parts[2];
             Assert.Equal(new[] { parts[0], parts[2] }, selected);
+
+            // Replacing the parts keeps the current part's tab selected, not the first one.
+            view.Parts = new[] { parts[0], parts[1], parts[2] };
+            Assert.Equal(2, tabs.SelectedTabPosition);
+            Assert.Equal(parts[2], selected[selected.Count - 1]);
         }
     }
 }

@@ -119,12 +119,14 @@ namespace Google.Android.Material.Tabs
 
         public Tab NewTab() => new Tab(new TabView(Context));
 
-        public void AddTab(Tab tab)
+        public void AddTab(Tab tab) => AddTab(tab, _tabs.Count == 0);
+
+        public void AddTab(Tab tab, bool setSelected)
         {
             tab.Position = _tabs.Count;
             _tabs.Add(tab);
             _strip.AddView(tab.View);
-            if (_tabs.Count == 1)
+            if (setSelected)
             {
                 SelectTab(tab);
             }

@@ -225,8 +225,11 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout.Parts
 
             foreach (var part in Parts)
             {
-                _tabLayout.AddTab(CreateTab(part));
+                _tabLayout.AddTab(CreateTab(part), false);
             }
+
+            // Selects the current part's tab, or the first tab when the current part is not in Parts.
+            _tabLayout.SelectTab(_tabLayout.GetTabAt(Math.Max(0, Parts.IndexOf(CurrentPart))));
         }
 
         private void OnCurrentPartChanged()
