@@ -157,6 +157,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout.Parts
 
         private readonly IWidgetViewFactory _widgetViewFactory = IOC.Resolve<IWidgetViewFactory>();
 
+        private bool _bindingsCleared;
+
         public PartsView(Context context) : base(context)
         {
         }
@@ -297,15 +299,23 @@ namespace DorvaLin.Android.Core.Views.Widget.Layout.Parts
         protected override void OnAttachedToWindow()
         {
             base.OnAttachedToWindow();
+            if (_bindingsCleared)
+            {
+                _bindingsCleared = false;
+                SetBindings(BindingContext.DataContext as WidgetViewModel);
+            }
             SetupChildren();
         }
 
         protected override void OnDetachedFromWindow()
         {
             base.OnDetachedFromWindow();
-            // Bindings are cleared on every detach, but SetBindings is not called by the reattach
-            // path, so a reattached view stays unbound.
-            BindingContext?.ClearAllBindings();
+            // Bindings are cleared on every detach and re-created on the next attach.
+            if (BindingContext != null)
+            {
+                BindingContext.ClearAllBindings();
+                _bindingsCleared = true;
+            }
         }
     }
 }
