@@ -39,15 +39,15 @@ namespace DorvaLin.Android.Core.Views.Widget.List
         public ListMessageView(Context context, IAttributeSet attributeSet) : base(context, attributeSet)
         {
             int[] attributes = {
-                global::Android.Resource.Attribute.TextAlignment,
-                global::Android.Resource.Attribute.PaddingBottom
+                global::Android.Resource.Attribute.PaddingBottom,
+                global::Android.Resource.Attribute.TextAlignment
             };
 
             TypedArray myAttributes = context.ObtainStyledAttributes(attributeSet, attributes);
             // Without a textAlignment attribute the text starts at the view start.
-            _textAlignment = (TextAlignment)myAttributes.GetInt(0, (int)TextAlignment.ViewStart);
+            _textAlignment = (TextAlignment)myAttributes.GetInt(1, (int)TextAlignment.ViewStart);
             // The bottom padding is held back and applied only while a message is shown.
-            _paddingBottom = myAttributes.GetDimensionPixelSize(1, 0);
+            _paddingBottom = myAttributes.GetDimensionPixelSize(0, 0);
         }
 
         private void OnMessageChanged()
