@@ -291,6 +291,19 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
 	        }
 	    }
 
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+
+            if (_valueView != null)
+            {
+                _valueView.FocusChange -= ValueViewOnFocusChange;
+                _valueView.EditorAction -= ValueViewOnEditorAction;
+                _valueView.FocusChange += ValueViewOnFocusChange;
+                _valueView.EditorAction += ValueViewOnEditorAction;
+            }
+        }
+
         protected override void OnDetachedFromWindow()
         {
             base.OnDetachedFromWindow();
