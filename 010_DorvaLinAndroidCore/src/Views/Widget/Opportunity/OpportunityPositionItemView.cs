@@ -1,5 +1,6 @@
 using Android.Animation;
 using Android.Content;
+using Android.Content.Res;
 using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
@@ -26,6 +27,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
         private OpportunityPositionItemEditableField _discountEdit;
         private OpportunityPositionItemEditableField _sumEdit;
         private ImageView _pencil;
+        private ColorStateList _defaultCaptionColors;
 
         private ViewGroup _readContainer;
         private ViewGroup _editContainer;
@@ -70,8 +72,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
         }
 
         /// <summary>
-        /// If the item is neither editable nor optional, the color is left unchanged, so a color
-        /// set earlier by the other branches stays in place.
+        /// If the item is neither editable nor optional, the caption's original colors are
+        /// restored.
         /// </summary>
         private void SetCaptionColor()
         {
@@ -82,6 +84,10 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
             else if (IsOptional)
             {
                 _caption.SetTextColor(Colors.OpportunityPositionListItemGreyTextColor.ToAndroidColor());
+            }
+            else if (_defaultCaptionColors != null)
+            {
+                _caption.SetTextColor(_defaultCaptionColors);
             }
         }
 
@@ -174,6 +180,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
         private void Initialize()
         {
             _caption = FindViewById<TextView>(Resource.Id.opportunityPositionCaption);
+            _defaultCaptionColors = _caption.TextColors;
             _productId = FindViewById<TextView>(Resource.Id.opportunityPositionProductId);
 
             _quantityEdit = FindViewById<OpportunityPositionItemEditableField>(Resource.Id.opportunityPositionQuantityEdit);
