@@ -24,6 +24,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
         protected OpportunityPositionWrapClass WrapClass;
         int _measuredHeight;
         protected int Rows;
+        bool _layoutRequested;
 
         #endregion
 
@@ -47,6 +48,14 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
               : base(context, attrs)
         {
           
+        }
+
+        public override void RequestLayout()
+        {
+            // children may have been added, removed or resized, so the cached measure no longer holds
+            MeasuredWidthProposal = 0;
+            _layoutRequested = true;
+            base.RequestLayout();
         }
 
         #endregion
@@ -85,10 +94,9 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
 
             // determine wrap class based on width of parent
             WrapClass = GetWrapClass(MeasuredWidthProposal);
-            // Integer division drops a partial last row, so only Rows * (int)WrapClass children
-            // are laid out; with 7 children and a wrap class cast to 3, Rows is 2 and the seventh
-            // child gets no position.
-            Rows = ChildCount / (int)WrapClass;
+            // A partial last row counts as a full row; with 7 children and a wrap class cast to 3,
+            // Rows is 3 and the seventh child gets the first cell of the last row.
+            Rows = (ChildCount + (int)WrapClass - 1) / (int)WrapClass;
 
             // measure each child again with the correct width
             for (int i = 0; i < ChildCount; i++)
@@ -109,8 +117,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
         protected virtual int CalcualteWholeLayoutHeight()
         {
             // Every row is assumed to be as tall as the first child, and top padding is not added;
-            // this needs at least one child, since GetChildAt(0) on an empty layout gives no view.
-            return GetChildAt(0).MeasuredHeight * Rows + PaddingBottom;
+            // an empty layout has no rows and takes only its bottom padding.
+            return ChildCount == 0 ? PaddingBottom : GetChildAt(0).MeasuredHeight * Rows + PaddingBottom;
         }
 
         OpportunityPositionWrapClass GetWrapClass(int width)
@@ -137,10 +145,10 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
 
         protected override void OnLayout(bool changed, int left, int top, int right, int bottom)
         {
-            // Children are placed only when this view's bounds change, so a change in the children
-            // alone does not move them until the size changes.
-            if (!changed)
+            // Children are placed when this view's bounds change or a new layout was requested.
+            if (!changed && !_layoutRequested)
                 return;
+            _layoutRequested = false;
 
             int y = PaddingTop;
 
@@ -153,6 +161,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Opportunity
                     // Children are taken in row-major order: with (int)WrapClass equal to 3, row 1
                     // column 2 is child 5.
                     int childIndex = row * (int)WrapClass + column;
+                    if (childIndex >= ChildCount)
+                        break;
                     var child = GetChildAt(childIndex);
 
                     var childWidth = CalculateChildWidth(child);
