@@ -84,6 +84,17 @@ namespace DorvaLin.Android.Core.Views.Widget.Permissions.Selector
             _tabs.Add(tab);
         }
 
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+
+            foreach (var tab in _tabs)
+            {
+                tab.Button.Click -= TabButtonClick;
+                tab.Button.Click += TabButtonClick;
+            }
+        }
+
         protected override void OnDetachedFromWindow()
         {
             foreach (var tab in _tabs)
