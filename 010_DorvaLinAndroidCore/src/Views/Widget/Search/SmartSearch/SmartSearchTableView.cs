@@ -63,9 +63,9 @@ namespace DorvaLin.Android.Core.Views.Widget.Search.SmartSearch
             bindingSet.Bind<TextView>(MessageLabel).For(messageLabel => messageLabel.Text).To(vm => vm.Message).OneWay();
             bindingSet.Bind<TextView>(MessageLabel).For(messageLabel => messageLabel.Visibility).To(vm => vm.MessageVisible).WithConversion("Visibility");
 
-            // The converters give the reverse of the message label, so the list and the message
+            // The converter gives the reverse of the message label, so the list and the message
             // are never shown together.
-            bindingSet.Bind<ScrollableListView>(ListView).For(l => l.Visibility).To(vm => vm.MessageVisible).WithConversion("Visibility").WithConversion("BooleanNegation");
+            bindingSet.Bind<ScrollableListView>(ListView).For(l => l.Visibility).To(vm => vm.MessageVisible).WithConversion("InvertedVisibility");
 
             bindingSet.Bind<ImageButton>(_objectTypeImageButton).For("CrossImage").To(vm => vm.SelectedFilter.Icon);
             // The picker and its icon both open the filter, so a tap on the icon is not swallowed
