@@ -79,7 +79,8 @@ namespace DorvaLin.Android.Core.Views.Widget.Settings
                 var index = i;
                 // Each row is inflated into the container, and rows are bound by position, so the
                 // order of SubOptions decides which row shows which option.
-                var subOptionView = Inflate(Context, Resource.Layout.Widget_Settings_Cockpit_Section_Activator_Sub_Option, container);
+                var subOptionView = LayoutInflater.From(Context).Inflate(Resource.Layout.Widget_Settings_Cockpit_Section_Activator_Sub_Option, container, false);
+                container.AddView(subOptionView);
                 
                 var subOptionDescriptionTextView = subOptionView.FindViewById<TextView>(Resource.Id.theText);
                 var subOptionSwitcher = subOptionView.FindViewById<SwitchCompat>(Resource.Id.theSwitch);
