@@ -272,9 +272,9 @@ namespace DorvaLin.Android.Core.Views.Widget.Table
             }
             else
             {
-                // When the scroll bar is hidden, only Position is reset. MaxPosition keeps its
-                // last value.
-                _horizontalScrollBarView.Position = 0;
+                // When the scroll bar is hidden, Position and the render offset are reset.
+                // MaxPosition keeps its last value.
+                SetRenderOffset(0);
             }
             
             _horizontalScrollBarView.Visibility = showScrollBar ? ViewStates.Visible : ViewStates.Gone;
