@@ -62,8 +62,9 @@ namespace DorvaLin.Android.Core.Views.Widget
                 return;
             }
             
-            layoutParams.SetMargins(0, standardSpace, 0, 0);
-            child.PlatformView.LayoutParameters = layoutParams;
+            var childParams = new ViewGroup.MarginLayoutParams(layoutParams);
+            childParams.SetMargins(0, standardSpace, 0, 0);
+            child.PlatformView.LayoutParameters = childParams;
         }
         
         /// <summary>
@@ -78,6 +79,10 @@ namespace DorvaLin.Android.Core.Views.Widget
             
             ICrossWidgetView<View> child = childrenList.First();
             viewGroup.AddView(child.PlatformView);
+
+            // The spaced path below shrinks the top padding for a first margin that is not applied here.
+            var standardSpace = viewGroup.Resources.GetDimensionPixelSize(Resource.Dimension.FormStandardInsideSpace);
+            viewGroup.SetPadding(viewGroup.PaddingLeft, viewGroup.PaddingTop + standardSpace, viewGroup.PaddingRight, viewGroup.PaddingBottom);
 
             IEnumerable<ICrossWidgetView<View>> remainder = childrenList.Except(new List<ICrossWidgetView<View>> { child });
             viewGroup.SetChildrenWithStandardSpace(remainder);
