@@ -71,7 +71,7 @@ namespace DorvaLin.Android.Core.Watch
             }
 
             // Completes with true once connected and the capability listener is registered, or
-            // false on connection failure.
+            // false on connection or registration failure.
             await _connectTaskCompletionSource.Task;
         }
 
@@ -186,7 +186,16 @@ namespace DorvaLin.Android.Core.Watch
 
         private async Task OnConnectedAsync()
         {
-            await RegisterCapabilityListener();
+            try
+            {
+                await RegisterCapabilityListener();
+            }
+            catch (System.Exception e)
+            {
+                Logger.Warn("Failed to register capability listener: {0}", e.Message);
+                _connectTaskCompletionSource.TrySetResult(false);
+                return;
+            }
 
             // Activation only completes after availability has been checked, so
             // IsWatchAvailableAsync is current from then on.
