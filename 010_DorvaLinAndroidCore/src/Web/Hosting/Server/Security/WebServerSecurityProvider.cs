@@ -33,19 +33,8 @@ namespace DorvaLin.Android.Core.Web.Hosting.Server.Security
         {
             var bytes = new byte[length];
 
-            try
-            {
-                // If the cryptographic generator throws, the code falls back to System.Random.
-                RandomNumberGenerator.Create().GetBytes(bytes);
-            }
-            catch
-            {
-#pragma warning disable
-                var random = new Random();
-#pragma warning restore
-
-                random.NextBytes(bytes);
-            }
+            // If the cryptographic generator throws, the error is passed on to the caller.
+            RandomNumberGenerator.Create().GetBytes(bytes);
 
             return bytes;
         }
