@@ -924,7 +924,7 @@ namespace DorvaLin.Core.Base.Resource
         public static Color RadialMenuCommunicationColor3 { get; } = new Color(240, 213, 101, 255);
 
         /// <summary> Color: RadialMenu communication color 4. </summary>
-        public static Color RadialMenuCommunicationColor4 { get; } = new Color(243, 22, 135, 255);
+        public static Color RadialMenuCommunicationColor4 { get; } = new Color(243, 222, 135, 255);
 
         /// <summary> Color: RadialMenu communication color 5. </summary>
         public static Color RadialMenuCommunicationColor5 { get; } = new Color(247, 231, 167, 255);
