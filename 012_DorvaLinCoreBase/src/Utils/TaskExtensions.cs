@@ -36,8 +36,9 @@ namespace DorvaLin.Core.Base.Utils
             using (cancellationToken.Register(() => cancellationTaskCompletionSource.TrySetCanceled()))
             {
                 await Task.WhenAny(task, cancellationTaskCompletionSource.Task);
-                // A faulted task is not rethrown here; only cancellation surfaces from this wait.
+                // Cancellation wins; otherwise awaiting the task passes on its exception.
                 cancellationToken.ThrowIfCancellationRequested();
+                await task;
             }
         }
 
