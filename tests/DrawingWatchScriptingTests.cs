@@ -16,10 +16,13 @@ using DorvaLin.Core.Watch.Content.PageValue;
 using DorvaLin.Core.Watch.Storage;
 using DorvaLin.Core.Base;
 using DorvaLin.Core.Base.Interface;
+using DorvaLin.Core.Drawing.Calendar;
 using DorvaLin.Core.Drawing.Chart;
 using DorvaLin.Core.Drawing.Interface;
 using DorvaLin.Core.DSL.Model.Widget.Definition.Chart;
 using DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue;
+using DorvaLin.Core.DSL.ViewModel.Service.RowHeight.Interface;
+using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.Model.Container;
 using DorvaLin.Core.DSL.ViewModel.Widget.Chart;
 using DorvaLin.Core.Framework.Common.Drawing;
 using NGraphics;
@@ -127,6 +130,39 @@ namespace DorvaLin.Tests
             var localizedException = Assert.IsType<ScriptLocalizedException>(ScriptValueBoxer.FromScriptException(localized));
             Assert.Equal("Wert ungültig", localizedException.LocalizedMessage);
             Assert.IsType<ScriptException>(ScriptValueBoxer.FromScriptException(plain));
+        }
+
+        private class RecordingRecordRenderer : ICalendarRecordRenderer
+        {
+            public readonly List<DrawableRecordBase> Rendered = new List<DrawableRecordBase>();
+            public double DayWidth { get; set; }
+            public void Render(INGraphicsCanvas canvas, DrawableRecordBase drawableCalendarRecord, double xOffset) => Rendered.Add(drawableCalendarRecord);
+        }
+
+        private class EvenRows : IRowHeightProvider
+        {
+            public double GetTotalHeight() => 24 * 20;
+            public double GetRowHeightForHour(int hour) => 20;
+            public double CalculateItemHeight(DateTime startTime, DateTime endTime) => 20;
+            public double GetPositionOf(DateTime dateTime) => 0;
+            public double GetStartDayPosition() => 0;
+            public TimeSpan GetTimeOf(double position) => TimeSpan.Zero;
+            public void SetHeightForHours(double availablePixels) { }
+            public double GetDefaultTotalHeight() => 24 * 20;
+        }
+
+        [Fact]
+        public void CalendarContentRenderer_SkipsARecordBeforeTheSelectedDateButDrawsTheLaterOnes()
+        {
+            var recordRenderer = new RecordingRecordRenderer();
+            var renderer = new CalendarContentRenderer(recordRenderer, new PointsArePixels(), new EvenRows())
+                { CalendarWidth = 400, SelectedDate = new DateTime(2026, 5, 4), NumberOfDisplayedDays = 3 };
+            var later = new PublicHolidayDrawableRecord(new DateTime(2026, 5, 5), new DateTime(2026, 5, 6), "Later");
+            renderer.ItemsSource = new List<DrawableRecordBase> { new PublicHolidayDrawableRecord(new DateTime(2026, 5, 3), new DateTime(2026, 5, 4), "Earlier"), later };
+
+            renderer.Render(new RecordingChartCanvas());
+
+            Assert.Equal(new[] { later }, recordRenderer.Rendered);
         }
 
         private class PointsArePixels : IDeviceDependentSizeCalculator

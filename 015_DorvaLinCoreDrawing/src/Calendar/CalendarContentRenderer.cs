@@ -171,7 +171,7 @@ namespace DorvaLin.Core.Drawing.Calendar
                     // -1 rather than 0.
                     var startDay = Math.Floor((record.StartDate - SelectedDate).TotalDays);
                     // Iteration depends on ItemsSource order: the first record past the range
-                    // stops the loop, and the first record before SelectedDate ends rendering.
+                    // stops the loop, and records before SelectedDate are skipped.
                     if (startDay > NumberOfDisplayedDays)
                     {
                         break;
@@ -179,7 +179,7 @@ namespace DorvaLin.Core.Drawing.Calendar
 
                     if (startDay < 0)
                     {
-                        return; // Record is before selected date, so it is not rendered and so others after it
+                        continue; // Record is before selected date, so it is not rendered
                     }
 
                     var recordXStart = TimeColumnWidth + startDay * ColumnWidth;
