@@ -220,6 +220,10 @@ namespace DorvaLin.Tests
             var emptyCanvas = new RecordingChartCanvas();
             renderer.Render(emptyCanvas);
             Assert.Empty(emptyCanvas.Elements);
+            renderer.ChartData = ChartOf(GroupedValuesChartType.FUNNEL, 0m, 0m);
+            var emptyFunnelCanvas = new RecordingChartCanvas();
+            renderer.Render(emptyFunnelCanvas);
+            Assert.Empty(emptyFunnelCanvas.Elements);
         }
     }
 }

@@ -40,8 +40,8 @@ namespace DorvaLin.Core.Drawing.Chart
                 return;
             }
             double total = (double)items.Sum((ChartDataItem item) => item.Value);
-            // A total of zero passes this check and makes every height a division by zero.
-            if (total < 0.0)
+            // A total of zero or less is stopped here, as every height is divided by it.
+            if (total <= 0.0)
             {
                 return;
             }
