@@ -190,9 +190,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
                     // document again reuses that name.
                     var imageFile = _storageItemRepository.GetTemporaryFile((string) documentCoreDataObject.GGUID);
 
-                    // Only the caller's token reaches the download, so the popup's cancel button
-                    // sets the local source without passing it to this call.
-                    await _backend.DownloadDocument(documentCoreDataObject.GGUID, imageFile, cancellationToken);
+                    // The local source's token reaches the download, so both the popup's cancel
+                    // button and the caller's token cancel this call.
+                    await _backend.DownloadDocument(documentCoreDataObject.GGUID, imageFile, cancellationTokenSource.Token);
 
                     // A file whose content type is already valid is returned as is; the extension
                     // is used only as a fallback.
