@@ -53,8 +53,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
         private readonly CompleteCoreDataObjectCommandTask _completeCoreDataObjectCommandTask;
 
         /// <summary>
-        /// Compiled script instances keyed by their script property, created lazily and reused
-        /// across calls. Condition scripts and action scripts share this cache.
+        /// Compiled condition script instances keyed by their script property, created lazily and
+        /// reused across calls. Action scripts are not cached, as they are bound to the record.
         /// </summary>
         private Dictionary<ScriptProperty, IScriptInstance> _scriptInstances;
 
@@ -293,16 +293,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
 
         private async Task ExecuteActionScriptAsync(IScriptContext scriptContext, ScriptProperty scriptProperty, ScriptExecutionOptions options)
         {
-            if (_scriptInstances == null)
-            {
-                _scriptInstances = new Dictionary<ScriptProperty, IScriptInstance>();
-            }
-
-            if (!_scriptInstances.TryGetValue(scriptProperty, out var scriptInstance))
-            {
-                scriptInstance = scriptContext.CreateScriptInstance(scriptProperty.Source);
-                _scriptInstances[scriptProperty] = scriptInstance;
-            }
+            // Action scripts are bound to the record's context, which changes with every editing
+            // copy, so a new instance is created for each execution.
+            var scriptInstance = scriptContext.CreateScriptInstance(scriptProperty.Source);
 
             await scriptInstance.ExecuteAsync(options);
         }
