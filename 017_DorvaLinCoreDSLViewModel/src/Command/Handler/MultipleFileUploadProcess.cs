@@ -225,9 +225,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
             private async Task CancelAndDeleteFiles()
             {
                 _cancellationTokenSource.Cancel();
-                foreach(var coreDataObject in _uploadedDataobject)
+                for(var i = 0; i < _uploadedDataobject.Count; i++)
                 {
-                    await DeleteRecordSafely(coreDataObject);
+                    await DeleteRecordSafely(_uploadedDataobject[i]);
                 }
                 _windowManager.Window.ReloadCurrentTab().Forget();
             }
