@@ -147,7 +147,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
 			// ends the command as cancelled even while the form is still open.
 			cancellationToken.Register(() =>
 			{
-				commandCompletionSource.SetCanceled();
+				commandCompletionSource.TrySetCanceled();
 			});
 
 			try
@@ -353,7 +353,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
 			{
 				// The result is set before navigating, so the awaiting caller resumes with the
 				// saved object whether or not the navigation succeeds.
-				taskCompletionSource?.SetResult(NewCommandResult.CreateSuccess(result.CoreDataObject));
+				taskCompletionSource?.TrySetResult(NewCommandResult.CreateSuccess(result.CoreDataObject));
 
 				if (navigateToCreatedRecord)
 				{
@@ -362,7 +362,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
 			}
 			else
 			{
-				taskCompletionSource?.SetResult(CommandResult.Failure);
+				taskCompletionSource?.TrySetResult(CommandResult.Failure);
 			}
 
 			return Task.CompletedTask;
@@ -469,16 +469,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
 
 		private async Task ExecuteInitializerScriptAsync(IScriptContext scriptContext, ScriptProperty scriptProperty, ScriptExecutionOptions options)
 		{
-			if (_scriptInstances == null)
-			{
-				_scriptInstances = new Dictionary<ScriptProperty, IScriptInstance>();
-			}
-
-			if (!_scriptInstances.TryGetValue(scriptProperty, out var scriptInstance))
-			{
-				scriptInstance = scriptContext.CreateScriptInstance(scriptProperty.Source);
-				_scriptInstances[scriptProperty] = scriptInstance;
-			}
+			// Initializer scripts are bound to the context of the current record, so a new
+			// instance is created for each execution.
+			var scriptInstance = scriptContext.CreateScriptInstance(scriptProperty.Source);
 
 			await scriptInstance.ExecuteAsync(options);
 		}
