@@ -75,7 +75,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler
             if (IsOnFavoriteList(sourceForm))
                 return false;
 
-            var objectType = GetObjectType(sourceForm);
+            var objectType = GetObjectType(sourceForm, Parameters);
             if (objectType == null)
                 return false;
 
