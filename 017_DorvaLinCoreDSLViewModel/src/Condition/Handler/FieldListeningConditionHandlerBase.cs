@@ -52,10 +52,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Condition.Handler
                 if (sourceForm?.Context == null || !sourceForm.Context.TryGetPrimary(out contextItem))
                     return false;
 
+                // Cached even without a data object, so the subscriptions below report a data
+                // object set later.
                 _contextItem = contextItem;
-
-                if (_contextItem?.DataObject == null)
-                    return false;
 
                 // Fields is enumerated again when detaching, so it must yield the same names each
                 // time for every handler to be removed.
@@ -83,7 +82,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Condition.Handler
 
             foreach (var fieldName in Fields)
             {
-                coreDataObject[fieldName].ValueChanged += OnFieldValueChanged;
+                var field = coreDataObject[fieldName];
+                if (field != null)
+                    field.ValueChanged += OnFieldValueChanged;
             }
         }
 
@@ -97,7 +98,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Condition.Handler
 
             foreach (var fieldName in Fields)
             {
-                coreDataObject[fieldName].ValueChanged -= OnFieldValueChanged;
+                var field = coreDataObject[fieldName];
+                if (field != null)
+                    field.ValueChanged -= OnFieldValueChanged;
             }
         }
 
