@@ -48,8 +48,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Condition.Handler
             }
 
             // Reached when each set party is blocked, e.g. a blocked customer and no submitter
-            // gives true.
-            return true;
+            // gives true; with no party set at all the result is false.
+            return customerObject != null || submitterObject != null;
         }
 
         #endregion
