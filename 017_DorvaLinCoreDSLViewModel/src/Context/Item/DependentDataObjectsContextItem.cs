@@ -146,15 +146,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
 		//------------------------------------------------------------
 		public async Task<IReadOnlyList<IDependentCoreDataObject>> LoadDependentDataObjectsAsync()
 		{
-			if (_dependentObjects == null)
+			var dependentObjects = _dependentObjects;
+			if (dependentObjects == null)
 			{
 				return Array.Empty<IDependentCoreDataObject>();
 			}
 
 			await LoadAsync();
-			// LoadAsync may replace _dependentObjects only through events it suppresses, so the
-			// reference checked above is still the one used here.
-			return _dependentObjects.GetObjects(true);
+			// _dependentObjects may be replaced or cleared while loading, so the reference
+			// captured above is the one used here.
+			return dependentObjects.GetObjects(true);
 		}
 
 		//------------------------------------------------------------
