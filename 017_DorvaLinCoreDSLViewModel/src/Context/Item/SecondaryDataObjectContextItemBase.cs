@@ -22,6 +22,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
         
 		
 		private TaskCompletionSource<bool> _loadingTaskSource = new TaskCompletionSource<bool>();
+		private int _activeLoads;
         protected IContextItemWithDataObject SourceContextItem { get; private set; }
         protected abstract string SourceContextItemName { get; }
 
@@ -80,8 +81,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
         /// </summary>
         private async Task LoadAsync(bool initializeSource)
         {
-            // The source is nulled after each load, so a new load creates a fresh one for
+            // The source is nulled after the last running load, so a new load creates a fresh one for
             // WaitLoadingAsync callers to await.
+            Interlocked.Increment(ref _activeLoads);
             if (_loadingTaskSource == null)
                 _loadingTaskSource = new TaskCompletionSource<bool>();
             
@@ -117,10 +119,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
             }
             finally
             {
-                _loadingTaskSource.TrySetResult(true);
-                // Once loading completes, WaitLoadingAsync returns an already completed task
-                // instead of a finished source.
-                _loadingTaskSource = null;
+                if (Interlocked.Decrement(ref _activeLoads) == 0)
+                {
+                    _loadingTaskSource?.TrySetResult(true);
+                    // Once loading completes, WaitLoadingAsync returns an already completed task
+                    // instead of a finished source.
+                    _loadingTaskSource = null;
+                }
             }
         }
         
