@@ -531,9 +531,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.DependentObjects
             decimal? oldFieldValue)
         {
             // When calculation is turned off in the settings, the field values stay exactly as
-            // entered and no server call is made. Unlike the multi-currency check, this reads
-            // Opportunity without a null check.
-            if (Session.Settings.Opportunity.DisableOpportunityCalculation)
+            // entered and no server call is made. Like the multi-currency check, missing
+            // opportunity settings count as the setting being off.
+            if (Session.Settings.Opportunity?.DisableOpportunityCalculation ?? false)
             {
                 return;
             }

@@ -45,7 +45,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.DependentObjects
 
         private void RecalculateTotalPrice()
         {
-            if (_session.Settings.Opportunity.DisableOpportunityCalculation)
+            if (_session.Settings.Opportunity?.DisableOpportunityCalculation ?? false)
             {
                 return;
             }

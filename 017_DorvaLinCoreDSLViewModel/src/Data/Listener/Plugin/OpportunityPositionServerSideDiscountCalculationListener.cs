@@ -35,7 +35,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
         public override void OnCreate(ICoreDataObject coreDataObject)
         {
-            if (!_session.Settings.Opportunity.DisableOpportunityCalculation)
+            if (!(_session.Settings.Opportunity?.DisableOpportunityCalculation ?? false))
             {
                 if (coreDataObject is IDependentCoreDataObject positionCoreDataObject)
                 {

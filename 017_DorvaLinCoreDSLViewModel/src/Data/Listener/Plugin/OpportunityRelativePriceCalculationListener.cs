@@ -25,7 +25,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         public override void OnCreate(ICoreDataObject coreDataObject)
         {
             // With calculation disabled no fields are cached and no handlers are attached.
-            if (_session.Settings.Opportunity.DisableOpportunityCalculation)
+            if (_session.Settings.Opportunity?.DisableOpportunityCalculation ?? false)
             {
                 return;
             }

@@ -401,7 +401,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.ProductCatalog
         /// </summary>
         private void CalculateDiscountForItem(ProductCatalogListItemViewModel item)
         {
-            if (_session.Settings.Opportunity.DisableOpportunityCalculation)
+            if (_session.Settings.Opportunity?.DisableOpportunityCalculation ?? false)
             {
                 return;
             }
