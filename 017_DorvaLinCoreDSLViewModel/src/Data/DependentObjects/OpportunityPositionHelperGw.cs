@@ -99,9 +99,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.DependentObjects
             positionCoreDataObject[FieldNames.OpportunityPosition.ProductName].SetValue(productCoreDataObject[FieldNames.Keyword].GetValue<string>());
             positionCoreDataObject[FieldNames.OpportunityPosition.ProductNumber].SetValue(productCoreDataObject[FieldNames.Product.Number].GetValue<string>());
             positionCoreDataObject[FieldNames.OpportunityPosition.ProductDescription].SetValue(productCoreDataObject[FieldNames.Product.Description].GetValue<string>());
-            // Linking a product sets the quantity to 0, while ResetProductAssociationFields sets
-            // it back to 1.
-            positionCoreDataObject[FieldNames.OpportunityPosition.Quantity].SetValue<decimal?>(decimal.Zero);
+            // Linking a product sets the quantity to 1, as ResetProductAssociationFields does.
+            positionCoreDataObject[FieldNames.OpportunityPosition.Quantity].SetValue<decimal?>(decimal.One);
             positionCoreDataObject[FieldNames.OpportunityPosition.QuantityUnit].SetValue(productCoreDataObject[FieldNames.Product.QuantityUnit].GetValue<string>());
         }
 
