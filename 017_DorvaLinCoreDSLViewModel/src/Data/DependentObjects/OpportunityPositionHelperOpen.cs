@@ -117,7 +117,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.DependentObjects
         }
         
         /// <summary>
-        /// Quantity is set to 0 here, while a reset sets it back to 1. Price fields are filled
+        /// Quantity is set to 1 here, as a reset also does. Price fields are filled
         /// separately by PopulatePriceFieldsFromProduct.
         /// </summary>
         protected override void PopulateProductAssociationFields(IDependentCoreDataObject positionCoreDataObject, 
@@ -136,7 +136,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.DependentObjects
                 .SetValue(productCoreDataObject[LorleRix.DomainEntity.FieldNames.Product.Description].GetValue<String>());
     
             positionCoreDataObject[LorleRix.DomainEntity.FieldNames.OpportunityPosition.Quantity]
-                .SetValue((Decimal?)Decimal.Zero);
+                .SetValue((Decimal?)Decimal.One);
             
             // The unit is only written when the product has a suggested value. It takes the
             // display text of the first entry, or an empty string if there are no entries. Without
