@@ -103,7 +103,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             }
 
             // Items are trimmed and blanks dropped, so "A, ,C" selects A and C.
-            return value
+            return (value ?? string.Empty)
                 .Split(new[] {','}).Select(item => item.Trim())
                 .Where(item => !string.IsNullOrEmpty(item));
         }
