@@ -41,6 +41,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
     {
       // Runs of CRLF pairs collapse into one space; a lone CR or LF stays. The description can be
       // null when no fallback value exists.
+      if (reason == null)
+      {
+        return null;
+      }
+
       return Regex.Replace(reason, @"(\r\n)+", " ").Trim();
     }
   }
