@@ -26,7 +26,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
             if (objectTypeDefinition.Fields.TryGetValue(ProductNameFieldName, out FieldDefinition productNameFieldDefinition))
             {
                 fieldDefinition.MaximumLength = productNameFieldDefinition.MaximumLength;
-                fieldDefinition.Mandatory = true;
+                fieldDefinition.Mandatory = productNameFieldDefinition.Mandatory;
             }
         }
         
