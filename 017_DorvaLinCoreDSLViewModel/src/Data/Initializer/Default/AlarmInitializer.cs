@@ -27,13 +27,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.Default
 
             // The default is written only when the helper yields a value for this object;
             // otherwise the field keeps its value.
-            if (AlarmUtils.GetDefaultRelativeAlarmInMinutes(alarmSetting, coreDataObject) is null)
+            var defaultRelativeAlarm = AlarmUtils.GetDefaultRelativeAlarmInMinutes(alarmSetting, coreDataObject);
+            if (defaultRelativeAlarm is null)
             {
                 return Task.CompletedTask;
             }
 
-            // The value written is the setting's default, not the helper's result.
-            coreDataObject[alarmSetting.FieldNameRelativeAlarm].SetValue(alarmSetting.DefaultRelativeAlarmInMinutes);
+            // The value written is the helper's result for this object.
+            coreDataObject[alarmSetting.FieldNameRelativeAlarm].SetValue(defaultRelativeAlarm);
 
             return Task.CompletedTask;
         }
