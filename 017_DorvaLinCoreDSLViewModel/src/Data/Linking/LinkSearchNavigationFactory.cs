@@ -570,7 +570,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Linking
                 return new LinkSearchCustomFormContent(intentDefinition,
                                                        CreateLinkSearchFormParameters(),
                                                        contextItem,
-                                                       _title ?? _sourceCoreDataObject[_sourceLinkFieldName].Caption,
+                                                       _title ?? (_sourceLinkFieldName == null ? null : _sourceCoreDataObject[_sourceLinkFieldName].Caption),
                                                        searchQuery == null
                                                         ? (FormEventHandler<FormLoadingEvent>)null
                                                         : async loadingEvent => await ApplyLinkSearchQueryAsync(loadingEvent.Form, searchQuery),
