@@ -227,6 +227,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
                 }
                 DoNotListenToFieldChanges(fieldName.Index(i), listOfListeners[index]);
             }
+            listOfListeners.Clear();
         }
 
         private ValueChangedEventHandler CreateAddressFieldChangeListener(int index)
@@ -284,9 +285,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
                 return;
             }
             var suggestedValue = field.GetValue<ISuggestedValue>();
-            // A null suggested value or null values list counts as no methods yet. Every requested
-            // method is then new, but nothing can be written and the notification still appears.
-            var oldContactMethods = suggestedValue?.Values?.ToList();
+            if (suggestedValue == null)
+            {
+                return;
+            }
+            // A null values list counts as no methods yet. Every requested method is then new.
+            var oldContactMethods = suggestedValue.Values?.ToList();
             var addedMethods = NewAllowedContactMethods(newValues, oldContactMethods);
             if (addedMethods.Count == 0)
             {
@@ -294,7 +298,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
             }
             // Union keeps existing entries and drops duplicates, so selecting the same method
             // twice stays a single entry.
-            suggestedValue?.Set(oldContactMethods?.Union(addedMethods));
+            suggestedValue.Set(oldContactMethods?.Union(addedMethods) ?? addedMethods);
             ShowNotification(addedMethods.Select(addedValue => addedValue.GetDisplayValue<string>()).ToList());
         }
 
