@@ -27,15 +27,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
         private void HandlePhoneLabelStatus()
         {
-            // Index 4 is added only while index 3 is not yet permitted. Once index 3 is present,
-            // only index 3 is passed again.
+            // Index 3 is added with index 4 only while index 3 is not yet permitted. Once index 3 is present,
+            // only index 4 is added.
             if (!PhoneIsAlreadyPermitted())
             {
                 AddTypeAsPermittedContactMethod(new[] { PossiblePermittedContacts[3], PossiblePermittedContacts[4] });
             }
             else
             {
-                AddTypeAsPermittedContactMethod(new[] { PossiblePermittedContacts[3] });
+                AddTypeAsPermittedContactMethod(new[] { PossiblePermittedContacts[4] });
             }
         }
 
