@@ -115,7 +115,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         private IEnumerable<string> GetAllowedContactMethods(ISuggestedValue allowedContactMethodsAccessor)
         {
             if (allowedContactMethodsAccessor == null) return null;
-            return allowedContactMethodsAccessor.Values.Select(value => value.GetDisplayValue<string>());
+            return allowedContactMethodsAccessor.Values?.Select(value => value.GetDisplayValue<string>());
         }
 
         private IEnumerable<IPossibleValue> GetNewContactMethodPossibleValues(ISuggestedValue preferredContactMethodsAccessor, ISuggestedValue allowedContactMethodsAccessor)
@@ -138,8 +138,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         {
             var preferredContactMethodDisplayValue = this.GetPreferredContactMethod(preferredContactMethodsAccessor);
             var allowedContactMethodDisplayValues  = this.GetAllowedContactMethods(allowedContactMethodsAccessor);
-            // Throws if the allowed accessor is null; callers check both accessors first.
-            return allowedContactMethodDisplayValues.Contains(preferredContactMethodDisplayValue);
+            // A null allowed accessor or value list counts as not containing the preferred method.
+            return allowedContactMethodDisplayValues != null && allowedContactMethodDisplayValues.Contains(preferredContactMethodDisplayValue);
         }
     }
 }
