@@ -26,6 +26,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
         public override void OnDataObjectSet(ICoreDataObject coreDataObject)
         {
+            // Handlers on a previous data object are removed before the new one is taken.
+            if (Address != null)
+            {
+                UnSubscribeToFieldChanges();
+            }
             Address = coreDataObject;
 
             // Without full rights on every field to write, the listener stays inactive and nothing

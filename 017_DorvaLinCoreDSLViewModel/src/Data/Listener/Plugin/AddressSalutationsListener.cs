@@ -129,6 +129,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 			{
 				base.OnDataObjectSet(coreDataObject);
 
+				if (_coreDataObject != null)
+				{
+					UnsubscribeFromPreviousFieldChanges();
+				}
+
 				_coreDataObject = coreDataObject;
 
 				SubscribeToFieldChanges(FieldNames.Address.ChristianName, OnChristianNameChanged);
@@ -152,6 +157,18 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 			private void SubscribeToFieldChanges(FieldName fieldName, ValueChangedEventHandler handler)
 			{
 				_coreDataObject[fieldName].ValueChanged += handler;
+			}
+
+			private void UnsubscribeFromPreviousFieldChanges()
+			{
+				_coreDataObject[FieldNames.Address.ChristianName].ValueChanged -= OnChristianNameChanged;
+				foreach (var fieldName in _guessSalutationSetting.MandatoryFields.Union(_guessSalutationSetting.OptionalFields))
+				{
+					if (fieldName != FieldNames.Address.ChristianName)
+					{
+						_coreDataObject[fieldName].ValueChanged -= OnFieldRelevantToGuessSalutationChanged;
+					}
+				}
 			}
 
 			private void OnChristianNameChanged(object sender, ValueChangedEventArgs eventArgs)
