@@ -87,7 +87,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
             // Only an unset selection gets auto-filled, so a choice the user made is never
             // replaced by another field.
-            if (Address[FieldNames.StandardEmailIndex].GetValue<string>() == null)
+            if (string.IsNullOrEmpty(Address[FieldNames.StandardEmailIndex].GetValue<string>()))
             {
                 if (!string.IsNullOrEmpty(modifiedCoreField?.DisplayValue))
                 {
