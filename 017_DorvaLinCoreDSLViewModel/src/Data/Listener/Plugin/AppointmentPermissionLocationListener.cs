@@ -35,6 +35,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
     readonly IWindowManager _windowManager;
     readonly IDelayedExecutor _delayedExecutor;
 
+    ICoreDataObject _coreDataObject;
     ICoreField _locationField;
     Task<IEnumerable<ResourceObject>> _getAccessibleResourcesTask;
     IList<ResourceObject> _accessibleResources;
@@ -55,12 +56,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
     public override void OnDataObjectSet(ICoreDataObject coreDataObject)
     {
+      // A previous data object is detached, so only the current object's permission changes edit
+      // the location, and they edit that object's own location field.
+      if (_coreDataObject != null)
+        _coreDataObject.Permissions.Direct.Changed -= OnPermissionsChanged;
+      _coreDataObject = coreDataObject;
       coreDataObject.Permissions.Direct.Changed += OnPermissionsChanged;
 
-      // Only the first data object's location field is kept; later objects still subscribe to
-      // permission changes but edit this field.
-      if (_locationField == null)
-        _locationField = coreDataObject[LocationFieldName];
+      _locationField = coreDataObject[LocationFieldName];
     }
 
     void OnPermissionsChanged(object sender, CoreDirectPermissionsChangedEventArgs eventArgs)
