@@ -165,6 +165,32 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
             _internalSumField.ValueChanged += FieldValueChanged;
         }
 
+        private void UnregisterFromPerDiemExpenseFields()
+        {
+            if (_calculatedManuallyField == null)
+            {
+                return;
+            }
+
+            _calculatedManuallyField.ValueChanged -= FieldValueChanged;
+            _countDinnerField.ValueChanged -= FieldValueChanged;
+            _countBreakfastField.ValueChanged -= FieldValueChanged;
+            _countLunchField.ValueChanged -= FieldValueChanged;
+            _startDateField.ValueChanged -= FieldValueChanged;
+            _endDateField.ValueChanged -= FieldValueChanged;
+            _overnightStayField.ValueChanged -= FieldValueChanged;
+            _countryField.ValueChanged -= FieldValueChanged;
+            _legacyField.ValueChanged -= FieldValueChanged;
+            _breakfastArrivalField.ValueChanged -= FieldValueChanged;
+            _breakfastDepartureField.ValueChanged -= FieldValueChanged;
+            _lunchArrivalField.ValueChanged -= FieldValueChanged;
+            _lunchDepartureField.ValueChanged -= FieldValueChanged;
+            _dinnerArrivalField.ValueChanged -= FieldValueChanged;
+            _dinnerDepartureField.ValueChanged -= FieldValueChanged;
+            _cateringAllowanceField.ValueChanged -= FieldValueChanged;
+            _internalSumField.ValueChanged -= FieldValueChanged;
+        }
+
         private void RegisterToExpenseTypeField(ICoreDataObject coreDataObject)
         {
             ICoreField expensesTypeField = coreDataObject[FieldNames.Expenses.ExpensesType];
@@ -173,14 +199,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
         private void ExpenseTypeChanged(object sender, ValueChangedEventArgs eventArgs)
         {
-            // Switching to any other type does nothing here.
+            // Switching to any other type only detaches the per-diem field handlers.
             if (!IsPerDiemExpenseDataObject(_coreDataObject))
             {
+                UnregisterFromPerDiemExpenseFields();
                 return;
             }
 
             // Registration comes before the recalculation, because RecalculateExpenses reads the
             // cached field references.
+            UnregisterFromPerDiemExpenseFields();
             RegisterToPerDiemExpenseFields(_coreDataObject);
             RecalculateExpenses();
             SetInitialFieldValues();
