@@ -81,6 +81,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 			// Without a standard phone index on the address, phone number 4 is used.
 			var standardPhoneIndex = addressCoreDataObject[FieldNames.Address.StandardPhoneIndex.Index(1)].GetValue<int?>() ?? DEFAULT_PHONESTR_INDEX;
 			var phoneStr = addressCoreDataObject[FieldNames.Address.Phone.Index(standardPhoneIndex)].GetValue<string>();
+			// An empty slot leaves the dialled number to any fallback that is set elsewhere.
+			if (string.IsNullOrEmpty(phoneStr))
+			{
+				return;
+			}
 
 			coreDataObject[FieldNames.PhoneCall.DialledNumber].SetValue(phoneStr);
 		}
