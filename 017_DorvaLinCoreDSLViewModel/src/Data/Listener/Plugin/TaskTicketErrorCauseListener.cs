@@ -39,9 +39,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
                 if (!TicketTypeCanHaveErrorCause(ticketTypePossibleValue))
                 {
-                    // For a type without error cause, the type's own database value is written as
-                    // the cause; with no type this sets null.
-                    errorCauseField.SetValue(ticketTypePossibleValue?.GetDatabaseValue<string>());
+                    // For a type without error cause, or with no type, the cause is cleared.
+                    errorCauseField.SetValue((string)null);
                     return;
                 }
 
