@@ -6,12 +6,23 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
+using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Resource.Strings;
+using DorvaLin.Core.Base.Session;
+using DorvaLin.Core.Base.Setting;
+using DorvaLin.Core.Base.Setting.Server;
+using DorvaLin.Core.DSL.Model;
+using DorvaLin.Core.DSL.Model.Data;
+using DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin;
+using DorvaLin.Core.Framework.Layout.Dialog;
+using LorleRix.DomainEntity;
+using LorleRix.DomainEntity.Schema;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
+using static DorvaLin.Tests.DslViewModelAddressDuplicateCheckTests;
 
 namespace DorvaLin.Tests
 {
@@ -575,6 +586,41 @@ namespace DorvaLin.Tests
                 host.Kill();
                 Directory.Delete(data, true);
             }
+        }
+
+        /// <summary>
+        /// Saving a new ticket whose notify-changes flag is already set, the user confirms notifying the submitter: the
+        /// flag stays set.
+        /// </summary>
+        [Fact]
+        public async Task ConfirmingTheSubmitterNotificationOfATicketKeepsItsNotifyFlagSet()
+        {
+            var definitions = new ObjectTypeDefinitionRepository();
+            definitions.ConfigureStubObjectTypeDefinitions(new ObjectTypeName[] { "TASK" });
+            var stored = new DataObject((ObjectTypeName) "TASK");
+            foreach (var fieldName in new[] { FieldNames.Task.Ticket, FieldNames.Task.NotificationSendChanges })
+            {
+                definitions.ResolveByObjectTypeName("TASK").AddField(new FieldDefinition(fieldName, FieldType.Boolean)
+                    { Right = FieldRight.Full, IsDatabaseField = true });
+                stored.SetField(fieldName, true);
+            }
+            definitions.TryGetObjectType("TASK", out ObjectType taskType);
+            var factory = TestRecords.Factory(definitions);
+            var ticket = factory.CloneForEditing(factory.Create(stored, taskType));
+
+            var session = Fake<ISession>.Create();
+            session.Fake.Answers["get_Settings"] = args => new ServerSettings(null) { Ticket = new TicketSettingsObject { ShowNotifySubmitterDialogOnCreate = true } };
+            var device = Fake<IDeviceInfoProvider>.Create();
+            device.Fake.Answers["get_ConnectionToTheServerAvailable"] = args => true;
+            var dialogs = Fake<IDialogManager>.Create();
+            dialogs.Fake.Answers["ShowDialogAsync"] = args => Task.FromResult(DialogResult.Positive);
+            var listener = new TaskTicketNotifySubmitterListener(session.Instance,
+                Fake<ISettings>.Create().Instance, dialogs.Instance, device.Instance);
+
+            await listener.OnBeforeSave(ticket);
+
+            Assert.Contains("ShowDialogAsync", dialogs.Fake.Calls);
+            Assert.True(ticket[FieldNames.Task.NotificationSendChanges].GetValue<bool?>());
         }
     }
 }

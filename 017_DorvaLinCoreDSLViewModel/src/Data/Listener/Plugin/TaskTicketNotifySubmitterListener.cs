@@ -91,13 +91,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
         }
 
         /// <summary>
-        /// Flips the notify flag rather than setting it to true; a null value counts as false, so
-        /// null becomes true.
+        /// Sets the notify flag to true, whatever its current value, including null.
         /// </summary>
         private static void ToggleSendNotification(ICoreDataObject coreDataObject)
         {
             var notificationField = coreDataObject[FieldNames.Task.NotificationSendChanges];
-            notificationField.SetValue<bool?>(!notificationField.GetValue<bool?>().GetValueOrDefault());
+            notificationField.SetValue<bool?>(true);
         }
     }
 }
