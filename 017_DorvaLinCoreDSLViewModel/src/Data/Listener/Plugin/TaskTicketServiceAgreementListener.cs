@@ -62,6 +62,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
                 return;
 
             var serviceAgreementDataObject = await serviceAgreementTask.GetTargetCoreDataObjectAsync();
+            if (serviceAgreementDataObject == null)
+                return;
 
             var serviceLevelField = serviceAgreementDataObject[LorleRix.DomainEntity.FieldNames.ServiceAgreement.ServiceLevel];
             // Copies the raw value untyped, so a null service level on the agreement clears the
