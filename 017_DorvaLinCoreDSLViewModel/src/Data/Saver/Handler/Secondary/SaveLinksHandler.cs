@@ -293,12 +293,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Saver.Handler.Secondary
 				return;
 			}
 
-			// Revert all dirty links and restore previously existing ones one-by-one
+			// Revert all dirty links and restore previously existing ones one-by-one, removals included
 			var linkAdditionsToKeep = savingDataObject.DirtyLinks.LinksToAdd
 				.Where(linkObject => !savedLinkObjects.Contains(linkObject))
 				.ToList();
+			var linkRemovalsToKeep = savingDataObject.DirtyLinks.LinksToRemove.ToList();
 			savingDataObject.RevertDirtyLinks();
 			savingDataObject.AddLinks(linkAdditionsToKeep);
+			savingDataObject.RemoveLinks(linkRemovalsToKeep);
 		}
 	}
 }
