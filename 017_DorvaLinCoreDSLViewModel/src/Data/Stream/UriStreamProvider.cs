@@ -39,6 +39,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Stream
                 {
                     using (var response = await client.GetAsync(_uri))
                     {
+                        response.EnsureSuccessStatusCode();
                         using (var content = response.Content)
                         {
                             var headers = content.Headers?.ContentType;
