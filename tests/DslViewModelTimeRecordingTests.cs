@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
+using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using static DorvaLin.Tests.AndroidGwStartTests;
 
 namespace DorvaLin.Tests
@@ -54,6 +55,28 @@ namespace DorvaLin.Tests
                 host.Kill();
                 Directory.Delete(data, true);
             }
+        }
+
+        /// <summary>
+        /// A two-day trip without overnight stay, 6 hours on Monday and 5 on Tuesday, gets the over-8h rate for the
+        /// longer day; lunch and dinner provided that day deduct more than the rate, so nothing is left, not a debt.
+        /// </summary>
+        [Fact]
+        public void MealsBeyondThePerDiemOfAShortTwoDayTripLeaveNothingNotLess()
+        {
+            var expenses = new DorvaLin.Core.Base.Setting.Server.ExpensesSettingsObject { DefaultCountry = "DE" };
+            expenses.PerDiemExpensesOver8h.AddValue("2024_DE", "14");
+            expenses.PerDiemExpensesOver24h.AddValue("2024_DE", "28");
+            expenses.PerDiemDeductionLunchPercent.AddValue("2024_DE", "40");
+            expenses.PerDiemDeductionDinnerPercent.AddValue("2024_DE", "40");
+            var x11 = (ExpensesPerDiemCalculator) Activator.CreateInstance(typeof(ExpensesPerDiemCalculator).Assembly
+                .GetType("DorvaLin.Core.DSL.ViewModel.Data.Util.ExpensesPerDiemCalculatorX11"), new ExpensesPerDiemSettings(expenses));
+
+            var result = x11.Calculate(new DateTime(2024, 3, 4, 18, 0, 0), new DateTime(2024, 3, 5, 5, 0, 0), 0, 1, 1,
+                false, false, true, false, true, false, false, 2024, "DE");
+
+            Assert.Equal(14m, result.Gross);
+            Assert.Equal(0m, result.Net);
         }
     }
 }

@@ -194,7 +194,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                     {
                         return new Result(
                             value,
-                            value - Math.Max(departureCutbacks, 0),
+                            Math.Max(value - departureCutbacks, 0),
                             settingsNotFound);
                     }
 
@@ -207,7 +207,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                 {
                     return new Result(
                         value2,
-                        value2 - Math.Max(arrivalCutbacks, 0),
+                        Math.Max(value2 - arrivalCutbacks, 0),
                         settingsNotFound);
                 }
                 return new Result(0m, 0m, true);
