@@ -177,13 +177,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                 return null;
             }
 
-            // Both values are turned into UTC before the date and the hour and minute are taken;
+            // Both values are turned into local time before the date and the hour and minute are taken;
             // seconds are dropped.
-            DateTime localTime = date.ToUniversalTime();
-            DateTime workStart = fromValue.Value.ToUniversalTime();
+            DateTime localTime = date.ToLocalTime();
+            DateTime workStart = fromValue.Value.ToLocalTime();
 
-            // The result has unspecified kind, so it carries no marker of being UTC.
-            return new DateTime(localTime.Year,localTime.Month,localTime.Day, workStart.Hour, workStart.Minute,0);
+            // The result has local kind.
+            return new DateTime(localTime.Year,localTime.Month,localTime.Day, workStart.Hour, workStart.Minute,0, DateTimeKind.Local);
         }
     }
 }
