@@ -82,7 +82,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Wrapper
             positionDataObject.SetField(FieldNames.OpportunityPosition.ProductName, productCoreDataObject[FieldNames.Keyword].GetValue<string>());
             positionDataObject.SetField(FieldNames.OpportunityPosition.ProductNumber, productCoreDataObject[FieldNames.Product.Number].GetValue<string>());
             positionDataObject.SetField(FieldNames.OpportunityPosition.ProductPrice, productPrice);
-            positionDataObject.SetField(FieldNames.OpportunityPosition.Quantity, decimal.Zero);
+            positionDataObject.SetField(FieldNames.OpportunityPosition.Quantity, decimal.One);
             positionDataObject.SetField(FieldNames.OpportunityPosition.TotalPrice, productPrice);
             positionDataObject.SetField(FieldNames.OpportunityPosition.ProductDescription, productCoreDataObject[FieldNames.Product.Description].GetValue<string>());
 
