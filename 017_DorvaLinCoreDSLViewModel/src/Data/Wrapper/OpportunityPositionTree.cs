@@ -46,8 +46,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Wrapper
         }
 
         /// <summary>
-        /// Group rows are skipped because their TOTALPRICE is computed here. Only their leaf
-        /// children were subscribed.
+        /// Group rows are unsubscribed as well as every leaf child, since registration covers
+        /// all dependent objects.
         /// </summary>
         private void UnregisterFromItemTotalPriceChangesForPositionItems(List<HierarchicalDependentObjectTreeItem> positionItems)
         {
@@ -55,6 +55,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Wrapper
             {
                 if (positionItem.IsGroup)
                 {
+                    GetTotalPriceField(positionItem).ValueChanged -= ItemTotalPriceChanged;
                     UnregisterFromItemTotalPriceChangesForPositionItems(positionItem.Children);
                     continue;
                 }
