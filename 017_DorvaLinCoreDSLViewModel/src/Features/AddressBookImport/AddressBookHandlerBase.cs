@@ -190,7 +190,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.AddressBookImport
 					SetSimpleValue(FieldNames.Address.Fax.Index(1), number, dataLabel);
 					break;
 				case CommonPhoneDataType.FaxHome:
-					SetSimpleValue(FieldNames.Address.Phone.Index(4), number, dataLabel);
+					SetSimpleValue(FieldNames.Address.Fax.Index(4), number, dataLabel);
 					break;
 				default:
 					AddDataAsNotes(dataLabel, number);
