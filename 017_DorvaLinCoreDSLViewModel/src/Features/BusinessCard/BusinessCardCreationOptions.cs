@@ -77,7 +77,10 @@ public sealed record BusinessCardCreationOptions
             return true;
         }
 
-        return IncludeImage == other.IncludeImage
+        return IncludeCompanyName == other.IncludeCompanyName
+               && IncludeDepartment == other.IncludeDepartment
+               && IncludeTitle == other.IncludeTitle
+               && IncludeImage == other.IncludeImage
                && IncludeBirthday == other.IncludeBirthday
                && IncludedAddressTypes.SequenceEqual(other.IncludedAddressTypes)
                && IncludedEmailTypes.SequenceEqual(other.IncludedEmailTypes)
