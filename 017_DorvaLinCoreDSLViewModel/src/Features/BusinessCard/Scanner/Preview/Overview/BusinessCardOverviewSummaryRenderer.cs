@@ -185,9 +185,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Preview.Over
             _scanBacksideButtonRect = MeasureScanBacksideButton(measuringCanvas,
                     sizeSpec, controlsLeftPosition, controlsBottomPosition2);
 
-            // In the stacked layout the button is assumed to be the lowest element; when hidden
-            // its empty rect sits at the origin, so the height collapses to the bottom padding.
-            var expectedHeight = _scanBacksideButtonRect.Bottom + PADDING_BOTTOM;
+            // In the stacked layout the height covers the lowest of images, label and button;
+            // hidden controls have empty rects at the origin and do not add to it.
+            var expectedHeight = Math.Max(Math.Max(_scanBacksideButtonRect.Bottom, _saveAsArchiveDocumentLabelRect.Bottom),
+                    HasBackImage() ? _backImageRect.Bottom : _frontImageRect.Bottom) + PADDING_BOTTOM;
             return new CrossSize(sizeSpec.WidthSpec.Dimension, expectedHeight);
         }
 
