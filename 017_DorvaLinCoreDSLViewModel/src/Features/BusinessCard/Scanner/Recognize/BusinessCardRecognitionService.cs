@@ -102,7 +102,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.Scanner.Recognize
 				var fields = await ParseResponseAsync(responseMessage);
 				return fields;
 			}
-			catch (OperationCanceledException)
+			catch (OperationCanceledException) when (cancellationTokenSource.IsCancellationRequested)
 			{
 				throw new BusinessCardRecognitionCancelledException();
 			}
