@@ -61,6 +61,16 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public async Task ANicknameLeavesTheNameAsTheNPropertyGaveIt()
+        {
+            var card = await CreateParser().ParseVCardFromStringAsync(
+                "BEGIN:VCARD\r\nVERSION:3.0\r\nN:Muster;Erika\r\nNICKNAME:Eri\r\nEND:VCARD\r\n");
+
+            Assert.Equal("Muster", card.Fields["NAME"]);
+            Assert.Equal("Erika", card.Fields["CHRISTIANNAME"]);
+        }
+
+        [Fact]
         public async Task CardWithoutVersionIsRejected()
         {
             await Assert.ThrowsAsync<MalformedVCardException>(() =>

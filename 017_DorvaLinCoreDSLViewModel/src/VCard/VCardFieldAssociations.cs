@@ -63,7 +63,7 @@ namespace DorvaLin.Core.DSL.ViewModel.VCard
 			// with extra parameters.
 			string key = s_LookupTable.Keys
 				.OrderBy(item => item.Length)
-				.LastOrDefault(item => vCardKey.OriginalFieldName.StartsWith(item, StringComparison.OrdinalIgnoreCase));
+				.LastOrDefault(item => vCardKey.OriginalFieldName.StartsWith(item, StringComparison.OrdinalIgnoreCase) && (vCardKey.OriginalFieldName.Length == item.Length || vCardKey.OriginalFieldName[item.Length] == ';'));
 
 			// An unknown field yields an empty array, never null, so callers can loop without
 			// checking.

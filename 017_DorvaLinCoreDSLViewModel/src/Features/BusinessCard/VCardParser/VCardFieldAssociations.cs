@@ -61,7 +61,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.BusinessCard.VCardParser
             // wins. "TEL;CELL;VOICE" therefore beats "TEL;CELL", and "TEL;FAX;WORK" beats
             // "TEL;FAX". Parameter order matters: "TEL;WORK;PREF" does not match "TEL;PREF;WORK"
             // and falls back to "TEL;WORK".
-            var lookupString = LookupTable.Keys.OrderBy(item => item.Length).LastOrDefault(item => vCardLine.StartsWith(item, StringComparison.OrdinalIgnoreCase));
+            var lookupString = LookupTable.Keys.OrderBy(item => item.Length).LastOrDefault(item => vCardLine.StartsWith(item, StringComparison.OrdinalIgnoreCase) && (vCardLine.Length == item.Length || vCardLine[item.Length] == ';'));
             if (lookupString != null)
             {
                 return LookupTable[lookupString];
