@@ -180,17 +180,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Documents.Signing.Annotator
                 // Each coordinate is scaled by final/initial size. For example, strokes 300 units
                 // wide drawn into 150 points scale by 0.5, so a start X of 100 lands 50 points
                 // right of the offset.
+                var scaleX = initialSize.Width > 0 ? finalSize.Width / initialSize.Width : 0d;
+                var scaleY = initialSize.Height > 0 ? finalSize.Height / initialSize.Height : 0d;
                 points[0] = new PdfSharpCore.Drawing.XPoint(
-                    offset.X + (double) path.Start.X * finalSize.Width / initialSize.Width,
-                    (double) offset.Y + path.Start.Y * finalSize.Height / initialSize.Height);
+                    offset.X + (double) path.Start.X * scaleX,
+                    (double) offset.Y + path.Start.Y * scaleY);
 
                 for (var i = 0; i < path.Segments.Count; i++)
                 {
                     if (path.Segments[i] is CrossPath.CrossPathLineSegment segment)
                     {
                         points[i + 1] = new PdfSharpCore.Drawing.XPoint(
-                            (double) offset.X + segment.End.X * finalSize.Width / initialSize.Width,
-                            (double) offset.Y + segment.End.Y * finalSize.Height / initialSize.Height);
+                            (double) offset.X + segment.End.X * scaleX,
+                            (double) offset.Y + segment.End.Y * scaleY);
                     }
                 }
 
