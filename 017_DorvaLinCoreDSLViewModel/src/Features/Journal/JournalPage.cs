@@ -358,6 +358,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
             }
             catch
             {
+                _mainThreadDispatcher.Invoke(() =>
+                {
+                    if (_emptyListLabelControl != null && !ListItems.Any())
+                    {
+                        _emptyListLabelControl.Text = Strings.ErrorMessageDataCanNotBeLoaded;
+                        _emptyListLabelControl.Visible = true;
+                    }
+                });
                 return;
             }
             finally
