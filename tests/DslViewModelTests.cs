@@ -93,6 +93,14 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void AnEncodedPlusSignStaysAPlusSign()
+        {
+            CreateService().HandleCall(new Uri("gw-mobile://type/ADDRESS/42?phone=%2B49%20721+4444"));
+
+            Assert.Equal("+49 721 4444", RecordingTypeHandler.LastParameters["phone"]);
+        }
+
+        [Fact]
         public void SessionIsRequiredOnlyForKnownCallTypesAndWebLinksNeedTheirFragment()
         {
             var service = CreateService();

@@ -257,9 +257,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.LinkActivation
         {
             try
             {
-                // Plus signs become spaces after percent-decoding, so an encoded "%2B" also ends
-                // up as a space. If unescaping throws, the input is returned unchanged.
-                return Uri.UnescapeDataString(escapedString).Replace("+", " ");
+                // Plus signs become spaces before percent-decoding, so an encoded "%2B" keeps its
+                // plus sign. If unescaping throws, the input is returned unchanged.
+                return Uri.UnescapeDataString(escapedString.Replace("+", " "));
             }
             catch (Exception)
             {

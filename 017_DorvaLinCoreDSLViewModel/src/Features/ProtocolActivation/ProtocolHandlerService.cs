@@ -197,9 +197,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.ProtocolActivation
         {
             try
             {
-                // '+' is turned into a space after unescaping, so "a%2Bb" ends as "a b" too.
-                return Uri.UnescapeDataString(escapedString)
-                          .Replace("+", " ");
+                // '+' is turned into a space before unescaping, so "a%2Bb" keeps its plus sign.
+                return Uri.UnescapeDataString(escapedString
+                          .Replace("+", " "));
             }
             catch (Exception)
             {
