@@ -132,7 +132,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.HtmlEditor
             yield return new ToolbarToggleItem("unorderedlist", CrossImage.FromResource("textprocessing_toolbar_icon_unordered_list"), this.OnToolbarActionExecuted);
             yield return new ToolbarToggleItem("orderedlist", CrossImage.FromResource("textprocessing_toolbar_icon_ordered_list"), this.OnToolbarActionExecuted);
 
-            yield return new ToolbarToggleItem("orderedlist", CrossImage.FromResource("textprocessing_toolbar_icon_image"), this.OnInsertImageActionExecuted);
+            yield return new ToolbarActionItem("insertimage", CrossImage.FromResource("textprocessing_toolbar_icon_image"), this.OnInsertImageActionExecuted);
             yield return new ToolbarActionItem("resizeimage", CrossImage.FromResource("textprocessing_toolbar_icon_image_resize"), this.OnToolbarActionExecuted);
 
             // The toolbar is built lazily, so this flag is read on the first access to the toolbar
