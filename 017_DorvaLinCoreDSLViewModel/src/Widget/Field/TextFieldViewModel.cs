@@ -523,7 +523,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
                 .Build();
 
             _webHostingSession.MapFolder(WebPath.FromPathSegments("common"), 
-                new ResourceFolderWebRequestHandler(GetType().GetTypeInfo().Assembly, "Data.Text.WebContent"));
+                new ResourceFolderWebRequestHandler(typeof(ITextContentFolder).GetTypeInfo().Assembly, "Data.Text.WebContent"));
             _webHostingSession.MapFolder(WebPath.Root,
                 new ResourceFolderWebRequestHandler(GetType(), "FormattedText/WebContent"));
 

@@ -227,12 +227,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.HtmlEditor
                 // when index.html starts loading.
                 webView.Channel = this._channel;
 
-                // Shared web content is served under "common" from this assembly's embedded
-                // resources.
+                // Shared web content is served under "common" from the framework data library's
+                // embedded resources.
                 this._webHostingSession.MapFolder(
                     WebPath.FromPathSegments("common"),
                     new ResourceFolderWebRequestHandler(
-                        GetType().GetTypeInfo().Assembly,
+                        typeof(IEditingTextContentFolder).GetTypeInfo().Assembly,
                         "Data.Text.WebContent"));
 
                 this._webHostingSession.MapFolder(

@@ -170,11 +170,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.PlainTextEditor
 
                 webView.Channel = _channel;
 
-                // GetType() resolves to the runtime type, so these shared resources come from the
-                // assembly of whatever class derives from this page. The root mapping below is
-                // fixed to PlainTextEditorPage's assembly.
+                // These shared resources come from the framework data library's assembly. The root
+                // mapping below is fixed to PlainTextEditorPage's assembly.
                 _webHostingSession.MapFolder(WebPath.FromPathSegments("common"),
-                    new ResourceFolderWebRequestHandler(GetType().GetTypeInfo().Assembly, "Data.Text.WebContent"));
+                    new ResourceFolderWebRequestHandler(typeof(IEditingTextContentFolder).GetTypeInfo().Assembly, "Data.Text.WebContent"));
                 _webHostingSession.MapFolder(WebPath.Root, new ResourceFolderWebRequestHandler(typeof(PlainTextEditorPage), "WebContent"));
 
                 // GET reads content by id, while PUT takes no id segment and stores the edited

@@ -143,10 +143,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.TextViewer
                 // page can call back as soon as it loads.
                 webView.Channel = _channel;
 
-                // Shared web assets come from this type's assembly under "common"; the page's own
-                // assets are mapped at the root.
+                // Shared web assets come from the framework data library's assembly under "common";
+                // the page's own assets are mapped at the root.
                 _webHostingSession.MapFolder(WebPath.FromPathSegments("common"),
-                    new ResourceFolderWebRequestHandler(GetType().GetTypeInfo().Assembly, "Data.Text.WebContent"));
+                    new ResourceFolderWebRequestHandler(typeof(ITextContentFolder).GetTypeInfo().Assembly, "Data.Text.WebContent"));
 
                 _webHostingSession.MapFolder(WebPath.Root,
                     new ResourceFolderWebRequestHandler(GetType(), "WebContent"));
