@@ -216,6 +216,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.HtmlEditor
                 // The session must exist before the channel is attached to it and before any
                 // folder or handler is mapped.
                 this._webHostingSession = await this._webHostingSessionFactory.CreateSessionAsync();
+                if (this._webView == null)
+                {
+                    // The page was unloaded while the session was being created.
+                    this._webHostingSession?.Dispose();
+                    return;
+                }
 
                 this._channel = this._webViewChannelBuilderFactory
                     .CreateBridged(this)

@@ -162,6 +162,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.PlainTextEditor
             {
 
                 _webHostingSession = await _webHostingSessionFactory.CreateSessionAsync();
+                if (_webView == null)
+                {
+                    // The page was unloaded while the session was being created.
+                    _webHostingSession?.Dispose();
+                    return;
+                }
                 _channel = _webViewChannelBuilderFactory
                     .CreateBridged(this)
                     .AttachedToHostingSession(_webHostingSession)

@@ -32,6 +32,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.TextViewer
         IWebHostingSession _webHostingSession;
         IWebViewChannel _channel;
         ICrossHeaderControl _header;
+        int _unloadCount;
 
         public TextContentViewerPage(IWebViewChannelBuilderFactory webViewChannelBuilderFactory,
             IWebHostingSessionFactory webHostingSessionFactory, ICrossControlFactory crossControlFactory,
@@ -132,7 +133,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.TextViewer
 
             try
             {
-                _webHostingSession = await _webHostingSessionFactory.CreateSessionAsync();
+                var unloadCount = _unloadCount;
+                var session = await _webHostingSessionFactory.CreateSessionAsync();
+                if (unloadCount != _unloadCount)
+                {
+                    // The page was unloaded while the session was being created.
+                    session?.Dispose();
+                    return;
+                }
+
+                _webHostingSession = session;
 
                 _channel = _webViewChannelBuilderFactory.CreateBridged(this)
                     .AttachedToHostingSession(_webHostingSession)
@@ -183,6 +193,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.TextProcessing.TextViewer
         public override void OnUnload()
         {
             // Both may be null if unload happens before hosting has finished or when it failed.
+            _unloadCount++;
             _webHostingSession?.Dispose();
             _channel?.Dispose();
 
