@@ -19,7 +19,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form.Modifier
         {
 
             // Default headers hold no widget buttons, so there is nothing to restyle here.
-            if (formViewModel.Header is DefaultHeaderViewModel)
+            if (formViewModel.Header == null || formViewModel.Header is DefaultHeaderViewModel)
             {
                 return;
             }
