@@ -15,7 +15,7 @@ namespace DorvaLin.Core.DSL.ViewModel.HtmlNotes
         /// <summary>
         /// Matches opening and self-closing tags only; closing tags are ignored.
         /// </summary>
-        private readonly Regex _getHtmlTagsRegex = new Regex("<[^/>]+[/]?>", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+        private readonly Regex _getHtmlTagsRegex = new Regex("<[^/>][^>]*>", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
         /// <summary>
         /// Bare br, p, div and span tags without attributes count as plain text layout; with
         /// attributes they count as formatting.
