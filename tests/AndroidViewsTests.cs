@@ -41,6 +41,30 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
+        /// The time picker widget view shows its view model's time on the picker, also where hour and minute both
+        /// differ from the time the picker showed before.
+        /// </summary>
+        [Fact]
+        public void TimePickerViewShowsTheModelsTime()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DorvaLin.Android.Core.Resource).TypeHandle);
+            Cirrious.CrossCore.IoC.MvxSimpleIoCContainer.Initialize();
+            if (!Mvx.TryResolve(out IMvxTargetBindingFactoryRegistry registry))
+            {
+                registry = new MvxTargetBindingFactoryRegistry();
+                Mvx.RegisterSingleton<IMvxTargetBindingFactoryRegistry>(registry);
+            }
+            registry.RegisterCustomBindingFactory("SelectedTime", (TimePickerView view) => new TimePickerSelectedTimeTargetBinding(view));
+
+            var timePickerView = new TimePickerView(new global::Android.App.Activity());
+            var picker = timePickerView.FindViewById<TimePicker>(DorvaLin.Android.Core.Resource.Id.timePicker);
+            var time = new TimeSpan((picker.Hour + 1) % 24, (picker.Minute + 1) % 60, 0);
+            timePickerView.SetBindings(new DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes.TimePickerViewModel(time));
+
+            Assert.Equal((time.Hours, time.Minutes), (picker.Hour, picker.Minute));
+        }
+
+        /// <summary>
         /// A single-choice list still answers a tap on its row after it has left its window and come back to it.
         /// </summary>
         [Fact]
@@ -87,30 +111,6 @@ namespace DorvaLin.Tests
             public bool CanExecute(object parameter) => true;
 
             public void Execute(object parameter) => _execute();
-        }
-
-        /// <summary>
-        /// The time picker widget view shows its view model's time on the picker, also where hour and minute both
-        /// differ from the time the picker showed before.
-        /// </summary>
-        [Fact]
-        public void TimePickerViewShowsTheModelsTime()
-        {
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DorvaLin.Android.Core.Resource).TypeHandle);
-            Cirrious.CrossCore.IoC.MvxSimpleIoCContainer.Initialize();
-            if (!Mvx.TryResolve(out IMvxTargetBindingFactoryRegistry registry))
-            {
-                registry = new MvxTargetBindingFactoryRegistry();
-                Mvx.RegisterSingleton<IMvxTargetBindingFactoryRegistry>(registry);
-            }
-            registry.RegisterCustomBindingFactory("SelectedTime", (TimePickerView view) => new TimePickerSelectedTimeTargetBinding(view));
-
-            var timePickerView = new TimePickerView(new global::Android.App.Activity());
-            var picker = timePickerView.FindViewById<TimePicker>(DorvaLin.Android.Core.Resource.Id.timePicker);
-            var time = new TimeSpan((picker.Hour + 1) % 24, (picker.Minute + 1) % 60, 0);
-            timePickerView.SetBindings(new DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes.TimePickerViewModel(time));
-
-            Assert.Equal((time.Hours, time.Minutes), (picker.Hour, picker.Minute));
         }
     }
 }

@@ -199,16 +199,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
 
         private void ExpenseTypeChanged(object sender, ValueChangedEventArgs eventArgs)
         {
-            // Switching to any other type only detaches the per-diem field handlers.
+            // The per-diem field handlers are detached first; switching to any other type leaves
+            // them detached.
+            UnregisterFromPerDiemExpenseFields();
             if (!IsPerDiemExpenseDataObject(_coreDataObject))
             {
-                UnregisterFromPerDiemExpenseFields();
                 return;
             }
 
             // Registration comes before the recalculation, because RecalculateExpenses reads the
             // cached field references.
-            UnregisterFromPerDiemExpenseFields();
             RegisterToPerDiemExpenseFields(_coreDataObject);
             RecalculateExpenses();
             SetInitialFieldValues();
