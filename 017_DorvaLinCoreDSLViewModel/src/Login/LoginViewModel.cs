@@ -539,10 +539,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
                             CancelLogin();
                             break;
                         }
-                        // When certificate errors are not handled, the loop ends and the login
-                        // carries on with the version check. This is the path the error dialog's
-                        // retry takes, through OnLogin(true, false).
-                        useCustomSslVerification = false;
+                        // When certificate errors are not handled, the loop ends without showing
+                        // the dialog again. This is the path the error dialog's retry takes,
+                        // through OnLogin(true, false).
+                        LoginFormState = LoginFormStates.Error;
+                        CancelLogin();
+                        break;
                     }
                     catch (Exception e)
                     {
@@ -1051,7 +1053,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Login
         /// </summary>
         private string GetVersionNumberInXStyle(Version version)
         {
-            var displayedVersion = new Version(version.Major - 10, version.Minor, version.Build);
+            var displayedVersion = version.Build >= 0
+                ? $"{version.Major - 10}.{version.Minor}.{version.Build}"
+                : $"{version.Major - 10}.{version.Minor}";
             return "x" + displayedVersion;
         }
 
