@@ -425,11 +425,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Rendering.Renderers
 
 					var size = chip.Size.Value;
 
-					// Wraps when the chip would pass availableWidth. currentX starts at
-					// PaddingLeft, so the left padding counts against the width. Example:
-					// PaddingLeft 10, available 200, currentX 150, chip width 60 gives 210 > 200,
+					// Wraps when the chip would pass the right edge of the content area
+					// (PaddingLeft + availableWidth), unless the row is still empty. Example:
+					// PaddingLeft 10, available 200, currentX 160, chip width 60 gives 220 > 210,
 					// so the chip moves to a new row.
-					if (currentX + size.Width > availableWidth)
+					if (currentX > PaddingLeft && currentX + size.Width > PaddingLeft + availableWidth)
 					{
 						// A row break advances by one chip height plus ChipSpacing. A group break
 						// instead adds ChipHeight (after the group) plus ChipGroupSpacing.
@@ -497,12 +497,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Rendering.Renderers
 			// padding on both sides. This must match the reserved space in CalculateChipRects and
 			// DrawChip.
 			var fixedSpace = ChipsRemovable && !chip.NonRemovable ? ChipHorizontalPadding + ChipRemoveButtonWidth : ChipHorizontalPadding * 2;
-			var textWidth = availableWidth - fixedSpace;
+			var textWidth = availableWidth - fixedSpace - iconWidth;
 
 			bool isTruncated = false;
-			// Text is measured on one line, capped at the room left after fixedSpace. The icon
-			// width is not taken from that room, so a chip with an icon can end up wider than
-			// textWidth allows.
+			// Text is measured on one line, capped at the room left after fixedSpace and the
+			// icon width.
 			var measureText = string.IsNullOrEmpty (chip.Text) ? 0 : measuringCanvas.MeasureText (chip.Text, _font, textWidth,1, out isTruncated).Width;
 
 			var calculatedWidth = iconWidth + measureText + fixedSpace;
