@@ -66,9 +66,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.CraftyIcons
                 CrossCraftyIcon icon)
             {
                 var fileType = icon.GetParameterOrDefault(0);
-                // A null or empty file type fails this lookup, or may throw on null, depending on
-                // GetParameterOrDefault. Unknown types use the unknown-document icon.
-                if (_resourceNames.TryGetValue(fileType, out var resourceName))
+                // A null or empty file type fails this lookup. Unknown types use the
+                // unknown-document icon.
+                if (fileType != null && _resourceNames.TryGetValue(fileType, out var resourceName))
                     return ResourceIconDescriptor(resourceName);
                 return FallbackResourceIconDescriptor;
             }
