@@ -100,8 +100,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.CraftyIcons
                     return ResourceIconDescriptor(subTypeResourceName);
                 }
 
-                // The entity is not checked for empty before this lookup, unlike the sub type.
-                if (_resourceNames.TryGetValue(entity, out var resourceName))
+                // The entity is checked for empty before this lookup, like the sub type.
+                if (!string.IsNullOrEmpty(entity) && _resourceNames.TryGetValue(entity, out var resourceName))
                 {
                     return ResourceIconDescriptor(resourceName);
                 }
