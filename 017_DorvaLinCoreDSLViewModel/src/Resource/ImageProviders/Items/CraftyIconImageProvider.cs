@@ -67,6 +67,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items
         /// </summary>
         public ICrossImage GetImage(CrossCraftyIcon icon, SpecialIconImageDelegate specialImageDelegate, IconImageOptions options = IconImageOptions.Default)
         {
+            if (icon == null)
+            {
+                return null;
+            }
+
             return CreateImage(icon, specialImageDelegate, options, out var cacheable);
         }
 
