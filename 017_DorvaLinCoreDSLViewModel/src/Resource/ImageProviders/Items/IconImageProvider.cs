@@ -97,8 +97,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items
             var iconDescription = iconResolver.GetIconDescription(icon, iconPixelSize, _serverFeatureSet.CraftyIconDownloading.IsAvailable,
                 _featureSet.PreferRemoteIconImages.IsAvailable);
 
-            // Clearing the delegate here also makes the result cacheable below, so a plain image
-            // may be cached and later returned even for callers that did not pass this option.
+            // Clearing the delegate here does not make the result cacheable; images built with
+            // this option are kept out of the per-icon cache below.
             if (options.HasFlag(IconImageOptions.NoSpecialImages))
             {
                 iconDescription.SpecialImageDelegate = null;
@@ -133,7 +133,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items
 
             // Images with a special image depend on per-object data, so they are kept out of the
             // per-icon cache.
-            cacheable = iconDescription.SpecialImageDelegate == null;
+            cacheable = iconDescription.SpecialImageDelegate == null && !options.HasFlag(IconImageOptions.NoSpecialImages);
 
             return imageBuilder.Build();
         }
