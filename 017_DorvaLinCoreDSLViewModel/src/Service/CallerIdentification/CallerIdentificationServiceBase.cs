@@ -209,7 +209,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.CallerIdentification
 			using (var reader = new StreamReader(stream))
 			using (var jsonReader = new JsonTextReader(reader))
 			{
-				var jToken = await JToken.LoadAsync(jsonReader);
+				JToken jToken;
+				try
+				{
+					jToken = await JToken.LoadAsync(jsonReader);
+				}
+				catch (JsonException e)
+				{
+					Logger.Warn("Reading caller id information from file failed.", e);
+					return Array.Empty<CallerIdUpdateRecord>();
+				}
 				if (jToken is JArray)
 				{
 					return ReadCallerIdRecords((JArray)jToken).ToList();
@@ -273,6 +282,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.CallerIdentification
 			catch (Exception e)
 			{
 				Logger.Warn("Writing caller id update information to file failed.", e);
+				throw;
 			}
 		}
 
