@@ -104,9 +104,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
                 case DocumentFileDownloadState.Downloaded:
                 case DocumentFileDownloadState.Failed:
                     _stopwatch.Stop();
-                    await KeepPopUpOpenLongEnoughToBeClosedOnAndroid();
-                    HideDocumentProgressPopup();
+                    var finishedPopup = _downloadProgressPopup;
+                    var finishedTokenSource = _cancellationTokenSource;
+                    var keepOpen = KeepPopUpOpenLongEnoughToBeClosedOnAndroid();
                     _stopwatch.Reset();
+                    await keepOpen;
+                    finishedTokenSource?.Cancel();
+                    finishedPopup?.Close();
+                    if (_downloadProgressPopup == finishedPopup)
+                    {
+                        _downloadProgressPopup = null;
+                    }
                     break;
             }
         }
