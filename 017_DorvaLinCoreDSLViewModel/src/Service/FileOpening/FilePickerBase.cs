@@ -285,11 +285,22 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FileOpening
 
 		private async Task OpenGalleryWithSinglePickOnlyAsync(Action<FilePickerResult> onUpload)
 		{
-			// IsMediaInUse is set only around the platform media call. If the call throws, it
-			// stays true.
+			// IsMediaInUse is set only around the platform media call. If the call throws, it is
+			// reset and the pick is reported as empty.
 			_systemServices.IsMediaInUse = true;
-			var mediaFile = await _systemServices.Media.PickPhotoAsync();
-			_systemServices.IsMediaInUse = false;
+			MediaFile mediaFile = null;
+			try
+			{
+				mediaFile = await _systemServices.Media.PickPhotoAsync();
+			}
+			catch (Exception ex)
+			{
+				LogManager.Get<FilePickerBase>().Warn(ex.Message);
+			}
+			finally
+			{
+				_systemServices.IsMediaInUse = false;
+			}
 			await InvokeMediaFileAction(onUpload, mediaFile, FilePickMode.PhotoFromGallery);
 		}
 
@@ -302,8 +313,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FileOpening
 				DoneLabel = Strings.DoneButtonCaption,
 				CancelLabel = Strings.CancelButtonCaption
 			};
-			var mediaFiles = await _systemServices.Media.PickPhotosAsync(options);
-			_systemServices.IsMediaInUse = false;
+			List<MediaFile> mediaFiles = null;
+			try
+			{
+				mediaFiles = await _systemServices.Media.PickPhotosAsync(options);
+			}
+			catch (Exception ex)
+			{
+				LogManager.Get<FilePickerBase>().Warn(ex.Message);
+			}
+			finally
+			{
+				_systemServices.IsMediaInUse = false;
+			}
 			await InvokeMediaFileAction(onUpload, mediaFiles, FilePickMode.PhotoFromGallery);
 		}
 
@@ -323,11 +345,22 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FileOpening
 		{
 			_systemServices.IsMediaInUse = true;
 			// Camera photos are not saved to the device album.
-			var mediaFile = await _systemServices.Media.TakePhotoAsync(new StoreCameraMediaOptions()
+			MediaFile mediaFile = null;
+			try
 			{
-				SaveToAlbum = false
-			});
-			_systemServices.IsMediaInUse = false;
+				mediaFile = await _systemServices.Media.TakePhotoAsync(new StoreCameraMediaOptions()
+				{
+					SaveToAlbum = false
+				});
+			}
+			catch (Exception ex)
+			{
+				LogManager.Get<FilePickerBase>().Warn(ex.Message);
+			}
+			finally
+			{
+				_systemServices.IsMediaInUse = false;
+			}
 			return mediaFile;
 		}
 
