@@ -121,21 +121,34 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FilePicking
             switch (allowedModes[0])
             {
                 case FilePickMode.PhotoFromCamera:
-                    OpenCameraAsync(onPhotoPicked).Forget();
+                    RunPickerAsync(OpenCameraAsync(onPhotoPicked), onPhotoPicked).Forget();
                     break;
                 case FilePickMode.PhotoFromCameraMultiple:
-                    OpenCameraWithRepeatAsync(onPhotoPicked).Forget();
+                    RunPickerAsync(OpenCameraWithRepeatAsync(onPhotoPicked), onPhotoPicked).Forget();
                     break;
                 case FilePickMode.PhotoFromGallery:
-                    OpenGalleryAsync(onPhotoPicked).Forget();
+                    RunPickerAsync(OpenGalleryAsync(onPhotoPicked), onPhotoPicked).Forget();
                     break;
                 case FilePickMode.PhotoFromGallerySingleOnly:
-                    OpenGalleryWithSinglePickOnlyAsync(onPhotoPicked).Forget();
+                    RunPickerAsync(OpenGalleryWithSinglePickOnlyAsync(onPhotoPicked), onPhotoPicked).Forget();
                     break;
                 // A lone All still needs the popup, since it stands for several sources.
                 case FilePickMode.All:
                     await ShowPickModeSelectorAsync(caption, onPhotoPicked, allowedModes);
                     break;
+            }
+        }
+
+        private static async Task RunPickerAsync(Task pickerTask, Action<FilePickerResult> onPhotoPicked)
+        {
+            try
+            {
+                await pickerTask;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error("Photo picking failed.", ex);
+                onPhotoPicked.Invoke(null);
             }
         }
 
@@ -222,22 +235,22 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.FilePicking
 
         private CustomToolbarButtonViewModel TakeMultiplePhotosOption(Action<FilePickerResult> onPhotoPicked)
         {
-            return new CustomToolbarButtonViewModel(Strings.UploadMultiplePhotoCommandLabel, new SimpleCommand(() => { OpenCameraWithRepeatAsync(onPhotoPicked).Forget(); }));
+            return new CustomToolbarButtonViewModel(Strings.UploadMultiplePhotoCommandLabel, new SimpleCommand(() => { RunPickerAsync(OpenCameraWithRepeatAsync(onPhotoPicked), onPhotoPicked).Forget(); }));
         }
 
         private CustomToolbarButtonViewModel TakeAPhotoOption(Action<FilePickerResult> onPhotoPicked)
         {
-            return new CustomToolbarButtonViewModel(Strings.UploadPhotoCommandLabel, new SimpleCommand(() => { OpenCameraAsync(onPhotoPicked).Forget(); }));
+            return new CustomToolbarButtonViewModel(Strings.UploadPhotoCommandLabel, new SimpleCommand(() => { RunPickerAsync(OpenCameraAsync(onPhotoPicked), onPhotoPicked).Forget(); }));
         }
 
         private CustomToolbarButtonViewModel PickFromGalleryOption(Action<FilePickerResult> onPhotoPicked)
         {
-            return new CustomToolbarButtonViewModel(Strings.OpenGalleryCommandTitle, new SimpleCommand(() => { OpenGalleryAsync(onPhotoPicked).Forget(); }));
+            return new CustomToolbarButtonViewModel(Strings.OpenGalleryCommandTitle, new SimpleCommand(() => { RunPickerAsync(OpenGalleryAsync(onPhotoPicked), onPhotoPicked).Forget(); }));
         }
 
         private CustomToolbarButtonViewModel PickSingleOnlyFromGalleryOption(Action<FilePickerResult> onPhotoPicked)
         {
-            return new CustomToolbarButtonViewModel(Strings.OpenGalleryCommandTitle, new SimpleCommand(() => { OpenGalleryWithSinglePickOnlyAsync(onPhotoPicked).Forget(); }));
+            return new CustomToolbarButtonViewModel(Strings.OpenGalleryCommandTitle, new SimpleCommand(() => { RunPickerAsync(OpenGalleryWithSinglePickOnlyAsync(onPhotoPicked), onPhotoPicked).Forget(); }));
         }
 
         private async Task ShowPickModeSelectorAsync(string caption, Action<FilePickerResult> onPhotoPicked, params FilePickMode[] allowedModes)
