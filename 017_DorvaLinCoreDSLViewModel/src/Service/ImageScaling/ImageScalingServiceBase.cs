@@ -56,8 +56,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageScaling
 
         protected async Task<byte[]> LoadImageFromFile(ICrossPlatformFile inputFile)
         {
-            var readStreamAsync = await inputFile.ReadStreamAsync();
-            return StreamAsArray(readStreamAsync);
+            using (var readStreamAsync = await inputFile.ReadStreamAsync())
+            {
+                return StreamAsArray(readStreamAsync);
+            }
         }
 
         protected static byte[] StreamAsArray(Stream inputStream)
