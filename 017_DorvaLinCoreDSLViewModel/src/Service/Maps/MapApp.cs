@@ -45,10 +45,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.Maps
             // Null or empty parts are skipped, so no doubled separators appear; with separator ","
             // and only city "Berlin" and country "DE", the query is "Berlin,DE".
             var query = string.Join(_querySeparator,
-                new[] { street, zip, city, state, country }.Where(value => !string.IsNullOrEmpty(value)));
+                new[] { street, zip, city, state, country }.Where(value => !string.IsNullOrEmpty(value))
+                    .Select(Uri.EscapeDataString));
 
-            // Address text is inserted unescaped; the template or Uri parsing must cope with
-            // spaces and special characters.
+            // Each address part is escaped before insertion; the separator and template are used as given.
             var uriText = string.Format(_urlTemplate, query);
             try
             {
