@@ -143,10 +143,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.PhoneCall
 
             cloned[FieldNames.PhoneCall.Start].SetValue(DateTime.Now);
 
-            await _dataObjectRepository.UpdateAsync(cloned);
-            // The pending call is returned as it was passed in, not the edited clone, so its Start
-            // value does not reflect the update just saved.
-            return sourceDataObject;
+            var updatedPending = await _dataObjectRepository.UpdateAsync(cloned);
+            // The edited call is returned, so its Start value reflects the update just saved.
+            return updatedPending ?? cloned;
         }
 
         private async Task<ICoreDataObject> CreateNewFromNonPendingCall(ICoreDataObject sourcePhoneCallCoreDataObject)
