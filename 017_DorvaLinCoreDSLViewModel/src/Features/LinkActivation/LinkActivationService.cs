@@ -21,7 +21,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.LinkActivation
         /// slash-separated parts up to "?", and an optional query. For "app/abc?x=1" this gives
         /// type "app", parts "abc", params "x=1".
         /// </summary>
-        private static readonly Regex CallRegex = new Regex(@"^\/*\#?\!?(?'type'\w*)(?:\/(?'parts'[^?]+)*)?(?:\?(?'params'.*))?$");
+        private static readonly Regex CallRegex = new Regex(@"^\/*\#?\!?(?'type'\w*)(?:\/(?'parts'[^?]*))?(?:\?(?'params'.*))?$");
 
         #endregion
 

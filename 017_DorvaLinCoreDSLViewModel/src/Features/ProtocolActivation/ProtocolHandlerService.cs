@@ -33,7 +33,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.ProtocolActivation
         /// dorvalin:// => type=string.Empty, parts = {string.Empty}, parameters = new empty dictionary.
         /// dorvalin://#!app/test1/test2#?query1=value1&amp;query2=value2 => type="app", parts ={test1,test2}, parameters = {{query1, value1},{query2,value2}}
         /// </remarks>
-        private static readonly Regex ProtocolCallRegex = new Regex(@"^\/*(?:\#\!)?(?'type'\w*)(?:\/(?'parts'[^?]+)*)?(?:\?(?'params'.*))?$");
+        private static readonly Regex ProtocolCallRegex = new Regex(@"^\/*(?:\#\!)?(?'type'\w*)(?:\/(?'parts'[^?]*))?(?:\?(?'params'.*))?$");
 
         internal ILogger Logger = LogManager.Get<ProtocolHandlerService>();
 

@@ -88,7 +88,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.Protocol {
         /// gives type "type", parts "Contact/0x1A" and params "x=1".
         /// </summary>
         private static readonly Regex ProtocolCallRegex =
-            new Regex(@"^\/*(?:\#\!)?(?'type'\w*)(?:\/(?'parts'[^?]+)*)?(?:\?(?'params'.*))?$");
+            new Regex(@"^\/*(?:\#\!)?(?'type'\w*)(?:\/(?'parts'[^?]*))?(?:\?(?'params'.*))?$");
 
         private bool TryDecomposeProtocolCall(string protocolCall, out string protocolCallType,
             out IReadOnlyCollection<string> parts, out IReadOnlyDictionary<string, string> parameters) {
