@@ -30,7 +30,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Validation
             }
             else
             {
-                validatedText = string.Empty;
+                validatedText = inputText;
             }
 
             return isValid;
