@@ -188,7 +188,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
 					bool result = GUID.TryParse(dataObject.GetField<string>("PARENTGUID"), out value);
 					guid = value;
 					return result;
-				}).ToArray();
+				}).Distinct().ToArray();
 			}
 			catch (Exception exception)
 			{
