@@ -352,15 +352,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
 
             public async Task ReloadAsync()
             {
+                CancellationTokenSource cancellationTokenSource = null;
                 try
                 {
                     // Any reload still running is cancelled before a new one starts. A slow
                     // earlier load then cannot overwrite the summary with totals for a page that
                     // is no longer shown.
                     _cancellationTokenSource?.Cancel();
-                    _cancellationTokenSource = new CancellationTokenSource();
+                    cancellationTokenSource = new CancellationTokenSource();
+                    _cancellationTokenSource = cancellationTokenSource;
 
-                    await UpdateSummaryAsync(_cancellationTokenSource.Token);
+                    await UpdateSummaryAsync(cancellationTokenSource.Token);
                 }
                 catch(OperationCanceledException)
                 {
@@ -371,9 +373,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
                 }
                 finally
                 {
-                    // The source is cleared after every run, including cancelled and failed ones,
-                    // so the next reload has nothing to cancel unless a run is still active.
-                    _cancellationTokenSource = null;
+                    // The run's own source is cleared after it ends, including cancelled and failed
+                    // runs; a newer run's source stays, so the next reload can still cancel it.
+                    if (_cancellationTokenSource == cancellationTokenSource)
+                    {
+                        _cancellationTokenSource = null;
+                    }
                 }
             }
 
