@@ -119,7 +119,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart
 				return;
 			}
 
-			// Every path after this Start reaches exactly one Finish. On cancellation the catch
+			// Every path after this Start reaches exactly one Finish. If the load throws, a catch
 			// calls it, and otherwise the finally inside the dispatched action calls it.
 			OwnerForm?.ProgressTracker.Start();
 
@@ -139,6 +139,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart
 			{
 				OwnerForm?.ProgressTracker.Finish();
 				return;
+			}
+			catch
+			{
+				OwnerForm?.ProgressTracker.Finish();
+				throw;
 			}
 
 			// ChartData raises property-change notifications, so it is set on the main thread.
