@@ -67,12 +67,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
 			}
 
 			// Heights are relative to the largest item, so that item always fills the full height.
-			// A maximum of zero divides by zero here.
+			// A maximum of zero gives every bar zero height.
 			double maxItemValue = (double)items.Max(item => item.Value);
 
 			for (int i = 0; i < items.Count; i++)
 			{
-				double height = chartDrawAreaRect.Height * (double)items[i].Value / maxItemValue;
+				double height = maxItemValue == 0 ? 0 : chartDrawAreaRect.Height * (double)items[i].Value / maxItemValue;
 				double left = chartDrawAreaRect.Left + _chartPadding + i * _itemPadding + i * _itemWidth;
 				double top = chartDrawAreaRect.Top + chartDrawAreaRect.Height - height;
 
@@ -106,10 +106,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
 		{
 			for (int i = 0; i < ChartData.Items.Count; i++)
 			{
-				// The slot width is the label container's full width, not the bar width.
-				double left = xAxisLabelContainerDrawAreaRect.Left + _chartPadding + i * _itemPadding + i * xAxisLabelContainerDrawAreaRect.Width;
+				// The slot width is the bar width, so each label sits under its bar.
+				double left = xAxisLabelContainerDrawAreaRect.Left + _chartPadding + i * _itemPadding + i * _itemWidth;
 				double top = xAxisLabelContainerDrawAreaRect.Top + X_AXIS_LABEL_SPACING;
-				CrossRect labelRect = CreateRectangleForTextDrawing(left, top, xAxisLabelContainerDrawAreaRect.Size.Width, xAxisLabelContainerDrawAreaRect.Size.Height - X_AXIS_LABEL_SPACING);
+				CrossRect labelRect = CreateRectangleForTextDrawing(left, top, _itemWidth, xAxisLabelContainerDrawAreaRect.Size.Height - X_AXIS_LABEL_SPACING);
 				canvas.DrawText(ChartData.Items[i].Label, labelRect, ValueFont, Colors.ChartDarkTextColor, CrossTextHorizontalAlignment.Center, CrossTextVerticalAlignment.Middle, CrossTextOptions.WordWrap);
 			}
 		}
