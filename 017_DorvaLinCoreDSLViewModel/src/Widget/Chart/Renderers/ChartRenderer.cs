@@ -51,7 +51,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
 				// stale items.
 				foreach (ChartRendererBase renderer in _renderers.Values)
 				{
-					renderer.ChartData = value;
+					if (renderer != null)
+					{
+						renderer.ChartData = value;
+					}
 				}
 
 				InvalidateSize();
