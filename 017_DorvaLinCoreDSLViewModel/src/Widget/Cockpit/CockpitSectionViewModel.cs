@@ -277,8 +277,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
 
         /// <summary>
         /// Matches records that began before the interval and are still running at its start, or
-        /// that start no later than the interval end. The right side has no lower bound, so earlier
-        /// records also match unless the caller bounds them elsewhere.
+        /// that start within the interval, from its start up to its end.
         /// </summary>
         protected IQueryFilter CreateTimeCriteria(DateTime intervalStartTime, DateTime intervalEndTime)
         {
@@ -292,7 +291,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
             
             var leftPartOfOr = new LogicFilter(LogicFilterType.And, startTimeLessThan, timeValidTest);
             
-            var rightPartOfOr = new DateTimeComparisonFilter((FieldName)"START_DT", ComparisonOperator.LessThanOrEqual, intervalEndTime);
+            var rightPartOfOr = new LogicFilter(LogicFilterType.And,
+                new DateTimeComparisonFilter((FieldName)"START_DT", ComparisonOperator.GreaterThanOrEqual, intervalStartTime),
+                new DateTimeComparisonFilter((FieldName)"START_DT", ComparisonOperator.LessThanOrEqual, intervalEndTime));
             
             var or = new LogicFilter(LogicFilterType.Or, leftPartOfOr, rightPartOfOr);
             return or;
