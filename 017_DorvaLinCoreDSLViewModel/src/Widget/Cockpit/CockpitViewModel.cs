@@ -57,7 +57,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
         {
             get => _displayedDate;
             // Changing the day renames the header, starts reloading every item without waiting,
-            // and clears any refresh indicator; errors of that reload are not handled here.
+            // and clears any refresh indicator; backend errors of that reload go to the error handler.
             set
             {
                 _displayedDate = value;
@@ -237,11 +237,18 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
 
         private async Task UpdateDisplayDateOfChildren()
         {
-            foreach (var contextItem in ContextItems)
+            try
             {
-                contextItem.Reset();
-                contextItem.DisplayedDate = DisplayedDate;
-                await contextItem.LoadAsync();
+                foreach (var contextItem in ContextItems)
+                {
+                    contextItem.Reset();
+                    contextItem.DisplayedDate = DisplayedDate;
+                    await contextItem.LoadAsync();
+                }
+            }
+            catch (BackendException e)
+            {
+                _generalExceptionHandler.HandleOnLoad(e);
             }
         }
 
