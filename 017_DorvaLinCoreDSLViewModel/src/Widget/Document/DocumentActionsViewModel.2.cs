@@ -291,7 +291,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document {
             await Task.CompletedTask;
 
             var fileInfo = await _documentFileEditStrategy.TryGetDocumentBeingEditedAsync(coreDataObject: CoreDataObject, shouldClearCheckedOutFileIfNotFound: false);
-            if (fileInfo != null) { return await HandleExternalCheckInAsync(file); }
+            if (fileInfo?.File != null) { return await HandleExternalCheckInAsync(file); }
 
             return ArchiveDocumentFileOpeningResult.ContinueProcessing;
         }
