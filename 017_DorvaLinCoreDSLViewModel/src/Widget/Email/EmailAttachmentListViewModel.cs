@@ -102,6 +102,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Email
             // call has finished.
             _mainThreadDispatcher.Invoke(() =>
             {
+                if (Items != null)
+                {
+                    foreach (var oldItemViewModel in Items)
+                    {
+                        oldItemViewModel.OpenAutomatically = false;
+                        oldItemViewModel.OnUnload();
+                    }
+                }
+
                 Items = WrapIntoViewModel(emailAttachments, guid);
                 _visibilityConditionToken?.Reevaluate();
             });
