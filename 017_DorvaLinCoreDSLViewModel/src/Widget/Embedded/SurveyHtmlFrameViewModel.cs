@@ -194,6 +194,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Embedded
             catch(ArgumentException)
             {
             }
+            catch(JsonException)
+            {
+            }
             if (saveResult == null)
             {
                 _windowManager.ShowDialog(Strings.ErrorTitle, Strings.ErrorMessageUnknownError);
