@@ -270,7 +270,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Embedded
 
     private async Task InjectUserContents()
     {
-      foreach (var userContent in _userContents)
+      foreach (var userContent in _userContents.ToList())
         await InjectUserContent(userContent);
     }
 
