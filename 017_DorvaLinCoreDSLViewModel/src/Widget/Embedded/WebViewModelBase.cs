@@ -335,9 +335,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Embedded
         {
             // Injected in registration order, one after another. One failed injection is logged
             // and does not stop the rest.
-            foreach (var userContent in _userContents)
+            for (var i = 0; i < _userContents.Count; i++)
             {
-                await InjectUserContentAsync(userContent);
+                await InjectUserContentAsync(_userContents[i]);
             }
         }
 
