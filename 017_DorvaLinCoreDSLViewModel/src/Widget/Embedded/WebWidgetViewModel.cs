@@ -123,12 +123,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Embedded
         }
 
         /// <summary>
-        /// Uses Definition.AppId directly, without the form fallback used by GetContent, so the key
-        /// built here can differ from the content key when the definition has no app id.
+        /// Uses the same form fallback for the app id as GetContent, so the key built here matches
+        /// the content key when the definition has no app id.
         /// </summary>
         private void RegisterUserContents()
         {
-            var webWidgetId = Definition.AppId + "." + Definition.WidgetId;
+            var webWidgetId = GetInAppId() + "." + Definition.WidgetId;
 
             foreach(var userContent in _webWidgetUserContentRepository.GetUserContents(webWidgetId))
             {
