@@ -212,8 +212,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Events
         }
 
         /// <summary>
-        /// Any failure, including a missing Event type, a missing object or a lookup that throws,
-        /// counts as not allowed. The flag is true only when the field holds exactly true.
+        /// A missing Event type or a missing object counts as not allowed, and a lookup that throws
+        /// is passed on to the caller. The flag is true only when the field holds exactly true.
         /// </summary>
         private async Task<bool> IsRegisteringToAppointmentAllowedAsync(GUID eventGuid)
         {
@@ -231,7 +231,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Events
             }
             catch
             {
-                return false;
+                throw;
             }
         }
 
@@ -284,7 +284,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Events
             }
             catch
             {
-                return Array.Empty<ICoreDataObject>();
+                throw;
             }
         }
 
