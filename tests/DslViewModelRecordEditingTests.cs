@@ -14,12 +14,14 @@ using DorvaLin.Core.Base.Setting.Server;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin;
+using DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes.Accessors;
 using DorvaLin.Core.Framework.Layout.Dialog;
 using LorleRix.DomainEntity;
 using LorleRix.DomainEntity.Schema;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
+using VelreRa.Util;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
 using static DorvaLin.Tests.DslViewModelAddressDuplicateCheckTests;
@@ -324,6 +326,32 @@ namespace DorvaLin.Tests
                 host.Kill();
                 Directory.Delete(data, true);
             }
+        }
+
+        /// <summary>
+        /// Setting the time on the end of an all-day appointment keeps its stored end day, the day after the last day
+        /// shown.
+        /// </summary>
+        [Fact]
+        public void SettingTheTimeOfAnAllDayAppointmentsEndKeepsItsStoredDay()
+        {
+            var definitions = new ObjectTypeDefinitionRepository();
+            definitions.ConfigureStubObjectTypeDefinitions(new[] { ObjectTypeNames.Appointment });
+            var definition = definitions.ResolveByObjectTypeName(ObjectTypeNames.Appointment);
+            definition.AddField(new FieldDefinition(FieldNames.Appointment.End, FieldType.DateTime) { Right = FieldRight.Full, IsDatabaseField = true });
+            definition.AddField(new FieldDefinition(FieldNames.Appointment.WholeDay, FieldType.Boolean) { Right = FieldRight.Full, IsDatabaseField = true });
+            definitions.TryGetObjectType(ObjectTypeNames.Appointment, out ObjectType appointmentType);
+            var stored = new DataObject(ObjectTypeNames.Appointment);
+            stored.SetField(FieldNames.Appointment.End, new DateTime(2027, 3, 11));
+            stored.SetField(FieldNames.Appointment.WholeDay, true);
+            var factory = TestRecords.Factory(definitions);
+            var appointment = factory.CloneForEditing(factory.Create(stored, appointmentType));
+            var end = new AppointmentTimeFieldWidgetValueAccessors.AppointmentEndFieldWidgetValueAccessor(null, new DateTimeInfoProvider(),
+                appointment[FieldNames.Appointment.End], appointment);
+
+            end.Time = TimeSpan.Zero;
+
+            Assert.Equal(new DateTime(2027, 3, 11), appointment[FieldNames.Appointment.End].GetValue<DateTime?>());
         }
 
         /// <summary>

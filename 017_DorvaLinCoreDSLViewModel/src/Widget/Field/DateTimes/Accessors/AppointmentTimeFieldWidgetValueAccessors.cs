@@ -81,9 +81,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.DateTimes.Accessors
                 get => DateTime?.TimeOfDay;
                 set
                 {
-                    // Falls back to today when no date is set; Date already includes the display
-                    // offset and the DateTime setter does not undo it.
-                    var dateTime = Date ?? _dateTimeInfoProvider.Today;
+                    // Falls back to today when no date is set; the stored date is used without the
+                    // display offset.
+                    var dateTime = DateTime?.Date ?? _dateTimeInfoProvider.Today;
                     var time = value;
                     // Setting a null time makes the sum null and clears the whole value, date
                     // included.
