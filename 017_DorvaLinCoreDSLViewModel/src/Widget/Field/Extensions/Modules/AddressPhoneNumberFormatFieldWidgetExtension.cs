@@ -208,8 +208,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.Modules
                 var currentValue = _fieldWithValueEditor?.StringValue;
                 if (string.IsNullOrEmpty(currentValue)) return;
 
-                _cancellationTokenSource = new CancellationTokenSource();
-                _formattedValue = await (_extensibleFieldViewModel?.ProgressTracker).ExecuteAsync(() => FormatValueAsync(currentValue, _cancellationTokenSource.Token));
+                var cancellationTokenSource = new CancellationTokenSource();
+                _cancellationTokenSource = cancellationTokenSource;
+                var formattedValue = await (_extensibleFieldViewModel?.ProgressTracker).ExecuteAsync(() => FormatValueAsync(currentValue, cancellationTokenSource.Token));
+                if (cancellationTokenSource.IsCancellationRequested) return;
+                _formattedValue = formattedValue;
 
                 // A suggestion only appears when the server returned text that differs from the
                 // input; null, empty or identical results show nothing.
