@@ -69,6 +69,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.Modules
             // a missing record.
             if (_coreDataObject is null)
                 return;
+            var coreDataObject = _coreDataObject;
 
             await fieldViewModel.ProgressTracker.ExecuteAsync(async () =>
             {
@@ -76,10 +77,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Extensions.Modules
                 {
                     // The record type comes from the attached object at press time, so the number
                     // matches the record currently shown.
-                    var autoNumber = await _backend.GenerateAutoNumber(_coreDataObject.ObjectTypeName, fieldName);
-                    // A null reply leaves the field's current value untouched.
-                    if (!(autoNumber is null))
-                        _coreDataObject[fieldName].SetValue(autoNumber.Value);
+                    var autoNumber = await _backend.GenerateAutoNumber(coreDataObject.ObjectTypeName, fieldName);
+                    // A null reply, or a record detached meanwhile, leaves the field's current value untouched.
+                    if (!(autoNumber is null) && ReferenceEquals(_coreDataObject, coreDataObject))
+                        coreDataObject[fieldName].SetValue(autoNumber.Value);
                 }
                 catch (BackendException ex)
                 {
