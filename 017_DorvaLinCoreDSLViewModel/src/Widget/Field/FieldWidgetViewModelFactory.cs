@@ -272,7 +272,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 
                         case FieldType.ShortString:
                         {
-                            return ConstructFieldViewModel<TextFieldViewModel>();
+                            return ConstructFieldViewModel<StringFieldViewModel>();
                         }
 
                         case FieldType.Double:
