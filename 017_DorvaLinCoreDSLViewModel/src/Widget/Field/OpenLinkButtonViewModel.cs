@@ -78,7 +78,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             }
             else
             {
-                context.TryGet(WidgetDefinition.Ref.Name, out contextItem);
+                context.TryGet(WidgetDefinition.Ref.ContextItemName, out contextItem);
             }
 
             _dataObject = contextItem?.DataObject;
