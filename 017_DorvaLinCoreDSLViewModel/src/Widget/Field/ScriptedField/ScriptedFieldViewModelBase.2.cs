@@ -256,13 +256,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.ScriptedField
 		}
 
 		/// <summary>
-		/// In local create mode the field is shown only when AutoHide is InCreateMode; in local
+		/// In local create mode the field is shown unless AutoHide is InCreateMode; in local
 		/// edit mode it is shown unless AutoHide is InEditMode; otherwise it is visible only when
 		/// it has a value.
 		/// </summary>
 		private bool IsVisible()
 		{
-			if (Mode == FormState.LocalCreate && Definition?.AutoHide == AutoHideMode.InCreateMode)
+			if (Mode == FormState.LocalCreate && Definition?.AutoHide != AutoHideMode.InCreateMode)
 			{
 				return true;
 			}
