@@ -33,7 +33,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
         private static readonly decimal MAXVALUE_FALLBACK = 0.0M;
 
         /// <summary>
-        /// Upper bound on slider positions. Wider ranges are mapped onto this many steps through
+        /// Upper bound on slider positions. Wider ranges are mapped onto at most this many steps through
         /// _sliderValueMultiplier.
         /// </summary>
         private const int MAX_SLIDER_POSITION = 1000;
@@ -229,8 +229,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
 
             decimal TruncateRangeValue(decimal value, Func<decimal, decimal> roundMethod)
             {
-                if (FieldDefinition.FieldType == DorvaLin.Core.DSL.Model.Data.FieldType.Int
-                    || FieldDefinition.FieldType == DorvaLin.Core.DSL.Model.Data.FieldType.Long)
+                if (FieldDefinition?.FieldType == DorvaLin.Core.DSL.Model.Data.FieldType.Int
+                    || FieldDefinition?.FieldType == DorvaLin.Core.DSL.Model.Data.FieldType.Long)
                 {
                     // Min is rounded up and max rounded down so both bounds are reachable whole
                     // values. Example: 2.3..7.8 becomes 3..7.
@@ -445,10 +445,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Slider
                             || FieldDefinition?.FieldType == DorvaLin.Core.DSL.Model.Data.FieldType.Long)
                         {
                             // Integer types keep a whole-number step so positions map to whole
-                            // values. Example: 0..2500 gives 2.5, truncated to 2, so position 999
-                            // is 1998; the top position still gives 2500 through the clamp in
-                            // ConvertSliderPositionToValue.
-                            _sliderValueMultiplier = Math.Truncate(_sliderValueMultiplier);
+                            // values. Example: 0..2500 gives 2.5, rounded up to 3, so there are 834
+                            // positions; position 833 is 2499 and the top position gives 2500
+                            // through the clamp in ConvertSliderPositionToValue.
+                            _sliderValueMultiplier = Math.Ceiling(_sliderValueMultiplier);
+                            SliderMaxPosition = (int)Math.Ceiling(sliderMaxValue / _sliderValueMultiplier);
                         }
                     }
                     else
