@@ -187,7 +187,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
                     value = longValue == null ? null : (double?)longValue;
                     break;
                 case FieldType.DecimalFieldType:
-					value = Convert.ToDouble(GetValue<decimal?>());
+					decimal? decimalValue = GetValue<decimal?>();
+					value = decimalValue == null ? null : (double?)Convert.ToDouble(decimalValue.Value);
 					break;
                 default:
                     value = GetValue<double?>();
@@ -212,7 +213,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             switch (FieldDefinition.FieldType)
             {   
                 case FieldType.IntegerFieldType:
-                    // Integer, long and decimal fields store a rounded value, e.g. 42.6 is stored
+                    // Integer and long fields store a rounded value, e.g. 42.6 is stored
                     // as 43.
                     SetValue(Convert.ToInt32(Math.Round(convertedValue)));
                     break;
@@ -220,11 +221,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
                     SetValue(Convert.ToInt64(Math.Round(convertedValue)));
                     break;
                 case FieldType.DecimalFieldType:
-					SetValue(Convert.ToDecimal(Math.Round(convertedValue)));
+					SetValue(Convert.ToDecimal(convertedValue));
 					break;
                 default:
-                    // Double fields store the value as given, not the clamped one.
-                    SetValue(value);
+                    // Double fields store the clamped value without rounding.
+                    SetValue(convertedValue);
                     break;
             }
         }
