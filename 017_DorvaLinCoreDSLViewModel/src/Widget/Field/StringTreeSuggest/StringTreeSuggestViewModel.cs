@@ -294,7 +294,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.StringTreeSuggest
 				return hasSelectedChild || item.IsSelected && !item.Hidden;
 			}
 			
-			CollectSelectionFrom(_tree.Root);
+			if (_tree?.Root != null)
+			{
+				CollectSelectionFrom(_tree.Root);
+			}
 
 			return string.Join(", ", selectedValues);
 		}
