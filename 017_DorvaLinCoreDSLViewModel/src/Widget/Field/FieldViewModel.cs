@@ -618,6 +618,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             OnPropertyChanged(nameof(ActionButtons));
         }
 
+        public void RemoveActionButton(FieldActionButtonViewModel actionButton)
+        {
+            if (_actionButtons != null && _actionButtons.Remove(actionButton))
+                OnPropertyChanged(nameof(ActionButtons));
+        }
+
         /// <summary>
         /// Buttons are enabled only when the input state is fully Enabled; read-only disables them
         /// too.

@@ -172,7 +172,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Suggestion
             }
             if (_selectorActionButton != null)
             {
-                AddActionButton(_selectorActionButton);
+                RemoveActionButton(_selectorActionButton);
             }
             _selectorActionButton = new FieldActionButtonViewModel(selectorIcon,
                 ShowSuggestionSelector, ActionButtonType.AboveTheLine);
