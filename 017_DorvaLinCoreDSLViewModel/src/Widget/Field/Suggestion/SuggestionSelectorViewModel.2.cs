@@ -227,7 +227,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field.Suggestion
         {
             // A pending edit is finished first so that _customValue holds the typed value before
             // the custom row builds its possible value.
-            if (ValueEditor.IsEditing)
+            if (ValueEditor?.IsEditing == true)
             {
                 CustomValueEditingFinished();
             }
