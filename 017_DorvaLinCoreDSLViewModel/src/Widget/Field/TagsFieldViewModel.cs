@@ -98,7 +98,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
             _tagSelectorViewModel.Initialize();
             // Passes a copy, so toggling inside the popup does not touch Value until Apply runs
             // SelectAction.
-            _tagSelectorViewModel.SetInitalTags(Value.ToList());
+            _tagSelectorViewModel.SetInitalTags(Value == null ? new List<string>() : Value.ToList());
             _tagSelectorViewModel.SetApplyAction(SelectAction);
             var popupViewModel = CreatePopup(_tagSelectorViewModel);
             _windowManager.ShowPopup(popupViewModel);
@@ -107,7 +107,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
         private void SelectAction(List<string> newValue)
         {
             // Replaces the contents in place rather than assigning a new value, so OnValueChanged
-            // is raised by hand to refresh the sorted display.
+            // is raised by hand to refresh the sorted display. Without a tags value there is
+            // nothing to fill.
+            if (Value == null)
+                return;
             Value.Clear();
             foreach (var newTag in newValue)
             {
