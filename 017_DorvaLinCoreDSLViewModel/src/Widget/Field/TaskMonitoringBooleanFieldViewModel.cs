@@ -81,6 +81,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Field
 		void CalculateMonitoredByValue()
 		{
 			var controlledByGuid = _controlledByField.GetValue<String>();
+			_monitoringUser = null;
 
 			// An empty or missing controller guid means nobody follows up.
 			if (string.IsNullOrEmpty(controlledByGuid))
