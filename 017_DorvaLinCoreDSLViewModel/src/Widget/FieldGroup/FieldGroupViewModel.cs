@@ -61,7 +61,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.FieldGroup
             
             // Actions are bound after the base context is applied, so the execution context sees
             // the applied form state.
-            ActionButton?.SetActions(Definition.Actions, new FormCommandExecutionContext(OwnerForm, this));
+            if (Definition != null) ActionButton?.SetActions(Definition.Actions, new FormCommandExecutionContext(OwnerForm, this));
         }
 
         /// <summary>
