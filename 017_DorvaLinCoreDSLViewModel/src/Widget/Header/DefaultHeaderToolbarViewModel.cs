@@ -451,7 +451,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Header
 				// If an id appears twice, the later index wins. For example, favourites [a, b, a]
 				// give a=3 and b=2.
 				for (var index = 0; index < favoriteActions.Length; index++)
-					_favoritePositions[GetIdFromProperty(favoriteActions[index])] = index + 1;
+				{
+					var id = GetIdFromProperty(favoriteActions[index]);
+					if (id != null)
+						_favoritePositions[id] = index + 1;
+				}
 			}
 
 			public int Compare(WidgetViewModel left, WidgetViewModel right)
