@@ -132,4 +132,37 @@ namespace DorvaLin.Tests
             Assert.Equal(CommandCanExecuteState.NotExecutable, handler.CanExecute());
         }
     }
+
+    /// <summary>
+    /// The command action button as a field group shows it (CommandActionButtonViewModel): actions set again without any
+    /// command hide the button instead of keeping the command of the handler they replaced and unloaded.
+    /// </summary>
+    public class DslViewModelCommandActionButtonTests
+    {
+        [Fact]
+        public void ActionsWithoutACommandHideTheButtonOfTheReplacedHandler()
+        {
+            var definitions = new CommandDefinitionRepository();
+            typeof(ICommandDefinitionRepository).GetMethod("SetDefinitions", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(definitions, new object[] { new System.Collections.Generic.Dictionary<string, CommandDefinition> { ["save"] = new CommandDefinition(null, "save") } });
+            var (handler, handlerFake) = DslViewModelAddressDuplicateCheckTests.Fake<DorvaLin.Core.Framework.Command.Handler.ICommandHandler>.Create();
+            handlerFake.Answers["CanExecute"] = args => CommandCanExecuteState.Executable;
+            handlerFake.Answers["add_CanExecuteChanged"] = args => null;
+            handlerFake.Answers["remove_CanExecuteChanged"] = args => null;
+            handlerFake.Answers["Unload"] = args => null;
+            handlerFake.Answers["get_Definition"] = args => new CommandDefinition(null, "save");
+            var (handlers, handlersFake) = DslViewModelAddressDuplicateCheckTests.Fake<ICommandHandlerFactory>.Create();
+            handlersFake.Answers["Create"] = args => handler;
+            var button = new DorvaLin.Core.DSL.ViewModel.Widget.Internal.Action.CommandActionButtonViewModel(null, handlers, null, definitions, null);
+            var context = new FormCommandExecutionContext(null, null);
+
+            button.SetActions(new DorvaLin.Core.DSL.Model.Widget.Property.ActionProperty[] { new DorvaLin.Core.DSL.Model.Widget.Property.CommandProperty("save") }, context);
+            Assert.True(button.Visible);
+
+            button.SetActions(new DorvaLin.Core.DSL.Model.Widget.Property.ActionProperty[] { new DorvaLin.Core.DSL.Model.Widget.Property.IntentProperty("open") }, context);
+            Assert.Contains("Unload", handlerFake.Calls);
+            Assert.False(button.Visible);
+            Assert.Null(button.Command);
+        }
+    }
 }

@@ -131,9 +131,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal
 
 		private void CalculateActions ()
 		{
-			// With no handlers the current command and icon stay as they are, and no visibility
-			// change is raised.
-			if (CommandHandlers == null || !CommandHandlers.Any ())
+			// Before any handlers are set the current command and icon stay as they are, and no
+			// visibility change is raised.
+			if (CommandHandlers == null)
 			{
 				return;
 			}

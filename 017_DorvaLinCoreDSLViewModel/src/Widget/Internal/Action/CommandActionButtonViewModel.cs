@@ -115,8 +115,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.Action
 
         private void CalculateActions()
         {
-            // Without handlers the button keeps its current command and icon.
-            if (CommandHandlers == null || !CommandHandlers.Any())
+            // Before any handlers are set the button keeps its current command and icon.
+            if (CommandHandlers == null)
                 return;
             
             // Only handlers reporting Executable count; null handlers are skipped.
