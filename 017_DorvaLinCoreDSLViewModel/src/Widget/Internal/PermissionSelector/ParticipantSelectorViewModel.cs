@@ -37,7 +37,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.PermissionSelector
 
         /// <summary>
         /// This is async void: the caller does not wait for it, and base.Initialize runs only after
-        /// all three lists have loaded.
+        /// all three list lookups have finished.
         /// </summary>
         public override async void Initialize()
         {
@@ -55,11 +55,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.PermissionSelector
                 SetupTab<UserObject>(users, Strings.PermissionSelectorTabUsers);
                 SetupTab<GroupObject>(groups, Strings.PermissionSelectorTabGroups);
                 SetupTab<ResourceObject>(resources, Strings.PermissionSelectorTabResources);
-                base.Initialize();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Diagnostics.Debug.WriteLine(ex);
             }
+
+            base.Initialize();
         }
 
         #endregion
