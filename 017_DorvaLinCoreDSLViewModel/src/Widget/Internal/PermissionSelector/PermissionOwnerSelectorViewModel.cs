@@ -1,3 +1,4 @@
+using System;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.ViewModel.Service;
 using DorvaLin.Core.Framework.Common.Threading;
@@ -36,16 +37,22 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Internal.PermissionSelector
         #region WidgetViewModel<IPermissionSelectorDefinition>
 
         /// <summary>
-        /// This is async void without a try/catch, so a failed fetch escapes this method, and
-        /// base.Initialize runs only after both lists have loaded.
+        /// This is async void, so a failed fetch is caught here; the tabs are then not set up,
+        /// and base.Initialize runs after the lists have loaded or the fetch has failed.
         /// </summary>
         public override async void Initialize()
         {
-            var users = await PermissionOwnerRepository.GetAllUsers();
-            var groups = await PermissionOwnerRepository.GetAllGroups();
+            try
+            {
+                var users = await PermissionOwnerRepository.GetAllUsers();
+                var groups = await PermissionOwnerRepository.GetAllGroups();
 
-            SetupTab<UserObject>(users, Strings.PermissionSelectorTabUsers);
-            SetupTab<GroupObject>(groups, Strings.PermissionSelectorTabGroups);
+                SetupTab<UserObject>(users, Strings.PermissionSelectorTabUsers);
+                SetupTab<GroupObject>(groups, Strings.PermissionSelectorTabGroups);
+            }
+            catch (Exception)
+            {
+            }
             base.Initialize();
         }
 
