@@ -269,7 +269,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Parts
 
             // The current part is kept if it is still visible; otherwise the first visible part is
             // selected, or null when none is visible.
-            if (DisplayedPart == null || !Parts.Contains(DisplayedPart))
+            if (SelectedPart == null || !Parts.Contains(SelectedPart))
             {
                 SelectPart(Parts.FirstOrDefault());
             }
