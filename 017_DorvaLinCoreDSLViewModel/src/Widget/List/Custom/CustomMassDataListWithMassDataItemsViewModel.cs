@@ -129,7 +129,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List.Custom
         {
             // Overlays are refreshed only when the changed object appears in this list, comparing
             // by equivalence rather than by reference.
-            if (Items.Any(item => item.Object != null && item.Object.IsEquivalentTo(favoriteChangeEvent.Object)))
+            if (Items != null && Items.Any(item => item.Object != null && item.Object.IsEquivalentTo(favoriteChangeEvent.Object)))
             {
                 _favorizingHandler.UpdateListItemOverlays(Items);
             }
