@@ -49,7 +49,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
             // PRIORITY puts rest-of-this-year birthdays (1) before those early next year (2);
             // ORDER BY 1, 2 then sorts by priority and day of year, e.g. 20 Dec to 10 Jan gives
             // Dec 20–31 first, then Jan 1–10.
-            return $"SELECT DISTINCT 1 AS PRIORITY, {fieldsString} FROM ADDRESS {CreateWhereClause(searchTerm, start, new DateTime(start.Year, 12, 31))}" +
+            return $"SELECT DISTINCT 1 AS PRIORITY, {fieldsString} FROM ADDRESS {CreateWhereClause(searchTerm, start, new DateTime(start.Year, 12, 31))} {GetTeamFilterString()}" +
                 $" UNION SELECT DISTINCT 2 AS PRIORITY, {fieldsString} FROM ADDRESS {CreateWhereClause(searchTerm, new DateTime(end.Year, 1, 1), end)} {GetTeamFilterString()}" +
                 "ORDER BY 1, 2";
         }
