@@ -70,7 +70,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
             // PRIORITY 1 rows, from start to Dec 31, sort before PRIORITY 2 rows, from Jan 1 to
             // end, so December comes before January; then by month and day.
             return "SELECT DISTINCT 1 AS PRIORITY, " + finalFields + " FROM ADDRESS " +
-                CreateWhereClause(searchTerm, start, new DateTime(start.Year, 12, 31)) +
+                CreateWhereClause(searchTerm, start, new DateTime(start.Year, 12, 31)) + " " + GetTeamFilterString() +
                 " UNION SELECT DISTINCT 2 AS PRIORITY, " + finalFields + " FROM ADDRESS " +
                 CreateWhereClause(searchTerm, new DateTime(end.Year, 1, 1), end) + " " +
                 GetTeamFilterString() + "ORDER BY 1, 2, 3";
