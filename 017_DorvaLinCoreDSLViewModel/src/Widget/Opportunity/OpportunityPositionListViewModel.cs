@@ -248,7 +248,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
                 if (!_deviceInfoProvider.ConnectionToTheServerAvailable && !FeatureSet.OpportunityPositionOfflineEdit.IsAvailable)
                     return false;
 
-                return !OpportunityUtils.IsCpqOpportunity(CoreDataObject) && !OpportunityUtils.PositionDisplayLocked(CoreDataObject);
+                return CoreDataObject != null && !OpportunityUtils.IsCpqOpportunity(CoreDataObject) && !OpportunityUtils.PositionDisplayLocked(CoreDataObject);
             }
         }
 

@@ -164,14 +164,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Opportunity
             await base.ApplyContext(context);
 
             // Both handlers are subscribed on every call, and OnUnload is the only place they are
-            // removed. GetTotalAmount must not return null here.
-            _totalAmountField = GetTotalAmount();
-            _totalAmountField.ValueChanged += UpdateTotalAmount;
+            // removed. Without a record there is no total amount to read.
+            _totalAmountField = CoreDataObject != null ? GetTotalAmount() : null;
+            if (_totalAmountField != null) _totalAmountField.ValueChanged += UpdateTotalAmount;
 
             // Changing the currency also changes the formatted total, so both fields raise the
             // TotalAmountText notification.
-            _currencyField = CoreDataObject[FieldNames.Currency];
-            _currencyField.ValueChanged += UpdateTotalAmount;
+            _currencyField = CoreDataObject?[FieldNames.Currency];
+            if (_currencyField != null) _currencyField.ValueChanged += UpdateTotalAmount;
 
             OnPropertyChanged("TotalAmountText");
         }
