@@ -47,6 +47,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents.Accessor
 
         public async Task LoadAsync()
         {
+            if (_parentsChangeListener == null)
+                _parentsChangeListener = new SuppressableEventListener<ICoreHierarchy, ICoreHierarchy, CoreHierarchicalParentsChangedEventArgs>(_hierarchy, nameof(ICoreHierarchy.ParentsChanged), OnParentsChanged);
+
             // Until this completes, Parents is null and the viewing list is empty.
             _parents = await _hierarchy.GetParentsAsync();
 

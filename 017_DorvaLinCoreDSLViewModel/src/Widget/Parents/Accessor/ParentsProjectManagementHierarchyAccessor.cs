@@ -111,6 +111,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents.Accessor
 
         public async Task LoadAsync()
         {
+            if (_parentsChangeListener == null)
+            {
+                _parentsChangeListener = new SuppressableEventListener<ICoreHierarchy, ICoreHierarchy, CoreHierarchicalParentsChangedEventArgs>(
+                    _hierarchy,
+                    nameof(ICoreHierarchy.ParentsChanged),
+                    OnParentsChanged);
+            }
+
             _parents = await _hierarchy.GetParentsAsync();
             if (_editing)
             {
@@ -294,7 +302,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents.Accessor
         }
 
         /// <summary>
-        /// After this, changes from the hierarchy no longer update this accessor.
+        /// After this, changes from the hierarchy no longer update this accessor until LoadAsync runs again.
         /// </summary>
         public void Unload()
         {
