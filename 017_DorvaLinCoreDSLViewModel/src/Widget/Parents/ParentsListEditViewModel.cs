@@ -72,8 +72,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
                 if (_dataObjectContextItem != null)
                 {
                     var dataObjectObjectTypeDefinition = ObjectTypeDefinitionRepository.ResolveByObjectType(_dataObjectContextItem.ObjectType);
-                    // Both sets are filled once per context and never cleared, so applying a
-                    // context again only adds types.
+                    // Both sets are refilled for each context, so applying a context again
+                    // replaces the types.
+                    _parentTypes.Clear();
+                    _mandatoryParentTypes.Clear();
                     _parentTypes.AddRange(dataObjectObjectTypeDefinition.PrimaryLinkParenTypeNames);
                     _mandatoryParentTypes.AddRange(dataObjectObjectTypeDefinition.MandatoryPrimaryLinkParenTypeNames);
 
