@@ -270,7 +270,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
 
             // The data source reference fetches the record lazily through the repository when the
             // item loads.
-            _siblingsMassDataContextItem.InitializeDataObjectSource(new CoreDataObjectReference(() => _dataObjectRepository.GetAsync(ObjectType, guid, null), ObjectType, guid));
+            _siblingsMassDataContextItem.InitializeDataObjectSource(new CoreDataObjectReference(() => _dataObjectRepository.GetAsync(newDefinition.SourceObjectType, guid, null), newDefinition.SourceObjectType, guid));
 
             await _siblingsMassDataContextItem.LoadAsync();
         }
