@@ -96,8 +96,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
                     // GetVisibleState depends on _parentTypes.
                     LoadParentTypeInformation();
 
-                    await LoadParents();
+                    if (ContextItem.DataObject != null)
+                    {
+                        await LoadParents();
+                    }
                 }
+
+                _primaryLinkChangeListener?.Dispose();
 
                 if (ContextItem?.DataObject != null)
                 {
