@@ -134,10 +134,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor.Tabs
 
         private void UpdateContent()
         {
-            // Any pending delayed search is stopped first so that an older contact query cannot
-            // overwrite the list shown for newer input.
-            _contactSearchExecutor?.Cancel();
-
             // With no input the list shows the current invites, which can only be removed;
             // highlighting is off because tapping them does nothing.
             if (string.IsNullOrEmpty(_currentInput))
@@ -222,6 +218,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor.Tabs
 
             _contactSearchTerm = searchTerm;
 
+            // Any pending delayed search is stopped first so that an older contact query cannot
+            // overwrite the list shown for newer input.
+            _contactSearchExecutor?.Cancel();
+
             // show loading indicator
             UpdateContent(
                 Array.Empty<ExternalPermissionEmailItemViewModel>(),
@@ -284,19 +284,35 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor.Tabs
             }
             catch (NoConnectionException)
             {
-                // These error branches update the controls directly, without the main thread
-                // dispatcher that the success path uses.
-                UpdateContent(
-                    Array.Empty<ExternalPermissionEmailItemViewModel>(),
-                    true,
-                    Strings.ErrorMessageSearchRequiresInternetConnection);
+                // These error branches update the controls on the main thread, like the success
+                // path.
+                _mainThreadDispatcher.Invoke(() =>
+                {
+                    if (cancellationToken.IsCancellationRequested)
+                    {
+                        return;
+                    }
+
+                    UpdateContent(
+                        Array.Empty<ExternalPermissionEmailItemViewModel>(),
+                        true,
+                        Strings.ErrorMessageSearchRequiresInternetConnection);
+                });
             }
             catch (Exception)
             {
-                UpdateContent(
-                    Array.Empty<ExternalPermissionEmailItemViewModel>(),
-                    true,
-                    Strings.ErrorMessageUnknownError);
+                _mainThreadDispatcher.Invoke(() =>
+                {
+                    if (cancellationToken.IsCancellationRequested)
+                    {
+                        return;
+                    }
+
+                    UpdateContent(
+                        Array.Empty<ExternalPermissionEmailItemViewModel>(),
+                        true,
+                        Strings.ErrorMessageUnknownError);
+                });
             }
             finally
             {
@@ -442,6 +458,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor.Tabs
 
         public void Unload()
         {
+            CancelContactSearch();
             // The command references are released so the controls no longer call back into this
             // tab after it is unloaded.
             if (_searchBox != null)
