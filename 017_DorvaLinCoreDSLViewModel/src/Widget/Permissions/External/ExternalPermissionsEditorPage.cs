@@ -333,15 +333,28 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External
 			}
 			catch (NoConnectionException)
 			{
-				// Errors are shown without switching to the main thread, unlike the success path.
-				SetExternalPermissionListVisibility(false);
-				ShowMessage(Strings.ErrorMessageSearchRequiresInternetConnection);
+				// Errors are shown on the main thread and dropped after a cancel, like the success
+				// path.
+				ShowSearchError(cancellationToken, Strings.ErrorMessageSearchRequiresInternetConnection);
 			}
 			catch (Exception)
 			{
-				SetExternalPermissionListVisibility(false);
-				ShowMessage(Strings.ErrorMessageUnknownError);
+				ShowSearchError(cancellationToken, Strings.ErrorMessageUnknownError);
 			}
+		}
+
+		private void ShowSearchError(CancellationToken cancellationToken, string message)
+		{
+			_mainThreadDispatcher.Invoke(() =>
+			{
+				if (cancellationToken.IsCancellationRequested)
+				{
+					return;
+				}
+
+				SetExternalPermissionListVisibility(false);
+				ShowMessage(message);
+			});
 		}
 
 		private async Task<IReadOnlyList<ContactSearchResultItemViewModel>>QueryContactsAsync(
@@ -362,7 +375,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External
 				// The null filters, one per e-mail field, are joined with Or, so a contact is kept
 				// if any one of its e-mail fields passes; deactivated contacts are excluded by the
 				// outer And.
-				emailCheckFilter.Add(new NullComparisonFilter(fieldName, ComparisonOperator.SmallerThanOrEqual));
+				emailCheckFilter.Add(new NullComparisonFilter(fieldName, ComparisonOperator.NotNull));
 			}
 
 			string sql = builder.WithFilter(
@@ -625,6 +638,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External
 		/// </summary>
 		public override void OnUnload()
 		{
+			_contactSearchExecutor.Cancel();
+			_emailInputExecutor.Cancel();
+
 			if (_tabSelector != null)
 			{
 				_tabSelector.SelectedTabChanged -= OnSelectedTabChanged;
