@@ -56,6 +56,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External
                 return;
             }
 
+            if (CoreDataObject != null)
+            {
+                CoreDataObject.Permissions.External.Changed -= OnExternalPermissionsChanged;
+            }
+
             CoreDataObject = dataObjectProvider.DataObject;
 
             // A null object or unavailable permissions leave the content and the subscription
@@ -69,8 +74,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External
 
             UpdateContent(CoreDataObject.Permissions.External.Entries);
 
-            // The handler is subscribed after the first update. Each call to ApplyContext adds one
-            // more subscription, but OnUnload removes only one, on the current object.
+            // The handler is subscribed after the first update. Any earlier subscription is removed
+            // before a new object is assigned, so OnUnload removes the only one, on the current object.
             CoreDataObject.Permissions.External.Changed += OnExternalPermissionsChanged;
         }
 
