@@ -39,6 +39,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
 
             IDataObject dataObject = dataObjectContextItem?.DataObject.WrappedDataObject;
             SyncPermission syncPermission = dataObject?.SyncPermission;
+            Items.Clear();
 
             // Without a sync permission, Items stay empty and Visibility stays false.
             if (syncPermission != null) {
