@@ -104,12 +104,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         }
 
         /// <summary>
-        /// This raises no property change, though Description, InvitationStatusIcon and sort order
-        /// all depend on the status.
+        /// Raises the change of the status and of Description and InvitationStatusIcon, which depend
+        /// on it; the sort order, which also depends on it, is not updated here.
         /// </summary>
         public void SetInvitationStatus(CorePermissionInvitationStatus? invitationStatus)
         {
             InvitationStatus = invitationStatus;
+            OnPropertyChanged(nameof(InvitationStatus));
+            OnPropertyChanged(nameof(InvitationStatusIcon));
+            OnPropertyChanged(nameof(Description));
         }
         #endregion
 

@@ -136,6 +136,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Internal.Items
         public void SetInvitationStatus(CorePermissionInvitationStatus? invitationStatus)
         {
             InvitationStatus = invitationStatus;
+            OnPropertyChanged(nameof(InvitationStatus));
+            OnPropertyChanged(nameof(InvitationStatusIcon));
         }
 
         public bool IsOpenable => true;
