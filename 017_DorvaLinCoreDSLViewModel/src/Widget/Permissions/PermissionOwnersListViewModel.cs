@@ -113,6 +113,16 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         {
             await base.ApplyContext(context);
 
+            if (_permissions != null)
+            {
+                _permissions.CollectionChanged -= OnPermissionsChanged;
+            }
+
+            if (_coreDataObject != null)
+            {
+                _coreDataObject.Changed -= CoreDataObjectOnChanged;
+            }
+
             // Without a data object in this context, the object from an earlier context is kept.
             if (context.TryGetPrimary<IContextItemWithDataObject>(out var itemWithDataObject))
             {
