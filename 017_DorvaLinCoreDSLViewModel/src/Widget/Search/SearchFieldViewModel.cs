@@ -51,9 +51,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search
         public IAsyncCommand ClearSearchCommand => new AsyncCommand(ClearSearchAsync);
 
         /// <summary>
-        /// Assumes a context item is attached; reading this before ApplyContext finds one fails.
+        /// Returns null while no context item is attached, e.g. before ApplyContext finds one.
         /// </summary>
-        public string SearchPlaceHolderText => _searchContextItem.GetSearchPlaceholder();
+        public string SearchPlaceHolderText => _searchContextItem?.GetSearchPlaceholder();
 
         public override async Task ApplyContext(IContext context)
         {
