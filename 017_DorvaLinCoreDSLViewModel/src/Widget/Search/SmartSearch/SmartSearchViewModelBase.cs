@@ -239,13 +239,18 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
             // stale results after the new one.
             CancelToken();
             _cancellationTokenSource = new CancellationTokenSource();
+            var cancellationToken = _cancellationTokenSource.Token;
             try
             {
                 await ExecuteWithProgressAsync(async () =>
                 {
-                    // The token source is read when the lambda runs, not when it is created, so a
-                    // newer search started meanwhile supplies its token here.
-                    var searchResult = await LoadPage(_cancellationTokenSource.Token);
+                    // The token is taken when this search starts, so a newer search or a clear
+                    // started meanwhile marks this result as stale.
+                    var searchResult = await LoadPage(cancellationToken);
+                    if (cancellationToken.IsCancellationRequested)
+                    {
+                        return;
+                    }
                     // The page counters are updated before the result is applied, so a scroll
                     // event raised while the list changes already sees the next index.
                     MaxPageCount = searchResult.NumPages;
