@@ -28,6 +28,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Badges
         {
             await base.ApplyContext(context);
 
+            if (Definition == null)
+            {
+                return;
+            }
+
             // The lambda reads OwnerForm on each evaluation rather than capturing its script
             // context now, and yields null while there is no owner form.
             _textEvaluator = ScriptEvaluatorFactory.CreateForScriptableProperty(() => OwnerForm?.ScriptContext, Definition.Label);
