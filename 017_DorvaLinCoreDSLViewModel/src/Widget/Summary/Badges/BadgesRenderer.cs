@@ -132,10 +132,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Badges
                 var badgeSize = badge.Size.Value;
                 // A badge wider than the whole width still starts a new line and overflows it,
                 // since it is never split.
-                if (currentLeft + badgeSize.Width > totalWidth)
+                if (currentLeft > 0d && currentLeft + badgeSize.Width > totalWidth)
                 {
-                    // This also runs when the first badge does not fit; the range is then empty
-                    // and nothing moves.
+                    // This runs only when the current line already holds a badge, so no empty
+                    // line is started.
                     RightAlignBadges(lineStartIndex, i - 1);
                     lineStartIndex = i;
                     currentTop = currentTop + Dimensions.RecordSummaryBadgeHeight + Dimensions.RecordSummaryBadgeSpacing;
