@@ -148,8 +148,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Headline
 					if (badgesChildSize.Height > 0.0)
 					{
 						// With no titles the badges sit at the top; otherwise they go one spacing
-						// under the titles, measured from titlesHeight, not titlesTop.
-						double badgesTop = titlesHeight > 0.0 ? titlesHeight + Dimensions.RecordSummaryHeadlineChildrenSpacing : titlesHeight;
+						// under the titles, measured from titlesTop plus titlesHeight.
+						double badgesTop = titlesHeight > 0.0 ? titlesTop + titlesHeight + Dimensions.RecordSummaryHeadlineChildrenSpacing : titlesHeight;
 						// Badges are right-aligned in both branches.
 						_badgesRect = new CrossRect(new CrossPoint(totalWidth - badgesChildSize.Width, badgesTop), badgesChildSize);
 						// Hidden badges still get a rect but never add to the headline height.
