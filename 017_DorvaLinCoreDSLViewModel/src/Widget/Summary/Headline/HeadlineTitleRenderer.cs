@@ -72,7 +72,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary.Headline
 
 			// An at-most spec reports the text's own width; an exact spec reports the full given
 			// width.
-			return new CrossSize(sizeSpec.WidthSpec.IsAtMost ? size.Width : sizeSpec.WidthSpec.Dimension, size.Height);
+			return new CrossSize(sizeSpec.WidthSpec.Unspecified || sizeSpec.WidthSpec.IsAtMost ? size.Width : sizeSpec.WidthSpec.Dimension, size.Height);
 		}
 
 		public override void Draw(ICrossCanvas canvas)
