@@ -44,7 +44,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
 
         /// <summary>
         /// Visibility is re-evaluated after a title or subtitle changes and after ApplyContext.
-        /// Badge visibility changes only raise Badges, which does not re-evaluate the token.
+        /// Badge visibility changes raise Badges and also re-evaluate the token.
         /// </summary>
         private bool IsVisible()
         {
@@ -82,7 +82,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
         private async Task SetupTitlesAsync(IContext context)
         {
             // Fields are recreated on every ApplyContext. Earlier field view models and listeners
-            // are not unloaded here.
+            // are unloaded first.
+            UnloadTitles();
             _titleFieldViewModel = await CreateHeadlineFieldAsync(context, Definition.Title);
             (_titleProvider, _titleFieldListener) = AttachToField(_titleFieldViewModel, () =>
             {
@@ -194,13 +195,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
 
         private async Task SetupBadgesAsync(IContext context)
         {
+            UnloadBadges();
+
             if (_children == null)
             {
                 return;
             }
 
-            // Non-badge children are ignored. Every call adds the badges again and subscribes
-            // again, so repeated ApplyContext calls duplicate entries and handlers.
+            // Non-badge children are ignored. Earlier badges are unsubscribed and cleared first,
+            // so repeated ApplyContext calls do not duplicate entries and handlers.
             var badges = _children.OfType<IBadgeViewModel>();
             foreach (var badgeViewModel in badges)
             {
@@ -222,6 +225,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
         private void OnBadgeVisibilityChanged(object sender, VisibilityChangedArgs eventArgs)
         {
             UpdateBadges();
+            _visibilityConditionToken?.Reevaluate();
         }
 
         private void OnBadgeChanged(object sender, EventArgs eventArgs)
