@@ -92,14 +92,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Survey
 		{
 			DataObjectContextItem dataObjectContextItem;
 			// With no context item name the primary context item is used; otherwise the lookup
-			// goes by the attribute name.
+			// goes by the context item name.
 			if (string.IsNullOrEmpty(Definition.Ref?.ContextItemName))
 			{
 				context.TryGetPrimary(out dataObjectContextItem);
 			}
 			else
 			{
-				context.TryGet(Definition.Ref.Name, out dataObjectContextItem);
+				context.TryGet(Definition.Ref.ContextItemName, out dataObjectContextItem);
 			}
 
 			_dataObject = dataObjectContextItem?.DataObject;
