@@ -114,6 +114,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
             // are built later by UpdateDisplayMode, once a width has been reported.
             ContextItemPageSize = 50;
             Columns = new TableColumns(Array.Empty<ITableColumn>());
+            _columnsInitialized = false;
 
             await ContextItem.InitializeColumnsAsync();
             await ContextItem.LoadAsync();
