@@ -69,18 +69,23 @@ namespace DorvaLin.Core.Framework.Common.Imaging
                     }
                 }
 
-                // If the load throws, the task stays in the loading table and later callers
-                // receive the same faulted task.
-                var newCacheEntry = await loadingTask;
-                if (removeLoadingTask)
+                // The starting caller removes the task even if the load throws, so a later
+                // call starts a new load.
+                try
                 {
-                    lock (_loadingTasksLock)
+                    var newCacheEntry = await loadingTask;
+                    return newCacheEntry;
+                }
+                finally
+                {
+                    if (removeLoadingTask)
                     {
-                        _loadingTasks.Remove(image);
+                        lock (_loadingTasksLock)
+                        {
+                            _loadingTasks.Remove(image);
+                        }
                     }
                 }
-
-                return newCacheEntry;
             }
 
             private async Task<BitmapCacheEntry> CreateAsync(ICrossImage image)
@@ -151,9 +156,11 @@ namespace DorvaLin.Core.Framework.Common.Imaging
             private readonly ICrossImage _image;
             private Action<ICrossImage, TBitmap> _removeAction;
             private int _refCount;
+            private readonly object _referenceLock = new object();
+            private volatile bool _disposed;
 
             public TBitmap Bitmap { get; private set; }
-            public bool Valid => Bitmap != null;
+            public bool Valid => Bitmap != null && !_disposed;
 
             public BitmapCacheEntry(ICrossImage image, TBitmap bitmap, Action<ICrossImage, TBitmap> removeAction)
             {
@@ -165,28 +172,46 @@ namespace DorvaLin.Core.Framework.Common.Imaging
             public void AddReference()
             {
                 // After disposal, reference calls are ignored rather than reviving the count.
-                if (Bitmap == null)
-                    return;
+                lock (_referenceLock)
+                {
+                    if (_disposed || Bitmap == null)
+                        return;
 
-                Interlocked.Increment(ref _refCount);
+                    _refCount++;
+                }
             }
 
             public void ReleaseReference()
             {
-                if (Bitmap == null)
-                    return;
-
-                if (Interlocked.Decrement(ref _refCount) <= 0)
+                lock (_referenceLock)
                 {
-                    Dispose();
+                    if (_disposed || Bitmap == null)
+                        return;
+
+                    if (--_refCount > 0)
+                        return;
+
+                    _disposed = true;
                 }
+
+                RemoveBitmap();
             }
 
             public void Dispose()
             {
-                if (Bitmap == null)
-                    return;
+                lock (_referenceLock)
+                {
+                    if (_disposed || Bitmap == null)
+                        return;
 
+                    _disposed = true;
+                }
+
+                RemoveBitmap();
+            }
+
+            private void RemoveBitmap()
+            {
                 _refCount = 0;
                 _removeAction?.Invoke(_image, Bitmap);
                 _removeAction = null;
@@ -235,7 +260,8 @@ namespace DorvaLin.Core.Framework.Common.Imaging
                 // Result rethrows on a faulted load, so the callback is then skipped.
                 var bitmapEntry = bitmapTask.Result;
                 var newBitmap = ProcessBitmapEntry(bitmapEntry);
-                asyncLoadedCallback?.Invoke(newBitmap);
+                if (_cacheController != null)
+                    asyncLoadedCallback?.Invoke(newBitmap);
             });
 
             return false;
@@ -248,6 +274,9 @@ namespace DorvaLin.Core.Framework.Common.Imaging
 
             lock (_referencedEntriesLock)
             {
+                if (_cacheController == null)
+                    return null;
+
                 if (_referencedEntries == null)
                 {
                     _referencedEntries = new HashSet<BitmapCacheEntry>();
@@ -261,7 +290,7 @@ namespace DorvaLin.Core.Framework.Common.Imaging
                     _referencedEntries.Add(bitmapEntry);
                 }
 
-                return bitmapEntry.Bitmap;
+                return bitmapEntry.Valid ? bitmapEntry.Bitmap : null;
             }
         }
 
@@ -271,6 +300,7 @@ namespace DorvaLin.Core.Framework.Common.Imaging
             {
                 lock (_referencedEntriesLock)
                 {
+                    _cacheController = null;
                     if (_referencedEntries != null)
                     {
                         foreach (var referencedEntry in _referencedEntries)
