@@ -85,6 +85,8 @@ namespace DorvaLin.Core.Framework.Common.Pluggable.Caching
     {
         internal IDictionary<object, TypeCacheEntry<TAttributeType>> Cache;
 
+        private readonly object cacheLock = new object();
+
         public TypeCache(Assembly assembly) : base(assembly)
         {
         }
@@ -105,11 +107,14 @@ namespace DorvaLin.Core.Framework.Common.Pluggable.Caching
 
         public TypeCacheEntry<TAttributeType> GetCacheEntry(TKeyType key)
         {
-            // The first lookup triggers the assembly scan. This check has no lock, so concurrent
-            // first calls may each scan.
-            if (Cache == null)
+            // The first lookup triggers the assembly scan. The check and scan run under a lock, so
+            // concurrent first calls wait for one complete scan.
+            lock (cacheLock)
             {
-                ReadTypes();
+                if (Cache == null)
+                {
+                    ReadTypes();
+                }
             }
 
             TypeCacheEntry<TAttributeType> cacheEntry;
@@ -140,9 +145,12 @@ namespace DorvaLin.Core.Framework.Common.Pluggable.Caching
 
         public virtual bool ContainsCachedEntry(TKeyType key)
         {
-            if (Cache == null)
+            lock (cacheLock)
             {
-                ReadTypes();
+                if (Cache == null)
+                {
+                    ReadTypes();
+                }
             }
 
             return Cache.ContainsKey(key);
@@ -157,6 +165,8 @@ namespace DorvaLin.Core.Framework.Common.Pluggable.Caching
         where TAttributeType : TypeCacheAttribute
     {
         internal IDictionary<object, List<TypeCacheEntry<TAttributeType>>> Cache;
+
+        private readonly object cacheLock = new object();
 
         public MultipleTypeCache(Assembly assembly) : base(assembly)
         {
@@ -185,9 +195,14 @@ namespace DorvaLin.Core.Framework.Common.Pluggable.Caching
 
         public virtual TypeCacheEntry<TAttributeType> GetCacheEntry(TKeyType key, Predicate<TAttributeType> condition)
         {
-            if (Cache == null)
+            // The check and scan run under a lock, so concurrent first calls wait for one complete
+            // scan.
+            lock (cacheLock)
             {
-                ReadTypes();
+                if (Cache == null)
+                {
+                    ReadTypes();
+                }
             }
 
             List<TypeCacheEntry<TAttributeType>> cacheEntries;
