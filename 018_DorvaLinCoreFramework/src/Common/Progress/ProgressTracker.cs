@@ -61,12 +61,21 @@ namespace DorvaLin.Core.Framework.Common.Progress
 
         private void UpdateProgress()
         {
-            // Reads the count and the sub-trackers outside the lock, so concurrent Start/Finish
-            // calls can raise events out of order.
-            var hasProgress = _progressCount > 0 || _subTrackers.Any(subTracker => subTracker.HasProgress);
-            if (HasProgress != hasProgress)
+            // The state is computed and stored under the lock; the event is raised outside it,
+            // so concurrent Start/Finish calls can raise events out of order.
+            bool changed;
+            lock (_lockObject)
             {
-                HasProgress = hasProgress;
+                var hasProgress = _progressCount > 0 || _subTrackers.Any(subTracker => subTracker.HasProgress);
+                changed = HasProgress != hasProgress;
+                if (changed)
+                {
+                    HasProgress = hasProgress;
+                }
+            }
+
+            if (changed)
+            {
                 OnProgressChanged();
             }
         }
