@@ -42,7 +42,7 @@ namespace DorvaLin.Core.Framework.Common.Text.RangeEditing
             if (_editor == null || string.IsNullOrEmpty(text))
                 return;
 
-            var originalText = _editor.Text;
+            var originalText = _editor.Text ?? string.Empty;
             // Clamps the position into the text; e.g. position 50 on a 10-char text inserts at 10.
             var insertPosition = Math.Max(0, Math.Min(position, originalText.Length));
 
@@ -239,7 +239,7 @@ namespace DorvaLin.Core.Framework.Common.Text.RangeEditing
                 return false;
 
             var lengthIncrease = newText.Length - previousText.Length;
-            if (lengthIncrease <= 0)
+            if (lengthIncrease <= 0 || lengthIncrease > position)
                 return false;
 
             for (var previousIndex = 0; previousIndex < previousText.Length; previousIndex++)
