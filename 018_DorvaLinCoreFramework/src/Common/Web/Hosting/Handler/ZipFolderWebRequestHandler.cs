@@ -193,6 +193,7 @@ namespace DorvaLin.Core.Framework.Common.Web.Hosting.Handler
             {
                 return null;
             }
+            var zipArchiveProviderPool = _zipArchiveProviderPool;
             var zipArchiveProvider = await GetZipArchiveProviderAsync();
             try
             {
@@ -212,7 +213,17 @@ namespace DorvaLin.Core.Framework.Common.Web.Hosting.Handler
 
                 // The provider stays lent until the response content is disposed, since the
                 // entry's stream reads from this provider's archive.
-                return new ZipArchiveWebResponseContent(entry, () => PutZipArchiveProvider(zipArchiveProvider));
+                return new ZipArchiveWebResponseContent(entry, () =>
+                {
+                    if (_zipArchiveProviderPool == zipArchiveProviderPool)
+                    {
+                        PutZipArchiveProvider(zipArchiveProvider);
+                    }
+                    else
+                    {
+                        zipArchiveProvider.Dispose();
+                    }
+                });
             }
             catch
             {
