@@ -74,16 +74,22 @@ namespace DorvaLin.Tests
         private sealed class RequestStream : IWebRequestStream
         {
             private readonly byte[] _bytes;
+            private readonly int _packetSize;
             private int _position;
 
-            public RequestStream(string text)
+            /// <summary>
+            /// A read returns at most packetSize bytes, as a socket does when the request comes in
+            /// several packets.
+            /// </summary>
+            public RequestStream(string text, int packetSize = int.MaxValue)
             {
                 _bytes = Encoding.ASCII.GetBytes(text);
+                _packetSize = packetSize;
             }
 
             public Task<int> ReadAsync(byte[] buffer, int offset, int count, CancellationToken cancellationToken)
             {
-                var read = Math.Min(count, _bytes.Length - _position);
+                var read = Math.Min(Math.Min(count, _packetSize), _bytes.Length - _position);
                 Array.Copy(_bytes, _position, buffer, offset, read);
                 _position += read;
                 return Task.FromResult(read);
@@ -130,13 +136,13 @@ namespace DorvaLin.Tests
             return (server, listener);
         }
 
-        private static async Task<string> SendAsync(Listener listener, string path, string authorization)
+        private static async Task<string> SendAsync(Listener listener, string path, string authorization, int packetSize = int.MaxValue)
         {
             var request = $"GET {path} HTTP/1.1\r\nHost: localhost\r\n"
                           + (authorization != null ? $"Authorization: {authorization}\r\n" : string.Empty)
                           + "\r\n";
             var response = new ResponseStream();
-            await listener.HandleClient(new RequestStream(request), response);
+            await listener.HandleClient(new RequestStream(request, packetSize), response);
             return response.Lines.First();
         }
 
@@ -150,6 +156,21 @@ namespace DorvaLin.Tests
             var sessionPath = session.ComposeAbsoluteUri(WebPath.FromRelativePath("app/index.html")).AbsolutePath;
 
             var statusLine = await SendAsync(listener, sessionPath, Credentials.AuthorizationValue);
+
+            Assert.Equal("HTTP/1.1 200 OK", statusLine);
+            Assert.Equal(new[] { "index.html" }, handler.HandledPaths.Select(p => p.Trim('/')).ToArray());
+        }
+
+        [Fact]
+        public async Task RequestArrivingInSmallPacketsReachesItsHandler()
+        {
+            var (server, listener) = await StartServerAsync();
+            var session = server.Router.SessionsRouter.CreateSessionRouter();
+            var handler = new RecordingHandler();
+            session.RegisterHandler("GET", WebPath.FromRelativePath("app"), handler, WebDynamicRouteType.ExactAndSubPaths);
+            var sessionPath = session.ComposeAbsoluteUri(WebPath.FromRelativePath("app/index.html")).AbsolutePath;
+
+            var statusLine = await SendAsync(listener, sessionPath, Credentials.AuthorizationValue, packetSize: 10);
 
             Assert.Equal("HTTP/1.1 200 OK", statusLine);
             Assert.Equal(new[] { "index.html" }, handler.HandledPaths.Select(p => p.Trim('/')).ToArray());

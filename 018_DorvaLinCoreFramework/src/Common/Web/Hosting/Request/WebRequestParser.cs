@@ -77,11 +77,18 @@ namespace DorvaLin.Core.Framework.Common.Web.Hosting.Request
                     throw new WebRequestParsingException("Client unexpectedly closed the connection.");
                 }
 
-                // A short read is tolerated only after the start line of a GET, HEAD or DELETE,
-                // when the parser asks for 1024 bytes and the client may send fewer.
-                if (read < currentBytesToRead && state != WebRequestParserState.HeadersComplete)
+                // A short read is accepted as is only after the start line of a GET, HEAD or DELETE,
+                // when the parser asks for 1024 bytes and the client may send fewer; otherwise the
+                // rest is read again until the requested count has arrived.
+                while (read < currentBytesToRead && state != WebRequestParserState.HeadersComplete)
                 {
-                    throw new WebRequestParsingException("Unexpected end of request.", System.Net.HttpStatusCode.BadRequest);
+                    var more = await ReadBytesAsync(stream, buffer, bufferOffset + read, currentBytesToRead - read, cancellationToken);
+                    if (more == 0)
+                    {
+                        throw new WebRequestParsingException("Unexpected end of request.", System.Net.HttpStatusCode.BadRequest);
+                    }
+
+                    read += more;
                 }
 
                 var max = bufferOffset + read;
