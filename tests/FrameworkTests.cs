@@ -177,6 +177,15 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void RelativePathKeepsAPlusInItsSegmentAndASlashInItsQuery()
+        {
+            var path = WebPath.FromRelativePath("app/a+b.html?next=x/y");
+
+            Assert.Equal(new[] { "app", "a+b.html" }, path.ToArray());
+            Assert.Equal("next=x/y", path.Query);
+        }
+
+        [Fact]
         public async Task RequestsWithoutCredentialsOrToUnknownTargetsAreRefused()
         {
             var (server, listener) = await StartServerAsync();

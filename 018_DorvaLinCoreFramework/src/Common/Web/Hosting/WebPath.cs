@@ -55,12 +55,13 @@ namespace DorvaLin.Core.Framework.Common.Web.Hosting
         {
             // Empty entries are dropped, so "a//b/" and "/a/b" both give the segments "a" and "b",
             // and a leading or trailing slash makes no difference.
-            var pathSegments = relativePath.Split(new[] {'/'},
+            int queryStart = relativePath.IndexOf('?');
+            string query = queryStart >= 0 ? relativePath.Substring(queryStart + 1) : null;
+            var pathSegments = (queryStart >= 0 ? relativePath.Substring(0, queryStart) : relativePath).Split(new[] {'/'},
                 StringSplitOptions.RemoveEmptyEntries).ToArray();
-            string query = null;
 
-            // Only the last segment is searched for '?', so the query is taken after splitting on
-            // '/'; a '/' inside the query would have already split it into separate segments.
+            // The query is taken before splitting on '/', so a '/' inside the query stays in it;
+            // the last segment is still searched for '?'.
             if (pathSegments.Length > 0)
             {
                 string lastPathSegment = pathSegments[pathSegments.Length - 1];
@@ -82,7 +83,7 @@ namespace DorvaLin.Core.Framework.Common.Web.Hosting
             // Decoding happens after splitting, so an encoded slash ("%2F") stays inside a single
             // segment instead of creating a new one.
             for (var index = 0; index < pathSegments.Length; index++)
-                pathSegments[index] = WebUtility.UrlDecode(pathSegments[index]);
+                pathSegments[index] = Uri.UnescapeDataString(pathSegments[index]);
 
             return new WebPath(pathSegments, 0, query);
         }
