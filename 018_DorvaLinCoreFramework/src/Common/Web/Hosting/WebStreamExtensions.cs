@@ -22,14 +22,14 @@ namespace DorvaLin.Core.Framework.Common.Web.Hosting
             int bytesRead;
             var totalBytesWritten = 0;
 
-            while ((bytesRead = await requestStream.ReadAsync(bytes, 0, bytes.Length, cancellationToken)) > 0)
+            while ((bytesRead = await requestStream.ReadAsync(bytes, 0, (int)Math.Min(bytes.Length, length - totalBytesWritten), cancellationToken)) > 0)
             {
                 await targetStream.WriteAsync(bytes, 0, bytesRead, cancellationToken);
 
                 totalBytesWritten += bytesRead;
 
                 // Copying stops once the given length is reached. It can stop earlier if the
-                // stream ends, and the last read may go past the length by up to one buffer.
+                // stream ends, and no read goes past the length.
                 if (totalBytesWritten >= length)
                     break;
             }
