@@ -207,7 +207,8 @@ namespace DorvaLin.Core.Framework.Common.Web.Interop.Bridge
             {
                 // A result JObject cannot represent throws here, and the exception is logged and
                 // rethrown.
-                var root = new JObject(new JProperty("result", result));
+                var root = new JObject(new JProperty("result",
+                    result == null ? JValue.CreateNull() : JToken.FromObject(result)));
                 return root.ToString(Formatting.None);
             }
             catch (Exception exc)
