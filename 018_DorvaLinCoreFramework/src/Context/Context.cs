@@ -269,7 +269,7 @@ namespace DorvaLin.Core.Framework.Context
             // entry with no item, an unknown name or a cycle never resolves. Example: A has no
             // dependencies, B needs A, C needs B, D needs E and E needs D; the stages are [A],
             // [B], [C], and D and E end up in the warning.
-            var assignedContextItemNames = new HashSet<string>();
+            var assignedContextItemNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
             while (remainingContextEntries.Any())
             {
