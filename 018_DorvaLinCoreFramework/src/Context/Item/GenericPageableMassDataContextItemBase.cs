@@ -81,6 +81,11 @@ namespace DorvaLin.Core.Framework.Context.Item
 
 				await LoadAsync();
 			}
+			catch
+			{
+				CurrentPageIndex--;
+				throw;
+			}
 			finally
 			{
 				// Runs even when the load throws, so the in-progress flag never stays set and
