@@ -155,7 +155,7 @@ namespace DorvaLin.Core.Framework.Data.Aggregation
             {
                 // Partition the possible values into present and absent matches.
                 // Note that maybe null possible value exists in any of the two groups.
-                _groupFieldDefinition.PossibleValues.Bucketize(possibleValue => groupStringValue.IndexOf(possibleValue.GetDatabaseValue<string>(), System.StringComparison.OrdinalIgnoreCase) >= 0, out IEnumerable<IPossibleValue> presentValues, out IEnumerable<IPossibleValue> absentValues);
+                _groupFieldDefinition.PossibleValues.Bucketize(possibleValue => possibleValue.GetDatabaseValue<string>() is string databaseValue && groupStringValue.IndexOf(databaseValue, System.StringComparison.OrdinalIgnoreCase) >= 0, out IEnumerable<IPossibleValue> presentValues, out IEnumerable<IPossibleValue> absentValues);
 
                 // Example: possible values g1, g2 and g3 with group "g1,g3" give positive nodes
                 // for g1 and g3 and a negated node for g2, AND-ed so that records carry exactly
