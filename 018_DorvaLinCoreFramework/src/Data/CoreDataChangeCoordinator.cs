@@ -233,7 +233,7 @@ namespace DorvaLin.Core.Framework.Data
                 // Fire the CoreDataObject's FieldValuesChanged event once before the batch. Fire it once and only once.
                 if (!fieldValuesChangedFired)
                 {
-                    coreDataObject.FieldValueChangeEventOwner.RaiseChangeEvent(batchedEventArgs);
+                    RaiseChangeEvent(coreDataObject.FieldValueChangeEventOwner, batchedEventArgs);
                     fieldValuesChangedFired = true;
                 }
 
