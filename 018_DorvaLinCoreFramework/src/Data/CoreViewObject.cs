@@ -33,10 +33,10 @@ namespace DorvaLin.Core.Framework.Data
         public IObjectTypeDefinition ObjectTypeDefinition { get; }
 
         /// <inheritdoc cref="ICoreObject.ObjectType" />
-        public ObjectType ObjectType => ObjectTypeDefinition.ObjectType;
+        public ObjectType ObjectType => ObjectTypeDefinition?.ObjectType;
 
         /// <inheritdoc cref="ICoreObject.ObjectTypeName" />
-        public ObjectTypeName ObjectTypeName => ObjectType.Name;
+        public ObjectTypeName ObjectTypeName => ObjectType?.Name;
 
         /// <inheritdoc cref="ICoreViewObject.IsPartial" />
         public bool IsPartial => !_wrappedViewObject
