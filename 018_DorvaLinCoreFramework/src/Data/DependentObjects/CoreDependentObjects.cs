@@ -118,12 +118,12 @@ namespace DorvaLin.Core.Framework.Data.DependentObjects
             }
             catch (Exception ex)
             {
-                // Load failures are logged and swallowed. The caller then sees an empty, loaded
-                // collection rather than an exception, so later edits are still allowed.
+                // Load failures are logged and rethrown. The collection is then not marked loaded,
+                // so later edits are refused until a load succeeds.
                 Logger.Error($"Failed loading dependent data objects of type {ObjectType.Name} for " +
                              $"{Parent.ObjectTypeName} - {Parent.GGUID}",
                              ex);
-                return Enumerable.Empty<IDataObject>();
+                throw;
             }
         }
 
