@@ -102,7 +102,8 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
                     // A different running task means a newer computation started after a
                     // dependency change, so this result is outdated.
                     bool hasValueChangedWhileRunning = _runningTask != continuedTask;
-                    _runningTask = null;
+                    if (!hasValueChangedWhileRunning)
+                        _runningTask = null;
 
                     if (continuedTask.IsFaulted)
                     {
