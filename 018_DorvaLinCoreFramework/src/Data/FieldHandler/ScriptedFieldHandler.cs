@@ -95,10 +95,10 @@ namespace DorvaLin.Core.Framework.Data.FieldHandler
                 return GetWrappedFieldValue<T>(field);
             }
 
-            // Store first, then mark the cache. A later read then returns the stored value, which
-            // matches the calculated one when the write-back ran.
+            // Store first, then mark the cache only when the write-back ran, so a later read
+            // returns the stored value, which matches the calculated one.
             SetWrappedFieldValueIfNeeded(field, calculatedValue);
-            _useCachedValue = true;
+            _useCachedValue = (int) GetWrappedFieldRight(field) > (int) FieldRight.Full;
             return calculatedValue;
         }
 
