@@ -163,7 +163,7 @@ namespace DorvaLin.Core.Framework.Data.Formatting.Duration
         {
             // The session settings or activities may be absent. In that case the ITD fallback of 8
             // hours is used.
-            var activities = _session.Settings.Activities;
+            var activities = _session.Settings?.Activities;
             var useItdWorkingHours = activities?.ZaldetorPersonDaysUseItdWorkingHours ?? false;
             // ZALDETOR "no seconds" person days span a full 24 hours unless the setting tells them to
             // use ITD working hours.
