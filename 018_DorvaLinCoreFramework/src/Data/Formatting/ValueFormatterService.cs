@@ -316,11 +316,9 @@ namespace DorvaLin.Core.Framework.Data.Formatting
 
         private bool NeedsFormattingAsFileSize(IFieldDefinition fieldDefinition, ValueFormatOptions options, ICoreDataObject coreDataObject, ObjectType objectType)
         {
-            // A unit suffix resolved for the field also enables file-size formatting, even without
-            // the HumanReadableFileSizes option.
-            string unitName = CreateUnitSuffix(null, fieldDefinition, options);
-
-            if (!options.HasFlag(ValueFormatOptions.HumanReadableFileSizes) && string.IsNullOrEmpty(unitName))
+            // File-size formatting is enabled only by the HumanReadableFileSizes option, not by a
+            // unit suffix resolved for the field.
+            if (!options.HasFlag(ValueFormatOptions.HumanReadableFileSizes))
                 return false;
 
             var objectTypeName = coreDataObject?.ObjectTypeName ?? objectType?.Name;
