@@ -363,5 +363,33 @@ namespace DorvaLin.Tests
             record["NAME"].SetValue("Ada");
             Assert.Empty(await record.ValidateAsync(DorvaLin.Core.Framework.Data.Validation.CoreDataValidationType.Metadata));
         }
+
+        // A record's array field (such as the tags) as its handlers see it.
+        private sealed class ArrayField : IFieldHandlerField
+        {
+            public FieldName Name => "TAGS";
+            public IFieldDefinition Definition { get; set; }
+            public IFieldHandler Handler { get; set; }
+            public IDependentFields DependentFields => null;
+            public bool Editing => true;
+            IDataObject IFieldHandlerField.DataObject => null;
+            IObjectTypeDefinition IFieldHandlerField.ObjectTypeDefinition => null;
+            IFieldHandler IFieldHandlerField.Handler => Handler;
+            void IFieldHandlerField.TriggerValueChangedWithoutOldValue() { }
+            void IFieldHandlerField.TriggerValueChangedWithOldValue(object oldObjectValue) { }
+            System.IDisposable IFieldHandlerField.WithNoValueChange() => null;
+        }
+
+        [Fact]
+        public void ArrayFieldSuchAsTagsIsReadThroughAnArrayView()
+        {
+            var (definition, definitionFake) = DslViewModelAddressDuplicateCheckTests.Fake<IFieldDefinition>.Create();
+            definitionFake.Answers["get_IsArray"] = _ => true;
+            var field = new ArrayField { Definition = definition };
+            var complexValues = new DorvaLin.Core.Framework.Data.Handler.ComplexValue.CoreComplexValueHandler(null, null, null, null, null);
+
+            Assert.True(complexValues.TryCreateComplexValue<DorvaLin.Core.Framework.Data.ValueType.IArrayValue<string>>(field, out var tags));
+            Assert.IsAssignableFrom<DorvaLin.Core.Framework.Data.ValueType.IArrayValue<string>>(tags);
+        }
     }
 }

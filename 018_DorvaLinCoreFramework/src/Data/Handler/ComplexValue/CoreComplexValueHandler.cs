@@ -52,11 +52,11 @@ namespace DorvaLin.Core.Framework.Data.Handler.ComplexValue
         /// </summary>
         public bool TryCreateComplexValue<TComplexValue>(IFieldHandlerField field, out IComplexValue complexValue)
         {
-            // Taken only when TComplexValue cannot be assigned to IArrayValue, so a request for an
-            // array view itself falls through the later checks and returns false.
+            // Taken only when TComplexValue is assignable to IArrayValue, so other view requests
+            // on an array field go on to the later checks.
             if (field.Definition?.IsArray == true && TypeAssignabilityChecker
                     .GetTypeAssignability(typeof (IArrayValue), typeof (TComplexValue))
-                    == TypeAssignability.NotAssignable)
+                    != TypeAssignability.NotAssignable)
             {
                 complexValue = CreateArrayValue<TComplexValue>(field);
                 return true;
