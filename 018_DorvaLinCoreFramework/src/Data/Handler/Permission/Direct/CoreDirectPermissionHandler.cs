@@ -458,8 +458,12 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.Direct
 					// role; batching makes this a single change notification.
 					BatchChange(() =>
 					{
-						Remove(currentUserEntry);
 						Set(currentUserEntry.Owner, currentUserEntry.Level);
+
+						if (EntryList.Any(entry => entry.Owner.Equals(currentUserEntry.Owner) && entry.Role.Equals(_corePermissionRoleRepository.Empty)))
+						{
+							Remove(currentUserEntry);
+						}
 					});
 					break;
 				case CorePermissionInvitationResponse.Decline:
@@ -540,9 +544,10 @@ namespace DorvaLin.Core.Framework.Data.Handler.Permission.Direct
 		{
 			// create a temp copy
 			var oldEntryList = new List<ICoreDirectPermissionEntry>(EntryList);
+			var newEntryList = newEntries.ToList();
 
 			EntryList.Clear();
-			EntryList.AddRange(newEntries);
+			EntryList.AddRange(newEntryList);
 
 			_permissionsChangeListener?.ExecuteSuppressed(() =>
 				_wrappedPermissions.Replace(EntryList.Select(entry => entry.BackendEntry)));
