@@ -167,8 +167,12 @@ namespace DorvaLin.Core.Framework.Data.Handler.TypeStatus
             {
                 return;
             }
-            // Unlike GetValue, this does not guard against a null suggested value.
+            // Like GetValue, this treats a null suggested value as empty and then does nothing.
             var suggestedValue = coreField.GetValue<SuggestedValue>();
+            if (suggestedValue == null)
+            {
+                return;
+            }
 
             if (string.IsNullOrEmpty(value))
             {
