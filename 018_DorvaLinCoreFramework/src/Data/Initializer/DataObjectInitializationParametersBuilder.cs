@@ -68,11 +68,16 @@ namespace DorvaLin.Core.Framework.Data.Initializer
                 this._parents = new DataObjectInitialParents(baseInitializationParameters.Parents);
             }
 
-            // Custom parameters are keyed by their runtime type, whereas SetCustomParameter keys
-            // by the generic type argument, so a copied entry may only be found under its concrete
-            // type.
+            // Parameters built here keep their original keys. For other implementations, custom
+            // parameters are keyed by their runtime type, whereas SetCustomParameter keys by the
+            // generic type argument, so a copied entry may only be found under its concrete type.
+            var builtParameters = baseInitializationParameters as DataObjectInitializationParameters;
             var customParameters = baseInitializationParameters.CustomParameters.ToArray();
-            if (customParameters.Any())
+            if (builtParameters != null && builtParameters.CustomParameterEntries != null)
+            {
+                this._customParameters = new Dictionary<Type, object>(builtParameters.CustomParameterEntries);
+            }
+            else if (customParameters.Any())
             {
                 // Null entries are dropped because they have no type to key on.
                 this._customParameters = customParameters.Where(parameter => parameter != null)
@@ -245,6 +250,8 @@ namespace DorvaLin.Core.Framework.Data.Initializer
             public IStreamProvider StreamProvider { get; internal set; }
 
             public IEnumerable<object> CustomParameters => this._customParameters?.Values ?? Enumerable.Empty<object>();
+
+            internal IDictionary<Type, object> CustomParameterEntries => this._customParameters;
 
             public DataObjectInitializationParameters(IDictionary<Type, object> customParameters)
             {
