@@ -59,7 +59,24 @@ namespace DorvaLin.Core.Framework.Data.Text.Content.Formats
             /// </summary>
             public async Task SaveAsync()
             {
-                await Task.WhenAll(_tasks);
+                while (true)
+                {
+                    Task[] pending;
+                    lock (_tasks)
+                    {
+                        pending = _tasks.ToArray();
+                    }
+
+                    await Task.WhenAll(pending);
+
+                    lock (_tasks)
+                    {
+                        if (_tasks.Count == pending.Length)
+                        {
+                            return;
+                        }
+                    }
+                }
             }
 
             protected override void VisitMultipartAlternative(MultipartAlternative alternative)
@@ -85,9 +102,9 @@ namespace DorvaLin.Core.Framework.Data.Text.Content.Formats
 
                 // Only the first text/plain and the first text/html part are used; any later part
                 // with the same type is ignored. Types other than these two are never stored.
-                if (mimeType.Equals("text/plain") && _plainBody == null)
+                if (mimeType.Equals("text/plain", StringComparison.OrdinalIgnoreCase) && _plainBody == null)
                 {
-                    _plainBody = CreateBody(PLAINBODY_FILENAME, new ContentType(mimeType, part.ContentType.Charset));
+                    _plainBody = CreateBody(PLAINBODY_FILENAME, new ContentType("text/plain", part.ContentType.Charset));
                     // Plain text counts as non-empty only when its encoded stream has at least one
                     // byte.
                     if (part.Content != null && part.Content.Stream.Length > 0)
@@ -95,12 +112,18 @@ namespace DorvaLin.Core.Framework.Data.Text.Content.Formats
                         _content.MarkNonEmptyContent();
                     }
 
-                    _tasks.Add(WritePartAsync(part, _plainBody.File));
+                    lock (_tasks)
+                    {
+                        _tasks.Add(WritePartAsync(part, _plainBody.File));
+                    }
                 }
-                else if (mimeType.Equals("text/html") && _htmlBody == null)
+                else if (mimeType.Equals("text/html", StringComparison.OrdinalIgnoreCase) && _htmlBody == null)
                 {
-                    _htmlBody = CreateBody(HTMLBODY_FILENAME, new ContentType(mimeType, part.ContentType.Charset));
-                    _tasks.Add(VisitHtmlBodyAsync(part));
+                    _htmlBody = CreateBody(HTMLBODY_FILENAME, new ContentType("text/html", part.ContentType.Charset));
+                    lock (_tasks)
+                    {
+                        _tasks.Add(VisitHtmlBodyAsync(part));
+                    }
                 }
             }
 
@@ -224,7 +247,10 @@ namespace DorvaLin.Core.Framework.Data.Text.Content.Formats
                 var resource = CreateResource(contentId, filename, resourcePart.FileName,
                     new ContentType(resourcePart.ContentType.MimeType, resourcePart.ContentType.Charset)
                 );
-                _tasks.Add(WritePartAsync(resourcePart, resource.File));
+                lock (_tasks)
+                {
+                    _tasks.Add(WritePartAsync(resourcePart, resource.File));
+                }
 
                 _contentIdsToFilenames[contentId] = filename;
                 return filename;
@@ -397,7 +423,8 @@ namespace DorvaLin.Core.Framework.Data.Text.Content.Formats
 
             var encoding = htmlBody.File.ContentType.GetEncoding();
             using (var textReader = new StreamReader(await htmlBody.File.ReadStreamAsync(), encoding, false))
-            using (var textWriter = new StreamWriter(await targetHtmlFile.GetWritableStreamAsync()))
+            using (var textWriter = new StreamWriter(await targetHtmlFile.GetWritableStreamAsync(),
+                encoding is UTF8Encoding ? new UTF8Encoding(false) : encoding))
             {
                 var transformer = new ResourceIdReplacingHtmlConverter(encoding, resources, referencedResourceIds);
                 transformer.Convert(textReader, textWriter);
@@ -430,7 +457,7 @@ namespace DorvaLin.Core.Framework.Data.Text.Content.Formats
                     {
                         // Only bare local file names are rewritten. A value holding "/" or ":" is
                         // treated as a path, URL or existing cid reference and kept as it is.
-                        if (attribute.Id == HtmlAttributeId.Src && !attribute.Value.Contains("/") && !attribute.Value.Contains(":"))
+                        if (attribute.Id == HtmlAttributeId.Src && attribute.Value != null && !attribute.Value.Contains("/") && !attribute.Value.Contains(":"))
                         {
                             htmlWriter.WriteAttributeName(attribute.Name);
 
