@@ -66,9 +66,12 @@ namespace DorvaLin.Core.Framework.Data
             {
                 _singleValueEvents.Remove(coreField.FieldName);
 
-                // Only the last change seen while in single-change mode is kept, and it may still
-                // be null if none occurred.
-                ScheduleValueChange(coreField, eventArgs);
+                // Only the last change seen while in single-change mode is kept; nothing is
+                // delivered if none occurred.
+                if (eventArgs != null)
+                {
+                    ScheduleValueChange(coreField, eventArgs);
+                }
             }
         }
 
