@@ -391,5 +391,25 @@ namespace DorvaLin.Tests
             Assert.True(complexValues.TryCreateComplexValue<DorvaLin.Core.Framework.Data.ValueType.IArrayValue<string>>(field, out var tags));
             Assert.IsAssignableFrom<DorvaLin.Core.Framework.Data.ValueType.IArrayValue<string>>(tags);
         }
+
+        [Fact]
+        public void ArrayValuesAddedAsARangeAreStoredLikeValuesAddedOneByOne()
+        {
+            var (definition, definitionFake) = DslViewModelAddressDuplicateCheckTests.Fake<IFieldDefinition>.Create();
+            definitionFake.Answers["get_FieldType"] = _ => FieldType.Text;
+            var stored = new ArrayFieldValueList();
+            var (handler, handlerFake) = DslViewModelAddressDuplicateCheckTests.Fake<IFieldHandler>.Create();
+            handlerFake.Answers["GetValue"] = _ => stored;
+            handlerFake.Answers["SetValue"] = args => stored = (ArrayFieldValueList) args[1];
+            var field = new ArrayField { Definition = definition, Handler = handler };
+            GUID.TryParse("11111111111111111111111111111111", out var first);
+            GUID.TryParse("22222222222222222222222222222222", out var second);
+            var values = DorvaLin.Core.Framework.Data.ValueType.ArrayValue.Create<DorvaLin.Core.Framework.Data.ValueType.IArrayValue<GUID>>(field);
+
+            values.Add(first);
+            values.AddRange(new[] { second });
+
+            Assert.Equal(new object[] { first.ToString(), second.ToString() }, stored);
+        }
     }
 }

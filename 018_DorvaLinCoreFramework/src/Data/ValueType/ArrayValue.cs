@@ -72,9 +72,8 @@ namespace DorvaLin.Core.Framework.Data.ValueType
 
         public void AddRange(IEnumerable<TValueType> values)
         {
-            // Unlike Add, values are stored without WrapValue, so element types that need wrapping
-            // are stored raw here.
-            GetWriteList().AddRange(values.Select(value => (object)value));
+            // Like Add, values are stored through WrapValue.
+            GetWriteList().AddRange(values.Select(value => WrapValue(value)));
             _field.TriggerValueChangedWithoutOldValue();
         }
 
@@ -83,7 +82,7 @@ namespace DorvaLin.Core.Framework.Data.ValueType
             GetWriteList().Clear();
             // Calling GetWriteList a second time gets back the list it just cleared, because after
             // the first call the field counts as dirty.
-            GetWriteList().AddRange(values.Select(value => (object)value));
+            GetWriteList().AddRange(values.Select(value => WrapValue(value)));
             _field.TriggerValueChangedWithoutOldValue();
         }
 
@@ -101,9 +100,16 @@ namespace DorvaLin.Core.Framework.Data.ValueType
 
         public void Remove(TValueType value)
         {
-            // Compares against unwrapped values, so it only finds elements whose stored form
-            // equals the value itself.
-            GetWriteList().Remove(value);
+            // Compares the value against each stored element in its unwrapped form.
+            var writeList = GetWriteList();
+            for (var i = 0; i < writeList.Count; i++)
+            {
+                if (EqualityComparer<TValueType>.Default.Equals(UnwrapValue(writeList[i]), value))
+                {
+                    writeList.RemoveAt(i);
+                    break;
+                }
+            }
             _field.TriggerValueChangedWithoutOldValue();
         }
 
