@@ -33,9 +33,15 @@ namespace DorvaLin.Core.Framework.Form.Events
             }
         }
 
+        private static async Task InvokeAllAsync<TFormEvent>(FormEventHandler<TFormEvent> handlers, TFormEvent formEvent) where TFormEvent : FormEvent
+        {
+            foreach (FormEventHandler<TFormEvent> handler in handlers.GetInvocationList())
+                await handler(formEvent);
+        }
+
         /// <summary>
-        /// With several handlers, awaiting the multicast delegate awaits only the task returned by
-        /// the last one; earlier handlers' tasks are not awaited.
+        /// With several handlers, each handler is invoked and its task awaited in turn, in
+        /// registration order.
         /// </summary>
         public async Task ExecuteAsync<TFormEvent>(TFormEvent formEvent) where TFormEvent : FormEvent
         {
@@ -44,19 +50,19 @@ namespace DorvaLin.Core.Framework.Form.Events
                 case FormLoadingEvent loadEvent:
                     // A null delegate means nothing was registered for this event, so it is
                     // skipped.
-                    if (_loading != null) await _loading(loadEvent);
+                    if (_loading != null) await InvokeAllAsync(_loading, loadEvent);
                     break;
                                         
                 case FormLoadedEvent loadEvent:
-                    if (_loaded != null) await _loaded(loadEvent);
+                    if (_loaded != null) await InvokeAllAsync(_loaded, loadEvent);
                     break;
 
                 case FormDismissingEvent loadEvent:
-                    if (_dismissing != null) await _dismissing(loadEvent);
+                    if (_dismissing != null) await InvokeAllAsync(_dismissing, loadEvent);
                     break;
 
                 case FormDismissedEvent loadEvent:
-                    if (_dismissed != null) await _dismissed(loadEvent);
+                    if (_dismissed != null) await InvokeAllAsync(_dismissed, loadEvent);
                     break;
             }
         }
