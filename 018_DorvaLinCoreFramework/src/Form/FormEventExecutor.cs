@@ -178,7 +178,7 @@ namespace DorvaLin.Core.Framework.Form
             }
 
             // First, try to acquire execution lock without waiting
-            if (await _changeEventExecutionLock.WaitAsync(TimeSpan.Zero).ConfigureAwait(false))
+            while (await _changeEventExecutionLock.WaitAsync(TimeSpan.Zero).ConfigureAwait(false))
             {
                 var hadException = false;
                 try
@@ -207,6 +207,25 @@ namespace DorvaLin.Core.Framework.Form
                 {
                     _changeEventExecutionLock.Release();
                 }
+
+                // Handlers enqueued after the drain loop ended are drained in another pass.
+                if (!HasQueuedChangeHandlers())
+                {
+                    break;
+                }
+            }
+        }
+
+        private bool HasQueuedChangeHandlers()
+        {
+            _changeEventQueueLock.Wait();
+            try
+            {
+                return _changeHandlerQueue != null && _changeHandlerQueue.Count > 0;
+            }
+            finally
+            {
+                _changeEventQueueLock.Release();
             }
         }
 
@@ -259,10 +278,12 @@ namespace DorvaLin.Core.Framework.Form
             _changeEventQueueLock.Wait();
             try
             {
-                // Null-conditional because the executor may have been unloaded while a drain was
-                // in progress.
-                _changeHandlerQueue?.Clear();
-                _changeHandlerCurrentSet?.Clear();
+                // Null checks because the executor may have been unloaded while a drain was
+                // in progress. Handlers enqueued after the drain loop ended stay queued and pending.
+                if (_changeHandlerQueue != null)
+                {
+                    _changeHandlerCurrentSet?.IntersectWith(_changeHandlerQueue);
+                }
             }
             finally
             {
