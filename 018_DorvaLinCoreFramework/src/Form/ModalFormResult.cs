@@ -31,7 +31,7 @@ namespace DorvaLin.Core.Framework.Form {
             // Returns false when no payload was set, when the payload has another type, or when
             // TResultObject is a value type and the payload is absent; a default value type
             // payload such as zero still returns true because it is boxed as non-null.
-            return resultObject != null;
+            return _resultObject is TResultObject;
         }
     }
 }
