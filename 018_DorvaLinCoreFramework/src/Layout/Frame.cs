@@ -27,6 +27,7 @@ namespace DorvaLin.Core.Framework.Layout
 
         private bool _frameReplaceNavigationInProgress = false;
         private bool _didSetFormSinceLastLoad;
+        private int _loadPassId;
 
         public IntentDefinition SourceIntent { get; }
         public NavigationFlags SourceNavigationFlags { get; }
@@ -218,12 +219,14 @@ namespace DorvaLin.Core.Framework.Layout
         private async Task LoadIfNeededAsync()
         {
             // Cleared before the pass so that a SetForm made during an await shows up. The loop
-            // then stops early, because the container list may have changed.
+            // then stops early, because the container list may have changed. It also stops when a
+            // newer pass has started in the meantime.
+            var passId = ++_loadPassId;
             _didSetFormSinceLastLoad = false;
             foreach (var formContainer in FormContainers)
             {
                 await formContainer.LoadIfNeededAsync();
-                if (_didSetFormSinceLastLoad)
+                if (_didSetFormSinceLastLoad || passId != _loadPassId)
                 {
                     break;
                 }
