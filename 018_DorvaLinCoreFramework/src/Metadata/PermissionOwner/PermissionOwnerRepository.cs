@@ -187,9 +187,12 @@ namespace DorvaLin.Core.Framework.Metadata.PermissionOwner
                 return;
             }
 
-            // Add happens before the recursion, but an already included group is still walked
-            // again. A cycle among groups would therefore recurse without end.
-            includedGroups.Add(superGroupGuid);
+            // Add happens before the recursion, and an already included group is not walked
+            // again, so shared ancestors and cycles among groups are visited once.
+            if (!includedGroups.Add(superGroupGuid))
+            {
+                return;
+            }
 
             foreach (var furtherSuperGroupGuid in superGroup.DirectSuperGroups)
             {
