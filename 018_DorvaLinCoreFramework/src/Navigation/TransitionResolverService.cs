@@ -197,7 +197,7 @@ namespace DorvaLin.Core.Framework.Navigation
         private FormDefinition GetFormDefinitionFromInApp(InAppDefinition inAppDefinition, string formId)
         {
             // The in-app's own forms win over a same-ID form in another in-app.
-            if (inAppDefinition.Forms.TryGetValue(formId, out var formDefinition))
+            if (inAppDefinition.Forms != null && inAppDefinition.Forms.TryGetValue(formId, out var formDefinition))
             {
                 return formDefinition;
             }
@@ -209,7 +209,7 @@ namespace DorvaLin.Core.Framework.Navigation
         {
             foreach (var inAppDefinition in _inAppDefinitionRepository.InAppDefinitions)
             {
-                // Forms may be null here, unlike the owning-in-app lookup above; the first in-app
+                // Forms may be null here, as in the owning-in-app lookup above; the first in-app
                 // in repository order that has the ID wins.
                 if (inAppDefinition.Forms != null && inAppDefinition.Forms.TryGetValue(formId, out var formDefinition))
                 {
