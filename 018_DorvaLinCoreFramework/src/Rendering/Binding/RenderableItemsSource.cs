@@ -98,11 +98,12 @@ namespace DorvaLin.Core.Framework.Rendering.Binding
         {
             if (eventArgs.Action == NotifyCollectionChangedAction.Add)
             {
-                // Assumes the new models were appended at the end: the start index is the old
-                // cache length, and the count is the growth of the list. For example, 3 cached
-                // slots and a list of 5 give 2 items starting at index 3.
+                // The start index comes from the event, or is the old cache length when the event
+                // gives none, and the count is the growth of the list. For example, 3 cached
+                // slots and a list of 5 give 2 items starting at index 3 when appended.
                 var oldCount = _itemSources.Length;
                 var addedCount = _itemViewModels.Count - oldCount;
+                var startIndex = eventArgs.NewStartingIndex >= 0 && eventArgs.NewStartingIndex <= oldCount ? eventArgs.NewStartingIndex : oldCount;
 
                 // Array.Resize keeps the items already built and adds null slots for the new ones.
                 System.Array.Resize(ref _itemSources, _itemViewModels.Count);
@@ -110,17 +111,25 @@ namespace DorvaLin.Core.Framework.Rendering.Binding
                 // If the list did not grow, no event is raised.
                 if (addedCount > 0)
                 {
+                    System.Array.Copy(_itemSources, startIndex, _itemSources, startIndex + addedCount, oldCount - startIndex);
+                    System.Array.Clear(_itemSources, startIndex, addedCount);
+
                     // Going through this enumerator builds the new items now, so listeners receive
                     // real objects.
-                    var addedItems = this.Skip(oldCount).Take(addedCount);
+                    var addedItems = this.Skip(startIndex).Take(addedCount);
 
-                    CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, addedItems.ToArray(), oldCount));
+                    CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, addedItems.ToArray(), startIndex));
                 }
             }
             else
             {
                 // For any other action, every slot starts empty again and items are rebuilt on
                 // access.
+                for (int i = 0; i < _itemSources.Length; i++)
+                {
+                    _itemSources[i]?.Dispose();
+                }
+
                 _itemSources = new RenderableItemSource[_itemViewModels.Count];
 
                 CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
