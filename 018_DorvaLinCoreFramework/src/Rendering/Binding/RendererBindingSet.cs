@@ -79,7 +79,8 @@ namespace DorvaLin.Core.Framework.Rendering.Binding
         {
             // Events with a null or unbound property name copy nothing; values from a refresh of
             // all properties are not pushed.
-            if (_renderer != null && _bindings.TryGetValue(eventArgs.PropertyName, out RendererBinding binding))
+            if (_renderer != null && eventArgs.PropertyName != null &&
+                _bindings.TryGetValue(eventArgs.PropertyName, out RendererBinding binding))
             {
                 binding.CopyValue(_renderer, _itemViewModel);
             }
