@@ -105,6 +105,10 @@ namespace DorvaLin.Core.Framework.Scripting.Evaluators
                             // back to the caller's default.
                             ClearLastCompletedReturnValue();
                         }
+                        else if (task.Status == TaskStatus.RanToCompletion)
+                        {
+                            SetLastCompletedReturnValue(((Task<TReturnValueType>) task).Result);
+                        }
 
                         _progressTracker?.Finish();
                         // Subscribers re-read via GetValue, which now finds the settled cached
@@ -254,7 +258,8 @@ namespace DorvaLin.Core.Framework.Scripting.Evaluators
                 return;
             }
 
-            // Creating the listener makes GetCachedResult start returning the cached result.
+            // Creating the listener makes GetCachedResult start returning results cached from now on.
+            _cachedResult = null;
             _scriptChangeListener = ScriptContext.CreateScriptChangeListener(_scriptProperty);
             _scriptChangeListener.Changed += OnScriptChanged;
         }
