@@ -205,13 +205,21 @@ namespace DorvaLin.Core.Framework.WebApp.Content
 
             /// <summary>
             /// The widget handler is registered before the API handlers are awaited. If the API
-            /// step throws, the caller disposes both packages, but the widget route registered here
-            /// stays in place.
+            /// step throws, the caller disposes both packages, and the widget route registered here
+            /// is removed before the exception is passed on.
             /// </summary>
             public async Task RegisterAsync(IWebAppPackage widgetPackage, IWebAppPackage apiPackage, VelreRa.Caching.SingleValueCache<LocalWebAppApiPackageContents> apiPackageContentsCache)
             {
                 RegisterWidgetRequestHandler(widgetPackage);
-                await RegisterApiRequestHandlersAsync(apiPackage, apiPackageContentsCache);
+                try
+                {
+                    await RegisterApiRequestHandlersAsync(apiPackage, apiPackageContentsCache);
+                }
+                catch
+                {
+                    _hostingSession.UnregisterHandlers("*", WebPath.FromPathSegments(PATH_APPS, PATH_APPS_CONTENT, _inAppId));
+                    throw;
+                }
             }
 
             private void RegisterWidgetRequestHandler(IWebAppPackage widgetPackage)
