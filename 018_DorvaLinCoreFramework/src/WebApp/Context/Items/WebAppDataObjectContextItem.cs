@@ -178,8 +178,9 @@ namespace DorvaLin.Core.Framework.WebApp.Context.Items
             var coreDataObject = ContextItem.DataObject;
             if (coreDataObject != null)
             {
-                // Attaches once per call, so binding the same field twice adds the handler twice
-                // and a change triggers the event twice.
+                // Detaches first so binding the same field twice keeps a single handler and a
+                // change triggers the event once.
+                coreDataObject[fieldName].ValueChanged -= OnFieldValueChanged;
                 coreDataObject[fieldName].ValueChanged += OnFieldValueChanged;
             }
 
