@@ -85,7 +85,7 @@ namespace DorvaLin.Core.Framework.WebApp.Context
         {
             foreach (var item in _items.Values)
             {
-                item.Unload();
+                item?.Unload();
             }
 
             _items.Clear();
@@ -124,7 +124,7 @@ namespace DorvaLin.Core.Framework.WebApp.Context
         {
             // Changes from items that are no longer registered, for example after Unload, are
             // ignored.
-            if (!_changeContextItems.TryGetValue(contextItem, out var webAppContextItem))
+            if (!_changeContextItems.TryGetValue(contextItem, out var webAppContextItem) || webAppContextItem == null)
             {
                 return;
             }
