@@ -23,6 +23,8 @@ namespace DorvaLin.Core.Framework.WebApp.State.Items
 
 		bool _fieldListenerRegistered;
 
+		bool _listenerRequested;
+
 		public object InteropObject => TryGetCurrentField(out var @field) ? @field.InteropObject : null;
 		
 		internal WebAppFieldStateItem(IWebAppDataFactory webAppDataFactory, IContextItemWithDataObject contextItem, FieldName fieldName)
@@ -50,11 +52,13 @@ namespace DorvaLin.Core.Framework.WebApp.State.Items
 		// Register listener if a field is available
 		protected override void RegisterListener()
 		{
+			_listenerRequested = true;
 			RegisterFieldChangeListener();
 		}
 
 		protected override void UnregisterListener()
 		{
+			_listenerRequested = false;
 			UnregisterFieldChangeListener();
 		}
 		
@@ -101,14 +105,14 @@ namespace DorvaLin.Core.Framework.WebApp.State.Items
 		{
 			// Unregister field change listener (because could be a new field that also needs one) and invalidate
 			// current field instance
-			var listenerWasRegistered = _fieldListenerRegistered;
+			var listenerWasRegistered = _listenerRequested;
 			UnregisterFieldChangeListener();
 			// The old field is unloaded before the reference is dropped, so it releases its own
 			// resources before a new one is created for the new data object.
 			_field?.Unload();
 			_field = null;
 
-			// Re-register field change listener if it was registered for this instance - will create a new
+			// Re-register field change listener if one was requested for this instance - will create a new
 			// field instance
 			if (listenerWasRegistered)
 				RegisterFieldChangeListener();
