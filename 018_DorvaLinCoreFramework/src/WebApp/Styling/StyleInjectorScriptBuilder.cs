@@ -71,10 +71,10 @@ namespace DorvaLin.Core.Framework.WebApp.Styling
                             // The inner style element is appended to the custom-style element, not
                             // to the head, because a parent other than the head is appended
                             // directly.
-                            this.AppendElement("style", "styleElement", "customStyleElement",
+                            this.AppendElement("style", "customStyleInnerElement", "customStyleElement",
                                 innerStringBuilder =>
                                     {
-                                        innerStringBuilder.AppendLine("styleElement.innerText = \"" + customStyles + "\";");
+                                        innerStringBuilder.AppendLine("customStyleInnerElement.innerText = \"" + customStyles + "\";");
                                     });
                         });
             }
