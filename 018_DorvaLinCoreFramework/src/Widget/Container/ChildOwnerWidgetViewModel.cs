@@ -253,7 +253,17 @@ namespace DorvaLin.Core.Framework.Widget.Container
 		{
 			if (!HideWhenAllChildrenAreHidden) return;
 
-			_visibilityAwareChildren.Remove(childWidgetViewModel);
+			if (childWidgetViewModel is IInlinedChildOwnerWidgetViewModel inlinedChildOwnerChild)
+			{
+				foreach (var inlinedChild in inlinedChildOwnerChild.Children)
+				{
+					_visibilityAwareChildren.Remove(inlinedChild);
+				}
+			}
+			else
+			{
+				_visibilityAwareChildren.Remove(childWidgetViewModel);
+			}
 		}
 	}
 }
