@@ -83,11 +83,11 @@ namespace DorvaLin.Core.Storage.Common.Dossier
                 var textMappingText = delimiterEndMatch.Groups["textMapping"].Value;
                 if (!PlainTextMapping.TryParse(delimiterText, out var delimiter))
                 {
-                    CancelCreation(out mapping);
+                    return CancelCreation(out mapping);
                 }
                 if (!TextMapping.TryParse(textMappingText, out var textMapping))
                 {
-                    CancelCreation(out mapping);
+                    return CancelCreation(out mapping);
                 }
 
                 var optional = new Tuple<PlainTextMapping, TextMapping>((PlainTextMapping)delimiter, (TextMapping)textMapping);
