@@ -411,6 +411,14 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void DossierSummaryDropsLiteralsWhenItsFieldsAreEmpty()
+        {
+            // Without a record every field is empty, so only a template of literals alone gives text.
+            Assert.Equal("", DorvaLin.Core.Storage.Common.Dossier.DossierSummaryParser.Parse("'Room ';room").GenerateSummary(null));
+            Assert.Equal("Open", DorvaLin.Core.Storage.Common.Dossier.DossierSummaryParser.Parse("'Open'").GenerateSummary(null));
+        }
+
+        [Fact]
         public async Task CombinedBackendFallsBackToTheLocalStoreOnlyWithoutConnection()
         {
             var session = new FolderSession(new TempStorageProvider(_folder), new SettingStorageProvider(new MemoryValueStorage()).GetForSection("user1"));

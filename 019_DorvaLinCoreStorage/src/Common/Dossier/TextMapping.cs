@@ -59,9 +59,15 @@ namespace DorvaLin.Core.Storage.Common.Dossier
         public override string GenerateSummary(IDataObject dataObject)
         {
             var summaries = _internalMappings.Select(mapping => mapping.GenerateSummary(dataObject)).ToList();
-            // If every part is blank the result is empty, so literals alone produce no output:
-            // 'Room ';room with an empty room gives "" and not "Room ".
-            if (summaries.All(string.IsNullOrWhiteSpace))
+            // If every non-literal part is blank the result is empty, so literals alone produce no
+            // output: 'Room ';room with an empty room gives "" and not "Room ". A template of
+            // literals only, such as a THEN 'Open' branch, still gives its text.
+            var nonLiteralSummaries = _internalMappings
+                .Zip(summaries, (mapping, summary) => new { mapping, summary })
+                .Where(part => !(part.mapping is PlainTextMapping))
+                .Select(part => part.summary)
+                .ToList();
+            if ((nonLiteralSummaries.Count > 0 ? nonLiteralSummaries : summaries).All(string.IsNullOrWhiteSpace))
             {
                 return string.Empty;
             }
