@@ -19,7 +19,7 @@ namespace DorvaLin.Core.Storage.Common
 
     /// <summary>
     /// Settings are cached per contract resolver instance, so each resolver gets one settings
-    /// object reused on later calls; the dictionary is not locked.
+    /// object reused on later calls; access to the dictionary is locked.
     /// </summary>
     private static readonly Dictionary<IContractResolver, JsonSerializerSettings>
       SerializerSettingsForContactResolvers = new Dictionary<IContractResolver, JsonSerializerSettings>();
@@ -43,6 +43,7 @@ namespace DorvaLin.Core.Storage.Common
       }
 
       JsonSerializerSettings contractResolverRelatedJsonSerializerSettings;
+      lock (SerializerSettingsForContactResolvers)
       if (!SerializerSettingsForContactResolvers.TryGetValue(contractResolver,
         out contractResolverRelatedJsonSerializerSettings))
       {
