@@ -157,7 +157,7 @@ namespace DorvaLin.Core.Storage.Common.SQLite
 
 			// "%" becomes "*", and each word is made a prefix term. For example, "ab cd" becomes
 			// "ab* cd*".
-			string modifiedSearchTerm = searchTerm.Replace("%", "*").Replace(" ", "* ");
+			string modifiedSearchTerm = string.Join("* ", searchTerm.Replace("%", "*").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
 			if (!modifiedSearchTerm.EndsWith("*", StringComparison.OrdinalIgnoreCase))
 			{
 				modifiedSearchTerm = modifiedSearchTerm + '*';
