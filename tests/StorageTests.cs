@@ -411,6 +411,19 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public async Task QueuingASyncWithoutConfigReturnsWhenNothingElseIsQueued()
+        {
+            var manager = new SynchronizationManager(StandIn.Create<IApplicationStates>(), StandIn.Create<IOfflineManager>(),
+                StandIn.Create<IDataObjectSynchronizationProcess>(), StandIn.Create<DorvaLin.Core.Storage.Files.Offline.IPendingFileSynchronizationProcess>(),
+                StandIn.Create<IDateTimeInfoProvider>());
+
+            // A null config only triggers the queue; with nothing queued the caller is released.
+            var queued = manager.QueueSync(null);
+            Assert.Same(queued, await Task.WhenAny(queued, Task.Delay(TimeSpan.FromSeconds(10))));
+            await queued;
+        }
+
+        [Fact]
         public void DossierSummaryDropsLiteralsWhenItsFieldsAreEmpty()
         {
             // Without a record every field is empty, so only a template of literals alone gives text.

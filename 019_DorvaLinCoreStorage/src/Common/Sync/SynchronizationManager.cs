@@ -54,10 +54,11 @@ namespace DorvaLin.Core.Storage.Common.Sync
             try
             {
                 _nextSync = null;
+                _nextTask?.TrySetCanceled();
+                _nextTask = null;
                 // Passing false runs every registered callback even if one of them throws, and the
                 // thrown exceptions are gathered into an AggregateException. The pending config is
-                // cleared, but its completion source is kept, so waiting callers are carried into
-                // the next run.
+                // cleared and its completion source is cancelled, so waiting callers are released.
                 _cancellationTokenSource.Cancel(false); // try to cancel existing run
                 await WaitForMaybeUnfinishedWriteOperations();
             }
@@ -94,14 +95,14 @@ namespace DorvaLin.Core.Storage.Common.Sync
                 try
                 {
                     //if new config includes old merge resulting in new config
-                    if (_nextSync == null || config.Includes(_nextSync))
+                    if (_nextSync == null || (config != null && config.Includes(_nextSync)))
                     {
                         // A null config only lands here when nothing is queued. It leaves the
                         // queue empty, so the runner just drains whatever is already pending.
                         _nextSync = config;
                     }
                     //if old doesn't include new merge
-                    else if (!_nextSync.Includes(config))
+                    else if (config != null && !_nextSync.Includes(config))
                     {
                         _nextSync = SyncConfig.Merge(config, _nextSync);
                     }
@@ -194,6 +195,7 @@ namespace DorvaLin.Core.Storage.Common.Sync
                     if (config == null || task == null)
                     {
                         // there is no config, break out of the loop
+                        task?.TrySetResult(true);
                         break;
                     }
 
@@ -213,6 +215,10 @@ namespace DorvaLin.Core.Storage.Common.Sync
             finally
             {
                 _syncLock.Release();
+                if (_nextTask != null)
+                {
+                    Task.Run(StartSyncQueue).Forget();
+                }
             }
         }
 
