@@ -215,7 +215,8 @@ namespace DorvaLin.Core.Storage.LegacySync.Synchronizers
             {
                 var guidsToUpdate = tags.Select(tag => tag.GGUID).ToList();
                 var results = await OnlineBackend.GetMultipleDataObjects(_objectTypeName, guidsToUpdate);
-                DatabaseHandler.UpdateDataObjectList(results).Forget();
+                // Awaited, so the GetDataObject reads in UpdateFiles see the updated stored record.
+                await DatabaseHandler.UpdateDataObjectList(results);
 
                 // Only the DOCUMENT type has attached files to download after its records change.
                 if (_objectTypeName.Equals(new ObjectTypeName("DOCUMENT")))

@@ -165,9 +165,9 @@ namespace DorvaLin.Core.Storage.Database.Sync.Synchronizer
             {
                 List<GUID> guidsToUpdate = tags.Select(tag => tag.GGUID).ToList();
                 DataObjectList dataObjectList = await OnlineBackend.GetMultipleDataObjects(_objectTypeName, guidsToUpdate);
-                // Not awaited, so the GetDataObject reads in UpdateFiles may still see the old
-                // stored record.
-                DatabaseHandler.UpdateDataObjectList(dataObjectList).Forget();
+                // Awaited, so the GetDataObject reads in UpdateFiles see the updated stored
+                // record.
+                await DatabaseHandler.UpdateDataObjectList(dataObjectList);
 
                 // Only DOCUMENT records carry downloadable files.
                 if (_objectTypeName.Equals((ObjectTypeName)"DOCUMENT"))
