@@ -316,6 +316,25 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public async Task NewSessionTokenReopensEveryDatabase()
+        {
+            var session = new FolderSession(new TempStorageProvider(_folder)) { Token = StandIn.Create<ISessionToken>() };
+            var storageItems = new StorageItemRepository(new TempStorageProvider(_folder), session, null, null);
+            var dataObjectUtil = new OfflineDataObjectUtil(new OpenBackendDateTimeHandler(new BackendSession(null, null)));
+            var repository = new SQLiteDatabaseRepository(session, storageItems, new SQLiteConnectionFactory(), new MetadataDatabaseMaintainer(),
+                new OpenSyncDatabaseMaintainer(storageItems, new DateTimeInfoProvider(), dataObjectUtil));
+            var oldOpenSync = await repository.GetOpenSyncDatabaseAsync();
+            await repository.GetMetadataDatabaseAsync();
+
+            // After the switch the metadata database is asked for first; the open-sync one must
+            // still be reopened, not handed out from the old session.
+            session.Token = StandIn.Create<ISessionToken>();
+            await repository.GetMetadataDatabaseAsync();
+            Assert.NotSame(oldOpenSync, await repository.GetOpenSyncDatabaseAsync());
+            await repository.CloseDatabasesAsync();
+        }
+
+        [Fact]
         public async Task ServerAcknowledgementKeepsOnlyOfflineFavoriteViews()
         {
             var repository = CreateRepository(out _);
@@ -605,7 +624,7 @@ namespace DorvaLin.Tests
 
             public bool Temporary => false;
             public event EventHandler Finished;
-            public ISessionToken Token => null;
+            public ISessionToken Token { get; set; }
             public ISessionOwner Owner => null;
             public IServerSettings Settings => null;
             public ISettingStorage SettingStorage { get; }

@@ -61,15 +61,13 @@ namespace DorvaLin.Core.Storage.Databases.SQLite
             await _semaphore.WaitAsync().ConfigureAwait(false);
             try
             {
-                // The token is compared by reference. On a change, the cached database of the
-                // requested type is closed so it reopens below, and the new token is recorded.
+                // The token is compared by reference. On a change, every cached database is
+                // closed so each reopens when requested, and the new token is recorded.
                 if (_currentSessionToken != _session.Token)
                 {
-                    if (_databases.TryGetValue(databaseType, out var db))
-                    {
+                    foreach (var db in _databases.Values)
                         await db.CloseAsync().ConfigureAwait(false);
-                        _databases.Remove(databaseType);
-                    }
+                    _databases.Clear();
 
                     _currentSessionToken = _session.Token;
                 }
