@@ -34,9 +34,9 @@ namespace DorvaLin.Core.Storage.Files.Document.Cache
 
             var downloadedDocument = await base.CreateOrGet(dataObject);
 
-            // A null ETag on the data object skips the check, so the cached download is kept as
-            // is.
-            if (dataObject.ETag != null && !dataObject.ETag.Equals(downloadedDocument.DownloadedEtag))
+            // A null ETag on the data object, or no downloaded ETag yet (not downloaded or still
+            // downloading), skips the check, so the cached download is kept as is.
+            if (dataObject.ETag != null && downloadedDocument.DownloadedEtag != null && !dataObject.ETag.Equals(downloadedDocument.DownloadedEtag))
             {
                 // The server's version tag differs from the one stored at download, so the cached
                 // file is discarded.

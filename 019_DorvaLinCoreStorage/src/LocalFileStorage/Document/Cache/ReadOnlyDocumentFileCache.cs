@@ -40,10 +40,10 @@ namespace DorvaLin.Core.Storage.LocalFileStorage.Document.Cache
 
 			IDocumentFile documentFile = await base.CreateOrGet(dataObject);
 
-			// A null ETag on the data object skips the check, so the cached copy is kept. Any
+			// A null ETag on the data object, or no downloaded ETag yet, skips the check. Any
 			// mismatch with the downloaded ETag deletes the local file, while the instance itself
 			// stays cached and is returned.
-			if (dataObject.ETag != null && !dataObject.ETag.Equals(documentFile.DownloadedEtag))
+			if (dataObject.ETag != null && documentFile.DownloadedEtag != null && !dataObject.ETag.Equals(documentFile.DownloadedEtag))
 			{
 				await documentFile.DeleteAsync();
 			}
