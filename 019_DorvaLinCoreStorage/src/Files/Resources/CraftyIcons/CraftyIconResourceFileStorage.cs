@@ -490,6 +490,13 @@ namespace DorvaLin.Core.Storage.Files.Resources.CraftyIcons
 				}
 				catch
 				{
+					lock (_bundleLock)
+					{
+						CraftyIconResourceFileDownloadBundle registeredBundle;
+						if (_bundles.TryGetValue(backend, out registeredBundle) && registeredBundle == downloadBundle)
+							_bundles.Remove(backend);
+					}
+
 					downloadBundle.Abort();
 				}
 			}
