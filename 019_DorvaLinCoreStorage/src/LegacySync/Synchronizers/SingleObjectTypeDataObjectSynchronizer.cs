@@ -234,7 +234,7 @@ namespace DorvaLin.Core.Storage.LegacySync.Synchronizers
                 if (!string.Equals(dataObject.GetField<string>("TYPE"), "ARCHIVE",
                     StringComparison.OrdinalIgnoreCase))
                 {
-                    return;
+                    continue;
                 }
 
                 // The file slot is always "0" for this record.
