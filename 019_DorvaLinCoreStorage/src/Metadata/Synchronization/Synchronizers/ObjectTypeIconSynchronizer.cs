@@ -164,9 +164,17 @@ namespace DorvaLin.Core.Storage.Metadata.Synchronization.Synchronizers
                 return;
 
             var stream = await DownloadIconAsync(iconType, objectTypeName, subType, _imageSizeLazy.Value, cancellationToken);
-            await SaveIconAsync(icon, stream, cancellationToken);
-            // The hash is stored even when the download or the save failed and nothing was
-            // written.
+            if (stream == null)
+                return;
+            try
+            {
+                await SaveIconAsync(icon, stream, cancellationToken);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            // The hash is stored only after the new icon was written.
             await UpdateIconHashAsync(icon.Path, hash);
         }
 
@@ -237,6 +245,7 @@ namespace DorvaLin.Core.Storage.Metadata.Synchronization.Synchronizers
             catch (Exception ex)
             {
                 Logger.Error("Failed to save icon " + icon.Name, ex);
+                throw;
             }
         }
 
