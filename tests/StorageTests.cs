@@ -399,6 +399,16 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void SalesListItemKeepsAFractionalRebate()
+        {
+            var rebate = new DataObject("ITDREBATE");
+            rebate.SetField(FieldNames.Gguid, "0C1");
+            rebate.SetField("REBATE", 2.5m);
+
+            Assert.Equal(2.5m, new OpenSyncSalesListItem(rebate).Rebate);
+        }
+
+        [Fact]
         public void SyncIdentityAsksOnlyForFeaturesTheServerOffers()
         {
             var session = new FolderSession(new TempStorageProvider(_folder), new SettingStorageProvider(new MemoryValueStorage()).GetForSection("user1"));

@@ -102,8 +102,8 @@ namespace DorvaLin.Core.Storage.OpenSync.Database.Model
             QuantityFrom = salesItem.GetField<decimal?>("QUANTITYFROM") ?? 0;
             Price = salesItem.GetField<decimal?>("PRICE");
             Currency = salesItem.GetField<string>("CURRENCYNAT");
-            // REBATE is read as an int, so a fractional rebate is not kept in this column.
-            Rebate = salesItem.GetField<int?>("REBATE");
+            // REBATE is read as a decimal, so a fractional rebate is kept in this column.
+            Rebate = salesItem.GetField<decimal?>("REBATE");
             // The full record is kept in content form, so fields not mapped to columns can be
             // restored.
             OriginalEntry = EntityJsonConverter.Serialize(salesItem, ContentContractResolver);
