@@ -364,6 +364,24 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public async Task AcknowledgementForAViewNoLongerStoredIsSkipped()
+        {
+            var repository = CreateRepository(out _);
+            var views = new ViewObjectDatabaseHandler(repository);
+            var dropped = new GUID("0B2000000000000000000000000000B2");
+            await views.SetViewFavorizationState("ADDRESS", dropped, FavorizationState.FavorizationInProgress);
+
+            // The first confirmed view is not on the device; the one after it still leaves.
+            await views.AcknowledgeViewOperations(new SyncOperationBase[]
+            {
+                new ViewSyncOperation { RecordId = "0B3000000000000000000000000000B3", OperationType = SyncOperationType.Acknowledge },
+                new ViewSyncOperation { RecordId = dropped.ToString(), OperationType = SyncOperationType.Acknowledge },
+            });
+            await Assert.ThrowsAsync<OfflineNotFoundException>(() => views.GetViewObject("ADDRESS", dropped));
+            await repository.CloseDatabasesAsync();
+        }
+
+        [Fact]
         public async Task SwitchingOfflineOffClearsTheLocalDataBeforeTheFlags()
         {
             var session = new FolderSession(new TempStorageProvider(_folder), new SettingStorageProvider(new MemoryValueStorage()).GetForSection("user1"));

@@ -117,8 +117,12 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 			foreach (var viewOperation in viewOperations)
 			{
 				// Looks up by guid alone, since operations carry no object type; a missing row
-				// would make the following state check fail.
+				// has nothing left to acknowledge and is skipped.
 				var syncView = await GetOpenSyncView((GUID) viewOperation.RecordId);
+				if (syncView == null)
+				{
+					continue;
+				}
 				if (syncView.FavorizationState == FavorizationState.Favorized)
 				{
 					await ResetViewChanges(syncView);
