@@ -233,7 +233,7 @@ namespace DorvaLin.Core.Watch.Rendering.Renderer
 			return new ComplexUnformattedWatchPageValue(
 				"{0} – {1} {2}",
 				new UnformattedWatchPageValue(start.ToUniversalTime().Ticks, UnformattedWatchPageValueType.DayWithoutYear),
-				new UnformattedWatchPageValue(end.ToUniversalTime().Ticks, UnformattedWatchPageValueType.DayWithoutYear),
+				new UnformattedWatchPageValue(CorrectEndDate(end).ToUniversalTime().Ticks, UnformattedWatchPageValueType.DayWithoutYear),
 				new FormattedWatchPageValue(Strings.WholedayPostfix)
 			);
         }
