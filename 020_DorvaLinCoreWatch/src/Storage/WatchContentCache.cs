@@ -96,11 +96,13 @@ namespace DorvaLin.Core.Watch.Storage
 		{
 			var connection = await GetConnectionAsync();
 
-			var sql = @"UPDATE WatchPageCache SET flagged = ? WHERE pageid = ?;" +
-				"UPDATE ImagePageReference SET flagged = ? WHERE pageid = ?;" +
-				"UPDATE PageNavigationReference SET flagged = ? WHERE sourceid = ?;";
+			var sql = @"UPDATE WatchPageCache SET flagged = ? WHERE pageid = ?;";
+			var sqlImages = "UPDATE ImagePageReference SET flagged = ? WHERE pageid = ?;";
+			var sqlNavigation = "UPDATE PageNavigationReference SET flagged = ? WHERE sourceid = ?;";
 
-			await connection.ExecuteAsync(sql, false, pageId, false, pageId, false, pageId);
+			await connection.ExecuteAsync(sql, false, pageId);
+			await connection.ExecuteAsync(sqlImages, false, pageId);
+			await connection.ExecuteAsync(sqlNavigation, false, pageId);
 		}
 
 		/// <summary>
