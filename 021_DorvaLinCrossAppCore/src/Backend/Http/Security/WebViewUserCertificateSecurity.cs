@@ -72,8 +72,8 @@ namespace DorvaLin.CrossApp.Core.Backend.Http.Security
 
 		/// <summary>
 		/// Evaluation order: a certificate with no issues is allowed; a host that was denied
-		/// earlier is refused; a stored configuration that ignores every current issue allows the
-		/// request. Anything else needs a prompt.
+		/// earlier is refused; a stored configuration that ignores every current issue and trusts the
+		/// presented thumbprint allows the request. Anything else needs a prompt.
 		/// </summary>
 		private WebViewSecurityAction GetActionForCertificate(string hostKey, ServerCertificate serverCertificate)
 		{
@@ -95,7 +95,9 @@ namespace DorvaLin.CrossApp.Core.Backend.Http.Security
 			// Every issue must be covered. For example, if the stored configuration ignores one
 			// issue and the certificate also has a second, the user is asked again.
 			if (_certificateStorage.TryGetServerTrustConfiguration(hostKey, out storedConfiguration) &&
-				!serverCertificate.Issues.Except(storedConfiguration.IgnoredIssues).Any())
+				!serverCertificate.Issues.Except(storedConfiguration.IgnoredIssues).Any() &&
+				string.Equals(storedConfiguration.TrustedThumbprint, ServerTrustConfiguration.FromServerCertificate(serverCertificate).TrustedThumbprint,
+					StringComparison.OrdinalIgnoreCase))
 			{
 				return WebViewSecurityAction.Allow;
 			}
