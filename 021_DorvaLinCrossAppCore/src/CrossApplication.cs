@@ -122,6 +122,11 @@ namespace DorvaLin.CrossApp.Core
                         // finishes a session the view has already returned.
                         return;
                     }
+                    catch (Exception e)
+                    {
+                        // Any other failure is logged and the loop starts over.
+                        _logger.Error("App start failed, starting over.", e);
+                    }
                 }
                 finally
                 {
