@@ -89,6 +89,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
             // remember original language
             var followDeviceLanguageOld = _settings.FollowDeviceLanguage.Value;
             var languageOverrideOld = _settings.LanguageOverride.Value;
+            var languageOld = _applicationStates.Language.Value;
             try
             {
                 // set new language
@@ -98,7 +99,17 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
             finally
             {
                 // reset original language
-                SetLanguage(followDeviceLanguageOld, languageOverrideOld);
+                if (followDeviceLanguageOld || !string.IsNullOrEmpty(languageOverrideOld))
+                {
+                    SetLanguage(followDeviceLanguageOld, languageOverrideOld);
+                }
+                else
+                {
+                    // the original language came from app state or a fallback, not from settings
+                    _settings.FollowDeviceLanguage.Value = followDeviceLanguageOld;
+                    _settings.LanguageOverride.Value = languageOverrideOld;
+                    ApplyLanguage(languageOld);
+                }
             }
         }
 
