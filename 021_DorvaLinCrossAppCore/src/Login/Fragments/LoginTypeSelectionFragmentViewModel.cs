@@ -242,6 +242,7 @@ namespace DorvaLin.CrossApp.Core.Login.Fragments
                 // without one the logon data entry already leads to the custom server screen.
                 HintTextVisible = true;
                 HintText = CrossStyledTextParser.Parse(global::DorvaLin.Core.Base.Resource.Strings.Strings.LoginFragmentTypeSelectionCustomServer);
+                OnPropertyChanged(nameof(HintText));
             }
             else
             {
@@ -258,6 +259,7 @@ namespace DorvaLin.CrossApp.Core.Login.Fragments
                 DemoLoginCommand = new LabeledAsyncCommand(
                     string.Format(_appSpecificStrings.LoginFragmentTypeSelectionDemo, _appSpecificStrings.ProductName),
                     new AsyncCommand(() => ExecuteExclusiveAsync(() => LoginWithPresetAsync(demoLoginPreset))));
+                OnPropertyChanged(nameof(DemoLoginCommand));
 
                 DemoLoginVisible = true;
             }
