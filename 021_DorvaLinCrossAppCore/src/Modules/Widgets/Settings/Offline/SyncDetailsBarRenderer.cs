@@ -30,7 +30,7 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings.Offline
         {
             // Segments are placed in whole pixels, because each width is cast to int before it
             // advances the x position.
-            var startPosition = 0;
+            var startPosition = _barRect.Left;
             var placeableSegmentSize = _barRect.Width - BORDER_WIDTH;
             // When the sets together stay below capacity, a strip of MIN_SEGMENT_WIDTH_PIXEL is
             // held back on the right so the unused part of the bar stays visible.
@@ -75,7 +75,7 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings.Offline
                 }
 
                 // A left segment is drawn from the bar's Left while later segments start at
-                // startPosition, which begins at 0 and not at _barRect.Left.
+                // startPosition, which begins at _barRect.Left.
                 startPosition += (int)size;
             }
 
