@@ -313,9 +313,9 @@ namespace DorvaLin.CrossApp.Core.Modules.Widgets.Settings.SessionList
 		private void Reload()
 		{
 			// Bridge posts are dispatched to the main thread because callers arrive from async
-			// continuations. This assumes _channel is set; it is null before hosting finishes and
-			// after unload.
-			_mainThreadDispatcher.Invoke(() => _channel.WebBridge.PostAsync(null, "Reload"));
+			// continuations. Nothing is posted while _channel is null, which it is before hosting
+			// finishes and after unload.
+			_mainThreadDispatcher.Invoke(() => _channel?.WebBridge.PostAsync(null, "Reload"));
 		}
 
 		protected override void OnProgressBarChanged()
