@@ -145,8 +145,9 @@ namespace DorvaLin.CrossApp.Core.Services.CrashReporting
 					.Build();
 
 				// The dialog's commands resolve the completion source; if it closes without a
-				// button, the await in HandleSendDecisionAsync does not complete.
+				// button, the decision falls back to "No".
 				await _dialogManager.ShowDialogAsync(dialog);
+				_dialogCompletionSource.TrySetResult(CrashReportSendResponse.No);
 			}
 		}
 
