@@ -157,11 +157,12 @@ namespace DorvaLin.CrossApp.Core.Session.Authentication.OAuth
             // A second press cancels the attempt still running before starting a new one, so only
             // the latest attempt owns the field.
             _authenticationCancellationTokenSource?.Cancel();
-            _authenticationCancellationTokenSource = new CancellationTokenSource();
+            var cancellationTokenSource = new CancellationTokenSource();
+            _authenticationCancellationTokenSource = cancellationTokenSource;
 
             try
             {
-                var session = await _authenticator.Invoke(_authenticationCancellationTokenSource.Token);
+                var session = await _authenticator.Invoke(cancellationTokenSource.Token);
                 RequestCloseWithResult((OAuthAuthenticationPageResult.Success, session));
             }
             catch (Exception exception)
@@ -171,8 +172,9 @@ namespace DorvaLin.CrossApp.Core.Session.Authentication.OAuth
             finally
             {
                 // Cleared even on failure, so a later Cancel call has no source to act on until
-                // the next attempt.
-                _authenticationCancellationTokenSource = null;
+                // the next attempt; a newer attempt's source is left in place.
+                if (_authenticationCancellationTokenSource == cancellationTokenSource)
+                    _authenticationCancellationTokenSource = null;
             }
         }
 
