@@ -187,11 +187,13 @@ namespace DorvaLin.CrossApp.Core.Session.Authentication
         /// </summary>
         private async Task FinishAsync()
         {
-            if (await ValidateAsync(_passwordInputControl.Password))
+            var password = _passwordInputControl.Password;
+
+            if (await ValidateAsync(password))
             {
-                // The password is read again after the await, so edits made during validation are
-                // what gets returned.
-                RequestCloseWithResult((_passwordInputControl.Password, PasswordInputPageResult.Success));
+                // The password read before the await is returned, so the result is always the
+                // password that was validated.
+                RequestCloseWithResult((password, PasswordInputPageResult.Success));
             }
             else
             {
