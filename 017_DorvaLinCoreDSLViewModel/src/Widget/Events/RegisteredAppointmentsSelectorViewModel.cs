@@ -222,17 +222,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Events
                 return false;
             }
 
-            try
-            {
-                ICoreDataObject eventDataObject = await _dataObjectRepository.GetAsync(eventObjectType, eventGuid);
+            ICoreDataObject eventDataObject = await _dataObjectRepository.GetAsync(eventObjectType, eventGuid);
 
-                return eventDataObject != null &&
-                       eventDataObject[FieldNames.Event.AllowRegistrationToAppointment].GetValue<bool?>() == true;
-            }
-            catch
-            {
-                throw;
-            }
+            return eventDataObject != null &&
+                   eventDataObject[FieldNames.Event.AllowRegistrationToAppointment].GetValue<bool?>() == true;
         }
 
         /// <summary>
@@ -265,27 +258,20 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Events
                 return Array.Empty<ICoreDataObject>();
             }
 
-            try
-            {
-                // Registrations are reached through the "EV_REG_APP_REG" link, and their type is
-                // the same as the event registration type.
-                var appointmentRegistrations = await _backend.GetLinkedDataObjects(
-                    ObjectTypeNames.EventRegistration, eventRegistrationGuid,
-                    ObjectTypeNames.EventRegistration,
-                    new[]
-                    {
-                        new LinkQueryDescription
-                            { Attribute = "EV_REG_APP_REG" }
-                    }, new Query() { TeamFilter = TeamFilter.CreateAllAccessible(ObjectTypeNames.EventRegistration) });
-                var objects =
-                    appointmentRegistrations.Objects.Select(dataObject =>
-                        _coreDataObjectFactory.CreatePartial(dataObject));
-                return objects.ToArray();
-            }
-            catch
-            {
-                throw;
-            }
+            // Registrations are reached through the "EV_REG_APP_REG" link, and their type is
+            // the same as the event registration type.
+            var appointmentRegistrations = await _backend.GetLinkedDataObjects(
+                ObjectTypeNames.EventRegistration, eventRegistrationGuid,
+                ObjectTypeNames.EventRegistration,
+                new[]
+                {
+                    new LinkQueryDescription
+                        { Attribute = "EV_REG_APP_REG" }
+                }, new Query() { TeamFilter = TeamFilter.CreateAllAccessible(ObjectTypeNames.EventRegistration) });
+            var objects =
+                appointmentRegistrations.Objects.Select(dataObject =>
+                    _coreDataObjectFactory.CreatePartial(dataObject));
+            return objects.ToArray();
         }
 
         /// <summary>

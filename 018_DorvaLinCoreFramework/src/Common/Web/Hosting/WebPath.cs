@@ -54,31 +54,12 @@ namespace DorvaLin.Core.Framework.Common.Web.Hosting
         public static WebPath FromRelativePath([NotNull] string relativePath)
         {
             // Empty entries are dropped, so "a//b/" and "/a/b" both give the segments "a" and "b",
-            // and a leading or trailing slash makes no difference.
+            // and a leading or trailing slash makes no difference. The query is taken before
+            // splitting on '/', so a '/' inside the query stays in it, and "a/?x=1" gives only "a".
             int queryStart = relativePath.IndexOf('?');
             string query = queryStart >= 0 ? relativePath.Substring(queryStart + 1) : null;
             var pathSegments = (queryStart >= 0 ? relativePath.Substring(0, queryStart) : relativePath).Split(new[] {'/'},
                 StringSplitOptions.RemoveEmptyEntries).ToArray();
-
-            // The query is taken before splitting on '/', so a '/' inside the query stays in it;
-            // the last segment is still searched for '?'.
-            if (pathSegments.Length > 0)
-            {
-                string lastPathSegment = pathSegments[pathSegments.Length - 1];
-                int queryStringSeparatorIndex = lastPathSegment.IndexOf('?');
-
-                if (queryStringSeparatorIndex >= 0)
-                {
-                    query = lastPathSegment.Substring(queryStringSeparatorIndex + 1);
-
-                    // When the last segment is only a query, as in "a/?x=1", that segment is
-                    // removed entirely rather than left as an empty string.
-                    if (queryStringSeparatorIndex == 0)
-                        Array.Resize(ref pathSegments, pathSegments.Length - 1);
-                    else
-                        pathSegments[pathSegments.Length - 1] = lastPathSegment.Substring(0, queryStringSeparatorIndex);
-                }
-            }
 
             // Decoding happens after splitting, so an encoded slash ("%2F") stays inside a single
             // segment instead of creating a new one.

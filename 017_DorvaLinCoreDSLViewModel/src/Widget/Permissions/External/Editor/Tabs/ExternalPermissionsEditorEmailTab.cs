@@ -286,33 +286,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor.Tabs
             {
                 // These error branches update the controls on the main thread, like the success
                 // path.
-                _mainThreadDispatcher.Invoke(() =>
-                {
-                    if (cancellationToken.IsCancellationRequested)
-                    {
-                        return;
-                    }
-
-                    UpdateContent(
-                        Array.Empty<ExternalPermissionEmailItemViewModel>(),
-                        true,
-                        Strings.ErrorMessageSearchRequiresInternetConnection);
-                });
+                ShowSearchError(cancellationToken, Strings.ErrorMessageSearchRequiresInternetConnection);
             }
             catch (Exception)
             {
-                _mainThreadDispatcher.Invoke(() =>
-                {
-                    if (cancellationToken.IsCancellationRequested)
-                    {
-                        return;
-                    }
-
-                    UpdateContent(
-                        Array.Empty<ExternalPermissionEmailItemViewModel>(),
-                        true,
-                        Strings.ErrorMessageUnknownError);
-                });
+                ShowSearchError(cancellationToken, Strings.ErrorMessageUnknownError);
             }
             finally
             {
@@ -320,6 +298,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.External.Editor.Tabs
                 // errors.
                 _progressTracker?.Finish();
             }
+        }
+
+        private void ShowSearchError(CancellationToken cancellationToken, string message)
+        {
+            _mainThreadDispatcher.Invoke(() =>
+            {
+                if (cancellationToken.IsCancellationRequested)
+                {
+                    return;
+                }
+
+                UpdateContent(Array.Empty<ExternalPermissionEmailItemViewModel>(), true, message);
+            });
         }
 
         private async Task<IReadOnlyList<ExternalPermissionEmailItemViewModel>> QueryContactsAsync(string searchTerm, CancellationToken cancellationToken)
