@@ -2,7 +2,11 @@ using System;
 using System.IO;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using DorvaLin.Core.Base.Resource.Strings;
+using DorvaLin.Core.Base.Session;
+using DorvaLin.CrossApp.Core.Session.Security;
+using DorvaLin.CrossApp.Core.Session.Security.Verifier;
 using Xunit;
 using static DorvaLin.Tests.AndroidGwStartTests;
 
@@ -65,6 +69,19 @@ namespace DorvaLin.Tests
                 Shows(host, output, "type #inputField ben-secret");
                 Shows(host, output, "tap " + Strings.SecurityVerificationServerPasswordContinueButton, Strings.ErrorMessageLoginNoMobileAppsLicense);
             });
+        }
+
+        /// <summary>
+        /// A session locked by the server password, whose authentication gives no password check, is not opened unchecked.
+        /// </summary>
+        [Fact]
+        public async Task AServerPasswordLockThatCannotBeCheckedDoesNotOpenTheSession()
+        {
+            var verifier = new SessionSecurityVerifier(null, null, null, null, null, null, null, null);
+
+            var result = await verifier.VerifyAsync(null, new ServerPasswordSessionSecurity(), NullServerPasswordVerifier.Default);
+
+            Assert.Equal(SessionSecurityVerificationResult.Logout, result);
         }
 
         // A fresh install logs in as ben and chooses the security, then the app starts again over the same data.

@@ -46,8 +46,8 @@ namespace DorvaLin.CrossApp.Core.Session.Security.Verifier
         }
 
         /// <summary>
-        /// Returns Success without showing any UI when the lock type is None or when no verifier
-        /// page can be built for the type.
+        /// Returns Success without showing any UI when the lock type is None, and Logout when no
+        /// verifier page can be built for the type.
         /// </summary>
         public async Task<SessionSecurityVerificationResult> VerifyAsync(ISessionOwner sessionOwner,
                                                                          ISessionSecurity sessionSecurity,
@@ -60,11 +60,11 @@ namespace DorvaLin.CrossApp.Core.Session.Security.Verifier
 
             var verifierPage = CreateVerifierPage(sessionOwner, sessionSecurity, serverPasswordVerifier);
             // A null page means this lock type cannot be checked here (an unsupported server
-            // password or an unknown type). The session is then treated as unlocked instead of
-            // being blocked.
+            // password or an unknown type). The session is then blocked instead of being
+            // treated as unlocked.
             if (verifierPage == null)
             {
-                return SessionSecurityVerificationResult.Success;
+                return SessionSecurityVerificationResult.Logout;
             }
 
             // Waits until the modal page closes with its result, such as Success or Logout.
@@ -92,7 +92,7 @@ namespace DorvaLin.CrossApp.Core.Session.Security.Verifier
 
                 case SessionSecurityType.ServerPassword:
                     // Without a verifier, or one reporting no support, no password page is built.
-                    // The caller then returns Success.
+                    // The caller then returns Logout.
                     if (serverPasswordVerifier == null || !serverPasswordVerifier.Supported)
                     {
                         return null;
