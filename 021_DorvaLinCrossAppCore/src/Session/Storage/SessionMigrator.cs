@@ -155,8 +155,8 @@ namespace DorvaLin.CrossApp.Core.Session.Storage
             ISessionAuthentication sessionAuthentication = await MigrateAuthenticationAsync(sessionEndpoint, loginData);
 
             // A null authentication means the user cancelled the password page or no authenticator
-            // exists. Nothing is stored then, but _sessionId is already set, so MigrateAsync still
-            // migrates settings and files into this session id.
+            // exists. Nothing is stored then, and _sessionId is cleared, so MigrateAsync leaves
+            // settings and files untouched.
             if (sessionAuthentication != null)
             {
                 ISessionSecurity sessionSecurity = MigrateSecurity(sessionSecurityType.Value);
@@ -176,6 +176,10 @@ namespace DorvaLin.CrossApp.Core.Session.Storage
                 DeleteLegacySessionKeys();
 
                 Logger.Info("Session parameters migrated successfully.");
+            }
+            else
+            {
+                _sessionId = null;
             }
         }
 
