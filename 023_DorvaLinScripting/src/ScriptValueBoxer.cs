@@ -247,7 +247,7 @@ namespace DorvaLin.Scripting
                     if (!iterFunc)
                         return null;
 
-                    var iter = iterFunc(), array = [], current = iter.next();
+                    var iter = iterFunc.call(value), array = [], current = iter.next();
                     while (!current.done) {
                         array.push(current.value);
                         current = iter.next();
