@@ -13,6 +13,7 @@ using LorleRix.Backend;
 using LorleRix.Backend.Exceptions;
 using LorleRix.Backend.Http;
 using LorleRix.Backend.Http.Authentication;
+using LorleRix.Backend.Http.Exceptions;
 using LorleRix.Backend.Rest;
 using LorleRix.Backend.Rest.Calls;
 using LorleRix.Backend.Server;
@@ -212,6 +213,20 @@ namespace DorvaLin.Tests
             {
                 Assert.Equal(exceptionCode, serverError.ExceptionCode);
             }
+        }
+
+        /// <summary>
+        /// A 500 page with a space after its exception code is wrapped at once, not after an endless search for the code.
+        /// </summary>
+        [Fact]
+        public async Task Server_error_page_with_a_space_after_its_exception_code_is_wrapped_at_once()
+        {
+            var page = "<html><div id=\"exceptionCode\">RECORD_LOCKED_BY_ANOTHER_SESSION </div></html>";
+            var wrapping = Task.Run(() => BackendExceptionWrapper.WrapStatus(
+                new HttpRequestStatusException(new Uri("https://crm.example.test/"), HttpStatusCode.InternalServerError, page)));
+
+            Assert.Same(wrapping, await Task.WhenAny(wrapping, Task.Delay(TimeSpan.FromSeconds(10))));
+            Assert.IsType<InternalServerErrorException>(await wrapping);
         }
         private sealed class FixedEndpointController : IHttpSessionController, IRestSessionController
         {

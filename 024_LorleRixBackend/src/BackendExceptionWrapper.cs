@@ -14,7 +14,7 @@ namespace LorleRix.Backend
         /// Matches the exception code in an HTML error page; the code may span lines, and it is
         /// trimmed after matching.
         /// </summary>
-        private static readonly Regex ResponseErrorCodeRegex = new Regex("<div id=\"exceptionCode\">(?'exceptionCode'[\\w|\\n]+)+<\\/div>", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
+        private static readonly Regex ResponseErrorCodeRegex = new Regex("<div id=\"exceptionCode\">(?'exceptionCode'[\\w|\\n]+)<\\/div>", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
 
         private static readonly Regex ResponseErrorMessageRegex = new Regex("<div id=\"message\">(?'errorMessage'.*)<\\/div>", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
 
