@@ -106,7 +106,9 @@ namespace LorleRix.Backend.Http {
 			// When redirects are not followed, 301 and 302 count as success so the caller can read
 			// the Location header instead of getting an exception.
 			if (!HasSuccessStatusCode(request, httpResponseMessage)) {
-				throw await CreateStatusExceptionAsync(requestMessage.RequestUri, httpResponseMessage);
+				using (httpResponseMessage) {
+					throw await CreateStatusExceptionAsync(requestMessage.RequestUri, httpResponseMessage);
+				}
 			}
 			HttpResponse result;
 			var resultHeaders = new HttpHeaderCollection();
