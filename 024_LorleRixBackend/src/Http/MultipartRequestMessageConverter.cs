@@ -39,7 +39,7 @@ namespace LorleRix.Backend.Http
           };
           // A part name containing a quote character would break the quoted name value in this
           // header.
-          streamContent.ContentDisposition = ContentDisposition.Parse("form-data; name=\"" + requestPart.Name + "\"; filename=" + requestPart.File.Name);
+          streamContent.ContentDisposition = ContentDisposition.Parse("form-data; name=\"" + requestPart.Name + "\"; filename=\"" + requestPart.File.Name.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
           
           multipartContent.Add(streamContent);
         }
