@@ -14,6 +14,7 @@ using LorleRix.Backend.Exceptions;
 using LorleRix.Backend.Http;
 using LorleRix.Backend.Http.Authentication;
 using LorleRix.Backend.Http.Exceptions;
+using LorleRix.Backend.Http.ServerCertificates;
 using LorleRix.Backend.Rest;
 using LorleRix.Backend.Rest.Calls;
 using LorleRix.Backend.Server;
@@ -347,6 +348,23 @@ namespace DorvaLin.Tests
             Assert.False(backend.Available);
             await Assert.ThrowsAsync<NotSupportedOnBackendException>(() => backend.CheckLogin());
             Assert.Equal(2, handler.Requests.Count);
+        }
+
+        /// <summary>
+        /// A certificate named "api*.example.com" covers "api1.example.com" and "api.example.com", but not a host with
+        /// a further label between "api" and ".example.com".
+        /// </summary>
+        [Fact]
+        public void Partial_wildcard_certificate_covers_one_label_only()
+        {
+            using var key = System.Security.Cryptography.RSA.Create(2048);
+            var request = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=api*.example.com", key,
+                System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+            using var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+
+            Assert.True(ServerCertificateValidator.HasValidHostname(certificate, "api1.example.com", false));
+            Assert.True(ServerCertificateValidator.HasValidHostname(certificate, "api.example.com", false));
+            Assert.False(ServerCertificateValidator.HasValidHostname(certificate, "api1.crm.example.com", false));
         }
     }
 

@@ -195,8 +195,11 @@ namespace LorleRix.Backend.Http.ServerCertificates
       else // there is a non wildcard beginning
       {
         var startPart = subjectName.Substring(0, index);
-        // For a partial wildcard such as "api*.example.com", the hostname has to start with "api".
-        return string.Compare(hostname, 0, startPart, 0, startPart.Length, StringComparison.OrdinalIgnoreCase) == 0;
+        // For a partial wildcard such as "api*.example.com", the hostname has to start with "api",
+        // and the part covered by the wildcard may not contain a dot.
+        return hostnameStart >= startPart.Length
+               && string.Compare(hostname, 0, startPart, 0, startPart.Length, StringComparison.OrdinalIgnoreCase) == 0
+               && hostname.IndexOf('.', startPart.Length, hostnameStart - startPart.Length) == -1;
       }
     }
     
