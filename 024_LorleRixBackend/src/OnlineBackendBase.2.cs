@@ -100,6 +100,7 @@ namespace LorleRix.Backend
                 sourceObjectTypeName,
                 sourceGuid,
                 targetObjectTypeName,
+                linkQueryDescriptions,
                 query,
                 searchTerm,
                 smartTags,
