@@ -191,7 +191,10 @@ namespace LorleRix.Backend
         {
             // Run the call
             var call = new GetAggregatedDataObjectsByLinkRestCall(SqlQueryBuilderFactory, objectTypeName,
-                aggregationFieldName, aggregation, groupByFieldName, linkedToType.ToDataObjectType(), linkedToGguid, linkQueryDescriptions, query);
+                aggregationFieldName, aggregation, groupByFieldName, linkedToType.ToDataObjectType(), linkedToGguid, linkQueryDescriptions, query)
+            {
+                ExcludePrivateForeignRecords = excludePrivateForeignRecords && ServerFeatureSet.ExcludePrivateForeignRecordsInQuery.IsAvailable
+            };
             // The link-based call groups the aggregate by groupByFieldName.
             var result = await RunCallWithResultAsync(call, cancellationToken).ConfigureAwait(false);
 
@@ -208,7 +211,10 @@ namespace LorleRix.Backend
         {
             // Run the call
             var call = new GetAggregatedDataObjectsByFiltersRestCall(SqlQueryBuilderFactory, objectTypeName,
-                aggregationFieldName, aggregation, groupFilters, linkedToType.ToDataObjectType(), linkedToGguid, linkQueryDescriptions, query);
+                aggregationFieldName, aggregation, groupFilters, linkedToType.ToDataObjectType(), linkedToGguid, linkQueryDescriptions, query)
+            {
+                ExcludePrivateForeignRecords = excludePrivateForeignRecords && ServerFeatureSet.ExcludePrivateForeignRecordsInQuery.IsAvailable
+            };
             // This overload groups the aggregate by groupFilters instead of by a field.
             var result = await RunCallWithResultAsync(call, cancellationToken).ConfigureAwait(false);
 
