@@ -106,8 +106,8 @@ namespace LorleRix.Backend.Rest.Attributes
         }
 
         /// <summary>
-        /// Walks from the most derived type to object, including private properties. Dictionary.Add
-        /// throws if two classes in the chain declare the same name.
+        /// Walks from the most derived type to object, including private properties. If two classes
+        /// in the chain declare the same name, the most derived one is used.
         /// </summary>
         private static Dictionary<string, string> GetInstanceFieldsWithStringValues(this RestCallBase restCall)
         {
@@ -119,7 +119,8 @@ namespace LorleRix.Backend.Rest.Attributes
                 {
                     var value = field.GetValue(restCall);
                     // Values pass through ToString, so a Width of 32 gives "32".
-                    result.Add(field.Name, value?.ToString());
+                    if (!result.ContainsKey(field.Name))
+                        result.Add(field.Name, value?.ToString());
                 }
 
                 type = type.GetTypeInfo().BaseType;
