@@ -8,7 +8,7 @@ namespace LorleRix.Backend.Rest.Common.RestCall
 {
     /// <summary>
     /// PUT of the current positions plus the changed field and its new value; the If-Match header
-    /// carries the static ETag taken from the first position.
+    /// carries the ETag taken from the first position.
     /// </summary>
     [RestPath("type/gwopportunitypos/recalculatevalues"),
      HttpMethodPut("PutBody"),
@@ -17,10 +17,10 @@ namespace LorleRix.Backend.Rest.Common.RestCall
     public class GwRecalculatePositionsRestCall : XrmRestCall<DataObjectList>
     {
         /// <summary>
-        /// Static, so it is shared by every instance; a later call overwrites it, and a null or
-        /// empty list keeps the value left by an earlier call.
+        /// Per instance, so each call sends the If-Match header of its own positions; a null or
+        /// empty list leaves it unset.
         /// </summary>
-        public static string ETag { get; set; }
+        public string ETag { get; set; }
 
         public JObject PutBody { get; } = new JObject();
 

@@ -13,10 +13,9 @@ namespace LorleRix.Backend.Rest.Calls
     public class RecalculatePositionsRestCall : XrmRestCall<DataObjectList>
     {
         /// <summary>
-        /// Static, so the value is shared by all instances, and the last one built sets the
-        /// If-Match header for every call.
+        /// Per instance, so each call sends the If-Match header of its own positions.
         /// </summary>
-        public static string ETag { get; set; }
+        public string ETag { get; set; }
 
         public JObject PutBody { get; } = new JObject();
 
@@ -25,7 +24,7 @@ namespace LorleRix.Backend.Rest.Calls
             if (opportunityPositions != null && opportunityPositions.Objects.Any())
             {
                 // The If-Match tag comes only from the first position; when the list is empty or
-                // null, the tag from an earlier call remains.
+                // null, the tag stays unset.
                 ETag = opportunityPositions.Objects.First().ETag;
             }
 
