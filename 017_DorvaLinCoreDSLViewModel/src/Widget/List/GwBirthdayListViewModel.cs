@@ -65,8 +65,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
         {
             // Only active contacts with a birthday set are included; both bounds are inclusive.
             return "WHERE ADDRESS.BIRTHDAY IS NOT NULL AND ADDRESS.GWDEACTIVATED=0 " +
-                $"AND DAYOFYEARLEAP(ADDRESS.BIRTHDAY) >= DAYOFYEARLEAP({start:yyyy-MM-dd}) " +
-                $"AND DAYOFYEARLEAP(ADDRESS.BIRTHDAY) <= DAYOFYEARLEAP({end:yyyy-MM-dd}) " +
+                FormattableString.Invariant($"AND DAYOFYEARLEAP(ADDRESS.BIRTHDAY) >= DAYOFYEARLEAP({start:yyyy-MM-dd}) ") +
+                FormattableString.Invariant($"AND DAYOFYEARLEAP(ADDRESS.BIRTHDAY) <= DAYOFYEARLEAP({end:yyyy-MM-dd}) ") +
                 GetSearchString(searchTerm) +
                 GetFilterString();
         }

@@ -88,7 +88,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
         {
             return
                 "WHERE ADDRESS.BIRTHDAY IS NOT NULL AND ADDRESS.DEACTIVATED=0 " +
-                string.Format("AND IsInInterval(Birthday, {0:yyyy-MM-dd}, {1:yyyy-MM-dd}, FALSE) = TRUE ", start, end) +
+                string.Format(System.Globalization.CultureInfo.InvariantCulture, "AND IsInInterval(Birthday, {0:yyyy-MM-dd}, {1:yyyy-MM-dd}, FALSE) = TRUE ", start, end) +
                 GetSearchString(searchTerm) + GetFilterString();
         }
 

@@ -128,7 +128,7 @@ namespace LorleRix.Backend.Services.Dates
 
 			// Date-only values drop the time and are not shifted to UTC, e.g. 2024-03-05 17:30
 			// becomes "2024-03-05".
-			return dateTime.Date.ToString("yyyy'-'MM'-'dd");
+			return dateTime.Date.ToString("yyyy'-'MM'-'dd", System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 }
