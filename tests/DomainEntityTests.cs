@@ -333,6 +333,26 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void DatesSentToTheServerAreGregorianWhateverTheCalendarOfTheUsersCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("th-TH");
+            try
+            {
+                var start = new DateTime(2024, 3, 5, 16, 30, 0, DateTimeKind.Utc);
+                var savingDataObject = new SavingDataObject(new DataObject("APPOINTMENT"));
+                savingDataObject.SetField("START_DT", start);
+
+                Assert.Contains(@"""START_DT"":""2024-03-05T16:30:00.000Z""", JsonConvert.SerializeObject(savingDataObject));
+                Assert.Equal("2024-03-05T16:30:00Z", LorleRix.Backend.Utils.BackendDateTimeUtils.FormatAsBackendUtcDateTimeString(start));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void FieldAndTypeNamesCompareWithoutRegardToCase()
         {
             Assert.Equal((FieldName)"name", (FieldName)"NAME");

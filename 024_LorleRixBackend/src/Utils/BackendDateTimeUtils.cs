@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace LorleRix.Backend.Utils
 {
@@ -8,7 +9,7 @@ namespace LorleRix.Backend.Utils
         {
             // Converts to UTC first, so a value that is already Utc is unchanged, and an
             // Unspecified value is read as local time.
-            return dateTime.ToUniversalTime().ToString(@"yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'");
+            return dateTime.ToUniversalTime().ToString(@"yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -31,7 +32,7 @@ namespace LorleRix.Backend.Utils
                     break;
             }
 
-            return localTime.ToString(@"yyyy'-'MM'-'dd'T'HH':'mm':'sszzz");
+            return localTime.ToString(@"yyyy'-'MM'-'dd'T'HH':'mm':'sszzz", CultureInfo.InvariantCulture);
         }
     }
 }

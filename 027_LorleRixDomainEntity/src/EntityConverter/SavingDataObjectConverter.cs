@@ -62,7 +62,7 @@ namespace LorleRix.DomainEntity.Converters
                     // The DateTimeOffset conversion treats Local and Unspecified kinds as local
                     // time. For example, 10:00 local at UTC+2 becomes "…T08:00:00.000Z".
                     var asUtcDateTimeOffset = ((DateTimeOffset) (DateTime) dataObject.GetField(fieldName)).ToUniversalTime();
-                    var serializedDateTime = asUtcDateTimeOffset.DateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                    var serializedDateTime = asUtcDateTimeOffset.DateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture);
                     serializer.Serialize(writer, serializedDateTime);
                 }
                 else
