@@ -46,7 +46,7 @@ namespace LorleRix.Backend.Interface.Http
 
         // Code goes between '<div id="exceptionCode">' and '</div>' in the response the content
         private static readonly Regex ResponseErrorCodeRegex = new Regex(
-            "<div id=\"exceptionCode\">(?'exceptionCode'[\\w|\\n]+)+<\\/div>", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
+            "<div id=\"exceptionCode\">(?'exceptionCode'[\\w|\\n]+)<\\/div>", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
 
         #endregion
 
@@ -203,7 +203,10 @@ namespace LorleRix.Backend.Interface.Http
                    || exceptionName.Equals(JAVA_NO_ROUTE_TO_HOST_EXCEPTION)
                    || exceptionName.Equals(JAVA_CONNECT_EXCEPTION)
                    || exceptionName.Equals(JAVA_SOCKET_EXCEPTION)
-                   || exceptionName.Equals(JAVA_IO_EXCEPTION);
+                   || exceptionName.Equals(JAVA_IO_EXCEPTION)
+                   || exceptionName.Equals(JAVA_SSL_EXCEPTION) &&
+                        (exception.Message.Contains("timed out") || exception.Message.Contains("reset by peer") ||
+                         exception.Message.Contains("connection abort"));
 		}
 
 	    private static bool IsInvalidServerDataException(System.Exception exception)
