@@ -159,6 +159,15 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void FilterTextKeepsTheValueOfANotLikeOrNullComparison()
+        {
+            var builder = new FilterStringBuilder();
+
+            Assert.Equal("TOWN NOT_LIKE_OR_NULL 'Ber%'", builder.Build(new StringComparisonFilter((FieldName)"TOWN", ComparisonOperator.NotLikeOrNull, "Ber%"), null, (ObjectTypeName)"ADDRESS"));
+            Assert.Equal("TOWN = NULL_OR_EMPTY", builder.Build(new NullComparisonFilter((FieldName)"TOWN", ComparisonOperator.IsNullOrEmpty), null, (ObjectTypeName)"ADDRESS"));
+        }
+
+        [Fact]
         public void DateLiteralBecomesAWholeDayRangeInServerTime()
         {
             var query = new Query { Filter = new DateTimeLiteralComparisonFilter((FieldName)"START", ComparisonOperator.Equal, DateTimeLiteral.Tomorrow) };

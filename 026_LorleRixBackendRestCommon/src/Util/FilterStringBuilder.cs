@@ -69,7 +69,7 @@ namespace LorleRix.Backend.Rest.Common.Util
                     return $"{fieldNameString} IS NULL";
                 case ComparisonOperator.NotNull:
                     return $"{fieldNameString} IS NOT NULL";
-                case ComparisonOperator.NotLikeOrNull:
+                case ComparisonOperator.IsNullOrEmpty:
                     return $"{fieldNameString} = NULL_OR_EMPTY";
             }
 
