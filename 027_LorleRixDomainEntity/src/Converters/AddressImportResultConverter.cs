@@ -15,22 +15,22 @@ namespace LorleRix.DomainEntity.Converters
             var guid = data.Value<string>("importTaskGguid");
             // An absent or null array gives a null list, not an empty one. The same holds for the
             // lists below.
-            var importedGuids = data.GetValue("importedGuids").Value<JArray>()?.Values()
+            var importedGuids = data.GetValue("importedGuids")?.Value<JArray>()?.Values()
                 .Select(x => new GUID(x.Value<string>()))
                 .ToList();
 
-            var trimmedFields = data.GetValue("trimmedFields").Value<JArray>()?
+            var trimmedFields = data.GetValue("trimmedFields")?.Value<JArray>()?
                 .Select(x => new FieldName(x.Value<string>()))
                 .ToList();
-            var errorValueMappings = data.GetValue("failedSelectionValueMappings").Value<JArray>()?
+            var errorValueMappings = data.GetValue("failedSelectionValueMappings")?.Value<JArray>()?
                 .Select(x => x.Value<string>())
                 .ToList();
             
-            var importErrors = data.GetValue("importErrors").Value<JArray>()?
+            var importErrors = data.GetValue("importErrors")?.Value<JArray>()?
                 .Select(x => x.Value<string>())
                 .ToList();
             
-            var errorMappedFields = data.GetValue("failedFieldMappings").Value<JArray>()?
+            var errorMappedFields = data.GetValue("failedFieldMappings")?.Value<JArray>()?
                 .Select(x=>new FieldName(x.Value<string>()))
                 .ToList();
 
