@@ -16,9 +16,9 @@ namespace LorleRix.DomainEntity.Converters
             DataObjectList results = new DataObjectList(Array.Empty<IDataObject>());
             SmartSearchResult result = new SmartSearchResult
             {
-                Count = resultToken["resultCount"]?.Value<int>() ?? 0,
-                NumHits = resultToken["numHits"]?.Value<int>() ?? 0,
-                NumPages = resultToken["numPages"]?.Value<int>() ?? 0,
+                Count = resultToken["resultCount"]?.Value<int?>() ?? 0,
+                NumHits = resultToken["numHits"]?.Value<int?>() ?? 0,
+                NumPages = resultToken["numPages"]?.Value<int?>() ?? 0,
                 Results = results
             };
 
