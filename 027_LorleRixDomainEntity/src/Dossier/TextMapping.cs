@@ -52,9 +52,9 @@ namespace LorleRix.DomainEntity.Dossier
         public override string GenerateSummary(IDataObject dataObject)
         {
             var innerMappings = _internalMappings.Select(mapping => mapping.GenerateSummary(dataObject)).ToList();
-            // If any unit is blank, the whole group is blank. For example, NAME;", ";CITY with
+            // If any non-literal unit is blank, the whole group is blank. For example, NAME;", ";CITY with
             // CITY empty gives "", not "Smith, ".
-            return innerMappings.Any(string.IsNullOrWhiteSpace)
+            return _internalMappings.Zip(innerMappings, (m, s) => !(m is PlainTextMapping) && string.IsNullOrWhiteSpace(s)).Any(blank => blank)
                 ? string.Empty
                 : string.Concat(innerMappings);
         }
