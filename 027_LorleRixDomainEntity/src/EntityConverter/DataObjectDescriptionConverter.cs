@@ -164,6 +164,10 @@ namespace LorleRix.DomainEntity.EntityConverter
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
             var descriptionObject = JObject.Load(reader);
 
             return ReadDescription(descriptionObject, serializer);
