@@ -17,10 +17,11 @@ namespace LorleRix.DomainEntity.EntityConverter
 		public override void WriteJson(JsonWriter writer, object? value, JsonSerializer serializer)
 		{
 			// The cast throws for a non-SyncPermission value; a permission without owners writes
-			// nothing at all, not even null.
+			// null.
 			var syncPermission = (SyncPermission)value!;
 			if (syncPermission?.SyncPermissionOwner == null)
             {
+                writer.WriteNull();
                 return;
             }
 
@@ -44,10 +45,9 @@ namespace LorleRix.DomainEntity.EntityConverter
 		/// <seealso cref="JsonConverter.ReadJson"/>
 		public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
 		{
-			// A JSON null arrives as a JValue rather than null, so this check does not catch it
-			// and the reads below yield defaults.
+			// A JSON null arrives as a JValue rather than null, so its token type is checked as well.
 			var accessRights = JToken.ReadFrom(reader);
-			if (accessRights == null)
+			if (accessRights == null || accessRights.Type == JTokenType.Null)
             {
                 return null;
             }
