@@ -72,7 +72,7 @@ namespace LorleRix.DomainEntity.EntityConverter
                     writer.WriteStartArray();
                     foreach (object item in (ArrayFieldValueList)fieldNameValue.Value)
                     {
-                        writer.WriteValue(item);
+                        WriteArrayItem(writer, item);
                     }
                     writer.WriteEndArray();
                 }
@@ -83,6 +83,23 @@ namespace LorleRix.DomainEntity.EntityConverter
             }
 
             writer.WriteEndObject();
+        }
+
+        private static void WriteArrayItem(JsonWriter writer, object item)
+        {
+            if (item is ArrayFieldValueList)
+            {
+                writer.WriteStartArray();
+                foreach (object nested in (ArrayFieldValueList)item)
+                {
+                    WriteArrayItem(writer, nested);
+                }
+                writer.WriteEndArray();
+            }
+            else
+            {
+                writer.WriteValue(item);
+            }
         }
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
