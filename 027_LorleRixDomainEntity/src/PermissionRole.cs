@@ -81,7 +81,7 @@ namespace LorleRix.DomainEntity
 
         public override int GetHashCode()
         {
-            if (Id == null)
+            if (string.IsNullOrEmpty(Id))
                 return 0;
 
             // Upper-casing lets Ids that differ only in case hash alike, as Equals expects.
