@@ -223,6 +223,12 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void LikePatternOfASinglePercentSignMatchesAnyText()
+        {
+            Assert.True(FilterValueComparer.Compare("Meyer", ComparisonOperator.Like, "%"));
+        }
+
+        [Fact]
         public void TeamFilterResolvesUserNamesToOidsAndKeepsSystemEntries()
         {
             var users = new[]

@@ -139,7 +139,7 @@ namespace LorleRix.DomainEntity.Query
 			{
 				return string.Equals(leftString, rightString, StringComparison.OrdinalIgnoreCase);
 			}
-			if (rightString.StartsWith("%", StringComparison.Ordinal) && rightString.EndsWith("%", StringComparison.Ordinal))
+			if (rightString.Length > 1 && rightString.StartsWith("%", StringComparison.Ordinal) && rightString.EndsWith("%", StringComparison.Ordinal))
 			{
 				var segmentValue = rightString.Substring(1, rightString.Length - 2);
 				return leftString.IndexOf(segmentValue, StringComparison.OrdinalIgnoreCase) >= 0;
