@@ -229,6 +229,19 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void SelectionValueSearchFindsTheValueUnderTheQualifiedOrTheBareFieldName()
+        {
+            var search = new LorleRix.DomainEntity.Query.OpenSqlFilter.OpenSqlSelectionValueSearchNode((FieldName)"TARGET.STATUS", false, (GUID)AddressGuid);
+            var qualified = new DataObject("ADDRESS");
+            qualified.SetField("TARGET.STATUS", AddressGuid);
+            var bare = new DataObject("ADDRESS");
+            bare.SetField("STATUS", AddressGuid);
+
+            Assert.Equal(true, search.Evaluate(qualified));
+            Assert.Equal(true, search.Evaluate(bare));
+        }
+
+        [Fact]
         public void TeamFilterResolvesUserNamesToOidsAndKeepsSystemEntries()
         {
             var users = new[]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using VelreRa.Util;
 
 namespace LorleRix.DomainEntity.Query.OpenSqlFilter
 {
@@ -57,7 +58,7 @@ namespace LorleRix.DomainEntity.Query.OpenSqlFilter
             // The qualifier is stored as the table name; evaluation looks up the full field name.
             fieldName.ExtractObjectTypeNameAndFieldName(out objectTypeName, out targetFieldName);
             yield return new OpenSqlTableFieldNode(fieldName, Enumerable.Empty<IOpenSqlNode>(),
-                objectTypeName, targetFieldName);
+                objectTypeName, fieldName);
 
             foreach (var guid in selectionValueGuids)
             {
@@ -88,7 +89,7 @@ namespace LorleRix.DomainEntity.Query.OpenSqlFilter
                 return Negative;
             }
 
-            var fieldValue = dataObject.GetField<string>(fieldNode.FieldName);
+            var fieldValue = fieldNode.Evaluate(dataObject).ConvertObjectValue<string>();
             // An empty or missing field counts as containing none of the values.
             if (string.IsNullOrEmpty(fieldValue))
             {
