@@ -3,6 +3,7 @@ using System.Reflection;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 using LorleRix.DomainEntity.Converters;
 using LorleRix.DomainEntity.Synchronization.Operation;
 
@@ -19,7 +20,21 @@ namespace LorleRix.DomainEntity.Synchronization
         /// from the serializer that was passed in.
         /// </summary>
         protected override void WriteJson(JsonWriter writer, SyncOperationBase entity, JsonSerializer serializer) =>
-            writer.WriteRaw(JsonConvert.SerializeObject(entity));
+            writer.WriteRawValue(JsonConvert.SerializeObject(entity,
+                new JsonSerializerSettings { ContractResolver = NoOperationConverterResolver.Instance }));
+
+        /// <summary>
+        /// Resolves contracts as usual, but without the converter attribute on sync operation types.
+        /// </summary>
+        private sealed class NoOperationConverterResolver : DefaultContractResolver
+        {
+            public static readonly NoOperationConverterResolver Instance = new NoOperationConverterResolver();
+
+            protected override JsonConverter ResolveContractConverter(Type objectType) =>
+                typeof(SyncOperationBase).GetTypeInfo().IsAssignableFrom(objectType.GetTypeInfo())
+                    ? null
+                    : base.ResolveContractConverter(objectType);
+        }
 
         protected override SyncOperationBase ReadJson(JsonReader reader, JsonSerializer serializer) 
 	    {
