@@ -11,7 +11,7 @@ using static DorvaLin.Tests.AndroidGwStartTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// What the platform hands to the app from outside, behind the licence check (issue 30): the manifest's activation
+    /// What the platform hands to the app from outside, behind the licence check: the manifest's activation
     /// activities take the host's intents and the activation service carries them out in the shown session.
     /// </summary>
     public class AndroidActivationTests : IClassFixture<CrmServerFixture>
@@ -45,7 +45,7 @@ namespace DorvaLin.Tests
             }
         }
 
-        /// <summary>Job 7: an app link opens the app; a link to a record the server does not have says so.</summary>
+        /// <summary>An app link opens the app; a link to a record the server does not have says so.</summary>
         [Fact]
         public void DeepLinksOpenTheAppOrSayTheRecordIsUnknown()
         {
@@ -53,14 +53,14 @@ namespace DorvaLin.Tests
                 "link gw-mobile://type/ADDRESS/A1000000000000000000000000000009", Strings.ErrorMessageNavigateToLink);
         }
 
-        /// <summary>Job 7: the https app link that a record's Share builds opens the record.</summary>
+        /// <summary>The https app link that a record's Share builds opens the record.</summary>
         [Fact]
         public void AnHttpsAppLinkOpensItsRecord()
         {
             Behind("link https://application.example/smartdesign/#!type/ADDRESS/0xA1000000000000000000000000000001", "Hoffmann  #fieldWidgetValue");
         }
 
-        /// <summary>Job 5: a vCard opens the new address's company assignment; a broken card is refused.</summary>
+        /// <summary>A vCard opens the new address's company assignment; a broken card is refused.</summary>
         [Fact]
         public void AVCardStartsANewAddressAndABrokenOneIsRefused()
         {
@@ -72,7 +72,7 @@ namespace DorvaLin.Tests
             Directory.Delete(cards, true);
         }
 
-        /// <summary>Job 4: a shared file opens a new archive document named after it, which is saved on the server.</summary>
+        /// <summary>A shared file opens a new archive document named after it, which is saved on the server.</summary>
         [Fact]
         public async Task ASharedFileBecomesAnArchiveDocument()
         {
@@ -86,15 +86,15 @@ namespace DorvaLin.Tests
             Assert.Contains("\"KEYWORD\":\"report\"", await client.GetStringAsync("genesisrest.svc/v6.0/type/DOCUMENT/list"));
         }
 
-        /// <summary>Job 8: a tapped push notification with a record's type and id opens the record's app.</summary>
+        /// <summary>A tapped push notification with a record's type and id opens the record's app.</summary>
         [Fact]
         public void APushNotificationOpensItsRecord()
         {
             Behind("push objectType=ADDRESS recordGuid=A1000000000000000000000000000001", "Addresses  #navigationBarTitle");
         }
 
-        /// <summary>Job 6: a .gbt file naming two records opens them in a table (the base app's ShowTable, issue 41); a tap on a row
-        /// opens that row's record, not another's (issue 44).</summary>
+        /// <summary>A .gbt file naming two records opens them in a table (the base app's ShowTable); a tap on a row
+        /// opens that row's record, not another's.</summary>
         [Fact]
         public void AGbtFileOpensTheRecordsItNames()
         {
@@ -106,7 +106,7 @@ namespace DorvaLin.Tests
             Directory.Delete(Path.GetDirectoryName(file), true);
         }
 
-        /// <summary>Job 9: the session writes the shortcut configuration with the apps' links, and a shortcut's broadcast opens its app.</summary>
+        /// <summary>The session writes the shortcut configuration with the apps' links, and a shortcut's broadcast opens its app.</summary>
         [Fact]
         public void TheDesktopShortcutsAreWrittenAndOneOpensItsApp()
         {

@@ -6,7 +6,7 @@ using static DorvaLin.Tests.AndroidGwStartTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// An address's call, mail and shares behind the licence check (issue 30, job 3): the record's menu hands the
+    /// An address's call, mail and shares behind the licence check: the record's menu hands the
     /// device's other apps the intents (the share sheet gets the vCard file or the record's link, the dialer the number).
     /// </summary>
     public class AndroidAddressCallShareTests : IClassFixture<CrmServerFixture>

@@ -16,7 +16,7 @@ using static DorvaLin.Tests.AndroidGwStartTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// A photo uploaded to a record behind the licence check (issue 30, job 2): the host's picked file is the gallery's
+    /// A photo uploaded to a record behind the licence check: the host's picked file is the gallery's
     /// answer, it is saved as an archive document linked to the address and listed in the address's documents.
     /// </summary>
     public class AndroidDocumentUploadTests : IClassFixture<CrmServerFixture>

@@ -24,7 +24,7 @@ namespace DorvaLin.Tests
         /// The calendar opens on today with its date header and hour grid, today's appointment and public holiday; a
         /// colleague chosen in the team selection adds theirs; a double tap on a free slot opens a new appointment
         /// there; the view selector lists the user's calendar views and one without public holidays leaves them out,
-        /// its name the title (issue 29, job 4); its toolbar's filter lists the record types it shows, public holidays among them.
+        /// its name the title; its toolbar's filter lists the record types it shows, public holidays among them.
         /// </summary>
         [Fact]
         public void TheCalendarShowsTodayTeamAndHolidaysAndADoubleTapOpensANewAppointment()
@@ -53,7 +53,7 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// A swipe to the left moves the calendar on to the next day, one to the right back to today (issue 29, job 4).
+        /// A swipe to the left moves the calendar on to the next day, one to the right back to today.
         /// </summary>
         [Fact]
         public void ASwipeMovesTheCalendarToTheNextOrPreviousDay()
@@ -77,7 +77,7 @@ namespace DorvaLin.Tests
         /// <summary>
         /// Turned to landscape (host command rotate: the window is laid out at 1920 x 1080, past the phone portrait's
         /// Small display class), the calendar view selector's view chosen before (in portrait a day view) shows the current week, Monday to Sunday, with
-        /// the seed's appointments in it (issue 29, job 4).
+        /// the seed's appointments in it.
         /// </summary>
         [Fact]
         public void TurnedToLandscapeTheCalendarsWeekViewShowsTheWeeksAppointments()

@@ -14,7 +14,7 @@ using static DorvaLin.Tests.AndroidGwStartTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// Events, distribution lists and surveys behind the licence check (issue 29, job 2): a list's form shows its contacts,
+    /// Events, distribution lists and surveys behind the licence check: a list's form shows its contacts,
     /// the addresses the server links to it; an address's Survey lists the server's templates, and one creates a questionnaire;
     /// an event shows its registrations, a registration the event's appointments; a questionnaire opens its survey form.
     /// </summary>
@@ -29,7 +29,7 @@ namespace DorvaLin.Tests
 
         /// <summary>
         /// The list's action adds an address chosen in the selection that opens (the server links it to the list) and removes it
-        /// again, chosen among the list's contacts (issue 41, job 5). Its own server: it changes the list.
+        /// again, chosen among the list's contacts. Its own server: it changes the list.
         /// </summary>
         [Fact]
         public async Task ADistributionListShowsItsContactsAndASurveyIsCreatedFromATemplate()

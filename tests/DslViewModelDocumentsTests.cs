@@ -15,7 +15,7 @@ using static DorvaLin.Tests.AndroidGwStartTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// A record's documents behind the licence check (issue 30, job 1): a tap on a document listed under an address opens
+    /// A record's documents behind the licence check: a tap on a document listed under an address opens
     /// the document's record form (OpenRecord) with its document actions, which a person then uses. The tests that change
     /// the document start their own CRM server replacement.
     /// </summary>

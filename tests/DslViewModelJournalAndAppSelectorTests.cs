@@ -101,7 +101,7 @@ namespace DorvaLin.Tests
     }
 
     /// <summary>
-    /// The record's journal behind the licence check (issue 28, job 2), on a replacement of its own (the test changes a
+    /// The record's journal behind the licence check, on a replacement of its own (the test changes a
     /// record): a town changed and saved shows in the address's journal with its user and its old and new value.
     /// </summary>
     public class DslViewModelJournalPageTests

@@ -6,7 +6,7 @@ using static DorvaLin.Tests.AndroidGwStartTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// The map behind the licence check (issue 29, job 5): the map app's frame opens a map session on the server and shows
+    /// The map behind the licence check: the map app's frame opens a map session on the server and shows
     /// its page with the addresses (no starting point: the host has no location fix); a marker's route goes to navigation.
     /// </summary>
     public class DslViewModelMapTests : IClassFixture<CrmServerFixture>

@@ -13,7 +13,7 @@ using static DorvaLin.Tests.AndroidGwStartTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// Opportunities behind the licence check (issue 29, job 1): an opportunity's form lists its positions and their total;
+    /// Opportunities behind the licence check: an opportunity's form lists its positions and their total;
     /// a product added from the product catalog becomes a position, saved on the server, and the total counts it.
     /// </summary>
     public class DslViewModelOpportunityTests : IClassFixture<CrmServerFixture>
@@ -84,7 +84,7 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// A lead's "Convert into opportunity" (issue 29, job 1) opens the new opportunity, made on the server from the lead,
+        /// A lead's "Convert into opportunity" opens the new opportunity, made on the server from the lead,
         /// in its edit form, and the lead is marked converted. It changes records, so it runs on its own server.
         /// </summary>
         [Fact]

@@ -29,7 +29,7 @@ using static DorvaLin.Tests.DslViewModelAddressDuplicateCheckTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// Creating and editing records behind the licence check (issue 28, jobs 5 to 9).
+    /// Creating and editing records behind the licence check.
     /// </summary>
     public class DslViewModelRecordEditingTests
     {

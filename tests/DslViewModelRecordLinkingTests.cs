@@ -12,7 +12,7 @@ using static DorvaLin.Tests.AndroidGwStartTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// Linking records behind the licence check (issue 28, job 7).
+    /// Linking records behind the licence check.
     /// </summary>
     public class DslViewModelRecordLinkingTests : IClassFixture<CrmServerFixture>
     {
@@ -86,7 +86,7 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// A tapped linked address in an appointment's form opens the address's form, whose linked opportunity opens too (issue 28, job 2).
+        /// A tapped linked address in an appointment's form opens the address's form, whose linked opportunity opens too.
         /// </summary>
         [Fact]
         public void ATappedLinkedRecordOpensItsForm()
@@ -108,7 +108,7 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// A task's form shows its parent, the address its primary link names (issue 28, job 2); in edit mode a tap on the parent
+        /// A task's form shows its parent, the address its primary link names; in edit mode a tap on the parent
         /// opens the parent search, whose last used address is chosen and applied; saved, the read form shows that parent at once
         /// and when the task is opened again. It changes the task's links, so it runs on its own CRM server replacement.
         /// </summary>
@@ -144,7 +144,7 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
-        /// A task opens from its list and by its link (issue 28, job 2).
+        /// A task opens from its list and by its link.
         /// </summary>
         [Fact]
         public void ATaskOpensFromItsListAndItsLink()

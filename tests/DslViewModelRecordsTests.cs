@@ -15,7 +15,7 @@ using static DorvaLin.Tests.AndroidGwStartTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// Records behind the licence check (issue 28): the cockpit, record lists and forms, the smart search, the radial menu.
+    /// Records behind the licence check: the cockpit, record lists and forms, the smart search, the radial menu.
     /// </summary>
     public class DslViewModelRecordsTests : IClassFixture<CrmServerFixture>
     {
@@ -88,7 +88,7 @@ namespace DorvaLin.Tests
 
         /// <summary>
         /// A long tap on an address in the list opens its radial menu with the address app's commands; Call dials. A task's
-        /// menu has the base app's items (issue 41): its Dossier closes the menu and shows the task's linked records in a table,
+        /// menu has the base app's items: its Dossier closes the menu and shows the task's linked records in a table,
         /// and the next long tap opens a menu again.
         /// </summary>
         [Fact]

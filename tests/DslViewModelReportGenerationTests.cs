@@ -6,7 +6,7 @@ using static DorvaLin.Tests.AndroidGwStartTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// Reports behind the licence check (issue 29, job 6): a record's menu lists the server's report templates; a text
+    /// Reports behind the licence check: a record's menu lists the server's report templates; a text
     /// report goes to another app, a JSON report opens in the report viewer.
     /// </summary>
     public class DslViewModelReportGenerationTests : IClassFixture<CrmServerFixture>

@@ -57,7 +57,7 @@ namespace DorvaLin.Tests
     }
 
     /// <summary>
-    /// Issue 28 job 7: the parent search of a task's Parents list finds the active addresses that hold the term: 010's
+    /// The parent search of a task's Parents list finds the active addresses that hold the term: 010's
     /// SearchFieldView binds its search box to the search field view model through "SearchBoxControlWidget", behind the licence check.
     /// </summary>
     public class AndroidSearchFieldTests : IClassFixture<CrmServerFixture>

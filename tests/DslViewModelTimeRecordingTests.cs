@@ -13,7 +13,7 @@ using static DorvaLin.Tests.AndroidGwStartTests;
 namespace DorvaLin.Tests
 {
     /// <summary>
-    /// Time recording and expenses behind the licence check (issue 29, job 3), on a server of its own: the tap's position
+    /// Time recording and expenses behind the licence check, on a server of its own: the tap's position
     /// on the calendar counts on the seed's records alone.
     /// </summary>
     public class DslViewModelTimeRecordingTests
