@@ -32,7 +32,7 @@ using IStreamProvider = VelreRa.Data.IStreamProvider;
 namespace LorleRix.Backend
 {
     /// <summary>
-    /// The members of IOnlineBackend that only the left-out pieces (OnlineBackendBase.2, .4, .5,
+    /// The members of IOnlineBackend that only the left-out pieces (OnlineBackendBase.Metadata, .CraftyAndSync, .QueriesAndRecords,
     /// OnlineBackend.Abstract) declared, joined to what the current pieces hold under their own
     /// names (the ...Async members) or to the REST calls of this part.
     /// </summary>
