@@ -1,8 +1,0 @@
-using DorvaLin.Core.Storage.Files.Resources.CraftyIcons;
-
-namespace DorvaLin.Core.Storage.Files.Resources
-{
-    public partial interface IResourceFileStorage
-    {
-    }
-}
