@@ -3,13 +3,13 @@ using Android.Runtime;
 using Java.Interop;
 
 
-namespace Android.Galdalor.Wearable {
+namespace Android.Gms.Wearable {
 
 	/// <summary>
 	/// Wraps a Java MessageEvent so its path, request ID, sender and payload can be read from .NET.
 	/// </summary>
-	[Register ("com/google/android/galdalor/wearable/MessageEvent", DoNotGenerateAcw = true)]
-	internal class IMessageEventInvoker : global::Java.Lang.Object, global::Android.Galdalor.Wearable.IMessageEvent {
+	[Register ("com/google/android/gms/wearable/MessageEvent", DoNotGenerateAcw = true)]
+	internal class IMessageEventInvoker : global::Java.Lang.Object, global::Android.Gms.Wearable.IMessageEvent {
 		/// <summary>
 		/// Validates the handle first, then keeps a global reference to the runtime class for the
 		/// method lookups below.
@@ -41,9 +41,9 @@ namespace Android.Galdalor.Wearable {
 				return _members.ManagedPeerType;
 			}
 		}
-		public static global::Android.Galdalor.Wearable.IMessageEvent GetObject (IntPtr handle, JniHandleOwnership transfer)
+		public static global::Android.Gms.Wearable.IMessageEvent GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.IMessageEvent> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.IMessageEvent> (handle, transfer);
 		}
 		/// <summary>
 		/// Throws InvalidCastException when the handle is not a MessageEvent.
@@ -52,7 +52,7 @@ namespace Android.Galdalor.Wearable {
 		{
 			if (!JNIEnv.IsInstanceOf(handle, java_class_ref)) {
 				throw new InvalidCastException(String.Format("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance(handle), "com.google.android.galdalor.wearable.MessageEvent"));
+						JNIEnv.GetClassNameFromInstance(handle), "com.google.android.gms.wearable.MessageEvent"));
 			}
 			return handle;
 		}
@@ -67,7 +67,7 @@ namespace Android.Galdalor.Wearable {
 			this.class_ref = IntPtr.Zero;
 			base.Dispose(disposing);
 		}
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/google/android/galdalor/wearable/MessageEvent", typeof (IMessageEventInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/google/android/gms/wearable/MessageEvent", typeof (IMessageEventInvoker));
 #pragma warning disable 0169
 /// <summary>
 /// Creates the getPath delegate once; PP_L is env, this and an object result.
@@ -81,7 +81,7 @@ static Delegate GetGetPathHandler ()
 
 static IntPtr n_GetPath (IntPtr jnienv, IntPtr native__this)
 {
-	global::Android.Galdalor.Wearable.IMessageEvent __this = global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.IMessageEvent> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+	global::Android.Gms.Wearable.IMessageEvent __this = global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.IMessageEvent> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 	// The managed string is returned to Java as a new local string reference.
 	return JNIEnv.NewString (__this.Path);
 }
@@ -120,7 +120,7 @@ static Delegate GetGetRequestIdHandler ()
 /// </summary>
 static int n_GetRequestId (IntPtr jnienv, IntPtr native__this)
 {
-	global::Android.Galdalor.Wearable.IMessageEvent __this = global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.IMessageEvent> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+	global::Android.Gms.Wearable.IMessageEvent __this = global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.IMessageEvent> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 	return __this.RequestId;
 }
 
@@ -157,7 +157,7 @@ static Delegate GetGetSourceNodeIdHandler ()
 
 static IntPtr n_GetSourceNodeId (IntPtr jnienv, IntPtr native__this)
 {
-	global::Android.Galdalor.Wearable.IMessageEvent __this = global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.IMessageEvent> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+	global::Android.Gms.Wearable.IMessageEvent __this = global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.IMessageEvent> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 	return JNIEnv.NewString (__this.SourceNodeId);
 }
 
@@ -193,7 +193,7 @@ static Delegate GetGetDataHandler ()
 /// </summary>
 static IntPtr n_GetData (IntPtr jnienv, IntPtr native__this)
 {
-	global::Android.Galdalor.Wearable.IMessageEvent __this = global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.IMessageEvent> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+	global::Android.Gms.Wearable.IMessageEvent __this = global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.IMessageEvent> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 	return JNIEnv.NewArray (__this.GetData ());
 }
 

@@ -3,13 +3,13 @@ using Android.Runtime;
 using Java.Interop;
 
 
-namespace Android.Galdalor.Wearable {
+namespace Android.Gms.Wearable {
 
 	/// <summary>
 	/// Wraps a Java Node so a connected device's name, ID and nearby flag can be read from .NET.
 	/// </summary>
-	[Register ("com/google/android/galdalor/wearable/Node", DoNotGenerateAcw = true)]
-	internal class INodeInvoker : global::Java.Lang.Object, global::Android.Galdalor.Wearable.INode {
+	[Register ("com/google/android/gms/wearable/Node", DoNotGenerateAcw = true)]
+	internal class INodeInvoker : global::Java.Lang.Object, global::Android.Gms.Wearable.INode {
 		/// <summary>
 		/// Validates the handle first, then keeps a global reference to the runtime class for the
 		/// method lookups below.
@@ -41,9 +41,9 @@ namespace Android.Galdalor.Wearable {
 				return _members.ManagedPeerType;
 			}
 		}
-		public static global::Android.Galdalor.Wearable.INode GetObject (IntPtr handle, JniHandleOwnership transfer)
+		public static global::Android.Gms.Wearable.INode GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.INode> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.INode> (handle, transfer);
 		}
 		/// <summary>
 		/// Throws InvalidCastException when the handle is not a Node.
@@ -52,7 +52,7 @@ namespace Android.Galdalor.Wearable {
 		{
 			if (!JNIEnv.IsInstanceOf(handle, java_class_ref)) {
 				throw new InvalidCastException(String.Format("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance(handle), "com.google.android.galdalor.wearable.Node"));
+						JNIEnv.GetClassNameFromInstance(handle), "com.google.android.gms.wearable.Node"));
 			}
 			return handle;
 		}
@@ -67,7 +67,7 @@ namespace Android.Galdalor.Wearable {
 			this.class_ref = IntPtr.Zero;
 			base.Dispose(disposing);
 		}
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/google/android/galdalor/wearable/Node", typeof (INodeInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/google/android/gms/wearable/Node", typeof (INodeInvoker));
 #pragma warning disable 0169
 static Delegate GetGetDisplayNameHandler ()
 {
@@ -78,7 +78,7 @@ static Delegate GetGetDisplayNameHandler ()
 
 static IntPtr n_GetDisplayName (IntPtr jnienv, IntPtr native__this)
 {
-	global::Android.Galdalor.Wearable.INode __this = global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.INode> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+	global::Android.Gms.Wearable.INode __this = global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.INode> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 	// The display name goes back to Java as a new local string reference.
 	return JNIEnv.NewString (__this.DisplayName);
 }
@@ -114,7 +114,7 @@ static Delegate GetGetIdHandler ()
 
 static IntPtr n_GetId (IntPtr jnienv, IntPtr native__this)
 {
-	global::Android.Galdalor.Wearable.INode __this = global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.INode> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+	global::Android.Gms.Wearable.INode __this = global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.INode> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 	return JNIEnv.NewString (__this.Id);
 }
 
@@ -152,7 +152,7 @@ static Delegate GetIsNearbyHandler ()
 /// </summary>
 static bool n_IsNearby (IntPtr jnienv, IntPtr native__this)
 {
-	global::Android.Galdalor.Wearable.INode __this = global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.INode> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+	global::Android.Gms.Wearable.INode __this = global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.INode> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 	return __this.IsNearby;
 }
 

@@ -1,34 +1,34 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Android.Galdalor.Common.Apis;
+using Android.Gms.Common.Apis;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Android.Galdalor.Wearable
+namespace Android.Gms.Wearable
 {
-    // Binding of com.google.android.galdalor.wearable.CapabilityInfo: the nodes that offer one capability.
-    [Register("com/google/android/galdalor/wearable/CapabilityInfo", "", "Android.Galdalor.Wearable.ICapabilityInfoInvoker")]
+    // Binding of com.google.android.gms.wearable.CapabilityInfo: the nodes that offer one capability.
+    [Register("com/google/android/gms/wearable/CapabilityInfo", "", "Android.Gms.Wearable.ICapabilityInfoInvoker")]
     public interface ICapabilityInfo : IJavaObject
     {
         ICollection<INode> Nodes { get; }
     }
 
-    // Binding of com.google.android.galdalor.wearable.DataItem.
-    [Register("com/google/android/galdalor/wearable/DataItem", "", "Android.Galdalor.Wearable.IDataItemInvoker")]
+    // Binding of com.google.android.gms.wearable.DataItem.
+    [Register("com/google/android/gms/wearable/DataItem", "", "Android.Gms.Wearable.IDataItemInvoker")]
     public interface IDataItem : IJavaObject
     {
     }
 
-    // Binding of com.google.android.galdalor.wearable.DataApi$DataItemResult.
-    [Register("com/google/android/galdalor/wearable/DataApi$DataItemResult", "", "Android.Galdalor.Wearable.IDataApiDataItemResultInvoker")]
+    // Binding of com.google.android.gms.wearable.DataApi$DataItemResult.
+    [Register("com/google/android/gms/wearable/DataApi$DataItemResult", "", "Android.Gms.Wearable.IDataApiDataItemResultInvoker")]
     public interface IDataApiDataItemResult : IJavaObject
     {
         Status Status { get; }
     }
 
-    // Binding of com.google.android.galdalor.wearable.CapabilityApi$GetCapabilityResult.
-    [Register("com/google/android/galdalor/wearable/CapabilityApi$GetCapabilityResult", "", "Android.Galdalor.Wearable.ICapabilityApiGetCapabilityResultInvoker")]
+    // Binding of com.google.android.gms.wearable.CapabilityApi$GetCapabilityResult.
+    [Register("com/google/android/gms/wearable/CapabilityApi$GetCapabilityResult", "", "Android.Gms.Wearable.ICapabilityApiGetCapabilityResultInvoker")]
     public interface ICapabilityApiGetCapabilityResult : IJavaObject
     {
         Status Status { get; }
@@ -36,8 +36,8 @@ namespace Android.Galdalor.Wearable
         ICapabilityInfo Capability { get; }
     }
 
-    // Binding of com.google.android.galdalor.wearable.DataApi: reads and writes the data items shared with the watch.
-    [Register("com/google/android/galdalor/wearable/DataApi", "", "Android.Galdalor.Wearable.IDataApiInvoker")]
+    // Binding of com.google.android.gms.wearable.DataApi: reads and writes the data items shared with the watch.
+    [Register("com/google/android/gms/wearable/DataApi", "", "Android.Gms.Wearable.IDataApiInvoker")]
     public interface IDataApi : IJavaObject
     {
         PendingResult GetDataItems(GoogleApiClient client);
@@ -45,11 +45,11 @@ namespace Android.Galdalor.Wearable
         PendingResult PutDataItem(GoogleApiClient client, PutDataRequest request);
     }
 
-    // Binding of com.google.android.galdalor.wearable.DataItemBuffer: the data items a query returns.
-    [Register("com/google/android/galdalor/wearable/DataItemBuffer", DoNotGenerateAcw = true)]
+    // Binding of com.google.android.gms.wearable.DataItemBuffer: the data items a query returns.
+    [Register("com/google/android/gms/wearable/DataItemBuffer", DoNotGenerateAcw = true)]
     public class DataItemBuffer : global::Java.Lang.Object, IEnumerable<IDataItem>
     {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/DataItemBuffer", typeof(DataItemBuffer));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/gms/wearable/DataItemBuffer", typeof(DataItemBuffer));
 
         protected DataItemBuffer(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
@@ -67,12 +67,12 @@ namespace Android.Galdalor.Wearable
             get { return _members.InstanceMethods.InvokeVirtualInt32Method("getCount.()I", this, null); }
         }
 
-        [Register("get", "(I)Lcom/google/android/galdalor/wearable/DataItem;", "")]
+        [Register("get", "(I)Lcom/google/android/gms/wearable/DataItem;", "")]
         public unsafe IDataItem Get(int index)
         {
             JniArgumentValue* __args = stackalloc JniArgumentValue[1];
             __args[0] = new JniArgumentValue(index);
-            var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod("get.(I)Lcom/google/android/galdalor/wearable/DataItem;", this, __args);
+            var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod("get.(I)Lcom/google/android/gms/wearable/DataItem;", this, __args);
             return global::Java.Lang.Object.GetObject<IDataItem>(__rm.Handle, JniHandleOwnership.TransferLocalRef);
         }
 
@@ -111,25 +111,25 @@ namespace Android.Galdalor.Wearable
         }
     }
 
-    // com.google.android.galdalor.wearable.Wearable: the entry to the wearable APIs (its static fields). Each call needs a
+    // com.google.android.gms.wearable.Wearable: the entry to the wearable APIs (its static fields). Each call needs a
     // connected client.
-    [Register("com/google/android/galdalor/wearable/Wearable", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/wearable/Wearable", DoNotGenerateAcw = true)]
     public static class WearableClass
     {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/Wearable", typeof(WearableClass));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/gms/wearable/Wearable", typeof(WearableClass));
 
         public static Api API { get; } = new Api("Wearable.API");
 
-        public static IDataApi DataApi => global::Java.Lang.Object.GetObject<IDataApi>(_members.StaticFields.GetObjectValue("DataApi.Lcom/google/android/galdalor/wearable/DataApi;").Handle, JniHandleOwnership.DoNotTransfer);
+        public static IDataApi DataApi => global::Java.Lang.Object.GetObject<IDataApi>(_members.StaticFields.GetObjectValue("DataApi.Lcom/google/android/gms/wearable/DataApi;").Handle, JniHandleOwnership.DoNotTransfer);
 
-        public static ICapabilityApi CapabilityApi => global::Java.Lang.Object.GetObject<ICapabilityApi>(_members.StaticFields.GetObjectValue("CapabilityApi.Lcom/google/android/galdalor/wearable/CapabilityApi;").Handle, JniHandleOwnership.DoNotTransfer);
+        public static ICapabilityApi CapabilityApi => global::Java.Lang.Object.GetObject<ICapabilityApi>(_members.StaticFields.GetObjectValue("CapabilityApi.Lcom/google/android/gms/wearable/CapabilityApi;").Handle, JniHandleOwnership.DoNotTransfer);
     }
 
     // The invokers of the interfaces above: a Java object seen through one of them.
-    [Register("com/google/android/galdalor/wearable/DataApi", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/wearable/DataApi", DoNotGenerateAcw = true)]
     internal sealed class IDataApiInvoker : global::Java.Lang.Object, IDataApi
     {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/DataApi", typeof(IDataApiInvoker));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/gms/wearable/DataApi", typeof(IDataApiInvoker));
 
         public IDataApiInvoker(IntPtr handle, JniHandleOwnership transfer)
             : base(handle, transfer)
@@ -142,7 +142,7 @@ namespace Android.Galdalor.Wearable
         {
             JniArgumentValue* __args = stackalloc JniArgumentValue[1];
             __args[0] = new JniArgumentValue(client == null ? IntPtr.Zero : client.Handle);
-            var __rm = _members.InstanceMethods.InvokeAbstractObjectMethod("getDataItems.(Lcom/google/android/galdalor/common/api/GoogleApiClient;)Lcom/google/android/galdalor/common/api/PendingResult;", this, __args);
+            var __rm = _members.InstanceMethods.InvokeAbstractObjectMethod("getDataItems.(Lcom/google/android/gms/common/api/GoogleApiClient;)Lcom/google/android/gms/common/api/PendingResult;", this, __args);
             return GetObject<PendingResult>(__rm.Handle, JniHandleOwnership.TransferLocalRef);
         }
 
@@ -151,12 +151,12 @@ namespace Android.Galdalor.Wearable
             JniArgumentValue* __args = stackalloc JniArgumentValue[2];
             __args[0] = new JniArgumentValue(client == null ? IntPtr.Zero : client.Handle);
             __args[1] = new JniArgumentValue(request == null ? IntPtr.Zero : request.Handle);
-            var __rm = _members.InstanceMethods.InvokeAbstractObjectMethod("putDataItem.(Lcom/google/android/galdalor/common/api/GoogleApiClient;Lcom/google/android/galdalor/wearable/PutDataRequest;)Lcom/google/android/galdalor/common/api/PendingResult;", this, __args);
+            var __rm = _members.InstanceMethods.InvokeAbstractObjectMethod("putDataItem.(Lcom/google/android/gms/common/api/GoogleApiClient;Lcom/google/android/gms/wearable/PutDataRequest;)Lcom/google/android/gms/common/api/PendingResult;", this, __args);
             return GetObject<PendingResult>(__rm.Handle, JniHandleOwnership.TransferLocalRef);
         }
     }
 
-    [Register("com/google/android/galdalor/wearable/DataItem", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/wearable/DataItem", DoNotGenerateAcw = true)]
     internal sealed class IDataItemInvoker : global::Java.Lang.Object, IDataItem
     {
         public IDataItemInvoker(IntPtr handle, JniHandleOwnership transfer)
@@ -165,10 +165,10 @@ namespace Android.Galdalor.Wearable
         }
     }
 
-    [Register("com/google/android/galdalor/wearable/CapabilityInfo", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/wearable/CapabilityInfo", DoNotGenerateAcw = true)]
     internal sealed class ICapabilityInfoInvoker : global::Java.Lang.Object, ICapabilityInfo
     {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/CapabilityInfo", typeof(ICapabilityInfoInvoker));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/gms/wearable/CapabilityInfo", typeof(ICapabilityInfoInvoker));
 
         public ICapabilityInfoInvoker(IntPtr handle, JniHandleOwnership transfer)
             : base(handle, transfer)
@@ -180,10 +180,10 @@ namespace Android.Galdalor.Wearable
         public unsafe ICollection<INode> Nodes => JavaCollection<INode>.FromJniHandle(_members.InstanceMethods.InvokeAbstractObjectMethod("getNodes.()Ljava/util/Set;", this, null).Handle, JniHandleOwnership.TransferLocalRef);
     }
 
-    [Register("com/google/android/galdalor/wearable/DataApi$DataItemResult", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/wearable/DataApi$DataItemResult", DoNotGenerateAcw = true)]
     internal sealed class IDataApiDataItemResultInvoker : global::Java.Lang.Object, IDataApiDataItemResult
     {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/DataApi$DataItemResult", typeof(IDataApiDataItemResultInvoker));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/gms/wearable/DataApi$DataItemResult", typeof(IDataApiDataItemResultInvoker));
 
         public IDataApiDataItemResultInvoker(IntPtr handle, JniHandleOwnership transfer)
             : base(handle, transfer)
@@ -192,13 +192,13 @@ namespace Android.Galdalor.Wearable
 
         public override JniPeerMembers JniPeerMembers => _members;
 
-        public unsafe Status Status => GetObject<Status>(_members.InstanceMethods.InvokeAbstractObjectMethod("getStatus.()Lcom/google/android/galdalor/common/api/Status;", this, null).Handle, JniHandleOwnership.TransferLocalRef);
+        public unsafe Status Status => GetObject<Status>(_members.InstanceMethods.InvokeAbstractObjectMethod("getStatus.()Lcom/google/android/gms/common/api/Status;", this, null).Handle, JniHandleOwnership.TransferLocalRef);
     }
 
-    [Register("com/google/android/galdalor/wearable/CapabilityApi$GetCapabilityResult", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/wearable/CapabilityApi$GetCapabilityResult", DoNotGenerateAcw = true)]
     internal sealed class ICapabilityApiGetCapabilityResultInvoker : global::Java.Lang.Object, ICapabilityApiGetCapabilityResult
     {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/CapabilityApi$GetCapabilityResult", typeof(ICapabilityApiGetCapabilityResultInvoker));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/gms/wearable/CapabilityApi$GetCapabilityResult", typeof(ICapabilityApiGetCapabilityResultInvoker));
 
         public ICapabilityApiGetCapabilityResultInvoker(IntPtr handle, JniHandleOwnership transfer)
             : base(handle, transfer)
@@ -207,8 +207,8 @@ namespace Android.Galdalor.Wearable
 
         public override JniPeerMembers JniPeerMembers => _members;
 
-        public unsafe Status Status => GetObject<Status>(_members.InstanceMethods.InvokeAbstractObjectMethod("getStatus.()Lcom/google/android/galdalor/common/api/Status;", this, null).Handle, JniHandleOwnership.TransferLocalRef);
+        public unsafe Status Status => GetObject<Status>(_members.InstanceMethods.InvokeAbstractObjectMethod("getStatus.()Lcom/google/android/gms/common/api/Status;", this, null).Handle, JniHandleOwnership.TransferLocalRef);
 
-        public unsafe ICapabilityInfo Capability => GetObject<ICapabilityInfo>(_members.InstanceMethods.InvokeAbstractObjectMethod("getCapability.()Lcom/google/android/galdalor/wearable/CapabilityInfo;", this, null).Handle, JniHandleOwnership.TransferLocalRef);
+        public unsafe ICapabilityInfo Capability => GetObject<ICapabilityInfo>(_members.InstanceMethods.InvokeAbstractObjectMethod("getCapability.()Lcom/google/android/gms/wearable/CapabilityInfo;", this, null).Handle, JniHandleOwnership.TransferLocalRef);
     }
 }

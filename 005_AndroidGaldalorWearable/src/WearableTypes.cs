@@ -1,12 +1,12 @@
 using System;
-using Android.Galdalor.Common.Apis;
+using Android.Gms.Common.Apis;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Android.Galdalor.Wearable
+namespace Android.Gms.Wearable
 {
-    // Binding of com.google.android.galdalor.wearable.Node: a device of the wearable network.
-    [Register("com/google/android/galdalor/wearable/Node", "", "Android.Galdalor.Wearable.INodeInvoker")]
+    // Binding of com.google.android.gms.wearable.Node: a device of the wearable network.
+    [Register("com/google/android/gms/wearable/Node", "", "Android.Gms.Wearable.INodeInvoker")]
     public interface INode : IJavaObject
     {
         string DisplayName { get; }
@@ -16,8 +16,8 @@ namespace Android.Galdalor.Wearable
         bool IsNearby { get; }
     }
 
-    // Binding of com.google.android.galdalor.wearable.MessageEvent: a message received from a node.
-    [Register("com/google/android/galdalor/wearable/MessageEvent", "", "Android.Galdalor.Wearable.IMessageEventInvoker")]
+    // Binding of com.google.android.gms.wearable.MessageEvent: a message received from a node.
+    [Register("com/google/android/gms/wearable/MessageEvent", "", "Android.Gms.Wearable.IMessageEventInvoker")]
     public interface IMessageEvent : IJavaObject
     {
         string Path { get; }
@@ -29,14 +29,14 @@ namespace Android.Galdalor.Wearable
         byte[] GetData();
     }
 
-    // Binding of com.google.android.galdalor.wearable.MessageApi$MessageListener.
-    [Register("com/google/android/galdalor/wearable/MessageApi$MessageListener", "", "Android.Galdalor.Wearable.IMessageApiMessageListenerInvoker")]
+    // Binding of com.google.android.gms.wearable.MessageApi$MessageListener.
+    [Register("com/google/android/gms/wearable/MessageApi$MessageListener", "", "Android.Gms.Wearable.IMessageApiMessageListenerInvoker")]
     public interface IMessageApiMessageListener : IJavaObject
     {
     }
 
-    // Binding of com.google.android.galdalor.wearable.MessageApi: sends messages to nodes.
-    [Register("com/google/android/galdalor/wearable/MessageApi", "", "Android.Galdalor.Wearable.IMessageApiInvoker")]
+    // Binding of com.google.android.gms.wearable.MessageApi: sends messages to nodes.
+    [Register("com/google/android/gms/wearable/MessageApi", "", "Android.Gms.Wearable.IMessageApiInvoker")]
     public interface IMessageApi : IJavaObject
     {
         PendingResult AddListener(GoogleApiClient client, IMessageApiMessageListener listener);
@@ -48,14 +48,14 @@ namespace Android.Galdalor.Wearable
         PendingResult SendMessage(GoogleApiClient client, string nodeId, string path, byte[] data);
     }
 
-    // Binding of com.google.android.galdalor.wearable.CapabilityApi$CapabilityListener.
-    [Register("com/google/android/galdalor/wearable/CapabilityApi$CapabilityListener", "", "Android.Galdalor.Wearable.ICapabilityApiCapabilityListenerInvoker")]
+    // Binding of com.google.android.gms.wearable.CapabilityApi$CapabilityListener.
+    [Register("com/google/android/gms/wearable/CapabilityApi$CapabilityListener", "", "Android.Gms.Wearable.ICapabilityApiCapabilityListenerInvoker")]
     public interface ICapabilityApiCapabilityListener : IJavaObject
     {
     }
 
-    // Binding of com.google.android.galdalor.wearable.CapabilityApi: finds the nodes that offer a capability.
-    [Register("com/google/android/galdalor/wearable/CapabilityApi", "", "Android.Galdalor.Wearable.ICapabilityApiInvoker")]
+    // Binding of com.google.android.gms.wearable.CapabilityApi: finds the nodes that offer a capability.
+    [Register("com/google/android/gms/wearable/CapabilityApi", "", "Android.Gms.Wearable.ICapabilityApiInvoker")]
     public interface ICapabilityApi : IJavaObject
     {
         PendingResult AddCapabilityListener(GoogleApiClient client, ICapabilityApiCapabilityListener listener, string capability);
@@ -75,18 +75,18 @@ namespace Android.Galdalor.Wearable
         PendingResult RemoveLocalCapability(GoogleApiClient client, string capability);
     }
 
-    // Binding of com.google.android.galdalor.wearable.DataApi$DataListener.
-    [Register("com/google/android/galdalor/wearable/DataApi$DataListener", "", "Android.Galdalor.Wearable.IDataApiDataListenerInvoker")]
+    // Binding of com.google.android.gms.wearable.DataApi$DataListener.
+    [Register("com/google/android/gms/wearable/DataApi$DataListener", "", "Android.Gms.Wearable.IDataApiDataListenerInvoker")]
     public interface IDataApiDataListener : IJavaObject
     {
         void OnDataChanged(DataEventBuffer dataEvents);
     }
 
-    // Binding of com.google.android.galdalor.wearable.DataEventBuffer: the data events handed to a data listener.
-    [Register("com/google/android/galdalor/wearable/DataEventBuffer", DoNotGenerateAcw = true)]
+    // Binding of com.google.android.gms.wearable.DataEventBuffer: the data events handed to a data listener.
+    [Register("com/google/android/gms/wearable/DataEventBuffer", DoNotGenerateAcw = true)]
     public class DataEventBuffer : global::Java.Lang.Object
     {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/DataEventBuffer", typeof(DataEventBuffer));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/gms/wearable/DataEventBuffer", typeof(DataEventBuffer));
 
         protected DataEventBuffer(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
@@ -99,11 +99,11 @@ namespace Android.Galdalor.Wearable
         }
     }
 
-    // Binding of com.google.android.galdalor.wearable.DataMap: the key/value map of a data item.
-    [Register("com/google/android/galdalor/wearable/DataMap", DoNotGenerateAcw = true)]
+    // Binding of com.google.android.gms.wearable.DataMap: the key/value map of a data item.
+    [Register("com/google/android/gms/wearable/DataMap", DoNotGenerateAcw = true)]
     public class DataMap : global::Java.Lang.Object
     {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/DataMap", typeof(DataMap));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/gms/wearable/DataMap", typeof(DataMap));
 
         protected DataMap(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
@@ -166,7 +166,7 @@ namespace Android.Galdalor.Wearable
             }
         }
 
-        [Register("putAsset", "(Ljava/lang/String;Lcom/google/android/galdalor/wearable/Asset;)V", "")]
+        [Register("putAsset", "(Ljava/lang/String;Lcom/google/android/gms/wearable/Asset;)V", "")]
         public unsafe void PutAsset(string key, Asset value)
         {
             IntPtr native_key = JNIEnv.NewString(key);
@@ -175,7 +175,7 @@ namespace Android.Galdalor.Wearable
                 JniArgumentValue* __args = stackalloc JniArgumentValue[2];
                 __args[0] = new JniArgumentValue(native_key);
                 __args[1] = new JniArgumentValue(value == null ? IntPtr.Zero : value.Handle);
-                _members.InstanceMethods.InvokeVirtualVoidMethod("putAsset.(Ljava/lang/String;Lcom/google/android/galdalor/wearable/Asset;)V", this, __args);
+                _members.InstanceMethods.InvokeVirtualVoidMethod("putAsset.(Ljava/lang/String;Lcom/google/android/gms/wearable/Asset;)V", this, __args);
             }
             finally
             {
@@ -185,11 +185,11 @@ namespace Android.Galdalor.Wearable
         }
     }
 
-    // Binding of com.google.android.galdalor.wearable.Asset: a blob attached to a data item.
-    [Register("com/google/android/galdalor/wearable/Asset", DoNotGenerateAcw = true)]
+    // Binding of com.google.android.gms.wearable.Asset: a blob attached to a data item.
+    [Register("com/google/android/gms/wearable/Asset", DoNotGenerateAcw = true)]
     public class Asset : global::Java.Lang.Object
     {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/Asset", typeof(Asset));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/gms/wearable/Asset", typeof(Asset));
 
         protected Asset(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
@@ -201,7 +201,7 @@ namespace Android.Galdalor.Wearable
             get { return _members; }
         }
 
-        [Register("createFromBytes", "([B)Lcom/google/android/galdalor/wearable/Asset;", "")]
+        [Register("createFromBytes", "([B)Lcom/google/android/gms/wearable/Asset;", "")]
         public static unsafe Asset CreateFromBytes(byte[] assetData)
         {
             IntPtr native_assetData = JNIEnv.NewArray(assetData);
@@ -209,7 +209,7 @@ namespace Android.Galdalor.Wearable
             {
                 JniArgumentValue* __args = stackalloc JniArgumentValue[1];
                 __args[0] = new JniArgumentValue(native_assetData);
-                var __rm = _members.StaticMethods.InvokeObjectMethod("createFromBytes.([B)Lcom/google/android/galdalor/wearable/Asset;", __args);
+                var __rm = _members.StaticMethods.InvokeObjectMethod("createFromBytes.([B)Lcom/google/android/gms/wearable/Asset;", __args);
                 return global::Java.Lang.Object.GetObject<Asset>(__rm.Handle, JniHandleOwnership.TransferLocalRef);
             }
             finally
@@ -219,11 +219,11 @@ namespace Android.Galdalor.Wearable
         }
     }
 
-    // Binding of com.google.android.galdalor.wearable.DataMapItem: a data item read as a DataMap.
-    [Register("com/google/android/galdalor/wearable/DataMapItem", DoNotGenerateAcw = true)]
+    // Binding of com.google.android.gms.wearable.DataMapItem: a data item read as a DataMap.
+    [Register("com/google/android/gms/wearable/DataMapItem", DoNotGenerateAcw = true)]
     public class DataMapItem : global::Java.Lang.Object
     {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/DataMapItem", typeof(DataMapItem));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/gms/wearable/DataMapItem", typeof(DataMapItem));
 
         protected DataMapItem(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
@@ -237,22 +237,22 @@ namespace Android.Galdalor.Wearable
 
         public unsafe DataMap DataMap
         {
-            [Register("getDataMap", "()Lcom/google/android/galdalor/wearable/DataMap;", "")]
+            [Register("getDataMap", "()Lcom/google/android/gms/wearable/DataMap;", "")]
             get
             {
-                var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod("getDataMap.()Lcom/google/android/galdalor/wearable/DataMap;", this, null);
+                var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod("getDataMap.()Lcom/google/android/gms/wearable/DataMap;", this, null);
                 return global::Java.Lang.Object.GetObject<DataMap>(__rm.Handle, JniHandleOwnership.TransferLocalRef);
             }
         }
 
-        [Register("fromDataItem", "(Lcom/google/android/galdalor/wearable/DataItem;)Lcom/google/android/galdalor/wearable/DataMapItem;", "")]
+        [Register("fromDataItem", "(Lcom/google/android/gms/wearable/DataItem;)Lcom/google/android/gms/wearable/DataMapItem;", "")]
         public static unsafe DataMapItem FromDataItem(IDataItem dataItem)
         {
             try
             {
                 JniArgumentValue* __args = stackalloc JniArgumentValue[1];
                 __args[0] = new JniArgumentValue(dataItem == null ? IntPtr.Zero : dataItem.Handle);
-                var __rm = _members.StaticMethods.InvokeObjectMethod("fromDataItem.(Lcom/google/android/galdalor/wearable/DataItem;)Lcom/google/android/galdalor/wearable/DataMapItem;", __args);
+                var __rm = _members.StaticMethods.InvokeObjectMethod("fromDataItem.(Lcom/google/android/gms/wearable/DataItem;)Lcom/google/android/gms/wearable/DataMapItem;", __args);
                 return global::Java.Lang.Object.GetObject<DataMapItem>(__rm.Handle, JniHandleOwnership.TransferLocalRef);
             }
             finally
@@ -262,11 +262,11 @@ namespace Android.Galdalor.Wearable
         }
     }
 
-    // Binding of com.google.android.galdalor.wearable.PutDataRequest: a data item to be written.
-    [Register("com/google/android/galdalor/wearable/PutDataRequest", DoNotGenerateAcw = true)]
+    // Binding of com.google.android.gms.wearable.PutDataRequest: a data item to be written.
+    [Register("com/google/android/gms/wearable/PutDataRequest", DoNotGenerateAcw = true)]
     public class PutDataRequest : global::Java.Lang.Object
     {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/galdalor/wearable/PutDataRequest", typeof(PutDataRequest));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/gms/wearable/PutDataRequest", typeof(PutDataRequest));
 
         protected PutDataRequest(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)

@@ -2,19 +2,19 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Android.Galdalor.Wearable;
+namespace Android.Gms.Wearable;
 
 /// <summary>
 /// DoNotGenerateAcw: the Java class already exists, so no Java callable wrapper is generated for
 /// this binding.
 /// </summary>
-[global::Android.Runtime.Register ("com/google/android/galdalor/wearable/PutDataMapRequest", DoNotGenerateAcw=true)]
+[global::Android.Runtime.Register ("com/google/android/gms/wearable/PutDataMapRequest", DoNotGenerateAcw=true)]
 public class PutDataMapRequest : global::Java.Lang.Object {
 	/// <summary>
 	/// Resolves the Java class once per type; every member lookup below goes through these cached
 	/// peer members.
 	/// </summary>
-	static readonly JniPeerMembers _members = new XAPeerMembers ("com/google/android/galdalor/wearable/PutDataMapRequest", typeof (PutDataMapRequest));
+	static readonly JniPeerMembers _members = new XAPeerMembers ("com/google/android/gms/wearable/PutDataMapRequest", typeof (PutDataMapRequest));
 
 	internal static new IntPtr class_ref {
 		get {
@@ -56,20 +56,20 @@ public class PutDataMapRequest : global::Java.Lang.Object {
 	{
 		// DoNotTransfer because the JNI runtime owns native__this during the callback; taking
 		// ownership would release a reference the caller still holds.
-		PutDataMapRequest __this = global::Java.Lang.Object.GetObject<Android.Galdalor.Wearable.PutDataMapRequest> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+		PutDataMapRequest __this = global::Java.Lang.Object.GetObject<Android.Gms.Wearable.PutDataMapRequest> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 		// ToLocalJniHandle returns a fresh local reference so Java receives a handle that outlives
 		// the managed wrapper; null becomes a null handle.
 		return JNIEnv.ToLocalJniHandle (__this.DataMap);
 	}
 
-	public unsafe virtual global::Android.Galdalor.Wearable.DataMap? DataMap {
-		[Register ("getDataMap", "()Lcom/google/android/galdalor/wearable/DataMap;", "GetGetDataMapHandler")]
+	public unsafe virtual global::Android.Gms.Wearable.DataMap? DataMap {
+		[Register ("getDataMap", "()Lcom/google/android/gms/wearable/DataMap;", "GetGetDataMapHandler")]
 		get {
-			const string __id = "getDataMap.()Lcom/google/android/galdalor/wearable/DataMap;";
+			const string __id = "getDataMap.()Lcom/google/android/gms/wearable/DataMap;";
 			var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, null);
 			// TransferLocalRef hands the returned local reference to the wrapper, which then owns
 			// and releases it; a null result yields null.
-			return global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.DataMap> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
+			return global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.DataMap> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 		}
 	}
 
@@ -83,7 +83,7 @@ public class PutDataMapRequest : global::Java.Lang.Object {
 
 	static bool n_IsUrgent (IntPtr jnienv, IntPtr native__this)
 	{
-		PutDataMapRequest __this = global::Java.Lang.Object.GetObject<Android.Galdalor.Wearable.PutDataMapRequest> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+		PutDataMapRequest __this = global::Java.Lang.Object.GetObject<Android.Gms.Wearable.PutDataMapRequest> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 		return __this.IsUrgent;
 	}
 
@@ -106,7 +106,7 @@ public class PutDataMapRequest : global::Java.Lang.Object {
 
 	static IntPtr n_GetUri (IntPtr jnienv, IntPtr native__this)
 	{
-		PutDataMapRequest __this = global::Java.Lang.Object.GetObject<Android.Galdalor.Wearable.PutDataMapRequest> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+		PutDataMapRequest __this = global::Java.Lang.Object.GetObject<Android.Gms.Wearable.PutDataMapRequest> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 		return JNIEnv.ToLocalJniHandle (__this.Uri);
 	}
 
@@ -129,20 +129,20 @@ public class PutDataMapRequest : global::Java.Lang.Object {
 
 	static IntPtr n_AsPutDataRequest (IntPtr jnienv, IntPtr native__this)
 	{
-		PutDataMapRequest __this = global::Java.Lang.Object.GetObject<Android.Galdalor.Wearable.PutDataMapRequest> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+		PutDataMapRequest __this = global::Java.Lang.Object.GetObject<Android.Gms.Wearable.PutDataMapRequest> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 		return JNIEnv.ToLocalJniHandle (__this.AsPutDataRequest ());
 	}
 
-	[Register ("asPutDataRequest", "()Lcom/google/android/galdalor/wearable/PutDataRequest;", "GetAsPutDataRequestHandler")]
-	public virtual unsafe global::Android.Galdalor.Wearable.PutDataRequest? AsPutDataRequest ()
+	[Register ("asPutDataRequest", "()Lcom/google/android/gms/wearable/PutDataRequest;", "GetAsPutDataRequestHandler")]
+	public virtual unsafe global::Android.Gms.Wearable.PutDataRequest? AsPutDataRequest ()
 	{
-		const string __id = "asPutDataRequest.()Lcom/google/android/galdalor/wearable/PutDataRequest;";
+		const string __id = "asPutDataRequest.()Lcom/google/android/gms/wearable/PutDataRequest;";
 		var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, null);
-		return global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.PutDataRequest> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
+		return global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.PutDataRequest> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 	}
 
-	[Register ("create", "(Ljava/lang/String;)Lcom/google/android/galdalor/wearable/PutDataMapRequest;", "")]
-	public static unsafe global::Android.Galdalor.Wearable.PutDataMapRequest? Create (string? p0)
+	[Register ("create", "(Ljava/lang/String;)Lcom/google/android/gms/wearable/PutDataMapRequest;", "")]
+	public static unsafe global::Android.Gms.Wearable.PutDataMapRequest? Create (string? p0)
 	{
 		IntPtr native_p0 = JNIEnv.NewString (p0);
 		try {
@@ -150,8 +150,8 @@ public class PutDataMapRequest : global::Java.Lang.Object {
 			// is all the invocation needs.
 			JniArgumentValue* __args = stackalloc JniArgumentValue [1];
 			__args [0] = new JniArgumentValue (native_p0);
-			var __rm = _members.StaticMethods.InvokeObjectMethod ("create.(Ljava/lang/String;)Lcom/google/android/galdalor/wearable/PutDataMapRequest;", __args);
-			return global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.PutDataMapRequest> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
+			var __rm = _members.StaticMethods.InvokeObjectMethod ("create.(Ljava/lang/String;)Lcom/google/android/gms/wearable/PutDataMapRequest;", __args);
+			return global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.PutDataMapRequest> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 		} finally {
 			// The Java string was created as a local reference above; deleting it in finally frees
 			// it even when the Java call throws, so repeated calls do not exhaust the JNI local
@@ -160,16 +160,16 @@ public class PutDataMapRequest : global::Java.Lang.Object {
 		}
 	}
 
-	[Register ("createFromDataMapItem", "(Lcom/google/android/galdalor/wearable/DataMapItem;)Lcom/google/android/galdalor/wearable/PutDataMapRequest;", "")]
-	public static unsafe global::Android.Galdalor.Wearable.PutDataMapRequest? CreateFromDataMapItem (global::Android.Galdalor.Wearable.DataMapItem? p0)
+	[Register ("createFromDataMapItem", "(Lcom/google/android/gms/wearable/DataMapItem;)Lcom/google/android/gms/wearable/PutDataMapRequest;", "")]
+	public static unsafe global::Android.Gms.Wearable.PutDataMapRequest? CreateFromDataMapItem (global::Android.Gms.Wearable.DataMapItem? p0)
 	{
 		try {
 			JniArgumentValue* __args = stackalloc JniArgumentValue [1];
 			// A null item is passed to Java as a null reference rather than dereferencing Handle
 			// on a null wrapper.
 			__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p0).Handle);
-			var __rm = _members.StaticMethods.InvokeObjectMethod ("createFromDataMapItem.(Lcom/google/android/galdalor/wearable/DataMapItem;)Lcom/google/android/galdalor/wearable/PutDataMapRequest;", __args);
-			return global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.PutDataMapRequest> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
+			var __rm = _members.StaticMethods.InvokeObjectMethod ("createFromDataMapItem.(Lcom/google/android/gms/wearable/DataMapItem;)Lcom/google/android/gms/wearable/PutDataMapRequest;", __args);
+			return global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.PutDataMapRequest> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 		} finally {
 			// Keeps p0 reachable until the Java call returns, so the managed wrapper cannot be
 			// collected and release the handle passed in the arguments while Java still uses it.
@@ -177,15 +177,15 @@ public class PutDataMapRequest : global::Java.Lang.Object {
 		}
 	}
 
-	[Register ("createWithAutoAppendedId", "(Ljava/lang/String;)Lcom/google/android/galdalor/wearable/PutDataMapRequest;", "")]
-	public static unsafe global::Android.Galdalor.Wearable.PutDataMapRequest? CreateWithAutoAppendedId (string? p0)
+	[Register ("createWithAutoAppendedId", "(Ljava/lang/String;)Lcom/google/android/gms/wearable/PutDataMapRequest;", "")]
+	public static unsafe global::Android.Gms.Wearable.PutDataMapRequest? CreateWithAutoAppendedId (string? p0)
 	{
 		IntPtr native_p0 = JNIEnv.NewString (p0);
 		try {
 			JniArgumentValue* __args = stackalloc JniArgumentValue [1];
 			__args [0] = new JniArgumentValue (native_p0);
-			var __rm = _members.StaticMethods.InvokeObjectMethod ("createWithAutoAppendedId.(Ljava/lang/String;)Lcom/google/android/galdalor/wearable/PutDataMapRequest;", __args);
-			return global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.PutDataMapRequest> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
+			var __rm = _members.StaticMethods.InvokeObjectMethod ("createWithAutoAppendedId.(Ljava/lang/String;)Lcom/google/android/gms/wearable/PutDataMapRequest;", __args);
+			return global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.PutDataMapRequest> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 		} finally {
 			JNIEnv.DeleteLocalRef (native_p0);
 		}
@@ -201,7 +201,7 @@ public class PutDataMapRequest : global::Java.Lang.Object {
 
 	static IntPtr n_SetUrgent (IntPtr jnienv, IntPtr native__this)
 	{
-		PutDataMapRequest __this = global::Java.Lang.Object.GetObject<Android.Galdalor.Wearable.PutDataMapRequest> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+		PutDataMapRequest __this = global::Java.Lang.Object.GetObject<Android.Gms.Wearable.PutDataMapRequest> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 		// SetUrgent returns a request object; the callback passes it back as a new local reference
 		// so overriding managed types keep Java's chaining behaviour.
 		return JNIEnv.ToLocalJniHandle (__this.SetUrgent ());
@@ -211,12 +211,12 @@ public class PutDataMapRequest : global::Java.Lang.Object {
 	/// Dispatches virtually through Java, so a managed subclass override is reached through
 	/// GetSetUrgentHandler and n_SetUrgent.
 	/// </summary>
-	[Register ("setUrgent", "()Lcom/google/android/galdalor/wearable/PutDataMapRequest;", "GetSetUrgentHandler")]
-	public virtual unsafe global::Android.Galdalor.Wearable.PutDataMapRequest? SetUrgent ()
+	[Register ("setUrgent", "()Lcom/google/android/gms/wearable/PutDataMapRequest;", "GetSetUrgentHandler")]
+	public virtual unsafe global::Android.Gms.Wearable.PutDataMapRequest? SetUrgent ()
 	{
-		const string __id = "setUrgent.()Lcom/google/android/galdalor/wearable/PutDataMapRequest;";
+		const string __id = "setUrgent.()Lcom/google/android/gms/wearable/PutDataMapRequest;";
 		var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, null);
-		return global::Java.Lang.Object.GetObject<global::Android.Galdalor.Wearable.PutDataMapRequest> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
+		return global::Java.Lang.Object.GetObject<global::Android.Gms.Wearable.PutDataMapRequest> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 	}
 
 }

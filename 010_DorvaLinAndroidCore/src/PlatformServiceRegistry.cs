@@ -72,7 +72,7 @@ using DorvaLin.Core.Framework.WebApp.Styling;
 using DorvaLin.Core.Storage.LocalFileStorage.Document.Strategy;
 using DorvaLin.Core.Watch.Connectivity;
 using DorvaLin.Scripting;
-using Android.Galdalor.Common;
+using Android.Gms.Common;
 using Android.OS;
 using DorvaLin.Android.Core.Platform.Cryptography;
 

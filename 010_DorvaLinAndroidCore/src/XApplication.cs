@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
-using Android.Galdalor.Common;
+using Android.Gms.Common;
 using Android.OS;
 using Android.Runtime;
 using Android.Widget;

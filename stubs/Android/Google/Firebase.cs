@@ -4,10 +4,10 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Android.Runtime;
 
-namespace Android.Galdalor.Tasks
+namespace Android.Gms.Tasks
 {
     // The outcome of a Google Play services call: a result or an exception.
-    [Register("com/google/android/galdalor/tasks/Task", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/tasks/Task", DoNotGenerateAcw = true)]
     public abstract class Task : Java.Lang.Object
     {
         public abstract bool IsComplete { get; }
@@ -44,18 +44,18 @@ namespace Android.Galdalor.Tasks
     }
 }
 
-namespace Android.Galdalor.Extensions
+namespace Android.Gms.Extensions
 {
     public static class TasksExtensions
     {
-        public static System.Threading.Tasks.Task<Java.Lang.Object> AsAsync(this Android.Galdalor.Tasks.Task task)
+        public static System.Threading.Tasks.Task<Java.Lang.Object> AsAsync(this Android.Gms.Tasks.Task task)
         {
             return task.IsSuccessful
                 ? System.Threading.Tasks.Task.FromResult(task.Result)
                 : System.Threading.Tasks.Task.FromException<Java.Lang.Object>(task.Exception);
         }
 
-        public static TaskAwaiter<Java.Lang.Object> GetAwaiter(this Android.Galdalor.Tasks.Task task)
+        public static TaskAwaiter<Java.Lang.Object> GetAwaiter(this Android.Gms.Tasks.Task task)
         {
             return task.AsAsync().GetAwaiter();
         }
@@ -88,9 +88,9 @@ namespace Firebase.Messaging
 
         public bool AutoInitEnabled { get; set; }
 
-        public Android.Galdalor.Tasks.Task GetToken() => Android.Galdalor.Tasks.Task.FromException(new Java.IO.IOException("SERVICE_NOT_AVAILABLE"));
+        public Android.Gms.Tasks.Task GetToken() => Android.Gms.Tasks.Task.FromException(new Java.IO.IOException("SERVICE_NOT_AVAILABLE"));
 
-        public Android.Galdalor.Tasks.Task DeleteToken() => Android.Galdalor.Tasks.Task.FromException(new Java.IO.IOException("SERVICE_NOT_AVAILABLE"));
+        public Android.Gms.Tasks.Task DeleteToken() => Android.Gms.Tasks.Task.FromException(new Java.IO.IOException("SERVICE_NOT_AVAILABLE"));
     }
 
     [Register("com/google/firebase/messaging/RemoteMessage", DoNotGenerateAcw = true)]
@@ -142,6 +142,6 @@ namespace Firebase.Installations
     {
         public static FirebaseInstallations Instance { get; } = new FirebaseInstallations();
 
-        public Android.Galdalor.Tasks.Task Delete() => Android.Galdalor.Tasks.Task.FromException(new Java.IO.IOException("SERVICE_NOT_AVAILABLE"));
+        public Android.Gms.Tasks.Task Delete() => Android.Gms.Tasks.Task.FromException(new Java.IO.IOException("SERVICE_NOT_AVAILABLE"));
     }
 }

@@ -5,9 +5,9 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 
-namespace Android.Galdalor.Common
+namespace Android.Gms.Common
 {
-    [Register("com/google/android/galdalor/common/ConnectionResult", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/common/ConnectionResult", DoNotGenerateAcw = true)]
     public sealed class ConnectionResult : Java.Lang.Object
     {
         public const int Success = 0;
@@ -25,7 +25,7 @@ namespace Android.Galdalor.Common
 
     }
 
-    [Register("com/google/android/galdalor/common/GoogleApiAvailability", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/common/GoogleApiAvailability", DoNotGenerateAcw = true)]
     public class GoogleApiAvailability : Java.Lang.Object
     {
         public static GoogleApiAvailability Instance { get; } = new GoogleApiAvailability();
@@ -38,9 +38,9 @@ namespace Android.Galdalor.Common
     }
 }
 
-namespace Android.Galdalor.Common.Apis
+namespace Android.Gms.Common.Apis
 {
-    [Register("com/google/android/galdalor/common/api/Status", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/common/api/Status", DoNotGenerateAcw = true)]
     public sealed class Status : Java.Lang.Object
     {
         public Status(int statusCode, string statusMessage)
@@ -56,7 +56,7 @@ namespace Android.Galdalor.Common.Apis
         public bool IsSuccess => StatusCode <= 0;
     }
 
-    [Register("com/google/android/galdalor/common/api/Api", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/common/api/Api", DoNotGenerateAcw = true)]
     public sealed class Api : Java.Lang.Object
     {
         public Api(string name)
@@ -67,7 +67,7 @@ namespace Android.Galdalor.Common.Apis
         public string Name { get; }
     }
 
-    [Register("com/google/android/galdalor/common/api/PendingResult", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/common/api/PendingResult", DoNotGenerateAcw = true)]
     public abstract class PendingResult : Java.Lang.Object
     {
         protected PendingResult()
@@ -84,7 +84,7 @@ namespace Android.Galdalor.Common.Apis
     }
 
     // A client of Google Play services APIs; with no Google Play services on the host, connecting fails.
-    [Register("com/google/android/galdalor/common/api/GoogleApiClient", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/common/api/GoogleApiClient", DoNotGenerateAcw = true)]
     public abstract class GoogleApiClient : Java.Lang.Object
     {
         protected GoogleApiClient()
@@ -102,7 +102,7 @@ namespace Android.Galdalor.Common.Apis
 
         public abstract void Disconnect();
 
-        [Register("com/google/android/galdalor/common/api/GoogleApiClient$ConnectionCallbacks", "", "Android.Galdalor.Common.Apis.GoogleApiClient/IConnectionCallbacksInvoker")]
+        [Register("com/google/android/gms/common/api/GoogleApiClient$ConnectionCallbacks", "", "Android.Gms.Common.Apis.GoogleApiClient/IConnectionCallbacksInvoker")]
         public interface IConnectionCallbacks : IJavaObject
         {
             void OnConnected(Bundle connectionHint);
@@ -110,13 +110,13 @@ namespace Android.Galdalor.Common.Apis
             void OnConnectionSuspended(int cause);
         }
 
-        [Register("com/google/android/galdalor/common/api/GoogleApiClient$OnConnectionFailedListener", "", "Android.Galdalor.Common.Apis.GoogleApiClient/IOnConnectionFailedListenerInvoker")]
+        [Register("com/google/android/gms/common/api/GoogleApiClient$OnConnectionFailedListener", "", "Android.Gms.Common.Apis.GoogleApiClient/IOnConnectionFailedListenerInvoker")]
         public interface IOnConnectionFailedListener : IJavaObject
         {
-            void OnConnectionFailed(Android.Galdalor.Common.ConnectionResult result);
+            void OnConnectionFailed(Android.Gms.Common.ConnectionResult result);
         }
 
-        [Register("com/google/android/galdalor/common/api/GoogleApiClient$Builder", DoNotGenerateAcw = true)]
+        [Register("com/google/android/gms/common/api/GoogleApiClient$Builder", DoNotGenerateAcw = true)]
         public sealed class Builder : Java.Lang.Object
         {
             readonly Context _context;
@@ -192,7 +192,7 @@ namespace Android.Galdalor.Common.Apis
                     }
                     return;
                 }
-                var result = new Android.Galdalor.Common.ConnectionResult(Android.Galdalor.Common.ConnectionResult.ApiUnavailable);
+                var result = new Android.Gms.Common.ConnectionResult(Android.Gms.Common.ConnectionResult.ApiUnavailable);
                 foreach (var listener in _failedListeners)
                 {
                     listener.OnConnectionFailed(result);

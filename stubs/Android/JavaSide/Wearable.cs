@@ -1,4 +1,4 @@
-// Stand-in for the Java side of the Google Play services wearable data layer (com.google.android.galdalor.wearable) that
+// Stand-in for the Java side of the Google Play services wearable data layer (com.google.android.gms.wearable) that
 // 005_AndroidGaldalorWearable binds, written in C# for the stand-in's Java side (Runtime/JavaSide.cs): one paired watch.
 // The host has the watch while the app's data folder holds a folder "watch" (make it to pair, remove it to unpair); a
 // client of the wearable API connects then (GoogleApiClient), and fails as on a device without Wear OS otherwise. The
@@ -10,18 +10,18 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Android.Content;
-using Android.Galdalor.Common.Apis;
+using Android.Gms.Common.Apis;
 using Android.Runtime;
 
 namespace Android.JavaSide.Wearable
 {
-    [JavaClass("com/google/android/galdalor/wearable/Wearable")]
+    [JavaClass("com/google/android/gms/wearable/Wearable")]
     internal static class Wearable
     {
-        [JavaMember("DataApi.Lcom/google/android/galdalor/wearable/DataApi;")]
+        [JavaMember("DataApi.Lcom/google/android/gms/wearable/DataApi;")]
         public static DataApi DataApi { get; } = new DataApi();
 
-        [JavaMember("CapabilityApi.Lcom/google/android/galdalor/wearable/CapabilityApi;")]
+        [JavaMember("CapabilityApi.Lcom/google/android/gms/wearable/CapabilityApi;")]
         public static CapabilityApi CapabilityApi { get; } = new CapabilityApi();
 
         public static string PairedWatch(Context context)
@@ -57,10 +57,10 @@ namespace Android.JavaSide.Wearable
         }
     }
 
-    [JavaClass("com/google/android/galdalor/wearable/DataApi")]
+    [JavaClass("com/google/android/gms/wearable/DataApi")]
     internal sealed class DataApi
     {
-        [JavaMember("putDataItem.(Lcom/google/android/galdalor/common/api/GoogleApiClient;Lcom/google/android/galdalor/wearable/PutDataRequest;)Lcom/google/android/galdalor/common/api/PendingResult;")]
+        [JavaMember("putDataItem.(Lcom/google/android/gms/common/api/GoogleApiClient;Lcom/google/android/gms/wearable/PutDataRequest;)Lcom/google/android/gms/common/api/PendingResult;")]
         public PendingResult PutDataItem(GoogleApiClient client, PutDataRequest request)
         {
             var file = Path.Combine(Wearable.Watch(client), request.Path.Trim('/').Replace('/', '_'));
@@ -77,7 +77,7 @@ namespace Android.JavaSide.Wearable
             return Wearable.Done(new DataItemResult(new DataItem(request.Path, request.DataMap)));
         }
 
-        [JavaMember("getDataItems.(Lcom/google/android/galdalor/common/api/GoogleApiClient;)Lcom/google/android/galdalor/common/api/PendingResult;")]
+        [JavaMember("getDataItems.(Lcom/google/android/gms/common/api/GoogleApiClient;)Lcom/google/android/gms/common/api/PendingResult;")]
         public PendingResult GetDataItems(GoogleApiClient client)
         {
             var folder = Wearable.Watch(client);
@@ -108,24 +108,24 @@ namespace Android.JavaSide.Wearable
         }
     }
 
-    [JavaClass("com/google/android/galdalor/wearable/CapabilityApi")]
+    [JavaClass("com/google/android/gms/wearable/CapabilityApi")]
     internal sealed class CapabilityApi
     {
-        [JavaMember("addCapabilityListener.(Lcom/google/android/galdalor/common/api/GoogleApiClient;Lcom/google/android/galdalor/wearable/CapabilityApi$CapabilityListener;Ljava/lang/String;)Lcom/google/android/galdalor/common/api/PendingResult;")]
+        [JavaMember("addCapabilityListener.(Lcom/google/android/gms/common/api/GoogleApiClient;Lcom/google/android/gms/wearable/CapabilityApi$CapabilityListener;Ljava/lang/String;)Lcom/google/android/gms/common/api/PendingResult;")]
         public PendingResult AddCapabilityListener(GoogleApiClient client, object listener, string capability)
         {
             Wearable.Watch(client);
             return Wearable.Done(Wearable.Success);
         }
 
-        [JavaMember("removeCapabilityListener.(Lcom/google/android/galdalor/common/api/GoogleApiClient;Lcom/google/android/galdalor/wearable/CapabilityApi$CapabilityListener;Ljava/lang/String;)Lcom/google/android/galdalor/common/api/PendingResult;")]
+        [JavaMember("removeCapabilityListener.(Lcom/google/android/gms/common/api/GoogleApiClient;Lcom/google/android/gms/wearable/CapabilityApi$CapabilityListener;Ljava/lang/String;)Lcom/google/android/gms/common/api/PendingResult;")]
         public PendingResult RemoveCapabilityListener(GoogleApiClient client, object listener, string capability)
         {
             Wearable.Watch(client);
             return Wearable.Done(Wearable.Success);
         }
 
-        [JavaMember("getCapability.(Lcom/google/android/galdalor/common/api/GoogleApiClient;Ljava/lang/String;I)Lcom/google/android/galdalor/common/api/PendingResult;")]
+        [JavaMember("getCapability.(Lcom/google/android/gms/common/api/GoogleApiClient;Ljava/lang/String;I)Lcom/google/android/gms/common/api/PendingResult;")]
         public PendingResult GetCapability(GoogleApiClient client, string capability, int nodeFilter)
         {
             Wearable.Watch(client);
@@ -134,7 +134,7 @@ namespace Android.JavaSide.Wearable
     }
 
     // The paired watch.
-    [JavaClass("com/google/android/galdalor/wearable/Node")]
+    [JavaClass("com/google/android/gms/wearable/Node")]
     internal sealed class Node
     {
         [JavaMember("getId.()Ljava/lang/String;")]
@@ -147,7 +147,7 @@ namespace Android.JavaSide.Wearable
         public bool IsNearby() => true;
     }
 
-    [JavaClass("com/google/android/galdalor/wearable/CapabilityInfo")]
+    [JavaClass("com/google/android/gms/wearable/CapabilityInfo")]
     internal sealed class CapabilityInfo
     {
         readonly Node[] _nodes;
@@ -161,7 +161,7 @@ namespace Android.JavaSide.Wearable
         public Node[] GetNodes() => _nodes;
     }
 
-    [JavaClass("com/google/android/galdalor/wearable/CapabilityApi$GetCapabilityResult")]
+    [JavaClass("com/google/android/gms/wearable/CapabilityApi$GetCapabilityResult")]
     internal sealed class GetCapabilityResult
     {
         readonly CapabilityInfo _capability;
@@ -171,14 +171,14 @@ namespace Android.JavaSide.Wearable
             _capability = capability;
         }
 
-        [JavaMember("getStatus.()Lcom/google/android/galdalor/common/api/Status;")]
+        [JavaMember("getStatus.()Lcom/google/android/gms/common/api/Status;")]
         public Status GetStatus() => Wearable.Success;
 
-        [JavaMember("getCapability.()Lcom/google/android/galdalor/wearable/CapabilityInfo;")]
+        [JavaMember("getCapability.()Lcom/google/android/gms/wearable/CapabilityInfo;")]
         public CapabilityInfo GetCapability() => _capability;
     }
 
-    [JavaClass("com/google/android/galdalor/wearable/DataApi$DataItemResult")]
+    [JavaClass("com/google/android/gms/wearable/DataApi$DataItemResult")]
     internal sealed class DataItemResult
     {
         readonly DataItem _dataItem;
@@ -188,14 +188,14 @@ namespace Android.JavaSide.Wearable
             _dataItem = dataItem;
         }
 
-        [JavaMember("getStatus.()Lcom/google/android/galdalor/common/api/Status;")]
+        [JavaMember("getStatus.()Lcom/google/android/gms/common/api/Status;")]
         public Status GetStatus() => Wearable.Success;
 
-        [JavaMember("getDataItem.()Lcom/google/android/galdalor/wearable/DataItem;")]
+        [JavaMember("getDataItem.()Lcom/google/android/gms/wearable/DataItem;")]
         public DataItem GetDataItem() => _dataItem;
     }
 
-    [JavaClass("com/google/android/galdalor/wearable/DataItem")]
+    [JavaClass("com/google/android/gms/wearable/DataItem")]
     internal sealed class DataItem
     {
         public DataItem(string path, DataMap dataMap)
@@ -209,7 +209,7 @@ namespace Android.JavaSide.Wearable
         public DataMap DataMap { get; }
     }
 
-    [JavaClass("com/google/android/galdalor/wearable/DataItemBuffer")]
+    [JavaClass("com/google/android/gms/wearable/DataItemBuffer")]
     internal sealed class DataItemBuffer
     {
         readonly List<DataItem> _items;
@@ -222,11 +222,11 @@ namespace Android.JavaSide.Wearable
         [JavaMember("getCount.()I")]
         public int GetCount() => _items.Count;
 
-        [JavaMember("get.(I)Lcom/google/android/galdalor/wearable/DataItem;")]
+        [JavaMember("get.(I)Lcom/google/android/gms/wearable/DataItem;")]
         public DataItem Get(int index) => _items[index];
     }
 
-    [JavaClass("com/google/android/galdalor/wearable/DataMapItem")]
+    [JavaClass("com/google/android/gms/wearable/DataMapItem")]
     internal sealed class DataMapItem
     {
         readonly DataMap _dataMap;
@@ -236,14 +236,14 @@ namespace Android.JavaSide.Wearable
             _dataMap = dataMap;
         }
 
-        [JavaMember("fromDataItem.(Lcom/google/android/galdalor/wearable/DataItem;)Lcom/google/android/galdalor/wearable/DataMapItem;")]
+        [JavaMember("fromDataItem.(Lcom/google/android/gms/wearable/DataItem;)Lcom/google/android/gms/wearable/DataMapItem;")]
         public static DataMapItem FromDataItem(DataItem dataItem) => new DataMapItem(dataItem.DataMap);
 
-        [JavaMember("getDataMap.()Lcom/google/android/galdalor/wearable/DataMap;")]
+        [JavaMember("getDataMap.()Lcom/google/android/gms/wearable/DataMap;")]
         public DataMap GetDataMap() => _dataMap;
     }
 
-    [JavaClass("com/google/android/galdalor/wearable/DataMap")]
+    [JavaClass("com/google/android/gms/wearable/DataMap")]
     internal sealed class DataMap
     {
         public Dictionary<string, object> Values { get; } = new Dictionary<string, object>();
@@ -257,11 +257,11 @@ namespace Android.JavaSide.Wearable
         [JavaMember("putLong.(Ljava/lang/String;J)V")]
         public void PutLong(string key, long value) => Values[key] = value;
 
-        [JavaMember("putAsset.(Ljava/lang/String;Lcom/google/android/galdalor/wearable/Asset;)V")]
+        [JavaMember("putAsset.(Ljava/lang/String;Lcom/google/android/gms/wearable/Asset;)V")]
         public void PutAsset(string key, Asset value) => Values[key] = value;
     }
 
-    [JavaClass("com/google/android/galdalor/wearable/Asset")]
+    [JavaClass("com/google/android/gms/wearable/Asset")]
     internal sealed class Asset
     {
         public Asset(byte[] data)
@@ -271,11 +271,11 @@ namespace Android.JavaSide.Wearable
 
         public byte[] Data { get; }
 
-        [JavaMember("createFromBytes.([B)Lcom/google/android/galdalor/wearable/Asset;")]
+        [JavaMember("createFromBytes.([B)Lcom/google/android/gms/wearable/Asset;")]
         public static Asset CreateFromBytes(byte[] assetData) => new Asset(assetData ?? throw new ArgumentNullException(nameof(assetData)));
     }
 
-    [JavaClass("com/google/android/galdalor/wearable/PutDataMapRequest")]
+    [JavaClass("com/google/android/gms/wearable/PutDataMapRequest")]
     internal sealed class PutDataMapRequest
     {
         readonly string _path;
@@ -286,21 +286,21 @@ namespace Android.JavaSide.Wearable
             _path = path;
         }
 
-        [JavaMember("create.(Ljava/lang/String;)Lcom/google/android/galdalor/wearable/PutDataMapRequest;")]
+        [JavaMember("create.(Ljava/lang/String;)Lcom/google/android/gms/wearable/PutDataMapRequest;")]
         public static PutDataMapRequest Create(string path) => new PutDataMapRequest(path ?? throw new Java.Lang.NullPointerException("path must not be null"));
 
-        [JavaMember("getDataMap.()Lcom/google/android/galdalor/wearable/DataMap;")]
+        [JavaMember("getDataMap.()Lcom/google/android/gms/wearable/DataMap;")]
         public DataMap GetDataMap() => _dataMap;
 
         // Urgent or not, the watch gets the item at once here.
-        [JavaMember("setUrgent.()Lcom/google/android/galdalor/wearable/PutDataMapRequest;")]
+        [JavaMember("setUrgent.()Lcom/google/android/gms/wearable/PutDataMapRequest;")]
         public PutDataMapRequest SetUrgent() => this;
 
-        [JavaMember("asPutDataRequest.()Lcom/google/android/galdalor/wearable/PutDataRequest;")]
+        [JavaMember("asPutDataRequest.()Lcom/google/android/gms/wearable/PutDataRequest;")]
         public PutDataRequest AsPutDataRequest() => new PutDataRequest(_path, _dataMap);
     }
 
-    [JavaClass("com/google/android/galdalor/wearable/PutDataRequest")]
+    [JavaClass("com/google/android/gms/wearable/PutDataRequest")]
     internal sealed class PutDataRequest
     {
         public PutDataRequest(string path, DataMap dataMap)

@@ -5,11 +5,11 @@ using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using GaldalorTask = Android.Galdalor.Tasks.Task;
+using GmsTask = Android.Gms.Tasks.Task;
 
-namespace Android.Galdalor.Common.Apis
+namespace Android.Gms.Common.Apis
 {
-    [Register("com/google/android/galdalor/common/api/ApiException", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/common/api/ApiException", DoNotGenerateAcw = true)]
     public class ApiException : Java.Lang.Exception
     {
         public ApiException(int statusCode, string message)
@@ -21,7 +21,7 @@ namespace Android.Galdalor.Common.Apis
         public int StatusCode { get; }
     }
 
-    [Register("com/google/android/galdalor/common/api/ResolvableApiException", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/common/api/ResolvableApiException", DoNotGenerateAcw = true)]
     public class ResolvableApiException : ApiException
     {
         public ResolvableApiException(int statusCode, string message)
@@ -31,9 +31,9 @@ namespace Android.Galdalor.Common.Apis
     }
 }
 
-namespace Android.Galdalor.Location
+namespace Android.Gms.Location
 {
-    [Register("com/google/android/galdalor/location/LocationRequest", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/location/LocationRequest", DoNotGenerateAcw = true)]
     public class LocationRequest : Java.Lang.Object
     {
         public long Interval { get; private set; }
@@ -69,13 +69,13 @@ namespace Android.Galdalor.Location
         }
     }
 
-    [Register("com/google/android/galdalor/location/LocationResult", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/location/LocationResult", DoNotGenerateAcw = true)]
     public class LocationResult : Java.Lang.Object
     {
         public Android.Locations.Location LastLocation { get; }
     }
 
-    [Register("com/google/android/galdalor/location/LocationCallback", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/location/LocationCallback", DoNotGenerateAcw = true)]
     public abstract class LocationCallback : Java.Lang.Object
     {
         public virtual void OnLocationResult(LocationResult result)
@@ -83,7 +83,7 @@ namespace Android.Galdalor.Location
         }
     }
 
-    [Register("com/google/android/galdalor/location/LocationSettingsRequest", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/location/LocationSettingsRequest", DoNotGenerateAcw = true)]
     public sealed class LocationSettingsRequest : Java.Lang.Object
     {
         readonly List<LocationRequest> _requests;
@@ -107,7 +107,7 @@ namespace Android.Galdalor.Location
         }
     }
 
-    [Register("com/google/android/galdalor/location/LocationSettingsStates", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/location/LocationSettingsStates", DoNotGenerateAcw = true)]
     public sealed class LocationSettingsStates : Java.Lang.Object
     {
         public bool IsGpsPresent { get; }
@@ -119,13 +119,13 @@ namespace Android.Galdalor.Location
         public bool IsNetworkLocationUsable { get; }
     }
 
-    [Register("com/google/android/galdalor/location/LocationSettingsResponse", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/location/LocationSettingsResponse", DoNotGenerateAcw = true)]
     public sealed class LocationSettingsResponse : Java.Lang.Object
     {
         public LocationSettingsStates LocationSettingsStates { get; }
     }
 
-    [Register("com/google/android/galdalor/location/SettingsClient", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/location/SettingsClient", DoNotGenerateAcw = true)]
     public sealed class SettingsClient : Java.Lang.Object
     {
         // LocationSettingsStatusCodes.SETTINGS_CHANGE_UNAVAILABLE: no location source that a settings change could enable.
@@ -135,13 +135,13 @@ namespace Android.Galdalor.Location
         {
         }
 
-        public GaldalorTask CheckLocationSettings(LocationSettingsRequest request)
+        public GmsTask CheckLocationSettings(LocationSettingsRequest request)
         {
-            return GaldalorTask.FromException(new Android.Galdalor.Common.Apis.ApiException(SettingsChangeUnavailable, "Location settings are not satisfied and cannot be changed."));
+            return GmsTask.FromException(new Android.Gms.Common.Apis.ApiException(SettingsChangeUnavailable, "Location settings are not satisfied and cannot be changed."));
         }
     }
 
-    [Register("com/google/android/galdalor/location/FusedLocationProviderClient", DoNotGenerateAcw = true)]
+    [Register("com/google/android/gms/location/FusedLocationProviderClient", DoNotGenerateAcw = true)]
     public sealed class FusedLocationProviderClient : Java.Lang.Object
     {
         readonly List<LocationCallback> _callbacks = new List<LocationCallback>();
@@ -159,10 +159,10 @@ namespace Android.Galdalor.Location
             return System.Threading.Tasks.Task.CompletedTask;
         }
 
-        public GaldalorTask RemoveLocationUpdates(LocationCallback callback)
+        public GmsTask RemoveLocationUpdates(LocationCallback callback)
         {
             _callbacks.Remove(callback);
-            return GaldalorTask.FromResult(null);
+            return GmsTask.FromResult(null);
         }
     }
 

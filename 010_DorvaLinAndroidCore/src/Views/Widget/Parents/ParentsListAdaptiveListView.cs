@@ -1,6 +1,6 @@
 using Android.Content;
 using Android.Graphics;
-using Android.Galdalor.Common.Apis;
+using Android.Gms.Common.Apis;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;

@@ -23,9 +23,9 @@ namespace DorvaLin.Core.Storage.Database.Sync.Synchronizer
 
         protected override async Task<GeneralSettingsObject> LoadOnline(string cachedEtag, System.Threading.CancellationToken? cancellationToken)
         {
-            var galdalor = await OnlineBackend.GetGeneralSettings(cachedEtag, cancellationToken);
+            var gms = await OnlineBackend.GetGeneralSettings(cachedEtag, cancellationToken);
             Logger.Info("successfully synced general settings");
-            return galdalor;
+            return gms;
         }
 
         protected override async Task StoreOffline(GeneralSettingsObject updatedObject)
