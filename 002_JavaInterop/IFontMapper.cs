@@ -1,9 +1,9 @@
 using Android.Runtime;
 
-namespace NorraNo.Calligraphy
+namespace Inflationx.Calligraphy
 {
-    // Binding of io.github.norrano.calligraphy3.FontMapper, which the config builder takes and hands out.
-    [Register("io/github/norrano/calligraphy3/FontMapper", "", "NorraNo.Calligraphy.IFontMapperInvoker")]
+    // Binding of io.github.inflationx.calligraphy3.FontMapper, which the config builder takes and hands out.
+    [Register("io/github/inflationx/calligraphy3/FontMapper", "", "Inflationx.Calligraphy.IFontMapperInvoker")]
     public interface IFontMapper : IJavaObject
     {
     }

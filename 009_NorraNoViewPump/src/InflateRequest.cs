@@ -2,18 +2,18 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace NorraNo.ViewPump
+namespace Inflationx.ViewPump
 {
     /// <summary>
     /// DoNotGenerateAcw means no Java stub is produced for this type. The Java class named here
     /// must already exist at run time, and its name must match the one given to _members.
     /// </summary>
-    [Register("io/github/norrano/viewpump/InflateRequest", DoNotGenerateAcw = true)]
+    [Register("io/github/inflationx/viewpump/InflateRequest", DoNotGenerateAcw = true)]
     public sealed class InflateRequest : Java.Lang.Object
     {
        
-        [Register(".ctor", "(Ljava/lang/String;Landroid/content/Context;Landroid/util/AttributeSet;Landroid/view/View;Lio/github/norrano/viewpump/FallbackViewCreator;)V", "")]
-        public unsafe InflateRequest(global::System.String name, global::Android.Content.Context context, global::Android.Util.IAttributeSet attrs, global::Android.Views.View parent, global::NorraNo.ViewPump.IFallbackViewCreator fallbackViewCreator) : base(global::System.IntPtr.Zero, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)
+        [Register(".ctor", "(Ljava/lang/String;Landroid/content/Context;Landroid/util/AttributeSet;Landroid/view/View;Lio/github/inflationx/viewpump/FallbackViewCreator;)V", "")]
+        public unsafe InflateRequest(global::System.String name, global::Android.Content.Context context, global::Android.Util.IAttributeSet attrs, global::Android.Views.View parent, global::Inflationx.ViewPump.IFallbackViewCreator fallbackViewCreator) : base(global::System.IntPtr.Zero, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)
         {
             // The base constructor was given no Java instance, so a non-zero handle here means a
             // Java object is already bound to this wrapper. Creating another one would leave the
@@ -37,12 +37,12 @@ namespace NorraNo.ViewPump
                 // This allocates the Java object without running its constructor. The signature
                 // must list the five parameters in the same order as __args, or the constructor
                 // lookup fails at run time.
-                var __id = _members.InstanceMethods.StartCreateInstance("(Ljava/lang/String;Landroid/content/Context;Landroid/util/AttributeSet;Landroid/view/View;Lio/github/norrano/viewpump/FallbackViewCreator;)V", this.GetType(), __args);
+                var __id = _members.InstanceMethods.StartCreateInstance("(Ljava/lang/String;Landroid/content/Context;Landroid/util/AttributeSet;Landroid/view/View;Lio/github/inflationx/viewpump/FallbackViewCreator;)V", this.GetType(), __args);
                 // The handle is bound between the allocate and construct steps. If the Java
                 // constructor calls back into this wrapper, the callback then finds its peer.
                 // TransferLocalRef hands the local reference to the wrapper, which releases it.
                 SetHandle(__id.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
-                _members.InstanceMethods.FinishCreateInstance("(Ljava/lang/String;Landroid/content/Context;Landroid/util/AttributeSet;Landroid/view/View;Lio/github/norrano/viewpump/FallbackViewCreator;)V", this, __args);
+                _members.InstanceMethods.FinishCreateInstance("(Ljava/lang/String;Landroid/content/Context;Landroid/util/AttributeSet;Landroid/view/View;Lio/github/inflationx/viewpump/FallbackViewCreator;)V", this, __args);
             }
             finally
             {
@@ -77,14 +77,14 @@ namespace NorraNo.ViewPump
             
         }
 
-        [Register("builder", "()Lio/github/norrano/viewpump/InflateRequest$Builder;", "")]
-        public static unsafe global::NorraNo.ViewPump.InflateRequest.Builder InvokeBuilder()
+        [Register("builder", "()Lio/github/inflationx/viewpump/InflateRequest$Builder;", "")]
+        public static unsafe global::Inflationx.ViewPump.InflateRequest.Builder InvokeBuilder()
         {
-            const string __id = "builder.()Lio/github/norrano/viewpump/InflateRequest$Builder;";
+            const string __id = "builder.()Lio/github/inflationx/viewpump/InflateRequest$Builder;";
                 
             // This calls the static Java method, so no instance handle is passed.
             var __rm = _members.StaticMethods.InvokeObjectMethod (__id, null);
-            return global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+            return global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
             
         }
 
@@ -132,13 +132,13 @@ namespace NorraNo.ViewPump
             
         }
 
-        [Register("component5", "()Lio/github/norrano/viewpump/FallbackViewCreator;", "")]
-        public unsafe global::NorraNo.ViewPump.IFallbackViewCreator Component5()
+        [Register("component5", "()Lio/github/inflationx/viewpump/FallbackViewCreator;", "")]
+        public unsafe global::Inflationx.ViewPump.IFallbackViewCreator Component5()
         {
-            const string __id = "component5.()Lio/github/norrano/viewpump/FallbackViewCreator;";
+            const string __id = "component5.()Lio/github/inflationx/viewpump/FallbackViewCreator;";
                 
             var __rm = _members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, null);
-            return global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.IFallbackViewCreator> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+            return global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.IFallbackViewCreator> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
             
         }
        
@@ -157,10 +157,10 @@ namespace NorraNo.ViewPump
         /// All five arguments are always passed to Java, and any null argument arrives there as
         /// Java null. The returned request is a separate wrapper from this one.
         /// </summary>
-        [Register("copy", "(Ljava/lang/String;Landroid/content/Context;Landroid/util/AttributeSet;Landroid/view/View;Lio/github/norrano/viewpump/FallbackViewCreator;)Lio/github/norrano/viewpump/InflateRequest;", "")]
-        public unsafe global::NorraNo.ViewPump.InflateRequest Copy(global::System.String name, global::Android.Content.Context context, global::Android.Util.IAttributeSet attrs, global::Android.Views.View parent, global::NorraNo.ViewPump.IFallbackViewCreator fallbackViewCreator)
+        [Register("copy", "(Ljava/lang/String;Landroid/content/Context;Landroid/util/AttributeSet;Landroid/view/View;Lio/github/inflationx/viewpump/FallbackViewCreator;)Lio/github/inflationx/viewpump/InflateRequest;", "")]
+        public unsafe global::Inflationx.ViewPump.InflateRequest Copy(global::System.String name, global::Android.Content.Context context, global::Android.Util.IAttributeSet attrs, global::Android.Views.View parent, global::Inflationx.ViewPump.IFallbackViewCreator fallbackViewCreator)
         {
-            const string __id = "copy.(Ljava/lang/String;Landroid/content/Context;Landroid/util/AttributeSet;Landroid/view/View;Lio/github/norrano/viewpump/FallbackViewCreator;)Lio/github/norrano/viewpump/InflateRequest;";
+            const string __id = "copy.(Ljava/lang/String;Landroid/content/Context;Landroid/util/AttributeSet;Landroid/view/View;Lio/github/inflationx/viewpump/FallbackViewCreator;)Lio/github/inflationx/viewpump/InflateRequest;";
             // The name is turned into a Java string local reference, which the finally block below
             // deletes.
             global::System.IntPtr native_name = global::Android.Runtime.JNIEnv.NewString (name);
@@ -172,7 +172,7 @@ namespace NorraNo.ViewPump
                 __args [3] = new global::Java.Interop.JniArgumentValue ((parent == null) ? global::System.IntPtr.Zero : ((global::Java.Lang.Object) parent).Handle);
                 __args [4] = new global::Java.Interop.JniArgumentValue ((fallbackViewCreator == null) ? global::System.IntPtr.Zero : ((global::Java.Lang.Object) fallbackViewCreator).Handle);
                 var __rm = _members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, __args);
-                return global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.InflateRequest> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+                return global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.InflateRequest> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
             } finally {
                 // This runs on both the normal and the exception path, so the string reference and
                 // the argument lifetimes are handled the same way as in the constructor.
@@ -184,13 +184,13 @@ namespace NorraNo.ViewPump
             }
         }
         
-        [Register("fallbackViewCreator", "()Lio/github/norrano/viewpump/FallbackViewCreator;", "")]
-        public unsafe global::NorraNo.ViewPump.IFallbackViewCreator FallbackViewCreator()
+        [Register("fallbackViewCreator", "()Lio/github/inflationx/viewpump/FallbackViewCreator;", "")]
+        public unsafe global::Inflationx.ViewPump.IFallbackViewCreator FallbackViewCreator()
         {
-            const string __id = "fallbackViewCreator.()Lio/github/norrano/viewpump/FallbackViewCreator;";
+            const string __id = "fallbackViewCreator.()Lio/github/inflationx/viewpump/FallbackViewCreator;";
                 
             var __rm = _members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, null);
-            return global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.IFallbackViewCreator> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+            return global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.IFallbackViewCreator> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
             
         }
         
@@ -214,13 +214,13 @@ namespace NorraNo.ViewPump
             
         }
         
-        [Register("toBuilder", "()Lio/github/norrano/viewpump/InflateRequest$Builder;", "")]
-        public unsafe global::NorraNo.ViewPump.InflateRequest.Builder ToBuilder()
+        [Register("toBuilder", "()Lio/github/inflationx/viewpump/InflateRequest$Builder;", "")]
+        public unsafe global::Inflationx.ViewPump.InflateRequest.Builder ToBuilder()
         {
-            const string __id = "toBuilder.()Lio/github/norrano/viewpump/InflateRequest$Builder;";
+            const string __id = "toBuilder.()Lio/github/inflationx/viewpump/InflateRequest$Builder;";
                 
             var __rm = _members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, null);
-            return global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+            return global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
             
         }
 
@@ -240,7 +240,7 @@ namespace NorraNo.ViewPump
         /// This is created once per type and caches the Java class and method lookups used by every
         /// call in this class. Its class name must equal the one in the Register attribute.
         /// </summary>
-        static readonly JniPeerMembers _members = new XAPeerMembers("io/github/norrano/viewpump/InflateRequest", typeof(InflateRequest));
+        static readonly JniPeerMembers _members = new XAPeerMembers("io/github/inflationx/viewpump/InflateRequest", typeof(InflateRequest));
 
         public override global::Java.Interop.JniPeerMembers JniPeerMembers
         {
@@ -273,17 +273,17 @@ namespace NorraNo.ViewPump
         /// <summary>
         /// Every setter returns a Builder, so calls can be chained and finished with Build.
         /// </summary>
-        [Register("io/github/norrano/viewpump/InflateRequest$Builder", DoNotGenerateAcw=true)]
+        [Register("io/github/inflationx/viewpump/InflateRequest$Builder", DoNotGenerateAcw=true)]
         public sealed class Builder : Java.Lang.Object
         {
-            [Register("attrs", "(Landroid/util/AttributeSet;)Lio/github/norrano/viewpump/InflateRequest$Builder;", "")]
-            public unsafe global::NorraNo.ViewPump.InflateRequest.Builder Attrs(global::Android.Util.IAttributeSet attrs)
+            [Register("attrs", "(Landroid/util/AttributeSet;)Lio/github/inflationx/viewpump/InflateRequest$Builder;", "")]
+            public unsafe global::Inflationx.ViewPump.InflateRequest.Builder Attrs(global::Android.Util.IAttributeSet attrs)
             {
-                const string __id = "attrs.(Landroid/util/AttributeSet;)Lio/github/norrano/viewpump/InflateRequest$Builder;";
+                const string __id = "attrs.(Landroid/util/AttributeSet;)Lio/github/inflationx/viewpump/InflateRequest$Builder;";
                 global::Java.Interop.JniArgumentValue* __args = stackalloc global::Java.Interop.JniArgumentValue [1];
                 __args [0] = new global::Java.Interop.JniArgumentValue ((attrs == null) ? global::System.IntPtr.Zero : ((global::Java.Lang.Object) attrs).Handle);
                 var __rm = _members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, __args);
-                var __r = global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+                var __r = global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
                 // KeepAlive comes after the result is wrapped, so attrs stays reachable for the
                 // whole native call. It is not in a finally block, so an exception from the call
                 // skips it.
@@ -291,46 +291,46 @@ namespace NorraNo.ViewPump
                 return __r;
             }
 
-            [Register("build", "()Lio/github/norrano/viewpump/InflateRequest;", "")]
-            public unsafe global::NorraNo.ViewPump.InflateRequest Build()
+            [Register("build", "()Lio/github/inflationx/viewpump/InflateRequest;", "")]
+            public unsafe global::Inflationx.ViewPump.InflateRequest Build()
             {
-                const string __id = "build.()Lio/github/norrano/viewpump/InflateRequest;";
+                const string __id = "build.()Lio/github/inflationx/viewpump/InflateRequest;";
 
                 var __rm = _members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, null);
                 // Build hands back a new request wrapper over the Java result. The builder itself
                 // is left as it is on the managed side.
-                return global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.InflateRequest> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+                return global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.InflateRequest> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
 
             }
 
-            [Register("context", "(Landroid/content/Context;)Lio/github/norrano/viewpump/InflateRequest$Builder;", "")]
-            public unsafe global::NorraNo.ViewPump.InflateRequest.Builder Context(global::Android.Content.Context context)
+            [Register("context", "(Landroid/content/Context;)Lio/github/inflationx/viewpump/InflateRequest$Builder;", "")]
+            public unsafe global::Inflationx.ViewPump.InflateRequest.Builder Context(global::Android.Content.Context context)
             {
-                const string __id = "context.(Landroid/content/Context;)Lio/github/norrano/viewpump/InflateRequest$Builder;";
+                const string __id = "context.(Landroid/content/Context;)Lio/github/inflationx/viewpump/InflateRequest$Builder;";
                 global::Java.Interop.JniArgumentValue* __args = stackalloc global::Java.Interop.JniArgumentValue [1];
                 __args [0] = new global::Java.Interop.JniArgumentValue ((context == null) ? global::System.IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
                 var __rm = _members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, __args);
-                var __r = global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+                var __r = global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
                 global::System.GC.KeepAlive (context);
                 return __r;
             }
 
-            [Register("fallbackViewCreator", "(Lio/github/norrano/viewpump/FallbackViewCreator;)Lio/github/norrano/viewpump/InflateRequest$Builder;", "")]
-            public unsafe global::NorraNo.ViewPump.InflateRequest.Builder FallbackViewCreator(global::NorraNo.ViewPump.IFallbackViewCreator fallbackViewCreator)
+            [Register("fallbackViewCreator", "(Lio/github/inflationx/viewpump/FallbackViewCreator;)Lio/github/inflationx/viewpump/InflateRequest$Builder;", "")]
+            public unsafe global::Inflationx.ViewPump.InflateRequest.Builder FallbackViewCreator(global::Inflationx.ViewPump.IFallbackViewCreator fallbackViewCreator)
             {
-                const string __id = "fallbackViewCreator.(Lio/github/norrano/viewpump/FallbackViewCreator;)Lio/github/norrano/viewpump/InflateRequest$Builder;";
+                const string __id = "fallbackViewCreator.(Lio/github/inflationx/viewpump/FallbackViewCreator;)Lio/github/inflationx/viewpump/InflateRequest$Builder;";
                 global::Java.Interop.JniArgumentValue* __args = stackalloc global::Java.Interop.JniArgumentValue [1];
                 __args [0] = new global::Java.Interop.JniArgumentValue ((fallbackViewCreator == null) ? global::System.IntPtr.Zero : ((global::Java.Lang.Object) fallbackViewCreator).Handle);
                 var __rm = _members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, __args);
-                var __r = global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+                var __r = global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
                 global::System.GC.KeepAlive (fallbackViewCreator);
                 return __r;
             }
 
-            [Register("name", "(Ljava/lang/String;)Lio/github/norrano/viewpump/InflateRequest$Builder;", "")]
-            public unsafe global::NorraNo.ViewPump.InflateRequest.Builder Name(global::System.String name)
+            [Register("name", "(Ljava/lang/String;)Lio/github/inflationx/viewpump/InflateRequest$Builder;", "")]
+            public unsafe global::Inflationx.ViewPump.InflateRequest.Builder Name(global::System.String name)
             {
-                const string __id = "name.(Ljava/lang/String;)Lio/github/norrano/viewpump/InflateRequest$Builder;";
+                const string __id = "name.(Ljava/lang/String;)Lio/github/inflationx/viewpump/InflateRequest$Builder;";
                 // Only the name setter creates a local reference of its own, so it is the only
                 // setter that needs try/finally to delete it.
                 global::System.IntPtr native_name = global::Android.Runtime.JNIEnv.NewString (name);
@@ -338,20 +338,20 @@ namespace NorraNo.ViewPump
                     global::Java.Interop.JniArgumentValue* __args = stackalloc global::Java.Interop.JniArgumentValue [1];
                     __args [0] = new global::Java.Interop.JniArgumentValue (native_name);
                     var __rm = _members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, __args);
-                    return global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+                    return global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
                 } finally {
                     global::Android.Runtime.JNIEnv.DeleteLocalRef (native_name);
                 }
             }
 
-            [Register("parent", "(Landroid/view/View;)Lio/github/norrano/viewpump/InflateRequest$Builder;", "")]
-            public unsafe global::NorraNo.ViewPump.InflateRequest.Builder Parent(global::Android.Views.View parent)
+            [Register("parent", "(Landroid/view/View;)Lio/github/inflationx/viewpump/InflateRequest$Builder;", "")]
+            public unsafe global::Inflationx.ViewPump.InflateRequest.Builder Parent(global::Android.Views.View parent)
             {
-                const string __id = "parent.(Landroid/view/View;)Lio/github/norrano/viewpump/InflateRequest$Builder;";
+                const string __id = "parent.(Landroid/view/View;)Lio/github/inflationx/viewpump/InflateRequest$Builder;";
                 global::Java.Interop.JniArgumentValue* __args = stackalloc global::Java.Interop.JniArgumentValue [1];
                 __args [0] = new global::Java.Interop.JniArgumentValue ((parent == null) ? global::System.IntPtr.Zero : ((global::Java.Lang.Object) parent).Handle);
                 var __rm = _members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, __args);
-                var __r = global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+                var __r = global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
                 // The parent stays reachable until the native call returns and its result is
                 // wrapped.
                 global::System.GC.KeepAlive (parent);
@@ -365,7 +365,7 @@ namespace NorraNo.ViewPump
                 }
             }
 
-            static readonly JniPeerMembers _members = new XAPeerMembers ("io/github/norrano/viewpump/InflateRequest$Builder", typeof (Builder));
+            static readonly JniPeerMembers _members = new XAPeerMembers ("io/github/inflationx/viewpump/InflateRequest$Builder", typeof (Builder));
 
             public override global::Java.Interop.JniPeerMembers JniPeerMembers {
                 get {
@@ -393,20 +393,20 @@ namespace NorraNo.ViewPump
 
         }
 
-        [Register("io/github/norrano/viewpump/InflateRequest$Companion", DoNotGenerateAcw=true)]
+        [Register("io/github/inflationx/viewpump/InflateRequest$Companion", DoNotGenerateAcw=true)]
         public sealed class Companion : Java.Lang.Object
         {
             /// <summary>
             /// This is an instance method, so it needs a Companion wrapper over an existing Java
             /// object. This type only exposes an internal constructor for that purpose.
             /// </summary>
-            [Register("builder", "()Lio/github/norrano/viewpump/InflateRequest$Builder;", "")]
-            public unsafe global::NorraNo.ViewPump.InflateRequest.Builder Builder()
+            [Register("builder", "()Lio/github/inflationx/viewpump/InflateRequest$Builder;", "")]
+            public unsafe global::Inflationx.ViewPump.InflateRequest.Builder Builder()
             {
-                const string __id = "builder.()Lio/github/norrano/viewpump/InflateRequest$Builder;";
+                const string __id = "builder.()Lio/github/inflationx/viewpump/InflateRequest$Builder;";
                     
                 var __rm = _members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, null);
-                return global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+                return global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.InflateRequest.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
                 
             }
 
@@ -418,7 +418,7 @@ namespace NorraNo.ViewPump
                 }
             }
 
-            static readonly JniPeerMembers _members = new XAPeerMembers("io/github/norrano/viewpump/InflateRequest$Companion", typeof(Companion));
+            static readonly JniPeerMembers _members = new XAPeerMembers("io/github/inflationx/viewpump/InflateRequest$Companion", typeof(Companion));
 
             public override global::Java.Interop.JniPeerMembers JniPeerMembers
             {

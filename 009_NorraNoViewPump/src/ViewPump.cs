@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using Android.Content;
 using Android.Runtime;
 
-namespace NorraNo.ViewPump
+namespace Inflationx.ViewPump
 {
-    // io.github.norrano.viewpump.ViewPump: the interceptors that take part in view inflation, set once for the app by Init.
-    [Register("io/github/norrano/viewpump/ViewPump", DoNotGenerateAcw = true)]
+    // io.github.inflationx.viewpump.ViewPump: the interceptors that take part in view inflation, set once for the app by Init.
+    [Register("io/github/inflationx/viewpump/ViewPump", DoNotGenerateAcw = true)]
     public sealed class ViewPump : Java.Lang.Object
     {
         static ViewPump _current;
@@ -28,7 +28,7 @@ namespace NorraNo.ViewPump
             return new Builder();
         }
 
-        [Register("io/github/norrano/viewpump/ViewPump$Builder", DoNotGenerateAcw = true)]
+        [Register("io/github/inflationx/viewpump/ViewPump$Builder", DoNotGenerateAcw = true)]
         public sealed class Builder : Java.Lang.Object
         {
             readonly List<IInterceptor> _interceptors = new List<IInterceptor>();
@@ -50,8 +50,8 @@ namespace NorraNo.ViewPump
         }
     }
 
-    // io.github.norrano.viewpump.ViewPumpContextWrapper: the context an activity attaches so that its inflation goes through ViewPump.
-    [Register("io/github/norrano/viewpump/ViewPumpContextWrapper", DoNotGenerateAcw = true)]
+    // io.github.inflationx.viewpump.ViewPumpContextWrapper: the context an activity attaches so that its inflation goes through ViewPump.
+    [Register("io/github/inflationx/viewpump/ViewPumpContextWrapper", DoNotGenerateAcw = true)]
     public sealed class ViewPumpContextWrapper : ContextWrapper
     {
         ViewPumpContextWrapper(Context @base)

@@ -54,8 +54,8 @@ using DorvaLin.Core.Framework.Layout.Dialog;
 using DorvaLin.Android.Core.RadialMenu.Binding;
 using DorvaLin.Scripting;
 using DorvaLin.Core.Framework.Scripting;
-using NorraNo.Calligraphy;
-using NorraNo.ViewPump;
+using Inflationx.Calligraphy;
+using Inflationx.ViewPump;
 using View = Android.Views.View;
 
 namespace DorvaLin.Android.Core

@@ -3,7 +3,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using AndroidX.AppCompat.App;
-using NorraNo.ViewPump;
+using Inflationx.ViewPump;
 using Plugin.Permissions;
 using DorvaLin.Android.Core.Util;
 

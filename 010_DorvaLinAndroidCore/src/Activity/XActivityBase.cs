@@ -10,7 +10,7 @@ using Android.Graphics;
 using Android.OS;
 using Android.Views;
 using AndroidX.AppCompat.App;
-using NorraNo;
+using Inflationx;
 using Plugin.CurrentActivity;
 using DorvaLin.Core.Base;
 using DorvaLin.Core.DSL.ViewModel.Service.MdmAppConfig;

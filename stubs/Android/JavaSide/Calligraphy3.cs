@@ -1,11 +1,11 @@
-// Stand-in for the Java side of the Calligraphy 3 library (io.github.norrano.calligraphy3) that 002_JavaInterop binds:
+// Stand-in for the Java side of the Calligraphy 3 library (io.github.inflationx.calligraphy3) that 002_JavaInterop binds:
 // the members the app calls, written in C# for the stand-in's Java side (Runtime/JavaSide.cs). Fonts are not drawn here.
 using Android.Runtime;
 
 namespace Android.JavaSide.Calligraphy3
 {
     // The font settings that the interceptor applies to inflated text views.
-    [JavaClass("io/github/norrano/calligraphy3/CalligraphyConfig")]
+    [JavaClass("io/github/inflationx/calligraphy3/CalligraphyConfig")]
     internal sealed class CalligraphyConfig
     {
         public CalligraphyConfig(string fontPath, int attrId)
@@ -19,7 +19,7 @@ namespace Android.JavaSide.Calligraphy3
         public int AttrId { get; }
     }
 
-    [JavaClass("io/github/norrano/calligraphy3/CalligraphyConfig$Builder")]
+    [JavaClass("io/github/inflationx/calligraphy3/CalligraphyConfig$Builder")]
     internal sealed class CalligraphyConfigBuilder
     {
         // INVALID_ATTR_ID: no attribute names the font path until one is set.
@@ -31,33 +31,33 @@ namespace Android.JavaSide.Calligraphy3
         {
         }
 
-        [JavaMember("setDefaultFontPath.(Ljava/lang/String;)Lio/github/norrano/calligraphy3/CalligraphyConfig$Builder;")]
+        [JavaMember("setDefaultFontPath.(Ljava/lang/String;)Lio/github/inflationx/calligraphy3/CalligraphyConfig$Builder;")]
         public CalligraphyConfigBuilder SetDefaultFontPath(string defaultFontAssetPath)
         {
             _fontPath = defaultFontAssetPath;
             return this;
         }
 
-        [JavaMember("setFontAttrId.(I)Lio/github/norrano/calligraphy3/CalligraphyConfig$Builder;")]
+        [JavaMember("setFontAttrId.(I)Lio/github/inflationx/calligraphy3/CalligraphyConfig$Builder;")]
         public CalligraphyConfigBuilder SetFontAttrId(int fontAssetAttrId)
         {
             _attrId = fontAssetAttrId;
             return this;
         }
 
-        [JavaMember("build.()Lio/github/norrano/calligraphy3/CalligraphyConfig;")]
+        [JavaMember("build.()Lio/github/inflationx/calligraphy3/CalligraphyConfig;")]
         public CalligraphyConfig Build()
         {
             return new CalligraphyConfig(_fontPath, _attrId);
         }
     }
 
-    [JavaClass("io/github/norrano/calligraphy3/CalligraphyInterceptor")]
+    [JavaClass("io/github/inflationx/calligraphy3/CalligraphyInterceptor")]
     internal sealed class CalligraphyInterceptor
     {
         readonly CalligraphyConfig _config;
 
-        [JavaMember("(Lio/github/norrano/calligraphy3/CalligraphyConfig;)V")]
+        [JavaMember("(Lio/github/inflationx/calligraphy3/CalligraphyConfig;)V")]
         public CalligraphyInterceptor(CalligraphyConfig calligraphyConfig)
         {
             _config = calligraphyConfig ?? throw new Java.Lang.NullPointerException("calligraphyConfig");

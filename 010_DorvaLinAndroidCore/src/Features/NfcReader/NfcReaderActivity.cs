@@ -9,7 +9,7 @@ using Android.Provider;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.App;
-using NorraNo.ViewPump;
+using Inflationx.ViewPump;
 using DorvaLin.Android.Core.Util;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.Framework.Common;

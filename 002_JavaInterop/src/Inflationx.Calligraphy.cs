@@ -10,14 +10,14 @@ namespace Java.Interop
 	/// </summary>
 	internal class __TypeRegistrations {
 
-		static string[] package_io_github_norrano_calligraphy3_mappings;
+		static string[] package_io_github_inflationx_calligraphy3_mappings;
 
 		public static void RegisterPackages ()
 		{
 			// The two arrays are parallel: the converter at index i handles Java types under the
 			// package at index i. The runtime calls the converter when it needs a managed type for
 			// a Java class in that package.
-			TypeManager.RegisterPackages (new string[]{ "io/github/norrano/calligraphy3" }, new Converter<string, Type>[]{ new Converter<string,Type> (lookup_io_github_norrano_calligraphy3_package) });
+			TypeManager.RegisterPackages (new string[]{ "io/github/inflationx/calligraphy3" }, new Converter<string, Type>[]{ new Converter<string,Type> (lookup_io_github_inflationx_calligraphy3_package) });
 		}
 
 		static Type Lookup (string[] mappings, string javaType)
@@ -31,31 +31,31 @@ namespace Java.Interop
 			return Type.GetType (type);
 		}
 
-		static Type lookup_io_github_norrano_calligraphy3_package (string klass)
+		static Type lookup_io_github_inflationx_calligraphy3_package (string klass)
 		{
 			// The mappings are built on the first lookup only. If two threads arrive together,
 			// each builds an identical array, so the result is the same whichever assignment wins.
 			// Each entry has the form "JNI name:managed name". A '$' marks a nested Java class and
 			// '/' marks the matching nested managed type.
-			if (package_io_github_norrano_calligraphy3_mappings == null)
-				package_io_github_norrano_calligraphy3_mappings = new string[]{
-					"io/github/norrano/calligraphy3/BuildConfig:NorraNo.Calligraphy.BuildConfig",
-					"io/github/norrano/calligraphy3/CalligraphyConfig:NorraNo.Calligraphy.CalligraphyConfig",
-					"io/github/norrano/calligraphy3/CalligraphyConfig$Builder:NorraNo.Calligraphy.CalligraphyConfig/Builder",
-					"io/github/norrano/calligraphy3/CalligraphyInterceptor:NorraNo.Calligraphy.CalligraphyInterceptor",
-					"io/github/norrano/calligraphy3/CalligraphyTypefaceSpan:NorraNo.Calligraphy.CalligraphyTypefaceSpan",
-					"io/github/norrano/calligraphy3/CalligraphyUtils:NorraNo.Calligraphy.CalligraphyUtils",
-					"io/github/norrano/calligraphy3/TypefaceUtils:NorraNo.Calligraphy.TypefaceUtils",
+			if (package_io_github_inflationx_calligraphy3_mappings == null)
+				package_io_github_inflationx_calligraphy3_mappings = new string[]{
+					"io/github/inflationx/calligraphy3/BuildConfig:Inflationx.Calligraphy.BuildConfig",
+					"io/github/inflationx/calligraphy3/CalligraphyConfig:Inflationx.Calligraphy.CalligraphyConfig",
+					"io/github/inflationx/calligraphy3/CalligraphyConfig$Builder:Inflationx.Calligraphy.CalligraphyConfig/Builder",
+					"io/github/inflationx/calligraphy3/CalligraphyInterceptor:Inflationx.Calligraphy.CalligraphyInterceptor",
+					"io/github/inflationx/calligraphy3/CalligraphyTypefaceSpan:Inflationx.Calligraphy.CalligraphyTypefaceSpan",
+					"io/github/inflationx/calligraphy3/CalligraphyUtils:Inflationx.Calligraphy.CalligraphyUtils",
+					"io/github/inflationx/calligraphy3/TypefaceUtils:Inflationx.Calligraphy.TypefaceUtils",
 				};
-			return Lookup (package_io_github_norrano_calligraphy3_mappings, klass);
+			return Lookup (package_io_github_inflationx_calligraphy3_mappings, klass);
 		}
 	}
 }
 
-namespace NorraNo.Calligraphy
+namespace Inflationx.Calligraphy
 {
-	// Metadata.xml XPath class reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='BuildConfig']"
-	[global::Android.Runtime.Register ("io/github/norrano/calligraphy3/BuildConfig", DoNotGenerateAcw=true)]
+	// Metadata.xml XPath class reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='BuildConfig']"
+	[global::Android.Runtime.Register ("io/github/inflationx/calligraphy3/BuildConfig", DoNotGenerateAcw=true)]
 	public sealed class BuildConfig : global::Java.Lang.Object {
 		/// <summary>
 		/// This hides the base class_ref. It is the handle of the Java class object, owned by
@@ -87,31 +87,31 @@ namespace NorraNo.Calligraphy
 		{
 		}
 
-		// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='BuildConfig']/field[@name='APPLICATION_ID']"
+		// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='BuildConfig']/field[@name='APPLICATION_ID']"
 		[Register ("APPLICATION_ID")]
-		public const string ApplicationId = (string) "io.github.norrano.calligraphy3";
-		// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='BuildConfig']/field[@name='BUILD_TYPE']"
+		public const string ApplicationId = (string) "io.github.inflationx.calligraphy3";
+		// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='BuildConfig']/field[@name='BUILD_TYPE']"
 		[Register ("BUILD_TYPE")]
 		public const string BuildType = (string) "release";
-		// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='BuildConfig']/field[@name='DEBUG']"
+		// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='BuildConfig']/field[@name='DEBUG']"
 		[Register ("DEBUG")]
 		public const bool Debug = (bool) false;
-		// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='BuildConfig']/field[@name='FLAVOR']"
+		// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='BuildConfig']/field[@name='FLAVOR']"
 		[Register ("FLAVOR")]
 		public const string Flavor = (string) "";
-		// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='BuildConfig']/field[@name='VERSION_CODE']"
+		// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='BuildConfig']/field[@name='VERSION_CODE']"
 		[Register ("VERSION_CODE")]
 		public const int VersionCode = (int) 32;
-		// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='BuildConfig']/field[@name='VERSION_NAME']"
+		// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='BuildConfig']/field[@name='VERSION_NAME']"
 		[Register ("VERSION_NAME")]
 		public const string VersionName = (string) "3.1.1";
 		/// <summary>
 		/// The values above are C# const, so they are copied into every assembly that reads them.
 		/// Those assemblies keep the old values until they are rebuilt against a changed binding.
 		/// </summary>
-		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("io/github/norrano/calligraphy3/BuildConfig", typeof (BuildConfig));
+		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("io/github/inflationx/calligraphy3/BuildConfig", typeof (BuildConfig));
 
-		// Metadata.xml XPath constructor reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='BuildConfig']/constructor[@name='BuildConfig' and count(parameter)=0]"
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='BuildConfig']/constructor[@name='BuildConfig' and count(parameter)=0]"
 		[Register (".ctor", "()V", "")]
 		public unsafe BuildConfig () : base (IntPtr.Zero, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)
 		{
@@ -134,10 +134,10 @@ namespace NorraNo.Calligraphy
 	}
 }
 
-namespace NorraNo.Calligraphy
+namespace Inflationx.Calligraphy
 {
-	// Metadata.xml XPath class reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig']"
-	[global::Android.Runtime.Register ("io/github/norrano/calligraphy3/CalligraphyConfig", DoNotGenerateAcw=true)]
+	// Metadata.xml XPath class reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig']"
+	[global::Android.Runtime.Register ("io/github/inflationx/calligraphy3/CalligraphyConfig", DoNotGenerateAcw=true)]
 	public partial class CalligraphyConfig : global::Java.Lang.Object {
 		internal static new IntPtr class_ref {
 			get {
@@ -186,7 +186,7 @@ namespace NorraNo.Calligraphy
 			// Entry point used when Java calls getAttrId on an object whose managed class
 			// overrides AttrId. DoNotTransfer is used because the jobject belongs to the JNI call
 			// frame and must not be released here.
-			global::NorraNo.Calligraphy.CalligraphyConfig __this = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+			global::Inflationx.Calligraphy.CalligraphyConfig __this = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 			return __this.AttrId;
 		}
 #pragma warning restore 0169
@@ -202,7 +202,7 @@ namespace NorraNo.Calligraphy
 
 		static IntPtr n_GetFontMapper (IntPtr jnienv, IntPtr native__this)
 		{
-			global::NorraNo.Calligraphy.CalligraphyConfig __this = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+			global::Inflationx.Calligraphy.CalligraphyConfig __this = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 			// ToLocalJniHandle returns a new local reference that the JNI frame frees when the
 			// call returns. A null mapper becomes IntPtr.Zero, which Java sees as null.
 			return JNIEnv.ToLocalJniHandle (__this.FontMapper);
@@ -220,7 +220,7 @@ namespace NorraNo.Calligraphy
 
 		static IntPtr n_GetFontPath (IntPtr jnienv, IntPtr native__this)
 		{
-			global::NorraNo.Calligraphy.CalligraphyConfig __this = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+			global::Inflationx.Calligraphy.CalligraphyConfig __this = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 			// A null FontPath gives IntPtr.Zero, which Java sees as null.
 			return JNIEnv.NewString (__this.FontPath);
 		}
@@ -237,13 +237,13 @@ namespace NorraNo.Calligraphy
 
 		static bool n_IsCustomViewTypefaceSupport (IntPtr jnienv, IntPtr native__this)
 		{
-			global::NorraNo.Calligraphy.CalligraphyConfig __this = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+			global::Inflationx.Calligraphy.CalligraphyConfig __this = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 			return __this.IsCustomViewTypefaceSupport;
 		}
 #pragma warning restore 0169
 
 		public virtual unsafe int AttrId {
-			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig']/method[@name='getAttrId' and count(parameter)=0]"
+			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig']/method[@name='getAttrId' and count(parameter)=0]"
 			[Register ("getAttrId", "()I", "GetGetAttrIdHandler")]
 			get {
 				const string __id = "getAttrId.()I";
@@ -257,21 +257,21 @@ namespace NorraNo.Calligraphy
 			}
 		}
 
-		public virtual unsafe global::NorraNo.Calligraphy.IFontMapper FontMapper {
-			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig']/method[@name='getFontMapper' and count(parameter)=0]"
-			[Register ("getFontMapper", "()Lio/github/norrano/calligraphy3/FontMapper;", "GetGetFontMapperHandler")]
+		public virtual unsafe global::Inflationx.Calligraphy.IFontMapper FontMapper {
+			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig']/method[@name='getFontMapper' and count(parameter)=0]"
+			[Register ("getFontMapper", "()Lio/github/inflationx/calligraphy3/FontMapper;", "GetGetFontMapperHandler")]
 			get {
-				const string __id = "getFontMapper.()Lio/github/norrano/calligraphy3/FontMapper;";
+				const string __id = "getFontMapper.()Lio/github/inflationx/calligraphy3/FontMapper;";
 			
 				var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, null);
 				// With TransferLocalRef the wrapper takes over the returned local reference. A
 				// null result from Java yields null here.
-				return global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.IFontMapper> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+				return global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.IFontMapper> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
 			}
 		}
 
 		public virtual unsafe string FontPath {
-			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig']/method[@name='getFontPath' and count(parameter)=0]"
+			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig']/method[@name='getFontPath' and count(parameter)=0]"
 			[Register ("getFontPath", "()Ljava/lang/String;", "GetGetFontPathHandler")]
 			get {
 				const string __id = "getFontPath.()Ljava/lang/String;";
@@ -284,7 +284,7 @@ namespace NorraNo.Calligraphy
 		}
 
 		public virtual unsafe bool IsCustomViewTypefaceSupport {
-			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig']/method[@name='isCustomViewTypefaceSupport' and count(parameter)=0]"
+			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig']/method[@name='isCustomViewTypefaceSupport' and count(parameter)=0]"
 			[Register ("isCustomViewTypefaceSupport", "()Z", "GetIsCustomViewTypefaceSupportHandler")]
 			get {
 				const string __id = "isCustomViewTypefaceSupport.()Z";
@@ -305,14 +305,14 @@ namespace NorraNo.Calligraphy
 
 		static bool n_IsCustomViewHasTypeface_Landroid_view_View_ (IntPtr jnienv, IntPtr native__this, IntPtr native_view)
 		{
-			global::NorraNo.Calligraphy.CalligraphyConfig __this = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+			global::Inflationx.Calligraphy.CalligraphyConfig __this = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 			global::Android.Views.View view = global::Java.Lang.Object.GetObject<global::Android.Views.View> (native_view, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 			bool __ret = __this.IsCustomViewHasTypeface (view);
 			return __ret;
 		}
 #pragma warning restore 0169
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig']/method[@name='isCustomViewHasTypeface' and count(parameter)=1 and parameter[1][@type='android.view.View']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig']/method[@name='isCustomViewHasTypeface' and count(parameter)=1 and parameter[1][@type='android.view.View']]"
 		[Register ("isCustomViewHasTypeface", "(Landroid/view/View;)Z", "GetIsCustomViewHasTypeface_Landroid_view_View_Handler")]
 		public virtual unsafe bool IsCustomViewHasTypeface (global::Android.Views.View view)
 		{
@@ -330,17 +330,17 @@ namespace NorraNo.Calligraphy
 			return __rm;
 		}
 
-		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("io/github/norrano/calligraphy3/CalligraphyConfig", typeof (CalligraphyConfig));
+		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("io/github/inflationx/calligraphy3/CalligraphyConfig", typeof (CalligraphyConfig));
 	}
 }
 
-namespace NorraNo.Calligraphy
+namespace Inflationx.Calligraphy
 {
 	public partial class CalligraphyConfig
 	{
 
-		// Metadata.xml XPath class reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig.Builder']"
-		[global::Android.Runtime.Register ("io/github/norrano/calligraphy3/CalligraphyConfig$Builder", DoNotGenerateAcw=true)]
+		// Metadata.xml XPath class reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig.Builder']"
+		[global::Android.Runtime.Register ("io/github/inflationx/calligraphy3/CalligraphyConfig$Builder", DoNotGenerateAcw=true)]
 		public class Builder : global::Java.Lang.Object {
 
 
@@ -365,16 +365,16 @@ namespace NorraNo.Calligraphy
 			protected Builder (IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer) : base (javaReference, transfer)
 			{
 			}
-			// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig.Builder']/field[@name='INVALID_ATTR_ID']"
+			// Metadata.xml XPath constant reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig.Builder']/field[@name='INVALID_ATTR_ID']"
 			[Register ("INVALID_ATTR_ID")]
 			public const int InvalidAttrId = (int) -1;
 
 			/// <summary>
 			/// InvalidAttrId above is also const and is copied into callers at compile time.
 			/// </summary>
-			static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("io/github/norrano/calligraphy3/CalligraphyConfig$Builder", typeof (Builder));
+			static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("io/github/inflationx/calligraphy3/CalligraphyConfig$Builder", typeof (Builder));
 
-			// Metadata.xml XPath constructor reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig.Builder']/constructor[@name='CalligraphyConfig.Builder' and count(parameter)=0]"
+			// Metadata.xml XPath constructor reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig.Builder']/constructor[@name='CalligraphyConfig.Builder' and count(parameter)=0]"
 			[Register (".ctor", "()V", "")]
 			public unsafe Builder () : base (IntPtr.Zero, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)
 			{
@@ -400,7 +400,7 @@ namespace NorraNo.Calligraphy
 
 			static IntPtr n_AddCustomStyle_Ljava_lang_Class_I (IntPtr jnienv, IntPtr native__this, IntPtr native_styleClass, int styleResourceAttribute)
 			{
-				global::NorraNo.Calligraphy.CalligraphyConfig.Builder __this = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig.Builder> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+				global::Inflationx.Calligraphy.CalligraphyConfig.Builder __this = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig.Builder> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 				// A null styleClass from Java arrives here as null and is passed on unchanged.
 				global::Java.Lang.Class styleClass = global::Java.Lang.Object.GetObject<global::Java.Lang.Class> (native_styleClass, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 				// The Builder returned by the managed override goes back to Java as a fresh local
@@ -409,18 +409,18 @@ namespace NorraNo.Calligraphy
 			}
 #pragma warning restore 0169
 
-			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig.Builder']/method[@name='addCustomStyle' and count(parameter)=2 and parameter[1][@type='java.lang.Class'] and parameter[2][@type='int']]"
-			[Register ("addCustomStyle", "(Ljava/lang/Class;I)Lio/github/norrano/calligraphy3/CalligraphyConfig$Builder;", "GetAddCustomStyle_Ljava_lang_Class_IHandler")]
-			public virtual unsafe global::NorraNo.Calligraphy.CalligraphyConfig.Builder AddCustomStyle (global::Java.Lang.Class styleClass, int styleResourceAttribute)
+			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig.Builder']/method[@name='addCustomStyle' and count(parameter)=2 and parameter[1][@type='java.lang.Class'] and parameter[2][@type='int']]"
+			[Register ("addCustomStyle", "(Ljava/lang/Class;I)Lio/github/inflationx/calligraphy3/CalligraphyConfig$Builder;", "GetAddCustomStyle_Ljava_lang_Class_IHandler")]
+			public virtual unsafe global::Inflationx.Calligraphy.CalligraphyConfig.Builder AddCustomStyle (global::Java.Lang.Class styleClass, int styleResourceAttribute)
 			{
-				const string __id = "addCustomStyle.(Ljava/lang/Class;I)Lio/github/norrano/calligraphy3/CalligraphyConfig$Builder;";
+				const string __id = "addCustomStyle.(Ljava/lang/Class;I)Lio/github/inflationx/calligraphy3/CalligraphyConfig$Builder;";
 			
 				var __args = stackalloc JniArgumentValue [2];
 				// A null styleClass is passed to Java as null.
 				__args [0] = new JniArgumentValue (styleClass == null ? IntPtr.Zero : ((global::Java.Lang.Object) styleClass).Handle);
 				__args [1] = new JniArgumentValue (styleResourceAttribute);
 				var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, __args);
-				var __r = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+				var __r = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
 				// Placed after the result is wrapped so that styleClass stays reachable until both
 				// the Java call and the conversion are done.
 				GC.KeepAlive (styleClass);
@@ -438,22 +438,22 @@ namespace NorraNo.Calligraphy
 
 			static IntPtr n_AddCustomViewWithSetTypeface_Ljava_lang_Class_ (IntPtr jnienv, IntPtr native__this, IntPtr native_clazz)
 			{
-				global::NorraNo.Calligraphy.CalligraphyConfig.Builder __this = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig.Builder> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+				global::Inflationx.Calligraphy.CalligraphyConfig.Builder __this = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig.Builder> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 				global::Java.Lang.Class clazz = global::Java.Lang.Object.GetObject<global::Java.Lang.Class> (native_clazz, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 				return JNIEnv.ToLocalJniHandle (__this.AddCustomViewWithSetTypeface (clazz));
 			}
 #pragma warning restore 0169
 
-			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig.Builder']/method[@name='addCustomViewWithSetTypeface' and count(parameter)=1 and parameter[1][@type='java.lang.Class']]"
-			[Register ("addCustomViewWithSetTypeface", "(Ljava/lang/Class;)Lio/github/norrano/calligraphy3/CalligraphyConfig$Builder;", "GetAddCustomViewWithSetTypeface_Ljava_lang_Class_Handler")]
-			public virtual unsafe global::NorraNo.Calligraphy.CalligraphyConfig.Builder AddCustomViewWithSetTypeface (global::Java.Lang.Class clazz)
+			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig.Builder']/method[@name='addCustomViewWithSetTypeface' and count(parameter)=1 and parameter[1][@type='java.lang.Class']]"
+			[Register ("addCustomViewWithSetTypeface", "(Ljava/lang/Class;)Lio/github/inflationx/calligraphy3/CalligraphyConfig$Builder;", "GetAddCustomViewWithSetTypeface_Ljava_lang_Class_Handler")]
+			public virtual unsafe global::Inflationx.Calligraphy.CalligraphyConfig.Builder AddCustomViewWithSetTypeface (global::Java.Lang.Class clazz)
 			{
-				const string __id = "addCustomViewWithSetTypeface.(Ljava/lang/Class;)Lio/github/norrano/calligraphy3/CalligraphyConfig$Builder;";
+				const string __id = "addCustomViewWithSetTypeface.(Ljava/lang/Class;)Lio/github/inflationx/calligraphy3/CalligraphyConfig$Builder;";
 			
 				var __args = stackalloc JniArgumentValue [1];
 				__args [0] = new JniArgumentValue (clazz == null ? IntPtr.Zero : ((global::Java.Lang.Object) clazz).Handle);
 				var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, __args);
-				var __r = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+				var __r = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
 				// Keeps clazz reachable until the Java call has returned, since __args holds only
 				// its raw handle.
 				GC.KeepAlive (clazz);
@@ -471,21 +471,21 @@ namespace NorraNo.Calligraphy
 
 			static IntPtr n_Build (IntPtr jnienv, IntPtr native__this)
 			{
-				global::NorraNo.Calligraphy.CalligraphyConfig.Builder __this = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig.Builder> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+				global::Inflationx.Calligraphy.CalligraphyConfig.Builder __this = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig.Builder> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 				return JNIEnv.ToLocalJniHandle (__this.Build ());
 			}
 #pragma warning restore 0169
 
-			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig.Builder']/method[@name='build' and count(parameter)=0]"
-			[Register ("build", "()Lio/github/norrano/calligraphy3/CalligraphyConfig;", "GetBuildHandler")]
-			public virtual unsafe global::NorraNo.Calligraphy.CalligraphyConfig Build ()
+			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig.Builder']/method[@name='build' and count(parameter)=0]"
+			[Register ("build", "()Lio/github/inflationx/calligraphy3/CalligraphyConfig;", "GetBuildHandler")]
+			public virtual unsafe global::Inflationx.Calligraphy.CalligraphyConfig Build ()
 			{
-				const string __id = "build.()Lio/github/norrano/calligraphy3/CalligraphyConfig;";
+				const string __id = "build.()Lio/github/inflationx/calligraphy3/CalligraphyConfig;";
 			
 				// Build has no arguments, so there is nothing to keep alive. The wrapper owns the
 				// local reference it receives.
 				var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, null);
-				return global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+				return global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
 			}
 
 			static Delegate cb_setDefaultFontPath_Ljava_lang_String_;
@@ -499,7 +499,7 @@ namespace NorraNo.Calligraphy
 
 			static IntPtr n_SetDefaultFontPath_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_defaultFontAssetPath)
 			{
-				global::NorraNo.Calligraphy.CalligraphyConfig.Builder __this = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig.Builder> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+				global::Inflationx.Calligraphy.CalligraphyConfig.Builder __this = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig.Builder> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 				// DoNotTransfer is used because the string reference belongs to the caller's JNI
 				// frame.
 				string defaultFontAssetPath = JNIEnv.GetString (native_defaultFontAssetPath, JniHandleOwnership.DoNotTransfer);
@@ -507,11 +507,11 @@ namespace NorraNo.Calligraphy
 			}
 #pragma warning restore 0169
 
-			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig.Builder']/method[@name='setDefaultFontPath' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
-			[Register ("setDefaultFontPath", "(Ljava/lang/String;)Lio/github/norrano/calligraphy3/CalligraphyConfig$Builder;", "GetSetDefaultFontPath_Ljava_lang_String_Handler")]
-			public virtual unsafe global::NorraNo.Calligraphy.CalligraphyConfig.Builder SetDefaultFontPath (string defaultFontAssetPath)
+			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig.Builder']/method[@name='setDefaultFontPath' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
+			[Register ("setDefaultFontPath", "(Ljava/lang/String;)Lio/github/inflationx/calligraphy3/CalligraphyConfig$Builder;", "GetSetDefaultFontPath_Ljava_lang_String_Handler")]
+			public virtual unsafe global::Inflationx.Calligraphy.CalligraphyConfig.Builder SetDefaultFontPath (string defaultFontAssetPath)
 			{
-				const string __id = "setDefaultFontPath.(Ljava/lang/String;)Lio/github/norrano/calligraphy3/CalligraphyConfig$Builder;";
+				const string __id = "setDefaultFontPath.(Ljava/lang/String;)Lio/github/inflationx/calligraphy3/CalligraphyConfig$Builder;";
 			
 				// NewString creates a local reference, or IntPtr.Zero for a null path.
 				IntPtr native_defaultFontAssetPath = JNIEnv.NewString (defaultFontAssetPath);
@@ -519,7 +519,7 @@ namespace NorraNo.Calligraphy
 					var __args = stackalloc JniArgumentValue [1];
 					__args [0] = new JniArgumentValue (native_defaultFontAssetPath);
 					var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, __args);
-					return global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+					return global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
 				} finally {
 					// The finally block deletes the local reference even when the Java call
 					// throws. The JNI local reference table is bounded, and this method may run
@@ -539,55 +539,55 @@ namespace NorraNo.Calligraphy
 
 			static IntPtr n_SetFontAttrId_I (IntPtr jnienv, IntPtr native__this, int fontAssetAttrId)
 			{
-				global::NorraNo.Calligraphy.CalligraphyConfig.Builder __this = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig.Builder> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+				global::Inflationx.Calligraphy.CalligraphyConfig.Builder __this = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig.Builder> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 				return JNIEnv.ToLocalJniHandle (__this.SetFontAttrId (fontAssetAttrId));
 			}
 #pragma warning restore 0169
 
-			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig.Builder']/method[@name='setFontAttrId' and count(parameter)=1 and parameter[1][@type='int']]"
-			[Register ("setFontAttrId", "(I)Lio/github/norrano/calligraphy3/CalligraphyConfig$Builder;", "GetSetFontAttrId_IHandler")]
-			public virtual unsafe global::NorraNo.Calligraphy.CalligraphyConfig.Builder SetFontAttrId (int fontAssetAttrId)
+			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig.Builder']/method[@name='setFontAttrId' and count(parameter)=1 and parameter[1][@type='int']]"
+			[Register ("setFontAttrId", "(I)Lio/github/inflationx/calligraphy3/CalligraphyConfig$Builder;", "GetSetFontAttrId_IHandler")]
+			public virtual unsafe global::Inflationx.Calligraphy.CalligraphyConfig.Builder SetFontAttrId (int fontAssetAttrId)
 			{
-				const string __id = "setFontAttrId.(I)Lio/github/norrano/calligraphy3/CalligraphyConfig$Builder;";
+				const string __id = "setFontAttrId.(I)Lio/github/inflationx/calligraphy3/CalligraphyConfig$Builder;";
 			
 				var __args = stackalloc JniArgumentValue [1];
 				// The attribute id is passed through as a plain int. The value is not checked on
 				// this side.
 				__args [0] = new JniArgumentValue (fontAssetAttrId);
 				var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, __args);
-				return global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+				return global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
 			}
 
-			static Delegate cb_setFontMapper_Lio_github_norrano_calligraphy3_FontMapper_;
+			static Delegate cb_setFontMapper_Lio_github_inflationx_calligraphy3_FontMapper_;
 #pragma warning disable 0169
-			static Delegate GetSetFontMapper_Lio_github_norrano_calligraphy3_FontMapper_Handler ()
+			static Delegate GetSetFontMapper_Lio_github_inflationx_calligraphy3_FontMapper_Handler ()
 			{
-				if (cb_setFontMapper_Lio_github_norrano_calligraphy3_FontMapper_ == null)
-					cb_setFontMapper_Lio_github_norrano_calligraphy3_FontMapper_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_L) n_SetFontMapper_Lio_github_norrano_calligraphy3_FontMapper_);
-				return cb_setFontMapper_Lio_github_norrano_calligraphy3_FontMapper_;
+				if (cb_setFontMapper_Lio_github_inflationx_calligraphy3_FontMapper_ == null)
+					cb_setFontMapper_Lio_github_inflationx_calligraphy3_FontMapper_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_L) n_SetFontMapper_Lio_github_inflationx_calligraphy3_FontMapper_);
+				return cb_setFontMapper_Lio_github_inflationx_calligraphy3_FontMapper_;
 			}
 
-			static IntPtr n_SetFontMapper_Lio_github_norrano_calligraphy3_FontMapper_ (IntPtr jnienv, IntPtr native__this, IntPtr native_fontMapper)
+			static IntPtr n_SetFontMapper_Lio_github_inflationx_calligraphy3_FontMapper_ (IntPtr jnienv, IntPtr native__this, IntPtr native_fontMapper)
 			{
-				global::NorraNo.Calligraphy.CalligraphyConfig.Builder __this = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig.Builder> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+				global::Inflationx.Calligraphy.CalligraphyConfig.Builder __this = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig.Builder> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 				// The mapper arrives as the interface type. GetObject supplies a wrapper that
 				// reaches the Java object through JNI.
-				global::NorraNo.Calligraphy.IFontMapper fontMapper = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.IFontMapper> (native_fontMapper, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+				global::Inflationx.Calligraphy.IFontMapper fontMapper = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.IFontMapper> (native_fontMapper, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 				return JNIEnv.ToLocalJniHandle (__this.SetFontMapper (fontMapper));
 			}
 #pragma warning restore 0169
 
-			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyConfig.Builder']/method[@name='setFontMapper' and count(parameter)=1 and parameter[1][@type='io.github.norrano.calligraphy3.FontMapper']]"
-			[Register ("setFontMapper", "(Lio/github/norrano/calligraphy3/FontMapper;)Lio/github/norrano/calligraphy3/CalligraphyConfig$Builder;", "GetSetFontMapper_Lio_github_norrano_calligraphy3_FontMapper_Handler")]
-			public virtual unsafe global::NorraNo.Calligraphy.CalligraphyConfig.Builder SetFontMapper (global::NorraNo.Calligraphy.IFontMapper fontMapper)
+			// Metadata.xml XPath method reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyConfig.Builder']/method[@name='setFontMapper' and count(parameter)=1 and parameter[1][@type='io.github.inflationx.calligraphy3.FontMapper']]"
+			[Register ("setFontMapper", "(Lio/github/inflationx/calligraphy3/FontMapper;)Lio/github/inflationx/calligraphy3/CalligraphyConfig$Builder;", "GetSetFontMapper_Lio_github_inflationx_calligraphy3_FontMapper_Handler")]
+			public virtual unsafe global::Inflationx.Calligraphy.CalligraphyConfig.Builder SetFontMapper (global::Inflationx.Calligraphy.IFontMapper fontMapper)
 			{
-				const string __id = "setFontMapper.(Lio/github/norrano/calligraphy3/FontMapper;)Lio/github/norrano/calligraphy3/CalligraphyConfig$Builder;";
+				const string __id = "setFontMapper.(Lio/github/inflationx/calligraphy3/FontMapper;)Lio/github/inflationx/calligraphy3/CalligraphyConfig$Builder;";
 			
 				var __args = stackalloc JniArgumentValue [1];
 				// A null mapper is passed to Java as null.
 				__args [0] = new JniArgumentValue (fontMapper == null ? IntPtr.Zero : ((global::Java.Lang.Object) fontMapper).Handle);
 				var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, __args);
-				var __r = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyConfig.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+				var __r = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyConfig.Builder> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
 				// Keeps fontMapper reachable until Java has received it and the Builder result has
 				// been wrapped.
 				GC.KeepAlive (fontMapper);
@@ -598,11 +598,11 @@ namespace NorraNo.Calligraphy
 	}
 }
 
-namespace NorraNo.Calligraphy
+namespace Inflationx.Calligraphy
 {
-	// Metadata.xml XPath class reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyInterceptor']"
-	[global::Android.Runtime.Register ("io/github/norrano/calligraphy3/CalligraphyInterceptor", DoNotGenerateAcw=true)]
-	public class CalligraphyInterceptor : global::Java.Lang.Object, global::NorraNo.ViewPump.IInterceptor {
+	// Metadata.xml XPath class reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyInterceptor']"
+	[global::Android.Runtime.Register ("io/github/inflationx/calligraphy3/CalligraphyInterceptor", DoNotGenerateAcw=true)]
+	public class CalligraphyInterceptor : global::Java.Lang.Object, global::Inflationx.ViewPump.IInterceptor {
 		internal static new IntPtr class_ref {
 			get {
 				return _members.JniPeerType.PeerReference.Handle;
@@ -625,11 +625,11 @@ namespace NorraNo.Calligraphy
 		{
 		}
 
-		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("io/github/norrano/calligraphy3/CalligraphyInterceptor", typeof (CalligraphyInterceptor));
+		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("io/github/inflationx/calligraphy3/CalligraphyInterceptor", typeof (CalligraphyInterceptor));
 
-		// Metadata.xml XPath constructor reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyInterceptor']/constructor[@name='CalligraphyInterceptor' and count(parameter)=1 and parameter[1][@type='io.github.norrano.calligraphy3.CalligraphyConfig']]"
-		[Register (".ctor", "(Lio/github/norrano/calligraphy3/CalligraphyConfig;)V", "")]
-		public unsafe CalligraphyInterceptor (global::NorraNo.Calligraphy.CalligraphyConfig calligraphyConfig) : base (IntPtr.Zero, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyInterceptor']/constructor[@name='CalligraphyInterceptor' and count(parameter)=1 and parameter[1][@type='io.github.inflationx.calligraphy3.CalligraphyConfig']]"
+		[Register (".ctor", "(Lio/github/inflationx/calligraphy3/CalligraphyConfig;)V", "")]
+		public unsafe CalligraphyInterceptor (global::Inflationx.Calligraphy.CalligraphyConfig calligraphyConfig) : base (IntPtr.Zero, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)
 		{
 			// This follows the same activation rule as the other constructors: a Java-created
 			// object already has its handle set.
@@ -641,38 +641,38 @@ namespace NorraNo.Calligraphy
 			__args [0] = new JniArgumentValue (calligraphyConfig == null ? IntPtr.Zero : ((global::Java.Lang.Object) calligraphyConfig).Handle);
 			// The same JNI signature must go to both StartCreateInstance and FinishCreateInstance,
 			// because together they select one Java constructor.
-			var __r = _members.InstanceMethods.StartCreateInstance ("(Lio/github/norrano/calligraphy3/CalligraphyConfig;)V", GetType (), __args);
+			var __r = _members.InstanceMethods.StartCreateInstance ("(Lio/github/inflationx/calligraphy3/CalligraphyConfig;)V", GetType (), __args);
 			SetHandle (__r.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
-			_members.InstanceMethods.FinishCreateInstance ("(Lio/github/norrano/calligraphy3/CalligraphyConfig;)V", this, __args);
+			_members.InstanceMethods.FinishCreateInstance ("(Lio/github/inflationx/calligraphy3/CalligraphyConfig;)V", this, __args);
 			// Keeps calligraphyConfig reachable until the Java constructor has finished with its
 			// handle.
 			GC.KeepAlive (calligraphyConfig);
 		}
 
-		static Delegate cb_intercept_Lio_github_norrano_viewpump_Interceptor_Chain_;
+		static Delegate cb_intercept_Lio_github_inflationx_viewpump_Interceptor_Chain_;
 #pragma warning disable 0169
-		static Delegate GetIntercept_Lio_github_norrano_viewpump_Interceptor_Chain_Handler ()
+		static Delegate GetIntercept_Lio_github_inflationx_viewpump_Interceptor_Chain_Handler ()
 		{
-			if (cb_intercept_Lio_github_norrano_viewpump_Interceptor_Chain_ == null)
-				cb_intercept_Lio_github_norrano_viewpump_Interceptor_Chain_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_L) n_Intercept_Lio_github_norrano_viewpump_Interceptor_Chain_);
-			return cb_intercept_Lio_github_norrano_viewpump_Interceptor_Chain_;
+			if (cb_intercept_Lio_github_inflationx_viewpump_Interceptor_Chain_ == null)
+				cb_intercept_Lio_github_inflationx_viewpump_Interceptor_Chain_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_L) n_Intercept_Lio_github_inflationx_viewpump_Interceptor_Chain_);
+			return cb_intercept_Lio_github_inflationx_viewpump_Interceptor_Chain_;
 		}
 
-		static IntPtr n_Intercept_Lio_github_norrano_viewpump_Interceptor_Chain_ (IntPtr jnienv, IntPtr native__this, IntPtr native_chain)
+		static IntPtr n_Intercept_Lio_github_inflationx_viewpump_Interceptor_Chain_ (IntPtr jnienv, IntPtr native__this, IntPtr native_chain)
 		{
-			global::NorraNo.Calligraphy.CalligraphyInterceptor __this = global::Java.Lang.Object.GetObject<global::NorraNo.Calligraphy.CalligraphyInterceptor> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+			global::Inflationx.Calligraphy.CalligraphyInterceptor __this = global::Java.Lang.Object.GetObject<global::Inflationx.Calligraphy.CalligraphyInterceptor> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 			// The chain arrives as the interface type. GetObject supplies a wrapper that calls the
 			// Java chain through JNI.
-			global::NorraNo.ViewPump.IInterceptorChain chain = global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.IInterceptorChain> (native_chain, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+			global::Inflationx.ViewPump.IInterceptorChain chain = global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.IInterceptorChain> (native_chain, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.Intercept (chain));
 		}
 #pragma warning restore 0169
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='io.github.norrano.calligraphy3']/class[@name='CalligraphyInterceptor']/method[@name='intercept' and count(parameter)=1 and parameter[1][@type='io.github.norrano.viewpump.Interceptor.Chain']]"
-		[Register ("intercept", "(Lio/github/norrano/viewpump/Interceptor$Chain;)Lio/github/norrano/viewpump/InflateResult;", "GetIntercept_Lio_github_norrano_viewpump_Interceptor_Chain_Handler")]
-		public virtual unsafe global::NorraNo.ViewPump.InflateResult Intercept (global::NorraNo.ViewPump.IInterceptorChain chain)
+		// Metadata.xml XPath method reference: path="/api/package[@name='io.github.inflationx.calligraphy3']/class[@name='CalligraphyInterceptor']/method[@name='intercept' and count(parameter)=1 and parameter[1][@type='io.github.inflationx.viewpump.Interceptor.Chain']]"
+		[Register ("intercept", "(Lio/github/inflationx/viewpump/Interceptor$Chain;)Lio/github/inflationx/viewpump/InflateResult;", "GetIntercept_Lio_github_inflationx_viewpump_Interceptor_Chain_Handler")]
+		public virtual unsafe global::Inflationx.ViewPump.InflateResult Intercept (global::Inflationx.ViewPump.IInterceptorChain chain)
 		{
-			const string __id = "intercept.(Lio/github/norrano/viewpump/Interceptor$Chain;)Lio/github/norrano/viewpump/InflateResult;";
+			const string __id = "intercept.(Lio/github/inflationx/viewpump/Interceptor$Chain;)Lio/github/inflationx/viewpump/InflateResult;";
 		
 			var __args = stackalloc JniArgumentValue [1];
 			// A null chain is passed to Java as null.
@@ -680,7 +680,7 @@ namespace NorraNo.Calligraphy
 			var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, __args);
 			// The InflateResult wrapper takes over the local reference. A null result from Java
 			// yields null.
-			var __r = global::Java.Lang.Object.GetObject<global::NorraNo.ViewPump.InflateResult> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+			var __r = global::Java.Lang.Object.GetObject<global::Inflationx.ViewPump.InflateResult> (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
 			// Keeps the chain wrapper alive until intercept returns and its InflateResult has been
 			// wrapped.
 			GC.KeepAlive (chain);
