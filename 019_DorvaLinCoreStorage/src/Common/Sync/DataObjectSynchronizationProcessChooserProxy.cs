@@ -12,7 +12,7 @@ namespace DorvaLin.Core.Storage.Common.Sync
     IDataObjectSynchronizationProcess
   {
     private readonly LegacyDataObjectSynchronizationProcess _legacyDataObjectSynchronizationProcess;
-    private readonly IOpenSyncSynchronizationProcess _openSyncDaOpenSyncSynchronizationProcess;
+    private readonly IOpenSyncSynchronizationProcess _openSyncSynchronizationProcess;
 
     /// <summary>
     /// Re-evaluated on every access, so a change to the feature or the stored flag takes effect on
@@ -23,17 +23,17 @@ namespace DorvaLin.Core.Storage.Common.Sync
     private IDataObjectSynchronizationProcess ChooseCurrentHandler()
     {
       if (SyncFrameworkIsInUse())
-        return _openSyncDaOpenSyncSynchronizationProcess;
+        return _openSyncSynchronizationProcess;
       
       return _legacyDataObjectSynchronizationProcess;
     }
 
     public DataObjectSynchronizationProcessChooserProxy(
       LegacyDataObjectSynchronizationProcess legacyDataObjectSynchronizationProcess,
-      IOpenSyncSynchronizationProcess openSyncDaOpenSyncSynchronizationProcess, IServerFeatureSet serverFeatureSet, IApplicationStates applicationStates) : base(serverFeatureSet, applicationStates)
+      IOpenSyncSynchronizationProcess openSyncSynchronizationProcess, IServerFeatureSet serverFeatureSet, IApplicationStates applicationStates) : base(serverFeatureSet, applicationStates)
     {
       _legacyDataObjectSynchronizationProcess = legacyDataObjectSynchronizationProcess;
-      _openSyncDaOpenSyncSynchronizationProcess = openSyncDaOpenSyncSynchronizationProcess;
+      _openSyncSynchronizationProcess = openSyncSynchronizationProcess;
     }
 
     /// <summary>
