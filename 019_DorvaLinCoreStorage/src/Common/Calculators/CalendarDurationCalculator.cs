@@ -69,9 +69,9 @@ namespace DorvaLin.Core.Storage.Common.Calculators
 
             for (var j = 1; j < numberOfDays; j++)
             {
-                var tmp = workingDay.AddDays(j);
+                var day = workingDay.AddDays(j);
 
-                if (IsOnWorkingDay(tmp))
+                if (IsOnWorkingDay(day))
                 {
                     result += TimeSpan.FromDays(1);
                 }
