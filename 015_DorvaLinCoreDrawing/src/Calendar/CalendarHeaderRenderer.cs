@@ -192,8 +192,8 @@ public sealed class CalendarHeaderRenderer : AbstractCalendarRenderer
 
     private void DrawTodayLabel(INGraphicsCanvas canvas, Rect todayLabelRectangle, int numberOfDay)
     {
-        var tmpRectangle = CreateTodayLabelContentRectangle(todayLabelRectangle, numberOfDay);
-        DrawCenterAlignedText(canvas, Strings.Today, tmpRectangle, _font);
+        var contentRectangle = CreateTodayLabelContentRectangle(todayLabelRectangle, numberOfDay);
+        DrawCenterAlignedText(canvas, Strings.Today, contentRectangle, _font);
     }
 
     private void DrawTodayLine(INGraphicsCanvas canvas, Rect todayLabelRectangle, int numberOfDay)
