@@ -130,9 +130,9 @@ namespace DorvaLin.Core.Base.Utils
         /// </summary>
         public static (DateTime from, DateTime to) GetYearsInterval(DateTime origin, int yearsIntoPast, int yearsIntoFuture)
         {
-            var n = new DateTime(origin.Year, 1, 1, 0, 0, 0, DateTimeKind.Local);
-            var from = n.AddYears(-yearsIntoPast);
-            var to = n.AddYears(yearsIntoFuture + 1);
+            var yearStart = new DateTime(origin.Year, 1, 1, 0, 0, 0, DateTimeKind.Local);
+            var from = yearStart.AddYears(-yearsIntoPast);
+            var to = yearStart.AddYears(yearsIntoFuture + 1);
 
             return (from, to);
         }
