@@ -29,9 +29,9 @@ namespace DorvaLin.Core.DSL.Model
 		/// </summary>
 		private void ReadWidgetDefinitions()
 		{
-			var t = LookupWidgetDefinitionTypes();
+			var widgetDefinitionTypes = LookupWidgetDefinitionTypes();
 
-			foreach (var type in t)
+			foreach (var type in widgetDefinitionTypes)
 			{
 				foreach (var attr in type.GetCustomAttributes<WidgetDefinitionFullNameAttribute>(false))
 				{
