@@ -43,10 +43,10 @@ namespace LorleRix.Backend.Http.Authentication
 
             // ISO-8859-1 maps each character to one byte. Characters outside that range do not
             // keep their value.
-            var unicode = Encoding.GetEncoding("ISO-8859-1");
+            var latin1 = Encoding.GetEncoding("ISO-8859-1");
 
-            var saltBytes = unicode.GetBytes(salt);
-            var sessionTicketBytes = unicode.GetBytes(sessionTicket);
+            var saltBytes = latin1.GetBytes(salt);
+            var sessionTicketBytes = latin1.GetBytes(sessionTicket);
 
             var ret = new byte[sessionTicketBytes.Length];
             for (var i = 0; i < sessionTicketBytes.Length; i++)
