@@ -27,7 +27,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 		    IEnumerable<GUID> recordGuids;
 		    // An entriesPerPage of -1 means no paging: every matching record in the view is read,
 		    // and page is ignored.
-		    if (entriesPerPage == -1)
+		    if (entriesPerPage == BackendConstants.EntriesPerPageReturnAllEntries)
 		        recordGuids = await this._viewObjectDatabaseHandler.GetRecordGuidsInView(objectTypeName, guid, searchTerm);
 		    else
 		        recordGuids = await this._viewObjectDatabaseHandler.GetRecordGuidsInView(objectTypeName, guid, page, entriesPerPage, searchTerm);
