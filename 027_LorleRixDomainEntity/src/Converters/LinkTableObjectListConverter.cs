@@ -90,8 +90,8 @@ namespace LorleRix.DomainEntity.Converters
 
             var direction = (linkJObject["linkDirection"]?.Value<string>()).ToEnumValue<LinkTableDirection?>() ?? default(LinkTableDirection);
 
-            var role1 = ReadRole(linkJObject["role1"] as JToken);
-            var role2 = ReadRole(linkJObject["role2"] as JToken);
+            var role1 = ReadRole(linkJObject["role1"]);
+            var role2 = ReadRole(linkJObject["role2"]);
 
             return LinkTableObject.CreateExact((ObjectTypeName)objectType1, (GUID)guid1, role1, (ObjectTypeName)objectType2, (GUID)guid2, role2, attribute, direction);
         }

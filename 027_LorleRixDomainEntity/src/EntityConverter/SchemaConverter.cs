@@ -101,7 +101,7 @@ namespace LorleRix.DomainEntity.EntityConverter
                 WriteField(writer, "type", field.FieldTypeName.ToString());
                 // "items" is written only for fields that have an item type, which matches
                 // ExtractItemType reading "items.type".
-                if (!string.IsNullOrEmpty((string) field.ItemTypeName))
+                if (!string.IsNullOrEmpty(field.ItemTypeName))
                 {
                     writer.WritePropertyName("items");
                     writer.WriteStartObject();
