@@ -62,9 +62,7 @@ namespace DorvaLin.Core.DSL.Model.Definition
 			// A missing or unknown mode falls back to the enum default; intent may stay null.
 			var intentMode = FormStateConverter.FromString(autoNavigationJson.Value<string>("mode")).GetValueOrDefault();
 
-			var autoDefinition = new AutoNavigationDefinition(intent, intentMode);
-
-			return autoDefinition;
+			return new AutoNavigationDefinition(intent, intentMode);
 		}
 	}
 }
