@@ -23,8 +23,7 @@ namespace DorvaLin.Core.Storage.LocalFileStorage
             // Width and height are part of the file name, so each size is cached as a separate
             // file, e.g. app "a" at 48 by 48 is "a_48x48.png".
             string offlineIconName = $"{appId}_{width}x{height}.png";
-            var iconFileInApplicationFolder = _appIconFolder.GetFile(offlineIconName);
-            return iconFileInApplicationFolder;
+            return _appIconFolder.GetFile(offlineIconName);
         }
 
         /// <summary>

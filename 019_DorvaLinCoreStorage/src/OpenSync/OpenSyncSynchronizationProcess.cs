@@ -308,8 +308,7 @@ namespace DorvaLin.Core.Storage.OpenSync
 
         private bool HasContent(Stream stream)
         {
-            var hasContent = stream?.Length > 0;
-            return hasContent;
+            return stream?.Length > 0;
         }
 
         private Task ExecuteRecordFileDownloadAsync(Func<Task> downloadFunc, CancellationToken? cancellationToken)

@@ -304,8 +304,7 @@ namespace DorvaLin.Core.Storage.Common.Backend
 		{
 			// The result is passed through unchanged. This base neither stores the number nor
 			// reserves it locally.
-			var autoNumber = await _onlineBackend.GenerateAutoNumber(sourceObjectTypeName, fieldName);
-			return autoNumber;
+			return await _onlineBackend.GenerateAutoNumber(sourceObjectTypeName, fieldName);
 		}
 
 		public virtual async Task<DataObjectList> GetDossier(ObjectTypeName objectTypeName, GUID gguid,

@@ -19,9 +19,7 @@ namespace DorvaLin.Core.Storage.Common.Dossier
 
         public override string GenerateSummary(IDataObject dataObject)
         {
-            var text = dataObject?.GetField(_fieldName)?.ToString() ?? string.Empty;
-
-            return text;
+            return dataObject?.GetField(_fieldName)?.ToString() ?? string.Empty;
         }
 
         private static readonly Regex s_FieldNameRegex = new Regex("^" + DossierSummaryRegexUtil.FieldName + "$", DossierSummaryRegexUtil.DefaultRegexOptions, TimeSpan.FromSeconds(5));

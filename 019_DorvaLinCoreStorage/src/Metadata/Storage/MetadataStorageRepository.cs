@@ -558,8 +558,7 @@ namespace DorvaLin.Core.Storage.Metadata.Storage
                     etag = metadataInformation?.ETag;
                 }
 
-                var serverPropertyCollection = new ServerProperties {Properties = serverProperties.ToArray(), ETag = etag};
-                return serverPropertyCollection;
+                return new ServerProperties {Properties = serverProperties.ToArray(), ETag = etag};
             }
 
             public async Task StoreAsync(ServerProperties metadata)
@@ -654,8 +653,7 @@ namespace DorvaLin.Core.Storage.Metadata.Storage
                             await connection.QueryAsync<MetadataInformation>(metadata =>
                                             metadata.Type == type && Like(metadata.SubType, subType));
 
-            IEnumerable<T> deserializedMetadata = metadataInformation.Select(DeserializeMetadata<T>);
-            return deserializedMetadata;
+            return metadataInformation.Select(DeserializeMetadata<T>);
         }
 
         private static TMetadata DeserializeMetadata<TMetadata>(MetadataInformation metadataInformation)

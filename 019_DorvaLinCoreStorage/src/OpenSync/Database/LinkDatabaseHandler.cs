@@ -455,8 +455,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
       // Types are compared by value here, so direction matching is exact for same-type links.
       Expression<Func<OpenSyncLink, bool>> directionExpression = CreateDirectionCriteria(direction, leftObjectTypeName == rightObjectTypeName);
       nameExpression = nameExpression.CombineAndAlso(directionExpression);
-      IReadOnlyList<OpenSyncLink> existingLinks = await connection.QueryAsync<OpenSyncLink>(nameExpression);
-      return existingLinks;
+      return await connection.QueryAsync<OpenSyncLink>(nameExpression);
     }
 
 

@@ -137,9 +137,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
             {
                 throw CreateOfflineInternalServerException();
             }
-            var resultList = new DataObjectList(result);
-
-            return resultList;
+            return new DataObjectList(result);
         }
 
         private async Task<IDataObject> RecalculateOpportunityPosition(IDataObject positionItem, decimal newValue, FieldName changedField, GUID addressGuid)

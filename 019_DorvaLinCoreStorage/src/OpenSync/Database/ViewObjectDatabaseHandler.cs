@@ -42,9 +42,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 			ObjectTypeName objectTypeName, GUID gguid, string? searchTerm)
 		{
 			var recordGuidsAsStrings = await GetRecordGuidStringsInView(objectTypeName, gguid, searchTerm);
-			var recordGuids = recordGuidsAsStrings.Select(guid => new GUID(guid));
-
-			return recordGuids;
+			return recordGuidsAsStrings.Select(guid => new GUID(guid));
 		}
 
 		/// <summary>
@@ -103,8 +101,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 				throw new OfflineNotFoundException();
 			}
 
-			var view = syncView.ToViewObject();
-			return view;
+			return syncView.ToViewObject();
 		}
 
 		/// <summary>
@@ -253,9 +250,7 @@ namespace DorvaLin.Core.Storage.OpenSync.Database
 		{
 			var connection = await GetConnectionAsync();
 			// Only fully favorized views are counted; views still being favorized are left out.
-			var countOfOfflineViews = await connection.CountAsync<OpenSyncView>(view => view.FavorizationState == FavorizationState.Favorized);
-
-			return countOfOfflineViews;
+			return await connection.CountAsync<OpenSyncView>(view => view.FavorizationState == FavorizationState.Favorized);
 		}
 
 		/// <summary>

@@ -36,8 +36,7 @@ namespace DorvaLin.Core.Storage.Metadata.Loading.Loaders
         /// </summary>
         protected override async Task<AddressFieldRelationList> LoadOnlineAsync(string knownEtag = null, CancellationToken? cancellationToken = null)
         {
-            var addressFieldRelationList = await _onlineBackend.GetAddressFieldRelations(knownEtag, cancellationToken);
-            return addressFieldRelationList;
+            return await _onlineBackend.GetAddressFieldRelations(knownEtag, cancellationToken);
         }
     }
 }
