@@ -68,8 +68,7 @@ namespace DorvaLin.Core.Watch
 
         private async Task<bool> ShouldCreateWatchContentAsync()
         {
-            bool available = await _watchConnection.IsWatchAvailableAsync();
-            return available;
+            return await _watchConnection.IsWatchAvailableAsync();
         }
 
         /// <summary>Creates the watch apps.</summary>
@@ -95,8 +94,7 @@ namespace DorvaLin.Core.Watch
         /// <param name="token">The token.</param>
         private async Task<WatchContent> CreateFullAppsAsync(CancellationToken? token)
         {
-            WatchContent content = await _watchContentFactory.CreateAsync(token);
-            return content;
+            return await _watchContentFactory.CreateAsync(token);
         }
 
         /// <summary>Creates the app update.</summary>
@@ -109,9 +107,7 @@ namespace DorvaLin.Core.Watch
             IEnumerable<string> watchImageIds = await _watchConnection.GetSyncedWatchImageIdsAsync();
             DateTime? renderedTimestamp = await _watchConnection.GetSyncedTimestampAsync();
 
-            WatchContent content = await _watchContentFactory.CreatePartialAsync(watchPageIds, watchImageIds, renderedTimestamp, token);
-
-            return content;
+            return await _watchContentFactory.CreatePartialAsync(watchPageIds, watchImageIds, renderedTimestamp, token);
         }
         /// <summary>Sends the content.</summary>
         /// <param name="content">The content.</param>

@@ -401,9 +401,7 @@ namespace DorvaLin.Core.Watch.Storage
 
 		private WatchPage DeserializeWatchPage(WatchPageCacheEntry entry)
 		{
-			var page = DeserializeWatchPage(entry?.Page);
-
-			return page;
+			return DeserializeWatchPage(entry?.Page);
 		}
 
 		#endregion
