@@ -43,9 +43,7 @@ namespace LorleRix.Backend
                 throw new NotSupportedOnBackendException();
             }
 
-            var result = await ExecuteCallAsync(new AuthGetSessionsRestCall(), null, cancellationToken);
-
-            return result;
+            return await ExecuteCallAsync(new AuthGetSessionsRestCall(), null, cancellationToken);
         }
 
         public async Task LogoffSessionAsync(string sessionId, System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken))

@@ -211,8 +211,7 @@ namespace LorleRix.Backend
                 linkQueryDescription == null ? null : new[] { linkQueryDescription }, page: 1, entriesPerPage: 1, fields: fields,
                 includeUncommittedRecords: considerUncommittedRecords, cancellationToken: cancellationToken);
 
-            IDataObject dataObject = linked?.FirstOrDefault();
-            return dataObject;
+            return linked?.FirstOrDefault();
         }
 
         public async Task<DataObjectTag> CreateDataObject(IDataObject dataObject, bool tagAsRecentlyUsed = false)

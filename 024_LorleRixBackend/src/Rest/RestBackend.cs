@@ -131,9 +131,7 @@ namespace LorleRix.Backend.Rest
                 if (restCall is IETagRestCall eTagRestCall)
                     eTagRestCall.IfNoneMatchEtag = ifNoneMatchEtag;
 
-                var restResponse = await restSession.ExecuteAsync(restCall, cancellationToken);
-                
-                return restResponse;
+                return await restSession.ExecuteAsync(restCall, cancellationToken);
             }
             catch (MalformedResponseException ex)
             {

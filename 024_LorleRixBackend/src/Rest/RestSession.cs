@@ -43,8 +43,7 @@ namespace LorleRix.Backend.Rest
 				// put there itself is kept.
 				SetProductKeyHeader(restCall, httpRequest);
 				var httpResponse = await _httpSession.ExecuteAsync(httpRequest, cancellationToken ?? CancellationToken.None);
-				var restResponse = await restCall.CreateResponseAsync(httpResponse);
-				return restResponse;
+				return await restCall.CreateResponseAsync(httpResponse);
 			}
 			catch (Exception ex)
 			{
