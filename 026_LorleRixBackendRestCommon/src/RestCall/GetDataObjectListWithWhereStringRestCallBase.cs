@@ -42,9 +42,7 @@ namespace LorleRix.Backend.Rest.Common.RestCall
 
 			// Blank parts are dropped so that a lone filter or a lone search gives no dangling "
 			// AND "; if both are empty, the result is an empty string.
-			var whereString = string.Join(" AND ", stringParts.Where(part => !string.IsNullOrWhiteSpace(part)));
-
-			return whereString;
+			return string.Join(" AND ", stringParts.Where(part => !string.IsNullOrWhiteSpace(part)));
 		}
 
 		private string CreateFilterWhereString()

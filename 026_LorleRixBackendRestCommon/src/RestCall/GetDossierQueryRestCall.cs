@@ -55,9 +55,7 @@ namespace LorleRix.Backend.Rest.Common.RestCall
 			// For example, with types A and B and no search term, this gives "SELECT DISTINCT *
 			// FROM DOSSIER(A,B;SRC:<hex>)  ORDER BY INSERTTIMESTAMP DESC", with the newest entries
 			// first.
-			var stringForDossierQuery = $"SELECT DISTINCT * FROM DOSSIER({objectTypesString};{SourceObjectType}:{SourceGuid}) {whereString} ORDER BY INSERTTIMESTAMP DESC";
-
-			return stringForDossierQuery;
+			return $"SELECT DISTINCT * FROM DOSSIER({objectTypesString};{SourceObjectType}:{SourceGuid}) {whereString} ORDER BY INSERTTIMESTAMP DESC";
 		}
 
 		private string GenerateWhereString()

@@ -72,9 +72,7 @@ namespace LorleRix.Backend.Rest.Common.RestCall
 
 			// Empty clauses leave extra spaces, for example "SELECT ... FROM T   GROUP BY F ORDER
 			// BY aggregatedValue ASC".
-			var stringForGroupedObjectsQuery = $"SELECT {fields} FROM {ObjectTypeName} {whereString} {teamFilter} {groupBy} {orderBy}";
-
-			return stringForGroupedObjectsQuery;
+			return $"SELECT {fields} FROM {ObjectTypeName} {whereString} {teamFilter} {groupBy} {orderBy}";
 		}
 
 		private string CreateGroupByString()
