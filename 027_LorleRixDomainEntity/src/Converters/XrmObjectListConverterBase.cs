@@ -47,9 +47,7 @@ namespace LorleRix.DomainEntity.Converters
                     .GetTheJArrayWhichContainsObjects(jReader)
                     .Select(jToken => dataObjectConverter.XrmObjectFromJObject((JObject) jToken));
 
-            var xrmObjectList = CreateList(dataObjects);
-
-            return xrmObjectList;
+            return CreateList(dataObjects);
         }
     }
 }

@@ -82,8 +82,7 @@ namespace LorleRix.DomainEntity.EntityConverter
 				Logger.Error($"Tried to parse server minor version that is not a int value: {default(int)}", minor);
 			}
 
-			var version = new ServerVersionInformation(productVersionNumber, majorVersionNumber, minorVersionNumber, build);
-			return version;
+			return new ServerVersionInformation(productVersionNumber, majorVersionNumber, minorVersionNumber, build);
 		}
 
 		/// <summary>

@@ -75,8 +75,7 @@ namespace LorleRix.DomainEntity.EntityConverter
 		{
 			// The reader is consumed lazily inside the SuggestedTypes constructor's enumeration,
 			// since ReadSuggestedTypes is an iterator.
-			var result = new SuggestedTypes(this.ReadSuggestedTypes(reader));
-			return result;
+			return new SuggestedTypes(this.ReadSuggestedTypes(reader));
 		}
 
 		private IEnumerable<SuggestedType> ReadSuggestedTypes(JsonReader reader)
