@@ -76,7 +76,7 @@ namespace DorvaLin.Core.DSL.Model.Definition
                     string key = configurationDefinitionPropertyDescription.PropertyAttribute.Key;
                     // A missing key or a JSON null gives null and leaves the property unchanged. A
                     // value not convertible to bool throws and is handled below.
-                    var value = (bool?) configurationObject?[key]?.Value<bool?>();
+                    var value = configurationObject?[key]?.Value<bool?>();
 
                     if (value != null)
                     {
