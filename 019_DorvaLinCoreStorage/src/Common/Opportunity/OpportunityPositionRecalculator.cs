@@ -276,12 +276,12 @@ namespace DorvaLin.Core.Storage.Common.Opportunity
 
 			SetField(position, (string) FieldNames.OpportunityPosition.ProductPrice, productPrice);
 			SetField(position, (string) FieldNames.OpportunityPosition.AdjustedPrice, adjustedPrice);
-			SetField(position, (string) "DISCOUNT", discount);
-			SetField(position, (string) "DISCOUNTABSOLUT", discountAbsolute);
+			SetField(position, "DISCOUNT", discount);
+			SetField(position, "DISCOUNTABSOLUT", discountAbsolute);
 			SetField(position, (string) FieldNames.OpportunityPosition.MarginalReturnRelative, marginalReturnRelative);
 			SetField(position, (string) FieldNames.OpportunityPosition.MarginalReturn, marginalReturn);
 			SetField(position, (string) FieldNames.OpportunityPosition.Quantity, quantity);
-			SetField(position, (string) "TOTALPRICE", totalPrice);
+			SetField(position, "TOTALPRICE", totalPrice);
 
 			// Only the currency and product GUID are copied from the input. Any other field of the
 			// position is not carried into the result.
