@@ -87,7 +87,7 @@ namespace LorleRix.Backend.Rest.Calls
 			{
 				sortDirection = " DESC";
 			}
-			return string.Format("{0}{1}", (string)ordering.Field, (string)sortDirection);
+			return string.Format("{0}{1}", (string)ordering.Field, sortDirection);
 		}
 	}
 }
