@@ -83,9 +83,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Chart.Renderers
                 // the centre instead.
                 if (innerRadius > double.Epsilon)
                 {
-                    var yi = pieCenterPoint.X + innerRadius * Math.Cos(angleRadian);
-                    var xi = pieCenterPoint.Y + innerRadius * Math.Sin(angleRadian);
-                    var innerPoint = new CrossPoint(yi, xi);
+                    var xi = pieCenterPoint.X + innerRadius * Math.Cos(angleRadian);
+                    var yi = pieCenterPoint.Y + innerRadius * Math.Sin(angleRadian);
+                    var innerPoint = new CrossPoint(xi, yi);
                     pointsOnInnerRadius.Add(innerPoint);
                 }
 
