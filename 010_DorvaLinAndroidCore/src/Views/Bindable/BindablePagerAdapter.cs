@@ -26,7 +26,7 @@ namespace DorvaLin.Android.Core.Views.Bindable
         /// <summary>
         /// Must match CENTER_OF_SWIPEABLE_RANGE so the first page shown maps to slot 1.
         /// </summary>
-        public int CurrentPosition { get; set; } = 1073741823;
+        public int CurrentPosition { get; set; } = CENTER_OF_SWIPEABLE_RANGE;
 
         protected abstract int PageLayoutId { get; }
 

@@ -297,7 +297,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Summary
         {
             // The rect is shifted down by the same padding that Measure added to the height.
             var textRect = _progressRect.Offset(0, EMPTY_MESSAGE_PADDING_TOP);
-            canvas.DrawText(Resource.Strings.Strings.NoDataRecordsAvailableMessage, textRect, CrossFont.Create(16, CrossFontStyle.Regular), Resource.Colors.ProgressWidgetEmptyMessageColor, CrossTextHorizontalAlignment.Center);
+            canvas.DrawText(Resource.Strings.Strings.NoDataRecordsAvailableMessage, textRect, CrossFont.Create(EMPTY_MESSAGE_TEXT_SIZE, CrossFontStyle.Regular), Resource.Colors.ProgressWidgetEmptyMessageColor, CrossTextHorizontalAlignment.Center);
         }
     }
 }
