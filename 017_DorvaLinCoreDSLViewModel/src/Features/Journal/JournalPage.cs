@@ -222,8 +222,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
                 _containerWidth = sizeSpec.WidthSpec.Dimension;
                 _containerHeight = sizeSpec.HeightSpec.Dimension;
 
-                var listViewWidth = Math.Max(0, sizeSpec.WidthSpec.Dimension - (2 * 16));
-                var listViewMaxHeight = Math.Max(0, sizeSpec.HeightSpec.Dimension - (2 * 16));
+                var listViewWidth = Math.Max(0, sizeSpec.WidthSpec.Dimension - (2 * PADDING));
+                var listViewMaxHeight = Math.Max(0, sizeSpec.HeightSpec.Dimension - (2 * PADDING));
 
                 var listView = Children.FirstOrDefault((ICrossView child) => { return child.PlatformViewIs<ICrossRenderableListControl>(); });
                 if (listView == null)
@@ -259,18 +259,18 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.Journal
                 var listView = Children.FirstOrDefault((ICrossView child) => { return child.PlatformViewIs<ICrossRenderableListControl>(); });
                 if (listView != null)
                 {
-                    listView.Layout(new CrossRect(16, 16, listView.Size.Width, listView.Size.Height));
+                    listView.Layout(new CrossRect(PADDING, PADDING, listView.Size.Width, listView.Size.Height));
                 }
 
                 var noItemsLabel = Children.FirstOrDefault(child => child.PlatformViewIs<ICrossLabelControl>());
                 if (noItemsLabel != null)
                 {
-                    noItemsLabel.Layout(new CrossRect(16, 16, noItemsLabel.Size.Width, noItemsLabel.Size.Height));
+                    noItemsLabel.Layout(new CrossRect(PADDING, PADDING, noItemsLabel.Size.Width, noItemsLabel.Size.Height));
                 }
 
                 var previewControl = Children.FirstOrDefault(child => child.PlatformViewIs<ICrossWebViewControl>());
                 // Relies on the container size stored by the latest Measure call.
-                previewControl?.Layout(new CrossRect(16, _containerHeight - _previewHeight - 16, _containerWidth - (2 * 16), _previewHeight));
+                previewControl?.Layout(new CrossRect(PADDING, _containerHeight - _previewHeight - PADDING, _containerWidth - (2 * PADDING), _previewHeight));
             }
         }
 
