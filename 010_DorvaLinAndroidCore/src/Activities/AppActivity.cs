@@ -434,8 +434,7 @@ namespace DorvaLin.Android.Core.Activities
 
             // The task completes only through OnActivityResult. If no result arrives, the caller
             // waits forever.
-            var result = await pending.Task;
-            return result;
+            return await pending.Task;
         }
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)

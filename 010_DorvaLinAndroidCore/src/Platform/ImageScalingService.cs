@@ -27,8 +27,7 @@ namespace DorvaLin.Android.Core.Platform
             using (var memStream = new MemoryStream())
             {
                 bitmap.Compress(Bitmap.CompressFormat.Png, 9, memStream);
-                var array = memStream.ToArray();
-                return array;
+                return memStream.ToArray();
             }
         }
 

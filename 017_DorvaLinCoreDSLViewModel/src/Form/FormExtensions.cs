@@ -295,8 +295,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Form
 
         private static bool MatchesWidgetType<T>(IWidgetViewModel widget)
         {
-            var isT = widget is T;
-            return isT;
+            return widget is T;
         }
 
         #endregion

@@ -295,8 +295,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
                 new DateTimeComparisonFilter((FieldName)"START_DT", ComparisonOperator.GreaterThanOrEqual, intervalStartTime),
                 new DateTimeComparisonFilter((FieldName)"START_DT", ComparisonOperator.LessThanOrEqual, intervalEndTime));
             
-            var or = new LogicFilter(LogicFilterType.Or, leftPartOfOr, rightPartOfOr);
-            return or;
+            return new LogicFilter(LogicFilterType.Or, leftPartOfOr, rightPartOfOr);
         }
 
         /// <summary>

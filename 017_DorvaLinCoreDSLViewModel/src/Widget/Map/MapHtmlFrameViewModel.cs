@@ -247,8 +247,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Map
 				{
 			        // For example, two orderings give "Name ASC,City DESC". Any direction other
 			        // than Desc is written as ASC.
-			        var serializeToString = string.Join(",", CreateSortOrderString(viewObject.SortOrder));
-					return serializeToString;
+			        return string.Join(",", CreateSortOrderString(viewObject.SortOrder));
 				}
 			}
 

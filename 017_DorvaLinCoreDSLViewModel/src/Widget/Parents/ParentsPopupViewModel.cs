@@ -280,8 +280,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Parents
             // The link attribute is not resolved yet at creation time, so a definition with a null
             // attribute is used. RefreshLinkMassDataContextItem replaces it before loading.
             LinkMassDataContextItemDefinition contextItemDefinition = CreateDummyLinkMassDataContextItemDefinition(ancestorObjectTypeName);
-            var result = _contextItemFactory.CreateContextItem<LinkMassDataContextItem>(OwnerForm.InAppId, OwnerForm.Context, contextItemDefinition);
-            return result;
+            return _contextItemFactory.CreateContextItem<LinkMassDataContextItem>(OwnerForm.InAppId, OwnerForm.Context, contextItemDefinition);
         }
 
         private LinkMassDataContextItemDefinition CreateLinkMassDataContextItemDefinition(ObjectTypeName ancestorObjectTypeName)

@@ -33,8 +33,7 @@ namespace DorvaLin.Core.Framework.Data.Views
                 defaultViewXml.LoadXml(xml); // The root element is viewData.
                 // ParseViewData materialises both lists with ToArray, so any error from the lazy
                 // readers is raised here and caught below.
-                var result = ParseViewData(defaultViewXml.DocumentElement);
-                return result;
+                return ParseViewData(defaultViewXml.DocumentElement);
             }
             catch
             {

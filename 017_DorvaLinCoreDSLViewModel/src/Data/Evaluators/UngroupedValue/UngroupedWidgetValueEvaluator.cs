@@ -45,8 +45,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.UngroupedValue
                 // The unit is resolved first because the subclass formats with it. An empty string
                 // means no custom unit.
                 var unit = await GetCustomUnitAsync(cancellationToken);
-                var value = await GetValueAsync(unit, cancellationToken);
-                return value;
+                return await GetValueAsync(unit, cancellationToken);
             }
             catch (OperationCanceledException)
             {

@@ -280,8 +280,7 @@ namespace DorvaLin.Core.Framework.Common.Web.Interop.Bridge
             var resultJson = await InvokeCallAsync<string>(webMethodName, argsJson)
                 .ConfigureAwait(false);
 
-            var result = DeserializeResult<T>(webMethodName, resultJson);
-            return result;
+            return DeserializeResult<T>(webMethodName, resultJson);
         }
 
         [CanBeNull]
