@@ -466,12 +466,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
             _coreDataObject[FieldNames.Expenses.CountDinnerComputed].SetValue(countDinner);
         }
 
-        private int GetIntermediateMealCount(int count, bool arrivalCount, bool departureCount)
+        private int GetIntermediateMealCount(int count, bool arrivalMeal, bool departureMeal)
         {
             // Arrival and departure meals are removed from the total to give the days in between,
             // never going below 0. A count of 3 with both flags gives 1; a count of 1 with both
             // flags gives 0.
-            return Math.Max(count - (arrivalCount ? 1 : 0) - (departureCount ? 1 : 0), 0);
+            return Math.Max(count - (arrivalMeal ? 1 : 0) - (departureMeal ? 1 : 0), 0);
         }
 
         private bool IsPerDiemExpenseDataObject(ICoreDataObject coreDataObject)
