@@ -113,7 +113,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Definition.Modifier
             };
         }
 
-        internal static string dms(
+        internal static string CreateTeamFilterExpression(
             string tableName) { return "TEAMFILTER(" + tableName + "; ZALDETORExternalAccess,ZALDETORPublicRecords,ZALDETORLoggedInUser)"; }
 
         /// <summary>
