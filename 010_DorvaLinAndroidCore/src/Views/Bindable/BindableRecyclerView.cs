@@ -103,11 +103,11 @@ namespace DorvaLin.Android.Core.Views.Bindable
         {
             if (selection == null || null == this._layoutManager)
                 return;
-            int num = Array.FindIndex<bool>(selection, (Predicate<bool>)(selected => selected));
+            int firstSelectedIndex = Array.FindIndex<bool>(selection, (Predicate<bool>)(selected => selected));
             // Nothing is selected, so the layout keeps its default scroll position.
-            if (num < 0)
+            if (firstSelectedIndex < 0)
                 return;
-            this._layoutManager.InitialScrollPosition = new int?(num);
+            this._layoutManager.InitialScrollPosition = new int?(firstSelectedIndex);
         }
 
         public ICommand ItemSelectedCommand
