@@ -575,12 +575,12 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
 	                                               SelectItem(FindItemIndexAtPosition(GetEventWindowCoordinates(view, motionEvent)));
 	                                               break;
 	                                           case MotionEventActions.Up:
-	                                               int index1 = FindItemIndexAtPosition(GetEventWindowCoordinates(view, motionEvent));
+	                                               int releasedIndex = FindItemIndexAtPosition(GetEventWindowCoordinates(view, motionEvent));
 	                                               SelectItem(-1);
 	                                               // realIndex is worked out before the index is
 	                                               // checked, but it is only used once IsValidItemIndex
 	                                               // has passed.
-	                                               int realIndex = index1 + _firstMenuItemIndex;
+	                                               int realIndex = releasedIndex + _firstMenuItemIndex;
 	                                               if (realIndex >= RadialMenuParameters.NumberOfSections)
 	                                               {
 	                                                   realIndex -= RadialMenuParameters.NumberOfSections;
@@ -589,11 +589,11 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
 	                                               {
 	                                                   // In AutoMove, lifting outside the ring closes the
 	                                                   // menu.
-	                                                   if (index1 == -1)
+	                                                   if (releasedIndex == -1)
 	                                                   {
 	                                                       Hide();
 	                                                   }
-	                                                   else if (IsValidItemIndex(index1))
+	                                                   else if (IsValidItemIndex(releasedIndex))
 	                                                   {
 	                                                       RadialMenuItem item = _items[realIndex];
 	                                                       if (item != null && !item.Enabled)
