@@ -88,7 +88,7 @@ namespace DorvaLin.Core.Framework.Data
                 }
             }
 
-            return (TValueType)result;
+            return result;
         }
 
         public static object WrapValue<TValueType>(TValueType value, IFieldDefinition fieldDefinition)
