@@ -73,7 +73,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Definition.Modifier
                     .FirstOrDefault(toolbar => toolbar.Alignment == Alignment.RIGHT)?
                     .Children.OfType<IToolbarItemListDefinition>().FirstOrDefault(item => item.ContributionPointId == "linkWithMenu");
 
-            if(linkWithMenu?.Children.OfType<IToolbarCommandButtonDefinition>().FirstOrDefault(button => (button.Command as CommandProperty)?.Id == COMMANDID_LINK_TO_DOCUMENT) == null)
+            if(linkWithMenu?.Children.OfType<IToolbarCommandButtonDefinition>().FirstOrDefault(button => button.Command?.Id == COMMANDID_LINK_TO_DOCUMENT) == null)
                 return;
          
             var newLinkedPhotoCommand = new ToolbarCommandButtonDefinition

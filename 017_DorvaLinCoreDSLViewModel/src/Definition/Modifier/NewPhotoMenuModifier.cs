@@ -125,7 +125,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Definition.Modifier
                     SearchToolbarsWithNewArchiveCommand(definition);
                 } else if (candidate is IToolbarCommandButtonDefinition buttonDefinition)
                 {
-                    var candidateCommand = buttonDefinition.Command as CommandProperty;
+                    var candidateCommand = buttonDefinition.Command;
                     if (candidateCommand?.Id == COMMANDID_NEW_DOCUMENT)
                     {
                         _toolbarsWithNewArchiveDocumentCommand.Add(canditaeListDefinition);

@@ -206,7 +206,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Cockpit
             else
                 requestResult = await cockpitSectionViewModel.LoadMainData(intervalStart, intervalEnd, -1, requestedFields, backend);
             return ((IEnumerable<IDataObject>) requestResult.Objects)
-                .Select(dataObject => new DataObjectTag((ObjectTypeName) dataObject.ObjectTypeName, (GUID) dataObject.GGUID));
+                .Select(dataObject => new DataObjectTag(dataObject.ObjectTypeName, (GUID) dataObject.GGUID));
         }
 
         /// <summary>

@@ -123,8 +123,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Documents
             var progressPopup = ProgressPopupBuilder
                 .CreateWithCaption(Strings.DialogDownloadingFileText)
                 .MakeCancelable(() => cancellationTokenSource.Cancel())
-                .Build(_popupViewModelFactory, _windowManager)
-                as ProgressPopup;
+                .Build(_popupViewModelFactory, _windowManager);
 
             progressPopup.Show();
 

@@ -27,7 +27,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
             // these fields.
             await base.SetDefaultValuesAsync(coreDataObject, ancestorCoreDataObjectCollection);
 
-            CheckRightAndSetValue(coreDataObject, "DISTRIBUTIONTYPE", (string)_backendDistributionListHandler.NativeDistributionListType);
+            CheckRightAndSetValue(coreDataObject, "DISTRIBUTIONTYPE", _backendDistributionListHandler.NativeDistributionListType);
 
             // Get the first status from the possible values
             CheckRightAndSetSuggestedValue(
