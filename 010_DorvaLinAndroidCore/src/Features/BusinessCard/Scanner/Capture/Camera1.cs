@@ -307,13 +307,13 @@ namespace DorvaLin.Android.Core.Features.BusinessCard.Scanner.Capture
             var ratio = System.Math.Abs(Ratio_16_9 - viewRatio) < System.Math.Abs(Ratio_4_3 - viewRatio)
                 ? Ratio_16_9
                 : Ratio_4_3;
-            return ChooseOptimalSize(choices, ratio, MaxImageWidth, 1920);
+            return ChooseOptimalSize(choices, ratio, MaxImageWidth, MaxImageHeight);
         }
 
         private static Camera.Size ChooseOptimalPreviewSize(IList<Camera.Size> choices, Camera.Size imageSize)
         {
             var imageRatio = (float)imageSize.Width / imageSize.Height;
-            return ChooseOptimalSize(choices, imageRatio, 1920, MaxPreviewHeight);
+            return ChooseOptimalSize(choices, imageRatio, MaxPreviewWidth, MaxPreviewHeight);
         }
 
         private static Camera.Size ChooseOptimalSize(IList<Camera.Size> choices, float ratio, int maxWidth,

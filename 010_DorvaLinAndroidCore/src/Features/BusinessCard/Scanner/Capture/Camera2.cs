@@ -678,13 +678,13 @@ namespace DorvaLin.Android.Core.Features.BusinessCard.Scanner.Capture
             var ratio = (float) viewWidth / (float) viewHeight;
             var selectedRatio = Math.Abs(Ratio_16_9 - ratio) < Math.Abs(Ratio_4_3 - ratio) ? Ratio_16_9 : Ratio_4_3;
 
-            return ChooseOptimalSize(choices, selectedRatio, MaxImageWidth, 1920);
+            return ChooseOptimalSize(choices, selectedRatio, MaxImageWidth, MaxImageHeight);
         }
 
         private static Size ChooseOptimalPreviewSize(Size[] choices, Size imageSize)
         {
             var ratio = (float) imageSize.Width / (float) imageSize.Height;
-            return ChooseOptimalSize(choices, ratio, 1920, MaxPreviewHeight);
+            return ChooseOptimalSize(choices, ratio, MaxPreviewWidth, MaxPreviewHeight);
         }
 
         /// <summary>
