@@ -31,11 +31,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
             // only index 4 is added.
             if (!PhoneIsAlreadyPermitted())
             {
-                AddTypeAsPermittedContactMethod(new[] { PossiblePermittedContacts[3], PossiblePermittedContacts[4] });
+                AddTypeAsPermittedContactMethod(new[] { PossiblePermittedContacts[PHONE], PossiblePermittedContacts[SMS_MOBILE] });
             }
             else
             {
-                AddTypeAsPermittedContactMethod(new[] { PossiblePermittedContacts[4] });
+                AddTypeAsPermittedContactMethod(new[] { PossiblePermittedContacts[SMS_MOBILE] });
             }
         }
 
@@ -50,7 +50,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
             }
             foreach (var possibleValue in permittedContactMethod.Values)
             {
-                if (possibleValue.GetDatabaseValue<string>().Equals(PossiblePermittedContacts[3]))
+                if (possibleValue.GetDatabaseValue<string>().Equals(PossiblePermittedContacts[PHONE]))
                 {
                     return true;
                 }

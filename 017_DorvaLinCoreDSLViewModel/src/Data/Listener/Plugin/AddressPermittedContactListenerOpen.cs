@@ -20,7 +20,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Listener.Plugin
             // Only a filled field adds a contact method; clearing the field removes nothing here.
             if (FieldHasValue(sender))
             {
-                AddTypeAsPermittedContactMethod(new string[] { PossiblePermittedContacts[4] });
+                AddTypeAsPermittedContactMethod(new string[] { PossiblePermittedContacts[SMS_MOBILE] });
             }
         }
     }
