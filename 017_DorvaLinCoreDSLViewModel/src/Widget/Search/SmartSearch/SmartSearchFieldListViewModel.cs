@@ -92,7 +92,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
                 return await SmartSearcher.ExecuteSearch(
                     searchTerm: SearchTerm,
                     pageIndex: PageIndexToLoad,
-                    pageSize: 50,
+                    pageSize: PAGE_SIZE,
                     filter: _objectTypeFilter,
                     cancellationToken: cancellationToken);
             }
@@ -100,7 +100,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
             return await SmartSearcher.ExecuteSearch(
                 searchTerm: SearchTerm,
                 pageIndex: PageIndexToLoad,
-                pageSize: 50,
+                pageSize: PAGE_SIZE,
                 cancellationToken: cancellationToken);
         }
 

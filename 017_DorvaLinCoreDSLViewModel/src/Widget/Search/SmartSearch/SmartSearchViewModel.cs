@@ -47,7 +47,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Search.SmartSearch
         {
             // Fetches one page of 50 results for the current term. PageIndexToLoad selects the
             // page, so page 2 covers results 101 to 150 if counting starts at zero.
-            return await SmartSearcher.ExecuteSearch(SearchTerm, PageIndexToLoad, 50, cancellationToken);
+            return await SmartSearcher.ExecuteSearch(SearchTerm, PageIndexToLoad, PAGE_SIZE, cancellationToken);
         }
 
         protected override async Task OnDataObjectSelectedAsync(MassDataListItemViewModel item)
