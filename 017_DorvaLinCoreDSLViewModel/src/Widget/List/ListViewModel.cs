@@ -104,9 +104,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
             // becomes 50 and forces a reload. A null page size is left alone.
             var contextItemPageSize = ContextItemPageSize;
             var reloadNeeded = ContextItem.MassData == null;
-            if (contextItemPageSize != null && contextItemPageSize < 50)
+            if (contextItemPageSize != null && contextItemPageSize < DEFAULT_PAGE_SIZE)
             {
-                ContextItemPageSize = 50;
+                ContextItemPageSize = DEFAULT_PAGE_SIZE;
                 reloadNeeded = true;
             }
 

@@ -112,7 +112,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Table
         {
             // The column list is reset to empty before the context item loads. The real columns
             // are built later by UpdateDisplayMode, once a width has been reported.
-            ContextItemPageSize = 50;
+            ContextItemPageSize = DEFAULT_PAGE_SIZE;
             Columns = new TableColumns(Array.Empty<ITableColumn>());
             _columnsInitialized = false;
 
