@@ -339,7 +339,7 @@ namespace DorvaLin.Android.Core.Util
                     }
                     if (old_code == -1)
                     {
-                        _pixelStack[top++] = (byte)_suffix[code];
+                        _pixelStack[top++] = _suffix[code];
                         old_code = code;
                         first = code;
                         continue;
@@ -352,7 +352,7 @@ namespace DorvaLin.Android.Core.Util
                     }
                     while (code > clear)
                     {
-                        _pixelStack[top++] = (byte)_suffix[code];
+                        _pixelStack[top++] = _suffix[code];
                         code = _prefix[code];
                     }
                     first = _suffix[code] & 0xff;

@@ -151,7 +151,7 @@ namespace DorvaLin.Android.Core.Views.Bindable
             // The adapter calls these abstract members while creating rows, after construction has
             // finished.
             this.Adapter = new BindableRecyclerViewAdapter<TItemView>(new Func<TItemView>(this.CreateItemView), new Action<TItemView>(this.CreateItemBindings));
-            this._layoutManager = new ScrollableLinearLayoutManager((Context)this.Context);
+            this._layoutManager = new ScrollableLinearLayoutManager(this.Context);
             this.SetLayoutManager((RecyclerView.LayoutManager)this._layoutManager);
         }
 
