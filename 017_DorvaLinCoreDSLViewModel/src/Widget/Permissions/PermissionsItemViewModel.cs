@@ -169,12 +169,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
         private IEnumerable<MassDataListItemViewModel> CreateConflictingItems(IEnumerable<ICoreDataObject> conflictingCoreDataObjects, bool limited)
         {
             // The flag passed on is the inverse of edit mode, so it is true only outside edit
-            // mode; the local's name says the opposite.
-            var isInEditMode = !IsInEditMode;
+            // mode.
+            var navigatesForward = !IsInEditMode;
 
             foreach (var conflictingCoreDataObject in conflictingCoreDataObjects)
             {
-                yield return new MassDataListItemViewModel(conflictingCoreDataObject, null, ImageProviders, isInEditMode);
+                yield return new MassDataListItemViewModel(conflictingCoreDataObject, null, ImageProviders, navigatesForward);
             }
 
             if (!limited) yield break;
