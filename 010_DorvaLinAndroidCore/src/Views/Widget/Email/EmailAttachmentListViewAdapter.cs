@@ -34,8 +34,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Email
             var itemSubText = view.FindViewById<TextView>(Resource.Id.itemSecondaryText);
             var itemIcon = view.FindViewById<ImageView>(Resource.Id.itemIcon);
             var itemDownloadSuccess = view.FindViewById<View>(Resource.Id.itemDownloadFinished);
-            // Despite its name, this view shows the download error marker.
-            var itemDownloadStatus = view.FindViewById<View>(Resource.Id.itemDownloadError);
+            var itemDownloadError = view.FindViewById<View>(Resource.Id.itemDownloadError);
             var itemDownlaodingIndicator = view.FindViewById<ProgressBar>(Resource.Id.itemProgressBar);
         
             var bindingSet = ((BindingOwnerListViewItem) view).CreateBindingSet<BindingOwnerListViewItem, EmailAttachmentListItemViewModel>();
@@ -54,7 +53,7 @@ namespace DorvaLin.Android.Core.Views.Widget.Email
             // Nothing here stops two of them being visible at once.
             bindingSet.Bind(itemDownlaodingIndicator).For(v => v.Visibility).To(item => item.DownloadingIsInProgress).WithConversion("Visibility");
             bindingSet.Bind(itemDownloadSuccess).For(v => v.Visibility).To(item => item.FileAvailable).WithConversion("Visibility");
-            bindingSet.Bind(itemDownloadStatus).For(v => v.Visibility).To(item => item.DownloadingError).WithConversion("Visibility");
+            bindingSet.Bind(itemDownloadError).For(v => v.Visibility).To(item => item.DownloadingError).WithConversion("Visibility");
 
             bindingSet.Apply();
         }
