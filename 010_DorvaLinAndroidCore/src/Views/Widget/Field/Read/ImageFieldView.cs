@@ -302,16 +302,16 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
 						MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 				}
 
-				// Despite the name, this sums the button heights, because the buttons stack
+				// This sums the button heights, because the buttons stack
 				// vertically. It is used as the column height below.
-				var actionIconsColumnWidth = 0;
+				var actionIconsColumnHeight = 0;
 
 				if (ChangeIcon.Visibility != ViewStates.Gone)
 				{
 					ChangeIcon.Measure(MeasureSpec.MakeMeasureSpec(actionIconButtonSize, MeasureSpecMode.Exactly),
 						MeasureSpec.MakeMeasureSpec(actionIconButtonSize, MeasureSpecMode.Exactly));
 
-					actionIconsColumnWidth += actionIconButtonSize;
+					actionIconsColumnHeight += actionIconButtonSize;
 				}
 
 				if (DeleteIcon.Visibility != ViewStates.Gone)
@@ -319,13 +319,13 @@ namespace DorvaLin.Android.Core.Views.Widget.Field.Read
 					DeleteIcon.Measure(MeasureSpec.MakeMeasureSpec(actionIconButtonSize, MeasureSpecMode.Exactly),
 						MeasureSpec.MakeMeasureSpec(actionIconButtonSize, MeasureSpecMode.Exactly));
 
-					actionIconsColumnWidth += actionIconButtonSize;
+					actionIconsColumnHeight += actionIconButtonSize;
 				}
 
 				// Height is the taller of the image and the button stack, plus item spacing and
 				// vertical padding. Example: image 100, two 48px buttons (96), spacing 8, no
 				// padding gives 108.
-				var measuredHeight = Math.Max(Image.MeasuredHeight, actionIconsColumnWidth) +
+				var measuredHeight = Math.Max(Image.MeasuredHeight, actionIconsColumnHeight) +
 					Context.ConvertPointsToPixels(Dimensions.SpaceBetweenItems) +
 					PaddingTop + PaddingBottom;
 
