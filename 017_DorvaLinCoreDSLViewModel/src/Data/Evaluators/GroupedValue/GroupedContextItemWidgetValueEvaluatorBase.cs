@@ -115,9 +115,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue
                 ? Array.Empty<ICoreGroupedAggregatedValue>()
                 : GetGroups(groupsAggregation, options);
 
-            // Despite its name, this counts only the real groups; the "all" group is added as the
+            // This counts only the real groups; the "all" group is added as the
             // +1 below.
-            var numberOfGroupsIncludingAllGroup = groups.Count;
+            var numberOfGroups = groups.Count;
 
             var groupedWidgetValues = new List<GroupedWidgetValue>();
 
@@ -150,7 +150,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue
                     groupColorEvaluator = GroupedWidgetValueColorEvaluatorFactory.CreateColorEvaluator(
                         options.GroupColors,
                         options.InterpolateGroupColors,
-                        numberOfGroupsIncludingAllGroup + 1);
+                        numberOfGroups + 1);
 
                     groupedWidgetValues.Add(new GroupedWidgetValue(
                             options.AllGroupName,
@@ -168,7 +168,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue
                 groupColorEvaluator = GroupedWidgetValueColorEvaluatorFactory.CreateColorEvaluator(
                     options.GroupColors,
                     options.InterpolateGroupColors,
-                    numberOfGroupsIncludingAllGroup);
+                    numberOfGroups);
             }
 
             foreach (var group in groups)
