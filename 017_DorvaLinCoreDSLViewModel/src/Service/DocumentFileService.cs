@@ -236,12 +236,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Service
             {
                 await backendFunc.Invoke(_backend, cancellationToken);
 
-                // Despite its name, true means success: the call was not cancelled and the file
+                // True means success: the call was not cancelled and the file
                 // exists on disk. A cancel that still returns normally ends as Failed with no
                 // dialog.
-                var anyDownloadError = !(cancellationToken?.IsCancellationRequested == true) && await documentFile.File.ExistsAsync();
+                var downloadSucceeded = !(cancellationToken?.IsCancellationRequested == true) && await documentFile.File.ExistsAsync();
 
-                documentFile.DownloadState = anyDownloadError
+                documentFile.DownloadState = downloadSucceeded
                     ? DocumentFileDownloadState.Downloaded
                     : DocumentFileDownloadState.Failed;
             }
