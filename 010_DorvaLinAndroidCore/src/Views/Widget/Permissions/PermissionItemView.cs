@@ -257,21 +257,20 @@ public class PermissionItemView : TwoRowsListViewItem
 
         // Points are converted to pixels per device; an icon needs less top padding (4) than no
         // icon (12).
-        int rightMarginInPoints;
+        int topPaddingInPoints;
         if (string.IsNullOrEmpty(this.InvitationStatusIcon))
         {
             this.InvitationStatusImageView.SetImageDrawable(null);
-            rightMarginInPoints = 12;
+            topPaddingInPoints = 12;
         }
         else
         {
             this.InvitationStatusImageView.SetImageResource(this.Context.GetDrawableId(this.InvitationStatusIcon));
-            rightMarginInPoints = 4;
+            topPaddingInPoints = 4;
         }
 
         var rightControlsContainer = this.FindViewById(WidgetResource.permissionRightControlsContainer);
-        // Despite the variable's name, this sets the top padding of the right controls container.
-        rightControlsContainer?.SetPadding(0, this.Context.ConvertPointsToPixels(rightMarginInPoints), 0, 0);
+        rightControlsContainer?.SetPadding(0, this.Context.ConvertPointsToPixels(topPaddingInPoints), 0, 0);
     }
 
     private void AddActionItems(ViewGroup container, IEnumerable<PermissionActionItemViewModel> items)
