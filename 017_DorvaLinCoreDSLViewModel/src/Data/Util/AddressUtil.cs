@@ -329,11 +329,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
         /// <returns>True if a dialog should be shown; otherwise, false.</returns>
         private static bool IsUserInteractionRequired(AddressContactMethod contactMethod, ICoreDataObject coreDataObject, out string message)
         {
-            // Despite the local name, this holds the Deactivated flag; when it is true a dialog is
+            // This holds the Deactivated flag; when it is true a dialog is
             // always needed, even if the method is permitted.
-            var contactMethodsUsageIsFalse = coreDataObject[FieldNames.Address.Deactivated].GetValue<bool>();
+            var isDeactivated = coreDataObject[FieldNames.Address.Deactivated].GetValue<bool>();
             var isContactMethodAllowed = IsContactMethodAllowed(coreDataObject, contactMethod);
-            if (!contactMethodsUsageIsFalse && isContactMethodAllowed)
+            if (!isDeactivated && isContactMethodAllowed)
             {
                 message = null;
                 return false;
@@ -345,7 +345,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                     // The message depends on whether the contact is deactivated, the method is not
                     // permitted, or both. The neither case returned earlier, so one of these three
                     // always applies here.
-                    message = contactMethodsUsageIsFalse
+                    message = isDeactivated
                         ? isContactMethodAllowed
                             ? Strings.AddressContactPhoneCallContactDeactivatedMessage
                             : Strings.AddressContactPhoneCallContactDeactivatedAndContactTypeNotPermittedMessage
@@ -355,14 +355,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                     // A deactivated contact whose mobile method is permitted gets the same
                     // deactivated message as a landline call; only the not-permitted variants are
                     // mobile-specific.
-                    message = contactMethodsUsageIsFalse
+                    message = isDeactivated
                         ? isContactMethodAllowed
                             ? Strings.AddressContactPhoneCallContactDeactivatedMessage
                             : Strings.AddressContactMobilePhoneCallContactDeactivatedAndContactTypeNotPermittedMessage
                         : Strings.AddressContactMobilePhoneCallContactTypeNotPermittedMessage;
                     break;
                 case AddressContactMethod.Mail:
-                    message = contactMethodsUsageIsFalse
+                    message = isDeactivated
                         ? isContactMethodAllowed
                             ? Strings.AddressContactEmailContactDeactivatedMessage
                             : Strings.AddressContactEmailContactDeactivatedAndContactTypeNotPermittedMessage
