@@ -170,20 +170,20 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                     var days = (int)(end.Date - start.Date).TotalDays;
                     if (days > 0)
                     {
-                        var dayMinutesFromStarting = 0;
+                        var dayHoursFromStarting = 0;
                         // A start after midnight makes the first day partial, so it is taken out
                         // of the full-day count.
                         if (!start.Equals(start.Date)) // everything more than 00:00:00
                         {
-                            // Whole hours are used here despite the variable name.
-                            dayMinutesFromStarting = (int)((start.Date.AddDays(1) - start)).TotalHours;
+                            // Whole hours are used here.
+                            dayHoursFromStarting = (int)((start.Date.AddDays(1) - start)).TotalHours;
                             days--;
                         }
                         // The hours on the last day are whole hours after midnight, so an end at
                         // midnight gives 0.
                         var dayHours = (int)(end - end.Date).TotalHours;
                         gross += days * GetPerDiemOtherOr2013(24, year, country);
-                        gross += GetPerDiemOtherOr2013(dayMinutesFromStarting, year, country);
+                        gross += GetPerDiemOtherOr2013(dayHoursFromStarting, year, country);
                         gross += GetPerDiemOtherOr2013(dayHours, year, country);
                     }
                     else
