@@ -173,20 +173,19 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar
 
         private double GetHourInDay(double position)
         {
-            // This is the position where working hours begin, despite the variable name.
-            var startNonWorkingPosition = NonWorkingHoursHeight * StartWorkingHour;
-            if (position < startNonWorkingPosition)
+            var startWorkingPosition = NonWorkingHoursHeight * StartWorkingHour;
+            if (position < startWorkingPosition)
             {
                 return position / NonWorkingHoursHeight;
             }
 
-            var startWorkingPosition = startNonWorkingPosition + WorkingHoursHeight * (EndWorkingHour - StartWorkingHour);
-            if (position < startWorkingPosition)
+            var endWorkingPosition = startWorkingPosition + WorkingHoursHeight * (EndWorkingHour - StartWorkingHour);
+            if (position < endWorkingPosition)
             {
-                return (position - startNonWorkingPosition) / WorkingHoursHeight + StartWorkingHour;
+                return (position - startWorkingPosition) / WorkingHoursHeight + StartWorkingHour;
             }
 
-            return (position - startWorkingPosition) / NonWorkingHoursHeight + EndWorkingHour;
+            return (position - endWorkingPosition) / NonWorkingHoursHeight + EndWorkingHour;
         }
 
         private bool IsAppointmentInNonWorkingHours(int startHour, int endHour)
