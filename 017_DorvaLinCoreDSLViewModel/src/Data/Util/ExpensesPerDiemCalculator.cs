@@ -39,7 +39,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
             decimal deduction = 0m;
 
             int deductionPercentage = 0;
-            int overXHours = 0;
+            int mealDeductionPercentage = 0;
             decimal deductionAbsolute = 0m;
 
             switch (mealType)
@@ -47,9 +47,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                 case MealType.BREAKFAST:
                     if (Settings.TryGetDeductionBreakfastPercent(year, country, out deductionPercentage))
                     {
-                        // Despite the name, overXHours holds the deduction percentage from the
-                        // settings.
-                        overXHours = deductionPercentage;
+                        mealDeductionPercentage = deductionPercentage;
                     }
                     // The absolute amount is read only when isOtherOr2013 is true.
                     if (isOtherOr2013 && Settings.TryGetDeductionBreakfast(year, country, out deductionAbsolute))
@@ -60,7 +58,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                 case MealType.LUNCH:
                     if (Settings.TryGetDeductionLunchPercent(year, country, out deductionPercentage))
                     {
-                        overXHours = deductionPercentage;
+                        mealDeductionPercentage = deductionPercentage;
                     }
                     if (isOtherOr2013 && Settings.TryGetDeductionLunch(year, country, out deductionAbsolute))
                     {
@@ -70,7 +68,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                 case MealType.DINNER:
                     if (Settings.TryGetDeductionDinnerPercent(year, country, out deductionPercentage))
                     {
-                        overXHours = deductionPercentage;
+                        mealDeductionPercentage = deductionPercentage;
                     }
                     if (isOtherOr2013 && Settings.TryGetDeductionDinner(year, country, out deductionAbsolute))
                     {
@@ -82,14 +80,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
             }
 
             // If a percentage value is set, the absolute one is ignored and should never be used anyways
-            if (overXHours > 0)
+            if (mealDeductionPercentage > 0)
             {
                 // A missing 24-hour rate makes a percentage deduction zero.
                 if (!Settings.TryGetExpensesOver24H(year, country, out decimal deductionHundretPercent))
                 {
                     deductionHundretPercent = 0m;
                 }
-                deduction = countMealsDec * GetDeductionPercent(overXHours, deductionHundretPercent);
+                deduction = countMealsDec * GetDeductionPercent(mealDeductionPercentage, deductionHundretPercent);
             }
             else if (deduction > 0m)
             {
