@@ -67,7 +67,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
             // and the full record is loaded later in ExecuteAsync.
             if( _objectTypeDefinitionRepository.TryGetObjectTypeDefinition( ObjectTypeNames.Address, out IObjectTypeDefinition addressObjectTypeDefinition ) &&
                 addressObjectTypeDefinition.CanCreate &&
-                TryGetCompanyCoreDataObjectAsync( out ICoreDataObject yetIncompleteCompanyCoreDataObject ) &&
+                TryGetCompanyCoreDataObject( out ICoreDataObject yetIncompleteCompanyCoreDataObject ) &&
                 yetIncompleteCompanyCoreDataObject.ObjectType == addressObjectTypeDefinition.ObjectType &&
                 !( ExecutionContext.SourceForm?.Mode == FormState.Edit ) )
             {
@@ -112,10 +112,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.New
         }
 
         /// <summary>
-        /// Despite the name this is synchronous; explicit parameters win over the execution
-        /// context's source object.
+        /// Explicit parameters win over the execution context's source object.
         /// </summary>
-        private bool TryGetCompanyCoreDataObjectAsync( out ICoreDataObject? companyCoreDataObject )
+        private bool TryGetCompanyCoreDataObject( out ICoreDataObject? companyCoreDataObject )
         {
             companyCoreDataObject = Parameters?.CompanyCoreDataObject;
 
