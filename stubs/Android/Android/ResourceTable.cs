@@ -1,5 +1,5 @@
 // Stand-in for the Android host API: the app's compiled resources at run time. The Android parts' build
-// (010_DorvaLinAndroidCore/AndroidResources.targets) gives each part's assembly its generated resource ids
+// (DorvaLin.Android.Core/AndroidResources.targets) gives each part's assembly its generated resource ids
 // (_Microsoft.Android.Resource.Designer.ResourceConstant) and its Resources/ files as embedded resources
 // named "res/<folder>/<file>"; this table joins the two, so an id finds its layout file or its value.
 // Values are read from the default "values" folder only (the host is a phone with the baseline configuration).

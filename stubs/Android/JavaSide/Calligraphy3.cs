@@ -1,4 +1,4 @@
-// Stand-in for the Java side of the Calligraphy 3 library (io.github.inflationx.calligraphy3) that 002_JavaInterop binds:
+// Stand-in for the Java side of the Calligraphy 3 library (io.github.inflationx.calligraphy3) that JavaInterop binds:
 // the members the app calls, written in C# for the stand-in's Java side (Runtime/JavaSide.cs). Fonts are not drawn here.
 using Android.Runtime;
 

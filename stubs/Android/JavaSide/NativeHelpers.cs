@@ -1,4 +1,4 @@
-// Stand-in for the Java side of the app's native helpers (dorvaLin/android/nativeHelpers) that 007_NativeHelpers binds:
+// Stand-in for the Java side of the app's native helpers (dorvaLin/android/nativeHelpers) that NativeHelpers binds:
 // the Java classes its bindings call, written in C# for the stand-in's Java side (Runtime/JavaSide.cs).
 using System;
 using System.Linq;

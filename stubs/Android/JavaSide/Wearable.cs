@@ -1,5 +1,5 @@
 // Stand-in for the Java side of the Google Play services wearable data layer (com.google.android.gms.wearable) that
-// 005_AndroidGaldalorWearable binds, written in C# for the stand-in's Java side (Runtime/JavaSide.cs): one paired watch.
+// Android.Gms.Wearable binds, written in C# for the stand-in's Java side (Runtime/JavaSide.cs): one paired watch.
 // The host has the watch while the app's data folder holds a folder "watch" (make it to pair, remove it to unpair); a
 // client of the wearable API connects then (GoogleApiClient), and fails as on a device without Wear OS otherwise. The
 // watch has the app's companion app, so it offers the capability asked for. It keeps the data items put to it: one JSON
