@@ -8,7 +8,7 @@ namespace VelreRa.Data
 	public interface IFileStreamProvider : IStreamProviderWithMimeType
 	{
 		/// <summary>
-		/// The file extension, including the dot (example: ".png").
+		/// The file extension, without the dot (example: "png").
 		/// </summary>
 		string Extension { get; }
 		Task<long> GetSizeAsync();
