@@ -283,4 +283,60 @@ namespace DorvaLin.Tests
             }
         }
     }
+
+    [Collection("IOC")]
+    public class AndroidOAuthWebAuthenticatorTests
+    {
+        /// <summary>
+        /// A second sign-in started (off the first one's thread) while the first still waits cancels the first; the
+        /// first call ending after that leaves the second waiting, so the callback completes the second.
+        /// </summary>
+        [Fact]
+        public void SecondSignInCompletesAfterTheCancelledFirstOneEnds()
+        {
+            var previous = SynchronizationContext.Current;
+            var context = new QueuedContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = new BrowserStartingActivity();
+            try
+            {
+                var authenticator = new DorvaLin.Android.Core.Login.Services.OAuthWebAuthenticator();
+                var first = authenticator.AuthenticateAsync(new Uri("https://crm.example/auth"));
+                SynchronizationContext.SetSynchronizationContext(null);
+                var second = authenticator.AuthenticateAsync(new Uri("https://crm.example/auth"));
+                context.RunQueued();
+                authenticator.HandleAuthenticationCallback("session", "code");
+                context.RunQueued();
+
+                Assert.True(first.IsCanceled);
+                Assert.True(second.IsCompletedSuccessfully);
+                Assert.Equal(("code", "session"), second.Result);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+                Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = null;
+            }
+        }
+
+        private sealed class BrowserStartingActivity : global::Android.App.Activity
+        {
+            public override void StartActivity(global::Android.Content.Intent intent)
+            {
+            }
+        }
+
+        private sealed class QueuedContext : SynchronizationContext
+        {
+            private readonly System.Collections.Generic.Queue<Action> _queued = new System.Collections.Generic.Queue<Action>();
+
+            public override void Post(SendOrPostCallback d, object state) => _queued.Enqueue(() => d(state));
+
+            public void RunQueued()
+            {
+                while (_queued.Count > 0)
+                    _queued.Dequeue()();
+            }
+        }
+    }
 }

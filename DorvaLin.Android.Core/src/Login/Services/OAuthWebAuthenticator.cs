@@ -18,6 +18,7 @@ namespace DorvaLin.Android.Core.Login.Services
 
         public async Task<(string code, string sessionId)> AuthenticateAsync(Uri authUri, CancellationToken cancellationToken = default)
         {
+            TaskCompletionSource<(string code, string state)> authenticationTaskCompletionSource = null;
             try
             {
                 _uri = authUri;
@@ -27,7 +28,7 @@ namespace DorvaLin.Android.Core.Login.Services
                 _authenticationTaskCompletionSource?.TrySetCanceled();
                 // The local copy lets the cancellation callback target this call's source even
                 // after the field is replaced or cleared.
-                var authenticationTaskCompletionSource = _authenticationTaskCompletionSource = new TaskCompletionSource<(string code, string state)>();
+                authenticationTaskCompletionSource = _authenticationTaskCompletionSource = new TaskCompletionSource<(string code, string state)>();
                 // Disposing the registration when the await ends stops a later cancellation
                 // touching a finished task.
                 using (cancellationToken.Register(() => { authenticationTaskCompletionSource.TrySetCanceled(); }))
@@ -39,8 +40,11 @@ namespace DorvaLin.Android.Core.Login.Services
             finally
             {
                 // Clearing the field makes late callbacks after completion or cancellation do
-                // nothing.
-                _authenticationTaskCompletionSource = null;
+                // nothing; a newer call's source stays.
+                if (_authenticationTaskCompletionSource == authenticationTaskCompletionSource)
+                {
+                    _authenticationTaskCompletionSource = null;
+                }
             }
         }
 
