@@ -267,6 +267,17 @@ namespace DorvaLin.Tests
             }
         }
 
+        /// <summary>
+        /// A date kept without its year lands in 1899, which has no 29 February: that day becomes 28 February, the
+        /// other days keep their month and day.
+        /// </summary>
+        [Fact]
+        public void DateWithoutYearTruncatesTheLeapDayToTheEndOfFebruary()
+        {
+            Assert.Equal(new DateTime(1899, 2, 28), DorvaLin.Core.Base.Utils.DateTimeUtils.TruncateToFormat(new DateTime(2024, 2, 29, 10, 30, 0), LorleRix.DomainEntity.DateTimeFormatOption.DateWithoutYear));
+            Assert.Equal(new DateTime(1899, 3, 1), DorvaLin.Core.Base.Utils.DateTimeUtils.TruncateToFormat(new DateTime(2024, 3, 1, 8, 0, 0), LorleRix.DomainEntity.DateTimeFormatOption.DateWithoutYear));
+        }
+
         [Fact]
         public void AutoLoginIsOpenOnServersWithoutThePrivilegeAndElseNeedsTheOwnersPrivilege()
         {

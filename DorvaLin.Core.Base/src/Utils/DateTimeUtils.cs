@@ -29,8 +29,8 @@ namespace DorvaLin.Core.Base.Utils
             if (formatOption.HasFlag(DateTimeFormatOption.DateWithoutYear))
             {
                 // Year-independent dates use year 1899 so that only month and day vary; 29
-                // February is rejected here because 1899 is not a leap year.
-                return new DateTime(1899, dateTime.Month, dateTime.Day, 0, 0, 0, 0, dateTime.Kind);
+                // February becomes 28 February because 1899 is not a leap year.
+                return new DateTime(1899, dateTime.Month, Math.Min(dateTime.Day, DateTime.DaysInMonth(1899, dateTime.Month)), 0, 0, 0, 0, dateTime.Kind);
             }
 
             if (formatOption.HasFlag(DateTimeFormatOption.DateOnly))
