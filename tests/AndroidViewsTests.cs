@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
+using Android.Util;
+using Android.Views;
 using Android.Widget;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Binding.Bindings.Target.Construction;
+using DorvaLin.Android.Core.RadialMenu.Controls;
 using DorvaLin.Android.Core.Views.Bindable;
 using DorvaLin.Android.Core.Views.Widget.Field.DateTimes;
 using DorvaLin.Core.DSL.ViewModel.Widget.Field;
@@ -85,6 +89,30 @@ namespace DorvaLin.Tests
             list.GetChildAt(0).PerformClick();
 
             Assert.Equal(1, taps);
+        }
+
+        /// <summary>
+        /// A touch-down on a disabled item of an open radial menu leaves the menu open.
+        /// </summary>
+        [Fact]
+        public void RadialMenuStaysOpenOnATouchDownOnADisabledItem()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DorvaLin.Android.Core.Resource).TypeHandle);
+            if (DorvaLin.Android.Core.Platform.CrossImageLoader.Instance == null)
+            {
+                DorvaLin.Core.Base.IOC.RegisterSingleton<DorvaLin.Android.Core.Platform.CrossImageLoader.IPlatformImageLoader>(new DorvaLin.Android.Core.Platform.CrossImageLoader(null, null));
+            }
+            var activity = new global::Android.App.Activity();
+            var menu = new RadialMenuView(activity);
+            menu.SetSize(300);
+            var items = new List<RadialMenuItem> { new RadialMenuItem("Call", null, null, false), new RadialMenuItem("Mail", null, null) };
+            menu.Show(items, 0, null, 500, 500, RadialMenuView.RadialMenuDisplayBehaviour.NoMove);
+
+            // Section 0, the first item's, lies straight above the centre.
+            var radius = TypedValue.ApplyDimension(ComplexUnitType.Dip, 300, activity.Resources.DisplayMetrics) / 2;
+            menu.OnTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 500, 500 - radius * 0.6f, MetaKeyStates.None));
+
+            Assert.True(menu.Visible);
         }
 
         /// <summary>A list whose rows are plain title text views.</summary>

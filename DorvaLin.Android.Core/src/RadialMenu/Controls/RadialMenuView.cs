@@ -736,9 +736,9 @@ namespace DorvaLin.Android.Core.RadialMenu.Controls
 	    {
 	        _menuTouchListener?.OnTouch(this, motionEvent);
 
-            // A touch-down that selects no enabled item closes the menu. The listener above has
-            // already run and updated _currentlySelectedItem.
-            if (motionEvent.ActionMasked == MotionEventActions.Down && _currentlySelectedItem == -1)
+            // A touch-down on no item closes the menu. A touch-down on a disabled item keeps it
+            // open, so the lift can show the item's hint.
+            if (motionEvent.ActionMasked == MotionEventActions.Down && !IsValidItemIndex(FindItemIndexAtPosition(GetEventWindowCoordinates(this, motionEvent))))
             {
                 Hide();
             }
