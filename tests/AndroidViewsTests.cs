@@ -92,6 +92,30 @@ namespace DorvaLin.Tests
         }
 
         /// <summary>
+        /// A press on a row's icon that slides off the icon and lifts before the long-press timeout fires no long click.
+        /// </summary>
+        [Fact]
+        public void TwoRowsItemFiresNoLongClickAfterALiftOffItsIcon()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DorvaLin.Android.Core.Resource).TypeHandle);
+            var activity = new global::Android.App.Activity();
+            var item = new DorvaLin.Android.Core.Views.Custom.TwoRowsListViewItem(activity, null);
+            var icon = new ImageView(activity) { Id = DorvaLin.Android.Core.Resource.Id.itemIcon };
+            item.AddView(icon);
+            icon.Layout(0, 0, 50, 50);
+            var longClicks = 0;
+            item.LongClick += (sender, e) => longClicks++;
+
+            item.OnTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 10, 10, MetaKeyStates.None));
+            item.OnTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Up, 200, 10, MetaKeyStates.None));
+            var waited = new System.Threading.ManualResetEventSlim();
+            item.PostDelayed(new Java.Lang.Runnable(() => waited.Set()), ViewConfiguration.LongPressTimeout + 200);
+            Assert.True(waited.Wait(5000));
+
+            Assert.Equal(0, longClicks);
+        }
+
+        /// <summary>
         /// A touch-down on a disabled item of an open radial menu leaves the menu open.
         /// </summary>
         [Fact]

@@ -36,9 +36,10 @@ namespace DorvaLin.Android.Core.Views.Custom
                     break;
 
                 case MotionEventActions.Up:
+                    // A lift ends any pending long press, also one off the icon.
+                    UnregisterDelayedLongTouchHandler();
                     if (this.EventIsInside(GetIconView(), motionEvent))
                     {
-                        UnregisterDelayedLongTouchHandler();
                         HandlePointerUp(motionEvent);
                         return true;
                     }
