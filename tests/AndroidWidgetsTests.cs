@@ -4,10 +4,12 @@ using AndroidX.AppCompat.Widget;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Binding.Bindings.Target.Construction;
 using Cirrious.MvvmCross.Binding.Droid.Target;
+using DorvaLin.Android.Core.Views.Widget.Internal.MultipleChoiceSelector;
 using DorvaLin.Android.Core.Views.Widget.Settings;
 using DorvaLin.Android.Core.Views.Widget.Tags;
 using DorvaLin.Core.Base.Setting;
 using DorvaLin.Core.DSL.Model.Form;
+using DorvaLin.Core.DSL.ViewModel.Widget.Internal.ObjectTypeSelector;
 using DorvaLin.Core.DSL.ViewModel.Widget.Settings;
 using DorvaLin.Core.DSL.ViewModel.Widget.Tags;
 using DorvaLin.Core.Framework.Form;
@@ -79,6 +81,33 @@ namespace DorvaLin.Tests
 
             Assert.Equal(typeof(TagsEditView), viewTypes.FindViewTypeEntry(typeof(TagsViewModel), FormState.Edit, FormStyle.Default).Type);
             Assert.Equal(typeof(TagsReadView), viewTypes.FindViewTypeEntry(typeof(TagsViewModel), FormState.Read, FormStyle.Default).Type);
+        }
+
+        /// <summary>
+        /// A multiple-choice row bound to a disabled item is faded and ignores a tap: its select command does not run.
+        /// </summary>
+        [Fact]
+        public void MultipleChoiceRowOfADisabledItemIgnoresATap()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DorvaLin.Android.Core.Resource).TypeHandle);
+            Cirrious.CrossCore.IoC.MvxSimpleIoCContainer.Initialize();
+            if (!Mvx.TryResolve(out IMvxTargetBindingFactoryRegistry _))
+            {
+                Mvx.RegisterSingleton<IMvxTargetBindingFactoryRegistry>(new MvxTargetBindingFactoryRegistry());
+            }
+
+            var taps = 0;
+            var item = new ObjectTypeSelectorItemViewModel(null, false, "Tasks", null,
+                new DorvaLin.Core.Framework.Common.Executable.SimpleCommand(() => taps++)) { Enabled = false };
+            var row = (MultipleChoiceSelectorListItemView)global::Android.Views.LayoutInflater.From(new global::Android.App.Activity())
+                .Inflate(DorvaLin.Android.Core.Resource.Layout.Widget_Internal_MultipleChoiceSelectorItem, null);
+            row.SetBindings(item);
+
+            row.DispatchTouchEvent(global::Android.Views.MotionEvent.Obtain(0, 0, global::Android.Views.MotionEventActions.Down, 1, 1, 0));
+            row.DispatchTouchEvent(global::Android.Views.MotionEvent.Obtain(0, 0, global::Android.Views.MotionEventActions.Up, 1, 1, 0));
+
+            Assert.Equal(0.4f, row.Alpha);
+            Assert.Equal(0, taps);
         }
     }
 }

@@ -67,13 +67,15 @@ namespace DorvaLin.Android.Core.Views.Widget.Internal.MultipleChoiceSelector
 			   .OneWay();
 
 			set.Bind(this)
-			   .For(view => view.ItemEnabled)
-			   .To(vm => vm.Enabled)
-			   .OneWay();
-
-			set.Bind(this)
 			   .For(nameof(Click))
 			   .To(vm => vm.SelectedCommand)
+			   .OneWay();
+
+			// Bound after the click, whose listener makes the row clickable, so a disabled row
+			// stays unclickable.
+			set.Bind(this)
+			   .For(view => view.ItemEnabled)
+			   .To(vm => vm.Enabled)
 			   .OneWay();
 
 			set.Apply();
