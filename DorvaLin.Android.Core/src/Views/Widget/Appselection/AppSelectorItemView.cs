@@ -114,8 +114,9 @@ namespace DorvaLin.Android.Core.Views.Widget.Appselection
 
             var maxLines = CalculateMaxLines(labelView);
             
-            labelView.SetMaxLines(maxLines);
+            // Single-line mode goes first: turning it off resets the max lines to unlimited.
             labelView.SetSingleLine(maxLines == SINGLE_LINE_LABEL);
+            labelView.SetMaxLines(maxLines);
         }
 
         private static int CalculateMaxLines(TextView textView)
