@@ -1,15 +1,22 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
+using DorvaLin.Core.Base.Session;
+using DorvaLin.Core.Base.Setting.Server;
 using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
+using DorvaLin.Core.DSL.ViewModel.Data.DependentObjects;
 using DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.Framework.Data;
+using DorvaLin.Core.Framework.Data.DependentObjects;
 using DorvaLin.Core.Framework.Data.FieldHandler;
 using DorvaLin.Core.Framework.Data.Listener;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider;
 using LorleRix.DomainEntity;
 using Xunit;
+using static DorvaLin.Tests.DslViewModelAddressDuplicateCheckTests;
 
 namespace DorvaLin.Tests
 {
@@ -136,6 +143,46 @@ namespace DorvaLin.Tests
             Assert.False(record.WrappedDataObject.ContainsField("POSITIONINGROUP"));
             Assert.False(record.WrappedDataObject.ContainsField("FOREIGNEDITPERMISSION"));
             Assert.True(record.WrappedDataObject.ContainsField("QUANTITY"));
+        }
+
+        [Fact]
+        public async Task OpportunityTotalLeavesOutAGroupOnceItIsMadeOptional()
+        {
+            var definitions = new ObjectTypeDefinitionRepository();
+            definitions.ConfigureStubObjectTypeDefinitions(new ObjectTypeName[] { "GWOPPORTUNITY", "GWOPPORTUNITYPOS" });
+            definitions.ResolveByObjectTypeName("GWOPPORTUNITY").AddField(new FieldDefinition("OPPTOTALAMOUNT", FieldType.Decimal) { IsDatabaseField = true });
+            foreach (var (name, type) in new[] { ("ISGROUP", FieldType.Boolean), ("GROUPGUID", FieldType.Gguid), ("TOTALPRICE", FieldType.Decimal), ("OPTIONALPOSITION", FieldType.Boolean) })
+            {
+                definitions.ResolveByObjectTypeName("GWOPPORTUNITYPOS").AddField(new FieldDefinition(name, type) { IsDatabaseField = true });
+            }
+            definitions.TryGetObjectType("GWOPPORTUNITY", out ObjectType opportunityType);
+            definitions.TryGetObjectType("GWOPPORTUNITYPOS", out ObjectType positionType);
+            var factory = TestRecords.Factory(definitions);
+            var stored = new DataObject((ObjectTypeName) "GWOPPORTUNITY");
+            stored.SetField("GGUID", GUID.Generate());
+            var opportunity = factory.CloneForEditing(factory.Create(stored, opportunityType));
+            var groupGuid = GUID.Generate();
+            DataObject Position(decimal price, bool isGroup = false, GUID group = null)
+            {
+                var position = new DataObject((ObjectTypeName) "GWOPPORTUNITYPOS");
+                position.SetField("GGUID", isGroup ? groupGuid : GUID.Generate());
+                position.SetField("ISGROUP", isGroup);
+                position.SetField("GROUPGUID", group);
+                position.SetField("TOTALPRICE", price);
+                return position;
+            }
+            var backend = Fake<LorleRix.Backend.IBackend>.Create();
+            backend.Fake.Answers["GetDependentDataObjects"] = args => Task.FromResult<IDataObjectList>(
+                new DataObjectList(Position(10m), Position(0m, isGroup: true), Position(5m, group: groupGuid)));
+            var positions = new CoreDependentObjects(backend.Instance, factory, null, opportunity, positionType);
+            var session = Fake<ISession>.Create();
+            session.Fake.Answers["get_Settings"] = args => new ServerSettings(null);
+            await new OpportunityPositionTreeGw(session.Instance, positions).InitializeAsync();
+            Assert.Equal(15m, opportunity["OPPTOTALAMOUNT"].GetValue<decimal>());
+
+            positions.GetObjects().Single(position => position.IsGroup())["OPTIONALPOSITION"].SetValue(true);
+
+            Assert.Equal(10m, opportunity["OPPTOTALAMOUNT"].GetValue<decimal>());
         }
     }
 }

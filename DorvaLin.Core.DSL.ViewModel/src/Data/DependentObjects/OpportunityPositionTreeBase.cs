@@ -102,8 +102,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.DependentObjects
             var groupTotalPrice = CalculateTotalPriceForPositionItems(positionItem.Children);
 
             // A group's stored total price is overwritten with the sum of its non-optional
-            // children. Groups have no change handlers, so this write does not trigger another
-            // recalculation.
+            // children. Group total prices have no change handlers, so this write does not trigger
+            // another recalculation.
             positionItem.DependentCoreDataObject[FieldNames.OpportunityPosition.TotalPrice].SetValue((decimal?) groupTotalPrice);
 
             return groupTotalPrice;
@@ -125,13 +125,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.DependentObjects
 
         protected override void RegisterToPositionChanges(IDependentCoreDataObject positionCoreDataObject)
         {
-            // Groups are not watched because their total price is written by the calculation
-            // itself.
+            // A group's total price is not watched because it is written by the calculation
+            // itself; its optional flag is, as it decides whether the group counts.
             if (!OpportunityPositionUtils.IsGroup(positionCoreDataObject))
             {
                 positionCoreDataObject[FieldNames.OpportunityPosition.TotalPrice].ValueChanged += OnFieldValueAffectingTotalPriceChanged;
-                positionCoreDataObject[FieldNames.OpportunityPosition.OptionalPosition].ValueChanged += OnFieldValueAffectingTotalPriceChanged;
             }
+
+            positionCoreDataObject[FieldNames.OpportunityPosition.OptionalPosition].ValueChanged += OnFieldValueAffectingTotalPriceChanged;
         }
 
         protected override void UnregisterFromPositionChanges(IDependentCoreDataObject positionCoreDataObject)
@@ -141,8 +142,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.DependentObjects
                 // This must stay symmetric with the registration, or handlers would stay attached
                 // to stale positions.
                 positionCoreDataObject[FieldNames.OpportunityPosition.TotalPrice].ValueChanged -= OnFieldValueAffectingTotalPriceChanged;
-                positionCoreDataObject[FieldNames.OpportunityPosition.OptionalPosition].ValueChanged -= OnFieldValueAffectingTotalPriceChanged;
             }
+
+            positionCoreDataObject[FieldNames.OpportunityPosition.OptionalPosition].ValueChanged -= OnFieldValueAffectingTotalPriceChanged;
         }
 
         private void OnFieldValueAffectingTotalPriceChanged(object sender, ValueChangedEventArgs eventArgs)
