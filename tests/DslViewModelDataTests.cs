@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using DorvaLin.Core.Base.Interface.DeviceInfo;
 using DorvaLin.Core.Base.Session;
 using DorvaLin.Core.Base.Setting.Server;
 using DorvaLin.Core.DSL.Model;
@@ -12,9 +14,11 @@ using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.DependentObjects;
 using DorvaLin.Core.Framework.Data.FieldHandler;
+using DorvaLin.Core.Framework.Data.Formatting.Date;
 using DorvaLin.Core.Framework.Data.Listener;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider;
 using LorleRix.DomainEntity;
+using VelreRa.Util;
 using Xunit;
 using static DorvaLin.Tests.DslViewModelAddressDuplicateCheckTests;
 
@@ -143,6 +147,23 @@ namespace DorvaLin.Tests
             Assert.False(record.WrappedDataObject.ContainsField("POSITIONINGROUP"));
             Assert.False(record.WrappedDataObject.ContainsField("FOREIGNEDITPERMISSION"));
             Assert.True(record.WrappedDataObject.ContainsField("QUANTITY"));
+        }
+
+        [Fact]
+        public void OpenDurationOnlyTimeRecordShowsTheStartDateWithoutItsTime()
+        {
+            var device = Fake<IDeviceInfoProvider>.Create();
+            device.Fake.Answers["get_FormatCulture"] = args => DeviceCulture.FromCultureInfo(CultureInfo.InvariantCulture);
+            var clock = Fake<IDateTimeInfoProvider>.Create();
+            clock.Fake.Answers["get_Now"] = args => new DateTime(2026, 6, 1, 9, 0, 0);
+            var handler = new TimeRecordingDurationOnlyDateFieldHandlerOpen(new DateFormatter(device.Instance, clock.Instance));
+            var stored = new DataObject(ObjectTypeNames.TimeRecord);
+            stored.SetField("START_DT", new DateTime(2024, 3, 4, 14, 30, 0));
+            var field = new FieldDefinition("DURATIONONLYDATE", FieldType.String) { Right = FieldRight.Full };
+
+            var record = CreateEditingRecord(ObjectTypeNames.TimeRecord, stored, new[] { field }, handler);
+
+            Assert.Equal("03/04/2024", record["DURATIONONLYDATE"].GetValue<string>());
         }
 
         [Fact]

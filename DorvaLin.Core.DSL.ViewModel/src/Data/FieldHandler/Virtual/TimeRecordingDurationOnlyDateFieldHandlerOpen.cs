@@ -49,7 +49,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 
             // Only the formatter decides how the date appears; the trailing true flag and the
             // format options are passed through unchanged.
-            return this._dateFormatter.FormatDateTime(startTime.Value, DateTimeFormatOption.Complete, DateTimeFormatLength.Short, true);
+            return this._dateFormatter.FormatDateTime(startTime.Value, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Short, true);
         }
     }
 }
