@@ -7,8 +7,18 @@ using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
+using DorvaLin.Core.Base.Session;
+using DorvaLin.Core.Base.Setting.Server;
+using DorvaLin.Core.DSL.Model;
+using DorvaLin.Core.DSL.Model.Data;
+using DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld;
 using DorvaLin.Core.DSL.ViewModel.Data.Util;
+using DorvaLin.Core.Framework.Data.Initializer;
+using LorleRix.DomainEntity;
+using LorleRix.DomainEntity.Query;
+using VelreRa.Util;
 using static DorvaLin.Tests.AndroidGwStartTests;
+using static DorvaLin.Tests.DslViewModelAddressDuplicateCheckTests;
 
 namespace DorvaLin.Tests
 {
@@ -55,6 +65,45 @@ namespace DorvaLin.Tests
                 host.Kill();
                 Directory.Delete(data, true);
             }
+        }
+
+        /// <summary>
+        /// A new time record of its own starts where the user's last record of today ended, not at the end of one of an
+        /// earlier day.
+        /// </summary>
+        [Fact]
+        public async Task ANewTimeRecordStartsWhereTodaysLastRecordEnded()
+        {
+            var owner = Fake<ISessionOwner>.Create();
+            owner.Fake.Answers["get_Guid"] = args => (GUID) "0x0000000000000000000000000000000A";
+            owner.Fake.Answers["get_DisplayName"] = args => "Anna Meier";
+            var session = Fake<ISession>.Create();
+            session.Fake.Answers["get_Owner"] = args => owner.Instance;
+            session.Fake.Answers["get_Settings"] = args => new ServerSettings(null) { TimeRecording = new TimeRecordingSettingsObject() };
+            var clock = Fake<IDateTimeInfoProvider>.Create();
+            clock.Fake.Answers["get_Now"] = args => new DateTime(2026, 3, 4, 14, 0, 0);
+            DataObject Record(DateTime end)
+            {
+                var record = new DataObject(ObjectTypeNames.TimeRecord);
+                record.SetField("END_DT", end);
+                record.SetField("USERGUID", owner.Instance.Guid);
+                return record;
+            }
+            var records = new[] { Record(new DateTime(2026, 3, 3, 17, 0, 0)), Record(new DateTime(2026, 3, 4, 10, 0, 0)) };
+            var backend = Fake<LorleRix.Backend.IBackend>.Create();
+            backend.Fake.Answers["GetDataObjectList"] = args => Task.FromResult(new DataObjectList(records
+                .Where(((Query) args[1]).Filter.IsSatisfiedBy).OrderByDescending(record => record.GetField<DateTime?>("END_DT")).Take(1)));
+            var definitions = new ObjectTypeDefinitionRepository();
+            definitions.ConfigureStubObjectTypeDefinitions(new[] { ObjectTypeNames.TimeRecord });
+            definitions.ResolveByObjectTypeName(ObjectTypeNames.TimeRecord).AddField(new FieldDefinition("START_DT", FieldType.DateTime) { IsDatabaseField = true });
+            definitions.TryGetObjectType(ObjectTypeNames.TimeRecord, out ObjectType timeRecordType);
+            var factory = TestRecords.Factory(definitions);
+            var newRecord = factory.CloneForEditing(factory.Create(new DataObject(ObjectTypeNames.TimeRecord), timeRecordType));
+
+            await new GwTimeRecordObjectInitializer(session.Instance, clock.Instance, backend.Instance)
+                .InitializeDataObjectAsync(newRecord, new DataObjectInitializationParametersBuilder().Build());
+
+            Assert.Equal(new DateTime(2026, 3, 4, 10, 0, 0), newRecord["START_DT"].GetValue<DateTime?>());
         }
 
         /// <summary>

@@ -240,12 +240,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Initializer.genesisWorld
 
         private async Task<IDataObject> GetLastEndingTimeRecord()
         {
-            // The newest record by end time among the user's active records that ended no later
-            // than midnight today, so entries ending today are not picked.
+            // The newest record by end time among the user's records that end today, at or after
+            // midnight, so entries of earlier days are not picked.
             var query = new Query
             {
                 Filter = new LogicFilter(LogicFilterType.And,
-                    new DateTimeComparisonFilter(FieldNames.TimeRecord.End, ComparisonOperator.LessThanOrEqual, _dateTimeInfoProvider.Now.Date),
+                    new DateTimeComparisonFilter(FieldNames.TimeRecord.End, ComparisonOperator.GreaterThanOrEqual, _dateTimeInfoProvider.Now.Date),
                     new GuidComparisonFilter(FieldNames.TimeRecord.UserGuid, ComparisonOperator.Equal, _session.Owner.Guid)),
                 OrderBy = new[]
                 {
