@@ -101,6 +101,15 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void AWebLinksEncodedAmpersandAndEqualsSignStayInTheirParameter()
+        {
+            CreateService().HandleCall(new Uri("https://crm.example.org/#/type/ADDRESS/42?subject=Q%26A%3Dnotes&subtype=Person"));
+
+            Assert.Equal("Q&A=notes", RecordingTypeHandler.LastParameters["subject"]);
+            Assert.Equal("Person", RecordingTypeHandler.LastParameters["subtype"]);
+        }
+
+        [Fact]
         public void SessionIsRequiredOnlyForKnownCallTypesAndWebLinksNeedTheirFragment()
         {
             var service = CreateService();

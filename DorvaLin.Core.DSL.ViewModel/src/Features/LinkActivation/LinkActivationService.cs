@@ -153,7 +153,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.LinkActivation
                 {
                     return false;
                 }
-                url = uri.GetComponents(UriComponents.Fragment, UriFormat.Unescaped);
+                url = uri.GetComponents(UriComponents.Fragment, UriFormat.UriEscaped);
             }
             else
             {
