@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Interface;
+using DorvaLin.Core.DSL.ViewModel.Features.FileActivation;
 using DorvaLin.Core.DSL.ViewModel.Features.LinkActivation;
 using DorvaLin.Core.DSL.ViewModel.VCard;
 using DorvaLin.Core.Framework.Common.Pluggable.AppConstruct;
@@ -118,6 +119,23 @@ namespace DorvaLin.Tests
             Assert.True(service.RequiresSession(new Uri("https://crm.example.org/#/type/ADDRESS/42")));
             Assert.False(service.RequiresSession(new Uri("https://crm.example.org/type/ADDRESS/42")));
             Assert.False(service.RequiresSession(new Uri("gw-mobile://nosuchcall/1")));
+        }
+    }
+
+    public class DslViewModelFileOpeningTests
+    {
+        [Fact]
+        public void AFileOfAnyTypeCanBeUploadedIntoTheContextWhenDocumentsMayBeCreated()
+        {
+            var types = new DorvaLin.Core.DSL.Model.ObjectTypeDefinitionRepository();
+            types.ConfigureMetadata("DOCUMENT", new LorleRix.DomainEntity.Description.DataObjectDescription { DataObjectTypePermission = LorleRix.DomainEntity.DataObjectTypePermission.INSERT },
+                null, null, null, false, false);
+            var (strategies, strategiesFake) = DslViewModelAddressDuplicateCheckTests.Fake<IFileOpeningStrategyFactory>.Create();
+            strategiesFake.Answers["HasHandlerForFileType"] = _ => false;
+            var service = new FileOpeningService(null, strategies, null, types, null);
+
+            Assert.True(service.CanOpenFile(".xyz", FileOpeningIntent.UploadIntoContext));
+            Assert.False(service.CanOpenFile(".xyz", FileOpeningIntent.Open));
         }
     }
 

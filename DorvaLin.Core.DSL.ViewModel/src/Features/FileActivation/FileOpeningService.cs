@@ -67,12 +67,12 @@ namespace DorvaLin.Core.DSL.ViewModel.Features.FileActivation
         }
 
         /// <summary>
-        /// For Upload the extension is ignored; only permission to create documents matters. Other
-        /// intents need a strategy registered for the extension.
+        /// For either upload intent the extension is ignored; only permission to create documents
+        /// matters. Other intents need a strategy registered for the extension.
         /// </summary>
         public bool CanOpenFile(string extension, FileOpeningIntent intent)
         {
-            if (intent == FileOpeningIntent.Upload)
+            if (intent == FileOpeningIntent.Upload || intent == FileOpeningIntent.UploadIntoContext)
             {
                 // False when the document type definition is missing or does not allow creation.
                 return _objectTypeDefinitionRepository.TryGetObjectTypeDefinition(ObjectTypeNames.Document, out var objectTypeDefinition)
