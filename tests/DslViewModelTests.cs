@@ -5,6 +5,8 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using DorvaLin.Core.Base.Interface;
+using DorvaLin.Core.DSL.Model.Data;
+using DorvaLin.Core.DSL.ViewModel.Data.Util;
 using DorvaLin.Core.DSL.ViewModel.Features.FileActivation;
 using DorvaLin.Core.DSL.ViewModel.Features.LinkActivation;
 using DorvaLin.Core.DSL.ViewModel.VCard;
@@ -136,6 +138,28 @@ namespace DorvaLin.Tests
 
             Assert.True(service.CanOpenFile(".xyz", FileOpeningIntent.UploadIntoContext));
             Assert.False(service.CanOpenFile(".xyz", FileOpeningIntent.Open));
+        }
+    }
+
+    public class DslViewModelAggregationUtilsTests
+    {
+        [Fact]
+        public void AnAverageOfWholeNumbersIsShownAsDoubleAndMinimaKeepTheirFieldsType()
+        {
+            var definitions = new DorvaLin.Core.DSL.Model.ObjectTypeDefinitionRepository();
+            definitions.ConfigureStubObjectTypeDefinitions(new LorleRix.DomainEntity.ObjectTypeName[] { "OPPORTUNITY" });
+            definitions.TryGetObjectType("OPPORTUNITY", out var opportunity);
+            var definition = definitions.ResolveByObjectTypeName("OPPORTUNITY");
+            definition.AddField(new FieldDefinition("PROBABILITY", FieldType.Int));
+            definition.AddField(new FieldDefinition("CLOSEDATE", FieldType.DateTime));
+
+            FieldType TypeOf(string field, AggregationFunction function) =>
+                AggregationUtils.TryGetAggregatedFieldDefinition(definitions, opportunity, field, function, out var aggregated)
+                    ? aggregated.FieldType : throw new InvalidOperationException(field);
+
+            Assert.Equal(FieldType.Double, TypeOf("PROBABILITY", AggregationFunction.Average));
+            Assert.Equal(FieldType.Int, TypeOf("PROBABILITY", AggregationFunction.Max));
+            Assert.Equal(FieldType.DateTime, TypeOf("CLOSEDATE", AggregationFunction.Min));
         }
     }
 

@@ -64,10 +64,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Util
                 {
                     if (objectTypeDef.Fields.TryGetValue(aggregatedFieldName, out var fieldDef))
                     {
-                        // MIN and MAX over a field that is neither DOUBLE nor Decimal are shown as
-                        // DOUBLE; AVG and SUM keep the source definition unchanged.
-                        if ((function == AggregationFunction.Min || function == AggregationFunction.Max) 
-                            && (fieldDef.FieldType != FieldType.Double && fieldDef.FieldType != FieldType.Decimal))
+                        // AVG over an Int or Long field is shown as DOUBLE, so its fraction is kept;
+                        // MIN, MAX and SUM keep the source definition unchanged.
+                        if (function == AggregationFunction.Average
+                            && (fieldDef.FieldType == FieldType.Int || fieldDef.FieldType == FieldType.Long))
                         {
                             // Copies the source definition so that changing its type leaves the
                             // repository's shared definition as it was.
