@@ -17,6 +17,8 @@ using LorleRix.DomainEntity.Crafty;
 using DorvaLin.Core.DSL.Model.Common;
 using DorvaLin.Core.DSL.Model.Data;
 using LorleRix.DomainEntity;
+using LorleRix.DomainEntity.Schema;
+using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 using System.Reflection;
 using DorvaLin.Core.Base.Interface;
 using Xunit;
@@ -133,6 +135,19 @@ namespace DorvaLin.Tests
             Assert.Same(address, repository.ResolveByObjectTypeName("address"));
             Assert.Same(address, repository.ResolveByObjectType(address.ObjectType));
             Assert.Throws<DefinitionNotFoundException>(() => repository.ResolveByObjectTypeName("APPOINTMENT"));
+        }
+
+        [Theory]
+        [InlineData("INTSUGGEST", PossibleValueCardinality.ZeroToOne)]
+        [InlineData("STRINGLISTSUGGEST", PossibleValueCardinality.ZeroToN)]
+        public void SchemaSuggestedValuesGiveSingleOrMultipleCardinalityByType(string typeName, PossibleValueCardinality expected)
+        {
+            var suggested = new SuggestedValues { new PossibleValue(1), new PossibleValue(2) };
+            var field = new FieldDefinition(new FieldDescription((FieldName) "CATEGORY", typeName, null, null, FieldRight.Full, null, null,
+                suggested, null, null, null, null, null, FormatOption.NONE, null, null, null, null, null, null, null, null, null, null));
+
+            Assert.Equal(expected, field.PossibleValueCardinality);
+            Assert.Equal(2, field.PossibleValues.Count());
         }
 
         private class ProductAssemblies : IAssemblyRepository

@@ -334,11 +334,11 @@ namespace DorvaLin.Core.DSL.Model.Data
 
             if (isSingleSuggest)
             {
-                PossibleValueCardinality = LorleRix.DomainEntity.Schema.SelectionValueListFieldType.PossibleValueCardinality.ZeroToN;
+                PossibleValueCardinality = LorleRix.DomainEntity.Schema.SelectionValueListFieldType.PossibleValueCardinality.ZeroToOne;
             }
             else
             {
-                PossibleValueCardinality = LorleRix.DomainEntity.Schema.SelectionValueListFieldType.PossibleValueCardinality.ZeroToOne;
+                PossibleValueCardinality = LorleRix.DomainEntity.Schema.SelectionValueListFieldType.PossibleValueCardinality.ZeroToN;
             }
         }
 
