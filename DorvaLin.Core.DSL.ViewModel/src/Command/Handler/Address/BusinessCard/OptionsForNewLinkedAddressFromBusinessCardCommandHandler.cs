@@ -78,12 +78,15 @@ namespace DorvaLin.Core.DSL.ViewModel.Command.Handler.Address.BusinessCard
                 return Framework.Command.Result.CommandResult.Failure;
             }
 
-            // The search is closed with an OK result holding no object, before the popup opens, so
-            // the popup is not shown over the search form.
-            await ExecutionContext.SourceForm.DismissAsync(
-                Framework.Form.ModalFormResult.CreateWithResultObject(
-                    new Data.DataObjectResult(null),
-                    Framework.Form.ModalFormResultType.Positive));
+            // The search, if there is one, is closed with an OK result holding no object, before the
+            // popup opens, so the popup is not shown over the search form.
+            if (ExecutionContext.SourceForm != null)
+            {
+                await ExecutionContext.SourceForm.DismissAsync(
+                    Framework.Form.ModalFormResult.CreateWithResultObject(
+                        new Data.DataObjectResult(null),
+                        Framework.Form.ModalFormResultType.Positive));
+            }
 
             var commandHandlers =
                 CreateCommandHandlers(
