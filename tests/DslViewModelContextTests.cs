@@ -51,4 +51,40 @@ namespace DorvaLin.Tests
             Assert.False(matcher.MatchTransitionContext(exported, requiringTask).Success);
         }
     }
+
+    /// <summary>
+    /// AsyncFieldListeningConditionHandlerBase: a background result, once ready, stands until a field changes.
+    /// </summary>
+    public class DslViewModelAsyncConditionTests
+    {
+        private sealed class PendingCondition : DorvaLin.Core.DSL.ViewModel.Condition.Handler.AsyncFieldListeningConditionHandlerBase
+        {
+            public List<System.Threading.Tasks.TaskCompletionSource<bool>> Computations { get; } = new List<System.Threading.Tasks.TaskCompletionSource<bool>>();
+
+            public PendingCondition() : base(null) { }
+
+            protected override IEnumerable<FieldName> Fields => new FieldName[0];
+
+            public bool Evaluate() => CalculateConditionResult(null, null);
+
+            protected override System.Threading.Tasks.Task<bool> CalculateConditionResultAsync(ICoreDataObject coreDataObject)
+            {
+                Computations.Add(new System.Threading.Tasks.TaskCompletionSource<bool>());
+                return Computations.Last().Task;
+            }
+        }
+
+        [Fact]
+        public void AFinishedResultIsReportedAgainWithoutANewComputation()
+        {
+            var condition = new PendingCondition();
+
+            Assert.False(condition.Evaluate());
+            condition.Computations.Single().SetResult(true);
+
+            Assert.True(condition.Evaluate());
+            Assert.True(condition.Evaluate());
+            Assert.Single(condition.Computations);
+        }
+    }
 }

@@ -36,8 +36,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Condition.Handler
                 // Try to execute the condition handler asynchronous if the result was not calculated yet.
                 if (_resultTask == null)
                 {
-                    // The task is started once and reused until it completes or a field changes,
-                    // so repeated evaluations do not start duplicate computations.
+                    // The task is started once and reused until a field changes, so repeated
+                    // evaluations do not start duplicate computations.
                     _resultTask = ExecuteConditionHandlerAsync(coreDataObject);
                 }
 
@@ -45,10 +45,6 @@ namespace DorvaLin.Core.DSL.ViewModel.Condition.Handler
                 if (_resultTask.Status == TaskStatus.RanToCompletion)
                 {
                     bool conditionResult = _resultTask.Result;
-                    // Clearing the task after reading it makes the next evaluation compute a fresh
-                    // result.
-                    _resultTask = null;
-
                     return conditionResult;
                 }
 
