@@ -101,8 +101,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Context.Item
 
                 UpdatePagedMassData(pageIndex, coreMassData);
 
-                // The search message is assigned after the offline check and replaces any
-                // notification set by it.
+                // The search message is assigned after the offline check; GetSearchMessage keeps
+                // a notification set by it.
                 await SetOfflineViewMessage();
                 Message = this.GetSearchMessage();
             }
