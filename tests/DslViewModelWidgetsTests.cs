@@ -101,6 +101,29 @@ namespace DorvaLin.Tests
             Assert.True(query.TeamFilter.ContainsSystemEntry(TeamFilterSystemEntry.LoggedInUser));
             Assert.False(query.TeamFilter.ContainsAnyPermissionOwners());
         }
+
+        [Fact]
+        public async Task NoChosenKnownUserLeavesTheGuidFilterOutSoTheTeamFilterChoosesTheRecords()
+        {
+            var (backend, backendFake) = DslViewModelAddressDuplicateCheckTests.Fake<IBackend>.Create();
+            Query query = null;
+            backendFake.Answers["GetDataObjectList"] = args =>
+            {
+                query = (Query)args[1];
+                return Task.FromResult(new DataObjectList());
+            };
+            var (types, typesFake) = DslViewModelAddressDuplicateCheckTests.Fake<IObjectTypeDefinitionRepository>.Create();
+            typesFake.Answers["TryGetObjectType"] = _ => false;
+            var (factory, factoryFake) = DslViewModelAddressDuplicateCheckTests.Fake<ICoreDataObjectFactory>.Create();
+            factoryFake.Answers["CreateCoreMassData"] = _ => null;
+            var source = new TimeRecordCalendarDataSource(backend, null, types, factory, new Owners(new User(7, "AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA")));
+
+            foreach (var userIds in new[] { null, new[] { 99 } })
+            {
+                await source.GetForIntervalAsync(userIds, new DateTime(2026, 12, 1), new DateTime(2026, 12, 7));
+                Assert.DoesNotContain(((LogicFilter)query.Filter).SubFilters, filter => filter is GuidsComparisonFilter);
+            }
+        }
     }
 
     /// <summary>

@@ -54,7 +54,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources
             var userIds = new HashSet<int>(userIdList ?? Enumerable.Empty<int>());
             // Only ids that match a known user permission owner survive here, so an id with no
             // such owner is silently dropped from the guid filter. If none match, the guid list is
-            // empty.
+            // empty and no guid filter is applied, leaving the team filter to choose the records.
             var validUserGuids =
                 _corePermissionOwnerRepository.GetAll(CorePermissionOwnerType.User)
                 .Where(user => userIds.Contains(user.Id))
@@ -65,8 +65,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources
             var query = new Query
             {
                 Filter = new LogicFilter(LogicFilterType.And,
-                    new ComparisonFilter.GuidsComparisonFilter(FieldNames.TimeRecord.UserGuid,
-                        ComparisonOperator.In, validUserGuids),
+                    validUserGuids.Any() ? new ComparisonFilter.GuidsComparisonFilter(FieldNames.TimeRecord.UserGuid,
+                        ComparisonOperator.In, validUserGuids) : null,
                     new ComparisonFilter.DateTimeComparisonFilter(FieldNames.TimeRecord.Start,
                         ComparisonOperator.LessThanOrEqual, endDayOfInterval),
                     new ComparisonFilter.DateTimeComparisonFilter(FieldNames.TimeRecord.End,
@@ -99,8 +99,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources
 
         /// <summary>
         /// An empty user set falls back to the current user's own entries rather than an empty
-        /// team. The guid filter is still built from the same empty set, so both filters apply
-        /// together.
+        /// team. The guid filter is left out for the same empty set, so it does not hide them.
         /// </summary>
         private TeamFilter CreateTeamFilter(IReadOnlyCollection<int> userIds) =>
             userIds.Any()
