@@ -61,6 +61,8 @@ namespace DorvaLin.Tests
         private readonly IDocumentCheckoutStorageStrategy _checkoutStorage;
         private readonly List<string> _openedUrls = new List<string>();
         private readonly List<ICrossPlatformFile> _launchedFiles = new List<ICrossPlatformFile>();
+        private readonly List<ICrossPlatformFile> _editedFiles = new List<ICrossPlatformFile>();
+        private readonly List<object> _dialogs = new List<object>();
         private readonly List<ICrossPlatformFile> _checkedOut = new List<ICrossPlatformFile>();
         private readonly List<object[]> _navigations = new List<object[]>();
         private readonly List<GUID> _discarded = new List<GUID>();
@@ -129,6 +131,11 @@ namespace DorvaLin.Tests
                 _launchedFiles.Add((ICrossPlatformFile) args[0]);
                 return Task.FromResult(true);
             };
+            systemServices.Fake.Answers["LaunchFileForEditingAsync"] = args =>
+            {
+                _editedFiles.Add((ICrossPlatformFile) args[0]);
+                return Task.FromResult(true);
+            };
             var owner = Fake<ISessionOwner>.Create();
             owner.Fake.Answers["get_DisplayName"] = _ => CurrentUser;
             storageSession.Fake.Answers["get_Owner"] = _ => owner.Instance;
@@ -149,7 +156,13 @@ namespace DorvaLin.Tests
             // What the widget factory's IOC.Construct fills the widget's constructor with; the edit strategy is the one
             // PlatformServiceRegistry registers.
             IOC.RegisterSingleton<ISystemServices>(systemServices.Instance);
-            IOC.RegisterSingleton<IWindowManager>(Fake<IWindowManager>.Create().Instance);
+            var windowManager = Fake<IWindowManager>.Create();
+            windowManager.Fake.Answers["ShowDialogAsync"] = args =>
+            {
+                _dialogs.Add(args[0]);
+                return Task.FromResult(default(DorvaLin.Core.Framework.Layout.Dialog.DialogResult));
+            };
+            IOC.RegisterSingleton<IWindowManager>(windowManager.Instance);
             IOC.RegisterSingleton<IDocumentFileService>(new DocumentFileService(documentFiles, backend.Instance, null, null, null));
             IOC.RegisterSingleton<IDataObjectRepository>(Fake<IDataObjectRepository>.Create().Instance);
             IOC.RegisterSingleton<StorageSession>(storageSession.Instance);
@@ -274,6 +287,24 @@ namespace DorvaLin.Tests
             Assert.True(theirs.IsSublabelVisible);
             Assert.Equal(string.Format(Strings.DocumentIsEditedByOtherUser, "Jane Roe"), theirs.SublabelText);
             Assert.Contains("Jane Roe", theirs.SublabelText);
+        }
+
+        [Fact]
+        public async Task EditingAsksBeforeOverwritingOnlyWhenTheCheckedOutCopyHasChanges()
+        {
+            var record = await DocumentAsync("ARCHIVE", checkoutUser: "JOHN DOE", checkedOutCopy: true);
+            var edit = (await ShowAsync(record)).Actions.Single(action => action.Title == Strings.DocumentActionEdit);
+
+            // Without a hash saved at checkout the copy counts as unchanged and opens at once.
+            await edit.TapCommand.ExecuteAsync(null);
+            Assert.Single(_editedFiles);
+            Assert.Empty(_dialogs);
+
+            // The copy differs from the hash saved at checkout: the user is asked first, and nothing opens until Yes.
+            await _checkoutStorage.GetFile(record.WrappedDataObject).Folder.GetFile("hash.md5").WriteStringAsync("hash at checkout");
+            await edit.TapCommand.ExecuteAsync(null);
+            Assert.Single(_editedFiles);
+            Assert.Single(_dialogs);
         }
 
         /// <summary>

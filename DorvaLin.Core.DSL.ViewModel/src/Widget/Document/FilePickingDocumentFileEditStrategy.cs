@@ -37,9 +37,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
         {
             AsyncCommand openCommand = new AsyncCommand(() => this.SystemServices.LaunchFileForEditingAsync(documentFile.File, displayAppChooser));
 
-            // A local file whose hash already differs from the download is opened straight away;
-            // an unchanged one may be overwritten by the picked file, so the user is asked first.
-            if (await HashChangedSinceDownload(documentFile))
+            // An unchanged local file is opened straight away; one whose hash already differs from
+            // the download holds changes the picked file may overwrite, so the user is asked first.
+            if (!await HashChangedSinceDownload(documentFile))
             {
                 await openCommand.ExecuteAsync(null);                
             }
