@@ -21,8 +21,10 @@ using DorvaLin.Core.DSL.ViewModel.Service.FilePicking;
 using DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders;
 using DorvaLin.Core.DSL.ViewModel.Widget.Document;
 using DorvaLin.Core.Framework.Command.Result;
+using DorvaLin.Core.Framework.Common.Geometry;
 using DorvaLin.Core.Framework.Common.Progress;
 using DorvaLin.Core.Framework.Common.Threading;
+using DorvaLin.Core.Framework.Common.View;
 using DorvaLin.Core.Framework.Context;
 using DorvaLin.Core.Framework.Data;
 using DorvaLin.Core.Framework.Data.Formatting;
@@ -305,6 +307,24 @@ namespace DorvaLin.Tests
             await edit.TapCommand.ExecuteAsync(null);
             Assert.Single(_editedFiles);
             Assert.Single(_dialogs);
+        }
+
+        [Fact]
+        public void OnlyVisibleActionsSetTheCellWidthOfTheActionsLayout()
+        {
+            ICrossView<object> Button(double width, bool visible)
+            {
+                var button = Fake<ICrossView<object>>.Create();
+                button.Fake.Answers["get_IsVisible"] = _ => visible;
+                button.Fake.Answers["Measure"] = _ => new CrossSize(width, 48);
+                return button.Instance;
+            }
+            var layouter = new DocumentActionsLayouter { Spacing = 10 };
+            layouter.SetContents(null, new[] { Button(90, true), Button(90, true), Button(90, true), Button(250, false) });
+
+            // Three 90 wide cells with spacing 10 fill one 300 wide line; the hidden wider action takes no part.
+            var size = layouter.Measure(new CrossSizeSpec(CrossDimensionSpec.CreateExact(300), CrossDimensionSpec.CreateUnspecified()), CrossSize.Empty);
+            Assert.Equal(new CrossSize(300, 48), size);
         }
 
         /// <summary>

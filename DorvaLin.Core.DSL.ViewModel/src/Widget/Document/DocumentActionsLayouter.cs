@@ -22,13 +22,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Document
                 return CrossSize.Empty;
             }
 
-            // Reset before the loop, so the widest child of this pass sets the cell width and a
-            // stale value from an earlier measure is never kept.
+            // Reset before the loop, so the widest visible child of this pass sets the cell width and
+            // a stale value from an earlier measure is never kept.
             _childWidth = 0;
 
             // We use the size spec, that was given to determine the childWidth.
             // We recalculate it so the buttons will fit the predefined width given if a button is too large.
-            foreach (var childWidget in Children)
+            foreach (var childWidget in Children.Where(child => child.IsVisible))
             {
                 var actualChildSize = childWidget.Measure(new CrossSizeSpec(sizeSpec.WidthSpec, CrossDimensionSpec.CreateExact(_childHeight)));
                 _childWidth = System.Math.Max(_childWidth, actualChildSize.Width);
