@@ -172,7 +172,8 @@ namespace DorvaLin.Tests
     /// TortaVel's participant list (TortaVelPermissionWidgetViewModelFactory builds it for appointments): a chosen user becomes a
     /// participant - the PARTICIPANT role with full access (the right the selector offered the owners for, and what every other
     /// participant of this version gets), as the row sent to the server says - which the participant list handles and the
-    /// owner lists don't.
+    /// owner lists don't. The selector lists a disabled owner only while it is chosen, so one chosen before stays there to
+    /// be seen and removed.
     /// </summary>
     public class DslViewModelTortaVelParticipantsTests
     {
@@ -197,6 +198,22 @@ namespace DorvaLin.Tests
             Assert.Equal("PARTICIPANT", (string) row["ROLE"]);
             Assert.Equal((int) DataObjectTypePermission.FULL_ACCESS, (int) row["ACCESSRIGHT"]);
             Assert.Equal((int) participants.AccessRight.PermissionRight, (int) row["ACCESSRIGHT"]);
+        }
+
+        [Fact]
+        public async Task ADisabledOwnerChosenBeforeStaysInTheSelector()
+        {
+            var (delayedExecutors, delayedFake) = Fake.Fake<VelreRa.Util.IDelayedExecutorFactory>.Create();
+            delayedFake.Answers["CreateDelayedExecutor"] = args => Fake.Fake<VelreRa.Util.IDelayedExecutor>.Create().Instance;
+            var (config, configFake) = Fake.Fake<IParticipantSelectorConfig>.Create();
+            configFake.Answers["get_ShowAllPublic"] = args => false;
+            var former = new UserObject { GGUID = (GUID) "0123456789ABCDEF0123456789ABCDE0", DisplayName = "Carl", Oid = 7, Enabled = false };
+            var page = new PermissionSelectorPageViewModel(false, null, new[] { former.GGUID }, new ImmediateDispatcher(),
+                new[] { new PermissionSelectorItemViewModel(former, false, null) }, null, config, delayedExecutors, null, null, null);
+
+            await page.ApplyContext(null);
+
+            Assert.True(Assert.Single(page.Items).IsSelected);
         }
     }
 

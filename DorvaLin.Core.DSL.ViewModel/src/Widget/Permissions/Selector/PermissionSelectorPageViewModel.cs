@@ -289,8 +289,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions.Selector
             // DoSearch can be called from the delayed executor's thread.
             _mainThreadDispatcher.Invoke(() =>
             {
-                Items = new ObservableCollection<PermissionSelectorItemViewModel>(items);
                 ApplyInitialSelection();
+                Items = new ObservableCollection<PermissionSelectorItemViewModel>(items);
                 DisableDisabledGuids();
                 // The no-results message is shown only for a non-empty term, so an empty list with
                 // no search shows no message.
