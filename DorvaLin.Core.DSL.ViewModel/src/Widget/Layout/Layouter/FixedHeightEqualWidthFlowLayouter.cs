@@ -29,8 +29,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Layouter
                 return CrossSize.Empty;
             }
 
-            // The tile width is the largest measured child width, never less than MinChildWidth;
-            // every child is then measured again at exactly that width.
+            // The tile width is the largest measured child width, never less than MinChildWidth
+            // and never more than the parent width; every child is then measured again at exactly
+            // that width.
             _childWidth = MinChildWidth ?? 0;
 
             var childWidthSpec = CrossDimensionSpec.CreateAtMost(sizeSpec.WidthSpec.Dimension);
@@ -42,16 +43,14 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Layouter
                 _childWidth = Math.Max(_childWidth, measuredSize.Width);
             }
 
+            var parentWidth = sizeSpec.WidthSpec.Dimension;
+            if (_childWidth > parentWidth)
+                _childWidth = parentWidth;
+
             foreach (ICrossView child in Children)
             {
                 child.Measure(new CrossSizeSpec(CrossDimensionSpec.CreateExact(_childWidth), CrossDimensionSpec.CreateExact(_childHeight)));
             }
-
-            var parentWidth = sizeSpec.WidthSpec.Dimension;
-            // Clamping after the exact measure leaves children measured wider than the width they
-            // get in Layout.
-            if (_childWidth > parentWidth)
-                _childWidth = parentWidth;
 
             _columnCount = CalculateColumnCount(parentWidth);
 
