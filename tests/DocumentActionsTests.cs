@@ -325,6 +325,11 @@ namespace DorvaLin.Tests
             // Three 90 wide cells with spacing 10 fill one 300 wide line; the hidden wider action takes no part.
             var size = layouter.Measure(new CrossSizeSpec(CrossDimensionSpec.CreateExact(300), CrossDimensionSpec.CreateUnspecified()), CrossSize.Empty);
             Assert.Equal(new CrossSize(300, 48), size);
+
+            // So in the flow layout that the document actions widget uses.
+            var flow = new DorvaLin.Core.DSL.ViewModel.Widget.Layout.Layouter.FixedHeightEqualWidthFlowLayouter(48) { Spacing = 10 };
+            flow.SetContents(null, new[] { Button(90, true), Button(90, true), Button(90, true), Button(250, false) });
+            Assert.Equal(new CrossSize(300, 48), flow.Measure(new CrossSizeSpec(CrossDimensionSpec.CreateExact(300), CrossDimensionSpec.CreateUnspecified()), CrossSize.Empty));
         }
 
         [Fact]

@@ -29,7 +29,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Layouter
                 return CrossSize.Empty;
             }
 
-            // The tile width is the largest measured child width, never less than MinChildWidth
+            // The tile width is the largest measured visible child width, never less than MinChildWidth
             // and never more than the parent width; every child is then measured again at exactly
             // that width.
             _childWidth = MinChildWidth ?? 0;
@@ -37,7 +37,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Layouter
             var childWidthSpec = CrossDimensionSpec.CreateAtMost(sizeSpec.WidthSpec.Dimension);
             var childHeightSpec = CrossDimensionSpec.CreateExact(_childHeight);
 
-            foreach (ICrossView child in Children)
+            foreach (ICrossView child in GetVisibleChildren())
             {
                 var measuredSize = child.Measure(new CrossSizeSpec(childWidthSpec, childHeightSpec));
                 _childWidth = Math.Max(_childWidth, measuredSize.Width);
