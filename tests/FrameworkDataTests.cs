@@ -21,6 +21,9 @@ using DorvaLin.Core.Framework.Metadata.PermissionOwner;
 using LorleRix.Backend.Services.Permission;
 using DorvaLin.Core.Framework.Data.Suggestion.Provider;
 using LorleRix.DomainEntity;
+using LorleRix.DomainEntity.Query;
+using LorleRix.DomainEntity.Query.ComparisonFilter;
+using LorleRix.DomainEntity.Schema.SelectionValueListFieldType;
 using Xunit;
 
 namespace DorvaLin.Tests
@@ -362,6 +365,21 @@ namespace DorvaLin.Tests
             Assert.Equal(DorvaLin.Core.Framework.Common.Validation.Data.ValidationIssueLevel.Error, issue.Level);
             record["NAME"].SetValue("Ada");
             Assert.Empty(await record.ValidateAsync(DorvaLin.Core.Framework.Data.Validation.CoreDataValidationType.Metadata));
+        }
+
+        [Fact]
+        public void OpenFilterOnAnEmptyOrNumericSelectionValueChecksTheField()
+        {
+            var count = new FieldDefinition("COUNT", FieldType.Int);
+            var (three, threeFake) = DslViewModelAddressDuplicateCheckTests.Fake<IPossibleValue>.Create();
+            threeFake.Answers["GetDatabaseValue"] = _ => 3;
+            var filters = new DorvaLin.Core.Framework.Data.QueryFilter.OpenQueryFilterFactory();
+
+            var isNull = Assert.IsType<NullComparisonFilter>(filters.CreateComparisonFilter("ADDRESS", "COUNT", count, ComparisonOperator.Equal, (IPossibleValue) null));
+            Assert.Equal(ComparisonOperator.IsNull, isNull.Operator);
+            var isThree = Assert.IsType<LongComparisonFilter>(filters.CreateComparisonFilter("ADDRESS", "COUNT", count, ComparisonOperator.NotEqual, three));
+            Assert.Equal(ComparisonOperator.NotEqual, isThree.Operator);
+            Assert.Equal(3L, isThree.Value);
         }
 
         // A record's array field (such as the tags) as its handlers see it.

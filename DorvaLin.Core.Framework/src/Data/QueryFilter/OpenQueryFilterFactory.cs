@@ -42,9 +42,8 @@ namespace DorvaLin.Core.Framework.Data.QueryFilter
                     comparisonOperator, fromString);
             }
 
-            // Values that are neither GUID nor string give no filter here, so numbers, dates and
-            // bools are not filtered by this factory.
-            return null;
+            // Any other value, null included, is filtered by the field definition's own type.
+            return CreateComparisonFilter(objectTypeName, fieldName, fieldDefinition.FieldType, comparisonOperator, value);
         }
     }
 }
