@@ -368,6 +368,30 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void EditedPlainTextDropsOnlyItsOwnPendingFormattedText()
+        {
+            var definitions = new ObjectTypeDefinitionRepository();
+            definitions.ConfigureStubObjectTypeDefinitions(new ObjectTypeName[] { "ADDRESS" });
+            definitions.TryGetObjectType("ADDRESS", out ObjectType address);
+            var factory = CreateFactory(definitions);
+            var record = factory.CloneForEditing(factory.Create(new DataObject((ObjectTypeName) "ADDRESS"), address));
+            Assert.True(record.TryGetWrappedSavingDataObject(out var saving));
+            saving.SetFormattedTextFieldContent("NOTES", null);
+            saving.SetFormattedTextFieldContent("REMARKS", null);
+            var (backendTexts, backendTextsFake) = DslViewModelAddressDuplicateCheckTests.Fake<LorleRix.Backend.Services.Text.IBackendTextFieldHandler>.Create();
+            backendTextsFake.Answers["ClearFormatting"] = _ => null;
+            var notes = (LorleRix.Backend.Services.Text.TextFieldDescription) typeof(LorleRix.Backend.Services.Text.TextFieldDescription)
+                .GetMethod("CreateFormattedFromBackendFieldContent", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { (FieldName) "NOTES", (FieldName) "NOTES", null });
+            var writer = new DorvaLin.Core.Framework.Data.Text.Content.TextFieldContentWriter(null, null, backendTexts);
+
+            writer.UpdateContentOnUnformattedValueChange(record["NOTES"], notes);
+
+            Assert.False(saving.IsFormattedTextFieldDirty("NOTES"));
+            Assert.True(saving.IsFormattedTextFieldDirty("REMARKS"));
+        }
+
+        [Fact]
         public void OpenFilterOnAnEmptyOrNumericSelectionValueChecksTheField()
         {
             var count = new FieldDefinition("COUNT", FieldType.Int);

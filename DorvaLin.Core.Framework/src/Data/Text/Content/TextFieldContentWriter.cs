@@ -143,10 +143,10 @@ namespace DorvaLin.Core.Framework.Data.Text.Content
 					SetFieldValue(formattedContentField, null);
 					break;
 
-				// Service content is not written at save time, so pending formatted writes are
-				// discarded here instead.
+				// Service content is not written at save time, so this field's pending formatted
+				// write is discarded here instead.
 				case TextFieldContentAccess.BackendFormattedFieldContent:
-					rootSavingDataObject.ClearDirtyFormattedTextFields();
+					rootSavingDataObject.ClearDirtyFormattedTextField(description.FormattedBackendAccessFieldName);
 					break;
 			}
 
