@@ -367,6 +367,40 @@ namespace DorvaLin.Tests
             Assert.Empty(await record.ValidateAsync(DorvaLin.Core.Framework.Data.Validation.CoreDataValidationType.Metadata));
         }
 
+        // A virtual field that has no definition of its own, readable and writable.
+        private sealed class UndefinedVirtualField : IVirtualFieldHandlerRepository
+        {
+            public void ExtendObjectTypeDefinitions(IReadOnlyDictionary<ObjectTypeName, ObjectTypeDefinition> objectTypeDefinitions) { }
+            public IVirtualFieldHandler GetFieldHandler(ObjectTypeName objectTypeName, FieldName fieldName)
+            {
+                var (handler, handlerFake) = DslViewModelAddressDuplicateCheckTests.Fake<IVirtualFieldHandler>.Create();
+                handlerFake.Answers["get_InputStateOverride"] = _ => null;
+                handlerFake.Answers["get_Dependencies"] = _ => DependentDataReferences.WithFields();
+                handlerFake.Answers["GetRight"] = _ => FieldRight.Full;
+                handlerFake.Answers["IsLocked"] = _ => false;
+                handlerFake.Answers["GetValue"] = _ => null;
+                return fieldName == "SCORE" ? handler : null;
+            }
+            public IEnumerable<FieldName> ResolveDependentFields(ObjectTypeName objectTypeName, FieldName fieldName) => Enumerable.Empty<FieldName>();
+            public IEnumerable<FieldName> ResolveDependentFields(ObjectTypeName objectTypeName, IEnumerable<FieldName> fields) => Enumerable.Empty<FieldName>();
+        }
+
+        [Fact]
+        public async Task FieldWithoutADefinitionGivesNoMetadataIssue()
+        {
+            var definitions = new ObjectTypeDefinitionRepository();
+            definitions.ConfigureStubObjectTypeDefinitions(new ObjectTypeName[] { "ADDRESS" });
+            definitions.TryGetObjectType("ADDRESS", out ObjectType address);
+            var factory = new CoreDataObjectFactory(null, new UndefinedVirtualField(), definitions, null, new NoListeners(), null, null, new NoSuggestions(),
+                null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+            var record = factory.CloneForEditing(factory.Create(new DataObject((ObjectTypeName) "ADDRESS"), address));
+            Assert.Null(record["SCORE"].Definition);
+
+            var validator = new DorvaLin.Core.Framework.Data.Validation.CoreDataValidator(null, record, null);
+
+            Assert.Empty(await validator.ValidateFieldAsync("SCORE", DorvaLin.Core.Framework.Data.Validation.CoreDataValidationType.Metadata));
+        }
+
         [Fact]
         public void EditedPlainTextDropsOnlyItsOwnPendingFormattedText()
         {

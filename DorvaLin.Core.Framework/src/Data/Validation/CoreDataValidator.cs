@@ -233,14 +233,14 @@ namespace DorvaLin.Core.Framework.Data.Validation
             protected readonly ICoreField Field;
 
             /// <summary>
-            /// Create reads coreField.Definition.FieldType without a null check, so a field with no
-            /// definition throws here before Validate's own null guard at the base is reached.
+            /// A field with no definition gets the simple validator, whose Validate returns no issue
+            /// for it.
             /// </summary>
             public static CoreFieldValidator Create(ICoreField coreField)
             {
                 // Currency, decimal and percentage values are all read and range-checked as
                 // decimal.
-                switch (coreField.Definition.FieldType)
+                switch (coreField.Definition?.FieldType)
                 {
                     case FieldType.Int:
                         return new NumericCoreFieldValidator<int>(coreField, new IntegerRangeValidator(coreField.Definition));
