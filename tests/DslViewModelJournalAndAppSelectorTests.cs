@@ -169,6 +169,22 @@ namespace DorvaLin.Tests
             modifier.OnBeforeNavigateInTab(null, withinApp, new LayoutInfo { ScreenWidth = 400 });
             Assert.Equal(1, withinApp.Intent.PagesToKeep);
         }
+
+        [Fact]
+        public void AContainerWhoseFormWasDetachedIsNotReadyUntilItsNextFormHasLoaded()
+        {
+            var (dispatcher, dispatcherFake) = Fake.Fake<DorvaLin.Core.Framework.Common.Threading.IMainThreadDispatcher>.Create();
+            dispatcherFake.Answers["Invoke"] = args => { ((Action) args[0])(); return null; };
+            var container = new FormContainer(dispatcher, null);
+            container.SetForm(new FormViewModel(null, null, null, null, null), true, true);
+            Assert.True(container.Ready);
+
+            // The layout modifiers detach a form to move it into another frame, then may give the container another form.
+            container.DetachForm();
+            container.SetForm(new FormViewModel(null, null, null, null, null), false, false);
+
+            Assert.False(container.Ready);
+        }
     }
     /// <summary>
     /// The tab caption of this version's app selector layout (DisplayedTabCaptionModifier): a new tab that shows the app

@@ -135,9 +135,9 @@ namespace DorvaLin.Core.Framework.Layout
 
         public void SetForm(IFormViewModel formViewModel, bool isFormPreloaded, bool isKeptForm)
         {
+            Ready = false;
             if (Form != null)
             {
-                Ready = false;
                 RemoveCurrentForm(true);
             }
 
@@ -242,7 +242,7 @@ namespace DorvaLin.Core.Framework.Layout
 
         /// <summary>
         /// Ready only ever goes from false to true here. Once set, losing Loaded or Visible does
-        /// not clear it. Only SetForm resets it, before replacing a form.
+        /// not clear it. Only SetForm resets it, before setting a form.
         /// </summary>
         private void UpdateReadyState()
         {
