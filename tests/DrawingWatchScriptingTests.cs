@@ -14,6 +14,12 @@ using DorvaLin.Core.Watch.Content.Focus;
 using DorvaLin.Core.Watch.Content.PageItem;
 using DorvaLin.Core.Watch.Content.PageValue;
 using DorvaLin.Core.Watch.Storage;
+using DorvaLin.Core.Watch.Rendering;
+using DorvaLin.Core.Watch.Rendering.Context;
+using DorvaLin.Core.Watch.Rendering.Renderer;
+using DorvaLin.Core.Watch.Rendering.Renderer.Result;
+using System.Threading.Tasks;
+using static DorvaLin.Tests.DslViewModelAddressDuplicateCheckTests;
 using DorvaLin.Core.Base;
 using DorvaLin.Core.Base.Interface;
 using DorvaLin.Core.Drawing.Calendar;
@@ -73,6 +79,75 @@ namespace DorvaLin.Tests
             Assert.Null(entry.Location);
             var focus = Assert.IsType<TodayWatchPageFocusCondition>(Assert.Single(copiedPage.FocusConditions));
             Assert.Equal(start, focus.DateTime);
+        }
+
+        /// <summary>
+        /// A field group or group passes up its children's images and navigations with their rows, so an embedded list's
+        /// rows keep their icons and target pages.
+        /// </summary>
+        [Fact]
+        public async Task GroupRenderers_KeepTheChildrensImagesAndNavigations()
+        {
+            var child = new WatchWidgetRenderingResult();
+            child.AddPageItem(new RecordListWatchPageItem("icon", new FormattedWatchPageValue("Hoffmann"), null, "page-2"));
+            child.AddImage(new AppIconWatchImageReference("icon", "app"));
+            child.AddNavigation(new WatchNavigation(null));
+            var (childRenderer, childFake) = Fake<IWatchWidgetRenderer>.Create();
+            childFake.Answers["RenderAsync"] = _ => Task.FromResult<IWatchWidgetRenderingResult>(child);
+            var groups = new (IWatchChildOwnerWidgetRenderer, DorvaLin.Core.DSL.Model.Widget.Definition.IBaseWidgetDefinition)[]
+            {
+                (new FieldGroupWatchWidgetRenderer(), new DorvaLin.Core.DSL.Model.Widget.Definition.FieldGroup.FieldGroupDefinition()),
+                (new GroupWatchWidgetRenderer(), new DorvaLin.Core.DSL.Model.Widget.Definition.Group.GroupDefinition()),
+            };
+            foreach (var (group, definition) in groups)
+            {
+                group.Initialize(definition);
+                group.SetChildRenderers(new[] { childRenderer });
+
+                var result = await group.RenderAsync(new WatchRenderingContext(null));
+
+                Assert.Equal("icon", Assert.Single(result.Images).ImageId);
+                Assert.Single(result.Navigations);
+            }
+        }
+
+        /// <summary>
+        /// An update that waits for another caller's render builds its own content: a partial one the removals of the
+        /// page ids it gave, a full one full content rather than the other caller's partial update.
+        /// </summary>
+        [Fact]
+        public async Task WatchContentFactory_ACallWaitingForAnotherRenderGetsContentForItsOwnRequest()
+        {
+            var firstFlagging = new TaskCompletionSource<object>();
+            var (cache, cacheFake) = Fake<IWatchContentCache>.Create();
+            cacheFake.Answers["FlagContentAsync"] = _ => cacheFake.Calls.Count(call => call == "FlagContentAsync") == 1 ? firstFlagging.Task : Task.CompletedTask;
+            foreach (var name in new[] { "UnflagReferencedContentAsync", "RemoveFlaggedContentAsync", "ClearAsync" })
+            {
+                cacheFake.Answers[name] = _ => Task.CompletedTask;
+            }
+            cacheFake.Answers["GetRequiredPagesAsync"] = _ => Task.FromResult(Enumerable.Empty<WatchPage>());
+            cacheFake.Answers["GetRequiredImagesAsync"] = _ => Task.FromResult(Enumerable.Empty<WatchImage>());
+            cacheFake.Answers["GetFlaggedPageIdsAsync"] = args => Task.FromResult((IEnumerable<string>)args[0]);
+            cacheFake.Answers["GetFlaggedImageIdsAsync"] = args => Task.FromResult((IEnumerable<string>)args[0]);
+            var (apps, appsFake) = Fake<DorvaLin.Core.DSL.Model.InApp.IWatchInAppDefinitionRepository>.Create();
+            appsFake.Answers["get_Item"] = _ => null;
+            var (cacheManager, cacheManagerFake) = Fake<DorvaLin.Core.Base.Backend.Caching.ISessionAwareCacheManager>.Create();
+            cacheManagerFake.Answers["Register"] = _ => null;
+            var (clock, clockFake) = Fake<VelreRa.Util.IDateTimeInfoProvider>.Create();
+            clockFake.Answers["get_Now"] = _ => DateTime.Now;
+            var factory = new WatchContentFactory(apps, Fake<DorvaLin.Core.DSL.Model.IObjectTypeDefinitionRepository>.Create().Instance,
+                Fake<DorvaLin.Core.Watch.Rendering.Navigation.IWatchTargetFormResolver>.Create().Instance, Fake<IWatchRendererFactory>.Create().Instance,
+                Fake<DorvaLin.Core.Watch.Data.IWatchDataLoader>.Create().Instance, Fake<DorvaLin.Core.Watch.Data.IWatchImageLoader>.Create().Instance,
+                cacheManager, cache, clock);
+
+            var first = factory.CreatePartialAsync(new[] { "page-a" }, new string[0], null);
+            var second = factory.CreatePartialAsync(new[] { "page-b" }, new string[0], null);
+            var full = factory.CreateAsync();
+            firstFlagging.SetResult(null);
+
+            Assert.Equal(new[] { "page-a" }, (await first).PageIdsToDelete);
+            Assert.Equal(new[] { "page-b" }, (await second).PageIdsToDelete);
+            Assert.False((await full).IsPartial);
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace DorvaLin.Core.Watch.Rendering.Renderer
             // ShowFieldCaptions instead of its own.
             context.SetOption(WatchRenderingOptions.ShowFieldCaptions, Definition.ShowFieldCaptions);
 
-            List<IWatchPageItem> pageItems = await RenderFieldGroupAsync(context);
+            List<IWatchPageItem> pageItems = await RenderFieldGroupAsync(context, result);
             if (!pageItems.Any())
             {
                 return result;
@@ -35,22 +35,26 @@ namespace DorvaLin.Core.Watch.Rendering.Renderer
             return result;
         }
 
-        private async Task<List<IWatchPageItem>> RenderFieldGroupAsync(IWatchRenderingContext context)
+        private async Task<List<IWatchPageItem>> RenderFieldGroupAsync(IWatchRenderingContext context, WatchWidgetRenderingResult groupResult)
         {
             var pageItems = new List<IWatchPageItem>();
             // Children render one after another, so page items keep the child order.
             foreach (var renderer in ChildRenderers)
             {
-                await RenderChildAsync(context, renderer, pageItems);
+                await RenderChildAsync(context, renderer, pageItems, groupResult);
             }
 
             return pageItems;
         }
 
-        private static async Task RenderChildAsync(IWatchRenderingContext context, IWatchWidgetRenderer renderer, List<IWatchPageItem> pageItems)
+        private static async Task RenderChildAsync(IWatchRenderingContext context, IWatchWidgetRenderer renderer, List<IWatchPageItem> pageItems, WatchWidgetRenderingResult groupResult)
         {
             IWatchWidgetRenderingResult result = await renderer.RenderAsync(context);
             pageItems.AddRange(result.PageItems);
+            // A child's images and navigations go up with its items, so its rows keep their images
+            // and target pages.
+            groupResult.AddImages(result.Images);
+            groupResult.AddNavigations(result.Navigations);
         }
 
         /// <summary>

@@ -11,8 +11,8 @@ using DorvaLin.Core.Watch.Rendering.Renderer.Result;
 namespace DorvaLin.Core.Watch.Rendering.Renderer
 {
     /// <summary>
-    /// Children render one after another, so page items keep the order of the child renderers. Only
-    /// page items are kept; child navigations and images are dropped here.
+    /// Children render one after another, so page items keep the order of the child renderers. Child
+    /// navigations and images are passed up along with the page items.
     /// </summary>
     [WatchWidgetRendererFor(typeof(GroupDefinition))]
     public class GroupWatchWidgetRenderer : WatchChildOwnerWidgetRenderer<GroupDefinition>
@@ -21,7 +21,7 @@ namespace DorvaLin.Core.Watch.Rendering.Renderer
         {
             var result = new WatchWidgetRenderingResult();
             
-            var pageItems = await RenderGroupAsync(context);
+            var pageItems = await RenderGroupAsync(context, result);
             // A group with no child output yields no block at all, not an empty titled block.
             if (!pageItems.Any()) return result;
             
@@ -33,12 +33,12 @@ namespace DorvaLin.Core.Watch.Rendering.Renderer
             return result;
         }
 
-        private async Task<List<IWatchPageItem>> RenderGroupAsync(IWatchRenderingContext context)
+        private async Task<List<IWatchPageItem>> RenderGroupAsync(IWatchRenderingContext context, WatchWidgetRenderingResult groupResult)
         {
             var pageItems = new List<IWatchPageItem>();
             foreach (var renderer in ChildRenderers)
             {
-                await RenderChildAsync(context, renderer, pageItems);
+                await RenderChildAsync(context, renderer, pageItems, groupResult);
             }
 
             return pageItems;
@@ -46,10 +46,13 @@ namespace DorvaLin.Core.Watch.Rendering.Renderer
 
         private static async Task RenderChildAsync(IWatchRenderingContext context,
             IWatchWidgetRenderer renderer,
-            List<IWatchPageItem> pageItems)
+            List<IWatchPageItem> pageItems,
+            WatchWidgetRenderingResult groupResult)
         {
             var result = await renderer.RenderAsync(context);
             pageItems.AddRange(result.PageItems);
+            groupResult.AddImages(result.Images);
+            groupResult.AddNavigations(result.Navigations);
         }
 
         /// <summary>

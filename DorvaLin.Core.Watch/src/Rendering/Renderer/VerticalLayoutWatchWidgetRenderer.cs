@@ -19,7 +19,7 @@ namespace DorvaLin.Core.Watch.Rendering.Renderer
             {
                 var childResult = await renderer.RenderAsync(context);
                 result.AddPageItems(childResult.PageItems);
-                // Unlike the group renderer, navigations and images from children are passed up
+                // As in the group renderers, navigations and images from children are passed up
                 // along with page items.
                 result.AddNavigations(childResult.Navigations);
                 result.AddImages(childResult.Images);
