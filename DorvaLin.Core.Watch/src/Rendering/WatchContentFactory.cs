@@ -84,7 +84,7 @@ namespace DorvaLin.Core.Watch.Rendering
 
         /// <summary>
         /// Creates a complete version of the watch content and caches it.
-        /// If a rendering is already in progress, waits for it and returns its result.
+        /// If a full rendering is already in progress, waits for it and returns its result.
         /// </summary>
         /// <param name="cancellationToken">CancellationToken.</param>
         public async Task<WatchContent> CreateAsync(CancellationToken? cancellationToken = null)
@@ -92,14 +92,16 @@ namespace DorvaLin.Core.Watch.Rendering
             try
             {
                 // TryLock failing means another caller holds the lock. This caller waits until
-                // that render finishes and returns its result, so two renders never run at once
-                // and the cache is never cleared mid-render.
+                // that render finishes and returns its result if it was a full one, so two renders
+                // never run at once and the cache is never cleared mid-render. After a partial
+                // render, built for another caller's pages, this caller renders in full itself.
                 if (!await _renderLock.TryLock())
                 {
                     // Lock is acquired here and released again in the finally block, so a waiting
                     // caller does not keep the lock.
                     await _renderLock.Lock();
-                    return _lastResult;
+                    if (_lastResult?.IsPartial != true)
+                        return _lastResult;
                 }
 
                 // A full update starts from an empty cache, so every page is rendered again:
@@ -123,10 +125,12 @@ namespace DorvaLin.Core.Watch.Rendering
         {
             try
             {
+                // A partial update waits for a running render and then renders for its own page
+                // ids, image ids and timestamp; the other render's result was built for another
+                // caller.
                 if (!await _renderLock.TryLock())
                 {
                     await _renderLock.Lock();
-                    return _lastResult;
                 }
 
                 // The partial update follows a fixed order. First flag everything, then unflag
