@@ -4,10 +4,18 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
+using DorvaLin.Core.Base.Feature;
+using DorvaLin.Core.Base.Interface.DeviceInfo;
+using DorvaLin.Core.Watch;
+using DorvaLin.Core.Watch.Connectivity;
+using DorvaLin.CrossApp.Core.Lifecycle.Handler;
+using VelreRa.Util;
 using DorvaLin.Core.Watch.Content.PageItem;
 using DorvaLin.Core.Watch.Content.PageValue;
 using DorvaLin.Core.Watch.Storage;
 using Xunit;
+using static DorvaLin.Tests.DslViewModelAddressDuplicateCheckTests;
 
 namespace DorvaLin.Tests
 {
@@ -22,6 +30,48 @@ namespace DorvaLin.Tests
         public WatchSyncTests(CrmServerFixture server)
         {
             _server = server;
+        }
+
+        /// <summary>
+        /// A logout after the watch has become unreachable still ends what the login started: the handlers are removed, the
+        /// timer stops and the watch is sent empty content.
+        /// </summary>
+        [Fact]
+        public async Task LogoutWhileTheWatchIsUnreachableStopsTheSyncAndClearsTheWatch()
+        {
+            var watchAvailable = true;
+            var (connection, connectionFake) = Fake<IWatchConnection>.Create();
+            connectionFake.Answers["Activate"] = _ => Task.CompletedTask;
+            connectionFake.Answers["IsWatchAvailableAsync"] = _ => Task.FromResult(watchAvailable);
+            connectionFake.Answers["SendWatchContentAsync"] = _ => Task.CompletedTask;
+            var (device, deviceFake) = Fake<IDeviceInfoProvider>.Create();
+            deviceFake.Answers["get_ConnectionToTheServerAvailable"] = _ => false;
+            var (timer, timerFake) = Fake<IAsyncTimer>.Create();
+            var (timerFactory, timerFactoryFake) = Fake<ITimerFactory>.Create();
+            timerFactoryFake.Answers["CreateAsyncTimer"] = _ => timer;
+            foreach (var answers in new[] { connectionFake.Answers, deviceFake.Answers, timerFake.Answers })
+            {
+                foreach (var name in new[] { "add_SyncRequested", "remove_SyncRequested", "add_ServerConnectionStateChanged",
+                             "remove_ServerConnectionStateChanged", "add_TimerAction", "Start", "Stop" })
+                {
+                    answers[name] = _ => null;
+                }
+            }
+            var (feature, featureFake) = Fake<IFeature>.Create();
+            featureFake.Answers["get_IsAvailable"] = _ => true;
+            var (features, featuresFake) = Fake<IFeatureSet>.Create();
+            featuresFake.Answers["get_Watch"] = _ => feature;
+            var handler = new WatchSynchronizationLifecycleHandler(device, timerFactory, Fake<IDateTimeInfoProvider>.Create().Instance,
+                connection, features, Fake<IWatchContentSynchronizer>.Create().Instance);
+
+            await handler.OnLoginAsync();
+            watchAvailable = false;
+            await handler.OnLogoutAsync();
+
+            Assert.Contains("remove_SyncRequested", connectionFake.Calls);
+            Assert.Contains("remove_ServerConnectionStateChanged", deviceFake.Calls);
+            Assert.Contains("Stop", timerFake.Calls);
+            Assert.Contains("SendWatchContentAsync", connectionFake.Calls);
         }
 
         /// <summary>

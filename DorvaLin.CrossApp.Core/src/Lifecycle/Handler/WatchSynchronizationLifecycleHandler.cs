@@ -43,6 +43,7 @@ namespace DorvaLin.CrossApp.Core.Lifecycle.Handler
         private CancellationTokenSource _cancellationTokenSource;
         private DateTime? _lastSync;
         private bool _sessionActivated;
+        private bool _synchronizationStarted;
 
         public WatchSynchronizationLifecycleHandler(
             IDeviceInfoProvider deviceInfoProvider,
@@ -80,6 +81,7 @@ namespace DorvaLin.CrossApp.Core.Lifecycle.Handler
                     _watchConnection.SyncRequested += OnSyncRequested;
 
                     _periodicSyncTimer.Start();
+                    _synchronizationStarted = true;
 
                     await SynchronizeIfRequiredAsync();
                 }
@@ -107,10 +109,11 @@ namespace DorvaLin.CrossApp.Core.Lifecycle.Handler
 
         public override async Task OnLogoutAsync()
         {
-            // Event handlers, the timer and watch content are touched only under the same
-            // conditions that set them up at login.
-            if (_featureSet.Watch.IsAvailable && await IsWatchAvailableAsync())
+            // Event handlers, the timer and watch content are touched only when login set them
+            // up, even if the watch has become unreachable since.
+            if (_synchronizationStarted)
             {
+                _synchronizationStarted = false;
                 // Remove all event handlers
                 _deviceInfoProvider.ServerConnectionStateChanged -= OnServerConnectionStateChanged;
                 _watchConnection.SyncRequested -= OnSyncRequested;
