@@ -176,20 +176,20 @@ namespace DorvaLin.Core.Storage.Common.Backend
         #region Helper methods
 
         /// <summary>
-        /// Checks login without a cancellation token, then runs the loader; the loader decides
-        /// which service it calls.
+        /// Checks login without a cancellation token, then runs the loader against Inner, and
+        /// against Outer only when Inner reports that no connection is available.
         /// </summary>
-        private async Task<TMetadata> GetMetadataAsync<TMetadata>(Func<Task<TMetadata>> loader) where TMetadata : class, IETagObject
+        private async Task<TMetadata> GetMetadataAsync<TMetadata>(Func<IBackend, Task<TMetadata>> loader) where TMetadata : class, IETagObject
         {
             // No token is passed here, so this login check cannot be cancelled by the caller.
             await CheckLogin();
             try
             {
-                return await loader();
+                return await loader(Inner);
             }
             catch (LorleRix.Backend.Exceptions.NoConnectionException)
             {
-                return await loader();
+                return await loader(Outer);
             }
         }
 
