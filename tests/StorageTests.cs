@@ -427,6 +427,25 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void QuantityChangeWithoutPriceOrRebateKeepsThePositionPrice()
+        {
+            var definitions = StandIn.Create<DorvaLin.Core.DSL.Model.IObjectTypeDefinitionRepository>();
+            StandIn.Of(definitions).Answers["ResolveByObjectTypeName"] = args => new DorvaLin.Core.DSL.Model.Data.ObjectTypeDefinition("app", null);
+            StandIn.Of(definitions).Answers["TryGetObjectTypeDefinition"] = args => (args[1] = new DorvaLin.Core.DSL.Model.Data.ObjectTypeDefinition("app", null)) != null;
+            var caches = StandIn.Create<DorvaLin.Core.Base.Backend.Caching.ISessionAwareCacheManager>();
+            var position = new DataObject("OPPORTUNITYPOSITION");
+            position.SetField("PRODUCTPRICE", 10m);
+            position.SetField("ADJUSTEDPRICE", 8m);
+            position.SetField("DISCOUNT", 20m);
+            position.SetField("QUANTITY", 1m);
+
+            DorvaLin.Core.Storage.Common.Opportunity.IOpportunityPositionRecalculator recalculator = new DorvaLin.Core.Storage.Common.Opportunity.OpportunityPositionRecalculator(caches, definitions);
+            DorvaLin.Core.Storage.Common.Calculators.IOpportunityPositionRecalculator calculator = new DorvaLin.Core.Storage.Common.Calculators.OpportunityPositionRecalculator(caches, definitions);
+            foreach (var result in new[] { recalculator.RecalculateQuantityWithSalesObjects(position, 5m, 0m), calculator.RecalculateQuantityWithSalesObjects(position, 5m, 0m) })
+                Assert.Equal(new decimal?[] { 10m, 8m, 20m, 40m }, new[] { "PRODUCTPRICE", "ADJUSTEDPRICE", "DISCOUNT", "TOTALPRICE" }.Select(field => result.GetField<decimal?>(field)));
+        }
+
+        [Fact]
         public void SyncIdentityAsksOnlyForFeaturesTheServerOffers()
         {
             var session = new FolderSession(new TempStorageProvider(_folder), new SettingStorageProvider(new MemoryValueStorage()).GetForSection("user1"));

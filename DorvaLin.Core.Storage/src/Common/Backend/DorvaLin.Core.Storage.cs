@@ -89,9 +89,9 @@ namespace DorvaLin.Core.Storage.Common.Calculators {
         /// </summary>
         IDataObject RecalculateProductPosition(IDataObject initialPositionItem, FieldName changedField, decimal newValue, decimal productPurchasePrice);
         /// <summary>
-        /// The custom price and rebate are nullable but default to zero rather than null, so a
-        /// caller that omits them passes zero.
+        /// The custom price and rebate default to null, so a caller that omits them leaves the
+        /// price and discount steps out.
         /// </summary>
-        IDataObject RecalculateQuantityWithSalesObjects(IDataObject initialPositionItem, decimal newQuantity, decimal productPurchasePrice, decimal? customPrice = 0m, decimal? customRebate = 0m);
+        IDataObject RecalculateQuantityWithSalesObjects(IDataObject initialPositionItem, decimal newQuantity, decimal productPurchasePrice, decimal? customPrice = null, decimal? customRebate = null);
     }
 }

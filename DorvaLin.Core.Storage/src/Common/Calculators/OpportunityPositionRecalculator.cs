@@ -63,13 +63,12 @@ namespace DorvaLin.Core.Storage.Common.Calculators
 
       /// <summary>
       /// Applies the quantity first, then the price, then the discount, each step working on the
-      /// previous result. A price step resets any discount, so the rebate must come last. Null
-      /// leaves out a step, but the default 0 still applies the step with 0. If any step overflows,
-      /// the untouched original is returned.
+      /// previous result. A price step resets any discount, so the rebate must come last. Null,
+      /// the default, leaves out a step. If any step overflows, the untouched original is returned.
       /// </summary>
       public IDataObject RecalculateQuantityWithSalesObjects(
           IDataObject initialPositionItem, decimal newQuantity, decimal productPurchasePrice,
-          decimal? customPrice = 0, decimal? customRebate = 0)
+          decimal? customPrice = null, decimal? customRebate = null)
       {
          try
          {

@@ -13,6 +13,6 @@ namespace DorvaLin.Core.Storage.Common.Opportunity
 		/// The purchase price is used to derive both margin fields.
 		/// </summary>
 		IDataObject RecalculateProductPosition(IDataObject initialPositionItem, FieldName changedField, decimal newValue, decimal productPurchasePrice);
-		IDataObject RecalculateQuantityWithSalesObjects(IDataObject initialPositionItem, decimal newQuantity, decimal productPurchasePrice, decimal? customPrice = 0, decimal? customRebate = 0);
+		IDataObject RecalculateQuantityWithSalesObjects(IDataObject initialPositionItem, decimal newQuantity, decimal productPurchasePrice, decimal? customPrice = null, decimal? customRebate = null);
 	}
 }

@@ -53,10 +53,10 @@ namespace DorvaLin.Core.Storage.Common.Opportunity
 
 		/// <summary>
 		/// Applies quantity, then price, then discount, each step starting from the previous
-		/// result. A price step resets any discount, so the rebate must come last. With the zero
-		/// defaults, price and discount are still reapplied as 0.
+		/// result. A price step resets any discount, so the rebate must come last. A price or
+		/// discount left out (null, the default) leaves that step out.
 		/// </summary>
-		public IDataObject RecalculateQuantityWithSalesObjects(IDataObject initialPositionItem, decimal newQuantity, decimal productPurchasePrice, decimal? customPrice = 0, decimal? customRebate = 0)
+		public IDataObject RecalculateQuantityWithSalesObjects(IDataObject initialPositionItem, decimal newQuantity, decimal productPurchasePrice, decimal? customPrice = null, decimal? customRebate = null)
 		{
 			try
 			{
