@@ -277,6 +277,34 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public async Task OpenSyncStepWithoutLinkChangesStoresTheSyncTimeSoTheNextStepIsNotInitial()
+        {
+            var repository = CreateRepository(out _);
+            var sync = new SyncDatabaseHandler(repository, new DateTimeInfoProvider());
+            var links = StandIn.Create<DorvaLin.Core.Storage.Common.DatabaseHandler.ILinkDatabaseHandler>();
+            StandIn.Of(links).Answers["GetChangedLinks"] = args => new List<OpenSyncLink>();
+            var syncIds = StandIn.Create<DorvaLin.Core.Storage.OpenSync.ISyncIdFactory>();
+            StandIn.Of(syncIds).Answers["Create"] = args => new SyncId { Id = "S1" };
+            var server = StandIn.Create<LorleRix.Backend.IOnlineBackend>();
+            StandIn.Of(server).Answers["InitializeSynchronization"] = args => new SyncConfiguration();
+            StandIn.Of(server).Answers["StartSynchronization"] = args => new SyncConfiguration();
+            StandIn.Of(server).Answers["RequestActionsFromSynchronization"] = args => new SyncOperationSet { TotalPages = 1, Operations = new SyncOperationBase[0] };
+            StandIn.Of(server).Answers["RequestCounterActionsFromSynchronization"] = args => new SyncOperationSet { TotalPages = 1, Operations = new SyncOperationBase[0] };
+            var process = new DorvaLin.Core.Storage.OpenSync.OpenSyncSynchronizationProcess(server, StandIn.Create<DorvaLin.Core.Storage.Common.DatabaseHandler.IDataObjectDatabaseHandler>(),
+                StandIn.Create<DorvaLin.Core.Storage.Common.DatabaseHandler.IViewObjectDatabaseHandler>(), sync, links,
+                StandIn.Create<DorvaLin.Core.Storage.Common.DatabaseHandler.ISalesListDatabaseHandler>(), StandIn.Create<DorvaLin.Core.Base.Interface.DeviceInfo.IDeviceInfoProvider>(),
+                StandIn.Create<DorvaLin.Core.Storage.Files.Offline.IOfflineFileRepository>(), syncIds, StandIn.Create<DorvaLin.Core.Storage.Files.Document.IDocumentFileRepository>(),
+                StandIn.Create<DorvaLin.Core.Base.Interface.IDeviceDependentSizeCalculator>(), StandIn.Create<IServerFeatureSet>(), StandIn.Create<IApplicationStates>());
+
+            // Two steps without link changes: only the first one initializes the server session.
+            Assert.True(await process.Sync(SyncType.Full));
+            Assert.True(await process.Sync(SyncType.Full));
+
+            Assert.Equal(new[] { "InitializeSynchronization", "StartSynchronization" }, StandIn.Of(server).Calls.Where(call => call == "InitializeSynchronization" || call == "StartSynchronization"));
+            await repository.CloseDatabasesAsync();
+        }
+
+        [Fact]
         public async Task LegacyOfflineRecordsMoveIntoTheOpenSyncDatabaseWhenItIsFirstOpened()
         {
             var repository = CreateRepository(out var storageItems);

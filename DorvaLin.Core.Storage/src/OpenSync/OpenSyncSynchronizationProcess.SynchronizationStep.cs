@@ -66,8 +66,6 @@ namespace DorvaLin.Core.Storage.OpenSync
             // If there are links synchronize them
             if (linkChanges.Any())
             {
-                // From here syncType stays Links, so the UpdateSyncTime check below is true only
-                // when link changes were found and synchronized in this step.
                 syncType = SyncType.Links;
                 // The links pass never counts as initial, whatever the value of initialSyncStep.
                 syncConfiguration = await StartSynchronization(syncType, false, cancellationToken);
@@ -77,12 +75,9 @@ namespace DorvaLin.Core.Storage.OpenSync
                 await ProcessOperations(syncType, syncConfiguration, _counterActionsCaller, cancellationToken);
             }
 
-            // The last sync time is updated only after a links pass. Without link changes it stays
-            // unchanged, so initialSyncStep remains true on the next step.
-            if (syncType == SyncType.Links)
-            {
-                await _syncDatabaseHandler.UpdateSyncTime();
-            }
+            // The last sync time is stored after every step, with or without a links pass, so the
+            // next step is not treated as initial.
+            await _syncDatabaseHandler.UpdateSyncTime();
 
             return true;
         }
