@@ -173,7 +173,7 @@ namespace DorvaLin.Tests
     /// participant - the PARTICIPANT role with full access (the right the selector offered the owners for, and what every other
     /// participant of this version gets), as the row sent to the server says - which the participant list handles and the
     /// owner lists don't. The selector lists a disabled owner only while it is chosen, so one chosen before stays there to
-    /// be seen and removed.
+    /// be seen and removed. Its owners widget, loaded readonly in the edit form, becomes editable once Readonly is cleared.
     /// </summary>
     public class DslViewModelTortaVelParticipantsTests
     {
@@ -214,6 +214,34 @@ namespace DorvaLin.Tests
             await page.ApplyContext(null);
 
             Assert.True(Assert.Single(page.Items).IsSelected);
+        }
+
+        [Fact]
+        public async Task OwnersWidgetLoadedReadonlyInEditModeBecomesEditable()
+        {
+            var decision = new TortaVelPermissionDecision(null);
+            var (delayedExecutors, delayedFake) = Fake.Fake<VelreRa.Util.IDelayedExecutorFactory>.Create();
+            delayedFake.Answers["CreateDelayedExecutor"] = args => Fake.Fake<VelreRa.Util.IDelayedExecutor>.Create().Instance;
+            var (strings, stringsFake) = Fake.Fake<DorvaLin.Core.Base.Resource.Strings.IAppSpecificStrings>.Create();
+            stringsFake.Answers["get_PermissionOwnersWidgetPrivate"] = args => "Private";
+            var lists = new List<PermissionOwnersListByRightViewModel>();
+            var owners = new TortaVelPermissionOwnersViewModel(
+                new PermissionOwnersListViewModel(null, null, null, null, null, delayedExecutors, null, null, null, null),
+                right =>
+                {
+                    lists.Add(new PermissionOwnersListByRightViewModel(null, null, null, null, null, null, new TortaVelPermissionValidator(decision, null),
+                        null, decision, null, null, delayedExecutors, null, null, right, null));
+                    return lists.Last();
+                },
+                new DorvaLin.Core.DSL.ViewModel.Widget.MessageViewModel(),
+                new DorvaLin.Core.DSL.ViewModel.Widget.Permissions.ForeignEdit.ForeignEditPermissionFieldViewModel(null, null, null, null, null, null, null, null, null),
+                strings, decision) { Mode = DorvaLin.Core.DSL.Model.Form.FormState.Edit, Readonly = true };
+
+            await owners.LoadInitialAsync(new DorvaLin.Core.Framework.Context.Context(null, null, null, null));
+            owners.Readonly = false;
+
+            Assert.Equal(2, lists.Count);
+            Assert.All(lists, list => Assert.False(list.Readonly));
         }
     }
 

@@ -109,10 +109,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
 
         public override async Task LoadInitialAsync(IContext context)
         {
-            // Read mode or a readonly widget gets only the list and the private message; every
-            // other case gets the editable per-right lists and the foreign edit field.
-            if (Mode == FormState.Read ||
-                Readonly)
+            // Read mode gets only the list and the private message; every other mode gets the
+            // per-right lists and the foreign edit field, which follow Readonly.
+            if (Mode == FormState.Read)
             {
                 AddChildWidget(_permissionOwnersListViewModel);
                 AddChildWidget(_messageViewModel);
