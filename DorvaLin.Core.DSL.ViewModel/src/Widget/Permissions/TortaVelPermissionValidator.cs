@@ -77,9 +77,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Permissions
 		// Creator is always part of at least one selection because (i) he can always view record data and (ii) we do not want him to be default visible and disabled
 		private void AppendCurrentUserIfValidatingReadDialog(List<GUID> disabledGuids)
 		{
-			// Only the dialog validating the Blob right disables the current user; for every other
+			// Only the dialog validating the Read right disables the current user; for every other
 			// access right the list is left unchanged.
-			if (PermissionSelectingViewModelValidatorTarget.AccessRight.PermissionRight != Permission.Right.Blob)
+			if (PermissionSelectingViewModelValidatorTarget.AccessRight.PermissionRight != PermissionRight.Read)
 			{
 				return;
 			}
