@@ -338,20 +338,19 @@ namespace DorvaLin.Tests
             // The buttons' minimum width (128) is more than the 100 the widget has: each is measured and placed at 100.
             var layouter = (await ShowAsync(await DocumentAsync("URL"))).Actions.Layouter;
             var widths = new List<double>();
-            var (button, fake) = Fake<DorvaLin.Core.Framework.Common.View.ICrossView<object>>.Create();
+            var (button, fake) = Fake<ICrossView<object>>.Create();
             fake.Answers["get_IsVisible"] = _ => true;
             fake.Answers["Measure"] = args =>
             {
-                var spec = ((DorvaLin.Core.Framework.Common.Geometry.CrossSizeSpec) args[0]).WidthSpec;
-                if (spec.Mode == DorvaLin.Core.Framework.Common.Geometry.CrossDimensionSpecMode.Exact) widths.Add(spec.Dimension);
-                return new DorvaLin.Core.Framework.Common.Geometry.CrossSize(80, 48);
+                var spec = ((CrossSizeSpec) args[0]).WidthSpec;
+                if (spec.Mode == CrossDimensionSpecMode.Exact) widths.Add(spec.Dimension);
+                return new CrossSize(80, 48);
             };
-            fake.Answers["Layout"] = args => { widths.Add(((DorvaLin.Core.Framework.Common.Geometry.CrossRect) args[0]).Width); return null; };
+            fake.Answers["Layout"] = args => { widths.Add(((CrossRect) args[0]).Width); return null; };
 
             layouter.SetContents(Fake<DorvaLin.Core.Framework.Widget.Container.ILayoutableContainerView>.Create().Instance, new[] { button });
-            layouter.Measure(new DorvaLin.Core.Framework.Common.Geometry.CrossSizeSpec(DorvaLin.Core.Framework.Common.Geometry.CrossDimensionSpec.CreateExact(100),
-                DorvaLin.Core.Framework.Common.Geometry.CrossDimensionSpec.CreateUnspecified()), DorvaLin.Core.Framework.Common.Geometry.CrossSize.Empty);
-            layouter.Layout(new DorvaLin.Core.Framework.Common.Geometry.CrossRect(0, 0, 100, 48));
+            layouter.Measure(new CrossSizeSpec(CrossDimensionSpec.CreateExact(100), CrossDimensionSpec.CreateUnspecified()), CrossSize.Empty);
+            layouter.Layout(new CrossRect(0, 0, 100, 48));
 
             Assert.Equal(new[] { 100.0, 100.0 }, widths);
         }

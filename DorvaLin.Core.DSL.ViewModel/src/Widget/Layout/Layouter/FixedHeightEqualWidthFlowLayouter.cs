@@ -29,9 +29,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Layout.Layouter
                 return CrossSize.Empty;
             }
 
-            // The tile width is the largest measured visible child width, never less than MinChildWidth
-            // and never more than the parent width; every child is then measured again at exactly
-            // that width.
+            // The tile width is the largest measured visible child width, never less than
+            // MinChildWidth and never more than the parent width; every child is then measured
+            // again at exactly that width.
             _childWidth = MinChildWidth ?? 0;
 
             var childWidthSpec = CrossDimensionSpec.CreateAtMost(sizeSpec.WidthSpec.Dimension);
