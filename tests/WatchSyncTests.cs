@@ -34,10 +34,12 @@ namespace DorvaLin.Tests
 
         /// <summary>
         /// A logout after the watch has become unreachable still ends what the login started: the handlers are removed, the
-        /// timer stops and the watch is sent empty content.
+        /// timer stops and the watch is sent empty content; also after the single sync a login makes with the watch feature off.
         /// </summary>
-        [Fact]
-        public async Task LogoutWhileTheWatchIsUnreachableStopsTheSyncAndClearsTheWatch()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task LogoutWhileTheWatchIsUnreachableStopsTheSyncAndClearsTheWatch(bool watchFeatureAvailable)
         {
             var watchAvailable = true;
             var (connection, connectionFake) = Fake<IWatchConnection>.Create();
@@ -58,7 +60,7 @@ namespace DorvaLin.Tests
                 }
             }
             var (feature, featureFake) = Fake<IFeature>.Create();
-            featureFake.Answers["get_IsAvailable"] = _ => true;
+            featureFake.Answers["get_IsAvailable"] = _ => watchFeatureAvailable;
             var (features, featuresFake) = Fake<IFeatureSet>.Create();
             featuresFake.Answers["get_Watch"] = _ => feature;
             var handler = new WatchSynchronizationLifecycleHandler(device, timerFactory, Fake<IDateTimeInfoProvider>.Create().Instance,

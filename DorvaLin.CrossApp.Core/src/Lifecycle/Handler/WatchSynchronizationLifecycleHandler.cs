@@ -88,7 +88,8 @@ namespace DorvaLin.CrossApp.Core.Lifecycle.Handler
                 else
                 {
                     // With the watch feature off, this single sync runs with no events, timer or
-                    // later syncs wired up.
+                    // later syncs wired up; logout still clears what it sent.
+                    _synchronizationStarted = true;
                     await SynchronizeAsync();
                 }
             }
@@ -109,8 +110,8 @@ namespace DorvaLin.CrossApp.Core.Lifecycle.Handler
 
         public override async Task OnLogoutAsync()
         {
-            // Event handlers, the timer and watch content are touched only when login set them
-            // up, even if the watch has become unreachable since.
+            // Event handlers, the timer and watch content are touched only when login synced the
+            // watch, even if the watch has become unreachable since.
             if (_synchronizationStarted)
             {
                 _synchronizationStarted = false;
