@@ -142,6 +142,25 @@ namespace DorvaLin.Tests
             Assert.False(annOwner.AllOfTypeOwner);
         }
 
+        [Fact]
+        public async Task OwnerListWhoseDownloadFailedIsDownloadedAgainOnTheNextCall()
+        {
+            var (backend, backendFake) = DslViewModelAddressDuplicateCheckTests.Fake<LorleRix.Backend.IBackend>.Create();
+            var downloads = 0;
+            backendFake.Answers["GetUsers"] = _ => ++downloads == 1
+                ? Task.FromException<PermissionOwnerList<UserObject>>(new LorleRix.Backend.Exceptions.NoConnectionException(null))
+                : Task.FromResult(new PermissionOwnerList<UserObject> { new UserObject { GGUID = "33333333333333333333333333333333", DisplayName = "Ann" } });
+            var (perType, perTypeFake) = DslViewModelAddressDuplicateCheckTests.Fake<IFeature>.Create();
+            perTypeFake.Answers["get_IsAvailable"] = _ => false;
+            var (features, featuresFake) = DslViewModelAddressDuplicateCheckTests.Fake<IFeatureSet>.Create();
+            featuresFake.Answers["get_PermissionOwnersByObjectTypeFeature"] = _ => perType;
+            var repository = new PermissionOwnerRepository(backend, new PermissionOwnerCache(new DorvaLin.Core.Base.Backend.Caching.SessionAwareCacheManager()), null, features);
+
+            // The first download fails (the connection drops once); the next call asks the server again.
+            Assert.Empty(await repository.GetAllUsers());
+            Assert.Equal("Ann", Assert.Single(await repository.GetAllUsers()).DisplayName);
+        }
+
         /// <summary>
         /// The backend as the saving handler and the loader call it: an update stores the record
         /// with a new ETag, and the stored record is read back.

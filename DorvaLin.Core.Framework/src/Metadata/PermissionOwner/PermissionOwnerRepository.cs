@@ -137,10 +137,15 @@ namespace DorvaLin.Core.Framework.Metadata.PermissionOwner
             catch (BackendException ex)
             {
                 Logger.Error("Failed downloading permission owners.", ex);
+                if (permissionOwnerList == null)
+                {
+                    _permissionOwnerCache.Remove(typeof(T));
+                }
             }
 
-            // If the first download fails the result is empty. If only the merge fails, the full
-            // list is returned without per-record-type rights.
+            // If the first download fails the result is empty, and its cache entry is dropped so
+            // the next call downloads again. If only the merge fails, the full list is returned
+            // without per-record-type rights.
             return permissionOwnerList ?? new PermissionOwnerList<T>();
         }
 
