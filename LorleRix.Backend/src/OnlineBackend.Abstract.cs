@@ -177,9 +177,9 @@ namespace LorleRix.Backend
 			}
 
 			// Only the ascending flag of the sort order is passed on, and a null sort order passes
-			// null. The view name parameter is not forwarded.
+			// null.
 			var call = new QueryContentViewByViewNameRestCall(
-				QueryFilterSerializer, EntityMetadataBackend,
+				QueryFilterSerializer, EntityMetadataBackend, viewName,
 				viewfields, objectType, page, entriesPerPage, query, sortOrder?.Ascending, advancedSecurity);
 			return await RunCallWithResultAsync(call, cancellationToken);
 		}
