@@ -7,6 +7,7 @@ using LorleRix.DomainEntity.EntityParser;
 using LorleRix.DomainEntity.Journal;
 using LorleRix.DomainEntity.Query;
 using LorleRix.DomainEntity.Query.ComparisonFilter;
+using LorleRix.DomainEntity.Settings;
 using LorleRix.DomainEntity.Synchronization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -295,6 +296,16 @@ namespace DorvaLin.Tests
             Assert.Equal(user.PrivilegedOperations, readAgain.PrivilegedOperations);
             Assert.Equal(user.GGUIDOfAddressRecord, readAgain.GGUIDOfAddressRecord);
             Assert.False(readAgain.AllowMobileApps);
+        }
+
+        [Fact]
+        public void CurrencySettingsInsideALargerObjectLeaveTheWriterOpenForWhatFollows()
+        {
+            var currency = JsonConvert.DeserializeObject<CurrencySettingsObject>(@"[ { ""CurrencyCode"": ""EUR"" } ]");
+
+            var json = JsonConvert.SerializeObject(new { Currency = currency, After = 1 });
+
+            Assert.Equal(@"{""Currency"":[{""CurrencyCode"":""EUR""}],""After"":1}", json);
         }
 
         [Fact]

@@ -11,24 +11,19 @@ namespace LorleRix.DomainEntity.Converters
     {
         protected override void WriteJson(JsonWriter writer, CurrencySettingsObject entity, JsonSerializer serializer)
         {
-            // Disposing the writer here closes it, so nothing can be written to it after this
-            // converter returns.
-            using (writer)
+            writer.WriteStartArray();
+
+            foreach (var availableCurrency in entity.AvailableCurrencies)
             {
-                writer.WriteStartArray();
-
-                foreach (var availableCurrency in entity.AvailableCurrencies)
-                {
-                    writer.WriteStartObject();
-                    writer.WritePropertyName("CurrencyCode");
-                    writer.WriteValue(availableCurrency.CurrencyCode);
-                    writer.WriteEndObject();
-                }
-
-                writer.WriteEndArray();
-
-                writer.Flush();
+                writer.WriteStartObject();
+                writer.WritePropertyName("CurrencyCode");
+                writer.WriteValue(availableCurrency.CurrencyCode);
+                writer.WriteEndObject();
             }
+
+            writer.WriteEndArray();
+
+            writer.Flush();
         }
 
         protected override CurrencySettingsObject ReadJson(JsonReader reader, JsonSerializer serializer)
