@@ -299,6 +299,18 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void CurrentUserKeepsPreferredCountryAndTimeZoneThroughItsOwnJson()
+        {
+            var user = JsonConvert.DeserializeObject<CurrentUserObject>(@"{ ""fields"": { ""GGUID"": """ + OwnerGuid + @""", ""OID"": ""42"",
+                ""PREFERREDCOUNTRY"": ""AT"", ""TIMEZONE"": ""Europe/Vienna"" } }");
+
+            var readAgain = JsonConvert.DeserializeObject<CurrentUserObject>(JsonConvert.SerializeObject(user));
+
+            Assert.Equal("AT", readAgain.PreferredCountry);
+            Assert.Equal("Europe/Vienna", readAgain.TimeZone);
+        }
+
+        [Fact]
         public void CurrencySettingsInsideALargerObjectLeaveTheWriterOpenForWhatFollows()
         {
             var currency = JsonConvert.DeserializeObject<CurrencySettingsObject>(@"[ { ""CurrencyCode"": ""EUR"" } ]");

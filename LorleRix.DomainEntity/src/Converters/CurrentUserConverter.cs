@@ -39,17 +39,6 @@ namespace LorleRix.DomainEntity.Converters
 
             WriteTypeSpecificFields(entity, writer, serializer);
 
-            // Rights, modules, country and time zone sit outside "fields" on write, yet
-            // ConvertFromJObject reads PREFERREDCOUNTRY and TIMEZONE from inside "fields", so
-            // those two do not round-trip through this converter.
-            writer.WriteEndObject();
-
-            writer.WritePropertyName("PrivilegedOperations");
-            serializer.Serialize(writer, entity.PrivilegedOperations);
-
-            writer.WritePropertyName("LicensedModules");
-            serializer.Serialize(writer, entity.LicensedModules);
-
             writer.WritePropertyName("PREFERREDCOUNTRY");
             serializer.Serialize(writer, entity.PreferredCountry);
 
@@ -57,6 +46,15 @@ namespace LorleRix.DomainEntity.Converters
             // A null time zone is written as an empty string, matching the empty-string default on
             // read.
             serializer.Serialize(writer, entity.TimeZone ?? string.Empty);
+
+            // Rights and modules sit outside "fields", where ConvertFromJObject reads them.
+            writer.WriteEndObject();
+
+            writer.WritePropertyName("PrivilegedOperations");
+            serializer.Serialize(writer, entity.PrivilegedOperations);
+
+            writer.WritePropertyName("LicensedModules");
+            serializer.Serialize(writer, entity.LicensedModules);
 
             WriteDirectSuperGroups(entity, writer);
 
