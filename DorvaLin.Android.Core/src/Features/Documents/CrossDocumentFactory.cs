@@ -21,38 +21,44 @@ namespace DorvaLin.Android.Core.Features.Documents
         }
         
         /// <summary>
-        /// Renders PDF pages with the platform PdfRenderer. The file is opened lazily on first use
-        /// and then reused for every page.
+        /// Renders PDF pages with the platform PdfRenderer. The file is opened for each page count
+        /// or page read and closed again after it.
         /// </summary>
         private class CrossPdfDocument : CrossDocumentBase
         {
-            private readonly Lazy<PdfRenderer> _pdfRendererLazy;
-            
             public override CrossDocumentFormat Format => CrossDocumentFormat.Pdf;
             
             public CrossPdfDocument(ICrossPlatformFile documentFile, ICrossPlatformFolder renderTargetFolder) :
                 base(documentFile, renderTargetFolder)
             {
-                _pdfRendererLazy = new Lazy<PdfRenderer>(LoadPdfRenderer);
             }
 
             private PdfRenderer LoadPdfRenderer()
             {
-                // The descriptor is handed to the renderer, which keeps it open for the renderer's
-                // lifetime.
+                // The descriptor is handed to the renderer, which closes it when the renderer is
+                // closed.
                 return new PdfRenderer(ParcelFileDescriptor.Open(new File(base.File.Path), ParcelFileMode.ReadOnly));
             }
 
             protected override Task<int> ReadPageCountAsync()
             {
-                return Task.FromResult(_pdfRendererLazy.Value.PageCount);
+                var pdfRenderer = LoadPdfRenderer();
+                try
+                {
+                    return Task.FromResult(pdfRenderer.PageCount);
+                }
+                finally
+                {
+                    pdfRenderer.Close();
+                }
             }
             
             protected override async Task RenderPageAsync(int pageIndex, int renderWidth, ICrossPlatformFile targetImageFile)
             {
                 // PdfRenderer allows only one open page at a time, so each page is closed before
                 // the next render.
-                using (var pageRenderer = _pdfRendererLazy.Value.OpenPage(pageIndex))
+                var pdfRenderer = LoadPdfRenderer();
+                using (var pageRenderer = pdfRenderer.OpenPage(pageIndex))
                 {
                     try
                     {
@@ -79,6 +85,7 @@ namespace DorvaLin.Android.Core.Features.Documents
                     finally
                     {
                         pageRenderer.Close();
+                        pdfRenderer.Close();
                     }
                 }
             }
