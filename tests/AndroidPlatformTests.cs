@@ -319,10 +319,42 @@ namespace DorvaLin.Tests
             }
         }
 
+        /// <summary>
+        /// A sign-in started again before its tab was hidden (after the browser fallback) does not add the tab's
+        /// handlers a second time: when the tab service connects, the sign-in tab is launched once.
+        /// </summary>
+        [Fact]
+        public void RepeatedSignInLaunchesTheTabOnceWhenTheServiceConnects()
+        {
+            var activity = new BrowserStartingActivity();
+            Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = activity;
+            try
+            {
+                var authenticator = new DorvaLin.Android.Core.Login.Services.OAuthWebAuthenticator();
+                _ = authenticator.AuthenticateAsync(new Uri("https://crm.example/auth"));
+                _ = authenticator.AuthenticateAsync(new Uri("https://crm.example/auth"));
+                const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                var manager = authenticator.GetType().GetField("_customTabsActivityManager", Private).GetValue(authenticator);
+                var connected = (Delegate)manager.GetType().GetField("CustomTabsServiceConnected", Private).GetValue(manager);
+                activity.Started = 0;
+
+                connected.DynamicInvoke(null, null);
+
+                Assert.Equal(1, activity.Started);
+            }
+            finally
+            {
+                Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = null;
+            }
+        }
+
         private sealed class BrowserStartingActivity : global::Android.App.Activity
         {
+            public int Started;
+
             public override void StartActivity(global::Android.Content.Intent intent)
             {
+                Started++;
             }
         }
 

@@ -61,6 +61,13 @@ namespace DorvaLin.Android.Core.Login.Services
 
         private void AuthenticateInCustomTab(Uri uri)
         {
+            // The handlers of an earlier call whose tab was never hidden are detached first, so
+            // they neither stack nor stay on a manager that is replaced below.
+            if (_customTabsActivityManager != null)
+            {
+                _customTabsActivityManager.NavigationEvent -= NavigationEvent;
+                _customTabsActivityManager.CustomTabsServiceConnected -= OnCustomTabsServiceConnected;
+            }
             // A new manager is made when the current activity changed, so the tab is tied to a
             // live activity.
             if (_customTabsActivityManager == null ||
@@ -68,8 +75,8 @@ namespace DorvaLin.Android.Core.Login.Services
             {
                 _customTabsActivityManager = new CustomTabsActivityManager(CrossCurrentActivity.Current.Activity);
             }
-            // Handlers are added on every call and removed only when the tab is hidden, so
-            // repeated calls without a hide event can stack them.
+            // Handlers are added on every call and removed when the tab is hidden or the next
+            // call starts.
             _customTabsActivityManager.NavigationEvent += NavigationEvent;
             _customTabsActivityManager.CustomTabsServiceConnected += OnCustomTabsServiceConnected;
             // When the custom-tab service cannot be bound, the page opens in the default browser
