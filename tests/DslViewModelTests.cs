@@ -273,4 +273,41 @@ namespace DorvaLin.Tests
                 Assert.Throws<BusinessCardVCard.MalformedVCardException>(() => preprocessor.Preprocess("BEGIN:VCARD\nVERSION:3.0\nNoColonHere\nEND:VCARD")));
         }
     }
+
+    public class DslViewModelCachedImageProviderTests
+    {
+        /// <summary>
+        /// A load of an image whose cache folder changed (another session) while a load of the same file name in the old
+        /// folder still runs writes its own file instead of waiting for the other one and returning a file never written.
+        /// </summary>
+        [Fact]
+        public async Task ALoadIntoAnotherFolderWritesItsOwnFileWhileTheSameNameLoadsElsewhere()
+        {
+            var root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dorvalin-images-" + Guid.NewGuid().ToString("N"));
+            var cacheFolder = new TempStorageProvider(System.IO.Path.Combine(root, "first")).CacheFolder;
+            var storage = DslViewModelOldShellTests.Fake.Create<DorvaLin.Core.Storage.Files.IStorageItemRepository>((method, args) => cacheFolder);
+            var provider = new PhotoProvider(storage);
+            var firstDownload = new TaskCompletionSource<System.IO.Stream>();
+
+            var first = provider.LoadAsync(() => firstDownload.Task);
+            cacheFolder = new TempStorageProvider(System.IO.Path.Combine(root, "second")).CacheFolder;
+            var second = provider.LoadAsync(() => Task.FromResult<System.IO.Stream>(new System.IO.MemoryStream(new byte[] { 1 })));
+            firstDownload.SetResult(null);
+
+            Assert.True(await (await second).ExistsAsync());
+            await first;
+            System.IO.Directory.Delete(root, true);
+        }
+
+        private sealed class PhotoProvider : DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items.CachedImageProviderBase
+        {
+            public PhotoProvider(DorvaLin.Core.Storage.Files.IStorageItemRepository storage) : base(storage)
+            {
+            }
+
+            protected override string[] StorageFolder { get; } = { "Photos" };
+
+            public Task<VelreRa.Storage.ICrossPlatformFile> LoadAsync(Func<Task<System.IO.Stream>> download) => LoadImageAsync("photo.png", download);
+        }
+    }
 }

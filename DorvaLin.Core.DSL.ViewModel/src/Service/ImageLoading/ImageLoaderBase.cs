@@ -13,7 +13,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
 {
     /// <summary>
     /// Base for loaders that cache downloaded images as files, and run at most one write per file
-    /// name at a time.
+    /// at a time.
     /// </summary>
     public abstract class ImageLoaderBase
     {
@@ -23,7 +23,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
         protected abstract string[] StorageFolder { get; }
 
         /// <summary>
-        /// Maps a file name to its running save, so concurrent requests for the same file await one
+        /// Maps a file path to its running save, so concurrent requests for the same file await one
         /// download instead of starting another.
         /// </summary>
         private readonly IDictionary<string, Task> _imageLoadTasks = new ConcurrentDictionary<string, Task>();
@@ -140,9 +140,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
 
         private async Task ExecuteImageOperation(ICrossPlatformFile imageFile, Func<Task<Stream>> getStreamFunc, Func<ICrossPlatformFile, Func<Task<Stream>>, Task> saveStreamToFileStrategy)
         {
-            var imageFileName = imageFile.Name;
+            var imageFileName = imageFile.Path;
             Task imageOperationTask;
-            // A running operation for the same name is awaited instead; the caller then gets the
+            // A running operation for the same file is awaited instead; the caller then gets the
             // file that operation produced, and its exception if it failed.
             if (_imageLoadTasks.TryGetValue(imageFileName, out imageOperationTask))
             {
@@ -167,7 +167,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Service.ImageLoading
 
         private async Task ExecuteImageOperation(ICrossPlatformFile imageFile, Func<ICrossPlatformFile, Task> saveToFileFunc, Func<ICrossPlatformFile, Func<ICrossPlatformFile, Task>, Task> fileSavingStrategy)
         {
-            var imageFileName = imageFile.Name;
+            var imageFileName = imageFile.Path;
             Task imageOperationTask;
             if (_imageLoadTasks.TryGetValue(imageFileName, out imageOperationTask))
             {

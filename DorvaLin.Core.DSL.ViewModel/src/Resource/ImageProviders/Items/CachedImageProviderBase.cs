@@ -16,8 +16,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items
     public abstract class CachedImageProviderBase
     {
         /// <summary>
-        /// Holds in-flight operations keyed by file name, so that simultaneous requests for one
-        /// image share a single task.
+        /// Holds in-flight operations keyed by file path, so that simultaneous requests for one
+        /// image file share a single task.
         /// </summary>
         private readonly IDictionary<string, Task> _imageLoadTasks = new ConcurrentDictionary<string, Task>();
 
@@ -129,10 +129,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items
 
         private async Task ExecuteImageOperation(ICrossPlatformFile imageFile, Func<Task<Stream >> getStreamFunc, Func<ICrossPlatformFile, Func<Task<Stream>>, Task> saveStreamToFileStrategy)
         {
-            // Operations are deduplicated by file name only, not by folder. Two providers with
-            // different StorageFolder values but the same file name share an entry here, so one
-            // may await the other's task.
-            string key = imageFile.Name;
+            // Operations are deduplicated by the file's path, so a request for a file of the same
+            // name in another folder does not await this one's task.
+            string key = imageFile.Path;
             Task task;
             // The lookup and the later insert are two separate steps. Two callers that both miss
             // the lookup will each start their own operation, and the second one overwrites the
@@ -162,7 +161,7 @@ namespace DorvaLin.Core.DSL.ViewModel.Resource.ImageProviders.Items
 
         private async Task ExecuteImageOperation(ICrossPlatformFile imageFile, Func<ICrossPlatformFile, Task> saveToFileFunc, Func<ICrossPlatformFile, Func<ICrossPlatformFile, Task>, Task> fileSavingStrategy)
         {
-            string key = imageFile.Name;
+            string key = imageFile.Path;
             Task task;
             if (_imageLoadTasks.TryGetValue(key, out task))
             {
