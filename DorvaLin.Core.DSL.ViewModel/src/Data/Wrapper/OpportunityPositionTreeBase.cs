@@ -39,16 +39,10 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.Wrapper
 		{
 			foreach (var positionItem in positionItems)
 			{
-				if (positionItem.IsGroup)
-				{
-					UnregisterFromItemTotalPriceChangesForPositionItems(positionItem.Children);
-				}
-				else
-				{
-					// Only leaf items were subscribed, so only leaves are unsubscribed; group
-					// totals are written by the recalculation itself.
-					GetTotalPriceField(positionItem).ValueChanged -= ItemTotalPriceChanged;
-				}
+				// Every dependent object was subscribed, groups and children of non-group items
+				// too, so every item and its children are unsubscribed.
+				GetTotalPriceField(positionItem).ValueChanged -= ItemTotalPriceChanged;
+				UnregisterFromItemTotalPriceChangesForPositionItems(positionItem.Children);
 			}
 		}
 
