@@ -205,5 +205,26 @@ namespace DorvaLin.Tests
 
             Assert.Equal(10m, opportunity["OPPTOTALAMOUNT"].GetValue<decimal>());
         }
+
+        [Fact]
+        public void ResettingAPositionsProductAlsoClearsTheProductReferenceSentToTheRecalculation()
+        {
+            FieldNames.ProductSpecificNamesRepository = new GwProductSpecificNamesRepository();
+            var definitions = new ObjectTypeDefinitionRepository();
+            definitions.ConfigureStubObjectTypeDefinitions(new ObjectTypeName[] { "GWOPPORTUNITY", "GWOPPORTUNITYPOS" });
+            definitions.ResolveByObjectTypeName("GWOPPORTUNITYPOS").AddField(new FieldDefinition("PRODUCTGUID", FieldType.Gguid) { IsDatabaseField = true });
+            definitions.TryGetObjectType("GWOPPORTUNITY", out ObjectType opportunityType);
+            var factory = TestRecords.Factory(definitions);
+            var opportunity = factory.CloneForEditing(factory.Create(new DataObject((ObjectTypeName) "GWOPPORTUNITY"), opportunityType));
+            var helper = new OpportunityPositionHelperGw(null, factory, null, null);
+            var position = helper.CreateNewPosition(opportunity);
+            position["PRODUCTGUID"].SetValue(GUID.Generate());
+
+            helper.ResetProductValues(position);
+
+            var recalculation = helper.CreateRecalculationDataObject();
+            helper.ApplyValuesToRecalculationDataObject(position, recalculation);
+            Assert.Null(recalculation.GetField<string>("PRODUCTGUID"));
+        }
     }
 }

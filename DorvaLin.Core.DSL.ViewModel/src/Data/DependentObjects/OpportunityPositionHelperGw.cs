@@ -151,7 +151,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.DependentObjects
         /// </summary>
         protected override void ResetProductAssociationFields(IDependentCoreDataObject positionCoreDataObject)
         {
-            // Clears the product's text data, but ProductGuid keeps its value here.
+            // Clears the product reference along with the product's text data.
+            positionCoreDataObject[FieldNames.OpportunityPosition.ProductGuid].SetValue<GUID>(null);
             positionCoreDataObject[FieldNames.OpportunityPosition.ProductName].SetValue<string>(null);
             positionCoreDataObject[FieldNames.OpportunityPosition.ProductNumber].SetValue<string>(null);
             positionCoreDataObject[FieldNames.OpportunityPosition.ProductDescription].SetValue<string>(null);

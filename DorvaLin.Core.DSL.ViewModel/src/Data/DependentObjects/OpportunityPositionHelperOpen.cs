@@ -184,10 +184,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.DependentObjects
         
         /// <summary>
         /// A reset sets the quantity back to 1 and the unit to an empty string. Name, number and
-        /// description become null. The product GGUID itself is left untouched.
+        /// description become null, and so does the product GGUID.
         /// </summary>
         protected override void ResetProductAssociationFields(IDependentCoreDataObject positionCoreDataObject)
         {
+            positionCoreDataObject[LorleRix.DomainEntity.FieldNames.OpportunityPosition.ProductGuid].SetValue((GUID)null);
             positionCoreDataObject[LorleRix.DomainEntity.FieldNames.OpportunityPosition.ProductName].SetValue((String)null);
             positionCoreDataObject[LorleRix.DomainEntity.FieldNames.OpportunityPosition.ProductNumber].SetValue((String)null);
             positionCoreDataObject[LorleRix.DomainEntity.FieldNames.OpportunityPosition.ProductDescription].SetValue((String)null);
