@@ -195,6 +195,19 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void ScriptObjectInstanceCache_EvictsAnInstanceCachedOutsideASessionWhenTheNextSessionEnds()
+        {
+            var cache = new ScriptObjectInstanceCache();
+            var record = new FormRecordScriptObject();
+            ScriptValueBoxer.ToScriptValue(new Engine(), record, cache);
+
+            cache.EnterSession();
+            cache.LeaveSession();
+
+            Assert.False(cache.TryGetCachedObjectInstance(record, out _));
+        }
+
+        [Fact]
         public void ScriptError_WithLocalizedMessage_BecomesScriptLocalizedException()
         {
             var engine = new Engine();

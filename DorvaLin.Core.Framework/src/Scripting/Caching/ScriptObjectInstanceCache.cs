@@ -54,9 +54,15 @@ namespace DorvaLin.Core.Framework.Scripting.Caching
             }
 
             // After the outermost session ends, global instances lose their property values but
-            // stay registered.
+            // stay registered, and instances cached while no session was open are evicted.
             if (!HasActiveSession)
             {
+                foreach (IScriptObjectInstance instance in _objectCache.Values)
+                {
+                    instance.ClearPropertyCache();
+                }
+                _objectCache.Clear();
+
                 // If no session is active, ensure all script objects are cleared of their properties,
                 // including the global properties. Otherwise it's possible that some property values
                 // are stale which could cause invalid behavior.
@@ -75,7 +81,7 @@ namespace DorvaLin.Core.Framework.Scripting.Caching
         public void CacheObjectInstance(IScriptObjectInstance scriptObjectInstance)
         {
             // Replaces any earlier instance for the same script object. Without an active session
-            // the entry is never evicted by LeaveSession, only by Dispose.
+            // the entry is evicted when the next outermost session is left, or by Dispose.
             _objectCache[scriptObjectInstance.ScriptObject] = scriptObjectInstance;
             if (HasActiveSession)
             {
