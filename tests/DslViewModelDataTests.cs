@@ -167,6 +167,26 @@ namespace DorvaLin.Tests
         }
 
         [Fact]
+        public void RecurrenceSchemaShowsTheYearsOfAStartAndEndInDifferentYears()
+        {
+            var device = Fake<IDeviceInfoProvider>.Create();
+            device.Fake.Answers["get_FormatCulture"] = args => DeviceCulture.FromCultureInfo(new CultureInfo("en-US"));
+            var clock = Fake<IDateTimeInfoProvider>.Create();
+            clock.Fake.Answers["get_Now"] = args => new DateTime(2026, 6, 1, 9, 0, 0);
+            var handler = new AppointmentRecurrenceSchemaFieldHandler(new DateFormatter(device.Instance, clock.Instance));
+            var stored = new DataObject(ObjectTypeNames.Appointment);
+            stored.SetField("PERIODSCHEME", 0);
+            stored.SetField("PERIODSTART", new DateTime(2026, 12, 1));
+            stored.SetField("PERIODEND", new DateTime(2027, 1, 31));
+            var field = new FieldDefinition("RECURRENCESCHEMA", FieldType.String) { Right = FieldRight.Full };
+
+            var record = CreateEditingRecord(ObjectTypeNames.Appointment, stored, new[] { field }, handler);
+
+            Assert.Equal(string.Format(DorvaLin.Core.Base.Resource.Strings.Strings.RecurrenceSchemaWithStartAndEnd,
+                DorvaLin.Core.Base.Resource.Strings.Strings.RecurrenceSchemaDaily, "12/1/2026", "1/31/2027"), record["RECURRENCESCHEMA"].GetValue<string>());
+        }
+
+        [Fact]
         public async Task OpportunityTotalLeavesOutAGroupOnceItIsMadeOptional()
         {
             var definitions = new ObjectTypeDefinitionRepository();

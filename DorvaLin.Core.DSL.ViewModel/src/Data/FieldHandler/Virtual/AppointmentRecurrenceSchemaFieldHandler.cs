@@ -120,8 +120,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Data.FieldHandler.Virtual
 
         private string FormatDate(DateTime date)
         {
-            // The year is left out, so start and end in different years read alike.
-            return _dateFormatter.FormatDateTime(date, DateTimeFormatOption.DateWithoutYear, DateTimeFormatLength.Short);
+            // The year is shown, so a start and an end in different years are told apart.
+            return _dateFormatter.FormatDateTime(date, DateTimeFormatOption.DateOnly, DateTimeFormatLength.Short);
         }
 
         private readonly IDateFormatter _dateFormatter;
