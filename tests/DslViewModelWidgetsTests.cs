@@ -21,7 +21,7 @@ namespace DorvaLin.Tests
 {
     /// <summary>
     /// The time-record calendar's data source (TimeRecordCalendarDataSource) building its backend query for the users
-    /// chosen in the team selector.
+    /// chosen in the team selector, and the gW time-record calendar's hour summary.
     /// </summary>
     public class DslViewModelWidgetsCalendarTests
     {
@@ -123,6 +123,47 @@ namespace DorvaLin.Tests
                 await source.GetForIntervalAsync(userIds, new DateTime(2026, 12, 1), new DateTime(2026, 12, 7));
                 Assert.DoesNotContain(((LogicFilter)query.Filter).SubFilters, filter => filter is GuidsComparisonFilter);
             }
+        }
+
+        /// <summary>
+        /// The gW time-record calendar's toolbar summary for a page on Wednesday 1 October 2025: the month line
+        /// counts October, as its label says, and the week line the whole week from Monday 29 September.
+        /// </summary>
+        [Fact]
+        public async Task TheSummaryCountsTheSelectedDatesMonthAndTheWholeWeekAlsoWhenTheWeekBeginsInTheMonthBefore()
+        {
+            var owner = DslViewModelAddressDuplicateCheckTests.Fake<DorvaLin.Core.Base.Session.ISessionOwner>.Create();
+            owner.Fake.Answers["get_Guid"] = _ => (GUID) "0x0000000000000000000000000000000A";
+            var session = DslViewModelAddressDuplicateCheckTests.Fake<DorvaLin.Core.Base.Session.ISession>.Create();
+            session.Fake.Answers["get_Owner"] = _ => owner.Instance;
+            DataObject Record(int month, int day, double hours)
+            {
+                var record = new DataObject(ObjectTypeNames.TimeRecord);
+                record.SetField("USERGUID", owner.Instance.Guid);
+                record.SetField("START_DT", new DateTime(2025, month, day, 8, 0, 0));
+                record.SetField("END_DT", new DateTime(2025, month, day));
+                record.SetField("REALTIME", hours);
+                return record;
+            }
+            var records = new[] { Record(9, 30, 8), Record(10, 2, 2) };
+            var (backend, backendFake) = DslViewModelAddressDuplicateCheckTests.Fake<IBackend>.Create();
+            backendFake.Answers["GetDataObjectList"] = args => Task.FromResult(new DataObjectList(records.Where(((Query)args[1]).Filter.IsSatisfiedBy)));
+            var device = DslViewModelAddressDuplicateCheckTests.Fake<DorvaLin.Core.Base.Interface.DeviceInfo.IDeviceInfoProvider>.Create();
+            device.Fake.Answers["get_FormatCulture"] = _ => DorvaLin.Core.Base.Interface.DeviceInfo.DeviceCulture.FromCultureInfo(new System.Globalization.CultureInfo("en-US"));
+            var durations = DslViewModelAddressDuplicateCheckTests.Fake<DorvaLin.Core.Framework.Data.Formatting.Duration.IDurationConverter>.Create();
+            durations.Fake.Answers["ConvertFieldValueTo24HTimeSpan"] = args => TimeSpan.FromHours((double)args[0]);
+            var calendarType = typeof(DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord.GwTimeRecordingCalendarViewModel);
+            var calendar = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(calendarType);
+            typeof(DorvaLin.Core.DSL.ViewModel.Widget.Calendar.CalendarViewModelBase).GetField("_selectedCalendarPage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(calendar, new DorvaLin.Core.DSL.ViewModel.Widget.Calendar.CalendarPageViewModel(new DateTime(2025, 10, 1), false, null, null, null, null, null, null, null, null, null, null, null, null));
+            var summaryType = calendarType.GetNestedType("GwTimeRecordingCalendarSummaryViewModel", System.Reflection.BindingFlags.NonPublic);
+            var summaryViewModel = Activator.CreateInstance(summaryType, device.Instance, backend, session.Instance, durations.Instance, calendar);
+
+            await (Task)summaryType.GetMethod("ReloadAsync").Invoke(summaryViewModel, null);
+
+            var summary = summaryType.GetProperty("Summary").GetValue(summaryViewModel);
+            string Line(string name) => (string)summary.GetType().GetProperty(name).GetValue(summary);
+            Assert.Equal(("Oct 2025", "02:00", "10:00"), (Line("CurrentMonth"), Line("CurrentMonthValue"), Line("CurrentWeekValue")));
         }
     }
 

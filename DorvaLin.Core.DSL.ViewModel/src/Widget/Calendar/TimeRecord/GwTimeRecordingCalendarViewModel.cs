@@ -408,11 +408,13 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
                                                              firstOfWeekString,
                                                              string.Empty);
 
-                // The week can run past the end of the month. Loading up to the later of the two
-                // end dates lets a single query serve both totals.
+                // The week can run past either end of the month. Loading from the earlier of the
+                // two start dates up to the later of the two end dates lets a single query serve
+                // both totals.
+                var firstOfCalendarPage = firstOfWeek < firstOfMonth ? firstOfWeek : firstOfMonth;
                 var lastOfCalendarPage = lastOfWeek > lastOfMonth ? lastOfWeek : lastOfMonth;
 
-                var timeRecords = await LoadTimeRecordsAsync(firstOfMonth, lastOfCalendarPage, cancellationToken);
+                var timeRecords = await LoadTimeRecordsAsync(firstOfCalendarPage, lastOfCalendarPage, cancellationToken);
 
                 var totalHoursMonth = CalculateTotalHours(timeRecords, firstOfMonth, lastOfMonth);
                 var totalHoursWeek = CalculateTotalHours(timeRecords, firstOfWeek, lastOfWeek);
@@ -467,10 +469,9 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.Calendar.TimeRecord
                 firstOfWeek = selectedDate.AddDays(-daysToSubstract);
                 lastOfWeek = firstOfWeek.AddDays(6);
 
-                // The month range comes from the Monday of the week, not from the selected date.
-                // When the week starts in the previous month, the month total covers that previous
-                // month.
-                firstOfMonth = new DateTime(firstOfWeek.Year, firstOfWeek.Month, 1);
+                // The month range comes from the selected date, as the month label does, also when
+                // the week starts in the previous month.
+                firstOfMonth = new DateTime(selectedDate.Year, selectedDate.Month, 1);
                 lastOfMonth = new DateTime(firstOfMonth.Year,
                                            firstOfMonth.Month,
                                            DateTime.DaysInMonth(firstOfMonth.Year, firstOfMonth.Month));
