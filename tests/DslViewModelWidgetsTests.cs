@@ -6,6 +6,7 @@ using DorvaLin.Core.DSL.Model;
 using DorvaLin.Core.DSL.Model.Data;
 using DorvaLin.Core.Base.Resource.Strings;
 using DorvaLin.Core.DSL.Model.Widget.Definition.List;
+using DorvaLin.Core.DSL.ViewModel.Data.Evaluators.GroupedValue;
 using DorvaLin.Core.DSL.ViewModel.Widget.Calendar.DataSources;
 using DorvaLin.Core.DSL.ViewModel.Widget.List;
 using DorvaLin.Core.Framework.Layout.Popup;
@@ -205,6 +206,35 @@ namespace DorvaLin.Tests
             items = Records(6);
             ExtendedListUtils.ProcessItemsForExtendedList(items, 5, ExtendedListEntryMode.Show, null, PopupStyle.Dialog, () => opened++);
             Assert.Equal(5, items.Count);
+        }
+    }
+
+    /// <summary>
+    /// The grouped values list (GroupedValuesListViewModel) loading its groups through its evaluator.
+    /// </summary>
+    public class DslViewModelWidgetsGroupedValuesListTests
+    {
+        private sealed class Evaluators : IGroupedValuesListValueEvaluatorFactory
+        {
+            public IGroupedWidgetValueEvaluator Evaluator;
+            public IGroupedWidgetValueEvaluator Create(DorvaLin.Core.Framework.Context.IContext context, DorvaLin.Core.Framework.Scripting.ScriptContextProvider scriptContextProvider,
+                IGroupedValuesListDefinition definition) => Evaluator;
+        }
+
+        [Fact]
+        public async Task AFailedLoadEndsTheFormsProgressAndReachesTheCaller()
+        {
+            var (evaluator, evaluatorFake) = DslViewModelAddressDuplicateCheckTests.Fake<IGroupedWidgetValueEvaluator>.Create();
+            evaluatorFake.Answers["add_ValueChanged"] = _ => null;
+            evaluatorFake.Answers["GetValueAsync"] = _ => Task.FromException<IGroupedWidgetValues>(new InvalidOperationException("no values"));
+            var tracker = new DorvaLin.Core.Framework.Common.Progress.ProgressTracker();
+            var form = new DorvaLin.Core.Framework.Form.FormViewModel(null, null, null, new ImmediateDispatcher(), null, tracker);
+            var list = new GroupedValuesListViewModel(new ImmediateDispatcher(), new Evaluators { Evaluator = evaluator }, null);
+            list.Initialize(new GroupedValuesListDefinition(), form);
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() => list.ApplyContext(null));
+
+            Assert.False(tracker.HasProgress);
         }
     }
 }

@@ -184,8 +184,8 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
                 {
                     return;
                 }
-                // Every Start is paired with a Finish, either in the dispatched block or in the
-                // cancellation catch.
+                // Every Start is paired with a Finish, either in the dispatched block or in a
+                // catch below.
                 OwnerForm?.ProgressTracker.Start();
                 try
                 {
@@ -216,6 +216,11 @@ namespace DorvaLin.Core.DSL.ViewModel.Widget.List
                 catch (OperationCanceledException)
                 {
                     OwnerForm?.ProgressTracker.Finish();
+                }
+                catch
+                {
+                    OwnerForm?.ProgressTracker.Finish();
+                    throw;
                 }
             }
             catch (OperationCanceledException ) when (_valueEvaluator == null)
