@@ -366,6 +366,23 @@ namespace DorvaLin.Tests
             Assert.True(ServerCertificateValidator.HasValidHostname(certificate, "api.example.com", false));
             Assert.False(ServerCertificateValidator.HasValidHostname(certificate, "api1.crm.example.com", false));
         }
+
+        /// <summary>
+        /// The Open backend keeps an e-mail's body in its field value; the e-mail's content type says whether it is HTML.
+        /// </summary>
+        [Fact]
+        public void Open_backend_reads_an_email_body_in_the_format_its_content_type_names()
+        {
+            var handler = new LorleRix.Backend.Services.Text.OpenBackendTextFieldHandler(null);
+            var email = new DataObject(ObjectTypeNames.EMail);
+            email.SetField(FieldNames.EMail.Body, "<p>Hello</p>");
+            email.SetField(FieldNames.EMail.ContentType, "text/html; charset=utf-8");
+            var body = (LorleRix.Backend.Services.Text.TextFieldDescription) typeof(LorleRix.Backend.Services.Text.OpenBackendTextFieldHandler)
+                .GetMethod("GetTextFieldDescription", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(handler, new object[] { ObjectTypeNames.EMail, FieldNames.EMail.Body, null, email });
+
+            Assert.Equal(LorleRix.Backend.Services.Text.TextFieldContentFormat.Html, handler.GetContentFormat(email, body));
+        }
     }
 
     /// <summary>

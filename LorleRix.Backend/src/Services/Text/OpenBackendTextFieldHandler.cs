@@ -67,7 +67,7 @@ namespace LorleRix.Backend.Services.Text
 
             // The email body's content type decides first. A parameter such as "; charset=utf-8"
             // is dropped. Other types fall through to guessing from the content.
-            if (description.ContentAccess == TextFieldContentAccess.BackendFormattedFieldContent && description.FormattedContentFieldName == FieldNames.EMail.Body)
+            if (description.ContentAccess == TextFieldContentAccess.FieldValue && description.FormattedContentFieldName == FieldNames.EMail.Body)
             {
                 var contentType = dataObject.GetField<string>(FieldNames.EMail.ContentType);
                 if (!string.IsNullOrEmpty(contentType))
